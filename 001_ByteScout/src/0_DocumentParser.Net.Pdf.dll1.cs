@@ -1,0 +1,582 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using System.Text;
+using Bytescout.Spreadsheet;
+
+internal class ChartImage
+{
+    private Image image;
+    private int column;
+    private int endColumn;
+    private int row;
+    private int endRow;
+    private double leftFraction;
+    private double rightFraction;
+    private double topFraction;
+    private double bottomFraction;
+    private string description;
+    private double rotation;
+    private double leftMargin;
+    private double rightMargin;
+    private double topMargin;
+    private double bottomMargin;
+    private Worksheet worksheet;
+    internal int shapeId;
+    private ImageData border;
+    private bool isLocked = true;
+    private bool printObject = true;
+    private double horizontalRatio = 0.5;
+    private double verticalRatio = 0.5;
+    private bool isMovable = true;
+    private Scale2 placement = Scale2.Move;
+    private Density lineStyle = Density.Automatic;
+    private SeriesFormat position = new SeriesFormat();
+    private Shape2 layout = new Shape2();
+    internal bool scaledFromOriginal = true;
+    public ChartImage(Image image, Worksheet sheet)
+    {
+        if (image is Metafile)
+        {
+            throw new SpreadsheetException(ResourceStrings.DecodeString("", 60070));
+        }
+        this.image = image;
+        worksheet = sheet;
+        int index = Array.IndexOf<int>(image.PropertyIdList, 800);
+        if (index > -1)
+        {
+            description = Encoding.ASCII.GetString(image.PropertyItems[index].Value);
+            return;
+        }
+        description = ResourceStrings.DecodeString("", 58337);
+    }
+    [ComVisible(false)]
+    public Image Image
+    {
+        get
+        {
+            return image;
+        }
+    }
+    public int ColumnIndex
+    {
+        get
+        {
+            return column;
+        }
+        set
+        {
+            column = value;
+        }
+    }
+    public int RowIndex
+    {
+        get
+        {
+            return row;
+        }
+        set
+        {
+            row = value;
+        }
+    }
+    internal int EndColumnIndex
+    {
+        get
+        {
+            return endColumn;
+        }
+        set
+        {
+            endColumn = value;
+        }
+    }
+    internal int EndRowIndex
+    {
+        get
+        {
+            return endRow;
+        }
+        set
+        {
+            endRow = value;
+        }
+    }
+    internal ushort LeftFraction
+    {
+        get
+        {
+            return (ushort)Math.Round(leftFraction * 255.0);
+        }
+        set
+        {
+            leftFraction = (double)value / 255.0;
+        }
+    }
+    internal ushort RightFraction
+    {
+        get
+        {
+            return (ushort)Math.Round(rightFraction * 255.0);
+        }
+        set
+        {
+            rightFraction = (double)value / 255.0;
+        }
+    }
+    internal ushort TopFraction
+    {
+        get
+        {
+            return (ushort)Math.Round(topFraction * 1023.0);
+        }
+        set
+        {
+            topFraction = (double)value / 1023.0;
+        }
+    }
+    internal ushort BottomFraction
+    {
+        get
+        {
+            return (ushort)Math.Round(bottomFraction * 1023.0);
+        }
+        set
+        {
+            bottomFraction = (double)value / 1023.0;
+        }
+    }
+    internal uint LeftEmu
+    {
+        get
+        {
+            return (uint)Math.Round(leftFraction * (double)worksheet.Rows[column].Twips * 635.0);
+        }
+        set
+        {
+            leftFraction = (double)value / (double)(worksheet.Rows[column].Twips * 635U);
+        }
+    }
+    internal uint RightEmu
+    {
+        get
+        {
+            return (uint)Math.Round(rightFraction * (double)worksheet.Rows[endColumn].Twips * 635.0);
+        }
+        set
+        {
+            rightFraction = (double)value / (double)(worksheet.Rows[endColumn].Twips * 635U);
+        }
+    }
+    internal uint TopEmu
+    {
+        get
+        {
+            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].Pixels * (double)worksheet.Workbook.TwipsPerPixel * 635.0);
+        }
+        set
+        {
+            topFraction = (double)value / (double)(worksheet.Columns[row].Pixels * worksheet.Workbook.TwipsPerPixel * 635U);
+        }
+    }
+    internal uint BottomEmu
+    {
+        get
+        {
+            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].Pixels * (double)worksheet.Workbook.TwipsPerPixel * 635.0);
+        }
+        set
+        {
+            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].Pixels * worksheet.Workbook.TwipsPerPixel * 635U);
+        }
+    }
+    public int LeftPixel
+    {
+        get
+        {
+            int result = 0;
+            for (int i = 0; i < column; i++)
+            {
+                result += (int)worksheet.Rows[i].Pixels;
+            }
+            result += (int)Math.Round(worksheet.Rows[column].Pixels * leftFraction);
+            return result;
+        }
+        set
+        {
+            int index = 0;
+            uint total = worksheet.Rows[0].Pixels;
+            while (value > total)
+            {
+                index++;
+                total += worksheet.Rows[index].Pixels;
+            }
+            double fraction = (double)(ushort)(worksheet.Rows[index].Pixels - total + value) / (double)worksheet.Rows[index].Pixels;
+            endColumn += index - column;
+            column = index;
+            rightFraction += (ushort)(fraction - leftFraction);
+            leftFraction = fraction;
+        }
+    }
+    public int TopPixel
+    {
+        get
+        {
+            int result = 0;
+            for (int i = 0; i < row; i++)
+            {
+                result += (int)worksheet.Columns[i].Pixels;
+            }
+            result += (int)Math.Round(worksheet.Columns[row].Pixels * topFraction);
+            return result;
+        }
+        set
+        {
+            int index = 0;
+            uint total = worksheet.Columns[0].Pixels;
+            while (value > total)
+            {
+                index++;
+                total += worksheet.Columns[index].Pixels;
+            }
+            double fraction = (double)(ushort)(worksheet.Columns[index].Pixels - total + value) / (double)worksheet.Columns[index].Pixels;
+            endRow += index - row;
+            row = index;
+            bottomFraction += (ushort)(fraction - topFraction);
+            topFraction = fraction;
+        }
+    }
+    public int RightPixel
+    {
+        get
+        {
+            int result = 0;
+            for (int i = 0; i < endColumn; i++)
+            {
+                result += (int)worksheet.Rows[i].Pixels;
+            }
+            result += (int)Math.Round(worksheet.Rows[endColumn].Pixels * rightFraction);
+            return result - LeftPixel;
+        }
+        set
+        {
+            int target = LeftPixel + value;
+            int index = 0;
+            uint total = worksheet.Rows[0].Pixels;
+            while (target > total)
+            {
+                index++;
+                total += worksheet.Rows[index].Pixels;
+            }
+            endColumn = index;
+            rightFraction = (double)(ushort)(worksheet.Rows[index].Pixels - total + target) / (double)worksheet.Rows[index].Pixels;
+        }
+    }
+    public int BottomPixel
+    {
+        get
+        {
+            int result = 0;
+            for (int i = 0; i < endRow; i++)
+            {
+                result += (int)worksheet.Columns[i].Pixels;
+            }
+            result += (int)Math.Round(worksheet.Columns[endRow].Pixels * bottomFraction);
+            return result - TopPixel;
+        }
+        set
+        {
+            int target = TopPixel + value;
+            int index = 0;
+            uint total = worksheet.Columns[0].Pixels;
+            while (target > total)
+            {
+                index++;
+                total += worksheet.Columns[index].Pixels;
+            }
+            endRow = index;
+            bottomFraction = (double)(ushort)(worksheet.Columns[index].Pixels - total + target) / (double)worksheet.Columns[index].Pixels;
+        }
+    }
+    public double Rotation
+    {
+        get
+        {
+            return rotation;
+        }
+        set
+        {
+            rotation = value;
+            while (rotation < 0.0)
+            {
+                rotation += 360.0;
+            }
+            while (rotation >= 360.0)
+            {
+                rotation -= 360.0;
+            }
+        }
+    }
+    public string Description
+    {
+        get
+        {
+            return description;
+        }
+        set
+        {
+            description = value;
+        }
+    }
+    public Scale2 Placement
+    {
+        get
+        {
+            return placement;
+        }
+        set
+        {
+            placement = value;
+        }
+    }
+    public bool IsLocked
+    {
+        get
+        {
+            return isLocked;
+        }
+        set
+        {
+            isLocked = value;
+        }
+    }
+    public bool PrintObject
+    {
+        get
+        {
+            return printObject;
+        }
+        set
+        {
+            printObject = value;
+        }
+    }
+    public double LeftMargin
+    {
+        get
+        {
+            return leftMargin;
+        }
+        set
+        {
+            leftMargin = value;
+            int offset = (int)(value * (double)RightPixel);
+            if (LeftPixel + offset < 0)
+            {
+                LeftPixel = 0;
+            }
+            else
+            {
+                LeftPixel += offset;
+            }
+            RightPixel -= offset;
+        }
+    }
+    public double RightMargin
+    {
+        get
+        {
+            return rightMargin;
+        }
+        set
+        {
+            rightMargin = value;
+            int offset = (int)(value * (double)RightPixel);
+            RightPixel -= offset;
+        }
+    }
+    public double TopMargin
+    {
+        get
+        {
+            return topMargin;
+        }
+        set
+        {
+            topMargin = value;
+            int offset = (int)(value * (double)BottomPixel);
+            if (TopPixel + offset < 0)
+            {
+                TopPixel = 0;
+            }
+            else
+            {
+                TopPixel += offset;
+            }
+            BottomPixel -= offset;
+        }
+    }
+    public double BottomMargin
+    {
+        get
+        {
+            return bottomMargin;
+        }
+        set
+        {
+            bottomMargin = value;
+            int offset = (int)(value * (double)BottomPixel);
+            BottomPixel -= offset;
+        }
+    }
+    public double HorizontalRatio
+    {
+        get
+        {
+            return horizontalRatio;
+        }
+        set
+        {
+            if (value < 0.0 || value > 1.0)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+            if (value != 0.5 && (lineStyle == Density.Automatic || lineStyle == Density.Washout))
+            {
+                lineStyle = Density.Custom;
+            }
+            horizontalRatio = value;
+        }
+    }
+    public double VerticalRatio
+    {
+        get
+        {
+            return verticalRatio;
+        }
+        set
+        {
+            if (value < 0.0 || value > 1.0)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+            if (value != 0.5 && (lineStyle == Density.Automatic || lineStyle == Density.Washout))
+            {
+                lineStyle = Density.Custom;
+            }
+            verticalRatio = value;
+        }
+    }
+    public Density LineStyle
+    {
+        get
+        {
+            return lineStyle;
+        }
+        set
+        {
+            if (value == Density.Automatic)
+            {
+                VerticalRatio = 0.5;
+                HorizontalRatio = 0.5;
+            }
+            else if (value == Density.Washout)
+            {
+                VerticalRatio = 0.85;
+                HorizontalRatio = 0.15;
+            }
+            lineStyle = value;
+        }
+    }
+    public bool IsMovable
+    {
+        get
+        {
+            return isMovable;
+        }
+        set
+        {
+            isMovable = value;
+        }
+    }
+    public void ScaleHeight(double scale, bool fromOriginal)
+    {
+        if (fromOriginal)
+        {
+            RightPixel = (int)Math.Round((double)image.Height * scale);
+            scaledFromOriginal = true;
+        }
+        else
+        {
+            RightPixel = (int)Math.Round((double)RightPixel * scale);
+            scaledFromOriginal = false;
+        }
+        if (!isMovable)
+        {
+            return;
+        }
+        if (fromOriginal)
+        {
+            BottomPixel = (int)Math.Round((double)image.Width * scale);
+            return;
+        }
+        BottomPixel = (int)Math.Round((double)BottomPixel * scale);
+    }
+    public void ScaleWidth(double scale, bool fromOriginal)
+    {
+        if (fromOriginal)
+        {
+            BottomPixel = (int)Math.Round((double)image.Width * scale);
+            scaledFromOriginal = true;
+        }
+        else
+        {
+            BottomPixel = (int)Math.Round((double)BottomPixel * scale);
+            scaledFromOriginal = false;
+        }
+        if (!isMovable)
+        {
+            return;
+        }
+        if (fromOriginal)
+        {
+            RightPixel = (int)Math.Round((double)image.Height * scale);
+            return;
+        }
+        RightPixel = (int)Math.Round((double)RightPixel * scale);
+    }
+    public SeriesFormat Position
+    {
+        get
+        {
+            return position;
+        }
+        set
+        {
+            position = value;
+        }
+    }
+    public Shape2 Layout
+    {
+        get
+        {
+            return layout;
+        }
+        set
+        {
+            layout = value;
+        }
+    }
+    internal ImageData Border
+    {
+        get
+        {
+            return border;
+        }
+        set
+        {
+            border = value;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+internal enum AlignMode
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,6 @@
+internal enum Alignment
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,7 @@
+internal class ArgumentRangeException : ExpressionException
+{
+	public ArgumentRangeException(string message)
+		: base(message)
+	{
+	}
+}

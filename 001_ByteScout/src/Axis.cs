@@ -1,0 +1,5 @@
+internal enum Axis
+{
+	Option1 = 1,
+	Option2 = 2
+}

@@ -1,0 +1,6 @@
+internal enum BinarizeMode
+{
+	Option0,
+	Option1,
+	Option2
+}

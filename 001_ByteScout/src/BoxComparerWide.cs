@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+partial class BoxComparerWide : IComparer<BoundingBox>
+{
+   /// <summary>
+   /// Wider tolerance for this comparer.
+   /// </summary>
+   internal double Tolerance = 30d;
+}

@@ -1,0 +1,10 @@
+namespace ByteScout.DocumentParser
+{
+	internal class FastTracer : QrReader
+	{
+		public FastTracer() : base()
+		{
+			chfi = SubToken.chfk;
+		}
+	}
+}

@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+
+internal partial class CacheEvents : IDisposable, IDataSink
+{
+	public void Append(string path, int sheetIndex)
+	{
+		WriteHeaderRow();
+		if (!Settings.chzf)
+		{
+			throw new Exception(ResourceStrings.DecodeString("", 63557));
+		}
+		Items.Sheets[sheetIndex].bfft(path);
+	}
+
+	public void Append(string path, int sheetIndex, string separator)
+	{
+		WriteHeaderRow();
+		if (!Settings.chzf)
+		{
+			throw new Exception(ResourceStrings.DecodeString("", 61892));
+		}
+		Items.Sheets[sheetIndex].bfft(path, separator);
+	}
+
+	public void Append(string path, int sheetIndex, string separator, string quote)
+	{
+		WriteHeaderRow();
+		if (!Settings.chzf)
+		{
+			throw new Exception(ResourceStrings.DecodeString("", 63602));
+		}
+		Items.Sheets[sheetIndex].bfft(path, separator, quote);
+	}
+
+	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding)
+	{
+		WriteHeaderRow();
+		if (!Settings.chzf)
+		{
+			throw new Exception(ResourceStrings.DecodeString("", 59724));
+		}
+		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding);
+	}
+
+	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding, bool flag)
+	{
+		WriteHeaderRow();
+		if (!Settings.chzf)
+		{
+			throw new Exception(ResourceStrings.DecodeString("", 58451));
+		}
+		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding, flag);
+	}
+
+	public string[] WriteSplitFiles(string path)
+	{
+		return WriteSplitFiles(path, true);
+	}
+
+	public string[] WriteSplitFiles(string path, bool linkSheets)
+	{
+		if (Directory.Exists(path))
+		{
+			throw new ArgumentException(ResourceStrings.DecodeString("", 60822));
+		}
+		WriteHeaderRow();
+		string[] fileNames = new string[Items.Sheets.circ];
+		string[] sheetNames = new string[Items.Sheets.circ];
+		string baseName = Path.GetFileNameWithoutExtension(path);
+		string extension = Path.GetExtension(path);
+		string directory = Path.GetDirectoryName(Path.GetFullPath(path));
+		if (extension == "")
+		{
+			extension = ResourceStrings.DecodeString("", 63267);
+		}
+		for (int i = 0; i < Items.Sheets.circ; i++)
+		{
+			sheetNames[i] = Items.Sheets[i].cipr;
+			if (i == 0)
+			{
+				fileNames[i] = Path.GetFullPath(path);
+			}
+			else
+			{
+				fileNames[i] = string.Concat(new string[]
+				{
+					directory,
+					ResourceStrings.DecodeString("", 62794),
+					baseName,
+					ResourceStrings.DecodeString("", 57701),
+					(i + 1).ToString(),
+					extension
+				});
+			}
+		}
+		Items.bexv = new NodeIndex();
+		Items.bexw = new UniqueItemList4();
+		Items.RemapStyleIndices(Items.bexv, Items.bexw);
+		try
+		{
+			for (int n = 0; n < Items.Sheets.circ; n++)
+			{
+				StreamWriter writer = new StreamWriter(fileNames[n], false, Encoding.UTF8);
+				try
+				{
+					if (linkSheets)
+					{
+						Items.Sheets[n].bffx(writer, sheetNames, fileNames, n);
+					}
+					else
+					{
+						Items.Sheets[n].bffx(writer, null, null, -1);
+					}
+				}
+				finally
+				{
+					writer.Close();
+				}
+			}
+		}
+		finally
+		{
+			Items.bexv = null;
+			Items.bexw = null;
+		}
+		return fileNames;
+	}
+
+	public void Save(string path)
+	{
+		Save(path, false, (string)null);
+	}
+
+	public void Save(string path, bool flag)
+	{
+		Save(path, flag, (string)null);
+	}
+
+	public void Save(string path, bool flag, string option)
+	{
+		using (FileStream fileStream = new FileStream(path, FileMode.Create))
+		{
+			SaveToStream((Stream)fileStream, flag, option);
+		}
+	}
+
+	[ComVisible(false)]
+	public void Save(Stream stream)
+	{
+		SaveToStream(stream, false, (string)null);
+	}
+
+	[ComVisible(false)]
+	public void Save(Stream stream, bool flag)
+	{
+		SaveToStream(stream, flag, (string)null);
+	}
+}

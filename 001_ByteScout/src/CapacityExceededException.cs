@@ -1,0 +1,7 @@
+internal class CapacityExceededException : ExpressionException
+{
+	public CapacityExceededException()
+		: base(ResourceStrings.DecodeString("", 57998))
+	{
+	}
+}

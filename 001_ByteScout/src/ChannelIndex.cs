@@ -1,0 +1,7 @@
+internal enum ChannelIndex
+{
+	Channel0,
+	Channel1,
+	Channel2,
+	Channel3
+}

@@ -1,0 +1,4 @@
+internal class ChartAxis : Axis2 {
+    internal ChartAxis(ChartModel model) : base(model) {
+    }
+}

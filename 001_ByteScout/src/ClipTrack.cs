@@ -1,0 +1,479 @@
+using System;
+using System.Drawing;
+using System.Management;
+internal class ClipTrack : TrackItem
+{
+    public Color TintColor
+    {
+        get
+        {
+            return this.Tint;
+        }
+        set
+        {
+            this.Tint = value;
+        }
+    }
+    public bool Visible
+    {
+        get
+        {
+            return (int)(this.Flags & 1) == 1;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 1;
+                return;
+            }
+            // The mask is the ushort complement of the bit, so it clears only this flag. The other
+            // setters below follow the same pattern.
+            this.Flags &= 65534;
+        }
+    }
+    public bool Enabled
+    {
+        get
+        {
+            return (int)(this.Flags & 2) == 2;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 2;
+                return;
+            }
+            this.Flags &= 65533;
+        }
+    }
+    public bool Bold
+    {
+        get
+        {
+            return (int)(this.Flags & 4) == 4;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 4;
+                return;
+            }
+            this.Flags &= 65531;
+        }
+    }
+    public bool Proportional
+    {
+        get
+        {
+            return (int)(this.Flags & 8) == 8;
+        }
+        set
+        {
+            // Both positions are read before the flag changes, because StartSeconds and EndSeconds
+            // read StartTicks and EndTicks differently depending on Proportional. Reading them
+            // afterwards would treat the old values with the new meaning.
+            double num = this.StartSeconds;
+            double num2 = this.EndSeconds;
+            if (value)
+            {
+                this.Flags |= 8;
+            }
+            else
+            {
+                this.Flags &= 65527;
+            }
+            // When switching on with a stored index, the index goes straight into the ticks field,
+            // since in proportional mode StartTicks and EndTicks hold column and row indexes. In
+            // every other case the position is re-derived from the seconds saved above.
+            if (value && this.startIndex != -1)
+            {
+                this.StartTicks = (double)this.startIndex;
+            }
+            else
+            {
+                this.StartSeconds = num;
+            }
+            if (value && this.endIndex != -1)
+            {
+                this.EndTicks = (double)this.endIndex;
+            }
+            else
+            {
+                this.EndSeconds = num2;
+            }
+        }
+    }
+    public bool Pinned
+    {
+        get
+        {
+            return (int)(this.Flags & 16) == 16;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 16;
+                return;
+            }
+            this.Flags &= 65519;
+        }
+    }
+    public bool Muted
+    {
+        get
+        {
+            return (int)(this.Flags & 32) == 32;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 32;
+                return;
+            }
+            this.Flags &= 65503;
+        }
+    }
+    public bool Hidden
+    {
+        get
+        {
+            return (int)(this.Flags & 64) == 64;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 64;
+                return;
+            }
+            this.Flags &= 65471;
+        }
+    }
+    public bool Expanded
+    {
+        get
+        {
+            return (int)(this.Flags & 128) == 128;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 128;
+                return;
+            }
+            this.Flags &= 65407;
+        }
+    }
+    public bool Selected
+    {
+        get
+        {
+            return (int)(this.Flags & 256) == 256;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 256;
+                return;
+            }
+            this.Flags &= 65279;
+        }
+    }
+    public bool Highlighted
+    {
+        get
+        {
+            return (int)(this.Flags & 512) == 512;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 512;
+                return;
+            }
+            this.Flags &= 65023;
+        }
+    }
+    public bool Bordered
+    {
+        get
+        {
+            return (int)(this.Flags & 1024) == 1024;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 1024;
+                return;
+            }
+            this.Flags &= 64511;
+        }
+    }
+    public bool Italic
+    {
+        get
+        {
+            return (int)(this.Flags & 2048) == 2048;
+        }
+        set
+        {
+            if (value)
+            {
+                this.Flags |= 2048;
+                return;
+            }
+            this.Flags &= 63487;
+        }
+    }
+    public Direction22 Mode
+    {
+        get
+        {
+            return this.mode;
+        }
+        set
+        {
+            this.mode = value;
+        }
+    }
+    public int StartIndex
+    {
+        get
+        {
+            int num = this.startIndex;
+            // -1 means no index was stored, so the index is found from StartTicks. Column widths
+            // are added up, each times 20 and rounded, until the running total reaches StartTicks.
+            // For example, widths 3.2 and 5.0 give 64 and then 164, so StartTicks = 100 yields
+            // index 1.
+            if (num == -1)
+            {
+                num = 0;
+                uint num2 = (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                while (this.StartTicks > num2)
+                {
+                    num++;
+                    num2 += (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                }
+                return num;
+            }
+            return this.startIndex;
+        }
+        set
+        {
+            this.startIndex = value;
+            if (this.Proportional)
+            {
+                this.StartTicks = (double)value;
+                return;
+            }
+            double num = 0.0;
+            int i;
+            for (i = 0; i < value; i++)
+            {
+                num += (double)this.worksheet.Columns[i].bdfx;
+            }
+            // Sums the bdfx values of the columns before the index, adds Truncate(128 / bexf),
+            // divides by 256, then multiplies by bexf and bexd. For example, with bexf = 7 the
+            // added term is Truncate(18.28) = 18.
+            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.bexf)) / 256.0) * (double)this.worksheet.Workbook.bexf * (double)this.worksheet.Workbook.bexd;
+        }
+    }
+    public int EndIndex
+    {
+        get
+        {
+            int num = this.endIndex;
+            // Same lookup as StartIndex, but it accumulates row bect values instead of column
+            // widths.
+            if (num == -1)
+            {
+                num = 0;
+                uint num2 = (uint)this.worksheet.Rows[num].bect;
+                while (this.EndTicks > num2)
+                {
+                    num++;
+                    num2 += (uint)this.worksheet.Rows[num].bect;
+                }
+                return num;
+            }
+            return this.endIndex;
+        }
+        set
+        {
+            this.endIndex = value;
+            // In proportional mode the ticks field stores the row index itself. Otherwise it holds
+            // the summed bect of the rows before it.
+            if (this.Proportional)
+            {
+                this.EndTicks = (double)value;
+                return;
+            }
+            this.EndTicks = 0.0;
+            for (int i = 0; i < value; i++)
+            {
+                this.EndTicks += (double)((int)this.worksheet.Rows[i].bect);
+            }
+        }
+    }
+    public double StartSeconds
+    {
+        get
+        {
+            if (this.Proportional)
+            {
+                uint num = 0u;
+                int i;
+                // In proportional mode StartTicks is a column index, so this adds the chzw values
+                // of the columns before it. The arithmetic is uint, and the division by 20
+                // truncates. For example, 130 / 20 gives 6.
+                for (i = 0; i < this.StartTicks; i++)
+                {
+                    num += (uint)this.worksheet.Columns[i].chzw;
+                }
+                return (double)(num * this.worksheet.Workbook.bexe / 20u);
+            }
+            return this.StartTicks / 20.0;
+        }
+        set
+        {
+            if (this.Proportional)
+            {
+                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.bexe);
+                this.StartTicks = 0.0;
+                while (num > 0.0)
+                {
+                    // Stops on the column whose chzw covers what remains, so StartTicks ends on
+                    // the column that contains the position. A zero chzw gives an infinite
+                    // quotient, so that column is passed over.
+                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].chzw) <= 1.0)
+                    {
+                        return;
+                    }
+                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].chzw;
+                    this.StartTicks += 1.0;
+                }
+                return;
+            }
+            this.StartTicks = value * 20.0;
+        }
+    }
+    public double EndSeconds
+    {
+        get
+        {
+            if (this.Proportional)
+            {
+                uint num = 0u;
+                int i;
+                for (i = 0; i < this.EndTicks; i++)
+                {
+                    num += (uint)this.worksheet.Rows[i].bect;
+                }
+                // Integer division, so any fractional second is dropped.
+                return (double)(num / 20u);
+            }
+            return this.EndTicks / 20.0;
+        }
+        set
+        {
+            if (this.Proportional)
+            {
+                double num = value * 20.0;
+                this.EndTicks = 0.0;
+                // Unlike StartSeconds, a row that is only partly covered is still passed. For
+                // example, 2.5 becomes 50. With rows of 30 this steps 50 to 20 to -10, so EndTicks
+                // = 2.
+                while (num > 0.0)
+                {
+                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].bect;
+                    this.EndTicks += 1.0;
+                }
+                return;
+            }
+            this.EndTicks = value * 20.0;
+        }
+    }
+    internal ClipTrack(ushort flags, Worksheet worksheet)
+    {
+        this.horizontalScale = 100u;
+        this.verticalScale = 100u;
+        this.mode = Direction22.bohk;
+        // -1 is the sentinel for no stored index. The StartIndex and EndIndex getters then derive
+        // the index from the ticks fields.
+        this.startIndex = -1;
+        this.endIndex = -1;
+        this.formulaStates = new FormulaState[4];
+        // Flags is assigned directly, so the Proportional setter's conversion of positions does
+        // not run for the initial value.
+        this.Flags = flags;
+        this.worksheet = worksheet;
+        this.Tint = SystemColors.WindowText;
+        this.formulaStates[0] = new FormulaState(Direction22.bohk);
+        this.formulaStates[1] = new FormulaState(Direction22.bohi);
+        this.formulaStates[2] = new FormulaState(Direction22.bohj);
+        this.formulaStates[3] = new FormulaState(Direction22.bohg);
+    }
+
+    /// <summary>
+    /// Valid indexes are 0 to 3, matching the four states created in the constructor.
+    /// </summary>
+    internal FormulaState GetFormulaState(int index)
+    {
+        return this.formulaStates[index];
+    }
+
+    public uint VerticalScale
+    {
+        get
+        {
+            return this.verticalScale;
+        }
+        set
+        {
+            // Zero is not kept as a scale and resets to 100 percent.
+            if (value == 0u)
+            {
+                this.verticalScale = 100u;
+                return;
+            }
+            this.verticalScale = value;
+        }
+    }
+    internal uint HorizontalScale
+    {
+        get
+        {
+            return this.horizontalScale;
+        }
+        set
+        {
+            // Zero resets to 100 percent, the same rule as VerticalScale.
+            if (value == 0u)
+            {
+                this.horizontalScale = 100u;
+                return;
+            }
+            this.horizontalScale = value;
+        }
+    }
+    internal ushort Flags;
+    internal Color Tint;
+    internal double StartTicks;
+    internal double EndTicks;
+    private Worksheet worksheet;
+    private uint horizontalScale;
+    private uint verticalScale;
+    private Direction22 mode;
+    private int startIndex;
+    private int endIndex;
+    private FormulaState[] formulaStates;
+}

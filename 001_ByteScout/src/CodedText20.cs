@@ -1,0 +1,19 @@
+/// <summary>
+/// A class with no Persist attribute on Text; always reports code 43.
+/// </summary>
+internal class CodedText20 : ILabeledItem {
+    private string text;
+    public string Text {
+        get {
+            return text;
+        }
+        set {
+            text = value;
+        }
+    }
+    public ItemKind Code {
+        get {
+            return (ItemKind)43;
+        }
+    }
+}

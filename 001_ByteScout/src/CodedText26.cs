@@ -1,0 +1,20 @@
+/// <summary>
+/// Holds one text value and always reports kind code 49.
+/// </summary>
+internal struct CodedText26 : ILabeledItem {
+    private string text;
+    public string Text {
+        [Persist]
+        get {
+            return text;
+        }
+        set {
+            text = value;
+        }
+    }
+    public ItemKind Code {
+        get {
+            return (ItemKind)49;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+/// <summary>
+/// Holds one text value and always reports kind code 53.
+/// </summary>
+internal struct CodedText30 : ILabeledItem {
+    private string text;
+    public string Text {
+        [Persist]
+        get {
+            return text;
+        }
+        set {
+            text = value;
+        }
+    }
+    public ItemKind Code {
+        get {
+            return (ItemKind)53;
+        }
+    }
+}

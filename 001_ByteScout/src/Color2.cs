@@ -1,0 +1,7 @@
+internal enum Color2
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3
+}

@@ -1,0 +1,6 @@
+internal enum ConnectivityMode
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,6 @@
+internal enum Corner
+{
+	Option0,
+	Option1,
+	Option2
+}

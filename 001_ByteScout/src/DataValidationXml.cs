@@ -1,0 +1,416 @@
+using Bytescout.Spreadsheet;
+using System;
+using System.Text;
+using System.Xml;
+
+class DataValidationXml
+{
+    const string ERROR_MESSAGE = "Error writing DataValidation to OpenXML";
+
+    public static void ReadDataValidation(
+        XmlReader reader,
+        Worksheet worksheet
+        )
+    {
+        if (reader.LocalName == "dataValidations")
+        {
+            bool hasChildElements = !reader.IsEmptyElement;
+
+            EncodingKind type = EncodingKind.XLDataValidationTypeAnyValue;
+            ValueKind dataValidationOperator = ValueKind.XLDataValidationOperatorBetween;
+            ErrorStyleKind invalidDataType = ErrorStyleKind.XLDataValidationAlert;
+            StyleKind imeMode = StyleKind.XLIMEModeNoControl;
+            string errorTitle = string.Empty;
+            string promptTitle = string.Empty;
+            string errorText = string.Empty;
+            string promptText = string.Empty;
+            bool allowBlank = false;
+            bool showDropDown = false;
+            bool errorBoxShow = false;
+            bool promptBoxShow = false;
+            EgqCollection ranges = new EgqCollection();
+
+            int currentDepth = reader.Depth;
+
+            // Read DataValidation attributes
+            while (reader.MoveToNextAttribute())
+            {
+                switch (reader.Name)
+                {
+                    case "allowBlank":
+                        allowBlank = reader.Value == "1" || reader.Value == "true";
+                        break;
+                    case "error":
+                        errorText = reader.Value;
+                        break;
+                    case "errorStyle":
+                        switch (reader.Value)
+                        {
+                            case "information":
+                                invalidDataType = ErrorStyleKind.XLDataValidationInformation;
+                                break;
+                            case "warning":
+                                invalidDataType = ErrorStyleKind.XLDataValidationWarning;
+                                break;
+                            default:
+                                invalidDataType = ErrorStyleKind.XLDataValidationAlert;
+                                break;
+                        }
+                        break;
+                    case "errorTitle":
+                        errorTitle = reader.Value;
+                        break;
+                    case "imeMode":
+                        string imeValue = reader.Value;
+                        if (imeValue == ResourceStrings.DecodeString("", 57819))
+                            imeMode = StyleKind.XLIMEModeNoControl;
+                        else if (imeValue == ResourceStrings.DecodeString("", 60404))
+                            imeMode = StyleKind.XLIMEModeOn;
+                        else if (imeValue == ResourceStrings.DecodeString("", 63658))
+                            imeMode = StyleKind.XLIMEModeOff;
+                        else if (imeValue == ResourceStrings.DecodeString("", 61569))
+                            imeMode = StyleKind.XLIMEModeDisable;
+                        else if (imeValue == ResourceStrings.DecodeString("", 60483))
+                            imeMode = StyleKind.XLIMEModeHiragana;
+                        else if (imeValue == ResourceStrings.DecodeString("", 60011))
+                            imeMode = StyleKind.XLIMEModeKatakana;
+                        else if (imeValue == ResourceStrings.DecodeString("", 58979))
+                            imeMode = StyleKind.XLIMEModeKatakanaHalf;
+                        else if (imeValue == ResourceStrings.DecodeString("", 59952))
+                            imeMode = StyleKind.XLIMEModeAlphaFull;
+                        else if (imeValue == ResourceStrings.DecodeString("", 60624))
+                            imeMode = StyleKind.XLIMEModeAlpha;
+                        else if (imeValue == ResourceStrings.DecodeString("", 57364))
+                            imeMode = StyleKind.XLIMEModeHangulFull;
+                        else if (imeValue == ResourceStrings.DecodeString("", 58594))
+                            imeMode = StyleKind.XLIMEModeHangul;
+                        break;
+                    case "operator":
+                        switch (reader.Value)
+                        {
+                            case "between":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorBetween;
+                                break;
+                            case "notBetween":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorNotBetween;
+                                break;
+                            case "equal":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorEqual;
+                                break;
+                            case "notEqual":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorNotEqual;
+                                break;
+                            case "greaterThan":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorGreater;
+                                break;
+                            case "lessThan":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorLess;
+                                break;
+                            case "greaterThanOrEqual":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorGreaterEqual;
+                                break;
+                            case "lessThanOrEqual":
+                                dataValidationOperator = ValueKind.XLDataValidationOperatorLessEqual;
+                                break;
+                        }
+                        break;
+                    case "prompt":
+                        promptText = reader.Value;
+                        break;
+                    case "promptTitle":
+                        promptTitle = reader.Value;
+                        break;
+                    case "showDropDown":
+                        showDropDown = reader.Value == "1" || reader.Value == "true";
+                        break;
+                    case "showErrorMessage":
+                        errorBoxShow = reader.Value == "1" || reader.Value == "true";
+                        break;
+                    case "showInputMessage":
+                        promptBoxShow = reader.Value == "1" || reader.Value == "true";
+                        break;
+                    case "sqref":
+                        string[] strRanges = reader.Value.Split(' ');
+                        for (int i = 0; i < strRanges.Length; i++)
+                            ranges.Add(new CellRange2(strRanges[i]));
+                        break;
+                    case "type":
+                        switch (reader.Value)
+                        {
+                            case "none":
+                                type = EncodingKind.XLDataValidationTypeAnyValue;
+                                break;
+                            case "whole":
+                                type = EncodingKind.XLDataValidationTypeWhole;
+                                break;
+                            case "decimal":
+                                type = EncodingKind.XLDataValidationTypeDecimal;
+                                break;
+                            case "list":
+                                type = EncodingKind.XLDataValidationTypeList;
+                                break;
+                            case "date":
+                                type = EncodingKind.XLDataValidationTypeDate;
+                                break;
+                            case "time":
+                                type = EncodingKind.XLDataValidationTypeTime;
+                                break;
+                            case "textLength":
+                                type = EncodingKind.XLDataValidationTypeTextLength;
+                                break;
+                            case "custom":
+                                type = EncodingKind.XLDataValidationTypeCustom;
+                                break;
+                        }
+                        break;
+                }
+            }
+
+            DataValidation v = new DataValidation(type, invalidDataType, dataValidationOperator);
+            v.Workbook = worksheet.Workbook;
+            v.Range = ranges;
+            v.AllowBlank = allowBlank;
+            v.ShowDropDown = showDropDown;
+            v.ImeMode = imeMode;
+            v.ErrorBoxShow = errorBoxShow;
+            v.PromptBoxShow = promptBoxShow;
+            v.SDKErrorTitle = errorTitle;
+            v.SDKPromptTitle = promptTitle;
+            v.SDKErrorText = errorText;
+            v.SDKMessageText = promptText;
+
+            // Read elements
+            if (hasChildElements)
+            {
+                while (reader.Read())
+                {
+                    if (reader.Depth <= currentDepth)
+                        break;
+
+                    if (reader.IsStartElement() && reader.LocalName == "formula1")
+                    {
+                        v.X_ReadFormula1(reader.ReadString());
+                        continue;
+                    }
+
+                    if (reader.IsStartElement() && reader.LocalName == "formula2")
+                        v.X_ReadFormula2(reader.ReadString());
+                }
+            }
+
+            worksheet.DataValidations.Add(v);
+        }
+    }
+
+    public static void WriteDataValidation(
+        WorkbookFile openXml,
+        XmlWriter writer,
+        DataValidation dataValidation
+        )
+    {
+        XmlWriter xw = writer;
+
+        xw.WriteStartElement("dataValidation");
+
+        #region Write attributes
+
+        string attrValue = string.Empty;
+
+        if (dataValidation.X_Type != EncodingKind.XLDataValidationTypeAnyValue)
+        {
+            switch (dataValidation.X_Type)
+            {
+                case EncodingKind.XLDataValidationTypeCustom:
+                    attrValue = "custom";
+                    break;
+                case EncodingKind.XLDataValidationTypeDate:
+                    attrValue = "date";
+                    break;
+                case EncodingKind.XLDataValidationTypeDecimal:
+                    attrValue = "decimal";
+                    break;
+                case EncodingKind.XLDataValidationTypeList:
+                    attrValue = "list";
+                    break;
+                case EncodingKind.XLDataValidationTypeTextLength:
+                    attrValue = "textLength";
+                    break;
+                case EncodingKind.XLDataValidationTypeTime:
+                    attrValue = "time";
+                    break;
+                case EncodingKind.XLDataValidationTypeWhole:
+                    attrValue = "whole";
+                    break;
+                default:
+                    throw new SpreadsheetException(ERROR_MESSAGE);
+            }
+
+            if (attrValue != string.Empty)
+                writer.WriteAttributeString("type", attrValue);
+            else
+                throw new SpreadsheetException(ERROR_MESSAGE);
+        }
+
+        if (dataValidation.X_DataType != ValueKind.XLDataValidationOperatorBetween)
+        {
+            attrValue = string.Empty;
+
+            switch (dataValidation.X_DataType)
+            {
+                case ValueKind.XLDataValidationOperatorNotBetween:
+                    attrValue = "notBetween";
+                    break;
+                case ValueKind.XLDataValidationOperatorEqual:
+                    attrValue = "equal";
+                    break;
+                case ValueKind.XLDataValidationOperatorNotEqual:
+                    attrValue = "notEqual";
+                    break;
+                case ValueKind.XLDataValidationOperatorGreater:
+                    attrValue = "greaterThan";
+                    break;
+                case ValueKind.XLDataValidationOperatorLess:
+                    attrValue = "lessThan";
+                    break;
+                case ValueKind.XLDataValidationOperatorGreaterEqual:
+                    attrValue = "greaterThanOrEqual";
+                    break;
+                case ValueKind.XLDataValidationOperatorLessEqual:
+                    attrValue = "lessThanOrEqual";
+                    break;
+                default:
+                    throw new SpreadsheetException(ERROR_MESSAGE);
+            }
+
+            if (attrValue != string.Empty)
+                writer.WriteAttributeString("operator", attrValue);
+            else
+                throw new SpreadsheetException(ERROR_MESSAGE);
+        }
+
+        if (dataValidation.X_InvalidType != ErrorStyleKind.XLDataValidationAlert)
+        {
+            attrValue = string.Empty;
+
+            switch (dataValidation.X_InvalidType)
+            {
+                case ErrorStyleKind.XLDataValidationInformation:
+                    attrValue = "information";
+                    break;
+                case ErrorStyleKind.XLDataValidationWarning:
+                    attrValue = "warning";
+                    break;
+                default:
+                    throw new SpreadsheetException(ERROR_MESSAGE);
+            }
+
+            if (attrValue != string.Empty)
+                writer.WriteAttributeString("errorStyle", attrValue);
+            else
+                throw new SpreadsheetException(ERROR_MESSAGE);
+        }
+
+        if (dataValidation.ImeMode != StyleKind.XLIMEModeNoControl)
+        {
+            attrValue = string.Empty;
+
+            switch (dataValidation.ImeMode)
+            {
+                case StyleKind.XLIMEModeAlpha:
+                    attrValue = ResourceStrings.DecodeString("", 63353);
+                    break;
+                case StyleKind.XLIMEModeAlphaFull:
+                    attrValue = ResourceStrings.DecodeString("", 58496);
+                    break;
+                case StyleKind.XLIMEModeDisable:
+                    attrValue = ResourceStrings.DecodeString("", 61152);
+                    break;
+                case StyleKind.XLIMEModeHangul:
+                    attrValue = ResourceStrings.DecodeString("", 58003);
+                    break;
+                case StyleKind.XLIMEModeHangulFull:
+                    attrValue = ResourceStrings.DecodeString("", 61915);
+                    break;
+                case StyleKind.XLIMEModeHiragana:
+                    attrValue = ResourceStrings.DecodeString("", 60380);
+                    break;
+                case StyleKind.XLIMEModeKatakana:
+                    attrValue = ResourceStrings.DecodeString("", 63739);
+                    break;
+                case StyleKind.XLIMEModeKatakanaHalf:
+                    attrValue = ResourceStrings.DecodeString("", 62682);
+                    break;
+                case StyleKind.XLIMEModeOff:
+                    attrValue = ResourceStrings.DecodeString("", 63695);
+                    break;
+                case StyleKind.XLIMEModeOn:
+                    attrValue = ResourceStrings.DecodeString("", 58157);
+                    break;
+            }
+
+            if (attrValue != string.Empty)
+                writer.WriteAttributeString("imeMode", attrValue);
+            else
+                throw new SpreadsheetException(ERROR_MESSAGE);
+        }
+
+        if (dataValidation.AllowBlank)
+            writer.WriteAttributeString("allowBlank", "1");
+
+        if (dataValidation.ErrorBoxShow)
+            writer.WriteAttributeString("showErrorMessage", "1");
+
+        if (dataValidation.PromptBoxShow)
+            writer.WriteAttributeString("showInputMessage", "1");
+
+        if (dataValidation.ShowDropDown)
+            writer.WriteAttributeString("showDropDown", "1");
+
+        if (dataValidation.SDKErrorTitle != null && dataValidation.SDKErrorTitle != string.Empty)
+            writer.WriteAttributeString("errorTitle", dataValidation.SDKErrorTitle);
+
+        if (dataValidation.SDKPromptTitle != null && dataValidation.SDKPromptTitle != string.Empty)
+            writer.WriteAttributeString("promptTitle", dataValidation.SDKPromptTitle);
+
+        if (dataValidation.SDKMessageText != null && dataValidation.SDKMessageText != string.Empty)
+            writer.WriteAttributeString("prompt", dataValidation.SDKMessageText);
+
+        if (dataValidation.SDKErrorText != null && dataValidation.SDKErrorText != string.Empty)
+            writer.WriteAttributeString("error", dataValidation.SDKErrorText);
+
+        StringBuilder sqref = new StringBuilder();
+        for (int i = 0; i < dataValidation.Range.Count; i++)
+        {
+            sqref.Append(dataValidation.Range[i].ConvertToString());
+            if (i + 1 < dataValidation.Range.Count)
+                sqref.Append(" ");
+        }
+        writer.WriteAttributeString("sqref", sqref.ToString());
+
+        #endregion
+
+        string formula;
+        if (dataValidation.Formula1 != null && dataValidation.Formula1.Length > 0)
+        {
+            formula = FormulaParser.RenderBytes(dataValidation.Formula1, dataValidation.Workbook.Worksheets[0], openXml);
+            if ((formula != null) && (formula != string.Empty) && (formula != "0"))
+            {
+                writer.WriteStartElement("formula1");
+                writer.WriteString(formula.Substring(1));
+                writer.WriteEndElement();
+            }
+        }
+        if (dataValidation.Formula2 != null && dataValidation.Formula2.Length > 0)
+        {
+            formula = FormulaParser.RenderBytes(dataValidation.Formula2, dataValidation.Workbook.Worksheets[0], openXml);
+            if ((formula != null) && (formula != string.Empty) && (formula != "0"))
+            {
+                writer.WriteStartElement("formula2");
+                writer.WriteString(formula.Substring(1));
+                writer.WriteEndElement();
+            }
+        }
+
+        writer.WriteEndElement();
+    }
+}

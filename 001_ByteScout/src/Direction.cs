@@ -1,0 +1,5 @@
+internal enum Direction
+{
+	Option1 = 1,
+	Option2 = 2
+}

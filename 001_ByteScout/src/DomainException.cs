@@ -1,0 +1,7 @@
+internal class DomainException : ExpressionException
+{
+	public DomainException(string message)
+		: base(message)
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal enum Edge2
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,124 @@
+using System.Collections;
+
+/// <summary>
+/// Ordered StyleKey sequence; equality and hash depend only on items, never on Cells.
+/// </summary>
+internal class EeqSequence
+{
+	private EgqCollection cells;
+
+	private ArrayList items = new ArrayList();
+
+	internal EeqSequence()
+	{
+	}
+
+	internal EeqSequence(EntryListRecord entries)
+	{
+		cells = new EgqCollection();
+		// Entries are copied up to Tail, which sets how many are taken.
+		for (int i = 0; i < entries.Tail; i++)
+		{
+			cells.Add(entries.GetEntry(i));
+		}
+	}
+
+	public override int GetHashCode()
+	{
+		if (items != null)
+		{
+			int count = items.Count;
+			if (count == 0)
+			{
+				return 0;
+			}
+			// XOR ignores order, so equal sequences hash alike as Equals requires, and reordered
+			// ones collide.
+			int hash = items[0].GetHashCode();
+			for (int i = 1; i < items.Count; i++)
+			{
+				hash ^= items[i].GetHashCode();
+			}
+			return hash;
+		}
+		return 0;
+	}
+
+	public static bool operator ==(EeqSequence left, EeqSequence right)
+	{
+		if ((object)left == (object)right)
+		{
+			return true;
+		}
+		if ((object)left != null && (object)right != null)
+		{
+			if (left.items.Count != right.items.Count)
+			{
+				return false;
+			}
+			for (int i = 0; i < left.items.Count; i++)
+			{
+				// Uses the object reference operator on the boxed items, so elements match only
+				// when they are the same object.
+				if (left.items[i] != right.items[i])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+		return false;
+	}
+
+	public static bool operator !=(EeqSequence left, EeqSequence right)
+	{
+		return !(left == right);
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (obj != null)
+		{
+			if (!(obj is EeqSequence))
+			{
+				return false;
+			}
+			EeqSequence other = (EeqSequence)obj;
+			return this == other;
+		}
+		return false;
+	}
+
+	public StyleKey this[int index]
+	{
+		get
+		{
+			return (StyleKey)items[index];
+		}
+	}
+
+	public int Count
+	{
+		get
+		{
+			return items.Count;
+		}
+	}
+
+	internal void Add(StyleKey item)
+	{
+		items.Add(item);
+	}
+
+	internal EgqCollection Cells
+	{
+		get
+		{
+			return cells;
+		}
+		set
+		{
+			cells = value;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System.Collections;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Security.Permissions;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+
+class EivList{private System.Collections.ArrayList items;
+
+public EivList(){items=new System.Collections.ArrayList();}
+
+public EivList(int capacity){items=new System.Collections.ArrayList(capacity);}
+
+public ParameterRecord this[int index]{get{return(ParameterRecord)items[index];}
+  set{items[index]=(object)value;}}
+
+public int Count{get{return(items.Count);}}
+
+public void Add(ParameterRecord item){items.Add((object)item);}
+
+     public void Insert(int index,ParameterRecord record){items.Insert(index,(object)record);}
+
+     public void RemoveAt(int index){items.RemoveAt(index);}
+
+}

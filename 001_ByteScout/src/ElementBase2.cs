@@ -1,0 +1,4 @@
+internal abstract class ElementBase2 : System.ICloneable
+{
+	public abstract object Clone();
+}

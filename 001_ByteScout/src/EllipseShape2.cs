@@ -1,0 +1,79 @@
+using System.Drawing;
+using System.Collections.Generic;
+
+internal class EllipseShape2 : StyledShape
+{
+	public override ElementKind2 Appearance
+	{
+		get { return ElementKind2.Ellipse; }
+	}
+
+	public EllipseShape2(float left, float bottom, float right, float top, float padding)
+	: base(new Limb(left, bottom, right, top, padding), null)
+	{
+		Properties.Set(ResourceStrings.DecodeString(@"ByteScout.Barcode.Symbologies.DataMatrix", 61589), new PdfName(ResourceStrings.DecodeString(@"ByteScout.Barcode.Symbologies.DataMatrix", 60898)));
+	}
+
+	public EllipseShape2(float left, float bottom, float right, float top)
+	: this(left, bottom, right, top, 0)
+	{
+	}
+
+	public EllipseShape2(System.Drawing.RectangleF bbox, float padding)
+	: this(bbox.Left, bbox.Top, bbox.Width, bbox.Height, padding)
+	{
+	}
+
+	public EllipseShape2(System.Drawing.RectangleF bbox)
+	: this(bbox.Left, bbox.Top, bbox.Width, bbox.Height, 0)
+	{
+	}
+
+	internal EllipseShape2(PdfDictionary2 objDict, Context document)
+	: base(objDict, document)
+	{
+	}
+
+	internal override LayoutElement CreateFor(Context document, Annotation parentContainer)
+	{
+		var copyControl = Page;
+		if (copyControl == null)
+		{
+			Attach(document);
+			AttachToPage(parentContainer, true);
+
+			float left = ContentLeft;
+			float top = ContentTop;
+			float width = ContentWidth;
+			float height = ContentHeight;
+			float radius = ContentRadius;
+			Style = null;
+			Style.OriginX = left;
+			Style.OriginY = top;
+			Style.FirstLength = width;
+			Style.SecondLength = height;
+			Style.Angle = radius;
+			return this;
+		}
+
+		PdfDictionary2 copyObjDict = PropertyCopier.ExtractProperties(Properties);
+
+		PropertyCopier2.CopyProperties(Properties, copyObjDict);
+		StyledShape.CopyBounds(Properties, copyObjDict, copyControl, parentContainer);
+
+		EllipseShape2 copy = new EllipseShape2(copyObjDict, document);
+		copy.AttachToPage(parentContainer, true);
+
+		return copy;
+	}
+
+	internal override void Attach(Context document)
+	{
+		this.Owner = document;
+	}
+
+	internal override void Reset()
+	{
+		Properties.Remove(ResourceStrings.DecodeString(@"ByteScout.Barcode.Symbologies.DataMatrix", 60790));
+	}
+}

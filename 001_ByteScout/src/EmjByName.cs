@@ -1,0 +1,38 @@
+using System.Collections;
+
+/// <summary>
+/// Text-keyed header table; a copy shares the RecordHeader objects.
+/// </summary>
+internal class EmjByName
+{
+	private Hashtable headers;
+
+	public EmjByName()
+	{
+		headers = new Hashtable();
+	}
+
+	public EmjByName(EmjByName other)
+	{
+		headers = new Hashtable(other.headers);
+	}
+
+	public RecordHeader this[string key]
+	{
+		get
+		{
+			// Returns null for a missing key rather than throwing.
+			return (RecordHeader)headers[key];
+		}
+	}
+
+	public void Add(string key, RecordHeader value)
+	{
+		headers.Add(key, value);
+	}
+
+	public bool ContainsKey(string key)
+	{
+		return headers.ContainsKey(key);
+	}
+}

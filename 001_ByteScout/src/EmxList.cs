@@ -1,0 +1,17 @@
+using System.Collections;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Security.Permissions;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+
+class EmxList{private System.Collections.ArrayList items;public EmxList(){items=new System.Collections.ArrayList();}
+
+public EmxList(int capacity){items=new System.Collections.ArrayList(capacity);}
+
+public ValueRecord2 this[int index]{get{return(ValueRecord2)items[index];}set{items[index]=(object)value;}}
+
+public int Count{get{return(items.Count);}}
+
+public void Add(ValueRecord2 item){items.Add((object)item);}}

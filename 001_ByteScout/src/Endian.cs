@@ -1,0 +1,6 @@
+internal enum Endian
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,7 @@
+internal enum Engine
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3
+}

@@ -1,0 +1,43 @@
+class EqhCollection : System.Collections.IEnumerable
+{
+    private System.Collections.ArrayList items = new System.Collections.ArrayList();
+    public EqhCollection()
+    {
+        items = new System.Collections.ArrayList();
+    }
+    public EqhCollection(System.Collections.ICollection collection)
+    {
+        items = new System.Collections.ArrayList(collection);
+    }
+
+    public System.Collections.IEnumerator GetEnumerator()
+    {
+        return items.GetEnumerator();
+    }
+
+    public void Add(CellXmlSerializer item)
+    {
+        items.Add(item);
+    }
+
+    [System.Runtime.CompilerServices.IndexerName("Item")]
+    public CellXmlSerializer this[int index]
+    {
+        get
+        {
+            return items[index] as CellXmlSerializer;
+        }
+    }
+    public int Count
+    {
+        get
+        {
+            return items.Count;
+        }
+    }
+
+    public void Clear()
+    {
+        items.Clear();
+    }
+}

@@ -1,0 +1,15 @@
+internal enum ErrorCode2
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4,
+	Option5,
+	Option6,
+	Option7,
+	Option8,
+	Option9,
+	Option10,
+	Option11
+}

@@ -1,0 +1,7 @@
+internal class EvaluationException : ExpressionException
+{
+	public EvaluationException(string message)
+		: base(message)
+	{
+	}
+}

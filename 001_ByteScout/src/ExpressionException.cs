@@ -1,0 +1,9 @@
+using System;
+
+internal class ExpressionException : Exception
+{
+	public ExpressionException(string message)
+		: base(message)
+	{
+	}
+}

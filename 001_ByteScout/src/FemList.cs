@@ -1,0 +1,45 @@
+using System.Collections;
+
+/// <summary>
+/// AddIfMissing finds duplicates with IndexOf, which uses Equals.
+/// </summary>
+internal class FemList
+{
+	public CellAddress this[int index]
+	{
+		get
+		{
+			return (CellAddress)items[index];
+		}
+		set
+		{
+			items[index] = value;
+		}
+	}
+
+	public int Count
+	{
+		get
+		{
+			return items.Count;
+		}
+	}
+
+	public void Add(CellAddress item)
+	{
+		items.Add(item);
+	}
+
+	/// <summary>
+	/// Linear search, so each call costs time proportional to Count.
+	/// </summary>
+	public void AddIfMissing(CellAddress item)
+	{
+		if (items.IndexOf(item) < 0)
+		{
+			items.Add(item);
+		}
+	}
+
+	private ArrayList items = new ArrayList();
+}

@@ -1,0 +1,8 @@
+internal enum FillMode2
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4
+}

@@ -1,0 +1,11 @@
+ class FirstRingBuilder : RingBuilder {
+    public FirstRingBuilder()
+    {
+        this.ScanHorizontal = true;
+        this.ScanVertical = false;
+    }
+    public override Token GetKind()
+    {
+        return Token.DashedLineHorizontal;
+    }
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Width-ratio reader, set up with the FirstVariant backend.
+/// </summary>
+internal class FirstVariantReader : UpcEanReaderBase
+{
+    public FirstVariantReader() : this(null) { }
+
+    public FirstVariantReader(IMatcher a) : base(a)
+    {
+        bbff = Backend.FirstVariant;
+    }
+
+    public override Token GetBarcodeFormat()
+    {
+        return Token.FirstVariant;
+    }
+}

@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Security.Cryptography;
+
+internal partial class FormulaParser
+{
+  internal static Token3 ParseAreaToken(string reference, string range, Workbook workbook)
+  {
+    if (reference.IndexOf('[') <= -1)
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", (object) reference));
+    string sheetName = reference.Substring(reference.IndexOf(']') + 1);
+    if (sheetName.IndexOf('\'') > -1)
+      sheetName = sheetName.Remove(sheetName.IndexOf('\''), 1);
+    string bookPart = reference.Substring(0, reference.IndexOf(']'));
+    string bookName = bookPart.Remove(bookPart.IndexOf('['), 1);
+    if (bookName.IndexOf('\'') > -1)
+      bookName = bookName.Remove(bookName.IndexOf('\''), 1);
+    int bookIndex;
+    try
+    {
+      bookIndex = int.Parse(bookName);
+    }
+    catch
+    {
+      bookIndex = workbook.FunctionNames.cjlj - 1;
+      while (bookIndex > -1)
+      {
+        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+          --bookIndex;
+        else
+          break;
+      }
+    }
+    if (bookIndex <= -1)
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", (object) reference));
+    ushort firstSheet = ushort.MaxValue;
+    ushort lastSheet = ushort.MaxValue;
+    int entryIndex = -1;
+    if (sheetName.IndexOf(':') > -1)
+    {
+      string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
+      string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      {
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+          firstSheet = index;
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+          lastSheet = index;
+      }
+    }
+    else
+    {
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      {
+        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        {
+          firstSheet = index;
+          lastSheet = index;
+          break;
+        }
+      }
+    }
+    if (workbook.bewx == null)
+      workbook.bewx = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    {
+      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      {
+        entryIndex = (int) index;
+        break;
+      }
+    }
+    if (entryIndex <= -1)
+    {
+      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new AreaReferenceToken((ushort) (workbook.bewx.EntryCount - 1), CellRange3.ParseRange(range));
+    }
+    return (Token3) new AreaReferenceToken((ushort) entryIndex, CellRange3.ParseRange(range));
+  }
+
+  internal static Token3 ParseExternalNameToken(string bookName, string name, Workbook workbook)
+  {
+    int index = workbook.FunctionNames.cjlj - 1;
+    while (index > -1 && bookName != workbook.FunctionNames[index].cjlf)
+      --index;
+    if (index <= -1)
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", (object) bookName));
+    workbook.FunctionNames[index].bgom(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
+    if (workbook.bewx == null)
+      workbook.bewx = new LookupTableRecord();
+    int entryIndex = -1;
+    for (ushort entry = 0; (int) entry < (int) workbook.bewx.EntryCount; ++entry)
+    {
+      if ((int) workbook.bewx.GetFirstValue(entry) == index && (int) workbook.bewx.GetSecondValue(entry) == 65534 && (int) workbook.bewx.GetThirdValue(entry) == 65534)
+      {
+        entryIndex = (int) entry;
+        break;
+      }
+    }
+    if (entryIndex > -1)
+      return (Token3) new LabelRecord2((ushort) entryIndex);
+    workbook.bewx.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
+    return (Token3) new LabelRecord2((ushort) (workbook.bewx.EntryCount - 1));
+  }
+
+  internal static Token3 ParseCellToken(string reference, string cell, Workbook workbook)
+  {
+    if (reference.IndexOf('[') <= -1)
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", (object) reference));
+    string sheetName = reference.Substring(reference.IndexOf(']') + 1);
+    if (sheetName.IndexOf('\'') > -1)
+      sheetName = sheetName.Remove(sheetName.IndexOf('\''), 1);
+    string bookPart = reference.Substring(0, reference.IndexOf(']'));
+    string bookName = bookPart.Remove(bookPart.IndexOf('['), 1);
+    if (bookName.IndexOf('\'') > -1)
+      bookName = bookName.Remove(bookName.IndexOf('\''), 1);
+    int bookIndex;
+    try
+    {
+      bookIndex = int.Parse(bookName);
+    }
+    catch
+    {
+      bookIndex = workbook.FunctionNames.cjlj - 1;
+      while (bookIndex > -1)
+      {
+        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+          --bookIndex;
+        else
+          break;
+      }
+    }
+    if (bookIndex <= -1)
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", (object) reference));
+    ushort firstSheet = ushort.MaxValue;
+    ushort lastSheet = ushort.MaxValue;
+    int entryIndex = -1;
+    if (sheetName.IndexOf(':') > -1)
+    {
+      string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
+      string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      {
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+          firstSheet = index;
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+          lastSheet = index;
+      }
+    }
+    else
+    {
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      {
+        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        {
+          firstSheet = index;
+          lastSheet = index;
+          break;
+        }
+      }
+    }
+    if (workbook.bewx == null)
+      workbook.bewx = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    {
+      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      {
+        entryIndex = (int) index;
+        break;
+      }
+    }
+    if (entryIndex <= -1)
+    {
+      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new MultiRangeEntry((ushort) (workbook.bewx.EntryCount - 1), CellAddress.ParseA1(cell));
+    }
+    return (Token3) new MultiRangeEntry((ushort) entryIndex, CellAddress.ParseA1(cell));
+  }
+
+  internal static byte[] ParseReferenceToBytes(string reference, Workbook workbook)
+  {
+    if (reference[0] == '=')
+      reference = reference.Substring(1);
+    if (reference.IndexOf('!') > -1)
+    {
+      string sheetPart = reference.Substring(0, reference.LastIndexOf('!'));
+      string cellPart = reference.Substring(reference.LastIndexOf('!') + 1);
+      int colonIndex = sheetPart.IndexOf(':');
+      if (colonIndex > -1 && colonIndex > sheetPart.IndexOf('[') || cellPart.IndexOf(':') > -1)
+        return ParseAreaToken(sheetPart, cellPart, workbook).ToBytes();
+      return ParseCellToken(sheetPart, cellPart, workbook).ToBytes();
+    }
+    if (reference.IndexOf(':') > -1)
+      return new AreaToken(CellRange3.ParseRange(reference)).ToBytes();
+    return new RangeEntry(CellAddress.ParseA1(reference)).ToBytes();
+  }
+
+  public static string TokensToFormula(byte[] data, StringList sheetNames)
+  {
+    StringBuilder stringBuilder = new StringBuilder();
+    ushort offset = 2;
+    ushort end = (ushort) ((int) BitConverter.ToUInt16(data, 0) + (int) offset);
+    while ((int) offset < (int) end)
+    {
+      Token3 token = Token3.ParseToken(data, offset);
+      int extension = (int) token.ExtensionInfo;
+      if (extension == 3 || extension == 4)
+      {
+        switch ((int) token.RecordKind)
+        {
+          case 36:
+          case 68:
+          case 100:
+            RangeEntry rangeEntry = (RangeEntry) token;
+            stringBuilder.Append(rangeEntry.ToString());
+            break;
+          case 37:
+          case 69:
+          case 101:
+            AreaToken areaToken = (AreaToken) token;
+            stringBuilder.Append((object) areaToken);
+            break;
+          case 58:
+          case 90:
+          case 122:
+            MultiRangeEntry multiRangeEntry = (MultiRangeEntry) token;
+            stringBuilder.Append("'");
+            stringBuilder.Append(sheetNames[(int) multiRangeEntry.Identifier]);
+            stringBuilder.Append("'");
+            stringBuilder.Append(multiRangeEntry.ToString());
+            break;
+          case 59:
+          case 91:
+          case 123:
+            AreaReferenceToken areaReferenceToken = (AreaReferenceToken) token;
+            stringBuilder.Append("'");
+            stringBuilder.Append(sheetNames[(int) areaReferenceToken.ExternalSheetIndex]);
+            stringBuilder.Append("'");
+            stringBuilder.Append(areaReferenceToken.ToString());
+            break;
+        }
+      }
+      offset += token.Length;
+    }
+    return stringBuilder.ToString();
+  }
+
+  static FormulaParser()
+  {
+    FormulaParser.IsEnabled = false;
+    FormulaParser.FormulaDelimiters = new char[15]
+    {
+      '+',
+      '-',
+      '%',
+      '*',
+      '/',
+      '^',
+      '&',
+      '<',
+      '=',
+      '>',
+      ' ',
+      ':',
+      ';',
+      '(',
+      ')'
+    };
+    FormulaParser.DelimiterChars = new char[14]
+    {
+      '+',
+      '-',
+      '%',
+      '*',
+      '/',
+      '^',
+      '&',
+      '<',
+      '=',
+      '>',
+      ' ',
+      ';',
+      '(',
+      ')'
+    };
+  }
+
+  private enum OperandKind
+  {
+    Kind0,
+    Kind1,
+    Kind2,
+    Kind3,
+    Kind4,
+    Kind5,
+    Kind6,
+    Kind7,
+    Kind8,
+    Kind9,
+    Kind10,
+    Kind11,
+    Kind12,
+  }
+
+  internal enum TokenClass
+  {
+    Class0,
+    Class1,
+    Class2,
+    Class3,
+    Class4,
+    Class5,
+    Class6,
+    Class7,
+  }
+}

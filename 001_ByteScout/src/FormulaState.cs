@@ -1,0 +1,79 @@
+internal class FormulaState
+{
+	private Direction22 owner;
+
+	private int startIndex;
+
+	private int endIndex;
+
+	private uint flags;
+
+	private EgqCollection tokens;
+
+	public Direction22 Owner
+	{
+		get
+		{
+			return owner;
+		}
+		set
+		{
+			owner = value;
+		}
+	}
+
+	public int StartIndex
+	{
+		get
+		{
+			return startIndex;
+		}
+		set
+		{
+			startIndex = value;
+		}
+	}
+
+	public int EndIndex
+	{
+		get
+		{
+			return endIndex;
+		}
+		set
+		{
+			endIndex = value;
+		}
+	}
+
+	public uint Flags
+	{
+		get
+		{
+			return flags;
+		}
+		set
+		{
+			flags = value;
+		}
+	}
+
+	public EgqCollection Tokens
+	{
+		get
+		{
+			return tokens;
+		}
+		set
+		{
+			tokens = value;
+		}
+	}
+
+	public FormulaState(Direction22 owner)
+	{
+		this.owner = owner;
+		tokens = new EgqCollection();
+		tokens.Add(new CellRange2("XLS_NumberFormat"));
+	}
+}

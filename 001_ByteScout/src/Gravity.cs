@@ -1,0 +1,6 @@
+internal enum Gravity
+{
+	Option0,
+	Option1,
+	Option2
+}

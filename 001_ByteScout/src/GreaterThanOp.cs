@@ -1,0 +1,21 @@
+using System.Runtime.ExceptionServices;
+using System.Security.Permissions;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+	internal class GreaterThanOp : BinaryOperatorToken
+		{
+		internal GreaterThanOp(byte[] data, ushort offset) : base(data, offset) { }
+
+		internal GreaterThanOp() : base(9) { tagValue = 2; }
+
+		internal override object Evaluate(object o1, object o2, Cell ctx)
+			{
+			return CompareValues(o1, o2, ctx) > 0;
+			}
+
+		public override string ToString()
+			{
+			return ResourceStrings.DecodeString("", 57985);
+			}
+		}

@@ -1,0 +1,6 @@
+internal interface IChainable
+{
+	IChainable Advance();
+
+	object[] GetItems();
+}

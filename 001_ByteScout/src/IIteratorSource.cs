@@ -1,0 +1,4 @@
+internal interface IIteratorSource : System.IDisposable
+{
+	Token GetIterator();
+}

@@ -1,0 +1,13 @@
+internal interface ILabeledItem
+{
+	string Label
+	{
+		get;
+		set;
+	}
+
+	ItemKind Kind
+	{
+		get;
+	}
+}

@@ -1,0 +1,7 @@
+internal interface IReadyState
+{
+	bool IsReady
+	{
+		get;
+	}
+}

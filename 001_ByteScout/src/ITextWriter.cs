@@ -1,0 +1,4 @@
+internal interface ITextWriter
+{
+	string Serialize(bool[][] bits, out float confidence);
+}

@@ -1,0 +1,7 @@
+internal class IdGenerator {
+    public uint NextId() {
+        lastId++;
+        return lastId;
+    }
+    private uint lastId = 139671424;
+}

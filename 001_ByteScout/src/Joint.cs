@@ -1,0 +1,8 @@
+internal enum Joint : byte
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4
+}

@@ -1,0 +1,10 @@
+internal enum Level2
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4,
+	Option5,
+	Option6
+}

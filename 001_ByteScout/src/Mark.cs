@@ -1,0 +1,5 @@
+internal enum Mark
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,33 @@
+using System.IO;
+
+internal struct MarkedPointWithPropertiesOperator : IContentOperator
+{
+    private string name;
+
+    private PdfObject properties;
+
+    public OperatorKind Kind => OperatorKind.MarkedPointWithProperties;
+
+    public string Name => name;
+
+    public MarkedPointWithPropertiesOperator(string name, PdfObject properties)
+    {
+        this.name = name;
+        this.properties = properties;
+    }
+
+    public void EncodeToStream(MemoryStream stream)
+    {
+        PdfName.WriteName(stream, name);
+        stream.WriteByte(32);
+        properties.Accept(new WriteContext(stream));
+        stream.WriteByte(32);
+        stream.WriteByte(68);
+        stream.WriteByte(80);
+    }
+
+    public void DecodeFromStream(MemoryStream stream)
+    {
+        PathEmitter.WriteSegment(stream, this);
+    }
+}

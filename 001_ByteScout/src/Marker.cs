@@ -1,0 +1,8 @@
+/// <summary>
+/// The ushort base type makes each value two bytes when stored or marshalled.
+/// </summary>
+internal enum Marker : ushort
+{
+	Option0,
+	Option1
+}

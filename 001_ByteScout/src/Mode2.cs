@@ -1,0 +1,5 @@
+internal enum Mode2
+{
+	Option1 = 1,
+	Option2
+}

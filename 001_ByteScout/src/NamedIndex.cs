@@ -1,0 +1,13 @@
+using System;
+
+internal struct NamedIndex
+{
+    public ushort Index;
+    public string Name;
+
+    public NamedIndex(ushort index, string name)
+    {
+        Index = index;
+        Name = name;
+    }
+}

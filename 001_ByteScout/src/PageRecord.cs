@@ -1,0 +1,8 @@
+internal struct PageRecord
+{
+	public djc Page;
+
+	public int Index;
+
+	public byte[] Data;
+}

@@ -1,0 +1,5 @@
+internal enum Pair
+{
+	Option0,
+	Option1
+}

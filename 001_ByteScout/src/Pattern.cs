@@ -1,0 +1,12 @@
+internal enum Pattern : byte
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4,
+	Option5,
+	Option6,
+	Option7,
+	Option8
+}

@@ -1,0 +1,38 @@
+using System.IO;
+
+internal class PdfNull : PdfObject
+{
+  public int ParentIndex
+  {
+    get
+    {
+      return -1;
+    }
+    set
+    {
+    }
+  }
+
+  public void Accept(WriteContext context)
+  {
+    Stream output = context.output;
+    output.WriteByte((byte) 110);
+    output.WriteByte((byte) 117);
+    output.WriteByte((byte) 108);
+    output.WriteByte((byte) 108);
+  }
+
+  public override string ToString()
+  {
+    return ResourceStrings.DecodeString("\x0004\x0001\x00020\x00010â´½Ð", 62494);
+  }
+
+  public PdfObject Clone()
+  {
+    return (PdfObject) new PdfNull();
+  }
+
+  public void Visit(ResourceBuilder resources)
+  {
+  }
+}

@@ -1,0 +1,6 @@
+internal enum Phase
+{
+	Option0,
+	Option1,
+	Option2
+}

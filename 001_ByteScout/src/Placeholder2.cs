@@ -1,0 +1,6 @@
+internal class Placeholder2
+{
+    public Placeholder2()
+    { 
+    }
+}

@@ -1,0 +1,6 @@
+using System.Xml;
+
+internal class PlaceholderReader {
+    public PlaceholderReader(XmlReader reader) {
+    }
+}

@@ -1,0 +1,6 @@
+using System.Resources;
+
+internal class PlainRangeEntry : RangeEntry
+{
+    internal PlainRangeEntry(byte[] data, ushort offset) : base(data, offset) { }
+}

@@ -1,0 +1,6 @@
+internal struct Point2i
+{
+	public int X;
+
+	public int Y;
+}

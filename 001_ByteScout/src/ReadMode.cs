@@ -1,0 +1,5 @@
+internal enum ReadMode
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,6 @@
+internal enum Rule
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,5 @@
+internal enum Sampling
+{
+	Option0,
+	Option1
+}

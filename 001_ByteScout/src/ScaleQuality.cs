@@ -1,0 +1,5 @@
+internal enum ScaleQuality
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,5 @@
+internal enum ScanFlag
+{
+	Option0,
+	Option1
+}

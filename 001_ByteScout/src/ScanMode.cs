@@ -1,0 +1,6 @@
+internal enum ScanMode
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,161 @@
+internal class ScanPatternDetector : ShapeProvider
+{
+    public override Token Kind() {
+        return Token.PDF417;
+    }
+
+    protected override DecodeResult[] CreateResults() {
+        analyzer = new BitmapAnalyzer(chfj);
+        scanner = new SplitSearcher(scanPatterns, true, true, 2, -1f, -1f);
+        tracker = new PathTracker(chfj, trackPattern, false, 2);
+        System.Collections.Generic.LinkedList<Candidate3> candidates = new System.Collections.Generic.LinkedList<Candidate3>();
+        for (int y = 0; y < chfj.chdm; y += chfk) {
+            if (axgv()) {
+                throw new CancelledException2();
+            }
+            BitRow row = chfj.awxy(y);
+            scanner.Start(row);
+            Candidate2 match;
+            while ((match = scanner.GetCanvas()) != null) {
+                if (axgv()) {
+                    throw new CancelledException2();
+                }
+                GridPoint left = new GridPoint(scanner.Rows, y);
+                GridPoint right = new GridPoint(scanner.Columns, y);
+                Candidate3 segment = new Candidate3(match, left.axdr, right.axdr, y);
+                System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(segment);
+                if (node != null) {
+                    if (node.Value.Score != y) {
+                        ((PathCandidate)node.Value).Extend(left.axdr, right.axdr, y);
+                    }
+                }
+                else {
+                    PathCandidate created = new PathCandidate(match, left.axdr, right.axdr, y);
+                    candidates.AddLast(created);
+                }
+            }
+            foreach (PathCandidate path in Candidate3.TakeRecent(candidates, y)) {
+                if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
+                    VerifyCandidate(path);
+                }
+                if (axgv()) {
+                    throw new CancelledException2();
+                }
+            }
+        }
+
+        foreach (PathCandidate path in candidates) {
+            if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
+                VerifyCandidate(path);
+            }
+            if (axgv()) {
+                throw new CancelledException2();
+            }
+        }
+
+        DecodeResult[] results = new DecodeResult[Results.Count];
+        int index = 0;
+        foreach (Quad quad in Results) {
+            DecodeResult result = new DecodeResult();
+            result.chdx = Token.PDF417;
+            result.chdw = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
+                (System.Drawing.Point)quad.baco, (System.Drawing.Point)quad.bacp,
+                (System.Drawing.Point)quad.bacm
+            };
+            result.chdy = System.Drawing.Color.Blue;
+            byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
+            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.chdt = quad.bacu != null ? quad.bacu[0].ToString() : ResourceStrings.DecodeString("", 57968);
+            result.chdz = quad.bacv;
+            results[index++] = result;
+        }
+
+        return results;
+    }
+
+    private void VerifyCandidate(PathCandidate candidate) {
+        candidate.GetMedianPair(out GridPoint start, out GridPoint finish);
+        GridPoint probe = start;
+        probe.axdr = start.axdr + (int)candidate.AverageLength();
+        float moduleWidth = candidate.AverageLength() / 11f;
+        foreach (Quad quad in Results) {
+            if (quad.Contains(probe)) {
+                return;
+            }
+        }
+
+        PathTracer2 tracer = new PathTracer2(analyzer);
+        tracer.TraceCurve(start, new Offset(-1, 0), moduleWidth, true);
+        FloatPoint forward = tracer.GetForwardSample();
+        FloatPoint backward = tracer.GetBackwardSample();
+        Direction2 along = forward - backward;
+        along = along.chev;
+        Direction2 across = new Direction2(-along.axcv, along.axcu);
+        float scale = moduleWidth * (float)System.Math.Cos((double)across.cheu) * (float)System.Math.Cos((double)across.cheu);
+        candidate.Owner.azok = scale;
+        float[] ratios = Scales;
+        for (int i = 0; i < ratios.Length; i++) {
+            float ratio = ratios[i];
+            LineStepper line = new LineStepper(forward * ratio + backward * (1f - ratio), across);
+            tracker.BeginAt(line, false, -1);
+
+            while (tracker.Next() != -1) {
+                GridPoint trackedEnd = tracker.CurrentEnd;
+                FloatPoint otherForward;
+                FloatPoint otherBackward;
+                try {
+                    tracer.TraceCurve(trackedEnd, new Offset(-1, 0), moduleWidth, false);
+                    otherForward = tracer.GetForwardSample();
+                    otherBackward = tracer.GetBackwardSample();
+                } catch (System.Exception ) {
+                    break;
+                }
+
+                float otherLength;
+                Direction2 span = forward - backward;
+                float length = span.chet;
+                span = otherForward - otherBackward;
+                otherLength = span.chet;
+                if (!VectorMath.IsWithin(length / otherLength, 1f, MaxLengthDeviation)) {
+                    continue;
+                }
+
+                Quad region = refiner.baxp(analyzer, forward, otherForward, otherBackward, backward, candidate.Owner);
+                if (region == null) {
+                    continue;
+                }
+
+                Results.AddLast(region);
+                return;
+            }
+        }
+    }
+
+    protected BitmapAnalyzer analyzer;
+
+    private IDrawTarget scanner;
+
+    private PathTracker tracker;
+
+    protected int MinRunLength = 2;
+
+    protected float MinRatio = 1.0F;
+
+    protected float[] Scales = new float[] {0.5F, 0.75F, 0.25F};
+
+    protected float MaxLengthDeviation = 0.2f;
+
+    // All regions found in the picture are stored in this collection
+    protected System.Collections.Generic.LinkedList<Quad> Results = new System.Collections.Generic.LinkedList<Quad>();
+
+    private int[][] scanPatterns = new int[][] {new int[] {2, 1, 1, 4, 1, 2}};
+
+    private int[] trackPattern = new int[] {3, 3, 1, 1, 1, 2};
+
+    private PatternRefiner refiner = new PatternRefiner();
+
+    public ScanPatternDetector() {
+    }
+}

@@ -1,0 +1,6 @@
+internal enum Scheme
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,11 @@
+class SecondRingBuilder : RingBuilder {
+    public SecondRingBuilder()
+    {
+        this.ScanHorizontal = false;
+        this.ScanVertical = true;
+    }
+    public override Token GetKind()
+    {
+        return Token.DashedLineVertical;
+    }
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Width-ratio reader, set up with the SecondVariant backend.
+/// </summary>
+internal class SecondVariantReader : UpcEanReaderBase
+{
+    public SecondVariantReader() : this(null) { }
+
+    public SecondVariantReader(IMatcher a) : base(a)
+    {
+        bbff = Backend.SecondVariant;
+    }
+
+    public override Token GetBarcodeFormat()
+    {
+        return Token.SecondVariant;
+    }
+}

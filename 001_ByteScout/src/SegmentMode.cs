@@ -1,0 +1,6 @@
+internal enum SegmentMode
+{
+	Option0,
+	Option1,
+	Option2
+}

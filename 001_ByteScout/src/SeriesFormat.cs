@@ -1,0 +1,74 @@
+using System.Drawing;
+
+internal class SeriesFormat : IGeometry
+{
+	private Color color = SystemColors.WindowText;
+
+	private Pattern style;
+
+	private Joint placement;
+
+	private double width = 0.75;
+
+	private bool enabled;
+
+	public Color Color2
+	{
+		get
+		{
+			return color;
+		}
+		set
+		{
+			color = value;
+		}
+	}
+
+	public Pattern Style
+	{
+		get
+		{
+			return style;
+		}
+		set
+		{
+			style = value;
+		}
+	}
+
+	public Joint Placement
+	{
+		get
+		{
+			return placement;
+		}
+		set
+		{
+			placement = value;
+		}
+	}
+
+	public double Width2
+	{
+		get
+		{
+			return width;
+		}
+		set
+		{
+			width = value;
+		}
+	}
+
+	public bool Enabled
+	{
+		get
+		{
+			return enabled;
+		}
+		set
+		{
+			enabled = value;
+		}
+	}
+}

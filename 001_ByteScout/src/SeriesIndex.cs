@@ -1,0 +1,11 @@
+internal class SeriesIndex {
+    private int index;
+    public int Index {
+        get {
+            return index;
+        }
+        set {
+            index = value;
+        }
+    }
+}

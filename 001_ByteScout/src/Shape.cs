@@ -1,0 +1,6 @@
+internal enum Shape
+{
+	Option0,
+	Option1,
+	Option2
+}

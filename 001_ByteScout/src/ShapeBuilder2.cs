@@ -1,0 +1,147 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+internal class ShapeBuilder2 : ShapeProvider
+{
+  protected int rowStep = 1;
+  protected float widthTolerance = 0.1f;
+  protected int minGap = 2;
+  private int width;
+  private int height;
+  private BitmapAnalyzer analyzer;
+  private LinkedList<Quad> results;
+  private LinkedList<Quad> found;
+  private IDrawTarget rowSearcher;
+  private IDrawTarget planSearcher;
+  private PathTracker firstTracker;
+  private PathTracker secondTracker;
+  private LinkedList<Candidate3> candidates;
+  private LinkedList<Candidate3> recentCandidates;
+  private TrailPlanner planner;
+
+  public override Token GetShapeKind() => Token.MaxiCode;
+
+  protected override DecodeResult[] CreateShapes()
+  {
+    this.width = this.BitMatrix.chdl;
+    this.height = this.BitMatrix.chdm;
+    return this.FindShapes();
+  }
+
+  private DecodeResult[] FindShapes()
+  {
+    this.analyzer = new BitmapAnalyzer(this.BitMatrix);
+    this.rowSearcher = (IDrawTarget) new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
+    this.planSearcher = (IDrawTarget) new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
+    this.firstTracker = new PathTracker(this.BitMatrix, TrailPlanner.Weights[0], true, 2);
+    this.secondTracker = new PathTracker(this.BitMatrix, TrailPlanner.Weights[0], true, 2);
+    this.results = new LinkedList<Quad>();
+    this.found = new LinkedList<Quad>();
+    this.candidates = new LinkedList<Candidate3>();
+    this.planner = new TrailPlanner(this.analyzer, this.planSearcher, this.firstTracker, this.secondTracker);
+    int row;
+    for (row = 0; row < this.height; row += this.rowStep)
+    {
+      if (this.chfn > 0 && this.results.Count >= this.chfn)
+        break;
+      BitRow bitRow = this.BitMatrix.awxy(row);
+      this.ProcessRow(row, bitRow);
+      if (this.axgv())
+        throw new CancelledException2();
+    }
+    ArrayList arrayList = new ArrayList();
+    foreach (Quad quad in this.results)
+    {
+      string text = "";
+      if (quad.bacu != null)
+      {
+        foreach (DataValue value in quad.bacu)
+          text += value.ToString();
+      }
+      DecodeResult result = new DecodeResult();
+      result.chdt = text;
+      result.chdw = new Point[5]
+      {
+        (Point) quad.bacm,
+        (Point) quad.bacn,
+        (Point) quad.bacp,
+        (Point) quad.baco,
+        (Point) quad.bacm
+      };
+      result.chdy = Color.Blue;
+      byte[] pointTypes = new byte[5]{ (byte) 0, (byte) 1, (byte) 1, (byte) 1, (byte) 1 };
+      GraphicsPath graphicsPath = new GraphicsPath(result.chdw, pointTypes);
+      result.chdv = Rectangle.Round(graphicsPath.GetBounds());
+      result.chdz = quad.bacv;
+      result.chdx = Token.MaxiCode;
+      arrayList.Add((object) result);
+    }
+    return (DecodeResult[]) arrayList.ToArray(typeof (DecodeResult));
+  }
+
+  private void ProcessRow(int row, BitRow bitRow)
+  {
+    this.rowSearcher.Start(bitRow);
+    while (this.rowSearcher.GetCanvas() != null)
+    {
+      GridPoint left = new GridPoint(this.rowSearcher.Rows, row);
+      GridPoint right = new GridPoint(this.rowSearcher.Columns, row);
+      GridPoint middle = new GridPoint((left.axdr + right.axdr) / 2, row);
+      int gap = (left.axdr + right.axdr) / 2 - middle.axdr;
+      if (gap < 0)
+        gap = -gap;
+      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.axdr - left.axdr) * this.widthTolerance) && gap >= this.minGap)
+        continue;
+      Candidate3 candidate = new Candidate3(null, left.axdr, right.axdr, row);
+      LinkedListNode<Candidate3> node = this.candidates.Find(candidate);
+      if (node != null)
+      {
+        if (node.Value.Score != row)
+          ((PathCandidate) node.Value).Extend(left.axdr, right.axdr, row);
+      }
+      else
+      {
+        PathCandidate pathCandidate = new PathCandidate(null, left.axdr, right.axdr, row);
+        this.candidates.AddLast((Candidate3) pathCandidate);
+      }
+    }
+    this.recentCandidates = Candidate3.TakeRecent(this.candidates, row);
+    foreach (PathCandidate candidate in this.recentCandidates)
+      this.TryDecode(candidate);
+  }
+
+  private bool TryDecode(PathCandidate candidate)
+  {
+    GridPoint left;
+    GridPoint right;
+    candidate.GetMedianPairShifted(out left, out right);
+    GridPoint middle = (left + right) / 2;
+    foreach (Quad quad in this.found)
+    {
+      if (quad.Contains(middle))
+        return false;
+    }
+    Quad[] quads = this.planner.Plan(left, right, middle);
+    if (quads == null)
+      return false;
+    foreach (Quad quad in quads)
+    {
+      float confidence;
+      string text = SymbolDecoder.DecodeSymbol(ShapeRenderer.ayfx(this.analyzer, quad), out confidence);
+      if (text != null)
+      {
+        quad.bacu = new DataValue[1]
+        {
+          (DataValue) new TextValue(text)
+        };
+        quad.bacv = confidence;
+        this.found.AddFirst(quad);
+        this.results.AddLast(quad);
+        return true;
+      }
+    }
+    return false;
+  }
+}

@@ -1,0 +1,643 @@
+internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
+    private int index;
+    private Worksheet worksheet;
+    internal ushort ColumnIndex;
+    internal ushort flags;
+    internal ushort Outline;
+    internal Font2 fontFormat;
+    internal BorderFormat2 borderFormat;
+    internal CellList fillFormat;
+    internal uint widthRaw;
+    internal SheetColumn(Worksheet a, int b) {
+        Outline = (ushort)15;
+        worksheet = a;
+        fontFormat = a.Workbook.bewt[0];
+        borderFormat = a.Workbook.bewu[0];
+        widthRaw = a.characterLimit;
+        index = b;
+    }
+    internal int Index {
+        get {
+            return index;
+        }
+        set {
+            index = value;
+        }
+    }
+    private void CheckFormatCellsAllowed() {
+        if (worksheet.ProtectionState == 1 && (worksheet.Permissions & ProtectionFlags.FormatCells) != ProtectionFlags.FormatCells) {
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+        }
+    }
+    private void CheckFormatColumnsAllowed() {
+        if (worksheet.ProtectionState == 1 && (worksheet.Permissions & ProtectionFlags.FormatColumns) != ProtectionFlags.FormatColumns) {
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+        }
+    }
+    private void CheckNotProtected() {
+        if (worksheet.ProtectionState == 1) {
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+        }
+    }
+    internal double WidthInPoints {
+        get {
+            return (widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf * worksheet.Workbook.bexd / 20d;
+        }
+        set {
+            widthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d / worksheet.Workbook.bexd * 20d);
+        }
+    }
+    public uint WidthInPixels {
+        get {
+            return (uint)MathUtil.Truncate((widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf);
+        }
+        set {
+            WidthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d);
+        }
+    }
+    protected uint WidthRaw {
+        get {
+            return widthRaw;
+        }
+        set {
+            CheckFormatColumnsAllowed();
+            if (worksheet.Formatting == null) {
+                widthRaw = value;
+            } else {
+                IndexList spanning = new IndexList();
+                IndexList spanningWidths = new IndexList();
+                IndexList following = new IndexList();
+                IndexList followingOffsets = new IndexList();
+                IndexList followingWidths = new IndexList();
+                for (int g = 0; g < worksheet.Formatting.ckeb; g++) {
+                    if (worksheet.Formatting[g].ckas > index && worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                        following.Add(g);
+                        followingOffsets.Add(worksheet.Formatting[g].ckbe);
+                        followingWidths.Add(worksheet.Formatting[g].ckbg);
+                    }
+                    if (worksheet.Formatting[g].ckas <= index && worksheet.Formatting[g].ckau >= index) {
+                        if (worksheet.Formatting[g].ckbj == Scale2.MoveNoSize || worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                            spanning.Add(g);
+                            spanningWidths.Add(worksheet.Formatting[g].ckbg);
+                        }
+                    }
+                }
+                widthRaw = value;
+                for (int h = 0; h < spanning.ckdp; h++) {
+                    worksheet.Formatting[spanning[h]].ckbg = spanningWidths[h];
+                }
+                for (int i = 0; i < following.ckdp; i++) {
+                    worksheet.Formatting[following[i]].ckbe = followingOffsets[i];
+                    worksheet.Formatting[following[i]].ckbg = followingWidths[i];
+                }
+            }
+            if (widthRaw != worksheet.CharacterLimit) {
+                flags |= 2;
+            } else {
+                flags &= 65533;
+            }
+        }
+    }
+    public Cell this[int Index] {
+        get {
+            if (Index < worksheet.Rows.rows.ckef) {
+                return worksheet.Rows[Index][ColumnIndex];
+            }
+            while (Index > worksheet.Rows.rows.ckef - 1) {
+                worksheet.Rows.Add(1);
+            }
+            if (Index < worksheet.FirstUsedRow || worksheet.FirstUsedRow == -1) {
+                worksheet.FirstUsedRow = Index;
+            }
+            if (Index > worksheet.LastUsedRow) {
+                worksheet.LastUsedRow = Index;
+            }
+            return worksheet.Rows[Index][ColumnIndex];
+        }
+    }
+    public void AutoFit() {
+        CheckFormatColumnsAllowed();
+        uint width = MeasureContentWidth();
+        if (width == WidthInPixels) {
+            return;
+        }
+        WidthInPixels = width;
+        if (widthRaw != worksheet.characterLimit) {
+            flags |= 2;
+        }
+    }
+    private uint MeasureContentWidth() {
+        double a = WidthInPixels;
+        bool b = true;
+        if (worksheet.BoundsStale) {
+            worksheet.RecalculateBounds();
+        }
+        using (System.Drawing.Bitmap c = new System.Drawing.Bitmap(1, 1)) {
+            using (System.Drawing.Graphics d = System.Drawing.Graphics.FromImage(c)) {
+                d.PageUnit = System.Drawing.GraphicsUnit.Pixel;
+                for (int f = worksheet.FirstUsedRow; f <= worksheet.LastUsedRow; f++) {
+                    if (!worksheet[f, ColumnIndex].chxk && worksheet[f, ColumnIndex].chwf != null && !worksheet[f, ColumnIndex].chyg) {
+                        if (b) {
+                            b = false;
+                            a = 0d;
+                        }
+                        double g = 0d;
+                        if (worksheet[f, ColumnIndex].bcrc != null && worksheet[f, ColumnIndex].bcrc != "") {
+                            StringList h;
+                            UniqueItemList3 i;
+                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].bcrc, worksheet.Workbook.cioe, out h, out i);
+                            for (int k = 0; k < h.Count; k++) {
+                                g += System.Math.Floor((double)d.MeasureString(h[k], i[k].cikt).Width);
+                            }
+                        } else {
+                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].chwg, worksheet[f, ColumnIndex].chxa).Width);
+                        }
+                        if (g > a) {
+                            a = g;
+                        }
+                    }
+                }
+            }
+        }
+        return (uint)System.Math.Round(a);
+    }
+    public bool HasCustomFont {
+        get {
+            return fontFormat != worksheet.Workbook.cioe || borderFormat != worksheet.Workbook.bewu[0];
+        }
+    }
+    public bool HasContent {
+        get {
+            if (Index < worksheet.StoredFirstColumn) {
+                return false;
+            }
+            if (Index > worksheet.StoredLastColumn) {
+                return false;
+            }
+            for (int a = worksheet.StoredFirstRow; a <= worksheet.StoredLastRow; a++) {
+                StyledRange b = worksheet.Rows[a];
+                if (Index < b.FirstMarkedRow || Index > b.LastMarkedRow) {
+                    continue;
+                }
+                if (b[Index].chwf != null || b[Index].bcrh != worksheet.Workbook.cioe) {
+                    return true;
+                }
+                if (b[Index].bcri != worksheet.Workbook.bewu[0]) {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+    public System.Drawing.Font Font {
+        get {
+            return fontFormat.cikt;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                if (worksheet.Rows[a].becr.ckcl > ColumnIndex) {
+                    worksheet.Rows[a][ColumnIndex].chxa = value;
+                }
+            }
+        }
+    }
+    public void SetFont(string fontName, bool bold, bool italic, bool underline, float size, int red, int green, int blue) {
+        CheckFormatCellsAllowed();
+        System.Drawing.Color color = System.Drawing.Color.FromArgb(red, green, blue);
+        System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+        if (bold) {
+            style |= System.Drawing.FontStyle.Bold;
+        }
+        if (italic) {
+            style |= System.Drawing.FontStyle.Italic;
+        }
+        Bytescout.Spreadsheet.Constants.FontUnderlineStyle underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.None;
+        if (underline) {
+            style |= System.Drawing.FontStyle.Underline;
+            underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
+        }
+        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Ansi, underlineStyle, (byte)0));
+        for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
+            if (worksheet.Rows[p].becr.ckcl > ColumnIndex) {
+                worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
+            }
+        }
+    }
+    public System.Drawing.Color FontColor {
+        get {
+            return fontFormat.cikx;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxb = value;
+            }
+        }
+    }
+    public void SetColor(int a, int b, int c) {
+        FontColor = System.Drawing.Color.FromArgb(a, b, c);
+    }
+    public ushort FontSize {
+        get {
+            return fontFormat.benh(worksheet.Workbook.ciow);
+        }
+        set {
+            CheckFormatCellsAllowed();
+            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, (float)value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxc = value;
+            }
+        }
+    }
+    public FontCharSet FontFamily {
+        get {
+            return fontFormat.cila;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxd = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.FontUnderlineStyle FontUnderline {
+        get {
+            return fontFormat.cilb;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxe = value;
+            }
+        }
+    }
+    public BorderFormat2 Border {
+        get {
+            return borderFormat;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(value);
+        }
+    }
+    public bool BorderDiagonalUp {
+        get {
+            return borderFormat.cicu;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxg = value;
+            }
+        }
+    }
+    public bool BorderDiagonalDown {
+        get {
+            return borderFormat.cicv;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxh = value;
+            }
+        }
+    }
+    public Flavor BorderStyle {
+        get {
+            return borderFormat.cicy;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxi = value;
+            }
+        }
+    }
+    public VerticalAlignment BorderColor {
+        get {
+            return borderFormat.cicz;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxj = value;
+            }
+        }
+    }
+    public bool BorderVisible {
+        get {
+            return borderFormat.cida;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxk = value;
+            }
+        }
+    }
+    public bool BorderShadow {
+        get {
+            return borderFormat.cidd;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxl = value;
+            }
+        }
+    }
+    public byte BorderWeight {
+        get {
+            return borderFormat.cidb;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxm = value;
+            }
+        }
+    }
+    public byte BorderTint {
+        get {
+            return borderFormat.cidc;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxn = value;
+            }
+        }
+    }
+    public AlignmentFlags BorderPattern {
+        get {
+            return borderFormat.cidf;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxo = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.LineStyle BorderTop {
+        get {
+            return borderFormat.cidg;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxp = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.LineStyle BorderBottom {
+        get {
+            return borderFormat.cidh;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxq = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.LineStyle BorderLeft {
+        get {
+            return borderFormat.cidi;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxr = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.LineStyle BorderRight {
+        get {
+            return borderFormat.cidj;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxs = value;
+            }
+        }
+    }
+    public Bytescout.Spreadsheet.Constants.LineStyle BorderFillStyle {
+        get {
+            return borderFormat.cidr;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxt = value;
+            }
+        }
+    }
+    public System.Drawing.Color BorderTopColor {
+        get {
+            return borderFormat.cidm;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxu = value;
+            }
+        }
+    }
+    public System.Drawing.Color BorderBottomColor {
+        get {
+            return borderFormat.cidn;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxv = value;
+            }
+        }
+    }
+    public System.Drawing.Color BorderLeftColor {
+        get {
+            return borderFormat.cido;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxw = value;
+            }
+        }
+    }
+    public System.Drawing.Color BorderRightColor {
+        get {
+            return borderFormat.cidp;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxx = value;
+            }
+        }
+    }
+    public System.Drawing.Color BorderDiagonalColor {
+        get {
+            return borderFormat.cidq;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxy = value;
+            }
+        }
+    }
+    public bool BorderTopSet {
+        get {
+            return borderFormat.cidk;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chxz = value;
+            }
+        }
+    }
+    public bool BorderBottomSet {
+        get {
+            return borderFormat.cidl;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chya = value;
+            }
+        }
+    }
+    public FillPattern Fill {
+        get {
+            return borderFormat.cids;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chyb = value;
+            }
+        }
+    }
+    public System.Drawing.Color FillColor {
+        get {
+            return borderFormat.cidu;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chyc = value;
+            }
+        }
+    }
+    public int FillColorOle {
+        get {
+            return System.Drawing.ColorTranslator.ToOle(FillColor);
+        }
+        set {
+            FillColor = System.Drawing.ColorTranslator.FromOle(value);
+        }
+    }
+    public System.Drawing.Color PatternColor {
+        get {
+            return borderFormat.cidt;
+        }
+        set {
+            CheckFormatCellsAllowed();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
+            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+                worksheet.Rows[a][ColumnIndex].chye = value;
+            }
+        }
+    }
+    public int PatternColorOle {
+        get {
+            return System.Drawing.ColorTranslator.ToOle(PatternColor);
+        }
+        set {
+            PatternColor = System.Drawing.ColorTranslator.FromOle(value);
+        }
+    }
+    public string StyleName {
+        get {
+            return worksheet.Workbook.bewv.bdvf(borderFormat.cict);
+        }
+        set {
+            CheckFormatCellsAllowed();
+            ushort a = worksheet.Workbook.bewv.bdve(value);
+            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, a));
+            for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
+                if (worksheet.Rows[c].becr.ckcl <= ColumnIndex) {
+                    continue;
+                }
+                if (worksheet.Rows[c][ColumnIndex].bcri == borderFormat) {
+                    worksheet.Rows[c][ColumnIndex].bcri = b;
+                    continue;
+                }
+                worksheet.Rows[c][ColumnIndex].chyl = value;
+            }
+            borderFormat = b;
+        }
+    }
+    public bool IsSelected {
+        get {
+            return (flags & 1) == 1;
+        }
+        set {
+            CheckFormatColumnsAllowed();
+            if (value) {
+                flags |= 3;
+                return;
+            }
+            if (widthRaw != worksheet.CharacterLimit) {
+                flags &= 65534;
+                return;
+            }
+            flags &= 65532;
+        }
+    }
+    internal SheetColumn Clone(Worksheet a) {
+        SheetColumn b = (SheetColumn)MemberwiseClone();
+        b.worksheet = a;
+        return b;
+    }
+    public override string ToString() {
+        for (int a = 0; a < worksheet.Columns.bdgx.ckcu; a++) {
+            if (ReferenceEquals(worksheet.Columns[a], this)) {
+                return string.Concat(worksheet.Name, ResourceStrings.DecodeString("", 62787), a.ToString());
+            }
+        }
+        return string.Concat(worksheet.Name, ResourceStrings.DecodeString("", 61473));
+    }
+}

@@ -1,0 +1,7 @@
+internal class StackEmptyException : ExpressionException
+{
+	public StackEmptyException(string message)
+		: base(message)
+	{
+	}
+}

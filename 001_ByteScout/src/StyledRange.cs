@@ -1,0 +1,1189 @@
+using System;
+using Bytescout.Spreadsheet.Constants;
+using System.Drawing;
+
+/// <summary>
+/// Represents a row of cells on a worksheet together with its default formatting.
+/// </summary>
+internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
+{
+    private int index;
+    private Worksheet worksheet;
+    internal ushort columnIndex;
+    protected int firstMarked;
+    protected int lastMarked;
+    protected bool marksDirty;
+    internal ushort flags;
+    internal ushort options;
+    internal Font2 font;
+    internal BorderFormat2 borderFormat;
+    internal CellList cells;
+    internal CellList spareCells;
+    internal uint height;
+    private bool isPending;
+
+    internal bool IsPending
+    {
+        get { return isPending; }
+        set { isPending = value; }
+    }
+
+    internal StyledRange(Worksheet worksheet, int index)
+    {
+        firstMarked = -1;
+        lastMarked = -1;
+        marksDirty = true;
+        flags = 256;
+        options = 15;
+        cells = new CellList();
+
+        this.worksheet = worksheet;
+        font = worksheet.Workbook.bewt[0];
+        borderFormat = worksheet.Workbook.bewu[0];
+        height = worksheet.ReservedRowLimit;
+        this.index = index;
+    }
+
+    /// <summary>
+    /// Returns internal row's index.
+    /// </summary>
+    internal int SheetRow
+    {
+        get { return index; }
+        set { index = value; }
+    }
+
+    private void CheckCellFormatting()
+    {
+        //exception: sheet protection
+        if (worksheet.ProtectionState == 1 && (worksheet.Permissions & ProtectionFlags.FormatCells) != ProtectionFlags.FormatCells)
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+    }
+
+    private void CheckRowFormatting()
+    {
+        //exception: sheet protection
+        if (worksheet.ProtectionState == 1 && (worksheet.Permissions & ProtectionFlags.FormatRows) != ProtectionFlags.FormatRows)
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+    }
+
+    private void CheckSheetProtected()
+    {
+        //exception: sheet protection
+        if (worksheet.ProtectionState == 1)
+            throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
+    }
+
+    /// <summary>
+    /// Returns or sets the row's height in workbook units.
+    /// </summary>
+    public uint RowSpan
+    {
+        get
+        {
+            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.bexe);
+        }
+        set
+        {
+            Height = value * worksheet.Workbook.bexe;
+        }
+    }
+
+    protected uint Height
+    {
+        get { return height; }
+        set
+        {
+            CheckRowFormatting();
+
+            if (worksheet.Formatting != null)
+            {
+                IndexList spanned = new IndexList();
+                IndexList spannedValues = new IndexList();
+                IndexList following = new IndexList();
+                IndexList followingStarts = new IndexList();
+                IndexList followingValues = new IndexList();
+
+                for (int i = 0; i < worksheet.Formatting.ckeb; i++)
+                {
+                    if (worksheet.Formatting[i].ckar > index && worksheet.Formatting[i].ckbj == Scale2.Closed)
+                    {
+                        following.Add(i);
+                        followingStarts.Add(worksheet.Formatting[i].ckbd);
+                        followingValues.Add(worksheet.Formatting[i].ckbf);
+                    }
+
+                    if (worksheet.Formatting[i].ckar <= index && worksheet.Formatting[i].ckat >= index)
+                    {
+                        if (worksheet.Formatting[i].ckbj == Scale2.Open || worksheet.Formatting[i].ckbj == Scale2.Closed)
+                        {
+                            spanned.Add(i);
+                            spannedValues.Add(worksheet.Formatting[i].ckbf);
+                        }
+                    }
+                }
+
+                height = value;
+
+                for (int i = 0; i < spanned.ckdp; i++)
+                {
+                    worksheet.Formatting[spanned[i]].ckbf = spannedValues[i];
+                }
+
+                for (int i = 0; i < following.ckdp; i++)
+                {
+                    worksheet.Formatting[following[i]].ckbd = followingStarts[i];
+                    worksheet.Formatting[following[i]].ckbf = followingValues[i];
+                }
+            }
+            else
+            {
+                height = value;
+            }
+
+            flags |= 64;
+        }
+    }
+
+    internal double HeightPoints
+    {
+        get { return height / 20d; }
+        set { height = (uint)(value * 20d); }
+    }
+
+    /// <summary>
+    /// Returns or sets whether the row uses the default height.
+    /// </summary>
+    public bool IsDefaultHeight
+    {
+        get
+        {
+            return height == worksheet.ReservedRowLimit;
+        }
+        set
+        {
+            CheckRowFormatting();
+            if (value)
+            {
+                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.bexe);
+                flags &= 0xFFBF;
+            }
+        }
+    }
+
+    internal bool IsCustomFont
+    {
+        get { return font != worksheet.Workbook.bewt[0] || borderFormat != worksheet.Workbook.bewu[0]; }
+    }
+
+    /// <summary>
+    /// Returns or sets whether the row is wrapped.
+    /// </summary>
+    public bool IsWrapped
+    {
+        get
+        {
+            return (flags & 32) == 32;
+        }
+        set
+        {
+            CheckRowFormatting();
+            //turn on/off
+            if (value) flags |= 32;
+            else flags &= 0xFFDF;
+        }
+    }
+
+    /// <summary>
+    /// Automatically adjusts the row's height to fit the contents of its cells.
+    /// </summary>
+    public void AutoFitHeight()
+    {
+        CheckRowFormatting();
+        uint optimalHeight = MeasureHeight();
+        if (optimalHeight > worksheet.ReservedRowLimit)
+            Height = optimalHeight;
+        else Height = worksheet.ReservedRowLimit;
+
+        flags &= 0xFFBF;
+    }
+
+    /// <summary>
+    /// Calculates optimal height. Internal usage only.
+    /// </summary>
+    private uint MeasureHeight()
+    {
+        double result = 0d;
+
+        using (Bitmap bitmap = new Bitmap(1, 1))
+        using (Graphics graph = Graphics.FromImage(bitmap))
+        {
+            graph.PageUnit = GraphicsUnit.Pixel;
+            //get maximum cell height
+            if (LastMarkedRow > -1)
+            {
+                for (int col = FirstMarkedRow; col <= LastMarkedRow; col++)
+                {
+                    int available = (int)worksheet.Columns[col].chzw + 5;
+                    string text;
+                    string part = "";
+                    int breakPos = 0;
+                    int length = 1;
+                    int partWidth = 0;
+                    double total = 0d;
+                    SizeF size;
+
+                    if (worksheet[(int)columnIndex, col].bcrc != null
+                        && worksheet[(int)columnIndex, col].bcrc != "")
+                    {
+                        StringList lines;
+                        UniqueItemList3 fonts;
+                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].bcrc, worksheet.Workbook.cioe, out lines, out fonts);
+
+                        if (cells[col].chxk)
+                        {
+                            int limit = available;
+                            double lineHeight = 0d;
+                            int start = 0;
+                            int spacePos = -1;
+                            int spaceLine = -1;
+                            int line = 0;
+
+                            while (line < lines.Count)
+                            {
+                                //get maximum line height from different fonts
+                                if (start + length > lines[line].Length)
+                                {
+                                    if (line == lines.Count - 1)
+                                    {
+                                        total += lineHeight + 1d;
+                                        break;
+                                    }
+                                    line++;
+                                    start = 0;
+                                    length = 1;
+                                    limit -= partWidth;
+                                }
+
+                                if (start + length < lines[line].Length
+                                    && lines[line][start + length - 1] == '\r' && lines[line][start + length] == '\n')
+                                {
+                                    spacePos = start + length - 1;
+                                    spaceLine = line;
+                                    total += lineHeight + 1d;
+                                    start += length + 1;
+                                    length = 1;
+                                    limit = available;
+                                    partWidth = 0;
+                                    lineHeight = 0d;
+                                }
+                                else if (lines[line][start + length - 1] == ' ' || lines[line][start + length - 1] == '-')
+                                {
+                                    spacePos = start + length - 1;
+                                    spaceLine = line;
+                                }
+
+                                part = lines[line].Substring(start, length);
+                                size = graph.MeasureString(part, fonts[line].cikt);
+                                partWidth = (int)size.Width; //cannot use XFs because text might contain another fonts
+
+                                if (lineHeight < size.Height)
+                                {
+                                    lineHeight = size.Height;
+                                }
+
+                                if (partWidth > limit)
+                                {
+                                    if (spacePos > -1)
+                                    {
+                                        total += lineHeight + 1d;
+                                        start = spacePos + 1;
+                                        length = 1;
+                                        line = spaceLine;
+                                        limit = available;
+                                        partWidth = 0;
+                                        lineHeight = 0d;
+                                        spacePos = -1;
+                                        spaceLine = -1;
+                                    }
+                                    else
+                                    {
+                                        total += lineHeight + 1d;
+                                        start += length - 1;
+                                        length = 1;
+                                        limit = available;
+                                        partWidth = 0;
+                                        lineHeight = 0d;
+                                    }
+                                }
+                                else
+                                {
+                                    length++;
+                                }
+                            }
+
+                            if (result < total) result = (int)total;
+                        }
+                        else
+                        {
+                            for (int j = 0; j < fonts.Count; j++)
+                            {
+                                size = graph.MeasureString(lines[j], fonts[j].cikt);
+
+                                if (total < size.Height)
+                                {
+                                    total = size.Height;
+                                }
+                            }
+
+                            size = new SizeF((float)available, (float)(total + 1d));
+                            if (result < size.Height)
+                            {
+                                result = (int)size.Height;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        text = cells[col].chwg;
+                        int lineCount = 0;
+
+                        size = graph.MeasureString(text, cells[col].chxa);
+                        if (size.Width > available && cells[col].chxk)
+                        {
+                            foreach (string piece in text.Split(new char[] { '\n' }))
+                            {
+                                text = piece;
+                                size = graph.MeasureString(text, cells[col].chxa);
+                                if (size.Width > available)
+                                {
+                                    while (text.Length > 0)
+                                    {
+                                        if (length > text.Length)
+                                        {
+                                            lineCount++;
+                                            break;
+                                        }
+                                        part = text.Substring(0, length);
+                                        partWidth = (int)graph.MeasureString(part, cells[col].chxa).Width;
+                                        if (partWidth > available)
+                                        {
+                                            breakPos = part.LastIndexOf(ResourceStrings.DecodeString("֨", 58183));
+                                            if (breakPos > 0)
+                                            {
+                                                text = text.Substring(breakPos + 1, text.Length - (breakPos + 1));
+                                                lineCount++;
+                                                length = 0;
+                                            }
+                                            else
+                                            {
+                                                text = text.Substring(length, text.Length - length);
+                                                lineCount++;
+                                                length = 0;
+                                            }
+                                        }
+                                        length++;
+                                    }
+                                }
+                                else
+                                {
+                                    lineCount++;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            string[] pieces = text.Split(new char[] { '\n' });
+                            lineCount += pieces.Length;
+                        }
+
+                        size = graph.MeasureString(ResourceStrings.DecodeString("ք", 63011), cells[col].chxa);
+                        total = lineCount * (size.Height + 1f);
+                        if (result < total) result = (int)total;
+                    }
+                }
+            }
+            result++;
+        }
+        return (uint)(result * worksheet.Workbook.bexe);
+    }
+
+    /// <summary>
+    /// Returns the cell at the specified position in the row, creating cells as needed.
+    /// </summary>
+    /// <param name="Index">Position of the cell.</param>
+    [System.Runtime.CompilerServices.IndexerName("CellAt")]
+    public Cell this[int Index]
+    {
+        get
+        {
+            if (Index >= 0 && Index < cells.ckcl)
+            {
+                return cells[Index];
+            }
+
+            while (Index > cells.ckcl - 1)
+            {
+                AddCell();
+            }
+            marksDirty = true;
+            worksheet.BoundsStale = true;
+            return cells[Index];
+        }
+    }
+
+    internal void SetCell(int position, Cell cell)
+    {
+        if (position >= 0 && position < cells.ckcl)
+        {
+            cells[position] = cell;
+        }
+        else
+        {
+            while (position > cells.ckcl)
+            {
+                AddCell();
+            }
+            cells.Add(cell);
+        }
+        marksDirty = true;
+        worksheet.BoundsStale = true;
+    }
+
+    private void AddCell()
+    {
+        cells.Add(new Cell(worksheet, index, cells.ckcl));
+        int last = cells.ckcl - 1;
+        if (worksheet.Columns.bdgx.ckcu >= cells.ckcl)
+        {
+            if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].bcrh = worksheet.Columns[last].bdfu;
+            if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].bcri = worksheet.Columns[last].bdfv;
+        }
+        cells[last].bcrh = font;
+        if (borderFormat != worksheet.Workbook.bewu[0]) cells[last].bcri = borderFormat;
+    }
+
+    private void UpdateMarks()
+    {
+        firstMarked = -1;
+        lastMarked = -1;
+        for (int i = 0; i < cells.ckcl; i++)
+        {
+            object value = cells[i].chwf;
+
+            if (value != null
+                || cells[i].bcrh != worksheet.Workbook.cioe
+                || cells[i].bcri != worksheet.Workbook.bewu[0])
+            {
+                if (firstMarked > i || firstMarked == -1) firstMarked = i;
+                if (lastMarked < i) lastMarked = i;
+            }
+        }
+        marksDirty = false;
+    }
+
+    /// <summary>
+    /// Returns the position of the first non-empty or formatted cell in the row.
+    /// </summary>
+    public int FirstMarkedRow
+    {
+        get
+        {
+            if (marksDirty) UpdateMarks();
+            return firstMarked;
+        }
+    }
+
+    /// <summary>
+    /// Returns the position of the last non-empty or formatted cell in the row.
+    /// </summary>
+    public int LastMarkedRow
+    {
+        get
+        {
+            if (marksDirty) UpdateMarks();
+            return lastMarked;
+        }
+    }
+
+    /// <summary>
+    /// Returns whether the row has a font or format other than the default.
+    /// </summary>
+    public bool HasCustomFormat
+    {
+        get
+        {
+            if (font != worksheet.Workbook.cioe) return true;
+            if (borderFormat != worksheet.Workbook.bewu[0]) return true;
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Returns whether the row is formatted or contains data.
+    /// </summary>
+    public bool HasMarkedRows
+    {
+        get
+        {
+            if (marksDirty) UpdateMarks();
+            if (firstMarked == -1) return false;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Inserts new cells into the row at a relative position and shifts the following cells.
+    /// </summary>
+    /// <param name="Index">Index of inserted cell.</param>
+    /// <param name="Number">Number of new cells.</param>
+    public void InsertRows(int Index, int Number)
+    {
+        CheckSheetProtected();
+
+        for (int i = Index; i < worksheet.Columns.bdgx.ckcu; i++)
+        {
+            if (worksheet.Columns[i].bdfu != worksheet.Workbook.bewt[0])
+            {
+                cells[i].bcrh = worksheet.Columns[i].bdfu;
+            }
+            if (worksheet.Columns[i].bdfv != worksheet.Workbook.bewu[0])
+            {
+                cells[i].bcri = worksheet.Columns[i].bdfv;
+            }
+        }
+
+        for (int i = 0; i < Number; i++)
+        {
+            cells.bjlf(Index, new Cell(worksheet, index, Index));
+        }
+        for (int i = Index + Number; i < cells.ckcl; i++)
+        {
+            cells[i].chwd += Number;
+        }
+
+        marksDirty = true;
+        worksheet.BoundsStale = true;
+    }
+
+    /// <summary>
+    /// Deletes the specified cells.
+    /// </summary>
+    /// <param name="FirstIndex">Index of the first cell to be deleted.</param>
+    /// <param name="LastIndex">Index of the last cell to be deleted.</param>
+    public void RemoveRows(int FirstIndex, int LastIndex)
+    {
+        CheckSheetProtected();
+
+        for (int i = LastIndex; i >= FirstIndex; i--)
+        {
+            cells.bjlh(i);
+        }
+
+        int N = LastIndex - FirstIndex + 1;
+        //renumber cells
+        for (int i = FirstIndex; i < cells.ckcl; i++)
+        {
+            cells[i].chwd -= N;
+        }
+
+        marksDirty = true;
+        worksheet.BoundsStale = true;
+    }
+
+    /// <summary>
+    /// Returns or sets the row's default font.
+    /// </summary>
+    public System.Drawing.Font Font
+    {
+        get { return font.cikt; }
+        set
+        {
+            CheckCellFormatting();
+            font = worksheet.Workbook.bewt.Add(new Font2(value, font));
+
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxa = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Formats the row with the specified font settings.
+    /// </summary>
+    /// <param name="Name">Font name.</param>
+    /// <param name="Bold">Font weight. True indicates bold text.</param>
+    /// <param name="Italic">Font style. True indicates italic text.</param>
+    /// <param name="Underline">Whether the text is underlined.</param>
+    /// <param name="Size">Font size, in points.</param>
+    /// <param name="R">The intensity of red color component.</param>
+    /// <param name="G">The intensity of green color component.</param>
+    /// <param name="B">The intensity of blue color component.</param>
+    public void SetFont(string Name, bool Bold, bool Italic, bool Underline, float Size, int R, int G, int B)
+    {
+        CheckCellFormatting();
+        System.Drawing.Color color = System.Drawing.Color.FromArgb(R, G, B);
+        System.Drawing.FontStyle fs = new FontStyle();
+        if (Bold)
+        {
+            fs |= FontStyle.Bold;
+        }
+        if (Italic)
+        {
+            fs |= FontStyle.Italic;
+        }
+        FontUnderlineStyle fontunder = FontUnderlineStyle.None;
+        if (Underline)
+        {
+            fs |= FontStyle.Underline;
+            fontunder = FontUnderlineStyle.Single;
+        }
+        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Ansi, fontunder, 0));
+        for (int i = 0; i < cells.ckcl; i++)
+        {
+            cells[i].bcrh = font;
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the default text color of the row.
+    /// </summary>
+    public System.Drawing.Color FontColor
+    {
+        get { return font.cikx; }
+        set
+        {
+            CheckCellFormatting();
+            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxb = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Sets the default text color of the row.
+    /// </summary>
+    /// <param name="R">The red value.</param>
+    /// <param name="G">The green value.</param>
+    /// <param name="B">The blue value.</param>
+    public void SetColor(int R, int G, int B)
+    {
+        FontColor = System.Drawing.Color.FromArgb(R, G, B);
+    }
+
+    /// <summary>
+    /// Returns or sets the point size of the font used to display the text in the row.
+    /// </summary>
+    public ushort FontSize
+    {
+        get { return font.benh(worksheet.Workbook.ciow); }
+        set
+        {
+            CheckCellFormatting();
+            font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxc = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the character set of the row's font.
+    /// </summary>
+    public FontCharSet FontCharSet
+    {
+        get { return font.cila; }
+        set
+        {
+            CheckCellFormatting();
+            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxd = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's underline style.
+    /// </summary>
+    public FontUnderlineStyle FontUnderline
+    {
+        get { return font.cilb; }
+        set
+        {
+            CheckCellFormatting();
+            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxe = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's formatting object.
+    /// </summary>
+    public BorderFormat2 Border
+    {
+        get { return borderFormat; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(value);
+        }
+    }
+
+    public bool HasDiagonalUp
+    {
+        get { return borderFormat.cicu; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxg = value;
+            }
+        }
+    }
+
+    public bool HasDiagonalDown
+    {
+        get { return borderFormat.cicv; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxh = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's horizontal text alignment.
+    /// </summary>
+    public Flavor HorizontalAlignment
+    {
+        get { return borderFormat.cicy; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxi = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's vertical text alignment.
+    /// </summary>
+    public VerticalAlignment VerticalAlignment
+    {
+        get { return borderFormat.cicz; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxj = value;
+            }
+        }
+    }
+
+    public bool HasLeftBorder
+    {
+        get { return borderFormat.cida; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxk = value;
+            }
+        }
+    }
+
+    public bool HasRightBorder
+    {
+        get { return borderFormat.cidd; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxl = value;
+            }
+        }
+    }
+
+    public byte TopBorderWeight
+    {
+        get { return borderFormat.cidb; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxm = value;
+            }
+        }
+    }
+
+    public byte BottomBorderWeight
+    {
+        get { return borderFormat.cidc; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxn = value;
+            }
+        }
+    }
+
+    public AlignmentFlags BorderPattern
+    {
+        get { return borderFormat.cidf; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxo = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's left border style.
+    /// </summary>
+    public LineStyle LeftBorderStyle
+    {
+        get { return borderFormat.cidg; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxp = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's right border style.
+    /// </summary>
+    public LineStyle RightBorderStyle
+    {
+        get { return borderFormat.cidh; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxq = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's top border style.
+    /// </summary>
+    public LineStyle TopBorderStyle
+    {
+        get { return borderFormat.cidi; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxr = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's bottom border style.
+    /// </summary>
+    public LineStyle BottomBorderStyle
+    {
+        get { return borderFormat.cidj; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxs = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's diagonal border style.
+    /// </summary>
+    public LineStyle DiagonalBorderStyle
+    {
+        get { return borderFormat.cidr; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxt = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's left border color.
+    /// </summary>
+    public System.Drawing.Color LeftBorderColor
+    {
+        get { return borderFormat.cidm; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxu = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's right border color.
+    /// </summary>
+    public System.Drawing.Color RightBorderColor
+    {
+        get { return borderFormat.cidn; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxv = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's top border color.
+    /// </summary>
+    public System.Drawing.Color TopBorderColor
+    {
+        get { return borderFormat.cido; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxw = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's bottom border color.
+    /// </summary>
+    public System.Drawing.Color BottomBorderColor
+    {
+        get { return borderFormat.cidp; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxx = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's diagonal border color.
+    /// </summary>
+    public System.Drawing.Color DiagonalBorderColor
+    {
+        get { return borderFormat.cidq; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxy = value;
+            }
+        }
+    }
+
+    public bool HasDiagonalUpVisible
+    {
+        get { return borderFormat.cidk; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chxz = value;
+            }
+        }
+    }
+
+    public bool HasDiagonalDownVisible
+    {
+        get { return borderFormat.cidl; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chya = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's fill pattern.
+    /// </summary>
+    public FillPattern FillStyle
+    {
+        get { return borderFormat.cids; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chyb = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's fill color.
+    /// </summary>
+    public System.Drawing.Color FillColor
+    {
+        get { return borderFormat.cidu; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chyc = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's fill color as an OLE color.
+    /// </summary>
+    public int FillColorOle
+    {
+        get { return System.Drawing.ColorTranslator.ToOle(FillColor); }
+        set { FillColor = System.Drawing.ColorTranslator.FromOle(value); }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's pattern color.
+    /// </summary>
+    public System.Drawing.Color PatternColor
+    {
+        get { return borderFormat.cidt; }
+        set
+        {
+            CheckCellFormatting();
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                cells[i].chye = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's pattern color as an OLE color.
+    /// </summary>
+    public int PatternColorOle
+    {
+        get { return System.Drawing.ColorTranslator.ToOle(PatternColor); }
+        set { PatternColor = System.Drawing.ColorTranslator.FromOle(value); }
+    }
+
+    /// <summary>
+    /// Returns or sets the row's default number format.
+    /// </summary>
+    public string NumberFormat
+    {
+        get { return worksheet.Workbook.bewv.bdvf(borderFormat.cict); }
+        set
+        {
+            CheckCellFormatting();
+            ushort u = worksheet.Workbook.bewv.bdve(value);
+            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, u));
+            for (int i = 0; i < cells.ckcl; i++)
+            {
+                if (cells[i].bcri == borderFormat) cells[i].bcri = fo;
+                else cells[i].chyl = value;
+            }
+            borderFormat = fo;
+        }
+    }
+
+    internal StyledRange CloneForSheet(Worksheet target)
+    {
+        StyledRange ws = (StyledRange)this.MemberwiseClone();
+        ws.worksheet = target;
+
+        CellList insr = new CellList();
+        for (int i = 0; i < cells.ckcl; i++)
+        {
+            insr.Add(cells[i].bcwo(target));
+        }
+        ws.cells = insr;
+
+        return ws;
+    }
+
+    internal void ClearCells()
+    {
+        cells.bjli();
+    }
+
+    public override string ToString()
+    {
+        for (int i = 0; i < worksheet.Rows.beej.ckef; i++)
+        {
+            if (ReferenceEquals(this, worksheet.Rows[i])) return string.Concat(worksheet.Name, ResourceStrings.DecodeString("ք", 57688), i.ToString());
+        }
+
+        return string.Concat(worksheet.Name, ResourceStrings.DecodeString("ք", 57653));
+    }
+}

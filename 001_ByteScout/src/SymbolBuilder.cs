@@ -1,0 +1,402 @@
+internal class SymbolBuilder : ShapeProvider
+{
+    public override Token Kind() {
+        return Token.Aztec;
+    }
+
+    protected override DecodeResult[] CreateResults() {
+        width = chfj.chdl;
+        height = chfj.chdm;
+        return FindSymbols();
+    }
+
+    private DecodeResult[] FindSymbols() {
+        analyzer = new BitmapAnalyzer(chfj);
+        rowScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
+        edgeScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
+        verticalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
+        horizontalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
+        found = new System.Collections.Generic.LinkedList<Quad>();
+        located = new System.Collections.Generic.LinkedList<Quad>();
+        segments = new System.Collections.Generic.LinkedList<Candidate3>();
+        for (int y = 0; y < height; y += RowStep) {
+            if (axgv()) {
+                throw new CancelledException2();
+            }
+
+            BitRow row = chfj.awxy(y);
+            ScanRow(y, row);
+            if (chfn <= 0) {
+                continue;
+            }
+
+            if (found.Count >= chfn) {
+                break;
+            }
+        }
+
+        System.Collections.ArrayList results = new System.Collections.ArrayList();
+        foreach (Quad quad in found) {
+            DecodeResult result = new DecodeResult();
+            string text = "";
+            if (quad.bacu != null) {
+                foreach (DataValue value in quad.bacu) {
+                    text += value.ToString();
+                }
+            }
+
+            result.chdx = Token.Aztec;
+            result.chdt = text;
+            result.chdw = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
+                (System.Drawing.Point)quad.bacp, (System.Drawing.Point)quad.baco,
+                (System.Drawing.Point)quad.bacm
+            };
+            result.chdy = System.Drawing.Color.Blue;
+            byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
+            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.chdz = quad.bacv;
+            results.Add(result);
+        }
+
+        return (DecodeResult[])results.ToArray(typeof (DecodeResult));
+    }
+
+    private void ScanRow(int y, BitRow row) {
+        rowScanner.Start(row);
+        while (rowScanner.GetCanvas() != null) {
+            GridPoint left = new GridPoint(rowScanner.Rows, y);
+            GridPoint right = new GridPoint(rowScanner.Columns, y);
+            GridPoint middle = new GridPoint(rowScanner.Depth, left.axds);
+            int offset = (left.axdr + right.axdr) / 2 - middle.axdr;
+            if (offset < 0) {
+                offset = -offset;
+            }
+
+            if (!VectorMath.IsWithin(offset, 0f, (float)(right.axdr - left.axdr) * CenterTolerance) && offset >= MaxCenterOffset) {
+                continue;
+            }
+
+            Candidate3 segment = new Candidate3(null, left.axdr, right.axdr, left.axds);
+            System.Collections.Generic.LinkedListNode<Candidate3> node = segments.Find(segment);
+            if (node != null) {
+                node.Value = segment;
+                continue;
+            }
+
+            segments.AddLast(segment);
+
+            bool known = false;
+            foreach (Quad quad in located) {
+                if (quad.Contains(middle)) {
+                    known = true;
+                    break;
+                }
+            }
+
+            if (known) {
+                continue;
+            }
+
+            SevenModuleSpec spec = new SevenModuleSpec();
+            ModulePattern pattern = null;
+            if (!GridCell.TryFindEdge(analyzer, left, right, middle, edgeScanner, spec, out GridPoint edgeStart, out GridPoint edgeEnd)) {
+                continue;
+            }
+
+            analyzer.ComputeThreshold(left, right);
+            pattern = (ModulePattern)GridCell.LocateQuadrilateral(analyzer, left, right, middle, verticalTracker, horizontalTracker, spec);
+            if (pattern == null) {
+                continue;
+            }
+
+            located.AddFirst(pattern);
+            EncodedSymbol symbol = BuildSymbol(analyzer, ref pattern);
+            if (symbol == null) {
+                continue;
+            }
+
+            System.Collections.BitArray bits = null;
+            float confidence = 1f;
+            if (symbol.bbaf != Engine.Rune) {
+                bits = ReadBits(symbol, out confidence);
+            }
+
+            DataValue[] values = DecodeData(symbol, bits);
+            if (values == null) {
+                continue;
+            }
+
+            pattern.bacu = values;
+            pattern.bacv = confidence;
+            found.AddFirst(pattern);
+            located.AddFirst(pattern);
+        }
+
+        Candidate3.TakeRecent(segments, y);
+    }
+
+    private EncodedSymbol BuildSymbol(BitmapAnalyzer image, ref ModulePattern pattern) {
+        bool[][] samples = ArrayUtils.CreateBoolMatrix(15, 15);
+        Curve grid = new Curve(7, 7, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+        grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 11, 11);
+        int darkCount = 0;
+        for (int i = 0; i < 10; i++) {
+            if (samples[0][i]) {
+                darkCount++;
+            }
+
+            if (samples[i][10]) {
+                darkCount++;
+            }
+
+            if (samples[10][10 - i]) {
+                darkCount++;
+            }
+
+            if (samples[10 - i][0]) {
+                darkCount++;
+            }
+        }
+
+        EncodedSymbol symbol = null;
+        if (darkCount > 3) {
+            symbol = EncodedSymbol.bbao(samples, pattern);
+        }
+
+        if (symbol == null) {
+            GridPoint left = (GridPoint)grid.azpc(-2, 3);
+            GridPoint right = (GridPoint)grid.azpc(8, 3);
+            GridPoint top = (GridPoint)grid.azpc(3, -2);
+            GridPoint bottom = (GridPoint)grid.azpc(3, 8);
+            left = (GridPoint)image.FindEdgeCenter((FloatPoint)left, new Direction2(-1, 0), pattern.StepX, false);
+            right = (GridPoint)image.FindEdgeCenter((FloatPoint)right, new Direction2(1, 0), pattern.StepX, false);
+            top = (GridPoint)image.FindEdgeCenter((FloatPoint)top, new Direction2(0, -1), pattern.bajr, false);
+            bottom = (GridPoint)image.FindEdgeCenter((FloatPoint)bottom, new Direction2(0, 1), pattern.bajr, false);
+            ElevenModuleSpec spec = new ElevenModuleSpec();
+            pattern = (ModulePattern)GridCell.FitQuadrilateral(image, left, right, top, bottom, spec);
+            if (pattern != null) {
+                grid = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+                grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
+                symbol = EncodedSymbol.bban(samples, pattern);
+            }
+        }
+
+        if (symbol == null) {
+            return null;
+        }
+
+        if (symbol.bbaf == Engine.Rune) {
+            return symbol;
+        }
+
+        if (symbol.bbag.Length == 1) {
+            Curve sampler = new Curve(pattern.GetCenter(), pattern.bajs, pattern.StepVectorY);
+            int size = symbol.bazz;
+            sampler.azpe(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
+            pattern.bacm = sampler.azpb(-(float)size / 2f, size / 2f);
+            pattern.bacn = sampler.azpb(size / 2f, size / 2f);
+            pattern.baco = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
+            pattern.bacp = sampler.azpb(size / 2f, -(float)size / 2f);
+        }
+        else {
+            int size = symbol.bazz;
+            int half = (size - 1) / 2;
+            Direction2 stepX = pattern.bajs;
+            Direction2 stepY = pattern.StepVectorY;
+            int blocks = half / 16;
+            int extra;
+            if (half % 16 == 0) {
+                extra = 0;
+            }
+            else {
+                extra = 1;
+            }
+
+            int radius = blocks + extra;
+            int count = radius * 2 + 1;
+            int[] offsets = new int[count];
+            FloatPoint[][] centers = new FloatPoint[count][];
+            offsets[0] = 0;
+            int margin = (size - 1 - (count - 3) * 16) / 2;
+            for (int row = 0; row < count; row++) {
+                if (row == 1) {
+                    offsets[row] = margin;
+                } else if (row > 1) {
+                    offsets[row] = offsets[row - 1] + 16;
+                }
+
+                centers[row] = new FloatPoint[count];
+                for (int column = 0; column < count; column++) {
+                    centers[row][column] = FloatPoint.chez;
+                }
+            }
+
+            offsets[count - 1] = offsets[count - 2] + margin;
+            GridPoint centerCell = new GridPoint(radius, radius);
+            FloatPoint center = centers[radius][radius] = pattern.GetCenter();
+            float lengthX = pattern.StepX;
+            float lengthY = pattern.bajr;
+            Curve core = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+            TraceArm(center, core.azpc(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
+            TraceArm(center, core.azpc(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
+            TraceArm(center, core.azpc(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
+            TraceArm(center, core.azpc(5, -1), -stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, -1));
+            FillQuadrant(center, -stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, -1));
+            FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
+            FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
+            FillQuadrant(center, stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, 1));
+            pattern.baco = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
+            pattern.bacp = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
+            pattern.bacm = centers[count - 1][0] - stepX * 0.5f + stepY * 0.5f;
+            pattern.bacn = centers[count - 1][count - 1] + stepX * 0.5f + stepY * 0.5f;
+            for (int row = 1; row < count; row++) {
+                for (int column = 1; column < count; column++) {
+                    int columns = offsets[column] - offsets[column - 1];
+                    int rows = offsets[row] - offsets[row - 1];
+                    Curve patch = new Curve(columns, rows, centers[row - 1][column - 1], centers[row][column - 1],
+                        centers[row - 1][column], centers[row][column], false);
+                    patch.azpf(image, symbol.bbai, new GridPoint(0, 0), new GridPoint(offsets[column - 1], offsets[row - 1]), columns + 1,
+                        rows + 1);
+                }
+            }
+        }
+
+        return symbol;
+    }
+
+    private void TraceArm(FloatPoint center, FloatPoint point, Direction2 step, Direction2 cross, float stepLength, float crossLength, int count, FloatPoint[][] grid, GridPoint cell, Offset direction) {
+        cell = cell + direction;
+        point = point + step;
+        FloatPoint refined = point;
+        for (int i = 6; i < count; i++) {
+            refined = analyzer.RefineCorner(point, i % 2 != 0, stepLength, crossLength, step, cross);
+            if ((i + 1) % 16 == 0) {
+                grid[cell.axds][cell.axdr] = refined;
+                cell += direction;
+            }
+
+            step = step.chev * (refined - center).chet / (float)(i + 1);
+            point = refined + step;
+        }
+
+        grid[cell.axds][cell.axdr] = refined;
+    }
+
+    private void FillQuadrant(FloatPoint center, Direction2 stepX, Direction2 stepY, float lengthX, float lengthY, int count, FloatPoint[][] grid, GridPoint centerCell, Offset direction) {
+        for (int row = 0; row < count; row++) {
+            for (int column = 0; column < count; column++) {
+                int x = count + column * direction.axci;
+                int y = count + row * direction.axcj;
+                FloatPoint estimate = grid[y][x + direction.axci] + (grid[y + direction.axcj][x] - grid[y][x]);
+                grid[y + direction.axcj][x + direction.axci] = estimate;
+                if (column != count - 1 && row != count - 1) {
+                    grid[y + direction.axcj][x + direction.axci] = analyzer.RefineCorner(estimate, true, lengthX, lengthY, stepX, stepY);
+                }
+            }
+        }
+    }
+
+    private System.Collections.BitArray ReadBits(EncodedSymbol symbol, out float confidence) {
+        confidence = 1;
+        if (symbol.bbaf == Engine.Rune) {
+            return null;
+        }
+
+        System.Collections.BitArray bits = new System.Collections.BitArray(symbol.bbac);
+        int index = 0;
+        GridPoint position = new GridPoint(0, 0);
+        Offset step = new Offset(1, 0);
+        Offset advance = new Offset(0, 1);
+        int baseLength = symbol.bbaf == Engine.Full ? 12 : 9;
+        for (int layer = symbol.bbae; layer > 0; layer--) {
+            for (int side = 0; side < 4; side++) {
+                for (int i = 0; i < layer * 4 + baseLength; i++) {
+                    if (index < bits.Count) {
+                        bits[index++] = symbol.bbai[position.axds][position.axdr];
+                        GridPoint pair = position + step;
+                        if (symbol.bbak(pair)) {
+                            pair += step;
+                        }
+
+                        bits[index++] = symbol.bbai[pair.axds][pair.axdr];
+                        position += advance;
+                        if (symbol.bbak(position)) {
+                            position += advance;
+                        }
+                    }
+                }
+
+                position += advance;
+                if (symbol.bbak(position)) {
+                    position += advance;
+                }
+
+                step = BitMath.bbbn(step);
+                advance = BitMath.bbbn(advance);
+            }
+
+            for (int i = 0; i < 2; i++) {
+                position += new Offset(1, 1);
+                if (symbol.bbak(position)) {
+                    i--;
+                }
+            }
+        }
+
+        int[] codewords = BitMath.bbbp(bits, symbol.bbad, symbol.bbac % symbol.bbad);
+        BchDecoder decoder =
+            new BchDecoder(codewords, codewords.Length - symbol.bbaa, symbol.bbad, BitMath.bbbe[symbol.bbad], 1);
+        decoder.DecodeWithConfidence(out confidence);
+        if (!decoder.Succeeded) {
+            return null;
+        }
+
+        int[] data = new int[symbol.bbaa];
+        System.Array.Copy(decoder.CorrectedWord, data, symbol.bbaa);
+        bits = BitMath.bbbq(data, symbol.bbad);
+        return bits;
+    }
+
+    private DataValue[] DecodeData(EncodedSymbol symbol, System.Collections.BitArray bits) {
+        Engine mode = symbol.bbaf;
+        if (mode == Engine.Rune) {
+            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, chfq)};
+        }
+
+        if (bits == null) {
+            return null;
+        }
+
+        return SegmentBuilder2.bbat(bits, chfq);
+    }
+
+    protected int RowStep = 1;
+
+    protected float CenterTolerance = 1.0F / 10f;
+
+    protected int MaxCenterOffset = 2;
+
+    private int width;
+
+    private int height;
+
+    private BitmapAnalyzer analyzer;
+
+    // All the regions that were decoded are stored in this collection
+    private System.Collections.Generic.LinkedList<Quad> found;
+
+    // Regions that were located are stored in this collection to skip duplicates
+    private System.Collections.Generic.LinkedList<Quad> located;
+
+    private IDrawTarget rowScanner;
+
+    private IDrawTarget edgeScanner;
+
+    private PathTracker verticalTracker;
+
+    private PathTracker horizontalTracker;
+
+    private System.Collections.Generic.LinkedList<Candidate3> segments;
+}

@@ -1,0 +1,1 @@
+internal delegate void ResultCallback(Cell sender, ExceptionEventArgs e);

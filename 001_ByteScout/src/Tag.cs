@@ -1,0 +1,9 @@
+internal enum Tag
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4,
+	Option5
+}

@@ -1,0 +1,6 @@
+internal enum Threshold2
+{
+	Option0,
+	Option1,
+	Option2
+}

@@ -1,0 +1,5 @@
+internal enum Toggle
+{
+	Disabled,
+	Enabled
+}

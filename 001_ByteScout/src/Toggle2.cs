@@ -1,0 +1,5 @@
+internal enum Toggle2
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,22 @@
+internal enum Token2
+{
+	Option0,
+	Option1,
+	Option2,
+	Option3,
+	Option4,
+	Option5,
+	Option6,
+	Option7,
+	Option8,
+	Option9,
+	Option10,
+	Option11,
+	Option12,
+	Option13,
+	Option14,
+	Option15,
+	Option16,
+	Option17,
+	Option18
+}

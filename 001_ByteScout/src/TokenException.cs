@@ -1,0 +1,7 @@
+internal class TokenException : ExpressionException
+{
+	public TokenException(string message)
+		: base(message)
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal enum Trace
+{
+	Option0,
+	Option1,
+	Option2
+}

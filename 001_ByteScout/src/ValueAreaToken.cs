@@ -1,0 +1,7 @@
+internal class ValueAreaToken : AreaToken
+{
+  internal ValueAreaToken(byte[] data, ushort offset)
+    : base(data, offset)
+  {
+  }
+}

@@ -1,0 +1,10 @@
+class VariantTwoReader : FourStateReaderBase
+{
+    /// <summary>
+    /// Constructs
+    /// </summary>
+    public VariantTwoReader()
+    {
+        _plsisType = Shift.Moi;
+    }
+}

@@ -1,0 +1,5 @@
+internal enum Visibility
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,1 @@
+internal delegate object ScriptHandler(Worksheet sheet, string name, object[] args, ref bool handled);

@@ -1,0 +1,6 @@
+internal enum Wrap
+{
+	Option0,
+	Option1,
+	Option2
+}

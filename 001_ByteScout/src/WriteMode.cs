@@ -1,0 +1,5 @@
+internal enum WriteMode
+{
+	Option0,
+	Option1
+}

@@ -1,0 +1,12 @@
+using System.Xml;
+
+internal class XmlReadContext
+{
+	public XmlReadContext()
+	{
+	}
+
+	public XmlReadContext(XmlReader xmlReader)
+	{
+	}
+}

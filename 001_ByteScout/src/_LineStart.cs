@@ -1,0 +1,1 @@
+internal delegate object Hook(object[] args, Cell cell);

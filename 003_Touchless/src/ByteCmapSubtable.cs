@@ -1,0 +1,21 @@
+internal class ByteCmapSubtable : CmapSubtable {
+    private readonly byte[] glyphIds = new byte[256];
+
+    public override void ReadSubtableHeader(BigEndianReader reader) {
+        base.ReadSubtableHeader(reader);
+        for (int i = 0; i < this.glyphIds.Length; i = 1 + i) {
+            this.glyphIds[i] = (byte)reader.awlv();
+        }
+    }
+
+    public override ushort GetGlyphIndex(ushort code) {
+        if (!this.IsInRange(code)) {
+            return (ushort)0;
+        }
+        return (ushort)this.glyphIds[(int)code];
+    }
+
+    private bool IsInRange(ushort code) {
+        return ((int)code < this.glyphIds.Length);
+    }
+}

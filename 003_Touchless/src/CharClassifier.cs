@@ -1,0 +1,9 @@
+internal partial class CharClassifier : LookupBase
+{
+    private static readonly ushort[] classTable;
+
+    /// <summary>
+    /// Indexes by UTF-16 code unit; table must cover every char value reached.
+    /// </summary>
+    public int GetCharClass(char c) { return classTable[(int)c]; }
+}

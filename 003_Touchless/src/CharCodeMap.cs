@@ -1,0 +1,10 @@
+internal partial class CharCodeMap : LookupBase
+{
+	private static readonly ushort[] 
+codes;
+
+	/// <summary>
+	/// Indexes by the char's UTF-16 value; codes beyond the table throw.
+	/// </summary>
+	public int GetCharCode(char a) => codes[(int)a];
+}

@@ -1,0 +1,16 @@
+internal partial class CharFlagLookup : LookupBase
+{
+    /// <summary>
+    /// Indexed by UTF-16 code unit, so it must cover all 65536 values.
+    /// </summary>
+    private static readonly ushort[] flagTable;
+
+    /// <summary>
+    /// Get the flag value stored for a character
+    /// </summary>
+    public int GetCharFlags(char n)
+    {
+        // Any char is in range when the table has 65536 entries.
+        return flagTable[(int)n];
+    }
+}

@@ -1,0 +1,16 @@
+internal partial class CharLookup : LookupBase
+{
+    private static readonly ushort[] Table;
+
+    /// <summary>
+    /// Indexes the table by the char's code unit, so Table must cover every char passed in.
+    /// </summary>
+    public int GetValue(char c)
+    {
+        return Table[c];
+    }
+
+    public CharLookup()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Numerics;
+using System.Windows.Forms;
+using TouchlessLib;
+
+internal partial class GlyphWidthTable : LookupBase
+{
+    private static readonly ushort[] widths;
+
+    public int GetCharWidth(char character)
+    {
+        // Character code must be below widths.Length, else IndexOutOfRangeException.
+        return widths[(int)character];
+    }
+}

@@ -1,0 +1,54 @@
+/// <summary>
+/// One-channel standard space written by name without a resource entry.
+/// </summary>
+internal class MonoFormat : FunctionBase {
+	private readonly int channelCount;
+
+	private readonly string name;
+
+	public override string Name {
+		get {
+			return name;
+		}
+	}
+
+	public override int ChannelCount {
+		get {
+			return channelCount;
+		}
+	}
+
+	public MonoFormat() {
+		channelCount = 1;
+		name = StringTable.Get(282932);
+	}
+
+	public override object Clone() {
+		return MemberwiseClone();
+	}
+
+	internal override void WriteDirect(System.IO.MemoryStream output, ExportProfile profile) {
+		((IContentOperator)new SetStrokeColorSpaceOperator(name)).WriteTo(output);
+	}
+
+	internal override void WriteReverse(System.IO.MemoryStream output, ExportProfile profile) {
+		((IContentOperator)new SetFillColorSpaceOperator(name)).WriteTo(output);
+	}
+
+	internal override bool MatchesDirect(FunctionBase previous, System.IO.MemoryStream output, ExportProfile profile) {
+		// Skips output when the previous space is also MonoFormat.
+		if (previous is MonoFormat) {
+			return false;
+		}
+		WriteDirect(output, profile);
+		return true;
+	}
+
+	internal override bool MatchesReverse(FunctionBase previous, System.IO.MemoryStream output, ExportProfile profile) {
+		if (previous is MonoFormat) {
+			return false;
+		}
+		WriteReverse(output, profile);
+		return true;
+	}
+}
