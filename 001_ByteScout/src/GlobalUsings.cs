@@ -1,5 +1,2 @@
 global using ByteScout.DocumentParser;
-global using Bytescout.PDF;
 global using Bytescout.Spreadsheet;
-global using Bytescout.BarCodeReader;
-global using Bytescout.PdfExtractor;
