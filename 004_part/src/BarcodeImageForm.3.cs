@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Globalization;
 using System.Collections.Generic;
-using Bytescout.BarCodeReader;
 
 /// <summary>
 /// Specialized image viewer

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using Bytescout.BarCodeReader;
 
 /// <summary>
 ///  BarcodeImageForm class.

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using BarCodeReader.Properties;
-using Bytescout.BarCodeReader;
 
 internal sealed class OrientationSelector : UserControl
 {
@@ -198,67 +197,67 @@ internal sealed class OrientationSelector : UserControl
     {
         if (sender == checkBoxVerticalBottomToTop)
         {
-            arrowBox.Image = Resources.bhwg;
+            arrowBox.Image = Resources.Vertical_From_Bottom_To_Top;
         }
         else if (sender == checkBoxBottomLeftToTopRight45)
         {
-            arrowBox.Image = Resources.bhvu;
+            arrowBox.Image = Resources.Diagonal_Bold_45_From_Bottom_Left_To_Top_Right;
         }
         else if (sender == checkBoxTopRightToBottomLeft45)
         {
-            arrowBox.Image = Resources.bhvv;
+            arrowBox.Image = Resources.Diagonal_Bold_45_From_Top_Right_To_Bottom_Left;
         }
         else if (sender == checkBoxBottomLeftToTopRight22)
         {
-            arrowBox.Image = Resources.bhvs;
+            arrowBox.Image = Resources.Diagonal_Bold_22_From_Bottom_Left_To_Top_Right;
         }
         else if (sender == checkBoxTopRightToBottomLeft22)
         {
-            arrowBox.Image = Resources.bhvt;
+            arrowBox.Image = Resources.Diagonal_Bold_22_From_Top_Right_To_Bottom_Left;
         }
         else if (sender == checkBoxBottomLeftToTopRight11)
         {
-            arrowBox.Image = Resources.bhvq;
+            arrowBox.Image = Resources.Diagonal_Bold_11_From_Bottom_Left_To_Top_Right;
         }
         else if (sender == checkBoxTopRightToBottomLeft11)
         {
-            arrowBox.Image = Resources.bhvr;
+            arrowBox.Image = Resources.Diagonal_Bold_11_From_Top_Right_To_Bottom_Left;
         }
         else if (sender == checkBoxLeftToRight)
         {
-            arrowBox.Image = Resources.bhvw;
+            arrowBox.Image = Resources.Horizontal_From_Left_To_Right;
         }
         else if (sender == checkBoxRightToLeft)
         {
-            arrowBox.Image = Resources.bhvz;
+            arrowBox.Image = Resources.Horizontal_From_Right_To_Left;
         }
         else if (sender == checkBoxTopLeftToBottomRight11)
         {
-            arrowBox.Image = Resources.bhvx;
+            arrowBox.Image = Resources.Diagonal_Bold_11_From_Top_Left_To_Bottom_Right;
         }
         else if (sender == checkBoxBottomRightToTopLeft11)
         {
-            arrowBox.Image = Resources.bhvy;
+            arrowBox.Image = Resources.Diagonal_Bold_11_From_Bottom_Right_To_Top_Left;
         }
         else if (sender == checkBoxTopLeftToBottomRight22)
         {
-            arrowBox.Image = Resources.bhwa;
+            arrowBox.Image = Resources.Diagonal_Bold_22_From_Top_Left_To_Bottom_Right;
         }
         else if (sender == checkBoxBottomRightToTopLeft22)
         {
-            arrowBox.Image = Resources.bhwb;
+            arrowBox.Image = Resources.Diagonal_Bold_22_From_Bottom_Right_To_Top_Left;
         }
         else if (sender == checkBoxTopLeftToBottomRight45)
         {
-            arrowBox.Image = Resources.bhwd;
+            arrowBox.Image = Resources.Diagonal_Bold_45_From_Top_Left_To_Bottom_Right;
         }
         else if (sender == checkBoxBottomRightToTopLeft45)
         {
-            arrowBox.Image = Resources.bhwe;
+            arrowBox.Image = Resources.Diagonal_Bold_45_From_Bottom_Right_To_Top_Left;
         }
         else if (sender == checkBoxVerticalTopToBottom)
         {
-            arrowBox.Image = Resources.bhwf;
+            arrowBox.Image = Resources.Vertical_From_Top_To_Bottom;
         }
         arrowImageTimer.Stop();
     }

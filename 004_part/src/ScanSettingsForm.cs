@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using System.Text;
 using System.Windows.Forms;
 using System.Globalization;
-using Bytescout.BarCodeReader;
 
 /// <summary>
 /// A dialog to view/change default settings of scan options.

@@ -1,0 +1,4 @@
+extern alias ByteScout;
+extern alias Touchless;
+
+global using Bytescout = ByteScout::Bytescout;
