@@ -459,7 +459,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 				sb.Append("BARCODE #");
 				sb.Append((j + 1).ToString(CultureInfo.InvariantCulture));
 				sb.Append(": ");
-				sb.Append(b.Type);
+				sb.Append(b.Symbology);
 				sb.Append(StringLookup.Get("", 59739));
 				sb.Append(b.Confidence.ToString(StringLookup.Get("", 58440)));
 				sb.Append(StringLookup.Get("", 59560));
@@ -474,7 +474,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 					StringBuilder sb2 = new StringBuilder();
 					sb2.Append((j + 1).ToString(CultureInfo.InvariantCulture));
 					sb2.Append(": ");
-					sb2.Append(b.Type);
+					sb2.Append(b.Symbology);
 					sb2.AppendLine(" ---");
 					sb2.Append(b.Value.Replace('\0', '◪').Replace("\r\n", ", ").Trim());
 
@@ -488,7 +488,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 					// Draw rect and label
 					//
 					g.DrawRectangle(Pens.Red, r);
-					if (b.Type != SymbologyType.VerticalLine)
+					if (b.Symbology != SymbologyType.VerticalLine)
 					using (Font labelFont = new Font(SystemFonts.CaptionFont.FontFamily, 12f, GraphicsUnit.Pixel))
 					{
 						SizeF szInset = new SizeF(r.Width, r.Height);
@@ -504,7 +504,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 						g.DrawString(sb2.ToString(), labelFont, Brushes.Black, rMargins, StringFormat.GenericDefault);
 					}
 
-					if (b.Type == SymbologyType.Checkbox && b.Value.IndexOf("Checked") == 0)
+					if (b.Symbology == SymbologyType.Checkbox && b.Value.IndexOf("Checked") == 0)
 					{
 						Rectangle rc = r;
 						rc.Inflate(-4, -4);

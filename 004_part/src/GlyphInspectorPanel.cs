@@ -99,16 +99,16 @@ internal sealed class GlyphInspectorPanel : UserControl
         switch (e.ColumnIndex)
         {
             case 0:
-                e.Value = Convert.ToString(barcode.Type);
+                e.Value = Convert.ToString(barcode.Symbology);
                 break;
             case 1:
-                e.Value = Convert.ToString(barcode.Text.Replace('\0', '◪').Replace("\r\n", " ").Trim());
+                e.Value = Convert.ToString(barcode.Value.Replace('\0', '◪').Replace("\r\n", " ").Trim());
                 break;
             case 2:
-                e.Value = barcode.Quality.ToString("F1");
+                e.Value = barcode.Confidence.ToString("F1");
                 break;
             case 3:
-                e.Value = Convert.ToString(barcode.PageIndex + 1);
+                e.Value = Convert.ToString(barcode.Page + 1);
                 break;
             case 4:
                 e.Value = string.Format("{0}, {1}, {2}, {3}", barcode.Bounds.Left, barcode.Bounds.Top, barcode.Bounds.Width, barcode.Bounds.Height);
@@ -123,9 +123,9 @@ internal sealed class GlyphInspectorPanel : UserControl
     {
         // Create a textual output containing the time required for the analysis and its convert-phase
         var txtOutput = new System.Text.StringBuilder();
-        txtOutput.AppendLine("" + "Time required: " + m_timing.SearchProcessTime.TotalSeconds.ToString("F2") + " sec<b10>");
-        if (m_timing.ConversionTime.TotalMilliseconds > 0)
-            txtOutput.AppendLine("" + "Conversion: " + m_timing.ConversionTime.TotalSeconds.ToString("F2") + " sec<b14>");
+        txtOutput.AppendLine("" + "Time required: " + m_timing.ReadingDuration.TotalSeconds.ToString("F2") + " sec<b10>");
+        if (m_timing.RenderingDuration.TotalMilliseconds > 0)
+            txtOutput.AppendLine("" + "Conversion: " + m_timing.RenderingDuration.TotalSeconds.ToString("F2") + " sec<b14>");
         // Now write the time values to the output-label
         _LBL_AnalysisTime.Text = txtOutput.ToString();
     }
