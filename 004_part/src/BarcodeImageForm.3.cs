@@ -482,11 +482,11 @@ internal sealed partial class BarcodeImageForm : Form
 				Options.MaxBarcodeHeight));
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 			ImageProcessingFilterType.Scale))
 		{
 			ScaleFilterOptions scaleOptions =
-				Options.ImageProcessingFilters.GetFilterOptions<ScaleFilterOptions>(
+				Options.ImageProcessingFilters.GetOptions2<ScaleFilterOptions>(
 				ImageProcessingFilterType.Scale);
 
 			if(Math.Abs(scaleOptions.ScaleFactor - 1d) > double.Epsilon)
@@ -495,11 +495,11 @@ internal sealed partial class BarcodeImageForm : Form
 			}
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 			ImageProcessingFilterType.Contrast))
 		{
 			ContrastFilterOptions contrastOptions =
-				Options.ImageProcessingFilters.GetFilterOptions<ContrastFilterOptions>(
+				Options.ImageProcessingFilters.GetOptions2<ContrastFilterOptions>(
 				ImageProcessingFilterType.Contrast);
 
 			if(contrastOptions.Contrast != 0)
@@ -510,11 +510,11 @@ internal sealed partial class BarcodeImageForm : Form
 			}
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.Gamma))
 		{
 			GammaFilterOptions gammaOptions =
-				Options.ImageProcessingFilters.GetFilterOptions<GammaFilterOptions>(
+				Options.ImageProcessingFilters.GetOptions2<GammaFilterOptions>(
 													ImageProcessingFilterType.Gamma);
 
 			sb.AppendLine(string.Format(
@@ -522,31 +522,31 @@ internal sealed partial class BarcodeImageForm : Form
 				gammaOptions.Gamma));
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.Median))
 		{
 			sb.AppendLine("Apply median filter");
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.Blur))
 		{
 			sb.AppendLine("Utilize blur filter");
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.CropDark))
 		{
 			sb.AppendLine("Apply crop-dark filter");
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.CropLight))
 		{
 			sb.AppendLine("Apply crop-light filter");
 		}
 
-		if(Options.ImageProcessingFilters.IsFilterInKit(
+		if(Options.ImageProcessingFilters.Contains(
 				ImageProcessingFilterType.Negate))
 		{
 			sb.AppendLine("Filter out negative images");

@@ -189,24 +189,24 @@ internal sealed class ScanSettingsForm : Form
 
 		_checkAllowAddons.Checked = _reader.ReadAddons;
 
-		if (_reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.Scale))
+		if (_reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Scale))
 		{
-			ScaleFilterOptions options = _reader.ImageProcessingFilters.GetOptions<ScaleFilterOptions>(ImageProcessingFilterType.Scale);
+			ScaleFilterOptions options = _reader.ImageProcessingFilters.GetOptions2<ScaleFilterOptions>(ImageProcessingFilterType.Scale);
 			if (Math.Abs(options.ScaleFactor - 1.0) > Double.Epsilon)
 			{
 				_numericScaleFactor.Value = (decimal)options.ScaleFactor;
 			}
 		}
-		if (_reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.Contrast))
+		if (_reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Contrast))
 		{
-			ContrastFilterOptions options = _reader.ImageProcessingFilters.GetOptions<ContrastFilterOptions>(ImageProcessingFilterType.Contrast);
+			ContrastFilterOptions options = _reader.ImageProcessingFilters.GetOptions2<ContrastFilterOptions>(ImageProcessingFilterType.Contrast);
 			_numericContrast.Value = options.Contrast;
 		}
-		if (_reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.Gamma))
+		if (_reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Gamma))
 		{
 			_checkGamma.Checked = true;
 			_numericGamma.Enabled = true;
-			GammaFilterOptions options = _reader.ImageProcessingFilters.GetOptions<GammaFilterOptions>(ImageProcessingFilterType.Gamma);
+			GammaFilterOptions options = _reader.ImageProcessingFilters.GetOptions2<GammaFilterOptions>(ImageProcessingFilterType.Gamma);
 			_numericGamma.Value = (decimal)options.Gamma;
 		}
 		else
@@ -215,10 +215,10 @@ internal sealed class ScanSettingsForm : Form
 			_numericGamma.Enabled = false;
 			_numericGamma.Value = 1.4m;
 		}
-		_checkMedianFilter.Checked = _reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.Median);
-		_checkCropDark.Checked = _reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.CropDark);
-		_checkCropLight.Checked = _reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.CropLight);
-		_checkGrayscaleNegate.Checked = _reader.ImageProcessingFilters.Exists(ImageProcessingFilterType.Negate);
+		_checkMedianFilter.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Median);
+		_checkCropDark.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.CropDark);
+		_checkCropLight.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.CropLight);
+		_checkGrayscaleNegate.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Negate);
 
 		_comboColorConversionMode.SelectedIndex = (int)_reader.ColorConversionMode;
 
@@ -426,7 +426,7 @@ internal sealed class ScanSettingsForm : Form
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.Scale);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.Scale);
 		}
 
 		if (_numericContrast.Value != 0)
@@ -435,7 +435,7 @@ internal sealed class ScanSettingsForm : Form
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.Contrast);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.Contrast);
 		}
 		if (_checkGamma.Checked)
 		{
@@ -443,15 +443,15 @@ internal sealed class ScanSettingsForm : Form
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.Gamma);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.Gamma);
 		}
 		if (_checkMedianFilter.Checked)
 		{
-			reader.ImageProcessingFilters.AddMedianFilter();
+			reader.ImageProcessingFilters.AddMedian();
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.Median);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.Median);
 		}
 		if (_checkCropDark.Checked)
 		{
@@ -459,7 +459,7 @@ internal sealed class ScanSettingsForm : Form
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.CropDark);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.CropDark);
 		}
 		if (_checkCropLight.Checked)
 		{
@@ -467,15 +467,15 @@ internal sealed class ScanSettingsForm : Form
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.CropLight);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.CropLight);
 		}
 		if (_checkGrayscaleNegate.Checked)
 		{
-			reader.ImageProcessingFilters.AddGrayscaleNegate();
+			reader.ImageProcessingFilters.AddNegate();
 		}
 		else
 		{
-			reader.ImageProcessingFilters.Remove(ImageProcessingFilterType.Negate);
+			reader.ImageProcessingFilters.RemoveType(ImageProcessingFilterType.Negate);
 		}
 
 		reader.PDFReadingMode = (PDFReadingMode)_comboRenderingPDFMode.SelectedIndex;
