@@ -29,8 +29,8 @@ class AngledJoin: PolygonBuilder {
     {
         float firstLength = first.Length;
         float secondLength = second.Length;
-        Direction2 firstDirection = ((Direction2)((GridPoint)first.End - (GridPoint)first.Start)).Unit;
-        Direction2 secondDirection = ((Direction2)((GridPoint)second.End - (GridPoint)second.Start)).Unit;
+        Direction2 firstDirection = ((Direction2)((GridPoint)first.End - (GridPoint)first.Start)).Normalized;
+        Direction2 secondDirection = ((Direction2)((GridPoint)second.End - (GridPoint)second.Start)).Normalized;
         FloatPoint firstStart;
         FloatPoint firstEnd;
         if (this.TryExtendEdge((GridPoint)first.Start, firstLength, secondLength * 0.8f, secondLength * 1.2f, firstDirection, secondDirection, out firstStart, out firstEnd))

@@ -1245,7 +1245,7 @@ internal class BitmapAnalyzer : IRegionSet
         float stepX = (float)delta.X / (float)count;
         float stepY = (float)delta.Y / (float)count;
         Direction2 unit = delta / length;
-        Direction2 side = unit.Normal * spread;
+        Direction2 side = unit.Perpendicular * spread;
         int i = 0;
         while (i < values.Length)
         {

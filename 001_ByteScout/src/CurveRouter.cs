@@ -38,16 +38,16 @@ internal class CurveRouter
         {
             GridPoint start = new GridPoint(this.rowSearcher.Rows, row);
             GridPoint end = new GridPoint(this.rowSearcher.Columns, row);
-            Candidate3 probe = new Candidate3(null, start.axdr, end.axdr, row);
+            Candidate3 probe = new Candidate3(null, start.X, end.X, row);
             System.Collections.Generic.LinkedListNode<Candidate3> node = this.segments.Find(probe);
             if (node == null)
             {
-                PathCandidate created = new PathCandidate(null, start.axdr, end.axdr, row);
+                PathCandidate created = new PathCandidate(null, start.X, end.X, row);
                 this.segments.AddLast(created);
             }
             else if (node.Value.Score != row)
             {
-                ((PathCandidate)node.Value).Extend(start.axdr, end.axdr, row);
+                ((PathCandidate)node.Value).Extend(start.X, end.X, row);
             }
         }
 
@@ -238,13 +238,13 @@ internal class CurveRouter
     {
         FloatPoint[] corners = new[] { corridor.bacm, corridor.bacn, corridor.baco, corridor.bacp };
         Direction2 diagonal = corridor.bajo + corridor.UnitY;
-        FloatPoint far = new FloatPoint(-diagonal.axcu, -diagonal.axcv) * 100000f;
+        FloatPoint far = new FloatPoint(-diagonal.X, -diagonal.Y) * 100000f;
         float nearest = float.MaxValue;
         FloatPoint origin = corridor.bacm;
         foreach (FloatPoint corner in corners)
         {
             Direction2 offset = corner - far;
-            float distance = offset.ches;
+            float distance = offset.Length;
             if (distance < nearest)
             {
                 origin = corner;
@@ -252,10 +252,10 @@ internal class CurveRouter
             }
         }
 
-        float width = (corridor.bajs.chet) * (grid.Dimension);
-        float height = (corridor.StepVectorY.chet) * (grid.Dimension);
-        FloatPoint across = new FloatPoint((corridor.bajo.axcu) * width, (corridor.bajo.axcv) * width);
-        FloatPoint down = new FloatPoint((corridor.UnitY.axcu) * height, (corridor.UnitY.axcv) * height);
+        float width = (corridor.bajs.Length) * (grid.Dimension);
+        float height = (corridor.StepVectorY.Length) * (grid.Dimension);
+        FloatPoint across = new FloatPoint((corridor.bajo.X) * width, (corridor.bajo.Y) * width);
+        FloatPoint down = new FloatPoint((corridor.UnitY.X) * height, (corridor.UnitY.Y) * height);
         FloatPoint topLeft = origin + down, topRight = (origin + down) + across, bottomLeft = origin, bottomRight = origin + across;
 
         corridor.SetCorners(topLeft, topRight, bottomLeft, bottomRight);
@@ -274,8 +274,8 @@ internal class CurveRouter
         FloatPoint bottomRight = candidate.bacp;
         // The top-right corner moves one pixel down and the bottom-left corner one pixel left
         // before interpolation.
-        topRight.axdj++;
-        bottomLeft.axdi--;
+        topRight.Y++;
+        bottomLeft.X--;
         Direction2 leftEdge = bottomLeft - topLeft, rightEdge = bottomRight - topRight;
 
         int rowSpan = (rowEdges[rowEdges.Length - 1] - rowEdges[0]);
@@ -312,13 +312,13 @@ internal class CurveRouter
 
         // One line is scanned per module height; lines sit at the middle of each band (t = step/2,
         // 3·step/2, …).
-        int lineCount = (int)System.Math.Round((double)(leftEdge.chet / moduleHeight));
-        int moduleCount = (int)System.Math.Round((double)(topEdge.chet / moduleWidth));
+        int lineCount = (int)System.Math.Round((double)(leftEdge.Length / moduleHeight));
+        int moduleCount = (int)System.Math.Round((double)(topEdge.Length / moduleWidth));
         float step = 1f / (1f * lineCount);
         int binsPerModule = 5, binCount = (moduleCount + 1) * binsPerModule;
         int[] histogram = new int[binCount];
         Direction2 across = end - start;
-        Direction2 unit = across.chev;
+        Direction2 unit = across.Normalized;
         start -= unit * (moduleWidth / 2);
         end += unit * (moduleWidth / 2);
         for (float t = step / 2; t <= 1; t += step)
@@ -326,7 +326,7 @@ internal class CurveRouter
             FloatPoint from = start + leftEdge * t, to = end + rightEdge * t;
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);
             Direction2 line = to - from;
-            float lineLength = line.chet;
+            float lineLength = line.Length;
             bool inside = this.analyzer.Overlaps(stepper.Current);
             while (!stepper.IsDone())
             {
@@ -335,7 +335,7 @@ internal class CurveRouter
                     Direction2 offset = stepper.SubpixelCenter - from;
                     // The transition's fraction of the line length is mapped into a bin and
                     // clamped into 0..binCount−1.
-                    int bin = (int)System.Math.Round((double)((offset.chet / lineLength) * binCount));
+                    int bin = (int)System.Math.Round((double)((offset.Length / lineLength) * binCount));
                     if (bin < 0)
                     {
                         bin = 0;
@@ -407,13 +407,13 @@ internal class CurveRouter
     {
         Direction2 leftEdge = startBottom - start, rightEdge = endBottom - end, topEdge = end - start;
 
-        int lineCount = (int)System.Math.Round((double)(leftEdge.chet / moduleHeight));
-        int moduleCount = (int)System.Math.Round((double)(topEdge.chet / moduleWidth));
+        int lineCount = (int)System.Math.Round((double)(leftEdge.Length / moduleHeight));
+        int moduleCount = (int)System.Math.Round((double)(topEdge.Length / moduleWidth));
         float step = 1f / (1f * lineCount);
         int binsPerModule = 5, binCount = (moduleCount + 1) * binsPerModule;
         int[] histogram = new int[binCount];
         Direction2 across = end - start;
-        Direction2 unit = across.chev;
+        Direction2 unit = across.Normalized;
         start -= unit * (moduleWidth / 2);
         end += unit * (moduleWidth / 2);
         for (float t = step / 2; t <= 1; t += step)
@@ -421,14 +421,14 @@ internal class CurveRouter
             FloatPoint from = start + leftEdge * t, to = end + rightEdge * t;
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);
             Direction2 line = to - from;
-            float lineLength = line.chet;
+            float lineLength = line.Length;
             bool inside = this.analyzer.Overlaps(stepper.Current);
             while (!stepper.IsDone())
             {
                 if (inside != this.analyzer.Overlaps(stepper.Current))
                 {
                     Direction2 offset = stepper.SubpixelCenter - from;
-                    int bin = (int)System.Math.Round((double)((offset.chet / lineLength) * binCount));
+                    int bin = (int)System.Math.Round((double)((offset.Length / lineLength) * binCount));
                     if (bin < 0)
                     {
                         bin = 0;
@@ -772,9 +772,9 @@ internal class CurveRouter
         Direction2 side = candidate.axll - candidate.axlm;
         // Module sizes are recomputed from the distances between finder centres, which lie
         // Dimension − 7 modules apart.
-        candidate.axlh = side.chet / ((grid.Dimension) - 7);
+        candidate.axlh = side.Length / ((grid.Dimension) - 7);
         side = candidate.axll - candidate.axln;
-        candidate.axli = side.chet / ((grid.Dimension) - 7);
+        candidate.axli = side.Length / ((grid.Dimension) - 7);
         if (grid.AlignmentCoords == null)
         {
             return null;
@@ -788,7 +788,7 @@ internal class CurveRouter
         }
 
         // The control grid holds one entry per alignment coordinate plus two more, one for each
-        // side's outer edge. Unknown points start as FloatPoint.chez and are filled in row by row.
+        // side's outer edge. Unknown points start as FloatPoint.Invalid and are filled in row by row.
         int size = count + 2;
         FloatPoint[][] points = grid.axph = new FloatPoint[size][];
         float[][] steps = grid.axpi = new float[size][];
@@ -800,7 +800,7 @@ internal class CurveRouter
             weights[r] = new float[size];
             for (int c = 0; c < size; c++)
             {
-                points[r][c] = FloatPoint.chez;
+                points[r][c] = FloatPoint.Invalid;
                 steps[r][c] = 0;
                 weights[r][c] = 0;
             }
@@ -870,9 +870,9 @@ internal class CurveRouter
         {
             for (int column = 1; column < size; column++)
             {
-                if (points[row][column].chex)
+                if (points[row][column].IsUndefined)
                 {
-                    FloatPoint guess = (FloatPoint)GridPoint.chfb;
+                    FloatPoint guess = (FloatPoint)GridPoint.Invalid;
                     if ((column > 1) && (row > 1))
                     {
                         Direction2 vertical = points[row - 1][column] - points[row - 2][column], horizontal = points[row][column - 1] - points[row][column - 2];
@@ -880,7 +880,7 @@ internal class CurveRouter
                         // pixels. Inner points come from crossing the lines through the two
                         // previous points; edge points extend the last step, scaled by how the
                         // adjacent row or column grew.
-                        if ((vertical.chet > 15f) && (horizontal.chet > 15f))
+                        if ((vertical.Length > 15f) && (horizontal.Length > 15f))
                         {
                             if ((column < size - 1) && (row < size - 1))
                             {
@@ -900,7 +900,7 @@ internal class CurveRouter
                                     Direction2 previousStep = points[row - 1][column - 1] - points[row - 2][column - 1];
                                     Direction2 nextStep = points[row][column - 1] - points[row - 1][column - 1];
                                     Direction2 columnStep = points[row - 1][column] - points[row - 2][column];
-                                    float scale = (nextStep.chet / previousStep.chet);
+                                    float scale = (nextStep.Length / previousStep.Length);
                                     guess = points[row - 1][column] + (columnStep * scale);
                                 }
                                 else
@@ -908,7 +908,7 @@ internal class CurveRouter
                                     Direction2 previousStep = points[row - 1][column - 1] - points[row - 1][column - 2];
                                     Direction2 nextStep = points[row - 1][column] - points[row - 1][column - 1];
                                     Direction2 rowStep = points[row][column - 1] - points[row][column - 2];
-                                    float scale = (nextStep.chet / previousStep.chet);
+                                    float scale = (nextStep.Length / previousStep.Length);
                                     guess = points[row][column - 1] + (rowStep * scale);
                                 }
                             }
@@ -917,7 +917,7 @@ internal class CurveRouter
 
                     // If there is still no guess, the point is completed as a parallelogram from
                     // its left, upper and upper-left neighbours.
-                    if (guess.chex)
+                    if (guess.IsUndefined)
                     {
                         guess = points[row][column - 1] + (points[row - 1][column] - points[row - 1][column - 1]);
                     }
@@ -1049,8 +1049,8 @@ internal class CurveRouter
     /// </summary>
     private bool TryLocateAlignment(Candidate candidate, FloatPoint expected, GridPoint offset, float size, out FloatPoint center, out float width, out float height)
     {
-        FloatPoint probe = expected + (candidate.axlo) * (candidate.axlh * (0.5f + ((offset.axdr) / 2f))) + (candidate.axlp) * (candidate.axli * (0.5f + ((offset.axds) / 2f)));
-        GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+        FloatPoint probe = expected + (candidate.axlo) * (candidate.axlh * (0.5f + ((offset.X) / 2f))) + (candidate.axlp) * (candidate.axli * (0.5f + ((offset.Y) / 2f)));
+        GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
         int reach = (int)System.Math.Round((double)((size / 3f) / 2f)) - 1;
         if (reach < 0)
         {
@@ -1060,46 +1060,46 @@ internal class CurveRouter
         FloatPoint top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach), bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach), left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach), right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
         float horizontal, vertical;
         Direction2 extent = left - right;
-        horizontal = extent.chet;
+        horizontal = extent.Length;
         extent = top - bottom;
-        vertical = extent.chet;
+        vertical = extent.Length;
 
         if (!VectorMath.IsWithin((horizontal / vertical), 1f, 0.3f) || !VectorMath.IsWithin((horizontal / size), 1f, 0.2f))
         {
             if (horizontal > vertical)
             {
                 probe = left * 0.8333333f + right * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
                 top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach);
                 bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach);
                 extent = top - bottom;
-                vertical = extent.chet;
+                vertical = extent.Length;
             }
             else
             {
                 probe = top * 0.8333333f + bottom * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
                 left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach);
                 right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
                 extent = left - right;
-                horizontal = extent.chet;
+                horizontal = extent.Length;
             }
         }
 
         height = width = 0;
         if (!VectorMath.IsWithin((horizontal / vertical), 1f, 0.4f) || !VectorMath.IsWithin((horizontal / size), 1f, 0.3f))
         {
-            center = FloatPoint.chez;
+            center = FloatPoint.Invalid;
             return false;
         }
 
         Direction2 down = bottom - top;
-        probe = new FloatPoint(0.5f + pixel.axdr, 0.5f + pixel.axds);
+        probe = new FloatPoint(0.5f + pixel.X, 0.5f + pixel.Y);
         Direction2 across = right - left;
         extent = probe - top;
-        float toTop = extent.chet;
+        float toTop = extent.Length;
         extent = probe - bottom;
-        float toBottom = extent.chet;
+        float toBottom = extent.Length;
         float ratio = (toTop) / (toTop + toBottom);
         FloatPoint corner = left - down * ratio;
         center = corner + (down / 3f) + (across / 3f);

@@ -42,11 +42,11 @@ internal class EdgeFitter
 		// Axes come from the three opposite sample pairs (0-3, 1-4, 2-5), each difference divided
 		// by 12 to give one step.
 		Direction2 step = (Samples[0] - Samples[3]) / 12f;
-		Direction2 normal = step.chew * (2f / (float)System.Math.Sqrt(3.0));
+		Direction2 normal = step.Perpendicular * (2f / (float)System.Math.Sqrt(3.0));
 		Direction2 firstStep = (Samples[1] - Samples[4]) / 12f;
 		Direction2 secondAxis = (Samples[2] - Samples[5]) / 12f;
 		Direction2 firstAxis = firstStep;
-		float radius = step.chet;
+		float radius = step.Length;
 		FloatPoint cornerA = Samples[0];
 		FloatPoint cornerB = Samples[3];
 		FloatPoint cornerC = Samples[0];
@@ -76,7 +76,7 @@ internal class EdgeFitter
 
 	public bool RefineAnchor(BitmapAnalyzer analyzer, ref FloatPoint anchor, Direction2 direction, Direction2 axis0, Direction2 axis1, Direction2 axis2, float radius, int iterations, float scale)
 	{
-		Direction2 rotated = direction.chev;
+		Direction2 rotated = direction.Normalized;
 		for (int iteration = 0; iteration < iterations; iteration++)
 		{
 			FloatPoint next = anchor + direction;

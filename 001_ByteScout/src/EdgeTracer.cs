@@ -315,7 +315,7 @@ internal class EdgeTracer
 			}
 			else
 			{
-				point.axdr++;
+				point.X++;
 				if (num3 != -1 && Map.Overlaps(point))
 				{
 					num3 = 1;
@@ -323,7 +323,7 @@ internal class EdgeTracer
 				}
 				else
 				{
-					point.axdr -= 2;
+					point.X -= 2;
 					if (num3 != 1 && Map.Overlaps(point))
 					{
 						num3 = -1;
@@ -343,7 +343,7 @@ internal class EdgeTracer
 			}
 			else
 			{
-				point.axdr++;
+				point.X++;
 				if (num4 != -1 && !Map.Overlaps(point))
 				{
 					num4 = 1;
@@ -351,7 +351,7 @@ internal class EdgeTracer
 				}
 				else
 				{
-					point.axdr -= 2;
+					point.X -= 2;
 					if (num4 != 1 && !Map.Overlaps(point))
 					{
 						num4 = -1;

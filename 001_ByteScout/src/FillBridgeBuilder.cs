@@ -60,8 +60,8 @@ class FillBridgeBuilder: FirstRingBuilder {
     private void ScanAlong(GridPoint start, GridPoint end)
     {
         Direction2 direction = (Direction2)(end - start);
-        Direction2 unit = direction.Unit;
-        Direction2 normal = unit.Normal;
+        Direction2 unit = direction.Normalized;
+        Direction2 normal = unit.Perpendicular;
         LineStepper probe = new LineStepper((FloatPoint)start, normal);
         LineStepper walker = new LineStepper(start, end);
         

@@ -15,14 +15,14 @@ internal class FormatBitDecoder
             }
 
             Offset direction = GetDirection();
-            if (System.Math.Abs(direction.axci + direction.axcj) != 1) {
+            if (System.Math.Abs(direction.X + direction.Y) != 1) {
                 return false;
             }
 
             Offset first = corners[1] - corners[0];
-            first = first / first.cheo;
+            first = (Offset)(first / first.Length);
             Offset second = corners[2] - corners[1];
-            second = second / second.cheo;
+            second = (Offset)(second / second.Length);
             if (ApplyRotation(first) != second) {
                 return false;
             }
@@ -42,14 +42,14 @@ internal class FormatBitDecoder
     public FormatBitDecoder() {
         int i = 0;
         while (i < 4) {
-            this.corners[i] = GridPoint.chfb;
+            this.corners[i] = GridPoint.Invalid;
             i++;
         }
     }
 
     public void ResetFlags(ModulePattern pattern) {
         for (int i = 0; i < 4; i++) {
-            if (this.corners[i].axdr == 0 && this.corners[i].axds == 0) {
+            if (this.corners[i].X == 0 && this.corners[i].Y == 0) {
                 break;
             }
 
@@ -65,7 +65,7 @@ internal class FormatBitDecoder
             }
 
             for (int i = 0; i < 4; i++) {
-                if (this.corners[i].chfa) {
+                if (this.corners[i].IsInvalid) {
                     this.corners[i] = point;
                     return true;
                 }
@@ -78,7 +78,7 @@ internal class FormatBitDecoder
 
     public Offset GetDirection() {
         Offset direction = this.corners[1] - this.corners[0];
-        return direction / direction.cheo;
+        return (Offset)(direction / direction.Length);
     }
 
     public Offset ApplyRotation(Offset offset) {
@@ -90,7 +90,7 @@ internal class FormatBitDecoder
         GridPoint[] points = this.corners;
         for (int i = 0; i < points.Length; i++) {
             GridPoint point = points[i];
-            if (!point.chfa) {
+            if (!point.IsInvalid) {
                 count++;
             }
         }

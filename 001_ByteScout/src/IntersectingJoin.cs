@@ -23,8 +23,8 @@ class IntersectingJoin : PolygonBuilder {
         {
             width = secondLength;
         }
-        Direction2 firstDirection = ((Direction2)((GridPoint)first.End - (GridPoint)first.Start)).Unit;
-        Direction2 secondDirection = ((Direction2)((GridPoint)second.End - (GridPoint)second.Start)).Unit;
+        Direction2 firstDirection = ((Direction2)((GridPoint)first.End - (GridPoint)first.Start)).Normalized;
+        Direction2 secondDirection = ((Direction2)((GridPoint)second.End - (GridPoint)second.Start)).Normalized;
         FloatPoint firstStart;
         FloatPoint firstEnd;
         if (this.TryExtendEdge((GridPoint)first.Start, width, width * 0.7f, width * 1.3f, firstDirection, secondDirection, out firstStart, out firstEnd))

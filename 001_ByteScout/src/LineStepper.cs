@@ -24,9 +24,9 @@ internal class LineStepper
 		{
 			if (!steep)
 			{
-				return (FloatPoint)current + new Direction2(0.5f, 0.5f + error * (float)step.axds);
+				return (FloatPoint)current + new Direction2(0.5f, 0.5f + error * (float)step.Y);
 			}
-			return (FloatPoint)current + new Direction2(0.5f + error * (float)step.axdr, 0.5f);
+			return (FloatPoint)current + new Direction2(0.5f + error * (float)step.X, 0.5f);
 		}
 	}
 
@@ -36,9 +36,9 @@ internal class LineStepper
 
 	public Direction2 Direction => direction;
 
-	public float SegmentLength => (start - end).cheo;
+	public float SegmentLength => (start - end).Length;
 
-	public float TraveledLength => (current - start).cheo;
+	public float TraveledLength => (current - start).Length;
 
 	public LineStepper(LineStepper other)
 	{
@@ -57,7 +57,7 @@ internal class LineStepper
 	{
 		start = new GridPoint(startX, y);
 		end = new GridPoint(endX, y);
-		direction = ((Direction2)(end - start)).chev;
+		direction = ((Direction2)(end - start)).Normalized;
 		current = start;
 		step = new GridPoint(1, 0);
 		slope = (error = 0f);
@@ -69,9 +69,9 @@ internal class LineStepper
 	{
 		start = from;
 		end = to;
-		direction = ((Direction2)(to - from)).chev;
-		int num = to.axdr - from.axdr;
-		int num2 = to.axds - from.axds;
+		direction = ((Direction2)(to - from)).Normalized;
+		int num = to.X - from.X;
+		int num2 = to.Y - from.Y;
 		if (num >= 0)
 		{
 			if (num2 > 0)
@@ -131,17 +131,17 @@ internal class LineStepper
 		}
 		current = from;
 		error = 0f;
-		slope = (steep ? ((float)num * (float)step.axdr / (float)num2 * (float)step.axds) : ((float)num2 * (float)step.axds / (float)num * (float)step.axdr));
+		slope = (steep ? ((float)num * (float)step.X / (float)num2 * (float)step.Y) : ((float)num2 * (float)step.Y / (float)num * (float)step.X));
 	}
 
 	public LineStepper(FloatPoint origin, Direction2 direction)
 	{
 		this.direction = direction;
-		if (direction.axcu >= 0f)
+		if (direction.X >= 0f)
 		{
-			if (direction.axcv > 0f)
+			if (direction.Y > 0f)
 			{
-				if (direction.axcu >= direction.axcv)
+				if (direction.X >= direction.Y)
 				{
 					step = (GridPoint)new System.Drawing.Point(1, 1);
 					steep = false;
@@ -152,7 +152,7 @@ internal class LineStepper
 					steep = true;
 				}
 			}
-			else if (direction.axcu >= 0f - direction.axcv)
+			else if (direction.X >= 0f - direction.Y)
 			{
 				step = (GridPoint)new System.Drawing.Point(1, -1);
 				steep = false;
@@ -163,9 +163,9 @@ internal class LineStepper
 				steep = true;
 			}
 		}
-		else if (direction.axcv > 0f)
+		else if (direction.Y > 0f)
 		{
-			if (0f - direction.axcu >= direction.axcv)
+			if (0f - direction.X >= direction.Y)
 			{
 				step = (GridPoint)new System.Drawing.Point(-1, 1);
 				steep = false;
@@ -176,7 +176,7 @@ internal class LineStepper
 				steep = true;
 			}
 		}
-		else if (0f - direction.axcu >= 0f - direction.axcv)
+		else if (0f - direction.X >= 0f - direction.Y)
 		{
 			step = (GridPoint)new System.Drawing.Point(-1, -1);
 			steep = false;
@@ -186,25 +186,25 @@ internal class LineStepper
 			step = (GridPoint)new System.Drawing.Point(-1, -1);
 			steep = true;
 		}
-		current = origin.axdp();
+		current = origin.Truncate();
 		float num;
 		if (!steep)
 		{
-			num = ((float)current.axdr - origin.axdi + 0.5f) / direction.axcu;
-			error = (origin.axdj + direction.axcv * num - ((float)current.axds + 0.5f)) * (float)step.axds;
-			slope = direction.axcv * (float)step.axds / direction.axcu * (float)step.axdr;
+			num = ((float)current.X - origin.X + 0.5f) / direction.X;
+			error = (origin.Y + direction.Y * num - ((float)current.Y + 0.5f)) * (float)step.Y;
+			slope = direction.Y * (float)step.Y / direction.X * (float)step.X;
 			return;
 		}
-		num = ((float)current.axds - origin.axdj + 0.5f) / direction.axcv;
-		error = (origin.axdi + direction.axcu * num - ((float)current.axdr + 0.5f)) * (float)step.axdr;
-		slope = direction.axcu * (float)step.axdr / direction.axcv * (float)step.axds;
+		num = ((float)current.Y - origin.Y + 0.5f) / direction.Y;
+		error = (origin.X + direction.X * num - ((float)current.X + 0.5f)) * (float)step.X;
+		slope = direction.X * (float)step.X / direction.Y * (float)step.Y;
 	}
 
 	public void Reset(GridPoint point)
 	{
 		current = point;
-		int num = end.axdr - current.axdr;
-		int num2 = end.axds - current.axds;
+		int num = end.X - current.X;
+		int num2 = end.Y - current.Y;
 		if (num < 0)
 		{
 			num = 0 - num;
@@ -226,21 +226,21 @@ internal class LineStepper
 	{
 		if (!steep)
 		{
-			current.axdr += step.axdr;
+			current.X += step.X;
 			error += slope;
 			if (error > 0.5f)
 			{
-				current.axds += step.axds;
+				current.Y += step.Y;
 				error -= 1f;
 			}
 		}
 		else
 		{
-			current.axds += step.axds;
+			current.Y += step.Y;
 			error += slope;
 			if (error > 0.5f)
 			{
-				current.axdr += step.axdr;
+				current.X += step.X;
 				error -= 1f;
 			}
 		}
@@ -251,21 +251,21 @@ internal class LineStepper
 	{
 		if (!steep)
 		{
-			current.axdr -= step.axdr;
+			current.X -= step.X;
 			error -= slope;
 			if (error < -0.5f)
 			{
-				current.axds -= step.axds;
+				current.Y -= step.Y;
 				error += 1f;
 			}
 		}
 		else
 		{
-			current.axds -= step.axds;
+			current.Y -= step.Y;
 			error -= slope;
 			if (error < -0.5f)
 			{
-				current.axdr -= step.axdr;
+				current.X -= step.X;
 				error += 1f;
 			}
 		}

@@ -121,7 +121,7 @@ class OutlineTracer : PathTracer
         tracerA.TraceCurve(pt, dirA, 3f, true);
         forwardA = tracerA.GetForwardSample();
         backwardA = tracerA.GetBackwardSample();
-        backwardA = backwardA - ((Direction2)alpha).Unit;
+        backwardA = backwardA - ((Direction2)alpha).Normalized;
         if (forwardA.IsEmpty || backwardA.IsEmpty)
         {
             return;
@@ -138,7 +138,7 @@ class OutlineTracer : PathTracer
         {
             return;
         }
-        backwardB = backwardB - ((Direction2)alpha).Unit;
+        backwardB = backwardB - ((Direction2)alpha).Normalized;
         lineB = tracerB.GetCurveBounds();
     }
 

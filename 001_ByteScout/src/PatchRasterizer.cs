@@ -34,13 +34,13 @@ internal class PatchRasterizer
         this.bottomLeft = bottomLeftCorner;
         this.topRight = topRightCorner;
         this.bottomRight = bottomRightCorner;
-        this.topCenters = this.ComputeModuleCenters(topStartSize, topEndSize, (topLeftCorner - topRightCorner).chet, columns);
-        this.bottomCenters = this.ComputeModuleCenters(bottomStartSize, bottomEndSize, (bottomLeftCorner - bottomRightCorner).chet, columns);
-        this.leftCenters = this.ComputeModuleCenters(leftStartSize, leftEndSize, (topLeftCorner - bottomLeftCorner).chet, rows);
-        this.rightCenters = this.ComputeModuleCenters(rightStartSize, rightEndSize, (topRightCorner - bottomRightCorner).chet, rows);
+        this.topCenters = this.ComputeModuleCenters(topStartSize, topEndSize, (topLeftCorner - topRightCorner).Length, columns);
+        this.bottomCenters = this.ComputeModuleCenters(bottomStartSize, bottomEndSize, (bottomLeftCorner - bottomRightCorner).Length, columns);
+        this.leftCenters = this.ComputeModuleCenters(leftStartSize, leftEndSize, (topLeftCorner - bottomLeftCorner).Length, rows);
+        this.rightCenters = this.ComputeModuleCenters(rightStartSize, rightEndSize, (topRightCorner - bottomRightCorner).Length, rows);
         // Uses the top edge length divided by the column count as one module size for every
         // threshold sample.
-        this.moduleSize = (topLeftCorner - topRightCorner).chet / this.columnCount;
+        this.moduleSize = (topLeftCorner - topRightCorner).Length / this.columnCount;
     }
 
     /// <summary>
@@ -57,9 +57,9 @@ internal class PatchRasterizer
         FloatPoint left = this.topLeft * (1f - leftT) + this.bottomLeft * leftT;
         float rightT = this.rightCenters[row];
         FloatPoint right = this.topRight * (1f - rightT) + this.bottomRight * rightT;
-        float denominator = (top.axdi - bottom.axdi) * (left.axdj - right.axdj) - (top.axdj - bottom.axdj) * (left.axdi - right.axdi);
-        float x = ((top.axdi * bottom.axdj - top.axdj * bottom.axdi) * (left.axdi - right.axdi) - (top.axdi - bottom.axdi) * (left.axdi * right.axdj - left.axdj * right.axdi)) / denominator;
-        float y = ((top.axdi * bottom.axdj - top.axdj * bottom.axdi) * (left.axdj - right.axdj) - (top.axdj - bottom.axdj) * (left.axdi * right.axdj - left.axdj * right.axdi)) / denominator;
+        float denominator = (top.X - bottom.X) * (left.Y - right.Y) - (top.Y - bottom.Y) * (left.X - right.X);
+        float x = ((top.X * bottom.Y - top.Y * bottom.X) * (left.X - right.X) - (top.X - bottom.X) * (left.X * right.Y - left.Y * right.X)) / denominator;
+        float y = ((top.X * bottom.Y - top.Y * bottom.X) * (left.Y - right.Y) - (top.Y - bottom.Y) * (left.X * right.Y - left.Y * right.X)) / denominator;
         return new FloatPoint(x, y);
     }
 
@@ -71,7 +71,7 @@ internal class PatchRasterizer
             {
                 FloatPoint point = InterpolatePoint(j, i);
                 // The origin offset lets several patches write into one shared module array.
-                modules[origin.axds + i][origin.axdr + j] = analyzer.IsBelowThreshold(point, moduleSize);
+                modules[origin.Y + i][origin.X + j] = analyzer.IsBelowThreshold(point, moduleSize);
             }
         }
     }

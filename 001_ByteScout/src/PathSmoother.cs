@@ -229,8 +229,8 @@ internal class Segment3 : IComparable
     public Direction2 GetWall()
     {
         Offset direction = Direction;
-        Direction2 wall = (Direction2)direction.Unit;
-        return wall.Normal;
+        Direction2 wall = (Direction2)direction.UnitStep;
+        return wall.Perpendicular;
     }
 
     public float Cost

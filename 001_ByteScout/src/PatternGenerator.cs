@@ -192,13 +192,13 @@ internal class PatternGenerator
                 if (num == 0)
                 {
                     // Rows are flipped so that cell row 0 becomes the last board row.
-                    array[rowCount - j - 1][k] = GridPoint.chfb;
+                    array[rowCount - j - 1][k] = GridPoint.Invalid;
                 }
                 else
                 {
                     if (num == 1)
                     {
-                        array[rowCount - j - 1][k] = GridPoint.chfb;
+                        array[rowCount - j - 1][k] = GridPoint.Invalid;
                     }
                     else
                     {

@@ -183,7 +183,7 @@ internal class QrSymbolReader
         {
             for (int j = 0; j < layout.InnerWidth; j++)
             {
-                if (mapping[i][j].IsReserved)
+                if (mapping[i][j].IsInvalid)
                     continue;
                 int index = mapping[i][j].X;
                 int shift = mapping[i][j].Y;

@@ -14,7 +14,7 @@ internal class RadialSweep
     this.samples = samples;
     foreach (SweepSample sample in samples)
     {
-      sample.radius = (sample.position - center).cheo + sample.padding;
+      sample.radius = (sample.position - center).Length + sample.padding;
     }
   }
 
@@ -49,8 +49,8 @@ internal class RadialSweep
     {
       bitLists[index] = new LinkedList<bool>();
       pointLists[index] = new LinkedList<GridPoint>();
-      previousPoints[index] = GridPoint.chfb;
-      firstPoints[index] = GridPoint.chfb;
+      previousPoints[index] = GridPoint.Invalid;
+      firstPoints[index] = GridPoint.Invalid;
     }
     float step = 360f / this.samples[0].radius;
     float angle = 0.0f;

@@ -22,15 +22,15 @@ internal class ScanPatternDetector : ShapeProvider
                 }
                 GridPoint left = new GridPoint(scanner.Rows, y);
                 GridPoint right = new GridPoint(scanner.Columns, y);
-                Candidate3 segment = new Candidate3(match, left.axdr, right.axdr, y);
+                Candidate3 segment = new Candidate3(match, left.X, right.X, y);
                 System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(segment);
                 if (node != null) {
                     if (node.Value.Score != y) {
-                        ((PathCandidate)node.Value).Extend(left.axdr, right.axdr, y);
+                        ((PathCandidate)node.Value).Extend(left.X, right.X, y);
                     }
                 }
                 else {
-                    PathCandidate created = new PathCandidate(match, left.axdr, right.axdr, y);
+                    PathCandidate created = new PathCandidate(match, left.X, right.X, y);
                     candidates.AddLast(created);
                 }
             }
@@ -78,7 +78,7 @@ internal class ScanPatternDetector : ShapeProvider
     private void VerifyCandidate(PathCandidate candidate) {
         candidate.GetMedianPair(out GridPoint start, out GridPoint finish);
         GridPoint probe = start;
-        probe.axdr = start.axdr + (int)candidate.AverageLength();
+        probe.X = start.X + (int)candidate.AverageLength();
         float moduleWidth = candidate.AverageLength() / 11f;
         foreach (Quad quad in Results) {
             if (quad.Contains(probe)) {
@@ -91,9 +91,9 @@ internal class ScanPatternDetector : ShapeProvider
         FloatPoint forward = tracer.GetForwardSample();
         FloatPoint backward = tracer.GetBackwardSample();
         Direction2 along = forward - backward;
-        along = along.chev;
-        Direction2 across = new Direction2(-along.axcv, along.axcu);
-        float scale = moduleWidth * (float)System.Math.Cos((double)across.cheu) * (float)System.Math.Cos((double)across.cheu);
+        along = along.Normalized;
+        Direction2 across = new Direction2(-along.Y, along.X);
+        float scale = moduleWidth * (float)System.Math.Cos((double)across.Angle) * (float)System.Math.Cos((double)across.Angle);
         candidate.Owner.azok = scale;
         float[] ratios = Scales;
         for (int i = 0; i < ratios.Length; i++) {
@@ -115,9 +115,9 @@ internal class ScanPatternDetector : ShapeProvider
 
                 float otherLength;
                 Direction2 span = forward - backward;
-                float length = span.chet;
+                float length = span.Length;
                 span = otherForward - otherBackward;
-                otherLength = span.chet;
+                otherLength = span.Length;
                 if (!VectorMath.IsWithin(length / otherLength, 1f, MaxLengthDeviation)) {
                     continue;
                 }

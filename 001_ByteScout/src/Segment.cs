@@ -299,7 +299,7 @@ internal class PathTracer2
 
         guideDirection = direction;
 
-        perpendicular = new Offset(-guideDirection.Dy, guideDirection.Dx);
+        perpendicular = new Offset(-guideDirection.Y, guideDirection.X);
         leftPoint = this.analyzer.FindNextTransition(center + perpendicular, guideDirection, allowToBreak, out leftEdge);
         rightPoint = this.analyzer.FindNextTransition(center - perpendicular, guideDirection, allowToBreak, out rightEdge);
 
@@ -476,7 +476,7 @@ internal class PathTracer2
     }
     public LineFit TraceCrossing(GridPoint center, GridPoint target, Offset direction, float toGather, bool allowToBreak)
     {
-        int ubxPerp = -direction.Dy, ubyPerp = direction.Dx;
+        int ubxPerp = -direction.Y, ubyPerp = direction.X;
 
         Offset guidingPerp = new Offset(ubxPerp, ubyPerp);
 
@@ -558,7 +558,7 @@ internal class PathTracer2
         this.allowBreak = allowToBreak;
 
         this.guideDirection = target;
-        this.perpendicular = new Offset(-this.guideDirection.Dy, this.guideDirection.Dx);
+        this.perpendicular = new Offset(-this.guideDirection.Y, this.guideDirection.X);
 
         float leftWidth, rightWidth;
         GridPoint leftFrom, leftTo, leftCurrent, rightFrom, rightTo, rightCurrent;
@@ -616,16 +616,16 @@ internal class PathTracer2
         FloatPoint A = rhomb.Project(outA);
         FloatPoint B = rhomb.Project(outB);
 
-        Direction2 ort = rhomb.Perpendicular.Direction;
+        Direction2 ort = rhomb.Perpendicular;
 
-        if (this.guideDirection.Dx == 0)
+        if (this.guideDirection.X == 0)
         {
-            if ((this.guideDirection.Dy < 0 && ort.Y > 0) || (this.guideDirection.Dy > 0 && ort.Y < 0))
+            if ((this.guideDirection.Y < 0 && ort.Y > 0) || (this.guideDirection.Y > 0 && ort.Y < 0))
                 ort *= -1f;
         }
         else
         {
-            if ((this.guideDirection.Dx < 0 && ort.X > 0) || (this.guideDirection.Dx > 0 && ort.X < 0))
+            if ((this.guideDirection.X < 0 && ort.X > 0) || (this.guideDirection.X > 0 && ort.X < 0))
                 ort *= -1f;
         }
 

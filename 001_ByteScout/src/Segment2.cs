@@ -211,7 +211,7 @@ internal class Segment2 : System.IComparable
                 GridPoint from0 = (GridPoint)Start;
                 GridPoint to0 = (GridPoint)End;
                 Offset diff = to0 - from0;
-                radians = diff.YDiff;
+                radians = diff.Angle;
                 hasAngle = true;
             }
 

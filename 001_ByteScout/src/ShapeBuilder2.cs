@@ -88,22 +88,22 @@ internal class ShapeBuilder2 : ShapeProvider
     {
       GridPoint left = new GridPoint(this.rowSearcher.Rows, row);
       GridPoint right = new GridPoint(this.rowSearcher.Columns, row);
-      GridPoint middle = new GridPoint((left.axdr + right.axdr) / 2, row);
-      int gap = (left.axdr + right.axdr) / 2 - middle.axdr;
+      GridPoint middle = new GridPoint((left.X + right.X) / 2, row);
+      int gap = (left.X + right.X) / 2 - middle.X;
       if (gap < 0)
         gap = -gap;
-      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.axdr - left.axdr) * this.widthTolerance) && gap >= this.minGap)
+      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.X - left.X) * this.widthTolerance) && gap >= this.minGap)
         continue;
-      Candidate3 candidate = new Candidate3(null, left.axdr, right.axdr, row);
+      Candidate3 candidate = new Candidate3(null, left.X, right.X, row);
       LinkedListNode<Candidate3> node = this.candidates.Find(candidate);
       if (node != null)
       {
         if (node.Value.Score != row)
-          ((PathCandidate) node.Value).Extend(left.axdr, right.axdr, row);
+          ((PathCandidate) node.Value).Extend(left.X, right.X, row);
       }
       else
       {
-        PathCandidate pathCandidate = new PathCandidate(null, left.axdr, right.axdr, row);
+        PathCandidate pathCandidate = new PathCandidate(null, left.X, right.X, row);
         this.candidates.AddLast((Candidate3) pathCandidate);
       }
     }

@@ -26,19 +26,19 @@ while((match=this.searcher.GetCanvas())!=null)
 {
 GridPoint first=new GridPoint(this.searcher.Rows,row);
 GridPoint last=new GridPoint(this.searcher.Columns,row);
-Candidate3 key=new Candidate3(match,first.axdr,last.axdr,row);
+Candidate3 key=new Candidate3(match,first.X,last.X,row);
 LinkedListNode<Candidate3> node=candidates.Find(key);
 // A candidate already extended on this row is not extended twice, so several matches on one scan
 // line count once.
 if(node!=null)
 {if(node.Value.Score!=
 row){
-((PathCandidate)node.Value).Extend(first.axdr,last.axdr,
+((PathCandidate)node.Value).Extend(first.X,last.X,
 row);
 }
 }
 else{
-PathCandidate created=new PathCandidate(match,first.axdr,last.axdr,row);
+PathCandidate created=new PathCandidate(match,first.X,last.X,row);
 candidates.AddLast(created);
 }
 }
@@ -90,7 +90,7 @@ GridPoint start;
 GridPoint other;
 candidate.GetMedianPair(out start,out other);
 GridPoint probe=start;
-probe.axdr+=(int)candidate.AverageLength();
+probe.X+=(int)candidate.AverageLength();
 // Seven modules per pattern width, so an average run length of 21 pixels gives a module of 3
 // pixels.
 float module=candidate.AverageLength()/7f;
@@ -106,9 +106,9 @@ tracer.TraceCurve(start,new Offset(-1,0),module,true);
 FloatPoint forward=tracer.GetForwardSample();
 FloatPoint backward=tracer.GetBackwardSample();
 Direction2 direction=forward-backward;
-direction=direction.chev;
-Direction2 normal=new Direction2(-direction.axcv,direction.axcu);
-float cosine=(float)Math.Cos(normal.cheu);
+direction=direction.Normalized;
+Direction2 normal=new Direction2(-direction.Y,direction.X);
+float cosine=(float)Math.Cos(normal.Angle);
 // Quads are built only when the traced edge is close enough to vertical; the same cosine shrinks
 // the module to its projected width.
 if(cosine>this.minCosine)
@@ -121,7 +121,7 @@ while(this.analyzer.Contains(stepper.Current)&&this.analyzer.Overlaps(stepper.Cu
 {stepper.Advance();
 }
 bool clear=true;
-while(clear&&this.analyzer.Contains(stepper.Current)&&(stepper.Current-start).cheo<this.maxGapModules*scaledModule)
+while(clear&&this.analyzer.Contains(stepper.Current)&&(stepper.Current-start).Length<this.maxGapModules*scaledModule)
 {if(this.analyzer.Overlaps(stepper.Current)){
 	clear=false;}
 else

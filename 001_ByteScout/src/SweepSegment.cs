@@ -26,7 +26,7 @@ internal class SweepSegment
       if (pointIndex != pointList.Count - 1)
       {
         Offset offset = point - center;
-        float angle = -offset.chep;
+        float angle = -offset.Angle;
         if ((double) angle < 0.0)
           angle += SweepSegment.TwoPi;
         this.angles[pointIndex] = angle;

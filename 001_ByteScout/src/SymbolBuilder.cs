@@ -68,17 +68,17 @@ internal class SymbolBuilder : ShapeProvider
         while (rowScanner.GetCanvas() != null) {
             GridPoint left = new GridPoint(rowScanner.Rows, y);
             GridPoint right = new GridPoint(rowScanner.Columns, y);
-            GridPoint middle = new GridPoint(rowScanner.Depth, left.axds);
-            int offset = (left.axdr + right.axdr) / 2 - middle.axdr;
+            GridPoint middle = new GridPoint(rowScanner.Depth, left.Y);
+            int offset = (left.X + right.X) / 2 - middle.X;
             if (offset < 0) {
                 offset = -offset;
             }
 
-            if (!VectorMath.IsWithin(offset, 0f, (float)(right.axdr - left.axdr) * CenterTolerance) && offset >= MaxCenterOffset) {
+            if (!VectorMath.IsWithin(offset, 0f, (float)(right.X - left.X) * CenterTolerance) && offset >= MaxCenterOffset) {
                 continue;
             }
 
-            Candidate3 segment = new Candidate3(null, left.axdr, right.axdr, left.axds);
+            Candidate3 segment = new Candidate3(null, left.X, right.X, left.Y);
             System.Collections.Generic.LinkedListNode<Candidate3> node = segments.Find(segment);
             if (node != null) {
                 node.Value = segment;
@@ -229,7 +229,7 @@ internal class SymbolBuilder : ShapeProvider
 
                 centers[row] = new FloatPoint[count];
                 for (int column = 0; column < count; column++) {
-                    centers[row][column] = FloatPoint.chez;
+                    centers[row][column] = FloatPoint.Invalid;
                 }
             }
 
@@ -273,26 +273,26 @@ internal class SymbolBuilder : ShapeProvider
         for (int i = 6; i < count; i++) {
             refined = analyzer.RefineCorner(point, i % 2 != 0, stepLength, crossLength, step, cross);
             if ((i + 1) % 16 == 0) {
-                grid[cell.axds][cell.axdr] = refined;
+                grid[cell.Y][cell.X] = refined;
                 cell += direction;
             }
 
-            step = step.chev * (refined - center).chet / (float)(i + 1);
+            step = step.Normalized * (refined - center).Length / (float)(i + 1);
             point = refined + step;
         }
 
-        grid[cell.axds][cell.axdr] = refined;
+        grid[cell.Y][cell.X] = refined;
     }
 
     private void FillQuadrant(FloatPoint center, Direction2 stepX, Direction2 stepY, float lengthX, float lengthY, int count, FloatPoint[][] grid, GridPoint centerCell, Offset direction) {
         for (int row = 0; row < count; row++) {
             for (int column = 0; column < count; column++) {
-                int x = count + column * direction.axci;
-                int y = count + row * direction.axcj;
-                FloatPoint estimate = grid[y][x + direction.axci] + (grid[y + direction.axcj][x] - grid[y][x]);
-                grid[y + direction.axcj][x + direction.axci] = estimate;
+                int x = count + column * direction.X;
+                int y = count + row * direction.Y;
+                FloatPoint estimate = grid[y][x + direction.X] + (grid[y + direction.Y][x] - grid[y][x]);
+                grid[y + direction.Y][x + direction.X] = estimate;
                 if (column != count - 1 && row != count - 1) {
-                    grid[y + direction.axcj][x + direction.axci] = analyzer.RefineCorner(estimate, true, lengthX, lengthY, stepX, stepY);
+                    grid[y + direction.Y][x + direction.X] = analyzer.RefineCorner(estimate, true, lengthX, lengthY, stepX, stepY);
                 }
             }
         }
@@ -314,13 +314,13 @@ internal class SymbolBuilder : ShapeProvider
             for (int side = 0; side < 4; side++) {
                 for (int i = 0; i < layer * 4 + baseLength; i++) {
                     if (index < bits.Count) {
-                        bits[index++] = symbol.bbai[position.axds][position.axdr];
+                        bits[index++] = symbol.bbai[position.Y][position.X];
                         GridPoint pair = position + step;
                         if (symbol.bbak(pair)) {
                             pair += step;
                         }
 
-                        bits[index++] = symbol.bbai[pair.axds][pair.axdr];
+                        bits[index++] = symbol.bbai[pair.Y][pair.X];
                         position += advance;
                         if (symbol.bbak(position)) {
                             position += advance;

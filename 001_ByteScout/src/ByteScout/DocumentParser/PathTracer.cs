@@ -38,10 +38,10 @@ namespace ByteScout.DocumentParser
 				{
 					return -1;
 				}
-				int span = byRow ? point.axdr - this.End.axdr : point.axds - this.End.axds;
+				int span = byRow ? point.X - this.End.X : point.Y - this.End.Y;
 				for (int i = 0; span > i; i++)
 				{
-					int offset = byRow ? point.axdr - this.End.axdr : point.axds - this.End.axds;
+					int offset = byRow ? point.X - this.End.X : point.Y - this.End.Y;
 					if (offset < 0)
 					{
 						offset = -offset;
@@ -86,12 +86,12 @@ namespace ByteScout.DocumentParser
 
 			public int GetDelta(bool vertical)
 			{
-				return vertical ? this.End.axds - this.Start.axds : this.End.axdr - this.Start.axdr;
+				return vertical ? this.End.Y - this.Start.Y : this.End.X - this.Start.X;
 			}
 
 			public float GetLength()
 			{
-				return (this.End - this.Start).cheo;
+				return (this.End - this.Start).Length;
 			}
 
 			public void AddNeighbor(Segment neighbor)
@@ -122,7 +122,7 @@ namespace ByteScout.DocumentParser
 				{
 					return -1;
 				}
-				int gap = vertical ? other.End.axdr - this.Start.axdr : other.End.axds - this.Start.axds;
+				int gap = vertical ? other.End.X - this.Start.X : other.End.Y - this.Start.Y;
 				if (gap < 0)
 				{
 					gap = -gap;
@@ -133,7 +133,7 @@ namespace ByteScout.DocumentParser
 				{
 					Direction2 own = (Direction2)(this.End - this.Start);
 					Direction2 theirs = (Direction2)(other.End - other.Start);
-					if (!VectorMath.IsWithin(own * theirs / own.chet / theirs.chet, 1f, 0.2f))
+					if (!VectorMath.IsWithin(own * theirs / own.Length / theirs.Length, 1f, 0.2f))
 					{
 						close = false;
 					}
@@ -337,19 +337,19 @@ namespace ByteScout.DocumentParser
 								{
 									Direction2 v = (Direction2)(first.Start - first.End);
 									Direction2 w = (Direction2)(second.Start - second.End);
-									if (VectorMath.IsWithin(v * w / v.chet / w.chet, 0f, ParallelTolerance))
+									if (VectorMath.IsWithin(v * w / v.Length / w.Length, 0f, ParallelTolerance))
 									{
-										double d1 = (first.Start - second.Start).cheo;
-										double d2 = (first.Start - second.End).cheo;
-										double d3 = (first.End - second.Start).cheo;
-										double d4 = (first.End - second.End).cheo;
-										float firstLength = v.chet;
-										float secondLength = w.chet;
+										double d1 = (first.Start - second.Start).Length;
+										double d2 = (first.Start - second.End).Length;
+										double d3 = (first.End - second.Start).Length;
+										double d4 = (first.End - second.End).Length;
+										float firstLength = v.Length;
+										float secondLength = w.Length;
 										double scale = ToleranceScale;
 										double limit = firstLength > secondLength ? firstLength * scale : secondLength * scale;
 										if (d1 < limit || d2 < limit || d3 < limit || d4 < limit)
 										{
-											GridPoint center = GridPoint.chfb;
+											GridPoint center = GridPoint.Invalid;
 											GridPoint from;
 											GridPoint to = from = center;
 											if (d1 < SnapDistance)
@@ -379,8 +379,8 @@ namespace ByteScout.DocumentParser
 											bool accepted = false;
 											if (CheckOpposite)
 											{
-												float longer = (first.End - first.Start).cheo;
-												float shorter = (second.End - second.Start).cheo;
+												float longer = (first.End - first.Start).Length;
+												float shorter = (second.End - second.Start).Length;
 												if (longer < shorter)
 												{
 													float swap = longer;
@@ -481,12 +481,12 @@ namespace ByteScout.DocumentParser
 			PathTracer2 tracer = new PathTracer2(Grid);
 			GridPoint midPoint = first.GetMidPoint();
 			Offset delta = first.Start - first.End;
-			Offset direction = delta.axcr() ? new Offset(0, first.IsLeftSide ? -1 : 1) : new Offset(first.IsLeftSide ? -1 : 1, 0);
+			Offset direction = delta.IsHorizontal() ? new Offset(0, first.IsLeftSide ? -1 : 1) : new Offset(first.IsLeftSide ? -1 : 1, 0);
 			tracer.TraceCurve(midPoint, direction, 3f, true);
 			FloatPoint forward = tracer.SearchForwardSample(0);
 			FloatPoint backward = tracer.SearchBackwardSample(0);
-			backward -= ((Direction2)delta).chev;
-			if (forward.chey || backward.chey)
+			backward -= ((Direction2)delta).Normalized;
+			if (forward.IsEmpty || backward.IsEmpty)
 			{
 				return;
 			}
@@ -495,25 +495,25 @@ namespace ByteScout.DocumentParser
 			PathTracer2 tracer2 = new PathTracer2(Grid);
 			GridPoint midPoint2 = second.GetMidPoint();
 			Offset delta2 = second.Start - second.End;
-			Offset direction2 = delta2.axcr() ? new Offset(0, second.IsLeftSide ? -1 : 1) : new Offset(second.IsLeftSide ? -1 : 1, 0);
+			Offset direction2 = delta2.IsHorizontal() ? new Offset(0, second.IsLeftSide ? -1 : 1) : new Offset(second.IsLeftSide ? -1 : 1, 0);
 			tracer2.TraceCurve(midPoint2, direction2, 3f, true);
 			FloatPoint forward2 = tracer2.SearchForwardSample(0);
 			FloatPoint backward2 = tracer2.SearchBackwardSample(0);
-			if (forward2.chey || backward2.chey)
+			if (forward2.IsEmpty || backward2.IsEmpty)
 			{
 				return;
 			}
-			backward2 -= ((Direction2)delta2).chev;
+			backward2 -= ((Direction2)delta2).Normalized;
 			LineEquation line2 = tracer2.GetCurveBounds();
 
 			// corner where both traced lines cross
 			FloatPoint corner = line.Intersect(line2);
-			if (corner.chex)
+			if (corner.IsUndefined)
 			{
 				return;
 			}
 			FloatPoint far;
-			if ((forward - corner).chet > (backward - corner).chet)
+			if ((forward - corner).Length > (backward - corner).Length)
 			{
 				far = forward;
 			}
@@ -522,7 +522,7 @@ namespace ByteScout.DocumentParser
 				far = backward;
 			}
 			FloatPoint far2;
-			if ((forward2 - corner).chet > (backward2 - corner).chet)
+			if ((forward2 - corner).Length > (backward2 - corner).Length)
 			{
 				far2 = forward2;
 			}
@@ -533,7 +533,7 @@ namespace ByteScout.DocumentParser
 			// keep the corners in clockwise order
 			Direction2 side = far - corner;
 			Direction2 side2 = far2 - corner;
-			if (side.axcu * side2.axcv - side.axcv * side2.axcu > 0f)
+			if (side.X * side2.Y - side.Y * side2.X > 0f)
 			{
 				FloatPoint swap = far;
 				far = far2;
@@ -546,9 +546,9 @@ namespace ByteScout.DocumentParser
 		protected virtual bool TryExtendPath(FloatPoint origin, FloatPoint first, FloatPoint second, FloatPoint opposite)
 		{
 			Direction2 side = first - origin;
-			float growth = side.chet * this.ToleranceRatio;
-			Direction2 g = side.chev * growth;
-			Direction2 h = (second - origin).chev * growth;
+			float growth = side.Length * this.ToleranceRatio;
+			Direction2 g = side.Normalized * growth;
+			Direction2 h = (second - origin).Normalized * growth;
 			for (int k = 0; k <= this.MaxIterations; k++)
 			{
 				FloatPoint n = origin;
@@ -630,7 +630,7 @@ namespace ByteScout.DocumentParser
 			LinkedList<Segment> finished = new LinkedList<Segment>();
 			foreach (Segment segment in Segments)
 			{
-				if ((byRow && (index == this.Grid.Height - 2 || segment.End.axds < index - 3)) || (!byRow && (index == this.Grid.Width - 2 || segment.End.axdr < index - 3)))
+				if ((byRow && (index == this.Grid.Height - 2 || segment.End.Y < index - 3)) || (!byRow && (index == this.Grid.Width - 2 || segment.End.X < index - 3)))
 				{
 					finished.AddLast(segment);
 				}
@@ -638,7 +638,7 @@ namespace ByteScout.DocumentParser
 			foreach (Segment segment in finished)
 			{
 				Segments.Remove(segment);
-				int length = (int)(segment.End - segment.Start).cheo;
+				int length = (int)(segment.End - segment.Start).Length;
 				if (length > this.MinLength && length > this.MinSize && length < this.MaxSize)
 				{
 					if (!SegmentsByLength.ContainsKey(length))
