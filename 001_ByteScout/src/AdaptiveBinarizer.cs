@@ -36,7 +36,7 @@ class AdaptiveBinarizer : IPageSource
         if (columns[index] == null)
         {
             columns[index] = new BitRow(source.Height);
-            for (int i = 0; i < columns[index].Size; i++)
+            for (int i = 0; i < columns[index].Length; i++)
             {
                 // Bit i of a column is bit index of row i.
                 columns[index][i] = GetItem(i)[index];

@@ -155,7 +155,7 @@ internal class AlignmentLocator
                 values = QrDecoder.DecodeBlocks(segment.Bits, segment.Length, segment.Mode, segment.Checksum, _encoding);
 
             if (values != null)
-                return new Quad(topLeft, topRight, bottomLeft, bottomRight) { Data = values, Confidence = segment.Score };
+                return new Quad(topLeft, topRight, bottomLeft, bottomRight) { Values = values, Score = segment.Score };
         }
         return null;
     }

@@ -4,7 +4,7 @@ using System.Drawing;
 
 class AngledJoin: PolygonBuilder {
 
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.RectangleRotated;
     }

@@ -98,7 +98,7 @@ internal abstract class BarcodeLineReader : RegionDetector
     {
         if (row == null)
             return 0;
-        if (x < 0 || x >= row.Size)
+        if (x < 0 || x >= row.Length)
             return 0;
         return row[x] ? 1 : 0;
     }
@@ -264,7 +264,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         if (text != null)
         {
             quad.Values = new DataValue[] { new TextValue(text) };
-            quad.Confidence = confidence;
+            quad.Score = confidence;
         }
         else
         {

@@ -49,7 +49,7 @@ internal class BinaryBlockProcessor : IPageSource, IReadyState {
         lock (columns) {
             if (columns[index] == null) {
                 BitRow column = new BitRow(source.Height);
-                for (int y = 0; y < column.chfr; y++) {
+                for (int y = 0; y < column.Length; y++) {
                     column[y] = GetItem(y)[index];
                 }
                 columns[index] = column;

@@ -17,7 +17,7 @@ internal class BoundingBox3
 		source = result;
 		minX = (minY = int.MaxValue);
 		maxX = (maxY = 0);
-		System.Drawing.Point[] chdw = result.chdw;
+		System.Drawing.Point[] chdw = result.Points;
 		foreach (System.Drawing.Point point in chdw)
 		{
 			if (point.X < minX)
@@ -54,7 +54,7 @@ internal class BoundingBox3
 	public bool Overlaps(BoundingBox3 other)
 	{
 		int num = 0;
-		System.Drawing.Point[] chdw = other.source.chdw;
+		System.Drawing.Point[] chdw = other.source.Points;
 		foreach (System.Drawing.Point point in chdw)
 		{
 			if (Contains(point))

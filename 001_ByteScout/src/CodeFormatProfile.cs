@@ -1,5 +1,5 @@
 internal class CodeFormatProfile : BarcodeLineReader {
-    public override Token GetFormatCode() {
+    public override Token GetIterator() {
         return Token.Postnet;
     }
 

@@ -33,7 +33,7 @@ internal class CurveRouter
     /// </summary>
     public void RegisterSegments(int row, BitRow bits)
     {
-        this.rowSearcher.Start(bits, 0, bits.chfr + 1, 1, 0);
+        this.rowSearcher.Start(bits, 0, bits.Length + 1, 1, 0);
         while (this.rowSearcher.GetCanvas() != null)
         {
             GridPoint start = new GridPoint(this.rowSearcher.Rows, row);
@@ -115,8 +115,8 @@ internal class CurveRouter
         {
             foreach (Candidate found in candidates)
             {
-                int[] columnEdges = this.FindModuleEdges(found.bacm, found.bacn, found.baco, found.bacp, found.chfx / 7f, found.chfy / 7f);
-                int[] rowEdges = this.FindModuleEdges(found.bacn, found.bacp, found.bacm, found.baco, found.chfy / 7f, found.chfx / 7f);
+                int[] columnEdges = this.FindModuleEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f);
+                int[] rowEdges = this.FindModuleEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f);
                 // The symbol is 17 + 4 × version modules wide; with 45 edges there are 44 modules,
                 // so (44 − 17) / 4 rounds to version 7. The result is clamped to 1..44.
                 int version = (int)System.Math.Round((double)((columnEdges.Length - 1 - 17) / 4f));
@@ -141,7 +141,7 @@ internal class CurveRouter
                         Quad direct = this.Decode(grid, found);
                         // Any successful decode is taken at once, because best is still null here;
                         // the break skips the remaining candidates and the alignment-based passes.
-                        if ((direct != null) && ((best == null) || (best.bacv < direct.bacv)))
+                        if ((direct != null) && ((best == null) || (best.Score < direct.Score)))
                         {
                             best = direct;
                             break;
@@ -150,13 +150,13 @@ internal class CurveRouter
                 }
                 else
                 {
-                    columnEdges = this.FindEvenEdges(found.bacm, found.bacn, found.baco, found.bacp, found.chfx / 7f, found.chfy / 7f, grid.Dimension);
-                    rowEdges = this.FindEvenEdges(found.bacn, found.bacp, found.bacm, found.baco, found.chfy / 7f, found.chfx / 7f, grid.Dimension);
+                    columnEdges = this.FindEvenEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f, grid.Dimension);
+                    rowEdges = this.FindEvenEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f, grid.Dimension);
                     this.SampleModules(found, grid, columnEdges, rowEdges);
                     Quad resampled = this.Decode(grid, found);
                     if (resampled != null)
                     {
-                        if ((best == null) || (best.bacv < resampled.bacv))
+                        if ((best == null) || (best.Score < resampled.Score))
                         {
                             best = resampled;
                             break;
@@ -173,7 +173,7 @@ internal class CurveRouter
                     Quad curved = this.Decode(grid, found);
                     if (curved != null)
                     {
-                        if ((best == null) || (best.bacv < curved.bacv))
+                        if ((best == null) || (best.Score < curved.Score))
                         {
                             best = curved;
                             break;
@@ -185,7 +185,7 @@ internal class CurveRouter
                         curved = this.Decode(grid, found);
                         if (curved != null)
                         {
-                            if ((best == null) || (best.bacv < curved.bacv))
+                            if ((best == null) || (best.Score < curved.Score))
                             {
                                 best = curved;
                                 break;
@@ -236,11 +236,11 @@ internal class CurveRouter
     /// </summary>
     private void AlignCorners(Corridor corridor, SymbolGrid grid)
     {
-        FloatPoint[] corners = new[] { corridor.bacm, corridor.bacn, corridor.baco, corridor.bacp };
+        FloatPoint[] corners = new[] { corridor.TopLeft, corridor.TopRight, corridor.BottomRight, corridor.BottomLeft };
         Direction2 diagonal = corridor.bajo + corridor.UnitY;
         FloatPoint far = new FloatPoint(-diagonal.X, -diagonal.Y) * 100000f;
         float nearest = float.MaxValue;
-        FloatPoint origin = corridor.bacm;
+        FloatPoint origin = corridor.TopLeft;
         foreach (FloatPoint corner in corners)
         {
             Direction2 offset = corner - far;
@@ -268,10 +268,10 @@ internal class CurveRouter
     /// </summary>
     private void SampleModules(Candidate candidate, SymbolGrid grid, int[] columnEdges, int[] rowEdges)
     {
-        FloatPoint topLeft = candidate.bacm;
-        FloatPoint topRight = candidate.bacn;
-        FloatPoint bottomLeft = candidate.baco;
-        FloatPoint bottomRight = candidate.bacp;
+        FloatPoint topLeft = candidate.TopLeft;
+        FloatPoint topRight = candidate.TopRight;
+        FloatPoint bottomLeft = candidate.BottomRight;
+        FloatPoint bottomRight = candidate.BottomLeft;
         // The top-right corner moves one pixel down and the bottom-left corner one pixel left
         // before interpolation.
         topRight.Y++;
@@ -958,7 +958,7 @@ internal class CurveRouter
         }
 
         // The far corner of the control grid becomes the candidate's bottom-right corner.
-        candidate.bacn = points[size - 1][size - 1];
+        candidate.TopRight = points[size - 1][size - 1];
         return grid;
     }
 
@@ -1139,8 +1139,8 @@ internal class CurveRouter
                     }
                 }
 
-                target.bacu = values;
-                target.bacv = confidence;
+                target.Values = values;
+                target.Score = confidence;
                 return target;
             }
         }

@@ -36,7 +36,7 @@ internal class DualTrackDecoder : ReaderBase
     }
 
     // finds barcode in line
-    public override Token GetFormat()
+    public override Token GetIterator()
     {
         return Token.c1i20;
     }
@@ -108,10 +108,10 @@ internal class DualTrackDecoder : ReaderBase
 
         // fill token
         // .data = string(number of letters and symbols)
-        k.chdv = new System.Drawing.Rectangle(saveA, y, saveB - saveA, 1);
-        k.chdt = BuildLookupKey(System.Convert.ToString(number));
-        k.chdz = (39f - e) / 39f;
-        k.chdu = BuildRuns(q, d);
+        k.Bounds = new System.Drawing.Rectangle(saveA, y, saveB - saveA, 1);
+        k.Text = BuildLookupKey(System.Convert.ToString(number));
+        k.Confidence = (39f - e) / 39f;
+        k.Data = BuildRuns(q, d);
 
         // return token
         return k;

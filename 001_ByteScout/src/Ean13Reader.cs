@@ -40,7 +40,7 @@ internal class Ean13Reader : Ean13Writer
   /// <summary>
   /// Retrieve the symbologies this scanner supports.
   /// </summary>
-  public override Token GetFormat()
+  public override Token GetIterator()
   {
     return Token.cuc;
   }
@@ -87,7 +87,7 @@ internal class Ean13Reader : Ean13Writer
           digits[t] = digits[t - 1];
         digits[0] = (byte)numberSystem;
 
-        quad.bacu = new DataValue[] { new ByteValue(digits) };
+        quad.Values = new DataValue[] { new ByteValue(digits) };
 
         return true;
       }

@@ -58,7 +58,7 @@ private static int[] segmentPatternIndexes;
    this.Model = new PatternMatcher(this.Context, Ean13Writer.segmentBars, Ean13Writer.segmentModules, Ean13Writer.segmentPatternIndexes, false, true, 1f, Ean13Writer.segmentPatterns, this.KeepBothDirections, null);
   }
  }
- public override Token GetFormat()
+ public override Token GetIterator()
  {
   return Token.EAN13;
  }
@@ -227,7 +227,7 @@ private static int[] segmentPatternIndexes;
   Direction2 width = result.Shape.TopRight - result.Shape.TopLeft;
   Direction2 start = width;
   Direction2 end = width * 2f;
-  if (result.Shape.IsMirrored)
+  if (result.Shape.IsReversed)
   {
    start = -width * 2f;
    end = -width;

@@ -34,7 +34,7 @@ private static int[] segmentPatternIndexes;
    this.Model = new PatternMatcher(this.Context, Ean2Writer.segmentBars, Ean2Writer.segmentModules, Ean2Writer.segmentPatternIndexes, false, true, 1f, Ean2Writer.segmentPatterns, this.KeepBothDirections, null);
   }
  }
- public override Token GetSupplementFormat()
+ public override Token GetIterator()
  {
   return Token.EAN2;
  }

@@ -33,7 +33,7 @@ private static int[] segmentPatternIndexes;
    this.Model = new PatternMatcher(this.Context, Ean5Writer.segmentBars, Ean5Writer.segmentModules, Ean5Writer.segmentPatternIndexes, false, true, 1f, Ean5Writer.segmentPatterns, this.KeepBothDirections, null);
   }
  }
- public override Token GetSupplement5Format()
+ public override Token GetIterator()
  {
   return Token.EAN5;
  }

@@ -26,7 +26,7 @@ private static int[] segmentPatternIndexes;
    this.Model = new PatternMatcher(this.Context, Ean8Writer.segmentBars, Ean8Writer.segmentModules, Ean8Writer.segmentPatternIndexes, false, true, 1f, Ean8Writer.segmentPatterns, this.KeepBothDirections, null);
   }
  }
- public override Token GetEightFormat()
+ public override Token GetIterator()
  {
   return Token.EAN8;
  }

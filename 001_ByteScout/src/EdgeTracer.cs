@@ -83,10 +83,10 @@ internal class EdgeTracer
 		initialModuleSize = size;
 		moduleSize = size;
 		float num = 0.5f + position / 2f;
-		startTarget = region.bacm * num + region.bacp * (1f - num);
-		endTarget = region.bacn * num + region.baco * (1f - num);
-		FloatPoint p = region.bacm * (1f - num) + region.bacp * num;
-		FloatPoint p2 = region.bacn * (1f - num) + region.baco * num;
+		startTarget = region.TopLeft * num + region.BottomLeft * (1f - num);
+		endTarget = region.TopRight * num + region.BottomRight * (1f - num);
+		FloatPoint p = region.TopLeft * (1f - num) + region.BottomLeft * num;
+		FloatPoint p2 = region.TopRight * (1f - num) + region.BottomRight * num;
 		LineStepper stepper = new LineStepper((GridPoint)p, (GridPoint)p2);
 		if (stepper.Remaining > Map.LeftIndex * 6 / 5)
 		{
@@ -153,7 +153,7 @@ internal class EdgeTracer
 		{
 			return null;
 		}
-		quad.bacv = num / (float)linkedList.Count;
+		quad.Score = num / (float)linkedList.Count;
 		int[] array2 = new int[linkedList.Count];
 		linkedList.CopyTo(array2, 0);
 		return array2;

@@ -30,7 +30,7 @@ class FillBridgeBuilder: FirstRingBuilder {
         }
     }
 
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.LineBreak;
     }

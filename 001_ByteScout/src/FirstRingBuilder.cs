@@ -4,7 +4,7 @@
         this.ScanHorizontal = true;
         this.ScanVertical = false;
     }
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.DashedLineHorizontal;
     }

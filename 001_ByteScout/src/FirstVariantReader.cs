@@ -10,7 +10,7 @@ internal class FirstVariantReader : UpcEanReaderBase
         bbff = Backend.FirstVariant;
     }
 
-    public override Token GetBarcodeFormat()
+    public override Token GetIterator()
     {
         return Token.FirstVariant;
     }

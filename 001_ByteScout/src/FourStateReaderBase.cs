@@ -58,7 +58,7 @@ class FourStateReaderBase : LineDetector
         SecondaryThreshold = 0.6f;
     }
 
-    public override Token GetSymbologyType()
+    public override Token GetIterator()
     {
         switch (_plsisType)
         {

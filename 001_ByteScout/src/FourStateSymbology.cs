@@ -4,7 +4,7 @@ class FourStateSymbology : BarcodeLineReader
     protected float MaxHeight = 25.0f;
     protected int BarCount = 65;
 
-    public override Token GetSymbologyType()
+    public override Token GetIterator()
     {
         return Token.IntelligentMail;
     }

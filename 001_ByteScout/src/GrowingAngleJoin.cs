@@ -1,6 +1,6 @@
 class GrowingAngleJoin : AngledJoin {
    
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.RectangleRotated;
     }

@@ -2,7 +2,7 @@ using System.Drawing;
 
 class IntersectingJoin : PolygonBuilder {
   
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.RectangleRotated;
     }

@@ -23,7 +23,7 @@ internal class LegacySearcher : IDrawTarget
     public void Start(BitRow row)
     {
         // Scans the whole row forward with depth 1.
-        Start(row, 0, row.chfr, 1, 1);
+        Start(row, 0, row.Length, 1, 1);
     }
     public void Start(BitRow row, int from, int to, int step, int depth)
     {

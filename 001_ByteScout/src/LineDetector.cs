@@ -388,20 +388,20 @@ internal abstract class LineDetector : ShapeProvider {
     /// <summary>
     /// Checks the new result against every existing result it overlaps. It is dropped as a
     /// duplicate on the same text, or when its confidence is below 90% of the existing one, or when
-    /// the existing outline is longer along CornerA to CornerB. Otherwise each such existing result
+    /// the existing outline is longer along TopLeft to TopRight. Otherwise each such existing result
     /// is replaced.
     /// </summary>
     private void AddResult(List<DecodeResult> results, DecodeResult result) {
         // The loop iterates over a copy because results may be removed inside it.
         foreach (var existing in new List<DecodeResult>(results)) {
-            if (existing.Outline.Overlaps(result.Outline, 5f)) {
+            if (existing.Shape.Overlaps(result.Shape, 5f)) {
                 if (existing.Text == result.Text) {
                     return;
                 }
                 if (result.Confidence < existing.Confidence * 0.9f) {
                     return;
                 }
-                if ((existing.Outline.CornerA - existing.Outline.CornerB).Length > (result.Outline.CornerA - result.Outline.CornerB).Length) {
+                if ((existing.Shape.TopLeft - existing.Shape.TopRight).Length > (result.Shape.TopLeft - result.Shape.TopRight).Length) {
                     return;
                 }
                 results.Remove(existing);
@@ -442,10 +442,10 @@ internal abstract class LineDetector : ShapeProvider {
         if (outline.Score <= float.Epsilon) {
             return null;
         }
-        ExtendEdge(start, width, ref outline.CornerA, ref outline.CornerD);
-        ExtendEdge(end, width, ref outline.CornerB, ref outline.CornerC);
+        ExtendEdge(start, width, ref outline.TopLeft, ref outline.BottomLeft);
+        ExtendEdge(end, width, ref outline.TopRight, ref outline.BottomRight);
         outline.IsReversed = reversed;
-        return new DecodeResult(GetShapeType(), outline);
+        return new DecodeResult(GetIterator(), outline);
     }
     /// <summary>
     /// A decode is accepted only if it is within MaxDeviation, reaches MinConfidence, beats the

@@ -5,7 +5,7 @@
         this.AngleSteps = -1;
     }
 
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.DashedLineBreak;
     }

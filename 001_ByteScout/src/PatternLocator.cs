@@ -9,7 +9,7 @@ internal class PatternLocator : SegmentTracer {
         bidirectional = false;
     }
 
-    public override Token GetFormatId() {
+    public override Token GetIterator() {
         return Token.Pharmacode;
     }
 
@@ -20,7 +20,7 @@ internal class PatternLocator : SegmentTracer {
         Offset shift = Offset.Zero;
         int[] firstMatch = null;
         int agreeing = 0;
-        quad.Confidence = 0f;
+        quad.Score = 0f;
         float[] positions = scanPositions;
         for (int k = 0; k < positions.Length; k++) {
             float weight = positions[k];
@@ -29,7 +29,7 @@ internal class PatternLocator : SegmentTracer {
             float first, second, score;
             GridPoint found;
             int[] match = matcher.DecodeWithPattern((FloatPoint)start, (Direction2)(end - start), out first, out second, out score, out found);
-            quad.Confidence += score;
+            quad.Score += score;
             if (match != null && match.Length > 3) {
                 if (firstMatch == null) {
                     firstMatch = match;
@@ -52,7 +52,7 @@ internal class PatternLocator : SegmentTracer {
         if (agreeing >= 3 && StoreValue(quad, firstMatch)) {
             quad.TopRight = (FloatPoint)((GridPoint)quad.TopLeft + shift);
             quad.BottomRight = (FloatPoint)((GridPoint)quad.BottomLeft + shift);
-            quad.Confidence /= scanPositions.Length;
+            quad.Score /= scanPositions.Length;
             return quad;
         }
         return null;

@@ -11,7 +11,7 @@ internal class QrReader : ShapeProvider
         set { maxResults = value; }
     }
 
-    public override Token GetToken()
+    public override Token GetIterator()
     {
         return Token.QRCode;
     }

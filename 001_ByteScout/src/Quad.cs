@@ -18,6 +18,10 @@ class Quad
 	public float Score = 0;
 	public float Diagonal = 0.0f;
 	public bool Marked = false;
+	// Set when the shape was read from right to left.
+	public bool IsReversed;
+	// Search level of the tracer that found the shape.
+	public int Level;
 	public Quad()
 	{
 	}

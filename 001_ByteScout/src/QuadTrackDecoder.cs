@@ -23,7 +23,7 @@ internal class QuadTrackDecoder : DataCharDecoder
     }
 
     // finds barcode in line
-    public override Token GetFormat()
+    public override Token GetIterator()
     {
         return Token.c1i14;
     }
@@ -110,10 +110,10 @@ internal class QuadTrackDecoder : DataCharDecoder
 
         // fill token
         // .data = string(number of letters and symbols)
-        k.chdv = new System.Drawing.Rectangle(a, y, b - a, 1);
-        k.chdt = BuildLookupKey(System.Convert.ToString(number));
-        k.chdz = (36f - f) / 36f;
-        k.chdu = BuildRuns(q, d);
+        k.Bounds = new System.Drawing.Rectangle(a, y, b - a, 1);
+        k.Text = BuildLookupKey(System.Convert.ToString(number));
+        k.Confidence = (36f - f) / 36f;
+        k.Data = BuildRuns(q, d);
 
         // return token
         return k;

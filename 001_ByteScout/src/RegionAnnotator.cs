@@ -16,7 +16,7 @@ partial class RegionAnnotator : ShapeProvider
   private bool useOutline = true;
   private int neighborRange = 1;
 
-  public override Token Kind()
+  public override Token GetIterator()
   {
     return Token.RegionGroup;
   }

@@ -92,31 +92,31 @@ internal abstract class RegionDetector : ShapeProvider
             DecodeResult result = new DecodeResult();
             if (this is LineScanner)
             {
-                result.chdx = Token.Figure;
+                result.Kind = Token.Figure;
             }
             else
             {
                 if (this is CornerScanner)
                 {
-                    result.chdx = Token.Crossword;
+                    result.Kind = Token.Crossword;
                 }
                 else
                 {
                     if (this is ArcScanner)
                     {
-                        result.chdx = Token.Bullet;
+                        result.Kind = Token.Bullet;
                     }
                     else
                     {
                         if (this is FourStateSymbology)
                         {
-                            result.chdx = Token.FilledRectangle;
+                            result.Kind = Token.FilledRectangle;
                         }
                         else
                         {
                             if (this is CodeFormatProfile)
                             {
-                                result.chdx = Token.Table;
+                                result.Kind = Token.Table;
                             }
                         }
                     }
@@ -124,14 +124,14 @@ internal abstract class RegionDetector : ShapeProvider
             }
             // The first corner is repeated to close the outline; in point types 0 starts the
             // figure and 1 marks line segments.
-            result.chdw = new Point[] {(Point)quad.bacm, (Point)quad.bacn, (Point)quad.baco, (Point)quad.bacp, (Point)quad.bacm};
-            result.chdy = Color.Blue;
+            result.Points = new Point[] {(Point)quad.TopLeft, (Point)quad.TopRight, (Point)quad.BottomRight, (Point)quad.BottomLeft, (Point)quad.TopLeft};
+            result.Color = Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            GraphicsPath path = new GraphicsPath(result.chdw, pointTypes);
-            result.chdv = Rectangle.Round(path.GetBounds());
+            GraphicsPath path = new GraphicsPath(result.Points, pointTypes);
+            result.Bounds = Rectangle.Round(path.GetBounds());
             // "-" is used when the region has no bacu entries.
-            result.chdt = quad.bacu != null ? quad.bacu[0].ToString() : "-";
-            result.chdz = quad.bacv;
+            result.Text = quad.Values != null ? quad.Values[0].ToString() : "-";
+            result.Confidence = quad.Score;
             results[index++] = result;
         }
         return results;

@@ -5,7 +5,7 @@ internal class RoundShapeDetector : ShapeDetectorBase
 		MinFillRatio = 0.9f;
 	}
 
-	public override Token GetShapeKind()
+	public override Token GetIterator()
 	{
 		return Token.Circle;
 	}

@@ -1,6 +1,6 @@
 internal class ScanPatternDetector : ShapeProvider
 {
-    public override Token Kind() {
+    public override Token GetIterator() {
         return Token.PDF417;
     }
 
@@ -57,18 +57,18 @@ internal class ScanPatternDetector : ShapeProvider
         int index = 0;
         foreach (Quad quad in Results) {
             DecodeResult result = new DecodeResult();
-            result.chdx = Token.PDF417;
-            result.chdw = new System.Drawing.Point[] {
-                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
-                (System.Drawing.Point)quad.baco, (System.Drawing.Point)quad.bacp,
-                (System.Drawing.Point)quad.bacm
+            result.Kind = Token.PDF417;
+            result.Points = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.TopLeft, (System.Drawing.Point)quad.TopRight,
+                (System.Drawing.Point)quad.BottomRight, (System.Drawing.Point)quad.BottomLeft,
+                (System.Drawing.Point)quad.TopLeft
             };
-            result.chdy = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
-            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
-            result.chdt = quad.bacu != null ? quad.bacu[0].ToString() : ResourceStrings.DecodeString("", 57968);
-            result.chdz = quad.bacv;
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
+            result.Bounds = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.Text = quad.Values != null ? quad.Values[0].ToString() : ResourceStrings.DecodeString("", 57968);
+            result.Confidence = quad.Score;
             results[index++] = result;
         }
 

@@ -126,10 +126,10 @@ internal class ScanResult
 
 	internal ScanResult(DecodeResult other)
 	{
-		this.Value = other.Value;
+		this.Value = other.Text;
 		this.Data = other.Data;
-		this.Symbology = (SymbologyType)other.Symbology;
-		this.Corners = other.Corners;
+		this.Symbology = (SymbologyType)other.Kind;
+		this.Corners = other.Points;
 		this.Bounds = other.Bounds;
 		this.Confidence = other.Confidence;
 		this.Source = other.Source;

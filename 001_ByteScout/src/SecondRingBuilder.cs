@@ -4,7 +4,7 @@ class SecondRingBuilder : RingBuilder {
         this.ScanHorizontal = false;
         this.ScanVertical = true;
     }
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.DashedLineVertical;
     }

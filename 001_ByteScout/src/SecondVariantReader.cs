@@ -10,7 +10,7 @@ internal class SecondVariantReader : UpcEanReaderBase
         bbff = Backend.SecondVariant;
     }
 
-    public override Token GetBarcodeFormat()
+    public override Token GetIterator()
     {
         return Token.SecondVariant;
     }

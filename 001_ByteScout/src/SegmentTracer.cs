@@ -339,7 +339,7 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         foreach (Quad segment in this.segments) {
             DecodeResult result = new DecodeResult();
-            result.Region = segment;
+            result.Shape = segment;
 
             // The concrete subclass decides the reported kind; only types outside this chain fall
             // back to GetFormatId.
@@ -364,14 +364,14 @@ internal abstract class SegmentTracer : ShapeProvider {
             } else if (this is PatternLocator) {
                 result.Kind = Token.C2of5;
             } else {
-                result.Kind = GetFormatId();
+                result.Kind = GetIterator();
             }
 
             // The first corner is repeated so the five points form a closed outline A-B-C-D-A.
             result.Points = new System.Drawing.Point[] {
-                (System.Drawing.Point)segment.PointA, (System.Drawing.Point)segment.PointB,
-                (System.Drawing.Point)segment.PointC, (System.Drawing.Point)segment.PointD,
-                (System.Drawing.Point)segment.PointA
+                (System.Drawing.Point)segment.TopLeft, (System.Drawing.Point)segment.TopRight,
+                (System.Drawing.Point)segment.BottomRight, (System.Drawing.Point)segment.BottomLeft,
+                (System.Drawing.Point)segment.TopLeft
             };
 
             result.Color = System.Drawing.Color.Blue;
@@ -385,7 +385,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             // Only the first decoded value becomes the text; a segment without values gives an
             // empty string.
             result.Text = ((segment.Values != null) ? segment.Values[0].ToString() : "");
-            result.Confidence = segment.Confidence;
+            result.Confidence = segment.Score;
 
             results[index++] = result;
         }
@@ -411,7 +411,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             // Each result is assigned to the first known region it overlaps, even if it overlaps
             // several.
             foreach (Quad known in this.knownRegions) {
-                if (known.Overlaps(result.Region, 10f)) {
+                if (known.Overlaps(result.Shape, 10f)) {
                     region = known;
                     break;
                 }
@@ -813,7 +813,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                     } else {
                         // Ties keep the earlier candidate, and only the A-B side length is
                         // compared.
-                        if ((best.PointB - best.PointA).Length < (candidate.PointB - candidate.PointA).Length) {
+                        if ((best.TopRight - best.TopLeft).Length < (candidate.TopRight - candidate.TopLeft).Length) {
                             best = candidate;
                         }
                     }

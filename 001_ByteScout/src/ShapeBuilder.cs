@@ -14,7 +14,7 @@ class ShapeBuilder : ShapeProvider
 	private LinkedList<Quad> quads;
 	private bool splitEnabled = true;
 	protected int stepSize = 1;
-	public override Token GetKind()
+	public override Token GetIterator()
 	{
 		return Token.Table;
 	}
@@ -120,7 +120,7 @@ class ShapeBuilder : ShapeProvider
 				pointTypes[4] = 0x1;
 				var  path = new GraphicsPath(result.Points, pointTypes);
 				result.Bounds = Rectangle.Round(path.GetBounds());
-				result.Confidence = quad.Confidence;
+				result.Confidence = quad.Score;
 				results.Add(result);
 			}
 		}

@@ -21,7 +21,7 @@ internal class ShapeBuilder2 : ShapeProvider
   private LinkedList<Candidate3> recentCandidates;
   private TrailPlanner planner;
 
-  public override Token GetShapeKind() => Token.MaxiCode;
+  public override Token GetIterator() => Token.MaxiCode;
 
   protected override DecodeResult[] CreateShapes()
   {
@@ -55,27 +55,27 @@ internal class ShapeBuilder2 : ShapeProvider
     foreach (Quad quad in this.results)
     {
       string text = "";
-      if (quad.bacu != null)
+      if (quad.Values != null)
       {
-        foreach (DataValue value in quad.bacu)
+        foreach (DataValue value in quad.Values)
           text += value.ToString();
       }
       DecodeResult result = new DecodeResult();
-      result.chdt = text;
-      result.chdw = new Point[5]
+      result.Text = text;
+      result.Points = new Point[5]
       {
-        (Point) quad.bacm,
-        (Point) quad.bacn,
-        (Point) quad.bacp,
-        (Point) quad.baco,
-        (Point) quad.bacm
+        (Point) quad.TopLeft,
+        (Point) quad.TopRight,
+        (Point) quad.BottomLeft,
+        (Point) quad.BottomRight,
+        (Point) quad.TopLeft
       };
-      result.chdy = Color.Blue;
+      result.Color = Color.Blue;
       byte[] pointTypes = new byte[5]{ (byte) 0, (byte) 1, (byte) 1, (byte) 1, (byte) 1 };
-      GraphicsPath graphicsPath = new GraphicsPath(result.chdw, pointTypes);
-      result.chdv = Rectangle.Round(graphicsPath.GetBounds());
-      result.chdz = quad.bacv;
-      result.chdx = Token.MaxiCode;
+      GraphicsPath graphicsPath = new GraphicsPath(result.Points, pointTypes);
+      result.Bounds = Rectangle.Round(graphicsPath.GetBounds());
+      result.Confidence = quad.Score;
+      result.Kind = Token.MaxiCode;
       arrayList.Add((object) result);
     }
     return (DecodeResult[]) arrayList.ToArray(typeof (DecodeResult));
@@ -132,11 +132,11 @@ internal class ShapeBuilder2 : ShapeProvider
       string text = SymbolDecoder.DecodeSymbol(ShapeRenderer.ayfx(this.analyzer, quad), out confidence);
       if (text != null)
       {
-        quad.bacu = new DataValue[1]
+        quad.Values = new DataValue[1]
         {
           (DataValue) new TextValue(text)
         };
-        quad.bacv = confidence;
+        quad.Score = confidence;
         this.found.AddFirst(quad);
         this.results.AddLast(quad);
         return true;

@@ -6,7 +6,7 @@ internal class ShapeBuilder3 : ShapeProvider
 {
 protected BitmapAnalyzer analyzer;
 private IDrawTarget searcher;
-public override Token GetShapeKind()
+public override Token GetIterator()
 {
 return Token.Barcode;
 }
@@ -61,20 +61,20 @@ DecodeResult[] results=new DecodeResult[this.Quads.Count];
 int index=0;
 foreach(Quad quad in this.Quads){
 	DecodeResult result=new DecodeResult();
-result.chdx=Token.Barcode;
+result.Kind=Token.Barcode;
 // The first corner is repeated to close the outline, matching the five point types below.
-result.chdw=new Point[]{
-(Point)quad.bacm,(Point)quad.bacn,(Point)quad.baco,(Point)quad.bacp,(Point)quad.bacm};
-result.chdy=System.Drawing.Color.Blue;
+result.Points=new Point[]{
+(Point)quad.TopLeft,(Point)quad.TopRight,(Point)quad.BottomRight,(Point)quad.BottomLeft,(Point)quad.TopLeft};
+result.Color=System.Drawing.Color.Blue;
 byte[] pointTypes=new byte[]{0,1,1,1,1};
-GraphicsPath outline=new GraphicsPath(result.chdw,
+GraphicsPath outline=new GraphicsPath(result.Points,
 pointTypes);
-result.chdv=System.Drawing.Rectangle.Round(outline.GetBounds());
-result.chdt=quad.bacu!=null
-?quad.bacu[0].ToString()
+result.Bounds=System.Drawing.Rectangle.Round(outline.GetBounds());
+result.Text=quad.Values!=null
+?quad.Values[0].ToString()
 :ResourceStrings.DecodeString("\uf081",
 61498);
-result.chdz=quad.bacv;
+result.Confidence=quad.Score;
 results[index++]=result;
 }
 return results;

@@ -86,7 +86,7 @@ internal abstract class ShapeDetectorBase : ShapeProvider
             result.Kind = Token.Triangle;
         }
         result.Color = System.Drawing.Color.Orange;
-        result.Outline = region.GetOutline();
+        result.Points = region.GetOutline();
         result.Bounds = region.GetBounds();
         result.Text = HasDenseInterior(region) ? ResourceStrings.DecodeString("", 61664) : ResourceStrings.DecodeString("", 61179);
         results.Add(result);

@@ -100,11 +100,11 @@ internal class SplitSearcher : IDrawTarget
     }
     private bool IsAtEnd()
     {
-        return position >= row.chfr;
+        return position >= row.Length;
     }
     public void Start(BitRow row)
     {
-        Start(row, 0, row.chfr, 1, 0);
+        Start(row, 0, row.Length, 1, 0);
     }
     public void Start(BitRow row, int from, int to, int step, int depth)
     {

@@ -7,7 +7,7 @@ internal class SquareShapeDetector : ShapeDetectorBase
 		MinFillRatio = 0.3f;
 	}
 
-	public override Token GetShapeKind()
+	public override Token GetIterator()
 	{
 		return Token.Square;
 	}

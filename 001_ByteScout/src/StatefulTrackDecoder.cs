@@ -24,7 +24,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
     }
 
     // finds barcode in line
-    public override Token GetFormat()
+    public override Token GetIterator()
     {
         return Token.c1i14s;
     }
@@ -140,10 +140,10 @@ internal class StatefulTrackDecoder : DataCharDecoder
 
         // fill token
         // .data = string(number of letters and symbols)
-        h.chdv = new System.Drawing.Rectangle(a, g, b - a, f);
-        h.chdt = BuildLookupKey(System.Convert.ToString(number));
-        h.chdz = (36f - e) / 36f;
-        h.chdu = BuildRuns(candidates, d);
+        h.Bounds = new System.Drawing.Rectangle(a, g, b - a, f);
+        h.Text = BuildLookupKey(System.Convert.ToString(number));
+        h.Confidence = (36f - e) / 36f;
+        h.Data = BuildRuns(candidates, d);
 
         // clear first-pass flag
         firstPassPending = false;

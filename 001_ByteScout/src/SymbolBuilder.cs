@@ -1,6 +1,6 @@
 internal class SymbolBuilder : ShapeProvider
 {
-    public override Token Kind() {
+    public override Token GetIterator() {
         return Token.Aztec;
     }
 
@@ -39,24 +39,24 @@ internal class SymbolBuilder : ShapeProvider
         foreach (Quad quad in found) {
             DecodeResult result = new DecodeResult();
             string text = "";
-            if (quad.bacu != null) {
-                foreach (DataValue value in quad.bacu) {
+            if (quad.Values != null) {
+                foreach (DataValue value in quad.Values) {
                     text += value.ToString();
                 }
             }
 
-            result.chdx = Token.Aztec;
-            result.chdt = text;
-            result.chdw = new System.Drawing.Point[] {
-                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
-                (System.Drawing.Point)quad.bacp, (System.Drawing.Point)quad.baco,
-                (System.Drawing.Point)quad.bacm
+            result.Kind = Token.Aztec;
+            result.Text = text;
+            result.Points = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.TopLeft, (System.Drawing.Point)quad.TopRight,
+                (System.Drawing.Point)quad.BottomLeft, (System.Drawing.Point)quad.BottomRight,
+                (System.Drawing.Point)quad.TopLeft
             };
-            result.chdy = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
-            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
-            result.chdz = quad.bacv;
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
+            result.Bounds = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.Confidence = quad.Score;
             results.Add(result);
         }
 
@@ -128,8 +128,8 @@ internal class SymbolBuilder : ShapeProvider
                 continue;
             }
 
-            pattern.bacu = values;
-            pattern.bacv = confidence;
+            pattern.Values = values;
+            pattern.Score = confidence;
             found.AddFirst(pattern);
             located.AddFirst(pattern);
         }
@@ -139,7 +139,7 @@ internal class SymbolBuilder : ShapeProvider
 
     private EncodedSymbol BuildSymbol(BitmapAnalyzer image, ref ModulePattern pattern) {
         bool[][] samples = ArrayUtils.CreateBoolMatrix(15, 15);
-        Curve grid = new Curve(7, 7, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+        Curve grid = new Curve(7, 7, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
         grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 11, 11);
         int darkCount = 0;
         for (int i = 0; i < 10; i++) {
@@ -177,7 +177,7 @@ internal class SymbolBuilder : ShapeProvider
             ElevenModuleSpec spec = new ElevenModuleSpec();
             pattern = (ModulePattern)GridCell.FitQuadrilateral(image, left, right, top, bottom, spec);
             if (pattern != null) {
-                grid = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+                grid = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
                 grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
                 symbol = EncodedSymbol.bban(samples, pattern);
             }
@@ -195,10 +195,10 @@ internal class SymbolBuilder : ShapeProvider
             Curve sampler = new Curve(pattern.GetCenter(), pattern.bajs, pattern.StepVectorY);
             int size = symbol.bazz;
             sampler.azpe(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
-            pattern.bacm = sampler.azpb(-(float)size / 2f, size / 2f);
-            pattern.bacn = sampler.azpb(size / 2f, size / 2f);
-            pattern.baco = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
-            pattern.bacp = sampler.azpb(size / 2f, -(float)size / 2f);
+            pattern.TopLeft = sampler.azpb(-(float)size / 2f, size / 2f);
+            pattern.TopRight = sampler.azpb(size / 2f, size / 2f);
+            pattern.BottomRight = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
+            pattern.BottomLeft = sampler.azpb(size / 2f, -(float)size / 2f);
         }
         else {
             int size = symbol.bazz;
@@ -238,7 +238,7 @@ internal class SymbolBuilder : ShapeProvider
             FloatPoint center = centers[radius][radius] = pattern.GetCenter();
             float lengthX = pattern.StepX;
             float lengthY = pattern.bajr;
-            Curve core = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+            Curve core = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
             TraceArm(center, core.azpc(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
             TraceArm(center, core.azpc(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
             TraceArm(center, core.azpc(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
@@ -247,10 +247,10 @@ internal class SymbolBuilder : ShapeProvider
             FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
             FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
             FillQuadrant(center, stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, 1));
-            pattern.baco = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
-            pattern.bacp = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
-            pattern.bacm = centers[count - 1][0] - stepX * 0.5f + stepY * 0.5f;
-            pattern.bacn = centers[count - 1][count - 1] + stepX * 0.5f + stepY * 0.5f;
+            pattern.BottomRight = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
+            pattern.BottomLeft = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
+            pattern.TopLeft = centers[count - 1][0] - stepX * 0.5f + stepY * 0.5f;
+            pattern.TopRight = centers[count - 1][count - 1] + stepX * 0.5f + stepY * 0.5f;
             for (int row = 1; row < count; row++) {
                 for (int column = 1; column < count; column++) {
                     int columns = offsets[column] - offsets[column - 1];

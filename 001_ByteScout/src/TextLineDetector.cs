@@ -30,7 +30,7 @@ internal class TextLineDetector : ShapeProvider
 		chfi = SubToken.Standard;
 	}
 
-	public override Token GetResultKind()
+	public override Token GetIterator()
 	{
 		return Token.RecognizerBestLines;
 	}
@@ -62,11 +62,11 @@ internal class TextLineDetector : ShapeProvider
 		// weight results by the share of non-separator characters
 		foreach (DecodeResult r in result)
 		{
-			int spaceCharsCount = r.chdt.Split(Separators.ToCharArray()).Length - 1;
+			int spaceCharsCount = r.Text.Split(Separators.ToCharArray()).Length - 1;
 			if (spaceCharsCount <= 0)
 				continue;
 
-			r.chdz = (1f * (r.chdt.Length - spaceCharsCount)) / r.chdt.Length;
+			r.Confidence = (1f * (r.Text.Length - spaceCharsCount)) / r.Text.Length;
 		}
 
 		return result;
@@ -321,11 +321,11 @@ internal class TextLineDetector : ShapeProvider
 			}
 
 			DecodeResult dr = new DecodeResult();
-			dr.chdx = Token.RecognizerBestLines;
-			dr.chdt = lineRecognizedStr;
-			dr.chdw = lineRecognizedBorder;
-			dr.chdy = Color.Blue;
-			dr.chdv = new Rectangle(lineRecognizedBorder[0].X, lineRecognizedBorder[0].Y, lineRecognizedBorder[3].X - lineRecognizedBorder[0].X, lineRecognizedBorder[1].Y - lineRecognizedBorder[0].Y);
+			dr.Kind = Token.RecognizerBestLines;
+			dr.Text = lineRecognizedStr;
+			dr.Points = lineRecognizedBorder;
+			dr.Color = Color.Blue;
+			dr.Bounds = new Rectangle(lineRecognizedBorder[0].X, lineRecognizedBorder[0].Y, lineRecognizedBorder[3].X - lineRecognizedBorder[0].X, lineRecognizedBorder[1].Y - lineRecognizedBorder[0].Y);
 			results.Add(dr);
 		}
 	}
@@ -348,21 +348,21 @@ internal class TextLineDetector : ShapeProvider
 					if (m_recognizeText)
 						blockRecognized = googleNetDoubleRowLetterStrRecognizer.axyr(BitMatrix, ref realBlockArea);
 					DecodeResult dr = new DecodeResult();
-					dr.chdx = Token.RecognizerBestLines;
+					dr.Kind = Token.RecognizerBestLines;
 					if (blockRecognized != null)
 					{
 						block.SetBounds(realBlockArea);
-						dr.chdy = Color.Blue;
+						dr.Color = Color.Blue;
 					}
 					else
 					{
 						blockRecognized = "?";
-						dr.chdy = Color.Orange;
+						dr.Color = Color.Orange;
 					}
-					dr.chdt = blockRecognized;
-					dr.chdw = block.GetOutline();
+					dr.Text = blockRecognized;
+					dr.Points = block.GetOutline();
 					Point[] chborders = block.GetOutline();
-					dr.chdv = new Rectangle(chborders[0].X, chborders[0].Y, chborders[3].X - chborders[0].X, chborders[1].Y - chborders[0].Y);
+					dr.Bounds = new Rectangle(chborders[0].X, chborders[0].Y, chborders[3].X - chborders[0].X, chborders[1].Y - chborders[0].Y);
 					results.Add(dr);
 				}
 			}

@@ -14,7 +14,7 @@ internal class ThirdVariantReader : UpcEanReaderBase
         bbew = 0.7f;
     }
 
-    public override Token GetBarcodeFormat()
+    public override Token GetIterator()
     {
         return Token.ChinaPost;
     }

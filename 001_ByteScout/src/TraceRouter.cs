@@ -22,7 +22,7 @@ internal class TraceRouter : ShapeProvider
 
     private ResourceCodebook codebook;
 
-    public override Token GetKind()
+    public override Token GetIterator()
     {
         return Token.PDF417;
     }
@@ -120,7 +120,7 @@ internal class TraceRouter : ShapeProvider
                     text += value.ToString();
                 }
             }
-            result.Value = text;
+            result.Text = text;
             result.Points = new System.Drawing.Point[]
             {
                 (System.Drawing.Point)quad.BottomLeft,
@@ -133,7 +133,7 @@ internal class TraceRouter : ShapeProvider
             byte[] pointTypes = new byte[] { 0, 1, 1, 1, 1 };
             System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
             result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
-            result.Confidence = quad.Confidence;
+            result.Confidence = quad.Score;
             results.Add(result);
         }
         return (DecodeResult[])results.ToArray(typeof(DecodeResult));
@@ -474,7 +474,7 @@ internal class TraceRouter : ShapeProvider
                     if (values != null)
                     {
                         quad.Values = values;
-                        quad.Confidence = confidence;
+                        quad.Score = confidence;
                         symbols.AddLast(quad);
                         claimedAreas.AddLast(quad);
                         return true;

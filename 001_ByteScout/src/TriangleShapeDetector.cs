@@ -9,7 +9,7 @@ internal class TriangleShapeDetector : ShapeDetectorBase
 		minSize = 1;
 	}
 
-	public override Token GetShapeKind()
+	public override Token GetIterator()
 	{
 		return Token.Triangle;
 	}

@@ -3,7 +3,7 @@ using System;
 internal class UpcAWriter : Ean13Writer
 {
 
-public override Token GetFormat()
+public override Token GetIterator()
 {
  return Token.UPCA;
 }

@@ -114,7 +114,7 @@ internal class UpcEanReader : DecoderBase
     ///   you need to know which barcode formats reader is able to decode. For this purpose, 
     ///   this property can be used.</para>
     /// </remarks>
-    public override Token GetBarcodeFormat()
+    public override Token GetIterator()
     {
         return format;
     }
@@ -153,12 +153,12 @@ internal class UpcEanReader : DecoderBase
                 DecodeResult d = DecodeMain(a, b);
                 if (d != null)
                 {
-                    if (d.chdx == Token.EAN13)
+                    if (d.Kind == Token.EAN13)
                     {
                         // An EAN-13 main result arms add-on pairing and records its bounds, so a
                         // later add-on can be matched against it.
                         pendingAddOn = true;
-                        mainBounds = d.chdv;
+                        mainBounds = d.Bounds;
                         if (!scanForAddOn)
                         {
                             return new DecodeResult[] { d };
@@ -185,7 +185,7 @@ internal class UpcEanReader : DecoderBase
                 }
                 if (f != null)
                 {
-                    Rectangle g = f.chdv;
+                    Rectangle g = f.Bounds;
                     // An add-on is paired only when it does not overlap the main code and lies
                     // just past it: to the right by under half the main width for a horizontal
                     // code, or below by under half the height for a vertical one.
@@ -240,7 +240,7 @@ internal class UpcEanReader : DecoderBase
     {
         if (c)
         {
-            while (b < a.chfr)
+            while (b < a.Length)
             {
                 if (!a[b])
                 {
@@ -251,7 +251,7 @@ internal class UpcEanReader : DecoderBase
         }
         else
         {
-            for (; b < a.chfr; b++)
+            for (; b < a.Length; b++)
             {
                 if (a[b])
                 {
@@ -262,7 +262,7 @@ internal class UpcEanReader : DecoderBase
         bool f = c;
         int[] g = new int[d.Length];
         int h = 0;
-        for (int i = b; i < a.chfr; i++)
+        for (int i = b; i < a.Length; i++)
         {
             if (a[i] != f)
             {
@@ -324,24 +324,24 @@ internal class UpcEanReader : DecoderBase
             return null;
         }
         DecodeResult h = new DecodeResult();
-        h.chdx = format;
-        h.chdt = DigitsToString(g);
+        h.Kind = format;
+        h.Text = DigitsToString(g);
         // Bounds are one row high: from c to patternEnd, with b as the row y.
-        h.chdv = new Rectangle(c, b, patternEnd - c, 1);
-        h.chdu = g;
+        h.Bounds = new Rectangle(c, b, patternEnd - c, 1);
+        h.Data = g;
         if (format == Token.EAN13)
         {
             // A 13-digit code starting with 0 comes back as 12-digit UPC-A without that digit, but
             // only when stripLeadingZero is set; other 13-digit codes come back only when
             // returnEan13 is set.
-            if (!returnEan13 && h.chdt[0] == '0')
+            if (!returnEan13 && h.Text[0] == '0')
             {
                 if (!stripLeadingZero)
                 {
                     return null;
                 }
-                h.chdt = h.chdt.Substring(1);
-                h.chdx = Token.UPCA;
+                h.Text = h.Text.Substring(1);
+                h.Kind = Token.UPCA;
             }
             else if (!returnEan13)
             {
@@ -595,7 +595,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LAndGPatterns);
             if (g < 0 || g > 19)
@@ -626,7 +626,7 @@ internal class UpcEanReader : DecoderBase
             return false;
         }
         d = patternEnd;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LPatterns);
             if (g < 0 || g > 9)
@@ -652,7 +652,7 @@ internal class UpcEanReader : DecoderBase
         digits.Clear();
         Array.Clear(counters, 0, 4);
         int c = b;
-        for (int d = 0; d < 4 && c < a.chfr; d++)
+        for (int d = 0; d < 4 && c < a.Length; d++)
         {
             int f = DecodeDigit(a, c, LPatterns);
             if (f < 0 || f > 9)
@@ -670,7 +670,7 @@ internal class UpcEanReader : DecoderBase
             return false;
         }
         c = patternEnd;
-        for (int d = 0; d < 4 && c < a.chfr; d++)
+        for (int d = 0; d < 4 && c < a.Length; d++)
         {
             int i = DecodeDigit(a, c, LPatterns);
             if (i < 0 || i > 9)
@@ -697,7 +697,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LAndGPatterns);
             if (g < 0 || g > 19)
@@ -731,7 +731,7 @@ internal class UpcEanReader : DecoderBase
         bool c = false;
         bool d = false;
         int f = b;
-        for (int g = 0; g < 2 && f < a.chfr; g++)
+        for (int g = 0; g < 2 && f < a.Length; g++)
         {
             int h = DecodeBestDigit(a, f, LAndGPatterns, MaxIndividualVariance, MaxAverageVariance);
             if (h < 0 || h > 19)
@@ -794,7 +794,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 5 && d < a.chfr; f++)
+        for (int f = 0; f < 5 && d < a.Length; f++)
         {
             int digit = DecodeBestDigit(a, d, LAndGPatterns, MaxIndividualVariance, MaxAverageVariance);
             if (digit < 0 || digit > 19)

@@ -94,7 +94,7 @@ class PatternFillBuilder : ShapeProvider
 		"6", "9", "B", "E", "G", "R"
 	};
 
-    public override Token Kind()
+    public override Token GetIterator()
     {
         return Token.PatternFill;
     }
@@ -172,9 +172,9 @@ class PatternFillBuilder : ShapeProvider
         {
             DecodeResult k = new DecodeResult();
 
-            k.TokenType = Token.PatternFill;
+            k.Kind = Token.PatternFill;
 
-            k.Outline = new Point[]
+            k.Points = new Point[]
             {
 				(Point)m.TopLeft,
 				(Point)m.TopRight,
@@ -183,11 +183,11 @@ class PatternFillBuilder : ShapeProvider
 				(Point)m.TopLeft
 			};
 
-            k.DrawColor = Color.Blue;
+            k.Color = Color.Blue;
 
             byte[] bl = { 0, 1, 1, 1, 1 };
 
-            GraphicsPath gp = new GraphicsPath(k.Outline, bl);
+            GraphicsPath gp = new GraphicsPath(k.Points, bl);
 
             k.Bounds = Rectangle.Round(gp.GetBounds());
 

@@ -450,23 +450,23 @@ namespace ByteScout.DocumentParser
 				foreach (Quad quad in Quads)
 				{
 					DecodeResult result = new DecodeResult();
-					result.chdx = Token.chgp;
+					result.Kind = Token.chgp;
 					string text = "";
-					if (quad.bacu != null)
+					if (quad.Values != null)
 					{
-						foreach (DataValue value in quad.bacu)
+						foreach (DataValue value in quad.Values)
 						{
 							text += value.ToString();
 						}
 					}
-					result.chdt = text;
-					result.chdy = System.Drawing.Color.Blue;
-					result.chdw = new System.Drawing.Point[] { quad.bacm, quad.bacn, quad.bacp, quad.baco, quad.bacm };
+					result.Text = text;
+					result.Color = System.Drawing.Color.Blue;
+					result.Points = new System.Drawing.Point[] { quad.TopLeft, quad.TopRight, quad.BottomLeft, quad.BottomRight, quad.TopLeft };
 					byte[] types = new byte[5] { 0, 1, 1, 1, 1 };
-					System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, types);
-					result.chdv = System.Drawing.Rectangle.Round(path.GetBounds());
-					result.chdz = quad.bacv;
-					if (quad.bacv >= 0.001f || result.chdt.Length >= 2)
+					System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, types);
+					result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
+					result.Confidence = quad.Score;
+					if (quad.Score >= 0.001f || result.Text.Length >= 2)
 					{
 						results.Add(result);
 					}
@@ -568,7 +568,7 @@ namespace ByteScout.DocumentParser
 		internal virtual void ClassifyEdges(int index, BitRow previous, BitRow current, BitRow next, bool byRow)
 		{
 			bool last = current[1];
-			for (int h = 2; h < current.chfr - 1; h++)
+			for (int h = 2; h < current.Length - 1; h++)
 			{
 				bool value = current[h];
 				bool changed = last ^ value;

@@ -31,7 +31,7 @@ namespace Bytescout.PdfExtractor
             first = ScanRow(row, bits);
             if (this.HasSecondPass) {
                 BitRow reversed;
-                reversed = bits.axjw();
+                reversed = bits.Reverse();
                 this.IsSecondPass = true;
                 second = ScanRow(row, reversed);
             }
@@ -53,7 +53,7 @@ namespace Bytescout.PdfExtractor
 
         public bool IsConfident(DecodeResult result)
         {
-            return (result.chdz > 0.9f);
+            return (result.Confidence > 0.9f);
         }
 
         private DecodeResult[] ScanRow(int row, BitRow bits)
@@ -62,15 +62,15 @@ namespace Bytescout.PdfExtractor
             int[] widths;
             int patternStart; bool color;
             start = 0;
-            end = bits.chfr;
+            end = bits.Length;
             if (this.WideSearch) {
                 int margin = (row - SearchOffset) / 10;
                 start = (this.MinStartIndex - margin);
                 if (start < 0)
                     start = 0;
                 end = (this.MaxEndIndex + margin);
-                if (end > bits.chfr)
-                    end = bits.chfr;
+                if (end > bits.Length)
+                    end = bits.Length;
             }
             while (start < end && bits[start] ^ SearchForBlack)
                 start++;
@@ -90,7 +90,7 @@ namespace Bytescout.PdfExtractor
                         if (candidates.Count > 0) {
                             DecodeResult result = this.DecodeRegion(row, bits, patternStart, position, candidates);
                             if (result != null && this.IsConfident(result)) {
-                                result.chdx = this.axby();
+                                result.Kind = this.GetIterator();
                                 return new DecodeResult[] {result};
                             }
                         }
@@ -124,11 +124,11 @@ namespace Bytescout.PdfExtractor
             if (!forward) {
                 position--;
             }
-            if (position < 0 || position >= bits.chfr)
+            if (position < 0 || position >= bits.Length)
                 return null;
             bool color = !bits[position];
             int run = 0;
-            while (position >= 0 && position < bits.chfr) {
+            while (position >= 0 && position < bits.Length) {
                 if (bits[position] != color) {
                     run++;
                 } else {

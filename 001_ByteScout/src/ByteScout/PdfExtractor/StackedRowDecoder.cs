@@ -18,7 +18,7 @@ namespace Bytescout.PdfExtractor
 
         public StackedRowDecoder(IMatcher matcher) : base(matcher) {}
 
-        public override Token axby()
+        public override Token GetIterator()
         {
             return Token.DataBarExpandedStacked;
         }
@@ -122,10 +122,10 @@ namespace Bytescout.PdfExtractor
                         if (text == null) {
                             return null;
                         }
-                        DecodeResult result = new DecodeResult() {chdv = new System.Drawing.Rectangle(this.leftBound, this.topRow, this.rightBound - this.leftBound, row - this.topRow), chdt = text};
+                        DecodeResult result = new DecodeResult() {Bounds = new System.Drawing.Rectangle(this.leftBound, this.topRow, this.rightBound - this.leftBound, row - this.topRow), Text = text};
                         float maxCost = (float)(path.Rows2.Length * 7 + path.Rows2.Length / 2 * 4);
-                        result.chdz = (maxCost - cost) / maxCost;
-                        result.chdu = this.BuildRuns(path.Rows2, indices);
+                        result.Confidence = (maxCost - cost) / maxCost;
+                        result.Data = this.BuildRuns(path.Rows2, indices);
                         this.topRow = row;
                         return result;
                     }
@@ -140,8 +140,8 @@ namespace Bytescout.PdfExtractor
             this.ReadRunWidths(bits, ref right, finderCount % 2 == 0 ? 2 : 1, true, true);
             if (IsSecondPass) {
                 int previousRight = right;
-                right = bits.chfr - left;
-                left = bits.chfr - previousRight;
+                right = bits.Length - left;
+                left = bits.Length - previousRight;
             }
             if (this.leftBound == -1 || left < this.leftBound) {
                 this.leftBound = left;

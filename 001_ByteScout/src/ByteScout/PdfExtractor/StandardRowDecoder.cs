@@ -11,7 +11,7 @@ namespace Bytescout.PdfExtractor
 
         public StandardRowDecoder(IMatcher matcher) : base(matcher) {}
 
-        public override Token axby()
+        public override Token GetIterator()
         {
             return Token.DataBarExpanded;
         }
@@ -75,12 +75,12 @@ namespace Bytescout.PdfExtractor
             start++;
             this.ReadRunWidths(bits, ref start, 1, false, false);
             this.ReadRunWidths(bits, ref end, 1, true, true);
-            result.chdv = new System.Drawing.Rectangle(start, row, end - start, 1);
-            result.chdt = text;
+            result.Bounds = new System.Drawing.Rectangle(start, row, end - start, 1);
+            result.Text = text;
             float maxCost;
             maxCost = ((float)(characterCount*7 + finderCount*4));
-            result.chdz = (float)((maxCost - cost)/maxCost);
-            result.chdu = this.ExtractValues(characters, characterCount, indices);
+            result.Confidence = (float)((maxCost - cost)/maxCost);
+            result.Data = this.ExtractValues(characters, characterCount, indices);
             return result;
         }
     }
