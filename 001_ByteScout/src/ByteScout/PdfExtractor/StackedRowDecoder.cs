@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Bytescout.PdfExtractor
 {
-    internal class StackedRowDecoder : RowDecoderCore
+    internal class StackedRowDecoder : ReaderBase
     {
         public StackedRowDecoder() : this((IMatcher) null)
         {

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Bytescout.PdfExtractor
 {
-    internal class StandardRowDecoder : RowDecoderCore
+    internal class StandardRowDecoder : ReaderBase
     {
         public StandardRowDecoder() : this((IMatcher) null)
         {
