@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using Bytescout.PDFRenderer;
-using LibTiff.Classic;
+using BitMiracle.LibTiff.Classic;
 
 /// <summary>
 /// Provides rendering of pages or images from given PDF source
@@ -592,7 +592,7 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 		{
 			int numPages = toPageNumber - fromPageNumber + 1;
 			
-			using (LongArrayConverter tiff = LongArrayConverter.ClientOpen(ResourceStrings.DecodeString("", 61683), ResourceStrings.DecodeString("", 61106), outputStream, new StreamAdapter()))
+			using (Tiff tiff = Tiff.ClientOpen(ResourceStrings.DecodeString("", 61683), ResourceStrings.DecodeString("", 61106), outputStream, new TiffStream()))
 			{
 				int c = 0;
 				for ( int i = fromPageNumber;  i <= toPageNumber; i++)
@@ -610,13 +610,13 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 						tiff.SetField(TiffTag.BITSPERSAMPLE, new object[] { 8 });
 						tiff.SetField(TiffTag.XRESOLUTION, new object[] { options.OutputResolution > 0.0f ? options.OutputResolution : dpi });
 						tiff.SetField(TiffTag.YRESOLUTION, new object[] { options.OutputResolution > 0.0f ? options.OutputResolution : dpi });
-						tiff.SetField(TiffTag.PHOTOMETRIC, new object[] { LineStyle2.YCBCR });
-						tiff.SetField(TiffTag.PLANARCONFIG, new object[] { Shape.CONTIG });
-						tiff.SetField(TiffTag.COMPRESSION, new object[] { Opcode.JPEG });
-						tiff.SetField(TiffTag.JPEGCOLORMODE, new object[] { Visibility.RGB });
-						tiff.SetField(TiffTag.JPEGTABLESMODE, new object[] { Corner.NONE });
+						tiff.SetField(TiffTag.PHOTOMETRIC, new object[] { Photometric.YCBCR });
+						tiff.SetField(TiffTag.PLANARCONFIG, new object[] { PlanarConfig.CONTIG });
+						tiff.SetField(TiffTag.COMPRESSION, new object[] { Compression.JPEG });
+						tiff.SetField(TiffTag.JPEGCOLORMODE, new object[] { JpegColorMode.RGB });
+						tiff.SetField(TiffTag.JPEGTABLESMODE, new object[] { JpegTablesMode.NONE });
 						tiff.SetField(TiffTag.JPEGQUALITY, new object[] { options.JpegQuality });
-						tiff.SetField(TiffTag.SUBFILETYPE, new object[] { BitDepth.PAGE });
+						tiff.SetField(TiffTag.SUBFILETYPE, new object[] { FileType.PAGE });
 						tiff.SetField(TiffTag.PAGENUMBER, new object[] { c, numPages });
 
 						// put pixel data into the order the TIFF writer expects
