@@ -1,6 +1,6 @@
 internal class ScanPatternDetector : ShapeProvider
 {
-    public override Token Kind() {
+    public override Token GetIterator() {
         return Token.PDF417;
     }
 
@@ -22,15 +22,15 @@ internal class ScanPatternDetector : ShapeProvider
                 }
                 GridPoint left = new GridPoint(scanner.Rows, y);
                 GridPoint right = new GridPoint(scanner.Columns, y);
-                Candidate3 segment = new Candidate3(match, left.axdr, right.axdr, y);
+                Candidate3 segment = new Candidate3(match, left.X, right.X, y);
                 System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(segment);
                 if (node != null) {
                     if (node.Value.Score != y) {
-                        ((PathCandidate)node.Value).Extend(left.axdr, right.axdr, y);
+                        ((PathCandidate)node.Value).Extend(left.X, right.X, y);
                     }
                 }
                 else {
-                    PathCandidate created = new PathCandidate(match, left.axdr, right.axdr, y);
+                    PathCandidate created = new PathCandidate(match, left.X, right.X, y);
                     candidates.AddLast(created);
                 }
             }
@@ -57,18 +57,18 @@ internal class ScanPatternDetector : ShapeProvider
         int index = 0;
         foreach (Quad quad in Results) {
             DecodeResult result = new DecodeResult();
-            result.chdx = Token.PDF417;
-            result.chdw = new System.Drawing.Point[] {
-                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
-                (System.Drawing.Point)quad.baco, (System.Drawing.Point)quad.bacp,
-                (System.Drawing.Point)quad.bacm
+            result.Kind = Token.PDF417;
+            result.Points = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.TopLeft, (System.Drawing.Point)quad.TopRight,
+                (System.Drawing.Point)quad.BottomRight, (System.Drawing.Point)quad.BottomLeft,
+                (System.Drawing.Point)quad.TopLeft
             };
-            result.chdy = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
-            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
-            result.chdt = quad.bacu != null ? quad.bacu[0].ToString() : ResourceStrings.DecodeString("", 57968);
-            result.chdz = quad.bacv;
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
+            result.Bounds = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.Text = quad.Values != null ? quad.Values[0].ToString() : ResourceStrings.DecodeString("", 57968);
+            result.Confidence = quad.Score;
             results[index++] = result;
         }
 
@@ -78,7 +78,7 @@ internal class ScanPatternDetector : ShapeProvider
     private void VerifyCandidate(PathCandidate candidate) {
         candidate.GetMedianPair(out GridPoint start, out GridPoint finish);
         GridPoint probe = start;
-        probe.axdr = start.axdr + (int)candidate.AverageLength();
+        probe.X = start.X + (int)candidate.AverageLength();
         float moduleWidth = candidate.AverageLength() / 11f;
         foreach (Quad quad in Results) {
             if (quad.Contains(probe)) {
@@ -91,9 +91,9 @@ internal class ScanPatternDetector : ShapeProvider
         FloatPoint forward = tracer.GetForwardSample();
         FloatPoint backward = tracer.GetBackwardSample();
         Direction2 along = forward - backward;
-        along = along.chev;
-        Direction2 across = new Direction2(-along.axcv, along.axcu);
-        float scale = moduleWidth * (float)System.Math.Cos((double)across.cheu) * (float)System.Math.Cos((double)across.cheu);
+        along = along.Normalized;
+        Direction2 across = new Direction2(-along.Y, along.X);
+        float scale = moduleWidth * (float)System.Math.Cos((double)across.Angle) * (float)System.Math.Cos((double)across.Angle);
         candidate.Owner.azok = scale;
         float[] ratios = Scales;
         for (int i = 0; i < ratios.Length; i++) {
@@ -115,9 +115,9 @@ internal class ScanPatternDetector : ShapeProvider
 
                 float otherLength;
                 Direction2 span = forward - backward;
-                float length = span.chet;
+                float length = span.Length;
                 span = otherForward - otherBackward;
-                otherLength = span.chet;
+                otherLength = span.Length;
                 if (!VectorMath.IsWithin(length / otherLength, 1f, MaxLengthDeviation)) {
                     continue;
                 }

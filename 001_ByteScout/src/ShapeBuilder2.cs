@@ -21,7 +21,7 @@ internal class ShapeBuilder2 : ShapeProvider
   private LinkedList<Candidate3> recentCandidates;
   private TrailPlanner planner;
 
-  public override Token GetShapeKind() => Token.MaxiCode;
+  public override Token GetIterator() => Token.MaxiCode;
 
   protected override DecodeResult[] CreateShapes()
   {
@@ -55,27 +55,27 @@ internal class ShapeBuilder2 : ShapeProvider
     foreach (Quad quad in this.results)
     {
       string text = "";
-      if (quad.bacu != null)
+      if (quad.Values != null)
       {
-        foreach (DataValue value in quad.bacu)
+        foreach (DataValue value in quad.Values)
           text += value.ToString();
       }
       DecodeResult result = new DecodeResult();
-      result.chdt = text;
-      result.chdw = new Point[5]
+      result.Text = text;
+      result.Points = new Point[5]
       {
-        (Point) quad.bacm,
-        (Point) quad.bacn,
-        (Point) quad.bacp,
-        (Point) quad.baco,
-        (Point) quad.bacm
+        (Point) quad.TopLeft,
+        (Point) quad.TopRight,
+        (Point) quad.BottomLeft,
+        (Point) quad.BottomRight,
+        (Point) quad.TopLeft
       };
-      result.chdy = Color.Blue;
+      result.Color = Color.Blue;
       byte[] pointTypes = new byte[5]{ (byte) 0, (byte) 1, (byte) 1, (byte) 1, (byte) 1 };
-      GraphicsPath graphicsPath = new GraphicsPath(result.chdw, pointTypes);
-      result.chdv = Rectangle.Round(graphicsPath.GetBounds());
-      result.chdz = quad.bacv;
-      result.chdx = Token.MaxiCode;
+      GraphicsPath graphicsPath = new GraphicsPath(result.Points, pointTypes);
+      result.Bounds = Rectangle.Round(graphicsPath.GetBounds());
+      result.Confidence = quad.Score;
+      result.Kind = Token.MaxiCode;
       arrayList.Add((object) result);
     }
     return (DecodeResult[]) arrayList.ToArray(typeof (DecodeResult));
@@ -88,22 +88,22 @@ internal class ShapeBuilder2 : ShapeProvider
     {
       GridPoint left = new GridPoint(this.rowSearcher.Rows, row);
       GridPoint right = new GridPoint(this.rowSearcher.Columns, row);
-      GridPoint middle = new GridPoint((left.axdr + right.axdr) / 2, row);
-      int gap = (left.axdr + right.axdr) / 2 - middle.axdr;
+      GridPoint middle = new GridPoint((left.X + right.X) / 2, row);
+      int gap = (left.X + right.X) / 2 - middle.X;
       if (gap < 0)
         gap = -gap;
-      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.axdr - left.axdr) * this.widthTolerance) && gap >= this.minGap)
+      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.X - left.X) * this.widthTolerance) && gap >= this.minGap)
         continue;
-      Candidate3 candidate = new Candidate3(null, left.axdr, right.axdr, row);
+      Candidate3 candidate = new Candidate3(null, left.X, right.X, row);
       LinkedListNode<Candidate3> node = this.candidates.Find(candidate);
       if (node != null)
       {
         if (node.Value.Score != row)
-          ((PathCandidate) node.Value).Extend(left.axdr, right.axdr, row);
+          ((PathCandidate) node.Value).Extend(left.X, right.X, row);
       }
       else
       {
-        PathCandidate pathCandidate = new PathCandidate(null, left.axdr, right.axdr, row);
+        PathCandidate pathCandidate = new PathCandidate(null, left.X, right.X, row);
         this.candidates.AddLast((Candidate3) pathCandidate);
       }
     }
@@ -132,11 +132,11 @@ internal class ShapeBuilder2 : ShapeProvider
       string text = SymbolDecoder.DecodeSymbol(ShapeRenderer.ayfx(this.analyzer, quad), out confidence);
       if (text != null)
       {
-        quad.bacu = new DataValue[1]
+        quad.Values = new DataValue[1]
         {
           (DataValue) new TextValue(text)
         };
-        quad.bacv = confidence;
+        quad.Score = confidence;
         this.found.AddFirst(quad);
         this.results.AddLast(quad);
         return true;
