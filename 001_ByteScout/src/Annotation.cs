@@ -38,7 +38,7 @@ internal class Annotation
         get
         {
 
-            return Resources.cmtw;
+            return Resources.Entries;
         }
     }
 
@@ -820,7 +820,7 @@ internal class Annotation
 
             rsrcs = new FileOptions();
 
-            pageDict.Set(ResourceStrings.DecodeString("", 60921), rsrcs.cmtv);
+            pageDict.Set(ResourceStrings.DecodeString("", 60921), rsrcs.Root);
         }
         else
         {
@@ -927,24 +927,24 @@ internal class Annotation
             switch (Alignment)
             {
 
-                case PageRotation.Zero:
+                case PageRotation.Rotate0:
 
                     mainHandler = new RectangleF(handler.X, name.Bottom - handler.Bottom, handler.Width, handler.Height);
                     break;
 
-                case PageRotation.Ninety:
+                case PageRotation.Rotate90:
 
                     mainHandler = new RectangleF(handler.Y, name.Right - handler.Right, handler.Height, handler.Width);
 
                     break;
 
-                case PageRotation.OneEighty:
+                case PageRotation.Rotate180:
 
                     mainHandler = new RectangleF(name.Right - handler.Right, handler.Y, handler.Width, handler.Height);
 
                     break;
 
-                case PageRotation.TwoSeventy:
+                case PageRotation.Rotate270:
 
                     mainHandler = new RectangleF(name.Bottom - handler.Bottom, handler.X, handler.Height, handler.Width);
 

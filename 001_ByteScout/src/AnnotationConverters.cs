@@ -804,9 +804,9 @@ internal static class AnnotationConverters
     {
         switch (value)
         {
-            case PageRotation.Rotate180_: return new PdfNumber(180d);
-            case PageRotation.Rotate270_: return new PdfNumber(270d);
-            case PageRotation.Rotate90_: return new PdfNumber(90d);
+            case PageRotation.Rotate180: return new PdfNumber(180d);
+            case PageRotation.Rotate270: return new PdfNumber(270d);
+            case PageRotation.Rotate90: return new PdfNumber(90d);
         }
         return new PdfNumber(0d);
     }
@@ -816,12 +816,12 @@ internal static class AnnotationConverters
         {
             int degrees = (int)number.GetValue() % 360;
             if (degrees == 90 || degrees == -270)
-                return PageRotation.Rotate90_;
+                return PageRotation.Rotate90;
             if (degrees == 180 || degrees == -180)
-                return PageRotation.Rotate180_;
+                return PageRotation.Rotate180;
             if (degrees == 270 || degrees == -90)
-                return PageRotation.Rotate270_;
+                return PageRotation.Rotate270;
         }
-        return PageRotation.Unknown;
+        return PageRotation.Rotate0;
     }
 }

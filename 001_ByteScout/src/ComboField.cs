@@ -199,7 +199,7 @@ this.Properties.Remove(ResourceStrings.DecodeString("", 58825));
 }
 }
 style = new StyleSettings();
-style.Border = VerticalAlignment2.Middle;
+style.Border = VerticalAlignment2.Center;
 valign = this.Height10 / 2 - this.Font.GetLineHeight() / 2;
 if (this.DefaultValue == Alignment3.Left)
 {

@@ -79,7 +79,7 @@ internal class ConfigStore {
         }
 
         options = new FileOptions(false);
-        root.Set(ResourceStrings.DecodeString("", 62058), options.cmtv);
+        root.Set(ResourceStrings.DecodeString("", 62058), options.Root);
     }
 
     private void AttachToGroup(FormField field) {

@@ -327,13 +327,13 @@ internal class LicenseManager2
 
 			page.Renderer.bpjj();
 
-			float lineWidth = (page.Alignment == PageRotation.LANDSCAPE_90 || page.Alignment == PageRotation.PORTRAIT_180) ? page.ContentHeight - (2f * font.GetLineHeight()) : page.ContentWidth - (2f * font.GetLineHeight());
+			float lineWidth = (page.Alignment == PageRotation.Rotate0 || page.Alignment == PageRotation.Rotate180) ? page.ContentHeight - (2f * font.GetLineHeight()) : page.ContentWidth - (2f * font.GetLineHeight());
 
 			switch (page.Alignment)
 			{
-				case PageRotation.PORTRAIT_90: page.Renderer.bpjm(-90f); page.Renderer.bpjo(-page.ContentHeight, 0f); break;
-				case PageRotation.PORTRAIT_180: page.Renderer.bpjm(180f); page.Renderer.bpjo(-page.ContentWidth, -page.ContentHeight); break;
-				case PageRotation.PORTRAIT_270: page.Renderer.bpjm(-270f); page.Renderer.bpjo(0f, -page.ContentWidth); break;
+				case PageRotation.Rotate90: page.Renderer.bpjm(-90f); page.Renderer.bpjo(-page.ContentHeight, 0f); break;
+				case PageRotation.Rotate180: page.Renderer.bpjm(180f); page.Renderer.bpjo(-page.ContentWidth, -page.ContentHeight); break;
+				case PageRotation.Rotate270: page.Renderer.bpjm(-270f); page.Renderer.bpjo(0f, -page.ContentWidth); break;
 			}
 
 			page.Renderer.bpjs(url, font, xBrushBlue1, 10f, lineWidth);

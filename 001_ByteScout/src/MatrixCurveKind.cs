@@ -225,7 +225,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
         dictionary.Set("BBox", element);
         dictionary.Set("XStep", new PdfNumber(this.xStep));
         dictionary.Set("YStep", new PdfNumber(this.yStep));
-        dictionary.Set("Resources", this.resources.ResourceDictionary);
+        dictionary.Set("Resources", this.resources.Root);
         PdfArray element2 = new PdfArray();
         for (int j = 0; j < 6; j++)
         {
@@ -238,7 +238,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     public override object Clone()
     {
         MatrixCurveKind copy = this.MemberwiseClone() as MatrixCurveKind;
-        copy.canvas.Resources.ResourceDictionary.CopyFrom(this.canvas.Resources.ResourceDictionary);
+        copy.canvas.Resources.Root.CopyFrom(this.canvas.Resources.Root);
         byte[] array = new byte[this.canvas.ContentStream.Length];
         this.canvas.ContentStream.Position = 0L;
         this.canvas.ContentStream.Read(array, 0, array.Length);
@@ -254,7 +254,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override void WriteAlternate(MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         ((IContentOperator)new SetFillColorSpace(this.Name)).DecodeFromStream(memoryStream);
         ((IContentOperator)new SetFillColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
     }
@@ -266,7 +266,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override void WriteNormal(MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         ((IContentOperator)new SetStrokeColorSpace(this.Name)).DecodeFromStream(memoryStream);
         ((IContentOperator)new SetStrokeColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
     }
@@ -278,7 +278,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override bool WriteAlternateDiff(CurveKind obj, MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         MatrixCurveKind other = obj as MatrixCurveKind;
         if (other == null)
         {
@@ -302,7 +302,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override bool WriteNormalDiff(CurveKind obj, MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         MatrixCurveKind other = obj as MatrixCurveKind;
         if (other == null)
         {

@@ -47,11 +47,11 @@ internal class NodeAccessor : Context {
     }
 
     public string DescribeFont(PdfFont2 font) {
-        return document.Theme.Options.brkx(ResourceKind.Font, font.Backend.bukj());
+        return document.Theme.Options.Resolve(ResourceKind.Font, font.Backend.bukj());
     }
 
     public PdfDictionary2 CreateFontFace(string name) {
-        return document.Theme.Options.brky(name, ResourceKind.Font) as PdfDictionary2;
+        return document.Theme.Options.Lookup(name, ResourceKind.Font) as PdfDictionary2;
     }
 
     public PdfString GetFontCatalog() {

@@ -22,7 +22,7 @@ internal class PageTemplate : PdfCanvas
 
 	internal void Save(System.IO.MemoryStream stream, FileOptions options)
 	{
-		((IContentOperator)new XObjectOperator(options.RegisterResource(ResourceKind.XObject, _form))).DecodeFromStream(stream);
+		((IContentOperator)new XObjectOperator(options.Resolve(ResourceKind.XObject, _form))).DecodeFromStream(stream);
 	}
 
 	internal static PdfStream ReencodeContent(PdfStream source)
@@ -83,7 +83,7 @@ internal class PageTemplate : PdfCanvas
 		box.Add(new PdfNumber(Width));
 		box.Add(new PdfNumber(Height));
 		_form.Dictionary.Set(ResourceStrings.DecodeString("", 62125), box);
-		_form.Dictionary.Set(ResourceStrings.DecodeString("", 63355), Resources.Dictionary);
+		_form.Dictionary.Set(ResourceStrings.DecodeString("", 63355), Resources.Root);
 		PdfArray matrixArray = new PdfArray();
 		if (matrix != null)
 		{

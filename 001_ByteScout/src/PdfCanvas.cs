@@ -48,7 +48,7 @@ internal class PdfCanvas
 			this.currentState.Kind = value;
 			PdfDictionary2 dictionary = new PdfDictionary2();
 			dictionary.Set(ResourceStrings.DecodeString("", 61250), new PdfName(AnnotationConverters.GlyphToString(this.currentState.Kind)));
-			string text = this.resources.brkx(ResourceKind.ExtGState, dictionary);
+			string text = this.resources.Resolve(ResourceKind.ExtGState, dictionary);
 			this.WriteOperator(new GraphicsStateName(text));
 		}
 	}
@@ -909,7 +909,7 @@ internal class PdfCanvas
 
 	public void ShowXObject(Layer2 layer)
 	{
-		string text = this.resources.brkx(ResourceKind.Properties, layer.GetPropertyBag());
+		string text = this.resources.Resolve(ResourceKind.Properties, layer.GetPropertyBag());
 		this.WriteOperator(new BeginMarkedContentWithPropertiesOperator(ResourceStrings.DecodeString("", 57770), new PdfName(text)));
 	}
 

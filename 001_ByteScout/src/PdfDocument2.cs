@@ -564,7 +564,7 @@ internal class PdfDocument2 : IDisposable
         int i = 0;
         while (i < this.Pages.Count)
         {
-            string text = this.Pages[i].Resources.AddResource(ResourceKind.XObject, stream);
+            string text = this.Pages[i].Resources.Resolve(ResourceKind.XObject, stream);
             if (box != null && box.Count == 4)
             {
                 PdfNumber left = (PdfNumber)box[0];
@@ -613,7 +613,7 @@ internal class PdfDocument2 : IDisposable
                 else
                 {
                     resources = new FileOptions();
-                    resourceStream.Dictionary.Set("Font", resources.Dictionary);
+                    resourceStream.Dictionary.Set("Font", resources.Root);
                 }
                 List<TextRun> list = new List<TextRun>();
                 PathRenderer.CollectTextRuns(list, new float[]
@@ -668,7 +668,7 @@ internal class PdfDocument2 : IDisposable
                         else
                         {
                             resources = new FileOptions();
-                            stream.Dictionary.Set("Resources", resources.Dictionary);
+                            stream.Dictionary.Set("Resources", resources.Root);
                         }
                         List<TextRun> list = new List<TextRun>();
                         PathRenderer.CollectTextRuns(list, new float[]
@@ -733,7 +733,7 @@ internal class PdfDocument2 : IDisposable
                         else
                         {
                             resources2 = new FileOptions();
-                            stream2.Dictionary.Set("Resources", resources2.Dictionary);
+                            stream2.Dictionary.Set("Resources", resources2.Root);
                         }
                         List<TextRun> list2 = new List<TextRun>();
                         PathRenderer.CollectTextRuns(list2, new float[]
@@ -781,7 +781,7 @@ internal class PdfDocument2 : IDisposable
                 else
                 {
                     resources = new FileOptions();
-                    resourceStream.Dictionary.Set("Font", resources.Dictionary);
+                    resourceStream.Dictionary.Set("Font", resources.Root);
                 }
                 List<TextRun> list = new List<TextRun>();
                 PathRenderer.CollectTextRuns(list, new float[]
@@ -844,7 +844,7 @@ internal class PdfDocument2 : IDisposable
                 else
                 {
                     resources = new FileOptions();
-                    resourceStream.Dictionary.Set("Font", resources.Dictionary);
+                    resourceStream.Dictionary.Set("Font", resources.Root);
                 }
                 List<TextRun> list = new List<TextRun>();
                 PathRenderer.CollectTextRuns(list, new float[]

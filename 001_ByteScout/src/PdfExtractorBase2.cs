@@ -823,7 +823,7 @@ internal abstract class PdfExtractorBase2 : PdfExtractorBase, ITextExtractionOpt
 							page.Alignment = PageRotation.Rotate90;
 							break;
 						default:
-							page.Alignment = PageRotation.None;
+							page.Alignment = PageRotation.Rotate0;
 							break;
 					}
 				}

@@ -27,7 +27,7 @@ internal class PdfSamples
         {
             clnx =
             {
-                new Annotation(PageSize.N)
+                new Annotation(PageSize.Letter)
             }
         };
         PdfCanvas canvas = document.clnx[0].Renderer;
@@ -68,7 +68,7 @@ internal class PdfSamples
         {
             clnx =
             {
-                new Annotation(PageSize.N)
+                new Annotation(PageSize.Letter)
             }
         };
         PdfCanvas canvas = document.clnx[0].Renderer;

@@ -177,7 +177,7 @@ internal class Pen2 : MatrixCurveKindBase
         dictionary.Set(ResourceStrings.DecodeString(" ", 63618), bbox);
         dictionary.Set(ResourceStrings.DecodeString(" ", 62575), new PdfNumber((double)offsetX));
         dictionary.Set(ResourceStrings.DecodeString(" ", 61820), new PdfNumber((double)offsetY));
-        dictionary.Set(ResourceStrings.DecodeString(" ", 63569), options.Dictionary);
+        dictionary.Set(ResourceStrings.DecodeString(" ", 63569), options.Root);
         PdfArray matrixArray = new PdfArray();
         int num = 0;
         while (true)
@@ -198,7 +198,7 @@ internal class Pen2 : MatrixCurveKindBase
     {
         Pen2 obj = MemberwiseClone() as Pen2;
         obj.color = (color.Clone() as Color3);
-        obj.canvas.Resources.Dictionary.CopyFrom(canvas.Resources.Dictionary);
+        obj.canvas.Resources.Root.CopyFrom(canvas.Resources.Root);
         byte[] array = new byte[(int)canvas.ContentStream.Length];
         canvas.ContentStream.Position = (0L);
         canvas.ContentStream.Read(array, 0, array.Length);
@@ -209,27 +209,27 @@ internal class Pen2 : MatrixCurveKindBase
 
     internal override void WriteAlternate(MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetFillColorSpace(fileOptions.AddResource(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
+        ((IContentOperator)new SetFillColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
         ((IContentOperator)new SetFillColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
     }
 
     internal override void WriteNormal(MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetStrokeColorSpace(fileOptions.AddResource(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
+        ((IContentOperator)new SetStrokeColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
         ((IContentOperator)new SetStrokeColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
     }
 
     internal override bool WriteAlternateDiff(CurveKind previous, MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         Pen2 other = previous as Pen2;
         if (other == null)
         {
@@ -251,7 +251,7 @@ internal class Pen2 : MatrixCurveKindBase
 
     internal override bool WriteNormalDiff(CurveKind previous, MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         Pen2 other = previous as Pen2;
         if (other == null)
         {

@@ -435,7 +435,7 @@ internal partial class TextField : FormField
 	private PdfStream CreateAppearanceStream(string text)
 	{
 		PageTemplate template = new PageTemplate(this.GetContentWidth(), this.GetContentHeight(), this.GetRotationMatrix());
-		template.Resources.cmtu = true;
+		template.Resources.Compact = true;
 		this.DrawBorder(template);
 		this.DrawBackground(template);
 		this.DrawText(template, text);

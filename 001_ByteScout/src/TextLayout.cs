@@ -275,7 +275,7 @@ internal class TextLayout
         {
             result.Y += (float)lineIndex * this.format.Scale * this.font.GetLineHeight();
         }
-        if (this.format.Border == VerticalAlignment2.Middle)
+        if (this.format.Border == VerticalAlignment2.Center)
         {
             result.Y += this.size.Height / 2f + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
         }
@@ -602,7 +602,7 @@ internal class TextLayout
         {
             empty.Y += (float)lineIndex * this.format.Scale * this.font.GetLineHeight();
         }
-        if (this.format.Border == VerticalAlignment2.Middle)
+        if (this.format.Border == VerticalAlignment2.Center)
         {
             empty.Y += this.size.Height / 2f + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
         }

@@ -268,7 +268,7 @@ namespace Bytescout.PDF
 			{
 				PdfDictionary2 dictionary = new PdfDictionary2();
 				dictionary.Set(ResourceStrings.DecodeString("", 61031), new PdfNumber(prev.Opacity / 100));
-				new GraphicsStateName(options.brkx(ResourceKind.ExtGState, dictionary)).DecodeFromStream(stream);
+				new GraphicsStateName(options.Resolve(ResourceKind.ExtGState, dictionary)).DecodeFromStream(stream);
 			}
 			if (!this.appliedLineWidth.Equals(prev.LineWidth))
 			{

@@ -37,7 +37,7 @@ namespace Bytescout.PDF
 		/// </summary>
 		public PathBuilder()
 		{
-			this.fillMode = FillMode3.Winding;
+			this.fillMode = FillMode3.NonZero;
 			this.segments = new List<IContentOperator>();
 		}
 
@@ -66,13 +66,13 @@ namespace Bytescout.PDF
 
 		public void MoveTo(float x, float y)
 		{
-			this.segments.Add(new Bytescout.PDF.MoveTo(x, -y));
+			this.segments.Add(new global::MoveTo(x, -y));
 		}
 
 		[ComVisible(false)]
 		public void MoveTo(PointF p)
 		{
-			this.segments.Add(new Bytescout.PDF.MoveTo(p.X, -p.Y));
+			this.segments.Add(new global::MoveTo(p.X, -p.Y));
 		}
 
 		public void AddRoundedRectangle(float x, float y, float width, float height, float radius)
@@ -158,7 +158,7 @@ namespace Bytescout.PDF
 
 		public void LineTo(float x, float y)
 		{
-			this.segments.Add(new Bytescout.PDF.LineTo(x, -y));
+			this.segments.Add(new global::LineTo(x, -y));
 		}
 
 		[ComVisible(false)]
@@ -172,7 +172,7 @@ namespace Bytescout.PDF
 		/// </summary>
 		public void ClosePath()
 		{
-			this.segments.Add(new Bytescout.PDF.ClosePath());
+			this.segments.Add(new global::ClosePath());
 		}
 
 		/// <summary>
@@ -188,10 +188,10 @@ namespace Bytescout.PDF
 		/// </summary>
 		public void AddPolygon(PointF[] points)
 		{
-			this.segments.Add(new Bytescout.PDF.MoveTo(points[0].X, -points[0].Y));
+			this.segments.Add(new global::MoveTo(points[0].X, -points[0].Y));
 			for (int i = 1; i < points.Length; i++)
 			{
-				this.segments.Add(new Bytescout.PDF.LineTo(points[i].X, -points[i].Y));
+				this.segments.Add(new global::LineTo(points[i].X, -points[i].Y));
 			}
 			this.ClosePath();
 		}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Thrown when a progress callback asks to stop a running job.
+/// </summary>
+internal class CancelledException : Exception
+{
+	public CancelledException()
+	{
+	}
+}

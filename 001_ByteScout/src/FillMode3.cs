@@ -1,0 +1,8 @@
+/// <summary>
+/// Fill rules of a path.
+/// </summary>
+internal enum FillMode3
+{
+	NonZero,
+	EvenOdd
+}

@@ -1,0 +1,7 @@
+internal enum TextAlignment2
+{
+	Left,
+	Center,
+	Right,
+	Justify
+}

@@ -1,0 +1,6 @@
+internal enum VerticalAlignment2
+{
+	Top,
+	Center,
+	Bottom
+}
