@@ -352,19 +352,19 @@ internal static class AnnotationConverters
             switch ((int)number.GetValue())
             {
                 case 1:
-                    return Alignment3.PopupIcon;
+                    return Alignment3.Center;
                 case 2:
-                    return Alignment3.PopupOpen;
+                    return Alignment3.Right;
             }
-        return Alignment3.None;
+        return Alignment3.Left;
     }
     public static PdfNumber MultiplicityToNumber(Alignment3 value)
     {
         switch (value)
         {
-            case Alignment3.PopupIcon:
+            case Alignment3.Center:
                 return new PdfNumber(1d);
-            case Alignment3.PopupOpen:
+            case Alignment3.Right:
                 return new PdfNumber(2d);
         }
         return new PdfNumber(0d);
@@ -476,24 +476,24 @@ internal static class AnnotationConverters
         {
             string text = name.GetName();
             if (text == ResourceStrings.DecodeString("ÁÅÆá097", 61322))
-                return Placement.Icon;
+                return Placement.Beveled;
             if (text == ResourceStrings.DecodeString("ÆÀÀÆ096", 59115))
-                return Placement.Graph;
+                return Placement.Dashed;
             if (text == ResourceStrings.DecodeString("ÇÄÁÆ097", 61402))
-                return Placement.Mixed;
+                return Placement.Inset;
             if (text == ResourceStrings.DecodeString("ÁÃÅì103", 63430))
-                return Placement.None;
+                return Placement.Underline;
         }
-        return Placement.Description;
+        return Placement.Solid;
     }
     public static PdfName PlacementToName(Placement value)
     {
         switch (value)
         {
-            case Placement.Graph: return new PdfName(ResourceStrings.DecodeString("ÄÇÁÄ101", 59463));
-            case Placement.Icon: return new PdfName(ResourceStrings.DecodeString("ÃÁÆä093", 63510));
-            case Placement.Mixed: return new PdfName(ResourceStrings.DecodeString("æÄÅá103", 62006));
-            case Placement.None: return new PdfName(ResourceStrings.DecodeString("ÁÁÀÂ109", 58667));
+            case Placement.Dashed: return new PdfName(ResourceStrings.DecodeString("ÄÇÁÄ101", 59463));
+            case Placement.Beveled: return new PdfName(ResourceStrings.DecodeString("ÃÁÆä093", 63510));
+            case Placement.Inset: return new PdfName(ResourceStrings.DecodeString("æÄÅá103", 62006));
+            case Placement.Underline: return new PdfName(ResourceStrings.DecodeString("ÁÁÀÂ109", 58667));
         }
         return new PdfName(ResourceStrings.DecodeString("ÁÀÁÂ109", 58739));
     }
@@ -640,23 +640,23 @@ internal static class AnnotationConverters
         {
             string text = name.GetName();
             if (text == ResourceStrings.DecodeString("", 57488))
-                return ColorSpace.U_;
+                return ColorSpace.PercentAnchor;
             if (text == ResourceStrings.DecodeString("", 62072))
-                return ColorSpace.Unknown;
+                return ColorSpace.Centered;
             if (text == ResourceStrings.DecodeString("", 62927))
-                return ColorSpace.AESV2;
+                return ColorSpace.TopOffset;
             if (text == ResourceStrings.DecodeString("", 59537))
-                return ColorSpace.str16Bit;
+                return ColorSpace.LeftOffset;
             if (text == ResourceStrings.DecodeString("", 58645))
-                return ColorSpace.Rc4;
+                return ColorSpace.Bounds;
             if (text == ResourceStrings.DecodeString("", 59335))
-                return ColorSpace.AES;
+                return ColorSpace.NoPlacement;
             if (text == ResourceStrings.DecodeString("", 59441))
-                return ColorSpace.AESV3;
+                return ColorSpace.BottomOffset;
             if (text == ResourceStrings.DecodeString("", 57507))
-                return ColorSpace.Rc4V2;
+                return ColorSpace.RightOffset;
         }
-        return ColorSpace.Unknown;
+        return ColorSpace.Centered;
     }
     public static string UnitToString(ColorValue2 value)
     {

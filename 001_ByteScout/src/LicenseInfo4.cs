@@ -164,7 +164,7 @@ internal class LicenseInfo4
         PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 9f);
         ShapeBase brush = new SolidFillShape(new RgbColor(0, 0, 255));
         
-        foreach (var page in document.clnx)
+        foreach (var page in document.Pages)
         {
             var canvas = page.Renderer;
             canvas.bpjj();

@@ -321,9 +321,9 @@ internal class LicenseManager2
 		PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 9f);
 		ShapeBase xBrushBlue1 = new SolidFillShape(new RgbColor(0, 0, 255));
 
-		for (int i = 0; i < document.clnx.Count; i++)
+		for (int i = 0; i < document.Pages.Count; i++)
 		{
-			Annotation page = document.clnx[i];
+			Annotation page = document.Pages[i];
 
 			page.Renderer.bpjj();
 

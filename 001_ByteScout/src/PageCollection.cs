@@ -200,7 +200,7 @@ internal class PageCollection : IList<Annotation>
         if (pages == null)
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 60243));
 
-        AnnotationCollection.MergeCollections(this, pages, source.clob, option);
+        AnnotationCollection.MergeCollections(this, pages, source.FormStore, option);
 
         for (int i = 0; i < pages.Count; i++)
         {

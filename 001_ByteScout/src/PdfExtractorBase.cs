@@ -484,7 +484,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 						throw new InternalPasswordException(text);
 					}
 				}
-				pdfDocument.Security.Level = EncryptionLevel.None;
+				pdfDocument.Encryption.EncryptionType = EncryptionLevel.None;
 				Stream stream = new MemoryStream();
 				pdfDocument.Save(stream);
 				pdfDocument.Dispose();

@@ -7,17 +7,17 @@ internal class PdfSamples
     public static void CopyWithRandomColors(PdfDocument2 source, PdfDocument2 target)
     {
         var random = new System.Random(255);
-        for (int i = 0; i < source.clnx.Count; i++)
+        for (int i = 0; i < source.Pages.Count; i++)
         {
-            target.clnx.Add(source.clnx[i]);
+            target.Pages.Add(source.Pages[i]);
         }
-        for (int i = 0; i < source.clnx.Count; i++)
+        for (int i = 0; i < source.Pages.Count; i++)
         {
             var array = new List<TextRun>();
-            PathRenderer.CollectTextRuns(array, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f }, source.clnx[i].GetProperties()[ResourceStrings.DecodeString("", 62159)], source.clnx[i].Resources);
+            PathRenderer.CollectTextRuns(array, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f }, source.Pages[i].GetProperties()[ResourceStrings.DecodeString("", 62159)], source.Pages[i].Resources);
             for (int j = 0; j < array.Count; j++)
             {
-                target.clnx[i].Renderer.StrokeRect(new PathShape2(new RgbColor((byte)random.Next(255), (byte)random.Next(255), (byte)random.Next(255)), 0.01f), array[j].Position.X, source.clnx[i].Renderer.Height - (array[j].Position.Y + array[j].Height), array[j].FontSize, array[j].Height * 1.2f);
+                target.Pages[i].Renderer.StrokeRect(new PathShape2(new RgbColor((byte)random.Next(255), (byte)random.Next(255), (byte)random.Next(255)), 0.01f), array[j].Position.X, source.Pages[i].Renderer.Height - (array[j].Position.Y + array[j].Height), array[j].FontSize, array[j].Height * 1.2f);
             }
         }
     }
@@ -30,7 +30,7 @@ internal class PdfSamples
                 new Annotation(PageSize.Letter)
             }
         };
-        PdfCanvas canvas = document.clnx[0].Renderer;
+        PdfCanvas canvas = document.Pages[0].Renderer;
         var font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 12f);
         new PdfFont2(Bytescout.PDF.StandardFonts.CourierBold, 6f);
         string sampleText = ResourceStrings.DecodeString("", 59737);
@@ -58,7 +58,7 @@ internal class PdfSamples
         canvas.WriteOperator(new LineTo(font.MeasureWidth(ResourceStrings.DecodeString("", 57821)), 0f));
         canvas.WriteOperator(default(FillStroke));
         string fileName = ResourceStrings.DecodeString("", 59300);
-        document.bnqk(fileName);
+        document.Save(fileName);
         Process.Start(fileName);
     }
 
@@ -71,7 +71,7 @@ internal class PdfSamples
                 new Annotation(PageSize.Letter)
             }
         };
-        PdfCanvas canvas = document.clnx[0].Renderer;
+        PdfCanvas canvas = document.Pages[0].Renderer;
         var font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 12f);
         string sampleText = ResourceStrings.DecodeString("", 61650);
         canvas.WriteOperator(default(BeginText));
@@ -83,7 +83,7 @@ internal class PdfSamples
         canvas.WriteOperator(new ShowTextObject(font.Backend.ToGlyphs(sampleText)));
         canvas.WriteOperator(new EndText());
         string fileName = basePath + ResourceStrings.DecodeString("", 58195);
-        document.bnqk(fileName);
+        document.Save(fileName);
         if (openAfterSave)
         {
             Process.Start(fileName);

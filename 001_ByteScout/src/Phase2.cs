@@ -1,0 +1,9 @@
+/// <summary>
+/// Values read and written by AnnotationConverters.PhaseToName/NameToPhase.
+/// </summary>
+internal enum Phase2
+{
+	Unknown,
+	SortedByName,
+	SortedByDate
+}
