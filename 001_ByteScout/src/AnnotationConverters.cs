@@ -369,7 +369,7 @@ internal static class AnnotationConverters
         }
         return new PdfNumber(0d);
     }
-    public static Color3 ColorComponentsToColor(PdfArray components)
+    public static ColorModel ColorComponentsToColor(PdfArray components)
     {
         if (components != null)
             switch (components.Count)
@@ -416,10 +416,10 @@ internal static class AnnotationConverters
             }
         return new RgbColor(0, 0, 0);
     }
-    public static PdfArray ColorToComponents(Color3 color)
+    public static PdfArray ColorToComponents(ColorModel color)
     {
         PdfArray components = new PdfArray();
-        switch (color.Space.ComponentCount)
+        switch (color.Space.Count)
         {
             case 1:
                 components.Add(new PdfNumber((color as GrayColor).Gray * 1f / 255.0f));

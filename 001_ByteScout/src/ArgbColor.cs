@@ -1,4 +1,4 @@
-internal class ArgbColor : Color3
+internal class ArgbColor : ColorModel
 {
     private readonly byte alpha;
     private readonly byte red;

@@ -39,7 +39,7 @@ internal abstract class BoundedShape : DocumentElement
 		}
 	}
 
-	public Color3 Outline
+	public ColorModel Outline
 	{
 		get
 		{

@@ -1,12 +1,12 @@
 internal class ColorWithProfile : ColorModel
 {
     private CurveFile space;
-    private Color3 color;
+    private ColorModel color;
 
     public override CurveKind Space =>
         space;
 
-    public ColorWithProfile(CurveFile space, Color3 color)
+    public ColorWithProfile(CurveFile space, ColorModel color)
     {
         if (space.Count != color.Space.Count)
         {
@@ -20,7 +20,7 @@ internal class ColorWithProfile : ColorModel
     {
         ColorWithProfile obj = MemberwiseClone() as ColorWithProfile;
         obj.space = (space.Clone() as CurveFile);
-        obj.color = (color.Clone() as Color3);
+        obj.color = (color.Clone() as ColorModel);
         return obj;
     }
 

@@ -2,7 +2,7 @@ internal abstract class DocumentElement : LayoutElement
 {
     private ContainerElement popup;
 
-    public Color3 Color
+    public ColorModel Color
     {
         get
         {

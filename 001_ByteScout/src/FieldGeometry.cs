@@ -83,7 +83,7 @@ internal abstract class FieldGeometry : LayoutElement
         }
     }
 
-    public Color3 StartCap
+    public ColorModel StartCap
     {
         get
         {
@@ -96,7 +96,7 @@ internal abstract class FieldGeometry : LayoutElement
         }
     }
 
-    public Color3 EndCap
+    public ColorModel EndCap
     {
         get
         {

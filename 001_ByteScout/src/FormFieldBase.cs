@@ -9,7 +9,7 @@ using Bytescout.PDF;
 internal abstract partial class FormFieldBase : FormField
 {
 	private PdfFont2 font;
-	private Color3 border;
+	private ColorModel border;
 	private OptionCollection options;
 	public bool IsReadOnly
 	{
@@ -76,7 +76,7 @@ internal abstract partial class FormFieldBase : FormField
 			this.Reset();
 		}
 	}
-	public Color3 Border
+	public ColorModel Border
 	{
 		get
 		{
@@ -179,7 +179,7 @@ internal abstract partial class FormFieldBase : FormField
 			}
 		}
 	}
-	internal void SetAppearance(PdfFont2 newFont, Color3 newBorder)
+	internal void SetAppearance(PdfFont2 newFont, ColorModel newBorder)
 	{
 		if (this.font != null)
 		{

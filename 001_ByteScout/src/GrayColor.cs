@@ -1,4 +1,4 @@
-internal class GrayColor : Color3
+internal class GrayColor : ColorModel
 {
     private readonly byte gray;
     private CurveKind space;

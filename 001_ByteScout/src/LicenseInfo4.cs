@@ -167,27 +167,27 @@ internal class LicenseInfo4
         foreach (var page in document.Pages)
         {
             var canvas = page.Renderer;
-            canvas.bpjj();
+            canvas.SaveState();
             float width = page.Alignment == PageRotation.Rotate0 || page.Alignment == PageRotation.Rotate180
                 ? page.ContentHeight - 2f * font.GetLineHeight()
                 : page.ContentWidth - 2f * font.GetLineHeight();
             switch (page.Alignment)
             {
                 case PageRotation.Rotate90:
-                    canvas.bpjm(-90f);
-                    canvas.bpjo(-page.ContentHeight, 0f);
+                    canvas.Rotate(-90f);
+                    canvas.Translate(-page.ContentHeight, 0f);
                     break;
                 case PageRotation.Rotate180:
-                    canvas.bpjm(180f);
-                    canvas.bpjo(-page.ContentWidth, -page.ContentHeight);
+                    canvas.Rotate(180f);
+                    canvas.Translate(-page.ContentWidth, -page.ContentHeight);
                     break;
                 case PageRotation.Rotate270:
-                    canvas.bpjm(-270f);
-                    canvas.bpjo(0f, -page.ContentWidth);
+                    canvas.Rotate(-270f);
+                    canvas.Translate(0f, -page.ContentWidth);
                     break;
             }
-            canvas.bpjs(text, font, brush, 10f, width);
-            canvas.bpjk();
+            canvas.ShowText(text, font, brush, 10f, width);
+            canvas.RestoreState();
         }
     }
 

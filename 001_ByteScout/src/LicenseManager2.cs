@@ -325,20 +325,20 @@ internal class LicenseManager2
 		{
 			Annotation page = document.Pages[i];
 
-			page.Renderer.bpjj();
+			page.Renderer.SaveState();
 
 			float lineWidth = (page.Alignment == PageRotation.Rotate0 || page.Alignment == PageRotation.Rotate180) ? page.ContentHeight - (2f * font.GetLineHeight()) : page.ContentWidth - (2f * font.GetLineHeight());
 
 			switch (page.Alignment)
 			{
-				case PageRotation.Rotate90: page.Renderer.bpjm(-90f); page.Renderer.bpjo(-page.ContentHeight, 0f); break;
-				case PageRotation.Rotate180: page.Renderer.bpjm(180f); page.Renderer.bpjo(-page.ContentWidth, -page.ContentHeight); break;
-				case PageRotation.Rotate270: page.Renderer.bpjm(-270f); page.Renderer.bpjo(0f, -page.ContentWidth); break;
+				case PageRotation.Rotate90: page.Renderer.Rotate(-90f); page.Renderer.Translate(-page.ContentHeight, 0f); break;
+				case PageRotation.Rotate180: page.Renderer.Rotate(180f); page.Renderer.Translate(-page.ContentWidth, -page.ContentHeight); break;
+				case PageRotation.Rotate270: page.Renderer.Rotate(-270f); page.Renderer.Translate(0f, -page.ContentWidth); break;
 			}
 
-			page.Renderer.bpjs(url, font, xBrushBlue1, 10f, lineWidth);
+			page.Renderer.ShowText(url, font, xBrushBlue1, 10f, lineWidth);
 
-			page.Renderer.bpjk();
+			page.Renderer.RestoreState();
 		}
 	}
 

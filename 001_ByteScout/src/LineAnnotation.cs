@@ -60,7 +60,7 @@ internal class LineAnnotation : DocumentElement
         }
     }
 
-    public Color3 FillColor
+    public ColorModel FillColor
     {
         get
         {

@@ -136,7 +136,7 @@ internal override void Attach(Context page)
 {
 this.Owner = page;
 PdfFont2 fl = Font;
-Color3 fc = Border;
+ColorModel fc = Border;
 this.SetAppearance(fl, fc);
 if (FillBrush != null)
 FillBrush.Propagate(page);

@@ -109,7 +109,7 @@ internal partial class Page : DocumentElement
 		}
 	}
 
-	public Color3 Color
+	public ColorModel Color
 	{
 		get
 		{
@@ -370,7 +370,7 @@ internal partial class Page : DocumentElement
 
 	private PdfFont2 font;
 
-	private Color3 color;
+	private ColorModel color;
 
 	private StrokeState border;
 

@@ -1,7 +1,7 @@
 internal class PathShape : ShapeBase
 {
     private Pen2 pen;
-    public Color3 Stroke
+    public ColorModel Stroke
     {
         get
         {

@@ -206,7 +206,7 @@ internal class PdfCanvas
 		}
 		float offsetX = 0f;
 		float offsetY = table.RowHeight;
-		Color3 borderColor = null;
+		ColorModel borderColor = null;
 		if (table.FillColor != null)
 		{
 			borderColor = table.FillColor;

@@ -1289,7 +1289,7 @@ internal class PdfObjectFactory {
 		return new ArgbColor(alpha, red, green, blue);
 	}
 
-	public ColorWithProfile CreateGradientStop(CurveFile profile, Color3 color) {
+	public ColorWithProfile CreateGradientStop(CurveFile profile, ColorModel color) {
 		return new ColorWithProfile(profile, color);
 	}
 

@@ -3,7 +3,7 @@ using System.IO;
 
 internal class Pen2 : MatrixCurveKindBase
 {
-    private Color3 color;
+    private ColorModel color;
     private readonly PdfCanvas canvas;
     private readonly FileOptions options;
     private readonly MemoryStream content;
@@ -20,7 +20,7 @@ internal class Pen2 : MatrixCurveKindBase
     public override int Count =>
         color.Space.Count;
 
-    public Color3 Color
+    public ColorModel Color
     {
         get
         {
@@ -197,7 +197,7 @@ internal class Pen2 : MatrixCurveKindBase
     public override object Clone()
     {
         Pen2 obj = MemberwiseClone() as Pen2;
-        obj.color = (color.Clone() as Color3);
+        obj.color = (color.Clone() as ColorModel);
         obj.canvas.Resources.Root.CopyFrom(canvas.Resources.Root);
         byte[] array = new byte[(int)canvas.ContentStream.Length];
         canvas.ContentStream.Position = (0L);

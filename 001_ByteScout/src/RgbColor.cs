@@ -1,4 +1,4 @@
-internal class RgbColor : Color3
+internal class RgbColor : ColorModel
 {
     private readonly byte red;
     private readonly byte green;

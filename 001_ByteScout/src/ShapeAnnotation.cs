@@ -36,7 +36,7 @@ abstract class ShapeAnnotation : DocumentElement
 			return this.points;
 		}
 	}
-	public Color3 FillColor
+	public ColorModel FillColor
 	{
 		get
 		{

@@ -54,7 +54,7 @@ internal class ShapeElement : LayoutElement
 		}
 	}
 
-	public Color3 Background
+	public ColorModel Background
 	{
 		get
 		{

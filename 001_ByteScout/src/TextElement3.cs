@@ -7,7 +7,7 @@ internal class TextElement3 : Element2 {
     
     private PdfFont2 font;
     
-    private Color3 color;
+    private ColorModel color;
     
     public override ElementKind2 Appearance {
         get {
@@ -49,7 +49,7 @@ internal class TextElement3 : Element2 {
         }
     }
     
-    public Color3 Brush {
+    public ColorModel Brush {
         get {
             return this.color;
         }

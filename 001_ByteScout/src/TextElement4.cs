@@ -219,7 +219,7 @@ internal class TextElement4 : FormField
     }
 
     private PdfFont2 font;
-    private Color3 textColor;
+    private ColorModel textColor;
     private bool drawAppearance;
     private string signerName;
     private string reason;

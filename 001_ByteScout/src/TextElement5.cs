@@ -127,7 +127,7 @@ internal class TextElement5 : ElementBase2 {
 			OpacityPercent = 50f
 		};
 		Link = null;
-		Alignment = TextAlignment.Left;
+		Alignment = TextAlignment.TopLeft;
 	}
 
 	public override object Clone()

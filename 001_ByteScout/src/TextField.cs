@@ -151,7 +151,7 @@ internal partial class TextField : FormField
 		}
 	}
 
-	public Color3 BorderColor
+	public ColorModel BorderColor
 	{
 		get
 		{
@@ -528,7 +528,7 @@ internal partial class TextField : FormField
 			PdfFont2 currentFont = this.font;
 			if (currentFont != null)
 			{
-				Color3 color = this.textColor;
+				ColorModel color = this.textColor;
 				if (color != null)
 				{
 					string fontName = this.Owner.DescribeFont(this.font);
@@ -944,5 +944,5 @@ internal partial class TextField : FormField
 
 	private PdfFont2 font;
 
-	private Color3 textColor;
+	private ColorModel textColor;
 }

@@ -14,7 +14,7 @@ internal class TextStyle
 		}
 	}
 
-	public Color3 Fill
+	public ColorModel Fill
 	{
 		get
 		{
@@ -38,7 +38,7 @@ internal class TextStyle
 		}
 	}
 
-	public Color3 Stroke
+	public ColorModel Stroke
 	{
 		get
 		{

@@ -2,9 +2,9 @@ namespace Bytescout.PDF
 {
 	internal class CellFormat3
 	{
-		private Color3 backColor;
+		private ColorModel backColor;
 
-		public Color3 BackColor
+		public ColorModel BackColor
 		{
 			get
 			{
@@ -40,7 +40,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 BorderColor
+		public ColorModel BorderColor
 		{
 			get
 			{
@@ -70,7 +70,7 @@ namespace Bytescout.PDF
 		private string text = "";
 		private StyleSettings alignment = new StyleSettings();
 		private PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 8);
-		private Color3 borderColor = new RgbColor(0, 0, 0);
+		private ColorModel borderColor = new RgbColor(0, 0, 0);
 
 		public CellFormat3()
 		{

@@ -10,7 +10,7 @@ namespace Bytescout.PDF
 	internal class CellFormatMap
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private Color3 borderColor;
+		private ColorModel borderColor;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private float rowHeight = 20;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -84,7 +84,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 BorderColor
+		public ColorModel BorderColor
 		{
 			get
 			{

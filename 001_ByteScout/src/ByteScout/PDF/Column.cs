@@ -4,9 +4,9 @@ namespace Bytescout.PDF
 {
 	internal class Column
 	{
-		private Color3 borderColor;
+		private ColorModel borderColor;
 
-		public Color3 Color
+		public ColorModel Color
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 BorderColor
+		public ColorModel BorderColor
 		{
 			get
 			{
@@ -98,7 +98,7 @@ namespace Bytescout.PDF
 		private string header = "";
 		private StyleSettings alignment = new StyleSettings();
 		private PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 8);
-		private Color3 color = new RgbColor(0, 0, 0);
+		private ColorModel color = new RgbColor(0, 0, 0);
 
 		public Column()
 		{

@@ -15,7 +15,7 @@ namespace Bytescout.PDF
 		private DashPattern dashPattern;
 		private float opacity;
 
-		public Color3 StrokeColor
+		public ColorModel StrokeColor
 		{
 			get
 			{

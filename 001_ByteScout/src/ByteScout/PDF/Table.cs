@@ -7,7 +7,7 @@ namespace Bytescout.PDF
 	/// </summary>
 	internal class Table
 	{
-		private Color3 textColor;
+		private ColorModel textColor;
 		private BorderStyle2 border;
 		private ColumnCollection2 columns;
 		
@@ -26,7 +26,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 TextColor
+		public ColorModel TextColor
 		{
 			get
 			{
@@ -38,7 +38,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 FillColor
+		public ColorModel FillColor
 		{
 			get
 			{
@@ -125,7 +125,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public Color3 BorderColor
+		public ColorModel BorderColor
 		{
 			get
 			{
@@ -161,12 +161,12 @@ namespace Bytescout.PDF
 		}
 
 		private string title = "";
-		private Color3 fillColor = new RgbColor(0, 0, 0);
+		private ColorModel fillColor = new RgbColor(0, 0, 0);
 		private float cellPadding = 1;
 		private float rowHeight = 20;
 		private StyleSettings alignment = new StyleSettings();
 		private PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 8);
-		private Color3 borderColor = new RgbColor(0, 0, 0);
+		private ColorModel borderColor = new RgbColor(0, 0, 0);
 		private readonly RowCollection2 rows = new RowCollection2();
 
 		public Table()
