@@ -631,7 +631,7 @@ internal class Annotation
     private void OnContentAdded(object sender, ChangeArgs e)
     {
 
-        Options.Value = e.cmvj;
+        Options.Value = e.Name;
         Options.IsEnabled = true;
     }
 

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised by a ScaleState when the fill changes.
+/// </summary>
+internal delegate void FillChangedHandler(object sender);
