@@ -783,7 +783,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         // Characters whose width plus descent equals double.MinValue are left out
                         // of the returned text.
-                        if (Math.Abs(match.CharWidths[j]) + match.ScaledDescent == double.MinValue) continue;
+                        if (Math.Abs(match.Advances[j]) + match.ScaledDescent == double.MinValue) continue;
                         sb.Append(match.Text[j]);
                     }
 
@@ -803,16 +803,16 @@ internal partial class BlockLayout : IDisposable
                         double totallens = 0;
                         for (int j = 0; j < foundPrev.Length; j++)
                         {
-                            totallens += match.CharWidths[substringIndex + j] + match.CharSpacings[substringIndex + j];
+                            totallens += match.Advances[substringIndex + j] + match.CharSpacings[substringIndex + j];
                         }
                         int spaceindex = match.Text.IndexOf(" ");
                         // Fallback space width of one hundredth of the font size, used when the
                         // line has no space with a positive width. Example: size 12 gives 0.12, so
                         // a match 0.6 wide becomes 5 spaces.
                         double spaceWidth = match.Font.Size / 100.0;
-                        if (spaceindex != -1 && match.CharWidths[spaceindex] > 0)
+                        if (spaceindex != -1 && match.Advances[spaceindex] > 0)
                         {
-                            spaceWidth = match.CharWidths[spaceindex];
+                            spaceWidth = match.Advances[spaceindex];
                         }
                         int numspaces = (int)Math.Round(totallens / spaceWidth);
                         string rp = (" ").PadRight(numspaces);

@@ -686,7 +686,7 @@ internal partial class BlockLayout : IDisposable
 				for (int i = aqns.Count - 1; i >= 0; i--)
 				{
 					TextSegment segment = aqns[i];
-					if (!segment.IsText && !segment.IsFloating && !segment.aprr)
+					if (!segment.IsText && !segment.IsFloating && !segment.IsImage)
 					{
 						aqns.RemoveAt(i);
 					}
@@ -701,13 +701,13 @@ internal partial class BlockLayout : IDisposable
 				for (int i = aqns.Count - 1; i >= 0; i--)
 				{
 					TextSegment segment = aqns[i];
-					if (!segment.IsText && !segment.IsFloating && !segment.aprr)
+					if (!segment.IsText && !segment.IsFloating && !segment.IsImage)
 					{
 						if (segment.IsControl)
-							segment.apri = System.Text.Encoding.GetEncoding(CodePage)
-								.GetString(System.Text.Encoding.ASCII.GetBytes(segment.apri));
+							segment.FieldName = System.Text.Encoding.GetEncoding(CodePage)
+								.GetString(System.Text.Encoding.ASCII.GetBytes(segment.FieldName));
 						segment.Text = System.Text.Encoding.GetEncoding(CodePage)
-							.GetString(segment.apsn.ToArray());
+							.GetString(segment.Codes.ToArray());
 					}
 				}
 			}
@@ -797,7 +797,7 @@ internal partial class BlockLayout : IDisposable
 				int nextIndex = aqns.Count;
 				for (int i = 0; i < pendingItems.Count; i++)
 				{
-					pendingItems[i].aprx = nextIndex++;
+					pendingItems[i].Order = nextIndex++;
 				}
 
 				// With no sampling the recognized items are shared by reference. Otherwise copies

@@ -823,12 +823,12 @@ internal partial class BlockLayout : IDisposable
 
         TextSegment segment = new TextSegment(startMatrix, endMatrix, value, gradientOptions, style, font, charWidths, charWidths, bytes);
         segment.SetCachedScale(scale);
-        segment.aprh = kind;
-        segment.aprn = selectedIndices;
-        segment.aprm = options;
-        segment.apri = fieldName;
-        segment.aprk = state;
-        segment.aprl = onStateName;
+        segment.ControlKind = kind;
+        segment.SelectedIndices = selectedIndices;
+        segment.Options = options;
+        segment.FieldName = fieldName;
+        segment.CheckState = state;
+        segment.FieldText = onStateName;
         if (isMultiline)
         {
             segment.Group |= ImageFlags2.Multiline;
@@ -1024,7 +1024,7 @@ internal partial class BlockLayout : IDisposable
         {
             // Any segment that is text, floating, or flagged by aprr is counted as an item and
             // adds no text.
-            if (segment.aprr || segment.IsText || segment.IsFloating)
+            if (segment.IsImage || segment.IsText || segment.IsFloating)
             {
                 this.ItemCount++;
             }

@@ -96,7 +96,7 @@ internal partial class BlockLayout : IDisposable
 
             // Glyph offsets are rewritten only when the adjustment list lines up one to one with
             // the width list. Otherwise the run keeps its text and widths as they are.
-            if (perioda != null && perioda.apsm != null && perioda.apsm.Count == perioda.apsk.Count)
+            if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
                 perioda.Font.aqbq = UseRawValues;
 
@@ -131,7 +131,7 @@ internal partial class BlockLayout : IDisposable
                     }
                 }
 
-                for (int j = 0; j < perioda.apsk.Count; j++)
+                for (int j = 0; j < perioda.Advances.Count; j++)
                 {
                     double char_w = perioda.Style.apwv * (perioda.Style.apwo / 100.0);
                     char_w = last_end_point.apmb(char_w).aplq(last_end_point);
@@ -147,73 +147,73 @@ internal partial class BlockLayout : IDisposable
 
                     // The last glyph's adjustment is treated as 0, so the run's tail is never
                     // trimmed by its own offset.
-                    double pp2 = (j < perioda.apsk.Count - 1 ? perioda.apsm[j] : 0);
+                    double pp2 = (j < perioda.Advances.Count - 1 ? perioda.Offsets[j] : 0);
 
                     double wwt = Math.Min(adv_w, ftsize);
 
-                    if (perioda.apsm[j] < 0)
+                    if (perioda.Offsets[j] < 0)
                     {
-                        Matrix2 now_point = last_end_point.apmb(-perioda.apsm[j]);
-                        ppnt1 = ppnt1.apmb(-perioda.apsm[j]);
+                        Matrix2 now_point = last_end_point.apmb(-perioda.Offsets[j]);
+                        ppnt1 = ppnt1.apmb(-perioda.Offsets[j]);
                         double spd_pixels = now_point.aplq(last_end_point);
 
                         // Because && binds tighter than ||, this reads as (spaced run and gap
                         // above 1.5 units) or (unspaced run and offset above 0.4 of wwt). Changing
                         // the brackets would change which runs get spaces.
                         if (is_cyrillic &&
-                            (spd_pixels / norm_w > 1.5) || (!is_cyrillic && (-perioda.apsm[j] / wwt) > 0.4))
+                            (spd_pixels / norm_w > 1.5) || (!is_cyrillic && (-perioda.Offsets[j] / wwt) > 0.4))
                         {
-                            aaa.Add(perioda.apsk[j]);
-                            bbb.Add(perioda.apsl[j]);
+                            aaa.Add(perioda.Advances[j]);
+                            bbb.Add(perioda.Displacements[j]);
                             sbt.Append(perioda.Text[j]);
 
                             // The inserted space takes the gap as its width and adv_w as its raw
                             // width, and the space counter goes up so later width maths includes
                             // it.
-                            aaa.Add(-perioda.apsm[j]);
+                            aaa.Add(-perioda.Offsets[j]);
                             bbb.Add(adv_w);
                             sbt.Append(' ');
                             perioda.Style.apwu += 1;
                         }
                         else
                         {
-                            aaa.Add(perioda.apsk[j] - pp2);
-                            bbb.Add(perioda.apsl[j]);
+                            aaa.Add(perioda.Advances[j] - pp2);
+                            bbb.Add(perioda.Displacements[j]);
                             sbt.Append(perioda.Text[j]);
                         }
 
                         last_end_point = now_point.aplz();
                     }
-                    else if (perioda.apsm[j] > 0)
+                    else if (perioda.Offsets[j] > 0)
                     {
-                        double percpp = perioda.apsk[j] * 100.0 / perioda.Style.apwo;
+                        double percpp = perioda.Advances[j] * 100.0 / perioda.Style.apwo;
 
-                        ppnt1 = ppnt1.apmb(-perioda.apsm[j]);
-                        last_end_point = last_end_point.apmb(-perioda.apsm[j]);
+                        ppnt1 = ppnt1.apmb(-perioda.Offsets[j]);
+                        last_end_point = last_end_point.apmb(-perioda.Offsets[j]);
                         
                         // A zero percentage means a zero width, so the entry is set from the
                         // offset alone (1 minus the adjustment) rather than from a width that does
                         // not exist.
                         if (percpp > 0)
                         {
-                            aaa.Add(perioda.apsk[j] - pp2);
+                            aaa.Add(perioda.Advances[j] - pp2);
                         }
                         else if (percpp == 0)
                         {
-                            aaa.Add(1 - perioda.apsm[j]);
+                            aaa.Add(1 - perioda.Offsets[j]);
                         }
                         else
                         {
-                            aaa.Add(perioda.apsk[j] - pp2);
+                            aaa.Add(perioda.Advances[j] - pp2);
                         }
 
-                        bbb.Add(perioda.apsl[j]);
+                        bbb.Add(perioda.Displacements[j]);
                         sbt.Append(perioda.Text[j]);
                     }
                     else
                     {
-                        aaa.Add(perioda.apsk[j] - pp2);
-                        bbb.Add(perioda.apsl[j]);
+                        aaa.Add(perioda.Advances[j] - pp2);
+                        bbb.Add(perioda.Displacements[j]);
                         sbt.Append(perioda.Text[j]);
                     }
 
@@ -222,9 +222,9 @@ internal partial class BlockLayout : IDisposable
                     // keeps its raw width xa, and the remainder becomes the space.
                     if (perioda.Text[j] != ' ' && perioda.Style.apwm > ftsize * 0.3f)
                     {
-                        double xa = perioda.apsl[j];
+                        double xa = perioda.Displacements[j];
 
-                        if ((perioda.apsk[j] - xa) / 1 - perioda.apsm[j] > adv_w / 1.1)
+                        if ((perioda.Advances[j] - xa) / 1 - perioda.Offsets[j] > adv_w / 1.1)
                         {
                             sbt.Append(' ');
 
@@ -237,8 +237,8 @@ internal partial class BlockLayout : IDisposable
 
                     ppp += pp2;
                 }
-                perioda.apsk = aaa;
-                perioda.apsl = bbb;
+                perioda.Advances = aaa;
+                perioda.Displacements = bbb;
                 perioda.Text = sbt.ToString();
 
                 // The end point is pulled back by one character spacing so the run does not extend
@@ -246,9 +246,9 @@ internal partial class BlockLayout : IDisposable
                 perioda.EndMatrix = perioda.EndMatrix.apmb(-perioda.Style.apwm);
             }
 
-            perioda.apsq = Tolerance;
-            perioda.apsr = OffsetY;
-            perioda.apss = Level;
+            perioda.HorizontalTolerance = Tolerance;
+            perioda.VerticalTolerance = OffsetY;
+            perioda.OverlapPercent = Level;
 
             // Items with IsText set are routed to SecondaryItems. If they carry an object index,
             // their text becomes a name built from the document, the index and the image format.
@@ -345,7 +345,7 @@ internal partial class BlockLayout : IDisposable
                         {
                             img_y.aofu(x, y);
 
-                            item.apsw = Color.FromArgb((int)img_y.cgiz, (int)img_y.cgja, (int)img_y.cgjb);
+                            item.FillColor = Color.FromArgb((int)img_y.cgiz, (int)img_y.cgja, (int)img_y.cgjb);
                         }
                     }
                 }
@@ -409,7 +409,7 @@ internal partial class BlockLayout : IDisposable
                     rtx = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
 
                     ls.Add(rtx);
-                    oix.Add(per.aprx);
+                    oix.Add(per.Order);
                 }
 
                 bool[] cmr = new bool[blockItems.Count];
@@ -469,7 +469,7 @@ internal partial class BlockLayout : IDisposable
 
                         if (Math.Abs(atoa1) < 0.01)
                         {
-                            return aaaa.Key.aprx.CompareTo(bbbb.Key.aprx);
+                            return aaaa.Key.Order.CompareTo(bbbb.Key.Order);
                         }
 
                         return atoa1.CompareTo(0);
@@ -676,7 +676,7 @@ internal partial class BlockLayout : IDisposable
             // fails here.
             perioda.Font.aqbq = UseRawValues;
 
-            if (perioda != null && perioda.apsm != null && perioda.apsm.Count == perioda.apsk.Count)
+            if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
                 perioda.Font.aqbq = UseRawValues;
 
@@ -714,20 +714,20 @@ internal partial class BlockLayout : IDisposable
                     }
                 }
 
-                for (int j = 0; j < perioda.apsk.Count; j++)
+                for (int j = 0; j < perioda.Advances.Count; j++)
                 {
                     // pp2 is the gap left after taking away the character spacing from the glyph's
                     // offset.
-                    double pp2 = -perioda.apsm[j] - Math.Abs(perioda.Style.apwm);
+                    double pp2 = -perioda.Offsets[j] - Math.Abs(perioda.Style.apwm);
 
-                    if (perioda.apsm[j] < 0)
+                    if (perioda.Offsets[j] < 0)
                     {
-                        Matrix2 now_point = last_end_point.apmb(-perioda.apsm[j]);
+                        Matrix2 now_point = last_end_point.apmb(-perioda.Offsets[j]);
 
                         if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / wwt > thr_adv)
                         {
-                            aaa.Add(perioda.apsk[j]);
-                            bbb.Add(perioda.apsl[j]);
+                            aaa.Add(perioda.Advances[j]);
+                            bbb.Add(perioda.Displacements[j]);
                             sbt.Append(perioda.Text[j]);
 
                             // A gap several units wide gets that many spaces, with at least one.
@@ -748,8 +748,8 @@ internal partial class BlockLayout : IDisposable
                         }
                         else
                         {
-                            aaa.Add(perioda.apsk[j] - perioda.apsm[j]);
-                            bbb.Add(perioda.apsl[j]);
+                            aaa.Add(perioda.Advances[j] - perioda.Offsets[j]);
+                            bbb.Add(perioda.Displacements[j]);
                             sbt.Append(perioda.Text[j]);
                         }
 
@@ -757,8 +757,8 @@ internal partial class BlockLayout : IDisposable
                     }
                     else
                     {
-                        aaa.Add(perioda.apsk[j] - perioda.apsm[j]);
-                        bbb.Add(perioda.apsl[j]);
+                        aaa.Add(perioda.Advances[j] - perioda.Offsets[j]);
+                        bbb.Add(perioda.Displacements[j]);
                         sbt.Append(perioda.Text[j]);
 
                         if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / wwt > thr_adv)
@@ -772,9 +772,9 @@ internal partial class BlockLayout : IDisposable
 
                     if (perioda.Text[j] != ' ' && perioda.Style.apwm > ftsize * 0.3f)
                     {
-                        double xa = perioda.apsl[j];
+                        double xa = perioda.Displacements[j];
 
-                        if ((perioda.apsk[j] - xa) / 1 - perioda.apsm[j] > adv_w / 1.1)
+                        if ((perioda.Advances[j] - xa) / 1 - perioda.Offsets[j] > adv_w / 1.1)
                         {
                             sbt.Append(' ');
 
@@ -785,18 +785,18 @@ internal partial class BlockLayout : IDisposable
                         }
                     }
 
-                    ppp += perioda.apsm[j];
+                    ppp += perioda.Offsets[j];
                 }
-                perioda.apsk = aaa;
-                perioda.apsl = bbb;
+                perioda.Advances = aaa;
+                perioda.Displacements = bbb;
                 perioda.Text = sbt.ToString();
 
                 perioda.EndMatrix = perioda.EndMatrix.apmb(-perioda.Style.apwm);
             }
 
-            perioda.apsq = Tolerance;
-            perioda.apsr = OffsetY;
-            perioda.apss = Level;
+            perioda.HorizontalTolerance = Tolerance;
+            perioda.VerticalTolerance = OffsetY;
+            perioda.OverlapPercent = Level;
 
             if (perioda.IsText)
             {
@@ -906,7 +906,7 @@ internal partial class BlockLayout : IDisposable
                         rtx = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
 
                         ls.Add(rtx);
-                        oix.Add(per.aprx);
+                        oix.Add(per.Order);
                     }
 
                     bool[] cmr = new bool[blockItems.Count];
@@ -1139,7 +1139,7 @@ internal partial class BlockLayout : IDisposable
                 startPoint = startPoint.apmb(item.apuw());
             }
             Matrix2 endPoint = startPoint.aplz();
-            if (item.aprh == Step.a)
+            if (item.ControlKind == Step.a)
             {
                 endPoint.cgre = item.EndMatrix.cgre;
             }
@@ -1154,7 +1154,7 @@ internal partial class BlockLayout : IDisposable
                 bool split = false;
                 if (item.Text[i] == ' ')
                 {
-                    if (Sign2.aoqk == PdfUtil.aoql(item.apsk[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
+                    if (Sign2.aoqk == PdfUtil.aoql(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
                     {
                         if (i > wordStart)
                         {
@@ -1184,9 +1184,9 @@ internal partial class BlockLayout : IDisposable
                         wordStart = i + 1;
                     }
                     spaceCount++;
-                    gapSum += (double)item.apsk[i];
+                    gapSum += (double)item.Advances[i];
                 }
-                else if ((double)item.apsk[i] < -50 * Math.Abs(item.GetRawWidth()))
+                else if ((double)item.Advances[i] < -50 * Math.Abs(item.GetRawWidth()))
                 {
                     if (i > wordStart)
                     {
@@ -1220,26 +1220,26 @@ internal partial class BlockLayout : IDisposable
                 }
                 if (UseRawValues)
                 {
-                    if (i < item.apsm.Count)
+                    if (i < item.Offsets.Count)
                     {
                         // With raw values, each glyph advances by its width minus its offset.
                         // Without them, a large negative offset moves the pen backwards as stored.
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i] - item.apsm[i]));
+                        endPoint = endPoint.apmb(Math.Abs(item.Advances[i] - item.Offsets[i]));
                     }
                     else
                     {
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i]));
+                        endPoint = endPoint.apmb(Math.Abs(item.Advances[i]));
                     }
                 }
                 else
                 {
-                    if ((double)item.apsk[i] < -50 * Math.Abs(item.GetRawWidth()))
+                    if ((double)item.Advances[i] < -50 * Math.Abs(item.GetRawWidth()))
                     {
-                        endPoint = endPoint.apmb((double)item.apsk[i]);
+                        endPoint = endPoint.apmb((double)item.Advances[i]);
                     }
                     else
                     {
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i]));
+                        endPoint = endPoint.apmb(Math.Abs(item.Advances[i]));
                     }
                 }
                 if (split)

@@ -199,29 +199,29 @@ internal partial class BlockLayout : IDisposable
                             {
                                 // Each inserted space also gets a width entry, keeping CharWidths
                                 // the same length as the text.
-                                run.Segment.CharWidths.Add(previous.Style.SpaceWidth);
+                                run.Segment.Advances.Add(previous.Style.SpaceWidth);
                                 run.Segment.AppendText(" ");
                             }
                         }
                         else if (narrow & overlapped)
                         {
-                            run.Segment.CharWidths.Add(previous.Style.SpaceWidth);
+                            run.Segment.Advances.Add(previous.Style.SpaceWidth);
                             run.Segment.AppendText(" ");
                         }
                     }
-                    else if (gap < 0d && segment.CharWidths.Count > 0)
+                    else if (gap < 0d && segment.Advances.Count > 0)
                     {
-                        double shift = Math.Abs(segment.CharWidths[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
+                        double shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
                         Matrix2 origin = segment.StartMatrix.Clone();
                         while (PdfUtil.StartsWith(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
                         {
                             segment.Builder.Remove(0, 1);
-                            segment.CharWidths.RemoveAt(0);
-                            if (segment.CharWidths.Count == 0)
+                            segment.Advances.RemoveAt(0);
+                            if (segment.Advances.Count == 0)
                             {
                                 break;
                             }
-                            shift = Math.Abs(segment.CharWidths[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
+                            shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
                         }
                     }
                     // Closes the previous segment's inline tags, switches the span or font element
@@ -317,11 +317,11 @@ internal partial class BlockLayout : IDisposable
                         // extraction treats as non-glyphs.
                         for (int t = 0; t < tags.Length; t++)
                         {
-                            run.Segment.CharWidths.Add(double.MinValue);
+                            run.Segment.Advances.Add(double.MinValue);
                         }
                     }
                     run.Segment.AppendText(segment.Text);
-                    run.Segment.CharWidths.AddRange(segment.CharWidths.ToArray());
+                    run.Segment.Advances.AddRange(segment.Advances.ToArray());
                     if (segment.IsAlignedWithNext)
                     {
                         run.Segment.EndMatrix = segment.EndMatrix.Clone();
@@ -504,7 +504,7 @@ internal partial class BlockLayout : IDisposable
         }
         for (int i = 0; i < tags.Length; i++)
         {
-            run.Segment.CharWidths.Add(double.MinValue);
+            run.Segment.Advances.Add(double.MinValue);
         }
         run.Segment.AppendText(tags);
     }
@@ -765,9 +765,9 @@ internal partial class BlockLayout : IDisposable
         // line break tag, which becomes CRLF.
         for (int i = 0; i < run.Segment.Length; i++)
         {
-            if (Math.Abs(run.Segment.CharWidths[i]) != double.MinValue)
+            if (Math.Abs(run.Segment.Advances[i]) != double.MinValue)
             {
-                if (AllowSplit || !AllowSplit && Math.Abs(run.Segment.CharWidths[i]) > tolerance)
+                if (AllowSplit || !AllowSplit && Math.Abs(run.Segment.Advances[i]) > tolerance)
                 {
                     text += run.Segment.Builder[i].ToString();
                     continue;
@@ -817,14 +817,14 @@ internal partial class BlockLayout : IDisposable
         {
             clip = RectangleF.FromLTRB((float)ClipLeft, (float)(-ClipTop - RotatedHeight), (float)ClipRight, (float)(-ClipBottom - RotatedHeight));
         }
-        for (int i = 0; i < segment.CharWidths.Count; i++)
+        for (int i = 0; i < segment.Advances.Count; i++)
         {
             bool hit = false;
             double left = cursor.X;
             double top = cursor.Y;
             // Each glyph's right edge is found by advancing the cursor by the scaled descent plus
             // the absolute char width.
-            cursor = cursor.Translate(segment.ScaledDescent + Math.Abs(segment.CharWidths[i]));
+            cursor = cursor.Translate(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
             double right = cursor.X;
             RectangleF glyph = RectangleF.FromLTRB((float)left, (float)top, (float)right, (float)y);
             if (IntersectMode == ScaleQuality.Intersect)
@@ -837,20 +837,20 @@ internal partial class BlockLayout : IDisposable
             }
             if (hit)
             {
-                if (AllowSplit || !AllowSplit && Math.Abs(segment.CharWidths[i]) > tolerance)
+                if (AllowSplit || !AllowSplit && Math.Abs(segment.Advances[i]) > tolerance)
                 {
                     if (firstIndex == -1)
                     {
                         firstIndex = i;
                     }
                     builder.Append(segment.Builder[i]);
-                    widths.Add(segment.CharWidths[i]);
+                    widths.Add(segment.Advances[i]);
                     inside = true;
                 }
             }
             else
             {
-                double advance = segment.ScaledDescent + segment.CharWidths[i];
+                double advance = segment.ScaledDescent + segment.Advances[i];
                 if (widths.Count == 0)
                 {
                     skipped += advance;
@@ -873,10 +873,10 @@ internal partial class BlockLayout : IDisposable
         {
             segment.StartMatrix = segment.StartMatrix.Translate(skipped);
             segment.Text = builder.ToString();
-            segment.CharWidths.Clear();
+            segment.Advances.Clear();
             foreach (double width in widths)
             {
-                segment.CharWidths.Add(width);
+                segment.Advances.Add(width);
             }
             widths.Clear();
         }

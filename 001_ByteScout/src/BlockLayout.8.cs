@@ -123,12 +123,12 @@ internal partial class BlockLayout : IDisposable
             {
                 shadingPath.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
                 // A null brush ends the item with null, even in measuring mode.
-                System.Drawing.Brush shadingBrush = a.aprp.apxo(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.apkk.A);
+                System.Drawing.Brush shadingBrush = a.ShadingFactory.apxo(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.apkk.A);
                 if (shadingBrush == null)
                 {
                     return null;
                 }
-                if (a.aprp.apxi != null)
+                if (a.ShadingFactory.apxi != null)
                 {
                     if (c)
                     {
@@ -141,9 +141,9 @@ internal partial class BlockLayout : IDisposable
                             // When a second clip region exists, the path is first filled with
                             // apxg. The shading is then painted only where apxi intersects. The
                             // previous clip is restored afterwards so later items are not clipped.
-                            b.FillPath(a.aprp.apxg, shadingPath);
+                            b.FillPath(a.ShadingFactory.apxg, shadingPath);
                             System.Drawing.Region clip = b.Clip;
-                            b.SetClip(a.aprp.apxi, System.Drawing.Drawing2D.CombineMode.Intersect);
+                            b.SetClip(a.ShadingFactory.apxi, System.Drawing.Drawing2D.CombineMode.Intersect);
                             b.FillPath(shadingBrush, shadingPath);
                             b.Clip = clip;
                         }
@@ -699,7 +699,7 @@ internal partial class BlockLayout : IDisposable
                             {
                                 foreach (TextSegment dbd2 in b)
                                 {
-                                    if (dbd2.aprh == Step.Image)
+                                    if (dbd2.ControlKind == Step.Image)
                                     {
                                         RectangleF rectangleF2 = this.GetBounds2(dbd2, false).AsRectangleF;
                                         rectangleF2.Inflate(0.5f, 0.5f);
@@ -726,7 +726,7 @@ internal partial class BlockLayout : IDisposable
                                 // passes below read indexes 1 and 2.
                                 cxm2.Tag = new object[]
                                 {
-                                    dbd.aprx,
+                                    dbd.Order,
                                     dbd.Scheme.apkj,
                                     dbd,
                                     false
@@ -761,7 +761,7 @@ internal partial class BlockLayout : IDisposable
                                         cxm3.Width = 1.0;
                                         cxm3.Tag = new object[]
                                         {
-                                            dbd.aprx,
+                                            dbd.Order,
                                             dbd.Scheme.apkj,
                                             dbd,
                                             false
@@ -772,7 +772,7 @@ internal partial class BlockLayout : IDisposable
                                         cxm4.Width = 1.0;
                                         cxm4.Tag = new object[]
                                         {
-                                            dbd.aprx,
+                                            dbd.Order,
                                             dbd.Scheme.apkj,
                                             dbd,
                                             false

@@ -953,7 +953,7 @@ internal partial class BlockLayout : System.IDisposable
 					if (matches.Count > 0)
 					{
 						text = new StringBuilder(a.Text);
-						widths = ((a.CharWidths != null) ? new List<double>(a.CharWidths) : null);
+						widths = ((a.Advances != null) ? new List<double>(a.Advances) : null);
 						for (int n = matches.Count - 1; n >= 0; n--)
 						{
 							Match match = matches[n];
@@ -999,7 +999,7 @@ internal partial class BlockLayout : System.IDisposable
 					if (positions.Count > 0)
 					{
 						text = new StringBuilder(a.Text);
-						widths = ((a.CharWidths != null) ? new List<double>(a.CharWidths) : null);
+						widths = ((a.Advances != null) ? new List<double>(a.Advances) : null);
 						for (int v = positions.Count - 1; v >= 0; v--)
 						{
 							if (string.IsNullOrEmpty(pattern.Replacement))
@@ -1037,7 +1037,7 @@ internal partial class BlockLayout : System.IDisposable
 					a.Text = text.ToString();
 					if (widths != null)
 					{
-						a.CharWidths = widths;
+						a.Advances = widths;
 					}
 				}
 			}

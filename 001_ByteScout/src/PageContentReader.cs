@@ -737,7 +737,7 @@ internal partial class PageContentReader
                     hasInlineImage = false;
                     this.inlineImageCount += 1;
                     TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().aplz(), this.inlineImage, document.cgeu + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
-                    imageSegment.aprx = list.Count;
+                    imageSegment.Order = list.Count;
                     AddItem(list, imageSegment);
                     item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
                     continue;
@@ -772,7 +772,7 @@ internal partial class PageContentReader
                                         }
                                     }
                                 }
-                                taggedSegment.aprx = list.Count;
+                                taggedSegment.Order = list.Count;
                                 AddItem(list, taggedSegment);
                             }
                         }
@@ -972,12 +972,12 @@ internal partial class PageContentReader
                                         else
                                             dspaTextObj.Text = actualText;
                                         actualText = "";
-                                        dspaTextObj.aprx = list.Count;
+                                        dspaTextObj.Order = list.Count;
                                     }
                                     else if (actualText != "" && dspaTextObj.Text.Length > 0)
                                         actualText = "";
 
-                                    dspaTextObj.aprx = list.Count;
+                                    dspaTextObj.Order = list.Count;
                                     AddItem(list, dspaTextObj);
                                 }
                             }
@@ -1070,7 +1070,7 @@ internal partial class PageContentReader
                                 if (spaNew.Scheme == null)
                                     spaNew.Scheme = style.Clone();
                                 spaNew.StartMatrix = spaNew.StartMatrix * interpreter.GetCurrentMatrix();
-                                spaNew.aprx = count;
+                                spaNew.Order = count;
                                 ++count;
                                 this.AddItem(segments, spaNew);
                             }
@@ -1148,7 +1148,7 @@ internal partial class PageContentReader
                         int count = segments.Count;
                         foreach (TextSegment spaNew1 in list)
                         {
-                            spaNew1.aprx = count;
+                            spaNew1.Order = count;
                             ++count;
                         }
                         for (int index = 0; index < list.Count; ++index)
@@ -1181,7 +1181,7 @@ internal partial class PageContentReader
                             }
                         }
                     }
-                    spaCall.aprx = segments.Count;
+                    spaCall.Order = segments.Count;
                     this.AddItem(segments, spaCall);
                     if (image.Dictionary["/Mask"] != null)
                     {

@@ -516,7 +516,7 @@ internal class PatternColorSpace
 					double left = segmentMatrix[2, 0] + offsetX;
 					// int.MaxValue means the image stream is held on the segment instead of being
 					// an object number.
-					StreamObject imageStream = ((segment.index == int.MaxValue) ? segment.aprs : document.anrh(segment.index));
+					StreamObject imageStream = ((segment.index == int.MaxValue) ? segment.FixedArt : document.anrh(segment.index));
 					Bitmap image = ImageLoader.arpw(imageStream, document);
 					try
 					{

@@ -1,0 +1,8 @@
+/// <summary>
+/// Compression of an image added to a document: Flate (lossless) or JPEG.
+/// </summary>
+internal enum ImageCompression
+{
+	Flate,
+	Jpeg
+}
