@@ -129,7 +129,7 @@ internal override void Attach(Context page)
 {
 this.Owner = page;
 PdfFont2 fl = Font;
-Color3 fc = Border;
+ColorModel fc = Border;
 this.SetAppearance(fl, fc);
 if (FillBrush != null)
 FillBrush.Propagate(page);
@@ -199,7 +199,7 @@ this.Properties.Remove(ResourceStrings.DecodeString("", 58825));
 }
 }
 style = new StyleSettings();
-style.Border = VerticalAlignment2.Middle;
+style.Border = VerticalAlignment2.Center;
 valign = this.Height10 / 2 - this.Font.GetLineHeight() / 2;
 if (this.DefaultValue == Alignment3.Left)
 {
