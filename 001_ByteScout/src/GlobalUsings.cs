@@ -1,2 +1,10 @@
 global using ByteScout.DocumentParser;
+global using Bytescout.PDF;
 global using Bytescout.Spreadsheet;
+global using Bytescout.BarCodeReader;
+global using Bytescout.PdfExtractor;
+
+// The library's own namespaces, declared here too so that the lines above hold while the files that declare them are left out.
+namespace Bytescout.PDF { }
+namespace Bytescout.BarCodeReader { }
+namespace Bytescout.PdfExtractor { }
