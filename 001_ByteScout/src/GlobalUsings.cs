@@ -3,3 +3,5 @@ global using Bytescout.PDF;
 global using Bytescout.Spreadsheet;
 global using Bytescout.BarCodeReader;
 global using Bytescout.PdfExtractor;
+global using Bytescout.PDFExtractor;
+global using OCRMode = Bytescout.PDFExtractor.OCRMode;

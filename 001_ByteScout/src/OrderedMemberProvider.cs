@@ -2,24 +2,35 @@
 /// Orders descriptors from the wrapped provider so that inherited properties come before the type's
 /// own.
 /// </summary>
-internal class OrderedMemberProvider : MemberProviderBase
+internal class OrderedMemberProvider : YamlDotNet.Serialization.TypeInspectors.TypeInspectorSkeleton
 {
-    private readonly IDescriptorProvider provider;
+    private readonly YamlDotNet.Serialization.ITypeInspector provider;
 
-    public OrderedMemberProvider(IDescriptorProvider provider)
+    public OrderedMemberProvider(YamlDotNet.Serialization.ITypeInspector provider)
     {
         this.provider = provider;
     }
 
-    public override System.Collections.Generic.IEnumerable<IMemberDescriptor> GetOrderedMembers(System.Type type, object state)
+    public override System.Collections.Generic.IEnumerable<YamlDotNet.Serialization.IPropertyDescriptor> GetProperties(System.Type type, object state)
     {
         System.Reflection.PropertyInfo[] properties = type.GetProperties();
         System.Array.Sort(properties, CompareByDeclaration);
         // A descriptor whose name matches no public property gets index -1 and sorts ahead of all
         // matched ones. Names differing only in case match the first such property.
-        return CollectionHelpers.OrderBy(provider.FindDescriptors(type, state), member =>
+        return System.Linq.Enumerable.OrderBy(provider.GetProperties(type, state), member =>
             System.Array.FindIndex<System.Reflection.PropertyInfo>(properties,
                 p => string.Compare(p.Name, member.Name, System.StringComparison.OrdinalIgnoreCase) == 0));
+    }
+
+    // Enum names and values are left to the wrapped provider.
+    public override string GetEnumName(System.Type enumType, string name)
+    {
+        return provider.GetEnumName(enumType, name);
+    }
+
+    public override string GetEnumValue(object enumValue)
+    {
+        return provider.GetEnumValue(enumValue);
     }
 
     // Inherited properties are placed before those declared on the type itself.

@@ -2,9 +2,9 @@
 /// Orders the base provider's properties so inherited ones come before those declared on the type
 /// itself.
 /// </summary>
-internal class OrderedPropertyProvider: PropertyListBase
+internal class OrderedPropertyProvider: Newtonsoft.Json.Serialization.DefaultContractResolver
 {
-    protected override System.Collections.Generic.IList<MemberDescriptor> GetOrderedProperties(System.Type type, MemberOptions temp)
+    protected override System.Collections.Generic.IList<Newtonsoft.Json.Serialization.JsonProperty> CreateProperties(System.Type type, Newtonsoft.Json.MemberSerialization temp)
         {
             System.Reflection.PropertyInfo[]
         propertyInfo
@@ -42,9 +42,9 @@ internal class OrderedPropertyProvider: PropertyListBase
 
             // Members are ranked by their index in the sorted array, matched by name ignoring
             // case. A member with no match gets -1 and sorts first.
-            return CollectionHelpers.ToList(CollectionHelpers.OrderBy(base.GetOrderedProperties(type, temp), m => {
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(base.CreateProperties(type, temp), m => {
                 return System.Array.
-    FindIndex<System.Reflection.PropertyInfo>(propertyInfo, p => string.Compare(p.Name, m.Name, System.
+    FindIndex<System.Reflection.PropertyInfo>(propertyInfo, p => string.Compare(p.Name, m.UnderlyingName, System.
                     StringComparison.OrdinalIgnoreCase) == 0);
             }));
         }

@@ -71,47 +71,47 @@ namespace ByteScout.DocumentParser
 					Annotation = null;
 				}
 
-				OCRMode? readyOcrMode = null;
+				Bytescout.PDFExtractor.OCRMode? readyOcrMode = null;
 				switch ((template.Options?.OcrMode ?? "").ToLower())
 				{
 					case "auto":
-						readyOcrMode = OCRMode.Auto;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.Auto;
 						break;
 					case "imageandvectoronly":
-						readyOcrMode = OCRMode.TextFromImagesAndVectorsOnly;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndVectorsOnly;
 						break;
 					case "imageandvectoronlyrepairfonts":
-						readyOcrMode = OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
 						break;
 					case "imageandvectoronlyandrepairfonts":
-						readyOcrMode = OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
 						break;
 					case "imageandrepairfonts":
-						readyOcrMode = OCRMode.TextFromRepairedFontsOnly;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromRepairedFontsOnly;
 						break;
 					case "imagefontrepair":
-						readyOcrMode = OCRMode.TextFromImagesAndVectorsAndFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndVectorsAndFonts;
 						break;
 					case "imageandrepairedfonts":
-						readyOcrMode = OCRMode.TextFromImagesAndRepairedFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndRepairedFonts;
 						break;
 					case "imageandfonts":
-						readyOcrMode = OCRMode.TextFromImagesAndFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndFonts;
 						break;
 					case "imageonly":
-						readyOcrMode = OCRMode.TextFromImagesOnly;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesOnly;
 						break;
 					case "vectoronly":
-						readyOcrMode = OCRMode.TextFromVectorsOnly;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromVectorsOnly;
 						break;
 					case "textfromimagesandvectors":
-						readyOcrMode = OCRMode.TextFromImagesAndVectorsOnly;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromImagesAndVectorsOnly;
 						break;
 					case "textfromvectorsandrepairfonts":
-						readyOcrMode = OCRMode.TextFromVectorsAndRepairedFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromVectorsAndRepairedFonts;
 						break;
 					case "textfromvectorsandfonts":
-						readyOcrMode = OCRMode.TextFromVectorsAndFonts;
+						readyOcrMode = Bytescout.PDFExtractor.OCRMode.TextFromVectorsAndFonts;
 						break;
 				}
 

@@ -26,7 +26,7 @@ namespace ByteScout.DocumentParser
                 using (StreamReader reader = new StreamReader(stream, System.Text.Encoding.UTF8))
                 {
                     string json = reader.ReadToEnd();
-                    return DataSerializer.Deserialize<Dictionary<string, MacroInfo>>(json);
+                    return Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, MacroInfo>>(json);
                 }
             }
         }

@@ -63,14 +63,14 @@ namespace ByteScout.DocumentParser
 
         public static string SerializeToJSON(object serializationObject)
         {
-            return DataSerializer.Serialize(serializationObject, SerializationFormat.Json, new SerializerOptions { PropertyProvider = new OrderedPropertyProvider() });
+            return Newtonsoft.Json.JsonConvert.SerializeObject(serializationObject, Newtonsoft.Json.Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new OrderedPropertyProvider() });
         }
 
         public static string SerializeToYAML(object serializationObject)
         {
             return
-                new YamlSerializerBuilder()
-                    .WithNamingConvention(new YamlNamingOptions())
+                new YamlDotNet.Serialization.SerializerBuilder()
+                    .WithNamingConvention(new YamlDotNet.Serialization.NamingConventions.CamelCaseNamingConvention())
                     .WithTypeInspector<OrderedMemberProvider>(inner => new OrderedMemberProvider(inner))
                     .Build()
                     .Serialize(serializationObject);
@@ -78,7 +78,7 @@ namespace ByteScout.DocumentParser
 
         public static string SerializeToXML(object serializationObject)
         {
-            string serialized = DataSerializer.Serialize(serializationObject, SerializationFormat.Json, new SerializerOptions { PropertyProvider = new OrderedPropertyProvider() });
+            string serialized = Newtonsoft.Json.JsonConvert.SerializeObject(serializationObject, Newtonsoft.Json.Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new OrderedPropertyProvider() });
 
             // WORKAROUND: begins
 
@@ -89,11 +89,11 @@ namespace ByteScout.DocumentParser
             if (serialized.StartsWith("{\"templates\"", StringComparison.Ordinal))//normal template pack
             {
                 serializedImproved = $@"<root>{serialized}</root>";
-                doc = (XmlDocument)DataSerializer.DeserializeXmlNode(serializedImproved, "root");                
+                doc = (XmlDocument)Newtonsoft.Json.JsonConvert.DeserializeXmlNode(serializedImproved, "root");                
             }
             else//or form field based file template
             {
-                doc = (XmlDocument)DataSerializer.DeserializeXmlNode(serialized, "template");
+                doc = (XmlDocument)Newtonsoft.Json.JsonConvert.DeserializeXmlNode(serialized, "template");
             }
 
             // WORKAROUND: ended
@@ -448,7 +448,7 @@ namespace ByteScout.DocumentParser
             PdfTextExtractor parser = new PdfTextExtractor();
             parser.Password = documentPassword;
             parser.StrictMode = false;
-            parser.OcrMode = OCRMode.Auto;
+            parser.OcrMode = Bytescout.PDFExtractor.OCRMode.Auto;
 
             if (!string.IsNullOrEmpty(ocrLanguageDataFolder))
             {
@@ -495,7 +495,7 @@ namespace ByteScout.DocumentParser
             SeriesDocument parser = new SeriesDocument();
             parser.Password = documentPassword;
             parser.StrictMode = false;
-            parser.OcrMode = OCRMode.Auto;
+            parser.OcrMode = Bytescout.PDFExtractor.OCRMode.Auto;
 
             if (!string.IsNullOrEmpty(ocrLanguageDataFolder))
             {

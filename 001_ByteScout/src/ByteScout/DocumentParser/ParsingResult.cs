@@ -29,7 +29,7 @@ namespace ByteScout.DocumentParser
 
 
 
-		[MarkerAttribute]
+		[JsonIgnore]
 		public ResultField[] Fields
 		{
 			get
@@ -41,7 +41,7 @@ namespace ByteScout.DocumentParser
 			}
 		}
 
-		[MarkerAttribute]
+		[JsonIgnore]
 		public ResultTable[] Tables
 		{
 			get

@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
+using YamlDotNet.Serialization;
+using YamlDotNet.Serialization.NamingConventions;
 
 namespace ByteScout.DocumentParser.V1
 {
@@ -12,7 +17,7 @@ namespace ByteScout.DocumentParser.V1
         internal const string TEMPLATE_VERSION = "1";
 
         [YamlIgnore]
-        [MarkerAttribute]
+        [JsonIgnore]
         public string TemplateId { get; set; }
 
         [DefaultValue(0)]
@@ -70,18 +75,18 @@ namespace ByteScout.DocumentParser.V1
             {
                 if (isArray)
                 {
-                    return new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer().Deserialize<Template[]>(templateString);
+                    return new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build().Deserialize<Template[]>(templateString);
                 }
 
                 var sr = new System.IO.StringReader(templateString);
-                var yamlSerializer = new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer();
+                var yamlSerializer = new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build();
                 var parser = new Parser(sr);
                 // Consumes the stream-start event, so that the loop can deserialize one document
                 // per iteration.
-                parser.Expect<ScalarEvent>();
+                parser.Expect<StreamStart>();
                 var templateList = new List<Template>();
                 int templatesCount = 0;
-                while (parser.Accept<AliasEvent>())
+                while (parser.Accept<DocumentStart>())
                 {
                     var template = yamlSerializer.Deserialize<Template>(parser);
                     // The first template keeps templateId, and later ones get their 1-based index
@@ -98,10 +103,10 @@ namespace ByteScout.DocumentParser.V1
             {
                 // JSON templates never get TemplateId assigned, and a JSON array can come back
                 // null.
-                return DataSerializer.DeserializeObject<Template[]>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() });
+                return JsonConvert.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() });
             }
 
-            return new[] { DataSerializer.DeserializeObject<Template>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() }) };
+            return new[] { JsonConvert.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() }) };
         }
     }
 

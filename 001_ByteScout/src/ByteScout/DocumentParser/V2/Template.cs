@@ -1,6 +1,11 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
+using YamlDotNet.Serialization;
+using YamlDotNet.Serialization.NamingConventions;
 
 namespace ByteScout.DocumentParser.V2
 {
@@ -10,7 +15,7 @@ namespace ByteScout.DocumentParser.V2
         internal const string TEMPLATE_VERSION = "2";
 
         [YamlIgnore]
-        [MarkerAttribute]
+        [JsonIgnore]
         public string TemplateId { get; set; }
 
         public int TemplatePriority { get; set; }
@@ -71,17 +76,17 @@ namespace ByteScout.DocumentParser.V2
             {
                 if (isArray)
                 {
-                    return new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer().Deserialize<Template[]>(templateString);
+                    return new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build().Deserialize<Template[]>(templateString);
                 }
 
                 var sr = new System.IO.StringReader(templateString);
-                var yamlSerializer = new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer();
+                var yamlSerializer = new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build();
                 var parser = new Parser(sr);
                 // Consumes the stream-start event before looping over the documents.
-                parser.Expect<ScalarEvent>();
+                parser.Expect<StreamStart>();
                 var templateList = new List<Template>();
                 int templatesCount = 0;
-                while (parser.Accept<AliasEvent>())
+                while (parser.Accept<DocumentStart>())
                 {
                     var template = yamlSerializer.Deserialize<Template>(parser);
                     // Document ids are templateId for the first, then templateId plus the 1-based
@@ -97,10 +102,10 @@ namespace ByteScout.DocumentParser.V2
             if (isArray)
             {
                 // JSON paths leave TemplateId unassigned, and a null array is returned unchanged.
-                return DataSerializer.DeserializeObject<Template[]>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() });
+                return JsonConvert.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() });
             }
 
-            return new[] { DataSerializer.DeserializeObject<Template>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() }) };
+            return new[] { JsonConvert.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() }) };
         }
     }
 

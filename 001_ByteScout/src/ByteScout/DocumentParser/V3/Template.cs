@@ -3,6 +3,12 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
+using YamlDotNet.Serialization;
+using YamlDotNet.Serialization.NamingConventions;
 using System.ComponentModel;
 
 namespace ByteScout.DocumentParser.V3
@@ -13,7 +19,7 @@ namespace ByteScout.DocumentParser.V3
         internal const string TEMPLATE_VERSION = "3";
 
         [YamlIgnore]
-        [MarkerAttribute]
+        [JsonIgnore]
         public string TemplateId { get; set; }
 
         public int TemplatePriority { get; set; }
@@ -79,7 +85,7 @@ namespace ByteScout.DocumentParser.V3
             {
                 if (isArray)
                 {
-                    var yamlTemplates = new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer().Deserialize<Template[]>(templateString);
+                    var yamlTemplates = new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build().Deserialize<Template[]>(templateString);
 
                     // Only the first element's version is checked. Later elements of the same
                     // array are accepted whatever their version. A null or empty result is
@@ -99,14 +105,14 @@ namespace ByteScout.DocumentParser.V3
                 // one gets its own TemplateId. TemplateId is YamlIgnore, so the file can never
                 // supply it.
                 var sr = new System.IO.StringReader(templateString);
-                var yamlSerializer = new YamlSerializer().AddAssaignableTypeConvertor(new YamlNamingOptions()).Deserializer();
+                var yamlSerializer = new DeserializerBuilder().WithNamingConvention(new CamelCaseNamingConvention()).Build();
                 var parser = new Parser(sr);
                 // The stream-start event is consumed before the loop. The loop then reads
                 // documents for as long as the next event is the one accepted.
-                parser.Expect<ScalarEvent>();
+                parser.Expect<StreamStart>();
                 var templateList = new List<Template>();
                 int templatesCount = 0;
-                while (parser.Accept<AliasEvent>())
+                while (parser.Accept<DocumentStart>())
                 {
                     var template = yamlSerializer.Deserialize<Template>(parser);
                     // Unlike the array paths, every document in the stream is version-checked. One
@@ -130,7 +136,7 @@ namespace ByteScout.DocumentParser.V3
             if (isArray)
             {
                 // JSON arrays, unlike YAML streams, never have TemplateId assigned here.
-                var jsonTemplates = DataSerializer.DeserializeObject<Template[]>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() });
+                var jsonTemplates = JsonConvert.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() });
                 if (jsonTemplates != null && jsonTemplates.Length > 0)
                 {
                     if (jsonTemplates[0].TemplateVersion != TEMPLATE_VERSION.ToString())
@@ -142,7 +148,7 @@ namespace ByteScout.DocumentParser.V3
                 return jsonTemplates;
             }
 
-            var jsonTemplate = DataSerializer.DeserializeObject<Template>(templateString, new SerializerOptions { ContractResolver = new PropertyListBase() });
+            var jsonTemplate = JsonConvert.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() });
             // A null result (for example from the JSON text "null"-like input that still starts
             // with "{" failing to bind) would throw NullReferenceException here rather than the
             // version exception.
@@ -173,7 +179,7 @@ namespace ByteScout.DocumentParser.V3
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public string Expression { get; set; }
 
-        [JsonConverter(typeof(FieldTypeConverter))]
+        [JsonConverter(typeof(StringEnumConverter))]
         public TemplateFieldType Type { get; set; }
 
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
