@@ -761,9 +761,9 @@ internal class CsvExtractor : PdfExtractorBase2, IDocumentExtractor
 
 	#region Internal stuff
 
-	internal override ElementNode BuildParameters()
+	internal override Newtonsoft.Json.Linq.JObject BuildParameters()
 	{
-		ElementNode data = base.BuildParameters();
+		Newtonsoft.Json.Linq.JObject data = base.BuildParameters();
 		
 		data.Add("Separator", CsvSeparator);
 		if (CsvQuote != "\"")

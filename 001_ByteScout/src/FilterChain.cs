@@ -257,7 +257,7 @@ internal class FilterChain
 		return default(T);
 	}
 
-	internal void WriteProfile(ref ElementNode node, bool noPrefix = false)
+	internal void WriteProfile(ref Newtonsoft.Json.Linq.JObject node, bool noPrefix = false)
 	{
 		for (int i = 0; i < filters.Count; ++i)
 		{
@@ -296,7 +296,7 @@ internal class FilterChain
 
 			var jsonData = filters[i].Options?.SerializeForProfile();
 
-			node.Add(prefix + filterName, jsonData != null ? new JsonArray(jsonData) : new JsonArray());
+			node.Add(prefix + filterName, jsonData != null ? new Newtonsoft.Json.Linq.JArray(jsonData) : new Newtonsoft.Json.Linq.JArray());
 		}
 	}
 }

@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using PDFCore.Converter;
+using ImageProcessingFilterType = PDFCore.Converter.ImageProcessingFilterType;
 
 /// <summary>
 /// Performs OCR on page images

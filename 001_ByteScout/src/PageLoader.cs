@@ -178,23 +178,23 @@ internal class PageLoader : PdfExtractorBase {
     }
 
     private string SerializeRegions(RegionCollection regions) {
-        ElementNode root = new ElementNode();
-        root.Add(new JsonChild(ResourceStrings.DecodeString("", 63388), JsonArray.FromObject(regions)));
-        SerializerOptions options = new SerializerOptions();
-        options.Format = SerializationFormat.CamelCase;
+        Newtonsoft.Json.Linq.JObject root = new Newtonsoft.Json.Linq.JObject();
+        root.Add(new Newtonsoft.Json.Linq.JProperty(ResourceStrings.DecodeString("", 63388), Newtonsoft.Json.Linq.JArray.FromObject(regions)));
+        Newtonsoft.Json.JsonSerializerSettings options = new Newtonsoft.Json.JsonSerializerSettings();
+        options.Formatting = Newtonsoft.Json.Formatting.Indented;
         options.ContractResolver = new ExcludedPropertyResolver(new[] {ResourceStrings.DecodeString("", 62989)});
-        return DataSerializer.Serialize(root, options);
+        return Newtonsoft.Json.JsonConvert.SerializeObject(root, options);
     }
 
-    private class ExcludedPropertyResolver : ContractResolver {
+    private class ExcludedPropertyResolver : Newtonsoft.Json.Serialization.DefaultContractResolver {
         private readonly HashSet<string> excludedNames;
 
         public ExcludedPropertyResolver(IEnumerable<string> names) {
             excludedNames = new HashSet<string>(names);
         }
 
-        protected override MemberDescriptor CreateProperty(MemberInfo member, MemberOptions options) {
-            MemberDescriptor property = base.CreateProperty(member, options);
+        protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(MemberInfo member, Newtonsoft.Json.MemberSerialization options) {
+            Newtonsoft.Json.Serialization.JsonProperty property = base.CreateProperty(member, options);
             if (excludedNames.Contains(property.PropertyName)) {
                 property.ShouldSerialize = value => false;
             }

@@ -512,9 +512,9 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     /// <summary>
     /// Builds a document holding the render settings that differ from their defaults.
     /// </summary>
-    internal virtual ElementNode BuildOptionsDocument(RenderSettings settings)
+    internal virtual Newtonsoft.Json.Linq.JObject BuildOptionsDocument(RenderSettings settings)
     {
-        ElementNode result = new ElementNode();
+        Newtonsoft.Json.Linq.JObject result = new Newtonsoft.Json.Linq.JObject();
 
         if (settings.TextSmoothingMode != default(GraphicsTransformationQuality))
         {
@@ -607,16 +607,16 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     /// </summary>
     public string ExportOptions(string name, RenderSettings settings = null, bool indent = false, bool singleQuotes = false, bool bare = false)
     {
-        ElementNode document = BuildOptionsDocument(settings ?? this.defaultRenderOptions);
+        Newtonsoft.Json.Linq.JObject document = BuildOptionsDocument(settings ?? this.defaultRenderOptions);
         if (!bare)
         {
-            document = new ElementNode
+            document = new Newtonsoft.Json.Linq.JObject
             {
-                new JsonChild(ResourceStrings.DecodeString("", 61481), new JsonArray
+                new Newtonsoft.Json.Linq.JProperty(ResourceStrings.DecodeString("", 61481), new Newtonsoft.Json.Linq.JArray
                 {
-                    new ElementNode
+                    new Newtonsoft.Json.Linq.JObject
                     {
-                        new JsonChild(name, document)
+                        new Newtonsoft.Json.Linq.JProperty(name, document)
                     }
                 })
             };
@@ -625,16 +625,16 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
         StringBuilder builder = new StringBuilder();
         using (StringWriter stringWriter = new StringWriter(builder))
         {
-            using (TextOutputWriter writer = new TextOutputWriter(stringWriter))
+            using (Newtonsoft.Json.JsonTextWriter writer = new Newtonsoft.Json.JsonTextWriter(stringWriter))
             {
-                writer.Formatting = indent ? SerializationFormat.Indented : SerializationFormat.None;
+                writer.Formatting = indent ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None;
                 writer.Culture = CultureInfo.InvariantCulture;
                 if (singleQuotes)
                 {
                     writer.QuoteChar = '\'';
                 }
 
-                Serializer serializer = new Serializer();
+                Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                 serializer.Serialize(writer, document);
                 return builder.ToString();
             }

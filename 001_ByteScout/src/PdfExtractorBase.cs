@@ -662,24 +662,24 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 	{
 	}
 
-	internal virtual ElementNode BuildParameters()
+	internal virtual Newtonsoft.Json.Linq.JObject BuildParameters()
 	{
-		ElementNode parameters = new ElementNode();
+		Newtonsoft.Json.Linq.JObject parameters = new Newtonsoft.Json.Linq.JObject();
 		if (!string.IsNullOrEmpty(this.Password))
 		{
-			parameters.Add("Password", (JsonNode)this.Password);
+			parameters.Add("Password", (Newtonsoft.Json.Linq.JToken)this.Password);
 		}
 		if (!this.StrictMode)
 		{
-			parameters.Add("Heuristic", (JsonNode)this.StrictMode);
+			parameters.Add("Heuristic", (Newtonsoft.Json.Linq.JToken)this.StrictMode);
 		}
 		if (this.AreaUsageMode != ExtractionAreaUsageMode.UseAllIntersectingObjects)
 		{
-			parameters.Add("ExtractionAreaUsageMode", (JsonNode)this.AreaUsageMode.ToString());
+			parameters.Add("ExtractionAreaUsageMode", (Newtonsoft.Json.Linq.JToken)this.AreaUsageMode.ToString());
 		}
 		if (this.ExtractionRectangle != System.Drawing.Rectangle.Empty)
 		{
-			parameters.Add("ExtractionArea", new JsonArray(this.ExtractionAreaValues));
+			parameters.Add("ExtractionArea", new Newtonsoft.Json.Linq.JArray(this.ExtractionAreaValues));
 		}
 		return parameters;
 	}
@@ -691,16 +691,16 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 
 	public string ExportParameters(string operationName, bool indent = false, bool useSingleQuote = false, bool omitOperations = false)
 	{
-		ElementNode parameters = this.BuildParameters();
+		Newtonsoft.Json.Linq.JObject parameters = this.BuildParameters();
 		if (!omitOperations)
 		{
-			parameters = new ElementNode
+			parameters = new Newtonsoft.Json.Linq.JObject
 			{
-				new JsonChild("Operations", new JsonArray
+				new Newtonsoft.Json.Linq.JProperty("Operations", new Newtonsoft.Json.Linq.JArray
 				{
-					new ElementNode
+					new Newtonsoft.Json.Linq.JObject
 					{
-						new JsonChild(operationName, parameters)
+						new Newtonsoft.Json.Linq.JProperty(operationName, parameters)
 					}
 				})
 			};
@@ -709,15 +709,15 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 		string result;
 		using (StringWriter stringWriter = new StringWriter(stringBuilder))
 		{
-			using (TextOutputWriter writer = new TextOutputWriter(stringWriter))
+			using (Newtonsoft.Json.JsonTextWriter writer = new Newtonsoft.Json.JsonTextWriter(stringWriter))
 			{
-				writer.Formatting = (indent ? SerializationFormat.Indented : SerializationFormat.Compact);
+				writer.Formatting = (indent ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
 				writer.Culture = CultureInfo.InvariantCulture;
 				if (useSingleQuote)
 				{
 					writer.QuoteChar = '\'';
 				}
-				new Serializer().Serialize(writer, parameters);
+				new Newtonsoft.Json.JsonSerializer().Serialize(writer, parameters);
 				result = stringBuilder.ToString();
 			}
 		}

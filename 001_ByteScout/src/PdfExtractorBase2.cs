@@ -1092,94 +1092,94 @@ internal abstract class PdfExtractorBase2 : PdfExtractorBase, ITextExtractionOpt
 
 	#region Profile
 
-	internal override ElementNode BuildParameters()
+	internal override Newtonsoft.Json.Linq.JObject BuildParameters()
 	{
-		ElementNode parameters = base.BuildParameters();
+		Newtonsoft.Json.Linq.JObject parameters = base.BuildParameters();
 
 		if (XTolerance != 20d)
-			parameters.Add(ResourceStrings.DecodeString("", 63042), (JsonNode)XTolerance);
+			parameters.Add(ResourceStrings.DecodeString("", 63042), (Newtonsoft.Json.Linq.JToken)XTolerance);
 		if (YTolerance != 30d)
-			parameters.Add(ResourceStrings.DecodeString("", 59659), (JsonNode)YTolerance);
+			parameters.Add(ResourceStrings.DecodeString("", 59659), (Newtonsoft.Json.Linq.JToken)YTolerance);
 		if (ColumnOverlap != 49)
-			parameters.Add(ResourceStrings.DecodeString("", 62191), (JsonNode)ColumnOverlap);
+			parameters.Add(ResourceStrings.DecodeString("", 62191), (Newtonsoft.Json.Linq.JToken)ColumnOverlap);
 		if (RowOverlap != 50)
-			parameters.Add(ResourceStrings.DecodeString("", 60695), (JsonNode)RowOverlap);
+			parameters.Add(ResourceStrings.DecodeString("", 60695), (Newtonsoft.Json.Linq.JToken)RowOverlap);
 		if (!DetectRightToLeft)
-			parameters.Add(ResourceStrings.DecodeString("", 59910), (JsonNode)DetectRightToLeft);
+			parameters.Add(ResourceStrings.DecodeString("", 59910), (Newtonsoft.Json.Linq.JToken)DetectRightToLeft);
 		if (!ExtractInvisibleText)
-			parameters.Add(ResourceStrings.DecodeString("", 59209), (JsonNode)ExtractInvisibleText);
+			parameters.Add(ResourceStrings.DecodeString("", 59209), (Newtonsoft.Json.Linq.JToken)ExtractInvisibleText);
 		if (!ExtractShadowText)
-			parameters.Add(ResourceStrings.DecodeString("", 58363), (JsonNode)ExtractShadowText);
+			parameters.Add(ResourceStrings.DecodeString("", 58363), (Newtonsoft.Json.Linq.JToken)ExtractShadowText);
 		if (!ExtractAnnotationText)
-			parameters.Add(ResourceStrings.DecodeString("", 59667), (JsonNode)ExtractAnnotationText);
+			parameters.Add(ResourceStrings.DecodeString("", 59667), (Newtonsoft.Json.Linq.JToken)ExtractAnnotationText);
 		if (!AlignToHeader)
-			parameters.Add(ResourceStrings.DecodeString("", 60393), (JsonNode)AlignToHeader);
+			parameters.Add(ResourceStrings.DecodeString("", 60393), (Newtonsoft.Json.Linq.JToken)AlignToHeader);
 		if (!PreserveFormatting)
-			parameters.Add(ResourceStrings.DecodeString("", 63338), (JsonNode)PreserveFormatting);
+			parameters.Add(ResourceStrings.DecodeString("", 63338), (Newtonsoft.Json.Linq.JToken)PreserveFormatting);
 		if (this is PdfTextExtractor && TrimCellText || !(this is PdfTextExtractor) && !TrimCellText)
-			parameters.Add(ResourceStrings.DecodeString("", 61254), (JsonNode)TrimCellText);
+			parameters.Add(ResourceStrings.DecodeString("", 61254), (Newtonsoft.Json.Linq.JToken)TrimCellText);
 		if (NormalizeText)
-			parameters.Add(ResourceStrings.DecodeString("", 59948), (JsonNode)NormalizeText);
+			parameters.Add(ResourceStrings.DecodeString("", 59948), (Newtonsoft.Json.Linq.JToken)NormalizeText);
 		if (ReconstructTables)
-			parameters.Add(ResourceStrings.DecodeString("", 58959), (JsonNode)ReconstructTables);
+			parameters.Add(ResourceStrings.DecodeString("", 58959), (Newtonsoft.Json.Linq.JToken)ReconstructTables);
 		if (this is PdfTextExtractor && ColumnSpacingRatio != 1.2f || !(this is PdfTextExtractor) && ColumnSpacingRatio != 1f)
-			parameters.Add(ResourceStrings.DecodeString("", 61196), (JsonNode)ColumnSpacingRatio);
+			parameters.Add(ResourceStrings.DecodeString("", 61196), (Newtonsoft.Json.Linq.JToken)ColumnSpacingRatio);
 		if (ColumnAlignment != ColumnDetectionByTextAlignment.Left)
-			parameters.Add(ResourceStrings.DecodeString("", 61293), (JsonNode)ColumnAlignment.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 61293), (Newtonsoft.Json.Linq.JToken)ColumnAlignment.ToString());
 		if (ConsiderFontNames)
-			parameters.Add(ResourceStrings.DecodeString("", 62057), (JsonNode)ConsiderFontNames);
+			parameters.Add(ResourceStrings.DecodeString("", 62057), (Newtonsoft.Json.Linq.JToken)ConsiderFontNames);
 		if (ConsiderFontColors)
-			parameters.Add(ResourceStrings.DecodeString("", 63354), (JsonNode)ConsiderFontColors);
+			parameters.Add(ResourceStrings.DecodeString("", 63354), (Newtonsoft.Json.Linq.JToken)ConsiderFontColors);
 		if (ConsiderBackgroundColors)
-			parameters.Add(ResourceStrings.DecodeString("", 59513), (JsonNode)ConsiderBackgroundColors);
+			parameters.Add(ResourceStrings.DecodeString("", 59513), (Newtonsoft.Json.Linq.JToken)ConsiderBackgroundColors);
 		if (ConsiderFontSizes)
-			parameters.Add(ResourceStrings.DecodeString("", 61104), (JsonNode)ConsiderFontSizes);
+			parameters.Add(ResourceStrings.DecodeString("", 61104), (Newtonsoft.Json.Linq.JToken)ConsiderFontSizes);
 		if (this is PdfTextExtractor && ConsiderVerticalBorders || !(this is PdfTextExtractor) && !ConsiderVerticalBorders)
-			parameters.Add(ResourceStrings.DecodeString("", 62189), (JsonNode)ConsiderVerticalBorders);
+			parameters.Add(ResourceStrings.DecodeString("", 62189), (Newtonsoft.Json.Linq.JToken)ConsiderVerticalBorders);
 		if (!ConsiderHorizontalBorders)
-			parameters.Add(ResourceStrings.DecodeString("", 61944), (JsonNode)ConsiderHorizontalBorders);
+			parameters.Add(ResourceStrings.DecodeString("", 61944), (Newtonsoft.Json.Linq.JToken)ConsiderHorizontalBorders);
 		if (CustomColumns != null)
-			parameters.Add(ResourceStrings.DecodeString("", 61467), new JsonArray((object)CustomColumns));
+			parameters.Add(ResourceStrings.DecodeString("", 61467), new Newtonsoft.Json.Linq.JArray((object)CustomColumns));
 		if (LineGroupingMode != LineGroupingMode.None)
-			parameters.Add(ResourceStrings.DecodeString("", 58001), (JsonNode)LineGroupingMode.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 58001), (Newtonsoft.Json.Linq.JToken)LineGroupingMode.ToString());
 		if (UnwrapCells)
-			parameters.Add(ResourceStrings.DecodeString("", 59795), (JsonNode)UnwrapCells);
+			parameters.Add(ResourceStrings.DecodeString("", 59795), (Newtonsoft.Json.Linq.JToken)UnwrapCells);
 		if (!RemoveHyphenation)
-			parameters.Add(ResourceStrings.DecodeString("", 62405), (JsonNode)RemoveHyphenation);
+			parameters.Add(ResourceStrings.DecodeString("", 62405), (Newtonsoft.Json.Linq.JToken)RemoveHyphenation);
 		if (ColumnDetectionMode != ColumnDetectionMode.ContentGroupsAndBorders)
-			parameters.Add(ResourceStrings.DecodeString("", 57989), (JsonNode)ColumnDetectionMode.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 57989), (Newtonsoft.Json.Linq.JToken)ColumnDetectionMode.ToString());
 		if (OcrMode != OCRMode.Off)
-			parameters.Add(ResourceStrings.DecodeString("", 58665), (JsonNode)OcrMode.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 58665), (Newtonsoft.Json.Linq.JToken)OcrMode.ToString());
 		if (OcrCacheMode != OCRCacheMode.WholePage)
-			parameters.Add(ResourceStrings.DecodeString("", 63392), (JsonNode)OcrCacheMode.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 63392), (Newtonsoft.Json.Linq.JToken)OcrCacheMode.ToString());
 		if (OcrLanguage != ResourceStrings.DecodeString("", 57837))
-			parameters.Add(ResourceStrings.DecodeString("", 62328), (JsonNode)OcrLanguage);
+			parameters.Add(ResourceStrings.DecodeString("", 62328), (Newtonsoft.Json.Linq.JToken)OcrLanguage);
 		if (OcrResolution != 300f)
-			parameters.Add(ResourceStrings.DecodeString("", 63330), (JsonNode)OcrResolution);
+			parameters.Add(ResourceStrings.DecodeString("", 63330), (Newtonsoft.Json.Linq.JToken)OcrResolution);
 		if (MinimumTextLength != 8)
-			parameters.Add(ResourceStrings.DecodeString("", 61670), (JsonNode)MinimumTextLength);
+			parameters.Add(ResourceStrings.DecodeString("", 61670), (Newtonsoft.Json.Linq.JToken)MinimumTextLength);
 
 		PreprocessingFilters.SerializeForProfile(ref parameters, false);
 
 		if (DetectPageRotation)
-			parameters.Add(ResourceStrings.DecodeString("", 62589), (JsonNode)DetectPageRotation);
+			parameters.Add(ResourceStrings.DecodeString("", 62589), (Newtonsoft.Json.Linq.JToken)DetectPageRotation);
 		if (DetectLines)
-			parameters.Add(ResourceStrings.DecodeString("", 62137), (JsonNode)DetectLines);
+			parameters.Add(ResourceStrings.DecodeString("", 62137), (Newtonsoft.Json.Linq.JToken)DetectLines);
 
 		ImageRegions.ExportRules(ref parameters);
 
 		if (CodePage != 28591)
-			parameters.Add(ResourceStrings.DecodeString("", 61674), (JsonNode)CodePage);
+			parameters.Add(ResourceStrings.DecodeString("", 61674), (Newtonsoft.Json.Linq.JToken)CodePage);
 		if (RotationAngle != RotationAngle.None)
-			parameters.Add(ResourceStrings.DecodeString("", 62183), (JsonNode)RotationAngle.ToString());
+			parameters.Add(ResourceStrings.DecodeString("", 62183), (Newtonsoft.Json.Linq.JToken)RotationAngle.ToString());
 		if (ReplaceMultipleSpaces)
-			parameters.Add(ResourceStrings.DecodeString("", 62762), (JsonNode)ReplaceMultipleSpaces);
+			parameters.Add(ResourceStrings.DecodeString("", 62762), (Newtonsoft.Json.Linq.JToken)ReplaceMultipleSpaces);
 		if (!string.IsNullOrEmpty(WhitelistChars))
-			parameters.Add(ResourceStrings.DecodeString("", 61456), (JsonNode)WhitelistChars);
+			parameters.Add(ResourceStrings.DecodeString("", 61456), (Newtonsoft.Json.Linq.JToken)WhitelistChars);
 		if (!string.IsNullOrEmpty(BlacklistChars))
-			parameters.Add(ResourceStrings.DecodeString("", 61173), (JsonNode)BlacklistChars);
+			parameters.Add(ResourceStrings.DecodeString("", 61173), (Newtonsoft.Json.Linq.JToken)BlacklistChars);
 		if (DisableAutoSegmentation)
-			parameters.Add(ResourceStrings.DecodeString("", 61100), (JsonNode)DisableAutoSegmentation);
+			parameters.Add(ResourceStrings.DecodeString("", 61100), (Newtonsoft.Json.Linq.JToken)DisableAutoSegmentation);
 
 		return parameters;
 	}

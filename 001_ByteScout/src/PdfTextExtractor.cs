@@ -775,13 +775,13 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
 
     public string FindText(int pageIndex, string searchText, bool matchCase)
     {
-        return DataSerializer.Serialize(FindAllLocations(pageIndex, searchText, matchCase), SerializationFormat.Json);
+        return Newtonsoft.Json.JsonConvert.SerializeObject(FindAllLocations(pageIndex, searchText, matchCase), Newtonsoft.Json.Formatting.Indented);
     }
 
-    internal override ElementNode BuildParameters()
+    internal override Newtonsoft.Json.Linq.JObject BuildParameters()
     {
         var xmlSettings = base.BuildParameters();
-        if (PageSeparator != "\f") xmlSettings.Add("PageSeparator", (JsonNode) PageSeparator);
+        if (PageSeparator != "\f") xmlSettings.Add("PageSeparator", (Newtonsoft.Json.Linq.JToken) PageSeparator);
         return xmlSettings;
     }
 }

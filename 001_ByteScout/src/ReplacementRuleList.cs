@@ -206,7 +206,7 @@ internal class ReplacementRuleList : System.Collections.IEnumerable
     /// <param name="node">
     /// The target node.
     /// </param>
-    internal void ExportRules(ref ElementNode node)
+    internal void ExportRules(ref Newtonsoft.Json.Linq.JObject node)
     {
         var values = new System.Collections.Generic.List<object>();
         for (var i = 0; i < _rules.Count; i++)
@@ -221,7 +221,7 @@ internal class ReplacementRuleList : System.Collections.IEnumerable
                 values.Add(_rules[i].Options);
             }
 
-            node.Add(ResourceStrings.DecodeString(""/*296681032*/, 58007) + (i > 0 ? (i + 1).ToString() : ""), new JsonArray(values.ToArray()));
+            node.Add(ResourceStrings.DecodeString(""/*296681032*/, 58007) + (i > 0 ? (i + 1).ToString() : ""), new Newtonsoft.Json.Linq.JArray(values.ToArray()));
         }
     }
 }

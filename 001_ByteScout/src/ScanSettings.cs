@@ -72,27 +72,27 @@ internal class ScanSettings
 		}
 	}
 
-	internal void WriteTo(ref ElementNode node)
+	internal void WriteTo(ref Newtonsoft.Json.Linq.JObject node)
 	{
 		if (this.ScanDensity != 11.0)
 		{
-			node.Add(ResourceStrings.DecodeString("v60663", 60663), (JsonNode)this.ScanDensity);
+			node.Add(ResourceStrings.DecodeString("v60663", 60663), (Newtonsoft.Json.Linq.JToken)this.ScanDensity);
 		}
 		if (this.Ratio != 0.14999999999999999)
 		{
-			node.Add(ResourceStrings.DecodeString("v61085", 61085), (JsonNode)this.Ratio);
+			node.Add(ResourceStrings.DecodeString("v61085", 61085), (Newtonsoft.Json.Linq.JToken)this.Ratio);
 		}
 		if (this.Offset != 0)
 		{
-			node.Add(ResourceStrings.DecodeString("v62521", 62521), (JsonNode)this.Offset);
+			node.Add(ResourceStrings.DecodeString("v62521", 62521), (Newtonsoft.Json.Linq.JToken)this.Offset);
 		}
 		if (this.Timeout != 120)
 		{
-			node.Add(ResourceStrings.DecodeString("v62953", 62953), (JsonNode)this.Timeout);
+			node.Add(ResourceStrings.DecodeString("v62953", 62953), (Newtonsoft.Json.Linq.JToken)this.Timeout);
 		}
 		if (this.Invert)
 		{
-			node.Add(ResourceStrings.DecodeString("v58702", 58702), (JsonNode)this.Invert);
+			node.Add(ResourceStrings.DecodeString("v58702", 58702), (Newtonsoft.Json.Linq.JToken)this.Invert);
 		}
 	}
 }

@@ -665,27 +665,27 @@ internal class WorkbookSheetWriter
 
     private DataTable ParseJsonTable(string json)
     {
-        JsonNode root;
+        Newtonsoft.Json.Linq.JToken root;
         try
         {
-            root = ElementNode.Parse(ResourceStrings.DecodeString("", 59572) + json + ResourceStrings.DecodeString("", 61678)).Property(ResourceStrings.DecodeString("", 57405)).Value;
+            root = Newtonsoft.Json.Linq.JObject.Parse(ResourceStrings.DecodeString("", 59572) + json + ResourceStrings.DecodeString("", 61678)).Property(ResourceStrings.DecodeString("", 57405)).Value;
         }
         catch (JsonReaderException ex)
         {
             throw new InvalidDataException(
                 ResourceStrings.DecodeString("", 59035) + ex.LineNumber.ToString() + ResourceStrings.DecodeString("", 61667) + ex.LinePosition.ToString());
         }
-        List<JsonNode> list = FindFirstArray(root);
+        List<Newtonsoft.Json.Linq.JToken> list = FindFirstArray(root);
         if (list == null)
         {
-            list = new List<JsonNode>();
+            list = new List<Newtonsoft.Json.Linq.JToken>();
             list.Add(root);
         }
-        string text = DataSerializer.SerializeObject(list);
+        string text = Newtonsoft.Json.JsonConvert.SerializeObject(list);
         DataTable result;
         try
         {
-            result = DataSerializer.DeserializeObject<DataTable>(text);
+            result = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(text);
         }
         catch
         {
@@ -747,12 +747,12 @@ internal class WorkbookSheetWriter
 
     private string SerializeTable(DataTable table)
     {
-        return DataSerializer.SerializeObjectFormatted(table, SerializationFormat.Indented);
+        return Newtonsoft.Json.JsonConvert.SerializeObject(table, Newtonsoft.Json.Formatting.Indented);
     }
 
-    private static List<JsonNode> FindFirstArray(JsonNode node)
+    private static List<Newtonsoft.Json.Linq.JToken> FindFirstArray(Newtonsoft.Json.Linq.JToken node)
     {
-        List<List<JsonNode>> list = new List<List<JsonNode>>();
+        List<List<Newtonsoft.Json.Linq.JToken>> list = new List<List<Newtonsoft.Json.Linq.JToken>>();
         CollectArrays(node, list);
         if (list.Count > 0)
         {
@@ -761,15 +761,15 @@ internal class WorkbookSheetWriter
         return null;
     }
 
-    private static void CollectArrays(JsonNode node, List<List<JsonNode>> arrays)
+    private static void CollectArrays(Newtonsoft.Json.Linq.JToken node, List<List<Newtonsoft.Json.Linq.JToken>> arrays)
     {
         switch (node.Type)
         {
             case JTokenType.Array:
             {
-                JsonArray array = (JsonArray) node;
-                List<JsonNode> list = new List<JsonNode>();
-                foreach (JsonNode item in array)
+                Newtonsoft.Json.Linq.JArray array = (Newtonsoft.Json.Linq.JArray) node;
+                List<Newtonsoft.Json.Linq.JToken> list = new List<Newtonsoft.Json.Linq.JToken>();
+                foreach (Newtonsoft.Json.Linq.JToken item in array)
                 {
                     list.Add(item);
                 }
@@ -779,15 +779,15 @@ internal class WorkbookSheetWriter
             default:
                 if (node.Type == JTokenType.Object)
                 {
-                    using (IEnumerator<JsonChild> enumerator = node.Children<JsonChild>().GetEnumerator())
+                    using (IEnumerator<Newtonsoft.Json.Linq.JProperty> enumerator = node.Children<Newtonsoft.Json.Linq.JProperty>().GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
-                            JsonChild current = enumerator.Current;
+                            Newtonsoft.Json.Linq.JProperty current = enumerator.Current;
                             if (current.Type == JTokenType.Array)
                             {
-                                List<JsonNode> list2 = new List<JsonNode>();
-                                foreach (JsonNode item2 in (JsonArray)
+                                List<Newtonsoft.Json.Linq.JToken> list2 = new List<Newtonsoft.Json.Linq.JToken>();
+                                foreach (Newtonsoft.Json.Linq.JToken item2 in (Newtonsoft.Json.Linq.JArray)
                                     current.Value)
                                 {
                                     list2.Add(item2);

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using PDFCore.Converter;
+using ImageProcessingFilterType = PDFCore.Converter.ImageProcessingFilterType;
 
 internal partial class BlockLayout : IDisposable
 {

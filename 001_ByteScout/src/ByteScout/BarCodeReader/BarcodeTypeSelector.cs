@@ -506,7 +506,7 @@ namespace Bytescout.BarCodeReader
 			return string.Join(", ", list.ToArray());
 		}
 
-		internal void SerializeForProfile(ref ElementNode jsonObject)
+		internal void SerializeForProfile(ref Newtonsoft.Json.Linq.JObject jsonObject)
 		{
 			if (EAN8)
 			{

@@ -48,7 +48,7 @@ namespace ByteScout.DocumentParser
 					Block startBlock = LocateRegion(page, searchPattern, float.NaN);
 					if (startBlock != null)
 					{
-						top = startBlock.cntj.Bottom + 0.5f;
+						top = startBlock.Bounds.Bottom + 0.5f;
 					}
 				}
 				if (table.End != null)
@@ -62,7 +62,7 @@ namespace ByteScout.DocumentParser
 						Block endBlock = LocateRegion(page, endPattern, top);
 						if (endBlock != null)
 						{
-							bottom = endBlock.cntj.Top - 0.5f;
+							bottom = endBlock.Bounds.Top - 0.5f;
 						}
 					}
 				}
@@ -75,7 +75,7 @@ namespace ByteScout.DocumentParser
 					}
 					top = 0.0f;
 				}
-				RectangleF pageRect = PageLayout.bxef(page);
+				RectangleF pageRect = PageLayout.GetPageRectangle(page);
 				if (float.IsNaN(bottom))
 				{
 					bottom = pageRect.Bottom;

@@ -247,7 +247,7 @@ namespace ByteScout.DocumentParser
             return (CultureInfo)null;
         }
 
-        internal static T0 RunWithTimeout<T0>(Operation<T0> operation, TimeSpan tspTimeout)
+        internal static T0 RunWithTimeout<T0>(Func<T0> operation, TimeSpan tspTimeout)
         {
             DocumentParser.ResultCapture<T0> capture = new DocumentParser.ResultCapture<T0>();
             capture.Factory = operation;
@@ -269,7 +269,7 @@ namespace ByteScout.DocumentParser
 
         internal static RectangleF GetObjectRectangle(TemplateObject that)
         {
-            if (that.ObjectType == TemplateObjectType.Field)
+            if (that.ObjectType == TemplateObjectType.field)
                 return DocumentParser.RectangleFromArray(that.FieldProperties.Rectangle);
             TemplateTableProperties tableProperties = that.TableProperties;
             return new RectangleF(tableProperties.Left, tableProperties.Start.Y, tableProperties.Right - tableProperties.Left, tableProperties.End.Y - tableProperties.Start.Y);
@@ -331,7 +331,7 @@ namespace ByteScout.DocumentParser
             this.altReader.Retrying += new EventHandler(this.HandlePasswordRequest);
             this.fallbackReader.Retrying += new EventHandler(this.HandlePasswordRequest);
             this.barcodeScanner.codc += new BarcodeScanner.ImageHandler(this.RequestPassword);
-            this.LoadMacroInfos();
+            LoadMacroInfos();
         }
 
         public event DocumentParser.ParsingLogEventHandler ParsingLog

@@ -73,13 +73,13 @@ namespace ByteScout.DocumentParser
                 extractor.DetectRightToLeft = true;
 
                 extractor.Clear();
-                extractor.PreprocessingFilters.GetCollection().AddRange(OCRImagePreprocessingFilters.GetPreprocessingFilterList());
+                extractor.PreprocessingFilters.GetCollection().AddRange(OCRImagePreprocessingFilters.GetFilters());
 
                 string result;
 
                 if (pageIndex != -1)
                 {
-                    result = extractor.GetTextFromPage(pageIndex);
+                    result = extractor.GetTextFrom(pageIndex);
                 }
                 else
                 {

@@ -13,8 +13,8 @@ namespace ByteScout.DocumentParser
 	{
 		private ParsingResult[] ParseTemplates()
 		{
-			parserCore.ivu();
-			int pageCount = PageLayout.bxed();
+			parserCore.Sort();
+			int pageCount = PageLayout.Count();
 			Annotation = null;
 			FilterPatternCache.Clear();
 
@@ -124,15 +124,15 @@ namespace ByteScout.DocumentParser
 				var readOcrPreprocessingFilters = ParseFilters(template.Options?.OcrImageFilters);
 
 				// init global text filters
-				PageLayout.bxmb(); altReader.bxmb();
+				PageLayout.ClearFilters(); altReader.ClearFilters();
 				if (template.Options != null && template.Options.GlobalTextFilters != null)
 				{
 					foreach (TemplateGlobalTextFilterProperty textFilter in template.Options.GlobalTextFilters)
 					{
 						if (!string.IsNullOrEmpty(textFilter.Expression))
 						{
-							PageLayout.bxma(textFilter.Expression, true, textFilter.Regex);
-							altReader.bxma(textFilter.Expression, true, textFilter.Regex);
+							PageLayout.AddPatternFilter(textFilter.Expression, true, textFilter.Regex);
+							altReader.AddPatternFilter(textFilter.Expression, true, textFilter.Regex);
 						}
 					}
 				}
@@ -177,8 +177,8 @@ namespace ByteScout.DocumentParser
 
 					pageText = (pseudographical) ? string.Empty : RecognizeText(-1, readyOcrMode, readyOcrResolution, readyOcrLanguage, template.Options?.OcrWhiteList ?? template.Options?.OcrAllowList, template.Options?.OcrBlackList ?? template.Options?.OcrDenyList, readOcrPreprocessingFilters);
 
-					cacheState.ita(pageCount);
-					cacheState.itb(0L);
+					cacheState.ReportUsage(pageCount);
+					cacheState.WaitForRetry(0L);
 				}
 				
 				Annotation = pageText;
@@ -260,7 +260,7 @@ namespace ByteScout.DocumentParser
 
 								bool found = true;
 
-								if (field.FieldType == TemplateFieldType.@default)
+								if (field.FieldType == TemplateFieldType.unknown)
 								{
 									field.FieldType = TemplateFieldType.macros;
 								}

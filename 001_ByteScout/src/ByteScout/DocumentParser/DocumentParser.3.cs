@@ -329,7 +329,7 @@ namespace ByteScout.DocumentParser
 		private Block LocateRegion(int page, string pattern, float minTop = float.NaN)
 		{
 			this.PageLayout.Clear();
-			if (!this.PageLayout.Find(page, pattern, RegexOptions.Multiline))
+			if (!this.PageLayout.FindLocation(page, pattern, RegexOptions.Multiline))
 			{
 				return null;
 			}
@@ -345,13 +345,13 @@ namespace ByteScout.DocumentParser
 					return this.PageLayout.CurrentPage;
 				}
 			}
-			while (this.PageLayout.FindNext());
+			while (this.PageLayout.FindNextLocation());
 			return null;
 		}
 
 		private RegionCollection GetPage(int page)
 		{
-			return this.fallbackReader.Load(page);
+			return this.fallbackReader.ExtractPages(page);
 		}
 
 		private string ReadBarcode(int page, string barcodeTypes, RectangleF area)

@@ -25,17 +25,17 @@ namespace ByteScout.DocumentParser
           Dictionary<string, string> constants)
         {
             // start pattern
-            string input = this.PrepareExpression(template.Start.Expression, template.Start.Regex, constants, cultureInfo, new LogHandler(this.Log));
+            string input = PrepareExpression(template.Start.Expression, template.Start.Regex, constants, cultureInfo, new LogHandler(this.Log));
             // end pattern
-            string str = this.PrepareExpression(template.End.Expression, template.End.Regex, constants, cultureInfo, new LogHandler(this.Log));
+            string str = PrepareExpression(template.End.Expression, template.End.Regex, constants, cultureInfo, new LogHandler(this.Log));
             // row pattern
-            string expression1 = this.PrepareExpression(template.Row.Expression, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log));
+            string expression1 = PrepareExpression(template.Row.Expression, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log));
             // subitem start pattern
-            string expression2 = this.PrepareExpression(template.SubItemStart?.Expression, template.SubItemStart?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
+            string expression2 = PrepareExpression(template.SubItemStart?.Expression, template.SubItemStart?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
             // subitem end pattern
-            string expression3 = this.PrepareExpression(template.SubItemEnd?.Expression, template.SubItemEnd?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
+            string expression3 = PrepareExpression(template.SubItemEnd?.Expression, template.SubItemEnd?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
             // intro
-            string expression4 = this.PrepareExpression(template.Introduction?.Expression, template.Introduction?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
+            string expression4 = PrepareExpression(template.Introduction?.Expression, template.Introduction?.Regex ?? false, constants, cultureInfo, new LogHandler(this.Log));
             // start expression
             Regex regex1 = new Regex(input, RegexOptions.Multiline);
             // end expression
@@ -60,11 +60,11 @@ namespace ByteScout.DocumentParser
                 // row item expressions
                 string[] strArray = new string[5]
                 {
-                    this.PrepareExpression(template.Row.SubExpression1, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
-                    this.PrepareExpression(template.Row.SubExpression2, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
-                    this.PrepareExpression(template.Row.SubExpression3, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
-                    this.PrepareExpression(template.Row.SubExpression4, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
-                    this.PrepareExpression(template.Row.SubExpression5, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log))
+                    PrepareExpression(template.Row.SubExpression1, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
+                    PrepareExpression(template.Row.SubExpression2, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
+                    PrepareExpression(template.Row.SubExpression3, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
+                    PrepareExpression(template.Row.SubExpression4, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log)),
+                    PrepareExpression(template.Row.SubExpression5, template.Row.Regex, constants, cultureInfo, new LogHandler(this.Log))
                 };
                 bool flag = !Array.TrueForAll<string>(strArray, new Predicate<string>(string.IsNullOrEmpty));
                 if (expression2 != null)
@@ -156,7 +156,7 @@ namespace ByteScout.DocumentParser
                                         {
                                             // find values
                                             TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
-                                            resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index2].Value.Trim()), this.FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
+                                            resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index2].Value.Trim()), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                         }
                                     }
                                 }
@@ -203,7 +203,7 @@ namespace ByteScout.DocumentParser
                                                     if (flag3)
                                                         flag1 = true;
                                                 }
-                                                orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), this.FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
+                                                orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                             }
                                             else
                                             {
@@ -285,7 +285,7 @@ namespace ByteScout.DocumentParser
                                                                 if (template.Filters != null)
                                                                     this.EvaluateFilters(template.Filters, key, input1, constants, cultureInfo, new LogHandler(this.Log), out flag1, out flag2);
                                                                 if (flag1 && !flag2)
-                                                                    orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), this.FindColumnIndex(lineRanges, match3.Groups[index3].Index)));
+                                                                    orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match3.Groups[index3].Index)));
                                                             }
                                                             else
                                                             {
@@ -351,7 +351,7 @@ namespace ByteScout.DocumentParser
                                 {
                                     // find values
                                     TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
-                                    resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index1].Value.Trim()), this.FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
+                                    resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index1].Value.Trim()), FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
                                 }
                             }
                         }
@@ -393,7 +393,7 @@ namespace ByteScout.DocumentParser
                                             if (flag3)
                                                 flag1 = true;
                                         }
-                                        orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), this.FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
+                                        orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
                                     }
                                     else
                                     {
@@ -474,7 +474,7 @@ namespace ByteScout.DocumentParser
                                                         if (template.Filters != null)
                                                             this.EvaluateFilters(template.Filters, name, input1, constants, cultureInfo, new LogHandler(this.Log), out flag1, out flag2);
                                                         if (flag1 && !flag2)
-                                                            orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), this.FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
+                                                            orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                                     }
                                                     else
                                                     {

@@ -7,7 +7,6 @@ using System.Drawing;
 
 namespace ByteScout.DocumentParser
 {
-    [ClassInterface(ClassInterfaceType.AutoDual)]
     public partial class DocumentParser : IDisposable
     {
         private static Dictionary<string, MacroInfo> macroInfoCache;
@@ -190,7 +189,7 @@ namespace ByteScout.DocumentParser
             ImagePreprocessingFilterList imagePreprocessing,
             string ocrConfigFile)
         {
-            PageLayout.SetClip(rectangle);
+            PageLayout.SetExtractionArea(rectangle);
             PageLayout.ExtractAnnotationText = false;
             PageLayout.ColumnDetectionMode = Bytescout.PDFExtractor.ColumnDetectionMode.Heuristic;
             PageLayout.PreprocessingFilters.Clear();
@@ -210,7 +209,7 @@ namespace ByteScout.DocumentParser
             string pageText;
             if (page != -1)
             {
-                pageText = PageLayout.GetPageText(page).Replace("\x0А", "");
+                pageText = PageLayout.GetTextFrom(page).Replace("\x0А", "");
             }
             else
             {
@@ -236,7 +235,7 @@ namespace ByteScout.DocumentParser
             }
             if (!area.IsEmpty)
             {
-                altReader.SetClip(area);
+                altReader.SetExtractionArea(area);
             }
             else
             {

@@ -190,12 +190,12 @@ namespace ByteScout.DocumentParser
                     extractor.Load(inputStream);
 
                     if (!fieldRectangle.IsEmpty)
-                        extractor.SetRegion(fieldRectangle);
+                        extractor.SetExtractionArea(fieldRectangle);
                     else
                         extractor.Clear();
 
                     var culture = DocumentParser.ParseCulture(templateCulture);
-                    var text = extractor.GetPageText(pageIndex);
+                    var text = extractor.GetTextFrom(pageIndex);
 
                     if (!string.IsNullOrEmpty(text))
                     {
@@ -249,7 +249,7 @@ namespace ByteScout.DocumentParser
 
                     RectangleF firstPageRectangle = extractor.GetPageRectangle(0);
 
-                    string text = extractor.GetPageText(0);
+                    string text = extractor.GetTextFrom(0);
 
                     var culture = DocumentParser.ParseCulture(templateCulture);
 
@@ -272,10 +272,10 @@ namespace ByteScout.DocumentParser
                             }
                             else
                             {
-                                regexSuccess = extractor.ContainsText(0, rule, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
+                                regexSuccess = extractor.FindLocation(0, rule, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
                                 if (regexSuccess)
                                 {
-                                    expression = extractor.CurrentPage.RegexParsedFragment;
+                                    expression = extractor.CurrentPage.Text;
                                     break;
                                 }
 
@@ -313,7 +313,7 @@ namespace ByteScout.DocumentParser
                             else
                             {
                                 // expand rectangle width to page's full width, since not only single word could be extracted, but a full line of the text, or the full row of the word box
-                                RectangleF expandedRectangle = extractor.CurrentPage.RegexParsedFragmentRectangle;
+                                RectangleF expandedRectangle = extractor.CurrentPage.Bounds;
                                 expandedRectangle.Width = firstPageRectangle.Right - expandedRectangle.Left;
 
                                 templateObjectField.FieldProperties = new TemplateFieldProperties

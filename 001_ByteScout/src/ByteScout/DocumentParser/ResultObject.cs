@@ -38,6 +38,11 @@ namespace ByteScout.DocumentParser
             ObjectType = TemplateObjectType.field;
         }
 
+        public ResultField(string name, object value)
+            : this(name, value, -1, null)
+        {
+        }
+
         public ResultField(string name, object value, int pageIndex, float[] rectangle)
             : this()
         {

@@ -200,7 +200,7 @@ namespace Bytescout.PDFExtractor
             return default(T);
         }
 
-        internal void SerializeForProfile(ref ElementNode jsonObject, bool collectionLevel = false)
+        internal void SerializeForProfile(ref Newtonsoft.Json.Linq.JObject jsonObject, bool collectionLevel = false)
         {
             for (int i = 0; i < _filters.Count; i++)
             {
@@ -251,7 +251,7 @@ namespace Bytescout.PDFExtractor
                     _filters[i].Option.GetItems() : null;
 
                 jsonObject.Add(prefix + functionName, params2 != null ? 
-                    new JsonArray(params2) : new JsonArray());
+                    new Newtonsoft.Json.Linq.JArray(params2) : new Newtonsoft.Json.Linq.JArray());
             }
         }
 
