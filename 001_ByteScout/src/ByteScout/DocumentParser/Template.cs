@@ -14,7 +14,7 @@ namespace ByteScout.DocumentParser
     /// The parsing template: detection rules, macros, options and the list of objects (fields and
     /// tables) to extract. The older shapes are kept in the V1, V2 and V3 namespaces.
     /// </summary>
-    public class Template
+    public partial class Template
     {
         // use when new template fields are added
         internal const string TEMPLATE_VERSION = "4";
@@ -130,24 +130,6 @@ namespace ByteScout.DocumentParser
             }
 
             return new[] { jsonTemplate };
-        }
-
-        /// <summary>
-        /// Writes the template in JSON, YAML or XML through the serializers of <see cref="Helpers"/>.
-        /// </summary>
-        public static string SaveToString(Template template, OutputFormat format)
-        {
-            switch (format)
-            {
-                case OutputFormat.JSON:
-                    return Helpers.SerializeToJSON(template);
-                case OutputFormat.YAML:
-                    return Helpers.SerializeToYAML(template);
-                case OutputFormat.XML:
-                    return Helpers.SerializeToXML(template);
-                default:
-                    throw new ArgumentException("Templates can be saved in JSON, YAML or XML format only", "format");
-            }
         }
     }
 }
