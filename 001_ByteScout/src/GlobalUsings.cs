@@ -3,8 +3,11 @@ global using Bytescout.PDF;
 global using Bytescout.Spreadsheet;
 global using Bytescout.BarCodeReader;
 global using Bytescout.PdfExtractor;
+global using Bytescout.PDFExtractor;
+global using OCRMode = Bytescout.PDFExtractor.OCRMode;
 
 // The library's own namespaces, declared here too so that the lines above hold while the files that declare them are left out.
 namespace Bytescout.PDF { }
 namespace Bytescout.BarCodeReader { }
 namespace Bytescout.PdfExtractor { }
+namespace Bytescout.PDFExtractor { }

@@ -63,14 +63,14 @@ namespace ByteScout.DocumentParser
 
         public static string SerializeToJSON(object serializationObject)
         {
-            return DataSerializer.Serialize(serializationObject, SerializationFormat.Json, new SerializerOptions { PropertyProvider = new OrderedPropertyProvider() });
+            return Newtonsoft.Json.JsonConvert.SerializeObject(serializationObject, Newtonsoft.Json.Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new OrderedPropertyProvider() });
         }
 
         public static string SerializeToYAML(object serializationObject)
         {
             return
-                new YamlSerializerBuilder()
-                    .WithNamingConvention(new YamlNamingOptions())
+                new YamlDotNet.Serialization.SerializerBuilder()
+                    .WithNamingConvention(new YamlDotNet.Serialization.NamingConventions.CamelCaseNamingConvention())
                     .WithTypeInspector<OrderedMemberProvider>(inner => new OrderedMemberProvider(inner))
                     .Build()
                     .Serialize(serializationObject);
@@ -78,7 +78,7 @@ namespace ByteScout.DocumentParser
 
         public static string SerializeToXML(object serializationObject)
         {
-            string serialized = DataSerializer.Serialize(serializationObject, SerializationFormat.Json, new SerializerOptions { PropertyProvider = new OrderedPropertyProvider() });
+            string serialized = Newtonsoft.Json.JsonConvert.SerializeObject(serializationObject, Newtonsoft.Json.Formatting.Indented, new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new OrderedPropertyProvider() });
 
             // WORKAROUND: begins
 
@@ -89,11 +89,11 @@ namespace ByteScout.DocumentParser
             if (serialized.StartsWith("{\"templates\"", StringComparison.Ordinal))//normal template pack
             {
                 serializedImproved = $@"<root>{serialized}</root>";
-                doc = (XmlDocument)DataSerializer.DeserializeXmlNode(serializedImproved, "root");                
+                doc = (XmlDocument)Newtonsoft.Json.JsonConvert.DeserializeXmlNode(serializedImproved, "root");                
             }
             else//or form field based file template
             {
-                doc = (XmlDocument)DataSerializer.DeserializeXmlNode(serialized, "template");
+                doc = (XmlDocument)Newtonsoft.Json.JsonConvert.DeserializeXmlNode(serialized, "template");
             }
 
             // WORKAROUND: ended
@@ -190,12 +190,12 @@ namespace ByteScout.DocumentParser
                     extractor.Load(inputStream);
 
                     if (!fieldRectangle.IsEmpty)
-                        extractor.SetRegion(fieldRectangle);
+                        extractor.SetExtractionArea(fieldRectangle);
                     else
                         extractor.Clear();
 
                     var culture = DocumentParser.ParseCulture(templateCulture);
-                    var text = extractor.GetPageText(pageIndex);
+                    var text = extractor.GetTextFrom(pageIndex);
 
                     if (!string.IsNullOrEmpty(text))
                     {
@@ -249,7 +249,7 @@ namespace ByteScout.DocumentParser
 
                     RectangleF firstPageRectangle = extractor.GetPageRectangle(0);
 
-                    string text = extractor.GetPageText(0);
+                    string text = extractor.GetTextFrom(0);
 
                     var culture = DocumentParser.ParseCulture(templateCulture);
 
@@ -272,10 +272,10 @@ namespace ByteScout.DocumentParser
                             }
                             else
                             {
-                                regexSuccess = extractor.ContainsText(0, rule, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
+                                regexSuccess = extractor.FindLocation(0, rule, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
                                 if (regexSuccess)
                                 {
-                                    expression = extractor.CurrentPage.RegexParsedFragment;
+                                    expression = extractor.CurrentPage.Text;
                                     break;
                                 }
 
@@ -313,7 +313,7 @@ namespace ByteScout.DocumentParser
                             else
                             {
                                 // expand rectangle width to page's full width, since not only single word could be extracted, but a full line of the text, or the full row of the word box
-                                RectangleF expandedRectangle = extractor.CurrentPage.RegexParsedFragmentRectangle;
+                                RectangleF expandedRectangle = extractor.CurrentPage.Bounds;
                                 expandedRectangle.Width = firstPageRectangle.Right - expandedRectangle.Left;
 
                                 templateObjectField.FieldProperties = new TemplateFieldProperties
@@ -448,7 +448,7 @@ namespace ByteScout.DocumentParser
             PdfTextExtractor parser = new PdfTextExtractor();
             parser.Password = documentPassword;
             parser.StrictMode = false;
-            parser.OcrMode = OCRMode.Auto;
+            parser.OcrMode = Bytescout.PDFExtractor.OCRMode.Auto;
 
             if (!string.IsNullOrEmpty(ocrLanguageDataFolder))
             {
@@ -495,7 +495,7 @@ namespace ByteScout.DocumentParser
             SeriesDocument parser = new SeriesDocument();
             parser.Password = documentPassword;
             parser.StrictMode = false;
-            parser.OcrMode = OCRMode.Auto;
+            parser.OcrMode = Bytescout.PDFExtractor.OCRMode.Auto;
 
             if (!string.IsNullOrEmpty(ocrLanguageDataFolder))
             {
