@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 /// <summary>
 /// Finds a page's row bands and column bands and builds column groups whose gap positions record
@@ -107,20 +108,20 @@ internal class ColumnLayout
 			// Top and Bottom search columnTree and Left and Right search rowTree. The nearest
 			// block on the requested side wins, and the result is null when nothing lies beyond
 			// the anchor's edge.
-			return CollectionHelpers.FirstOrDefault(CollectionHelpers.OrderByDescending(CollectionHelpers.Where(this.columnTree.Query(anchor), (TextBlock2 block) => block.Bounds.Y < anchor.Bounds.Top), (TextBlock2 block) => block.Bounds.Y));
+			return Enumerable.FirstOrDefault(Enumerable.OrderByDescending(Enumerable.Where(this.columnTree.Query(anchor), (TextBlock2 block) => block.Bounds.Y < anchor.Bounds.Top), (TextBlock2 block) => block.Bounds.Y));
 		case Side.Bottom:
-			return CollectionHelpers.FirstOrDefault(CollectionHelpers.OrderBy(CollectionHelpers.Where(this.columnTree.Query(anchor), (TextBlock2 block) => block.Bounds.Y > anchor.Bounds.Bottom), (TextBlock2 block) => block.Bounds.Y));
+			return Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(this.columnTree.Query(anchor), (TextBlock2 block) => block.Bounds.Y > anchor.Bounds.Bottom), (TextBlock2 block) => block.Bounds.Y));
 		case Side.Left:
-			return CollectionHelpers.FirstOrDefault(CollectionHelpers.OrderByDescending(CollectionHelpers.Where(this.rowTree.Query(anchor), (TextBlock2 block) => block.Bounds.X < anchor.Bounds.Left), (TextBlock2 block) => block.Bounds.X));
+			return Enumerable.FirstOrDefault(Enumerable.OrderByDescending(Enumerable.Where(this.rowTree.Query(anchor), (TextBlock2 block) => block.Bounds.X < anchor.Bounds.Left), (TextBlock2 block) => block.Bounds.X));
 		case Side.Right:
-			return CollectionHelpers.FirstOrDefault(CollectionHelpers.OrderBy(CollectionHelpers.Where(this.rowTree.Query(anchor), (TextBlock2 block) => block.Bounds.X > anchor.Bounds.Right), (TextBlock2 block) => block.Bounds.X));
+			return Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(this.rowTree.Query(anchor), (TextBlock2 block) => block.Bounds.X > anchor.Bounds.Right), (TextBlock2 block) => block.Bounds.X));
 		}
 		return null;
 	}
 
 	protected IEnumerable<TextBlock2> ItemsIntersecting(RectangleF area)
 	{
-		return CollectionHelpers.Where(this.rowTree.Query(new TextBlock2
+		return Enumerable.Where(this.rowTree.Query(new TextBlock2
 		{
 			Bounds = area
 		}), (TextBlock2 block) => block.Bounds.IntersectsWith(area));
@@ -242,7 +243,7 @@ internal class ColumnLayout
 		foreach (RectangleF rowBand in this.GetRowBands(area))
 		{
 			IEnumerable<RectangleF> columnBands = this.GetColumnBands(rowBand);
-			if (CollectionHelpers.Count(columnBands) > 1)
+			if (Enumerable.Count(columnBands) > 1)
 			{
 				split = true;
 			}
@@ -266,7 +267,7 @@ internal class ColumnLayout
 		// With the default ratio of 1.7 and a tallest block of 20, a row break needs a vertical
 		// gap of more than 34.
 		float maxGap = this.maxHeight * this.RowGapRatio;
-		List<Span> spans = CollectionHelpers.ToList(this.EnumerateSpans(area.Y, this.bands.RowSums(area), true));
+		List<Span> spans = Enumerable.ToList(this.EnumerateSpans(area.Y, this.bands.RowSums(area), true));
 		if (spans.Count == 0)
 		{
 			yield break;
@@ -289,7 +290,7 @@ internal class ColumnLayout
 	private IEnumerable<RectangleF> GetColumnBands(RectangleF area)
 	{
 		float maxGap = this.maxHeight * this.ColumnGapRatio;
-		List<Span> spans = CollectionHelpers.ToList(this.EnumerateSpans(area.X, this.bands.ColumnSums(area), false));
+		List<Span> spans = Enumerable.ToList(this.EnumerateSpans(area.X, this.bands.ColumnSums(area), false));
 		if (spans.Count == 0)
 		{
 			yield break;
@@ -321,7 +322,7 @@ internal class ColumnLayout
 	/// </summary>
 	private bool HasDistinctLeftNeighbors(RectangleF area, RectangleF probe)
 	{
-		List<TextBlock2> list = CollectionHelpers.ToList(this.ItemsIntersecting(probe));
+		List<TextBlock2> list = Enumerable.ToList(this.ItemsIntersecting(probe));
 		HashSet<TextBlock2> hashSet = new HashSet<TextBlock2>();
 		foreach (TextBlock2 block in list)
 		{
@@ -404,7 +405,7 @@ internal class ColumnLayout
 			return;
 		}
 		// Lines with higher Weight are grouped first, so their pairs merge before the others.
-		List<TextLine> sorted = CollectionHelpers.ToList(CollectionHelpers.OrderByDescending(lines, (TextLine line) => line.Weight));
+		List<TextLine> sorted = Enumerable.ToList(Enumerable.OrderByDescending(lines, (TextLine line) => line.Weight));
 		for (int i = 0; i < sorted.Count; i++)
 		{
 			BlockGroup group = this.GetOrCreateGroup(sorted[i]);
@@ -414,7 +415,7 @@ internal class ColumnLayout
 				this.MergeGroups(group, nextGroup);
 			}
 		}
-		foreach (BlockGroup group2 in CollectionHelpers.Distinct(CollectionHelpers.Select(sorted, (TextLine line) => line.Group)))
+		foreach (BlockGroup group2 in Enumerable.Distinct(Enumerable.Select(sorted, (TextLine line) => line.Group)))
 		{
 			// Only groups with at least two ranges and two lines become columns.
 			if (group2.Ranges.Count > 1 && group2.Lines.Count > 1)

@@ -1,3 +1,4 @@
+using System.Linq;
 [Metadata]
 internal static class GeometryHelpers {
     [Metadata]
@@ -17,7 +18,7 @@ internal static class GeometryHelpers {
         if (blocks.Count == 0) {
             return 1f;
         }
-        return CollectionHelpers.agpb<TextBlock2>(blocks, (TextBlock2 block) => block.Bounds.Height);
+        return Enumerable.Max<TextBlock2>(blocks, (TextBlock2 block) => block.Bounds.Height);
     }
     [Metadata]
     public static System.Drawing.RectangleF GetUnionBounds(System.Collections.Generic.List<TextBlock2> blocks) {

@@ -583,7 +583,7 @@ internal class PdfDocument2 : IDisposable
     {
         PdfFont2 font = field.Font;
         string text = field.Text;
-        RectangleF rectangleF = new RectangleF(((FieldGeometry)field).Left, ((FieldGeometry)field).Top, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
+        RectangleF rectangleF = new RectangleF(((FieldGeometry)field).OffsetX, ((FieldGeometry)field).OffsetY, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
         StyleSettings style = new StyleSettings();
         switch (field.Alignment)
         {
@@ -647,7 +647,7 @@ internal class PdfDocument2 : IDisposable
     private void FlattenChoiceField(ChoiceFieldElement field, Annotation page)
     {
         PdfDictionary2 characteristics = ((LayoutElement)field).Properties["MK"] as PdfDictionary2;
-        if (field.IsCheckBox && (characteristics == null || characteristics["CA"] == null))
+        if (field.Checked && (characteristics == null || characteristics["CA"] == null))
         {
             PdfName state = ((LayoutElement)field).Properties["CA"] as PdfName;
             PdfDictionary2 appearances = ((LayoutElement)field).Properties["AP"] as PdfDictionary2;
@@ -683,7 +683,7 @@ internal class PdfDocument2 : IDisposable
                         if (list.Count > 0)
                         {
                             string text = PathRenderer.ArrangeRuns(list);
-                            RectangleF rectangleF = new RectangleF(((FieldGeometry)field).Left + list[0].Position.X, ((FieldGeometry)field).Top + list[0].Position.Y, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
+                            RectangleF rectangleF = new RectangleF(((FieldGeometry)field).OffsetX + list[0].Position.X, ((FieldGeometry)field).OffsetY + list[0].Position.Y, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
                             if (!string.IsNullOrEmpty(text))
                             {
                                 PdfFont2 font = this.CreateFont(list[0].Font, list[0].CharSpacing, list[0].WordSpacing);
@@ -694,7 +694,7 @@ internal class PdfDocument2 : IDisposable
                                 int num2 = 1;
                                 int num3 = (int)(((FieldGeometry)field).Height - 2 * num2);
                                 int num4 = (int)((((FieldGeometry)field).Width - num3) / 2f);
-                                RectangleF layoutRectangle = new RectangleF(((FieldGeometry)field).Left + num4, ((FieldGeometry)field).Top + num2, ((FieldGeometry)field).Width - num4, ((FieldGeometry)field).Height - num2);
+                                RectangleF layoutRectangle = new RectangleF(((FieldGeometry)field).OffsetX + num4, ((FieldGeometry)field).OffsetY + num2, ((FieldGeometry)field).Width - num4, ((FieldGeometry)field).Height - num2);
                                 PdfFont2 font2 = new PdfFont2("ZapfDingbats", (float)num3);
                                 page.Renderer.ShowFormattedTextInRect("4", font2, new SolidFillShape(), layoutRectangle, new StyleSettings());
                             }
@@ -704,7 +704,7 @@ internal class PdfDocument2 : IDisposable
                             int num5 = 1;
                             int num6 = (int)(((FieldGeometry)field).Height - 2 * num5);
                             int num7 = (int)((((FieldGeometry)field).Width - num6) / 2f);
-                            RectangleF layoutRectangle2 = new RectangleF(((FieldGeometry)field).Left + num7, ((FieldGeometry)field).Top + num5, ((FieldGeometry)field).Width - num7, ((FieldGeometry)field).Height - num5);
+                            RectangleF layoutRectangle2 = new RectangleF(((FieldGeometry)field).OffsetX + num7, ((FieldGeometry)field).OffsetY + num5, ((FieldGeometry)field).Width - num7, ((FieldGeometry)field).Height - num5);
                             PdfFont2 font3 = new PdfFont2("ZapfDingbats", (float)num6);
                             page.Renderer.ShowFormattedTextInRect("4", font3, new SolidFillShape(), layoutRectangle2, new StyleSettings());
                         }
@@ -748,7 +748,7 @@ internal class PdfDocument2 : IDisposable
                         if (list2.Count > 0)
                         {
                             string text2 = PathRenderer.ArrangeRuns(list2);
-                            RectangleF rectangleF2 = new RectangleF(((FieldGeometry)field).Left + list2[0].Position.X, ((FieldGeometry)field).Top + list2[0].Position.Y, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
+                            RectangleF rectangleF2 = new RectangleF(((FieldGeometry)field).OffsetX + list2[0].Position.X, ((FieldGeometry)field).OffsetY + list2[0].Position.Y, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
                             PdfFont2 font4 = this.CreateFont(list2[0].Font, list2[0].CharSpacing, list2[0].WordSpacing);
                             StyleSettings format = new StyleSettings();
                             page.Renderer.ShowFormattedTextInRect(text2, font4, new SolidFillShape(), rectangleF2, format);
@@ -762,7 +762,7 @@ internal class PdfDocument2 : IDisposable
     {
         string text = element.Text;
         PdfFont2 font = element.Typeface;
-        RectangleF rectangleF = new RectangleF(((FieldGeometry)element).Left, ((FieldGeometry)element).Top, ((FieldGeometry)element).Width, ((FieldGeometry)element).Height);
+        RectangleF rectangleF = new RectangleF(((FieldGeometry)element).OffsetX, ((FieldGeometry)element).OffsetY, ((FieldGeometry)element).Width, ((FieldGeometry)element).Height);
         StyleSettings style = new StyleSettings();
         style.Mode = TextAlignment2.Center;
         style.Border = VerticalAlignment2.Bottom;
@@ -808,13 +808,13 @@ internal class PdfDocument2 : IDisposable
     }
     private void FlattenComboField(ComboField field, Annotation page)
     {
-        string text = field.SelectedText;
-        if (field.Editable || field.SelectedText == "")
+        string text = field.SelectedItem;
+        if (field.UseRawText || field.SelectedItem == "")
         {
-            text = field.EditText;
+            text = field.Text;
         }
         PdfFont2 font = ((FormFieldBase)field).Font;
-        RectangleF rectangleF = new RectangleF(((FieldGeometry)field).Left, ((FieldGeometry)field).Top, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
+        RectangleF rectangleF = new RectangleF(((FieldGeometry)field).OffsetX, ((FieldGeometry)field).OffsetY, ((FieldGeometry)field).Width, ((FieldGeometry)field).Height);
         StyleSettings style = new StyleSettings();
         switch (field.DefaultValue)
         {
@@ -1330,21 +1330,21 @@ internal class PdfDocument2 : IDisposable
         FormField formField = element as FormField;
         if (formField != null)
         {
-            this.FixActionReferences(((FieldGeometry)formField).ActivateAction);
-            this.FixActionReferences(formField.MouseExitAction);
-            this.FixActionReferences(formField.MouseDownAction);
-            this.FixActionReferences(formField.MouseEnterAction);
-            this.FixActionReferences(formField.PageInvisibleAction);
-            this.FixActionReferences(formField.PageOpenAction);
-            this.FixActionReferences(((FieldGeometry)formField).FocusAction);
-            this.FixActionReferences(((FieldGeometry)formField).BlurAction);
-            this.FixActionReferences(formField.PageCloseAction);
-            this.FixActionReferences(formField.MouseUpAction);
-            this.FixActionReferences(formField.FormatAction);
-            this.FixActionReferences(formField.CalculateAction);
-            this.FixActionReferences(formField.KeystrokeAction);
-            this.FixActionReferences(formField.ValidateAction);
-            this.FixActionReferences(formField.PageVisibleAction);
+            this.FixActionReferences(((FieldGeometry)formField).BackgroundBrush);
+            this.FixActionReferences(formField.LineBrush);
+            this.FixActionReferences(formField.TextBrush);
+            this.FixActionReferences(formField.FillBrush);
+            this.FixActionReferences(formField.SelectedBrush);
+            this.FixActionReferences(formField.PressedBrush);
+            this.FixActionReferences(((FieldGeometry)formField).HighlightBrush);
+            this.FixActionReferences(((FieldGeometry)formField).HoverBrush);
+            this.FixActionReferences(formField.DisabledBrush);
+            this.FixActionReferences(formField.ShadowBrush);
+            this.FixActionReferences(formField.RollOverAppearance);
+            this.FixActionReferences(formField.AlternateAppearance);
+            this.FixActionReferences(formField.NormalAppearance);
+            this.FixActionReferences(formField.DownAppearance);
+            this.FixActionReferences(formField.FocusBrush);
         }
     }
     private void FixActionReferences(ActionBase action)

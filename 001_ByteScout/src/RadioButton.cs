@@ -109,11 +109,11 @@ internal class RadioButton : Element2
 		{
 			throw new ArgumentNullException(ResourceStrings.DecodeString("", 62007));
 		}
-		Defaults.ForeColor = new RgbColor(0, 0, 0);
-		this.NoToggleToOff = true;
+		Fill.Fill = new RgbColor(0, 0, 0);
+		this.ReadOnly = true;
 		this.groupName = group;
 		this.Reset();
-		base.IsRadio = true;
+		base.Required = true;
 		this.Checked = false;
 	}
 	public RadioButton(RectangleF bounds, string name, string group) : this(bounds.Left, bounds.Top, bounds.Width, bounds.Height, name, group)
@@ -155,75 +155,75 @@ internal class RadioButton : Element2
 			return this;
 		}
 		PdfDictionary2 properties = PropertyCopier.ExtractProperties(this.Properties);
-		FormField.CopyFieldEntries(this.Properties, properties);
+		FormField.CopyDictionaryEntries(this.Properties, properties);
 		RadioButton copy = new RadioButton(properties, context);
 		copy.AttachToPage(this.Page, false);
 		copy.AttachToPage(annotation, true);
-		FormField.RegisterCopy(this, copy);
+		FormField.CopyAppearanceState(this, copy);
 		return copy;
 	}
 	internal override void Attach(Context context)
 	{
 		this.Owner = context;
-		if (this.EnterAction != null)
+		if (this.FillBrush != null)
 		{
-			this.EnterAction.Propagate(context);
+			this.FillBrush.Propagate(context);
 		}
-		if (this.ExitAction != null)
+		if (this.LineBrush != null)
 		{
-			this.ExitAction.Propagate(context);
+			this.LineBrush.Propagate(context);
 		}
-		if (this.MouseDownAction != null)
+		if (this.TextBrush != null)
 		{
-			this.MouseDownAction.Propagate(context);
+			this.TextBrush.Propagate(context);
 		}
-		if (this.MouseUpAction != null)
+		if (this.ShadowBrush != null)
 		{
-			this.MouseUpAction.Propagate(context);
+			this.ShadowBrush.Propagate(context);
 		}
-		if (this.FocusAction != null)
+		if (this.HighlightBrush != null)
 		{
-			this.FocusAction.Propagate(context);
+			this.HighlightBrush.Propagate(context);
 		}
-		if (this.BlurAction != null)
+		if (this.HoverBrush != null)
 		{
-			this.BlurAction.Propagate(context);
+			this.HoverBrush.Propagate(context);
 		}
-		if (this.PageOpenAction != null)
+		if (this.PressedBrush != null)
 		{
-			this.PageOpenAction.Propagate(context);
+			this.PressedBrush.Propagate(context);
 		}
-		if (this.PageCloseAction != null)
+		if (this.DisabledBrush != null)
 		{
-			this.PageCloseAction.Propagate(context);
+			this.DisabledBrush.Propagate(context);
 		}
-		if (this.PageVisibleAction != null)
+		if (this.FocusBrush != null)
 		{
-			this.PageVisibleAction.Propagate(context);
+			this.FocusBrush.Propagate(context);
 		}
-		if (this.PageInvisibleAction != null)
+		if (this.SelectedBrush != null)
 		{
-			this.PageInvisibleAction.Propagate(context);
+			this.SelectedBrush.Propagate(context);
 		}
-		if (this.KeystrokeAction != null)
+		if (this.NormalAppearance != null)
 		{
-			this.KeystrokeAction.Propagate(context);
+			this.NormalAppearance.Propagate(context);
 		}
-		if (this.FormatAction != null)
+		if (this.RollOverAppearance != null)
 		{
-			this.FormatAction.Propagate(context);
+			this.RollOverAppearance.Propagate(context);
 		}
-		if (this.ValidateAction != null)
+		if (this.DownAppearance != null)
 		{
-			this.ValidateAction.Propagate(context);
+			this.DownAppearance.Propagate(context);
 		}
-		if (this.CalculateAction != null)
+		if (this.AlternateAppearance != null)
 		{
-			this.CalculateAction.Propagate(context);
+			this.AlternateAppearance.Propagate(context);
 		}
-		if (this.ActivateAction != null)
+		if (this.BackgroundBrush != null)
 		{
-			this.ActivateAction.Propagate(context);
+			this.BackgroundBrush.Propagate(context);
 		}
 	}
 	internal override void Reset()
@@ -258,21 +258,21 @@ internal class RadioButton : Element2
 	}
 	private void DrawCircle(PageTemplate template)
 	{
-		if (this.BackgroundColor != null)
+		if (this.StartCap != null)
 		{
-			ShapeBase fill = new SolidFillShape(this.BackgroundColor);
-			template.FillCircle(fill, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 2f - this.BorderWidth);
+			ShapeBase fill = new SolidFillShape(this.StartCap);
+			template.FillCircle(fill, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 2f - this.Outline.Thickness);
 		}
-		if (this.BorderColor != null)
+		if (this.EndCap != null)
 		{
-			ShapeBase2 stroke = new PathShape2(this.BorderColor);
-			stroke.LineWidth = this.BorderWidth;
-			template.StrokeCircle(stroke, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 2f - this.BorderWidth);
+			ShapeBase2 stroke = new PathShape2(this.EndCap);
+			stroke.LineWidth = this.Outline.Thickness;
+			template.StrokeCircle(stroke, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 2f - this.Outline.Thickness);
 		}
 	}
 	private void DrawDot(PageTemplate template)
 	{
-		ShapeBase fill = (this.BorderColor == null) ? new SolidFillShape() : new SolidFillShape(this.BorderColor);
-		template.FillCircle(fill, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 4f - this.BorderWidth);
+		ShapeBase fill = (this.EndCap == null) ? new SolidFillShape() : new SolidFillShape(this.EndCap);
+		template.FillCircle(fill, this.Width / 2f, this.Height / 2f, Math.Min(this.Width, this.Height) / 4f - this.Outline.Thickness);
 	}
 }

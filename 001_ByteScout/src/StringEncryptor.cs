@@ -1,3 +1,4 @@
+using System.Linq;
 /// <summary>
 /// Output layout is 32 bytes of salt, then a 32-byte vector, then the ciphertext, all Base64
 /// encoded. Decrypt depends on this exact layout.
@@ -70,7 +71,7 @@ internal static class StringEncryptor
                             byte[]
         output
         =
-    CollectionHelpers.ToArray(CollectionHelpers.Concat(CollectionHelpers.ToArray(CollectionHelpers.Concat(salt, vector)), memory.ToArray(
+    Enumerable.ToArray(Enumerable.Concat(Enumerable.ToArray(Enumerable.Concat(salt, vector)), memory.ToArray(
                             )));
                             memory.Close();
                             crypt.Close();
@@ -97,18 +98,18 @@ internal static class StringEncryptor
 
             byte[]
         salt
-        = CollectionHelpers.ToArray(CollectionHelpers.Take(CollectionHelpers.Skip(saltVectorCipher, 0), 32));
+        = Enumerable.ToArray(Enumerable.Take(Enumerable.Skip(saltVectorCipher, 0), 32));
 
 
             byte[]
         vector
-        = CollectionHelpers.ToArray(CollectionHelpers.Take(CollectionHelpers.Skip(saltVectorCipher, 32), 32));
+        = Enumerable.ToArray(Enumerable.Take(Enumerable.Skip(saltVectorCipher, 32), 32));
 
 
             // Everything after the 64-byte salt and vector prefix is ciphertext.
             byte[]
         ciphertextBytes
-        = CollectionHelpers.ToArray(CollectionHelpers.Take(CollectionHelpers.Skip(saltVectorCipher, 64), 
+        = Enumerable.ToArray(Enumerable.Take(Enumerable.Skip(saltVectorCipher, 64), 
         saltVectorCipher.Length - 64));                                                                 // Strip out the ciphertext
 
             // Create Rijndael

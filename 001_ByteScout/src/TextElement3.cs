@@ -26,10 +26,10 @@ internal class TextElement3 : Element2 {
     
     public string Text {
         get {
-            return Defaults.Text;
+            return Fill.Title;
         }
         set {
-            Defaults.Text = value;
+            Fill.Title = value;
             this.Reset();
         }
     }
@@ -65,8 +65,8 @@ internal class TextElement3 : Element2 {
     public TextElement3(float left, float top, float width, float height, string name) : 
             base(left, top, width, height, name, null) {
         this.Printable = true;
-        Defaults.BackgroundColor = new GrayColor(((byte)(153)));
-        Defaults.BorderColor = new RgbColor(0, 0, 0);
+        Fill.Stroke = new GrayColor(((byte)(153)));
+        Fill.Fill = new RgbColor(0, 0, 0);
         this.font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 12f);
         this.font.SizeChanged += new ActionHandler(this.OnFontChanged);
         this.color = new RgbColor(0, 0, 0);
