@@ -163,7 +163,7 @@ if (string.IsNullOrEmpty(Text))
 return;
 }
 d.SaveState();
-d.Transform(1, 0, 0, 1, 0, Height10);
+d.ConcatMatrix(1, 0, 0, 1, 0, Height10);
 string text;
 if (UseRawText)
 {
@@ -179,7 +179,7 @@ d.RestoreState();
 private void DrawText(string text, PageTemplate d)
 {
 float margin = Outline.Thickness * 2;
-if (Outline.Style == Placement.Beveled || Outline.Style == Placement.Inset)
+if (Outline.Units == Placement.Beveled || Outline.Units == Placement.Inset)
 {
 margin *= 2;
 }
@@ -204,19 +204,19 @@ valign = this.Height10 / 2 - this.Font.GetLineHeight() / 2;
 if (this.DefaultValue == Alignment3.Left)
 {
 style.Mode = TextAlignment2.Left;
-d.DrawString(text, this.Font, new SolidFillShape(Border), margin, valign, style);
+d.ShowFormattedText(text, this.Font, new SolidFillShape(Border), margin, valign, style);
 }
 else if (this.DefaultValue == Alignment3.Center)
 {
 if (this.Font.MeasureWidth(text) <= this.Width11 - 4 * margin + 1)
 {
 style.Mode = TextAlignment2.Center;
-d.DrawStringInRect(text, this.Font, new SolidFillShape(Border), new RectangleF(0, 0, Width11, Height10), style);
+d.ShowFormattedTextInRect(text, this.Font, new SolidFillShape(Border), new RectangleF(0, 0, Width11, Height10), style);
 }
 else
 {
 style.Mode = TextAlignment2.Left;
-d.DrawString(text, this.Font, new SolidFillShape(Border), margin, valign, style);
+d.ShowFormattedText(text, this.Font, new SolidFillShape(Border), margin, valign, style);
 }
 }
 else if (this.DefaultValue == Alignment3.Right)
@@ -229,7 +229,7 @@ else
 {
 style.Mode = TextAlignment2.Left;
 }
-d.DrawStringInRect(text, this.Font, new SolidFillShape(Border), new RectangleF(margin, 0, Width11 - 2 * margin, Height10), style);
+d.ShowFormattedTextInRect(text, this.Font, new SolidFillShape(Border), new RectangleF(margin, 0, Width11 - 2 * margin, Height10), style);
 }
 }
 }

@@ -41,7 +41,7 @@ internal abstract class FormField : FieldGeometry
         if (base.StartCap != null)
         {
             var background = new SolidFillShape((ColorModel) base.StartCap);
-            page.FillRectangle(background, new System.Drawing.RectangleF(0, 0, base.Width11, base.Height10));
+            page.FillRectBounds(background, new System.Drawing.RectangleF(0, 0, base.Width11, base.Height10));
         }
     }
 
@@ -55,7 +55,7 @@ internal abstract class FormField : FieldGeometry
 
         if (Outline.Units == Placement.Underline)
         {
-            page.DrawLine(pen, 0, base.Height10 - pen.LineWidth / 2, base.Width11, base.Height10 - pen.LineWidth / 2);
+            page.StrokeLine(pen, 0, base.Height10 - pen.LineWidth / 2, base.Width11, base.Height10 - pen.LineWidth / 2);
             return;
         }
 
@@ -63,16 +63,16 @@ internal abstract class FormField : FieldGeometry
 
         if (Outline.Units == Placement.Dashed) pen.Fill = Outline.Dimensions;
 
-        page.DrawRectangle(pen, bounds);
+        page.StrokeRectBounds(pen, bounds);
 
         if (Outline.Units == Placement.Inset)
         {
             ShapeBase2 shadow = new PathShape2(new RgbColor(128, 128, 128));
             shadow.LineWidth = Outline.Thickness;
 
-            page.DrawLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, base.Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
+            page.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, base.Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
 
-            page.DrawLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, base.Height10 - shadow.LineWidth);
+            page.StrokeLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, base.Height10 - shadow.LineWidth);
         }
 
         if (Outline.Units == Placement.Inset || Outline.Units == Placement.Beveled)

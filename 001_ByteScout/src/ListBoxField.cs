@@ -182,7 +182,7 @@ else if (DefaultValue == Alignment3.Right)
 style.Mode = TextAlignment2.Right;
 }
 d.SaveState();
-d.Transform(1, 0, 0, 1, 0, Height10);
+d.ConcatMatrix(1, 0, 0, 1, 0, Height10);
 PdfObject stored = Properties[ResourceStrings.DecodeString("", 63238)];
 if (stored != null)
 {
@@ -197,12 +197,12 @@ for (int i = 0; i < indices.Count; i++)
 if (indices[i] is PdfNumber)
 {
 int idx = (int)(indices[i] as PdfNumber).GetValue();
-d.FillRectangle(highlight, Outline.Thickness, band_start + (is_ + 1.2f) * idx, Width11 - margin, is_);
+d.FillRect(highlight, Outline.Thickness, band_start + (is_ + 1.2f) * idx, Width11 - margin, is_);
 }
 }
 }
 }
-d.DrawStringInRect(sb.ToString(), Font, new SolidFillShape(Border), new RectangleF(margin, margin + 2.5f, Width11 - 2 * margin, Height10 - 2 * margin), style);
+d.ShowFormattedTextInRect(sb.ToString(), Font, new SolidFillShape(Border), new RectangleF(margin, margin + 2.5f, Width11 - 2 * margin, Height10 - 2 * margin), style);
 d.RestoreState();
 }
 }

@@ -93,14 +93,14 @@ internal class TextElement3 : Element2 {
     internal override LayoutElement CreateFor(Context context, Annotation target) {
         if ((this.Page != null)) {
             PdfDictionary2 properties = PropertyCopier.ExtractProperties(this.Properties);
-            FormField.CopyInheritedEntries(this.Properties, properties);
+            FormField.CopyDictionaryEntries(this.Properties, properties);
             TextElement3 copy = new TextElement3(properties, context, false);
             copy.AttachToPage(this.Page, false);
             copy.AttachToPage(target, true);
             copy.color = this.color;
             copy.font = this.font;
             copy.font.SizeChanged += new ActionHandler(copy.OnFontChanged);
-            FormField.CopyActions(this, copy);
+            FormField.CopyAppearanceState(this, copy);
             return copy;
         }
         this.Attach(context);
@@ -110,50 +110,50 @@ internal class TextElement3 : Element2 {
     
     internal override void Attach(Context context) {
         this.Owner = context;
-        if ((this.OnActivated != null)) {
-            this.OnActivated.Propagate(context);
+        if ((this.BackgroundBrush != null)) {
+            this.BackgroundBrush.Propagate(context);
         }
-        if ((this.OnMouseEnter != null)) {
-            this.OnMouseEnter.Propagate(context);
+        if ((this.FillBrush != null)) {
+            this.FillBrush.Propagate(context);
         }
-        if ((this.OnMouseExit != null)) {
-            this.OnMouseExit.Propagate(context);
+        if ((this.LineBrush != null)) {
+            this.LineBrush.Propagate(context);
         }
-        if ((this.OnMouseDown != null)) {
-            this.OnMouseDown.Propagate(context);
+        if ((this.TextBrush != null)) {
+            this.TextBrush.Propagate(context);
         }
-        if ((this.OnMouseUp != null)) {
-            this.OnMouseUp.Propagate(context);
+        if ((this.ShadowBrush != null)) {
+            this.ShadowBrush.Propagate(context);
         }
-        if ((this.OnReceiveFocus != null)) {
-            this.OnReceiveFocus.Propagate(context);
+        if ((this.HighlightBrush != null)) {
+            this.HighlightBrush.Propagate(context);
         }
-        if ((this.OnLoseFocus != null)) {
-            this.OnLoseFocus.Propagate(context);
+        if ((this.HoverBrush != null)) {
+            this.HoverBrush.Propagate(context);
         }
-        if ((this.OnPageOpen != null)) {
-            this.OnPageOpen.Propagate(context);
+        if ((this.PressedBrush != null)) {
+            this.PressedBrush.Propagate(context);
         }
-        if ((this.OnPageClose != null)) {
-            this.OnPageClose.Propagate(context);
+        if ((this.DisabledBrush != null)) {
+            this.DisabledBrush.Propagate(context);
         }
-        if ((this.OnPageVisible != null)) {
-            this.OnPageVisible.Propagate(context);
+        if ((this.FocusBrush != null)) {
+            this.FocusBrush.Propagate(context);
         }
-        if ((this.OnPageInvisible != null)) {
-            this.OnPageInvisible.Propagate(context);
+        if ((this.SelectedBrush != null)) {
+            this.SelectedBrush.Propagate(context);
         }
-        if ((this.OnKeyPressed != null)) {
-            this.OnKeyPressed.Propagate(context);
+        if ((this.NormalAppearance != null)) {
+            this.NormalAppearance.Propagate(context);
         }
-        if ((this.OnBeforeFormatting != null)) {
-            this.OnBeforeFormatting.Propagate(context);
+        if ((this.RollOverAppearance != null)) {
+            this.RollOverAppearance.Propagate(context);
         }
-        if ((this.OnChange != null)) {
-            this.OnChange.Propagate(context);
+        if ((this.DownAppearance != null)) {
+            this.DownAppearance.Propagate(context);
         }
-        if ((this.OnOtherFieldChanged != null)) {
-            this.OnOtherFieldChanged.Propagate(context);
+        if ((this.AlternateAppearance != null)) {
+            this.AlternateAppearance.Propagate(context);
         }
     }
     
@@ -166,8 +166,8 @@ internal class TextElement3 : Element2 {
                     1f,
                     0f,
                     0f});
-        this.PrepareTemplate(template);
-        this.DrawBackground(template);
+        this.PaintBackground(template);
+        this.PaintBorder(template);
         this.DrawText(template);
         appearance.Set(ResourceStrings.DecodeString("\uE140\u0BB7\u167C\uF8CD\u0E12\uE0A9\uFBED\u13E9\u32EA\u6E9D\u6015\uD093\u42F7\u66A8", 58259), template.GetDocument());
         appearance.Set(ResourceStrings.DecodeString("\uE165\u0BAF\u1679\uF8C9\u0E06\uE0AD\uFBE7\u13A7\u3240\u6ED9\u6045\uD006\u428D\u5AE9\u34F8\uB33C\u3182\uCC37\u47D3\u7934\u2D48\u17DA\uCF5E\u3E33\u6D09\u13EA", 63260), template.GetDocument());

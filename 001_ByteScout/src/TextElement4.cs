@@ -124,7 +124,7 @@ internal class TextElement4 : FormField
         if (((FieldGeometry) this).StartCap != null)
         {
             var background = new SolidFillShape((ColorModel) ((FieldGeometry) this).StartCap);
-            page.FillRectangle(background, new System.Drawing.RectangleF(0, 0, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10));
+            page.FillRectBounds(background, new System.Drawing.RectangleF(0, 0, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10));
         }
     }
 
@@ -138,7 +138,7 @@ internal class TextElement4 : FormField
 
         if (Outline.Units == Placement.Underline)
         {
-            page.DrawLine(pen, 0, ((FieldGeometry) this).Height10 - pen.LineWidth / 2, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10 - pen.LineWidth / 2);
+            page.StrokeLine(pen, 0, ((FieldGeometry) this).Height10 - pen.LineWidth / 2, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10 - pen.LineWidth / 2);
             return;
         }
 
@@ -146,7 +146,7 @@ internal class TextElement4 : FormField
 
         if (Outline.Units == Placement.Dashed) pen.Fill = Outline.Dimensions;
 
-        page.DrawRectangle(pen, bounds);
+        page.StrokeRectBounds(pen, bounds);
 
         if (Outline.Units == Placement.Inset)
         {
@@ -155,9 +155,9 @@ internal class TextElement4 : FormField
                 LineWidth = Outline.Thickness
             };
 
-            page.DrawLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
+            page.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
 
-            page.DrawLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Height10 - shadow.LineWidth);
+            page.StrokeLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Height10 - shadow.LineWidth);
         }
 
         if (Outline.Units == Placement.Inset || Outline.Units == Placement.Beveled)
@@ -195,10 +195,10 @@ internal class TextElement4 : FormField
         var text = caption.ToString();
         if (!string.IsNullOrEmpty(text))
         {
-            page.SaveGraphicsState();
-            page.Transform(1, 0, 0, 1, 0, ((FieldGeometry) this).Height10);
+            page.SaveState();
+            page.ConcatMatrix(1, 0, 0, 1, 0, ((FieldGeometry) this).Height10);
             DrawCaptionText(text, page);
-            page.RestoreGraphicsState();
+            page.RestoreState();
         }
     }
 
@@ -215,7 +215,7 @@ internal class TextElement4 : FormField
         style.Border = VerticalAlignment2.Top;
         style.Mode = TextAlignment2.Left;
 
-        page.DrawString((string) text, font, new SolidFillShape((ColorModel) textColor), new System.Drawing.RectangleF(margin, margin + 2.5f, ((FieldGeometry) this).Width11 - 2 * margin, ((FieldGeometry) this).Height10 - 2 * margin), style);
+        page.ShowFormattedTextInRect((string) text, font, new SolidFillShape((ColorModel) textColor), new System.Drawing.RectangleF(margin, margin + 2.5f, ((FieldGeometry) this).Width11 - 2 * margin, ((FieldGeometry) this).Height10 - 2 * margin), style);
     }
 
     private PdfFont2 font;

@@ -679,6 +679,6 @@ internal class ChoiceFieldElement : Element2
 		ShapeBase brush = ((((FieldGeometry)this).EndCap == null) ? new SolidFillShape(new RgbColor(0, 0, 0)) : new SolidFillShape((ColorModel)((FieldGeometry)this).EndCap));
 		float size = Math.Min(((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10) - 2f;
 		PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.ZapfDingbats, size);
-		template.bpkb(ResourceStrings.DecodeString("", 58628), font, brush, new RectangleF(0f, 0f, ((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10), settings);
+		template.ShowFormattedTextInRect(ResourceStrings.DecodeString("", 58628), font, brush, new RectangleF(0f, 0f, ((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10), settings);
 	}
 }
