@@ -66,12 +66,12 @@ internal abstract partial class FormFieldBase : FormField
 			int index = 0;
 			while (index < this.Options.Count)
 			{
-				this.font.Backend.AddUsedText(this.Options[index]);
+				this.font.Backend.RegisterText(this.Options[index]);
 				index++;
 			}
 			if (this is ComboField)
 			{
-				this.font.Backend.AddUsedText(((ComboField)this).Text);
+				this.font.Backend.RegisterText(((ComboField)this).Text);
 			}
 			this.Reset();
 		}
@@ -198,7 +198,7 @@ internal abstract partial class FormFieldBase : FormField
 		}
 		string fontName = this.Owner.DescribeFont(this.font);
 		string text = ResourceStrings.DecodeString("", 63501) + fontName + ResourceStrings.DecodeString("", 63652) + DataFormatting.FormatInvariant(this.font.Size) + ResourceStrings.DecodeString("", 60594) + this.border;
-		switch (this.border.Space.ComponentCount)
+		switch (this.border.Space.Count)
 		{
 		case 1:
 			text += ResourceStrings.DecodeString("", 63233);
@@ -214,16 +214,16 @@ internal abstract partial class FormFieldBase : FormField
 	}
 	private bool GetFlag(byte bit)
 	{
-		return (this.FieldFlags >> (bit - 1)) % 2u != 0u;
+		return (this.Flags3 >> (bit - 1)) % 2u != 0u;
 	}
 	private void SetFlag(byte bit, bool value)
 	{
 		if (value)
 		{
-			this.FieldFlags |= 1u << (bit - 1);
+			this.Flags3 |= 1u << (bit - 1);
 			return;
 		}
-		this.FieldFlags &= uint.MaxValue ^ 1u << (bit - 1);
+		this.Flags3 &= uint.MaxValue ^ 1u << (bit - 1);
 	}
 	private void LoadOptions()
 	{
@@ -247,7 +247,7 @@ internal abstract partial class FormFieldBase : FormField
 	}
 	private void OnOptionAdded(object sender, ItemEventArgs e)
 	{
-		this.font.Backend.AddUsedText(e.Value);
+		this.font.Backend.RegisterText(e.Value);
 	}
 	private void ReadDefaultAppearance()
 	{
@@ -290,5 +290,14 @@ internal abstract partial class FormFieldBase : FormField
 	{
 		this.Reset();
 		this.UpdateDefaultAppearance();
+	}
+	private void ApplyFontOperators(List<IContentOperator> operators)
+	{
+		this.font = DefaultAppearance.ReadFont(operators, this.Owner);
+		this.font.SizeChanged += new ActionHandler(this.OnFontChanged);
+	}
+	private void ApplyColorOperators(List<IContentOperator> operators)
+	{
+		this.border = DefaultAppearance.ReadColor(operators);
 	}
 }

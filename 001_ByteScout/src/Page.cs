@@ -103,7 +103,7 @@ internal partial class Page : DocumentElement
 			}
 			this.font = value;
 			this.UpdateDefaultAppearance();
-			this.font.Backend.Register(base.Resources);
+			this.font.Backend.RegisterText(base.Contents);
 			this.font.SizeChanged += this.OnFontChanged;
 			this.Reset();
 		}
@@ -299,7 +299,7 @@ internal partial class Page : DocumentElement
 				" Tf ",
 				this.color.ToString()
 			});
-			switch (this.color.Space.ComponentCount)
+			switch (this.color.Space.Count)
 			{
 			case 1:
 				text2 += " rg";
@@ -375,4 +375,15 @@ internal partial class Page : DocumentElement
 	private StrokeState border;
 
 	private ScaleState fill;
+
+	private void ApplyFont(System.Collections.Generic.List<IContentOperator> operators)
+	{
+		this.font = DefaultAppearance.ReadFont(operators, this.Owner);
+		this.font.SizeChanged += this.OnFontChanged;
+	}
+
+	private void ApplyColor(System.Collections.Generic.List<IContentOperator> operators)
+	{
+		this.color = DefaultAppearance.ReadColor(operators);
+	}
 }

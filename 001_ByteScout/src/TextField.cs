@@ -243,12 +243,12 @@ internal partial class TextField : FormField
 			for (int i = 0; i < accessor.Count; i++)
 			{
 				Annotation page = accessor.GetItemAt(i);
-				for (int j = 0; j < page.Children.clsn; j++)
+				for (int j = 0; j < page.Children.Count; j++)
 				{
 					if (page.Children[j] is TextField)
 					{
 						TextField field = (TextField)page.Children[j];
-						if (field != this && field.cmbo == this.cmbo)
+						if (field != this && field.FullName == this.FullName)
 						{
 							field.UpdateAppearance(value);
 						}
@@ -262,11 +262,11 @@ internal partial class TextField : FormField
 	{
 		get
 		{
-			return this.cmcu.clsv;
+			return this.Fill.Margin;
 		}
 		set
 		{
-			this.cmcu.clsv = value;
+			this.Fill.Margin = value;
 			this.Reset();
 		}
 	}
@@ -277,7 +277,7 @@ internal partial class TextField : FormField
 		this.font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 12f);
 		this.font.SizeChanged += this.OnFontChanged;
 		this.textColor = new RgbColor(0, 0, 0);
-		this.cmcf = new RgbColor(0, 0, 0);
+		this.EndCap = new RgbColor(0, 0, 0);
 		this.Reset();
 	}
 
@@ -303,7 +303,7 @@ internal partial class TextField : FormField
 		if (currentPage != null)
 		{
 			PdfDictionary2 properties = PropertyCopier.ExtractProperties(this.Properties);
-			FormField.bpdw(this.Properties, properties);
+			FormField.CopyDictionaryEntries(this.Properties, properties);
 			string[] keys = new string[]
 			{
 				"Q",
@@ -325,7 +325,7 @@ internal partial class TextField : FormField
 			copy.font.SizeChanged += copy.OnFontChanged;
 			copy.textColor = this.textColor;
 			copy.UpdateDefaultAppearance();
-			FormField.bpdz(this, copy);
+			FormField.CopyAppearanceState(this, copy);
 			return copy;
 		}
 		this.AttachToPage(page, true);
@@ -338,65 +338,65 @@ internal partial class TextField : FormField
 		Context owner = context;
 		this.Owner = owner;
 		this.UpdateDefaultAppearance();
-		if (this.cmcj != null)
+		if (this.FillBrush != null)
 		{
-			this.cmcj.Propagate(context);
+			this.FillBrush.Propagate(context);
 		}
-		if (this.cmck != null)
+		if (this.LineBrush != null)
 		{
-			this.cmck.Propagate(context);
+			this.LineBrush.Propagate(context);
 		}
-		if (this.cmcl != null)
+		if (this.TextBrush != null)
 		{
-			this.cmcl.Propagate(context);
+			this.TextBrush.Propagate(context);
 		}
-		if (this.cmcm != null)
+		if (this.ShadowBrush != null)
 		{
-			this.cmcm.Propagate(context);
+			this.ShadowBrush.Propagate(context);
 		}
-		if (this.cmcn != null)
+		if (this.HighlightBrush != null)
 		{
-			this.cmcn.Propagate(context);
+			this.HighlightBrush.Propagate(context);
 		}
-		if (this.cmco != null)
+		if (this.HoverBrush != null)
 		{
-			this.cmco.Propagate(context);
+			this.HoverBrush.Propagate(context);
 		}
-		if (this.cmcp != null)
+		if (this.PressedBrush != null)
 		{
-			this.cmcp.Propagate(context);
+			this.PressedBrush.Propagate(context);
 		}
-		if (this.cmcq != null)
+		if (this.DisabledBrush != null)
 		{
-			this.cmcq.Propagate(context);
+			this.DisabledBrush.Propagate(context);
 		}
-		if (this.cmcr != null)
+		if (this.FocusBrush != null)
 		{
-			this.cmcr.Propagate(context);
+			this.FocusBrush.Propagate(context);
 		}
-		if (this.cmcs != null)
+		if (this.SelectedBrush != null)
 		{
-			this.cmcs.Propagate(context);
+			this.SelectedBrush.Propagate(context);
 		}
-		if (this.cmbt != null)
+		if (this.NormalAppearance != null)
 		{
-			this.cmbt.Propagate(context);
+			this.NormalAppearance.Propagate(context);
 		}
-		if (this.cmbu != null)
+		if (this.RollOverAppearance != null)
 		{
-			this.cmbu.Propagate(context);
+			this.RollOverAppearance.Propagate(context);
 		}
-		if (this.cmbv != null)
+		if (this.DownAppearance != null)
 		{
-			this.cmbv.Propagate(context);
+			this.DownAppearance.Propagate(context);
 		}
-		if (this.cmbw != null)
+		if (this.AlternateAppearance != null)
 		{
-			this.cmbw.Propagate(context);
+			this.AlternateAppearance.Propagate(context);
 		}
-		if (this.cmci != null)
+		if (this.BackgroundBrush != null)
 		{
-			this.cmci.Propagate(context);
+			this.BackgroundBrush.Propagate(context);
 		}
 	}
 
@@ -459,7 +459,7 @@ internal partial class TextField : FormField
 		float offset = -1f;
 		if (this.Alignment == Alignment3.Right)
 		{
-			offset = base.cmcc - this.cmct.clsr * 2f - displayFont.MeasureWidth(text);
+			offset = base.Width11 - this.Outline.Thickness * 2f - displayFont.MeasureWidth(text);
 		}
 		if (DataFormatting.RewriteDocumentText(stream, text, fontSize, offset))
 		{
@@ -471,46 +471,46 @@ internal partial class TextField : FormField
 
 	private void DrawBackground(PageTemplate template)
 	{
-		if (this.cmce != null)
+		if (this.StartCap != null)
 		{
-			ShapeBase brush = new SolidFillShape(this.cmce);
+			ShapeBase brush = new SolidFillShape(this.StartCap);
 			template.FillRectBounds(brush, new System.Drawing.RectangleF(0f, 0f, this.GetContentWidth(), this.GetContentHeight()));
 		}
 	}
 
 	private void DrawBorder(PageTemplate template)
 	{
-		if (this.cmcf == null)
+		if (this.EndCap == null)
 		{
 			return;
 		}
-		ShapeBase2 pen = new PathShape2(this.cmcf);
-		pen.LineWidth = this.cmct.clsr;
-		if (this.cmct.clss == Placement.Underline)
+		ShapeBase2 pen = new PathShape2(this.EndCap);
+		pen.LineWidth = this.Outline.Thickness;
+		if (this.Outline.Units == Placement.Underline)
 		{
 			template.StrokeLine(pen, 0f, this.GetContentHeight() - pen.LineWidth / 2f, this.GetContentWidth(), this.GetContentHeight() - pen.LineWidth / 2f);
 			return;
 		}
 		System.Drawing.RectangleF bounds = new System.Drawing.RectangleF(pen.LineWidth / 2f, pen.LineWidth / 2f, this.GetContentWidth() - pen.LineWidth, this.GetContentHeight() - pen.LineWidth);
-		if (this.cmct.clss == Placement.Dashed)
+		if (this.Outline.Units == Placement.Dashed)
 		{
-			pen.Fill = this.cmct.clst;
+			pen.Fill = this.Outline.Dimensions;
 		}
 		template.StrokeRectBounds(pen, bounds);
-		if (this.cmct.clss == Placement.Beveled)
+		if (this.Outline.Units == Placement.Beveled)
 		{
 			ShapeBase2 shadow = new PathShape2(new RgbColor(128, 128, 128));
-			shadow.LineWidth = this.cmct.clsr;
-			template.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, base.cmcc - shadow.LineWidth, 1.5f * shadow.LineWidth);
+			shadow.LineWidth = this.Outline.Thickness;
+			template.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, base.Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
 			template.StrokeLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, this.GetContentHeight() - shadow.LineWidth);
 		}
-		if (this.cmct.clss == Placement.Beveled || this.cmct.clss == Placement.Inset)
+		if (this.Outline.Units == Placement.Beveled || this.Outline.Units == Placement.Inset)
 		{
-			float width = this.cmct.clsr;
+			float width = this.Outline.Thickness;
 			PathBuilder path = new PathBuilder();
 			path.MoveTo(width, this.GetContentHeight() - width);
 			path.LineTo(2f * width, this.GetContentHeight() - 2f * width);
-			path.LineTo(base.cmcc - 2f * width, this.GetContentHeight() - 2f * width);
+			path.LineTo(base.Width11 - 2f * width, this.GetContentHeight() - 2f * width);
 			path.LineTo(this.GetContentWidth() - 2f * width, 2f * width);
 			path.LineTo(this.GetContentWidth() - width, width);
 			path.LineTo(this.GetContentWidth() - width, this.GetContentHeight() - width);
@@ -541,7 +541,7 @@ internal partial class TextField : FormField
 						" Tf ",
 						this.textColor.ToString()
 					});
-					switch (this.textColor.Space.cmed)
+					switch (this.textColor.Space.Count)
 					{
 					case 1:
 						text += " g";
@@ -562,17 +562,17 @@ internal partial class TextField : FormField
 
 	private bool IsFlagSet(byte bit)
 	{
-		return ((base.cmby >> (int)(bit - 1)) & 1U) != 0U;
+		return ((base.Flags3 >> (int)(bit - 1)) & 1U) != 0U;
 	}
 
 	private void SetFlag(byte bit, bool value)
 	{
 		if (value)
 		{
-			this.cmby = (base.cmby | 1U << (int)(bit - 1));
+			this.Flags3 = (base.Flags3 | 1U << (int)(bit - 1));
 			return;
 		}
-		this.cmby = (base.cmby & (uint.MaxValue ^ 1U << (int)(bit - 1)));
+		this.Flags3 = (base.Flags3 & (uint.MaxValue ^ 1U << (int)(bit - 1)));
 	}
 
 	private void DrawValue(PageTemplate template)
@@ -621,11 +621,11 @@ internal partial class TextField : FormField
 
 	private void DrawCombSeparators(PageTemplate template)
 	{
-		if (this.cmcf != null)
+		if (this.EndCap != null)
 		{
 			float cellWidth = this.GetContentWidth() / (float)this.MaxLength;
-			ShapeBase2 pen = new PathShape2(this.cmcf);
-			if (this.cmcg == Placement.Dashed)
+			ShapeBase2 pen = new PathShape2(this.EndCap);
+			if (this.Outline.Units == Placement.Dashed)
 			{
 				pen.Fill = new DashPattern(new float[]
 				{
@@ -636,14 +636,14 @@ internal partial class TextField : FormField
 			for (int i = 1; i < this.MaxLength; i++)
 			{
 				x += cellWidth;
-				template.StrokeLine(pen, x, 0f, x, this.cmcd);
+				template.StrokeLine(pen, x, 0f, x, this.Height10);
 			}
 		}
 	}
 
 	private void DrawCombText(string text, PageTemplate template)
 	{
-		if (this.cmcg == Placement.Dashed || this.cmcg == Placement.Solid)
+		if (this.Outline.Units == Placement.Dashed || this.Outline.Units == Placement.Solid)
 		{
 			this.DrawCombSeparators(template);
 		}
@@ -673,9 +673,9 @@ internal partial class TextField : FormField
 
 	private PdfFont2 FitSingleLineFont(string text)
 	{
-		int maxWidth = (int)this.cmcc;
+		int maxWidth = (int)this.Width11;
 		float step = 0.5f;
-		float height = this.cmcd - this.cmch * 2;
+		float height = this.Height10 - this.Weight * 2;
 		PdfFont2 fitted = new PdfFont2(this.Font.Backend);
 		fitted.Size = height / 1.42f;
 		fitted.IsEmbeddable = this.Font.IsEmbeddable;
@@ -693,7 +693,7 @@ internal partial class TextField : FormField
 	{
 		PdfFont2 fitted = new PdfFont2(this.Font.Name, 12f, this.Font.IsEmbeddable, this.Font.IsSubsettable, this.Font.Bold, this.Font.Italic);
 		float step = 0.5f;
-		while (this.CountLines(text, fitted) > Math.Floor(this.cmcd / fitted.GetLineHeight() / 1.7) && fitted.Size > 4f + step)
+		while (this.CountLines(text, fitted) > Math.Floor(this.Height10 / fitted.GetLineHeight() / 1.7) && fitted.Size > 4f + step)
 		{
 			fitted.Size -= step;
 		}
@@ -703,7 +703,7 @@ internal partial class TextField : FormField
 	private int CountLines(string text, PdfFont2 measureFont)
 	{
 		int lineCount = 0;
-		int maxWidth = (int)this.cmcc;
+		int maxWidth = (int)this.Width11;
 		string[] parts = text.Split(new char[]
 		{
 			'\n'
@@ -768,8 +768,8 @@ internal partial class TextField : FormField
 
 	private void DrawSingleLineText(string text, PageTemplate template)
 	{
-		float padding = this.cmct.clsr * 2f;
-		if (this.cmct.clss == Placement.Inset || this.cmct.clss == Placement.Beveled)
+		float padding = this.Outline.Thickness * 2f;
+		if (this.Outline.Units == Placement.Inset || this.Outline.Units == Placement.Beveled)
 		{
 			padding *= 2f;
 		}
@@ -810,8 +810,8 @@ internal partial class TextField : FormField
 
 	private void DrawMultilineText(string text, PageTemplate template)
 	{
-		float padding = this.cmct.clsr * 2f;
-		if (this.cmct.clss == Placement.Inset || this.cmct.clss == Placement.Beveled)
+		float padding = this.Outline.Thickness * 2f;
+		if (this.Outline.Units == Placement.Inset || this.Outline.Units == Placement.Beveled)
 		{
 			padding *= 2f;
 		}
@@ -866,8 +866,8 @@ internal partial class TextField : FormField
 			{
 				operators.Add(contentOperator);
 			}
-			this.bpcn(operators);
-			this.bpco(operators);
+			this.ApplyFontOperators(operators);
+			this.ApplyColorOperators(operators);
 		}
 	}
 
@@ -875,18 +875,18 @@ internal partial class TextField : FormField
 	{
 		if (this.Rotation == PageRotation.Rotate90 || this.Rotation == PageRotation.Rotate270)
 		{
-			return base.cmcc;
+			return base.Width11;
 		}
-		return base.cmcd;
+		return base.Height10;
 	}
 
 	private float GetContentWidth()
 	{
 		if (this.Rotation == PageRotation.Rotate90 || this.Rotation == PageRotation.Rotate270)
 		{
-			return base.cmcd;
+			return base.Height10;
 		}
-		return base.cmcc;
+		return base.Width11;
 	}
 
 	private float[] GetRotationMatrix()
@@ -910,7 +910,7 @@ internal partial class TextField : FormField
 				1f,
 				-1f,
 				0f,
-				base.cmcc,
+				base.Width11,
 				0f
 			};
 		case PageRotation.Rotate270:
@@ -920,7 +920,7 @@ internal partial class TextField : FormField
 				-1f,
 				1f,
 				0f,
-				base.cmcc,
+				base.Width11,
 				0f
 			};
 		default:
@@ -945,4 +945,15 @@ internal partial class TextField : FormField
 	private PdfFont2 font;
 
 	private ColorModel textColor;
+
+	private void ApplyFontOperators(List<IContentOperator> operators)
+	{
+		this.font = DefaultAppearance.ReadFont(operators, this.Owner);
+		this.font.SizeChanged += this.OnFontChanged;
+	}
+
+	private void ApplyColorOperators(List<IContentOperator> operators)
+	{
+		this.textColor = DefaultAppearance.ReadColor(operators);
+	}
 }
