@@ -38,7 +38,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				{
 					continue;
 				}
-				if (field.cmbm == name || field.cmbo == name)
+				if (field.Text == name || field.FullName == name)
 				{
 					return field;
 				}
@@ -87,11 +87,11 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 		annotationArray.Add(element.Properties);
 		if (annotation is DocumentElement)
 		{
-			fiu related = ((DocumentElement)annotation).clvt;
+			ContainerElement related = ((DocumentElement)annotation).Popup;
 			if (related != null)
 			{
 				LayoutElement relatedCopy = related.CreateFor(context, owner);
-				((fiu)relatedCopy).bovr(element);
+				((ContainerElement)relatedCopy).AdoptState(element);
 				element.Properties.Set(ResourceStrings.DecodeString("", 63393), relatedCopy.Properties);
 				annotationArray.Add(relatedCopy.Properties);
 			}
@@ -111,7 +111,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			RemoveFromArray(element.Properties);
 			if (element is DocumentElement)
 			{
-				fiu related = ((DocumentElement)element).clvt;
+				ContainerElement related = ((DocumentElement)element).Popup;
 				if (related != null)
 				{
 					RemoveFromArray(related.Properties);
@@ -199,7 +199,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			case 1041509726u:
 				if (text == ResourceStrings.DecodeString("", 58976))
 				{
-					element = new fiq(entry, context);
+					element = new LineShape(entry, context);
 				}
 				break;
 			case 2382947721u:
@@ -217,85 +217,85 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			case 2550723911u:
 				if (text == ResourceStrings.DecodeString("", 61000))
 				{
-					element = new fhw(entry, context);
+					element = new LineAnnotation(entry, context);
 				}
 				break;
 			case 4207512678u:
 				if (text == ResourceStrings.DecodeString("", 60615))
 				{
-					element = new fii(entry, context);
+					element = new PolygonShape(entry, context);
 				}
 				break;
 			case 2166834857u:
 				if (text == ResourceStrings.DecodeString("", 63326))
 				{
-					element = new fig(entry, context);
+					element = new TextShape(entry, context);
 				}
 				break;
 			case 2386032169u:
 				if (text == ResourceStrings.DecodeString("", 58879))
 				{
-					element = new fib(entry, context);
+					element = new PolylineAnnotation(entry, context);
 				}
 				break;
 			case 3881286101u:
 				if (text == ResourceStrings.DecodeString("", 63376))
 				{
-					element = new fid(entry, context);
+					element = new LineAnnotation2(entry, context);
 				}
 				break;
 			case 3941664199u:
 				if (text == ResourceStrings.DecodeString("", 61175))
 				{
-					element = new fik(entry, context);
+					element = new EllipseShape2(entry, context);
 				}
 				break;
 			case 2592407839u:
 				if (text == ResourceStrings.DecodeString("", 59871))
 				{
-					element = new fip(entry, context);
+					element = new RoundedRectangleShape(entry, context);
 				}
 				break;
 			case 447952502u:
 				if (text == ResourceStrings.DecodeString("", 57635))
 				{
-					element = new fim(entry, context);
+					element = new TriangleShape(entry, context);
 				}
 				break;
 			case 733215905u:
 				if (text == ResourceStrings.DecodeString("", 58007))
 				{
-					element = new fin(entry, context);
+					element = new DiamondShape(entry, context);
 				}
 				break;
 			case 486403108u:
 				if (text == ResourceStrings.DecodeString("", 58947))
 				{
-					element = new fij(entry, context);
+					element = new ImageShape2(entry, context);
 				}
 				break;
 			case 589623624u:
 				if (text == ResourceStrings.DecodeString("", 62092))
 				{
-					element = new fho(entry, context);
+					element = new ShapeBox(entry, context);
 				}
 				break;
 			case 57943887u:
 				if (text == ResourceStrings.DecodeString("", 58285))
 				{
-					element = new fhr(entry, context);
+					element = new FreeformShape(entry, context);
 				}
 				break;
 			case 1001580974u:
 				if (text == ResourceStrings.DecodeString("", 60630))
 				{
-					element = new fhp(entry, context);
+					element = new ImageShape(entry, context);
 				}
 				break;
 			case 3016399412u:
 				if (text == ResourceStrings.DecodeString("", 63460))
 				{
-					element = new fif(entry, context);
+					element = new RectangleAnnotation(entry, context);
 				}
 				break;
 			case 2204665967u:
@@ -307,13 +307,13 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			case 2614674993u:
 				if (text == ResourceStrings.DecodeString("", 58976))
 				{
-					element = new fiv(entry, context);
+					element = new LineShape(entry, context);
 				}
 				break;
 			case 468690802u:
 				if (text == ResourceStrings.DecodeString("", 63543))
 				{
-					element = new fhb(entry, context);
+					element = new SceneNode(entry, context);
 				}
 				break;
 			case 4019534117u:
@@ -338,7 +338,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 						else if (typeName == ResourceStrings.DecodeString("", 58481))
 						{
 							uint flags = GetFieldFlags(entry);
-							element = (((flags >> 17) % 2u == 0) ? ((FormField)new fjd(entry, context)) : ((FormField)new ComboField(entry, context)));
+							element = (((flags >> 17) % 2u == 0) ? ((FormField)new ListBoxField(entry, context)) : ((FormField)new ComboField(entry, context)));
 						}
 						else if (typeName == ResourceStrings.DecodeString("", 59834))
 						{
@@ -347,7 +347,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 						}
 						if (element != null)
 						{
-							string name = (element as FormField).cmbo;
+							string name = (element as FormField).FullName;
 							int position = items.Count;
 							if (fieldIndexes.ContainsKey(name))
 							{
@@ -416,10 +416,10 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				{
 					if (items[item.Value[i]] is FormField field)
 					{
-						field.cmbm = text;
-						if (!FieldsByName.ContainsKey(field.cmbm))
+						field.Text = text;
+						if (!FieldsByName.ContainsKey(field.Text))
 						{
-							FieldsByName.Add(field.cmbm, field);
+							FieldsByName.Add(field.Text, field);
 						}
 					}
 				}
@@ -429,10 +429,10 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			{
 				break;
 			}
-			singleField.cmbm = text;
-			if (!FieldsByName.ContainsKey(singleField.cmbm))
+			singleField.Text = text;
+			if (!FieldsByName.ContainsKey(singleField.Text))
 			{
-				FieldsByName.Add(singleField.cmbm, singleField);
+				FieldsByName.Add(singleField.Text, singleField);
 			}
 		}
 	}
@@ -485,7 +485,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				{
 					if (source[j].Children.items[indexEntry.Value[k]] is FormField field)
 					{
-						field.cmbm = text;
+						field.Text = text;
 						incomingFields.Add(new KeyValuePair<string, LayoutElement>(text, field));
 					}
 				}
@@ -525,7 +525,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				{
 					MergeAttributes(existing, incoming, existingParent, incomingParent);
 				}
-				else if (entry.Key == incoming.cmbo || entry.Key == incoming.cmbo.TrimEnd('.'))
+				else if (entry.Key == incoming.FullName || entry.Key == incoming.FullName.TrimEnd('.'))
 				{
 					string candidate = entry.Key;
 					int suffix = 0;
@@ -534,16 +534,16 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 						candidate = (entry.Key.EndsWith(ResourceStrings.DecodeString("", 57757)) ? (entry.Key.TrimEnd('.') + suffix + ResourceStrings.DecodeString("", 57757)) : (entry.Key + suffix + ResourceStrings.DecodeString("", 57757)));
 						suffix++;
 					}
-					incoming.cmbo = candidate;
+					incoming.FullName = candidate;
 					if (incoming is RadioButton && (incoming as RadioButton).GroupName != "")
 					{
-						incoming.cmbm = candidate + ((existing as RadioButton).GroupName);
+						incoming.Text = candidate + ((existing as RadioButton).GroupName);
 					}
 					else
 					{
-						incoming.cmbm = candidate.TrimEnd('.');
+						incoming.Text = candidate.TrimEnd('.');
 					}
-					names.Add(incoming.cmbm, entry.Value);
+					names.Add(incoming.Text, entry.Value);
 				}
 			}
 			else if (existingString == null && existingParent != null)
@@ -604,11 +604,11 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				if (fieldType == ResourceStrings.DecodeString("", 63272))
 				{
 					Element2 button = (Element2)existing;
-					if (button.clzo)
+					if (button.NoExport)
 					{
 						parentField = new TextElement3(parent, target.Document);
 					}
-					else if (button.clzn)
+					else if (button.Required)
 					{
 						parentField = new RadioButton(parent, target.Document);
 					}
@@ -623,7 +623,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				}
 				else if (fieldType == ResourceStrings.DecodeString("", 58164))
 				{
-					parentField = ((FormFieldBase)existing).IsMultiSelect ? ((FormField)new ComboField(parent, target.Document)) : ((FormField)new fjd(parent, target.Document));
+					parentField = ((FormFieldBase)existing).IsMultiSelect ? ((FormField)new ComboField(parent, target.Document)) : ((FormField)new ListBoxField(parent, target.Document));
 				}
 				else if (fieldType == ResourceStrings.DecodeString("", 59015))
 				{
@@ -677,7 +677,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				kids.Add(target.Properties);
 			}
 		}
-		if (source.cmbn == "" && target.cmbn != "")
+		if (source.Title == "" && target.Title != "")
 		{
 			target.Properties.Remove(ResourceStrings.DecodeString("", 60675));
 			target.Properties.Remove(ResourceStrings.DecodeString("", 60576));
@@ -701,16 +701,16 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 			text = key + suffix;
 			suffix++;
 		}
-		incoming.cmbo = text;
+		incoming.FullName = text;
 		if (incoming is RadioButton && ((RadioButton)incoming).GroupName != "")
 		{
-			incoming.cmbm = text + ((RadioButton)existing).GroupName;
+			incoming.Text = text + ((RadioButton)existing).GroupName;
 		}
 		else
 		{
-			incoming.cmbm = text;
+			incoming.Text = text;
 		}
-		names.Add(incoming.cmbm, entry.Value);
+		names.Add(incoming.Text, entry.Value);
 	}
 
 	private uint GetFieldFlags(PdfDictionary2 entry)

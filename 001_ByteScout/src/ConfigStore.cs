@@ -83,9 +83,9 @@ internal class ConfigStore {
     }
 
     private void AttachToGroup(FormField field) {
-        PdfDictionary2 group = FindGroup(field.cmbn);
+        PdfDictionary2 group = FindGroup(field.Title);
         if (group == null) {
-            group = CreateGroup(field.cmbn);
+            group = CreateGroup(field.Title);
         }
 
         PdfArray kids = group[ResourceStrings.DecodeString("", 59855)] as PdfArray;
