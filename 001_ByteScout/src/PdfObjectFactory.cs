@@ -1313,8 +1313,8 @@ internal class PdfObjectFactory {
 		return new ComboField(x, y, width, height, name);
 	}
 
-	public ListFieldElement CreateRectangleAnnotationE(float x, float y, float width, float height, string name) {
-		return new ListFieldElement(x, y, width, height, name);
+	public ListBoxField CreateRectangleAnnotationE(float x, float y, float width, float height, string name) {
+		return new ListBoxField(x, y, width, height, name);
 	}
 
 	/// <summary>
@@ -1361,43 +1361,43 @@ internal class PdfObjectFactory {
 		return new Cookie(new System.Uri(uri));
 	}
 
-	public FileAttachmentElement CreateFieldBox(DocumentFile file, float x, float y, float width, float height) {
-		return new FileAttachmentElement(file, x, y, width, height);
+	public SceneNode CreateFieldBox(DocumentFile file, float x, float y, float width, float height) {
+		return new SceneNode(file, x, y, width, height);
 	}
 
-	public NamedFieldElement CreateNamedField(string name, float x, float y, float width, float height) {
-		return new NamedFieldElement(name, x, y, width, height);
+	public ImageShape CreateNamedField(string name, float x, float y, float width, float height) {
+		return new ImageShape(name, x, y, width, height);
 	}
 
-	public RectangleElement CreateRectangleShape(float x, float y, float width, float height) {
-		return new RectangleElement(x, y, width, height);
+	public PolygonShape CreateRectangleShape(float x, float y, float width, float height) {
+		return new PolygonShape(x, y, width, height);
 	}
 
-	public EllipseElement CreateEllipseShape(float x, float y, float width, float height) {
-		return new EllipseElement(x, y, width, height);
+	public TextShape CreateEllipseShape(float x, float y, float width, float height) {
+		return new TextShape(x, y, width, height);
 	}
 
 	/// <summary>
 	/// Takes the two end points (x1, y1) and (x2, y2), not a position plus width and height as the
 	/// rectangle and ellipse helpers do.
 	/// </summary>
-	public LineElement CreateLineShape(float x1, float y1, float x2, float y2) {
-		return new LineElement(x1, y1, x2, y2);
+	public LineAnnotation CreateLineShape(float x1, float y1, float x2, float y2) {
+		return new LineAnnotation(x1, y1, x2, y2);
 	}
 
 	public PathElement CreatePathShape(PointPath path) {
 		return new PathElement(path);
 	}
 
-	public ImageMarkerElement CreateImageMarker(StreamParser source, float x, float y, float width, float height) {
-		return new ImageMarkerElement(source, x, y, width, height);
+	public RectangleAnnotation CreateImageMarker(StreamParser source, float x, float y, float width, float height) {
+		return new RectangleAnnotation(source, x, y, width, height);
 	}
 
 	public SizeSpec CreateSizeSpec(float width, float height) {
 		return new SizeSpec(width, height);
 	}
 
-	public Source CreateTextBlock(SourceData data, float x, float y, float width, float height) {
+	public Source CreateTextBlock(ResourceProperties data, float x, float y, float width, float height) {
 		return new Source(data, x, y, width, height);
 	}
 
@@ -1453,8 +1453,8 @@ internal class PdfObjectFactory {
 		return new StreamParser(path);
 	}
 
-	public SourceData CreateImageSourceB(string text) {
-		return new SourceData(text);
+	public ResourceProperties CreateImageSourceB(string text) {
+		return new ResourceProperties(text);
 	}
 
 	public PathBuilder CreateEmptyObject() {

@@ -1,7 +1,7 @@
 internal class Source : LayoutElement
 {
-    private readonly Document document;
-    private ValueTable values;
+    private readonly ResourceProperties document;
+    private GraphicsStateProperties values;
     public override ElementKind2 Appearance
     {
         get
@@ -53,14 +53,14 @@ internal class Source : LayoutElement
             Height = value;
         }
     }
-    public Document Owner2
+    public ResourceProperties Owner2
     {
         get
         {
             return document;
         }
     }
-    public ValueTable Resources
+    public GraphicsStateProperties Resources
     {
         get
         {
@@ -86,7 +86,7 @@ internal class Source : LayoutElement
                 Properties.Set(ResourceStrings.DecodeString("", 61482), new PdfString(value));
         }
     }
-    public Source(Document document, float left, float top, float width, float height)
+    public Source(ResourceProperties document, float left, float top, float width, float height)
         : base(left, top, width, height, null)
     {
         if (document == null)
@@ -95,7 +95,7 @@ internal class Source : LayoutElement
         this.document = document;
         Properties.Set(ResourceStrings.DecodeString("", 62484), this.document.GetProperties());
     }
-    public Source(Document document, System.Drawing.RectangleF bounds)
+    public Source(ResourceProperties document, System.Drawing.RectangleF bounds)
         : this(document, bounds.Left, bounds.Top, bounds.Width, bounds.Height)
     {
     }
@@ -140,10 +140,10 @@ internal class Source : LayoutElement
         PdfDictionary2 table = Properties[ResourceStrings.DecodeString("", 58900)] as PdfDictionary2;
         if (table != null)
         {
-            values = new ValueTable(table);
+            values = new GraphicsStateProperties(table);
             return;
         }
-        values = new ValueTable();
+        values = new GraphicsStateProperties();
         Properties.Set(ResourceStrings.DecodeString("", 58900), values.GetValues());
     }
 }
