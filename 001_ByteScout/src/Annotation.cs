@@ -585,7 +585,7 @@ internal class Annotation
             for (int i = 0; i < Children.Count; i++)
             {
 
-                Children[i].bodi(docReader);
+                Children[i].Attach(docReader);
 
                 if (Children[i] is FormField)
 

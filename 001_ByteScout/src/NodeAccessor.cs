@@ -6,7 +6,7 @@ internal class NodeAccessor : Context {
     }
 
     public Annotation GetItemByKey(PdfDictionary2 key) {
-        return document.Features.bock(key);
+        return document.Features.FindPage(key);
     }
 
     public Annotation GetItemAt(int index) {
@@ -22,7 +22,7 @@ internal class NodeAccessor : Context {
     }
 
     public PdfArray FindFamily(string name) {
-        PdfObject entry = document.Styles.clpr.bnwr(name);
+        PdfObject entry = document.Styles.RangeStyleCache.Evaluate(name);
         if (entry == null) {
             return null;
         }
@@ -47,7 +47,7 @@ internal class NodeAccessor : Context {
     }
 
     public string DescribeFont(PdfFont2 font) {
-        return document.Theme.Options.Resolve(ResourceKind.Font, font.Backend.bukj());
+        return document.Theme.Options.Resolve(ResourceKind.Font, font.Backend.GetContext());
     }
 
     public PdfDictionary2 CreateFontFace(string name) {

@@ -196,13 +196,13 @@ internal class PdfCanvas
 		ColumnCollection2 columns = table.Columns;
 		for (int i = 0; i < columns.Count; i++)
 		{
-			totalWidth += columns[i].cmqq;
+			totalWidth += columns[i].Width;
 		}
 		RowCollection2 rows = table.Rows;
 		float totalHeight = table.RowHeight;
 		for (int j = 0; j < rows.Count; j++)
 		{
-			totalHeight += rows[j].cmrf;
+			totalHeight += rows[j].RowHeight;
 		}
 		float offsetX = 0f;
 		float offsetY = table.RowHeight;
@@ -215,22 +215,22 @@ internal class PdfCanvas
 		for (int i = 0; i < columns.Count; i++)
 		{
 			SolidFillShape headerFill = null;
-			if (columns[i].cmqt != null)
+			if (columns[i].BorderColor != null)
 			{
-				headerFill = new SolidFillShape(columns[i].cmqt);
+				headerFill = new SolidFillShape(columns[i].BorderColor);
 			}
 			else if (table.TextColor != null)
 			{
 				headerFill = new SolidFillShape(table.TextColor);
 			}
-			RectangleF cell = new RectangleF(x + offsetX, y, columns[i].cmqq, table.RowHeight);
+			RectangleF cell = new RectangleF(x + offsetX, y, columns[i].Width, table.RowHeight);
 			if (headerFill != null)
 			{
 				this.FillRectBounds(headerFill, cell);
 			}
 			cell.Inflate(-2f, 0f);
-			this.ShowFormattedTextInRect(columns[i].cmqr, columns[i].cmqv, new SolidFillShape(columns[i].cmqp), cell, columns[i].cmqu);
-			offsetX += columns[i].cmqq;
+			this.ShowFormattedTextInRect(columns[i].Header, columns[i].Font, new SolidFillShape(columns[i].Color), cell, columns[i].Alignment);
+			offsetX += columns[i].Width;
 		}
 		offsetY = table.RowHeight;
 		for (int j = 0; j < rows.Count; j++)
@@ -238,20 +238,20 @@ internal class PdfCanvas
 			offsetX = 0f;
 			for (int i = 0; i < columns.Count; i++)
 			{
-				CellFormat3 cellFormat = rows[j][columns[i].cmqs];
-				RectangleF cell = new RectangleF(x + offsetX, y + offsetY, columns[i].cmqq, rows[j].cmrf);
+				CellFormat3 cellFormat = rows[j][columns[i].Key];
+				RectangleF cell = new RectangleF(x + offsetX, y + offsetY, columns[i].Width, rows[j].RowHeight);
 				SolidFillShape cellFill = null;
 				if (cellFormat.BackColor != null)
 				{
 					cellFill = new SolidFillShape(cellFormat.BackColor);
 				}
-				else if (columns[i].cmqt != null)
+				else if (columns[i].BorderColor != null)
 				{
-					cellFill = new SolidFillShape(columns[i].cmqt);
+					cellFill = new SolidFillShape(columns[i].BorderColor);
 				}
-				else if (rows[j].cmrh != null)
+				else if (rows[j].BorderColor != null)
 				{
-					cellFill = new SolidFillShape(rows[j].cmrh);
+					cellFill = new SolidFillShape(rows[j].BorderColor);
 				}
 				else if (table.TextColor != null)
 				{
@@ -263,9 +263,9 @@ internal class PdfCanvas
 				}
 				cell.Inflate(-2f, 0f);
 				this.ShowFormattedTextInRect(cellFormat.Text, cellFormat.Font, new SolidFillShape(cellFormat.BorderColor), cell, cellFormat.Alignment);
-				offsetX += columns[i].cmqq;
+				offsetX += columns[i].Width;
 			}
-			offsetY += rows[j].cmrf;
+			offsetY += rows[j].RowHeight;
 		}
 		if (borderColor == null)
 		{
@@ -284,13 +284,13 @@ internal class PdfCanvas
 		offsetX = 0f;
 		for (int i = 0; i < columns.Count - 1; i++)
 		{
-			offsetX += columns[i].cmqq;
+			offsetX += columns[i].Width;
 			this.StrokeLine(pen, x + offsetX, y, x + offsetX, y + totalHeight);
 		}
 		offsetY = table.RowHeight;
 		for (int j = 0; j < rows.Count - 1; j++)
 		{
-			offsetY += rows[j].cmrf;
+			offsetY += rows[j].RowHeight;
 			this.StrokeLine(pen, x, y + offsetY, x + totalWidth, y + offsetY);
 		}
 	}

@@ -108,7 +108,7 @@ internal class TextLayout
         {
             num = ScriptHelper.bucm(text);
         }
-        float width = textFormat.Backend.cndr.Width * (float)num;
+        float width = textFormat.Backend.BoundingBox.Width * (float)num;
         float fontSize = textFormat.GetLineHeight();
         this.size = new SizeF(width, fontSize);
         this.autoSize = true;
@@ -204,7 +204,7 @@ internal class TextLayout
         {
             array = new object[]
             {
-                this.font.Backend.bttn(text)
+                this.font.Backend.ToGlyphs(text)
             };
         }
         else
@@ -240,7 +240,7 @@ internal class TextLayout
 
     private void SetPart(object[] data, int offset, string text)
     {
-        data[offset] = this.font.Backend.bttn(text);
+        data[offset] = this.font.Backend.ToGlyphs(text);
         if (data[offset] == null)
         {
             data[offset] = new PdfString("־");
@@ -409,7 +409,7 @@ internal class TextLayout
         {
             array3 = new object[]
             {
-                this.font.Backend.bttn(text)
+                this.font.Backend.ToGlyphs(text)
             };
         }
         else
@@ -618,7 +618,7 @@ internal class TextLayout
     {
         this.PrepareJustification(lineIndex);
         int num = this.lineStartItems[lineIndex + 1] - this.lineStartItems[lineIndex];
-        string text = this.shapedText.Substring(this.scriptItems[this.lineStartItems[lineIndex]].buey, this.scriptItems[this.lineStartItems[lineIndex + 1]].buey - this.scriptItems[this.lineStartItems[lineIndex]].buey);
+        string text = this.shapedText.Substring(this.scriptItems[this.lineStartItems[lineIndex]].CharPosition, this.scriptItems[this.lineStartItems[lineIndex + 1]].CharPosition - this.scriptItems[this.lineStartItems[lineIndex]].CharPosition);
         num++;
         UniscribeInterop.ScriptItem[] array;
         int[] array2;
@@ -662,7 +662,7 @@ internal class TextLayout
 
     private void DistributeSpace(char character, int startIndex, int endIndex, out float result)
     {
-        string text = this.shapedText.Substring(this.scriptItems[startIndex].buey, this.scriptItems[endIndex + 1].buey - this.scriptItems[startIndex].buey);
+        string text = this.shapedText.Substring(this.scriptItems[startIndex].CharPosition, this.scriptItems[endIndex + 1].CharPosition - this.scriptItems[startIndex].CharPosition);
         float num = this.MeasureText(text);
         float num2 = this.MeasureFillable(startIndex, endIndex, num);
         result = this.size.Width - num;
@@ -774,8 +774,8 @@ internal class TextLayout
     {
         int[] array2 = this.ComputePads(modCounts, ref counts, array);
         string text = this.InsertPads(segment, targetChar, array2);
-        this.shapedText = this.shapedText.Substring(0, this.scriptItems[startIndex].buey) + text + this.shapedText.Substring(this.scriptItems[startIndex + 1].buey);
-        this.font.Backend.bttm(new string(new char[]
+        this.shapedText = this.shapedText.Substring(0, this.scriptItems[startIndex].CharPosition) + text + this.shapedText.Substring(this.scriptItems[startIndex + 1].CharPosition);
+        this.font.Backend.RegisterText(new string(new char[]
         {
             targetChar
         }));
@@ -882,7 +882,7 @@ internal class TextLayout
         for (int j = targetSegmentIndex + 1; j < this.scriptItems.Count; j++)
         {
             UniscribeInterop.ScriptItem item = this.scriptItems[j];
-            item.buey += delta;
+            item.CharPosition += delta;
             this.scriptItems[j] = item;
         }
     }
@@ -903,11 +903,11 @@ internal class TextLayout
         this.scriptItems.CopyTo(this.lineStartItems[lineIndex], items, 0, length);
         for (int i = 1; i < length; i++)
         {
-            items[i].buey = items[i].buey - items[0].buey;
+            items[i].CharPosition = items[i].CharPosition - items[0].CharPosition;
         }
         if (length > 0)
         {
-            items[0].buey -= items[0].buey;
+            items[0].CharPosition -= items[0].CharPosition;
         }
         int[] visualOrder;
         if (!FontRenderer.TryComputeOrdering(line, items, out visualOrder, out order))
@@ -924,7 +924,7 @@ internal class TextLayout
         {
             int index = order[i];
             UniscribeInterop.ScriptItem item = items[index];
-            string text = line.Substring(item.buey - items[0].buey, items[index + 1].buey - item.buey);
+            string text = line.Substring(item.CharPosition - items[0].CharPosition, items[index + 1].CharPosition - item.CharPosition);
             if (item.Analysis.IsRtl)
             {
                 text = ScriptHelper.buch(text);
@@ -1060,7 +1060,7 @@ internal class TextLayout
             string text = this.GetItemText(i, out length);
             text = text.Replace('\r'.ToString(), "");
             text = text.Replace('\t'.ToString(), "   ");
-            this.shapedText = this.shapedText.Substring(0, this.scriptItems[i].buey) + text + this.shapedText.Substring(this.scriptItems[i + 1].buey);
+            this.shapedText = this.shapedText.Substring(0, this.scriptItems[i].CharPosition) + text + this.shapedText.Substring(this.scriptItems[i + 1].CharPosition);
             this.ShiftItems(i, length, text.Length);
         }
     }
@@ -1086,8 +1086,8 @@ internal class TextLayout
     {
         int length;
         string text = ScriptHelper.bucc(this.GetItemText(caretIndex, out length), true);
-        this.font.Backend.bttm(text);
-        this.shapedText = this.shapedText.Substring(0, this.scriptItems[caretIndex].buey) + text + this.shapedText.Substring(this.scriptItems[caretIndex + 1].buey);
+        this.font.Backend.RegisterText(text);
+        this.shapedText = this.shapedText.Substring(0, this.scriptItems[caretIndex].CharPosition) + text + this.shapedText.Substring(this.scriptItems[caretIndex + 1].CharPosition);
         this.ShiftItems(caretIndex, length, text.Length);
     }
 
@@ -1250,8 +1250,8 @@ internal class TextLayout
 
     private string GetItemText(int lineIndex, out int length)
     {
-        length = this.scriptItems[lineIndex + 1].buey - this.scriptItems[lineIndex].buey;
-        return this.shapedText.Substring(this.scriptItems[lineIndex].buey, length);
+        length = this.scriptItems[lineIndex + 1].CharPosition - this.scriptItems[lineIndex].CharPosition;
+        return this.shapedText.Substring(this.scriptItems[lineIndex].CharPosition, length);
     }
 
     private float MeasureItem(int lineIndex)
@@ -1263,12 +1263,12 @@ internal class TextLayout
 
     private void SplitItemAt(int index, int keeper, List<float> widths)
     {
-        if (this.scriptItems[index + 1].buey - this.scriptItems[index].buey == 1)
+        if (this.scriptItems[index + 1].CharPosition - this.scriptItems[index].CharPosition == 1)
         {
             return;
         }
         UniscribeInterop.ScriptItem item = this.scriptItems[index];
-        item.buey += keeper;
+        item.CharPosition += keeper;
         this.scriptItems.Insert(index + 1, item);
         widths[index] = this.MeasureItem(index);
         float value = this.MeasureItem(index + 1);
