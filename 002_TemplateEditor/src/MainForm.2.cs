@@ -173,14 +173,14 @@ internal partial class MainForm : System.Windows.Forms.Form
     /// </summary>
     static RectangleF GetObjectBounds(TemplateObject t)
     {
-        return t.ObjectType == TemplateObjectType.Field
+        return t.ObjectType == TemplateObjectType.field
             ? ToRectangle(t.FieldProperties.Rectangle)
             : new RectangleF(t.TableProperties.Left, t.TableProperties.Start.Y, t.TableProperties.Right - t.TableProperties.Left, t.TableProperties.End.Y - t.TableProperties.Start.Y);
     }
 
     static void SetObjectBounds(TemplateObject t, RectangleF rectangle, int page)
     {
-        if (t.ObjectType == TemplateObjectType.Field)
+        if (t.ObjectType == TemplateObjectType.field)
         {
             t.FieldProperties.Rectangle = ToArray(rectangle);
             return;
@@ -324,13 +324,13 @@ internal partial class MainForm : System.Windows.Forms.Form
         {
             MainLayout.Visible = true;
             FilterBox.Text = o.Name;
-            if (o.ObjectType == TemplateObjectType.Field)
+            if (o.ObjectType == TemplateObjectType.field)
             {
                 var field = new TemplateFieldFilter { FieldProperties = o.FieldProperties };
                 FieldLabelTwelve.Visible = false;
                 TertiaryComboBox.Visible = false;
                 EditorPanel.Visible = false;
-                if (field.FieldProperties.FieldType == TemplateFieldType.Rectangle)
+                if (field.FieldProperties.FieldType == TemplateFieldType.rectangle)
                 {
                     var r = field.FieldProperties.Rectangle ?? new float[4];
                     ValueBox.Text = $@"Coordinates: {FormatRectangle(ToRectangle(r))}";
@@ -363,7 +363,7 @@ internal partial class MainForm : System.Windows.Forms.Form
                         dateFormatComboBox.Visible = false;
                     }
                 }
-                else if (field.FieldProperties.FieldType == TemplateFieldType.Macros)
+                else if (field.FieldProperties.FieldType == TemplateFieldType.macros)
                 {
                     ValueBox.Text = "Dynamic area";
                     FieldLabelNine.Visible = false;
@@ -383,7 +383,7 @@ internal partial class MainForm : System.Windows.Forms.Form
                     dateFormatLabel.Visible = false;
                     dateFormatComboBox.Visible = false;
                 }
-                else if (field.FieldProperties.FieldType == TemplateFieldType.Structure)
+                else if (field.FieldProperties.FieldType == TemplateFieldType.structure)
                 {
                     ValueBox.Text = "Row for each page";
                     FieldLabelNine.Visible = true;

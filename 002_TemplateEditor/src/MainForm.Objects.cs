@@ -39,7 +39,7 @@ internal partial class MainForm : Form
 		{
 			switch (templateObject.ObjectType)
 			{
-				case TemplateObjectType.Field:
+				case TemplateObjectType.field:
 					templateObject.FieldProperties.PageIndex = pageIndex - 1;
 					break;
 				default:
@@ -153,9 +153,9 @@ internal partial class MainForm : Form
 			foreach (TemplateObject templateObject in template.Objects)
 			{
 				TemplateObjectType objectType = templateObject.ObjectType;
-				if (objectType != TemplateObjectType.Field)
+				if (objectType != TemplateObjectType.field)
 				{
-					if (objectType != TemplateObjectType.Table || !HasTableBounds(templateObject))
+					if (objectType != TemplateObjectType.table || !HasTableBounds(templateObject))
 					{
 						continue;
 					}
@@ -207,7 +207,7 @@ internal partial class MainForm : Form
 		TemplateObject templateObject = new TemplateObject
 		{
 			Name = newName,
-			ObjectType = TemplateObjectType.Field,
+			ObjectType = TemplateObjectType.field,
 			FieldProperties = new TemplateFieldProperties
 			{
 				FieldType = (TemplateFieldType)3,
@@ -240,7 +240,7 @@ internal partial class MainForm : Form
 		TemplateObject templateObject = new TemplateObject
 		{
 			Name = newName,
-			ObjectType = TemplateObjectType.Field,
+			ObjectType = TemplateObjectType.field,
 			FieldProperties = new TemplateFieldProperties
 			{
 				FieldType = fieldType,
@@ -259,7 +259,7 @@ internal partial class MainForm : Form
 		TemplateObject templateObject = new TemplateObject
 		{
 			Name = newName,
-			ObjectType = TemplateObjectType.Table,
+			ObjectType = TemplateObjectType.table,
 			TableProperties = new TemplateTableProperties()
 		};
 		SetObjectBounds(templateObject, rectangle, pageIndex);
@@ -273,7 +273,7 @@ internal partial class MainForm : Form
 		TemplateObject templateObject = new TemplateObject
 		{
 			Name = newName,
-			ObjectType = TemplateObjectType.Table,
+			ObjectType = TemplateObjectType.table,
 			TableProperties = new TemplateTableProperties
 			{
 				Start = new TemplateTableBoundProperty

@@ -16,8 +16,6 @@ using System.Text.RegularExpressions;
 
 using TemplateEditor.Properties;
 
-namespace TemplateEditor
-{
 	internal partial class MainForm: Form
 	{
 		private void DrawListItem(object sender, DrawItemEventArgs e)
@@ -30,15 +28,15 @@ namespace TemplateEditor
 			{
 				e.Graphics.FillRectangle(backgroundBrush, e.Bounds);
 				TemplateObject templateObject = (TemplateObject) (objectListBox.Items[e.Index]);
-				Bitmap bitmap = templateObject.ObjectType == TemplateObjectType.Field ?
+				Bitmap bitmap = templateObject.ObjectType == TemplateObjectType.field ?
 					(templateObject.FieldProperties?.Rectangle != null ? Resources.BitmapResource5 :
-					(templateObject.FieldProperties?.FieldType == TemplateFieldType.Concatenate ?	Resources.BitmapResource7 :
-					(templateObject.FieldProperties?.FieldType == TemplateFieldType.ExportedImage ? Resources.BitmapResource8 : Resources.BitmapResource6))) :
+					(templateObject.FieldProperties?.FieldType == TemplateFieldType.macros ?	Resources.BitmapResource7 :
+					(templateObject.FieldProperties?.FieldType == TemplateFieldType.@static ? Resources.BitmapResource8 : Resources.BitmapResource6))) :
 					(HasTableBounds(templateObject) ?	Resources.BitmapResource9 : Resources.BitmapResource10);
 				e.Graphics.DrawImage(bitmap, new Point(e.Bounds.X + 2, e.Bounds.Y + 4));
 				int objectPageIndex = -1;
 				bool objectExists = false;
-				if (templateObject.ObjectType == TemplateObjectType.Field)
+				if (templateObject.ObjectType == TemplateObjectType.field)
 				{
 					if (templateObject.FieldProperties?.Rectangle != null)
 					{
@@ -46,7 +44,7 @@ namespace TemplateEditor
 						objectPageIndex = templateObject.FieldProperties.PageIndex;
 					}
 				}
-				else if (templateObject.ObjectType == TemplateObjectType.Tablespace && HasTableBounds(templateObject))
+				else if (templateObject.ObjectType == TemplateObjectType.table && HasTableBounds(templateObject))
 				{
 					objectExists = true;
 					objectPageIndex = templateObject.TableProperties.Start.PageIndex;
@@ -79,7 +77,7 @@ namespace TemplateEditor
 				TemplateObject templateObject = (TemplateObject)objectListBox.SelectedItem;
 
 				// Move the document viewer to the corresponding location.
-				if (templateObject.ObjectType == TemplateObjectType.Field)
+				if (templateObject.ObjectType == TemplateObjectType.field)
 				{
 					if (templateObject.FieldProperties.Rectangle != null && pdfViewer.IsDocumentLoaded)
 					{
@@ -92,7 +90,7 @@ namespace TemplateEditor
 						pdfViewer.ActiveSelectionIndex = Array.FindIndex(pdfViewer.GetSelectionAndUserData(), d => object.ReferenceEquals(templateObject, d.UserData));
 					}
 				}
-				else if (templateObject.ObjectType == TemplateObjectType.Tablespace)
+				else if (templateObject.ObjectType == TemplateObjectType.table)
 				{
 					if (HasTableBounds(templateObject))
 					{
@@ -481,7 +479,7 @@ namespace TemplateEditor
 			}
 			tmp.Objects.Add(selectedTemplateObject);
 			string templateStringForSelectedItem = Template.SaveToString(tmp, OutputFormat.JSON);
-			if (selectedTemplateObject.ObjectType == TemplateObjectType.Tablespace)
+			if (selectedTemplateObject.ObjectType == TemplateObjectType.table)
 			{
 				if (splitContainer.Panel2.Controls.Count > 0)
 				{
@@ -579,4 +577,3 @@ namespace TemplateEditor
 			splitContainer.Panel2Collapsed = false;
 		}
 	}
-}
