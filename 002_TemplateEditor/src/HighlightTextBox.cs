@@ -35,7 +35,10 @@ internal class HighlightTextBox : RichTextBox
         if (found == -1 && from > 0)
             found = Find(text, 0, options);
         if (found != -1)
+        {
+            Select(found, text.Length);
             ScrollToCaret();
+        }
     }
 
     private RichTextBoxFinds FindOptions =>
@@ -56,8 +59,9 @@ internal class HighlightTextBox : RichTextBox
                 int found = Find(searchText, position, FindOptions);
                 if (found == -1)
                     break;
+                Select(found, searchText.Length);
                 SelectionBackColor = HighlightColor;
-                position = found + Math.Max(1, SelectionLength);
+                position = found + searchText.Length;
             }
         }
         finally

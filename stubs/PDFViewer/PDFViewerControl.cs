@@ -353,6 +353,11 @@ namespace Bytescout.PDFViewer
 
         private void UpdateScrollSize()
         {
+            if (pageCount == 0)
+            {
+                AutoScrollMinSize = Size.Empty;
+                return;
+            }
             Size page = PageSizeInPixels;
             AutoScrollMinSize = new Size(page.Width + 2 * PageMargin, page.Height + 2 * PageMargin + Font.Height);
         }
