@@ -299,10 +299,10 @@ internal class ChartModel
 			this.chartType = value;
 			switch (value)
 			{
-				case ChartType.Bar_clustered:
-				case ChartType.Bar_stacked:
-				case ChartType.Bar_stacked_100:
-				case ChartType.XY_scatter:
+				case ChartType.BarClustered:
+				case ChartType.BarStacked:
+				case ChartType.BarStacked100:
+				case ChartType.XYScatter:
 				{
 					this.components = new PlotArea(new Axis2[]
 					{
@@ -321,20 +321,20 @@ internal class ChartModel
 					break;
 				}
 				case ChartType.Pie:
-				case ChartType._3D_pie:
-				case ChartType.Pie_of_pie:
-				case ChartType.Pie_exploded:
-				case ChartType._3D_pie_exploded:
-				case ChartType.Bar_of_pie:
-				case ChartType.Donut:
-				case ChartType.Donut_exploded:
+				case ChartType.Pie3D:
+				case ChartType.PieOfPie:
+				case ChartType.PieExploded:
+				case ChartType.Pie3DExploded:
+				case ChartType.BarOfPie:
+				case ChartType.Doughnut:
+				case ChartType.DoughnutExploded:
 				{
 					this.components = new PlotArea(this.document, new Axis2[2]);
 					this.SeriesList[0].IsVisible = true;
 					break;
 				}
-				case ChartType.Stock_hlc:
-				case ChartType.Stock_ohlc:
+				case ChartType.StockHLC:
+				case ChartType.StockOHLC:
 				{
 					this.components = new PlotArea(new Axis2[]
 					{
@@ -344,8 +344,8 @@ internal class ChartModel
 					this.SeriesList[0].HasBorder = true;
 					break;
 				}
-				case ChartType.Stock_vhlc:
-				case ChartType.Stock_vohlc:
+				case ChartType.StockVHLC:
+				case ChartType.StockVOHLC:
 				{
 					this.components = new PlotArea(new Axis2[]
 					{
@@ -357,9 +357,9 @@ internal class ChartModel
 					this.SeriesList[0].HasBorder = true;
 					break;
 				}
-				case ChartType._3D_column:
+				case ChartType.Column3D:
 				case ChartType.Surface:
-				case ChartType.Surface_wireframe:
+				case ChartType.SurfaceWireframe:
 				{
 					this.rightAngleAxes = false;
 					this.components = new PlotArea(new Axis2[]
@@ -370,8 +370,8 @@ internal class ChartModel
 					});
 					break;
 				}
-				case ChartType.Surface_contour:
-				case ChartType.Surface_contour_wireframe:
+				case ChartType.SurfaceTopView:
+				case ChartType.SurfaceTopViewWireframe:
 				{
 					this.rightAngleAxes = false;
 					this.components = new PlotArea(new Axis2[]
@@ -404,20 +404,20 @@ internal class ChartModel
 	{
 		switch (this.chartType)
 		{
-			case ChartType._3D_pie:
-			case ChartType._3D_line:
-			case ChartType._3D_column:
-			case ChartType._3D_area:
-			case ChartType._3D_column_clustered:
-			case ChartType._3D_column_stacked:
-			case ChartType._3D_column_stacked_100:
-			case ChartType._3D_bar_clustered:
-			case ChartType._3D_bar_stacked:
-			case ChartType._3D_bar_stacked_100:
-			case ChartType._3D_pie_exploded:
-			case ChartType._3D_area_stacked:
-			case ChartType._3D_area_stacked_100:
-			case ChartType.Bubble_with_3D_effect:
+			case ChartType.Pie3D:
+			case ChartType.Line3D:
+			case ChartType.Column3D:
+			case ChartType.Area3D:
+			case ChartType.Column3DClustered:
+			case ChartType.Column3DStacked:
+			case ChartType.Column3DStacked100:
+			case ChartType.Bar3DClustered:
+			case ChartType.Bar3DStacked:
+			case ChartType.Bar3DStacked100:
+			case ChartType.Pie3DExploded:
+			case ChartType.Area3DStacked:
+			case ChartType.Area3DStacked100:
+			case ChartType.Bubble3DEffect:
 			{
 				return true;
 			}
@@ -433,9 +433,9 @@ internal class ChartModel
 		switch (this.chartType)
 		{
 			case ChartType.Surface:
-			case ChartType.Surface_wireframe:
-			case ChartType.Surface_contour:
-			case ChartType.Surface_contour_wireframe:
+			case ChartType.SurfaceWireframe:
+			case ChartType.SurfaceTopView:
+			case ChartType.SurfaceTopViewWireframe:
 			{
 				return true;
 			}
@@ -527,90 +527,90 @@ internal class ChartModel
 		switch (type)
 		{
 			case ChartType.Area:
-			case ChartType._3D_area:
-			case ChartType.Area_stacked:
-			case ChartType.Area_stacked_100:
-			case ChartType._3D_area_stacked:
-			case ChartType._3D_area_stacked_100:
+			case ChartType.Area3D:
+			case ChartType.AreaStacked:
+			case ChartType.AreaStacked100:
+			case ChartType.Area3DStacked:
+			case ChartType.Area3DStacked100:
 			{
 				return ChartKind.Area;
 			}
-			case ChartType.Bar_clustered:
-			case ChartType.Bar_stacked:
-			case ChartType.Bar_stacked_100:
-			case ChartType._3D_bar_clustered:
-			case ChartType._3D_bar_stacked:
-			case ChartType._3D_bar_stacked_100:
+			case ChartType.BarClustered:
+			case ChartType.BarStacked:
+			case ChartType.BarStacked100:
+			case ChartType.Bar3DClustered:
+			case ChartType.Bar3DStacked:
+			case ChartType.Bar3DStacked100:
 			{
 				return ChartKind.Bar;
 			}
 			case ChartType.Bubble:
-			case ChartType.Bubble_with_3D_effect:
+			case ChartType.Bubble3DEffect:
 			{
 				return ChartKind.Bubble;
 			}
-			case ChartType._3D_column:
-			case ChartType.Column_clustered:
-			case ChartType.Column_stacked:
-			case ChartType.Column_stacked_100:
-			case ChartType._3D_column_clustered:
-			case ChartType._3D_column_stacked:
-			case ChartType._3D_column_stacked_100:
+			case ChartType.Column3D:
+			case ChartType.ColumnClustered:
+			case ChartType.ColumnStacked:
+			case ChartType.ColumnStacked100:
+			case ChartType.Column3DClustered:
+			case ChartType.Column3DStacked:
+			case ChartType.Column3DStacked100:
 			{
 				return ChartKind.Column;
 			}
-			case ChartType.Donut:
-			case ChartType.Donut_exploded:
+			case ChartType.Doughnut:
+			case ChartType.DoughnutExploded:
 			{
 				return ChartKind.Doughnut;
 			}
 			case ChartType.Line:
-			case ChartType._3D_line:
-			case ChartType.Line_stacked:
-			case ChartType.Line_stacked_100:
-			case ChartType.Line_markers:
-			case ChartType.Line_stacked_markers:
-			case ChartType.Line_stacked_100_markers:
+			case ChartType.Line3D:
+			case ChartType.LineStacked:
+			case ChartType.LineStacked100:
+			case ChartType.LineMarkers:
+			case ChartType.LineMarkersStacked:
+			case ChartType.LineMarkersStacked100:
 			{
 				return ChartKind.Line;
 			}
 			case ChartType.Pie:
-			case ChartType._3D_pie:
-			case ChartType.Pie_exploded:
-			case ChartType._3D_pie_exploded:
+			case ChartType.Pie3D:
+			case ChartType.PieExploded:
+			case ChartType.Pie3DExploded:
 			{
 				return ChartKind.Pie;
 			}
-			case ChartType.Pie_of_pie:
-			case ChartType.Bar_of_pie:
+			case ChartType.PieOfPie:
+			case ChartType.BarOfPie:
 			{
 				return ChartKind.PieOfPie;
 			}
 			case ChartType.Radar:
-			case ChartType.Radar_markers:
-			case ChartType.Radar_filled:
+			case ChartType.RadarMarkers:
+			case ChartType.RadarFilled:
 			{
 				return ChartKind.Radar;
 			}
-			case ChartType.Stock_hlc:
-			case ChartType.Stock_ohlc:
-			case ChartType.Stock_vhlc:
-			case ChartType.Stock_vohlc:
+			case ChartType.StockHLC:
+			case ChartType.StockOHLC:
+			case ChartType.StockVHLC:
+			case ChartType.StockVOHLC:
 			{
 				return ChartKind.Stock;
 			}
 			case ChartType.Surface:
-			case ChartType.Surface_wireframe:
-			case ChartType.Surface_contour:
-			case ChartType.Surface_contour_wireframe:
+			case ChartType.SurfaceWireframe:
+			case ChartType.SurfaceTopView:
+			case ChartType.SurfaceTopViewWireframe:
 			{
 				return ChartKind.Surface;
 			}
-			case ChartType.XY_scatter:
-			case ChartType.XY_scatter_smooth:
-			case ChartType.XY_scatter_smooth_no_markers:
-			case ChartType.XY_scatter_lines:
-			case ChartType.XY_scatter_lines_no_markers:
+			case ChartType.XYScatter:
+			case ChartType.XYScatterSmooth:
+			case ChartType.XYScatterSmoothNoMarkers:
+			case ChartType.XYScatterLines:
+			case ChartType.XYScatterLinesNoMarkers:
 			{
 				return ChartKind.Scatter;
 			}
@@ -625,44 +625,44 @@ internal class ChartModel
 	{
 		switch (type)
 		{
-			case ChartType._3D_pie:
-			case ChartType._3D_line:
-			case ChartType._3D_column:
-			case ChartType._3D_area:
-			case ChartType._3D_column_clustered:
-			case ChartType._3D_column_stacked:
-			case ChartType._3D_column_stacked_100:
-			case ChartType._3D_bar_clustered:
-			case ChartType._3D_bar_stacked:
-			case ChartType._3D_bar_stacked_100:
-			case ChartType._3D_pie_exploded:
-			case ChartType._3D_area_stacked:
-			case ChartType._3D_area_stacked_100:
+			case ChartType.Pie3D:
+			case ChartType.Line3D:
+			case ChartType.Column3D:
+			case ChartType.Area3D:
+			case ChartType.Column3DClustered:
+			case ChartType.Column3DStacked:
+			case ChartType.Column3DStacked100:
+			case ChartType.Bar3DClustered:
+			case ChartType.Bar3DStacked:
+			case ChartType.Bar3DStacked100:
+			case ChartType.Pie3DExploded:
+			case ChartType.Area3DStacked:
+			case ChartType.Area3DStacked100:
 			case ChartType.Surface:
-			case ChartType.Surface_wireframe:
-			case ChartType.Surface_contour:
-			case ChartType.Surface_contour_wireframe:
-			case ChartType.Cylinder_col_clustered:
-			case ChartType.Cylinder_col_stacked:
-			case ChartType.Cylinder_col_stacked_100:
-			case ChartType.Cylinder_bar_clustered:
-			case ChartType.Cylinder_bar_stacked:
-			case ChartType.Cylinder_bar_stacked_100:
-			case ChartType.Cylinder_col:
-			case ChartType.Cone_col_clustered:
-			case ChartType.Cone_col_stacked:
-			case ChartType.Cone_col_stacked_100:
-			case ChartType.Cone_bar_clustered:
-			case ChartType.Cone_bar_stacked:
-			case ChartType.Cone_bar_stacked_100:
-			case ChartType.Cone_col:
-			case ChartType.Pyramid_col_clustered:
-			case ChartType.Pyramid_col_stacked:
-			case ChartType.Pyramid_col_stacked_100:
-			case ChartType.Pyramid_bar_clustered:
-			case ChartType.Pyramid_bar_stacked:
-			case ChartType.Pyramid_bar_stacked_100:
-			case ChartType.Pyramid_col:
+			case ChartType.SurfaceWireframe:
+			case ChartType.SurfaceTopView:
+			case ChartType.SurfaceTopViewWireframe:
+			case ChartType.CylinderColClustered:
+			case ChartType.CylinderColStacked:
+			case ChartType.CylinderColStacked100:
+			case ChartType.CylinderBarClustered:
+			case ChartType.CylinderBarStacked:
+			case ChartType.CylinderBarStacked100:
+			case ChartType.CylinderCol:
+			case ChartType.ConeColClustered:
+			case ChartType.ConeColStacked:
+			case ChartType.ConeColStacked100:
+			case ChartType.ConeBarClustered:
+			case ChartType.ConeBarStacked:
+			case ChartType.ConeBarStacked100:
+			case ChartType.ConeCol:
+			case ChartType.PyramidColClustered:
+			case ChartType.PyramidColStacked:
+			case ChartType.PyramidColStacked100:
+			case ChartType.PyramidBarClustered:
+			case ChartType.PyramidBarStacked:
+			case ChartType.PyramidBarStacked100:
+			case ChartType.PyramidCol:
 			{
 				return true;
 			}

@@ -53,7 +53,7 @@ internal class ChartXmlWriter
 			this.WriteChartGroup(group, groupType);
 		}
 		ChartKind category = ChartModel.GetCategory(this.chart.ChartType);
-		if (category != ChartKind.Pie && category != ChartKind.Doughnut && category != ChartKind.OfPie)
+		if (category != ChartKind.Pie && category != ChartKind.Doughnut && category != ChartKind.PieOfPie)
 		{
 			this.WriteAxisFirst(this.chart.Components);
 			this.WriteAxisSecond(this.chart.Components);

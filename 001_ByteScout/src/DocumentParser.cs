@@ -129,12 +129,12 @@ internal class StatusRecord: BiffRecord {
 #line 80
         int flags = 20;
 #line 81
-        if (chartType == ChartType.ColumnClustered3D) {
+        if (chartType == ChartType.Column3DClustered) {
 #line 82
             flags |= 2;
         }
 #line 83
-        if (chartType == ChartType.BarClustered3D) {
+        if (chartType == ChartType.Bar3DClustered) {
 #line 84
             flags |= 2;
         }

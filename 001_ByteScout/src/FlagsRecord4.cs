@@ -39,7 +39,7 @@ internal class FlagsRecord4 : BiffRecord
         int cbSize = 2;
         ushort character = 0;
 
-        if (charSet == ChartType.MacCharSet || charSet == ChartType.OEMCharSet)
+        if (charSet == ChartType.Surface || charSet == ChartType.SurfaceTopView)
             character |= 0x01;
 
         byte[] data = new byte[cbSize + 4];

@@ -3,3 +3,5 @@ global using Bytescout.PDF;
 global using Bytescout.Spreadsheet;
 global using Bytescout.BarCodeReader;
 global using Bytescout.PdfExtractor;
+global using Bytescout.Spreadsheet.Constants;
+global using Bytescout.Spreadsheet.Charts;
