@@ -166,9 +166,9 @@ internal class ColumnCollection : ColumnCollectionBase
       // update cells' index
       for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
       {
-         for (int j = index + count; j < this.worksheet.Rows[i].becr.ckcl; j++)
+         for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
-            this.worksheet.Rows[i].becr[j].chwd += count;
+            this.worksheet.Rows[i].Cells[j].chwd += count;
          }
       }
       this.needsRecalc = true;
@@ -252,9 +252,9 @@ internal class ColumnCollection : ColumnCollectionBase
       // update cells' index
       for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
       {
-         for (int k = first; k < this.worksheet.Rows[i].becr.ckcl; k++)
+         for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
-            this.worksheet.Rows[i].becr[k].chwd -= shift;
+            this.worksheet.Rows[i].Cells[k].chwd -= shift;
          }
       }
       this.needsRecalc = true;
@@ -360,7 +360,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
 
       SortComparer comparer = new SortComparer(reference, collation, ascending);
-      cells.bjlj(comparer);
+      cells.Sort(comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;
@@ -382,7 +382,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
 
-      for (int j = 0; j < cells.ckcl; j++)
+      for (int j = 0; j < cells.Count; j++)
       {
          int cellIndex = cells[j].chwd;
          if (cellIndex == (firstColumn + j))
@@ -439,31 +439,31 @@ internal class ColumnCollection : ColumnCollectionBase
          key.SheetRow = j;
          if (keyRow1 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow1][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow1][j]);
          }
          if (keyRow2 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow2][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow2][j]);
          }
          if (keyRow3 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow3][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow3][j]);
          }
       }
       IndexList order = new IndexList();
       if (keyRow1 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
       if (keyRow2 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
       if (keyRow3 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
-      while (order.ckdp < 3)
+      while (order.Count < 3)
       {
          // unused sort keys
          order.Add(-1);

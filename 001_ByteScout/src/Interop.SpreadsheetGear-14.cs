@@ -128,9 +128,9 @@ internal class RowCollection : RowCollectionBase
 
         // Re-stamps every cell with the row it now lives in, since the row may have come from
         // another position.
-        for (int c = 0; c < rows[index].becr.ckcl; c++)
+        for (int c = 0; c < rows[index].Cells.Count; c++)
         {
-            rows[index].becr[c].chwe = index;
+            rows[index].Cells[c].chwe = index;
         }
     }
 
@@ -204,9 +204,9 @@ internal class RowCollection : RowCollectionBase
         for (; row < rows.Count; row++)
         {
             rows[row].SheetRow += count;
-            for (int i = 0; i < rows[row].becr.ckcl; i++)
+            for (int i = 0; i < rows[row].Cells.Count; i++)
             {
-                rows[row].becr[i].chwe += count;
+                rows[row].Cells[i].chwe += count;
             }
         }
 
@@ -290,9 +290,9 @@ internal class RowCollection : RowCollectionBase
         for (int j = first; j < rows.Count; j++)
         {
             rows[j].SheetRow -= removed;
-            for (int k = 0; k < rows[j].becr.ckcl; k++)
+            for (int k = 0; k < rows[j].Cells.Count; k++)
             {
-                rows[j].becr[k].chwe -= removed;
+                rows[j].Cells[k].chwe -= removed;
             }
         }
 
@@ -319,13 +319,13 @@ internal class RowCollection : RowCollectionBase
             int cellIndex = rows[target + d].FirstMarkedRow;
             while (cellIndex <= rows[target + d].LastMarkedRow)
             {
-                if (cellIndex > -1 && rows[target + d].becr[cellIndex].chww != null && rows[target + d].becr[cellIndex].chww.Size > 0)
+                if (cellIndex > -1 && rows[target + d].Cells[cellIndex].chww != null && rows[target + d].Cells[cellIndex].chww.Size > 0)
                 {
                     // The old token list is kept so bctk receives both the old and the shifted
                     // formula.
-                    CloneableList tokens = rows[target + d].becr[cellIndex].chww;
-                    rows[target + d].becr[cellIndex].chww = FormulaParser.ShiftTokenRefs(rows[target + d].becr[cellIndex].chww, offset, 0);
-                    rows[target + d].becr[cellIndex].bctk(tokens, rows[target + d].becr[cellIndex].chww);
+                    CloneableList tokens = rows[target + d].Cells[cellIndex].chww;
+                    rows[target + d].Cells[cellIndex].chww = FormulaParser.ShiftTokenRefs(rows[target + d].Cells[cellIndex].chww, offset, 0);
+                    rows[target + d].Cells[cellIndex].bctk(tokens, rows[target + d].Cells[cellIndex].chww);
                 }
 
                 cellIndex++;
@@ -416,7 +416,7 @@ internal class RowCollection : RowCollectionBase
             for (int k = firstRow; k <= lastRow; ++k)
             {
                 this[k].columnIndex = (ushort)k;
-                for (int l = 0; l < this[k].becr.ckcl; ++l)
+                for (int l = 0; l < this[k].Cells.Count; ++l)
                 {
                     this[k][l].chwe = k;
                 }
@@ -432,11 +432,11 @@ internal class RowCollection : RowCollectionBase
         }
 
         SortComparer cellComparer = new SortComparer(reference, collation, flag);
-        cells.bjlj(cellComparer);
+        cells.Sort(cellComparer);
 
         // Walks the key cells in sorted order. Each cell's chwe still holds the row it came from,
         // so a mismatch means that row's slice must be swapped into place at firstRow + o.
-        for (int o = 0; o < cells.ckcl; o++)
+        for (int o = 0; o < cells.Count; o++)
         {
             int sourceRow = cells[o].chwe;
             if (sourceRow != firstRow + o)
@@ -482,7 +482,7 @@ internal class RowCollection : RowCollectionBase
             for (int w = firstRow; w <= lastRow; w++)
             {
                 this[w].columnIndex = (ushort)w;
-                for (int x = 0; x < this[w].becr.ckcl; x++)
+                for (int x = 0; x < this[w].Cells.Count; x++)
                 {
                     this[w][x].chwe = w;
                 }
@@ -501,17 +501,17 @@ internal class RowCollection : RowCollectionBase
             keys[row - firstRow].SheetRow = row;
             if (column1 > -1)
             {
-                keys[row - firstRow].becr.Add(this[row][column1]);
+                keys[row - firstRow].Cells.Add(this[row][column1]);
             }
 
             if (column2 > -1)
             {
-                keys[row - firstRow].becr.Add(this[row][column2]);
+                keys[row - firstRow].Cells.Add(this[row][column2]);
             }
 
             if (column3 > -1)
             {
-                keys[row - firstRow].becr.Add(this[row][column3]);
+                keys[row - firstRow].Cells.Add(this[row][column3]);
             }
         }
 
@@ -521,22 +521,22 @@ internal class RowCollection : RowCollectionBase
 
         if (column1 > -1)
         {
-            keyColumns.Add(keyColumns.ckdp);
+            keyColumns.Add(keyColumns.Count);
         }
 
         if (column2 > -1)
         {
-            keyColumns.Add(keyColumns.ckdp);
+            keyColumns.Add(keyColumns.Count);
         }
 
         if (column3 > -1)
         {
-            keyColumns.Add(keyColumns.ckdp);
+            keyColumns.Add(keyColumns.Count);
         }
 
         // Pads to three entries so the comparer always gets three columns, with -1 disabling
         // unused keys.
-        while (keyColumns.ckdp < 3)
+        while (keyColumns.Count < 3)
         {
             keyColumns.Add(-1);
         }

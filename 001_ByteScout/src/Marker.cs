@@ -3,6 +3,6 @@
 /// </summary>
 internal enum Marker : ushort
 {
-	Option0,
+	None,
 	Option1
 }

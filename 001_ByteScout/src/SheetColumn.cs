@@ -83,10 +83,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                     }
                 }
                 widthRaw = value;
-                for (int h = 0; h < spanning.ckdp; h++) {
+                for (int h = 0; h < spanning.Count; h++) {
                     worksheet.Formatting[spanning[h]].ckbg = spanningWidths[h];
                 }
-                for (int i = 0; i < following.ckdp; i++) {
+                for (int i = 0; i < following.Count; i++) {
                     worksheet.Formatting[following[i]].ckbe = followingOffsets[i];
                     worksheet.Formatting[following[i]].ckbg = followingWidths[i];
                 }
@@ -197,7 +197,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                if (worksheet.Rows[a].becr.ckcl > ColumnIndex) {
+                if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
                     worksheet.Rows[a][ColumnIndex].chxa = value;
                 }
             }
@@ -220,7 +220,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Ansi, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
-            if (worksheet.Rows[p].becr.ckcl > ColumnIndex) {
+            if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
             }
         }
@@ -598,7 +598,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             ushort a = worksheet.Workbook.bewv.bdve(value);
             BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, a));
             for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
-                if (worksheet.Rows[c].becr.ckcl <= ColumnIndex) {
+                if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }
                 if (worksheet.Rows[c][ColumnIndex].bcri == borderFormat) {

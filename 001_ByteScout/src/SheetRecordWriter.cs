@@ -980,7 +980,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		AppendBytes(record);
 	}
 	internal void WriteIndexRecord() {
-		Int32 size = 16 + (BlockOffsets.ckdp * 4);
+		Int32 size = 16 + (BlockOffsets.Count * 4);
 		byte[] record = new byte[size + 4];
 		BitConverter.GetBytes((UInt16)523).CopyTo(record, 0);
 		byte[] field = BitConverter.GetBytes((UInt16)size);
@@ -997,7 +997,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt32)(SourceSheet.LastUsedRow + 1)).CopyTo(record, 12);
 		BitConverter.GetBytes((UInt32)0).CopyTo(record, 16);
 
-		for (Int32 item = 0; item < BlockOffsets.ckdp; item++) {
+		for (Int32 item = 0; item < BlockOffsets.Count; item++) {
 			BitConverter.GetBytes((UInt32)(BaseOffset + BlockOffsets[item] + (long)record.Length + 20)).
 			CopyTo(record, (item * 4) + 20);
 		}

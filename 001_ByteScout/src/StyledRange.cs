@@ -45,6 +45,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     }
 
     /// <summary>
+    /// The row's cells, by column.
+    /// </summary>
+    internal CellList Cells
+    {
+        get { return cells; }
+    }
+
+    /// <summary>
     /// Returns internal row's index.
     /// </summary>
     internal int SheetRow
@@ -125,12 +133,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
                 height = value;
 
-                for (int i = 0; i < spanned.ckdp; i++)
+                for (int i = 0; i < spanned.Count; i++)
                 {
                     worksheet.Formatting[spanned[i]].ckbf = spannedValues[i];
                 }
 
-                for (int i = 0; i < following.ckdp; i++)
+                for (int i = 0; i < following.Count; i++)
                 {
                     worksheet.Formatting[following[i]].ckbd = followingStarts[i];
                     worksheet.Formatting[following[i]].ckbf = followingValues[i];
@@ -417,12 +425,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            if (Index >= 0 && Index < cells.ckcl)
+            if (Index >= 0 && Index < cells.Count)
             {
                 return cells[Index];
             }
 
-            while (Index > cells.ckcl - 1)
+            while (Index > cells.Count - 1)
             {
                 AddCell();
             }
@@ -434,13 +442,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void SetCell(int position, Cell cell)
     {
-        if (position >= 0 && position < cells.ckcl)
+        if (position >= 0 && position < cells.Count)
         {
             cells[position] = cell;
         }
         else
         {
-            while (position > cells.ckcl)
+            while (position > cells.Count)
             {
                 AddCell();
             }
@@ -452,9 +460,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     private void AddCell()
     {
-        cells.Add(new Cell(worksheet, index, cells.ckcl));
-        int last = cells.ckcl - 1;
-        if (worksheet.Columns.bdgx.ckcu >= cells.ckcl)
+        cells.Add(new Cell(worksheet, index, cells.Count));
+        int last = cells.Count - 1;
+        if (worksheet.Columns.bdgx.ckcu >= cells.Count)
         {
             if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].bcrh = worksheet.Columns[last].bdfu;
             if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].bcri = worksheet.Columns[last].bdfv;
@@ -467,7 +475,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         firstMarked = -1;
         lastMarked = -1;
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
             object value = cells[i].chwf;
 
@@ -555,9 +563,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = 0; i < Number; i++)
         {
-            cells.bjlf(Index, new Cell(worksheet, index, Index));
+            cells.Insert(Index, new Cell(worksheet, index, Index));
         }
-        for (int i = Index + Number; i < cells.ckcl; i++)
+        for (int i = Index + Number; i < cells.Count; i++)
         {
             cells[i].chwd += Number;
         }
@@ -577,12 +585,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = LastIndex; i >= FirstIndex; i--)
         {
-            cells.bjlh(i);
+            cells.RemoveAt(i);
         }
 
         int N = LastIndex - FirstIndex + 1;
         //renumber cells
-        for (int i = FirstIndex; i < cells.ckcl; i++)
+        for (int i = FirstIndex; i < cells.Count; i++)
         {
             cells[i].chwd -= N;
         }
@@ -602,7 +610,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(value, font));
 
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxa = value;
             }
@@ -640,7 +648,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             fontunder = FontUnderlineStyle.Single;
         }
         font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Ansi, fontunder, 0));
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
             cells[i].bcrh = font;
         }
@@ -656,7 +664,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxb = value;
             }
@@ -684,7 +692,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxc = value;
             }
@@ -701,7 +709,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxd = value;
             }
@@ -718,7 +726,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxe = value;
             }
@@ -745,7 +753,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxg = value;
             }
@@ -759,7 +767,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxh = value;
             }
@@ -776,7 +784,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxi = value;
             }
@@ -793,7 +801,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxj = value;
             }
@@ -807,7 +815,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxk = value;
             }
@@ -821,7 +829,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxl = value;
             }
@@ -835,7 +843,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxm = value;
             }
@@ -849,7 +857,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxn = value;
             }
@@ -863,7 +871,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxo = value;
             }
@@ -880,7 +888,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxp = value;
             }
@@ -897,7 +905,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxq = value;
             }
@@ -914,7 +922,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxr = value;
             }
@@ -931,7 +939,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxs = value;
             }
@@ -948,7 +956,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxt = value;
             }
@@ -965,7 +973,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxu = value;
             }
@@ -982,7 +990,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxv = value;
             }
@@ -999,7 +1007,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxw = value;
             }
@@ -1016,7 +1024,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxx = value;
             }
@@ -1033,7 +1041,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxy = value;
             }
@@ -1047,7 +1055,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxz = value;
             }
@@ -1061,7 +1069,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chya = value;
             }
@@ -1078,7 +1086,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chyb = value;
             }
@@ -1095,7 +1103,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chyc = value;
             }
@@ -1121,7 +1129,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chye = value;
             }
@@ -1148,7 +1156,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             CheckCellFormatting();
             ushort u = worksheet.Workbook.bewv.bdve(value);
             BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, u));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 if (cells[i].bcri == borderFormat) cells[i].bcri = fo;
                 else cells[i].chyl = value;
@@ -1163,7 +1171,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         ws.worksheet = target;
 
         CellList insr = new CellList();
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
             insr.Add(cells[i].bcwo(target));
         }
@@ -1174,7 +1182,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void ClearCells()
     {
-        cells.bjli();
+        cells.Clear();
     }
 
     public override string ToString()

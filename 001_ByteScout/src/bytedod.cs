@@ -265,9 +265,9 @@ internal class FormatRegistry
                 for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
                 {
                     workbook.Sheets[worksheetNumber].Rows[row].becq.bdmz++;
-                    for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].becr.ckcl; cell++)
+                    for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
-                        workbook.Sheets[worksheetNumber].Rows[row].becr[cell].bcri.bdmz++;
+                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].bcri.bdmz++;
                     }
                 }
             }
