@@ -265,7 +265,7 @@ internal class BiffChartWriter : PacketBuilder {
     }
     internal void WriteAxisTitle(ChartModel chart, ChartElement element, ushort kind) {
         // The return value is discarded here, so this call affects no output.
-        SpreadsheetConversions.MeasureTextWidthPixels(element.Text, element.Font.SystemFont);
+        SpreadsheetConversions.MeasureTextWidthPixels(element.Text, element.Font.Font);
         // The position is scaled to 4000 units across the chart width. For example, Left 100 on a
         // 400-wide chart gives 1000.
         int left = (int)System.Math.Round(element.Left / chart.Scale.Width * 4000d);

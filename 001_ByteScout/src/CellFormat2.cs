@@ -62,7 +62,7 @@ internal class CellFormat2 : ICloneable
         _brush = source.Brush.Clone() as ChartSettings;
         _fill = source.Fill.Clone() as BorderSettings;
         Font2 font = source.Font;
-        _font = new Font2(font.Name, font.Size, font.Color, font.Bold, font.Italic, font.Underline, font.Strikeout);
+        _font = new Font2(font.Name, font.Size, font.Color, font.Bold, font.Italic, font.UnderlineStyle, font.Strikeout);
         _numberFormatId = source.NumberFormatId;
         _border = source.Border.Clone() as ToggleSettings;
     }

@@ -84,7 +84,7 @@ internal class ColumnDefinition
             if (format != null)
             {
                 column.borderFormat = format.BorderFormat;
-                column.Font = format.Font.Value;
+                column.Font = format.Font.Font;
             }
         }
     }

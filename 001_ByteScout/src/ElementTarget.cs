@@ -21,21 +21,21 @@ internal class ElementTarget
 
 	public ElementTarget(Font2 fontInfo)
 	{
-		_Bold = fontInfo.FontBold;
-		_CharSet = fontInfo.FontCharSet;
-		_Color = fontInfo.FontColor;
-		_Family = fontInfo.FontFamily;
-		_Italic = fontInfo.FontItalic;
-		_Name = fontInfo.FontName;
-		_Strikethrough = fontInfo.FontStrikeout;
-		_SizeInPixels = fontInfo.FontSize;
-		_UnderlineStyle = fontInfo.FontUnderline;
+		_Bold = fontInfo.Bold;
+		_CharSet = fontInfo.CharSet;
+		_Color = fontInfo.Color;
+		_Family = fontInfo.Family;
+		_Italic = fontInfo.Italic;
+		_Name = fontInfo.Name;
+		_Strikethrough = fontInfo.Strikeout;
+		_SizeInPixels = fontInfo.Size;
+		_UnderlineStyle = fontInfo.UnderlineStyle;
 
-		if (fontInfo.FontVertAlign == FontCharSet.Subscript)
+		if (fontInfo.SuperSubScript == FontCharSet.Subscript)
 		{
 			_VerticalAlignment = VerticalAlignRun.subscript;
 		}
-		else if (fontInfo.FontVertAlign == FontCharSet.Superscript)
+		else if (fontInfo.SuperSubScript == FontCharSet.Superscript)
 		{
 			_VerticalAlignment = VerticalAlignRun.superscript;
 		}

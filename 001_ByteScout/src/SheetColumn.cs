@@ -147,7 +147,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                             UniqueItemList3 i;
                             TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].bcrc, worksheet.Workbook.cioe, out h, out i);
                             for (int k = 0; k < h.Count; k++) {
-                                g += System.Math.Floor((double)d.MeasureString(h[k], i[k].cikt).Width);
+                                g += System.Math.Floor((double)d.MeasureString(h[k], i[k].Font).Width);
                             }
                         } else {
                             g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].chwg, worksheet[f, ColumnIndex].chxa).Width);
@@ -191,7 +191,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Font Font {
         get {
-            return fontFormat.cikt;
+            return fontFormat.Font;
         }
         set {
             CheckFormatCellsAllowed();
@@ -218,7 +218,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             style |= System.Drawing.FontStyle.Underline;
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
-        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Ansi, underlineStyle, (byte)0));
+        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
@@ -227,7 +227,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color FontColor {
         get {
-            return fontFormat.cikx;
+            return fontFormat.Color;
         }
         set {
             CheckFormatCellsAllowed();
@@ -254,7 +254,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public FontCharSet FontFamily {
         get {
-            return fontFormat.cila;
+            return fontFormat.SuperSubScript;
         }
         set {
             CheckFormatCellsAllowed();
@@ -266,7 +266,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.FontUnderlineStyle FontUnderline {
         get {
-            return fontFormat.cilb;
+            return fontFormat.UnderlineStyle;
         }
         set {
             CheckFormatCellsAllowed();

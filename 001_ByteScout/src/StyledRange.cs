@@ -292,7 +292,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                 }
 
                                 part = lines[line].Substring(start, length);
-                                size = graph.MeasureString(part, fonts[line].cikt);
+                                size = graph.MeasureString(part, fonts[line].Font);
                                 partWidth = (int)size.Width; //cannot use XFs because text might contain another fonts
 
                                 if (lineHeight < size.Height)
@@ -336,7 +336,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                         {
                             for (int j = 0; j < fonts.Count; j++)
                             {
-                                size = graph.MeasureString(lines[j], fonts[j].cikt);
+                                size = graph.MeasureString(lines[j], fonts[j].Font);
 
                                 if (total < size.Height)
                                 {
@@ -604,7 +604,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Font Font
     {
-        get { return font.cikt; }
+        get { return font.Font; }
         set
         {
             CheckCellFormatting();
@@ -647,7 +647,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             fs |= FontStyle.Underline;
             fontunder = FontUnderlineStyle.Single;
         }
-        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Ansi, fontunder, 0));
+        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
         for (int i = 0; i < cells.Count; i++)
         {
             cells[i].bcrh = font;
@@ -659,7 +659,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FontColor
     {
-        get { return font.cikx; }
+        get { return font.Color; }
         set
         {
             CheckCellFormatting();
@@ -704,7 +704,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontCharSet FontCharSet
     {
-        get { return font.cila; }
+        get { return font.SuperSubScript; }
         set
         {
             CheckCellFormatting();
@@ -721,7 +721,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontUnderlineStyle FontUnderline
     {
-        get { return font.cilb; }
+        get { return font.UnderlineStyle; }
         set
         {
             CheckCellFormatting();

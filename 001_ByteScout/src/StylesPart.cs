@@ -327,32 +327,32 @@ internal class StylesPart
 	internal static void WriteFont(Font2 font, XmlWriter writer)
 	{
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 57409));
-		if (font.cikz)
+		if (font.Bold)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 60075));
 			writer.WriteEndElement();
 		}
 
-		if (font.cikv)
+		if (font.Italic)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 63024));
 			writer.WriteEndElement();
 		}
 
-		if (font.cikw)
+		if (font.Strikeout)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 62916));
 			writer.WriteEndElement();
 		}
 
-		if (font.cila != 0)
+		if (font.SuperSubScript != 0)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 58281));
-			if (font.cila == FontCharSet.Subscript)
+			if (font.SuperSubScript == FontCharSet.Subscript)
 			{
 				writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), ResourceStrings.DecodeString("", 59215));
 			}
-			else if (font.cila == FontCharSet.Superscript)
+			else if (font.SuperSubScript == FontCharSet.Superscript)
 			{
 				writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), ResourceStrings.DecodeString("", 58795));
 			}
@@ -360,33 +360,33 @@ internal class StylesPart
 			writer.WriteEndElement();
 		}
 
-		if (font.cild != 0 && font.cild != 1)
+		if (font.CharSet != 0 && font.CharSet != 1)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 60454));
-			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.cild.ToString());
+			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.CharSet.ToString());
 			writer.WriteEndElement();
 		}
 
-		if (font.cilb != 0)
+		if (font.UnderlineStyle != 0)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 58376));
-			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), ColorUtility.LowerFirstLetter(font.cilb.ToString()));
+			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), ColorUtility.LowerFirstLetter(font.UnderlineStyle.ToString()));
 			writer.WriteEndElement();
 		}
 
-		ColorUtility.WriteColorElement(font.cikx, writer);
+		ColorUtility.WriteColorElement(font.Color, writer);
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 58207));
-		writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.cile);
+		writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.Name);
 		writer.WriteEndElement();
-		if (font.cilc != 0)
+		if (font.Family != 0)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 60901));
-			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.cilc.ToString());
+			writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.Family.ToString());
 			writer.WriteEndElement();
 		}
 
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 62800));
-		writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.ciku.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString(ResourceStrings.DecodeString("", 61271), font.Size.ToString(CultureInfo.InvariantCulture));
 		writer.WriteEndElement();
 		writer.WriteEndElement();
 	}

@@ -33,7 +33,7 @@ internal class TextLabel : ChartElement
 			this.text = value;
 			if (this.isAuto)
 			{
-				this.width = SpreadsheetConversions.MeasureTextWidthPoints(this.text, this.font.NativeFont) / (double)this.chart.Scale.XSize;
+				this.width = SpreadsheetConversions.MeasureTextWidthPoints(this.text, this.font.Font) / (double)this.chart.Scale.XSize;
 			}
 		}
 	}
@@ -124,7 +124,7 @@ internal class TextLabel : ChartElement
 			this.text = value;
 			if (this.isAuto)
 			{
-				this.width = SpreadsheetConversions.MeasureTextWidthPoints(this.text, this.font.NativeFont) / (double)this.chart.Scale.XSize;
+				this.width = SpreadsheetConversions.MeasureTextWidthPoints(this.text, this.font.Font) / (double)this.chart.Scale.XSize;
 			}
 		}
 	}

@@ -56,7 +56,7 @@ internal class TextLabel2 : ChartElement {
         set {
             text = value;
             if (isAuto) {
-                width = SpreadsheetConversions.MeasureTextWidthPoints(text, font.cikt) / model.Scale.ckwg;
+                width = SpreadsheetConversions.MeasureTextWidthPoints(text, font.Font) / model.Scale.ckwg;
                 left = (1 - width) / 2;
             }
         }

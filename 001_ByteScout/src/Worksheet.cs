@@ -1138,7 +1138,7 @@ internal class Worksheet : IWorksheet
 				string decoration = "";
 				if (font.Strikeout)
 					decoration = ResourceStrings.DecodeString("", 63285);
-				if (font.Underline != 0)
+				if (font.UnderlineStyle != 0)
 				{
 					if (decoration != "")
 						decoration += ResourceStrings.DecodeString("", 61914);
