@@ -27,7 +27,7 @@ internal class AlignmentSettings: ICloneable
 	{
 	}
 	
-	public AlignmentSettings(BorderFormat2 w) : this(w.BorderStyle, w.BorderColor, w.BorderTint, w.BorderPattern, w.BorderWeight, w.BorderShadow, w.BorderVisible)
+	public AlignmentSettings(BorderFormat2 w) : this(w.HorizontalAlignment, w.VerticalAlignment, w.IndentLevel, w.TextDirection, w.Rotation, w.ShrinkToFit, w.WrapText)
 	{
 	}
 

@@ -43,13 +43,13 @@ internal class ChartSettings {
         showGrid = range.HasDiagonalDownVisible;
     }
     public ChartSettings(BorderFormat2 format) {
-        borderStyle = new StyleBlock(format.BorderRight, format.BorderRightColor);
-        fillStyle = new StyleBlock(format.BorderFillStyle, format.BorderDiagonalColor);
-        titleStyle = new StyleBlock(format.BorderBottom, format.BorderBottomColor);
-        axisStyle = new StyleBlock(format.BorderTop, format.BorderTopColor);
-        legendStyle = new StyleBlock(format.BorderLeft, format.BorderLeftColor);
-        showTitle = format.BorderTopSet;
-        showGrid = format.BorderBottomSet;
+        borderStyle = new StyleBlock(format.BottomBorderStyle, format.BottomBorderColor);
+        fillStyle = new StyleBlock(format.DiagonalBorderStyle, format.DiagonalBorderColor);
+        titleStyle = new StyleBlock(format.RightBorderStyle, format.RightBorderColor);
+        axisStyle = new StyleBlock(format.LeftBorderStyle, format.LeftBorderColor);
+        legendStyle = new StyleBlock(format.TopBorderStyle, format.TopBorderColor);
+        showTitle = format.HasDiagonalUp;
+        showGrid = format.HasDiagonalDown;
     }
     public ChartSettings(OrderedEoaList list, System.Xml.XmlReader reader, System.Drawing.Color[] palette) : this() {
         while (reader.MoveToNextAttribute()) {

@@ -1,11 +1,11 @@
 internal enum Flavor : byte
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6,
-	Option7
+	General,
+	Left,
+	Center,
+	Right,
+	Fill,
+	Justify,
+	CenterAcrossSelection,
+	Distributed
 }

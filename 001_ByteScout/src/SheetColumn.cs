@@ -287,11 +287,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderDiagonalUp {
         get {
-            return borderFormat.cicu;
+            return borderFormat.IsLocked;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxg = value;
             }
@@ -299,11 +299,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderDiagonalDown {
         get {
-            return borderFormat.cicv;
+            return borderFormat.IsHidden;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxh = value;
             }
@@ -311,7 +311,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Flavor BorderStyle {
         get {
-            return borderFormat.cicy;
+            return borderFormat.HorizontalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
@@ -323,7 +323,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public VerticalAlignment BorderColor {
         get {
-            return borderFormat.cicz;
+            return borderFormat.VerticalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
@@ -335,11 +335,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderVisible {
         get {
-            return borderFormat.cida;
+            return borderFormat.WrapText;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxk = value;
             }
@@ -347,11 +347,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderShadow {
         get {
-            return borderFormat.cidd;
+            return borderFormat.ShrinkToFit;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxl = value;
             }
@@ -359,11 +359,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public byte BorderWeight {
         get {
-            return borderFormat.cidb;
+            return borderFormat.Rotation;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxm = value;
             }
@@ -371,11 +371,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public byte BorderTint {
         get {
-            return borderFormat.cidc;
+            return borderFormat.IndentLevel;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxn = value;
             }
@@ -383,7 +383,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public AlignmentFlags BorderPattern {
         get {
-            return borderFormat.cidf;
+            return borderFormat.TextDirection;
         }
         set {
             CheckFormatCellsAllowed();
@@ -395,11 +395,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderTop {
         get {
-            return borderFormat.cidg;
+            return borderFormat.LeftBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxp = value;
             }
@@ -407,11 +407,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderBottom {
         get {
-            return borderFormat.cidh;
+            return borderFormat.RightBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxq = value;
             }
@@ -419,11 +419,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderLeft {
         get {
-            return borderFormat.cidi;
+            return borderFormat.TopBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxr = value;
             }
@@ -431,11 +431,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderRight {
         get {
-            return borderFormat.cidj;
+            return borderFormat.BottomBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxs = value;
             }
@@ -443,11 +443,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderFillStyle {
         get {
-            return borderFormat.cidr;
+            return borderFormat.DiagonalBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxt = value;
             }
@@ -455,11 +455,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color BorderTopColor {
         get {
-            return borderFormat.cidm;
+            return borderFormat.LeftBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxu = value;
             }
@@ -467,11 +467,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color BorderBottomColor {
         get {
-            return borderFormat.cidn;
+            return borderFormat.RightBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxv = value;
             }
@@ -479,11 +479,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color BorderLeftColor {
         get {
-            return borderFormat.cido;
+            return borderFormat.TopBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxw = value;
             }
@@ -491,11 +491,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color BorderRightColor {
         get {
-            return borderFormat.cidp;
+            return borderFormat.BottomBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxx = value;
             }
@@ -503,11 +503,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color BorderDiagonalColor {
         get {
-            return borderFormat.cidq;
+            return borderFormat.DiagonalBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxy = value;
             }
@@ -515,11 +515,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderTopSet {
         get {
-            return borderFormat.cidk;
+            return borderFormat.HasDiagonalUp;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chxz = value;
             }
@@ -527,11 +527,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool BorderBottomSet {
         get {
-            return borderFormat.cidl;
+            return borderFormat.HasDiagonalDown;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chya = value;
             }
@@ -539,7 +539,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public FillPattern Fill {
         get {
-            return borderFormat.cids;
+            return borderFormat.FillPattern;
         }
         set {
             CheckFormatCellsAllowed();
@@ -551,11 +551,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color FillColor {
         get {
-            return borderFormat.cidu;
+            return borderFormat.BackgroundColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chyc = value;
             }
@@ -571,11 +571,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color PatternColor {
         get {
-            return borderFormat.cidt;
+            return borderFormat.ForegroundColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].chye = value;
             }
@@ -591,12 +591,12 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public string StyleName {
         get {
-            return worksheet.Workbook.bewv.bdvf(borderFormat.cict);
+            return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId);
         }
         set {
             CheckFormatCellsAllowed();
             ushort a = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, a));
+            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
             for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;

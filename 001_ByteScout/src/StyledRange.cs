@@ -748,11 +748,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalUp
     {
-        get { return borderFormat.cicu; }
+        get { return borderFormat.IsLocked; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxg = value;
@@ -762,11 +762,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalDown
     {
-        get { return borderFormat.cicv; }
+        get { return borderFormat.IsHidden; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxh = value;
@@ -779,7 +779,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public Flavor HorizontalAlignment
     {
-        get { return borderFormat.cicy; }
+        get { return borderFormat.HorizontalAlignment; }
         set
         {
             CheckCellFormatting();
@@ -796,7 +796,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public VerticalAlignment VerticalAlignment
     {
-        get { return borderFormat.cicz; }
+        get { return borderFormat.VerticalAlignment; }
         set
         {
             CheckCellFormatting();
@@ -810,11 +810,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasLeftBorder
     {
-        get { return borderFormat.cida; }
+        get { return borderFormat.WrapText; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxk = value;
@@ -824,11 +824,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasRightBorder
     {
-        get { return borderFormat.cidd; }
+        get { return borderFormat.ShrinkToFit; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxl = value;
@@ -838,11 +838,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public byte TopBorderWeight
     {
-        get { return borderFormat.cidb; }
+        get { return borderFormat.Rotation; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxm = value;
@@ -852,11 +852,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public byte BottomBorderWeight
     {
-        get { return borderFormat.cidc; }
+        get { return borderFormat.IndentLevel; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxn = value;
@@ -866,7 +866,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public AlignmentFlags BorderPattern
     {
-        get { return borderFormat.cidf; }
+        get { return borderFormat.TextDirection; }
         set
         {
             CheckCellFormatting();
@@ -883,11 +883,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle LeftBorderStyle
     {
-        get { return borderFormat.cidg; }
+        get { return borderFormat.LeftBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxp = value;
@@ -900,11 +900,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle RightBorderStyle
     {
-        get { return borderFormat.cidh; }
+        get { return borderFormat.RightBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxq = value;
@@ -917,11 +917,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle TopBorderStyle
     {
-        get { return borderFormat.cidi; }
+        get { return borderFormat.TopBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxr = value;
@@ -934,11 +934,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle BottomBorderStyle
     {
-        get { return borderFormat.cidj; }
+        get { return borderFormat.BottomBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxs = value;
@@ -951,11 +951,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle DiagonalBorderStyle
     {
-        get { return borderFormat.cidr; }
+        get { return borderFormat.DiagonalBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxt = value;
@@ -968,11 +968,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color LeftBorderColor
     {
-        get { return borderFormat.cidm; }
+        get { return borderFormat.LeftBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxu = value;
@@ -985,11 +985,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color RightBorderColor
     {
-        get { return borderFormat.cidn; }
+        get { return borderFormat.RightBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxv = value;
@@ -1002,11 +1002,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color TopBorderColor
     {
-        get { return borderFormat.cido; }
+        get { return borderFormat.TopBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxw = value;
@@ -1019,11 +1019,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color BottomBorderColor
     {
-        get { return borderFormat.cidp; }
+        get { return borderFormat.BottomBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxx = value;
@@ -1036,11 +1036,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color DiagonalBorderColor
     {
-        get { return borderFormat.cidq; }
+        get { return borderFormat.DiagonalBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxy = value;
@@ -1050,11 +1050,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalUpVisible
     {
-        get { return borderFormat.cidk; }
+        get { return borderFormat.HasDiagonalUp; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxz = value;
@@ -1064,11 +1064,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalDownVisible
     {
-        get { return borderFormat.cidl; }
+        get { return borderFormat.HasDiagonalDown; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chya = value;
@@ -1081,7 +1081,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FillPattern FillStyle
     {
-        get { return borderFormat.cids; }
+        get { return borderFormat.FillPattern; }
         set
         {
             CheckCellFormatting();
@@ -1098,11 +1098,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FillColor
     {
-        get { return borderFormat.cidu; }
+        get { return borderFormat.BackgroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chyc = value;
@@ -1124,11 +1124,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color PatternColor
     {
-        get { return borderFormat.cidt; }
+        get { return borderFormat.ForegroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chye = value;
@@ -1150,12 +1150,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public string NumberFormat
     {
-        get { return worksheet.Workbook.bewv.bdvf(borderFormat.cict); }
+        get { return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId); }
         set
         {
             CheckCellFormatting();
             ushort u = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, u));
+            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
             for (int i = 0; i < cells.Count; i++)
             {
                 if (cells[i].bcri == borderFormat) cells[i].bcri = fo;

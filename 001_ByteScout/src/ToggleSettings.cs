@@ -10,7 +10,7 @@ internal class ToggleSettings {
     }
     public ToggleSettings(StyledRange range) : this(range.HasDiagonalDown, range.HasDiagonalUp) {
     }
-    public ToggleSettings(BorderFormat2 format) : this(format.BorderDiagonalDown, format.BorderDiagonalUp) {
+    public ToggleSettings(BorderFormat2 format) : this(format.IsHidden, format.IsLocked) {
     }
     private bool visible = true;
     public ToggleSettings(bool enabled, bool visible) {

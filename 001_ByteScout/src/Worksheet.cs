@@ -1218,9 +1218,9 @@ internal class Worksheet : IWorksheet
 							writer.WriteLine(GetBorderStyle(lineStyle, lineColor) + ResourceStrings.DecodeString("", 61544));
 						}
 					}
-					if (format.Pattern != FillPattern.None)
+					if (format.FillPattern != FillPattern.None)
 					{
-						if (format.Pattern != FillPattern.Solid)
+						if (format.FillPattern != FillPattern.Solid)
 						{
 							if (format.BackgroundColor == SystemColors.Window)
 								writer.WriteLine(ResourceStrings.DecodeString("", 60514));

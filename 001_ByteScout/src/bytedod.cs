@@ -254,26 +254,26 @@ internal class FormatRegistry
             BorderFormat2 format = (BorderFormat2)formats[i];
             for (int j = i + 1; j < formats.Count; j++)
             {
-                ((BorderFormat2)formats[j]).bdmz = 0;
+                ((BorderFormat2)formats[j]).UsageCount = 0;
             }
             for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.circ; worksheetNumber++)
             {
                 for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.bdgx.ckcu; column++)
                 {
-                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.bdmz++;
+                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.UsageCount++;
                 }
                 for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
                 {
-                    workbook.Sheets[worksheetNumber].Rows[row].becq.bdmz++;
+                    workbook.Sheets[worksheetNumber].Rows[row].becq.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
-                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].bcri.bdmz++;
+                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].bcri.UsageCount++;
                     }
                 }
             }
             for (int j = formats.Count - 1; j > i; j--)
             {
-                if (((BorderFormat2)formats[j]).bdmz == 0)
+                if (((BorderFormat2)formats[j]).UsageCount == 0)
                     formats.RemoveAt(j);
             }
         }
