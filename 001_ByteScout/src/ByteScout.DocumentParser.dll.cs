@@ -288,7 +288,14 @@ internal enum DocumentFormat : int
     Csv = 3,
     Html = 4,
     Txt = 5,
-    Xml = 6
+    Xml = 6,
+    // What CacheEvents.DetectFormat finds in a stream: a zip package, a compound file, a bare
+    // BIFF stream, plain text or nothing it knows.
+    Zip = 7,
+    Compound = 8,
+    Biff = 9,
+    Text = 10,
+    Unknown = 11
 }
 
 /// <summary>

@@ -8,7 +8,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
     public void LoadStream(Stream a, FileFormat b, Marker c, string d, System.Text.Encoding f, string g)
     {
         this.Items = null;
-        this.beha = null;
+        this.protectedWorkbook = null;
         this.usesTempFile = false;
         this.openMode = c;
         a.Seek(0, SeekOrigin.Begin);
@@ -48,21 +48,21 @@ internal partial class CacheEvents : IDisposable, IDataSink
                                 {
                                     System.IO.MemoryStream memoryStreamNew = new System.IO.MemoryStream();
                                     memoryStreamNew.Write(bufferNew, 0, bufferNew.Length);
-                                    this.beha = new ProtectedWorkbook(memoryStreamNew, false);
+                                    this.protectedWorkbook = new ProtectedWorkbook(memoryStreamNew, false);
                                 }
                                 else
                                 {
                                     this.fileStream = new System.IO.FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite);
                                     this.fileStream.Write(bufferNew, 0, (int)a.Length);
                                     this.usesTempFile = true;
-                                    this.beha = new ProtectedWorkbook(this.fileStream, false);
+                                    this.protectedWorkbook = new ProtectedWorkbook(this.fileStream, false);
                                 }
                             }
                             else
                             {
-                                this.beha = new ProtectedWorkbook(a, false);
+                                this.protectedWorkbook = new ProtectedWorkbook(a, false);
                             }
-                            this.Items = this.beha.OpenWithPassword(g, this, this.openMode == Marker.None);                              
+                            this.Items = this.protectedWorkbook.OpenWithPassword(g, this, this.openMode == Marker.None);                              
                         }
                         else
                         {
@@ -84,21 +84,21 @@ internal partial class CacheEvents : IDisposable, IDataSink
                             {
                                 System.IO.MemoryStream memoryStreamNew = new System.IO.MemoryStream();
                                 memoryStreamNew.Write(bufferNew, 0, bufferNew.Length);
-                                this.beha = new ProtectedWorkbook(memoryStreamNew, false);
+                                this.protectedWorkbook = new ProtectedWorkbook(memoryStreamNew, false);
                             }
                             else
                             {
                                 this.fileStream = new System.IO.FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite);
                                 this.fileStream.Write(bufferNew, 0, (int)a.Length);
                                 this.usesTempFile = true;
-                                this.beha = new ProtectedWorkbook(this.fileStream, false);
+                                this.protectedWorkbook = new ProtectedWorkbook(this.fileStream, false);
                             }
                         }
                         else
                         {
-                            this.beha = new ProtectedWorkbook(a, false);
+                            this.protectedWorkbook = new ProtectedWorkbook(a, false);
                         }
-                        this.Items = this.beha.CreateWorkbook(this);                                      
+                        this.Items = this.protectedWorkbook.CreateWorkbook(this);                                      
                         break;
                 }
                 this.Items.Owner = this;
@@ -176,23 +176,23 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
         this.EnsureSheetName();
         this.SelectFirstVisibleSheet();
-        if (this.begy.KeepEmptyRows)
+        if (this.saveOptions.KeepEmptyRows)
         {
             this.Items.RefreshAllSheets();
         }
-        if (this.beha == null)
+        if (this.protectedWorkbook == null)
         {
             using (System.IO.FileStream fs = new System.IO.FileStream(a, FileMode.Create, FileAccess.ReadWrite))
             {
-                this.beha = new ProtectedWorkbook(fs, true);
-                this.beha.Write(this.Items);
+                this.protectedWorkbook = new ProtectedWorkbook(fs, true);
+                this.protectedWorkbook.Write(this.Items);
             }
         }
         else
         {
             using (System.IO.FileStream fs = new System.IO.FileStream(a, FileMode.Create, FileAccess.ReadWrite))
             {
-                this.beha.WriteWorkbook(fs, this.Items);
+                this.protectedWorkbook.WriteWorkbook(fs, this.Items);
             }
         }
     }

@@ -75,7 +75,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
 
         SelectFirstVisibleSheet();
 
-        if (begy.KeepEmptyRows)
+        if (saveOptions.KeepEmptyRows)
         {
             Items.RefreshAllSheets();
         }
@@ -115,9 +115,9 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
 
                 TableLoader2 loader = new TableLoader2(output, true);
 
-                if (beha != null && beha.encryptionInfoStream != null)
+                if (protectedWorkbook != null && protectedWorkbook.encryptionInfoStream != null)
                 {
-                    loader.LoadFromStream(content, password, beha.encryptionInfoStream);
+                    loader.LoadFromStream(content, password, protectedWorkbook.encryptionInfoStream);
                 }
                 else
                 {

@@ -20,14 +20,14 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
         EnsureSheetName();
         SelectFirstVisibleSheet();
-        if (beha == null)
+        if (protectedWorkbook == null)
         {
-            beha = new ProtectedWorkbook(stream, true);
-            beha.Write(Items);
+            protectedWorkbook = new ProtectedWorkbook(stream, true);
+            protectedWorkbook.Write(Items);
             return;
         }
         stream.SetLength(0);
-        beha.WriteWorkbook(stream, Items);
+        protectedWorkbook.WriteWorkbook(stream, Items);
         stream.Flush();
     }
 

@@ -359,7 +359,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 	{
 		get
 		{
-			return this.begy;
+			return this.saveOptions;
 		}
 	}
 

@@ -84,7 +84,7 @@ internal class ChartSettings {
         }
     }
     public object Clone() {
-        return new ChartSettings(){borderStyle = borderStyle.Clone() as StyleBlock, fillStyle = fillStyle.Clone() as StyleBlock, titleStyle = titleStyle.Clone() as StyleBlock, axisStyle = axisStyle.Clone() as StyleBlock, legendStyle = legendStyle.Clone() as StyleBlock, showTitle = showTitle, showGrid = showGrid};
+        return new ChartSettings(){borderStyle = borderStyle.Duplicate() as StyleBlock, fillStyle = fillStyle.Duplicate() as StyleBlock, titleStyle = titleStyle.Duplicate() as StyleBlock, axisStyle = axisStyle.Duplicate() as StyleBlock, legendStyle = legendStyle.Duplicate() as StyleBlock, showTitle = showTitle, showGrid = showGrid};
     }
     public override int GetHashCode() {
         return borderStyle.GetHashCode() ^ fillStyle.GetHashCode() ^ titleStyle.GetHashCode() ^ axisStyle.GetHashCode() ^ legendStyle.GetHashCode() ^ showTitle.GetHashCode() ^ showGrid.GetHashCode();
@@ -172,19 +172,19 @@ internal class ChartSettings {
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 63430), ColorUtility.FormatXmlBool(ShowTitle));
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 60286), ColorUtility.FormatXmlBool(ShowGrid));
         writer.WriteStartElement(ResourceStrings.DecodeString("", 57797));
-        AxisStyle.WriteXml(writer);
+        AxisStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 63269));
-        TitleStyle.WriteXml(writer);
+        TitleStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 63542));
-        LegendStyle.WriteXml(writer);
+        LegendStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 62902));
-        BorderStyle.WriteXml(writer);
+        BorderStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 62000));
-        FillStyle.WriteXml(writer);
+        FillStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteEndElement();
     }

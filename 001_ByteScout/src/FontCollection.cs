@@ -13,10 +13,10 @@ internal class FontCollection : IndexedItemList
 		bool flag2 = indexMap.ContainsKey(font);
 
 		if (flag2)
-			return (Font2) List[(int)indexMap[font]];
+			return (Font2) items[(int)indexMap[font]];
 		else
-			indexMap.Add(font, List.Count);
-			List.Add(font);
+			indexMap.Add(font, items.Count);
+			items.Add(font);
 			addCount++;
 			bool flag5 = addCount > 200;
 			if (flag5)
@@ -32,7 +32,7 @@ internal class FontCollection : IndexedItemList
 	/// </summary>
 	public void Clear()
 	{
-		List.Clear();
+		items.Clear();
 		indexMap.Clear();
 	}
 
@@ -42,9 +42,9 @@ internal class FontCollection : IndexedItemList
 	private void RemoveUnused()
 	{
 		int k;
-		for (k = 0; k < List.Count; k++)
+		for (k = 0; k < items.Count; k++)
 		{
-			Font2 f = (Font2)List[k];
+			Font2 f = (Font2)items[k];
 			f.UsageCount = 0;
 		}
 		int j;
@@ -66,19 +66,19 @@ internal class FontCollection : IndexedItemList
 				}
 			}
 		}
-		for (k = List.Count - 1; k > 0; k--)
+		for (k = items.Count - 1; k > 0; k--)
 		{
-			bool flag5 = ((Font2)List[k]).UsageCount == 0;
+			bool flag5 = ((Font2)items[k]).UsageCount == 0;
 			if (flag5)
 			{
-				List.RemoveAt(k);
+				items.RemoveAt(k);
 			}
 		}
 		indexMap.Clear();
 		int m;
-		for (m = 0; m < List.Count; m++)
+		for (m = 0; m < items.Count; m++)
 		{
-			indexMap.Add((Font2)List[m], m);
+			indexMap.Add((Font2)items[m], m);
 		}
 	}
 
@@ -86,14 +86,14 @@ internal class FontCollection : IndexedItemList
 	{
 		get
 		{
-			return (Font2) List[0];
+			return (Font2) items[0];
 		}
 		set
 		{
-			bool flag1 = List.Count > 0;
+			bool flag1 = items.Count > 0;
 			if (flag1)
 			{
-				List[0] = value;
+				items[0] = value;
 			}
 			else
 			{
