@@ -45,6 +45,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     }
 
     /// <summary>
+    /// The row's cells, by column.
+    /// </summary>
+    internal CellList Cells
+    {
+        get { return cells; }
+    }
+
+    /// <summary>
     /// Returns internal row's index.
     /// </summary>
     internal int SheetRow
@@ -125,12 +133,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
                 height = value;
 
-                for (int i = 0; i < spanned.ckdp; i++)
+                for (int i = 0; i < spanned.Count; i++)
                 {
                     worksheet.Formatting[spanned[i]].ckbf = spannedValues[i];
                 }
 
-                for (int i = 0; i < following.ckdp; i++)
+                for (int i = 0; i < following.Count; i++)
                 {
                     worksheet.Formatting[following[i]].ckbd = followingStarts[i];
                     worksheet.Formatting[following[i]].ckbf = followingValues[i];
@@ -284,7 +292,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                 }
 
                                 part = lines[line].Substring(start, length);
-                                size = graph.MeasureString(part, fonts[line].cikt);
+                                size = graph.MeasureString(part, fonts[line].Font);
                                 partWidth = (int)size.Width; //cannot use XFs because text might contain another fonts
 
                                 if (lineHeight < size.Height)
@@ -328,7 +336,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                         {
                             for (int j = 0; j < fonts.Count; j++)
                             {
-                                size = graph.MeasureString(lines[j], fonts[j].cikt);
+                                size = graph.MeasureString(lines[j], fonts[j].Font);
 
                                 if (total < size.Height)
                                 {
@@ -417,12 +425,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            if (Index >= 0 && Index < cells.ckcl)
+            if (Index >= 0 && Index < cells.Count)
             {
                 return cells[Index];
             }
 
-            while (Index > cells.ckcl - 1)
+            while (Index > cells.Count - 1)
             {
                 AddCell();
             }
@@ -434,13 +442,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void SetCell(int position, Cell cell)
     {
-        if (position >= 0 && position < cells.ckcl)
+        if (position >= 0 && position < cells.Count)
         {
             cells[position] = cell;
         }
         else
         {
-            while (position > cells.ckcl)
+            while (position > cells.Count)
             {
                 AddCell();
             }
@@ -452,9 +460,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     private void AddCell()
     {
-        cells.Add(new Cell(worksheet, index, cells.ckcl));
-        int last = cells.ckcl - 1;
-        if (worksheet.Columns.bdgx.ckcu >= cells.ckcl)
+        cells.Add(new Cell(worksheet, index, cells.Count));
+        int last = cells.Count - 1;
+        if (worksheet.Columns.bdgx.ckcu >= cells.Count)
         {
             if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].bcrh = worksheet.Columns[last].bdfu;
             if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].bcri = worksheet.Columns[last].bdfv;
@@ -467,7 +475,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         firstMarked = -1;
         lastMarked = -1;
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
             object value = cells[i].chwf;
 
@@ -555,9 +563,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = 0; i < Number; i++)
         {
-            cells.bjlf(Index, new Cell(worksheet, index, Index));
+            cells.Insert(Index, new Cell(worksheet, index, Index));
         }
-        for (int i = Index + Number; i < cells.ckcl; i++)
+        for (int i = Index + Number; i < cells.Count; i++)
         {
             cells[i].chwd += Number;
         }
@@ -577,12 +585,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = LastIndex; i >= FirstIndex; i--)
         {
-            cells.bjlh(i);
+            cells.RemoveAt(i);
         }
 
         int N = LastIndex - FirstIndex + 1;
         //renumber cells
-        for (int i = FirstIndex; i < cells.ckcl; i++)
+        for (int i = FirstIndex; i < cells.Count; i++)
         {
             cells[i].chwd -= N;
         }
@@ -596,13 +604,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Font Font
     {
-        get { return font.cikt; }
+        get { return font.Font; }
         set
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(value, font));
 
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxa = value;
             }
@@ -639,8 +647,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             fs |= FontStyle.Underline;
             fontunder = FontUnderlineStyle.Single;
         }
-        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Ansi, fontunder, 0));
-        for (int i = 0; i < cells.ckcl; i++)
+        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
+        for (int i = 0; i < cells.Count; i++)
         {
             cells[i].bcrh = font;
         }
@@ -651,12 +659,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FontColor
     {
-        get { return font.cikx; }
+        get { return font.Color; }
         set
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxb = value;
             }
@@ -684,7 +692,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxc = value;
             }
@@ -696,12 +704,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontCharSet FontCharSet
     {
-        get { return font.cila; }
+        get { return font.SuperSubScript; }
         set
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxd = value;
             }
@@ -713,12 +721,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontUnderlineStyle FontUnderline
     {
-        get { return font.cilb; }
+        get { return font.UnderlineStyle; }
         set
         {
             CheckCellFormatting();
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxe = value;
             }
@@ -740,12 +748,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalUp
     {
-        get { return borderFormat.cicu; }
+        get { return borderFormat.IsLocked; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxg = value;
             }
@@ -754,12 +762,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalDown
     {
-        get { return borderFormat.cicv; }
+        get { return borderFormat.IsHidden; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxh = value;
             }
@@ -771,12 +779,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public Flavor HorizontalAlignment
     {
-        get { return borderFormat.cicy; }
+        get { return borderFormat.HorizontalAlignment; }
         set
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxi = value;
             }
@@ -788,12 +796,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public VerticalAlignment VerticalAlignment
     {
-        get { return borderFormat.cicz; }
+        get { return borderFormat.VerticalAlignment; }
         set
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxj = value;
             }
@@ -802,12 +810,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasLeftBorder
     {
-        get { return borderFormat.cida; }
+        get { return borderFormat.WrapText; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxk = value;
             }
@@ -816,12 +824,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasRightBorder
     {
-        get { return borderFormat.cidd; }
+        get { return borderFormat.ShrinkToFit; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxl = value;
             }
@@ -830,12 +838,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public byte TopBorderWeight
     {
-        get { return borderFormat.cidb; }
+        get { return borderFormat.Rotation; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxm = value;
             }
@@ -844,12 +852,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public byte BottomBorderWeight
     {
-        get { return borderFormat.cidc; }
+        get { return borderFormat.IndentLevel; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxn = value;
             }
@@ -858,12 +866,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public AlignmentFlags BorderPattern
     {
-        get { return borderFormat.cidf; }
+        get { return borderFormat.TextDirection; }
         set
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxo = value;
             }
@@ -875,12 +883,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle LeftBorderStyle
     {
-        get { return borderFormat.cidg; }
+        get { return borderFormat.LeftBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxp = value;
             }
@@ -892,12 +900,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle RightBorderStyle
     {
-        get { return borderFormat.cidh; }
+        get { return borderFormat.RightBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxq = value;
             }
@@ -909,12 +917,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle TopBorderStyle
     {
-        get { return borderFormat.cidi; }
+        get { return borderFormat.TopBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxr = value;
             }
@@ -926,12 +934,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle BottomBorderStyle
     {
-        get { return borderFormat.cidj; }
+        get { return borderFormat.BottomBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxs = value;
             }
@@ -943,12 +951,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle DiagonalBorderStyle
     {
-        get { return borderFormat.cidr; }
+        get { return borderFormat.DiagonalBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxt = value;
             }
@@ -960,12 +968,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color LeftBorderColor
     {
-        get { return borderFormat.cidm; }
+        get { return borderFormat.LeftBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxu = value;
             }
@@ -977,12 +985,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color RightBorderColor
     {
-        get { return borderFormat.cidn; }
+        get { return borderFormat.RightBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxv = value;
             }
@@ -994,12 +1002,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color TopBorderColor
     {
-        get { return borderFormat.cido; }
+        get { return borderFormat.TopBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxw = value;
             }
@@ -1011,12 +1019,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color BottomBorderColor
     {
-        get { return borderFormat.cidp; }
+        get { return borderFormat.BottomBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxx = value;
             }
@@ -1028,12 +1036,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color DiagonalBorderColor
     {
-        get { return borderFormat.cidq; }
+        get { return borderFormat.DiagonalBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxy = value;
             }
@@ -1042,12 +1050,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalUpVisible
     {
-        get { return borderFormat.cidk; }
+        get { return borderFormat.HasDiagonalUp; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chxz = value;
             }
@@ -1056,12 +1064,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public bool HasDiagonalDownVisible
     {
-        get { return borderFormat.cidl; }
+        get { return borderFormat.HasDiagonalDown; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chya = value;
             }
@@ -1073,12 +1081,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FillPattern FillStyle
     {
-        get { return borderFormat.cids; }
+        get { return borderFormat.FillPattern; }
         set
         {
             CheckCellFormatting();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chyb = value;
             }
@@ -1090,12 +1098,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FillColor
     {
-        get { return borderFormat.cidu; }
+        get { return borderFormat.BackgroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chyc = value;
             }
@@ -1116,12 +1124,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color PatternColor
     {
-        get { return borderFormat.cidt; }
+        get { return borderFormat.ForegroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
+            for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].chye = value;
             }
@@ -1142,13 +1150,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public string NumberFormat
     {
-        get { return worksheet.Workbook.bewv.bdvf(borderFormat.cict); }
+        get { return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId); }
         set
         {
             CheckCellFormatting();
             ushort u = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, u));
-            for (int i = 0; i < cells.ckcl; i++)
+            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
+            for (int i = 0; i < cells.Count; i++)
             {
                 if (cells[i].bcri == borderFormat) cells[i].bcri = fo;
                 else cells[i].chyl = value;
@@ -1163,7 +1171,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         ws.worksheet = target;
 
         CellList insr = new CellList();
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
             insr.Add(cells[i].bcwo(target));
         }
@@ -1174,7 +1182,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void ClearCells()
     {
-        cells.bjli();
+        cells.Clear();
     }
 
     public override string ToString()
