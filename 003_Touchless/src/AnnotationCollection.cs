@@ -243,7 +243,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
                 continue;
             }
             AnnotationBase annotation = null;
-            string annotationType = subtype.awdr();
+            string annotationType = subtype.GetValue();
             if (annotationType == StringTable.bdnr(280163))
             {
                 annotation = new BasicAnnotationD(entry, this.document);
@@ -341,7 +341,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
                 }
                 if (fieldTypeName != null)
                 {
-                    string fieldType = fieldTypeName.awdr();
+                    string fieldType = fieldTypeName.GetValue();
                     if (fieldType == StringTable.bdnr(280485))
                     {
                         annotation = new EditBoxField(entry, this.document);
@@ -845,7 +845,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
             EditBoxField editBox = target as EditBoxField;
             PdfString parentValue = parent[StringTable.bdnr(280561)] as PdfString;
             // A parent value that is not a string gives empty text.
-            string text = (parentValue == null) ? "" : parentValue.aweg();
+            string text = (parentValue == null) ? "" : parentValue.GetText();
             editBox.Value = text;
         }
     }
@@ -902,7 +902,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
         uint num = 0u;
         if (flags != null)
         {
-            num = (uint)flags.awdu();
+            num = (uint)flags.GetValue();
         }
         return num;
     }

@@ -18,16 +18,16 @@ internal class BitmapImage : PdfStream2 {
 		}
 	}
 	public BitmapImage(FileStream a) {
-		this.bkpo.Set("Type", new PdfName("XObject"));
-		this.bkpo.Set("Subtype", new PdfName("Image"));
+		this.Dictionary.Set("Type", new PdfName("XObject"));
+		this.Dictionary.Set("Subtype", new PdfName("Image"));
 		Bitmap bitmap = new Bitmap((Stream)a);
 		this.LoadBitmap(bitmap);
 	}
 	private void LoadBitmap(Bitmap bitmap) {
 		this.width = bitmap.Width;
 		this.height = bitmap.Height;
-		this.bkpo.Set("Width", new PdfNumber(this.width));
-		this.bkpo.Set("Height", new PdfNumber(this.height));
+		this.Dictionary.Set("Width", new PdfNumber(this.width));
+		this.Dictionary.Set("Height", new PdfNumber(this.height));
 		switch (bitmap.PixelFormat) {
 			case PixelFormat.Format1bppIndexed:
 			case PixelFormat.Format4bppIndexed:
@@ -52,15 +52,15 @@ internal class BitmapImage : PdfStream2 {
 		switch (bitmap.PixelFormat) {
 			case PixelFormat.Format1bppIndexed:
 				pixelsPerWord /= 1;
-				this.bkpo.Set("BitsPerComponent", new PdfNumber(1.0));
+				this.Dictionary.Set("BitsPerComponent", new PdfNumber(1.0));
 				break;
 			case PixelFormat.Format4bppIndexed:
 				pixelsPerWord /= 4;
-				this.bkpo.Set("BitsPerComponent", new PdfNumber(4.0));
+				this.Dictionary.Set("BitsPerComponent", new PdfNumber(4.0));
 				break;
 			case PixelFormat.Format8bppIndexed:
 				pixelsPerWord /= 8;
-				this.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
+				this.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
 				break;
 		}
 		Color[] entries = bitmap.Palette.Entries;
@@ -75,7 +75,7 @@ internal class BitmapImage : PdfStream2 {
 		colorSpace.Add(new PdfName("DeviceRGB"));
 		colorSpace.Add(new PdfNumber(entries.Length - 1));
 		colorSpace.Add(new PdfString(rgbArray, true));
-		this.bkpo.Set("ColorSpace", colorSpace);
+		this.Dictionary.Set("ColorSpace", colorSpace);
 		BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
 		IntPtr scan = bitmapData.Scan0;
 		rgbArray = new byte[bitmapData.Stride * bitmapData.Height];
@@ -90,13 +90,13 @@ internal class BitmapImage : PdfStream2 {
 			lastBytes--;
 		}
 		for (int row = 0; row < this.height; row++) {
-			this.awdi().Write(rgbArray, row * bitmapData.Stride, (words - 1) * 4 + lastBytes);
+			this.GetData().Write(rgbArray, row * bitmapData.Stride, (words - 1) * 4 + lastBytes);
 		}
 		bitmap.UnlockBits(bitmapData);
 	}
 	private void WriteRgb(Bitmap bitmap) {
-		this.bkpo.Set("ColorSpace", new PdfName("DeviceRGB"));
-		this.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
+		this.Dictionary.Set("ColorSpace", new PdfName("DeviceRGB"));
+		this.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
 		BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
 		IntPtr scan = bitmapData.Scan0;
 		byte[] rgbArray = new byte[bitmapData.Stride * bitmapData.Height];
@@ -113,25 +113,25 @@ internal class BitmapImage : PdfStream2 {
 			}
 		}
 		for (int line = 0; line < this.height; line++) {
-			this.awdi().Write(rgbArray, line * bitmapData.Stride, this.width * 3);
+			this.GetData().Write(rgbArray, line * bitmapData.Stride, this.width * 3);
 		}
 		bitmap.UnlockBits(bitmapData);
 	}
 	private void WriteRgbWithMask(Bitmap bitmap) {
 		MemoryStream memoryStream = new MemoryStream();
 		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), (Stream)memoryStream);
-		mask.bkpo.Set("Type", new PdfName("XObject"));
-		mask.bkpo.Set("Subtype", new PdfName("Image"));
-		mask.bkpo.Set("Width", new PdfNumber(this.width));
-		mask.bkpo.Set("Height", new PdfNumber(this.height));
-		mask.bkpo.Set(StringTable.bdnr(285855), new PdfName(StringTable.bdnr(285842)));
-		mask.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
-		PdfDictionary2 dictionary = this.bkpo;
+		mask.Dictionary.Set("Type", new PdfName("XObject"));
+		mask.Dictionary.Set("Subtype", new PdfName("Image"));
+		mask.Dictionary.Set("Width", new PdfNumber(this.width));
+		mask.Dictionary.Set("Height", new PdfNumber(this.height));
+		mask.Dictionary.Set(StringTable.bdnr(285855), new PdfName(StringTable.bdnr(285842)));
+		mask.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
+		PdfDictionary2 dictionary = this.Dictionary;
 		string key = "SMask";
 		PdfStream2 value = mask;
 		dictionary.Set(key, value);
-		this.bkpo.Set(StringTable.bdnr(285855), new PdfName("DeviceRGB"));
-		this.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
+		this.Dictionary.Set(StringTable.bdnr(285855), new PdfName("DeviceRGB"));
+		this.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
 		BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.ReadWrite, PixelFormat.Format32bppRgb);
 		IntPtr scan = bitmapData.Scan0;
 		byte[] rgbArray = new byte[bitmapData.Stride * bitmapData.Height];
@@ -140,7 +140,7 @@ internal class BitmapImage : PdfStream2 {
 			byte value2 = rgbArray[i];
 			rgbArray[i] = rgbArray[i + 2];
 			rgbArray[i + 2] = value2;
-			this.awdi().Write(rgbArray, i, 3);
+			this.GetData().Write(rgbArray, i, 3);
 			memoryStream.WriteByte(rgbArray[i + 3]);
 		}
 		bitmap.UnlockBits(bitmapData);

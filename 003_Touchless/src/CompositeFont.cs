@@ -9,7 +9,7 @@ internal class CompositeFont : FontBase {
             string result;
             if (name != null || this.avhz()[StringTable.bdnr(276001)] != null) {
                 if (name != null) {
-                    result = name.awdr();
+                    result = name.GetValue();
                 } else {
                     result = "";
                 }
@@ -71,7 +71,7 @@ internal class CompositeFont : FontBase {
     }
 
     internal override float MeasureWidth(PdfString text, float fontSize) {
-        byte[] codes = text.awef();
+        byte[] codes = text.GetBytes();
         float total = 0f;
         for (int i = 0; i < codes.Length - 1; i += 2) {
             ushort glyphId = (ushort)((int)codes[i] * 256 + (int)codes[i + 1]);
@@ -107,7 +107,7 @@ internal class CompositeFont : FontBase {
         string result;
         if (text != null) {
             this.EnsureEncodings();
-            byte[] codes = text.awef();
+            byte[] codes = text.GetBytes();
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(codes.Length / 2 + 1);
             for (int i = 0; i < codes.Length - 1; i += 2) {
                 ushort glyphId = (ushort)((int)codes[i] * 256 + (int)codes[i + 1]);
@@ -140,7 +140,7 @@ internal class CompositeFont : FontBase {
         try {
             PdfDictionary2 descendant = (this.avhz()[StringTable.bdnr(276026)] as PdfArray)[0] as PdfDictionary2;
             PdfDictionary2 descriptor = descendant[StringTable.bdnr(275978)] as PdfDictionary2;
-            return (float)(descriptor[StringTable.bdnr(275993)] as PdfNumber).awdu();
+            return (float)(descriptor[StringTable.bdnr(275993)] as PdfNumber).GetValue();
         } catch {
             return 0f;
         }
@@ -151,10 +151,10 @@ internal class CompositeFont : FontBase {
             PdfDictionary2 descendant = (this.avhz()[StringTable.bdnr(275987)] as PdfArray)[0] as PdfDictionary2;
             PdfArray bbox = (descendant[StringTable.bdnr(276067)] as PdfDictionary2)[StringTable.bdnr(276082)] as PdfArray;
             System.Drawing.Rectangle rectangle = default(System.Drawing.Rectangle);
-            rectangle.X = (int)(bbox[0] as PdfNumber).awdu();
-            rectangle.Y = (int)(bbox[1] as PdfNumber).awdu();
-            rectangle.Width = (int)(bbox[2] as PdfNumber).awdu();
-            rectangle.Height = (int)(bbox[3] as PdfNumber).awdu();
+            rectangle.X = (int)(bbox[0] as PdfNumber).GetValue();
+            rectangle.Y = (int)(bbox[1] as PdfNumber).GetValue();
+            rectangle.Width = (int)(bbox[2] as PdfNumber).GetValue();
+            rectangle.Height = (int)(bbox[3] as PdfNumber).GetValue();
             return rectangle;
         } catch {
         }
@@ -185,20 +185,20 @@ internal class CompositeFont : FontBase {
                 if (next is PdfNumber) {
                     PdfNumber width = entries[i + 2] as PdfNumber;
                     if (width != null) {
-                        ushort value = (ushort)width.awdu();
-                        for (ushort cid = (ushort)first.awdu(); (int)cid <= (int)((ushort)(next as PdfNumber).awdu()); cid += 1) {
+                        ushort value = (ushort)width.GetValue();
+                        for (ushort cid = (ushort)first.GetValue(); (int)cid <= (int)((ushort)(next as PdfNumber).GetValue()); cid += 1) {
                             this.widths.Add(cid, value);
                         }
                     }
                     i += 2;
                 } else {
                     if (next is PdfArray) {
-                        ushort start = (ushort)first.awdu();
+                        ushort start = (ushort)first.GetValue();
                         PdfArray list = next as PdfArray;
                         for (ushort j = 0; j < (ushort)list.Count; j += 1) {
                             PdfNumber width = list[(int)j] as PdfNumber;
                             if (width != null) {
-                                this.widths.Add((ushort)((int)start + (int)j), (ushort)width.awdu());
+                                this.widths.Add((ushort)((int)start + (int)j), (ushort)width.GetValue());
                             }
                         }
                         i++;
@@ -213,7 +213,7 @@ internal class CompositeFont : FontBase {
         PdfNumber defaultWidth = this.avhz()[StringTable.bdnr(276053)] as PdfNumber;
         int result;
         if (defaultWidth != null) {
-            result = (int)defaultWidth.awdu();
+            result = (int)defaultWidth.GetValue();
         } else {
             result = 1000;
         }

@@ -17,7 +17,7 @@ internal class DocumentInfo
             var entry = info["/Title"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -40,7 +40,7 @@ internal class DocumentInfo
             var entry = info["/Author"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -61,7 +61,7 @@ internal class DocumentInfo
             var entry = info["/Subject"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -82,7 +82,7 @@ internal class DocumentInfo
             var entry = info["/Keywords"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -103,7 +103,7 @@ internal class DocumentInfo
             var entry = info["/Creator"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -124,7 +124,7 @@ internal class DocumentInfo
             var entry = info["/Producer"] as PdfString;
             if (entry != null)
             {
-                return entry.aweg();
+                return entry.GetText();
             }
             return "";
         }
@@ -147,7 +147,7 @@ internal class DocumentInfo
             {
                 // The result depends on TextHelpers.TryParseDate. A missing entry gives
                 // DateTime.MinValue.
-                return TextHelpers.TryParseDate(entry.aweg());
+                return TextHelpers.TryParseDate(entry.GetText());
             }
             return DateTime.MinValue;
         }
@@ -168,7 +168,7 @@ internal class DocumentInfo
             {
                 // Returns the stored text after NormalizeTimeSpan. A missing entry gives an empty
                 // string.
-                return TextHelpers.NormalizeTimeSpan(entry.aweg());
+                return TextHelpers.NormalizeTimeSpan(entry.GetText());
             }
             return string.Empty;
         }
@@ -180,7 +180,7 @@ internal class DocumentInfo
             var entry = info["/ModDate"] as PdfString;
             if (entry != null)
             {
-                return TextHelpers.TryParseDate(entry.aweg());
+                return TextHelpers.TryParseDate(entry.GetText());
             }
             return DateTime.MinValue;
         }
@@ -197,7 +197,7 @@ internal class DocumentInfo
             var entry = info["/ModDate"] as PdfString;
             if (entry != null)
             {
-                return TextHelpers.NormalizeTimeSpan(entry.aweg());
+                return TextHelpers.NormalizeTimeSpan(entry.GetText());
             }
             return string.Empty;
         }
@@ -220,7 +220,7 @@ internal class DocumentInfo
                 if (text != "/CreationDate" && text != "/CreatorC" && text != "/CreatorQ" && text != "/ProducerC" && text != "/ProducerQ" && text != "/ModDate" && text != "/ModDateC" && text != "/ModDateQ")
                 {
                     var entry = info[text] as PdfString;
-                    dictionary.Add(text, entry?.aweg() ?? "");
+                    dictionary.Add(text, entry?.GetText() ?? "");
                 }
             }
             return dictionary;

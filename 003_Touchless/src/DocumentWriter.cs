@@ -7,13 +7,13 @@ internal class DocumentWriter
 {
     private readonly RecordTable mTable;
     private long mXrefPosition;
-    private readonly OutputContext mContext;
+    private readonly DocumentRenderMode mContext;
     private int[] mObjectStreamOffsets;
     internal PdfSecurityConfig objectStreamBuilder;
     private int mObjectStreamNumber = -1;
     private int mObjectStreamDictionaryPosition = -1;
 
-    public DocumentWriter(RecordTable table, OutputContext context)
+    public DocumentWriter(RecordTable table, DocumentRenderMode context)
     {
         mTable = table;
         mContext = context;
@@ -50,7 +50,7 @@ internal class DocumentWriter
         int i;
 
         for (count = mTable.Slots.Count, i = 1; i < count; i++)
-            mTable.Slots[i].Value.ParentStreamNumber = -1;
+            mTable.Slots[i].Value.ObjectNumber = -1;
 
         string end = StringTable.Get(312940);
         a.Write(Encoding.ASCII.GetBytes(end), 0, end.Length);
@@ -120,7 +120,7 @@ internal class DocumentWriter
 
             context.ObjectNumber = i;
 
-            if (entry.Value.ParentStreamNumber == mObjectStreamNumber)
+            if (entry.Value.ObjectNumber == mObjectStreamNumber)
                 mObjectStreamDictionaryPosition =
                     PdfWriter.WriteDictionary(context, entry.Value as PdfDictionary2, out mObjectStreamOffsets);
             else

@@ -141,7 +141,7 @@ internal partial class EditBoxField : Annotation3
             {
                 return -1;
             }
-            return (int)number.GetUnsignedValue();
+            return (int)number.GetValue();
         }
         set
         {

@@ -71,8 +71,8 @@ internal class EmbeddedFile
 		try
 		{
 			PdfStream2 pdfStream = (PdfStream2)Content.Properties[StringTable.bdnr(279171)];
-			pdfStream.awdh();
-			MemoryStream memoryStream = pdfStream.awdi();
+			pdfStream.Decode();
+			MemoryStream memoryStream = pdfStream.GetData();
 			// The position is rewound so WriteTo copies the whole buffer regardless of where it
 			// was last read.
 			memoryStream.Position = 0L;

@@ -25,7 +25,7 @@ internal class EmbeddedFileTree : NameTree
          throw new ArgumentException(StringTable.bdnr(279089));
       PdfString lower = limits[0] as PdfString;
       PdfString upper = limits[1] as PdfString;
-      return lower != null && upper != null && string.Compare(lower.aweg(), text, StringComparison.Ordinal) <= 0 && string.Compare(upper.aweg(), text, StringComparison.Ordinal) >= 0;
+      return lower != null && upper != null && string.Compare(lower.GetText(), text, StringComparison.Ordinal) <= 0 && string.Compare(upper.GetText(), text, StringComparison.Ordinal) >= 0;
    }
 
    protected override PdfObject LookupValue(PdfArray entries, object key)
@@ -37,7 +37,7 @@ internal class EmbeddedFileTree : NameTree
          for (int i = 0; i < entries.Count; i += 2)
          {
             PdfString entryName = entries[i] as PdfString;
-            if (entryName != null && entryName.aweg() == name)
+            if (entryName != null && entryName.GetText() == name)
                return entries[i + 1];
          }
          break;

@@ -89,10 +89,10 @@ internal class ExportProfile : ICloneable
             var stream = aFieldDict as PdfStream2;
             if (stream != null)
             {
-                var subtype = stream.bkpo["/Subtype"] as PdfName;
+                var subtype = stream.Dictionary["/Subtype"] as PdfName;
                 if (subtype != null)
                 {
-                    if (subtype.awdr() == "/Widget")
+                    if (subtype.GetValue() == "/Widget")
                     {
                         resources.Add(new ImageAsset(stream));
                     }
@@ -228,8 +228,8 @@ internal class ExportProfile : ICloneable
             {
                 continue;
             }
-            var subtype = aApFormFieldDict.bkpo["/Subtype"] as PdfName;
-            if (subtype == null || !(subtype.awdr() == "/Widget"))
+            var subtype = aApFormFieldDict.Dictionary["/Subtype"] as PdfName;
+            if (subtype == null || !(subtype.GetValue() == "/Widget"))
             {
                 continue;
             }

@@ -221,9 +221,9 @@ internal class FileAttachmentAnnotation : Annotation
         {
             PdfStream2 streamFile = (PdfStream2)EmbeddedFile.Properties["F"];
 
-            streamFile.Decrypt();
+            streamFile.Decode();
 
-            MemoryStream rawOutput = streamFile.GetStream();
+            MemoryStream rawOutput = streamFile.GetData();
             
             rawOutput.Position = 0;
 

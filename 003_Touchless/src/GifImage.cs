@@ -18,8 +18,8 @@ internal class GifImage : PdfStream2 {
 		}
 	}
 	public GifImage(FileStream a) {
-		this.bkpo.Set("Type", new PdfName("XObject"));
-		this.bkpo.Set("Subtype", new PdfName("Image"));
+		this.Dictionary.Set("Type", new PdfName("XObject"));
+		this.Dictionary.Set("Subtype", new PdfName("Image"));
 		this.Load(a);
 	}
 	private void Load(FileStream a) {
@@ -31,9 +31,9 @@ internal class GifImage : PdfStream2 {
 		this.height = (int)BitConverter.ToInt16(array, 0);
 		byte b = (byte)a.ReadByte();
 		int bits = (b & 7) + 1;
-		this.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
-		this.bkpo.Set("Width", new PdfNumber(this.width));
-		this.bkpo.Set("Height", new PdfNumber(this.height));
+		this.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
+		this.Dictionary.Set("Width", new PdfNumber(this.width));
+		this.Dictionary.Set("Height", new PdfNumber(this.height));
 		a.Position += 2L;
 		array = new byte[(1 << bits) * 3];
 		a.Read(array, 0, array.Length);
@@ -42,7 +42,7 @@ internal class GifImage : PdfStream2 {
 		colorSpace.Add(new PdfName("DeviceRGB"));
 		colorSpace.Add(new PdfNumber((1 << bits) - 1));
 		colorSpace.Add(new PdfString(array, true));
-		this.bkpo.Set("ColorSpace", colorSpace);
+		this.Dictionary.Set("ColorSpace", colorSpace);
 		b = (byte)a.ReadByte();
 		if (ByteText.asro(new byte[] { b }) == "!") {
 			while (ByteText.asro(new byte[] { b }) != "(") {
@@ -68,31 +68,31 @@ internal class GifImage : PdfStream2 {
 			colorSpace.Add(new PdfName("DeviceRGB"));
 			colorSpace.Add(new PdfNumber((1 << bits) - 1));
 			colorSpace.Add(new PdfString(array, true));
-			this.bkpo.Set("ColorSpace", colorSpace);
+			this.Dictionary.Set("ColorSpace", colorSpace);
 		}
 		MemoryStream memoryStream = new MemoryStream();
 		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), (Stream)memoryStream);
 		this.SetMaskProperties(mask);
-		this.bkpo.Set("SMask", mask);
-		this.bkpo.Set("ColorSpace", new PdfName("DeviceRGB"));
+		this.Dictionary.Set("SMask", mask);
+		this.Dictionary.Set("ColorSpace", new PdfName("DeviceRGB"));
 		Bitmap bitmap = new Bitmap((Stream)a);
 		BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 		array = new byte[bitmapData.Stride * bitmapData.Height];
 		Marshal.Copy(bitmapData.Scan0, array, 0, array.Length);
 		bitmap.UnlockBits(bitmapData);
 		for (int i = 0; i < array.Length; i += 4) {
-			this.awdi().WriteByte(array[i + 2]);
-			this.awdi().WriteByte(array[i + 1]);
-			this.awdi().WriteByte(array[i]);
+			this.GetData().WriteByte(array[i + 2]);
+			this.GetData().WriteByte(array[i + 1]);
+			this.GetData().WriteByte(array[i]);
 			memoryStream.WriteByte(array[i + 3]);
 		}
 	}
 	private void SetMaskProperties(PdfStream2 a) {
-		a.bkpo.Set("Type", new PdfName("XObject"));
-		a.bkpo.Set("Subtype", new PdfName("Image"));
-		a.bkpo.Set("Width", new PdfNumber(this.width));
-		a.bkpo.Set("Height", new PdfNumber(this.height));
-		a.bkpo.Set("BitsPerComponent", new PdfNumber(8.0));
-		a.bkpo.Set("ColorSpace", new PdfName("DeviceGray"));
+		a.Dictionary.Set("Type", new PdfName("XObject"));
+		a.Dictionary.Set("Subtype", new PdfName("Image"));
+		a.Dictionary.Set("Width", new PdfNumber(this.width));
+		a.Dictionary.Set("Height", new PdfNumber(this.height));
+		a.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
+		a.Dictionary.Set("ColorSpace", new PdfName("DeviceGray"));
 	}
 }

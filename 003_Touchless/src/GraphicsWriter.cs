@@ -463,7 +463,7 @@ internal struct RenderingIntentOperator : IContentOperator
 
 	public void WriteContent(MemoryStream ms)
 	{
-		PdfName.awds(ms, name);
+		PdfName.Write(ms, name);
 		ms.WriteByte(32);
 		ms.WriteByte(114);
 		ms.WriteByte(105);
@@ -520,7 +520,7 @@ internal struct GraphicsStateOperator : IContentOperator
 
 	public void WriteContent(MemoryStream ms)
 	{
-		PdfName.awds(ms, stateName);
+		PdfName.Write(ms, stateName);
 		ms.WriteByte(32);
 		ms.WriteByte(103);
 		ms.WriteByte(115);

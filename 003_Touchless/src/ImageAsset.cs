@@ -125,8 +125,8 @@ internal class ImageAsset {
         stream = source;
         // Width and height are read as numbers and truncated to int. A missing entry makes the
         // cast yield null and the call throw.
-        width = (int)(source.Dictionary[StringTable.Get(286133)] as PdfNumber).ToDouble();
-        height = (int)(source.Dictionary[StringTable.Get(286131)] as PdfNumber).ToDouble();
+        width = (int)(source.Dictionary[StringTable.Get(286133)] as PdfNumber).GetValue();
+        height = (int)(source.Dictionary[StringTable.Get(286131)] as PdfNumber).GetValue();
         if (source.Dictionary[StringTable.Get(286090)] != null) {
             hasMetadata = true;
         } else {
@@ -182,7 +182,7 @@ internal class ImageAsset {
         Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
         BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
         byte[] pixels = new byte[data.Stride * data.Height];
-        int bitsPerComponent = (int)(stream.Dictionary[StringTable.Get(286146)] as PdfNumber).ToDouble();
+        int bitsPerComponent = (int)(stream.Dictionary[StringTable.Get(286146)] as PdfNumber).GetValue();
         // The position is rewound so that reading starts at the first sample regardless of earlier
         // writes.
         stream.GetData().Position = 0;
@@ -216,7 +216,7 @@ internal class ImageAsset {
     private string GetFilterName() {
         PdfName filter = stream.Dictionary[StringTable.Get(286163)] as PdfName;
         if (filter != null) {
-            return filter.GetName();
+            return filter.GetValue();
         }
         throw new CacheErrorThirteen();
     }

@@ -17,13 +17,13 @@ internal class ImageContent : PdfGraphics {
 		((IContentOperator)paintOperator).WriteToStream(output);
 	}
 	internal static PdfStream2 Decode(PdfStream2 source) {
-		MemoryStream sourceData = source.awdi();
+		MemoryStream sourceData = source.GetData();
 		byte[] buffer = new byte[sourceData.Length];
 		sourceData.Position = 0L;
 		sourceData.Read(buffer, 0, buffer.Length);
 		MemoryStream data = new MemoryStream();
 		data.Write(buffer, 0, buffer.Length);
-		PdfDictionary2 sourceDictionary = source.bkpo;
+		PdfDictionary2 sourceDictionary = source.Dictionary;
 		PdfDictionary2 dictionary = new PdfDictionary2();
 		string[] keys = new string[] {
 			"Filter", 
@@ -65,15 +65,15 @@ internal class ImageContent : PdfGraphics {
 	}
 	private void Initialize(float[] matrix) {
 		this.imageStream = new PdfStream2(new PdfDictionary2(), this.Content);
-		this.imageStream.bkpo.Set("Type", new PdfName("XObject"));
-		this.imageStream.bkpo.Set("Subtype", new PdfName("Image"));
+		this.imageStream.Dictionary.Set("Type", new PdfName("XObject"));
+		this.imageStream.Dictionary.Set("Subtype", new PdfName("Image"));
 		PdfArray array = new PdfArray();
 		array.Add(new PdfNumber(0d));
 		array.Add(new PdfNumber(0d));
 		array.Add(new PdfNumber(this.Width));
 		array.Add(new PdfNumber(this.Height));
-		this.imageStream.bkpo.Set("BBox", array);
-		this.imageStream.bkpo.Set("BitsPerComponent", this.Resources.Root);
+		this.imageStream.Dictionary.Set("BBox", array);
+		this.imageStream.Dictionary.Set("BitsPerComponent", this.Resources.Root);
 		array = new PdfArray();
 		if (matrix != null) {
 			array.Add(new PdfNumber(matrix[0]));
@@ -82,7 +82,7 @@ internal class ImageContent : PdfGraphics {
 			array.Add(new PdfNumber(matrix[3]));
 			array.Add(new PdfNumber(matrix[4]));
 			array.Add(new PdfNumber(matrix[5]));
-			this.imageStream.bkpo.Set("Matrix", array);
+			this.imageStream.Dictionary.Set("Matrix", array);
 		}
 	}
 }

@@ -13,7 +13,7 @@ internal class Layer
 		{
 			PdfString name = dictionary[StringTable.bdnr(279167)] as PdfString;
 			while (name != null)
-				return name.aweg();
+				return name.GetText();
 			return "";
 		}
 		set

@@ -62,7 +62,7 @@ internal class ListBoxAnnotation : Annotation2
 				for (int i = 0; i < selected_indexes.Count; ++i)
 				{
 					if (selected_indexes[i] is PdfNumber)
-						selected_values[i] = (int)(selected_indexes[i] as PdfNumber).awdu();
+						selected_values[i] = (int)(selected_indexes[i] as PdfNumber).GetValue();
 				}
 
 				return selected_values;
@@ -125,7 +125,7 @@ internal class ListBoxAnnotation : Annotation2
 				{
 					if (selected_indexes[i] is PdfNumber)
 					{
-						int value_index = (int)(selected_indexes[i] as PdfNumber).awdu();
+						int value_index = (int)(selected_indexes[i] as PdfNumber).GetValue();
 						// The stored index is used directly, so an index at or past the item count
 						// is not guarded here.
 						selected_values[i] = bjma[value_index];
@@ -217,7 +217,7 @@ internal class ListBoxAnnotation : Annotation2
 				{
 					if (selected_indexes[i] is PdfNumber)
 					{
-						int value_index = (int)(selected_indexes[i] as PdfNumber).awdu();
+						int value_index = (int)(selected_indexes[i] as PdfNumber).GetValue();
 						// Each export value is composed from the item's apsy value, a separator
 						// and its position, the same form the setters compare against.
 						selected_values[i] = bjma.apsy(value_index) + StringTable.bdnr(282454) + value_index.ToString();
@@ -432,7 +432,7 @@ internal class ListBoxAnnotation : Annotation2
 			{
 				if (selected_indexes[i] is PdfNumber)
 				{
-					int index = (int)(selected_indexes[i] as PdfNumber).awdu();
+					int index = (int)(selected_indexes[i] as PdfNumber).GetValue();
 					// Highlights are filled before the text so the text stays readable on top of
 					// them.
 					content.FillRect(selectionColor, this.GraphicsState.bjfm, (font_selection + (line_step + 1.2f) * index), this.Width2 - border_space, line_step);

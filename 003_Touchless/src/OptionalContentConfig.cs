@@ -14,7 +14,7 @@ internal class OptionalContentConfig
 		{
 			PdfString name = dictionary[StringTable.bdnr(279132)] as PdfString;
 			while (name != null)
-				return name.aweg();
+				return name.GetText();
 			return "";
 		}
 		set
@@ -32,7 +32,7 @@ internal class OptionalContentConfig
 		{
 			PdfString intent = dictionary[StringTable.bdnr(279126)] as PdfString;
 			while (intent != null)
-				return intent.aweg();
+				return intent.GetText();
 			return "";
 		}
 		set

@@ -1011,7 +1011,7 @@ internal class PdfDocument2 : IDisposable
 			if (dictEntry == null)
 				continue;
 
-			return dictEntry.Index;
+			return dictEntry.ObjectNumber;
 		}
 
 		return -1;

@@ -72,7 +72,7 @@ internal class PdfWriter {
     positions = new int[4];
     positions[0] = 0;
 
-    Stream outputStream = context.awdx;
+    Stream outputStream = context.Output;
     outputStream.WriteByte((Byte)'<');
     outputStream.WriteByte((Byte)'<');
 
@@ -81,7 +81,7 @@ internal class PdfWriter {
     int index = 0;
     while (index < keyCount) {
       string key = keys[index];
-      PdfName.awds(outputStream, key);
+      PdfName.Write(outputStream, key);
       outputStream.WriteByte((Byte)' ');
       PdfObject value = source[key];
       if (key == StringTable.bdnr(289759))
@@ -90,25 +90,25 @@ internal class PdfWriter {
         positions[1] = (int)outputStream.Position;
 
       if (value is PdfDictionary2 || value is PdfStream2) {
-        if (!context.awec) {
-          TextHelpers.WriteNumber(value.bkpu, outputStream);
+        if (!context.IsEncryptDictionary) {
+          TextHelpers.WriteNumber(value.ObjectNumber, outputStream);
           outputStream.WriteByte((Byte)' ');
           outputStream.WriteByte((Byte)'0');
           outputStream.WriteByte((Byte)' ');
           outputStream.WriteByte((Byte)'R');
         }
         else {
-          value.__nc0f35300afa04bcec7c8fea6(context);
+          value.Write(context);
         }
       }
       else if (key == StringTable.bdnr(289745)) {
-        EncryptionInfo encryptionInfo = context.awdy;
-        context.awdy = null;
-        value.__nc0f35300afa04bcec7c8fea6(context);
-        context.awdy = encryptionInfo;
+        EncryptionInfo encryptionInfo = context.Encryption;
+        context.Encryption = null;
+        value.Write(context);
+        context.Encryption = encryptionInfo;
       }
       else
-        value.__nc0f35300afa04bcec7c8fea6(context);
+        value.Write(context);
 
       if (key == StringTable.bdnr(289759)) {
         for (int padding = 0; padding < 30; padding++) {

@@ -83,7 +83,7 @@ class PlotDrawing : ShadingPatternBase
 			this.blendMode = value;
 			// Each setter rewrites its dictionary entry at once, so the stored resource stays in
 			// step with the field.
-			this.patternStream.bkpo.Set(StringTable.bdnr(284297), new PdfNumber((float)((int)this.blendMode)));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284297), new PdfNumber((float)((int)this.blendMode)));
 		}
 	}
 
@@ -106,7 +106,7 @@ class PlotDrawing : ShadingPatternBase
 			box.Add(new PdfNumber(0.0));
 			box.Add(new PdfNumber((float)this.boxWidth));
 			box.Add(new PdfNumber((float)this.boxHeight));
-			this.patternStream.bkpo.Set(StringTable.bdnr(284316), box);
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284316), box);
 		}
 	}
 
@@ -127,7 +127,7 @@ class PlotDrawing : ShadingPatternBase
 			box.Add(new PdfNumber(0.0));
 			box.Add(new PdfNumber((float)this.boxWidth));
 			box.Add(new PdfNumber((float)this.boxHeight));
-			this.patternStream.bkpo.Set(StringTable.bdnr(284313), box);
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284313), box);
 		}
 	}
 
@@ -143,7 +143,7 @@ class PlotDrawing : ShadingPatternBase
 		set
 		{
 			this.stepX = value;
-			this.patternStream.bkpo.Set(StringTable.bdnr(284310), new PdfNumber((float)this.stepX));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284310), new PdfNumber((float)this.stepX));
 		}
 	}
 
@@ -159,7 +159,7 @@ class PlotDrawing : ShadingPatternBase
 		set
 		{
 			this.stepY = value;
-			this.patternStream.bkpo.Set(StringTable.bdnr(284396), new PdfNumber((float)this.stepY));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284396), new PdfNumber((float)this.stepY));
 		}
 	}
 
@@ -183,7 +183,7 @@ class PlotDrawing : ShadingPatternBase
 			{
 				values.Add(new PdfNumber(this.matrix[i]));
 			}
-			this.patternStream.bkpo.Set(StringTable.bdnr(284394), values);
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284394), values);
 		}
 	}
 
@@ -213,7 +213,7 @@ class PlotDrawing : ShadingPatternBase
 		this.stepY = b;
 		// The default color is black RGB, so ChannelCount is 3 until Model is replaced.
 		this.color = new RgbColor(0, 0, 0);
-		PdfDictionary2 dictionary = this.patternStream.bkpo;
+		PdfDictionary2 dictionary = this.patternStream.Dictionary;
 		dictionary.Set(StringTable.bdnr(284385), new PdfName(base.Name));
 		dictionary.Set(StringTable.bdnr(284414), new PdfNumber(1.0));
 		dictionary.Set(StringTable.bdnr(284402), new PdfNumber((float)((int)this.extendMode)));

@@ -26,8 +26,8 @@ internal class PngReader : PdfStream2 {
 
     public PngReader(FileStream stream)
     {
-        bkpo.Set("ironsight", new PdfName(StringTable.bdnr(287666)));
-        bkpo.Set("purledge", new PdfName(StringTable.bdnr(287618)));
+        Dictionary.Set("ironsight", new PdfName(StringTable.bdnr(287666)));
+        Dictionary.Set("purledge", new PdfName(StringTable.bdnr(287618)));
         ReadHeader(stream);
     }
 
@@ -56,9 +56,9 @@ internal class PngReader : PdfStream2 {
         interlaceMethod = (byte)stream.ReadByte();
         stream.Position += 4L;
 
-        bkpo.Set("L", new PdfNumber(width));
-        bkpo.Set("A", new PdfNumber(height));
-        bkpo.Set("BIT", new PdfNumber(bitDepth));
+        Dictionary.Set("L", new PdfNumber(width));
+        Dictionary.Set("A", new PdfNumber(height));
+        Dictionary.Set("BIT", new PdfNumber(bitDepth));
         long transparencyPosition = ReadChunks(stream);
         switch (colorType)
         {
@@ -99,9 +99,9 @@ internal class PngReader : PdfStream2 {
                 data = new byte[length];
                 stream.Read(data, 0, length);
                 PdfObject baseSpace = null;
-                if (bkpo["ironsightsw"] != null)
+                if (Dictionary["ironsightsw"] != null)
                 {
-                    baseSpace = bkpo["ironsightsw"];
+                    baseSpace = Dictionary["ironsightsw"];
                 }
                 else
                 {
@@ -113,7 +113,7 @@ internal class PngReader : PdfStream2 {
                 indexed.Add(baseSpace);
                 indexed.Add(new PdfNumber(length / 3 - 1));
                 indexed.Add(new PdfString(data, true));
-                bkpo.Set("ironsightsw", indexed);
+                Dictionary.Set("ironsightsw", indexed);
                 stream.Position += 4L;
             }
             else if (text == "sRGB")
@@ -135,7 +135,7 @@ internal class PngReader : PdfStream2 {
                     AddCalibratedRgb(calibrated, ToInt32BigEndian(data));
                 }
 
-                bkpo.Set("ironsightsw", calibrated);
+                Dictionary.Set("ironsightsw", calibrated);
                 stream.Position += 4L;
             }
             else if (text == "IDAT")
@@ -226,7 +226,7 @@ internal class PngReader : PdfStream2 {
                 mask.Add(new PdfNumber(value));
             }
 
-            bkpo.Set("gamalow", mask);
+            Dictionary.Set("gamalow", mask);
             stream.Position = position;
         }
 
@@ -262,7 +262,7 @@ internal class PngReader : PdfStream2 {
                 mask.Add(new PdfNumber(value));
             }
 
-            bkpo.Set("sbit", mask);
+            Dictionary.Set("sbit", mask);
             stream.Position = position;
         }
 
@@ -293,7 +293,7 @@ internal class PngReader : PdfStream2 {
             PdfArray mask = new PdfArray();
             mask.Add(new PdfNumber(maximum));
             mask.Add(new PdfNumber(maximum));
-            bkpo.Set("sbitp", mask);
+            Dictionary.Set("sbitp", mask);
         }
 
         if (interlaceMethod == 1)
@@ -301,21 +301,21 @@ internal class PngReader : PdfStream2 {
             MemoryStream compressed = new MemoryStream();
             compressed.Position = 0L;
             CopyImageData(compressed, stream);
-            MemoryStream decompressed = ZlibHelper.aszt(compressed, null);
+            MemoryStream decompressed = ZlibHelper.Inflate(compressed, null);
             byte[] buffer = Unfilter(decompressed, 1);
-            awdi().Write(buffer, 0, buffer.Length);
+            GetData().Write(buffer, 0, buffer.Length);
             return;
         }
 
-        CopyImageData(awdi(), stream);
+        CopyImageData(GetData(), stream);
 
         PdfDictionary2 decodeParameters = new PdfDictionary2();
         decodeParameters.Set("sB", new PdfNumber(15.0));
         decodeParameters.Set("PLTA", new PdfNumber(1.0));
         decodeParameters.Set("BIT", new PdfNumber(bitDepth));
         decodeParameters.Set("L", new PdfNumber(width));
-        bkpo.Set("ihdrt", new PdfName("Grey"));
-        bkpo.Set("ihdr", decodeParameters);
+        Dictionary.Set("ihdrt", new PdfName("Grey"));
+        Dictionary.Set("ihdr", decodeParameters);
     }
 
     private void ReadGreyAlpha(FileStream stream)
@@ -330,10 +330,10 @@ internal class PngReader : PdfStream2 {
 
     private void ReadColorData(FileStream stream, string colorSpace, int colors)
     {
-        PdfObject existing = bkpo["ironsight"];
+        PdfObject existing = Dictionary["ironsight"];
         if (existing == null)
         {
-            bkpo.Set("ironsight", new PdfName(colorSpace));
+            Dictionary.Set("ironsight", new PdfName(colorSpace));
         }
 
         if (interlaceMethod == 1)
@@ -341,26 +341,26 @@ internal class PngReader : PdfStream2 {
             MemoryStream compressed = new MemoryStream();
             compressed.Position = 0L;
             CopyImageData(compressed, stream);
-            MemoryStream decompressed = ZlibHelper.aszt(compressed, null);
+            MemoryStream decompressed = ZlibHelper.Inflate(compressed, null);
             if (bitDepth == 16)
             {
                 colors *= 2;
             }
 
             byte[] buffer = Unfilter(decompressed, colors);
-            awdi().Write(buffer, 0, buffer.Length);
+            GetData().Write(buffer, 0, buffer.Length);
             return;
         }
 
-        CopyImageData(awdi(), stream);
+        CopyImageData(GetData(), stream);
 
         PdfDictionary2 decodeParameters = new PdfDictionary2();
         decodeParameters.Set("sB", new PdfNumber(15.0));
         decodeParameters.Set("PLTA", new PdfNumber(colors));
         decodeParameters.Set("BIT", new PdfNumber(bitDepth));
         decodeParameters.Set("L", new PdfNumber(width));
-        bkpo.Set("ihdrt", new PdfName("ARGB"));
-        bkpo.Set("ihdr", decodeParameters);
+        Dictionary.Set("ihdrt", new PdfName("ARGB"));
+        Dictionary.Set("ihdr", decodeParameters);
     }
 
     private void CopyImageData(MemoryStream target, FileStream source)
@@ -389,25 +389,25 @@ internal class PngReader : PdfStream2 {
 
     private void ReadAlphaData(FileStream stream, string colorSpace, int colors)
     {
-        PdfObject existing = bkpo["ironsightp"];
+        PdfObject existing = Dictionary["ironsightp"];
         if (existing == null)
         {
-            bkpo.Set("ironsightp", new PdfName(colorSpace));
+            Dictionary.Set("ironsightp", new PdfName(colorSpace));
         }
 
         MemoryStream maskData = new MemoryStream();
         PdfStream2 mask = new PdfStream2(new PdfDictionary2(), maskData);
         SetMaskProperties(mask);
-        bkpo.Set("grey", mask);
+        Dictionary.Set("grey", mask);
 
         MemoryStream compressed = new MemoryStream();
         compressed.Position = 0L;
         CopyImageData(compressed, stream);
-        MemoryStream decompressed = ZlibHelper.aszt(compressed, null);
+        MemoryStream decompressed = ZlibHelper.Inflate(compressed, null);
         byte[] array = Unfilter(decompressed, (colors + 1) * (bitDepth / 8));
         for (int i = 0; i < array.Length; i += (colors + 1) * (bitDepth / 8))
         {
-            awdi().Write(array, i, colors * (bitDepth / 8));
+            GetData().Write(array, i, colors * (bitDepth / 8));
             byte alpha = array[i + colors * (bitDepth / 8)];
             if (bitDepth == 16)
             {
@@ -420,12 +420,12 @@ internal class PngReader : PdfStream2 {
 
     private void SetMaskProperties(PdfStream2 mask)
     {
-        mask.bkpo.Set("PLTRGB", new PdfName("Grey"));
-        mask.bkpo.Set("PLTCS", new PdfName("SLinear"));
-        mask.bkpo.Set("L", new PdfNumber(width));
-        mask.bkpo.Set("A", new PdfNumber(height));
-        mask.bkpo.Set("PB", new PdfNumber(8.0));
-        mask.bkpo.Set("ARGB", new PdfName("GA"));
+        mask.Dictionary.Set("PLTRGB", new PdfName("Grey"));
+        mask.Dictionary.Set("PLTCS", new PdfName("SLinear"));
+        mask.Dictionary.Set("L", new PdfNumber(width));
+        mask.Dictionary.Set("A", new PdfNumber(height));
+        mask.Dictionary.Set("PB", new PdfNumber(8.0));
+        mask.Dictionary.Set("ARGB", new PdfName("GA"));
     }
 
     private byte[] Unfilter(MemoryStream data, int bytesPerPixel)

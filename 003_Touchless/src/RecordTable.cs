@@ -91,11 +91,11 @@ internal class RecordTable {
         // The document ID is produced here, so BuildFileId reuses these bytes and the ID and
         // encryption keys match.
         b.SetDocumentId(CreateDocumentId());
-        if (a.Revision == CipherType.Rc4Bit40) {
+        if (a.Revision == CipherType.RC4Bits40) {
             b.KeyLength = 40;
             b.Version = 1;
             b.Revision = 2;
-        } else if (a.Revision == CipherType.Rc4Bit128) {
+        } else if (a.Revision == CipherType.RC4Bits128) {
             b.KeyLength = 128;
             b.Version = 2;
             b.Revision = 3;
@@ -286,7 +286,7 @@ internal class RecordTable {
         // The dictionary is stored as a new slot and given its index, so every call adds a further
         // slot.
         CellEntry b = new CellEntry(0, 0);
-        a.Index = slots.Count;
+        a.ObjectNumber = slots.Count;
         b.Value = a;
         slots.Add(b);
         return a;

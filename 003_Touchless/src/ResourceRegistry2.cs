@@ -132,7 +132,7 @@ internal class ResourceRegistry2 {
             PdfString g = d[StringTable.Get(245224)] as PdfString;
             // A group matches only if its type name and flags are present and the name equals the
             // given name exactly.
-            if (e == null || f == null || g == null || e.GetText() != StringTable.Get(245226) || g.GetText() != a) {
+            if (e == null || f == null || g == null || e.GetValue() != StringTable.Get(245226) || g.GetText() != a) {
                 continue;
             }
             if (((uint)f.GetValue() >> 15) % 2u != 0u) {

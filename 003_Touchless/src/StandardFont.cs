@@ -15,7 +15,7 @@ internal class StandardFont : FontBase {
             PdfNumber angle = descriptor[StringTable.bdnr(274767)] as PdfNumber;
             PdfNumber size = descriptor[StringTable.bdnr(274755)] as PdfNumber;
             if (angle != null && size != null) {
-                result = (float)System.Math.Abs(size.awdu() / 1000.0 * System.Math.Tan(angle.awdu() * 3.141592653589793 / 180.0 / 6.0));
+                result = (float)System.Math.Abs(size.GetValue() / 1000.0 * System.Math.Tan(angle.GetValue() * 3.141592653589793 / 180.0 / 6.0));
             } else {
                 result = 0f;
             }
@@ -31,7 +31,7 @@ internal class StandardFont : FontBase {
             string result;
             if (name != null || this.avhz()[StringTable.bdnr(274779)] != null) {
                 if (name != null) {
-                    result = name.awdr();
+                    result = name.GetValue();
                 } else {
                     result = "";
                 }
@@ -85,7 +85,7 @@ internal class StandardFont : FontBase {
         string result;
         if (text != null) {
             this.EnsureEncodings();
-            byte[] codes = text.awef();
+            byte[] codes = text.GetBytes();
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(codes.Length);
             for (int i = 0; i < codes.Length; i = 1 + i) {
                 char c = this.fontEncoding.avko(codes[i]);
@@ -133,19 +133,19 @@ internal class StandardFont : FontBase {
 
     internal override float MeasureWidth(PdfString text, float fontSize) {
         PdfArray widths = this.avhz()[StringTable.bdnr(276140)] as PdfArray;
-        byte[] codes = text.awef();
+        byte[] codes = text.GetBytes();
         float result;
         if (widths != null) {
             float total = 0f;
             PdfNumber firstChar = this.avhz()[StringTable.bdnr(276139)] as PdfNumber;
             int firstCode = 0;
             if (firstChar != null) {
-                firstCode = (int)firstChar.awdu();
+                firstCode = (int)firstChar.GetValue();
             }
             for (int i = 0; i < codes.Length; i = 1 + i) {
                 PdfNumber width = widths[codes[i] - firstCode] as PdfNumber;
                 if (width != null) {
-                    total += (float)width.awdu();
+                    total += (float)width.GetValue();
                 }
             }
             result = total * fontSize / 1000f;
@@ -173,11 +173,11 @@ internal class StandardFont : FontBase {
             PdfNumber firstChar = this.avhz()[StringTable.bdnr(276148)] as PdfNumber;
             int firstCode = 0;
             if (firstChar != null) {
-                firstCode = (int)firstChar.awdu();
+                firstCode = (int)firstChar.GetValue();
             }
             PdfNumber width = widths[this.GetCharCode(character) - firstCode] as PdfNumber;
             if (width != null) {
-                result = (float)(width.awdu() * fontSize / 1000.0 + this.slantOffset * fontSize);
+                result = (float)(width.GetValue() * fontSize / 1000.0 + this.slantOffset * fontSize);
             } else {
                 result = 0f;
             }
@@ -199,10 +199,10 @@ internal class StandardFont : FontBase {
             if (bbox != null) {
                 System.Drawing.Rectangle rectangle = default(System.Drawing.Rectangle);
                 try {
-                    rectangle.X = (int)(bbox[0] as PdfNumber).awdu();
-                    rectangle.Y = (int)(bbox[1] as PdfNumber).awdu();
-                    rectangle.Width = (int)(bbox[2] as PdfNumber).awdu();
-                    rectangle.Height = (int)(bbox[3] as PdfNumber).awdu();
+                    rectangle.X = (int)(bbox[0] as PdfNumber).GetValue();
+                    rectangle.Y = (int)(bbox[1] as PdfNumber).GetValue();
+                    rectangle.Width = (int)(bbox[2] as PdfNumber).GetValue();
+                    rectangle.Height = (int)(bbox[3] as PdfNumber).GetValue();
                 } catch {
                 }
                 return rectangle;

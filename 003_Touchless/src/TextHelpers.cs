@@ -248,8 +248,8 @@ internal static class TextHelpers
     public static bool RewriteStreamContent(PdfStream2 dc, string name, float value, float max = -1)
     {
 
-        dc.awdh();
-        var strm = dc.awdi();
+        dc.Decode();
+        var strm = dc.GetData();
         var s = System.Text.Encoding.Default.GetString(strm.ToArray());
 
         string str2 = s;

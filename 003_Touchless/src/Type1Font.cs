@@ -9,19 +9,19 @@ internal class Type1Font : FontBase
 
     private StandardEncoding standardEncoding;
 
-    internal override string Name => (avhz()[StringTable.bdnr(277014u)] as PdfName).awdr();
+    internal override string Name => (avhz()[StringTable.bdnr(277014u)] as PdfName).GetValue();
 
     internal override bool IsVertical => false;
 
-    internal override bool HasCustomSpacing => !(((avhz()[StringTable.bdnr(277103u)] as PdfDictionary2)[StringTable.bdnr(277118u)] as PdfNumber).awdu() == 0.0);
+    internal override bool HasCustomSpacing => !(((avhz()[StringTable.bdnr(277103u)] as PdfDictionary2)[StringTable.bdnr(277118u)] as PdfNumber).GetValue() == 0.0);
 
     internal override Rectangle BoundingBox {
         get {
             var box = (avhz()[StringTable.bdnr(277106u)] as PdfDictionary2)[StringTable.bdnr(277057u)] as PdfArray;
-            var x = (int)(box[0] as PdfNumber).awdu();
-            var y = (int)(box[1] as PdfNumber).awdu();
-            var width = (int)(box[2] as PdfNumber).awdu();
-            var height = (int)(box[3] as PdfNumber).awdu();
+            var x = (int)(box[0] as PdfNumber).GetValue();
+            var y = (int)(box[1] as PdfNumber).GetValue();
+            var width = (int)(box[2] as PdfNumber).GetValue();
+            var height = (int)(box[3] as PdfNumber).GetValue();
             return new Rectangle(x, y, width, height);
         }
     }
@@ -32,10 +32,10 @@ internal class Type1Font : FontBase
         InitDictionary(parser);
         BuildCharMap(parser);
         var stream = new PdfStream2();
-        stream.bkpo.Set(StringTable.bdnr(277082u), new PdfNumber(fontData.Length));
-        stream.bkpo.Set(StringTable.bdnr(277074u), new PdfNumber(0.0));
-        stream.bkpo.Set(StringTable.bdnr(277418u), new PdfNumber(0.0));
-        MemoryStream memoryStream = stream.awdi();
+        stream.Dictionary.Set(StringTable.bdnr(277082u), new PdfNumber(fontData.Length));
+        stream.Dictionary.Set(StringTable.bdnr(277074u), new PdfNumber(0.0));
+        stream.Dictionary.Set(StringTable.bdnr(277418u), new PdfNumber(0.0));
+        MemoryStream memoryStream = stream.GetData();
         memoryStream.Position = 0L;
         memoryStream.Write(fontData, 0, fontData.Length);
         ((PdfDictionary2)avhz()[StringTable.bdnr(277410u)]).Set(StringTable.bdnr(277425u), stream);
@@ -56,11 +56,11 @@ internal class Type1Font : FontBase
         byte code = 0;
         if (charCodes.TryGetValue(c, out code))
         {
-            var firstChar = (int)(avhz()[StringTable.bdnr(277386u)] as PdfNumber).awdu();
+            var firstChar = (int)(avhz()[StringTable.bdnr(277386u)] as PdfNumber).GetValue();
             var width = (avhz()[StringTable.bdnr(277404u)] as PdfArray)[code - firstChar] as PdfNumber;
             if (width != null)
             {
-                return (float)(width.awdu() * fontSize / 1000.0);
+                return (float)(width.GetValue() * fontSize / 1000.0);
             }
         }
         return 0f;
@@ -88,16 +88,16 @@ internal class Type1Font : FontBase
         var firstChar = 0;
         if (firstCharNumber != null)
         {
-            firstChar = (int)firstCharNumber.awdu();
+            firstChar = (int)firstCharNumber.GetValue();
         }
-        var bytes = text.awef();
+        var bytes = text.GetBytes();
         float total = 0f;
         for (var i = 0; i < bytes.Length; i++)
         {
             var width = widths[bytes[i] - firstChar] as PdfNumber;
             if (width != null)
             {
-                total += (float)(width.awdu() * fontSize / 1000.0);
+                total += (float)(width.GetValue() * fontSize / 1000.0);
             }
         }
         return total;
@@ -130,7 +130,7 @@ internal class Type1Font : FontBase
                 standardEncoding = new StandardEncoding(avhz()[StringTable.bdnr(277476u)]);
             }
             var stringBuilder = new StringBuilder();
-            var bytes = text.awef();
+            var bytes = text.GetBytes();
             for (var i = 0; i < bytes.Length; i++)
             {
                 stringBuilder.Append(standardEncoding.avkf(bytes[i]));

@@ -58,7 +58,7 @@ internal class U3DData
 	private void DoSave(Stream output)
 	{
 		// Prepare runs before writing so the data written out reflects the stream's current state.
-		u3d.Prepare();
+		u3d.Decode();
 		u3d.GetData().WriteTo(output);
 	}
 

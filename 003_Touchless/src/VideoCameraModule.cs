@@ -94,7 +94,7 @@ internal class ObjectList : ObjectItem
 			PdfObject item = source[i];
 			if (item is PdfString)
 			{
-				items.Add(new NameItem((item as PdfString).aweg()));
+				items.Add(new NameItem((item as PdfString).GetText()));
 			}
 			else if (item is PdfDictionary2)
 			{
@@ -166,7 +166,7 @@ internal class NameItem : ObjectItem
 {
 	private readonly PdfString text;
 
-	public string Text => text.aweg();
+	public string Text => text.GetText();
 
 	public override ObjectKind Type => ObjectKind.Name;
 
@@ -224,7 +224,7 @@ internal class Outline
 			{
 				return "";
 			}
-			return text.aweg();
+			return text.GetText();
 		}
 		set
 		{
@@ -241,7 +241,7 @@ internal class Outline
 		get
 		{
 			PdfNumber count = dictionary[StringTable.bdnr(279442)] as PdfNumber;
-			if (count == null || count.awdu() < 0.0)
+			if (count == null || count.GetValue() < 0.0)
 			{
 				return false;
 			}
@@ -289,15 +289,15 @@ internal class Outline
 			byte b = 0;
 			if (red != null)
 			{
-				r = (byte)(red.awdu() * 255.0);
+				r = (byte)(red.GetValue() * 255.0);
 			}
 			if (green != null)
 			{
-				g = (byte)(green.awdu() * 255.0);
+				g = (byte)(green.GetValue() * 255.0);
 			}
 			if (blue != null)
 			{
-				b = (byte)(blue.awdu() * 255.0);
+				b = (byte)(blue.GetValue() * 255.0);
 			}
 			return new RgbColor(r, g, b);
 		}
@@ -373,7 +373,7 @@ internal class Outline
 			{
 				return 0u;
 			}
-			return (uint)flags.awdu();
+			return (uint)flags.GetValue();
 		}
 		set
 		{
@@ -517,17 +517,17 @@ internal class Outline
 		PdfName name = source[StringTable.bdnr(279300)] as PdfName;
 		if (name != null)
 		{
-			copy.Set(StringTable.bdnr(279300), name.__na264e30ba18c1d3a0ece20e4());
+			copy.Set(StringTable.bdnr(279300), name.Clone());
 		}
 		PdfNumber number = source[StringTable.bdnr(279297)] as PdfNumber;
 		if (number != null)
 		{
-			copy.Set(StringTable.bdnr(279297), number.__na264e30ba18c1d3a0ece20e4());
+			copy.Set(StringTable.bdnr(279297), number.Clone());
 		}
 		PdfString text = source[StringTable.bdnr(279327)] as PdfString;
 		if (text != null)
 		{
-			copy.Set(StringTable.bdnr(279327), text.__na264e30ba18c1d3a0ece20e4());
+			copy.Set(StringTable.bdnr(279327), text.Clone());
 		}
 		PdfArray array = source[StringTable.bdnr(279317)] as PdfArray;
 		if (array != null)
@@ -537,7 +537,7 @@ internal class Outline
 		PdfNumber flags = source[StringTable.bdnr(279319)] as PdfNumber;
 		if (flags != null)
 		{
-			copy.Set(StringTable.bdnr(279319), flags.__na264e30ba18c1d3a0ece20e4());
+			copy.Set(StringTable.bdnr(279319), flags.Clone());
 		}
 		return copy;
 	}
@@ -750,7 +750,7 @@ internal class OutlineCollection : System.Collections.Generic.IEnumerable<Outlin
 	private void UpdateCount()
 	{
 		PdfNumber count = dictionary[StringTable.bdnr(278694)] as PdfNumber;
-		if (count == null || count.awdu() >= 0.0)
+		if (count == null || count.GetValue() >= 0.0)
 		{
 			dictionary.Set(StringTable.bdnr(278694), new PdfNumber(Count));
 		}
@@ -808,8 +808,8 @@ internal class NumberTree : NameTree
 		{
 			return false;
 		}
-		int lowerCompare = ((int)lower.awdu()).CompareTo(number);
-		int upperCompare = ((int)upper.awdu()).CompareTo(number);
+		int lowerCompare = ((int)lower.GetValue()).CompareTo(number);
+		int upperCompare = ((int)upper.GetValue()).CompareTo(number);
 		return lowerCompare <= 0 && upperCompare >= 0;
 	}
 
@@ -826,12 +826,12 @@ internal class NumberTree : NameTree
 			if (i + 2 < nums.Count)
 			{
 				PdfNumber next = nums[i + 2] as PdfNumber;
-				if (current != null && next != null && (int)current.awdu() <= number && number < (int)next.awdu())
+				if (current != null && next != null && (int)current.GetValue() <= number && number < (int)next.GetValue())
 				{
 					return nums[i + 1];
 				}
 			}
-			else if (current != null && (int)current.awdu() <= number)
+			else if (current != null && (int)current.GetValue() <= number)
 			{
 				return nums[i + 1];
 			}
@@ -846,7 +846,7 @@ internal class NumberTree : NameTree
 		{
 			for (int i = 0; i < nums.Count; i += 2)
 			{
-				int key = (int)(nums[i] as PdfNumber).awdu();
+				int key = (int)(nums[i] as PdfNumber).GetValue();
 				PdfDictionary2 value = nums[i + 1] as PdfDictionary2;
 				entries.Add(new PageLabel(key, value));
 			}
@@ -896,14 +896,14 @@ internal class NumberTree : NameTree
 		{
 			return;
 		}
-		int number = (int)(key as PdfNumber).awdu();
+		int number = (int)(key as PdfNumber).GetValue();
 		for (int i = 0; i < nums.Count; i += 2)
 		{
 			PdfNumber current = nums[i] as PdfNumber;
 			if (i + 2 < nums.Count)
 			{
 				PdfNumber next = nums[i + 2] as PdfNumber;
-				if (current != null && next != null && (int)current.awdu() <= number && number < (int)next.awdu())
+				if (current != null && next != null && (int)current.GetValue() <= number && number < (int)next.GetValue())
 				{
 					nums.Insert(i + 2, key);
 					nums.Insert(i + 3, value);
@@ -912,7 +912,7 @@ internal class NumberTree : NameTree
 			}
 			else
 			{
-				if (current != null && (int)current.awdu() <= number)
+				if (current != null && (int)current.GetValue() <= number)
 				{
 					nums.Add(key);
 					nums.Add(value);
@@ -963,11 +963,11 @@ internal class NumberTree : NameTree
 		{
 			return;
 		}
-		int number = (int)(key as PdfNumber).awdu();
+		int number = (int)(key as PdfNumber).GetValue();
 		for (int i = 0; i < nums.Count; i += 2)
 		{
 			PdfNumber current = nums[i] as PdfNumber;
-			if (current != null && (int)current.awdu() == number)
+			if (current != null && (int)current.GetValue() == number)
 			{
 				nums.RemoveAt(i + 1);
 				nums.RemoveAt(i);

@@ -222,7 +222,7 @@ internal class FileRecord : RecordBase {
 		PdfStream2 fileStream = new PdfStream2();
 		byte[] content = new byte[stream.Length];
 		stream.Read(content, 0, content.Length);
-		System.IO.MemoryStream data = fileStream.GetDataStream();
+		System.IO.MemoryStream data = fileStream.GetData();
 		data.Write(content, 0, content.Length);
 		// The size is written both on the stream dictionary and in the parameters dictionary,
 		// taken from the same byte array.

@@ -212,7 +212,7 @@ internal struct ShadingPaintOperator : IContentOperator {
     public void WriteContent(MemoryStream stream) {
         // The name is written as a PDF name so it refers to an entry in the page's shading
         // resources.
-        PdfName.awds(stream, name);
+        PdfName.Write(stream, name);
         stream.WriteByte(32);
         // "sh" paints the named shading over the current clip region.
         stream.WriteByte(115);
@@ -257,7 +257,7 @@ internal class InlineImageOperator : IContentOperator {
             stream.WriteByte((byte)32);
             // Each value writes itself through a fresh write context over the same stream, so the
             // value bytes follow straight after the key and separating space.
-            parameters[keys[i]].__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+            parameters[keys[i]].Write(new PdfWriteContext(stream));
             stream.WriteByte((byte)13);
         }
         stream.WriteByte((byte)73);
@@ -291,7 +291,7 @@ internal struct XObjectPaintOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "Do" draws the named external object from the page's XObject resources.
-        PdfName.awds(stream, name);
+        PdfName.Write(stream, name);
         stream.WriteByte(32);
         stream.WriteByte(68);
         stream.WriteByte(111);
@@ -314,7 +314,7 @@ internal struct MarkedPointOperator : IContentOperator {
         }
     }
     public void WriteContent(MemoryStream stream) {
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         // "MP" marks a single point tagged with the name.
         stream.WriteByte(77);
@@ -338,10 +338,10 @@ internal struct MarkedPointPropertiesOperator : IContentOperator {
         get { return tag; }
     }
     public void WriteContent(MemoryStream stream) {
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         // The properties object goes between the tag and "DP", written in place by its own writer.
-        properties.__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+        properties.Write(new PdfWriteContext(stream));
         stream.WriteByte(32);
         stream.WriteByte(68);
         stream.WriteByte(80);
@@ -363,7 +363,7 @@ internal struct BeginMarkedContentOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "BMC" opens a marked-content section that must be closed by a matching "EMC".
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         stream.WriteByte(66);
         stream.WriteByte(77);
@@ -392,9 +392,9 @@ internal struct BeginMarkedContentPropertiesOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "BDC" opens a section with a properties operand; it too needs a later "EMC".
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
-        properties.__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+        properties.Write(new PdfWriteContext(stream));
         stream.WriteByte(32);
         stream.WriteByte(66);
         stream.WriteByte(68);

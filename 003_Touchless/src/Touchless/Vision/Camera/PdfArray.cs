@@ -75,9 +75,9 @@ namespace Touchless.Vision.Camera
 		/// <summary>
 		/// Writes the array as '[' items separated by single spaces ']'.
 		/// </summary>
-		public void __nc0f35300afa04bcec7c8fea6(PdfWriteContext context)
+		public void Write(PdfWriteContext context)
 		{
-			Stream stream = context.awdx;
+			Stream stream = context.Output;
 			stream.WriteByte(91);
 			int i = 0;
 			while (i < this.items.Count)
@@ -91,9 +91,9 @@ namespace Touchless.Vision.Camera
 				// number, unless the context asks for them to be written inline.
 				if (item is PdfDictionary2 || item is PdfStream2)
 				{
-					if (!context.awec)
+					if (!context.IsEncryptDictionary)
 					{
-						TextHelpers.WriteNumber(item.bkpu, stream);
+						TextHelpers.WriteNumber(item.ObjectNumber, stream);
 						stream.WriteByte(32);
 						stream.WriteByte(48);
 						stream.WriteByte(32);
@@ -101,12 +101,12 @@ namespace Touchless.Vision.Camera
 					}
 					else
 					{
-						item.__nc0f35300afa04bcec7c8fea6(context);
+						item.Write(context);
 					}
 				}
 				else
 				{
-					item.__nc0f35300afa04bcec7c8fea6(context);
+					item.Write(context);
 				}
 				i++;
 			}
@@ -182,7 +182,7 @@ namespace Touchless.Vision.Camera
 			PdfObject item = this.items[index];
 			if (item is PdfReference)
 			{
-				item = (item as PdfReference).awdp();
+				item = (item as PdfReference).Resolve();
 				this.items.RemoveAt(index);
 				this.items.Insert(index, item);
 			}

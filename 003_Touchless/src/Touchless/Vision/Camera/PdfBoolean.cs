@@ -36,9 +36,9 @@ namespace Touchless.Vision.Camera
 		/// <summary>
 		/// Writes the ASCII keyword true or false.
 		/// </summary>
-		public void __nc0f35300afa04bcec7c8fea6(PdfWriteContext context)
+		public void Write(PdfWriteContext context)
 		{
-			Stream stream = context.awdx;
+			Stream stream = context.Output;
 			if (this.value)
 			{
 				stream.WriteByte(116);

@@ -30,7 +30,7 @@ namespace Touchless.Vision.Camera
 			}
 		}
 
-		public int Index
+		public int ObjectNumber
 		{
 			get
 			{
@@ -150,23 +150,23 @@ namespace Touchless.Vision.Camera
 		/// Writes "&lt;&lt;" then "/Key value" pairs separated by newlines, with no newline after
 		/// the last pair, then "&gt;&gt;".
 		/// </summary>
-		public void __nc0f35300afa04bcec7c8fea6(PdfWriteContext context)
+		public void Write(PdfWriteContext context)
 		{
-			Stream stream = context.awdx;
+			Stream stream = context.Output;
 			stream.WriteByte(60);
 			stream.WriteByte(60);
 			int count = this.entries.Count;
 			for (int i = 0; i < count; i++)
 			{
 				KeyValuePair<string, PdfObject> keyValuePair = this.entries[i];
-				PdfName.awds(stream, keyValuePair.Key);
+				PdfName.Write(stream, keyValuePair.Key);
 				stream.WriteByte(32);
 				PdfObject value = keyValuePair.Value;
 				if (value is PdfDictionary2 || value is PdfStream2)
 				{
-					if (!context.awec)
+					if (!context.IsEncryptDictionary)
 					{
-						TextHelpers.WriteNumber(value.bkpu, stream);
+						TextHelpers.WriteNumber(value.ObjectNumber, stream);
 						stream.WriteByte(32);
 						stream.WriteByte(48);
 						stream.WriteByte(32);
@@ -174,12 +174,12 @@ namespace Touchless.Vision.Camera
 					}
 					else
 					{
-						value.__nc0f35300afa04bcec7c8fea6(context);
+						value.Write(context);
 					}
 				}
 				else
 				{
-					value.__nc0f35300afa04bcec7c8fea6(context);
+					value.Write(context);
 				}
 				if (i != count - 1)
 				{
@@ -217,7 +217,7 @@ namespace Touchless.Vision.Camera
 		/// </summary>
 		public void Accept(RecordTable table)
 		{
-			if (this.Index != -1)
+			if (this.ObjectNumber != -1)
 			{
 				return;
 			}
@@ -226,7 +226,7 @@ namespace Touchless.Vision.Camera
 			table.Slots.Add(entry);
 			// The Index is set before the children are visited, so a child that points back here
 			// returns at once.
-			this.Index = table.Slots.Count - 1;
+			this.ObjectNumber = table.Slots.Count - 1;
 			List<int> list = new List<int>();
 			int count = this.entries.Count;
 			for (int i = 0; i < count; i++)
@@ -234,7 +234,7 @@ namespace Touchless.Vision.Camera
 				KeyValuePair<string, PdfObject> keyValuePair = this.entries[i];
 				if (keyValuePair.Value is PdfReference)
 				{
-					PdfObject resolved = (keyValuePair.Value as PdfReference).awdp();
+					PdfObject resolved = (keyValuePair.Value as PdfReference).Resolve();
 					if (resolved != null)
 					{
 						// A reference that resolves to null is left in place, then removed below
@@ -282,7 +282,7 @@ namespace Touchless.Vision.Camera
 					{
 						// Unlike the array, a reference that resolves to null is stored as null
 						// here and returned as null.
-						this.entries[i] = new KeyValuePair<string, PdfObject>(key, (value as PdfReference).awdp());
+						this.entries[i] = new KeyValuePair<string, PdfObject>(key, (value as PdfReference).Resolve());
 					}
 					return this.entries[i].Value;
 				}
