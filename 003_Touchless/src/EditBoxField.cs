@@ -651,7 +651,7 @@ internal partial class EditBoxField : Annotation3
         string appearance = StringTable.GetString(281816) + fontName + StringTable.GetString(281818) + TextHelpers.FormatDecimal(this.font.Size) + StringTable.GetString(281812) + this.textColor.ToString();
         // The colour operator is chosen by component count: 1, 3 or 4. Any other count leaves the
         // string without a colour operator.
-        switch (this.textColor.Space.ComponentCount)
+        switch (this.textColor.Space.ChannelCount)
         {
             case 1:
                 appearance += StringTable.GetString(281809);

@@ -329,6 +329,25 @@ internal class EncryptionInfo
 		return new Rc4Cipher(key, key.Length).Transform(data, 0, length);
 	}
 
+	/// <summary>
+	/// Decrypts the first length bytes of data read for the given object: RC4 for revisions 2 and
+	/// 3; for revisions 4 and 5 the first 16 bytes are the IV of AES-CBC. Data too short or badly
+	/// padded for AES gives an empty result.
+	/// </summary>
+	public byte[] Decrypt(byte[] data, int length, int objectNumber, int generation)
+	{
+		if (this.Revision >= 5)
+		{
+			return AesCbcDecrypt(this.fileKey, data, length);
+		}
+		byte[] key = this.ObjectKey(objectNumber, generation);
+		if (this.Revision == 4)
+		{
+			return AesCbcDecrypt(key, data, length);
+		}
+		return new Rc4Cipher(key, key.Length).Transform(data, 0, length);
+	}
+
 	private byte[] ObjectKey(int objectNumber, int generation)
 	{
 		int n = this.fileKey.Length;
@@ -501,6 +520,32 @@ internal class EncryptionInfo
 			using (ICryptoTransform encryptor = aes.CreateEncryptor())
 			{
 				return Concat(aes.IV, encryptor.TransformFinalBlock(data, 0, length));
+			}
+		}
+	}
+
+	private static byte[] AesCbcDecrypt(byte[] key, byte[] data, int length)
+	{
+		if (length < 32 || length % 16 != 0)
+		{
+			return new byte[0];
+		}
+		using (Aes aes = Aes.Create())
+		{
+			aes.Key = key;
+			aes.IV = Slice(data, 0, 16);
+			aes.Mode = CipherMode.CBC;
+			aes.Padding = PaddingMode.PKCS7;
+			try
+			{
+				using (ICryptoTransform decryptor = aes.CreateDecryptor())
+				{
+					return decryptor.TransformFinalBlock(data, 16, length - 16);
+				}
+			}
+			catch (CryptographicException)
+			{
+				return new byte[0];
 			}
 		}
 	}

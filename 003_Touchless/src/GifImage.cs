@@ -44,8 +44,8 @@ internal class GifImage : PdfStream2 {
 		colorSpace.Add(new PdfString(array, true));
 		this.Dictionary.Set("ColorSpace", colorSpace);
 		b = (byte)a.ReadByte();
-		if (ByteText.asro(new byte[] { b }) == "!") {
-			while (ByteText.asro(new byte[] { b }) != "(") {
+		if (ByteConverter.BytesToString(new byte[] { b }) == "!") {
+			while (ByteConverter.BytesToString(new byte[] { b }) != "(") {
 				b = (byte)a.ReadByte();
 			}
 		}

@@ -1,6 +1,5 @@
 using System.Numerics;
 using System.Windows.Forms;
-using TouchlessLib;
 
 internal partial class GlyphWidthTable : LookupBase
 {

@@ -14,7 +14,7 @@ internal class ImageContent : PdfGraphics {
 	}
 	internal void WriteTo(MemoryStream output, ExportProfile profile) {
 		XObjectPaintOperator paintOperator = new XObjectPaintOperator(profile.SetValue((ContextKey)5, this.imageStream));
-		((IContentOperator)paintOperator).WriteToStream(output);
+		((IContentOperator)paintOperator).WriteTo(output);
 	}
 	internal static PdfStream2 Decode(PdfStream2 source) {
 		MemoryStream sourceData = source.GetData();

@@ -1,4 +1,3 @@
-using TouchlessLib;
 using System.Windows.Forms;
 using System.Drawing;
 

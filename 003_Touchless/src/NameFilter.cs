@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using TouchlessLib;
 
 /// <summary>
 /// Checks a name against looked-up patterns and a fixed list of reserved names.

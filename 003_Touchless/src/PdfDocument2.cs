@@ -524,7 +524,7 @@ internal class PdfDocument2 : IDisposable
 				new TransformOperator(1, 0, 0, 1, dx, dy).WriteTo(Pages[j].Content.Content);
 			}
 
-			new XObjectPaintOperator(content).WriteToStream(Pages[j].Content.Content);
+			new XObjectPaintOperator(content).WriteTo(Pages[j].Content.Content);
 		}
 	}
 	/// <summary>

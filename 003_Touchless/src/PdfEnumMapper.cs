@@ -449,7 +449,7 @@ internal static class PdfEnumMapper
     }
     /// <summary>
     /// Reads an integer code, truncating any fraction, so 1.9 counts as 1. Only 1 and 2 are
-    /// recognised, and every other value, including null, gives Normal.
+    /// recognised, and every other value, including null, gives Left.
     /// </summary>
     public static AutoSizeMode RealToScaleKind(PdfNumber a)
     {
@@ -458,24 +458,24 @@ internal static class PdfEnumMapper
             switch((int)a.GetValue())
             {
                 case 1:
-                    return AutoSizeMode.Bold;
+                    return AutoSizeMode.Center;
                 case 2:
-                    return AutoSizeMode.BoldItalics;
+                    return AutoSizeMode.Right;
             }
         }
-        return AutoSizeMode.Normal;
+        return AutoSizeMode.Left;
     }
     /// <summary>
-    /// Written codes are 0, 1 and 2. Normal and any unlisted member write 0, so they read back as
-    /// Normal.
+    /// Written codes are 0, 1 and 2. Left and any unlisted member write 0, so they read back as
+    /// Left.
     /// </summary>
     public static PdfNumber ScaleKindToReal(AutoSizeMode a)
     {
         switch(a)
         {
-            case AutoSizeMode.Bold:
+            case AutoSizeMode.Center:
                 return new PdfNumber(1d);
-            case AutoSizeMode.BoldItalics:
+            case AutoSizeMode.Right:
                 return new PdfNumber(2d);
         }
         return new PdfNumber(0d);
@@ -542,7 +542,7 @@ internal static class PdfEnumMapper
         PdfArray c = new PdfArray();
         // The concrete color class is chosen from the component count of the color space, so the
         // cast must match that count. For any other count the returned array is empty.
-        switch(a.Space.ComponentCount)
+        switch(a.Space.ChannelCount)
         {
             case 1:
                 c.Add(new PdfNumber((((GrayColor)a).Gray) * 1f / 255f));
@@ -597,7 +597,7 @@ internal static class PdfEnumMapper
     }
     /// <summary>
     /// Same shape as the justify mapping, but with its own table entries. Null or unmatched names
-    /// give Quiet.
+    /// give Solid.
     /// </summary>
     public static BorderStyleKind NameToDashKind(PdfName a)
     {
@@ -605,27 +605,27 @@ internal static class PdfEnumMapper
         {
             string b = a.GetValue();
             if(b == StringTable.Get(308629))
-                return BorderStyleKind.Focus;
+                return BorderStyleKind.Dashed;
             if(b == StringTable.Get(308631))
-                return BorderStyleKind.Format;
+                return BorderStyleKind.Beveled;
             if(b == StringTable.Get(308625))
-                return BorderStyleKind.Google;
+                return BorderStyleKind.Inset;
             if(b == StringTable.Get(308627))
-                return BorderStyleKind.Names;
+                return BorderStyleKind.Underline;
         }
-        return BorderStyleKind.Quiet;
+        return BorderStyleKind.Solid;
     }
     public static PdfName DashKindToName(BorderStyleKind a)
     {
         switch(a)
         {
-            case BorderStyleKind.Focus:
+            case BorderStyleKind.Dashed:
                 return new PdfName(StringTable.Get(308719));
-            case BorderStyleKind.Format:
+            case BorderStyleKind.Beveled:
                 return new PdfName(StringTable.Get(308717));
-            case BorderStyleKind.Google:
+            case BorderStyleKind.Inset:
                 return new PdfName(StringTable.Get(308713));
-            case BorderStyleKind.Names:
+            case BorderStyleKind.Underline:
                 return new PdfName(StringTable.Get(308715));
         }
         return new PdfName(StringTable.Get(308709));
@@ -1041,17 +1041,17 @@ internal static class PdfEnumMapper
     }
     /// <summary>
     /// Writes the angle in degrees. Any value other than the three quarter-turn members becomes 0,
-    /// which matches the A0 default on the reading side.
+    /// which matches the Rotate0 default on the reading side.
     /// </summary>
     public static PdfNumber RotationAngleKindToReal(IconType a)
     {
         switch(a)
         {
-            case IconType.H180:
+            case IconType.Rotate180:
                 return new PdfNumber(180d);
-            case IconType.H270:
+            case IconType.Rotate270:
                 return new PdfNumber(270d);
-            case IconType.H90:
+            case IconType.Rotate90:
                 return new PdfNumber(90d);
         }
         return new PdfNumber(0d);
@@ -1059,7 +1059,7 @@ internal static class PdfEnumMapper
     /// <summary>
     /// Reads a rotation angle. The value is truncated to an integer and then reduced with %, which
     /// keeps the sign of the operand in C#. So -90 becomes -90, not 270, and both signs are listed
-    /// for each quarter turn. For example, 450 gives 90 (H90) and -450 gives -90 (H270).
+    /// for each quarter turn. For example, 450 gives 90 (Rotate90) and -450 gives -90 (Rotate270).
     /// </summary>
     public static IconType RealToRotationAngleKind(PdfNumber a)
     {
@@ -1071,17 +1071,17 @@ internal static class PdfEnumMapper
             {
                 case +90:
                 case -270:
-                    return IconType.H90;
+                    return IconType.Rotate90;
                 case +180:
                 case -180:
-                    return IconType.H180;
+                    return IconType.Rotate180;
                 case +270:
                 case -90:
-                    return IconType.H270;
+                    return IconType.Rotate270;
             }
         }
         // A null number, a multiple of 360, or any angle that is not a whole quarter turn after
-        // truncation (for example 45 or 91.5) all give A0.
-        return IconType.A0;
+        // truncation (for example 45 or 91.5) all give Rotate0.
+        return IconType.Rotate0;
     }
 }

@@ -101,11 +101,13 @@ internal class PdfStream2 : PdfObject
 					break;
 				case "ASCIIHexDecode":
 				case "AHx":
-					decoded = DecodeAsciiHex(this.data);
+					this.data.Position = 0L;
+					decoded = HexCopier.ReadAll(this.data);
 					break;
 				case "ASCII85Decode":
 				case "A85":
-					decoded = DecodeAscii85(this.data);
+					this.data.Position = 0L;
+					decoded = Ascii85Copier.ReadAll(this.data);
 					break;
 				case "RunLengthDecode":
 				case "RL":
@@ -238,100 +240,6 @@ internal class PdfStream2 : PdfObject
 			return array[index] as PdfDictionary2;
 		}
 		return null;
-	}
-
-	/// <summary>
-	/// Pairs of hex digits up to '&gt;'; white space is skipped and an odd last digit counts as
-	/// followed by 0.
-	/// </summary>
-	private static MemoryStream DecodeAsciiHex(MemoryStream source)
-	{
-		byte[] input = source.ToArray();
-		MemoryStream output = new MemoryStream();
-		int high = -1;
-		for (int i = 0; i < input.Length; i++)
-		{
-			int c = input[i];
-			if (c == 62)
-			{
-				break;
-			}
-			int digit = c >= 48 && c <= 57 ? c - 48 : c >= 65 && c <= 70 ? c - 55 : c >= 97 && c <= 102 ? c - 87 : -1;
-			if (digit < 0)
-			{
-				continue;
-			}
-			if (high < 0)
-			{
-				high = digit;
-			}
-			else
-			{
-				output.WriteByte((byte)(high * 16 + digit));
-				high = -1;
-			}
-		}
-		if (high >= 0)
-		{
-			output.WriteByte((byte)(high * 16));
-		}
-		return output;
-	}
-
-	/// <summary>
-	/// Groups of five characters '!'..'u' give four bytes, 'z' gives four zero bytes, and "~&gt;"
-	/// ends the data; a last group of n characters gives n - 1 bytes.
-	/// </summary>
-	private static MemoryStream DecodeAscii85(MemoryStream source)
-	{
-		byte[] input = source.ToArray();
-		MemoryStream output = new MemoryStream();
-		long[] group = new long[5];
-		int count = 0;
-		for (int i = 0; i < input.Length; i++)
-		{
-			int c = input[i];
-			if (c == 126)
-			{
-				break;
-			}
-			if (c == 122 && count == 0)
-			{
-				output.WriteByte(0);
-				output.WriteByte(0);
-				output.WriteByte(0);
-				output.WriteByte(0);
-				continue;
-			}
-			if (c < 33 || c > 117)
-			{
-				continue;
-			}
-			group[count++] = c - 33;
-			if (count == 5)
-			{
-				WriteAscii85Group(output, group, 4);
-				count = 0;
-			}
-		}
-		if (count > 1)
-		{
-			for (int i = count; i < 5; i++)
-			{
-				group[i] = 84;
-			}
-			WriteAscii85Group(output, group, count - 1);
-		}
-		return output;
-	}
-
-	private static void WriteAscii85Group(MemoryStream output, long[] group, int bytes)
-	{
-		long value = (((group[0] * 85 + group[1]) * 85 + group[2]) * 85 + group[3]) * 85 + group[4];
-		for (int i = 0; i < bytes; i++)
-		{
-			output.WriteByte((byte)(value >> (24 - 8 * i)));
-		}
 	}
 
 	/// <summary>

@@ -36,7 +36,7 @@ internal class PngReader : PdfStream2 {
         byte[] array = new byte[4];
         stream.Position = 12L;
         stream.Read(array, 0, array.Length);
-        if (ByteText.asro(array) != "IHDR")
+        if (ByteConverter.BytesToString(array) != "IHDR")
         {
             throw new CacheErrorThirteen();
         }
@@ -92,7 +92,7 @@ internal class PngReader : PdfStream2 {
         {
             length = ReadChunkLength(stream, array);
             stream.Read(array, 0, array.Length);
-            text = ByteText.asro(array);
+            text = ByteConverter.BytesToString(array);
             byte[] data = null;
             if (text == "PLTE")
             {
@@ -372,7 +372,7 @@ internal class PngReader : PdfStream2 {
         {
             length = ReadChunkLength(source, array);
             source.Read(array, 0, array.Length);
-            text = ByteText.asro(array);
+            text = ByteConverter.BytesToString(array);
             if (text == "IDAT")
             {
                 byte[] data = new byte[length];

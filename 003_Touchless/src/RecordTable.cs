@@ -195,11 +195,11 @@ internal class RecordTable {
         // keeps the pairs already read.
         for (int n = 0; n < d; n++) {
             bool o;
-            int p = i.ReadInt(out o);
+            int p = i.ReadInteger(out o);
             if (!o) {
                 break;
             }
-            int q = i.ReadInt(out o);
+            int q = i.ReadInteger(out o);
             if (!o) {
                 break;
             }

@@ -1,5 +1,4 @@
 using System.Drawing.Imaging;
-using TouchlessLib;
 using System.Drawing.Drawing2D;
 
 /// <summary>

@@ -11,7 +11,7 @@ internal class ResourceDocument : PdfArray, IDocumentSource {
 		// unrecognised signature leaves both unset, and ComponentCount then has no entry to read.
 		source.Position = 16L;
 		source.Read(buffer, 0, buffer.Length);
-		string signature = ByteText.GetString(buffer);
+		string signature = ByteConverter.BytesToString(buffer);
 		if (signature == StringTable.Get(282858)) {
 			SetColorInfo(profileStream.Dictionary, 4, StringTable.Get(282870));
 		} else if (signature == StringTable.Get(282855)) {
@@ -39,7 +39,7 @@ internal class ResourceDocument : PdfArray, IDocumentSource {
 		for (int index = 16; index < 20; index++) {
 			buffer[index - 16] = profile[index];
 		}
-		string signature = ByteText.GetString(buffer);
+		string signature = ByteConverter.BytesToString(buffer);
 		if (signature == StringTable.Get(282671)) {
 			SetColorInfo(profileStream.Dictionary, 4, StringTable.Get(282683));
 		} else if (signature == StringTable.Get(282660)) {
@@ -60,7 +60,7 @@ internal class ResourceDocument : PdfArray, IDocumentSource {
 			byte[] buffer = new byte[4];
 			file.Position = 16L;
 			file.Read(buffer, 0, buffer.Length);
-			string signature = ByteText.GetString(buffer);
+			string signature = ByteConverter.BytesToString(buffer);
 			if (signature == StringTable.Get(282732)) {
 				SetColorInfo(profileStream.Dictionary, 4, StringTable.Get(282744));
 			} else if (signature == StringTable.Get(282729)) {

@@ -142,12 +142,12 @@ internal class SampledFunction : FunctionBase {
 		// only to reject unsupported classes.
 		source.Position = 12L;
 		source.Read(buffer, 0, 4);
-		ParseProfileClass(ByteText.GetString(buffer));
+		ParseProfileClass(ByteConverter.BytesToString(buffer));
 		source.Position = 16L;
 		source.Read(buffer, 0, 4);
 		channelCount = 0;
 		PdfArray array;
-		MethodKind colorSpace = ParseColorSpace(ByteText.GetString(buffer));
+		MethodKind colorSpace = ParseColorSpace(ByteConverter.BytesToString(buffer));
 		// Lab passes ParseColorSpace but has no case here, leaving channelCount at 0 and the
 		// alternate unset.
 		switch (colorSpace) {

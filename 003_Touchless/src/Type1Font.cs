@@ -206,7 +206,7 @@ internal class Type1Font : FontBase
             var width = 0;
             for (byte code = 32; code < 255; code++)
             {
-                var name = CharNameMap.GetName(ByteText.asrp(code));
+                var name = CharNameMap.GetName(ByteConverter.ByteToChar(code));
                 if (!dictionary.TryGetValue(name, out width))
                 {
                     widths.Add(new PdfNumber(0.0));
@@ -276,7 +276,7 @@ internal class Type1Font : FontBase
         {
             for (byte b = 32; b < 255; b = (byte)(b + 1))
             {
-                var c2 = ByteText.asrp(b);
+                var c2 = ByteConverter.ByteToChar(b);
                 if (!charCodes.ContainsKey(c2))
                 {
                     charCodes.Add(c2, b);

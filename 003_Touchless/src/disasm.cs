@@ -344,7 +344,7 @@ internal class Ascii85Decoder : DecoderBufferStream {
 				finished = true;
 				break;
 			}
-			if (ObjectStreamReader.IsWhitespace(current)) {
+			if (ObjectStreamReader.IsWhiteSpace(current)) {
 				continue;
 			}
 			// A '~' ends the data ('~' starts the "~>" end marker). It also ends any partial
@@ -462,7 +462,7 @@ internal class HexDecoder : DecoderStream {
 	/// </summary>
 	private int ReadNibble() {
 		int current = stream.ReadByte();
-		while (ObjectStreamReader.IsWhitespace(current)) {
+		while (ObjectStreamReader.IsWhiteSpace(current)) {
 			current = stream.ReadByte();
 		}
 		if (current == -1 || current == 62) {

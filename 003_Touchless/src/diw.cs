@@ -36,7 +36,7 @@ internal struct RgbFillColorOperator : IContentOperator {
         stream.WriteByte(114);
         stream.WriteByte(103);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         // Framing of the segment is left to GraphicsWriter; WriteContent writes only the operands
         // and operator.
         GraphicsWriter.WriteSegment(stream, this);
@@ -84,7 +84,7 @@ internal struct CmykStrokeColorOperator : IContentOperator {
         // instead.
         stream.WriteByte(75);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -126,7 +126,7 @@ internal struct CmykFillColorOperator : IContentOperator {
         // "k" (lower case) sets the non-stroking CMYK colour.
         stream.WriteByte(107);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -162,7 +162,7 @@ internal class ResourceNameOperator : IContentOperator {
         byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
         stream.Write(bytes, 0, bytes.Length);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -194,7 +194,7 @@ internal class FontResourceOperator : IContentOperator {
         byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
         stream.Write(bytes, 0, bytes.Length);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -218,7 +218,7 @@ internal struct ShadingPaintOperator : IContentOperator {
         stream.WriteByte(115);
         stream.WriteByte(104);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -274,7 +274,7 @@ internal class InlineImageOperator : IContentOperator {
         stream.WriteByte((byte)69);
         stream.WriteByte((byte)73);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -296,7 +296,7 @@ internal struct XObjectPaintOperator : IContentOperator {
         stream.WriteByte(68);
         stream.WriteByte(111);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -320,7 +320,7 @@ internal struct MarkedPointOperator : IContentOperator {
         stream.WriteByte(77);
         stream.WriteByte(80);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -346,7 +346,7 @@ internal struct MarkedPointPropertiesOperator : IContentOperator {
         stream.WriteByte(68);
         stream.WriteByte(80);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -369,7 +369,7 @@ internal struct BeginMarkedContentOperator : IContentOperator {
         stream.WriteByte(77);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -400,7 +400,7 @@ internal struct BeginMarkedContentPropertiesOperator : IContentOperator {
         stream.WriteByte(68);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -414,7 +414,7 @@ internal struct EndMarkedContentOperator : IContentOperator {
         stream.WriteByte(77);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -430,7 +430,7 @@ internal struct BeginCompatibilityOperator : IContentOperator {
         stream.WriteByte(66);
         stream.WriteByte(88);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -443,7 +443,7 @@ internal struct EndCompatibilityOperator : IContentOperator {
         stream.WriteByte(69);
         stream.WriteByte(88);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
