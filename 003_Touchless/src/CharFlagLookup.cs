@@ -8,7 +8,7 @@ internal partial class CharFlagLookup : LookupBase
     /// <summary>
     /// Get the flag value stored for a character
     /// </summary>
-    public int GetCharFlags(char n)
+    public override int GetCharWidth(char n)
     {
         // Any char is in range when the table has 65536 entries.
         return flagTable[(int)n];

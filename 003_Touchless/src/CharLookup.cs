@@ -5,7 +5,7 @@ internal partial class CharLookup : LookupBase
     /// <summary>
     /// Indexes the table by the char's code unit, so Table must cover every char passed in.
     /// </summary>
-    public int GetValue(char c)
+    public override int GetCharWidth(char c)
     {
         return Table[c];
     }

@@ -5,7 +5,7 @@ internal partial class GlyphWidthTable : LookupBase
 {
     private static readonly ushort[] widths;
 
-    public int GetCharWidth(char character)
+    public override int GetCharWidth(char character)
     {
         // Character code must be below widths.Length, else IndexOutOfRangeException.
         return widths[(int)character];

@@ -2,7 +2,7 @@ internal partial class LookupTable : LookupBase {
 	private static readonly ushort[] charWidths;
 	public LookupTable(){
 	}
-	public int GetCharWidth(char c){
+	public override int GetCharWidth(char c){
 		// Index is the char's UTF-16 code; must lie within charWidths.
 		return charWidths[(int)c];
 	}

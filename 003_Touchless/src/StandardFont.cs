@@ -156,7 +156,7 @@ internal class StandardFont : FontBase {
                 float total = 0f;
                 string decoded = this.DecodeText(text);
                 for (int j = 0; j < decoded.Length; j = 1 + j) {
-                    total += metrics.__n9ca7a85dd23d949e5b91322b(decoded[j]);
+                    total += metrics.GetCharWidth(decoded[j]);
                 }
                 result = total * fontSize / 1000f;
             } else {
