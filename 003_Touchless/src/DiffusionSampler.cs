@@ -52,14 +52,14 @@ internal class DiffusionSampler : ThresholdSampler
     {
         var dwws = new LinkedList<PixelChange>();
         var dString = new byte[5];
-        for (int i = 1; i < Source.rows - 1; i++)
+        for (int i = 1; i < Source.Height - 1; i++)
         {
             var d = dString;
             var f = Source.GetRow(i - 1);
             var g = Source.GetRow(i);
             var v = Source.GetRow(i + 1);
 
-            for (int k = 1; k < Source.cols - 1; k++)
+            for (int k = 1; k < Source.Width - 1; k++)
             {
                 d[0] = f[k];
                 d[1] = g[k - 1];
@@ -88,14 +88,14 @@ internal class DiffusionSampler : ThresholdSampler
     {
         var dwws = new LinkedList<PixelChange>();
         var dString = new byte[9];
-        for (int i = 1; i < Source.rows - 1; i++)
+        for (int i = 1; i < Source.Height - 1; i++)
         {
             var d = dString;
             var f = Source.GetRow(i - 1);
             var g = Source.GetRow(i);
             var v = Source.GetRow(i + 1);
 
-            for (int k = 1; k < Source.cols - 1; k++)
+            for (int k = 1; k < Source.Width - 1; k++)
             {
                 d[0] = f[k - 1];
                 d[1] = f[k];
@@ -122,8 +122,8 @@ internal class DiffusionSampler : ThresholdSampler
 
     private void VerticalVote()
     {
-        int cols = Source.cols;
-        int rows = Source.rows;
+        int cols = Source.Width;
+        int rows = Source.Height;
         var clears = new LinkedList<OptionalPoint>();
         var sets = new LinkedList<OptionalPoint>();
         // The window is y - 1 through y + 2, one row above and two below, so y stops at rows - 3.
@@ -167,8 +167,8 @@ internal class DiffusionSampler : ThresholdSampler
 
     private void NeighborhoodVote()
     {
-        int cols = Source.cols;
-        int rows = Source.rows;
+        int cols = Source.Width;
+        int rows = Source.Height;
         var clears = new LinkedList<OptionalPoint>();
         var sets = new LinkedList<OptionalPoint>();
         for (int y = 1; y < rows - 1; y++)

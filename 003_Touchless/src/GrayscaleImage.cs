@@ -59,10 +59,10 @@ class GrayscaleImage : System.IDisposable, ISampleSource
         this.rowStep = step;
         this.width = this.picture.Width;
         this.height = this.picture.Height;
-        this.OutputWidth = this.width;
+        this.Width = this.width;
         // Integer division drops any rows left over. For example, a height of 480 with a step of 4
         // gives 120 rows, and 481 also gives 120.
-        this.RowCount = this.height / this.rowStep;
+        this.Height = this.height / this.rowStep;
         if (this.UseFullTrust)
         {
             this.LoadRowsFast();
@@ -110,8 +110,8 @@ class GrayscaleImage : System.IDisposable, ISampleSource
             g.DrawImage(bitmap, new Point(0, 0));
         }
         this.picture = rotated;
-        this.OutputWidth = this.width;
-        this.RowCount = this.height / this.rowStep;
+        this.Width = this.width;
+        this.Height = this.height / this.rowStep;
         if (this.UseFullTrust)
         {
             this.LoadRowsFast();
@@ -153,8 +153,8 @@ class GrayscaleImage : System.IDisposable, ISampleSource
         copy.ownsPicture = this.ownsPicture;
         copy.width = this.width;
         copy.height = this.height;
-        copy.OutputWidth = this.OutputWidth;
-        copy.RowCount = this.RowCount;
+        copy.Width = this.Width;
+        copy.Height = this.Height;
         copy.rotatedOrigin = new FloatPoint(this.rotatedOrigin.X, this.rotatedOrigin.Y);
         copy.rotatedAxisX = new FloatVector(this.rotatedAxisX.X, this.rotatedAxisX.Y);
         copy.rotatedAxisY = new FloatVector(this.rotatedAxisY.X, this.rotatedAxisY.Y);
@@ -198,7 +198,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
         }
     }
 
-    public Bitmap Picture
+    public Bitmap SourceBitmap
     {
         get
         {
@@ -224,9 +224,9 @@ class GrayscaleImage : System.IDisposable, ISampleSource
     {
     }
 
-    public int OutputWidth { get; private set; }
+    public int Width { get; private set; }
 
-    public int RowCount { get; private set; }
+    public int Height { get; private set; }
 
     public byte[] GetRow(int index)
     {
@@ -248,7 +248,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
             // kept row starts at a stride multiple.
             byte[] pixels = new byte[stride * this.height];
             Marshal.Copy(bitmapData.Scan0, pixels, 0, stride * this.height);
-            this.rows = new byte[this.RowCount][];
+            this.rows = new byte[this.Height][];
             int offset = 0;
             // Moving by stride*rowStep skips the pixel rows that are not sampled.
             int rowStride = stride * this.rowStep;
@@ -264,9 +264,9 @@ class GrayscaleImage : System.IDisposable, ISampleSource
 
     private void ExtractLuminanceRows(int offset, int rowStride, byte[] pixels)   
     {
-        for (int i = 0; i < this.RowCount; i++)
+        for (int i = 0; i < this.Height; i++)
         {
-            byte[] row = new byte[this.OutputWidth];
+            byte[] row = new byte[this.Width];
             for (int ii = 0, j = offset; ii < row.Length; ii++, j += 3)
             {                
                 // Fixed-point luma, with weights summing to 1024 so the shift by 10 divides back.
@@ -280,9 +280,9 @@ class GrayscaleImage : System.IDisposable, ISampleSource
 
     private void ExtractBlueRows(int offset, int rowStride, byte[] pixels)
     {
-        for (int i = 0; i < this.RowCount; i++)
+        for (int i = 0; i < this.Height; i++)
         {
-            byte[] row = new byte[this.OutputWidth];
+            byte[] row = new byte[this.Width];
             for (int ii = 0, j = offset; ii < row.Length; ii++, j += 3)
             {                
                 // The first byte of each 24bpp pixel is blue.
@@ -296,8 +296,8 @@ class GrayscaleImage : System.IDisposable, ISampleSource
 
     private void LoadRowsSlow()
     {
-        int outputWidth = this.OutputWidth;
-        int rowCount = this.RowCount;
+        int outputWidth = this.Width;
+        int rowCount = this.Height;
         byte[][] result = new byte[rowCount][];
 
         for (int i = 0; i < rowCount; i++)

@@ -21,7 +21,7 @@ static class IntegralImage
         builder.Sources = new BitSet[builder.RowCount];
         for (int k = 0; k < builder.RowCount; k++)
         {
-            builder.Sources[k] = source.__n011a1161305fb1a2d9b078d6(k);
+            builder.Sources[k] = source.ReadColumn(k);
         }
         Parallel.ParallelFor(0, builder.RowCount, new Action<int>(builder.AccumulateColumn));
         Parallel.ParallelFor(0, builder.ColumnCount, new Action<int>(builder.AccumulateRow));

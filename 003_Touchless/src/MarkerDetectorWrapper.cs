@@ -24,8 +24,8 @@ internal class ClusterDitherSampler : ThresholdSampler
 
     private void Binarization()
     {
-        cols = Source.cols;
-        rows = Source.rows;
+        cols = Source.Width;
+        rows = Source.Height;
         // The integral image is taken once, before any fill. Discs written below never change the
         // box sums, so the scan order does not matter.
         int[][] integralImage = IntegralImage.BuildIntegralImage(this, cols, rows);
@@ -88,15 +88,15 @@ internal class PassthroughSampler : ColumnSource
     public PassthroughSampler(ISampleSource image)
     {
         this.image = image;
-        rows = new BitSet[image.rows];
-        cols = new BitSet[image.cols];
+        rows = new BitSet[image.Height];
+        cols = new BitSet[image.Width];
     }
 
     /// <summary>
     /// Takes a row index and returns that row's bits, one per column, true where the pixel is
     /// exactly 0. The row is built once and then served from the cache.
     /// </summary>
-    public BitSet GetColumn(int row)
+    public BitSet ReadColumn(int row)
     {
         int rowsIndex;
         lock (rows)
@@ -105,9 +105,9 @@ internal class PassthroughSampler : ColumnSource
 
             if (rows[rowsIndex] == null)
             {
-                rows[rowsIndex] = new BitSet(image.cols);
+                rows[rowsIndex] = new BitSet(image.Width);
                 var rowArray = image.GetRow(row);
-                for (int j = 0; j < image.cols; j++)
+                for (int j = 0; j < image.Width; j++)
                 {
                     rows[rowsIndex][j] = rowArray[j] == 0;
                 }
@@ -118,33 +118,33 @@ internal class PassthroughSampler : ColumnSource
     }
     
     /// <summary>
-    /// Drops only the per-column bit sets; the per-row bits built by GetColumn stay cached.
+    /// Drops only the per-column bit sets; the per-row bits built by ReadColumn stay cached.
     /// </summary>
-    public void ClearRows()
+    public void ClearCache()
     {
         lock (cols)
         {
-            for (int i = 0; i < image.cols; i++)
+            for (int i = 0; i < image.Width; i++)
             {
                 cols[i] = null;
             }
         }
     }
 
-    public BitSet GetRow(int column)
+    public BitSet GetCachedColumn(int column)
     {
         int colsIndex;
-        // Locks are always taken cols then rows here, and GetColumn never takes the cols lock.
+        // Locks are always taken cols then rows here, and ReadColumn never takes the cols lock.
         lock (cols)
         {
             colsIndex = column;
 
             if (cols[colsIndex] == null)
             {
-                cols[colsIndex] = new BitSet(image.rows);
+                cols[colsIndex] = new BitSet(image.Height);
                 for (int j = 0; j < cols[colsIndex].Length; j++)
                 {
-                    cols[colsIndex][j] = GetColumn(j)[column];
+                    cols[colsIndex][j] = ReadColumn(j)[column];
                 }
             }
 
@@ -168,11 +168,11 @@ internal class DefaultSampler : ColumnSource
     public DefaultSampler(ISampleSource image)
     {
         this.image = image;
-        rowsArray = new BitSet[image.rows];
-        colsArray = new BitSet[image.cols];
+        rowsArray = new BitSet[image.Height];
+        colsArray = new BitSet[image.Width];
     }
 
-    public BitSet GetColumn(int r)
+    public BitSet ReadColumn(int r)
     {
         lock (rowsArray)
         {
@@ -180,7 +180,7 @@ internal class DefaultSampler : ColumnSource
 
             if (rowsArray[rowsIndex] == null)
             {
-                rowsArray[rowsIndex] = new BitSet(image.cols);
+                rowsArray[rowsIndex] = new BitSet(image.Width);
                 // localHist is shared between rows and is only touched under the rowsArray lock.
                 if(localHist == null){
                     localHist = new int[localHistSize];
@@ -188,7 +188,7 @@ internal class DefaultSampler : ColumnSource
                     Array.Clear(localHist, 0, localHist.Length);//明示的に0クリア。初期化処理のコストは誤差範囲
                 }
                 byte[] arraysRow = image.GetRow(r);
-                for (int i = 0; i < image.cols; i++)
+                for (int i = 0; i < image.Width; i++)
                 {
                     byte value = arraysRow[i];
                     localHist[value >> 3]++;
@@ -210,7 +210,7 @@ internal class DefaultSampler : ColumnSource
                 int b = c[0];
                 int p = c[1];
                 int diff;
-                for (int i = 1; i < image.cols - 1; i++)
+                for (int i = 1; i < image.Width - 1; i++)
                 {
                     int n = c[i + 1]; //right value
 
@@ -228,16 +228,16 @@ internal class DefaultSampler : ColumnSource
         }
     }
 
-    public void ClearRows()
+    public void ClearCache()
     {
         lock(colsArray){
-            for(int i = 0; i < image.cols; i++){
+            for(int i = 0; i < image.Width; i++){
                 colsArray[i] = null;
             }
         }
     }
 
-    public BitSet GetRow(int column)
+    public BitSet GetCachedColumn(int column)
     {
         lock (colsArray)
         {
@@ -245,10 +245,10 @@ internal class DefaultSampler : ColumnSource
 
             if (colsArray[colsIndex] == null)
             {
-                colsArray[colsIndex] = new BitSet(image.rows);
+                colsArray[colsIndex] = new BitSet(image.Height);
                 for (int j = 0; j < colsArray[colsIndex].Length; j++)
                 {
-                    colsArray[colsIndex][j] = GetColumn(j)[column];
+                    colsArray[colsIndex][j] = ReadColumn(j)[column];
                 }
             }
 

@@ -78,7 +78,7 @@ internal class OrderedDitherSampler : ThresholdSampler
 
 		public void ClearSimilarPixels(int y)
 		{
-			BitSet row = Owner.GetOutputRow(y);
+			BitSet row = Owner.ReadColumn(y);
 			for (int i = Radius; i < SourceWidth - Radius; i += Step)
 			{
 				if (row[i])

@@ -20,7 +20,7 @@ internal class RandomDitherSampler : ColumnSource
 		this.source = source;
 	}
 
-	public BitSet GetOutputRow(int y)
+	public BitSet ReadColumn(int y)
 	{
 		if (rows == null)
 		{
@@ -35,7 +35,7 @@ internal class RandomDitherSampler : ColumnSource
 		return rows[y];
 	}
 
-	public BitSet GetColumn(int x)
+	public BitSet GetCachedColumn(int x)
 	{
 		if (columnCache == null)
 		{
@@ -47,13 +47,13 @@ internal class RandomDitherSampler : ColumnSource
 			BitSet column = columnCache[x];
 			for (int i = 0; i < column.Length; i++)
 			{
-				column[i] = GetOutputRow(i)[x];
+				column[i] = ReadColumn(i)[x];
 			}
 		}
 		return columnCache[x];
 	}
 
-	public void ClearColumnCache()
+	public void ClearCache()
 	{
 		BitSet[] cache = columnCache;
 		if (cache == null)

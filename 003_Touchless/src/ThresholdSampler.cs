@@ -39,17 +39,17 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 		InitializeBlocks();
 	}
 
-	public bool IsReady => true;
+	public bool IsThreadSafe => true;
 
-	public BitSet GetOutputRow(int y)
+	public BitSet ReadColumn(int y)
 	{
 		return OutputRows[y];
 	}
 
 	/// <summary>
-	/// Must be called after the output rows change, or GetColumn keeps returning stale columns.
+	/// Must be called after the output rows change, or GetCachedColumn keeps returning stale columns.
 	/// </summary>
-	public void ClearColumnCache()
+	public void ClearCache()
 	{
 		lock (columnCache)
 		{
@@ -60,7 +60,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 		}
 	}
 
-	public BitSet GetColumn(int x)
+	public BitSet GetCachedColumn(int x)
 	{
 		lock (columnCache)
 		{
@@ -71,7 +71,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 				BitSet column = new BitSet(Source.Height);
 				for (int i = 0; i < column.Length; i++)
 				{
-					column[i] = GetOutputRow(i)[x];
+					column[i] = ReadColumn(i)[x];
 				}
 				columnCache[x] = column;
 			}
