@@ -94,15 +94,15 @@ internal class AngleRecognizer : CodecBase
             annotation.Kind = ShapeKind.angle_search;
             // The first corner is repeated to close the outline; the types array must keep the
             // same length of five.
-            annotation.Outline = new Point[] { (Point)v.Corner1, (Point)v.Corner2, (Point)v.Corner3, (Point)v.Corner4, (Point)v.Corner1 };
+            annotation.Outline = new Point[] { (Point)v.BottomLeft, (Point)v.BottomRight, (Point)v.TopRight, (Point)v.TopLeft, (Point)v.BottomLeft };
             annotation.Highlight = Color.Blue;
             byte[] types = new byte[] { (byte)PathPointType.Start,
                                         (byte)PathPointType.Line,
                                         (byte)PathPointType.Line,
                                         (byte)PathPointType.Line, (byte)PathPointType.Line};
             annotation.Bounds = Rectangle.Round(new GraphicsPath(annotation.Outline, types).GetBounds());
-            annotation.Label = v.Directions != null ? v.Directions[0].ToString() : StringTable.Get(347685);
-            annotation.Scale = v.Scale;
+            annotation.Label = v.Values != null ? v.Values[0].ToString() : StringTable.Get(347685);
+            annotation.Scale = v.Score;
             p[i2++] = annotation;
         }
 

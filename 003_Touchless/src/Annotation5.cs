@@ -44,7 +44,7 @@ class Annotation5
         Kind = shapeKind;
         // The first corner is repeated at the end so the outline closes on itself when drawn as a
         // polyline.
-        Outline = new Point[] { contour.bajg, contour.bajh, contour.baji, contour.bajj, contour.bajg };
+        Outline = new Point[] { contour.BottomLeft, contour.BottomRight, contour.TopRight, contour.TopLeft, contour.BottomLeft };
         Highlight = Color.Blue;
         // Path types must match Outline one for one: type 0 starts the figure at the first point,
         // and type 1 draws a line to each of the other four.
@@ -55,8 +55,8 @@ class Annotation5
         }
         // Only the first entry of bajo becomes the label. A non-null but empty bajo would throw
         // here.
-        Label = contour.bajo != null ? contour.bajo[0].ToString() : StringTable.bdnr(309665);
-        Scale = contour.bajp;
+        Label = contour.Values != null ? contour.Values[0].ToString() : StringTable.bdnr(309665);
+        Scale = contour.Score;
     Source = contour;
   }
     public string Label { get

@@ -121,7 +121,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
         {
             // Only field annotations are registered with the document, and this is skipped when
             // document is null.
-            this.document.__n378e29afbaa5d5d16793eb08(copy as Annotation3);
+            this.document.Register(copy as Annotation3);
         }
     }
 
@@ -171,7 +171,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
         }
         if (annotation is Annotation3 && this.document != null)
         {
-            this.document.__ne34cb52ad16203027b410147(annotation as Annotation3);
+            this.document.Unregister(annotation as Annotation3);
         }
     }
 

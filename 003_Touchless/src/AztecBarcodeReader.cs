@@ -117,7 +117,7 @@ internal class AztecBarcodeReader : CodecBase
 			};
 			GraphicsPath graphicsPath = new GraphicsPath(annotation.Outline, types);
 			annotation.Bounds = Rectangle.Round(graphicsPath.GetBounds());
-			annotation.Scale = item.Confidence;
+			annotation.Scale = item.Score;
 			arrayList.Add(annotation);
 		}
 		return (Annotation5[])arrayList.ToArray(typeof(Annotation5));
@@ -140,7 +140,7 @@ internal class AztecBarcodeReader : CodecBase
 			}
 			// A hit is skipped only when the offset is outside the tolerance and is also at least
 			// maxRetries pixels.
-			if (!Tolerance.IsNear(num, 0f, (float)(right.X - left.X) * moduleTolerance) && num >= maxRetries)
+			if (!Tolerance.IsWithin(num, 0f, (float)(right.X - left.X) * moduleTolerance) && num >= maxRetries)
 			{
 				continue;
 			}
@@ -203,7 +203,7 @@ internal class AztecBarcodeReader : CodecBase
 				continue;
 			}
 			symbol.Values = array;
-			symbol.Confidence = confidence;
+			symbol.Score = confidence;
 			results.AddFirst(symbol);
 			visited.AddFirst(symbol);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.ComponentModel;
 
 /// <summary>
 /// Base for marker codecs; holds shared decoder settings, and a subclass supplies the segments via

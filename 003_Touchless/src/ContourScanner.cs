@@ -89,7 +89,7 @@ internal abstract class ContourScanner : ScannerBase
             moduleSize += this.decodeRowStringBuffer[s];
             // If no key reached the limit, reference stays -1 and every ratio is negative, so the
             // method fails.
-            if (!Tolerance.AreEqual((float) ((double) this.decodeRowStringBuffer[s] / (double) reference), 1f, this.MatchTolerance))
+            if (!Tolerance.IsWithin((float) ((double) this.decodeRowStringBuffer[s] / (double) reference), 1f, this.MatchTolerance))
             {
                 return false;
             }
@@ -252,7 +252,7 @@ internal abstract class ContourScanner : ScannerBase
             {
                 if (current == color)
                 {
-                    if (Tolerance.AreEqual(moduleSize, run, tolerance))
+                    if (Tolerance.IsWithin(moduleSize, run, tolerance))
                     {
                         run = 1;
                     }
@@ -366,8 +366,8 @@ internal abstract class ContourScanner : ScannerBase
                     // A bar is accepted if it sits near a whole multiple of the pitch, or exactly
                     // one pitch after the last accepted bar. An out-of-order index rejects the
                     // whole pattern.
-                    bool isNextPitch = Tolerance.AreEqual(distance - lastDistance, pitch, pitch * this.moduleTolerance);
-                    if (Tolerance.AreEqual(position, (float) Math.Round((double) position), 0.4f) || isNextPitch)
+                    bool isNextPitch = Tolerance.IsWithin(distance - lastDistance, pitch, pitch * this.moduleTolerance);
+                    if (Tolerance.IsWithin(position, (float) Math.Round((double) position), 0.4f) || isNextPitch)
                     {
                         OptionalPoint upper = this.FindEdge(walker.Current, startColor, up, searchLimit);
                         OptionalPoint lower = this.FindEdge(walker.Current, startColor, down, searchLimit);

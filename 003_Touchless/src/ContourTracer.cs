@@ -55,7 +55,7 @@ internal class ContourTracer {
   private bool isCovered(OptionalPoint location) {
     LinkedListNode<Contour> llm = resultList.First;
     while(llm != null) {
-      if(llm.Value.bajv(location)) {
+      if(llm.Value.Contains(location)) {
         return true;
       }
       llm = llm.Next;
@@ -86,8 +86,8 @@ internal class ContourTracer {
     Contour uplc = null;
     if(linkList != null && linkList.Count > 0) {
       foreach(Patch link in linkList) {
-        int[] topBorder = readXBorders(link.bajg, link.bajh, link.baji, link.bajj, link.SecondX / 7f, link.SecondY / 7f);
-        int[] leftBorder = readXBorders(link.bajh, link.bajj, link.bajg, link.baji, link.SecondY / 7f, link.SecondX / 7f);
+        int[] topBorder = readXBorders(link.BottomLeft, link.BottomRight, link.TopRight, link.TopLeft, link.SecondX / 7f, link.SecondY / 7f);
+        int[] leftBorder = readXBorders(link.BottomRight, link.TopLeft, link.BottomLeft, link.TopRight, link.SecondY / 7f, link.SecondX / 7f);
         // Grid size grows by 4 modules per step from a base of 17, so 33 borders (32 modules) give
         // round((32-17)/4) = 4; the result is clamped to the range 1 to 44.
         int number = (int) Math.Round((double) ((topBorder.Length - 1 - 17) / 4f));
@@ -104,7 +104,7 @@ internal class ContourTracer {
           if(fd.axxl == topBorder.Length - 1) {
             fixFormat(link, fd, topBorder, leftBorder);
             Contour tPlc = finishLocation(fd, link);
-            if(tPlc != null && (uplc == null || uplc.bajp < tPlc.bajp)) {
+            if(tPlc != null && (uplc == null || uplc.Score < tPlc.Score)) {
               uplc = tPlc;
               break;
             }
@@ -113,12 +113,12 @@ internal class ContourTracer {
         else {
           // When the two axes disagree, the borders are rebuilt as fd.axxl evenly spaced cells,
           // each snapped to the nearest transition peak.
-          topBorder = readFormatByInterpolate(link.bajg, link.bajh, link.baji, link.bajj, link.SecondX / 7f, link.SecondY / 7f, fd.axxl);
-          leftBorder = readFormatByInterpolate(link.bajh, link.bajj, link.bajg, link.baji, link.SecondY / 7f, link.SecondX / 7f, fd.axxl);
+          topBorder = readFormatByInterpolate(link.BottomLeft, link.BottomRight, link.TopRight, link.TopLeft, link.SecondX / 7f, link.SecondY / 7f, fd.axxl);
+          leftBorder = readFormatByInterpolate(link.BottomRight, link.TopLeft, link.BottomLeft, link.TopRight, link.SecondY / 7f, link.SecondX / 7f, fd.axxl);
           fixFormat(link, fd, topBorder, leftBorder);
           Contour tPlc = finishLocation(fd, link);
           if(tPlc != null) {
-            if(uplc == null || uplc.bajp < tPlc.bajp) {
+            if(uplc == null || uplc.Score < tPlc.Score) {
               uplc = tPlc;
               break;
             }
@@ -133,7 +133,7 @@ internal class ContourTracer {
             Contour tPlc = finishLocation(fd, link);
             if (tPlc != null)
             {
-              if(uplc == null || uplc.bajp < tPlc.bajp) {
+              if(uplc == null || uplc.Score < tPlc.Score) {
                 uplc = tPlc;
                 break;
               }
@@ -141,7 +141,7 @@ internal class ContourTracer {
             if(fixFormatWeighted(link, fd)) {
               tPlc = finishLocation(fd, link);
               if(tPlc != null) {
-                if(uplc == null || uplc.bajp < tPlc.bajp) {
+                if(uplc == null || uplc.Score < tPlc.Score) {
                   uplc = tPlc;
                   break;
                 }
@@ -177,17 +177,17 @@ internal class ContourTracer {
 
   private void rotateBandCenters(Arc band, dyq p) {
     var mrc = new[] {
-      band.bajg,
-      band.bajh,
-      band.baji,
-      band.bajj
+      band.BottomLeft,
+      band.BottomRight,
+      band.TopRight,
+      band.TopLeft
     };
     var bvector = band.baqi + band.baqj;
     // The point lies far out along the negated sum of the two band axes, so the corner nearest to
     // it is the one furthest in that direction.
     FloatPoint tplt = new FloatPoint(-bvector.X, -bvector.Y) * 100000f;
     float min_distance = float.MaxValue; //Search the nearest corner
-    FloatPoint bottom_right_corner = band.bajg;
+    FloatPoint bottom_right_corner = band.BottomLeft;
     foreach(var crn in mrc) {
       float distance = (crn - tplt).LengthSquared;
       if(distance < min_distance) {
@@ -209,7 +209,7 @@ internal class ContourTracer {
   }
 
   private void fixFormat(Patch spec, dyq fd, int[] topBorder, int[] leftBorder) {
-    FloatPoint a = spec.bajg, b = spec.bajh, c = spec.baji, d = spec.bajj;
+    FloatPoint a = spec.BottomLeft, b = spec.BottomRight, c = spec.TopRight, d = spec.TopLeft;
     // The corners are nudged by one pixel before the edge vectors are built, so the sampling grid
     // sits slightly inside the outline.
     b.Y++;
@@ -727,7 +727,7 @@ internal class ContourTracer {
       }
     }
     // The bottom-right corner is updated to the refined grid corner.
-    band.bajh = corners[nmatrix - 1][nmatrix - 1];
+    band.BottomRight = corners[nmatrix - 1][nmatrix - 1];
     return b;
   }
 
@@ -803,7 +803,7 @@ internal class ContourTracer {
     // If the measured box is not square within 30% or does not match the expected size within 20%,
     // the box is measured again. The new point lies a sixth of the way from the longer side's
     // edge, and a looser 40% and 30% tolerance is then applied.
-    if(!Tolerance.azqe(e / f, 1f, 0.3f) || !Tolerance.azqe(e / dcenter, 1f, 0.2f)) {
+    if(!Tolerance.IsWithin(e / f, 1f, 0.3f) || !Tolerance.IsWithin(e / dcenter, 1f, 0.2f)) {
       if(e > f) {
         cur = left * 0.8333333f + right * 0.16666667f;
         at = new OptionalPoint((int) Math.Truncate((double) cur.axms), (int) Math.Truncate((double) cur.Y));
@@ -820,7 +820,7 @@ internal class ContourTracer {
       }
     }
     sizeAB = sizeAC = 0f;
-    if(!Tolerance.azqe(e / f, 1f, 0.4f) || !Tolerance.azqe(e / dcenter, 1f, 0.3f)) {
+    if(!Tolerance.IsWithin(e / f, 1f, 0.4f) || !Tolerance.IsWithin(e / dcenter, 1f, 0.3f)) {
       newOrigin = FloatPoint.Empty;
       return false;
     }
@@ -855,8 +855,8 @@ internal class ContourTracer {
             }
           }
         }
-        band.bajo = decodedCodewords;
-        band.bajp = stall;
+        band.Values = decodedCodewords;
+        band.Score = stall;
         return band;
       }
     }

@@ -188,7 +188,7 @@ internal class ContourTracer2
                         FloatVector v2 = (FloatVector)(line2.End - line2.Start);
                         // The normalized dot product must be near 0, meaning the two segments are
                         // close to perpendicular, like adjacent sides of a square.
-                        if (!global::Tolerance.azqe(v1 * v2 / v1.Length / v2.Length, 0, AngleTolerance))
+                        if (!global::Tolerance.IsWithin(v1 * v2 / v1.Length / v2.Length, 0, AngleTolerance))
                             continue;
 
 
@@ -284,7 +284,7 @@ internal class ContourTracer2
                             // through bajv, so one marker is not traced twice.
                             foreach (Contour existing in contours)
                             {
-                                if (existing.bajv(adjacentEnd1))
+                                if (existing.Contains(adjacentEnd1))
                                 {
                                     already = true;
                                     break;
@@ -308,15 +308,15 @@ internal class ContourTracer2
 
                 annotation.Kind = ShapeKind.bkst;
                 String label = "";
-                if (contour.bajo != null)
-                    foreach (Value value in contour.bajo)
+                if (contour.Values != null)
+                    foreach (Value value in contour.Values)
                     {
                         label += value.ToString();
                     }
                 annotation.Label = label;
                 annotation.Highlight = System.Drawing.Color.Blue;
 
-                annotation.Outline = new System.Drawing.Point[] { (System.Drawing.Point)contour.bajg, (System.Drawing.Point)contour.bajh, (System.Drawing.Point)contour.bajj, (System.Drawing.Point)contour.baji, (System.Drawing.Point)contour.bajg };
+                annotation.Outline = new System.Drawing.Point[] { (System.Drawing.Point)contour.BottomLeft, (System.Drawing.Point)contour.BottomRight, (System.Drawing.Point)contour.TopLeft, (System.Drawing.Point)contour.TopRight, (System.Drawing.Point)contour.BottomLeft };
 
                 // One start point followed by four line points, which closes the outline back to
                 // its first corner.
@@ -327,10 +327,10 @@ internal class ContourTracer2
                 );
 
                 annotation.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
-                annotation.Scale = contour.bajp;
+                annotation.Scale = contour.Score;
                 // Contours with scale below 0.001 and a label shorter than 2 characters are
                 // dropped.
-                if (contour.bajp < 0.001f && annotation.Label.Length < 2)
+                if (contour.Score < 0.001f && annotation.Label.Length < 2)
                     continue;
                 ix.Add(annotation);
             }
@@ -641,7 +641,7 @@ internal class ContourTracer2
             {
                 FloatVector v1 = (FloatVector)(End - Start);
                 FloatVector v2 = (FloatVector)(a.End - a.Start);
-                if (!global::Tolerance.azqe((v1 * v2) / v1.Length / v2.Length, 1, 0.2f))
+                if (!global::Tolerance.IsWithin((v1 * v2) / v1.Length / v2.Length, 1, 0.2f))
                     f = false;
             }
             if (f)

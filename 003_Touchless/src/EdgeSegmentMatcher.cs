@@ -11,7 +11,7 @@ class EdgeSegmentMatcher : ShapeFinder
     protected override bool IsCompatibleSegment(LineCandidate l1, LineCandidate l2)
     {
         // Lengths must agree within a seventh of the second length.
-        return Tolerance.CompareValue(l1.Length, l2.Length, l2.Length / 7f);
+        return Tolerance.IsWithin(l1.Length, l2.Length, l2.Length / 7f);
     }
     protected override Point[] BuildPolygon(LineCandidate line1, LineCandidate line2)
     {

@@ -39,8 +39,8 @@ class MarkerDetector : ShapeDetectorBase
         float d1 = (float)Math.Sqrt(halfWidth * halfWidth + halfHeight * halfHeight);
         // Samples 0, 6, 12 and 18 must be within 10% of the half width or half height, and the
         // diagonal samples 3, 9, 15 and 21 within 15% of the half diagonal.
-        if (Tolerance.CompareValue(radii[0] / halfWidth, 1, 0.1f) && Tolerance.CompareValue(radii[6] / halfHeight, 1, 0.1f) && Tolerance.CompareValue(radii[12] / halfWidth, 1f, 0.1f) && Tolerance.CompareValue(radii[18] / halfHeight, 1, 0.1f)
-            && Tolerance.CompareValue(radii[3] / d1, 1, 0.15f) && Tolerance.CompareValue(radii[9] / d1, 1, 0.15f) && Tolerance.CompareValue(radii[15] / d1, 1f, 0.15f) && Tolerance.CompareValue(radii[21] / d1, 1, 0.15f))
+        if (Tolerance.IsWithin(radii[0] / halfWidth, 1, 0.1f) && Tolerance.IsWithin(radii[6] / halfHeight, 1, 0.1f) && Tolerance.IsWithin(radii[12] / halfWidth, 1f, 0.1f) && Tolerance.IsWithin(radii[18] / halfHeight, 1, 0.1f)
+            && Tolerance.IsWithin(radii[3] / d1, 1, 0.15f) && Tolerance.IsWithin(radii[9] / d1, 1, 0.15f) && Tolerance.IsWithin(radii[15] / d1, 1f, 0.15f) && Tolerance.IsWithin(radii[21] / d1, 1, 0.15f))
         { }
         else
             return false;
@@ -71,7 +71,7 @@ class MarkerDetector : ShapeDetectorBase
             for (int j = f.TopLeft.X + w; j < f.TopRight.X - w; j++)
                 if (PixelTest.IsSet(j, i))
                     cnt++;
-            if (Tolerance.CompareCount(cnt, f.Width - 2 * w, f.Width / 4))
+            if (Tolerance.IsWithin(cnt, f.Width - 2 * w, f.Width / 4))
             {
                 matches++;
             }
@@ -91,7 +91,7 @@ class MarkerDetector : ShapeDetectorBase
             for (int j = f.TopLeft.Y + w; j < f.BottomLeft.Y - w; j++)
                 if (PixelTest.IsSet(i, j))
                     cnt++;
-            if (Tolerance.CompareCount(cnt, f.Height - 2 * w, f.Height / 4))
+            if (Tolerance.IsWithin(cnt, f.Height - 2 * w, f.Height / 4))
             {
                 matches++;
             }

@@ -608,7 +608,7 @@ internal class Page
                     Elements[index].SetDocument(targetDocument);
                     if (Elements[index] is Annotation3)
                     {
-                        document.RegisterAnnotation(Elements[index] as Annotation3);
+                        document.Register(Elements[index] as Annotation3);
                     }
                 }
             }

@@ -266,7 +266,7 @@ internal class PatternMatcher
             int count = ratios.Length;
             // When the last element may be left unmatched and it is more than one module off the
             // pattern, it is dropped from scoring.
-            if (!matchLast && !Tolerance.Within(ratios[count - 1], pattern[count - 1], 1f))
+            if (!matchLast && !Tolerance.IsWithin(ratios[count - 1], pattern[count - 1], 1f))
             {
                 count--;
                 dropped = true;
@@ -488,7 +488,7 @@ internal class PatternMatcher
             }
             // Once a group is complete, its total width must lie within 30% of the expected
             // modules times the scale, or the group is rejected.
-            if (count == elements && !fixedScale && !Tolerance.Within((float)sum / (float)modules / currentScale, 1f, 0.3f))
+            if (count == elements && !fixedScale && !Tolerance.IsWithin((float)sum / (float)modules / currentScale, 1f, 0.3f))
                 return null;
             if (count < elements)
                 walker.Advance();

@@ -142,7 +142,7 @@ abstract class ShapeFinder : CodecBase
             float d2 = (l1 - e).Length;
             // The neighbour must start nearer than it ends, start within MaxEndpointDistance, and
             // meet at roughly 90 degrees (sine of the angle difference within 0.1 of 1).
-            if (d1 >= d2 || d1 >= MaxEndpointDistance || !Tolerance.CompareValue((float)Math.Sin(edge.Span - n.Span), 1, 0.1f))
+            if (d1 >= d2 || d1 >= MaxEndpointDistance || !Tolerance.IsWithin((float)Math.Sin(edge.Span - n.Span), 1, 0.1f))
                 continue;
 
             Point[] points = BuildPolygon(edge, n);

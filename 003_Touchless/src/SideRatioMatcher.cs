@@ -14,10 +14,10 @@ class SideRatioMatcher : ShapeFinder
 
     protected override bool IsCompatibleSegment(LineCandidate l1, LineCandidate l2)
     {
-        bool b = Tolerance.CompareValue((float)Math.Cos(l1.Span), 1, 0.1f);
+        bool b = Tolerance.IsWithin((float)Math.Cos(l1.Span), 1, 0.1f);
         if (b)
             return IsSideRatioValid(l1, l2);
-        if (Tolerance.CompareValue((float)Math.Cos(l2.Span), 1, 0.1f))
+        if (Tolerance.IsWithin((float)Math.Cos(l2.Span), 1, 0.1f))
             return IsSideRatioValid(l2, l1);
         return false;
     }

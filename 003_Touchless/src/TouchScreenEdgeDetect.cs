@@ -593,7 +593,7 @@ internal class ShapeBuilder : CodecBase
             byte[] pointTypes = new byte[] { 0, 1, 1, 1, 1 };
             GraphicsPath path = new GraphicsPath(annotation.Outline, pointTypes);
             annotation.Bounds = Rectangle.Round(path.GetBounds());
-            annotation.Scale = contour.Scale;
+            annotation.Scale = contour.Score;
 
             annotations.Add(annotation);
         }

@@ -119,7 +119,7 @@ internal class TrackBuilder
         if (a != c || b != d)
         {
           Segment2 other = (Segment2) this.buckets[c][d];
-          if (global::Tolerance.azqe(segment.Heading, other.Heading, 0.1f))
+          if (global::Tolerance.IsWithin(segment.Heading, other.Heading, 0.1f))
           {
             float x = (other.Start - segment.End).Length;
             float y = (segment.Start - other.End).Length;
@@ -138,7 +138,7 @@ internal class TrackBuilder
                 // it and the absolute form must be near zero to merge.
                 float num2 = cross / segment.Length / offset.Length;
                 float num3 = cross / 2f / (segment.Length + offset.Length);
-                if (global::Tolerance.azqe(num2, 0.0f, 0.2f) && global::Tolerance.azqe(num3, 0.0f, 1f))
+                if (global::Tolerance.IsWithin(num2, 0.0f, 0.2f) && global::Tolerance.IsWithin(num3, 0.0f, 1f))
                   return true;
               }
             }

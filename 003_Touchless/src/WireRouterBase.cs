@@ -229,11 +229,11 @@ internal abstract class WireRouterBase : CodecBase
             // The first corner is repeated to close the outline: 5 points for 4 corners.
             annotation.Outline = new Point[]
             {
-                (Point)contour.CornerA,
-                (Point)contour.CornerB,
-                (Point)contour.CornerC,
-                (Point)contour.CornerD,
-                (Point)contour.CornerA
+                (Point)contour.BottomLeft,
+                (Point)contour.BottomRight,
+                (Point)contour.TopRight,
+                (Point)contour.TopLeft,
+                (Point)contour.BottomLeft
             };
             annotation.Highlight = Color.Blue;
 
@@ -244,7 +244,7 @@ internal abstract class WireRouterBase : CodecBase
             annotation.Bounds = Rectangle.Round(path.GetBounds());
             // Contours that never decoded have null Values and get the fallback string label.
             annotation.Label = contour.Values != null ? contour.Values[0].ToString() : StringTable.Get(346733);
-            annotation.Scale = contour.Quality;
+            annotation.Scale = contour.Score;
 
             results[count++] = annotation;
         }
@@ -577,7 +577,7 @@ internal abstract class WireRouterBase : CodecBase
 
                     FloatVector expected = (first - second).Normalized;
                     FloatVector actual = (near - far).Normalized;
-                    if (!Tolerance.IsNear(expected * actual, 1f, AngleTolerance))
+                    if (!Tolerance.IsWithin(expected * actual, 1f, AngleTolerance))
                         continue;
 
                     float expectedLength = (first - second).Length;
@@ -587,7 +587,7 @@ internal abstract class WireRouterBase : CodecBase
                     // When the lengths agree within LengthTolerance, the traced edge is pushed out
                     // by ExtendFactor steps. Otherwise both edges are clipped to the shorter reach
                     // on each side of the walk line.
-                    if (Tolerance.IsNear(expectedLength / actualLength, 1f, LengthTolerance))
+                    if (Tolerance.IsWithin(expectedLength / actualLength, 1f, LengthTolerance))
                     {
                         shape = new Contour(first,
                             near + direction * range.Step * ExtendFactor,
@@ -646,7 +646,7 @@ internal abstract class WireRouterBase : CodecBase
                 {
                     if (best == null)
                         best = candidate;
-                    else if ((best.CornerB - best.CornerA).Length < (candidate.CornerB - candidate.CornerA).Length)
+                    else if ((best.BottomRight - best.BottomLeft).Length < (candidate.BottomRight - candidate.BottomLeft).Length)
                         best = candidate;
                 }
             }
