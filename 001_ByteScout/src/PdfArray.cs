@@ -24,7 +24,7 @@ internal class PdfArray : PdfObject
 		}
 	}
 
-	public int ObjectNumber
+	public int Depth
 	{
 		get
 		{

@@ -4,7 +4,7 @@ using System.IO;
 
 internal class PdfBoolean : PdfObject
 {
-	public int ObjectNumber
+	public int Depth
 	{
 		get
 		{

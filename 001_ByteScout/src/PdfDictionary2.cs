@@ -26,7 +26,7 @@ internal class PdfDictionary2 : PdfObject
 		}
 	}
 
-	public int ObjectIndex
+	public int Depth
 	{
 		get
 		{
@@ -198,14 +198,14 @@ internal class PdfDictionary2 : PdfObject
 
 	public void Visit(ResourceBuilder builder)
 	{
-		if (this.ObjectIndex != -1)
+		if (this.Depth != -1)
 		{
 			return;
 		}
 		Segment4 segment = new Segment4(0, 0);
 		segment.Value = this;
 		builder.Segments.Add(segment);
-		this.ObjectIndex = builder.Segments.Count - 1;
+		this.Depth = builder.Segments.Count - 1;
 		List<int> list = new List<int>();
 		int count = this.entries.Count;
 		for (int i = 0; i < count; i++)

@@ -1013,7 +1013,7 @@ internal class PdfDocument2 : IDisposable
                                     PdfDictionary2 value = (PdfDictionary2)dictionary["CompliantVersion"];
                                     if (value != null)
                                     {
-                                        return value.ObjectIndex;
+                                        return value.Depth;
                                     }
                                 }
                             }

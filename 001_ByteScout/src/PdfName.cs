@@ -4,7 +4,7 @@ internal class PdfName : PdfObject
 {
   private readonly string name;
 
-  public int Depth2
+  public int Depth
   {
     get
     {

@@ -2,7 +2,7 @@ using System.IO;
 
 internal class PdfNull : PdfObject
 {
-  public int ParentIndex
+  public int Depth
   {
     get
     {

@@ -2,7 +2,7 @@ internal class PdfNumber : PdfObject
 {
     private readonly double value;
 
-    public int ReferenceCount
+    public int Depth
     {
         get
         {

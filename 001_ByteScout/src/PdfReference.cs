@@ -3,7 +3,7 @@ internal class PdfReference : PdfObject
   private int objectNumber;
   private ResourceBuilder resources;
 
-  public int ParentIndex
+  public int Depth
   {
     get
     {

@@ -8,15 +8,15 @@ internal class PdfStream : PdfObject
   private static readonly byte[] StreamKeyword = new byte[8]{ (byte) 10, (byte) 115, (byte) 116, (byte) 114, (byte) 101, (byte) 97, (byte) 109, (byte) 10 };
   private static readonly byte[] EndStreamKeyword = new byte[10]{ (byte) 10, (byte) 101, (byte) 110, (byte) 100, (byte) 115, (byte) 116, (byte) 114, (byte) 101, (byte) 97, (byte) 109 };
 
-  public int SectionIndex
+  public int Depth
   {
     get
     {
-      return this.dictionary.ObjectIndex;
+      return this.dictionary.Depth;
     }
     set
     {
-      this.dictionary.ObjectIndex = value;
+      this.dictionary.Depth = value;
     }
   }
 
@@ -171,12 +171,12 @@ internal class PdfStream : PdfObject
 
   public void Visit(ResourceBuilder resources)
   {
-    if (this.SectionIndex != -1)
+    if (this.Depth != -1)
       return;
     Segment4 segment = new Segment4(0, 0);
     segment.Value = (object) this;
     resources.Segments.Add(segment);
-    this.SectionIndex = resources.Segments.Count - 1;
+    this.Depth = resources.Segments.Count - 1;
     string[] keys = this.dictionary.GetKeys();
     for (int index = 0; index < keys.Length; ++index)
       this.dictionary[keys[index]].Visit(resources);

@@ -3,7 +3,7 @@ using System.Text;
 
 internal class PdfString : PdfObject
 {
-    public int Depth3
+    public int Depth
     {
         get
         {

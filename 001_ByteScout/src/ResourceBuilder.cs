@@ -236,7 +236,7 @@ internal class ResourceBuilder {
         }
 
         Segment4 segment = new Segment4(0, 0);
-        dictionary.ObjectIndex = segments.Count;
+        dictionary.Depth = segments.Count;
         segment.Value = dictionary;
         segments.Add(segment);
         return dictionary;

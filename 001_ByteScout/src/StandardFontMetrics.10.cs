@@ -407,7 +407,8 @@ internal partial class StandardFontMetrics
 				result = this.Metrics4;
 				break;
 			case "Helvetica-Oblique":
-				result = this.cguh;
+				// Helvetica-Oblique has the same widths as Helvetica; no table of its own is kept.
+				result = this.GlyphWidths2;
 				break;
 			case "Symbol":
 				result = this.SymbolEncoding;

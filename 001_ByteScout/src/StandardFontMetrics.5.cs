@@ -3,7 +3,7 @@
 /// the first read of its property and then reused, so every caller shares one instance and should
 /// not change it.
 /// </summary>
-internal class StandardFontMetrics
+internal partial class StandardFontMetrics
 {
 	/// <summary>
 	/// Null until CourierWidths is first read. After that it refers to the same fully built table

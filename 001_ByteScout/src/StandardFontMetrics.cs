@@ -15,10 +15,6 @@ internal partial class StandardFontMetrics {
 
 	private GlyphMetrics spareWidthsFive;
 
-	private GlyphMetrics courierTable;
-
-	private GlyphMetrics dingbatsTable;
-
 	private GlyphMetrics spareWidthsEight;
 
 	private GlyphMetrics spareWidthsNine;
@@ -28,8 +24,6 @@ internal partial class StandardFontMetrics {
 	private GlyphMetrics spareWidthsEleven;
 
 	private GlyphMetrics spareWidthsTwelve;
-
-	private GlyphMetrics spareWidthsThirteen;
 
 	/// <summary>
 	/// Lazily builds the width table on first read and caches it in standardWidths, so later reads

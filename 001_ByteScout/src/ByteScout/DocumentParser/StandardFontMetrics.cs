@@ -1,5 +1,3 @@
-namespace ByteScout.DocumentParser
-{
 	internal partial class StandardFontMetrics
 	{
 		public GlyphMetrics Metrics
@@ -2736,4 +2734,3 @@ namespace ByteScout.DocumentParser
 			}
 		}
 	}
-}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The metrics of one standard font: glyph widths in thousandths of the em, by character code and
+/// by glyph name (with its leading slash), and the pair adjustments in glyphCache, keyed by the
+/// left and right glyph names joined ("/A/C").
+/// </summary>
+internal class GlyphMetrics
+{
+	internal Dictionary<string, int> glyphCache = new Dictionary<string, int>();
+
+	private readonly Dictionary<int, int> widthsByCode = new Dictionary<int, int>();
+
+	private readonly Dictionary<string, int> widthsByName = new Dictionary<string, int>();
+
+	/// <summary>
+	/// Adds a glyph. A code of -1 marks a glyph that has no place in the font's built-in encoding;
+	/// it can be found by name only.
+	/// </summary>
+	public void Add(int width, int code, string name)
+	{
+		if (code != -1)
+		{
+			this.widthsByCode[code] = width;
+		}
+		this.widthsByName[name] = width;
+	}
+}
