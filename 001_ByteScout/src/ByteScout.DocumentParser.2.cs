@@ -187,12 +187,12 @@ internal class XrefStreamWriter {
       compressor.Write(predicted.ToArray(), 0, (int) predicted.Length);
       // Finishes the compressor so the compressed stream holds complete output before its length
       // is compared.
-      compressor.aspw();
+      compressor.Finish();
       predicted = predictedCompressed;
       MemoryStream plainCompressed = new MemoryStream();
       ZlibCompressor plainCompressor = new ZlibCompressor(plainCompressed, 6);
       plainCompressor.Write(data.ToArray(), 0, (int) data.Length);
-      plainCompressor.aspw();
+      plainCompressor.Finish();
       data = plainCompressed;
       if (predicted.Length < data.Length) {
         trailer.Add("/DecodeParms", "<</Columns " + rowLength + "/Predictor 12>>");

@@ -25,7 +25,7 @@ internal class EncodedTextNode : ActionBase {
             if (bytes.Length >= 2 && bytes[0] == 254 && bytes[1] == 255) {
                 return System.Text.Encoding.BigEndianUnicode.GetString(bytes, 2, bytes.Length - 2);
             }
-            return AsciiHelper.GetString(bytes);
+            return AsciiHelper.ToAsciiString(bytes);
         }
 
         set {

@@ -63,9 +63,9 @@ class GifFrameReader : PdfStream
         this.Dictionary.Set("ColorSpace", colorSpace);
 
         b = (byte)cake.ReadByte();
-        if (AsciiHelper.GetString(new byte[] { b }) == "\x21")//An '!' starts a comment, continue until that ends.
+        if (AsciiHelper.ToAsciiString(new byte[] { b }) == "\x21")//An '!' starts a comment, continue until that ends.
         {
-            while (AsciiHelper.GetString(new byte[] { b }) != "\r")
+            while (AsciiHelper.ToAsciiString(new byte[] { b }) != "\r")
             {
                 int next = cake.ReadByte();
                 if (next < 0)

@@ -53,7 +53,7 @@ internal class ImageFileReader : PdfStream
 		byte[] buffer = new byte[4];
 		fileStream.Position = 12L;
 		fileStream.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) != "IHDR")
+		if (AsciiHelper.ToAsciiString(buffer) != "IHDR")
 		{
 			throw new UnsupportedFormatException();
 		}
@@ -107,7 +107,7 @@ internal class ImageFileReader : PdfStream
 		{
 			chunkLength = this.ReadChunkLength(fileStream, buffer);
 			fileStream.Read(buffer, 0, buffer.Length);
-			text = AsciiHelper.brss(buffer);
+			text = AsciiHelper.ToAsciiString(buffer);
 			if (text == "PLTE")
 			{
 				byte[] palette = new byte[chunkLength];
@@ -366,7 +366,7 @@ internal class ImageFileReader : PdfStream
 		{
 			chunkLength = this.ReadChunkLength(fileStream, buffer);
 			fileStream.Read(buffer, 0, buffer.Length);
-			chunkType = AsciiHelper.brss(buffer);
+			chunkType = AsciiHelper.ToAsciiString(buffer);
 			if (chunkType == ResourceStrings.DecodeString("", 60780))
 			{
 				byte[] data = new byte[chunkLength];

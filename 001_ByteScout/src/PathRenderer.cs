@@ -32,9 +32,9 @@ class PathRenderer
         IContentOperator operation;
         Multiply(textMatrix, ctm, ref renderMatrix);
         while ((operation = parser.ReadOperation()) != null) {
-            switch (operation.Codec) {
+            switch (operation.Kind) {
                 case OperatorKind.ConcatMatrix:
-                    var concat = operation as ConcatMatrix;
+                    var concat = (ConcatMatrix)operation;
                     Concat(ref ctm, concat);
                     Multiply(textMatrix, ctm, ref renderMatrix);
                     break;
@@ -54,8 +54,8 @@ class PathRenderer
                     Multiply(textMatrix, ctm, ref renderMatrix);
                     break;
 
-                case OperatorKind.PaintXObject:
-                    var resource = options.GetResource((operation as XObjectOperator).Name, ResourceKind.XOBJECT);
+                case OperatorKind.InvokeXObject:
+                    var resource = options.GetResource(((XObjectOperator)operation).Name, ResourceKind.XOBJECT);
                     var form = resource as PdfStream;
                     if (form == null || !(form.Dictionary[ResourceStrings.DecodeString("", 59703)] is PdfName) || (form.Dictionary[ResourceStrings.DecodeString("", 59703)] as PdfName).GetName() != ResourceStrings.DecodeString("", 58236))
                         continue;
@@ -94,13 +94,13 @@ class PathRenderer
 
                 case OperatorKind.SetTextMatrix:
                     continued = false;
-                    SetMatrix(ref textMatrix, (operation as SetTextMatrix));
+                    SetMatrix(ref textMatrix, ((SetTextMatrix)operation));
                     Multiply(textMatrix, ctm, ref renderMatrix);
                     break;
 
                 case OperatorKind.MoveTextPosition:
                     continued = false;
-                    MoveText(ref textMatrix, (operation as MoveTextPosition));
+                    MoveText(ref textMatrix, ((MoveTextPosition)operation));
                     Multiply(textMatrix, ctm, ref renderMatrix);
                     break;
 
@@ -112,72 +112,72 @@ class PathRenderer
 
                 case OperatorKind.MoveTextPositionAndSetLeading:
                     continued = false;
-                    state.Leading = -((operation as MoveTextPositionAndSetLeading).OffsetY);
-                    MoveTextAndSetLeading(ref textMatrix, (operation as MoveTextPositionAndSetLeading));
+                    state.Leading = -(((MoveTextPositionAndSetLeading)operation).OffsetY);
+                    MoveTextAndSetLeading(ref textMatrix, ((MoveTextPositionAndSetLeading)operation));
                     Multiply(textMatrix, ctm, ref renderMatrix);
                     break;
 
                 case OperatorKind.SetFontAndSize:
-                    SetFont(ref state, options, (operation as SetFontAndSize));
+                    SetFont(ref state, options, ((SetFontAndSize)operation));
                     break;
 
                 case OperatorKind.SetTextLeading:
-                    state.Leading = ((operation as SetTextLeading).Leading);
+                    state.Leading = (((SetTextLeading)operation).Leading);
                     break;
 
                 case OperatorKind.SetTextRise:
-                    state.Rise = ((operation as SetTextRise).Rise);
+                    state.Rise = (((SetTextRise)operation).Rise);
                     break;
 
                 case OperatorKind.SetWordSpacing:
-                    state.CharSpacing = ((operation as SetWordSpacing).WordSpacing);
+                    state.CharSpacing = (((SetWordSpacing)operation).WordSpacing);
                     break;
 
                 case OperatorKind.SetCharacterSpacing:
-                    state.WordSpacing = ((operation as SetCharacterSpacing).CharSpacing);
+                    state.WordSpacing = (((SetCharacterSpacing)operation).CharSpacing);
                     break;
 
                 case OperatorKind.SetHorizontalScaling:
-                    state.HorizontalScale = ((operation as SetHorizontalScaling).HorizontalScale);
+                    state.HorizontalScale = (((SetHorizontalScaling)operation).HorizontalScale);
                     break;
 
-                case OperatorKind.ShowText:
+                case OperatorKind.ShowTextObject:
                     if (state.Font == null)
                         continue;
-                    AddText(runs, renderMatrix, ref runIndex, state, continued, operation as ShowTextObject);
+                    AddText(runs, renderMatrix, ref runIndex, state, continued, (ShowTextObject)operation);
                     continued = true;
                     break;
 
                 case OperatorKind.ShowTextArray:
                     if (state.Font == null)
                         continue;
-                    AddTextArray(runs, renderMatrix, ref runIndex, state, continued, operation as ShowTextArray);
+                    AddTextArray(runs, renderMatrix, ref runIndex, state, continued, (ShowTextArray)operation);
                     continued = true;
                     break;
 
-                case OperatorKind.NextLineShowText:
+                case OperatorKind.NextLineShowTextObject:
                     if (state.Font == null)
                         continue;
                     NextLine(ref textMatrix, state.Leading);
                     Multiply(textMatrix, ctm, ref renderMatrix);
-                    AddNextLineText(runs, renderMatrix, runIndex, state, operation as NextLineShowTextObject);
+                    AddNextLineText(runs, renderMatrix, runIndex, state, (NextLineShowTextObject)operation);
                     runIndex++;
                     continued = true;
                     break;
 
-                case OperatorKind.SetSpacingNextLineShowText:
+                case OperatorKind.SetSpacingNextLineShowTextObject:
                     if (state.Font == null)
                         continue;
-                    state.WordSpacing = (operation as SetSpacingNextLineShowTextObject).CharSpacing;
-                    state.CharSpacing = (operation as SetSpacingNextLineShowTextObject).WordSpacing;
+                    state.WordSpacing = ((SetSpacingNextLineShowTextObject)operation).CharSpacing;
+                    state.CharSpacing = ((SetSpacingNextLineShowTextObject)operation).WordSpacing;
                     NextLine(ref textMatrix, state.Leading);
                     Multiply(textMatrix, ctm, ref renderMatrix);
-                    AddSpacedNextLineText(runs, renderMatrix, runIndex, state, operation as SetSpacingNextLineShowTextObject);
+                    AddSpacedNextLineText(runs, renderMatrix, runIndex, state, (SetSpacingNextLineShowTextObject)operation);
                     runIndex++;
                     continued = true;
                     break;
 
-                case OperatorKind.SetRenderMode:
+                case OperatorKind.SetTextRenderMode:
                     break;
 
             }

@@ -428,7 +428,7 @@ internal class PdfRewriter : System.IDisposable
 						System.IO.MemoryStream compressed = new System.IO.MemoryStream();
 						ZlibCompressor compressor = new ZlibCompressor(compressed, 5);
 						compressor.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
-						compressor.aspw();
+						compressor.Finish();
 						entriesData = compressed;
 					}
 					int padding = 0;
@@ -1325,7 +1325,7 @@ internal class PdfRewriter : System.IDisposable
 					System.IO.MemoryStream compressed = new System.IO.MemoryStream();
 					ZlibCompressor compressor = new ZlibCompressor(compressed, 5);
 					compressor.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
-					compressor.aspw();
+					compressor.Finish();
 					entriesData = compressed;
 				}
 				int padding = 0;
@@ -2166,7 +2166,7 @@ internal class PdfRewriter : System.IDisposable
 					System.IO.MemoryStream compressed = new System.IO.MemoryStream();
 					ZlibCompressor compressor = new ZlibCompressor(compressed, 5);
 					compressor.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
-					compressor.aspw();
+					compressor.Finish();
 					entriesData = compressed;
 				}
 				int padding = 0;

@@ -57,10 +57,10 @@ internal class PdfStream : PdfObject
         switch (filters[index])
         {
           case FilterKind.Ascii85:
-            this.data = Ascii85Decoding.Decode(this.data);
+            this.data = new MemoryStream(Ascii85Filter.Decode(this.data.ToArray()));
             break;
           case FilterKind.AsciiHex:
-            this.data = AsciiHexDecoding.Decode(this.data);
+            this.data = new MemoryStream(AsciiHexFilter.DecodeHex(this.data.ToArray()));
             break;
           case FilterKind.RunLength:
             this.data = RunLengthDecoding.DecodeRunLength(this.data);
@@ -75,7 +75,7 @@ internal class PdfStream : PdfObject
             this.data = JpegEncoder.Decode(this.data, this.GetDecodeParms(index));
             break;
           case FilterKind.Flate:
-            this.data = ZlibStreams.Inflate(this.data, this.GetDecodeParms(index));
+            this.data = ZlibStreams.DecompressToMemory(this.data, this.GetDecodeParms(index));
             break;
           case FilterKind.Jbig2:
             this.data = Jbig2Decoding.Decode(this.data, this.GetDecodeParms(index));
@@ -123,7 +123,7 @@ internal class PdfStream : PdfObject
       {
         content = context.outputBuffer;
         content.SetLength(0L);
-        ZlibStreams.Deflate(this.data, content);
+        ZlibStreams.CompressStream(this.data, content);
         this.dictionary.Set(ResourceStrings.DecodeString("\x0002\x0001\x00050\x00040¨²ÀÊɾÓÛ", 62296), (PdfObject) new PdfName(ResourceStrings.DecodeString("\x0003\x0004\x00050\x00060×¡¡¤ÈòÿæÇÄÜ", 59328)));
         prepared = true;
         compressed = true;

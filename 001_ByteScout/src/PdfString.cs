@@ -68,7 +68,7 @@ internal class PdfString : PdfObject
         {
             return Encoding.BigEndianUnicode.GetString(this.data, 2, this.data.Length - 2);
         }
-        return AsciiHelper.GetString(this.data);
+        return AsciiHelper.ToAsciiString(this.data);
     }
 
     public override string ToString()

@@ -54,15 +54,15 @@ internal class ResourceBuilder {
         encryption.OwnerPassword = options.UserPassword;
         encryption.Permissions = options.GetPermissions();
         encryption.SetFileId(CreateFileId());
-        if (options.EncryptionType == EncryptionLevel.Rc4Bit40) {
+        if (options.EncryptionType == EncryptionLevel.Rc4_40Bit) {
             encryption.KeyLength = 40;
             encryption.Version = 1;
             encryption.Revision = 2;
-        } else if (options.EncryptionType == EncryptionLevel.Rc4Bit128) {
+        } else if (options.EncryptionType == EncryptionLevel.Rc4_128Bit) {
             encryption.KeyLength = 128;
             encryption.Version = 2;
             encryption.Revision = 3;
-        } else if (options.EncryptionType == EncryptionLevel.Aes128) {
+        } else if (options.EncryptionType == EncryptionLevel.Aes_128Bit) {
             encryption.KeyLength = 128;
             encryption.Version = 4;
             encryption.Revision = 4;

@@ -72,7 +72,7 @@ internal sealed class StreamParser
 	{
 		byte[] header = new byte[4];
 		input.Read(header, 0, header.Length);
-		string signature = AsciiHelper.brss(header);
+		string signature = AsciiHelper.ToAsciiString(header);
 		if (signature == ResourceStrings.DecodeString("", 62004))
 		{
 			ParseRiff(input, target);
@@ -97,11 +97,11 @@ internal sealed class StreamParser
 		input.Read(buffer, 0, buffer.Length);
 		ReverseBytes(buffer);
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) == ResourceStrings.DecodeString("", 59950))
+		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 59950))
 		{
 			ParseAiff(input, target);
 		}
-		else if (AsciiHelper.brss(buffer) == ResourceStrings.DecodeString("", 58918))
+		else if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 58918))
 		{
 			ParseAifc(input, target);
 		}
@@ -116,7 +116,7 @@ internal sealed class StreamParser
 		byte[] buffer = new byte[4];
 		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 61817), new PdfName(ResourceStrings.DecodeString("", 60646)));
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) != ResourceStrings.DecodeString("", 58618))
+		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 58618))
 		{
 			throw new InvalidFormatException();
 		}
@@ -134,7 +134,7 @@ internal sealed class StreamParser
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 59430), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) != ResourceStrings.DecodeString("", 58847))
+		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 58847))
 		{
 			throw new InvalidFormatException();
 		}
@@ -158,7 +158,7 @@ internal sealed class StreamParser
 	{
 		byte[] buffer = new byte[4];
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) != ResourceStrings.DecodeString("", 60180))
+		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 60180))
 		{
 			throw new InvalidFormatException();
 		}
@@ -181,21 +181,21 @@ internal sealed class StreamParser
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 58924), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) == ResourceStrings.DecodeString("", 57516) && channels >= 2)
+		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 57516) && channels >= 2)
 		{
 			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59045)));
 		}
-		if (AsciiHelper.brss(buffer) == ResourceStrings.DecodeString("", 61189))
+		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 61189))
 		{
 			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 60889)));
 		}
-		if (AsciiHelper.brss(buffer) == ResourceStrings.DecodeString("", 61493))
+		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 61493))
 		{
 			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59833)));
 		}
 		input.Position = chunkEnd;
 		input.Read(buffer, 0, buffer.Length);
-		if (AsciiHelper.brss(buffer) != ResourceStrings.DecodeString("", 62296))
+		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 62296))
 		{
 			throw new InvalidFormatException();
 		}
@@ -251,7 +251,7 @@ internal sealed class StreamParser
 		while (count < 2 && input.Position < input.Length)
 		{
 			input.Read(buffer, 0, buffer.Length);
-			string chunkId = AsciiHelper.brss(buffer);
+			string chunkId = AsciiHelper.ToAsciiString(buffer);
 			if (chunkId == ResourceStrings.DecodeString("", 58135))
 			{
 				input.Read(buffer, 0, buffer.Length);

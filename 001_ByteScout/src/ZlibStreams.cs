@@ -5,13 +5,13 @@ internal class ZlibStreams
 {
 	// Compresses an input stream into an output stream
 	public static void CompressStream(Stream input, Stream output) {
-		DeflateWriter writer = new DeflateWriter(output, -1);
+		ZlibCompressor writer = new ZlibCompressor(output, -1);
 		byte[] buffer = new byte[4096];
 		 int read;
 		while ((read = input.Read(buffer, 0, buffer.Length)) > 0) {
 			writer.Write(buffer, 0, read);
 		}
-		writer.bsrf();
+		writer.Finish();
 	}
 
 	// Decompresses an input stream into a memory stream
