@@ -985,8 +985,8 @@ internal partial class BlockLayout : IDisposable
             hh = -1.0 * charWidth;
         }
 
-        bool rfix = word.StartMatrix.FixRight, 
-            bfix = word.StartMatrix.FixBottom;
+        bool rfix = word.StartMatrix.IsFlippedHorizontally, 
+            bfix = word.StartMatrix.IsFlippedVertically;
 
         if (azimuth == 0)
         {
@@ -1005,7 +1005,7 @@ internal partial class BlockLayout : IDisposable
         {
             result_x = charWidth * Math.Sin(radians);
             hh = -1.0 * charWidth * Math.Cos(radians);
-            if (word.StartMatrix.FixBottom)
+            if (word.StartMatrix.IsFlippedVertically)
             { 
                 result_x -= 0;
             }
@@ -1018,11 +1018,11 @@ internal partial class BlockLayout : IDisposable
 
             hh = 0; 
             result_x = -charWidth * Math.Sin(magicrad);
-            if (word.StartMatrix.FixBottom)
+            if (word.StartMatrix.IsFlippedVertically)
             {
                 result_x += (charWidth * Math.Sin(magicrad));
             }
-            if (word.StartMatrix.FixRight)
+            if (word.StartMatrix.IsFlippedHorizontally)
             {
                 hh += charWidth * Math.Cos(magicrad);
             }

@@ -165,8 +165,8 @@ internal partial class BlockLayout : IDisposable
                                 // on the page.
                                 if (rect != null)
                                 {
-                                    segment.StartMatrix.cgrd += rect[0];
-                                    segment.StartMatrix.cgre += rect[1];
+                                    segment.StartMatrix.X += rect[0];
+                                    segment.StartMatrix.Y += rect[1];
                                     if (segment.IsFloating)
                                     {
                                         foreach (GraphicsPath graphicsPath in segment.Scheme.Paths)
@@ -245,9 +245,9 @@ internal partial class BlockLayout : IDisposable
                         double[] stampRect = PdfUtil.aotr(annotation["/Rect"]);
                         foreach (TextSegment segment in segments)
                         {
-                            segment.StartMatrix.cgrd += stampRect[0];
+                            segment.StartMatrix.X += stampRect[0];
                             segment.StartMatrix[0, 0] = stampRect[2];
-                            segment.StartMatrix.cgre += stampRect[1];
+                            segment.StartMatrix.Y += stampRect[1];
                             segment.StartMatrix[1, 1] = stampRect[3];
                             contents.Add(segment);
                         }
@@ -337,10 +337,10 @@ internal partial class BlockLayout : IDisposable
         // All four BBox corners are transformed because a rotating or skewing /Matrix can move any
         // of them to an extreme. The min/max loop then takes the axis-aligned box around them.
         PointD[] corners = new PointD[4];
-        corners[0] = formMatrix.aply(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[1])));
-        corners[1] = formMatrix.aply(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[1])));
-        corners[2] = formMatrix.aply(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[3])));
-        corners[3] = formMatrix.aply(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[3])));
+        corners[0] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[1])));
+        corners[1] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[1])));
+        corners[2] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[3])));
+        corners[3] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[3])));
         PointD lowerLeft = corners[0];
         PointD upperRight = corners[2];
         for (int i = 0; i < corners.Length; i++)
@@ -379,15 +379,15 @@ internal partial class BlockLayout : IDisposable
         // This builds the mapping from the transformed BBox to /Rect. For example, a BBox of 0 0
         // 100 20 mapped into a Rect of 50 700 250 740 gives a scale of 2 and a translation of (50,
         // 700).
-        Matrix2 transform = Matrix2.apmf(lowerLeft, upperRight, rectLowerLeft, rectUpperRight);
+        Matrix2 transform = Matrix2.FitBox(lowerLeft, upperRight, rectLowerLeft, rectUpperRight);
         // The form matrix translation is multiplied by the transform's scale factors before the
         // two are composed, so that the offset is expressed in the scaled space.
-        formMatrix.cgrd = formMatrix.cgrd * transform.cgrf;
-        formMatrix.cgre = formMatrix.cgre * transform.cgrg;
+        formMatrix.X = formMatrix.X * transform.Width;
+        formMatrix.Y = formMatrix.Y * transform.Height;
         transform *= formMatrix;
         // A degenerate BBox gives a zero-sized source box, and that yields NaN. In that case the
         // interpreter keeps its default matrix.
-        if (!double.IsNaN(transform.cgrd))
+        if (!double.IsNaN(transform.X))
         {
             interpreter.SetCurrentMatrix(transform);
         }
@@ -668,12 +668,12 @@ internal partial class BlockLayout : IDisposable
         }
 
         var startMatrix = new Matrix2();
-        startMatrix.cgrd = offsetX;
-        startMatrix.cgre = offsetY;
+        startMatrix.X = offsetX;
+        startMatrix.Y = offsetY;
         var endMatrix = new Matrix2();
-        endMatrix.cgrd = offsetX + width;
-        endMatrix.cgre = offsetY + height;
-        double scale = endMatrix.cgre - startMatrix.cgre;
+        endMatrix.X = offsetX + width;
+        endMatrix.Y = offsetY + height;
+        double scale = endMatrix.Y - startMatrix.Y;
         var gradientOptions = new GradientOptions();
         string resourcesText = this.Document.anqo(widget["/DR"]);
         string fontRef = "";
@@ -730,7 +730,7 @@ internal partial class BlockLayout : IDisposable
         var charWidths = new List<double>();
         // defaultWidth spreads the field width evenly over the characters (100 units across 4
         // characters gives 25 each); an empty value gets the whole width.
-        double defaultWidth = (value.Length == 0) ? (endMatrix.cgrd - startMatrix.cgrd) : ((endMatrix.cgrd - startMatrix.cgrd) / value.Length);
+        double defaultWidth = (value.Length == 0) ? (endMatrix.X - startMatrix.X) : ((endMatrix.X - startMatrix.X) / value.Length);
         List<byte> bytes = null;
         if (hasEmbeddedFont)
         {
@@ -915,12 +915,12 @@ internal partial class BlockLayout : IDisposable
             {
                 foreach (TextSegment appearanceSegment in appearanceSegments)
                 {
-                    appearanceSegment.StartMatrix.cgrd += offsetX;
-                    appearanceSegment.StartMatrix.cgre += offsetY;
+                    appearanceSegment.StartMatrix.X += offsetX;
+                    appearanceSegment.StartMatrix.Y += offsetY;
                     if (appearanceSegment.EndMatrix != null)
                     {
-                        appearanceSegment.EndMatrix.cgrd += offsetX;
-                        appearanceSegment.EndMatrix.cgre += offsetY;
+                        appearanceSegment.EndMatrix.X += offsetX;
+                        appearanceSegment.EndMatrix.Y += offsetY;
                     }
 
                     // Appearance segments take over the field's flags. Their drawing paths are
@@ -1031,9 +1031,9 @@ internal partial class BlockLayout : IDisposable
             else if (!segment.IsFloating)
             {
                 // With rotation on, only segments that overlap Bounds contribute text.
-                if (!this.Rotation || (this.Rotation && segment.EndMatrix.cgrd > this.Bounds[0] &&
-                                       segment.EndMatrix.cgre > this.Bounds[1] &&
-                                       segment.StartMatrix.cgrd < this.Bounds[2] && segment.StartMatrix.cgre < this.Bounds[3]))
+                if (!this.Rotation || (this.Rotation && segment.EndMatrix.X > this.Bounds[0] &&
+                                       segment.EndMatrix.Y > this.Bounds[1] &&
+                                       segment.StartMatrix.X < this.Bounds[2] && segment.StartMatrix.Y < this.Bounds[3]))
                 {
                     stringBuilder.Append(segment.Text);
                 }

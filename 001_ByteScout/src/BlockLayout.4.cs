@@ -114,7 +114,7 @@ internal partial class BlockLayout : IDisposable
                 double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
 
                 Matrix2 ppnt1 = new Matrix2();
-                Matrix2 last_end_point = perioda.StartMatrix.aplz();
+                Matrix2 last_end_point = perioda.StartMatrix.Clone();
 
                 bool is_cyrillic = false;
 
@@ -134,7 +134,7 @@ internal partial class BlockLayout : IDisposable
                 for (int j = 0; j < perioda.apsk.Count; j++)
                 {
                     double char_w = perioda.Style.apwv * (perioda.Style.apwo / 100.0);
-                    char_w = last_end_point.apmb(char_w).aplq(last_end_point);
+                    char_w = last_end_point.Advance(char_w).DistanceTo(last_end_point);
 
                     // Only 45% of the character's transformed width counts as one unit. A zero or
                     // negative width becomes double.MaxValue, so the ratio below can never exceed
@@ -153,9 +153,9 @@ internal partial class BlockLayout : IDisposable
 
                     if (perioda.apsm[j] < 0)
                     {
-                        Matrix2 now_point = last_end_point.apmb(-perioda.apsm[j]);
-                        ppnt1 = ppnt1.apmb(-perioda.apsm[j]);
-                        double spd_pixels = now_point.aplq(last_end_point);
+                        Matrix2 now_point = last_end_point.Advance(-perioda.apsm[j]);
+                        ppnt1 = ppnt1.Advance(-perioda.apsm[j]);
+                        double spd_pixels = now_point.DistanceTo(last_end_point);
 
                         // Because && binds tighter than ||, this reads as (spaced run and gap
                         // above 1.5 units) or (unspaced run and offset above 0.4 of wwt). Changing
@@ -182,14 +182,14 @@ internal partial class BlockLayout : IDisposable
                             sbt.Append(perioda.Text[j]);
                         }
 
-                        last_end_point = now_point.aplz();
+                        last_end_point = now_point.Clone();
                     }
                     else if (perioda.apsm[j] > 0)
                     {
                         double percpp = perioda.apsk[j] * 100.0 / perioda.Style.apwo;
 
-                        ppnt1 = ppnt1.apmb(-perioda.apsm[j]);
-                        last_end_point = last_end_point.apmb(-perioda.apsm[j]);
+                        ppnt1 = ppnt1.Advance(-perioda.apsm[j]);
+                        last_end_point = last_end_point.Advance(-perioda.apsm[j]);
                         
                         // A zero percentage means a zero width, so the entry is set from the
                         // offset alone (1 minus the adjustment) rather than from a width that does
@@ -243,7 +243,7 @@ internal partial class BlockLayout : IDisposable
 
                 // The end point is pulled back by one character spacing so the run does not extend
                 // past its last glyph.
-                perioda.EndMatrix = perioda.EndMatrix.apmb(-perioda.Style.apwm);
+                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.apwm);
             }
 
             perioda.apsq = Tolerance;
@@ -465,7 +465,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     if (aaaa.Key.Text == bbbb.Key.Text)
                     {
-                        double atoa1 = bbbb.Key.StartMatrix.cgrd - aaaa.Key.StartMatrix.cgrd;
+                        double atoa1 = bbbb.Key.StartMatrix.X - aaaa.Key.StartMatrix.X;
 
                         if (Math.Abs(atoa1) < 0.01)
                         {
@@ -475,7 +475,7 @@ internal partial class BlockLayout : IDisposable
                         return atoa1.CompareTo(0);
                     }
 
-                    return aaaa.Key.StartMatrix.cgre.CompareTo(bbbb.Key.StartMatrix.cgre);
+                    return aaaa.Key.StartMatrix.Y.CompareTo(bbbb.Key.StartMatrix.Y);
                 });
 
                 List<int> ignore = new List<int>();
@@ -488,8 +488,8 @@ internal partial class BlockLayout : IDisposable
 
                     if (i1.Text == i2.Text)
                     {
-                        double dist_x = i2.StartMatrix.cgrd - i1.StartMatrix.cgrd;
-                        double dist_y = i2.StartMatrix.cgre - i1.StartMatrix.cgre;
+                        double dist_x = i2.StartMatrix.X - i1.StartMatrix.X;
+                        double dist_y = i2.StartMatrix.Y - i1.StartMatrix.Y;
                         double sz1 = Math.Round(i1.Style.apwr, 2);
                         double sz2 = Math.Round(i2.Style.apwr, 2);
 
@@ -691,7 +691,7 @@ internal partial class BlockLayout : IDisposable
                 double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
 
                 Matrix2 ppnt1 = new Matrix2();
-                Matrix2 last_end_point = perioda.StartMatrix.aplz();
+                Matrix2 last_end_point = perioda.StartMatrix.Clone();
 
                 double thr_adv = 0.6;
 
@@ -722,7 +722,7 @@ internal partial class BlockLayout : IDisposable
 
                     if (perioda.apsm[j] < 0)
                     {
-                        Matrix2 now_point = last_end_point.apmb(-perioda.apsm[j]);
+                        Matrix2 now_point = last_end_point.Advance(-perioda.apsm[j]);
 
                         if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / wwt > thr_adv)
                         {
@@ -753,7 +753,7 @@ internal partial class BlockLayout : IDisposable
                             sbt.Append(perioda.Text[j]);
                         }
 
-                        last_end_point = now_point.aplz();
+                        last_end_point = now_point.Clone();
                     }
                     else
                     {
@@ -791,7 +791,7 @@ internal partial class BlockLayout : IDisposable
                 perioda.apsl = bbb;
                 perioda.Text = sbt.ToString();
 
-                perioda.EndMatrix = perioda.EndMatrix.apmb(-perioda.Style.apwm);
+                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.apwm);
             }
 
             perioda.apsq = Tolerance;
@@ -953,8 +953,8 @@ internal partial class BlockLayout : IDisposable
                     {
                         if (blockItems[i].Text == blockItems[i + 1].Text)
                         {
-                            double dist_x = blockItems[i + 1].StartMatrix.cgrd - blockItems[i].StartMatrix.cgrd;
-                            double dist_y = blockItems[i + 1].StartMatrix.cgre - blockItems[i].StartMatrix.cgre;
+                            double dist_x = blockItems[i + 1].StartMatrix.X - blockItems[i].StartMatrix.X;
+                            double dist_y = blockItems[i + 1].StartMatrix.Y - blockItems[i].StartMatrix.Y;
                             double sz1 = Math.Round(blockItems[i].Style.apwr, 2);
                             double sz2 = Math.Round(blockItems[i + 1].Style.apwr, 2);
 
@@ -1131,17 +1131,17 @@ internal partial class BlockLayout : IDisposable
         {
             double spaceWidth = item.GetRawWidth() * this.GapFactor;
 
-            Matrix2 startPoint = item.StartMatrix.aplz();
+            Matrix2 startPoint = item.StartMatrix.Clone();
             int firstSpace = item.FindFirstSpace();
             int lastSpace = item.FindLastSpace();
             if (firstSpace > 0)
             {
-                startPoint = startPoint.apmb(item.apuw());
+                startPoint = startPoint.Advance(item.apuw());
             }
-            Matrix2 endPoint = startPoint.aplz();
+            Matrix2 endPoint = startPoint.Clone();
             if (item.aprh == Step.a)
             {
-                endPoint.cgre = item.EndMatrix.cgre;
+                endPoint.Y = item.EndMatrix.Y;
             }
             double gapSum = 0.0;
             int spaceCount = 0;
@@ -1168,12 +1168,12 @@ internal partial class BlockLayout : IDisposable
                             }
                             TextSegment charItem = item.Duplicate();
                             charItem.Slice(wordStart, wordLength - spaceCount);
-                            charItem.StartMatrix = startPoint.aplz();
-                            charItem.EndMatrix = endPoint.aplz();
+                            charItem.StartMatrix = startPoint.Clone();
+                            charItem.EndMatrix = endPoint.Clone();
 
                             if (spaceCount > 0)
                             {
-                                charItem.EndMatrix = charItem.EndMatrix.apmb(-1.0 * gapSum);
+                                charItem.EndMatrix = charItem.EndMatrix.Advance(-1.0 * gapSum);
                             }
 
                             list.Add(charItem);
@@ -1198,12 +1198,12 @@ internal partial class BlockLayout : IDisposable
                         }
                         TextSegment charItem = item.Duplicate();
                         charItem.Slice(wordStart, wordLength - spaceCount);
-                        charItem.StartMatrix = startPoint.aplz();
-                        charItem.EndMatrix = endPoint.aplz();
+                        charItem.StartMatrix = startPoint.Clone();
+                        charItem.EndMatrix = endPoint.Clone();
 
                         if (spaceCount > 0)
                         {
-                            charItem.EndMatrix = charItem.EndMatrix.apmb(-1.0 * gapSum);
+                            charItem.EndMatrix = charItem.EndMatrix.Advance(-1.0 * gapSum);
                         }
 
                         list.Add(charItem);
@@ -1224,27 +1224,27 @@ internal partial class BlockLayout : IDisposable
                     {
                         // With raw values, each glyph advances by its width minus its offset.
                         // Without them, a large negative offset moves the pen backwards as stored.
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i] - item.apsm[i]));
+                        endPoint = endPoint.Advance(Math.Abs(item.apsk[i] - item.apsm[i]));
                     }
                     else
                     {
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i]));
+                        endPoint = endPoint.Advance(Math.Abs(item.apsk[i]));
                     }
                 }
                 else
                 {
                     if ((double)item.apsk[i] < -50 * Math.Abs(item.GetRawWidth()))
                     {
-                        endPoint = endPoint.apmb((double)item.apsk[i]);
+                        endPoint = endPoint.Advance((double)item.apsk[i]);
                     }
                     else
                     {
-                        endPoint = endPoint.apmb(Math.Abs(item.apsk[i]));
+                        endPoint = endPoint.Advance(Math.Abs(item.apsk[i]));
                     }
                 }
                 if (split)
                 {
-                    startPoint = endPoint.aplz();
+                    startPoint = endPoint.Clone();
                 }
             }
             if (wordStart == 0)
@@ -1254,8 +1254,8 @@ internal partial class BlockLayout : IDisposable
             if (lastSpace < item.Length)
             {
                 item.Slice(wordStart, item.Length - wordStart - lastSpace);
-                item.StartMatrix = startPoint.aplz();
-                item.EndMatrix = endPoint.aplz();
+                item.StartMatrix = startPoint.Clone();
+                item.EndMatrix = endPoint.Clone();
             }
             else
             {

@@ -35,7 +35,7 @@ partial class BlockLayout : IDisposable
         if (segment.StepKind == Step.AlignCenter)
             cursor.Y = segment.EndMatrix.Y;
 
-        double scale = segment.StartMatrix.ScaleFactor;
+        double scale = segment.StartMatrix.Width;
         int partStart = 0;
         for (int index = 0; index < segment.Length; index++)
         {
@@ -437,13 +437,13 @@ partial class BlockLayout : IDisposable
                                     if (step - 1 == spaceCount || (spaceCount == 1 && step == 0))
                                     {
                                         added++;
-                                        spaceAdvances.Add((gap - used) / current.StartMatrix.ScaleFactor);
+                                        spaceAdvances.Add((gap - used) / current.StartMatrix.Width);
                                     }
                                     else
                                     {
                                         used += spaceWidth;
                                         added++;
-                                        spaceAdvances.Add(spaceWidth / current.StartMatrix.ScaleFactor);
+                                        spaceAdvances.Add(spaceWidth / current.StartMatrix.Width);
                                     }
                                 }
 
@@ -477,7 +477,7 @@ partial class BlockLayout : IDisposable
                             skipped = true;
                             current = null;
                         }
-                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.FontSize * previous.StartMatrix.ScaleFactor))
+                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.FontSize * previous.StartMatrix.Width))
                         {
                             // A piece lying above previous is emitted before it and both are
                             // closed, which keeps the above piece first in reading order.
@@ -512,9 +512,9 @@ partial class BlockLayout : IDisposable
                                 // Walks previous's glyphs until current's start is within half a
                                 // glyph. position is then the index where current's characters
                                 // overwrite previous's.
-                                while (offset > 0 && offset > Math.Abs(previous.Advances[position]) * previous.StartMatrix.ScaleFactor * 0.5)
+                                while (offset > 0 && offset > Math.Abs(previous.Advances[position]) * previous.StartMatrix.Width * 0.5)
                                 {
-                                    probe = probe.Translate(previous.ScaledDescent + Math.Abs(previous.Advances[position]));
+                                    probe = probe.Advance(previous.ScaledDescent + Math.Abs(previous.Advances[position]));
                                     position++;
 
                                     offset = current.StartMatrix.DistanceTo(probe);
@@ -555,7 +555,7 @@ partial class BlockLayout : IDisposable
                                 if (PdfUtil.IsBlankFrom(previous.Text, position))
                                 {
                                     for (int trailing = previous.Advances.Count - 1; trailing >= position; trailing--)
-                                        previous.EndMatrix = previous.EndMatrix.Translate(previous.ScaledDescent + -1 * previous.GetScaledAdvance(trailing));
+                                        previous.EndMatrix = previous.EndMatrix.Advance(previous.ScaledDescent + -1 * previous.GetScaledAdvance(trailing));
 
                                     previous.Slice(position, previous.Length - position);
                                     lastEnd = previous.EndMatrix.Clone();

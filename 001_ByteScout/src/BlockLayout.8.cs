@@ -304,7 +304,7 @@ internal partial class BlockLayout : IDisposable
                 // Line width is scaled by the render scale and by the average of the two matrix
                 // scale terms. For example, width 2, Scale 1.5 and terms 1 and 1 give a 3-pixel
                 // pen.
-                double num3 = (double)a.Scheme.apkp * this.Scale * (a.StartMatrix.cgrf + a.StartMatrix.cgrg) / 2.0;
+                double num3 = (double)a.Scheme.apkp * this.Scale * (a.StartMatrix.Width + a.StartMatrix.Height) / 2.0;
                 Pen pen = new Pen(color2, (float)num3);
                 // Cap style codes: 0 butt, 1 round, 2 projecting square. Any other value keeps the
                 // Pen defaults.
@@ -452,7 +452,7 @@ internal partial class BlockLayout : IDisposable
             Matrix2 daw = new Matrix2();
             daw[2, 0] = num2;
             daw[2, 1] = num4;
-            Matrix2 daw2 = daw.apme(this.Width, this.Height, this.Rotation2);
+            Matrix2 daw2 = daw.Rotate(this.Width, this.Height, this.Rotation2);
             num2 = daw2[2, 0];
             num4 = daw2[2, 1];
         }

@@ -86,12 +86,12 @@ internal class ContentInterpreter
 
 	public Matrix2 GetCurrentMatrix()
 	{
-		return this.currentMatrix.aplz();
+		return this.currentMatrix.Clone();
 	}
 
 	public void SetCurrentMatrix(Matrix2 a)
 	{
-		this.currentMatrix = a.aplz();
+		this.currentMatrix = a.Clone();
 	}
 
 	public void BeginText()
@@ -285,7 +285,7 @@ internal class ContentInterpreter
 					{
 						throw new ControlException("invalid shader map");
 					}
-					result = new TextSegment(this.currentMatrix.aplz(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), "shading", PdfUtil.ItemFlags.Fill, factory);
+					result = new TextSegment(this.currentMatrix.Clone(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), "shading", PdfUtil.ItemFlags.Fill, factory);
 					this.TextOptions.Reversed = false;
 					break;
 				}
@@ -295,7 +295,7 @@ internal class ContentInterpreter
 					TraceOperation(a.Label);
 					if (this.PendingRun == null)
 					{
-						this.PendingRun = new TextSegment(this.currentMatrix.aplz(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
+						this.PendingRun = new TextSegment(this.currentMatrix.Clone(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
 						this.PendingRun.AppendText("\r\n");
 						break;
 					}
@@ -314,7 +314,7 @@ internal class ContentInterpreter
 					TraceOperation(a.Label);
 					if (this.PendingRun == null)
 					{
-						this.PendingRun = new TextSegment(this.currentMatrix.aplz(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
+						this.PendingRun = new TextSegment(this.currentMatrix.Clone(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
 						this.PendingRun.AppendText("\r\n");
 						break;
 					}
@@ -347,7 +347,7 @@ internal class ContentInterpreter
 					TraceOperation(a.Label);
 					if (this.PendingRun == null)
 					{
-						this.PendingRun = new TextSegment(this.currentMatrix.aplz(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
+						this.PendingRun = new TextSegment(this.currentMatrix.Clone(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), a.Label, PdfUtil.ItemFlags.Path);
 						this.PendingRun.AppendText("\r\n");
 						break;
 					}
@@ -993,8 +993,8 @@ internal class ContentInterpreter
 				text2 = " ";
 			}
 			num5 *= this.TextOptions.apwo / 100.0;
-			this.renderMatrix = this.renderMatrix.apmb(num5);
-			this.lineMatrix = this.lineMatrix.apmb(num5);
+			this.renderMatrix = this.renderMatrix.Advance(num5);
+			this.lineMatrix = this.lineMatrix.Advance(num5);
 
 			char c2 = (c.Length == 0) ? ' ' : c[c.Length - 1];
 			// A space that follows a ligature character is dropped. Its advance is folded into the
@@ -1053,7 +1053,7 @@ internal class ContentInterpreter
 		switch (a.Kind)
 		{
 			case ItemKind.SaveState:
-				this.stateStack.Add(new RenderState(this.currentMatrix.aplz(), this.TextOptions.Clone(), this.CurrentStyle.Clone(), this.currentFont));
+				this.stateStack.Add(new RenderState(this.currentMatrix.Clone(), this.TextOptions.Clone(), this.CurrentStyle.Clone(), this.currentFont));
 				return null;
 			// Q with an empty stack is ignored. Every saved field is copied back. The clip path
 			// list is rebuilt so later clips never change the saved state.
@@ -1064,7 +1064,7 @@ internal class ContentInterpreter
 						return null;
 					}
 					RenderState state = this.stateStack[this.stateStack.Count - 1];
-					this.currentMatrix = state.Context.aplz();
+					this.currentMatrix = state.Context.Clone();
 					this.CurrentStyle.Paths = new List<GraphicsPath>();
 					this.CurrentStyle.Paths.AddRange(state.GraphicsPaths.ToArray());
 					this.currentFont = state.apmi;
@@ -1122,7 +1122,7 @@ internal class ContentInterpreter
 					double ty = PdfUtil.aoqo(parts[parts.Length - 2]);
 					double originX = this.currentMatrix[2, 0];
 					double originY = this.currentMatrix[2, 1];
-					PointD point = this.currentMatrix.aply(new PointD(tx, ty));
+					PointD point = this.currentMatrix.Transform(new PointD(tx, ty));
 					double newX = point.X;
 					double newY = point.Y;
 					this.currentMatrix[2, 1] = 0.0;
@@ -1135,11 +1135,11 @@ internal class ContentInterpreter
 					}
 					else
 					{
-						double dx = tx * PdfUtil.aoqd(this.currentMatrix.cgrh) + ty * PdfUtil.aoqc(this.currentMatrix.cgrh);
-						double dy = ty * PdfUtil.aoqd(this.currentMatrix.cgrh) + tx * PdfUtil.aoqc(this.currentMatrix.cgrh);
-						dx *= this.currentMatrix.cgrf;
-						dy *= this.currentMatrix.cgrg;
-						if (this.currentMatrix.cgrh == -90)
+						double dx = tx * PdfUtil.aoqd(this.currentMatrix.Rotation) + ty * PdfUtil.aoqc(this.currentMatrix.Rotation);
+						double dy = ty * PdfUtil.aoqd(this.currentMatrix.Rotation) + tx * PdfUtil.aoqc(this.currentMatrix.Rotation);
+						dx *= this.currentMatrix.Width;
+						dy *= this.currentMatrix.Height;
+						if (this.currentMatrix.Rotation == -90)
 						{
 							dy = -dy;
 						}
@@ -1165,7 +1165,7 @@ internal class ContentInterpreter
 					if (this.PendingRun != null)
 					{
 						TextSegment finished = this.PendingRun.Duplicate();
-						this.PendingRun = new TextSegment(this.currentMatrix.aplz(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), "", PdfUtil.ItemFlags.Path);
+						this.PendingRun = new TextSegment(this.currentMatrix.Clone(), this.CurrentStyle.Clone(), this.TextOptions.Clone(), "", PdfUtil.ItemFlags.Path);
 						return finished;
 					}
 				}
@@ -1295,14 +1295,14 @@ internal class ContentInterpreter
 		}
 		// The text rendering matrix is Tm × CTM, moved by the in-line advance and then by text
 		// rise. Page rotation is applied before the rise.
-		this.renderMatrix = this.TextMatrix.aplz() * this.currentMatrix.aplz();
-		this.renderMatrix = this.renderMatrix.apma(this.lineMatrix[2, 0], this.lineMatrix[2, 1]);
+		this.renderMatrix = this.TextMatrix.Clone() * this.currentMatrix.Clone();
+		this.renderMatrix = this.renderMatrix.Translate(this.lineMatrix[2, 0], this.lineMatrix[2, 1]);
 		if (this.rotation != 0)
 		{
-			this.renderMatrix = this.renderMatrix.apme(this.pageWidth, this.pageHeight, this.rotation);
+			this.renderMatrix = this.renderMatrix.Rotate(this.pageWidth, this.pageHeight, this.rotation);
 		}
-		this.renderMatrix = this.renderMatrix.apma(0.0, this.TextOptions.Tolerance);
-		this.startMatrix = this.renderMatrix.aplz();
+		this.renderMatrix = this.renderMatrix.Translate(0.0, this.TextOptions.Tolerance);
+		this.startMatrix = this.renderMatrix.Clone();
 		// These are the inverse font-matrix scales rounded to four places. For the usual 0.001
 		// matrix this gives 1000. They turn descent, ascent and space width into text-space units
 		// at the current size.
@@ -1504,7 +1504,7 @@ internal class ContentInterpreter
 								}
 								if (list.Count == 0)
 								{
-									this.startMatrix = this.startMatrix.apmb(-num3);
+									this.startMatrix = this.startMatrix.Advance(-num3);
 								}
 								else
 								{
@@ -1634,8 +1634,8 @@ internal class ContentInterpreter
 			{
 				num8 += list3[idx];
 			}
-			this.lineMatrix = this.lineMatrix.apmb(-num8);
-			this.renderMatrix = this.renderMatrix.apmb(-num8);
+			this.lineMatrix = this.lineMatrix.Advance(-num8);
+			this.renderMatrix = this.renderMatrix.Advance(-num8);
 		}
 		TextSegment segment = new TextSegment(this.startMatrix, this.renderMatrix, stringBuilder.ToString(), this.TextOptions, this.CurrentStyle, this.currentFont, list, list2, list3, list5);
 		this.TextOptions.Reversed = false;

@@ -179,8 +179,8 @@ internal class HtmlPageRenderer : BlockLayout
 			if (DownscaleImages)
 			{
 				Matrix2 matrix = element.StartMatrix.Clone();
-				int targetHeight = PdfUtil.RoundToInt(matrix.ScaleHeight * ScaleY);
-				int targetWidth = PdfUtil.RoundToInt(matrix.ScaleWidth * ScaleX);
+				int targetHeight = PdfUtil.RoundToInt(matrix.Height * ScaleY);
+				int targetWidth = PdfUtil.RoundToInt(matrix.Width * ScaleX);
 				if (bitmap.Width > targetWidth + 100 && bitmap.Height > targetHeight + 100)
 				{
 					if (bitmap.Width > bitmap.Height)
@@ -433,10 +433,10 @@ internal class HtmlPageRenderer : BlockLayout
 			new PointD(1.0, 0.0),
 			new PointD(0.0, 0.0)
 		};
-		corners[0] = matrix.Apply(corners[0]);
-		corners[1] = matrix.Apply(corners[1]);
-		corners[2] = matrix.Apply(corners[2]);
-		corners[3] = matrix.Apply(corners[3]);
+		corners[0] = matrix.Transform(corners[0]);
+		corners[1] = matrix.Transform(corners[1]);
+		corners[2] = matrix.Transform(corners[2]);
+		corners[3] = matrix.Transform(corners[3]);
 		double boxOffsetY = Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
 		double boxOffsetX = Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
 		for (int i = 0; i < 4; i++)
@@ -548,8 +548,8 @@ internal class HtmlPageRenderer : BlockLayout
 		matrix[2, 0] += OffsetX;
 		matrix[2, 1] += OffsetY2;
 		string source = "";
-		double height = Math.Max(1.0, matrix.ScaleHeight * ScaleY);
-		double width = Math.Max(1.0, matrix.ScaleWidth * ScaleX);
+		double height = Math.Max(1.0, matrix.Height * ScaleY);
+		double width = Math.Max(1.0, matrix.Width * ScaleX);
 		double top = 0.0;
 		double left = 0.0;
 		int angle = 0;
@@ -1547,8 +1547,8 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			if (BoxHeight < 0.0)
 			{
-				segment.StartMatrix.TranslateY = RotatedHeight + segment.StartMatrix.TranslateY;
-				segment.EndMatrix.TranslateY = RotatedHeight + segment.EndMatrix.TranslateY;
+				segment.StartMatrix.Y = RotatedHeight + segment.StartMatrix.Y;
+				segment.EndMatrix.Y = RotatedHeight + segment.EndMatrix.Y;
 			}
 			if (!KeepAllText && (segment.StartMatrix[2, 0] < left || segment.StartMatrix[2, 0] > right || segment.StartMatrix[2, 1] < textTop || segment.StartMatrix[2, 1] > textBottom))
 			{
@@ -1694,7 +1694,7 @@ internal class HtmlPageRenderer : BlockLayout
 			TextSegment segment = elements[i];
 			if (segment.IsText && segment.index != -1)
 			{
-				if (ignoreClip || (!(segment.StartMatrix.TranslateX < left) && !(segment.StartMatrix.TranslateX > right) && !(segment.StartMatrix.TranslateY < top) && !(segment.StartMatrix.TranslateY > bottom)))
+				if (ignoreClip || (!(segment.StartMatrix.X < left) && !(segment.StartMatrix.X > right) && !(segment.StartMatrix.Y < top) && !(segment.StartMatrix.Y > bottom)))
 				{
 					imageElements.Add(segment);
 				}
@@ -1813,7 +1813,7 @@ internal class HtmlPageRenderer : BlockLayout
 		TextSegment element = imageElements[index];
 		if (useMatrix)
 		{
-			return new RectangleF((float)element.StartMatrix.TranslateX, (float)element.StartMatrix.TranslateY, (element.EndMatrix != null) ? ((float)(element.EndMatrix.TranslateX - element.StartMatrix.TranslateX)) : 0f, (element.EndMatrix != null) ? ((float)(element.EndMatrix.TranslateY - element.StartMatrix.TranslateY)) : 0f);
+			return new RectangleF((float)element.StartMatrix.X, (float)element.StartMatrix.Y, (element.EndMatrix != null) ? ((float)(element.EndMatrix.X - element.StartMatrix.X)) : 0f, (element.EndMatrix != null) ? ((float)(element.EndMatrix.Y - element.StartMatrix.Y)) : 0f);
 		}
 		PointD[] corners = GetRotatedQuad(element);
 		PointF[] points = new PointF[4]
@@ -1843,20 +1843,20 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		Matrix2 matrix = element.StartMatrix.Clone();
 		double factor;
-		if (bitmap.Width > matrix.ScaleWidth)
+		if (bitmap.Width > matrix.Width)
 		{
-			factor = bitmap.Width / matrix.ScaleWidth;
+			factor = bitmap.Width / matrix.Width;
 		}
-		else if (bitmap.Height > matrix.ScaleHeight)
+		else if (bitmap.Height > matrix.Height)
 		{
-			factor = bitmap.Height / matrix.ScaleHeight;
+			factor = bitmap.Height / matrix.Height;
 		}
 		else
 		{
-			factor = bitmap.Width / matrix.ScaleWidth;
+			factor = bitmap.Width / matrix.Width;
 		}
-		int width = Math.Max(1, PdfUtil.RoundToInt(matrix.ScaleWidth * factor));
-		int height = Math.Max(1, PdfUtil.RoundToInt(matrix.ScaleHeight * factor));
+		int width = Math.Max(1, PdfUtil.RoundToInt(matrix.Width * factor));
+		int height = Math.Max(1, PdfUtil.RoundToInt(matrix.Height * factor));
 		Bitmap scaled = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 		using (Graphics graphics = Graphics.FromImage(scaled))
 		{
@@ -1929,13 +1929,13 @@ internal class HtmlPageRenderer : BlockLayout
 				if (Math.Abs(fontMatrix[0, 0]) != 1.0 || Math.Abs(fontMatrix[1, 1]) != 1.0 || fontMatrix[0, 1] != 0.0 || fontMatrix[1, 0] != 0.0)
 				{
 					matrix *= fontMatrix;
-					matrix[2, 0] = fontMatrix.TranslateX + glyphStart.TranslateX;
-					matrix[2, 1] = fontMatrix.TranslateY + glyphStart.TranslateY;
+					matrix[2, 0] = fontMatrix.X + glyphStart.X;
+					matrix[2, 1] = fontMatrix.Y + glyphStart.Y;
 				}
 				else
 				{
-					matrix[2, 0] = glyphStart.TranslateX;
-					matrix[2, 1] = glyphStart.TranslateY;
+					matrix[2, 0] = glyphStart.X;
+					matrix[2, 1] = glyphStart.Y;
 				}
 				reader.UseCachedState = true;
 				List<TextSegment> glyphElements = reader.ParseContentWithOptions(ref resources, ref Document, false, matrix, element.Scheme.FillColor, element.Scheme.StrokeColor, false, null, null);
@@ -2021,10 +2021,10 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			return;
 		}
-		double x = element.StartMatrix.TranslateX - BoxLeft;
-		double y = element.StartMatrix.TranslateY - BoxHeight;
-		double width = (element.EndMatrix.TranslateX - element.StartMatrix.TranslateX) * ScaleX;
-		double height = Math.Abs((element.EndMatrix.TranslateY - element.StartMatrix.TranslateY) * ScaleY);
+		double x = element.StartMatrix.X - BoxLeft;
+		double y = element.StartMatrix.Y - BoxHeight;
+		double width = (element.EndMatrix.X - element.StartMatrix.X) * ScaleX;
+		double height = Math.Abs((element.EndMatrix.Y - element.StartMatrix.Y) * ScaleY);
 		if (AutoSize)
 		{
 			Matrix2 position = new Matrix2();
@@ -2065,10 +2065,10 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			return;
 		}
-		double x = element.StartMatrix.TranslateX - BoxLeft;
-		double y = element.StartMatrix.TranslateY - BoxHeight;
-		double width = (element.EndMatrix.TranslateX - element.StartMatrix.TranslateX) * ScaleX;
-		double height = Math.Abs((element.EndMatrix.TranslateY - element.StartMatrix.TranslateY) * ScaleY);
+		double x = element.StartMatrix.X - BoxLeft;
+		double y = element.StartMatrix.Y - BoxHeight;
+		double width = (element.EndMatrix.X - element.StartMatrix.X) * ScaleX;
+		double height = Math.Abs((element.EndMatrix.Y - element.StartMatrix.Y) * ScaleY);
 		if (AutoSize)
 		{
 			Matrix2 position = new Matrix2();

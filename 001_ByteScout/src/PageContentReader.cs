@@ -736,7 +736,7 @@ internal partial class PageContentReader
                 {
                     hasInlineImage = false;
                     this.inlineImageCount += 1;
-                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().aplz(), this.inlineImage, document.cgeu + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
+                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.cgeu + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
                     imageSegment.aprx = list.Count;
                     AddItem(list, imageSegment);
                     item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
@@ -955,7 +955,7 @@ internal partial class PageContentReader
                                     if (actualText == "" && hasActualText)
                                     {
                                         hasActualText = false;
-                                        interpreter.apok = interpreter.apok.apmb(-tabShift);
+                                        interpreter.apok = interpreter.apok.Advance(-tabShift);
                                         tabShift = 0d;
                                     }
                                     if (actualText != "" && dspaTextObj.Text.Length == actualText.Length)
@@ -965,7 +965,7 @@ internal partial class PageContentReader
                                             if (dspaTextObj.Style.apwm != 0d)
                                             {
                                                 double shift = dspaTextObj.Style.apwm * dspaTextObj.Style.apwo / 100d;
-                                                interpreter.apok = interpreter.apok.apmb(shift);
+                                                interpreter.apok = interpreter.apok.Advance(shift);
                                                 tabShift += shift;
                                             }
                                         }
@@ -1169,7 +1169,7 @@ internal partial class PageContentReader
             {
                 if (image.Comment.Trim() == str)
                 {
-                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().apme(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.apoc.apww(), interpreter.apog.Clone());
+                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.apoc.apww(), interpreter.apog.Clone());
                     if (span != null)
                     {
                         for (int index = 0; index < span.Count; ++index)
@@ -1189,7 +1189,7 @@ internal partial class PageContentReader
                         if (PdfUtil.aope(image.Dictionary["/Mask"], out maskNumber))
                         {
                             StreamObject mask = document.anrh(maskNumber);
-                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().apme(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.apog.Clone()));
+                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.apog.Clone()));
                             return;
                         }
                         else

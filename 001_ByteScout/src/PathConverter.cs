@@ -9,7 +9,7 @@ internal class PathConverter
     {
         // Adjusts the segment's start matrix for the bounding size and rotation, and writes it
         // back to the segment, so the caller sees the updated matrix.
-        Matrix2 matrix = segment.StartMatrix.apme(maxX - minX, maxY - minY, rotation);
+        Matrix2 matrix = segment.StartMatrix.Rotate(maxX - minX, maxY - minY, rotation);
         segment.StartMatrix = matrix;
         AffineMatrix transform = new AffineMatrix(segment.StartMatrix[0, 0], segment.StartMatrix[0, 1], segment.StartMatrix[1, 0], segment.StartMatrix[1, 1], segment.StartMatrix[2, 0], segment.StartMatrix[2, 1]);
         // Origin of the rotated page. With a rotation of 90 degrees, X and Y swap roles, so

@@ -54,7 +54,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         double width = b.Width, height = b.Height;
 
-        int angle = (int)Math.Round(im.cgri, 0);
+        int angle = (int)Math.Round(im.Angle, 0);
         // Negative angles are shifted into 0..359 for the drawing. theta uses the same shifted
         // value, and |sin| and |cos| are unchanged by the shift.
         if( angle < 0 ) angle += 360;
@@ -84,8 +84,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         // height.
         if (ResizeImages)
         {
-            double nw = im.cgrf * ScaleX;
-            height = im.cgrg * ScaleY;
+            double nw = im.Width * ScaleX;
+            height = im.Height * ScaleY;
 
             x1 = Math.Abs(nw * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
             y1 = Math.Abs(nw * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
@@ -194,9 +194,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
         adm[2, 0] = adm[2, 0] + OffsetX;
         adm[2, 1] = adm[2, 1] + OffsetY2;
 
-        int height = cxd.aoqk(im.cgrg * ScaleY);
-        int width = cxd.aoqk(im.cgrf * ScaleX);
-        int angle = im.cgrh;
+        int height = cxd.aoqk(im.Height * ScaleY);
+        int width = cxd.aoqk(im.Width * ScaleX);
+        int angle = im.Rotation;
         double theta = angle * Math.PI / 180;
         bool invertX = im[0, 0] < 0 && im[0, 1] == 0 && im[1, 0] == 0 && im[1, 1] > 0;
         bool invertY = (im[1, 1] < 0 && im[1, 0] == 0 && im[0, 1] == 0 && im[0, 0] > 0) || (im[0, 0] < 0 && im[0, 1] > 0 && im[1, 0] < 0 && im[1, 1] > 0) ||
@@ -1189,7 +1189,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 {
                     if (dtx != null && !preserveSpaces && KeepAllText)
                     {
-                        Matrix2 invCTM = dtx.appp.StartMatrix.aplz();
+                        Matrix2 invCTM = dtx.appp.StartMatrix.Clone();
 
                         double textX = dtx.appp.StartMatrix[2, 0];
                         double textY = dtx.appp.StartMatrix[2, 1];
@@ -1206,7 +1206,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 wasFalse = true;
                             }
 
-                            invCTM = invCTM.apmb(dtx.appp.apsk[word]);
+                            invCTM = invCTM.Advance(dtx.appp.apsk[word]);
 
                             if (wasFalse && invCTM[2, 0] >= ClipLeft && invCTM[2, 0] <= ClipRight && textY >= ClipTop && invCTM[2, 1] <= ClipBottom)
                             {
@@ -1421,7 +1421,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private string GetTextStyle( Matrix2 im, TextSegment text, Matrix2 fontMatrix, bool zIndex )
     {
-        Matrix2 dawLU = text.Font.Transform.aplz();
+        Matrix2 dawLU = text.Font.Transform.Clone();
 
         // The font transform is scaled up for Type3 fonts with an average width between 1 and 160,
         // and for any font with an average width above 160. This brings the transform to a common
@@ -1440,13 +1440,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
         dawLU[0, 0] *= text.Style.apwr * (text.Style.apwo / 100d);
         dawLU[1, 1] *= text.Style.apwr;
 
-        dawLU *= im.aplz();
+        dawLU *= im.Clone();
 
         double fontSize = GetScaledFontSize(text);
         double dx = (fontMatrix[2, 0] - im[2, 0]) * ScaleX;
         double dy = (fontMatrix[2, 1] - im[2, 1]) * ScaleY;
         double length = Math.Sqrt(Math.Pow(dx, 2) + Math.Pow(dy, 2));
-        int angle = dawLU.cgrh;
+        int angle = dawLU.Rotation;
 
         string spic = "";
         // Render mode 3 is invisible text. It stays in the page as fully transparent so it can

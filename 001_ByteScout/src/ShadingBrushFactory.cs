@@ -246,10 +246,10 @@ internal class ShadingBrushFactory
                 // Angle of the gradient axis, reversed by pi, then corrected by the matrix's
                 // rotation so it matches device space.
                 double angle = PdfUtil.aoqe(Math.Atan2(points[1].Y - points[0].Y, points[1].X - points[0].X) - 3.1415926535897931);
-                angle -= matrix.cgri;
+                angle -= matrix.Angle;
                 for (int i = 0; i < points.Length; i++)
                 {
-                    points[i] = matrix.aply(points[i]);
+                    points[i] = matrix.Transform(points[i]);
                     // Maps the points to device space and flips Y, because PDF measures Y upward
                     // and GDI+ measures it downward.
                     points[i] = new PointD((points[i].X - offsetX) * scaleX, (height - (points[i].Y - offsetY)) * scaleY);
@@ -356,7 +356,7 @@ internal class ShadingBrushFactory
                     }
                     for (int i = 0; i < bounds.Length; i++)
                     {
-                        bounds[i] = matrix.aply(bounds[i]);
+                        bounds[i] = matrix.Transform(bounds[i]);
                         bounds[i] = new PointD((bounds[i].X - offsetX) * scaleX, (height - (bounds[i].Y - offsetY)) * scaleY);
                     }
                     // Widens a degenerate ellipse to at least this size per axis, because a

@@ -105,7 +105,7 @@ internal class TextSegment : IComparable
 		// int.MaxValue marks art held directly in FixedArt, not looked up by document index.
 		objectIndex = int.MaxValue;
 		HasFixedArt = true;
-		startMatrix = start.aplz();
+		startMatrix = start.Clone();
 		Text = text;
 		FixedArt = art;
 	}
@@ -116,15 +116,15 @@ internal class TextSegment : IComparable
 		style = textStyle;
 		isText = true;
 		objectIndex = artIndex;
-		startMatrix = start.aplz();
+		startMatrix = start.Clone();
 		Text = text;
 	}
 
 	public TextSegment(Matrix2 start, Matrix2 end, string text, GradientOptions textStyle, GraphicsStyle colors, PdfFont pdfFont, List<double> advances, List<double> offsets, List<byte> codes)
 	{
 		scheme = colors.Clone();
-		startMatrix = start.aplz();
-		endMatrix = end.aplz();
+		startMatrix = start.Clone();
+		endMatrix = end.Clone();
 		Text = text;
 		Advances = new List<double>();
 		// Advances and Codes are copied, but Offsets is shared with the caller's list.
@@ -155,7 +155,7 @@ internal class TextSegment : IComparable
 
 	public TextSegment(Matrix2 start, GraphicsStyle colors, GradientOptions textStyle, string text, PdfUtil.ItemFlags flags)
 	{
-		startMatrix = start.aplz();
+		startMatrix = start.Clone();
 		scheme = colors.Clone();
 		Text = text;
 		style = textStyle.Clone();
@@ -167,7 +167,7 @@ internal class TextSegment : IComparable
 	public TextSegment(Matrix2 start, GraphicsStyle colors, GradientOptions textStyle, string text, PdfUtil.ItemFlags flags, ShadingBrushFactory shadingFactory)
 	{
 		ShadingFactory = shadingFactory;
-		startMatrix = start.aplz();
+		startMatrix = start.Clone();
 		scheme = colors.Clone();
 		Text = text;
 		style = textStyle.Clone();
@@ -178,7 +178,7 @@ internal class TextSegment : IComparable
 
 	public TextSegment(Matrix2 start, Bitmap image)
 	{
-		startMatrix = start.aplz();
+		startMatrix = start.Clone();
 		IsImage = true;
 		Picture = new Bitmap(image);
 	}
@@ -186,7 +186,7 @@ internal class TextSegment : IComparable
 	public override string ToString()
 	{
 		string text = Text;
-		return text + ", Start.X = " + StartMatrix.cgrd.ToString() + ", Start.Y =  " + StartMatrix.cgre.ToString();
+		return text + ", Start.X = " + StartMatrix.X.ToString() + ", Start.Y =  " + StartMatrix.Y.ToString();
 	}
 
 	public List<CellPlacement> Segments
@@ -361,7 +361,7 @@ internal class TextSegment : IComparable
 	{
 		get
 		{
-			return style.apwn * font.Transform.cgrf * startMatrix.cgrf;
+			return style.apwn * font.Transform.Width * startMatrix.Width;
 		}
 	}
 
@@ -369,7 +369,7 @@ internal class TextSegment : IComparable
 	{
 		get
 		{
-			return style.ScaleY * font.Transform.cgrf * startMatrix.cgrf;
+			return style.ScaleY * font.Transform.Width * startMatrix.Width;
 		}
 	}
 
@@ -430,7 +430,7 @@ internal class TextSegment : IComparable
 	{
 		// Near means the vertical scales differ by under 0.1 and the horizontal scales by under
 		// 0.5.
-		return Math.Abs(startMatrix.cgrg - other.startMatrix.cgrg) < 0.10000000149011612 && Math.Abs(startMatrix.cgrf - other.startMatrix.cgrf) < 0.5;
+		return Math.Abs(startMatrix.Height - other.startMatrix.Height) < 0.10000000149011612 && Math.Abs(startMatrix.Width - other.startMatrix.Width) < 0.5;
 	}
 
 	public bool HasSameQuadrant(TextSegment other)
@@ -442,7 +442,7 @@ internal class TextSegment : IComparable
 	{
 		get
 		{
-			return StartMatrix != null && StartMatrix.cgrh != 0;
+			return StartMatrix != null && StartMatrix.Rotation != 0;
 		}
 	}
 
@@ -452,7 +452,7 @@ internal class TextSegment : IComparable
 		{
 			// Angles near 90° or 270° (ratio 0.8–1.3 or 2.8–3.3) count as vertical. Negative
 			// angles are only covered through Abs.
-			double ratio = Math.Abs(StartMatrix.cgri / 90.0);
+			double ratio = Math.Abs(StartMatrix.Angle / 90.0);
 			if (ratio > 0.800000011920929 && ratio < 1.2999999523162842)
 			{
 				return true;
@@ -465,12 +465,12 @@ internal class TextSegment : IComparable
 	{
 		get
 		{
-			double angle = StartMatrix.cgri;
+			double angle = StartMatrix.Angle;
 			// A negative angle is shifted into 0–360 so that -90° counts as upside down, the same
 			// as 270°.
-			if (StartMatrix.cgri < 0.0)
+			if (StartMatrix.Angle < 0.0)
 			{
-				angle = StartMatrix.cgri + 360.0;
+				angle = StartMatrix.Angle + 360.0;
 			}
 			double ratio = Math.Abs(angle / 90.0);
 			return ratio > 2.799999952316284 && ratio < 3.299999952316284;
@@ -485,7 +485,7 @@ internal class TextSegment : IComparable
 			{
 				return 0;
 			}
-			return StartMatrix.cgrh;
+			return StartMatrix.Rotation;
 		}
 	}
 
@@ -497,7 +497,7 @@ internal class TextSegment : IComparable
 			{
 				return 0.0;
 			}
-			return StartMatrix.cgri;
+			return StartMatrix.Angle;
 		}
 	}
 
@@ -507,14 +507,14 @@ internal class TextSegment : IComparable
 		{
 			return false;
 		}
-		double startY = StartMatrix.cgre;
-		double endY = EndMatrix.cgre;
-		double startX = StartMatrix.cgrd;
-		double endX = EndMatrix.cgrd;
-		double otherStartY = other.StartMatrix.cgre;
-		double otherEndY = other.EndMatrix.cgre;
-		double otherStartX = other.StartMatrix.cgrd;
-		double otherEndX = other.EndMatrix.cgrd;
+		double startY = StartMatrix.Y;
+		double endY = EndMatrix.Y;
+		double startX = StartMatrix.X;
+		double endX = EndMatrix.X;
+		double otherStartY = other.StartMatrix.Y;
+		double otherEndY = other.EndMatrix.Y;
+		double otherStartX = other.StartMatrix.X;
+		double otherEndX = other.EndMatrix.X;
 		bool vertical = IsVerticalText;
 		bool otherVertical = other.IsVerticalText;
 		if (vertical)
@@ -564,7 +564,7 @@ internal class TextSegment : IComparable
 		// Special case for a short run (under 4 characters) much smaller than its neighbour
 		// (height ratio below 0.6) and within one raw width of it horizontally. Such a run counts
 		// as overlapping when 30% to 100% of its extent lies inside the other.
-		if (StartMatrix.cgrg / other.StartMatrix.cgrg < 0.6 && Text.Length < 4 && Math.Abs(startX - otherEndX) < other.GetRawWidth())
+		if (StartMatrix.Height / other.StartMatrix.Height < 0.6 && Text.Length < 4 && Math.Abs(startX - otherEndX) < other.GetRawWidth())
 		{
 			if ((upperShare > 0.3 && upperShare < 1.0) || (lowerShare > 0.3 && lowerShare < 1.0))
 			{
@@ -752,10 +752,10 @@ internal class TextSegment : IComparable
 	public int CompareTo(object obj)
 	{
 		TextSegment other = (TextSegment)obj;
-		double num = StartMatrix.cgrd;
-		double num2 = StartMatrix.cgre;
-		double num3 = other.StartMatrix.cgrd;
-		double num4 = other.StartMatrix.cgre;
+		double num = StartMatrix.X;
+		double num2 = StartMatrix.Y;
+		double num3 = other.StartMatrix.X;
+		double num4 = other.StartMatrix.Y;
 		if (IsVerticalText)
 		{
 			if (!PdfUtil.aotl(Text))
@@ -791,7 +791,7 @@ internal class TextSegment : IComparable
 
 	public double GetScaledLeadingWidth()
 	{
-		return GetLeadingWidth() * StartMatrix.cgrf;
+		return GetLeadingWidth() * StartMatrix.Width;
 	}
 
 	public double GetLeadingWidth()
@@ -842,13 +842,13 @@ internal class TextSegment : IComparable
 	internal double GetLeftLimit()
 	{
 		double num = Style.Width;
-		return StartMatrix.aplr(StartMatrix.apma(0.0, num));
+		return StartMatrix.DistanceTo(StartMatrix.Translate(0.0, num));
 	}
 
 	internal double GetRightLimit()
 	{
 		double num = Style.apws;
-		return StartMatrix.aplr(StartMatrix.apma(0.0, num));
+		return StartMatrix.DistanceTo(StartMatrix.Translate(0.0, num));
 	}
 
 	internal double GetAverageAdvance()
@@ -869,7 +869,7 @@ internal class TextSegment : IComparable
 		{
 			return 0.0;
 		}
-		return num / num2 * startMatrix.cgrf;
+		return num / num2 * startMatrix.Width;
 	}
 
 	internal double GetMinNonZeroAdvance()
@@ -891,7 +891,7 @@ internal class TextSegment : IComparable
 
 	internal double GetScaledWidth()
 	{
-		return GetRawWidth() * startMatrix.cgrf;
+		return GetRawWidth() * startMatrix.Width;
 	}
 
 	internal double GetRawWidth()
@@ -921,7 +921,7 @@ internal class TextSegment : IComparable
 
 	public double GetScaledTrailingWidth()
 	{
-		return GetTrailingWidth() * StartMatrix.cgrf;
+		return GetTrailingWidth() * StartMatrix.Width;
 	}
 
 	public double GetTrailingWidth()
@@ -1044,7 +1044,7 @@ internal class TextSegment : IComparable
 				{
 					return -1.0;
 				}
-				matrix = matrix.aplz();
+				matrix = matrix.Clone();
 				// Font matrices are normalised to text-space units: Type3 fonts with a large
 				// average width use the font's own factor, and others above 160 are multiplied by
 				// 1000.
@@ -1062,7 +1062,7 @@ internal class TextSegment : IComparable
 				matrix[0, 0] *= num2;
 				matrix[1, 1] *= Style.apwr;
 				matrix *= StartMatrix;
-				double num4 = matrix.cgrg;
+				double num4 = matrix.Height;
 				// A zero vertical scale would make GetGapCount divide by zero, so it falls back to
 				// 1.
 				if (num4 == 0.0)
@@ -1234,12 +1234,12 @@ internal class TextSegment : IComparable
 	{
 		if (other != null && !OverlapsWith(other) && HasSameQuadrant(other))
 		{
-			double num2 = other.EndMatrix.cgre;
-			double num3 = StartMatrix.cgre;
+			double num2 = other.EndMatrix.Y;
+			double num3 = StartMatrix.Y;
 			if (IsVerticalText)
 			{
-				num2 = other.EndMatrix.cgrd;
-				num3 = StartMatrix.cgrd;
+				num2 = other.EndMatrix.X;
+				num3 = StartMatrix.X;
 			}
 			// Gaps are counted in units of the larger of the two scales. Example: a Y distance of
 			// 30 with scales 12 and 10 gives floor(2.5) = 2.
@@ -1252,12 +1252,12 @@ internal class TextSegment : IComparable
 	{
 		if (other != null && OverlapsWith(other))
 		{
-			double num = StartMatrix.cgrd;
-			double num2 = other.endMatrix.cgrd;
+			double num = StartMatrix.X;
+			double num2 = other.endMatrix.X;
 			if (IsVerticalText && other.IsVerticalText)
 			{
-				num = StartMatrix.cgre;
-				num2 = other.EndMatrix.cgre;
+				num = StartMatrix.Y;
+				num2 = other.EndMatrix.Y;
 			}
 			double num3 = GetScaledWidth();
 			int result = int.MinValue;
@@ -1293,7 +1293,7 @@ internal class TextSegment : IComparable
 		{
 			return num;
 		}
-		matrix = matrix.aplz();
+		matrix = matrix.Clone();
 		// Type3 fonts here are scaled by a fixed 100, whereas GetScale uses the font's own factor.
 		// The two sizes can therefore differ for the same run.
 		if (Font.AverageWidth > 1.0 && Font.AverageWidth < 160.0 && Font.Kind == FontType.Type3)
@@ -1309,8 +1309,8 @@ internal class TextSegment : IComparable
 		matrix[0, 0] *= num;
 		matrix[1, 1] *= Style.apwr;
 		matrix *= StartMatrix;
-		double scaleX = matrix.cgrf;
-		double scaleY = matrix.cgrg;
+		double scaleX = matrix.Width;
+		double scaleY = matrix.Height;
 		// A zero scale is replaced by MaxValue so that Min picks the other axis. When both are
 		// zero, the result is 1.
 		if (scaleX == 0.0)
@@ -1332,12 +1332,12 @@ internal class TextSegment : IComparable
 	{
 		if (IsVerticalText)
 		{
-			double num = EndMatrix.cgre - GetScaledTrailingWidth();
-			double num2 = other.EndMatrix.cgre - other.GetScaledTrailingWidth();
+			double num = EndMatrix.Y - GetScaledTrailingWidth();
+			double num2 = other.EndMatrix.Y - other.GetScaledTrailingWidth();
 			return num < num2;
 		}
-		double num3 = EndMatrix.cgrd - GetScaledTrailingWidth();
-		double num4 = other.EndMatrix.cgrd - other.GetScaledTrailingWidth();
+		double num3 = EndMatrix.X - GetScaledTrailingWidth();
+		double num4 = other.EndMatrix.X - other.GetScaledTrailingWidth();
 		return num3 > num4;
 	}
 
@@ -1345,12 +1345,12 @@ internal class TextSegment : IComparable
 	{
 		if (IsVerticalText)
 		{
-			double num = EndMatrix.cgre + GetScaledTrailingWidth();
-			double num2 = other.StartMatrix.cgre - other.GetScaledLeadingWidth();
+			double num = EndMatrix.Y + GetScaledTrailingWidth();
+			double num2 = other.StartMatrix.Y - other.GetScaledLeadingWidth();
 			return num > num2;
 		}
-		double num3 = EndMatrix.cgrd - GetScaledTrailingWidth();
-		double num4 = other.StartMatrix.cgrd + other.GetScaledLeadingWidth();
+		double num3 = EndMatrix.X - GetScaledTrailingWidth();
+		double num4 = other.StartMatrix.X + other.GetScaledLeadingWidth();
 		return num3 < num4;
 	}
 
@@ -1358,12 +1358,12 @@ internal class TextSegment : IComparable
 	{
 		if (IsVerticalText)
 		{
-			double num = StartMatrix.cgre - GetScaledLeadingWidth();
-			double num2 = other.StartMatrix.cgre - other.GetScaledLeadingWidth();
+			double num = StartMatrix.Y - GetScaledLeadingWidth();
+			double num2 = other.StartMatrix.Y - other.GetScaledLeadingWidth();
 			return num > num2;
 		}
-		double num3 = StartMatrix.cgrd + GetScaledTrailingWidth();
-		double num4 = other.StartMatrix.cgrd + other.GetScaledLeadingWidth();
+		double num3 = StartMatrix.X + GetScaledTrailingWidth();
+		double num4 = other.StartMatrix.X + other.GetScaledLeadingWidth();
 		return num3 < num4;
 	}
 
@@ -1379,9 +1379,9 @@ internal class TextSegment : IComparable
 			}
 			// A run counts as aligned only when both its Y and its X differ between start and end
 			// beyond their tolerances. For vertical text, the two tolerances are swapped first.
-			if (PdfUtil.aoql(startMatrix.cgre, endMatrix.cgre, num2 * 0.01) != 0)
+			if (PdfUtil.aoql(startMatrix.Y, endMatrix.Y, num2 * 0.01) != 0)
 			{
-				return PdfUtil.aoql(startMatrix.cgrd, endMatrix.cgrd, num * 0.01) != 0;
+				return PdfUtil.aoql(startMatrix.X, endMatrix.X, num * 0.01) != 0;
 			}
 			return false;
 		}
@@ -1389,11 +1389,11 @@ internal class TextSegment : IComparable
 
 	internal bool HasSameAngleAndPosition(TextSegment other)
 	{
-		int num = PdfUtil.aoqk(StartMatrix.cgrd);
-		int num2 = PdfUtil.aoqk(other.StartMatrix.cgrd);
-		if (num == num2 && PdfUtil.aoqk(StartMatrix.cgre) == PdfUtil.aoqk(other.StartMatrix.cgre))
+		int num = PdfUtil.aoqk(StartMatrix.X);
+		int num2 = PdfUtil.aoqk(other.StartMatrix.X);
+		if (num == num2 && PdfUtil.aoqk(StartMatrix.Y) == PdfUtil.aoqk(other.StartMatrix.Y))
 		{
-			return StartMatrix.cgri == other.StartMatrix.cgri;
+			return StartMatrix.Angle == other.StartMatrix.Angle;
 		}
 		return false;
 	}
@@ -1402,7 +1402,7 @@ internal class TextSegment : IComparable
 	{
 		// Exact text plus all four corners within 0.6, angle within 0.006, the same font and size,
 		// and the same control status. Colour is ignored.
-		if (PdfUtil.aoql(StartMatrix.cgrd, other.StartMatrix.cgrd, 0.6) == 0 && PdfUtil.aoql(StartMatrix.cgre, other.StartMatrix.cgre, 0.6) == 0 && Text == other.Text && PdfUtil.aoql(EndMatrix.cgrd, other.EndMatrix.cgrd, 0.6) == 0 && PdfUtil.aoql(EndMatrix.cgre, other.EndMatrix.cgre, 0.6) == 0 && PdfUtil.aoql(Angle, other.Angle, 0.006) == 0 && IsSameAppearance(other, compareColor: false))
+		if (PdfUtil.aoql(StartMatrix.X, other.StartMatrix.X, 0.6) == 0 && PdfUtil.aoql(StartMatrix.Y, other.StartMatrix.Y, 0.6) == 0 && Text == other.Text && PdfUtil.aoql(EndMatrix.X, other.EndMatrix.X, 0.6) == 0 && PdfUtil.aoql(EndMatrix.Y, other.EndMatrix.Y, 0.6) == 0 && PdfUtil.aoql(Angle, other.Angle, 0.006) == 0 && IsSameAppearance(other, compareColor: false))
 		{
 			return IsControl == other.IsControl;
 		}
@@ -1435,9 +1435,9 @@ internal class TextSegment : IComparable
 			{
 				// Advances the matrix by each glyph advance. The horizontal distance moved is
 				// cached as the gap.
-				matrix.apmb(item);
+				matrix.Advance(item);
 			}
-			cachedVerticalGap = matrix.cgrd - StartMatrix.cgrd;
+			cachedVerticalGap = matrix.X - StartMatrix.X;
 		}
 		return cachedVerticalGap;
 	}

@@ -188,7 +188,7 @@ internal class PatternColorSpace
 			}
 			// The cached matrix is returned through aplz, and callers use that result rather than
 			// the field itself.
-			return matrix.aplz();
+			return matrix.Clone();
 		}
 	}
 
@@ -293,11 +293,11 @@ internal class PatternColorSpace
 			// Vertical offset of the tile brush, using the bounding box height capped at 3000 like
 			// the tile image. Example: RotatedHeight 800, matrix translation 100, height 50, scale
 			// 1 gives 800 - 100 - 50 = 650.
-			double offset = layout.RotatedHeight - Matrix.cgre - (double)Math.Min(BoundingBox.Height, 3000f) * Matrix.cgrg;
+			double offset = layout.RotatedHeight - Matrix.Y - (double)Math.Min(BoundingBox.Height, 3000f) * Matrix.Height;
 			// Writes the cached field directly so the next Matrix read returns the adjusted
 			// translation; calling CreateBrush again starts from the adjusted value.
-			matrix.cgre = offset;
-			brush.Transform = (Matrix * scaling).apll();
+			matrix.Y = offset;
+			brush.Transform = (Matrix * scaling).ToMatrix();
 			return brush;
 		}
 		default:
@@ -455,10 +455,10 @@ internal class PatternColorSpace
 				// vector paths.
 				if (segment.IsText && segment.index > 0)
 				{
-					Matrix2 segmentMatrix = segment.StartMatrix.aplz();
-					double height = segmentMatrix.cgrg;
-					double width = segmentMatrix.cgrf;
-					int angle = segmentMatrix.cgrh;
+					Matrix2 segmentMatrix = segment.StartMatrix.Clone();
+					double height = segmentMatrix.Height;
+					double width = segmentMatrix.Width;
+					int angle = segmentMatrix.Rotation;
 					// The offsets below move the drawing origin to the image's top-left corner for
 					// each rotation range, since the PDF origin is bottom-left and Y grows upward.
 					double radians = ((double)angle * Math.PI) / 180.0;
@@ -485,7 +485,7 @@ internal class PatternColorSpace
 					{
 						offsetX = height * Math.Sin(radians);
 						offsetY = -1.0 * height * Math.Cos(radians) + width * Math.Sin(radians);
-						if (segmentMatrix.cgrk)
+						if (segmentMatrix.IsFlippedVertically)
 						{
 							offsetX -= width * Math.Cos(radians);
 						}
@@ -495,11 +495,11 @@ internal class PatternColorSpace
 						double shiftedRadians = ((double)(180 + angle) * Math.PI) / 180.0;
 						offsetY = -1.0 * width * Math.Sin(shiftedRadians);
 						offsetX = -1.0 * width * Math.Cos(shiftedRadians) - height * Math.Sin(shiftedRadians);
-						if (segmentMatrix.cgrk)
+						if (segmentMatrix.IsFlippedVertically)
 						{
 							offsetX += width * Math.Cos(shiftedRadians) + height * Math.Sin(shiftedRadians);
 						}
-						if (segmentMatrix.cgrl)
+						if (segmentMatrix.IsFlippedHorizontally)
 						{
 							offsetY += height * Math.Cos(shiftedRadians) - width * Math.Sin(shiftedRadians);
 						}
@@ -536,9 +536,9 @@ internal class PatternColorSpace
 						PointD[] corners = new PointD[4]
 						{
 							new PointD(0.0, 0.0),
-							new PointD(segment.StartMatrix.cgrf, 0.0),
-							new PointD(segment.StartMatrix.cgrf, segment.StartMatrix.cgrg),
-							new PointD(0.0, segment.StartMatrix.cgrg)
+							new PointD(segment.StartMatrix.Width, 0.0),
+							new PointD(segment.StartMatrix.Width, segment.StartMatrix.Height),
+							new PointD(0.0, segment.StartMatrix.Height)
 						};
 						// Corner sizes are raised to at least 1 so tiny images still draw a
 						// visible pixel.
@@ -629,7 +629,7 @@ internal class PatternColorSpace
 						{
 							// Line width is the averaged X and Y scale of the segment matrix,
 							// multiplied by the style and layout scales.
-							double lineWidth = segment.Scheme.Scale * layout.Scale * (segment.StartMatrix.cgrf + segment.StartMatrix.cgrg) / 2.0;
+							double lineWidth = segment.Scheme.Scale * layout.Scale * (segment.StartMatrix.Width + segment.StartMatrix.Height) / 2.0;
 							Pen pen = ((PaintType != 1) ? new Pen(fillColor, (float)lineWidth) : new Pen(segment.Scheme.StrokeColor, (float)lineWidth));
 							switch (segment.Scheme.Cap)
 							{

@@ -74,7 +74,7 @@ internal partial class BlockLayout : IDisposable
             // other count as equal, so glyphs on the same baseline with slight jitter still sort
             // by X. Because of the tolerance the order is not strictly transitive: with Y values
             // 0, 0.8 and 1.6, the pairs (0, 0.8) and (0.8, 1.6) tie, but (0, 1.6) does not.
-            Sign2 sign = PdfUtil.CompareWithTolerance(first.Key.StartMatrix.OffsetY, second.Key.StartMatrix.OffsetY, 1.0);
+            Sign2 sign = PdfUtil.CompareWithTolerance(first.Key.StartMatrix.Y, second.Key.StartMatrix.Y, 1.0);
             if (sign == Sign2.Positive)
             {
                 return 1;
@@ -83,7 +83,7 @@ internal partial class BlockLayout : IDisposable
             {
                 return -1;
             }
-            sign = PdfUtil.CompareWithTolerance(first.Key.StartMatrix.OffsetX, second.Key.StartMatrix.OffsetX, 1.0);
+            sign = PdfUtil.CompareWithTolerance(first.Key.StartMatrix.X, second.Key.StartMatrix.X, 1.0);
             if (sign == Sign2.Positive)
             {
                 return 1;
