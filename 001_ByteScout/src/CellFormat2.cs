@@ -62,7 +62,7 @@ internal class CellFormat2 : ICloneable
         _brush = source.Brush.Clone() as ChartSettings;
         _fill = source.Fill.Clone() as BorderSettings;
         Font2 font = source.Font;
-        _font = new Font2(font.Name, font.Size, font.Color, font.Bold, font.Italic, font.Underline, font.Strikeout);
+        _font = new Font2(font.Name, font.Size, font.Color, font.Bold, font.Italic, font.UnderlineStyle, font.Strikeout);
         _numberFormatId = source.NumberFormatId;
         _border = source.Border.Clone() as ToggleSettings;
     }
@@ -195,31 +195,31 @@ internal class CellFormat2 : ICloneable
     {
         return new BorderFormat2(default(BiffVersion))
         {
-            Visible = Border.Visible,
-            Enabled = Border.Enabled,
+            IsLocked = Border.Visible,
+            IsHidden = Border.Enabled,
             Flag = _flag,
-            AlignmentMode = Layout.Mode,
-            Alignment = Layout.Alignment,
-            AlignmentVisible = Layout.Visible,
-            Weight = Layout.Weight,
-            Level = Layout.Level,
-            AlignmentEnabled = Layout.Enabled,
-            Format = Layout.Format,
-            AxisStyle = Brush.AxisStyle.Style,
-            AxisColor = Brush.AxisStyle.Color,
-            TitleStyle = Brush.TitleStyle.Style,
-            TitleColor = Brush.TitleStyle.Color,
-            LegendStyle = Brush.LegendStyle.Style,
-            LegendColor = Brush.LegendStyle.Color,
-            BorderStyle = Brush.BorderStyle.Style,
-            BorderColor = Brush.BorderStyle.Color,
-            FillStyle = Brush.FillStyle.Style,
-            FillColor = Brush.FillStyle.Color,
-            ShowTitle = Brush.ShowTitle,
-            ShowGrid = Brush.ShowGrid,
+            HorizontalAlignment = Layout.Mode,
+            VerticalAlignment = Layout.Alignment,
+            WrapText = Layout.Visible,
+            Rotation = Layout.Weight,
+            IndentLevel = Layout.Level,
+            ShrinkToFit = Layout.Enabled,
+            TextDirection = Layout.Format,
+            LeftBorderStyle = Brush.AxisStyle.Style,
+            LeftBorderColor = Brush.AxisStyle.Color,
+            RightBorderStyle = Brush.TitleStyle.Style,
+            RightBorderColor = Brush.TitleStyle.Color,
+            TopBorderStyle = Brush.LegendStyle.Style,
+            TopBorderColor = Brush.LegendStyle.Color,
+            BottomBorderStyle = Brush.BorderStyle.Style,
+            BottomBorderColor = Brush.BorderStyle.Color,
+            DiagonalBorderStyle = Brush.FillStyle.Style,
+            DiagonalBorderColor = Brush.FillStyle.Color,
+            HasDiagonalUp = Brush.ShowTitle,
+            HasDiagonalDown = Brush.ShowGrid,
             FillPattern = Fill.Pattern,
-            FillForeColor = Fill.ForeColor,
-            FillBackColor = Fill.BackColor,
+            ForegroundColor = Fill.ForeColor,
+            BackgroundColor = Fill.BackColor,
             NumberFormatId = NumberFormatId
         };
     }

@@ -5,9 +5,5 @@ global using Bytescout.BarCodeReader;
 global using Bytescout.PdfExtractor;
 global using Bytescout.PDFExtractor;
 global using OCRMode = Bytescout.PDFExtractor.OCRMode;
-
-// The library's own namespaces, declared here too so that the lines above hold while the files that declare them are left out.
-namespace Bytescout.PDF { }
-namespace Bytescout.BarCodeReader { }
-namespace Bytescout.PdfExtractor { }
-namespace Bytescout.PDFExtractor { }
+global using Bytescout.Spreadsheet.Constants;
+global using Bytescout.Spreadsheet.Charts;

@@ -1138,7 +1138,7 @@ internal class Worksheet : IWorksheet
 				string decoration = "";
 				if (font.Strikeout)
 					decoration = ResourceStrings.DecodeString("", 63285);
-				if (font.Underline != 0)
+				if (font.UnderlineStyle != 0)
 				{
 					if (decoration != "")
 						decoration += ResourceStrings.DecodeString("", 61914);
@@ -1218,9 +1218,9 @@ internal class Worksheet : IWorksheet
 							writer.WriteLine(GetBorderStyle(lineStyle, lineColor) + ResourceStrings.DecodeString("", 61544));
 						}
 					}
-					if (format.Pattern != FillPattern.None)
+					if (format.FillPattern != FillPattern.None)
 					{
-						if (format.Pattern != FillPattern.Solid)
+						if (format.FillPattern != FillPattern.Solid)
 						{
 							if (format.BackgroundColor == SystemColors.Window)
 								writer.WriteLine(ResourceStrings.DecodeString("", 60514));
