@@ -20,7 +20,7 @@ internal class BindingNode : ActionBase {
         dictionary = new PdfDictionary2();
         dictionary.Set(ResourceStrings.DecodeString("", 61602), new PdfName(ResourceStrings.DecodeString("", 62216)));
         dictionary.Set(ResourceStrings.DecodeString("", 62993), new PdfName(ResourceStrings.DecodeString("", 61530)));
-        dictionary.Set(ResourceStrings.DecodeString("", 63164), source.Reference);
+        dictionary.Set(ResourceStrings.DecodeString("", 63164), source.Properties);
         Binding = operation;
     }
     internal BindingNode(PdfDictionary2 source, Context context) : base(context) {
