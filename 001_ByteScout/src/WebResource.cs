@@ -129,19 +129,19 @@ internal class WebResource : ActionBase
 		}
 	}
 
-	public FillRule Alignment
+	public FillMode3 Alignment
 	{
 		get
 		{
 			if (this.GetFlag(4))
 			{
-				return FillRule.NonZeroWinding;
+				return FillMode3.NonZero;
 			}
-			return FillRule.EvenOdd;
+			return FillMode3.EvenOdd;
 		}
 		set
 		{
-			if (value == FillRule.NonZeroWinding)
+			if (value == FillMode3.NonZero)
 			{
 				this.SetFlag(4, true);
 				return;
