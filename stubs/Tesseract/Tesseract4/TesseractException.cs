@@ -1,0 +1,14 @@
+// Stand-in for the Tesseract OCR wrapper (outside code that no served package provides): the error the
+// Tesseract4 namespace raises when libtesseract5 refuses a call.
+using System;
+
+namespace Tesseract4
+{
+    public class TesseractException : Exception
+    {
+        public TesseractException(string message)
+            : base(message)
+        {
+        }
+    }
+}
