@@ -7,3 +7,4 @@ global using Bytescout.PDFExtractor;
 global using OCRMode = Bytescout.PDFExtractor.OCRMode;
 global using Bytescout.Spreadsheet.Constants;
 global using Bytescout.Spreadsheet.Charts;
+global using Tesseract4;
