@@ -673,21 +673,21 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				case 0x1B2: // dval
 				{
-					sheet.ValidationList = new EghList();
+					sheet.Groups = new EghList();
 					SheetHeaderRecord header = (SheetHeaderRecord)record;
-					sheet.ValidationList.Flagged = header.IsEnabled;
-					sheet.ValidationList.FirstOffset = header.FirstOffset;
-					sheet.ValidationList.SecondOffset = header.SecondOffset;
+					sheet.Groups.Flagged = header.IsEnabled;
+					sheet.Groups.FirstOffset = header.FirstOffset;
+					sheet.Groups.SecondOffset = header.SecondOffset;
 					break;
 				}
 				case 0x1BE: // dv
 				{
-					if (sheet.ValidationList == null)
-						sheet.ValidationList = new EghList();
+					if (sheet.Groups == null)
+						sheet.Groups = new EghList();
 					DescriptorRecord validation = (DescriptorRecord)record;
 					if (validation.EntryCount <= 0)
 						break;
-					sheet.ValidationList.Add(validation.ToDescriptor(workbook));
+					sheet.Groups.Add(validation.ToDescriptor(workbook));
 					break;
 				}
 				case 0x1B0: // condfmt
@@ -1066,15 +1066,15 @@ internal class BiffWorkbookWriter : SectorChainStream
 					uint column = formula.Minor;
 					byte[] shifted = FormulaParser.ShiftRelativeRefsBytes(sharedFormulas[string.Concat(new string[] { sheet.Name, ResourceStrings.DecodeString("", 62483), firstIndex.ToString(), ResourceStrings.DecodeString("", 62483), lastIndex.ToString() })], row, column);
 					cell.FormulaBytes = shifted;
-					cell.Formula = FormulaParser.ParseInstructions(shifted, sheet.Workbook, null);
+					cell.FormulaTokens = FormulaParser.ParseInstructions(shifted, sheet.Workbook, null);
 				}
 				else
 				{
 					cell.FormulaBytes = formula.RawBytes;
-					cell.Formula = FormulaParser.ParseInstructions(formula.RawBytes, sheet.Workbook, null);
+					cell.FormulaTokens = FormulaParser.ParseInstructions(formula.RawBytes, sheet.Workbook, null);
 				}
 				cell.kind = CellKind.Formula;
-				cell.AlwaysCalc = formula.Flags;
+				cell.FormulaFlags = formula.Flags;
 				return;
 			}
 			case 0x202: // integer

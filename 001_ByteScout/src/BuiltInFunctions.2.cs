@@ -623,7 +623,7 @@ internal partial class BuiltInFunctions
 				// A formula cell whose result type is 2 stops collection and its stored result is
 				// returned as is; other formula results that are not numbers are skipped.
 				if (cell.Kind == CellKind.Formula && cell.ResultType == 2)
-					return cell.ResultValue;
+					return cell.FormulaResult;
 				continue;
 			}
 			else if (a[i] is MultiRangeEntry)
@@ -641,7 +641,7 @@ internal partial class BuiltInFunctions
 						if (cell.Kind == CellKind.BoolErr)
 							return cell.Value;
 						if (cell.Kind == CellKind.Formula && cell.ResultType == 2)
-							return cell.ResultValue;
+							return cell.FormulaResult;
 					}
 				}
 			}
@@ -662,7 +662,7 @@ internal partial class BuiltInFunctions
 							if (cell.Kind == CellKind.BoolErr)
 								return cell.Value;
 							if (cell.Kind == CellKind.Formula && cell.ResultType == 2)
-								return cell.ResultValue;
+								return cell.FormulaResult;
 						}
 					}
 				}
@@ -686,7 +686,7 @@ internal partial class BuiltInFunctions
 								if (cell.Kind == CellKind.BoolErr)
 									return cell.Value;
 								if (cell.Kind == CellKind.Formula && cell.ResultType == 2)
-									return cell.ResultValue;
+									return cell.FormulaResult;
 							}
 						}
 					}

@@ -245,7 +245,7 @@ internal partial class BuiltInFunctions {
         RangeEntry entry = a[0] as RangeEntry;
         if (entry != null) {
             RangeEntry entry2 = (RangeEntry) a[0];
-            object value = entry2.Table[entry2.Row, entry2.Column].chwf;
+            object value = entry2.Table[entry2.Row, entry2.Column].Value;
             if (value == null) {
                 return true;
             }

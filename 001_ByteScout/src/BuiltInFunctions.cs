@@ -85,7 +85,7 @@ internal partial class BuiltInFunctions {
             case CellKind.Rk:
                 return true;
             case CellKind.Formula:
-                if (cell.FormulaResultType == 5) {
+                if (cell.ResultType == 5) {
                     return true;
                 } else {
                     return false;
@@ -104,7 +104,7 @@ internal partial class BuiltInFunctions {
                 value = System.Convert.ToDouble(cell.Value);
                 return true;
             case CellKind.Formula:
-                if (cell.FormulaResultType == 5) {
+                if (cell.ResultType == 5) {
                     value = System.Convert.ToDouble(cell.FormulaResult);
                     return true;
                 }
@@ -138,7 +138,7 @@ internal partial class BuiltInFunctions {
 
         switch (cell.Kind) {
             case CellKind.Formula:
-                switch (cell.FormulaResultType) {
+                switch (cell.ResultType) {
                     case 5:
                         try {
                             value = System.Convert.ToDouble(cell.FormulaResult);
@@ -192,7 +192,7 @@ internal partial class BuiltInFunctions {
 
                 break;
             case CellKind.Formula:
-                switch (cell.FormulaResultType) {
+                switch (cell.ResultType) {
                     case 1:
                         value = System.Convert.ToBoolean(cell.FormulaResult);
 
@@ -217,7 +217,7 @@ internal partial class BuiltInFunctions {
         value = "";
         switch (cell.Kind) {
             case CellKind.Formula:
-                if (cell.FormulaResultType == 0) {
+                if (cell.ResultType == 0) {
                     value = System.Convert.ToString(cell.FormulaResult);
                     return true;
                 }
@@ -240,7 +240,7 @@ internal partial class BuiltInFunctions {
 
         switch (cell.Kind) {
             case CellKind.Formula:
-                switch (cell.FormulaResultType) {
+                switch (cell.ResultType) {
                     case 2:
                         error = (FormulaError)cell.FormulaResult;
                         return true;
@@ -359,7 +359,7 @@ internal partial class BuiltInFunctions {
                 }
 
                 if (source.Kind == CellKind.Formula) {
-                    if (source.CalculatedValue == 0) {
+                    if (source.NumericValue == 0) {
                         source.Calculate();
                     }
 

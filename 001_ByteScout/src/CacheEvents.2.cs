@@ -140,9 +140,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
                 Worksheet objSheet = this.Items.Sheets.Add(ResourceStrings.DecodeString("䨾灀", 59918));
                 for (intIndex = 0; intIndex <= 14; ++intIndex)
                 {
-                    objSheet.Cell(intIndex, 0).Value = strH;
-                    objSheet.Cell(intIndex, 0).Font = new System.Drawing.Font(ResourceStrings.DecodeString("찴䯵昷", 58091), 12, System.Drawing.FontStyle.Bold);
-                    objSheet.Cell(intIndex, 0).FontColor = System.Drawing.Color.Red;
+                    objSheet.GetCell(intIndex, 0).Value = strH;
+                    objSheet.GetCell(intIndex, 0).Font = new System.Drawing.Font(ResourceStrings.DecodeString("찴䯵昷", 58091), 12, System.Drawing.FontStyle.Bold);
+                    objSheet.GetCell(intIndex, 0).FontColor = System.Drawing.Color.Red;
                 }
             }
         }

@@ -39,8 +39,8 @@ internal class CellXmlSerializer
         }
         if (format != null)
         {
-            cell.Format = sheet.Workbook.Formats.Add(format.BorderFormat);
-            cell.Font = sheet.Workbook.Fonts.Add(format.Font);
+            cell.Borders = sheet.Workbook.CellFormats.Add(format.BorderFormat);
+            cell.fontFormat = sheet.Workbook.Fonts.Add(format.Font);
         }
 
         Offset2 valueType = Offset2.None;
@@ -146,11 +146,11 @@ internal class CellXmlSerializer
                     {
                         if (sharedText.Text == null && sharedText.Runs != null)
                         {
-                            cell.FormattedText = sharedText.GetFormattedText(cell.Font);
+                            cell.Markup = sharedText.GetFormattedText(cell.fontFormat);
                         }
                         else
                         {
-                            cell.SetText(sharedText.Text);
+                            cell.Value = sharedText.Text;
                         }
                     }
                     else
@@ -199,17 +199,17 @@ internal class CellXmlSerializer
                     switch (valueType)
                     {
                         case Offset2.Boolean:
-                            cell.FormulaResultType = 1;
+                            cell.ResultType = 1;
                             break;
                         case Offset2.Error:
-                            cell.FormulaResultType = 2;
+                            cell.ResultType = 2;
                             break;
                         case Offset2.Text:
                         case Offset2.Number:
-                            cell.FormulaResultType = 5;
+                            cell.ResultType = 5;
                             break;
                         default:
-                            cell.FormulaResultType = 0;
+                            cell.ResultType = 0;
                             break;
                     }
                 }
@@ -263,11 +263,11 @@ internal class CellXmlSerializer
         value = null;
         formula = null;
 
-        switch (cell.SourceKind)
+        switch (cell.DataType)
         {
             case CellSourceKind.Boolean:
                 valueType = Offset2.Boolean;
-                if (cell.BooleanValue)
+                if (cell.ValueAsBoolean)
                 {
                     value = ResourceStrings.DecodeString("", 61965);
                 }
@@ -280,12 +280,12 @@ internal class CellXmlSerializer
                 valueType = Offset2.Error;
                 value = cell.ErrorText;
                 break;
-            case CellSourceKind.Number:
+            case CellSourceKind.Numeric:
                 valueType = Offset2.Number;
                 value = FormatNumber(cell);
                 break;
             case CellSourceKind.String:
-                if (cell.ContentKind != CellKind.Formula)
+                if (cell.Kind != CellKind.Formula)
                 {
                     RichText richText = new RichText(cell);
                     int index = package.SharedStrings.Register(richText);
@@ -304,12 +304,12 @@ internal class CellXmlSerializer
                 }
                 else
                 {
-                    value = cell.DisplayText;
+                    value = cell.StringValue;
                 }
                 break;
         }
 
-        if (cell.ContentKind != CellKind.Formula)
+        if (cell.Kind != CellKind.Formula)
         {
             return;
         }
@@ -350,7 +350,7 @@ internal class CellXmlSerializer
     private static int GetStyleIndex(OpenXmlPackage package, Cell cell)
     {
         CellFormat2 format = new CellFormat2(cell);
-        bool isDefaultFont = cell.Font == cell.Worksheet.Workbook.DefaultFont;
+        bool isDefaultFont = cell.fontFormat == cell.Worksheet.Workbook.DefaultFont;
         if (isDefaultFont
             && format.Alignment == new AlignmentSettings()
             && format.Borders == new BorderSettings()

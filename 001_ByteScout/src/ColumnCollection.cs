@@ -115,11 +115,11 @@ internal class ColumnCollection : ColumnCollectionBase
          {
             if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.bewt[0])
             {
-               this.worksheet.Rows[i][j].bcrh = this.worksheet.Rows[i].becp;
+               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].becp;
             }
             if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.bewu[0])
             {
-               this.worksheet.Rows[i][j].bcri = this.worksheet.Rows[i].borderFormat;
+               this.worksheet.Rows[i][j].Borders = this.worksheet.Rows[i].borderFormat;
             }
          }
       }
@@ -168,7 +168,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
-            this.worksheet.Rows[i].Cells[j].chwd += count;
+            this.worksheet.Rows[i].Cells[j].Column += count;
          }
       }
       this.needsRecalc = true;
@@ -254,7 +254,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
-            this.worksheet.Rows[i].Cells[k].chwd -= shift;
+            this.worksheet.Rows[i].Cells[k].Column -= shift;
          }
       }
       this.needsRecalc = true;
@@ -281,12 +281,12 @@ internal class ColumnCollection : ColumnCollectionBase
             if (this.worksheet.Rows[j].FirstMarkedRow <= (first + i) &&
                 this.worksheet.Rows[j].LastMarkedRow >= (first + i))
             {
-               this.worksheet.Rows[j].SetCell(target + i, this.worksheet[j, first + i].bcwo(this.worksheet));
-               if (this.worksheet[j, target + i].chww != null && this.worksheet[j, target + i].chww.Size > 0)
+               this.worksheet.Rows[j].SetCell(target + i, this.worksheet[j, first + i].Clone(this.worksheet));
+               if (this.worksheet[j, target + i].FormulaTokens != null && this.worksheet[j, target + i].FormulaTokens.Size > 0)
                {
-                  CloneableList tokens = this.worksheet[j, target + i].chww;
-                  this.worksheet[j, target + i].chww = FormulaParser.ShiftTokenRefs(this.worksheet[j, first + i].chww, 0, offset);
-                  this.worksheet[j, target + i].bctk(tokens, this.worksheet[j, target + i].chww);
+                  CloneableList tokens = this.worksheet[j, target + i].FormulaTokens;
+                  this.worksheet[j, target + i].FormulaTokens = FormulaParser.ShiftTokenRefs(this.worksheet[j, first + i].FormulaTokens, 0, offset);
+                  this.worksheet[j, target + i].UpdateDependencies(tokens, this.worksheet[j, target + i].FormulaTokens);
                }
             }
          }
@@ -384,7 +384,7 @@ internal class ColumnCollection : ColumnCollectionBase
 
       for (int j = 0; j < cells.Count; j++)
       {
-         int cellIndex = cells[j].chwd;
+         int cellIndex = cells[j].Column;
          if (cellIndex == (firstColumn + j))
          {
             continue; // column is already in place
@@ -392,7 +392,7 @@ internal class ColumnCollection : ColumnCollectionBase
          int source;
          for ( // find the column holding the cell
             source = firstColumn
-            ; cellIndex != this.worksheet.Rows[keyRow][source].chwd
+            ; cellIndex != this.worksheet.Rows[keyRow][source].Column
             ; source++)
          {
          }
@@ -424,7 +424,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
          for (int row = startRow; row <= endRow; row++)
          {
-            this.worksheet.Rows[row][k].chwd = k;
+            this.worksheet.Rows[row][k].Column = k;
          }
       }
    }
@@ -501,7 +501,7 @@ internal class ColumnCollection : ColumnCollectionBase
          int source;
          for ( // find the column holding the cell
             source = firstColumn
-            ; cellIndex != this.worksheet.Rows[keyRow1][source].chwd
+            ; cellIndex != this.worksheet.Rows[keyRow1][source].Column
             ; source++)
          {
          }
@@ -532,7 +532,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
          for (int row = startRow; row <= endRow; row++)
          {
-            this.worksheet.Rows[row][k].chwd = k;
+            this.worksheet.Rows[row][k].Column = k;
          }
       }
    }

@@ -168,16 +168,16 @@ class DataValidationXml
 
             DataValidation v = new DataValidation(type, invalidDataType, dataValidationOperator);
             v.Workbook = worksheet.Workbook;
-            v.Range = ranges;
+            v.Ranges = ranges;
             v.AllowBlank = allowBlank;
-            v.ShowDropDown = showDropDown;
-            v.ImeMode = imeMode;
-            v.ErrorBoxShow = errorBoxShow;
-            v.PromptBoxShow = promptBoxShow;
-            v.SDKErrorTitle = errorTitle;
-            v.SDKPromptTitle = promptTitle;
-            v.SDKErrorText = errorText;
-            v.SDKMessageText = promptText;
+            v.SuppressDropDown = showDropDown;
+            v.Style = imeMode;
+            v.ShowError = errorBoxShow;
+            v.ShowPrompt = promptBoxShow;
+            v.ErrorTitle = errorTitle;
+            v.PromptTitle = promptTitle;
+            v.ErrorText = errorText;
+            v.PromptText = promptText;
 
             // Read elements
             if (hasChildElements)
@@ -198,7 +198,7 @@ class DataValidationXml
                 }
             }
 
-            worksheet.DataValidations.Add(v);
+            worksheet.Groups.Add(v);
         }
     }
 
@@ -216,9 +216,9 @@ class DataValidationXml
 
         string attrValue = string.Empty;
 
-        if (dataValidation.X_Type != EncodingKind.XLDataValidationTypeAnyValue)
+        if (dataValidation.Kind != EncodingKind.XLDataValidationTypeAnyValue)
         {
-            switch (dataValidation.X_Type)
+            switch (dataValidation.Kind)
             {
                 case EncodingKind.XLDataValidationTypeCustom:
                     attrValue = "custom";
@@ -251,11 +251,11 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.X_DataType != ValueKind.XLDataValidationOperatorBetween)
+        if (dataValidation.Comparison != ValueKind.XLDataValidationOperatorBetween)
         {
             attrValue = string.Empty;
 
-            switch (dataValidation.X_DataType)
+            switch (dataValidation.Comparison)
             {
                 case ValueKind.XLDataValidationOperatorNotBetween:
                     attrValue = "notBetween";
@@ -288,11 +288,11 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.X_InvalidType != ErrorStyleKind.XLDataValidationAlert)
+        if (dataValidation.ErrorStyle != ErrorStyleKind.XLDataValidationAlert)
         {
             attrValue = string.Empty;
 
-            switch (dataValidation.X_InvalidType)
+            switch (dataValidation.ErrorStyle)
             {
                 case ErrorStyleKind.XLDataValidationInformation:
                     attrValue = "information";
@@ -310,11 +310,11 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.ImeMode != StyleKind.XLIMEModeNoControl)
+        if (dataValidation.Style != StyleKind.XLIMEModeNoControl)
         {
             attrValue = string.Empty;
 
-            switch (dataValidation.ImeMode)
+            switch (dataValidation.Style)
             {
                 case StyleKind.XLIMEModeAlpha:
                     attrValue = ResourceStrings.DecodeString("", 63353);
@@ -357,32 +357,32 @@ class DataValidationXml
         if (dataValidation.AllowBlank)
             writer.WriteAttributeString("allowBlank", "1");
 
-        if (dataValidation.ErrorBoxShow)
+        if (dataValidation.ShowError)
             writer.WriteAttributeString("showErrorMessage", "1");
 
-        if (dataValidation.PromptBoxShow)
+        if (dataValidation.ShowPrompt)
             writer.WriteAttributeString("showInputMessage", "1");
 
-        if (dataValidation.ShowDropDown)
+        if (dataValidation.SuppressDropDown)
             writer.WriteAttributeString("showDropDown", "1");
 
-        if (dataValidation.SDKErrorTitle != null && dataValidation.SDKErrorTitle != string.Empty)
-            writer.WriteAttributeString("errorTitle", dataValidation.SDKErrorTitle);
+        if (dataValidation.ErrorTitle != null && dataValidation.ErrorTitle != string.Empty)
+            writer.WriteAttributeString("errorTitle", dataValidation.ErrorTitle);
 
-        if (dataValidation.SDKPromptTitle != null && dataValidation.SDKPromptTitle != string.Empty)
-            writer.WriteAttributeString("promptTitle", dataValidation.SDKPromptTitle);
+        if (dataValidation.PromptTitle != null && dataValidation.PromptTitle != string.Empty)
+            writer.WriteAttributeString("promptTitle", dataValidation.PromptTitle);
 
-        if (dataValidation.SDKMessageText != null && dataValidation.SDKMessageText != string.Empty)
-            writer.WriteAttributeString("prompt", dataValidation.SDKMessageText);
+        if (dataValidation.PromptText != null && dataValidation.PromptText != string.Empty)
+            writer.WriteAttributeString("prompt", dataValidation.PromptText);
 
-        if (dataValidation.SDKErrorText != null && dataValidation.SDKErrorText != string.Empty)
-            writer.WriteAttributeString("error", dataValidation.SDKErrorText);
+        if (dataValidation.ErrorText != null && dataValidation.ErrorText != string.Empty)
+            writer.WriteAttributeString("error", dataValidation.ErrorText);
 
         StringBuilder sqref = new StringBuilder();
-        for (int i = 0; i < dataValidation.Range.Count; i++)
+        for (int i = 0; i < dataValidation.Ranges.Count; i++)
         {
-            sqref.Append(dataValidation.Range[i].ConvertToString());
-            if (i + 1 < dataValidation.Range.Count)
+            sqref.Append(dataValidation.Ranges[i].ConvertToString());
+            if (i + 1 < dataValidation.Ranges.Count)
                 sqref.Append(" ");
         }
         writer.WriteAttributeString("sqref", sqref.ToString());
@@ -390,9 +390,9 @@ class DataValidationXml
         #endregion
 
         string formula;
-        if (dataValidation.Formula1 != null && dataValidation.Formula1.Length > 0)
+        if (dataValidation.FirstFormula != null && dataValidation.FirstFormula.Length > 0)
         {
-            formula = FormulaParser.RenderBytes(dataValidation.Formula1, dataValidation.Workbook.Worksheets[0], openXml);
+            formula = FormulaParser.RenderBytes(dataValidation.FirstFormula, dataValidation.Workbook.Sheets[0], openXml);
             if ((formula != null) && (formula != string.Empty) && (formula != "0"))
             {
                 writer.WriteStartElement("formula1");
@@ -400,9 +400,9 @@ class DataValidationXml
                 writer.WriteEndElement();
             }
         }
-        if (dataValidation.Formula2 != null && dataValidation.Formula2.Length > 0)
+        if (dataValidation.SecondFormula != null && dataValidation.SecondFormula.Length > 0)
         {
-            formula = FormulaParser.RenderBytes(dataValidation.Formula2, dataValidation.Workbook.Worksheets[0], openXml);
+            formula = FormulaParser.RenderBytes(dataValidation.SecondFormula, dataValidation.Workbook.Sheets[0], openXml);
             if ((formula != null) && (formula != string.Empty) && (formula != "0"))
             {
                 writer.WriteStartElement("formula2");

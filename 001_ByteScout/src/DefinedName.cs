@@ -297,15 +297,15 @@ internal class BiffNameRecord : BiffRecord2
                 FormulaParser.ExtractReferences(f_Expression.Clone(), _workbook, sheet, out cells, out indexes, out objects, out collection);
                 for (int h = 0; h < cells.Count; h++)
                 {
-                    if (cells[h].NameIndexes == null)
+                    if (cells[h].NameReferences == null)
                     {
                         continue;
                     }
-                    for (int i = 0; i < cells[h].NameIndexes.Count; i++)
+                    for (int i = 0; i < cells[h].NameReferences.Count; i++)
                     {
-                        if (cells[h].NameIndexes[i] == f_index)
+                        if (cells[h].NameReferences[i] == f_index)
                         {
-                            cells[h].NameIndexes[i] = newId;
+                            cells[h].NameReferences[i] = newId;
                         }
                     }
                 }
@@ -426,22 +426,22 @@ internal class BiffNameRecord : BiffRecord2
             FormulaParser.ExtractReferencesFromBytes(oldFormula, _workbook, sheet, out cells, out indexes, out objects, out collection);
             for (int i = 0; i < cells.Count; i++)
             {
-                if (cells[i].NameIndexes != null)
+                if (cells[i].NameReferences != null)
                 {
-                    cells[i].NameIndexes.Remove(NameId);
+                    cells[i].NameReferences.Remove(NameId);
                 }
             }
         }
         FormulaParser.ExtractReferencesFromBytes(newFormula, _workbook, sheet, out cells, out indexes, out objects, out collection);
         for (int k = 0; k < cells.Count; k++)
         {
-            if (cells[k].NameIndexes == null)
+            if (cells[k].NameReferences == null)
             {
-                cells[k].NameIndexes = new IndexList();
+                cells[k].NameReferences = new IndexList();
             }
-            if (cells[k].NameIndexes.IndexOf(NameId) < 0)
+            if (cells[k].NameReferences.IndexOf(NameId) < 0)
             {
-                cells[k].NameIndexes.Add(NameId);
+                cells[k].NameReferences.Add(NameId);
             }
         }
     }
@@ -454,7 +454,7 @@ internal class BiffNameRecord : BiffRecord2
         }
         for (int i = 0; i < rangeList.Count; i++)
         {
-            rangeList[i].ResetCache();
+            rangeList[i].Calculate();
         }
     }
 

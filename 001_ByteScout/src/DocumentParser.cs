@@ -411,7 +411,7 @@ internal class ParameterRecord: ModifiableRecord {
             case CellKind.Number:
             case CellKind.Rk:
 #line 225
-                buffer.AddRange(CellValueWriter.EncodeNumber(sheet[row, column].NumberValue));
+                buffer.AddRange(CellValueWriter.EncodeNumber(sheet[row, column].NumericValue));
 #line 226
                 break;
             case CellKind.LabelSst:
@@ -435,7 +435,7 @@ internal class ParameterRecord: ModifiableRecord {
                 break;
             case CellKind.Formula:
 #line 237
-                switch (sheet[row, column].FormulaResultType) {
+                switch (sheet[row, column].ResultType) {
                 case 0:
 #line 238
                     buffer.AddRange(CellValueWriter.EncodeText(sheet[row, column].StringValue));
@@ -458,7 +458,7 @@ internal class ParameterRecord: ModifiableRecord {
                     break;
                 default:
 #line 246
-                    buffer.AddRange(CellValueWriter.EncodeNumber(sheet[row, column].NumberValue));
+                    buffer.AddRange(CellValueWriter.EncodeNumber(sheet[row, column].NumericValue));
 #line 247
                     break;
                 }

@@ -62,7 +62,7 @@ internal class FontCollection : IndexedItemList
 				int l;
 				for (l = 0; l < workbook.Sheets[j].Rows[n].Cells.Count; l++)
 				{
-					workbook.Sheets[j].Rows[n].Cells[l].Font.UsageCount++;
+					workbook.Sheets[j].Rows[n].Cells[l].fontFormat.UsageCount++;
 				}
 			}
 		}

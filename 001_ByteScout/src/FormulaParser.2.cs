@@ -510,14 +510,14 @@ internal partial class FormulaParser {
         int rowOffset = 0, columnOffset = 0;
 
         object result;
-        if (tokens[0] is RangeIndexToken && (cell.Flags & 8u) != 1u) {
+        if (tokens[0] is RangeIndexToken && (cell.FormulaFlags & 8u) != 1u) {
             RangeIndexToken rangeIndex = (RangeIndexToken)tokens[0];
             uint first = rangeIndex.FirstIndex, last = rangeIndex.LastIndex;
 
             if (cell.Worksheet.Filter.ContainsKey(first + "_" + last)) {
                 tokens = FormulaParser.ParseInstructions(cell.Worksheet.Filter[first + "_" + last].Data, cell.Worksheet.Workbook, null);
-                rowOffset = (int)(cell.RowIndex - first);
-                columnOffset = (int)(cell.ColumnIndex - last);
+                rowOffset = (int)(cell.Row - first);
+                columnOffset = (int)(cell.Column - last);
                 shared = true;
             } else {
                 return null;

@@ -20,7 +20,7 @@ internal partial class FormulaParser
 		bool shared = false;
 		int rowOffset = 0, columnOffset = 0;
 		object result;
-		if (tokens[position] == 1 && (cell.Flags & 8) != 1)
+		if (tokens[position] == 1 && (cell.FormulaFlags & 8) != 1)
 		{
 			RangeIndexToken rangeIndex = (RangeIndexToken)Token3.ParseToken(tokens, position);
 			uint firstIndex = rangeIndex.FirstIndex, lastIndex = rangeIndex.LastIndex;

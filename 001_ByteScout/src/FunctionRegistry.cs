@@ -107,10 +107,10 @@ internal partial class FunctionRegistry
           {
             b.Add(c);
           }
-          if (e.SourceSheet[m, n].bcrj == CellKind.Label || e.SourceSheet[m, n].bcrj == CellKind.LabelSst)
+          if (e.SourceSheet[m, n].Kind == CellKind.Label || e.SourceSheet[m, n].Kind == CellKind.LabelSst)
           {
             DateTime o = default(DateTime);
-            if (BuiltInFunctions.TryParseDate(Convert.ToString(e.SourceSheet[m, n].chwf), out o))
+            if (BuiltInFunctions.TryParseDate(Convert.ToString(e.SourceSheet[m, n].Value), out o))
             {
               b.Add(o.ToOADate());
             }
@@ -131,10 +131,10 @@ internal partial class FunctionRegistry
             {
               b.Add(c);
             }
-            if (f.Parts[i][j, k].bcrj == CellKind.Label || f.Parts[i][j, k].bcrj == CellKind.LabelSst)
+            if (f.Parts[i][j, k].Kind == CellKind.Label || f.Parts[i][j, k].Kind == CellKind.LabelSst)
             {
               DateTime l = default(DateTime);
-              if (BuiltInFunctions.TryParseDate(Convert.ToString(f.Parts[i][j, k].chwf), out l))
+              if (BuiltInFunctions.TryParseDate(Convert.ToString(f.Parts[i][j, k].Value), out l))
               {
                 b.Add(l.ToOADate());
               }

@@ -130,7 +130,7 @@ internal class RowCollection : RowCollectionBase
         // another position.
         for (int c = 0; c < rows[index].Cells.Count; c++)
         {
-            rows[index].Cells[c].chwe = index;
+            rows[index].Cells[c].Row = index;
         }
     }
 
@@ -206,7 +206,7 @@ internal class RowCollection : RowCollectionBase
             rows[row].SheetRow += count;
             for (int i = 0; i < rows[row].Cells.Count; i++)
             {
-                rows[row].Cells[i].chwe += count;
+                rows[row].Cells[i].Row += count;
             }
         }
 
@@ -292,7 +292,7 @@ internal class RowCollection : RowCollectionBase
             rows[j].SheetRow -= removed;
             for (int k = 0; k < rows[j].Cells.Count; k++)
             {
-                rows[j].Cells[k].chwe -= removed;
+                rows[j].Cells[k].Row -= removed;
             }
         }
 
@@ -319,13 +319,13 @@ internal class RowCollection : RowCollectionBase
             int cellIndex = rows[target + d].FirstMarkedRow;
             while (cellIndex <= rows[target + d].LastMarkedRow)
             {
-                if (cellIndex > -1 && rows[target + d].Cells[cellIndex].chww != null && rows[target + d].Cells[cellIndex].chww.Size > 0)
+                if (cellIndex > -1 && rows[target + d].Cells[cellIndex].FormulaTokens != null && rows[target + d].Cells[cellIndex].FormulaTokens.Size > 0)
                 {
-                    // The old token list is kept so bctk receives both the old and the shifted
+                    // The old token list is kept so UpdateDependencies receives both the old and the shifted
                     // formula.
-                    CloneableList tokens = rows[target + d].Cells[cellIndex].chww;
-                    rows[target + d].Cells[cellIndex].chww = FormulaParser.ShiftTokenRefs(rows[target + d].Cells[cellIndex].chww, offset, 0);
-                    rows[target + d].Cells[cellIndex].bctk(tokens, rows[target + d].Cells[cellIndex].chww);
+                    CloneableList tokens = rows[target + d].Cells[cellIndex].FormulaTokens;
+                    rows[target + d].Cells[cellIndex].FormulaTokens = FormulaParser.ShiftTokenRefs(rows[target + d].Cells[cellIndex].FormulaTokens, offset, 0);
+                    rows[target + d].Cells[cellIndex].UpdateDependencies(tokens, rows[target + d].Cells[cellIndex].FormulaTokens);
                 }
 
                 cellIndex++;
@@ -411,14 +411,14 @@ internal class RowCollection : RowCollectionBase
         {
             RowComparer comparer = new RowComparer(column, reference, collation, flag);
             rows.SortRange(firstRow, lastRow - firstRow + 1, comparer);
-            // SortRange moves row objects, so each row's index and every cell's chwe must be reset
-            // to its new position. Otherwise later lookups by chwe go wrong.
+            // SortRange moves row objects, so each row's index and every cell's Row must be reset
+            // to its new position. Otherwise later lookups by Row go wrong.
             for (int k = firstRow; k <= lastRow; ++k)
             {
                 this[k].columnIndex = (ushort)k;
                 for (int l = 0; l < this[k].Cells.Count; ++l)
                 {
-                    this[k][l].chwe = k;
+                    this[k][l].Row = k;
                 }
             }
 
@@ -434,18 +434,18 @@ internal class RowCollection : RowCollectionBase
         SortComparer cellComparer = new SortComparer(reference, collation, flag);
         cells.Sort(cellComparer);
 
-        // Walks the key cells in sorted order. Each cell's chwe still holds the row it came from,
+        // Walks the key cells in sorted order. Each cell's Row still holds the row it came from,
         // so a mismatch means that row's slice must be swapped into place at firstRow + o.
         for (int o = 0; o < cells.Count; o++)
         {
-            int sourceRow = cells[o].chwe;
+            int sourceRow = cells[o].Row;
             if (sourceRow != firstRow + o)
             {
                 int q;
                 // Finds the row whose key cell currently holds the wanted source row. The loop has
-                // no upper bound, so it relies on every chwe in the range being unique and
+                // no upper bound, so it relies on every Row in the range being unique and
                 // present.
-                for (q = firstRow; sourceRow != this[q][column].chwe; q++)
+                for (q = firstRow; sourceRow != this[q][column].Row; q++)
                 {
                     ;
                 }
@@ -461,13 +461,13 @@ internal class RowCollection : RowCollectionBase
             }
         }
 
-        // The swaps left chwe values pointing at the old rows. This rewrites them after all swaps,
+        // The swaps left Row values pointing at the old rows. This rewrites them after all swaps,
         // because the search above needs the stale values until the last swap.
         for (int t = firstRow; t <= lastRow; t++)
         {
             for (int u = firstColumn; u <= lastColumn; u++)
             {
-                this[t][u].chwe = t;
+                this[t][u].Row = t;
             }
         }
     }
@@ -484,7 +484,7 @@ internal class RowCollection : RowCollectionBase
                 this[w].columnIndex = (ushort)w;
                 for (int x = 0; x < this[w].Cells.Count; x++)
                 {
-                    this[w][x].chwe = w;
+                    this[w][x].Row = w;
                 }
             }
 
@@ -550,9 +550,9 @@ internal class RowCollection : RowCollectionBase
             if (sourceRow != firstRow + by)
             {
                 int cx;
-                // Locates the source row by the chwe of its firstColumn cell. This assumes
+                // Locates the source row by the Row of its firstColumn cell. This assumes
                 // firstColumn cells still carry their original row until the final pass below.
-                for (cx = firstRow; sourceRow != this[cx][firstColumn].chwe; cx++)
+                for (cx = firstRow; sourceRow != this[cx][firstColumn].Row; cx++)
                 {
                     ;
                 }
@@ -566,14 +566,14 @@ internal class RowCollection : RowCollectionBase
             }
         }
 
-        // Restores SheetRow and chwe for the whole block only after every swap is done, so the
+        // Restores SheetRow and Row for the whole block only after every swap is done, so the
         // searches above see unchanged values.
         for (int id = firstRow; id <= lastRow; id++)
         {
             rows[id].SheetRow = id;
             for (int col = firstColumn; col <= lastColumn; col++)
             {
-                this[id][col].chwe = id;
+                this[id][col].Row = id;
             }
         }
     }

@@ -136,21 +136,21 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             using (System.Drawing.Graphics d = System.Drawing.Graphics.FromImage(c)) {
                 d.PageUnit = System.Drawing.GraphicsUnit.Pixel;
                 for (int f = worksheet.FirstUsedRow; f <= worksheet.LastUsedRow; f++) {
-                    if (!worksheet[f, ColumnIndex].chxk && worksheet[f, ColumnIndex].chwf != null && !worksheet[f, ColumnIndex].chyg) {
+                    if (!worksheet[f, ColumnIndex].WrapText && worksheet[f, ColumnIndex].Value != null && !worksheet[f, ColumnIndex].IsMerged) {
                         if (b) {
                             b = false;
                             a = 0d;
                         }
                         double g = 0d;
-                        if (worksheet[f, ColumnIndex].bcrc != null && worksheet[f, ColumnIndex].bcrc != "") {
+                        if (worksheet[f, ColumnIndex].Markup != null && worksheet[f, ColumnIndex].Markup != "") {
                             StringList h;
                             UniqueItemList3 i;
-                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].bcrc, worksheet.Workbook.cioe, out h, out i);
+                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].Markup, worksheet.Workbook.cioe, out h, out i);
                             for (int k = 0; k < h.Count; k++) {
                                 g += System.Math.Floor((double)d.MeasureString(h[k], i[k].Font).Width);
                             }
                         } else {
-                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].chwg, worksheet[f, ColumnIndex].chxa).Width);
+                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].Text, worksheet[f, ColumnIndex].Font).Width);
                         }
                         if (g > a) {
                             a = g;
@@ -179,10 +179,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 if (Index < b.FirstMarkedRow || Index > b.LastMarkedRow) {
                     continue;
                 }
-                if (b[Index].chwf != null || b[Index].bcrh != worksheet.Workbook.cioe) {
+                if (b[Index].Value != null || b[Index].fontFormat != worksheet.Workbook.cioe) {
                     return true;
                 }
-                if (b[Index].bcri != worksheet.Workbook.bewu[0]) {
+                if (b[Index].Borders != worksheet.Workbook.bewu[0]) {
                     return true;
                 }
             }
@@ -198,7 +198,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
-                    worksheet.Rows[a][ColumnIndex].chxa = value;
+                    worksheet.Rows[a][ColumnIndex].Font = value;
                 }
             }
         }
@@ -221,7 +221,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
-                worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
+                worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
             }
         }
     }
@@ -233,7 +233,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxb = value;
+                worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
         }
     }
@@ -248,7 +248,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, (float)value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxc = value;
+                worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
         }
     }
@@ -260,7 +260,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxd = value;
+                worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
         }
     }
@@ -272,7 +272,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxe = value;
+                worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
         }
     }
@@ -293,7 +293,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxg = value;
+                worksheet.Rows[a][ColumnIndex].Locked = value;
             }
         }
     }
@@ -305,7 +305,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxh = value;
+                worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
         }
     }
@@ -317,7 +317,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxi = value;
+                worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
         }
     }
@@ -329,7 +329,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxj = value;
+                worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
         }
     }
@@ -341,7 +341,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxk = value;
+                worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
         }
     }
@@ -353,7 +353,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxl = value;
+                worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
         }
     }
@@ -365,7 +365,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxm = value;
+                worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
         }
     }
@@ -377,7 +377,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxn = value;
+                worksheet.Rows[a][ColumnIndex].Indent = value;
             }
         }
     }
@@ -389,7 +389,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxo = value;
+                worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
         }
     }
@@ -401,7 +401,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxp = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
         }
     }
@@ -413,7 +413,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxq = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
         }
     }
@@ -425,7 +425,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxr = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
         }
     }
@@ -437,7 +437,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxs = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
         }
     }
@@ -449,7 +449,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxt = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
         }
     }
@@ -461,7 +461,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxu = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
         }
     }
@@ -473,7 +473,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxv = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
         }
     }
@@ -485,7 +485,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxw = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
         }
     }
@@ -497,7 +497,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxx = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
         }
     }
@@ -509,7 +509,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxy = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
         }
     }
@@ -521,7 +521,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxz = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
         }
     }
@@ -533,7 +533,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chya = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
         }
     }
@@ -545,7 +545,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyb = value;
+                worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
         }
     }
@@ -557,7 +557,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyc = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
         }
     }
@@ -577,7 +577,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chye = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
         }
     }
@@ -601,11 +601,11 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }
-                if (worksheet.Rows[c][ColumnIndex].bcri == borderFormat) {
-                    worksheet.Rows[c][ColumnIndex].bcri = b;
+                if (worksheet.Rows[c][ColumnIndex].Borders == borderFormat) {
+                    worksheet.Rows[c][ColumnIndex].Borders = b;
                     continue;
                 }
-                worksheet.Rows[c][ColumnIndex].chyl = value;
+                worksheet.Rows[c][ColumnIndex].NumberFormat = value;
             }
             borderFormat = b;
         }

@@ -908,12 +908,12 @@ internal class SheetRecordWriter : PacketBuilder {
 					if (SourceSheet.Rows[row][column] == null) {
 						continue;
 					}
-					if (SourceSheet.bffl(row, column).chwf != null || SourceSheet.bffl(row, column).bcrf != 15 || SourceSheet.bffl(row, column).bcrj == CellKind.Formula && SourceSheet.bffl(row, column).chww != null) {
-						switch (SourceSheet.Rows[row][column].bcrj) {
+					if (SourceSheet.GetCell(row, column).Value != null || SourceSheet.GetCell(row, column).formatIndex != 15 || SourceSheet.GetCell(row, column).Kind == CellKind.Formula && SourceSheet.GetCell(row, column).FormulaTokens != null) {
+						switch (SourceSheet.Rows[row][column].Kind) {
 						case CellKind.Integer:
 							break;
 						case CellKind.Blank:
-							if (column < SourceSheet.Rows[row].ciia && SourceSheet.Rows[row][column + 1] != null && SourceSheet.Rows[row][column + 1].bcrj == CellKind.Blank && SourceSheet.Rows[row][column + 1].bcrf != 15) {
+							if (column < SourceSheet.Rows[row].ciia && SourceSheet.Rows[row][column + 1] != null && SourceSheet.Rows[row][column + 1].Kind == CellKind.Blank && SourceSheet.Rows[row][column + 1].formatIndex != 15) {
 								column = WriteMulBlankCells(row, column);
 							} else {
 								WriteBlankCell(row, column);
@@ -931,7 +931,7 @@ internal class SheetRecordWriter : PacketBuilder {
 							break;
 						case CellKind.Formula:
 							WriteFormulaCell(row, column);
-							if (SourceSheet.bffl(row, column).chwt == 0 && SourceSheet.bffl(row, column).bcra != null) {
+							if (SourceSheet.GetCell(row, column).ResultType == 0 && SourceSheet.GetCell(row, column).text != null) {
 								WriteStringResult(row, column);
 							}
 							break;
@@ -1011,15 +1011,15 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)6).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].bcrf).CopyTo(record, 8);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 		AppendBytes(record);
 	}
 	internal Int32 WriteMulBlankCells(Int32 row, Int32 column) {
 		ByteBuffer2 styles = new ByteBuffer2();
 		Int32 lastColumn = SourceSheet.Rows[row].ciia > 255? 255 : SourceSheet.Rows[row].ciia;
 		Int32 current = column;
-		for (; current <= lastColumn && SourceSheet.Rows[row][current] != null && SourceSheet.Rows[row][current].bcrj == CellKind.Blank && SourceSheet.Rows[row][current].bcrf != 15; current++) {
-			styles.AddRange(BitConverter.GetBytes(((UInt16) SourceSheet.Rows[row][current].bcrf)));
+		for (; current <= lastColumn && SourceSheet.Rows[row][current] != null && SourceSheet.Rows[row][current].Kind == CellKind.Blank && SourceSheet.Rows[row][current].formatIndex != 15; current++) {
+			styles.AddRange(BitConverter.GetBytes(((UInt16) SourceSheet.Rows[row][current].formatIndex)));
 		}
 		Int32 last = current - 1;
 		if (last > lastColumn) {
@@ -1040,7 +1040,7 @@ internal class SheetRecordWriter : PacketBuilder {
 	internal void WriteSstCell(Int32 row, Int32 column) {
 		Int32 stringIndex = -1;
 		if (Styles != null && Styles.Count > 0) {
-			stringIndex = SourceSheet.bffl(row, column).bcrg;
+			stringIndex = SourceSheet.GetCell(row, column).bcrg;
 		}
 
 		if (stringIndex >= 0) {
@@ -1050,18 +1050,18 @@ internal class SheetRecordWriter : PacketBuilder {
 			BitConverter.GetBytes((UInt16)10).CopyTo(record, 2);
 			BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 			BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-			BitConverter.GetBytes((UInt16)SourceSheet.bffl(row, column).bcrf).CopyTo(record, 8);
+			BitConverter.GetBytes((UInt16)SourceSheet.GetCell(row, column).formatIndex).CopyTo(record, 8);
 			BitConverter.GetBytes((UInt32)stringIndex).CopyTo(record, 10);
 			AppendBytes(record);
 		} else {
 			ByteBuffer2 record = new ByteBuffer2();
-			byte[] text = StringCodec.EncodeWordLengthUnicode(SourceSheet.bffl(row, column).bcra);
+			byte[] text = StringCodec.EncodeWordLengthUnicode(SourceSheet.GetCell(row, column).text);
 			Int32 size = 6 + text.Length;
 			record.AddRange(BitConverter.GetBytes((UInt16)516));
 			record.AddRange(BitConverter.GetBytes((UInt16)size));
 			record.AddRange(BitConverter.GetBytes((UInt16)row));
 			record.AddRange(BitConverter.GetBytes((UInt16)column));
-			record.AddRange(BitConverter.GetBytes((UInt16)SourceSheet.bffl(row, column).bcrf));
+			record.AddRange(BitConverter.GetBytes((UInt16)SourceSheet.GetCell(row, column).formatIndex));
 			record.AddRange(text);
 			AppendBytes(record.ToArray());
 		}
@@ -1073,8 +1073,8 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)14).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].bcrf).CopyTo(record, 8);
-		BitConverter.GetBytes((Double)Convert.ToDouble(SourceSheet.Rows[row][column].chwf)).CopyTo(record, 10);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		BitConverter.GetBytes((Double)Convert.ToDouble(SourceSheet.Rows[row][column].Value)).CopyTo(record, 10);
 		AppendBytes(record);
 	}
 	internal void WriteBoolErrCell(Int32 row, Int32 column) {
@@ -1084,20 +1084,20 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)8).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].bcrf).CopyTo(record, 8);
-		if (SourceSheet.Rows[row][column].chwf is Boolean) {
-			record[10] = (Byte) (((Boolean)SourceSheet.Rows[row][column].chwf ? 1 : 0));
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		if (SourceSheet.Rows[row][column].Value is Boolean) {
+			record[10] = (Byte) (((Boolean)SourceSheet.Rows[row][column].Value ? 1 : 0));
 			record[11] = 0;
 		} else {
-			record[10] = SourceSheet.Rows[row][column].chws;
+			record[10] = SourceSheet.Rows[row][column].ErrorCode;
 			record[11] = 1;
 		}
 		AppendBytes(record);
 	}
 	internal void WriteFormulaCell(Int32 row, Int32 column) {
-		byte[] tokens = SourceSheet.Rows[row][column].chwv;
+		byte[] tokens = SourceSheet.Rows[row][column].FormulaBytes;
 		if (tokens == null || tokens.Length == 0) {
-			tokens = FormulaParser.SerializeTokens(SourceSheet.Rows[row][column].chww);
+			tokens = FormulaParser.SerializeTokens(SourceSheet.Rows[row][column].FormulaTokens);
 		}
 
 		Int32 size = 20 + tokens.Length;
@@ -1108,38 +1108,38 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)size).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].bcrf).CopyTo(record, 8);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 
-		switch (SourceSheet.Rows[row][column].chwt) {
+		switch (SourceSheet.Rows[row][column].ResultType) {
 		case 0:
 			BitConverter.GetBytes((UInt64)0xFFFF000000000000).CopyTo(record, 10);
 			break;
 		case 1:
-			if ((Boolean)SourceSheet.Rows[row][column].chwf) {
+			if ((Boolean)SourceSheet.Rows[row][column].Value) {
 				BitConverter.GetBytes((UInt64)0xFFFF000000010001).CopyTo(record, 10);
 			} else {
 				BitConverter.GetBytes((UInt64)0xFFFF000000000001).CopyTo(record, 10);
 			}
 			break;
 		case 2:
-			BitConverter.GetBytes((UInt64)0xFFFF000000000002 | (UInt64)SourceSheet.Rows[row][column].chws << 16).CopyTo(record, 10);
+			BitConverter.GetBytes((UInt64)0xFFFF000000000002 | (UInt64)SourceSheet.Rows[row][column].ErrorCode << 16).CopyTo(record, 10);
 			break;
 		case 3:
 			BitConverter.GetBytes((UInt64)0xFFFF000000000003).CopyTo(record, 10);
 			break;
 		case 5:
-			BitConverter.GetBytes((double)Convert.ToDouble(SourceSheet.Rows[row][column].chwf)).CopyTo(record, 10);
+			BitConverter.GetBytes((double)Convert.ToDouble(SourceSheet.Rows[row][column].Value)).CopyTo(record, 10);
 			break;
 		}
 
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].chwu).CopyTo(record, 18);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].FormulaFlags).CopyTo(record, 18);
 		Array.Copy(tokens, 0, record, 24, tokens.Length);
 		AppendBytes(record);
 
 		UInt16 offset = 2;
-		if (SourceSheet.Rows[row][column].chwv != null && SourceSheet.Rows[row][column].chwv.Length > 2) {
-			if (SourceSheet.Rows[row][column].chwv[offset] == 2) {
-				ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].chwv, offset);
+		if (SourceSheet.Rows[row][column].FormulaBytes != null && SourceSheet.Rows[row][column].FormulaBytes.Length > 2) {
+			if (SourceSheet.Rows[row][column].FormulaBytes[offset] == 2) {
+				ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].FormulaBytes, offset);
 				UInt32 first = range.FirstIndex;
 				UInt32 last = range.LastIndex;
 				if (SourceSheet.SortState.bjol(first + ResourceStrings.DecodeString("", 59868) + last)) {
@@ -1148,9 +1148,9 @@ internal class SheetRecordWriter : PacketBuilder {
 						AppendBytes(linked);
 					}
 				}
-			} else if ((SourceSheet.Rows[row][column].chwu & 8u) != 8 &&
-			           SourceSheet.Rows[row][column].chwv[offset] == 1) {
-				RangeIndexToken range = (RangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].chwv, offset);
+			} else if ((SourceSheet.Rows[row][column].FormulaFlags & 8u) != 8 &&
+			           SourceSheet.Rows[row][column].FormulaBytes[offset] == 1) {
+				RangeIndexToken range = (RangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].FormulaBytes, offset);
 				UInt32 first = range.FirstIndex;
 				UInt32 last = range.LastIndex;
 				if (SourceSheet.Filter.bjoi(first + ResourceStrings.DecodeString("", 59868) + last)) {
@@ -1162,8 +1162,8 @@ internal class SheetRecordWriter : PacketBuilder {
 			}
 		}
 
-		if (SourceSheet.Rows[row][column].chww[0] is ExtendedRangeIndexToken) {
-			ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) SourceSheet.Rows[row][column].chww[0];
+		if (SourceSheet.Rows[row][column].FormulaTokens[0] is ExtendedRangeIndexToken) {
+			ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) SourceSheet.Rows[row][column].FormulaTokens[0];
 			UInt32 first = range.FirstIndex;
 			UInt32 last = range.LastIndex;
 			if (SourceSheet.SortState.bjol(first + ResourceStrings.DecodeString("", 59868) + last)) {
@@ -1172,9 +1172,9 @@ internal class SheetRecordWriter : PacketBuilder {
 					AppendBytes(linked);
 				}
 			}
-		} else if ((SourceSheet.Rows[row][column].chwu & 8u) != 8 &&
-		           SourceSheet.Rows[row][column].chwq) {
-			RangeIndexToken range = (RangeIndexToken) SourceSheet.Rows[row][column].chww[0];
+		} else if ((SourceSheet.Rows[row][column].FormulaFlags & 8u) != 8 &&
+		           SourceSheet.Rows[row][column].IsSharedFormula) {
+			RangeIndexToken range = (RangeIndexToken) SourceSheet.Rows[row][column].FormulaTokens[0];
 			UInt32 first = range.FirstIndex;
 			UInt32 last = range.LastIndex;
 			if (SourceSheet.Filter.bjoi(first + ResourceStrings.DecodeString("", 59868) + last)) {
@@ -1187,7 +1187,7 @@ internal class SheetRecordWriter : PacketBuilder {
 	}
 	internal void WriteStringResult(Int32 row, Int32 column) {
 		ByteBuffer2 record = new ByteBuffer2();
-		byte[] text = StringCodec.EncodeWordLengthUnicode(SourceSheet.bffl(row, column).bcra);
+		byte[] text = StringCodec.EncodeWordLengthUnicode(SourceSheet.GetCell(row, column).text);
 		record.AddRange(BitConverter.GetBytes((UInt16)519));
 		record.AddRange(BitConverter.GetBytes((UInt16)text.Length));
 		record.AddRange(text);

@@ -27,15 +27,15 @@ internal class SortComparer : IComparer
 
     internal static int CompareValues(Cell a, Cell b, RowReference order, Collation fieldDataType, bool caseSensitive)
     {
-        var o1 = a.chwf;
-        var o2 = b.chwf;
+        var o1 = a.Value;
+        var o2 = b.Value;
         if (o1 == null && o2 == null) return 0;
         if (o1 == null) return 1;
         if (o2 == null) return -1;
         var iOrder = (order == RowReference.Asc) ? 1 : -1;
         if (fieldDataType == Collation.EnsureValidDouble)
         {
-            var culture = a.bcre.bfdj.ciof;
+            var culture = a.Worksheet.Workbook.Locale;
             if (o1 is string)
             {
                 double doubleValue;

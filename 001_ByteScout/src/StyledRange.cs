@@ -241,14 +241,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     double total = 0d;
                     SizeF size;
 
-                    if (worksheet[(int)columnIndex, col].bcrc != null
-                        && worksheet[(int)columnIndex, col].bcrc != "")
+                    if (worksheet[(int)columnIndex, col].Markup != null
+                        && worksheet[(int)columnIndex, col].Markup != "")
                     {
                         StringList lines;
                         UniqueItemList3 fonts;
-                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].bcrc, worksheet.Workbook.cioe, out lines, out fonts);
+                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].Markup, worksheet.Workbook.cioe, out lines, out fonts);
 
-                        if (cells[col].chxk)
+                        if (cells[col].WrapText)
                         {
                             int limit = available;
                             double lineHeight = 0d;
@@ -353,16 +353,16 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     }
                     else
                     {
-                        text = cells[col].chwg;
+                        text = cells[col].Text;
                         int lineCount = 0;
 
-                        size = graph.MeasureString(text, cells[col].chxa);
-                        if (size.Width > available && cells[col].chxk)
+                        size = graph.MeasureString(text, cells[col].Font);
+                        if (size.Width > available && cells[col].WrapText)
                         {
                             foreach (string piece in text.Split(new char[] { '\n' }))
                             {
                                 text = piece;
-                                size = graph.MeasureString(text, cells[col].chxa);
+                                size = graph.MeasureString(text, cells[col].Font);
                                 if (size.Width > available)
                                 {
                                     while (text.Length > 0)
@@ -373,7 +373,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                             break;
                                         }
                                         part = text.Substring(0, length);
-                                        partWidth = (int)graph.MeasureString(part, cells[col].chxa).Width;
+                                        partWidth = (int)graph.MeasureString(part, cells[col].Font).Width;
                                         if (partWidth > available)
                                         {
                                             breakPos = part.LastIndexOf(ResourceStrings.DecodeString("֨", 58183));
@@ -405,7 +405,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                             lineCount += pieces.Length;
                         }
 
-                        size = graph.MeasureString(ResourceStrings.DecodeString("ք", 63011), cells[col].chxa);
+                        size = graph.MeasureString(ResourceStrings.DecodeString("ք", 63011), cells[col].Font);
                         total = lineCount * (size.Height + 1f);
                         if (result < total) result = (int)total;
                     }
@@ -464,11 +464,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         int last = cells.Count - 1;
         if (worksheet.Columns.bdgx.ckcu >= cells.Count)
         {
-            if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].bcrh = worksheet.Columns[last].bdfu;
-            if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].bcri = worksheet.Columns[last].bdfv;
+            if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
+            if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
         }
-        cells[last].bcrh = font;
-        if (borderFormat != worksheet.Workbook.bewu[0]) cells[last].bcri = borderFormat;
+        cells[last].fontFormat = font;
+        if (borderFormat != worksheet.Workbook.bewu[0]) cells[last].Borders = borderFormat;
     }
 
     private void UpdateMarks()
@@ -477,11 +477,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         lastMarked = -1;
         for (int i = 0; i < cells.Count; i++)
         {
-            object value = cells[i].chwf;
+            object value = cells[i].Value;
 
             if (value != null
-                || cells[i].bcrh != worksheet.Workbook.cioe
-                || cells[i].bcri != worksheet.Workbook.bewu[0])
+                || cells[i].fontFormat != worksheet.Workbook.cioe
+                || cells[i].Borders != worksheet.Workbook.bewu[0])
             {
                 if (firstMarked > i || firstMarked == -1) firstMarked = i;
                 if (lastMarked < i) lastMarked = i;
@@ -553,11 +553,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             if (worksheet.Columns[i].bdfu != worksheet.Workbook.bewt[0])
             {
-                cells[i].bcrh = worksheet.Columns[i].bdfu;
+                cells[i].fontFormat = worksheet.Columns[i].bdfu;
             }
             if (worksheet.Columns[i].bdfv != worksheet.Workbook.bewu[0])
             {
-                cells[i].bcri = worksheet.Columns[i].bdfv;
+                cells[i].Borders = worksheet.Columns[i].bdfv;
             }
         }
 
@@ -567,7 +567,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
         for (int i = Index + Number; i < cells.Count; i++)
         {
-            cells[i].chwd += Number;
+            cells[i].Column += Number;
         }
 
         marksDirty = true;
@@ -592,7 +592,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         //renumber cells
         for (int i = FirstIndex; i < cells.Count; i++)
         {
-            cells[i].chwd -= N;
+            cells[i].Column -= N;
         }
 
         marksDirty = true;
@@ -612,7 +612,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxa = value;
+                cells[i].Font = value;
             }
         }
     }
@@ -650,7 +650,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
         for (int i = 0; i < cells.Count; i++)
         {
-            cells[i].bcrh = font;
+            cells[i].fontFormat = font;
         }
     }
 
@@ -666,7 +666,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxb = value;
+                cells[i].FontColor = value;
             }
         }
     }
@@ -694,7 +694,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxc = value;
+                cells[i].FontSize = value;
             }
         }
     }
@@ -711,7 +711,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxd = value;
+                cells[i].FontCharSet = value;
             }
         }
     }
@@ -728,7 +728,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             font = worksheet.Workbook.bewt.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxe = value;
+                cells[i].FontUnderline = value;
             }
         }
     }
@@ -755,7 +755,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxg = value;
+                cells[i].Locked = value;
             }
         }
     }
@@ -769,7 +769,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxh = value;
+                cells[i].FormulaHidden = value;
             }
         }
     }
@@ -786,7 +786,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxi = value;
+                cells[i].Alignment = value;
             }
         }
     }
@@ -803,7 +803,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxj = value;
+                cells[i].VerticalAlignment = value;
             }
         }
     }
@@ -817,7 +817,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxk = value;
+                cells[i].WrapText = value;
             }
         }
     }
@@ -831,7 +831,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxl = value;
+                cells[i].ShrinkToFit = value;
             }
         }
     }
@@ -845,7 +845,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxm = value;
+                cells[i].Rotation = value;
             }
         }
     }
@@ -859,7 +859,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxn = value;
+                cells[i].Indent = value;
             }
         }
     }
@@ -873,7 +873,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxo = value;
+                cells[i].TextDirection = value;
             }
         }
     }
@@ -890,7 +890,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxp = value;
+                cells[i].LeftBorderStyle = value;
             }
         }
     }
@@ -907,7 +907,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxq = value;
+                cells[i].RightBorderStyle = value;
             }
         }
     }
@@ -924,7 +924,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxr = value;
+                cells[i].TopBorderStyle = value;
             }
         }
     }
@@ -941,7 +941,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxs = value;
+                cells[i].BottomBorderStyle = value;
             }
         }
     }
@@ -958,7 +958,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxt = value;
+                cells[i].DiagonalBorderStyle = value;
             }
         }
     }
@@ -975,7 +975,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxu = value;
+                cells[i].LeftBorderColor = value;
             }
         }
     }
@@ -992,7 +992,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxv = value;
+                cells[i].RightBorderColor = value;
             }
         }
     }
@@ -1009,7 +1009,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxw = value;
+                cells[i].TopBorderColor = value;
             }
         }
     }
@@ -1026,7 +1026,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxx = value;
+                cells[i].BottomBorderColor = value;
             }
         }
     }
@@ -1043,7 +1043,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxy = value;
+                cells[i].DiagonalBorderColor = value;
             }
         }
     }
@@ -1057,7 +1057,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxz = value;
+                cells[i].DiagonalUp = value;
             }
         }
     }
@@ -1071,7 +1071,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chya = value;
+                cells[i].DiagonalDown = value;
             }
         }
     }
@@ -1088,7 +1088,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chyb = value;
+                cells[i].FillPattern = value;
             }
         }
     }
@@ -1105,7 +1105,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chyc = value;
+                cells[i].FillPatternBackColor = value;
             }
         }
     }
@@ -1131,7 +1131,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chye = value;
+                cells[i].FillPatternForeColor = value;
             }
         }
     }
@@ -1158,8 +1158,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
             for (int i = 0; i < cells.Count; i++)
             {
-                if (cells[i].bcri == borderFormat) cells[i].bcri = fo;
-                else cells[i].chyl = value;
+                if (cells[i].Borders == borderFormat) cells[i].Borders = fo;
+                else cells[i].NumberFormat = value;
             }
             borderFormat = fo;
         }
@@ -1173,7 +1173,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         CellList insr = new CellList();
         for (int i = 0; i < cells.Count; i++)
         {
-            insr.Add(cells[i].bcwo(target));
+            insr.Add(cells[i].Clone(target));
         }
         ws.cells = insr;
 

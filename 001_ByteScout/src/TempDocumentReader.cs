@@ -189,7 +189,7 @@ internal class TempDocumentReader : IDisposable
 		{
 			if (value != null)
 			{
-				sheet.bffl(row, column).chwf = value.Value;
+				sheet.GetCell(row, column).Value = value.Value;
 			}
 			return;
 		}
@@ -198,11 +198,11 @@ internal class TempDocumentReader : IDisposable
 		{
 			if (value.Value == ResourceStrings.DecodeString("", 59376))
 			{
-				sheet.bffl(row, column).chwl = true;
+				sheet.GetCell(row, column).chwl = true;
 			}
 			else
 			{
-				sheet.bffl(row, column).chwl = false;
+				sheet.GetCell(row, column).chwl = false;
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59628))
@@ -210,7 +210,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute dateValue = cell.Attributes[ResourceStrings.DecodeString("", 58623)];
 			if (dateValue != null)
 			{
-				sheet.bffl(row, column).chwn = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).chwn = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59625) || type == ResourceStrings.DecodeString("", 61309))
@@ -218,7 +218,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute numberValue = cell.Attributes[ResourceStrings.DecodeString("", 61058)];
 			if (numberValue != null)
 			{
-				sheet.bffl(row, column).chwj = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).chwj = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 61108))
@@ -226,16 +226,16 @@ internal class TempDocumentReader : IDisposable
 			XmlNode text = cell.SelectSingleNode(ResourceStrings.DecodeString("", 59327), this.namespaceManager);
 			if (text != null)
 			{
-				sheet.bffl(row, column).chwf = text.InnerText;
+				sheet.GetCell(row, column).Value = text.InnerText;
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 58843))
 		{
-			sheet.bffl(row, column).chwn = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
+			sheet.GetCell(row, column).chwn = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
 		}
 		else if (value != null)
 		{
-			sheet.bffl(row, column).chwf = value.Value;
+			sheet.GetCell(row, column).Value = value.Value;
 		}
 	}
 	~TempDocumentReader()

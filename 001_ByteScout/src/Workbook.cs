@@ -202,7 +202,7 @@ internal class Workbook : WorkbookBase
 						Cell cell = sheets[s].Rows[k][m];
 						if (cell != null)
 						{
-							cell.FormatIndex = ResolveStyleIndex(fonts, formats, cell.Font, cell.Border);
+							cell.formatIndex = ResolveStyleIndex(fonts, formats, cell.fontFormat, cell.borderFormat);
 						}
 					}
 					k++;
@@ -342,13 +342,13 @@ internal class Workbook : WorkbookBase
 				StyledRange row = ws.Rows[r];
 				for (int k = 0; k < row.Cells.Count; k++)
 				{
-					if (row.Cells[k].Kind == CellKind.ArrayFormula && row.Cells[k].Formula != null)
+					if (row.Cells[k].Kind == CellKind.Formula && row.Cells[k].FormulaTokens != null)
 					{
 						CellList dat;
 						IndexList datr;
 						ObjectList datd;
 						EegCollection intr;
-						FormulaParser.ExtractReferences(row.Cells[k].Formula, this, ws, out dat, out datr, out datd, out intr);
+						FormulaParser.ExtractReferences(row.Cells[k].FormulaTokens, this, ws, out dat, out datr, out datd, out intr);
 						for (int i = 0; i < dat.Count; i++)
 						{
 							if (dat[i].Dependents == null)

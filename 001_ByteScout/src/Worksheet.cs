@@ -1267,7 +1267,7 @@ internal class Worksheet : IWorksheet
 							CellRange merged = cell.MergedRange;
 							int cols = merged.LastColumn - merged.FirstColumn + 1;
 							int rows = merged.LastRow - merged.FirstRow + 1;
-							writer.Write(ResourceStrings.DecodeString("", 59140) + cell.StyleIndex.ToString(ResourceStrings.DecodeString("", 58119)));
+							writer.Write(ResourceStrings.DecodeString("", 59140) + cell.formatIndex.ToString(ResourceStrings.DecodeString("", 58119)));
 							writer.Write(ResourceStrings.DecodeString("", 61950) + cols.ToString() + ResourceStrings.DecodeString("", 60464) + rows.ToString());
 							Cell corner = GetCell(merged.LastRow, merged.LastColumn);
 							if (corner.RightBorderStyle != LineStyle.None && corner.BottomBorderStyle != LineStyle.None)
@@ -1285,10 +1285,10 @@ internal class Worksheet : IWorksheet
 					}
 					else
 					{
-						if (cell.Format == defaultFormat)
+						if (cell.Borders == defaultFormat)
 							writer.WriteLine(ResourceStrings.DecodeString("", 62072));
 						else
-							writer.Write(ResourceStrings.DecodeString("", 59140) + cell.StyleIndex.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 60942));
+							writer.Write(ResourceStrings.DecodeString("", 59140) + cell.formatIndex.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 60942));
 						WriteHtmlValue(writer, cell, regArrayConstant);
 					}
 				}

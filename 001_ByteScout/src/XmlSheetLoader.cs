@@ -444,7 +444,7 @@ internal class XmlSheetLoader : IDisposable
                                         break;
 
                                     case "DateTime":
-                                        cell.DateTimeValue = DateTime.Parse(value,CultureInfo.InvariantCulture);
+                                        cell.ValueAsDateTime = DateTime.Parse(value,CultureInfo.InvariantCulture);
                                         break;
 
                                     default:

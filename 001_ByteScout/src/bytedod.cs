@@ -267,7 +267,7 @@ internal class FormatRegistry
                     workbook.Sheets[worksheetNumber].Rows[row].becq.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
-                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].bcri.UsageCount++;
+                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].Borders.UsageCount++;
                     }
                 }
             }
@@ -439,9 +439,9 @@ internal class TableBuilder
                     // cell value
                     if (row.cells[cellNumber].text != null && row.cells[cellNumber].text != "")
                     {
-                        while (sheet[rowPos, colPos].chyg == true)
+                        while (sheet[rowPos, colPos].IsMerged == true)
                             colPos++;
-                        sheet[rowPos, colPos].chwf = row.cells[cellNumber].text;
+                        sheet[rowPos, colPos].Value = row.cells[cellNumber].text;
                     }
                     if (row.height > 1 || table.columns[cellNumber].width > 1 || row.cells[cellNumber].rowSpan > 1 || row.cells[cellNumber].colSpan > 1)
                         sheet.bffm(rowPos, colPos, rowPos + row.height + row.cells[cellNumber].colSpan - 2, colPos + table.columns[cellNumber].width + row.cells[cellNumber].rowSpan - 2).bebs();
@@ -620,18 +620,18 @@ class SheetTextExporter
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].cihs.ToString());
 
 
-                string tmps = SpreadsheetConversions.ToHtmlColor(sheet.bffl(row, col).chye);
+                string tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FillPatternForeColor);
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 57364), tmps);
 
-                tmps = SpreadsheetConversions.ToHtmlColor(sheet.bffl(row, col).chxb);
+                tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FontColor);
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 62930), tmps);
 
-                tmp = tmp.Replace(ResourceStrings.DecodeString("", 60131), sheet.bffl(row, col).chxa.Name);
+                tmp = tmp.Replace(ResourceStrings.DecodeString("", 60131), sheet.GetCell(row, col).Font.Name);
 
-                if (sheet.bffl(row, col).chwf != null)
+                if (sheet.GetCell(row, col).Value != null)
                 {
                     writer.Write(tmp);
-                    writer.Write(sheet.bffl(row, col).chwf.ToString());
+                    writer.Write(sheet.GetCell(row, col).Value.ToString());
                     writer.Write(cellSeparator);
                 }
                 else writer.Write(ResourceStrings.DecodeString("", 58259));
