@@ -51,11 +51,11 @@ internal class PackageXmlWriter : XmlWriter
 		{
 			if (this.outputStream != null)
 			{
-				this.archive.bbwc(this.outputStream);
+				this.archive.Save(this.outputStream);
 			}
 			else
 			{
-				this.archive.bbwb(this.fileName);
+				this.archive.Save(this.fileName);
 			}
 			this.archive.Dispose();
 			this.archive = null;
@@ -70,7 +70,7 @@ internal class PackageXmlWriter : XmlWriter
 			this.xmlWriter.Close();
 			this.xmlWriter = null;
 		}
-		this.entryStream = new PackageEntryStream(this.archive.bbvt(null, zipEntry).chpb);
+		this.entryStream = new PackageEntryStream(this.archive.AddEntry(null, zipEntry).Data);
 	}
 
 	public void BeginEntryWithFlag(string zipEntry)
@@ -80,19 +80,19 @@ internal class PackageXmlWriter : XmlWriter
 			this.xmlWriter.Close();
 			this.xmlWriter = null;
 		}
-		PackageEntry entry = this.archive.bbvt(null, zipEntry);
-		entry.chpk = true;
-		this.entryStream = new PackageEntryStream(entry.chpb);
+		PackageEntry entry = this.archive.AddEntry(null, zipEntry);
+		entry.Stored = true;
+		this.entryStream = new PackageEntryStream(entry.Data);
 	}
 
 	internal Stream FindEntryStream(string filename)
 	{
-		for (int i = 0; i < this.archive.chpn; i++)
+		for (int i = 0; i < this.archive.Count; i++)
 		{
-			if (this.archive[i].chpd == filename)
+			if (this.archive[i].Name == filename)
 			{
-				this.archive[i].chpb.Seek(0L, SeekOrigin.Begin);
-				return this.archive[i].chpb;
+				this.archive[i].Data.Seek(0L, SeekOrigin.Begin);
+				return this.archive[i].Data;
 			}
 		}
 		return null;

@@ -21,7 +21,7 @@ internal class TempDocumentReader : IDisposable
 			string fileName = ((FileStream)stream).Name;
 			stream.Close();
 			PackageArchive archive = new PackageArchive(fileName, true);
-			archive.bbwi(this.tempDirectory);
+			archive.ExtractTo(this.tempDirectory);
 		}
 		else
 		{
@@ -36,13 +36,13 @@ internal class TempDocumentReader : IDisposable
 			file.Write(data, 0, (int)stream.Length);
 			file.Close();
 			PackageArchive archive = new PackageArchive(file.Name, true);
-			archive.bbwi(this.tempDirectory);
+			archive.ExtractTo(this.tempDirectory);
 		}
 	}
 	internal TempDocumentReader(PackageArchive archive)
 	{
 		this.tempDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(ResourceStrings.DecodeString("", 62431)));
-		archive.bbwi(this.tempDirectory);
+		archive.ExtractTo(this.tempDirectory);
 	}
 	public CacheEvents Model
 	{

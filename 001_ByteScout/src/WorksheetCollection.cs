@@ -267,7 +267,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 			CsvImporter tr = new CsvImporter(Filename, Encoding);
 			try
 			{
-				tr.Separator = NumberSeparator;
+				tr.Delimiter = NumberSeparator;
 				tr.LoadWorksheet(worksheet, workbook.Settings.WriterHelper.StringFormat);
 			}
 			finally
