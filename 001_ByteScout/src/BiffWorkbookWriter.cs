@@ -205,7 +205,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				{
 					NameRecord3 access = (NameRecord3)record;
 					access.IsModifiable = biffVersion == 1536;
-					workbook.Options.DefaultValue = access.Name;
+					workbook.Cache.DefaultValue = access.Name;
 					break;
 				}
 				case 0x5B: // filesharing
@@ -856,8 +856,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 										}
 									}
 									ApplyCellRecord(sheet, cell);
-									if (workbook.Options.ProgressCallback != null && lastRow % workbook.Options.ProgressInterval == 0 && lastRow != cell.Major)
-										workbook.Options.ProgressCallback.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
+									if (workbook.Cache.ProgressCallback != null && lastRow % workbook.Cache.ProgressInterval == 0 && lastRow != cell.Major)
+										workbook.Cache.ProgressCallback.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
 									lastRow = cell.Major;
 								}
 							}
@@ -1130,7 +1130,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		{
 			encrypted = false;
 		}
-		if (!workbook.Options.Settings.IsLicenseValid && workbook.Sheets[ResourceStrings.DecodeString("", 58476)] == null)
+		if (!workbook.Cache.Settings.IsLicenseValid && workbook.Sheets[ResourceStrings.DecodeString("", 58476)] == null)
 		{
 			Worksheet notice = workbook.Sheets.Add(ResourceStrings.DecodeString("", 58476));
 			for (int row = 0; row < 15; row++)
@@ -1534,7 +1534,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						continue;
 					if (cell.kind != CellKind.Label)
 						continue;
-					if (workbook.Options.Info.LimitChecks && cell.text.Length > 32767L)
+					if (workbook.Cache.Info.LimitChecks && cell.text.Length > 32767L)
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.Text10, (object)32767u));
 					stringCount++;
 					Symbol2 entry;
@@ -1700,8 +1700,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 		buffer.AddRange(BitConverter.GetBytes((ushort)92));
 		buffer.AddRange(BitConverter.GetBytes((ushort)112));
 		byte[] name;
-		if (workbook.Options.DefaultValue != null && workbook.Options.DefaultValue != "")
-			name = StringCodec.EncodeWordString(workbook.Options.DefaultValue);
+		if (workbook.Cache.DefaultValue != null && workbook.Cache.DefaultValue != "")
+			name = StringCodec.EncodeWordString(workbook.Cache.DefaultValue);
 		else
 			name = StringCodec.EncodeWordString(ResourceStrings.DecodeString("", 61722));
 		if (name.Length > 112)
@@ -1726,8 +1726,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 		{
 			buffer.AddRange(BitConverter.GetBytes(workbook.ProtectionKey));
 			byte[] name;
-			if (workbook.Options.DefaultValue != null && workbook.Options.DefaultValue != "")
-				name = StringCodec.EncodeWordLengthUnicode(workbook.Options.DefaultValue);
+			if (workbook.Cache.DefaultValue != null && workbook.Cache.DefaultValue != "")
+				name = StringCodec.EncodeWordLengthUnicode(workbook.Cache.DefaultValue);
 			else
 				name = StringCodec.EncodeWordLengthUnicode(ResourceStrings.DecodeString("", 57784));
 			if (name.Length > 54)

@@ -101,7 +101,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
                         this.Items = this.protectedWorkbook.CreateWorkbook(this);                                      
                         break;
                 }
-                this.Items.Owner = this;
+                this.Items.Cache = this;
             }
             catch (SpreadsheetException)
             {

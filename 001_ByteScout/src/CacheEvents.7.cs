@@ -380,7 +380,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		set
 		{
 			this.Items = value;
-			this.Items.Owner = this;
+			this.Items.Cache = this;
 		}
 	}
 

@@ -334,7 +334,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         if (Items == null)
             throw new Bytescout.Spreadsheet.SpreadsheetException(string.Format(ResourceStrings.DecodeString("", 63281), fileName));
 
-        Items.Owner = this;
+        Items.Cache = this;
         Items.Directory = directory;
     }
 
@@ -422,7 +422,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
                 throw new Exception(ResourceStrings.DecodeString("", 62124));
         }
 
-        Items.Owner = this;
+        Items.Cache = this;
     }
 
     public void LoadStream(Stream stream, FileFormat fileFormat)

@@ -252,7 +252,7 @@ internal class CellRange: CellFontTarget
 								iii
 							);
 
-						cell.SetValue(value);
+						cell.Value = value;
 					}
 				}
 			}
@@ -427,10 +427,10 @@ internal class CellRange: CellFontTarget
 							j=Math.Min(area.lastColumn, row.LastMarkedRow); iii<=j; iii++) {
 							
 							if(row[iii].Value != null ||
-								row[iii].CellFormat !=
-								worksheet.Workbook.DefaultCellFormat ||
-								row[iii].BorderFormat !=
-								worksheet.Workbook.BorderFormats[0]) {
+								row[iii].fontFormat !=
+								worksheet.Workbook.DefaultFont ||
+								row[iii].Borders !=
+								worksheet.Workbook.CellFormats[0]) {
 								return true;
 							}
 						}
@@ -511,7 +511,7 @@ internal class CellRange: CellFontTarget
 								iii
 							);
 
-						cell.CharSet = value;
+						cell.FontCharSet = value;
 					}
 				}
 			}
@@ -539,7 +539,7 @@ internal class CellRange: CellFontTarget
 
 	public BorderFormat2 BorderFormat {
 		set {
-			BorderFormat2 format = worksheet.Workbook.BorderFormats.Add(value);
+			BorderFormat2 format = worksheet.Workbook.CellFormats.Add(value);
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
 				for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
@@ -549,7 +549,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.BorderFormat = format;
+						cell.Borders = format;
 					}
 				}
 			}
@@ -603,7 +603,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.Flavor = value;
+						cell.Alignment = value;
 					}
 				}
 			}
@@ -711,7 +711,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.Alignment = value;
+						cell.TextDirection = value;
 					}
 				}
 			}
@@ -731,7 +731,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.LeftLineStyle = value;
+						cell.LeftBorderStyle = value;
 					}
 				}
 			}
@@ -751,7 +751,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.RightLineStyle = value;
+						cell.RightBorderStyle = value;
 					}
 				}
 			}
@@ -769,7 +769,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.TopLineStyle = value;
+						cell.TopBorderStyle = value;
 					}
 				}
 			}
@@ -787,7 +787,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.BottomLineStyle = value;
+						cell.BottomBorderStyle = value;
 					}
 				}
 			}
@@ -805,7 +805,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.DiagonalLineStyle = value;
+						cell.DiagonalBorderStyle = value;
 					}
 				}
 			}
@@ -824,28 +824,28 @@ internal class CellRange: CellFontTarget
 									ii,
 									iii
 								);
-							cell.LeftLineStyle = value;
+							cell.LeftBorderStyle = value;
 						}
 						
 						if(iii != area.lastColumn) {
 							worksheet.GetCell(
 								ii,
 								iii
-							).RightLineStyle = value;
+							).RightBorderStyle = value;
 						}
 						
 						if(ii != area.firstRow) {
 							worksheet.GetCell(
 								ii,
 								iii
-							).TopLineStyle = value;
+							).TopBorderStyle = value;
 						}
 						
 						if(ii != area.lastRow) {
 							worksheet.GetCell(
 								ii,
 								iii
-							).BottomLineStyle = value;
+							).BottomBorderStyle = value;
 						}
 					}
 				}
@@ -858,13 +858,13 @@ internal class CellRange: CellFontTarget
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
 				for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
-					worksheet.GetCell(ii, area.firstColumn).LeftLineStyle = value;
-					worksheet.GetCell(ii, area.lastColumn).RightLineStyle = value;
+					worksheet.GetCell(ii, area.firstColumn).LeftBorderStyle = value;
+					worksheet.GetCell(ii, area.lastColumn).RightBorderStyle = value;
 				}
 				for(int iii = area.firstColumn; iii <= area.lastColumn; iii++) {
-					worksheet.GetCell(area.firstRow, iii).TopLineStyle =
+					worksheet.GetCell(area.firstRow, iii).TopBorderStyle =
 						value;
-					worksheet.GetCell(area.lastRow, iii).BottomLineStyle =
+					worksheet.GetCell(area.lastRow, iii).BottomBorderStyle =
 						value;
 				}
 			}
@@ -1086,7 +1086,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.FillForegroundColor = value;
+						cell.FillPatternForeColor = value;
 					}
 				}
 			}
@@ -1105,7 +1105,7 @@ internal class CellRange: CellFontTarget
 								ii,
 								iii
 							);
-						cell.FillBackgroundColor = value;
+						cell.FillPatternBackColor = value;
 					}
 				}
 			}
@@ -1141,10 +1141,10 @@ SpreadsheetException("WARNING: Setting this cell to merged state will remove the
 
 			// restore content into the upper-left cell
 			for(ii=area.firstRow;
-				worksheet.GetCell(area.firstRow, area.firstColumn).RawValue == null && ii<=area.lastRow;
+				worksheet.GetCell(area.firstRow, area.firstColumn).Value == null && ii<=area.lastRow;
 				ii++) {
 				for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
-					if(worksheet.GetCell(ii, iii).RawValue != null) {
+					if(worksheet.GetCell(ii, iii).Value != null) {
 						worksheet.GetCell(
 							area.firstRow,
 							area.firstColumn
@@ -1153,13 +1153,13 @@ SpreadsheetException("WARNING: Setting this cell to merged state will remove the
 						worksheet.GetCell(
 							area.firstRow,
 							area.firstColumn
-						).CellFormat =
-							worksheet.GetCell(ii, iii).CellFormat;
+						).fontFormat =
+							worksheet.GetCell(ii, iii).fontFormat;
 						worksheet.GetCell(
 							area.firstRow,
 							area.firstColumn
-						).BorderFormat =
-							worksheet.GetCell(ii, iii).BorderFormat;
+						).Borders =
+							worksheet.GetCell(ii, iii).Borders;
 						break;
 					}
 				}
@@ -1168,18 +1168,18 @@ SpreadsheetException("WARNING: Setting this cell to merged state will remove the
 			// clear all other cells, except for the upper-left cell
 			for(int iii=area.firstColumn+1; iii<=area.lastColumn; iii++) {
 				worksheet.GetCell(area.firstRow, iii).Clear();
-				worksheet.GetCell(area.firstRow, iii).CellFormat =
+				worksheet.GetCell(area.firstRow, iii).fontFormat =
+					worksheet.Workbook.Fonts[0];
+				worksheet.GetCell(area.firstRow, iii).Borders =
 					worksheet.Workbook.CellFormats[0];
-				worksheet.GetCell(area.firstRow, iii).BorderFormat =
-					worksheet.Workbook.BorderFormats[0];
 			}
 			for(ii=area.firstRow+1; ii<=area.lastRow; ii++) {
 				for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
 					worksheet.GetCell(ii, iii).Clear();
-					worksheet.GetCell(ii, iii).CellFormat =
+					worksheet.GetCell(ii, iii).fontFormat =
+						worksheet.Workbook.Fonts[0];
+					worksheet.GetCell(ii, iii).Borders =
 						worksheet.Workbook.CellFormats[0];
-					worksheet.GetCell(ii, iii).BorderFormat =
-						worksheet.Workbook.BorderFormats[0];
 				}
 			}
 
@@ -1297,7 +1297,7 @@ SpreadsheetException("WARNING: Unmerging this cell will remove the merge region 
 					
 					if(worksheet.GetCell(ii, iii).Kind ==
 						CellKind.Formula) {
-						worksheet.GetCell(ii, iii).Recalculate();
+						worksheet.GetCell(ii, iii).Calculate();
 					}
 				}
 			}

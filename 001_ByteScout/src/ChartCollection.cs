@@ -30,14 +30,14 @@ internal class ChartCollection : ICollection, IEnumerable
 	internal ChartCollection(Workbook workbook)
 	{
 		this.workbook = workbook;
-		this.document = this.workbook.Events;
+		this.document = this.workbook.Cache;
 	}
 
 	internal ChartCollection(Worksheet worksheet)
 	{
 		this.worksheet = worksheet;
 		this.workbook = worksheet.Workbook;
-		this.document = this.worksheet.Workbook.Events;
+		this.document = this.worksheet.Workbook.Cache;
 	}
 
 	public IEnumerator GetEnumerator()

@@ -113,11 +113,11 @@ internal class ColumnCollection : ColumnCollectionBase
          // apply formatting
          for (int j = index; j < index + count; j++)
          {
-            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.bewt[0])
+            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.Fonts[0])
             {
                this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].becp;
             }
-            if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.bewu[0])
+            if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.CellFormats[0])
             {
                this.worksheet.Rows[i][j].Borders = this.worksheet.Rows[i].borderFormat;
             }
@@ -300,8 +300,8 @@ internal class ColumnCollection : ColumnCollectionBase
       this.firstDirtyIndex = -1;
       for (int i = 0; i < this.columns.Count; i++)
       {
-         if ((this.columns[i].fontFormat != this.worksheet.Workbook.cioe) ||
-             (this.columns[i].borderFormat != this.worksheet.Workbook.bewu[0]) ||
+         if ((this.columns[i].fontFormat != this.worksheet.Workbook.DefaultFont) ||
+             (this.columns[i].borderFormat != this.worksheet.Workbook.CellFormats[0]) ||
              (this.columns[i].widthRaw != this.worksheet.characterLimit))
          {
             if ((this.firstDirtyIndex > i) || (this.firstDirtyIndex == -1))

@@ -96,8 +96,8 @@ internal partial class FormulaParser
 							{
 								var external = new CacheEvents()
 								{
-									PrimaryText = workbook.Document.PrimaryText,
-									SecondaryText = workbook.Document.SecondaryText
+									PrimaryText = workbook.Cache.PrimaryText,
+									SecondaryText = workbook.Cache.SecondaryText
 								};
 								external.LoadFile(path);
 
@@ -132,7 +132,7 @@ internal partial class FormulaParser
 						if (book.RawText.Substring(book.RawText.Length - 4).ToLower() == "addin")
 						{
 							// if error handling is turned off we return #NAME? error as result
-							if (!workbook.Document.Info.SuppressErrors && changedHandler == null)
+							if (!workbook.Cache.Info.SuppressErrors && changedHandler == null)
 							{
 								throw new FormulaCalculationException("External functions are not supported (similar to Addin function) while parsing addin library");
 							}
@@ -192,8 +192,8 @@ internal partial class FormulaParser
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
-								external.PrimaryText = workbook.Document.PrimaryText;
-								external.SecondaryText = workbook.Document.SecondaryText;
+								external.PrimaryText = workbook.Cache.PrimaryText;
+								external.SecondaryText = workbook.Cache.SecondaryText;
 								external.LoadFile(path);
 
 								EgkList sheets = new EgkList();
@@ -270,8 +270,8 @@ internal partial class FormulaParser
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
-								external.PrimaryText = workbook.Document.PrimaryText;
-								external.SecondaryText = workbook.Document.SecondaryText;
+								external.PrimaryText = workbook.Cache.PrimaryText;
+								external.SecondaryText = workbook.Cache.SecondaryText;
 								external.LoadFile(path);
 
 								EgkList sheets = new EgkList();
@@ -681,8 +681,8 @@ internal partial class FormulaParser
 
 			// Lets found this file directly
 			CacheEvents external = new CacheEvents();
-			external.PrimaryText = workbook.Document.PrimaryText;
-			external.SecondaryText = workbook.Document.SecondaryText;
+			external.PrimaryText = workbook.Cache.PrimaryText;
+			external.SecondaryText = workbook.Cache.SecondaryText;
 			external.LoadFile(fileName);
 
 			// Range name can be single or two area
@@ -957,8 +957,8 @@ internal partial class FormulaParser
 			// this code handles external cells reference, when external file haven't record in
 			// our table.
 			CacheEvents external = new CacheEvents();
-			external.PrimaryText = workbook.Document.PrimaryText;
-			external.SecondaryText = workbook.Document.SecondaryText;
+			external.PrimaryText = workbook.Cache.PrimaryText;
+			external.SecondaryText = workbook.Cache.SecondaryText;
 			external.LoadFile(fileName);
 
 			// Range name can be single or two area

@@ -11,8 +11,8 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     internal SheetColumn(Worksheet a, int b) {
         Outline = (ushort)15;
         worksheet = a;
-        fontFormat = a.Workbook.bewt[0];
-        borderFormat = a.Workbook.bewu[0];
+        fontFormat = a.Workbook.Fonts[0];
+        borderFormat = a.Workbook.CellFormats[0];
         widthRaw = a.characterLimit;
         index = b;
     }
@@ -145,7 +145,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                         if (worksheet[f, ColumnIndex].Markup != null && worksheet[f, ColumnIndex].Markup != "") {
                             StringList h;
                             UniqueItemList3 i;
-                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].Markup, worksheet.Workbook.cioe, out h, out i);
+                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].Markup, worksheet.Workbook.DefaultFont, out h, out i);
                             for (int k = 0; k < h.Count; k++) {
                                 g += System.Math.Floor((double)d.MeasureString(h[k], i[k].Font).Width);
                             }
@@ -163,7 +163,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool HasCustomFont {
         get {
-            return fontFormat != worksheet.Workbook.cioe || borderFormat != worksheet.Workbook.bewu[0];
+            return fontFormat != worksheet.Workbook.DefaultFont || borderFormat != worksheet.Workbook.CellFormats[0];
         }
     }
     public bool HasContent {
@@ -179,10 +179,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 if (Index < b.FirstMarkedRow || Index > b.LastMarkedRow) {
                     continue;
                 }
-                if (b[Index].Value != null || b[Index].fontFormat != worksheet.Workbook.cioe) {
+                if (b[Index].Value != null || b[Index].fontFormat != worksheet.Workbook.DefaultFont) {
                     return true;
                 }
-                if (b[Index].Borders != worksheet.Workbook.bewu[0]) {
+                if (b[Index].Borders != worksheet.Workbook.CellFormats[0]) {
                     return true;
                 }
             }
@@ -195,7 +195,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(value, fontFormat));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
                     worksheet.Rows[a][ColumnIndex].Font = value;
@@ -218,7 +218,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             style |= System.Drawing.FontStyle.Underline;
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
-        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
+        fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
@@ -231,7 +231,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
@@ -246,7 +246,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, (float)value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
@@ -258,7 +258,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
@@ -270,7 +270,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
@@ -282,7 +282,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(value);
+            borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
     public bool BorderDiagonalUp {
@@ -291,7 +291,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].Locked = value;
             }
@@ -303,7 +303,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
@@ -315,7 +315,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
@@ -327,7 +327,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
@@ -339,7 +339,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
@@ -351,7 +351,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
@@ -363,7 +363,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
@@ -375,7 +375,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].Indent = value;
             }
@@ -387,7 +387,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
@@ -399,7 +399,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
@@ -411,7 +411,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
@@ -423,7 +423,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
@@ -435,7 +435,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
@@ -447,7 +447,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
@@ -459,7 +459,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
@@ -471,7 +471,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
@@ -483,7 +483,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
@@ -495,7 +495,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
@@ -507,7 +507,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
@@ -519,7 +519,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
@@ -531,7 +531,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
@@ -543,7 +543,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
@@ -555,7 +555,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
@@ -575,7 +575,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
@@ -591,12 +591,12 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public string StyleName {
         get {
-            return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId);
+            return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId);
         }
         set {
             CheckFormatCellsAllowed();
-            ushort a = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
+            ushort a = worksheet.Workbook.Names.AddString(value);
+            BorderFormat2 b = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
             for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;

@@ -1040,7 +1040,7 @@ internal class SheetRecordWriter : PacketBuilder {
 	internal void WriteSstCell(Int32 row, Int32 column) {
 		Int32 stringIndex = -1;
 		if (Styles != null && Styles.Count > 0) {
-			stringIndex = SourceSheet.GetCell(row, column).bcrg;
+			stringIndex = SourceSheet.GetCell(row, column).stringIndex;
 		}
 
 		if (stringIndex >= 0) {

@@ -38,8 +38,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         cells = new CellList();
 
         this.worksheet = worksheet;
-        font = worksheet.Workbook.bewt[0];
-        borderFormat = worksheet.Workbook.bewu[0];
+        font = worksheet.Workbook.Fonts[0];
+        borderFormat = worksheet.Workbook.CellFormats[0];
         height = worksheet.ReservedRowLimit;
         this.index = index;
     }
@@ -181,7 +181,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal bool IsCustomFont
     {
-        get { return font != worksheet.Workbook.bewt[0] || borderFormat != worksheet.Workbook.bewu[0]; }
+        get { return font != worksheet.Workbook.Fonts[0] || borderFormat != worksheet.Workbook.CellFormats[0]; }
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     {
                         StringList lines;
                         UniqueItemList3 fonts;
-                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].Markup, worksheet.Workbook.cioe, out lines, out fonts);
+                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].Markup, worksheet.Workbook.DefaultFont, out lines, out fonts);
 
                         if (cells[col].WrapText)
                         {
@@ -464,11 +464,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         int last = cells.Count - 1;
         if (worksheet.Columns.bdgx.ckcu >= cells.Count)
         {
-            if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
-            if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
+            if (worksheet.Columns[last].bdfu != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
+            if (worksheet.Columns[last].bdfv != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
         }
         cells[last].fontFormat = font;
-        if (borderFormat != worksheet.Workbook.bewu[0]) cells[last].Borders = borderFormat;
+        if (borderFormat != worksheet.Workbook.CellFormats[0]) cells[last].Borders = borderFormat;
     }
 
     private void UpdateMarks()
@@ -480,8 +480,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             object value = cells[i].Value;
 
             if (value != null
-                || cells[i].fontFormat != worksheet.Workbook.cioe
-                || cells[i].Borders != worksheet.Workbook.bewu[0])
+                || cells[i].fontFormat != worksheet.Workbook.DefaultFont
+                || cells[i].Borders != worksheet.Workbook.CellFormats[0])
             {
                 if (firstMarked > i || firstMarked == -1) firstMarked = i;
                 if (lastMarked < i) lastMarked = i;
@@ -521,8 +521,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            if (font != worksheet.Workbook.cioe) return true;
-            if (borderFormat != worksheet.Workbook.bewu[0]) return true;
+            if (font != worksheet.Workbook.DefaultFont) return true;
+            if (borderFormat != worksheet.Workbook.CellFormats[0]) return true;
             return false;
         }
     }
@@ -551,11 +551,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = Index; i < worksheet.Columns.bdgx.ckcu; i++)
         {
-            if (worksheet.Columns[i].bdfu != worksheet.Workbook.bewt[0])
+            if (worksheet.Columns[i].bdfu != worksheet.Workbook.Fonts[0])
             {
                 cells[i].fontFormat = worksheet.Columns[i].bdfu;
             }
-            if (worksheet.Columns[i].bdfv != worksheet.Workbook.bewu[0])
+            if (worksheet.Columns[i].bdfv != worksheet.Workbook.CellFormats[0])
             {
                 cells[i].Borders = worksheet.Columns[i].bdfv;
             }
@@ -608,7 +608,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(value, font));
+            font = worksheet.Workbook.Fonts.Add(new Font2(value, font));
 
             for (int i = 0; i < cells.Count; i++)
             {
@@ -647,7 +647,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             fs |= FontStyle.Underline;
             fontunder = FontUnderlineStyle.Single;
         }
-        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
+        font = worksheet.Workbook.Fonts.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
         for (int i = 0; i < cells.Count; i++)
         {
             cells[i].fontFormat = font;
@@ -663,7 +663,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FontColor = value;
@@ -691,7 +691,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, (float)value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FontSize = value;
@@ -708,7 +708,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FontCharSet = value;
@@ -725,7 +725,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FontUnderline = value;
@@ -742,7 +742,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(value);
+            borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
 
@@ -752,7 +752,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].Locked = value;
@@ -766,7 +766,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FormulaHidden = value;
@@ -783,7 +783,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].Alignment = value;
@@ -800,7 +800,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].VerticalAlignment = value;
@@ -814,7 +814,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].WrapText = value;
@@ -828,7 +828,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].ShrinkToFit = value;
@@ -842,7 +842,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].Rotation = value;
@@ -856,7 +856,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].Indent = value;
@@ -870,7 +870,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].TextDirection = value;
@@ -887,7 +887,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].LeftBorderStyle = value;
@@ -904,7 +904,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].RightBorderStyle = value;
@@ -921,7 +921,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].TopBorderStyle = value;
@@ -938,7 +938,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].BottomBorderStyle = value;
@@ -955,7 +955,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].DiagonalBorderStyle = value;
@@ -972,7 +972,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].LeftBorderColor = value;
@@ -989,7 +989,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].RightBorderColor = value;
@@ -1006,7 +1006,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].TopBorderColor = value;
@@ -1023,7 +1023,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].BottomBorderColor = value;
@@ -1040,7 +1040,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].DiagonalBorderColor = value;
@@ -1054,7 +1054,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].DiagonalUp = value;
@@ -1068,7 +1068,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].DiagonalDown = value;
@@ -1085,7 +1085,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FillPattern = value;
@@ -1102,7 +1102,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FillPatternBackColor = value;
@@ -1128,7 +1128,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FillPatternForeColor = value;
@@ -1150,12 +1150,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public string NumberFormat
     {
-        get { return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId); }
+        get { return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId); }
         set
         {
             CheckCellFormatting();
-            ushort u = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
+            ushort u = worksheet.Workbook.Names.AddString(value);
+            BorderFormat2 fo = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
             for (int i = 0; i < cells.Count; i++)
             {
                 if (cells[i].Borders == borderFormat) cells[i].Borders = fo;

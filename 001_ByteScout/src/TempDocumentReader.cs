@@ -198,11 +198,11 @@ internal class TempDocumentReader : IDisposable
 		{
 			if (value.Value == ResourceStrings.DecodeString("", 59376))
 			{
-				sheet.GetCell(row, column).chwl = true;
+				sheet.GetCell(row, column).Value = true;
 			}
 			else
 			{
-				sheet.GetCell(row, column).chwl = false;
+				sheet.GetCell(row, column).Value = false;
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59628))
@@ -210,7 +210,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute dateValue = cell.Attributes[ResourceStrings.DecodeString("", 58623)];
 			if (dateValue != null)
 			{
-				sheet.GetCell(row, column).chwn = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).ValueAsDateTime = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59625) || type == ResourceStrings.DecodeString("", 61309))
@@ -218,7 +218,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute numberValue = cell.Attributes[ResourceStrings.DecodeString("", 61058)];
 			if (numberValue != null)
 			{
-				sheet.GetCell(row, column).chwj = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).NumericValue = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 61108))
@@ -231,7 +231,7 @@ internal class TempDocumentReader : IDisposable
 		}
 		else if (type == ResourceStrings.DecodeString("", 58843))
 		{
-			sheet.GetCell(row, column).chwn = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
+			sheet.GetCell(row, column).ValueAsDateTime = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
 		}
 		else if (value != null)
 		{

@@ -59,7 +59,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58175));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63604));
@@ -73,7 +73,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58849));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59062));
@@ -116,7 +116,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 60446));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59090));
@@ -130,7 +130,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 61032));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63741));
@@ -187,7 +187,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58212));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59971));
@@ -201,7 +201,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58159));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 57947));
@@ -236,7 +236,7 @@ internal class WorkbookSheetWriter
 
     public string[][] ReadJaggedFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62412));
@@ -246,7 +246,7 @@ internal class WorkbookSheetWriter
 
     public string[][] ReadJaggedFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 57953));
@@ -298,7 +298,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58968));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61635));
@@ -312,7 +312,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 63355));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59041));
@@ -350,7 +350,7 @@ internal class WorkbookSheetWriter
 
     public string[,] ReadMatrixFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 60437));
@@ -360,7 +360,7 @@ internal class WorkbookSheetWriter
 
     public string[,] ReadMatrixFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59836));
@@ -439,7 +439,7 @@ internal class WorkbookSheetWriter
 
     public int ImportDataTableToNamedSheet(DataTable table, string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61918));
@@ -449,7 +449,7 @@ internal class WorkbookSheetWriter
 
     public int ImportDataTableToSheet(DataTable table, int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62023));
@@ -477,7 +477,7 @@ internal class WorkbookSheetWriter
         {
             if (rowIndex > 0L && rowIndex % (long) chunkSize == 0L)
             {
-                sheet = sheet.Workbook.Book.SheetItems.Add(
+                sheet = sheet.Workbook.Cache.SheetItems.Add(
                     table.TableName + ResourceStrings.DecodeString("", 63182) + (rowIndex / (long) chunkSize + 1L).ToString());
                 targetRow = 0;
                 sheetCount++;
@@ -498,7 +498,7 @@ internal class WorkbookSheetWriter
 
     public DataTable ReadDataTableFromSheet(int sheetIndex, bool firstRowIsHeader)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 58008));
@@ -508,7 +508,7 @@ internal class WorkbookSheetWriter
 
     public DataTable ReadDataTableFromNamedSheet(string sheetName, bool firstRowIsHeader)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62616));
@@ -615,7 +615,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 59940));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62232));
@@ -629,7 +629,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 62672));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61778));
@@ -701,7 +701,7 @@ internal class WorkbookSheetWriter
 
     public string ReadJsonFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 60943));
@@ -711,7 +711,7 @@ internal class WorkbookSheetWriter
 
     public string ReadJsonFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63702));
