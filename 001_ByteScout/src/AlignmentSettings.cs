@@ -15,7 +15,7 @@ internal class AlignmentSettings: ICloneable
 	{
 	}
 
-	public AlignmentSettings(Cell t) : this(t.BorderStyle, t.BorderColor, t.BorderTint, t.BorderPattern, t.BorderWeight, t.BorderShadow, t.BorderVisible)
+	public AlignmentSettings(Cell t) : this(t.Alignment, t.VerticalAlignment, t.Indent, t.TextDirection, t.Rotation, t.ShrinkToFit, t.WrapText)
 	{
 	}
 	

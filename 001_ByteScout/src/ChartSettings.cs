@@ -16,13 +16,13 @@ internal class ChartSettings {
         showGrid = false;
     }
     public ChartSettings(Cell cell) {
-        borderStyle = new StyleBlock(cell.BorderRight, cell.BorderRightColor);
-        fillStyle = new StyleBlock(cell.BorderFillStyle, cell.BorderDiagonalColor);
-        titleStyle = new StyleBlock(cell.BorderBottom, cell.BorderBottomColor);
-        axisStyle = new StyleBlock(cell.BorderTop, cell.BorderTopColor);
-        legendStyle = new StyleBlock(cell.BorderLeft, cell.BorderLeftColor);
-        showTitle = cell.BorderTopSet;
-        showGrid = cell.BorderBottomSet;
+        borderStyle = new StyleBlock(cell.BottomBorderStyle, cell.BottomBorderColor);
+        fillStyle = new StyleBlock(cell.DiagonalBorderStyle, cell.DiagonalBorderColor);
+        titleStyle = new StyleBlock(cell.RightBorderStyle, cell.RightBorderColor);
+        axisStyle = new StyleBlock(cell.LeftBorderStyle, cell.LeftBorderColor);
+        legendStyle = new StyleBlock(cell.TopBorderStyle, cell.TopBorderColor);
+        showTitle = cell.DiagonalUp;
+        showGrid = cell.DiagonalDown;
     }
     public ChartSettings(SheetColumn column) {
         borderStyle = new StyleBlock(column.BorderRight, column.BorderRightColor);

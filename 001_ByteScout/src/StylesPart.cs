@@ -399,7 +399,7 @@ internal class StylesPart
 		{
 			foreach (BorderSettings entry in usedFills)
 			{
-				entry.bhun(writer);
+				entry.WriteXml(writer);
 			}
 		}
 

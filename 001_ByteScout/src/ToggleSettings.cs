@@ -4,7 +4,7 @@ internal class ToggleSettings {
     private bool enabled;
     public ToggleSettings() : this(false, true) {
     }
-    public ToggleSettings(Cell cell) : this(cell.BorderDiagonalDown, cell.BorderDiagonalUp) {
+    public ToggleSettings(Cell cell) : this(cell.FormulaHidden, cell.Locked) {
     }
     public ToggleSettings(SheetColumn column) : this(column.BorderDiagonalDown, column.BorderDiagonalUp) {
     }
