@@ -153,12 +153,12 @@ internal class CacheComponent : global::System.ComponentModel.Component
 	/// </summary>
 	public void Remove(string filename) 
 	{
-		vSpreadsheet.Store(filename);
+		vSpreadsheet.SaveCopy(filename);
 	}
 	
 	public void Put(string filename, int sheetIndex) 
 	{
-		vSpreadsheet.Store(filename, sheetIndex);
+		vSpreadsheet.SaveSheet(filename, sheetIndex);
 	}
 	
 	public void Put(string filename, int sheetIndex, string password) 

@@ -167,7 +167,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         return this.Worksheets.Sheets.Count;
     }
 
-    public void Save(string a)
+    public void SaveCopy(string a)
     {
         this.WriteHeaderRow();
         if (!Settings.CanRead)
@@ -197,7 +197,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
     }
 
-    public void SaveCsv(string a, int b)
+    public void SaveSheet(string a, int b)
     {
         this.WriteHeaderRow();
         if (Settings.CanRead)
@@ -210,7 +210,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
     }
 
-    public void SaveCsv(string a, int b, Encoding c)
+    public void SaveSheet(string a, int b, Encoding c)
     {
         this.WriteHeaderRow();
         if (Settings.CanRead)

@@ -149,7 +149,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
         switch (Type)
         {
             case FileFormat.Xls:
-                SaveAsXls(FileName);
+                SaveCopy(FileName);
                 break;
 
             case FileFormat.Csv:
@@ -157,7 +157,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
                 break;
 
             case FileFormat.Xlsx:
-                SaveAsXlsx(FileName, 0);
+                SaveSheet(FileName, 0);
                 break;
 
             case FileFormat.Xlsb:
