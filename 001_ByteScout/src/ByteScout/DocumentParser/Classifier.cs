@@ -171,10 +171,10 @@ namespace ByteScout.DocumentParser
 
             for (int row = 0; row <= sheet.StoredLastRow; row++)
             {
-                string className = sheet.GetCell(row, 0).Value;
+                string className = sheet.GetCell(row, 0).ValueAsString;
                 ClassifierRuleLogic logic = ClassifierRuleLogic.OR;
 
-                string logicText = sheet.GetCell(row, 1).Value.Trim();
+                string logicText = sheet.GetCell(row, 1).ValueAsString.Trim();
                 int firstPhraseColumn = 1;
                 if (string.Compare(logicText, ResourceStrings.DecodeString("", 63631), StringComparison.OrdinalIgnoreCase) == 0)
                 {
@@ -190,7 +190,7 @@ namespace ByteScout.DocumentParser
                 List<string> keyPhrases = new List<string>();
                 for (int column = firstPhraseColumn; column <= sheet.StoredLastColumn; column++)
                 {
-                    string keyPhrase = sheet.GetCell(row, column).Value.Trim();
+                    string keyPhrase = sheet.GetCell(row, column).ValueAsString.Trim();
                     if (!string.IsNullOrEmpty(keyPhrase))
                     {
                         keyPhrases.Add(keyPhrase);
