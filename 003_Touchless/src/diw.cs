@@ -36,7 +36,7 @@ internal struct RgbFillColorOperator : IContentOperator {
         stream.WriteByte(114);
         stream.WriteByte(103);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         // Framing of the segment is left to GraphicsWriter; WriteContent writes only the operands
         // and operator.
         GraphicsWriter.WriteSegment(stream, this);
@@ -84,7 +84,7 @@ internal struct CmykStrokeColorOperator : IContentOperator {
         // instead.
         stream.WriteByte(75);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -126,7 +126,7 @@ internal struct CmykFillColorOperator : IContentOperator {
         // "k" (lower case) sets the non-stroking CMYK colour.
         stream.WriteByte(107);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -162,7 +162,7 @@ internal class ResourceNameOperator : IContentOperator {
         byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
         stream.Write(bytes, 0, bytes.Length);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -194,7 +194,7 @@ internal class FontResourceOperator : IContentOperator {
         byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
         stream.Write(bytes, 0, bytes.Length);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -212,13 +212,13 @@ internal struct ShadingPaintOperator : IContentOperator {
     public void WriteContent(MemoryStream stream) {
         // The name is written as a PDF name so it refers to an entry in the page's shading
         // resources.
-        PdfName.awds(stream, name);
+        PdfName.Write(stream, name);
         stream.WriteByte(32);
         // "sh" paints the named shading over the current clip region.
         stream.WriteByte(115);
         stream.WriteByte(104);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -257,7 +257,7 @@ internal class InlineImageOperator : IContentOperator {
             stream.WriteByte((byte)32);
             // Each value writes itself through a fresh write context over the same stream, so the
             // value bytes follow straight after the key and separating space.
-            parameters[keys[i]].__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+            parameters[keys[i]].Write(new PdfWriteContext(stream));
             stream.WriteByte((byte)13);
         }
         stream.WriteByte((byte)73);
@@ -274,7 +274,7 @@ internal class InlineImageOperator : IContentOperator {
         stream.WriteByte((byte)69);
         stream.WriteByte((byte)73);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -291,12 +291,12 @@ internal struct XObjectPaintOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "Do" draws the named external object from the page's XObject resources.
-        PdfName.awds(stream, name);
+        PdfName.Write(stream, name);
         stream.WriteByte(32);
         stream.WriteByte(68);
         stream.WriteByte(111);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -314,13 +314,13 @@ internal struct MarkedPointOperator : IContentOperator {
         }
     }
     public void WriteContent(MemoryStream stream) {
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         // "MP" marks a single point tagged with the name.
         stream.WriteByte(77);
         stream.WriteByte(80);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -338,15 +338,15 @@ internal struct MarkedPointPropertiesOperator : IContentOperator {
         get { return tag; }
     }
     public void WriteContent(MemoryStream stream) {
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         // The properties object goes between the tag and "DP", written in place by its own writer.
-        properties.__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+        properties.Write(new PdfWriteContext(stream));
         stream.WriteByte(32);
         stream.WriteByte(68);
         stream.WriteByte(80);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -363,13 +363,13 @@ internal struct BeginMarkedContentOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "BMC" opens a marked-content section that must be closed by a matching "EMC".
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
         stream.WriteByte(66);
         stream.WriteByte(77);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -392,15 +392,15 @@ internal struct BeginMarkedContentPropertiesOperator : IContentOperator {
     }
     public void WriteContent(MemoryStream stream) {
         // "BDC" opens a section with a properties operand; it too needs a later "EMC".
-        PdfName.awds(stream, tag);
+        PdfName.Write(stream, tag);
         stream.WriteByte(32);
-        properties.__nc0f35300afa04bcec7c8fea6(new PdfWriteContext(stream));
+        properties.Write(new PdfWriteContext(stream));
         stream.WriteByte(32);
         stream.WriteByte(66);
         stream.WriteByte(68);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -414,7 +414,7 @@ internal struct EndMarkedContentOperator : IContentOperator {
         stream.WriteByte(77);
         stream.WriteByte(67);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -430,7 +430,7 @@ internal struct BeginCompatibilityOperator : IContentOperator {
         stream.WriteByte(66);
         stream.WriteByte(88);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
@@ -443,7 +443,7 @@ internal struct EndCompatibilityOperator : IContentOperator {
         stream.WriteByte(69);
         stream.WriteByte(88);
     }
-    public void WriteToStream(MemoryStream stream) {
+    public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
     }
 }
