@@ -205,7 +205,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				{
 					NameRecord3 access = (NameRecord3)record;
 					access.IsModifiable = biffVersion == 1536;
-					workbook.Options.DefaultValue = access.Name;
+					workbook.Cache.DefaultValue = access.Name;
 					break;
 				}
 				case 0x5B: // filesharing
@@ -673,21 +673,21 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				case 0x1B2: // dval
 				{
-					sheet.ValidationList = new EghList();
+					sheet.Groups = new EghList();
 					SheetHeaderRecord header = (SheetHeaderRecord)record;
-					sheet.ValidationList.Flagged = header.IsEnabled;
-					sheet.ValidationList.FirstOffset = header.FirstOffset;
-					sheet.ValidationList.SecondOffset = header.SecondOffset;
+					sheet.Groups.Flagged = header.IsEnabled;
+					sheet.Groups.FirstOffset = header.FirstOffset;
+					sheet.Groups.SecondOffset = header.SecondOffset;
 					break;
 				}
 				case 0x1BE: // dv
 				{
-					if (sheet.ValidationList == null)
-						sheet.ValidationList = new EghList();
+					if (sheet.Groups == null)
+						sheet.Groups = new EghList();
 					DescriptorRecord validation = (DescriptorRecord)record;
 					if (validation.EntryCount <= 0)
 						break;
-					sheet.ValidationList.Add(validation.ToDescriptor(workbook));
+					sheet.Groups.Add(validation.ToDescriptor(workbook));
 					break;
 				}
 				case 0x1B0: // condfmt
@@ -856,8 +856,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 										}
 									}
 									ApplyCellRecord(sheet, cell);
-									if (workbook.Options.ProgressCallback != null && lastRow % workbook.Options.ProgressInterval == 0 && lastRow != cell.Major)
-										workbook.Options.ProgressCallback.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
+									if (workbook.Cache.ProgressCallback != null && lastRow % workbook.Cache.ProgressInterval == 0 && lastRow != cell.Major)
+										workbook.Cache.ProgressCallback.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
 									lastRow = cell.Major;
 								}
 							}
@@ -1066,15 +1066,15 @@ internal class BiffWorkbookWriter : SectorChainStream
 					uint column = formula.Minor;
 					byte[] shifted = FormulaParser.ShiftRelativeRefsBytes(sharedFormulas[string.Concat(new string[] { sheet.Name, ResourceStrings.DecodeString("", 62483), firstIndex.ToString(), ResourceStrings.DecodeString("", 62483), lastIndex.ToString() })], row, column);
 					cell.FormulaBytes = shifted;
-					cell.Formula = FormulaParser.ParseInstructions(shifted, sheet.Workbook, null);
+					cell.FormulaTokens = FormulaParser.ParseInstructions(shifted, sheet.Workbook, null);
 				}
 				else
 				{
 					cell.FormulaBytes = formula.RawBytes;
-					cell.Formula = FormulaParser.ParseInstructions(formula.RawBytes, sheet.Workbook, null);
+					cell.FormulaTokens = FormulaParser.ParseInstructions(formula.RawBytes, sheet.Workbook, null);
 				}
 				cell.kind = CellKind.Formula;
-				cell.AlwaysCalc = formula.Flags;
+				cell.FormulaFlags = formula.Flags;
 				return;
 			}
 			case 0x202: // integer
@@ -1130,7 +1130,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		{
 			encrypted = false;
 		}
-		if (!workbook.Options.Settings.IsLicenseValid && workbook.Sheets[ResourceStrings.DecodeString("", 58476)] == null)
+		if (!workbook.Cache.Settings.IsLicenseValid && workbook.Sheets[ResourceStrings.DecodeString("", 58476)] == null)
 		{
 			Worksheet notice = workbook.Sheets.Add(ResourceStrings.DecodeString("", 58476));
 			for (int row = 0; row < 15; row++)
@@ -1534,7 +1534,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						continue;
 					if (cell.kind != CellKind.Label)
 						continue;
-					if (workbook.Options.Info.LimitChecks && cell.text.Length > 32767L)
+					if (workbook.Cache.Info.LimitChecks && cell.text.Length > 32767L)
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.Text10, (object)32767u));
 					stringCount++;
 					Symbol2 entry;
@@ -1700,8 +1700,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 		buffer.AddRange(BitConverter.GetBytes((ushort)92));
 		buffer.AddRange(BitConverter.GetBytes((ushort)112));
 		byte[] name;
-		if (workbook.Options.DefaultValue != null && workbook.Options.DefaultValue != "")
-			name = StringCodec.EncodeWordString(workbook.Options.DefaultValue);
+		if (workbook.Cache.DefaultValue != null && workbook.Cache.DefaultValue != "")
+			name = StringCodec.EncodeWordString(workbook.Cache.DefaultValue);
 		else
 			name = StringCodec.EncodeWordString(ResourceStrings.DecodeString("", 61722));
 		if (name.Length > 112)
@@ -1726,8 +1726,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 		{
 			buffer.AddRange(BitConverter.GetBytes(workbook.ProtectionKey));
 			byte[] name;
-			if (workbook.Options.DefaultValue != null && workbook.Options.DefaultValue != "")
-				name = StringCodec.EncodeWordLengthUnicode(workbook.Options.DefaultValue);
+			if (workbook.Cache.DefaultValue != null && workbook.Cache.DefaultValue != "")
+				name = StringCodec.EncodeWordLengthUnicode(workbook.Cache.DefaultValue);
 			else
 				name = StringCodec.EncodeWordLengthUnicode(ResourceStrings.DecodeString("", 57784));
 			if (name.Length > 54)

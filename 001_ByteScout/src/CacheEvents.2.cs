@@ -101,7 +101,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
                         this.Items = this.protectedWorkbook.CreateWorkbook(this);                                      
                         break;
                 }
-                this.Items.Owner = this;
+                this.Items.Cache = this;
             }
             catch (SpreadsheetException)
             {
@@ -140,9 +140,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
                 Worksheet objSheet = this.Items.Sheets.Add(ResourceStrings.DecodeString("䨾灀", 59918));
                 for (intIndex = 0; intIndex <= 14; ++intIndex)
                 {
-                    objSheet.Cell(intIndex, 0).Value = strH;
-                    objSheet.Cell(intIndex, 0).Font = new System.Drawing.Font(ResourceStrings.DecodeString("찴䯵昷", 58091), 12, System.Drawing.FontStyle.Bold);
-                    objSheet.Cell(intIndex, 0).FontColor = System.Drawing.Color.Red;
+                    objSheet.GetCell(intIndex, 0).Value = strH;
+                    objSheet.GetCell(intIndex, 0).Font = new System.Drawing.Font(ResourceStrings.DecodeString("찴䯵昷", 58091), 12, System.Drawing.FontStyle.Bold);
+                    objSheet.GetCell(intIndex, 0).FontColor = System.Drawing.Color.Red;
                 }
             }
         }
@@ -167,7 +167,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         return this.Worksheets.Sheets.Count;
     }
 
-    public void Save(string a)
+    public void SaveCopy(string a)
     {
         this.WriteHeaderRow();
         if (!Settings.CanRead)
@@ -197,7 +197,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
     }
 
-    public void SaveCsv(string a, int b)
+    public void SaveSheet(string a, int b)
     {
         this.WriteHeaderRow();
         if (Settings.CanRead)
@@ -210,7 +210,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         }
     }
 
-    public void SaveCsv(string a, int b, Encoding c)
+    public void SaveSheet(string a, int b, Encoding c)
     {
         this.WriteHeaderRow();
         if (Settings.CanRead)

@@ -11,8 +11,8 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     internal SheetColumn(Worksheet a, int b) {
         Outline = (ushort)15;
         worksheet = a;
-        fontFormat = a.Workbook.bewt[0];
-        borderFormat = a.Workbook.bewu[0];
+        fontFormat = a.Workbook.Fonts[0];
+        borderFormat = a.Workbook.CellFormats[0];
         widthRaw = a.characterLimit;
         index = b;
     }
@@ -136,21 +136,21 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             using (System.Drawing.Graphics d = System.Drawing.Graphics.FromImage(c)) {
                 d.PageUnit = System.Drawing.GraphicsUnit.Pixel;
                 for (int f = worksheet.FirstUsedRow; f <= worksheet.LastUsedRow; f++) {
-                    if (!worksheet[f, ColumnIndex].chxk && worksheet[f, ColumnIndex].chwf != null && !worksheet[f, ColumnIndex].chyg) {
+                    if (!worksheet[f, ColumnIndex].WrapText && worksheet[f, ColumnIndex].Value != null && !worksheet[f, ColumnIndex].IsMerged) {
                         if (b) {
                             b = false;
                             a = 0d;
                         }
                         double g = 0d;
-                        if (worksheet[f, ColumnIndex].bcrc != null && worksheet[f, ColumnIndex].bcrc != "") {
+                        if (worksheet[f, ColumnIndex].Markup != null && worksheet[f, ColumnIndex].Markup != "") {
                             StringList h;
                             UniqueItemList3 i;
-                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].bcrc, worksheet.Workbook.cioe, out h, out i);
+                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].Markup, worksheet.Workbook.DefaultFont, out h, out i);
                             for (int k = 0; k < h.Count; k++) {
                                 g += System.Math.Floor((double)d.MeasureString(h[k], i[k].Font).Width);
                             }
                         } else {
-                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].chwg, worksheet[f, ColumnIndex].chxa).Width);
+                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].Text, worksheet[f, ColumnIndex].Font).Width);
                         }
                         if (g > a) {
                             a = g;
@@ -163,7 +163,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool HasCustomFont {
         get {
-            return fontFormat != worksheet.Workbook.cioe || borderFormat != worksheet.Workbook.bewu[0];
+            return fontFormat != worksheet.Workbook.DefaultFont || borderFormat != worksheet.Workbook.CellFormats[0];
         }
     }
     public bool HasContent {
@@ -179,10 +179,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 if (Index < b.FirstMarkedRow || Index > b.LastMarkedRow) {
                     continue;
                 }
-                if (b[Index].chwf != null || b[Index].bcrh != worksheet.Workbook.cioe) {
+                if (b[Index].Value != null || b[Index].fontFormat != worksheet.Workbook.DefaultFont) {
                     return true;
                 }
-                if (b[Index].bcri != worksheet.Workbook.bewu[0]) {
+                if (b[Index].Borders != worksheet.Workbook.CellFormats[0]) {
                     return true;
                 }
             }
@@ -195,10 +195,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(value, fontFormat));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
                 if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
-                    worksheet.Rows[a][ColumnIndex].chxa = value;
+                    worksheet.Rows[a][ColumnIndex].Font = value;
                 }
             }
         }
@@ -218,10 +218,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             style |= System.Drawing.FontStyle.Underline;
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
-        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
+        fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
-                worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
+                worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
             }
         }
     }
@@ -231,9 +231,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxb = value;
+                worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
         }
     }
@@ -246,9 +246,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, (float)value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxc = value;
+                worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
         }
     }
@@ -258,9 +258,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxd = value;
+                worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
         }
     }
@@ -270,9 +270,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxe = value;
+                worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
         }
     }
@@ -282,7 +282,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(value);
+            borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
     public bool BorderDiagonalUp {
@@ -291,9 +291,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxg = value;
+                worksheet.Rows[a][ColumnIndex].Locked = value;
             }
         }
     }
@@ -303,9 +303,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxh = value;
+                worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
         }
     }
@@ -315,9 +315,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxi = value;
+                worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
         }
     }
@@ -327,9 +327,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxj = value;
+                worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
         }
     }
@@ -339,9 +339,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxk = value;
+                worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
         }
     }
@@ -351,9 +351,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxl = value;
+                worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
         }
     }
@@ -363,9 +363,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxm = value;
+                worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
         }
     }
@@ -375,9 +375,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxn = value;
+                worksheet.Rows[a][ColumnIndex].Indent = value;
             }
         }
     }
@@ -387,9 +387,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxo = value;
+                worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
         }
     }
@@ -399,9 +399,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxp = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
         }
     }
@@ -411,9 +411,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxq = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
         }
     }
@@ -423,9 +423,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxr = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
         }
     }
@@ -435,9 +435,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxs = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
         }
     }
@@ -447,9 +447,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxt = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
         }
     }
@@ -459,9 +459,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxu = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
         }
     }
@@ -471,9 +471,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxv = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
         }
     }
@@ -483,9 +483,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxw = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
         }
     }
@@ -495,9 +495,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxx = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
         }
     }
@@ -507,9 +507,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxy = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
         }
     }
@@ -519,9 +519,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxz = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
         }
     }
@@ -531,9 +531,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chya = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
         }
     }
@@ -543,9 +543,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyb = value;
+                worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
         }
     }
@@ -555,9 +555,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyc = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
         }
     }
@@ -575,9 +575,9 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chye = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
         }
     }
@@ -591,21 +591,21 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public string StyleName {
         get {
-            return worksheet.Workbook.bewv.bdvf(borderFormat.NumberFormatId);
+            return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId);
         }
         set {
             CheckFormatCellsAllowed();
-            ushort a = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
+            ushort a = worksheet.Workbook.Names.AddString(value);
+            BorderFormat2 b = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
             for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }
-                if (worksheet.Rows[c][ColumnIndex].bcri == borderFormat) {
-                    worksheet.Rows[c][ColumnIndex].bcri = b;
+                if (worksheet.Rows[c][ColumnIndex].Borders == borderFormat) {
+                    worksheet.Rows[c][ColumnIndex].Borders = b;
                     continue;
                 }
-                worksheet.Rows[c][ColumnIndex].chyl = value;
+                worksheet.Rows[c][ColumnIndex].NumberFormat = value;
             }
             borderFormat = b;
         }
