@@ -407,7 +407,7 @@ internal abstract class ContourScanner : ScannerBase
             }
             walker.MoveNext();
         }
-        FloatVector side = contour.Point1 - contour.Point4;
+        FloatVector side = contour.BottomLeft - contour.TopRight;
         float sideLength = side.Length;
         // Heights are capped at the contour side. The pattern is rejected if the tallest bar
         // covers less than 75% of it.
