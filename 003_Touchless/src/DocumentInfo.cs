@@ -30,7 +30,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Title", new PdfString(text, pIsString: false));
+            info.Set("/Title", new PdfString(text, false));
         }
     }
     public string Author
@@ -51,7 +51,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Author", new PdfString(text, pIsString: false));
+            info.Set("/Author", new PdfString(text, false));
         }
     }
     public string Subject
@@ -72,7 +72,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Subject", new PdfString(text, pIsString: false));
+            info.Set("/Subject", new PdfString(text, false));
         }
     }
     public string Keywords
@@ -93,7 +93,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Keywords", new PdfString(text, pIsString: false));
+            info.Set("/Keywords", new PdfString(text, false));
         }
     }
     public string Creator
@@ -114,7 +114,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Creator", new PdfString(text, pIsString: false));
+            info.Set("/Creator", new PdfString(text, false));
         }
     }
     public string Producer
@@ -135,7 +135,7 @@ internal class DocumentInfo
             {
                 text = value;
             }
-            info.Set("/Producer", new PdfString(text, pIsString: false));
+            info.Set("/Producer", new PdfString(text, false));
         }
     }
     public DateTime CreationDate
@@ -238,7 +238,7 @@ internal class DocumentInfo
     /// </summary>
     internal void SetIdentifier(string aCreator)
     {
-        info.Set("/CreatorQ", new PdfString(aCreator, pIsString: false));
-        info.Set("/ProducerQ", new PdfString(aCreator, pIsString: false));
+        info.Set("/CreatorQ", new PdfString(aCreator, false));
+        info.Set("/ProducerQ", new PdfString(aCreator, false));
     }
 }

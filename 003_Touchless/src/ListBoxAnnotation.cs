@@ -394,7 +394,7 @@ internal class ListBoxAnnotation : Annotation2
 		}
 
 		RenderSettings format = new RenderSettings();
-		format.Style = HorizontalAlignment.Near;
+		format.Style = HorizontalAlignment.Top;
 
 		// Any other mode leaves the alignment at its default.
 		switch (bjlz)
@@ -403,10 +403,10 @@ internal class ListBoxAnnotation : Annotation2
 				format.Alignment = VerticalAlignment.Center;
 				break;
 			case AutoSizeMode.Left:
-				format.Alignment = VerticalAlignment.Near;
+				format.Alignment = VerticalAlignment.Left;
 				break;
 			case AutoSizeMode.Right:
-				format.Alignment = VerticalAlignment.Far;
+				format.Alignment = VerticalAlignment.Right;
 				break;
 		}
 

@@ -316,8 +316,8 @@ internal class SignatureAnnotation : Annotation3
 			num *= 2f;
 		}
 		RenderSettings settings = new RenderSettings();
-		settings.Style = HorizontalAlignment.Left;
-		settings.Alignment = VerticalAlignment.Top;
+		settings.Style = HorizontalAlignment.Top;
+		settings.Alignment = VerticalAlignment.Left;
 		content.DrawTextInRectWithOptions(text, this.font, new SolidBrush2(this.textColor), new System.Drawing.RectangleF(num, num + 2.5f, this.Width2 - 2f * num, this.Height2 - 2f * num), settings);
 	}
 }
