@@ -865,7 +865,7 @@ internal class ContentStreamProcessor
 						}
 						else if (this.graphicsOperators.Contains(command.Type))
 						{
-							command.RawText = PdfHelpers.NormalizeWhitespace(command.RawText).Trim();
+							command.Text = PdfHelpers.NormalizeWhitespace(command.Text).Trim();
 							try
 							{
 								TextSegment segment = interpreter.ProcessCommand(command, preview, collectPaths);
@@ -898,7 +898,7 @@ internal class ContentStreamProcessor
 						}
 						else if (command.Type == EntryKind.SetFillColorSpace || command.Type == EntryKind.SetStrokeColorSpace)
 						{
-							string text = command.RawText.Substring(command.RawText.LastIndexOf("/", StringComparison.Ordinal));
+							string text = command.Text.Substring(command.Text.LastIndexOf("/", StringComparison.Ordinal));
 							text = text.Substring(0, text.IndexOf(" ", StringComparison.Ordinal));
 							if (text == "/Pattern")
 							{
@@ -949,9 +949,9 @@ internal class ContentStreamProcessor
 							long textStart = stream.Position;
 							command = this.ReadCommand(ref stream, ref pageColorSpaces);
 							long textEnd = stream.Position;
-							if (command != null && command.RawText != null)
+							if (command != null && command.Text != null)
 							{
-								command.RawText = PdfHelpers.NormalizeWhitespace(command.RawText).Trim();
+								command.Text = PdfHelpers.NormalizeWhitespace(command.Text).Trim();
 							}
 							string actualText = "";
 							bool hasActualText = false;
@@ -964,7 +964,7 @@ internal class ContentStreamProcessor
 								}
 								else if (command.Type == EntryKind.SetFillColorSpace || command.Type == EntryKind.SetStrokeColorSpace)
 								{
-									string text5 = command.RawText.Substring(command.RawText.LastIndexOf("/", StringComparison.Ordinal));
+									string text5 = command.Text.Substring(command.Text.LastIndexOf("/", StringComparison.Ordinal));
 									text5 = text5.Substring(0, text5.IndexOf(" ", StringComparison.Ordinal));
 									if (text5 == "/Pattern")
 									{
@@ -995,13 +995,13 @@ internal class ContentStreamProcessor
 										}
 									}
 								}
-								else if (PdfHelpers.StartsWith(command.RawText, "/Span"))
+								else if (PdfHelpers.StartsWith(command.Text, "/Span"))
 								{
-									int num2 = command.RawText.IndexOf("/ActualText");
+									int num2 = command.Text.IndexOf("/ActualText");
 									if (num2 > -1)
 									{
 										hasActualText = true;
-										string text8 = command.RawText.Substring(num2 + 11);
+										string text8 = command.Text.Substring(num2 + 11);
 										if (text8.IndexOf("(") > -1 && text8.IndexOf(")") > 0)
 										{
 											text8 = text8.Substring(0, text8.IndexOf(")"));
@@ -1104,9 +1104,9 @@ internal class ContentStreamProcessor
 								textStart = stream.Position;
 								command = this.ReadCommand(ref stream, ref pageColorSpaces);
 								textEnd = stream.Position;
-								if (command != null && command.RawText != null)
+								if (command != null && command.Text != null)
 								{
-									command.RawText = PdfHelpers.CollapseWhitespace(command.RawText).Trim();
+									command.Text = PdfHelpers.CollapseWhitespace(command.Text).Trim();
 								}
 							}
 							this.inTextObject = false;
@@ -1146,7 +1146,7 @@ internal class ContentStreamProcessor
 
 	private void ProcessXObject(ContentCommand command, List<TextSegment> segments, ref long start, ref long end, ContentInterpreter interpreter, List<PdfStream> pageImages, List<PdfStream> pageForms, PdfDocument document, bool preview, ContentStreamProcessor.GroupRenderer groupRenderer, List<GridPosition> sourceRanges)
 	{
-		string name = command.RawText.Substring(0, command.RawText.LastIndexOf(" ", StringComparison.Ordinal)).Trim();
+		string name = command.Text.Substring(0, command.Text.LastIndexOf(" ", StringComparison.Ordinal)).Trim();
 		int slash = name.LastIndexOf("/", StringComparison.Ordinal);
 		if (slash <= -1)
 		{
@@ -1199,7 +1199,7 @@ internal class ContentStreamProcessor
 										text = text.Substring(1, text.Length - 2).Trim();
 										text += " cm";
 										ContentCommand matrixCommand = new TagToken();
-										matrixCommand.RawText = text;
+										matrixCommand.Text = text;
 										interpreter.ProcessCommand(matrixCommand, false, false);
 									}
 								}
@@ -1261,7 +1261,7 @@ internal class ContentStreamProcessor
 							text3 = text3.Substring(1, text3.Length - 2).Trim();
 							text3 += " cm";
 							ContentCommand matrixCommand2 = new TagToken();
-							matrixCommand2.RawText = text3;
+							matrixCommand2.Text = text3;
 							formInterpreter.ProcessCommand(matrixCommand2, false, false);
 						}
 					}
@@ -1465,7 +1465,7 @@ internal class ContentStreamProcessor
 								{
 									stringBuilder.Append(nameChar);
 									command = new StringEntry24();
-									command.RawText = stringBuilder.ToString().Trim();
+									command.Text = stringBuilder.ToString().Trim();
 									return command;
 								}
 							}
@@ -1474,7 +1474,7 @@ internal class ContentStreamProcessor
 						while (!PdfHelpers.EndsWithOperator(stringBuilder.ToString(), "BMC") && !PdfHelpers.EndsWithOperator(stringBuilder.ToString(), "BDC"));
 						stream.Seek(-4L, SeekOrigin.Current);
 						command = new StringEntry24();
-						command.RawText = "/Span";
+						command.Text = "/Span";
 						return command;
 					}
 					if (stringBuilder.ToString() == "/Text")
@@ -1490,7 +1490,7 @@ internal class ContentStreamProcessor
 								if (next == 13 || next == 10)
 								{
 									command = new StringEntry24();
-									command.RawText = stringBuilder.ToString().Trim();
+									command.Text = stringBuilder.ToString().Trim();
 									return command;
 								}
 								nameChar = Convert.ToChar(next);
@@ -1499,7 +1499,7 @@ internal class ContentStreamProcessor
 						}
 						while (!PdfHelpers.EndsWithOperator(stringBuilder.ToString(), ">> BMC") && !PdfHelpers.EndsWithOperator(stringBuilder.ToString(), ">> BDC") && !PdfHelpers.EndsWithOperator(stringBuilder.ToString(), ">>BMC") && !PdfHelpers.EndsWithOperator(stringBuilder.ToString(), ">>BDC"));
 						command = new StringEntry24();
-						command.RawText = stringBuilder.ToString().Trim();
+						command.Text = stringBuilder.ToString().Trim();
 						return command;
 					}
 					stream.Seek(-1L, SeekOrigin.Current);
@@ -2231,7 +2231,7 @@ internal class ContentStreamProcessor
 				}
 			}
 		}
-		command.RawText = stringBuilder.ToString().Trim();
+		command.Text = stringBuilder.ToString().Trim();
 		return command;
 	}
 

@@ -17,7 +17,7 @@ struct NameToken : ContentCommand
 	/// The getter carries the Tag attribute, as on the struct tokens below. CommentToken and
 	/// OperatorToken are classes and have no such attribute.
 	/// </summary>
-	public String NameText
+	public String Text
 	{
 		[Tag]
 		get
@@ -40,7 +40,7 @@ struct ValueToken : ContentCommand
 {
     string valueText;
     
-	public String ValueText
+	public String Text
 	{
 		[Tag]
 		get
@@ -67,7 +67,7 @@ class CommentToken : ContentCommand
 {
     string commentText;
 
-    public String CommentText
+    public String Text
 	{
 		get
 		{
@@ -88,7 +88,7 @@ struct StringToken : ContentCommand
 {
     string stringText;
 
-	public String StringText
+	public String Text
 	{
 		[Tag]
 		get
@@ -111,7 +111,7 @@ struct NumberToken : ContentCommand
 {
     string numberText;
     
-	public String NumberText
+	public String Text
 	{
 		[Tag]
 		get
@@ -138,7 +138,7 @@ class OperatorToken : ContentCommand
 {
     string operatorText;
 
-     public String OperatorText
+     public String Text
 	{
 		get
 		{
@@ -160,7 +160,7 @@ struct KeywordToken : ContentCommand
 {
     string keywordText;
     
-	public String KeywordText
+	public String Text
 	{
 		[Tag]
 		get
@@ -183,7 +183,7 @@ struct PunctuationToken : ContentCommand
 {
     string punctuationText;
     
-	public String PunctuationText
+	public String Text
 	{
 		[Tag]
 		get
@@ -206,7 +206,7 @@ struct SymbolToken : ContentCommand
 {
     string symbolText;
     
-	public String SymbolText
+	public String Text
 	{
 		[Tag]
 		get
@@ -229,7 +229,7 @@ struct BlockToken : ContentCommand
 {
     string blockText;
     
-	public String BlockText
+	public String Text
 	{
 		[Tag]
 		get
@@ -252,7 +252,7 @@ struct LabelToken : ContentCommand
 {
     string labelText;
     
-	public String LabelText
+	public String Text
 	{
 		[Tag]
 		get
@@ -275,7 +275,7 @@ struct ReferenceToken : ContentCommand
 {
     string referenceText;
 
-	public String ReferenceText
+	public String Text
 	{
 		[Tag]
 		get
@@ -298,7 +298,7 @@ struct DirectiveToken : ContentCommand
 {
     string directiveText;
 
-	public String DirectiveText
+	public String Text
 	{
 		[Tag]
 		get
@@ -321,7 +321,7 @@ struct SpacingToken : ContentCommand
 {
     string spacingText;
 
-	public String SpacingText
+	public String Text
 	{
 		[Tag]
 		get
@@ -344,7 +344,7 @@ struct LiteralToken : ContentCommand
 {
     string literalText;
 
-	public String LiteralText
+	public String Text
 	{
 		[Tag]
 		get
@@ -367,7 +367,7 @@ struct TagToken : ContentCommand
 {
     string tagText;
     
-	public String TagText
+	public String Text
 	{
 		[Tag]
 		get
@@ -390,7 +390,7 @@ struct AttributeToken : ContentCommand
 {
     string attributeText;
     
-	public String AttributeText
+	public String Text
 	{
 		[Tag]
 		get
@@ -413,7 +413,7 @@ struct EscapeToken : ContentCommand
 {
     string escapeText;
 
-	public String EscapeText
+	public String Text
 	{
 		[Tag]
 		get
@@ -436,7 +436,7 @@ struct ErrorToken : ContentCommand
 {
     string errorText;
 
-	public String ErrorText
+	public String Text
 	{
 		[Tag]
 		get
@@ -459,7 +459,7 @@ struct ExpressionToken : ContentCommand
 {
     string expressionText;
 
-	public String ExpressionText
+	public String Text
 	{
 		[Tag]
 		get
@@ -482,7 +482,7 @@ struct StatementToken : ContentCommand
 {
     string statementText;
     
-	public String StatementText
+	public String Text
 	{
 		[Tag]
 		get
@@ -505,7 +505,7 @@ struct ParameterToken : ContentCommand
 {
     string parameterText;
     
-	public String ParameterText
+	public String Text
 	{
 		[Tag]
 		get
@@ -528,7 +528,7 @@ struct ArgumentToken : ContentCommand
 {
     string argumentText;
     
-	public String ArgumentText
+	public String Text
 	{
 		[Tag]
 		get
@@ -551,7 +551,7 @@ struct TerminatorToken : ContentCommand
 {
     string terminatorText;
     
-	public String TerminatorText
+	public String Text
 	{
 		[Tag]
 		get
@@ -574,7 +574,7 @@ struct ConstantToken : ContentCommand
 {
     string constantText;
     
-	public String ConstantText
+	public String Text
 	{
 		[Tag]
 		get
@@ -597,7 +597,7 @@ struct MarkerToken : ContentCommand
 {
     string markerText;
     
-	public String MarkerText
+	public String Text
 	{
 		[Tag]
 		get

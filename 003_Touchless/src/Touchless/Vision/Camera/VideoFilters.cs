@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Touchless.Vision.Utilities;
 
 namespace Touchless.Vision.Camera
 {
@@ -17,7 +16,7 @@ namespace Touchless.Vision.Camera
 		/// copy does not change the original. The text is null until it is set.
 		/// </summary>
 		private string text;
-		public string Text1
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -35,7 +34,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry2 : ContentCommand
 	{
 		private string text;
-		public string Text2
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -50,7 +49,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry3 : ContentCommand
 	{
 		private string text;
-		public string Text3
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -71,7 +70,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry4 : ContentCommand
 	{
 		private string text;
-		public string Text4
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -86,7 +85,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry5 : ContentCommand
 	{
 		private string text;
-		public string Text5
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -101,7 +100,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry6 : ContentCommand
 	{
 		private string text;
-		public string Text6
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -122,7 +121,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry7 : ContentCommand
 	{
 		private string text;
-		public string Text7
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -137,7 +136,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry8 : ContentCommand
 	{
 		private string text;
-		public string Text8
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -152,7 +151,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry9 : ContentCommand
 	{
 		private string text;
-		public string Text9
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -173,7 +172,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry10 : ContentCommand
 	{
 		private string text;
-		public string Text10
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -188,7 +187,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry11 : ContentCommand
 	{
 		private string text;
-		public string Text11
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -203,7 +202,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry12 : ContentCommand
 	{
 		private string text;
-		public string Text12
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -224,7 +223,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry13 : ContentCommand
 	{
 		private string text;
-		public string Text13
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -239,7 +238,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry14 : ContentCommand
 	{
 		private string text;
-		public string Text14
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -254,7 +253,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry15 : ContentCommand
 	{
 		private string text;
-		public string Text15
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -275,7 +274,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry16 : ContentCommand
 	{
 		private string text;
-		public string Text16
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -290,7 +289,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry17 : ContentCommand
 	{
 		private string text;
-		public string Text17
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -309,7 +308,7 @@ namespace Touchless.Vision.Camera
 	internal class StringEntry18 : ContentCommand
 	{
 		private string text;
-		public string Text18
+		public string Text
 		{
 			set { text = value; }
 			get { return text; }
@@ -329,7 +328,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry19 : ContentCommand
 	{
 		private string text;
-		public string Text19
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -344,7 +343,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry20 : ContentCommand
 	{
 		private string text;
-		public string Text20
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -359,7 +358,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry21 : ContentCommand
 	{
 		private string text;
-		public string Text21
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -380,7 +379,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry22 : ContentCommand
 	{
 		private string text;
-		public string Text22
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -395,7 +394,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry23 : ContentCommand
 	{
 		private string text;
-		public string Text23
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -410,7 +409,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry24 : ContentCommand
 	{
 		private string text;
-		public string Text24
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -431,7 +430,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry25 : ContentCommand
 	{
 		private string text;
-		public string Text25
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -446,7 +445,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry26 : ContentCommand
 	{
 		private string text;
-		public string Text26
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -461,7 +460,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry27 : ContentCommand
 	{
 		private string text;
-		public string Text27
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -476,7 +475,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry28 : ContentCommand
 	{
 		private string text;
-		public string Text28
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -491,7 +490,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry29 : ContentCommand
 	{
 		private string text;
-		public string Text29
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -506,7 +505,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry30 : ContentCommand
 	{
 		private string text;
-		public string Text30
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -521,7 +520,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry31 : ContentCommand
 	{
 		private string text;
-		public string Text31
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -536,7 +535,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry32 : ContentCommand
 	{
 		private string text;
-		public string Text32
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -551,7 +550,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry33 : ContentCommand
 	{
 		private string text;
-		public string Text33
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -566,7 +565,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry34 : ContentCommand
 	{
 		private string text;
-		public string Text34
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -581,7 +580,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry35 : ContentCommand
 	{
 		private string text;
-		public string Text35
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -596,7 +595,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry36 : ContentCommand
 	{
 		private string text;
-		public string Text36
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -611,7 +610,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry37 : ContentCommand
 	{
 		private string text;
-		public string Text37
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -626,7 +625,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry38 : ContentCommand
 	{
 		private string text;
-		public string Text38
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -641,7 +640,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry39 : ContentCommand
 	{
 		private string text;
-		public string Text39
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -656,7 +655,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry40 : ContentCommand
 	{
 		private string text;
-		public string Text40
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -671,7 +670,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry41 : ContentCommand
 	{
 		private string text;
-		public string Text41
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -686,7 +685,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry42 : ContentCommand
 	{
 		private string text;
-		public string Text42
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -701,7 +700,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry43 : ContentCommand
 	{
 		private string text;
-		public string Text43
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -716,7 +715,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry44 : ContentCommand
 	{
 		private string text;
-		public string Text44
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -731,7 +730,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry45 : ContentCommand
 	{
 		private string text;
-		public string Text45
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -746,7 +745,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry46 : ContentCommand
 	{
 		private string text;
-		public string Text46
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
@@ -761,7 +760,7 @@ namespace Touchless.Vision.Camera
 	internal struct StringEntry47 : ContentCommand
 	{
 		private string text;
-		public string Text47
+		public string Text
 		{
 			set { text = value; }
 			[Tag]
