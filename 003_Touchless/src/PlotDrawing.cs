@@ -289,7 +289,7 @@ class PlotDrawing : ShadingPatternBase
 	/// When the next pattern resolves to a different resource, all of its fill state is written;
 	/// when only the color differs, just the color is rewritten.
 	/// </summary>
-	internal override bool __nb43e98e83670add09d2c59ca(FunctionBase next, MemoryStream output, ExportProfile context)
+	internal override bool MatchesReverse(FunctionBase next, MemoryStream output, ExportProfile context)
 	{
 		string text = context.SetValue(ContextKey.Pattern, this.patternStream);
 		this.patternName = text;
