@@ -98,7 +98,7 @@ internal class AxialShadingBrush : BrushBase
     {
         if (next is AxialShadingBrush)
         {
-            shading.WriteTransition((next as AxialShadingBrush).shading, stream, profile);
+            shading.MatchesReverse((next as AxialShadingBrush).shading, stream, profile);
             return;
         }
         // A different brush type shares no state with this one, so the next brush writes itself

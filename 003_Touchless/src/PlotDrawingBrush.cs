@@ -117,7 +117,7 @@ internal class PlotDrawingBrush : BrushBase
         // writes itself in full.
         if (next is PlotDrawingBrush)
         {
-            drawing.WriteTransition((next as PlotDrawingBrush).drawing, stream, profile);
+            drawing.MatchesReverse((next as PlotDrawingBrush).drawing, stream, profile);
             return;
         }
         next.WriteTo(stream, profile);
