@@ -22,7 +22,7 @@ abstract class AnnotationBase
 
 		internal abstract void UpdateAppearance();
 
-		internal abstract void ApplyOwner(PdfDocument3 document);
+		internal abstract void SetDocument(PdfDocument3 document);
 
 		public bool Invisible
 		{

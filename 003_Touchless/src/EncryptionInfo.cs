@@ -309,14 +309,11 @@ internal class EncryptionInfo
 
 	/// <summary>
 	/// Encrypts the first length bytes of data for the given object (generation 0): RC4 for
-	/// revisions 2 and 3, AES-CBC with a random IV put in front for revisions 4 and 5.
+	/// revisions 2 and 3, AES-CBC with a random IV put in front for revisions 4 and 5. Reset (for
+	/// a new document) or Initialize (for an opened one) must have made the file key first.
 	/// </summary>
 	public byte[] Encrypt(byte[] data, int length, int objectNumber)
 	{
-		if (this.fileKey == null)
-		{
-			this.Reset();
-		}
 		if (this.Revision >= 5)
 		{
 			return AesCbc(this.fileKey, data, length);
