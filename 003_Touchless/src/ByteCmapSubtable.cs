@@ -4,7 +4,7 @@ internal class ByteCmapSubtable : CmapSubtable {
     public override void ReadSubtableHeader(BigEndianReader reader) {
         base.ReadSubtableHeader(reader);
         for (int i = 0; i < this.glyphIds.Length; i = 1 + i) {
-            this.glyphIds[i] = (byte)reader.awlv();
+            this.glyphIds[i] = (byte)reader.ReadByte();
         }
     }
 

@@ -17,14 +17,14 @@ internal class CmapEncodingRecord {
     }
 
     public void ReadSubtable(BigEndianReader reader, long tableStart) {
-        this.platformId = (ushort)reader.awlw();
-        this.encodingId = (ushort)reader.awlw();
-        this.offset = (uint)reader.awlx();
-        int position = reader.bkqd;
-        reader.bkqd = (int)(tableStart + (long)((ulong)this.offset));
+        this.platformId = (ushort)reader.ReadInt16();
+        this.encodingId = (ushort)reader.ReadInt16();
+        this.offset = (uint)reader.ReadInt32();
+        int position = reader.Position;
+        reader.Position = (int)(tableStart + (long)((ulong)this.offset));
         this.subtable = new CmapSubtable();
-        int format = (int)((ushort)reader.awlw());
-        reader.bkqd -= 2;
+        int format = (int)((ushort)reader.ReadInt16());
+        reader.Position -= 2;
         if (format != 0) {
             if (format != 4) {
                 if (format == 6) {
@@ -39,7 +39,7 @@ internal class CmapEncodingRecord {
         if (this.subtable != null) {
             this.subtable.ReadSubtableHeader(reader);
         }
-        reader.bkqd = position;
+        reader.Position = position;
     }
 
     public ushort GetGlyphIndex(ushort code) {

@@ -4,9 +4,9 @@ internal class CmapSubtable {
     private ushort language;
 
     public virtual void ReadSubtableHeader(BigEndianReader reader) {
-        this.format = (ushort)reader.awlw();
-        this.length = (ushort)reader.awlw();
-        this.language = (ushort)reader.awlw();
+        this.format = (ushort)reader.ReadInt16();
+        this.length = (ushort)reader.ReadInt16();
+        this.language = (ushort)reader.ReadInt16();
     }
 
     public virtual ushort GetGlyphIndex(ushort code) {

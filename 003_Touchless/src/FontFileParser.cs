@@ -1,12 +1,12 @@
 internal static class FontFileParser {
     internal static bool IsTrueTypeSignature(byte[] data) {
-        uint version = (uint)new BigEndianReader(data).awlx();
+        uint version = (uint)new BigEndianReader(data).ReadInt32();
         return version == 65536u || version == 1953784678u;
     }
 
     internal static bool IsOpenTypeSignature(byte[] data) {
         bool result;
-        if ((uint)new BigEndianReader(data).awlx() != 1330926671u) {
+        if ((uint)new BigEndianReader(data).ReadInt32() != 1330926671u) {
             result = false;
         } else {
             result = true;
@@ -15,11 +15,11 @@ internal static class FontFileParser {
     }
 
     internal static CmapTable ParseTableDirectory(BigEndianReader reader) {
-        reader.bkqd = 4;
-        ushort tableCount = (ushort)reader.awlw();
-        reader.awlw();
-        reader.awlw();
-        reader.awlw();
+        reader.Position = 4;
+        ushort tableCount = (ushort)reader.ReadInt16();
+        reader.ReadInt16();
+        reader.ReadInt16();
+        reader.ReadInt16();
         int offset = -1;
         int length = -1;
         for (int i = 0; i < (int)tableCount; i = 1 + i) {
@@ -32,7 +32,7 @@ internal static class FontFileParser {
             }
         }
         CmapTable table = new CmapTable();
-        table.__n9edac098bcec1243e2ca9664(reader, offset, length);
+        table.Read(reader, offset, length);
         return table;
     }
 }

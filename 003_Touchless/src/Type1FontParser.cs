@@ -81,7 +81,7 @@ internal class Type1FontParser
 
     private void FindEncryptedSection(BigEndianReader reader)
     {
-        reader.bkqd = reader.Length;
+        reader.Position = reader.Length;
         encryptedLength = reader.awmc(StringTable.bdnr(277329u));
         encryptedStart = reader.awmc(StringTable.bdnr(276645u));
         if (encryptedLength <= 0 || encryptedStart <= 0)
@@ -109,15 +109,15 @@ internal class Type1FontParser
         var position = reader.awlz(StringTable.bdnr(276643u), 0, encryptedStart);
         if (position > 0)
         {
-            reader.bkqd = position + 9;
+            reader.Position = position + 9;
             reader.awmg();
             if (reader.awmf() == 40)
             {
                 var stringBuilder = new StringBuilder();
-                reader.bkqd++;
+                reader.Position++;
                 while (reader.awmf() != 41 && reader.awmf() != -1 && reader.awmf() != 0)
                 {
-                    stringBuilder.Append((char)reader.awlv());
+                    stringBuilder.Append((char)reader.ReadByte());
                 }
                 fontFamily = stringBuilder.ToString();
                 return;
@@ -133,7 +133,7 @@ internal class Type1FontParser
         {
             return;
         }
-        reader.bkqd = position + 12;
+        reader.Position = position + 12;
         reader.awmg();
         reader.awmd();
         bool isNumber;
@@ -148,13 +148,13 @@ internal class Type1FontParser
         {
             return;
         }
-        reader.bkqd = position + 9;
+        reader.Position = position + 9;
         reader.awmg();
         if (reader.awmf() != 123 && reader.awmf() != 91)
         {
             return;
         }
-        reader.bkqd++;
+        reader.Position++;
         reader.awmd();
         bool isNumber;
         var x = (int)reader.bkqe.awiy(out isNumber);
@@ -174,7 +174,7 @@ internal class Type1FontParser
         {
             throw new CacheErrorNine();
         }
-        reader.bkqd = position + 9;
+        reader.Position = position + 9;
         reader.awmg();
         reader.awmd();
         TokenReader token = reader.bkqe;
@@ -186,11 +186,11 @@ internal class Type1FontParser
             return;
         }
         reader.awmd();
-        position = reader.bkqd;
+        position = reader.Position;
         reader.awmd();
         if (token.awja(StringTable.bdnr(276626u)))
         {
-            reader.bkqd = position;
+            reader.Position = position;
         }
         else
         {
@@ -232,7 +232,7 @@ internal class Type1FontParser
             {
                 throw new CacheErrorNine();
             }
-            reader.bkqd++;
+            reader.Position++;
             reader.awmd();
             var name = token.ToString();
             reader.awmg();
@@ -248,7 +248,7 @@ internal class Type1FontParser
 
     private void DecryptPrivatePart(BigEndianReader reader)
     {
-        reader.bkqd = encryptedStart;
+        reader.Position = encryptedStart;
         byte[] data = null;
         ushort key = 55665;
         if (reader.awmf() != 128)
@@ -259,7 +259,7 @@ internal class Type1FontParser
                 Decrypt(ReadHexByte(reader), ref key);
             }
             var index = 0;
-            while (reader.bkqd <= encryptedStart + encryptedLength)
+            while (reader.Position <= encryptedStart + encryptedLength)
             {
                 data[index] = Decrypt(ReadHexByte(reader), ref key);
                 index++;
@@ -267,11 +267,11 @@ internal class Type1FontParser
         }
         else
         {
-            reader.bkqd += 6;
+            reader.Position += 6;
             data = new byte[encryptedLength - 6];
             for (var i = 0; i < data.Length; i++)
             {
-                data[i] = Decrypt(reader.awlv(), ref key);
+                data[i] = Decrypt(reader.ReadByte(), ref key);
             }
         }
         if (!ReadCharStrings(data))
@@ -295,7 +295,7 @@ internal class Type1FontParser
                 reader.awmd();
                 return reader.bkqe.awja(StringTable.bdnr(276706u));
             }
-            reader.bkqd++;
+            reader.Position++;
             reader.awmd();
             var glyphName = reader.bkqe.ToString();
             reader.awmd();
@@ -310,7 +310,7 @@ internal class Type1FontParser
             {
                 return false;
             }
-            reader.bkqd++;
+            reader.Position++;
             var width = 0;
             ParseCharString(reader, length, ref width);
             charStringIndexes.Add(glyphName, width);
@@ -329,19 +329,19 @@ internal class Type1FontParser
         ushort key = 4330;
         for (var i = 0; i < 4; i++)
         {
-            Decrypt(reader.awlv(), ref key);
+            Decrypt(reader.ReadByte(), ref key);
         }
         var number = 0;
         for (var j = 4; j < length; j++)
         {
-            var value = Decrypt(reader.awlv(), ref key);
+            var value = Decrypt(reader.ReadByte(), ref key);
             if (value >= 32)
             {
                 number = DecodeNumber(value, ref key, reader, ref j);
             }
             else if (value == 10)
             {
-                var position = reader.bkqd;
+                var position = reader.Position;
                 if (subrs == null)
                 {
                     ReadSubrs(reader);
@@ -355,7 +355,7 @@ internal class Type1FontParser
                     throw new CacheErrorNine();
                 }
                 var subr = subrs[number];
-                reader.bkqd = subr.Offset;
+                reader.Position = subr.Offset;
                 bool finished;
                 subrDepth++;
                 try
@@ -369,15 +369,15 @@ internal class Type1FontParser
                 if (finished)
                 {
                     result = number;
-                    reader.bkqd = position;
-                    reader.bkqd += length - j;
+                    reader.Position = position;
+                    reader.Position += length - j;
                     return true;
                 }
-                reader.bkqd = position;
+                reader.Position = position;
             }
             else if (value == 13)
             {
-                reader.bkqd += length - j;
+                reader.Position += length - j;
                 result = number;
                 return true;
             }
@@ -387,13 +387,13 @@ internal class Type1FontParser
 
     private bool SeekCharStrings(BigEndianReader reader)
     {
-        reader.bkqd = 0;
+        reader.Position = 0;
         var position = reader.awma(StringTable.bdnr(276722u));
         if (position <= 0)
         {
             return false;
         }
-        reader.bkqd = position + 12;
+        reader.Position = position + 12;
         while (true)
         {
             reader.awmd();
@@ -417,20 +417,20 @@ internal class Type1FontParser
         }
         if (value >= 247 && value <= 250)
         {
-            var positive = (value - 247) * 256 + 108 + Decrypt(reader.awlv(), ref key);
+            var positive = (value - 247) * 256 + 108 + Decrypt(reader.ReadByte(), ref key);
             index++;
             return positive;
         }
         if (value >= 251 && value <= 254)
         {
-            var negative = -(value - 251) * 256 - 108 - Decrypt(reader.awlv(), ref key);
+            var negative = -(value - 251) * 256 - 108 - Decrypt(reader.ReadByte(), ref key);
             index++;
             return negative;
         }
-        var number = (Decrypt(reader.awlv(), ref key) & 255) << 24;
-        number |= (Decrypt(reader.awlv(), ref key) & 255) << 16;
-        number |= (Decrypt(reader.awlv(), ref key) & 255) << 8;
-        number |= Decrypt(reader.awlv(), ref key) & 255;
+        var number = (Decrypt(reader.ReadByte(), ref key) & 255) << 24;
+        number |= (Decrypt(reader.ReadByte(), ref key) & 255) << 16;
+        number |= (Decrypt(reader.ReadByte(), ref key) & 255) << 8;
+        number |= Decrypt(reader.ReadByte(), ref key) & 255;
         index += 4;
         return number;
     }
@@ -439,18 +439,18 @@ internal class Type1FontParser
     {
         while (BigEndianReader.awmh(reader.awmf()))
         {
-            reader.bkqd++;
+            reader.Position++;
         }
-        var high = (byte)reader.awlv();
+        var high = (byte)reader.ReadByte();
         if (!IsHexDigit(high))
         {
             throw new CacheErrorNine();
         }
         while (BigEndianReader.awmh(reader.awmf()))
         {
-            reader.bkqd++;
+            reader.Position++;
         }
-        var low = (byte)reader.awlv();
+        var low = (byte)reader.ReadByte();
         if (!IsHexDigit(low))
         {
             throw new CacheErrorNine();
@@ -503,9 +503,9 @@ internal class Type1FontParser
 
     private void ReadSubrs(BigEndianReader reader)
     {
-        reader.bkqd = 0;
+        reader.Position = 0;
         var position = reader.awma(StringTable.bdnr(276701u));
-        reader.bkqd = position + 6;
+        reader.Position = position + 6;
         reader.awmg();
         TokenReader token = reader.bkqe;
         reader.awmd();
@@ -545,8 +545,8 @@ internal class Type1FontParser
             reader.awmg();
             reader.awmd();
             reader.awmg();
-            subrs[i] = new SubrEntry(reader.bkqd, length);
-            reader.bkqd += length;
+            subrs[i] = new SubrEntry(reader.Position, length);
+            reader.Position += length;
             reader.awmd();
             reader.awmg();
         }
