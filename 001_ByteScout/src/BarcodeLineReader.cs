@@ -83,7 +83,7 @@ internal abstract class BarcodeLineReader : RegionDetector
     /// </summary>
     protected override bool IsValidRange(int startX, int startY, float totalMs)
     {
-        BitRow row = image.GetRow(startY);
+        BitRow row = image.GetColumn(startY);
         int radmin = (int)(totalMs * QuietZoneFactor);
         int shift = startX - 1;
         for (int count = 0; count < radmin && shift >= 0; count++, shift--)
@@ -105,8 +105,8 @@ internal abstract class BarcodeLineReader : RegionDetector
 
     protected override Quad CreateRegion(int startX, int startY, float modulesize)
     {
-        BitRow above = startY == 0 ? null : image.GetRow(startY - 1);
-        BitRow below = startY == image.Height - 1 ? null : image.GetRow(startY + 1);
+        BitRow above = startY == 0 ? null : image.GetColumn(startY - 1);
+        BitRow below = startY == image.Height - 1 ? null : image.GetColumn(startY + 1);
         // Weighted vertical gradient at the start pixel; a value outside -1..1 means the pixel
         // sits on a horizontal edge, where the scan line would be unreliable.
         int shiftX = GetBit(above, startX - 1) + 2 * GetBit(above, startX) + GetBit(above, startX + 1)
@@ -198,7 +198,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         LineStepper stepper = new LineStepper((FloatPoint)P, up);
         while (image.Contains(stepper.Current))
         {
-            if (image.GetRow(stepper.Current.Y)[stepper.Current.X] ^ current)
+            if (image.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
             {
                 runLength++;
             }
@@ -293,13 +293,13 @@ internal abstract class BarcodeLineReader : RegionDetector
         if (searchRange < 1)
             searchRange = 1;
         float unit = 2f * length / (2 * count - 1);
-        bool startColor = image.GetRow(start.Y)[start.X];
+        bool startColor = image.GetColumn(start.Y)[start.X];
         bool current = !startColor;
         float lastPosition = 0f;
         LineStepper stepper = new LineStepper(start, end);
         while (!stepper.IsDone())
         {
-            if (image.GetRow(stepper.Current.Y)[stepper.Current.X] ^ current)
+            if (image.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
             {
                 if (current != startColor)
                 {
@@ -401,7 +401,7 @@ internal abstract class BarcodeLineReader : RegionDetector
     /// </summary>
     private bool TrySnap(ref GridPoint p, bool black, int range)
     {
-        BitRow row = image.GetRow(p.Y);
+        BitRow row = image.GetColumn(p.Y);
         int x = p.X;
         int min = x - range;
         int max = x + range;

@@ -587,28 +587,28 @@ internal class BarcodeScanner2 : IMatcher
 		switch (ColorConversion)
 		{
 			case ColorConversionMode.Image:
-				conversionMode = SubToken.Image;
+				conversionMode = SubToken.Standard;
 				break;
 			case ColorConversionMode.Enhancing:
-				conversionMode = SubToken.Enhancing;
+				conversionMode = SubToken.Diffusion;
 				break;
 			case ColorConversionMode.NoiseFilter:
-				conversionMode = SubToken.NoiseFilter;
+				conversionMode = SubToken.Dot;
 				break;
 			case ColorConversionMode.Smoothed:
 				conversionMode = SubToken.Smoothed;
 				break;
 			case ColorConversionMode.GridFiltering:
-				conversionMode = SubToken.GridFiltering;
+				conversionMode = SubToken.Adaptive;
 				break;
 			case ColorConversionMode.Threshold:
 				conversionMode = SubToken.Threshold;
 				break;
 			case ColorConversionMode.Legacy:
-				conversionMode = SubToken.Legacy;
+				conversionMode = SubToken.FixedThreshold;
 				break;
 			default:
-				conversionMode = SubToken.ImageBlocks;
+				conversionMode = SubToken.Block;
 				break;
 		}
 		if (SymbologySelector.DPMDataMatrix)
@@ -691,7 +691,7 @@ internal class BarcodeScanner2 : IMatcher
 						{
 							if (Math.Abs(job.angle) > float.Epsilon)
 							{
-								Point[] points = job.rotatedImage.ToOriginalCoordinates(result.Bounds);
+								Point[] points = job.rotatedImage.RectangleToPolygon(result.Bounds);
 								byte[] types = new byte[] { 0, 1, 1, 1, 1 };
 								GraphicsPath path = new GraphicsPath(points, types);
 								result.Bounds = Rectangle.Round(path.GetBounds());

@@ -156,7 +156,7 @@ internal class BinaryBlockProcessor : IPageSource, IReadyState {
         }
     }
 
-    public bool IsEnabled {
+    public bool IsReady {
         get {
             return true;
         }
@@ -167,7 +167,7 @@ internal class BinaryBlockProcessor : IPageSource, IReadyState {
         public bool allBinary;
 
         internal void CheckRange(ParallelRunner.IndexRange range) {
-            for (int y = range.azur; y < range.azus; y++) {
+            for (int y = range.Start; y < range.End; y++) {
                 byte[] pixels = owner.source.GetPixels(y);
                 BitRow row = owner.rows[y];
                 for (int x = 0; x < pixels.Length; x++) {

@@ -42,7 +42,7 @@ internal class ImageFilters
 
         // The threshold is taken from the filtered buffer, so changing Kernel, KernelDivisor or
         // IterationCount also shifts the black and white split.
-        int threshold = AutoThresholdCalculator.axeb(pixels, height, width, data.Stride);
+        int threshold = AutoThresholdCalculator.Calculate(pixels, height, width, data.Stride);
         pixels = ApplyThreshold(pixels, height, width, channels, bytesPerPixel, data.Stride, threshold);
         System.Runtime.InteropServices.Marshal.Copy(pixels, 0, data.Scan0, length);
         bitmap.UnlockBits(data);

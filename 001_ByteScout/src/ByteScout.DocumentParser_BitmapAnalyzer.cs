@@ -146,12 +146,12 @@ internal class BitmapAnalyzer : IRegionSet
 
     public BitRow GetColumn(int x)
     {
-        return grid.GetColumn(x);
+        return grid.GetOutputColumn(x);
     }
 
     public BitRow GetRow(int y)
     {
-        return grid.GetRow(y);
+        return grid.GetColumn(y);
     }
 
     public bool Overlaps(GridPoint point)
@@ -179,7 +179,7 @@ internal class BitmapAnalyzer : IRegionSet
             {
                 break;
             }
-            return grid.GetRow(y)[x];
+            return grid.GetColumn(y)[x];
         }
         return false;
     }
@@ -331,7 +331,7 @@ internal class BitmapAnalyzer : IRegionSet
         first = new GridPoint(start.X - 1, start.Y);
         while (first.X >= 0 && !stop)
         {
-            BitRow column = grid.GetColumn(first.X);
+            BitRow column = grid.GetOutputColumn(first.X);
             int edge = FindEdge(column, first.Y, color, direction);
             if (edge == -1)
             {
@@ -363,7 +363,7 @@ internal class BitmapAnalyzer : IRegionSet
         last = new GridPoint(start.X + 1, start.Y);
         while (last.X < grid.Width && !stop)
         {
-            BitRow column = grid.GetColumn(last.X);
+            BitRow column = grid.GetOutputColumn(last.X);
             int edge = FindEdge(column, last.Y, color, direction);
             if (edge == -1)
             {
@@ -395,7 +395,7 @@ internal class BitmapAnalyzer : IRegionSet
         int count = 1;
         while (end.Y >= 0 && end.Y < grid.Height && !stop)
         {
-            BitRow row = grid.GetRow(end.Y);
+            BitRow row = grid.GetColumn(end.Y);
             int edge = FindEdge(row, end.X, color, step.X);
             if (edge == -1)
             {
@@ -449,7 +449,7 @@ internal class BitmapAnalyzer : IRegionSet
         int count = 1;
         while (end.X >= 0 && end.X < grid.Width && !stop)
         {
-            BitRow column = grid.GetColumn(end.X);
+            BitRow column = grid.GetOutputColumn(end.X);
             int edge = FindEdge(column, end.Y, color, step.Y);
             if (edge == -1)
             {
@@ -819,7 +819,7 @@ internal class BitmapAnalyzer : IRegionSet
         LineStepper stepper = new LineStepper(fromCell, toCell);
         while (!stepper.IsDone())
         {
-            BitRow line = ((!vertical) ? (IsValidRow(stepper.Current.Y) ? grid.GetRow(stepper.Current.Y) : null) : (IsValidColumn(stepper.Current.X) ? grid.GetColumn(stepper.Current.X) : null));
+            BitRow line = ((!vertical) ? (IsValidRow(stepper.Current.Y) ? grid.GetColumn(stepper.Current.Y) : null) : (IsValidColumn(stepper.Current.X) ? grid.GetOutputColumn(stepper.Current.X) : null));
             int position = (vertical ? stepper.Current.Y : stepper.Current.X);
             int lineLength = ((line == null) ? 0 : line.Length);
             if (line != null && position >= 0 && position < lineLength && line[position] == color)
@@ -1207,7 +1207,7 @@ internal class BitmapAnalyzer : IRegionSet
             GridPoint current = stepper.Current;
             // Set pixels map to -1 and unset ones to +1. There is no bounds check here, unlike
             // IsSet.
-            values[index++] = (grid.GetRow(current.Y)[current.X] ? (-1) : 1);
+            values[index++] = (grid.GetColumn(current.Y)[current.X] ? (-1) : 1);
             stepper.Advance();
         }
         return values;
@@ -1226,7 +1226,7 @@ internal class BitmapAnalyzer : IRegionSet
         int i = 0;
         while (i < values.Length)
         {
-            values[i] = grid.GetValue(x, y);
+            values[i] = grid.SampleBilinear(x, y);
             x += stepX;
             y += stepY;
             i++;
@@ -1249,9 +1249,9 @@ internal class BitmapAnalyzer : IRegionSet
         int i = 0;
         while (i < values.Length)
         {
-            float plus = grid.GetValue(x + side.X, y + side.Y);
-            float middle = grid.GetValue(x, y);
-            float minus = grid.GetValue(x - side.X, y - side.Y);
+            float plus = grid.SampleBilinear(x + side.X, y + side.Y);
+            float middle = grid.SampleBilinear(x, y);
+            float minus = grid.SampleBilinear(x - side.X, y - side.Y);
             // Each value is the sum of three samples across the line: on the line and spread units
             // to each side of it.
             values[i] = plus + middle + minus;

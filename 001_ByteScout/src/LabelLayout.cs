@@ -193,7 +193,7 @@ class LabelLayout
             return true;
         int SkipDots = 2;
         int CountDots = SkipDots;
-        BitRow Line = mImage.GetColumn(x);
+        BitRow Line = mImage.GetOutputColumn(x);
         for (int i = 0; i < YLength; ++i)
         {
             if (Line[y])
@@ -217,7 +217,7 @@ class LabelLayout
             return true;
         int SkipDots = 2;
         int CountDots = SkipDots;
-        BitRow Line = mImage.GetRow(y);
+        BitRow Line = mImage.GetColumn(y);
         for (int i = 0; i < XLength; ++i)
         {
             if (Line[x])

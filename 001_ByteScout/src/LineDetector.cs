@@ -243,9 +243,9 @@ internal abstract class LineDetector : ShapeProvider {
         target.MinSize = MinSize;
         target.MaxSize = MaxSize;
         target.MaxResults = MaxResults;
-        target.Options = Options;
-        target.Tag = Tag;
-        target.Settings = Settings;
+        target.Enabled = Enabled;
+        target.TimeoutTicks = TimeoutTicks;
+        target.TextEncoding = TextEncoding;
         target.Context = Context;
     }
     public override DecodeResult[] Prepare(BitGrid grid) {
@@ -256,7 +256,7 @@ internal abstract class LineDetector : ShapeProvider {
     /// MinModules and MaxModules are filled here before ScanPairs, which depends on them for
     /// ScaleFactor and for the module-count window.
     /// </summary>
-    protected override DecodeResult[] GetMatches() {
+    protected override DecodeResult[] BuildShapes() {
         List<DecodeResult> results = new List<DecodeResult>();
         int[] primary, secondary;
         GetScanData(out primary, out secondary, out MinModules, out MaxModules);
@@ -295,14 +295,14 @@ internal abstract class LineDetector : ShapeProvider {
             bottom = Math.Min(bottom, Region.Bottom);
         }
         ScanLine line = new ScanLine(left, right);
-        int size = Math.Max(Grid.Width, Grid.Height);
+        int size = Math.Max(BitMatrix.Width, BitMatrix.Height);
         // For example, a 1000 px wide page with MinModules 20 gives 70.
         ScaleFactor = 1.4f * size / MinModules;
         // The 20 extra slots absorb the X + MaxColumnGap / 2 lookup in AddToChain near the right
         // edge.
-        PointChain[] startSlots = new PointChain[Grid.Width + 20];
+        PointChain[] startSlots = new PointChain[BitMatrix.Width + 20];
         LinkedList<PointChain> startChains = new LinkedList<PointChain>();
-        PointChain[] endSlots = new PointChain[Grid.Width + 20];
+        PointChain[] endSlots = new PointChain[BitMatrix.Width + 20];
         LinkedList<PointChain> endChains = new LinkedList<PointChain>();
         SegmentFinder startFinder;
         if (primary.Length != 0) {
@@ -317,7 +317,7 @@ internal abstract class LineDetector : ShapeProvider {
             endFinder = new FixedWindowFinder(this);
         }
         for (int y = top; y < bottom; y += ScanStep) {
-            line.FillRuns(Grid.GetRow(y), y);
+            line.FillRuns(BitMatrix.GetColumn(y), y);
             foreach (var candidate in startFinder.Enumerate(line)) {
                 AddToChain(startSlots, startChains, candidate);
             }

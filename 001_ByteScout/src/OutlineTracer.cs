@@ -12,11 +12,11 @@ class OutlineTracer : PathTracer
         Reset();
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousRow = Image.GetRow(0);
-        BitRow currentRow = Image.GetRow(1);
+        BitRow previousRow = Image.GetColumn(0);
+        BitRow currentRow = Image.GetColumn(1);
         for (int x = 2; x < PointCount; x += Step)
         {
-            BitRow nextRow = Image.GetRow(x);
+            BitRow nextRow = Image.GetColumn(x);
             ClassifyEdges(x - 1, previousRow, currentRow, nextRow, true);
             previousRow = currentRow;
             currentRow = nextRow;
@@ -29,11 +29,11 @@ class OutlineTracer : PathTracer
         }
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousColumn = Image.GetColumn(0);
-        BitRow currentColumn = Image.GetColumn(1);
+        BitRow previousColumn = Image.GetOutputColumn(0);
+        BitRow currentColumn = Image.GetOutputColumn(1);
         for (int y = 2; y < ColumnLimit; y += Step)
         {
-            BitRow nextColumn = Image.GetColumn(y);
+            BitRow nextColumn = Image.GetOutputColumn(y);
             ClassifyEdges(y - 1, previousColumn, currentColumn, nextColumn, false);
             previousColumn = currentColumn;
             currentColumn = nextColumn;

@@ -78,7 +78,7 @@ class PathTracker
         {
             return true;
         }
-        return !mGrid.IsSet(mStepper.Current.X, mStepper.Current.Y);
+        return !mGrid.GetPixel(mStepper.Current);
     }
 
     public void Begin(LineStepper aTrace)
@@ -91,7 +91,7 @@ class PathTracker
         mStepper = aTrace;
         RecursiveStrokeExpansionOnLowest = aRecurseOnLowest;
         mBrushWidth = aBrushWidth;
-        while (!aTrace.IsDone() && !mGrid.IsSet(aTrace.Current.X, aTrace.Current.Y))
+        while (!aTrace.IsDone() && !mGrid.GetPixel(aTrace.Current))
         {
             aTrace.Advance();
         }
@@ -102,7 +102,7 @@ class PathTracker
         {
             if (aTrace.Current.Y != mRow)
             {
-                mRowBits = mGrid.GetRow(mRow = aTrace.Current.Y);
+                mRowBits = mGrid.GetColumn(mRow = aTrace.Current.Y);
             }
             if (mRowBits[aTrace.Current.X] ^ mInvert)
             {
@@ -143,7 +143,7 @@ class PathTracker
         {
             if (mStepper.Current.Y != mRow)
             {
-                mRowBits = mGrid.GetRow(mRow = mStepper.Current.Y);
+                mRowBits = mGrid.GetColumn(mRow = mStepper.Current.Y);
             }
             port2 = ValidateStroke(mStepper.Current, mRowBits[mStepper.Current.X], mCurrent + 1);
             if (port2 != -1)

@@ -22,7 +22,7 @@ abstract class PolygonBuilder: ShapeProvider {
     private const int CellSize = 10;
     public PolygonBuilder()
     {
-        this.SubKind = SubToken.QuadChips;
+        this.Mode = SubToken.Standard;
     }
     protected override DecodeResult[] BuildShapes()
     {

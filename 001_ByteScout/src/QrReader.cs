@@ -16,9 +16,9 @@ internal class QrReader : ShapeProvider
         return Token.QRCode;
     }
 
-    protected override DecodeResult[] DecodeCore()
+    protected override DecodeResult[] BuildShapes()
     {
-        AlignmentLocator locator = new AlignmentLocator(new BitmapAnalyzer(BitMatrix), Encoding, tryHarder);
+        AlignmentLocator locator = new AlignmentLocator(new BitmapAnalyzer(BitMatrix), TextEncoding, tryHarder);
         DecodeResult[] results = new DecodeResult[0];
         if (IsCancelled())
             throw new CancelledException2();
@@ -28,10 +28,10 @@ internal class QrReader : ShapeProvider
             MaxIterations = MaxResults,
             Tolerance = minAspectScale,
             ToleranceScale = toleranceScale,
-            MaxPathCount = MaxCount,
+            MaxPathCount = base.MaxResults,
             MinSampleCount = maxSize,
-            Timeout = Timeout
-        }.Trace(BitMatrix, locator, OffsetX, OffsetY);
+            Deadline = TimeoutTicks
+        }.Trace(BitMatrix, locator, MinSize, base.MaxSize);
         results = Merge(results, found);
         return results;
     }

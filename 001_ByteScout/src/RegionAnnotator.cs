@@ -21,7 +21,7 @@ partial class RegionAnnotator : ShapeProvider
     return Token.RegionGroup;
   }
 
-  protected override DecodeResult[] BuildAnnotations()
+  protected override DecodeResult[] BuildShapes()
   {
     this.analyzer = new BitmapAnalyzer(BitMatrix);
     PathSmoother smoother = new PathSmoother(this.BitMatrix);

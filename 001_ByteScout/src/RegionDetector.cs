@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 /// <summary>
-/// Runs over every chfk-th pixel row, collects a fixed number of alternating runs and lets
+/// Runs over every ScanStep-th pixel row, collects a fixed number of alternating runs and lets
 /// subclasses score them and build regions; a region's label comes from the type of the subclass.
 /// </summary>
 internal abstract class RegionDetector : ShapeProvider
@@ -22,18 +22,18 @@ internal abstract class RegionDetector : ShapeProvider
     }
     protected override DecodeResult[] BuildShapes()
     {
-        context = new BitmapAnalyzer(chfj);
+        context = new BitmapAnalyzer(BitMatrix);
         regions.Clear();
-        for (int y = 0; y < chfj.chdm; y += chfk)
+        for (int y = 0; y < BitMatrix.Height; y += ScanStep)
         {
-            if (axgv())
+            if (IsCancelled())
             {
                 throw new CancelledException2();
             }
-            BitRow row = chfj.awxy(y);
+            BitRow row = BitMatrix.GetColumn(y);
             int x = 0;
             // The last 10 pixels of each row are never read.
-            int limit = chfj.chdl - 10;
+            int limit = BitMatrix.Width - 10;
             // Skips the leading background so the first run starts on the first pixel of the other
             // colour.
             for (; x < limit && row[x] ^ invertFirst; x++)
@@ -76,8 +76,8 @@ internal abstract class RegionDetector : ShapeProvider
                         }
                     }
                     // The window moves on by two runs, which keeps the colour of the first run;
-                    // axgu is given start by reference to move it.
-                    axgu(ref start, runs);
+                    // ShiftCounts is given start by reference to move it.
+                    ShiftCounts(ref start, runs);
                     runCount -= 2;
                 }
                 // The pixel that closed the run is the first of the next one.

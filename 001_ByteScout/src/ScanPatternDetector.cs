@@ -4,20 +4,20 @@ internal class ScanPatternDetector : ShapeProvider
         return Token.PDF417;
     }
 
-    protected override DecodeResult[] CreateResults() {
-        analyzer = new BitmapAnalyzer(chfj);
+    protected override DecodeResult[] BuildShapes() {
+        analyzer = new BitmapAnalyzer(BitMatrix);
         scanner = new SplitSearcher(scanPatterns, true, true, 2, -1f, -1f);
-        tracker = new PathTracker(chfj, trackPattern, false, 2);
+        tracker = new PathTracker(BitMatrix, trackPattern, false, 2);
         System.Collections.Generic.LinkedList<Candidate3> candidates = new System.Collections.Generic.LinkedList<Candidate3>();
-        for (int y = 0; y < chfj.chdm; y += chfk) {
-            if (axgv()) {
+        for (int y = 0; y < BitMatrix.Height; y += ScanStep) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
-            BitRow row = chfj.awxy(y);
+            BitRow row = BitMatrix.GetColumn(y);
             scanner.Start(row);
             Candidate2 match;
             while ((match = scanner.GetCanvas()) != null) {
-                if (axgv()) {
+                if (IsCancelled()) {
                     throw new CancelledException2();
                 }
                 GridPoint left = new GridPoint(scanner.Rows, y);
@@ -38,7 +38,7 @@ internal class ScanPatternDetector : ShapeProvider
                 if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                     VerifyCandidate(path);
                 }
-                if (axgv()) {
+                if (IsCancelled()) {
                     throw new CancelledException2();
                 }
             }
@@ -48,7 +48,7 @@ internal class ScanPatternDetector : ShapeProvider
             if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                 VerifyCandidate(path);
             }
-            if (axgv()) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
         }

@@ -51,7 +51,7 @@ internal class SegmentBuilder
 
             for (int x = 0; x < height; x++)
             {
-                ScanLine(x, bmp.GetRow(x), true);
+                ScanLine(x, bmp.GetColumn(x), true);
             }
         }
 
@@ -65,7 +65,7 @@ internal class SegmentBuilder
 
             for (int x = 0; x < width; x++)
             {
-                ScanLine(x, bmp.GetColumn(x), false);
+                ScanLine(x, bmp.GetOutputColumn(x), false);
             }
         }
 

@@ -214,16 +214,16 @@ internal abstract class SegmentTracer : ShapeProvider {
     }
         
     /// <summary>
-    /// Rebuilds the analyzer, searcher and tracker for the current Matrix, so settings changed
-    /// since the last call take effect here. Rows are sampled every RowStep lines, and each result
+    /// Rebuilds the analyzer, searcher and tracker for the current BitMatrix, so settings changed
+    /// since the last call take effect here. Rows are sampled every ScanStep lines, and each result
     /// is then labeled with a kind and merged by known region.
     /// </summary>
-    protected override DecodeResult[] BuildRenderItems() {
+    protected override DecodeResult[] BuildShapes() {
         // Known regions are cleared on every run, so merging only sees regions that subclasses add
         // during this run.
         this.knownRegions.Clear();
 
-        this.analyzer = new BitmapAnalyzer(this.Matrix);
+        this.analyzer = new BitmapAnalyzer(this.BitMatrix);
         
         if (this.isFinished) {
             // The simplified search uses only the first level table; any other tables are ignored
@@ -236,7 +236,7 @@ internal abstract class SegmentTracer : ShapeProvider {
         if (this.trackTables != null) {
             // Without track tables the tracker stays null, which sends ProcessCandidate down the
             // single-quad path and skips cross-line tracking.
-            this.tracker = new PathTracker(this.Matrix, this.trackTables, this.useFastPath, Thickness);
+            this.tracker = new PathTracker(this.BitMatrix, this.trackTables, this.useFastPath, Thickness);
         }
 
         System.Collections.Generic.LinkedList<Candidate3> candidates = new System.Collections.Generic.LinkedList<Candidate3>();
@@ -250,8 +250,8 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         this.segments.Clear();
 
-        for (int row = 0; row < Matrix.Height; row += RowStep) {
-            BitRow bitRow = this.Matrix.GetRow(row);
+        for (int row = 0; row < BitMatrix.Height; row += ScanStep) {
+            BitRow bitRow = this.BitMatrix.GetColumn(row);
 
             if (this.IsCancelled()) {
                 throw new CancelledException2();
@@ -293,7 +293,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                     candidates.AddLast(created);
                 }
 
-                if (this.StopAtFirst) {
+                if (this.Enabled) {
                     break;
                 }
             }

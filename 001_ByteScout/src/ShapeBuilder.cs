@@ -18,10 +18,10 @@ class ShapeBuilder : ShapeProvider
 	{
 		return Token.Table;
 	}
-	protected override DecodeResult[] CreateItems()
+	protected override DecodeResult[] BuildShapes()
 	{
-		width = Matrix.Width;
-		height = Matrix.Height;
+		width = BitMatrix.Width;
+		height = BitMatrix.Height;
 		return BuildResults();
 	}
 	public bool MergeEnabled
@@ -42,12 +42,12 @@ class ShapeBuilder : ShapeProvider
 	}
 	private DecodeResult[] BuildResults()
 	{
-		analyzer = new BitmapAnalyzer(Matrix);
+		analyzer = new BitmapAnalyzer(BitMatrix);
 		quads = new LinkedList<Quad>();
 		BitRow[] rows = new BitRow[height];
 		for (int rowIndex = 0; rowIndex < height; rowIndex += stepSize)
 		{
-			 rows[rowIndex] = (Matrix.GetRow(rowIndex));
+			 rows[rowIndex] = (BitMatrix.GetColumn(rowIndex));
 		}
 		bool found = false;
 		Scan(rows, out found);
@@ -57,7 +57,7 @@ class ShapeBuilder : ShapeProvider
 			{
 				rows[index].Reverse();
 			}
-			Matrix.FlipHorizontal();
+			BitMatrix.FlipHorizontal();
 			foreach (Quad quad in quads)
 			{
 				quad.Marked = true;
@@ -231,7 +231,7 @@ class ShapeBuilder : ShapeProvider
 		int parallelism;
 		rangeCount = height / stepSize;
 		parallelism = -1;
-		if (!Matrix.UseParallel)
+		if (!BitMatrix.HasThreshold)
 		{
 			chunkSize = int.MaxValue;
 			parallelism = 1;
@@ -240,10 +240,10 @@ class ShapeBuilder : ShapeProvider
 		ParallelRunner.ForRanges(0, rangeCount, parallelism, chunkSize,
 			delegate(ParallelRunner.IndexRange range)
 			{
-				var  router = new CurveRouter(analyzer, Matrix, quads, AllRegions == Regions ? null : Regions);
+				var  router = new CurveRouter(analyzer, BitMatrix, quads, Latin1Encoding == TextEncoding ? null : TextEncoding);
 				for (var  index = Math.Max(0, range.Start - 5); index < range.End; index++)
 				{
-					if (MaxCount <= 0 || quads.Count < MaxCount)
+					if (MaxResults <= 0 || quads.Count < MaxResults)
 					{
 						var  rowIndex = index * stepSize;
 						router.RegisterSegments(rowIndex, rows[rowIndex]);

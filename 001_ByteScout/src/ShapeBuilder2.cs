@@ -23,10 +23,10 @@ internal class ShapeBuilder2 : ShapeProvider
 
   public override Token GetIterator() => Token.MaxiCode;
 
-  protected override DecodeResult[] CreateShapes()
+  protected override DecodeResult[] BuildShapes()
   {
-    this.width = this.BitMatrix.chdl;
-    this.height = this.BitMatrix.chdm;
+    this.width = this.BitMatrix.Width;
+    this.height = this.BitMatrix.Height;
     return this.FindShapes();
   }
 
@@ -44,11 +44,11 @@ internal class ShapeBuilder2 : ShapeProvider
     int row;
     for (row = 0; row < this.height; row += this.rowStep)
     {
-      if (this.chfn > 0 && this.results.Count >= this.chfn)
+      if (this.MaxResults > 0 && this.results.Count >= this.MaxResults)
         break;
-      BitRow bitRow = this.BitMatrix.awxy(row);
+      BitRow bitRow = this.BitMatrix.GetColumn(row);
       this.ProcessRow(row, bitRow);
-      if (this.axgv())
+      if (this.IsCancelled())
         throw new CancelledException2();
     }
     ArrayList arrayList = new ArrayList();

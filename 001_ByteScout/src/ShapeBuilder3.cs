@@ -11,15 +11,15 @@ public override Token GetIterator()
 return Token.Barcode;
 }
 protected override DecodeResult[] BuildShapes() {
-this.analyzer=new BitmapAnalyzer(this.chfj);
+this.analyzer=new BitmapAnalyzer(this.BitMatrix);
 this.searcher=new SplitSearcher(this.barPatterns,true,true,2,-1f,-1f);
 LinkedList<Candidate3> candidates=new LinkedList<Candidate3> ();
-for(int row=0;row<this.chfj.chdm;
-row+=this.chfk){
-if(this.axgv())
+for(int row=0;row<this.BitMatrix.Height;
+row+=this.ScanStep){
+if(this.IsCancelled())
 {throw new CancelledException2();
 }
-BitRow line=this.chfj.awxy(row);
+BitRow line=this.BitMatrix.GetColumn(row);
 this.searcher.Start(line);
 Candidate2 match;
 while((match=this.searcher.GetCanvas())!=null)
@@ -46,14 +46,14 @@ candidates.AddLast(created);
 // for the end of the image.
 foreach(Candidate3 recent in Candidate3.TakeRecent(candidates,row)){
 	this.ProcessCandidate((PathCandidate)recent);
-if(this.axgv())
+if(this.IsCancelled())
 {throw new CancelledException2();
 }
 }
 }
 foreach(PathCandidate remaining in candidates){
 	this.ProcessCandidate(remaining);
-if(this.axgv())
+if(this.IsCancelled())
 {throw new CancelledException2();
 }
 }

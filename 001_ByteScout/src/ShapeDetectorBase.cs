@@ -34,7 +34,7 @@ internal abstract class ShapeDetectorBase : ShapeProvider
 
     protected abstract bool MatchesShape(BlobRegion region, float[] radii);
 
-    protected override DecodeResult[] GetDetections()
+    protected override DecodeResult[] BuildShapes()
 	{
 		analyzer = new BitmapAnalyzer(this.BitMatrix);
 		blobDetector = new BlobDetector(minSize, minNeighbors, maxCandidates, 45000, MinFillRatio, maxRatio, true);

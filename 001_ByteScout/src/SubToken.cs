@@ -1,14 +1,14 @@
 internal enum SubToken
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6,
-	Option7,
-	Option8,
-	Option9,
-	Option10
+	Block,
+	FixedThreshold,
+	Threshold,
+	Diffusion,
+	Dot,
+	AdaptiveAlt,
+	Adaptive,
+	Smoothed,
+	Standard,
+	Rotated,
+	Cached
 }

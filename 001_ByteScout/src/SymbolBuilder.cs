@@ -4,33 +4,33 @@ internal class SymbolBuilder : ShapeProvider
         return Token.Aztec;
     }
 
-    protected override DecodeResult[] CreateResults() {
-        width = chfj.chdl;
-        height = chfj.chdm;
+    protected override DecodeResult[] BuildShapes() {
+        width = BitMatrix.Width;
+        height = BitMatrix.Height;
         return FindSymbols();
     }
 
     private DecodeResult[] FindSymbols() {
-        analyzer = new BitmapAnalyzer(chfj);
+        analyzer = new BitmapAnalyzer(BitMatrix);
         rowScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
         edgeScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
-        verticalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
-        horizontalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
+        verticalTracker = new PathTracker(BitMatrix, ModulePattern.FinderPattern[0], false, 2);
+        horizontalTracker = new PathTracker(BitMatrix, ModulePattern.FinderPattern[0], false, 2);
         found = new System.Collections.Generic.LinkedList<Quad>();
         located = new System.Collections.Generic.LinkedList<Quad>();
         segments = new System.Collections.Generic.LinkedList<Candidate3>();
         for (int y = 0; y < height; y += RowStep) {
-            if (axgv()) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
 
-            BitRow row = chfj.awxy(y);
+            BitRow row = BitMatrix.GetColumn(y);
             ScanRow(y, row);
-            if (chfn <= 0) {
+            if (MaxResults <= 0) {
                 continue;
             }
 
-            if (found.Count >= chfn) {
+            if (found.Count >= MaxResults) {
                 break;
             }
         }
@@ -362,14 +362,14 @@ internal class SymbolBuilder : ShapeProvider
     private DataValue[] DecodeData(EncodedSymbol symbol, System.Collections.BitArray bits) {
         Engine mode = symbol.bbaf;
         if (mode == Engine.Rune) {
-            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, chfq)};
+            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, TextEncoding)};
         }
 
         if (bits == null) {
             return null;
         }
 
-        return SegmentBuilder2.bbat(bits, chfq);
+        return SegmentBuilder2.bbat(bits, TextEncoding);
     }
 
     protected int RowStep = 1;

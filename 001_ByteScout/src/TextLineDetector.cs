@@ -27,7 +27,7 @@ internal class TextLineDetector : ShapeProvider
 
 	public TextLineDetector()
 	{
-		chfi = SubToken.Standard;
+		Mode = SubToken.Standard;
 	}
 
 	public override Token GetIterator()
@@ -35,10 +35,10 @@ internal class TextLineDetector : ShapeProvider
 		return Token.RecognizerBestLines;
 	}
 
-	protected override DecodeResult[] Detect()
+	protected override DecodeResult[] BuildShapes()
 	{
-		imageWidth = BitMatrix.chdl;
-		imageHeight = BitMatrix.chdm;
+		imageWidth = BitMatrix.Width;
+		imageHeight = BitMatrix.Height;
 
 		imageOperationsEx = new BitmapAnalyzer(BitMatrix);
 
@@ -54,7 +54,7 @@ internal class TextLineDetector : ShapeProvider
 
 		ArrayList blobs = contoursFinderComplex.DetectBlobs(BitMatrix);
 
-		if (axgv())
+		if (IsCancelled())
 			throw new CancelledException2();
 
 		DecodeResult[] result = m_combineCharsAtWordLevel ? DetectRows(blobs) : DetectSingleBlocks(blobs);
@@ -116,11 +116,11 @@ internal class TextLineDetector : ShapeProvider
 				Array.Sort(blocks);
 				SplitRowIntoLines(blocks, row.Angle);
 
-				if (chfn > 0 && results.Count >= chfn)
+				if (MaxResults > 0 && results.Count >= MaxResults)
 					break;
 			}
 
-			if (axgv())
+			if (IsCancelled())
 				throw new CancelledException2();
 		}
 
@@ -139,7 +139,7 @@ internal class TextLineDetector : ShapeProvider
 
 		for (int j = 1; j < rowBlocks.Length; ++j)
 		{
-			if (chfn > 0 && results.Count >= chfn)
+			if (MaxResults > 0 && results.Count >= MaxResults)
 				break;
 
 			BlobRegion nextBlock = rowBlocks[j];
@@ -299,7 +299,7 @@ internal class TextLineDetector : ShapeProvider
 					}
 					summedBitmap.UnlockBits(resObjBMPData);
 
-					using (BitGrid s = new BitGrid(summedBitmap, 1, chfi, BitMatrix.chdn))
+					using (BitGrid s = new BitGrid(summedBitmap, 1, Mode, BitMatrix.Level))
 					{
 						lineRecognizedStr = googleNetDoubleRowSequenceRecognizer.SortAndLayout(s, avgICStdHeight);
 					}

@@ -27,7 +27,7 @@ internal class TraceRouter : ShapeProvider
         return Token.PDF417;
     }
 
-    protected override DecodeResult[] GetShapes()
+    protected override DecodeResult[] BuildShapes()
     {
         columnCount = BitMatrix.Width;
         rowCount = BitMatrix.Height;
@@ -65,7 +65,7 @@ internal class TraceRouter : ShapeProvider
             {
                 break;
             }
-            ScanRow(row, BitMatrix.GetRow(row));
+            ScanRow(row, BitMatrix.GetColumn(row));
             if (IsCancelled())
             {
                 throw new CancelledException2();
@@ -90,7 +90,7 @@ internal class TraceRouter : ShapeProvider
                 {
                     break;
                 }
-                ScanColumn(column, BitMatrix.GetColumn(column));
+                ScanColumn(column, BitMatrix.GetOutputColumn(column));
                 if (IsCancelled())
                 {
                     throw new CancelledException2();

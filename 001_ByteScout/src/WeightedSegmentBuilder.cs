@@ -61,7 +61,7 @@ internal class WeightedSegmentBuilder
 
             for (int x = 0; x < height; x++)
             {
-                ScanLine(x, bmp.GetRow(x), false);
+                ScanLine(x, bmp.GetColumn(x), false);
             }
         }
 
@@ -75,7 +75,7 @@ internal class WeightedSegmentBuilder
 
             for (int x = 0; x < width; x++)
             {
-                ScanLine(x, bmp.GetColumn(x), true);
+                ScanLine(x, bmp.GetOutputColumn(x), true);
             }
         }
 

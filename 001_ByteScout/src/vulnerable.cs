@@ -110,12 +110,12 @@ class PatternFillBuilder : ShapeProvider
         LinkedList<Candidate3> pp = new LinkedList<Candidate3>();
         LinkedList<Quad> ff = new LinkedList<Quad>();
 
-        for (int sy = 0; sy < BitMatrix.Height; sy += RowStep)
+        for (int sy = 0; sy < BitMatrix.Height; sy += ScanStep)
         {
             if (IsCancelled())
                 throw new CancelledException2();
 
-            BitRow cx = BitMatrix.GetRow(sy);
+            BitRow cx = BitMatrix.GetColumn(sy);
 
             s.Start(cx);
 

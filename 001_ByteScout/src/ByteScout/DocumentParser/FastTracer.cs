@@ -4,7 +4,7 @@ namespace ByteScout.DocumentParser
 	{
 		public FastTracer() : base()
 		{
-			chfi = SubToken.chfk;
+			Mode = SubToken.Smoothed;
 		}
 	}
 }

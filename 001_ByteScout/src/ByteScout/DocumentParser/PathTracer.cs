@@ -252,8 +252,8 @@ namespace ByteScout.DocumentParser
 		{
 			this.Bits = grid;
 			this.Intersector = intersector;
-			this.PointCount = grid.chdm;
-			LineCount = grid.chdl;
+			this.PointCount = grid.Height;
+			LineCount = grid.Width;
 			int size = LineCount > PointCount ? PointCount : LineCount;
 			this.MinSize = size * minPercent / 100;
 			this.MaxSize = size * maxPercent / 100;
@@ -272,12 +272,12 @@ namespace ByteScout.DocumentParser
 		internal virtual DecodeResult[] BuildSegments()
 		{
 			this.Reset();
-			BitRow previous = Bits.awxy(0);
-			BitRow current = Bits.awxy(1);
+			BitRow previous = Bits.GetColumn(0);
+			BitRow current = Bits.GetColumn(1);
 			int row = 2;
 			while (PointCount > row)
 			{
-				BitRow next = Bits.awxy(row);
+				BitRow next = Bits.GetColumn(row);
 				this.ClassifyEdges(row - 1, previous, current, next, true);
 				previous = current;
 				current = next;
@@ -287,11 +287,11 @@ namespace ByteScout.DocumentParser
 			{
 				throw new CancelledException2();
 			}
-			previous = Bits.awyh(0);
-			current = Bits.awyh(1);
+			previous = Bits.GetOutputColumn(0);
+			current = Bits.GetOutputColumn(1);
 			for (int column = 2; column < this.LineCount; column += this.Step)
 			{
-				BitRow next = Bits.awyh(column);
+				BitRow next = Bits.GetOutputColumn(column);
 				this.ClassifyEdges(column - 1, previous, current, next, false);
 				previous = current;
 				current = next;
