@@ -23,7 +23,7 @@ class Candidate3
         if (obj.GetType() == typeof(Candidate3))
         {
             Candidate3 cmp = (Candidate3)obj;
-            if (Owner != null && cmp.Owner != null && Owner.Id != cmp.Owner.Id)
+            if (Owner != null && cmp.Owner != null && Owner.Index != cmp.Owner.Index)
             {
                 return false;
             }
@@ -90,7 +90,7 @@ internal class PathCandidate : Candidate3
     private int mTotalWidth;
     public PathCandidate(Candidate2 aOwner, int aStartX, int aEndX, int aY) : base(aOwner, aStartX, aEndX, aY)
     {
-        OwnerId = ((aOwner == null) ? 0 : aOwner.Id);
+        OwnerId = ((aOwner == null) ? 0 : aOwner.Index);
         StartX = aStartX;
         EndX = aEndX;
         Slack = aY;

@@ -92,7 +92,7 @@ internal class DualTrackDecoder : ReaderBase
         }
 
         // decode letters and symbols as number
-        long number = ((ScoredCandidate)q[0][d[0]]).ayhy * 2013571L + ((ScoredCandidate)q[1][d[1]]).ayhy;
+        long number = ((ScoredCandidate)q[0][d[0]]).Flag * 2013571L + ((ScoredCandidate)q[1][d[1]]).Flag;
 
         // create token
         DecodeResult k = new DecodeResult();
@@ -178,7 +178,7 @@ internal class DualTrackDecoder : ReaderBase
         sum %= 89;
 
         // check sum
-        return (sum == td[2].ayhy);
+        return (sum == td[2].Flag);
     }
 
     // symbol table detector

@@ -223,7 +223,7 @@ private static int[] segmentPatternIndexes;
   this.CopyTo(detector);
   // Settings are copied from this detector first, then the stage is set, so the copy cannot
   // overwrite it.
-  detector.Stage = 1;
+  detector.MaxResults = 1;
   Direction2 width = result.Shape.TopRight - result.Shape.TopLeft;
   Direction2 start = width;
   Direction2 end = width * 2f;

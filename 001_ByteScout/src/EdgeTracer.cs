@@ -88,7 +88,7 @@ internal class EdgeTracer
 		FloatPoint p = region.TopLeft * (1f - num) + region.BottomLeft * num;
 		FloatPoint p2 = region.TopRight * (1f - num) + region.BottomRight * num;
 		LineStepper stepper = new LineStepper((GridPoint)p, (GridPoint)p2);
-		if (stepper.Remaining > Map.LeftIndex * 6 / 5)
+		if (stepper.Remaining > Map.Width * 6 / 5)
 		{
 			return null;
 		}

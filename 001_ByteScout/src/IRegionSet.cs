@@ -1,11 +1,11 @@
 internal interface IRegionSet
 {
-	int LeftIndex
+	int Width
 	{
 		get;
 	}
 
-	int RightIndex
+	int Height
 	{
 		get;
 	}

@@ -157,7 +157,7 @@ internal class PathSmoother
 
     public Segment2 NextLink(Segment2 aShape)
     {
-        return aShape.Renumber(ShapeCounter++);
+        return aShape.CreateReversed(ShapeCounter++);
     }
 
 }

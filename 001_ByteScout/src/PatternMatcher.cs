@@ -152,7 +152,7 @@ internal class PatternMatcher
         this.stepper = line;
         System.Collections.Generic.LinkedList<int> tokens = new System.Collections.Generic.LinkedList<int>();
         averageScore = 0f;
-        if (line.Remaining > this.Regions.LeftIndex * 6 / 5)
+        if (line.Remaining > this.Regions.Width * 6 / 5)
         {
             return null;
         }

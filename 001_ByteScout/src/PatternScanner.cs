@@ -27,7 +27,7 @@ internal class PatternScanner : SegmentFinder {
         for (int i = 0; i < count - 5; i += 2) {
             bar = lengths[i];
             gap = lengths[i + 1];
-            if (bar < 6 || gap > 4f * MaxRunWidth) {
+            if (bar < 6 || gap > 4f * MaxModule) {
                 continue;
             }
             // The leading unset run must be wide relative to the set run that follows. For
@@ -37,7 +37,7 @@ internal class PatternScanner : SegmentFinder {
             if (minBar < 2f) {
                 minBar = 2f;
             }
-            if (bar < MinRunRatio * minBar) {
+            if (bar < Tolerance * minBar) {
                 continue;
             }
             // The next three runs must each lie within a fifth to five times the gap, using

@@ -60,7 +60,7 @@ abstract class PolygonBuilder: ShapeProvider {
             {
                 continue;
             }
-            if (!(segment.Error + other.Error < 0.1f))
+            if (!(segment.Variance + other.Variance < 0.1f))
             {
                 continue;
             }

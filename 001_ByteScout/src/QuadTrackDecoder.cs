@@ -94,7 +94,7 @@ internal class QuadTrackDecoder : DataCharDecoder
         }
 
         // decode letters and symbols as number
-        long number = 4537077L * (1597L * ((ScoredCandidate)q[0][d[0]]).ayhy + ((ScoredCandidate)q[1][d[1]]).ayhy) + 1597L * ((ScoredCandidate)q[2][d[2]]).ayhy + ((ScoredCandidate)q[3][d[3]]).ayhy;
+        long number = 4537077L * (1597L * ((ScoredCandidate)q[0][d[0]]).Flag + ((ScoredCandidate)q[1][d[1]]).Flag) + 1597L * ((ScoredCandidate)q[2][d[2]]).Flag + ((ScoredCandidate)q[3][d[3]]).Flag;
 
         // create token
         DecodeResult k = new DecodeResult();

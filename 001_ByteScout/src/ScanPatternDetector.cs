@@ -94,7 +94,7 @@ internal class ScanPatternDetector : ShapeProvider
         along = along.Normalized;
         Direction2 across = new Direction2(-along.Y, along.X);
         float scale = moduleWidth * (float)System.Math.Cos((double)across.Angle) * (float)System.Math.Cos((double)across.Angle);
-        candidate.Owner.azok = scale;
+        candidate.Owner.ModuleAngle = scale;
         float[] ratios = Scales;
         for (int i = 0; i < ratios.Length; i++) {
             float ratio = ratios[i];

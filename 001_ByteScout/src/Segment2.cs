@@ -239,6 +239,15 @@ internal class Segment2 : System.IComparable
             return rangesError;
         }
     }
+
+    // weight the segments are sorted by (see CompareTo)
+    public float Weight
+    {
+        get
+        {
+            return errorResult;
+        }
+    }
 }
 
 class SegmentComparer : System.Collections.IComparer

@@ -17,7 +17,7 @@ internal abstract class SegmentFinder
     public SegmentFinder(LineDetector detector, int[] template)
     {
         Tolerance = detector.Tolerance;
-        MaxModule = detector.bape;
+        MaxModule = detector.ScaleFactor;
         MinCorrelation = detector.MinCorrelation;
         SecondaryThreshold = detector.SecondaryThreshold;
         Template = template;

@@ -130,7 +130,7 @@ else
 }
 if(clear)
 {
-candidate.Owner.azok=scaledModule;
+candidate.Owner.ModuleAngle=scaledModule;
 Quad quad=this.quadFactory.bauv(this.analyzer,forward,backward,candidate.Owner);
 if(quad!=null){
 this.Quads.AddLast(quad);

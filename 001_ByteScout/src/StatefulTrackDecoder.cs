@@ -116,8 +116,8 @@ internal class StatefulTrackDecoder : DataCharDecoder
         }
 
         // decode letters and symbols as number
-        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).ayhy + ((ScoredCandidate)candidates[1][d[1]]).ayhy;
-        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).ayhy + ((ScoredCandidate)candidates[3][d[3]]).ayhy;
+        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).Flag + ((ScoredCandidate)candidates[1][d[1]]).Flag;
+        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).Flag + ((ScoredCandidate)candidates[3][d[3]]).Flag;
 
         // compose for backward
         long number = 4537077L * j + k;

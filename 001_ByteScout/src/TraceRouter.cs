@@ -50,9 +50,9 @@ internal class TraceRouter : ShapeProvider
     private DecodeResult[] FindSymbols()
     {
         analyzer = new BitmapAnalyzer(BitMatrix);
-        rowSearcher = new SplitSearcher(ScaleTables.GuardPatterns, true, true, 2, -1f, -1f);
-        startTracker = new PathTracker(BitMatrix, ScaleTables.StartPattern, true, 2);
-        stopTracker = new PathTracker(BitMatrix, ScaleTables.StopPattern, false, 2);
+        rowSearcher = new SplitSearcher(ScaleTables.StartStopPatterns, true, true, 2, -1f, -1f);
+        startTracker = new PathTracker(BitMatrix, ScaleTables.StartPatternReversed, true, 2);
+        stopTracker = new PathTracker(BitMatrix, ScaleTables.StopPatternReversed, false, 2);
         symbols = new System.Collections.Generic.LinkedList<Quad>();
         claimedAreas = new System.Collections.Generic.LinkedList<Quad>();
         candidates = new System.Collections.Generic.LinkedList<Candidate3>();

@@ -144,9 +144,9 @@ internal class UpcEanReader : DecoderBase
                 {
                     break;
                 }
-                // Only when chfg is set, the quiet-zone check spans twice the guard width before
+                // Only when AllowInverted is set, the quiet-zone check spans twice the guard width before
                 // the guard.
-                if (chfg && !axfm(b, patternStart + 2 * (patternEnd - patternStart), patternStart))
+                if (AllowInverted && !IsQuietBefore(b, patternStart + 2 * (patternEnd - patternStart), patternStart))
                 {
                     continue;
                 }
@@ -270,17 +270,17 @@ internal class UpcEanReader : DecoderBase
             }
             else
             {
-                // Once every width is filled, test the window; on a mismatch axfp shifts it along
+                // Once every width is filled, test the window; on a mismatch ShiftCounters shifts it along
                 // by one bar-space pair and the search keeps going.
                 if (h == d.Length - 1)
                 {
-                    if (DecoderBase.axfi(g, d, MaxIndividualVariance) < MaxAverageVariance)
+                    if (DecoderBase.PatternMatchVariance(g, d, MaxIndividualVariance) < MaxAverageVariance)
                     {
                         patternStart = b;
                         patternEnd = i;
                         return true;
                     }
-                    axfp(ref b, g);
+                    ShiftCounters(ref b, g);
                     h--;
                 }
                 else
@@ -311,14 +311,14 @@ internal class UpcEanReader : DecoderBase
 
     private DecodeResult BuildResult(BitRow a, int b, int c)
     {
-        // Only when chfg is set, the quiet zone must be at least three guard widths wide after the
+        // Only when AllowInverted is set, the quiet zone must be at least three guard widths wide after the
         // symbol.
         int d = 3 * (patternEnd - patternStart);
-        if (chfg && !axfo(a, patternEnd - d, patternEnd))
+        if (AllowInverted && !IsQuietAfter(a, patternEnd - d, patternEnd))
         {
             return null;
         }
-        int[] g = axfr(digits);
+        int[] g = ToIntArray(digits);
         if (!CheckChecksum(g))
         {
             return null;
@@ -566,7 +566,7 @@ internal class UpcEanReader : DecoderBase
     /// </summary>
     protected int DecodeBestDigit(BitRow a, int b, int[][] c, double d, double f)
     {
-        if (!axfh(a, b, counters))
+        if (!RecordPattern(a, b, counters))
         {
             return -1;
         }
@@ -574,7 +574,7 @@ internal class UpcEanReader : DecoderBase
         int h = -1;
         for (int i = 0; i < c.Length; i++)
         {
-            double k = DecoderBase.axfi(counters, c[i], d);
+            double k = DecoderBase.PatternMatchVariance(counters, c[i], d);
             if (k < g)
             {
                 h = i;
@@ -760,11 +760,11 @@ internal class UpcEanReader : DecoderBase
                 break;
             }
             int[] k = new int[2];
-            if (!axfh(a, f, k))
+            if (!RecordPattern(a, f, k))
             {
                 return false;
             }
-            if (DecoderBase.axfi(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
+            if (DecoderBase.PatternMatchVariance(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
             {
                 return false;
             }
@@ -818,11 +818,11 @@ internal class UpcEanReader : DecoderBase
                 break;
             }
             int[] k = new int[2];
-            if (!axfh(a, d, k))
+            if (!RecordPattern(a, d, k))
             {
                 return false;
             }
-            if (DecoderBase.axfi(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
+            if (DecoderBase.PatternMatchVariance(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
             {
                 return false;
             }

@@ -113,7 +113,7 @@ internal class WeightedSegmentBuilder
                         continue;
 
                     Segment2 n = curr[j1];
-                    if (n != null && n.Horizontal == newState &&
+                    if (n != null && n.IsHorizontal == newState &&
                         (rowChunk ? n.Add(y, i) : n.Add(i, y)))
                     {
                         blob = n;

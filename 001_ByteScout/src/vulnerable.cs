@@ -150,7 +150,7 @@ class PatternFillBuilder : ShapeProvider
                         {
                             Quad m = new Quad((FloatPoint)new GridPoint(l.StartX, l.Slack),
                                               (FloatPoint)new GridPoint(l.EndX, l.Slack),
-                                              (FloatPoint)new GridPoint(l.Right, l.Score),
+                                              (FloatPoint)new GridPoint(l.RightX, l.Score),
                                               (FloatPoint)new GridPoint(l.X, l.Score));
 
                             m.Values = new DataValue[] { new TextValue(Labels[l.OwnerId]) };
@@ -192,7 +192,7 @@ class PatternFillBuilder : ShapeProvider
             k.Bounds = Rectangle.Round(gp.GetBounds());
 
             k.Text = (m.Values != null ? m.Values[0].ToString() : "");
-            k.Payload = m.Payload;
+            k.Shape = m;
 
             df[dc++] = k;
         }

@@ -75,10 +75,10 @@ namespace Bytescout.PdfExtractor
             }
             int first = value / 9;
             group = value % 9;
-            if (first != chosen[4].ayhy) {
+            if (first != chosen[4].Flag) {
                 return false;
             }
-            return group == chosen[5].ayhy;
+            return group == chosen[5].Flag;
         }
 
 

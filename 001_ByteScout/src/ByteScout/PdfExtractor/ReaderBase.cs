@@ -23,7 +23,7 @@ namespace Bytescout.PdfExtractor
 
         public ReaderBase(IMatcher matcher) : base(matcher) { this.PreferStrict = true; }
 
-        public override DecodeResult[] axfc(int row, BitRow bits)
+        public override DecodeResult[] DecodeRow(int row, BitRow bits)
         {
             UpdateState(row);
             IsSecondPass = false;
@@ -94,7 +94,7 @@ namespace Bytescout.PdfExtractor
                                 return new DecodeResult[] {result};
                             }
                         }
-                        this.axfp(ref patternStart, widths);
+                        this.ShiftCounters(ref patternStart, widths);
                         count -= 2;
                     }
                     run = 1;
@@ -179,7 +179,7 @@ namespace Bytescout.PdfExtractor
             while (level <= maxCount) {
                 if (iterations++ >= 1000)
                     break;
-                this.axfs();
+                this.CheckTimeout();
                 int w;
                 for (w = 0;w < firstCount;w++) {
                     chosen[w] = (ScoredCandidate)first[w][indices[w]];
@@ -201,7 +201,7 @@ namespace Bytescout.PdfExtractor
                     bool advanced;
                     advanced = false;
                     while (!advanced && level <= maxCount) {
-                        this.axfs();
+                        this.CheckTimeout();
                         int position = indices.Length - 1;
                         while (position >= 0 && !advanced) {
                             indices[position]++;
@@ -241,7 +241,7 @@ namespace Bytescout.PdfExtractor
         {
             int[] values = new int[count];
             for (int i = 0;i < count;i++) {
-                values[i] = ((ScoredCandidate)rows[i][indices[i]]).ayhy;
+                values[i] = ((ScoredCandidate)rows[i][indices[i]]).Flag;
             }
             return (values);
         }

@@ -23,7 +23,7 @@ namespace Bytescout.PdfExtractor
             return Token.DataBarExpandedStacked;
         }
 
-        public override void axfa()
+        public override void Reset()
         {
             this.paths = null;
             this.rowWidth = -1;
@@ -36,7 +36,7 @@ namespace Bytescout.PdfExtractor
         {
             if (row == 0)
             {
-                this.axfa();
+                this.Reset();
             }
         }
 
@@ -172,7 +172,7 @@ namespace Bytescout.PdfExtractor
             }
             public static StackedRowDecoder.CandidatePath Create(System.Collections.ArrayList characters, int index, System.Collections.ArrayList finders)
             {
-                int size = (((ScoredCandidate)(((System.Collections.ArrayList)characters[0])[index]))).ayhy/211    + 4;
+                int size = (((ScoredCandidate)(((System.Collections.ArrayList)characters[0])[index]))).Flag/211    + 4;
                 if (size < 4 || size > 22) {
                     return null;
                 }
@@ -183,7 +183,7 @@ namespace Bytescout.PdfExtractor
                     bool found;
                     found = false;
                     foreach (object option in options) {
-                        if (((ScoredCandidate)option).ayhy == sequence[i]) {
+                        if (((ScoredCandidate)option).Flag == sequence[i]) {
                             found = true;
                             break;
                         }
@@ -203,7 +203,7 @@ namespace Bytescout.PdfExtractor
                 System.Collections.ArrayList firstFinders = (System.Collections.ArrayList)finders[0];
                 bool found = false;
                 foreach (object option in firstFinders) {
-                    if (((ScoredCandidate)option).ayhy == 0) {
+                    if (((ScoredCandidate)option).Flag == 0) {
                         found = true;
                         break;
                     }
@@ -219,7 +219,7 @@ namespace Bytescout.PdfExtractor
                 int k;
                 for (k = 0;k < options.Count;k++) {
                     int value;
-                    value = ((ScoredCandidate)options[k]).ayhy;
+                    value = ((ScoredCandidate)options[k]).Flag;
                     if (!seen.ContainsKey(value)) {
                         StackedRowDecoder.CandidatePath path;
                         path = StackedRowDecoder.CandidatePath.Create(characters, k, finders);
@@ -244,7 +244,7 @@ namespace Bytescout.PdfExtractor
                     bool found;
                     found = false;
                     foreach (object option in options) {
-                        if (((ScoredCandidate)option).ayhy == expectedFinders[position]) {
+                        if (((ScoredCandidate)option).Flag == expectedFinders[position]) {
                             found = true;
                             break;
                         }
