@@ -1,7 +1,7 @@
 internal enum Bucket
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	Odd,
+	Even,
+	Encode,
+	Any
 }

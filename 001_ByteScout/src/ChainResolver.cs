@@ -8,8 +8,8 @@ internal class ChainResolver : SolverBase {
         if (!SelectGroup(oddSum, size, out oddWidest, out evenWidest, out groupSum, out oddCombinations, out evenCombinations)) {
             return -1;
         }
-        int oddValue = CountCombinations(oddWidths, 4, oddWidest, bucket == Bucket.Second);
-        int evenValue = CountCombinations(evenWidths, 4, evenWidest, bucket == Bucket.First);
+        int oddValue = CountCombinations(oddWidths, 4, oddWidest, bucket == Bucket.Odd);
+        int evenValue = CountCombinations(evenWidths, 4, evenWidest, bucket == Bucket.Even);
         return oddValue * evenCombinations + evenValue + groupSum;
     }
     private bool SelectGroup(int oddSum, int size, out int oddWidest, out int evenWidest, out int groupSum, out int oddCombinations, out int evenCombinations) {

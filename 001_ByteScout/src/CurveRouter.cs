@@ -36,8 +36,8 @@ internal class CurveRouter
         this.rowSearcher.Start(bits, 0, bits.Length + 1, 1, 0);
         while (this.rowSearcher.GetCanvas() != null)
         {
-            GridPoint start = new GridPoint(this.rowSearcher.Rows, row);
-            GridPoint end = new GridPoint(this.rowSearcher.Columns, row);
+            GridPoint start = new GridPoint(this.rowSearcher.StartIndex, row);
+            GridPoint end = new GridPoint(this.rowSearcher.EndIndex, row);
             Candidate3 probe = new Candidate3(null, start.X, end.X, row);
             System.Collections.Generic.LinkedListNode<Candidate3> node = this.segments.Find(probe);
             if (node == null)

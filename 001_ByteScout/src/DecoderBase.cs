@@ -216,7 +216,7 @@ internal abstract class DecoderBase : IIteratorSource
     /// Drops the first bar-space pair of counters: position moves past it, the rest move left by
     /// two and the last two slots are zeroed.
     /// </summary>
-    protected static void ShiftCounters(ref int position, int[] counters)
+    protected void ShiftCounters(ref int position, int[] counters)
     {
         position += counters[0] + counters[1];
         Array.Copy(counters, 2, counters, 0, counters.Length - 2);

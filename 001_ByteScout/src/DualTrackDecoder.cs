@@ -27,7 +27,7 @@ internal class DualTrackDecoder : ReaderBase
         HasSecondPass = false;
         ElementCount = 42;
         ModulesPerElement = 14;
-        tableKind = Pair.afgc;
+        tableKind = Pair.Left;
         SearchForBlack = false;
         WideSearch = false;
 
@@ -70,7 +70,7 @@ internal class DualTrackDecoder : ReaderBase
         for (int n = 0; n < 2; n++)
         {
             // recognize letter or symbol pieces
-            q[n] = OddDecoder.FindSolutions(t[n], elementTotals[n], Bucket.ayhu, PreferStrict);
+            q[n] = OddDecoder.FindSolutions(t[n], elementTotals[n], Bucket.Even, PreferStrict);
 
             // check recognize failed
             if (q[n].Count == 0)
@@ -257,7 +257,7 @@ internal class DualTrackDecoder : ReaderBase
             if (GetGroupParameters(oddSum, backward, out a, out b, out c, out d, out e))
             {
                 // save number and return
-                return (CountCombinations(odd, 7, a, o == Bucket.ayht) * e + CountCombinations(even, 7, b, o == Bucket.ayhu) + c);
+                return (CountCombinations(odd, 7, a, o == Bucket.Odd) * e + CountCombinations(even, 7, b, o == Bucket.Even) + c);
             }
 
             // value not found

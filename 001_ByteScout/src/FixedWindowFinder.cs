@@ -9,9 +9,9 @@ internal class FixedWindowFinder : SegmentFinder
 
     public override System.Collections.Generic.IEnumerable<Candidate3> Enumerate(ScanLine line)
     {
-        int[] positions = line.basa;
-        int[] widths = line.barz;
-        int count = line.basb;
+        int[] positions = line.Starts;
+        int[] widths = line.Lengths;
+        int count = line.Count;
         for (int i = 8; i < count; i += 2)
         {
             if (6 > widths[i])
@@ -36,7 +36,7 @@ internal class FixedWindowFinder : SegmentFinder
                 if (!(width < lower) && (width <= upper && (width = widths[i - 3]) >= lower && width <= upper && (width = widths[i - 4]) >= lower && width <= upper))
                 {
                     int position = positions[i];
-                    Candidate3 item = new Candidate3(new Candidate2(-1, 0f, 0f, 0f), position, position, line.basc);
+                    Candidate3 item = new Candidate3(new Candidate2(-1, 0f, 0f, 0f), position, position, line.Row);
                     yield return item;
                 }
             }

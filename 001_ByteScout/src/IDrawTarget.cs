@@ -6,22 +6,22 @@ internal interface IDrawTarget
 
 	Candidate2 GetCanvas();
 
-	bool IsDirty
+	bool IsExact
 	{
 		get;
 	}
 
-	int Rows
+	int StartIndex
 	{
 		get;
 	}
 
-	int Columns
+	int EndIndex
 	{
 		get;
 	}
 
-	int Depth
+	int MidIndex
 	{
 		get;
 	}

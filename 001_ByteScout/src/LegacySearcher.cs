@@ -62,7 +62,7 @@ internal class LegacySearcher : IDrawTarget
     {
         get
         {
-            return matches.Current.azve;
+            return matches.Current.RightX;
         }
     }
     public int MidIndex
@@ -70,7 +70,7 @@ internal class LegacySearcher : IDrawTarget
         get
         {
             Candidate3 current = matches.Current;
-            return (current.X + current.azve) / 2;
+            return (current.X + current.RightX) / 2;
         }
     }
 }

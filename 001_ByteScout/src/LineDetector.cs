@@ -417,8 +417,8 @@ internal abstract class LineDetector : ShapeProvider {
     protected virtual DecodeResult BuildMatch(CandidatePair pair, bool reversed) {
         PointChain start = pair.First;
         PointChain end = pair.Second;
-        Quad outline = pair.Outline;
-        float width = pair.LineWidth;
+        Quad outline = pair.Bounds;
+        float width = pair.Score;
         int startIndex = start.Count / 2;
         int endIndex = end.Count / 2;
         bool first = true;
@@ -504,7 +504,7 @@ internal abstract class LineDetector : ShapeProvider {
             Candidate3 last = previous.Last.Value;
             // A hit joins the chain only when it is fewer than MaxFrameGap rows below the last
             // hit, in a nearby column, and of similar weight. Otherwise it starts a new chain.
-            if (y - last.Score < MaxFrameGap && System.Math.Abs(candidate.X - last.X) < MaxColumnGap && VectorMath.IsWithin(candidate.Owner.Weight, last.Owner.Weight, 1f))
+            if (y - last.Score < MaxFrameGap && System.Math.Abs(candidate.X - last.X) < MaxColumnGap && VectorMath.IsWithin(candidate.Owner.ModuleAngle, last.Owner.ModuleAngle, 1f))
             {
                 previous.AddLast(candidate);
                 target = previous;
@@ -517,7 +517,7 @@ internal abstract class LineDetector : ShapeProvider {
             target.AddLast(candidate);
             chains.AddLast(target);
         }
-        target.WeightSum += candidate.Owner.Weight;
+        target.WeightSum += candidate.Owner.ModuleAngle;
         int limit = System.Math.Min(size, candidate.X + MaxColumnGap);
         // The newest chain overwrites these slots, so later rows link to the most recent chain in
         // each column.
@@ -533,7 +533,7 @@ internal abstract class LineDetector : ShapeProvider {
         int index = chain.Count / 2;
         Candidate3 candidate = chain[index];
         int x = candidate.X;
-        int end = candidate.EndX;
+        int end = candidate.RightX;
         int steps = 0;
         // An empty span counts as one step. Otherwise the step count is the span divided by the
         // hit's weight, rounded. For example, a span of 12 with weight 3 gives 4.
@@ -541,7 +541,7 @@ internal abstract class LineDetector : ShapeProvider {
             x = end - 1;
             steps = 1;
         } else {
-            steps = (int)System.Math.Round((float)((end - x) / candidate.Owner.Weight));
+            steps = (int)System.Math.Round((float)((end - x) / candidate.Owner.ModuleAngle));
         }
         PathTracer2 tracer = new PathTracer2(Context);
         tracer.TraceCurve(new GridPoint(x, candidate.Score), new Offset(-1, 0), width, true);
@@ -592,7 +592,7 @@ internal abstract class LineDetector : ShapeProvider {
         float width = (startWeight + endWeight) / 2f;
         // Scales the average weight by the cosine of the pair's angle.
         width *= (float)System.Math.Cos(angle);
-        pair.LineWidth = width;
+        pair.Score = width;
         float distance = offset.Length;
         float ratio = distance / width;
         // The span measured in widths must fall within 0.7 × MinModules to 1.7 × MaxModules.
@@ -608,7 +608,7 @@ internal abstract class LineDetector : ShapeProvider {
         if (!IsPairAllowed(pair)) {
             return false;
         }
-        pair.Outline = new Quad((FloatPoint)pair.First.StartPoint, (FloatPoint)pair.Second.StartPoint, (FloatPoint)pair.Second.EndPoint, (FloatPoint)pair.First.EndPoint);
+        pair.Bounds = new Quad((FloatPoint)pair.First.StartPoint, (FloatPoint)pair.Second.StartPoint, (FloatPoint)pair.Second.EndPoint, (FloatPoint)pair.First.EndPoint);
         return true;
     }
     /// <summary>
@@ -678,7 +678,7 @@ internal class PointChain : LinkedList<Candidate3> {
         int x;
         // End-edge chains use each hit's EndX, and start-edge chains use its X.
         if (IsEndEdge) {
-            x = candidate.EndX;
+            x = candidate.RightX;
         } else {
             x = candidate.X;
         }
@@ -688,7 +688,7 @@ internal class PointChain : LinkedList<Candidate3> {
         Candidate3 candidate = items[Count / 2];
         int x;
         if (IsEndEdge) {
-            x = candidate.EndX;
+            x = candidate.RightX;
         } else {
             x = candidate.X;
         }
@@ -696,8 +696,8 @@ internal class PointChain : LinkedList<Candidate3> {
     }
     public void Finish(bool isEndEdge) {
         IsEndEdge = isEndEdge;
-        StartPoint = new GridPoint(isEndEdge ? First.Value.EndX : First.Value.X, First.Value.Score);
-        EndPoint = new GridPoint(isEndEdge ? Last.Value.EndX : Last.Value.X, Last.Value.Score);
+        StartPoint = new GridPoint(isEndEdge ? First.Value.RightX : First.Value.X, First.Value.Score);
+        EndPoint = new GridPoint(isEndEdge ? Last.Value.RightX : Last.Value.X, Last.Value.Score);
         // The snapshot allows indexed access, which the linked list lacks. Hits added after Finish
         // are not reflected in it.
         items = new List<Candidate3>(this);

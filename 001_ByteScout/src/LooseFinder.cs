@@ -14,9 +14,9 @@ internal class LooseFinder : SegmentFinder
 
     public override System.Collections.Generic.IEnumerable<Candidate3> Enumerate(ScanLine line)
     {
-        int[] positions = line.basa;
-        int[] widths = line.barz;
-        int count = line.basb;
+        int[] positions = line.Starts;
+        int[] widths = line.Lengths;
+        int count = line.Count;
         int length = this.Template.Length;
         int offset = 0;
         if (this.Template.Length % 2 == 0)
@@ -37,7 +37,7 @@ internal class LooseFinder : SegmentFinder
             if (!(module > this.MaxModule) && quiet >= this.Tolerance * module)
             {
                 Candidate2 match = new Candidate2(0, 0f, 0f, module);
-                Candidate3 item = new Candidate3(match, begin, end, line.basc);
+                Candidate3 item = new Candidate3(match, begin, end, line.Row);
                 yield return item;
             }
             index += 2;

@@ -1,5 +1,5 @@
 internal enum Pair
 {
-	Option0,
-	Option1
+	Left,
+	Right
 }

@@ -17,7 +17,7 @@ internal class QuadTrackDecoder : DataCharDecoder
     public QuadTrackDecoder(IMatcher a)
         : base(a)
     {
-        tableKind = Pair.afgc;
+        tableKind = Pair.Left;
         SearchForBlack = false;
         WideSearch = false;
     }
@@ -66,7 +66,7 @@ internal class QuadTrackDecoder : DataCharDecoder
         }
 
         // decode letters
-        ArrayList e = FindCandidates(po, Pair.afgc);
+        ArrayList e = FindCandidates(po, Pair.Left);
 
         // check nothing found
         if (e.Count == 0)

@@ -13,9 +13,9 @@ internal class ScaledFinder : SegmentFinder
 
     public override System.Collections.Generic.IEnumerable<Candidate3> Enumerate(ScanLine line)
     {
-        int[] positions = line.basa;
-        int[] widths = line.barz;
-        int count = line.basb;
+        int[] positions = line.Starts;
+        int[] widths = line.Lengths;
+        int count = line.Count;
         int length = this.Template.Length;
         int index = length + 7;
         while (index < count)
@@ -44,7 +44,7 @@ internal class ScaledFinder : SegmentFinder
                     if (DecoderBase.axfl(this.Scratch, this.Template, correlation, false) < threshold)
                     {
                         Candidate2 match = new Candidate2(1, 0f, 0f, module);
-                        Candidate3 item = new Candidate3(match, begin, end, line.basc);
+                        Candidate3 item = new Candidate3(match, begin, end, line.Row);
                         yield return item;
                     }
                 }

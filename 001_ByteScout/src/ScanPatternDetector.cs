@@ -20,8 +20,8 @@ internal class ScanPatternDetector : ShapeProvider
                 if (IsCancelled()) {
                     throw new CancelledException2();
                 }
-                GridPoint left = new GridPoint(scanner.Rows, y);
-                GridPoint right = new GridPoint(scanner.Columns, y);
+                GridPoint left = new GridPoint(scanner.StartIndex, y);
+                GridPoint right = new GridPoint(scanner.EndIndex, y);
                 Candidate3 segment = new Candidate3(match, left.X, right.X, y);
                 System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(segment);
                 if (node != null) {

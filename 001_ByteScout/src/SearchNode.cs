@@ -75,7 +75,7 @@ internal class SearchNode
     }
     public void Collapse()
     {
-        // Cost keeps the second run before it is discarded; CanAccept compares it against the size
+        // Cost keeps the second run before it is discarded; IsExact compares it against the size
         // of the matched pattern.
         Cost = runLengths[1];
         for (int i = 0; i < capacity - 2; i++)

@@ -263,12 +263,12 @@ internal abstract class SegmentTracer : ShapeProvider {
 
             while ((canvas = this.searcher.GetCanvas()) != null) {
                 // With bound checking on, a hit is kept only when the searcher reports IsDirty.
-                if (this.checkBounds && !this.searcher.IsDirty) {
+                if (this.checkBounds && !this.searcher.IsExact) {
                     continue;
                 }
 
-                GridPoint left = new GridPoint(this.searcher.Rows, row);
-                GridPoint right = new GridPoint(this.searcher.Columns, row);
+                GridPoint left = new GridPoint(this.searcher.StartIndex, row);
+                GridPoint right = new GridPoint(this.searcher.EndIndex, row);
 
                 if (this.zeroStartIndex) {
                     // Forcing level 0 makes every hit fall under the first level, whatever level

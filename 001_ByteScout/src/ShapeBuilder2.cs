@@ -86,8 +86,8 @@ internal class ShapeBuilder2 : ShapeProvider
     this.rowSearcher.Start(bitRow);
     while (this.rowSearcher.GetCanvas() != null)
     {
-      GridPoint left = new GridPoint(this.rowSearcher.Rows, row);
-      GridPoint right = new GridPoint(this.rowSearcher.Columns, row);
+      GridPoint left = new GridPoint(this.rowSearcher.StartIndex, row);
+      GridPoint right = new GridPoint(this.rowSearcher.EndIndex, row);
       GridPoint middle = new GridPoint((left.X + right.X) / 2, row);
       int gap = (left.X + right.X) / 2 - middle.X;
       if (gap < 0)

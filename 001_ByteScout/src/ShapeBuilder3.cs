@@ -24,8 +24,8 @@ this.searcher.Start(line);
 Candidate2 match;
 while((match=this.searcher.GetCanvas())!=null)
 {
-GridPoint first=new GridPoint(this.searcher.Rows,row);
-GridPoint last=new GridPoint(this.searcher.Columns,row);
+GridPoint first=new GridPoint(this.searcher.StartIndex,row);
+GridPoint last=new GridPoint(this.searcher.EndIndex,row);
 Candidate3 key=new Candidate3(match,first.X,last.X,row);
 LinkedListNode<Candidate3> node=candidates.Find(key);
 // A candidate already extended on this row is not extended twice, so several matches on one scan

@@ -345,7 +345,7 @@ internal class SplitSearcher : IDrawTarget
         }
         return best;
     }
-    public bool CanAccept
+    public bool IsExact
     {
         get
         {
@@ -355,7 +355,7 @@ internal class SplitSearcher : IDrawTarget
             {
                 measured += runs[f];
             }
-            int[] pattern = patterns[nodes[currentNode].Parent.azoh];
+            int[] pattern = patterns[nodes[currentNode].Parent.Index];
             int expected = 0;
             for (int g = 0; g < pattern.Length; g++)
             {
@@ -366,30 +366,30 @@ internal class SplitSearcher : IDrawTarget
             return nodes[currentNode].Cost > measured;
         }
     }
-    public int CurrentStart
+    public int StartIndex
     {
         get
         {
             return nodes[currentNode].positions[0];
         }
     }
-    public int CurrentEnd
+    public int EndIndex
     {
         get
         {
             SearchNode node = nodes[currentNode];
             // positions[k] is where run k began, so the index one past the last bar gives the end
             // of the stretch.
-            return node.positions[patterns[node.Parent.azoh].Length];
+            return node.positions[patterns[node.Parent.Index].Length];
         }
     }
-    public int CurrentMid
+    public int MidIndex
     {
         get
         {
             SearchNode node = nodes[currentNode];
             // The middle point between the two starts around the central run.
-            int middle = patterns[node.Parent.azoh].Length / 2;
+            int middle = patterns[node.Parent.Index].Length / 2;
             int[] positions = node.positions;
             return (positions[middle] + positions[middle + 1]) / 2;
         }

@@ -42,7 +42,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
             this.Reset();
         }
 
-        tableKind = (passIndex == 0) ? Pair.afgc : Pair.afgd;
+        tableKind = (passIndex == 0) ? Pair.Left : Pair.Right;
         SearchForBlack = (passIndex == 1);
         WideSearch = (passIndex == 1);
     }

@@ -66,9 +66,9 @@ internal class SymbolBuilder : ShapeProvider
     private void ScanRow(int y, BitRow row) {
         rowScanner.Start(row);
         while (rowScanner.GetCanvas() != null) {
-            GridPoint left = new GridPoint(rowScanner.Rows, y);
-            GridPoint right = new GridPoint(rowScanner.Columns, y);
-            GridPoint middle = new GridPoint(rowScanner.Depth, left.Y);
+            GridPoint left = new GridPoint(rowScanner.StartIndex, y);
+            GridPoint right = new GridPoint(rowScanner.EndIndex, y);
+            GridPoint middle = new GridPoint(rowScanner.MidIndex, left.Y);
             int offset = (left.X + right.X) / 2 - middle.X;
             if (offset < 0) {
                 offset = -offset;

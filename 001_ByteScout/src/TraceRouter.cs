@@ -145,8 +145,8 @@ internal class TraceRouter : ShapeProvider
         Candidate2 segment;
         while ((segment = rowSearcher.GetCanvas()) != null)
         {
-            GridPoint start = new GridPoint(rowSearcher.Rows, row);
-            GridPoint end = new GridPoint(rowSearcher.Columns, row);
+            GridPoint start = new GridPoint(rowSearcher.StartIndex, row);
+            GridPoint end = new GridPoint(rowSearcher.EndIndex, row);
             Candidate3 probe = new Candidate3(segment, start.X, end.X, row);
             System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(probe);
             if (node != null)
@@ -177,8 +177,8 @@ internal class TraceRouter : ShapeProvider
         Candidate2 segment;
         while ((segment = rowSearcher.GetCanvas()) != null)
         {
-            GridPoint start = new GridPoint(column, rowSearcher.Rows);
-            GridPoint end = new GridPoint(column, rowSearcher.Columns);
+            GridPoint start = new GridPoint(column, rowSearcher.StartIndex);
+            GridPoint end = new GridPoint(column, rowSearcher.EndIndex);
             Candidate3 probe = new Candidate3(segment, start.Y, end.Y, column);
             System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(probe);
             if (node != null)

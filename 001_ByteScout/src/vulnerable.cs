@@ -121,9 +121,9 @@ class PatternFillBuilder : ShapeProvider
 
             for (Candidate2 cp; (cp = s.GetCanvas()) != null; )
             {
-                int lx = s.Rows, ty = sy;
+                int lx = s.StartIndex, ty = sy;
 
-                GridPoint b = new GridPoint(s.Columns, sy), t = new GridPoint(lx, ty);
+                GridPoint b = new GridPoint(s.EndIndex, sy), t = new GridPoint(lx, ty);
 
                 Candidate3 elp = new Candidate3(cp, t.X, b.X, ty);
 

@@ -46,7 +46,7 @@ namespace Bytescout.PdfExtractor
                     widths[3] = swap;
                 }
                 System.Collections.ArrayList solutions;
-                solutions = this.EvenDecoder.FindSolutions(widths, 15, Bucket.Finder, PreferStrict);
+                solutions = this.EvenDecoder.FindSolutions(widths, 15, Bucket.Encode, PreferStrict);
                 if (solutions.Count <= 0) {
                     return (new System.Collections.ArrayList(0));
                 }
@@ -106,8 +106,8 @@ namespace Bytescout.PdfExtractor
                 if (!found) {
                     return (-1);
                 }
-                int oddValue = this.CountCombinations(oddWidths, 4, oddMax, bucket == Bucket.Inside);
-                int evenValue = this.CountCombinations(evenWidths, 4, evenMax, bucket == Bucket.Outside);
+                int oddValue = this.CountCombinations(oddWidths, 4, oddMax, bucket == Bucket.Odd);
+                int evenValue = this.CountCombinations(evenWidths, 4, evenMax, bucket == Bucket.Even);
                 int result = -1;
                 if (modules == 16) {
                     result = oddValue * oddTotal + evenValue + offset;

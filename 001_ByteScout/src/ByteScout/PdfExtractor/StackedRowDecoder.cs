@@ -56,7 +56,7 @@ namespace Bytescout.PdfExtractor
                 return (null);
             }
             System.Collections.ArrayList solutions;
-            solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+            solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
             if (solutions.Count == 0) {
                 return (null);
             }
@@ -73,7 +73,7 @@ namespace Bytescout.PdfExtractor
                     done = true;
                     continue;
                 }
-                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
                 if (solutions.Count == 0) {
                     done = true;
                     continue;

@@ -26,7 +26,7 @@ namespace Bytescout.PdfExtractor
             if (widths == null)
                 return null;
 
-            characters[0] = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+            characters[0] = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
             if (characters[0].Count == 0) {
                 return null;
             }
@@ -40,7 +40,7 @@ namespace Bytescout.PdfExtractor
                     continue;
                 }
                 System.Collections.ArrayList solutions;
-                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
                 if (solutions.Count == 0) {
                     done = true;
                     continue;
