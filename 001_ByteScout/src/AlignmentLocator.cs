@@ -135,7 +135,7 @@ internal class AlignmentLocator
         int columnCount = (int)Math.Round((double)columns);
         int rowCount = (int)Math.Round((double)rows);
         Curve curve = new Curve(columnCount, rowCount, topLeft, bottomLeft, topRight, bottomRight, true);
-        GridPoint corner = (GridPoint)curve.GetCellPoint(columnCount - 1, rowCount - 1);
+        GridPoint corner = (GridPoint)curve.PixelCenterAt(columnCount - 1, rowCount - 1);
         bool standard = !_datamatrixBarcodeDetector.IsSet(corner.X, corner.Y);
 
         foreach (BlockLayout2 layout in BlockLayout2.FindNeighbors(columns, rows, standard))

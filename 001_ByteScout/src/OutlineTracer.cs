@@ -12,11 +12,11 @@ class OutlineTracer : PathTracer
         Reset();
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousRow = Image.GetColumn(0);
-        BitRow currentRow = Image.GetColumn(1);
+        BitRow previousRow = Bits.GetColumn(0);
+        BitRow currentRow = Bits.GetColumn(1);
         for (int x = 2; x < PointCount; x += Step)
         {
-            BitRow nextRow = Image.GetColumn(x);
+            BitRow nextRow = Bits.GetColumn(x);
             ClassifyEdges(x - 1, previousRow, currentRow, nextRow, true);
             previousRow = currentRow;
             currentRow = nextRow;
@@ -29,11 +29,11 @@ class OutlineTracer : PathTracer
         }
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousColumn = Image.GetOutputColumn(0);
-        BitRow currentColumn = Image.GetOutputColumn(1);
-        for (int y = 2; y < ColumnLimit; y += Step)
+        BitRow previousColumn = Bits.GetOutputColumn(0);
+        BitRow currentColumn = Bits.GetOutputColumn(1);
+        for (int y = 2; y < LineCount; y += Step)
         {
-            BitRow nextColumn = Image.GetOutputColumn(y);
+            BitRow nextColumn = Bits.GetOutputColumn(y);
             ClassifyEdges(y - 1, previousColumn, currentColumn, nextColumn, false);
             previousColumn = currentColumn;
             currentColumn = nextColumn;
@@ -155,7 +155,7 @@ class OutlineTracer : PathTracer
         {
             return false;
         }
-        if (!Image.IsInside((GridPoint)crossing, (ColumnLimit + PointCount) / 4))
+        if (!Bits.IsInside((GridPoint)crossing, (LineCount + PointCount) / 4))
         {
             return false;
         }
@@ -255,7 +255,7 @@ class OutlineTracer : PathTracer
                 {
                     p0.X++;
                 }
-                line2.Add(p0, line2.Angle);
+                line2.Add(p0, line2.AverageAngle);
                 recentSegments.AddLast(line2);
                 finishedSegments.AddLast(line2);
             }

@@ -5,8 +5,8 @@ internal class PatternLocator : SegmentTracer {
 
     public PatternLocator() {
         levelTables = BarPatterns;
-        secondaryTables = null;
-        bidirectional = false;
+        trackTables = null;
+        useFastPath = false;
     }
 
     public override Token GetIterator() {
@@ -14,7 +14,7 @@ internal class PatternLocator : SegmentTracer {
     }
 
     protected override Quad CreateSegment(BitmapAnalyzer analyzer, int index, Quad quad, Candidate2 candidate) {
-        PatternMatcher matcher = new PatternMatcher((IRegionSet)analyzer, 2, new int[] {3, 5}, false, true, candidate.ModuleAngle, ElementPatterns, bidirectional, (IAligner)null);
+        PatternMatcher matcher = new PatternMatcher((IRegionSet)analyzer, 2, new int[] {3, 5}, false, true, candidate.ModuleAngle, ElementPatterns, useFastPath, (IAligner)null);
         float minimumScore = 1e-07f;
         matcher.MinimumScore = minimumScore;
         Offset shift = Offset.Zero;

@@ -41,7 +41,7 @@ internal class ScaledFinder : SegmentFinder
                         correlation *= 1.5f;
                         threshold *= 1.3f;
                     }
-                    if (DecoderBase.axfl(this.Scratch, this.Template, correlation, false) < threshold)
+                    if (DecoderBase.PatternMatchVariance(this.Scratch, this.Template, correlation) < threshold)
                     {
                         Candidate2 match = new Candidate2(1, 0f, 0f, module);
                         Candidate3 item = new Candidate3(match, begin, end, line.Row);

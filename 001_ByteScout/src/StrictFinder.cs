@@ -40,7 +40,7 @@ internal class StrictFinder : SegmentFinder
                 {
                     this.Scratch[i] = widths[firstIndex + i];
                 }
-                if (DecoderBase.axfl(this.Scratch, this.Template, this.MinCorrelation, false) < this.SecondaryThreshold)
+                if (DecoderBase.PatternMatchVariance(this.Scratch, this.Template, this.MinCorrelation) < this.SecondaryThreshold)
                 {
                     Candidate2 match = new Candidate2(0, 0f, 0f, module);
                     Candidate3 item = new Candidate3(match, begin, end, line.Row);

@@ -555,7 +555,7 @@ namespace ByteScout.DocumentParser
 				FloatPoint o = first + g * k;
 				FloatPoint p = second + h * k;
 				FloatPoint q = opposite + (g + h) * k;
-				Quad quad = this.Intersector.ayyv(n, o, p, q);
+				Quad quad = this.Intersector.detect(n, o, p, q);
 				if (quad != null)
 				{
 					Quads.AddLast(quad);
