@@ -155,7 +155,7 @@ class OutlineTracer : PathTracer
         {
             return false;
         }
-        if (!Bits.IsInside((GridPoint)crossing, (LineCount + PointCount) / 4))
+        if (!Bits.IsInsideMargin((GridPoint)crossing, (LineCount + PointCount) / 4))
         {
             return false;
         }

@@ -93,7 +93,7 @@ abstract class SolverBase
             int[] next = preProcessor.GetIndices(out res);
             for (int i = 0; i < next.Length; i++)
             {
-                work[i] = ((SortedPathMerger.SortedSample)upon[i][next[i]]).data;
+                work[i] = ((SortedPathMerger.SortedSample)upon[i][next[i]]).Id;
             }//end for i
 
             int entry;
