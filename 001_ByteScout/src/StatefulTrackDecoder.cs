@@ -42,7 +42,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
             this.Reset();
         }
 
-        tableKind = (passIndex == 0) ? Pair.afgc : Pair.afgd;
+        tableKind = (passIndex == 0) ? Pair.Left : Pair.Right;
         SearchForBlack = (passIndex == 1);
         WideSearch = (passIndex == 1);
     }
@@ -116,8 +116,8 @@ internal class StatefulTrackDecoder : DataCharDecoder
         }
 
         // decode letters and symbols as number
-        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).ayhy + ((ScoredCandidate)candidates[1][d[1]]).ayhy;
-        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).ayhy + ((ScoredCandidate)candidates[3][d[3]]).ayhy;
+        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).Flag + ((ScoredCandidate)candidates[1][d[1]]).Flag;
+        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).Flag + ((ScoredCandidate)candidates[3][d[3]]).Flag;
 
         // compose for backward
         long number = 4537077L * j + k;

@@ -27,7 +27,7 @@ internal class TraceRouter : ShapeProvider
         return Token.PDF417;
     }
 
-    protected override DecodeResult[] GetShapes()
+    protected override DecodeResult[] BuildShapes()
     {
         columnCount = BitMatrix.Width;
         rowCount = BitMatrix.Height;
@@ -50,9 +50,9 @@ internal class TraceRouter : ShapeProvider
     private DecodeResult[] FindSymbols()
     {
         analyzer = new BitmapAnalyzer(BitMatrix);
-        rowSearcher = new SplitSearcher(ScaleTables.GuardPatterns, true, true, 2, -1f, -1f);
-        startTracker = new PathTracker(BitMatrix, ScaleTables.StartPattern, true, 2);
-        stopTracker = new PathTracker(BitMatrix, ScaleTables.StopPattern, false, 2);
+        rowSearcher = new SplitSearcher(ScaleTables.StartStopPatterns, true, true, 2, -1f, -1f);
+        startTracker = new PathTracker(BitMatrix, ScaleTables.StartPatternReversed, true, 2);
+        stopTracker = new PathTracker(BitMatrix, ScaleTables.StopPatternReversed, false, 2);
         symbols = new System.Collections.Generic.LinkedList<Quad>();
         claimedAreas = new System.Collections.Generic.LinkedList<Quad>();
         candidates = new System.Collections.Generic.LinkedList<Candidate3>();
@@ -65,7 +65,7 @@ internal class TraceRouter : ShapeProvider
             {
                 break;
             }
-            ScanRow(row, BitMatrix.GetRow(row));
+            ScanRow(row, BitMatrix.GetColumn(row));
             if (IsCancelled())
             {
                 throw new CancelledException2();
@@ -90,7 +90,7 @@ internal class TraceRouter : ShapeProvider
                 {
                     break;
                 }
-                ScanColumn(column, BitMatrix.GetColumn(column));
+                ScanColumn(column, BitMatrix.GetOutputColumn(column));
                 if (IsCancelled())
                 {
                     throw new CancelledException2();
@@ -145,8 +145,8 @@ internal class TraceRouter : ShapeProvider
         Candidate2 segment;
         while ((segment = rowSearcher.GetCanvas()) != null)
         {
-            GridPoint start = new GridPoint(rowSearcher.Rows, row);
-            GridPoint end = new GridPoint(rowSearcher.Columns, row);
+            GridPoint start = new GridPoint(rowSearcher.StartIndex, row);
+            GridPoint end = new GridPoint(rowSearcher.EndIndex, row);
             Candidate3 probe = new Candidate3(segment, start.X, end.X, row);
             System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(probe);
             if (node != null)
@@ -177,8 +177,8 @@ internal class TraceRouter : ShapeProvider
         Candidate2 segment;
         while ((segment = rowSearcher.GetCanvas()) != null)
         {
-            GridPoint start = new GridPoint(column, rowSearcher.Rows);
-            GridPoint end = new GridPoint(column, rowSearcher.Columns);
+            GridPoint start = new GridPoint(column, rowSearcher.StartIndex);
+            GridPoint end = new GridPoint(column, rowSearcher.EndIndex);
             Candidate3 probe = new Candidate3(segment, start.Y, end.Y, column);
             System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(probe);
             if (node != null)
