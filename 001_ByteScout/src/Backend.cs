@@ -1,7 +1,7 @@
 internal enum Backend
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	Interleaved2of5,
+	FirstVariant,
+	SecondVariant,
+	ChinaPost
 }

@@ -83,12 +83,12 @@ internal abstract class BarcodeLineReader : RegionDetector
     /// </summary>
     protected override bool IsValidRange(int startX, int startY, float totalMs)
     {
-        BitRow row = image.GetColumn(startY);
+        BitRow row = BitMatrix.GetColumn(startY);
         int radmin = (int)(totalMs * QuietZoneFactor);
         int shift = startX - 1;
         for (int count = 0; count < radmin && shift >= 0; count++, shift--)
         {
-            if (!(row[shift] ^ barColor))
+            if (!(row[shift] ^ invertFirst))
                 return false;
         }
         return true;
@@ -105,8 +105,8 @@ internal abstract class BarcodeLineReader : RegionDetector
 
     protected override Quad CreateRegion(int startX, int startY, float modulesize)
     {
-        BitRow above = startY == 0 ? null : image.GetColumn(startY - 1);
-        BitRow below = startY == image.Height - 1 ? null : image.GetColumn(startY + 1);
+        BitRow above = startY == 0 ? null : BitMatrix.GetColumn(startY - 1);
+        BitRow below = startY == BitMatrix.Height - 1 ? null : BitMatrix.GetColumn(startY + 1);
         // Weighted vertical gradient at the start pixel; a value outside -1..1 means the pixel
         // sits on a horizontal edge, where the scan line would be unreliable.
         int shiftX = GetBit(above, startX - 1) + 2 * GetBit(above, startX) + GetBit(above, startX + 1)
@@ -120,14 +120,14 @@ internal abstract class BarcodeLineReader : RegionDetector
         GridPoint P = new GridPoint(startX, startY);
         GridPoint endPoint;
         float psize = 0f;
-        int step = CountRuns(P, modulesize, barColor, psize, out endPoint);
+        int step = CountRuns(P, modulesize, invertFirst, psize, out endPoint);
         int prevVal = step;
         // Stops early once the count drops below the count at angle zero, since turning further is
         // taken to move off the pattern.
         while (!IsValidCount(step) && step >= prevVal && psize < MaxAngle)
         {
             psize += angleStep;
-            step = CountRuns(P, modulesize, barColor, psize, out endPoint);
+            step = CountRuns(P, modulesize, invertFirst, psize, out endPoint);
         }
         if (!IsValidCount(step))
         {
@@ -136,11 +136,11 @@ internal abstract class BarcodeLineReader : RegionDetector
             // The negative sweep restarts from angle zero rather than from where the positive
             // sweep stopped.
             psize = 0f;
-            step = CountRuns(P, modulesize, barColor, psize, out endPoint);
+            step = CountRuns(P, modulesize, invertFirst, psize, out endPoint);
             while (!IsValidCount(step) && step >= prevVal && psize > -MaxAngle)
             {
                 psize -= angleStep;
-                step = CountRuns(P, modulesize, barColor, psize, out endPoint);
+                step = CountRuns(P, modulesize, invertFirst, psize, out endPoint);
                 if (IsCancelled())
                     throw new CancelledException2();
             }
@@ -153,14 +153,14 @@ internal abstract class BarcodeLineReader : RegionDetector
         // first parallel line with few mismatches, giving the side edges of the region.
         Direction2 unitNormal = new Direction2(-(float)Math.Sin(psize), -(float)Math.Cos(psize));
         LineStepper leftParam = new LineStepper((FloatPoint)P, unitNormal);
-        while (image.Contains(leftParam.Current))
+        while (BitMatrix.Contains(leftParam.Current))
         {
             if (IsLineValid(leftParam.Current, diff))
                 break;
             leftParam.Advance();
         }
         LineStepper rightParam = new LineStepper((FloatPoint)P, -unitNormal);
-        while (image.Contains(rightParam.Current))
+        while (BitMatrix.Contains(rightParam.Current))
         {
             if (IsLineValid(rightParam.Current, diff))
                 break;
@@ -196,9 +196,9 @@ internal abstract class BarcodeLineReader : RegionDetector
         Direction2 up = new Direction2((float)Math.Cos(shift), -(float)Math.Sin(shift));
         result = P;
         LineStepper stepper = new LineStepper((FloatPoint)P, up);
-        while (image.Contains(stepper.Current))
+        while (BitMatrix.Contains(stepper.Current))
         {
-            if (image.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
+            if (BitMatrix.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
             {
                 runLength++;
             }
@@ -229,7 +229,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         }
         // A bar touching the image border still counts, with result set to the first point
         // outside.
-        if (!image.Contains(stepper.Current) && current != black)
+        if (!BitMatrix.Contains(stepper.Current) && current != black)
         {
             result = stepper.Current;
             count++;
@@ -243,7 +243,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         int allowed = MaxMismatches;
         while (!stepper.IsDone())
         {
-            if (context.IsMismatch(stepper.Current))
+            if (context.IsOn(stepper.Current) == invertFirst)
             {
                 // Permits MaxMismatches mismatching pixels and fails on one more.
                 if (allowed-- == 0)
@@ -293,13 +293,13 @@ internal abstract class BarcodeLineReader : RegionDetector
         if (searchRange < 1)
             searchRange = 1;
         float unit = 2f * length / (2 * count - 1);
-        bool startColor = image.GetColumn(start.Y)[start.X];
+        bool startColor = BitMatrix.GetColumn(start.Y)[start.X];
         bool current = !startColor;
         float lastPosition = 0f;
         LineStepper stepper = new LineStepper(start, end);
         while (!stepper.IsDone())
         {
-            if (image.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
+            if (BitMatrix.GetColumn(stepper.Current.Y)[stepper.Current.X] ^ current)
             {
                 if (current != startColor)
                 {
@@ -343,7 +343,7 @@ internal abstract class BarcodeLineReader : RegionDetector
             stepper.Advance();
         }
 
-        Direction2 side = quad.Point1 - quad.Point4;
+        Direction2 side = quad.TopLeft - quad.BottomLeft;
         float sideLength = side.Length;
         // Heights are capped at the region side so one bar bleeding into noise cannot raise the
         // threshold.
@@ -401,7 +401,7 @@ internal abstract class BarcodeLineReader : RegionDetector
     /// </summary>
     private bool TrySnap(ref GridPoint p, bool black, int range)
     {
-        BitRow row = image.GetColumn(p.Y);
+        BitRow row = BitMatrix.GetColumn(p.Y);
         int x = p.X;
         int min = x - range;
         int max = x + range;
@@ -410,11 +410,11 @@ internal abstract class BarcodeLineReader : RegionDetector
         }
         if (x >= 0 && row[x] == black)
             return false;
-        while (x < 0 || (x < image.Width && row[x] != black && x <= max))
+        while (x < 0 || (x < BitMatrix.Width && row[x] != black && x <= max))
         {
             x++;
         }
-        if (black && x >= image.Width)
+        if (black && x >= BitMatrix.Width)
             return false;
         int shift = p.X - x;
         if (shift < range && shift > -range)
@@ -434,7 +434,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         bool done = false;
         GridPoint last = p;
         int tries = 1;
-        while (p.Y >= 0 && p.Y < image.Height && !done)
+        while (p.Y >= 0 && p.Y < BitMatrix.Height && !done)
         {
             if (TrySnap(ref p, black, tries))
             {

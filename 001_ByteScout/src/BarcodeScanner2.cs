@@ -455,7 +455,7 @@ internal class BarcodeScanner2 : IMatcher
 		if (matrixReader != null)
 		{
 			matrixReader.minAspectScale = ReadOptionsValue.ScanDensity;
-			matrixReader.aspectRatio = ReadOptionsValue.Ratio;
+			matrixReader.toleranceScale = ReadOptionsValue.Ratio;
 			matrixReader.MaxResults = ReadOptionsValue.Offset;
 			if (matrixReader is FastTracer)
 			{

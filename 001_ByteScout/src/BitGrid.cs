@@ -453,6 +453,25 @@ internal class BitGrid : IDisposable
     }
 
     /// <summary>
+    /// Mirrors the grid left to right in place: every row is read once, reversed and kept, and
+    /// the grid reads its rows from those copies from then on. Readers sharing the grid see the
+    /// mirrored image too.
+    /// </summary>
+    public void FlipHorizontal()
+    {
+        int rowCount = Height;
+        int columnCount = Width;
+        BitRow[] rows = new BitRow[rowCount];
+        for (int i = 0; i < rowCount; i++)
+            rows[i] = GetColumn(i).Reverse();
+        width = columnCount;
+        height = rowCount;
+        rotated90 = false;
+        rowCache = rows;
+        mode = SubToken.Cached;
+    }
+
+    /// <summary>
     /// значение между пикселями (билинейная интерполяция)
     /// </summary>
     public float SampleBilinear(float x, float y)

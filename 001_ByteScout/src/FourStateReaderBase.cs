@@ -52,7 +52,7 @@ class FourStateReaderBase : LineDetector
     {
         KeepBothDirections = true;
         MinConfidence = 0.4f;
-        _minimumSignalAmplitudeRange = 5.0f;
+        MaxDeviation = 5.0f;
         MaxFrameGap = 7;
         MinCorrelation = 0.9f;
         SecondaryThreshold = 0.6f;
@@ -105,16 +105,16 @@ class FourStateReaderBase : LineDetector
 
         float v3, v4, v5;
         int[] decoded = ComputeModel(triplet1, triplet2, (FloatPoint)blankAreaLeft, (FloatPoint)blankAreaRight, cumulativeScaling, out v3, out v4, out v5);
-        if (v3 < _minimumSignalAmplitudeRange && v5 >= MinConfidence && v5 > dcrImageRowReader.BestCandidateScore && TryAccept(dcrImageRowReader, decoded))
+        if (v3 < MaxDeviation && v5 >= MinConfidence && v5 > dcrImageRowReader.Score && TryAccept(dcrImageRowReader, decoded))
         {
-            dcrImageRowReader.BestCandidateScore = v5;
+            dcrImageRowReader.Score = v5;
             return true;
         }
 
         decoded = _plsisSymbologyDefinition.Detect(Context.Intersect(blankAreaLeft, blankAreaRight), out v3, out v4, out v5);
-        if (v5 >= MinConfidence && v4 < 0.5f && v5 > dcrImageRowReader.BestCandidateScore && TryAccept(dcrImageRowReader, decoded))
+        if (v5 >= MinConfidence && v4 < 0.5f && v5 > dcrImageRowReader.Score && TryAccept(dcrImageRowReader, decoded))
         {
-            dcrImageRowReader.BestCandidateScore = v5;
+            dcrImageRowReader.Score = v5;
             return true;
         }
 
@@ -126,7 +126,7 @@ class FourStateReaderBase : LineDetector
                 decoded = edgeTracer.FindPath(dcrImageRowReader, cumulativeScaling, thresholds[ii]);
                 if (decoded != null && decoded.Length != 0 && TryAccept(dcrImageRowReader, decoded))
                 {
-                    dcrImageRowReader.BestCandidateScore = v5;
+                    dcrImageRowReader.Score = v5;
                     return true;
                 }
             }

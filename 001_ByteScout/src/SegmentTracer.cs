@@ -273,7 +273,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                 if (this.zeroStartIndex) {
                     // Forcing level 0 makes every hit fall under the first level, whatever level
                     // the searcher assigned.
-                    canvas.Level = 0;
+                    canvas.Index = 0;
                 }
 
                 Candidate3 probe = new Candidate3(canvas, left.X, right.X, row);
@@ -570,8 +570,8 @@ internal abstract class SegmentTracer : ShapeProvider {
         }
 
         // Stores the corrected width on the owner; the later tracking steps scale their offsets by
-        // Owner.Width.
-        candidate.Owner.Width = width;
+        // Owner.ModuleAngle.
+        candidate.Owner.ModuleAngle = width;
 
         Quad result = null;
 
@@ -579,7 +579,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             // Builds a rectangle from the traced edge extended across by length; with no track
             // tables this is the only four-corner attempt.
             Quad segment = this.CreateSegment(this.analyzer,
-                (candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Level,
+                (candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Index,
                 new Quad(edgeStart, edgeStart + across * length, edgeEnd + across * length, edgeEnd), candidate.Owner);
 
             if (segment != null) {
@@ -587,7 +587,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                 return true;
             }
         } else {
-            result = this.SearchAlongEdge((candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Level, edgeStart, edgeEnd, across, along, candidate.Owner);
+            result = this.SearchAlongEdge((candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Index, edgeStart, edgeEnd, across, along, candidate.Owner);
 
             // A tracked result is accepted here only if it carries decoded values; otherwise it is
             // kept as a fallback outline for the tracker loop.
@@ -599,7 +599,7 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         // Third attempt: build the segment from the edge midpoint and the across direction.
         result = this.CreateSegment(this.analyzer,
-            (candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Level,
+            (candidate.Owner == null) ? candidate.OwnerId : candidate.Owner.Index,
             (GridPoint)(edgeStart * 0.5f + edgeEnd * 0.5f), across, candidate.Owner);
 
         if (result != null) {
@@ -623,14 +623,14 @@ internal abstract class SegmentTracer : ShapeProvider {
 
                 Direction2 turnedAcross = across.Rotate(turn);
                 Direction2 turnedAlong = along.Rotate(turn);
-                FloatPoint origin = (FloatPoint)start + turnedAcross * candidate.Owner.Width * (float)this.samplingOffset * 0.7f;
+                FloatPoint origin = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * (float)this.samplingOffset * 0.7f;
 
                 LineStepper stepper;
 
                 if (this.preferredSide < 0) {
                     stepper = new LineStepper(origin, turnedAcross);
                 } else {
-                    FloatPoint target = (FloatPoint)start + turnedAcross * candidate.Owner.Width * (float)this.preferredSide * 1.3f;
+                    FloatPoint target = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * (float)this.preferredSide * 1.3f;
                     stepper = new LineStepper((GridPoint)origin, (GridPoint)target);
                 }
 
@@ -641,7 +641,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                     // two points, two modules either side of it along the edge.
                     if (this.IsClearPath((GridPoint)((FloatPoint)this.tracker.CurrentEnd + turnedAlong * unit * 2f), turnedAcross, width) &&
                         this.IsClearPath((GridPoint)((FloatPoint)this.tracker.CurrentEnd - turnedAlong * unit * 2f), turnedAcross, width)) {
-                        Quad found = this.CreateSegment(this.analyzer, candidate.Owner.Level, start, this.tracker.CurrentEnd, candidate.Owner);
+                        Quad found = this.CreateSegment(this.analyzer, candidate.Owner.Index, start, this.tracker.CurrentEnd, candidate.Owner);
                         if (found != null) {
                             if (result != null) {
                                 // When an outline already exists from SearchAlongEdge, it keeps
@@ -679,13 +679,13 @@ internal abstract class SegmentTracer : ShapeProvider {
                 float fraction = fractions[j];
                 // The fraction weights first, so 0.5 is the midpoint and 0.25 lies nearer second.
                 FloatPoint middle = first * fraction + second * (1f - fraction);
-                GridPoint origin = (GridPoint) (middle + direction * owner.Width * (float) this.samplingOffset*0.7f);
+                GridPoint origin = (GridPoint) (middle + direction * owner.ModuleAngle * (float) this.samplingOffset*0.7f);
                 LineStepper stepper;
 
                 if (this.preferredSide < 0) {
                     stepper = new LineStepper((FloatPoint)origin, direction);
                 } else {
-                    FloatPoint target = middle + direction * owner.Width * (float)this.preferredSide * 1.3f;
+                    FloatPoint target = middle + direction * owner.ModuleAngle * (float)this.preferredSide * 1.3f;
                     stepper = new LineStepper(origin, (GridPoint)target);
                 }
 
@@ -700,9 +700,9 @@ internal abstract class SegmentTracer : ShapeProvider {
 
                         // A quiet zone counts as found if it is present at the end point or one
                         // pixel either side of it along the edge.
-                        bool clear = this.IsClearPath(end, direction, owner.Width) ||
-                                     this.IsClearPath((GridPoint)((FloatPoint)end + along), direction, owner.Width) ||
-                                     this.IsClearPath((GridPoint)((FloatPoint)end - along), direction, owner.Width);
+                        bool clear = this.IsClearPath(end, direction, owner.ModuleAngle) ||
+                                     this.IsClearPath((GridPoint)((FloatPoint)end + along), direction, owner.ModuleAngle) ||
+                                     this.IsClearPath((GridPoint)((FloatPoint)end - along), direction, owner.ModuleAngle);
                         if (clear || (!this.checkBounds)) {
                             // Without a quiet zone, a track is used only after more than 5 steps
                             // with an error below 1.
@@ -714,7 +714,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                                 PathTracer2 tracer = new PathTracer2(this.analyzer);
 
                                 try {
-                                    tracer.TraceCurve(end, new Offset(-1, 0), owner.Width, false);
+                                    tracer.TraceCurve(end, new Offset(-1, 0), owner.ModuleAngle, false);
 
                                     forward = tracer.GetForwardSample();
                                     backward = tracer.GetBackwardSample();
@@ -742,8 +742,8 @@ internal abstract class SegmentTracer : ShapeProvider {
                                         // (1.5). Otherwise it is cut to the shorter half-length on
                                         // each side of the midpoint.
                                         if (VectorMath.IsWithin(edgeLength / traceLength, 1f, this.ratioTolerance)) {
-                                            quad = new Quad(first, forward + direction * owner.Width * this.extension,
-                                                backward + direction * owner.Width * this.extension,
+                                            quad = new Quad(first, forward + direction * owner.ModuleAngle * this.extension,
+                                                backward + direction * owner.ModuleAngle * this.extension,
                                                 second);
                                         } else {
                                             float firstSpan = (first - middle).Length;

@@ -55,7 +55,7 @@ class ShapeBuilder : ShapeProvider
 		{
 			for (int index = 0; index < rows.Length; index++)
 			{
-				rows[index].Reverse();
+				rows[index] = rows[index].Reverse();
 			}
 			BitMatrix.FlipHorizontal();
 			foreach (Quad quad in quads)

@@ -1,7 +1,7 @@
 internal enum Shift
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	_39All,
+	_39FiveDigits,
+	Moi,
+	_MoiFiveDigits
 }
