@@ -43,6 +43,14 @@ internal class BlockLayout2
   }
 
   /// <summary>
+  /// Error bytes in each block: ErrorBits split evenly over BlockCount.
+  /// </summary>
+  public int BlockLength
+  {
+    get { return this.ErrorBits / this.BlockCount; }
+  }
+
+  /// <summary>
   /// Splits the data byte indices among blocks in round-robin order. Block l gets l, l+BlockCount,
   /// and so on, which is ceil((DataByteCount-l)/BlockCount) entries. When BlockCount is 0, the
   /// result is empty.

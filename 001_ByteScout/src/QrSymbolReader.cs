@@ -120,11 +120,11 @@ internal class QrSymbolReader
         Curve point = grid[0][0];
         if (noAABB)
         {
-            GridPoint from = (GridPoint)point.GetPoint(0f, layout.Height - 0.5f),
-                      to = (GridPoint)point.GetPoint(layout.Width, layout.Height - 0.5f);
+            GridPoint from = (GridPoint)point.PointAt(0f, layout.Height - 0.5f),
+                      to = (GridPoint)point.PointAt(layout.Width, layout.Height - 0.5f);
             st = GetDimensionsSamples(from, to, layout.Width);
-            GridPoint p1 = (GridPoint)point.GetPoint(layout.Width - 0.5f, 0f),
-                      p2 = (GridPoint)point.GetPoint(layout.Width - 0.5f, layout.Height);
+            GridPoint p1 = (GridPoint)point.PointAt(layout.Width - 0.5f, 0f),
+                      p2 = (GridPoint)point.PointAt(layout.Width - 0.5f, layout.Height);
             st1 = GetDimensionsSamples(p1, p2, layout.Height);
         }
         int i = 0;
@@ -141,8 +141,8 @@ internal class QrSymbolReader
                     for (int s1 = 0; s1 < layout.Columns; s1++)
                     {
 
-                        FloatPoint c = (noAABB ? point.GetPoint(st[sample.X + s1] + 0.5f, st1[sample.Y + s] + 0.5f) :
-                                                 point.GetCellPoint(sample.X + s1, sample.Y + s));
+                        FloatPoint c = (noAABB ? point.PointAt(st[sample.X + s1] + 0.5f, st1[sample.Y + s] + 0.5f) :
+                                                 point.PixelCenterAt(sample.X + s1, sample.Y + s));
 
                         float v = analyzer.SampleDensity(c, 0.0f);
                         l[s][s1] = v;
@@ -163,9 +163,9 @@ internal class QrSymbolReader
 
         switch (layout.Kind)
         {
-            case Toggle2.Standard:
+            case Toggle2.Square:
                 return ComputeMatrix();
-            case Toggle2.Table:
+            case Toggle2.Rectangular:
                 return ComputeMatrixTable();
         }
         return null;

@@ -145,6 +145,37 @@ partial class RegionAnnotator : ShapeProvider
     }
   }
 
+  /// <summary>
+  /// Splits segments, sorted from the top down, into groups: a segment joins the group of the
+  /// one before it when an edge runs from its start to that segment (IsConnected, walking along
+  /// its wall towards it); otherwise it starts a new group.
+  /// </summary>
+  private ArrayList GroupSegments(ArrayList segments)
+  {
+    ArrayList groups = new ArrayList();
+    ArrayList current = null;
+    Segment3 previous = null;
+    foreach (Segment3 segment in segments)
+    {
+      if (previous != null)
+      {
+        Direction2 wall = segment.GetWall();
+        if (wall * (Direction2) (previous.Start - segment.Start) < 0f)
+          wall = -wall;
+        if (!this.IsConnected(previous, segment, wall))
+          current = null;
+      }
+      if (current == null)
+      {
+        current = new ArrayList();
+        groups.Add((object) current);
+      }
+      current.Add((object) segment);
+      previous = segment;
+    }
+    return groups;
+  }
+
   private void AlignGroup(ArrayList group)
   {
     Segment3 reference = (Segment3) group[group.Count - 1];
