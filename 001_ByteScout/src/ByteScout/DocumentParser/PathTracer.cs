@@ -38,7 +38,7 @@ namespace ByteScout.DocumentParser
 				{
 					return -1;
 				}
-				int span = byRow ? point.X - this.End.X : point.Y - this.End.Y;
+				int span = byRow ? point.Y - this.End.Y : point.X - this.End.X;
 				for (int i = 0; span > i; i++)
 				{
 					int offset = byRow ? point.X - this.End.X : point.Y - this.End.Y;
