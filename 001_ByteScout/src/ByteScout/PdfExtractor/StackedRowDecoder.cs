@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Bytescout.PdfExtractor
 {
-    internal class StackedRowDecoder : ReaderBase
+    internal class StackedRowDecoder : RowDecoderCore
     {
         public StackedRowDecoder() : this((IMatcher) null)
         {

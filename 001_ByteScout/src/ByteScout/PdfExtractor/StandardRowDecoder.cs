@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Bytescout.PdfExtractor
 {
-    internal class StandardRowDecoder : ReaderBase
+    internal class StandardRowDecoder : RowDecoderCore
     {
         public StandardRowDecoder() : this((IMatcher) null)
         {
