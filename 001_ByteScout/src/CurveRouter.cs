@@ -683,7 +683,7 @@ internal class CurveRouter
         {
             try
             {
-                curve.azpe(analyzer, modules, new GridPoint(4 + 2 * across, -3), new GridPoint(0, 0), 2, 1);
+                curve.FillSamples(analyzer, modules, new GridPoint(4 + 2 * across, -3), new GridPoint(0, 0), 2, 1);
                 if ((modules[0][0]) || (!modules[0][1]))
                 {
                     break;
@@ -705,7 +705,7 @@ internal class CurveRouter
         {
             try
             {
-                curve.azpe(analyzer, modules, new GridPoint(-3, 4 + 2 * down), new GridPoint(0, 0), 1, 2);
+                curve.FillSamples(analyzer, modules, new GridPoint(-3, 4 + 2 * down), new GridPoint(0, 0), 1, 2);
                 if ((modules[0][0]) || (!modules[1][0]))
                 {
                     break;
@@ -726,7 +726,7 @@ internal class CurveRouter
         SymbolGrid grid = new SymbolGrid(39 + size);
         int rows = grid.axpd.Length;
         int columns = rows > 0 ? grid.axpd[0].Length : 0;
-        curve.azpe(analyzer, grid.axpd, new GridPoint(-3, -3), new GridPoint(0, 0), columns, rows);
+        curve.FillSamples(analyzer, grid.axpd, new GridPoint(-3, -3), new GridPoint(0, 0), columns, rows);
         return grid;
     }
 
@@ -988,7 +988,7 @@ internal class CurveRouter
                 int right = column <= count ? grid.AlignmentCoords[column - 1] : grid.Dimension;
                 FloatPoint[][] points = grid.axph;
                 Curve curve = new Curve(right - left, bottom - top, points[row - 1][column - 1], points[row][column - 1], points[row - 1][column], points[row][column], true);
-                curve.azpf(this.analyzer, grid.axpd, new GridPoint(0, 0), new GridPoint(left, top), (right - left), (bottom - top));
+                curve.FillSamplesCentered(this.analyzer, grid.axpd, new GridPoint(0, 0), new GridPoint(left, top), (right - left), (bottom - top));
                 left = right;
             }
 

@@ -23,19 +23,19 @@ internal class SevenModuleSpec : IFactory
         Curve curve = new Curve(pattern.GetCenter(), stepX, stepY);
         int mismatches = 0;
         for (int x = -2; x <= 2; x++) {
-            if (analyzer.IsBelowThreshold(curve.azpa(x, -3), 0f)) {
+            if (analyzer.IsBelowThreshold(curve.PointAt(x, -3), 0f)) {
                 mismatches++;
             }
 
-            if (!analyzer.IsBelowThreshold(curve.azpa(x, -2), 0f)) {
+            if (!analyzer.IsBelowThreshold(curve.PointAt(x, -2), 0f)) {
                 mismatches++;
             }
 
-            if (!analyzer.IsBelowThreshold(curve.azpa(x, 2), 0f)) {
+            if (!analyzer.IsBelowThreshold(curve.PointAt(x, 2), 0f)) {
                 mismatches++;
             }
 
-            if (analyzer.IsBelowThreshold(curve.azpa(x, 3), 0f)) {
+            if (analyzer.IsBelowThreshold(curve.PointAt(x, 3), 0f)) {
                 mismatches++;
             }
         }

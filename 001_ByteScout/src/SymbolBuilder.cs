@@ -140,7 +140,7 @@ internal class SymbolBuilder : ShapeProvider
     private EncodedSymbol BuildSymbol(BitmapAnalyzer image, ref ModulePattern pattern) {
         bool[][] samples = ArrayUtils.CreateBoolMatrix(15, 15);
         Curve grid = new Curve(7, 7, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
-        grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 11, 11);
+        grid.FillSamplesCentered(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 11, 11);
         int darkCount = 0;
         for (int i = 0; i < 10; i++) {
             if (samples[0][i]) {
@@ -166,10 +166,10 @@ internal class SymbolBuilder : ShapeProvider
         }
 
         if (symbol == null) {
-            GridPoint left = (GridPoint)grid.azpc(-2, 3);
-            GridPoint right = (GridPoint)grid.azpc(8, 3);
-            GridPoint top = (GridPoint)grid.azpc(3, -2);
-            GridPoint bottom = (GridPoint)grid.azpc(3, 8);
+            GridPoint left = (GridPoint)grid.PixelCenterAt(-2, 3);
+            GridPoint right = (GridPoint)grid.PixelCenterAt(8, 3);
+            GridPoint top = (GridPoint)grid.PixelCenterAt(3, -2);
+            GridPoint bottom = (GridPoint)grid.PixelCenterAt(3, 8);
             left = (GridPoint)image.FindEdgeCenter((FloatPoint)left, new Direction2(-1, 0), pattern.StepX, false);
             right = (GridPoint)image.FindEdgeCenter((FloatPoint)right, new Direction2(1, 0), pattern.StepX, false);
             top = (GridPoint)image.FindEdgeCenter((FloatPoint)top, new Direction2(0, -1), pattern.bajr, false);
@@ -178,7 +178,7 @@ internal class SymbolBuilder : ShapeProvider
             pattern = (ModulePattern)GridCell.FitQuadrilateral(image, left, right, top, bottom, spec);
             if (pattern != null) {
                 grid = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
-                grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
+                grid.FillSamplesCentered(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
                 symbol = EncodedSymbol.bban(samples, pattern);
             }
         }
@@ -194,11 +194,11 @@ internal class SymbolBuilder : ShapeProvider
         if (symbol.bbag.Length == 1) {
             Curve sampler = new Curve(pattern.GetCenter(), pattern.bajs, pattern.StepVectorY);
             int size = symbol.bazz;
-            sampler.azpe(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
-            pattern.TopLeft = sampler.azpb(-(float)size / 2f, size / 2f);
-            pattern.TopRight = sampler.azpb(size / 2f, size / 2f);
-            pattern.BottomRight = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
-            pattern.BottomLeft = sampler.azpb(size / 2f, -(float)size / 2f);
+            sampler.FillSamples(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
+            pattern.TopLeft = sampler.PointAt(-(float)size / 2f, size / 2f);
+            pattern.TopRight = sampler.PointAt(size / 2f, size / 2f);
+            pattern.BottomRight = sampler.PointAt(-(float)size / 2f, -(float)size / 2f);
+            pattern.BottomLeft = sampler.PointAt(size / 2f, -(float)size / 2f);
         }
         else {
             int size = symbol.bazz;
@@ -239,10 +239,10 @@ internal class SymbolBuilder : ShapeProvider
             float lengthX = pattern.StepX;
             float lengthY = pattern.bajr;
             Curve core = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
-            TraceArm(center, core.azpc(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
-            TraceArm(center, core.azpc(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
-            TraceArm(center, core.azpc(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
-            TraceArm(center, core.azpc(5, -1), -stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, -1));
+            TraceArm(center, core.PixelCenterAt(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
+            TraceArm(center, core.PixelCenterAt(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
+            TraceArm(center, core.PixelCenterAt(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
+            TraceArm(center, core.PixelCenterAt(5, -1), -stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, -1));
             FillQuadrant(center, -stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, -1));
             FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
             FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
@@ -257,7 +257,7 @@ internal class SymbolBuilder : ShapeProvider
                     int rows = offsets[row] - offsets[row - 1];
                     Curve patch = new Curve(columns, rows, centers[row - 1][column - 1], centers[row][column - 1],
                         centers[row - 1][column], centers[row][column], false);
-                    patch.azpf(image, symbol.bbai, new GridPoint(0, 0), new GridPoint(offsets[column - 1], offsets[row - 1]), columns + 1,
+                    patch.FillSamplesCentered(image, symbol.bbai, new GridPoint(0, 0), new GridPoint(offsets[column - 1], offsets[row - 1]), columns + 1,
                         rows + 1);
                 }
             }
