@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ByteScout.DocumentParser;
+using BitMiracle.LibTiff.Classic;
 
 /// <summary>
 /// Extraction class
@@ -22,7 +23,7 @@ class StreamDecryptor : IDisposable
     /// <summary>
     /// Opened document w docjector
     /// </summary>
-    private LongArrayConverter _document;
+    private Tiff _document;
 
     private int _pageCount = 1;
 
@@ -92,8 +93,8 @@ class StreamDecryptor : IDisposable
         }
         else if (is_docx)
         {
-            this._document = LongArrayConverter.Open("", "", stream, new EmptyStreamAdapter());
-            this._pageCount = this._document.GetPageCount();
+            this._document = Tiff.ClientOpen("", "", stream, new EmptyStreamAdapter());
+            this._pageCount = this._document.NumberOfDirectories();
         }
         else
         {
@@ -203,7 +204,7 @@ class StreamDecryptor : IDisposable
         {
             RenderState2 state = new RenderState2();
 
-            using (LongArrayConverter writer = LongArrayConverter.Open("", "", extractedStream, new EmptyStreamAdapter()))
+            using (Tiff writer = Tiff.ClientOpen("", "", extractedStream, new EmptyStreamAdapter()))
             {
                 for (int i = 0; i < _pageCount; i++)
                 {
@@ -217,9 +218,9 @@ class StreamDecryptor : IDisposable
                         state.Left = -1;
                         state.Top = -1;
                         state.Scale = state.DefaultScale;
-                        _document.SetPageIndex((short)i);
+                        _document.SetDirectory((short)i);
                         state.CopyPage(_document, writer);
-                        writer.AddPageBreak();
+                        writer.WriteDirectory();
                     }
                 }
 
@@ -233,11 +234,4 @@ class StreamDecryptor : IDisposable
         return extractedStream;
     }
 
-}
-
-class EmptyStreamAdapter : StreamAdapter
-{
-    public override void Close(object state)
-    {
-    }
 }

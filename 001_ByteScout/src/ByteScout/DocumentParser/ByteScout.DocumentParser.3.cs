@@ -330,7 +330,7 @@ namespace ByteScout.DocumentParser
             this.PageLayout.Retrying += new EventHandler(this.HandlePasswordRequest);
             this.altReader.Retrying += new EventHandler(this.HandlePasswordRequest);
             this.fallbackReader.Retrying += new EventHandler(this.HandlePasswordRequest);
-            this.barcodeScanner.codc += new BarcodeScanner.ImageHandler(this.RequestPassword);
+            this.barcodeScanner.PasswordRequired += new BarcodeScanner.ImageHandler(this.RequestPassword);
             LoadMacroInfos();
         }
 

@@ -208,8 +208,8 @@ namespace ByteScout.DocumentParser
                 {
                     try 
                     {
-                        using (var parser = LongArrayConverter.Create("application/ymn", "application/x-pdf", stream, new NoOpReporter()))
-                            return parser.GetPageCount();
+                        using (var parser = BitMiracle.LibTiff.Classic.Tiff.ClientOpen("application/ymn", "application/x-pdf", stream, new EmptyStreamAdapter()))
+                            return parser.NumberOfDirectories();
                     }
                     finally
                     {
@@ -787,9 +787,9 @@ namespace ByteScout.DocumentParser
 
 			using ( StringWriter writer = new StringWriter() )
 			{
-				CsvConfiguration configuration = new CsvConfiguration
+				CsvDialect configuration = new CsvDialect
 					{
-						Delimiter = csvOptions.SeparatorCharacter [ 0 ],
+						Separator = csvOptions.SeparatorCharacter [ 0 ],
 						Quote = csvOptions.QuotationCharacter [ 0 ],
 						WillThrowOnMissingField = true,
 						TrimFields = @"Fields(.[^\[\]]\[?\]?)",
@@ -822,7 +822,7 @@ namespace ByteScout.DocumentParser
 
 							if ( names.Count > 0 )
 							{
-								writer.WriteLine(CsvFormatter.ConvertListToCSV(names, configuration));
+								writer.WriteLine(CsvFormatter.FormatLine(names, configuration));
 							}
 						}
 					}
@@ -862,7 +862,7 @@ namespace ByteScout.DocumentParser
 												names.Add(rowKey);
 											}
 
-											sw.WriteLine(CsvFormatter.ConvertListToCSV(names, configuration));
+											sw.WriteLine(CsvFormatter.FormatLine(names, configuration));
 										}
 									}
 
@@ -873,13 +873,13 @@ namespace ByteScout.DocumentParser
 										rowValues.Add(Convert.ToString(rowValue.Value, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty );
 									}
 
-									sw.WriteLine(CsvFormatter.ConvertListToCSV(rowValues, configuration));
+									sw.WriteLine(CsvFormatter.FormatLine(rowValues, configuration));
 								}
 
 								values.Add( sw.ToString() );
 							}
 
-							writer.WriteLine(CsvFormatter.ConvertListToCSV(values, configuration));
+							writer.WriteLine(CsvFormatter.FormatLine(values, configuration));
 
 							values = new List<object>();
 
@@ -893,7 +893,7 @@ namespace ByteScout.DocumentParser
 					{
 						if ( values.Count > 0 )
 						{
-							writer.WriteLine(CsvFormatter.ConvertListToCSV(values, configuration));
+							writer.WriteLine(CsvFormatter.FormatLine(values, configuration));
 						}
 					}
 				}

@@ -1,0 +1,8 @@
+using BitMiracle.LibTiff.Classic;
+
+class EmptyStreamAdapter : TiffStream
+{
+    public override void Close(object state)
+    {
+    }
+}
