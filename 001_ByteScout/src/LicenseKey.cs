@@ -155,7 +155,7 @@ internal class LicenseKey
 			{
 				DateTime dt = DateTime.ParseExact(sourceString.Substring(15, 8), "yyyyMMdd", CultureInfo.InvariantCulture);
 				expirationDate = dt;
-				DateTime dtnew = DateTime.ParseExact(BuildInfo.cbph, "yyyyMMdd", CultureInfo.InvariantCulture);
+				DateTime dtnew = DateTime.ParseExact(BuildInfo.BuildDate, "yyyyMMdd", CultureInfo.InvariantCulture);
 				if (dt < dtnew)
 				{
 					expired = true;

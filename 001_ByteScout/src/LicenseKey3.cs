@@ -153,7 +153,7 @@ internal class LicenseKey3
             {
                 DateTime dateTime = DateTime.ParseExact(text.Substring(15, 8), "yyyyMMdd", CultureInfo.InvariantCulture);
                 expirationDate = dateTime;
-                if (dateTime < DateTime.ParseExact(BuildInfo.cbph, "yyyyMMdd", CultureInfo.InvariantCulture))
+                if (dateTime < DateTime.ParseExact(BuildInfo.BuildDate, "yyyyMMdd", CultureInfo.InvariantCulture))
                 {
                     isOutdated = true;
                     return false;

@@ -32,8 +32,8 @@ internal static class Logger2
         }
 
         Log(ResourceStrings.DecodeString(""/*278201768*/, 62624));
-        Log(ResourceStrings.DecodeString(""/*260663161*/, 60999) + WindowsVersion.VersionString);
-        Log(string.Format(ResourceStrings.DecodeString(""/*283159317*/, 57907), WindowsVersion.IsServer));
+        Log(ResourceStrings.DecodeString(""/*260663161*/, 60999) + WindowsVersion.VersionText);
+        Log(string.Format(ResourceStrings.DecodeString(""/*283159317*/, 57907), WindowsVersion.IsServerEdition));
 
         var assembly = System.Reflection.Assembly.GetExecutingAssembly();
         var descriptions = assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyDescriptionAttribute), true);

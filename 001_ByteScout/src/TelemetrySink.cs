@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 /// <summary>
 /// Where the licence code records usage events (once a process, for metered licences). The events
 /// go to the trace listeners of the process; no report is sent anywhere.
@@ -8,6 +6,6 @@ internal static class TelemetrySink
 {
 	internal static void Track(string eventName)
 	{
-		Trace.TraceInformation(eventName);
+		System.Diagnostics.Trace.TraceInformation(eventName);
 	}
 }
