@@ -75,7 +75,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
 
         SelectFirstVisibleSheet();
 
-        if (begy.KeepEmptyRows)
+        if (saveOptions.KeepEmptyRows)
         {
             Items.RefreshAllSheets();
         }
@@ -115,9 +115,9 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
 
                 TableLoader2 loader = new TableLoader2(output, true);
 
-                if (beha != null && beha.encryptionInfoStream != null)
+                if (protectedWorkbook != null && protectedWorkbook.encryptionInfoStream != null)
                 {
-                    loader.LoadFromStream(content, password, beha.encryptionInfoStream);
+                    loader.LoadFromStream(content, password, protectedWorkbook.encryptionInfoStream);
                 }
                 else
                 {
@@ -149,7 +149,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
         switch (Type)
         {
             case FileFormat.Xls:
-                SaveAsXls(FileName);
+                SaveCopy(FileName);
                 break;
 
             case FileFormat.Csv:
@@ -157,7 +157,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
                 break;
 
             case FileFormat.Xlsx:
-                SaveAsXlsx(FileName, 0);
+                SaveSheet(FileName, 0);
                 break;
 
             case FileFormat.Xlsb:

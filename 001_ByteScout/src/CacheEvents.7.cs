@@ -359,7 +359,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 	{
 		get
 		{
-			return this.begy;
+			return this.saveOptions;
 		}
 	}
 
@@ -380,7 +380,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		set
 		{
 			this.Items = value;
-			this.Items.Owner = this;
+			this.Items.Cache = this;
 		}
 	}
 

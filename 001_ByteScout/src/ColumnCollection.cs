@@ -113,13 +113,13 @@ internal class ColumnCollection : ColumnCollectionBase
          // apply formatting
          for (int j = index; j < index + count; j++)
          {
-            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.bewt[0])
+            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.Fonts[0])
             {
-               this.worksheet.Rows[i][j].bcrh = this.worksheet.Rows[i].becp;
+               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].becp;
             }
-            if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.bewu[0])
+            if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.CellFormats[0])
             {
-               this.worksheet.Rows[i][j].bcri = this.worksheet.Rows[i].borderFormat;
+               this.worksheet.Rows[i][j].Borders = this.worksheet.Rows[i].borderFormat;
             }
          }
       }
@@ -166,9 +166,9 @@ internal class ColumnCollection : ColumnCollectionBase
       // update cells' index
       for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
       {
-         for (int j = index + count; j < this.worksheet.Rows[i].becr.ckcl; j++)
+         for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
-            this.worksheet.Rows[i].becr[j].chwd += count;
+            this.worksheet.Rows[i].Cells[j].Column += count;
          }
       }
       this.needsRecalc = true;
@@ -252,9 +252,9 @@ internal class ColumnCollection : ColumnCollectionBase
       // update cells' index
       for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
       {
-         for (int k = first; k < this.worksheet.Rows[i].becr.ckcl; k++)
+         for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
-            this.worksheet.Rows[i].becr[k].chwd -= shift;
+            this.worksheet.Rows[i].Cells[k].Column -= shift;
          }
       }
       this.needsRecalc = true;
@@ -281,12 +281,12 @@ internal class ColumnCollection : ColumnCollectionBase
             if (this.worksheet.Rows[j].FirstMarkedRow <= (first + i) &&
                 this.worksheet.Rows[j].LastMarkedRow >= (first + i))
             {
-               this.worksheet.Rows[j].SetCell(target + i, this.worksheet[j, first + i].bcwo(this.worksheet));
-               if (this.worksheet[j, target + i].chww != null && this.worksheet[j, target + i].chww.Size > 0)
+               this.worksheet.Rows[j].SetCell(target + i, this.worksheet[j, first + i].Clone(this.worksheet));
+               if (this.worksheet[j, target + i].FormulaTokens != null && this.worksheet[j, target + i].FormulaTokens.Size > 0)
                {
-                  CloneableList tokens = this.worksheet[j, target + i].chww;
-                  this.worksheet[j, target + i].chww = FormulaParser.ShiftTokenRefs(this.worksheet[j, first + i].chww, 0, offset);
-                  this.worksheet[j, target + i].bctk(tokens, this.worksheet[j, target + i].chww);
+                  CloneableList tokens = this.worksheet[j, target + i].FormulaTokens;
+                  this.worksheet[j, target + i].FormulaTokens = FormulaParser.ShiftTokenRefs(this.worksheet[j, first + i].FormulaTokens, 0, offset);
+                  this.worksheet[j, target + i].UpdateDependencies(tokens, this.worksheet[j, target + i].FormulaTokens);
                }
             }
          }
@@ -300,8 +300,8 @@ internal class ColumnCollection : ColumnCollectionBase
       this.firstDirtyIndex = -1;
       for (int i = 0; i < this.columns.Count; i++)
       {
-         if ((this.columns[i].fontFormat != this.worksheet.Workbook.cioe) ||
-             (this.columns[i].borderFormat != this.worksheet.Workbook.bewu[0]) ||
+         if ((this.columns[i].fontFormat != this.worksheet.Workbook.DefaultFont) ||
+             (this.columns[i].borderFormat != this.worksheet.Workbook.CellFormats[0]) ||
              (this.columns[i].widthRaw != this.worksheet.characterLimit))
          {
             if ((this.firstDirtyIndex > i) || (this.firstDirtyIndex == -1))
@@ -360,7 +360,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
 
       SortComparer comparer = new SortComparer(reference, collation, ascending);
-      cells.bjlj(comparer);
+      cells.Sort(comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;
@@ -382,9 +382,9 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
 
-      for (int j = 0; j < cells.ckcl; j++)
+      for (int j = 0; j < cells.Count; j++)
       {
-         int cellIndex = cells[j].chwd;
+         int cellIndex = cells[j].Column;
          if (cellIndex == (firstColumn + j))
          {
             continue; // column is already in place
@@ -392,7 +392,7 @@ internal class ColumnCollection : ColumnCollectionBase
          int source;
          for ( // find the column holding the cell
             source = firstColumn
-            ; cellIndex != this.worksheet.Rows[keyRow][source].chwd
+            ; cellIndex != this.worksheet.Rows[keyRow][source].Column
             ; source++)
          {
          }
@@ -424,7 +424,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
          for (int row = startRow; row <= endRow; row++)
          {
-            this.worksheet.Rows[row][k].chwd = k;
+            this.worksheet.Rows[row][k].Column = k;
          }
       }
    }
@@ -439,31 +439,31 @@ internal class ColumnCollection : ColumnCollectionBase
          key.SheetRow = j;
          if (keyRow1 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow1][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow1][j]);
          }
          if (keyRow2 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow2][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow2][j]);
          }
          if (keyRow3 > -1)
          {
-            key.becr.Add(this.worksheet.Rows[keyRow3][j]);
+            key.Cells.Add(this.worksheet.Rows[keyRow3][j]);
          }
       }
       IndexList order = new IndexList();
       if (keyRow1 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
       if (keyRow2 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
       if (keyRow3 > -1)
       {
-         order.Add(order.ckdp);
+         order.Add(order.Count);
       }
-      while (order.ckdp < 3)
+      while (order.Count < 3)
       {
          // unused sort keys
          order.Add(-1);
@@ -501,7 +501,7 @@ internal class ColumnCollection : ColumnCollectionBase
          int source;
          for ( // find the column holding the cell
             source = firstColumn
-            ; cellIndex != this.worksheet.Rows[keyRow1][source].chwd
+            ; cellIndex != this.worksheet.Rows[keyRow1][source].Column
             ; source++)
          {
          }
@@ -532,7 +532,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
          for (int row = startRow; row <= endRow; row++)
          {
-            this.worksheet.Rows[row][k].chwd = k;
+            this.worksheet.Rows[row][k].Column = k;
          }
       }
    }

@@ -4,13 +4,13 @@ internal class ToggleSettings {
     private bool enabled;
     public ToggleSettings() : this(false, true) {
     }
-    public ToggleSettings(Cell cell) : this(cell.BorderDiagonalDown, cell.BorderDiagonalUp) {
+    public ToggleSettings(Cell cell) : this(cell.FormulaHidden, cell.Locked) {
     }
     public ToggleSettings(SheetColumn column) : this(column.BorderDiagonalDown, column.BorderDiagonalUp) {
     }
     public ToggleSettings(StyledRange range) : this(range.HasDiagonalDown, range.HasDiagonalUp) {
     }
-    public ToggleSettings(BorderFormat2 format) : this(format.BorderDiagonalDown, format.BorderDiagonalUp) {
+    public ToggleSettings(BorderFormat2 format) : this(format.IsHidden, format.IsLocked) {
     }
     private bool visible = true;
     public ToggleSettings(bool enabled, bool visible) {

@@ -254,26 +254,26 @@ internal class FormatRegistry
             BorderFormat2 format = (BorderFormat2)formats[i];
             for (int j = i + 1; j < formats.Count; j++)
             {
-                ((BorderFormat2)formats[j]).bdmz = 0;
+                ((BorderFormat2)formats[j]).UsageCount = 0;
             }
             for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.circ; worksheetNumber++)
             {
                 for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.bdgx.ckcu; column++)
                 {
-                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.bdmz++;
+                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.UsageCount++;
                 }
                 for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
                 {
-                    workbook.Sheets[worksheetNumber].Rows[row].becq.bdmz++;
-                    for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].becr.ckcl; cell++)
+                    workbook.Sheets[worksheetNumber].Rows[row].becq.UsageCount++;
+                    for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
-                        workbook.Sheets[worksheetNumber].Rows[row].becr[cell].bcri.bdmz++;
+                        workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].Borders.UsageCount++;
                     }
                 }
             }
             for (int j = formats.Count - 1; j > i; j--)
             {
-                if (((BorderFormat2)formats[j]).bdmz == 0)
+                if (((BorderFormat2)formats[j]).UsageCount == 0)
                     formats.RemoveAt(j);
             }
         }
@@ -439,9 +439,9 @@ internal class TableBuilder
                     // cell value
                     if (row.cells[cellNumber].text != null && row.cells[cellNumber].text != "")
                     {
-                        while (sheet[rowPos, colPos].chyg == true)
+                        while (sheet[rowPos, colPos].IsMerged == true)
                             colPos++;
-                        sheet[rowPos, colPos].chwf = row.cells[cellNumber].text;
+                        sheet[rowPos, colPos].Value = row.cells[cellNumber].text;
                     }
                     if (row.height > 1 || table.columns[cellNumber].width > 1 || row.cells[cellNumber].rowSpan > 1 || row.cells[cellNumber].colSpan > 1)
                         sheet.bffm(rowPos, colPos, rowPos + row.height + row.cells[cellNumber].colSpan - 2, colPos + table.columns[cellNumber].width + row.cells[cellNumber].rowSpan - 2).bebs();
@@ -620,18 +620,18 @@ class SheetTextExporter
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].cihs.ToString());
 
 
-                string tmps = SpreadsheetConversions.ToHtmlColor(sheet.bffl(row, col).chye);
+                string tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FillPatternForeColor);
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 57364), tmps);
 
-                tmps = SpreadsheetConversions.ToHtmlColor(sheet.bffl(row, col).chxb);
+                tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FontColor);
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 62930), tmps);
 
-                tmp = tmp.Replace(ResourceStrings.DecodeString("", 60131), sheet.bffl(row, col).chxa.Name);
+                tmp = tmp.Replace(ResourceStrings.DecodeString("", 60131), sheet.GetCell(row, col).Font.Name);
 
-                if (sheet.bffl(row, col).chwf != null)
+                if (sheet.GetCell(row, col).Value != null)
                 {
                     writer.Write(tmp);
-                    writer.Write(sheet.bffl(row, col).chwf.ToString());
+                    writer.Write(sheet.GetCell(row, col).Value.ToString());
                     writer.Write(cellSeparator);
                 }
                 else writer.Write(ResourceStrings.DecodeString("", 58259));
