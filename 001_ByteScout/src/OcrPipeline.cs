@@ -85,9 +85,9 @@ You can download it from https://github.com/bytescout/ocrdata");
                     engine = new Tesseract4Engine(options.DataPath, options.UseVersion4Engine);
                 }
                 
-                engine.VariableWhitelist = options.VariableWhitelist;
-                engine.VariableBlacklist = options.VariableBlacklist;
-                engine.PreserveLineBreaks = options.PreserveLineBreaks;
+                engine.Whitelist = options.VariableWhitelist;
+                engine.Blacklist = options.VariableBlacklist;
+                engine.UseSparseText = options.PreserveLineBreaks;
                 
                 if (options.DetectOrientation)
                 {
@@ -563,11 +563,11 @@ You can download it from https://github.com/bytescout/ocrdata");
                         break;
                     
                     case ImageProcessingFilterType.Grayscale:
-                        GrayscaleConverter.ToGrayscale(ref bitmap);
+                        ImageHelpers.ConvertToGrayscale8bpp(ref bitmap);
                         break;
                     
                     case ImageProcessingFilterType.Invert:
-                        ImageInverter.Invert(ref bitmap);
+                        ColorInverter.InvertColors(ref bitmap);
                         break;
                     
                     case ImageProcessingFilterType.Scale:
@@ -580,7 +580,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                         // Scaling by exactly 1 is skipped to avoid a needless resample.
                         if (Math.Abs(scale - noScale) > double.Epsilon)
                         {
-                            ImageScaler.Scale(ref bitmap, scale, scaleOption.Interpolation);
+                            BitmapResizer.ResizeBitmap(ref bitmap, scale, scaleOption.Interpolation);
                         }
 
                         break;
@@ -606,7 +606,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                             
                             if (Math.Abs(factor - 1) > double.Epsilon)
                             {
-                                ImageScaler.Scale(ref bitmap, factor, (step.Option as InterpolatedIntOption).Interpolation);
+                                BitmapResizer.ResizeBitmap(ref bitmap, factor, (step.Option as InterpolatedIntOption).Interpolation);
                             }
                         }
 
@@ -808,11 +808,11 @@ You can download it from https://github.com/bytescout/ocrdata");
                             break;
                         
                         case ImageProcessingFilterType.Grayscale:
-                            GrayscaleConverter.ToGrayscale(ref bitmap);
+                            ImageHelpers.ConvertToGrayscale8bpp(ref bitmap);
                             break;
                         
                         case ImageProcessingFilterType.Invert:
-                            ImageInverter.Invert(ref bitmap);
+                            ColorInverter.InvertColors(ref bitmap);
                             break;
                         
                         case ImageProcessingFilterType.Scale:
@@ -820,7 +820,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                             double scale = (step.Option as InterpolatedScaleOption).Scale;
                             if (Math.Abs(scale - noScale) > double.Epsilon)
                             {
-                                ImageScaler.Scale(ref bitmap, scale, (step.Option as InterpolatedScaleOption).Interpolation);
+                                BitmapResizer.ResizeBitmap(ref bitmap, scale, (step.Option as InterpolatedScaleOption).Interpolation);
                             }
                             break;
                         
@@ -842,7 +842,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                                 
                                 if (Math.Abs(factor - 1) > double.Epsilon)
                                 {
-                                    ImageScaler.Scale(ref bitmap, factor, (step.Option as InterpolatedIntOption).Interpolation);
+                                    BitmapResizer.ResizeBitmap(ref bitmap, factor, (step.Option as InterpolatedIntOption).Interpolation);
                                 }
                             }
                             

@@ -6,6 +6,10 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using Tesseract;
+using Orientation = Tesseract.Orientation;
+using PageSegMode = Tesseract.PageSegMode;
+using PageIteratorLevel = Tesseract.PageIteratorLevel;
+using TesseractException = Tesseract.TesseractException;
 
 
 internal class Tesseract3Engine : OcrEngine, System.IDisposable
@@ -32,7 +36,7 @@ internal class Tesseract3Engine : OcrEngine, System.IDisposable
     set { blacklist = value; }
   }
 
-  public bool IsEnabled
+  public bool UseSparseText
   {
     get { return isEnabled; }
     set { isEnabled = value; }
@@ -137,7 +141,7 @@ internal class Tesseract3Engine : OcrEngine, System.IDisposable
 
   public void DetectOrientation(Image image, string datapath, string language, out PageOrientation2 orientation, out float confidence)
   {
-    using (var engine = new Tesseract3Api(datapath, language, Stage.Default))
+    using (var engine = new Tesseract3Api(datapath, language, Tesseract.Stage.Default))
     {
       using (var img = ConvertToPix(image))
       {
@@ -173,7 +177,7 @@ internal class Tesseract3Engine : OcrEngine, System.IDisposable
   public RecognizedWord[] RecognizeWords(Image image, string language, PageSegMode pageSegMode, PageIteratorLevel pageIteratorLevel)
   {
     List<RecognizedWord> result = new List<RecognizedWord>();
-    using (var engine = new Tesseract3Api(dataPath, language, Stage.Default))
+    using (var engine = new Tesseract3Api(dataPath, language, Tesseract.Stage.Default))
     {
       if (!string.IsNullOrEmpty(Whitelist))
       {

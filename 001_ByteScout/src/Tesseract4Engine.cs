@@ -158,7 +158,7 @@ internal class Tesseract4Engine : OcrEngine, System.IDisposable
 
   public void DetectOrientation(Image image, string datapath, string language, out PageOrientation2 orientation, out float confidence)
   {
-    using (var engine = new Tesseract4Api(datapath, language, Tone.Default))
+    using (var engine = new Tesseract4Api(datapath, language, Tesseract4.Tone.Default))
     {
       using (var img = ConvertToPix(image))
       {
@@ -228,7 +228,7 @@ internal class Tesseract4Engine : OcrEngine, System.IDisposable
   {
     List<RecognizedWord> result = new List<RecognizedWord>();
 
-    using (var engine = new Tesseract4Api(dataPath, language, Tone.Default))
+    using (var engine = new Tesseract4Api(dataPath, language, Tesseract4.Tone.Default))
     {
 
       if (!string.IsNullOrEmpty(Whitelist))

@@ -332,14 +332,15 @@ internal enum ExtractionMode
 }
 
 /// <summary>
-/// Unknown is 3, not 0; a zero value means Ok.
+/// Which way the top of the page points, in the order of the OCR engine's orientation values
+/// (the engines cast those to this type); zero means upright.
 /// </summary>
 internal enum PageOrientation2
 {
-	Ok = 0,
-	Rotated = 1,
-	Skewed = 2,
-	Unknown = 3
+	PageUp = 0,
+	PageRight = 1,
+	PageDown = 2,
+	PageLeft = 3
 }
 
 /// <summary>
@@ -347,17 +348,17 @@ internal enum PageOrientation2
 /// </summary>
 internal interface OcrEngine : IDisposable
 {
-	String ImagePath { get; set; }
+	String Whitelist { get; set; }
 
-	String OutputPath { get; set; }
+	String Blacklist { get; set; }
 
-	bool IsDebug { get; set; }
+	bool UseSparseText { get; set; }
 
 	/// <summary>
-	/// Orientation and fAngle come back as out parameters, which an implementation must assign on
+	/// orientation and confidence come back as out parameters, which an implementation must assign on
 	/// every normal return.
 	/// </summary>
-	void CheckImage(Image SourceImage, String sLanguage, String sDataPath, out PageOrientation2 Orientation, out float fAngle);
+	void DetectOrientation(Image image, String datapath, String language, out PageOrientation2 orientation, out float confidence);
 
-	RecognizedWord[] ScanRegions(Image SourceImage, String sLanguage);
+	RecognizedWord[] GetWords(Image image, String language);
 }
