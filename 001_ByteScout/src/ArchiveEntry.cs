@@ -104,15 +104,15 @@ class ArchiveEntry
 			switch (num2)
 			{
 			case 1u:
-				return Level3.pic;
+				return Level3.RsaFull;
 			default:
 				if (num2 == 24u)
 				{
-					return Level3.table;
+					return Level3.RsaAes;
 				}
 				break;
 			}
-			return Level3.text;
+			return Level3.Standard;
 		}
 		set
 		{

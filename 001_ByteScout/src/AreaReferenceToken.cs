@@ -652,14 +652,14 @@ internal abstract class BinaryOperatorToken : SizedRecord
 	internal BinaryOperatorToken(byte[] data, ushort offset)
 		: base(data, offset)
 	{
-		Extension = Priority.BinaryOperator;
+		Extension = Priority.Binary;
 	}
 
 	internal BinaryOperatorToken(byte atag)
 		: base(atag)
 	{
 		Data = new byte[] { atag };
-		Extension = Priority.BinaryOperator;
+		Extension = Priority.Binary;
 	}
 	#endregion
 
@@ -728,7 +728,7 @@ internal abstract class BinaryOperatorToken : SizedRecord
 			resolved2 = record2.GetValue();
 
 		object value2 = resolved2;
-		CultureInfo culture = cell.Worksheet.Workbook.Culture;
+		CultureInfo culture = cell.Worksheet.Workbook.Locale;
 		if (SpreadsheetConversions.IsNumeric(value1) && value2 is bool)
 		{
 			value1 = !(Convert.ToDouble(value1) == 0);
@@ -956,7 +956,7 @@ internal class RangeIndexToken : Token3
 	internal RangeIndexToken(byte[] data, ushort offset)
 		: base(data, offset)
 	{
-		Extension = Priority.Reference;
+		Extension = Priority.Control;
 		Size = 5;
 	}
 	#endregion

@@ -156,7 +156,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 	private void ReadWorkbookGlobals(Workbook workbook)
 	{
 		Seek(0, SeekOrigin.Begin);
-		workbook.RecordIndex.Clear();
+		workbook.Entries.Clear();
 		BiffRecord record = ReadRecord();
 		StyleRecord bof = record as StyleRecord;
 		if (bof == null)
@@ -178,7 +178,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			throw new Bytescout.Spreadsheet.XLSInvalidDataException(ResourceStrings.DecodeString("", 59945));
 		bool drawingOpen = false;
 		bool stringsOpen = false;
-		workbook.RecordIndex.Add(new ValueEntry((ushort)record.RecordType, record.Start));
+		workbook.Entries.Add(new ValueEntry((ushort)record.RecordType, record.Start));
 		Formats = new UniqueItemList3();
 		CellFormatList = new KeyedEntryList();
 		Validations = new List<IndexedRecord>();
@@ -187,7 +187,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		int externCount = 0;
 		while ((record = ReadRecord()) != null)
 		{
-			workbook.RecordIndex.Add(new ValueEntry((ushort)record.RecordType, record.Start));
+			workbook.Entries.Add(new ValueEntry((ushort)record.RecordType, record.Start));
 			switch ((int)record.RecordType)
 			{
 				case 0x22: // date1904
@@ -250,14 +250,14 @@ internal class BiffWorkbookWriter : SectorChainStream
 								encryptionType = Rule.CryptoApi;
 								workbook.CalculationMode = Rule.CryptoApi;
 								workbook.EncryptionKeySize = (ushort)filePass.Table.Length;
-								workbook.EncryptionSalt = filePass.Index.Salt;
+								workbook.RawData = filePass.Index.Salt;
 								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
 							}
 							else
 							{
 								encryptionType = Rule.Rc4;
 								workbook.CalculationMode = Rule.Rc4;
-								workbook.EncryptionSalt = filePass.FirstGuid;
+								workbook.RawData = filePass.FirstGuid;
 								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, (uint)0x80, filePass.FirstGuid, currentPassword, data);
 							}
 						}
@@ -386,16 +386,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 						externSheet.IsModifiable = false;
 						++externCount;
 						externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), workbook, null);
-						int entryIndex = workbook.ExternSheet.AddEntry(externEntry);
+						int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 						externIndices.Add(externCount);
 						externPositions.Add(entryIndex);
 					}
 					else
 					{
-						workbook.ExternSheet = new LookupTableRecord(record.CopyRecord());
-						for (ushort i = 0; i < workbook.ExternSheet.EntryCount; i++)
+						workbook.ExternalSheets = new LookupTableRecord(record.CopyRecord());
+						for (ushort i = 0; i < workbook.ExternalSheets.EntryCount; i++)
 						{
-							if ((int)workbook.FunctionNames[workbook.ExternSheet.GetFirstValue(i)].Kind == 4)
+							if ((int)workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(i)].Kind == 4)
 								workbook.SelfReferenceIndex = i;
 						}
 					}
@@ -728,7 +728,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 					externSheet.IsModifiable = false;
 					externCount++;
 					externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), null, sheet);
-					int entryIndex = workbook.ExternSheet.AddEntry(externEntry);
+					int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 					externIndices.Add(externCount);
 					externPositions.Add(entryIndex);
 					break;
@@ -1145,7 +1145,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		OutputBuffer.Reset();
 		uint stringCount = 0u;
 		ByteBuffer2 stringBlock = new ByteBuffer2();
-		EntryList2 records = workbook.RecordIndex;
+		EntryList2 records = workbook.Entries;
 		int index = 0;
 		int start = 0;
 		byte[] chunk = new byte[0];
@@ -1279,11 +1279,11 @@ internal class BiffWorkbookWriter : SectorChainStream
 			}
 		}
 		WriteCountry(workbook.CountryDefault, SpreadsheetConversions.GetLanguageCode(workbook.Locale));
-		if (workbook.ExternSheet != null)
+		if (workbook.ExternalSheets != null)
 		{
 			for (int i = 0; i < workbook.FunctionNames.Count; i++)
 				OutputBuffer.AppendBytes(workbook.FunctionNames[i].Serialize());
-			OutputBuffer.AppendBytes(workbook.ExternSheet.CopyRecord());
+			OutputBuffer.AppendBytes(workbook.ExternalSheets.CopyRecord());
 		}
 		if (workbook.Formulas != null)
 		{
@@ -1814,7 +1814,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		}
 		buffer.InsertRange(0, BitConverter.GetBytes((ushort)buffer.Length));
 		buffer.InsertRange(0, BitConverter.GetBytes((ushort)47));
-		workbook.EncryptionSalt = salt;
+		workbook.RawData = salt;
 		OutputBuffer.AppendBytes(buffer.ToArray());
 	}
 	internal void WriteBoundSheet(Worksheet sheet, int position)

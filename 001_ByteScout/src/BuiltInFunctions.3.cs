@@ -630,7 +630,7 @@ partial class BuiltInFunctions
 		{
 			try
 			{
-				Convert.ToDouble(text, cell.Worksheet.Workbook.Culture);
+				Convert.ToDouble(text, cell.Worksheet.Workbook.Locale);
 			}
 			catch
 			{
@@ -656,7 +656,7 @@ partial class BuiltInFunctions
 				}
 				return serial;
 			}
-			return Convert.ToDouble(text, cell.Worksheet.Workbook.Culture);
+			return Convert.ToDouble(text, cell.Worksheet.Workbook.Locale);
 		}
 		return FormulaError.Value;
 	}

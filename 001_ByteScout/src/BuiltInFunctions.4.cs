@@ -221,7 +221,7 @@ internal partial class BuiltInFunctions {
             int day = Convert.ToInt32(values[0]);
             int month = Convert.ToInt32(values[1]);
             double oaDate = new DateTime(Convert.ToInt32(values[2]), month, day).ToOADate();
-            if (cell.Worksheet.Workbook.Uses1904DateSystem) {
+            if (cell.Worksheet.Workbook.Date1904) {
                 oaDate -= 1462.0;
             }
             else if (oaDate < 61.0) {
@@ -266,7 +266,7 @@ internal partial class BuiltInFunctions {
                         return typeValue;
                     returnType = Convert.ToInt32(typeValue);
                 }
-                DateTime dateTime = cell.Worksheet.Workbook.Uses1904DateSystem ? DateTime.FromOADate(serialNumber + 1462.0) : (serialNumber >= 60.0 ? DateTime.FromOADate(serialNumber) : DateTime.FromOADate(serialNumber + 1.0));
+                DateTime dateTime = cell.Worksheet.Workbook.Date1904 ? DateTime.FromOADate(serialNumber + 1462.0) : (serialNumber >= 60.0 ? DateTime.FromOADate(serialNumber) : DateTime.FromOADate(serialNumber + 1.0));
                 int dayOfWeek = (int)dateTime.DayOfWeek;
                 switch (returnType) {
                     case 2:
@@ -287,7 +287,7 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 0) {
             double oaDate = DateTime.Now.ToOADate();
-            if (cell.Worksheet.Workbook.Uses1904DateSystem) {
+            if (cell.Worksheet.Workbook.Date1904) {
                 oaDate -= 1462.0;
             } else if (oaDate < 61.0) {
                 --oaDate;
@@ -302,7 +302,7 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 0) {
             double oaDate = DateTime.Today.ToOADate();
-            if (cell.Worksheet.Workbook.Uses1904DateSystem) {
+            if (cell.Worksheet.Workbook.Date1904) {
                 oaDate -= 1462.0;
             } else if (oaDate < 61.0) {
                 --oaDate;

@@ -524,10 +524,10 @@ internal partial class BuiltInFunctions
             return cell.Worksheet[address.Row, address.Column].Value;
         }
 
-        int index = cell.Worksheet.Workbook.DefinedNames.IndexOf(text);
+        int index = cell.Worksheet.Workbook.Formulas.IndexOfName(text);
         if (index > -1)
         {
-            BiffNameRecord name = cell.Worksheet.Workbook.DefinedNames[index];
+            BiffNameRecord name = cell.Worksheet.Workbook.Formulas[index];
             if (name.FormulaTokens != null)
             {
                 if (name.FormulaTokens.Count > 0)

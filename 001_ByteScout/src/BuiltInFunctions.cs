@@ -33,8 +33,8 @@ internal partial class BuiltInFunctions {
                     if (stack.Peek() is string) {
                         string name = (string)stack.Pop();
                         Hook hook = null;
-                        if (FunctionRegistry.FunctionTablesByCode.ContainsKey(cell.Worksheet.Workbook.FunctionTableKey)) {
-                            System.Collections.SortedList table = (System.Collections.SortedList)FunctionRegistry.FunctionTablesByCode[cell.Worksheet.Workbook.FunctionTableKey];
+                        if (FunctionRegistry.FunctionTablesByCode.ContainsKey(cell.Worksheet.Workbook.AddInLocaleCode)) {
+                            System.Collections.SortedList table = (System.Collections.SortedList)FunctionRegistry.FunctionTablesByCode[cell.Worksheet.Workbook.AddInLocaleCode];
 
                             if (table.ContainsKey(name)) {
                                 hook = (Hook)table[name];
@@ -45,13 +45,13 @@ internal partial class BuiltInFunctions {
                             hook = (Hook)FunctionRegistry.PrimaryFunctions[name];
                         }
 
-                        if (hook == null && cell.Worksheet.Workbook.Settings.CustomFunctionHandler != null) {
+                        if (hook == null && cell.Worksheet.Workbook.Cache.ExportConfig != null) {
                             bool handled = false;
                             object[] values;
                             System.Object result;
 
                             values = FlattenArguments(arguments, 0);
-                            result = cell.Worksheet.Workbook.Settings.CustomFunctionHandler.Invoke(cell.Worksheet, name, values, ref handled);
+                            result = cell.Worksheet.Workbook.Cache.ExportConfig.Invoke(cell.Worksheet, name, values, ref handled);
                             if (handled) {
                                 return result;
                             }

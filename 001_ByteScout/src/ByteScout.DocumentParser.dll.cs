@@ -383,17 +383,16 @@ internal enum FontOptionFlags : byte
 }
 
 /// <summary>
-/// Combinable cell state bits, e.g. Locked | Merged = 5. None (0) is the empty set and is the one
-/// value that must be compared with equality rather than a bit test.
+/// The kind of a supporting-book record (Descriptor): another workbook, this workbook's own sheets,
+/// add-in functions, or an OLE/DDE link. None (0) is a kind not yet known.
 /// </summary>
-[System.Flags]
 internal enum CellKind2 : byte
 {
     None = 0,
-    Locked = 1,
-    Hidden = 2,
-    Merged = 4,
-    Styled = 8
+    External = 1,
+    Local = 2,
+    AddIn = 4,
+    OleLink = 8
 }
 
 internal enum SheetOption : byte

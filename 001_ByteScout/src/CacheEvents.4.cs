@@ -96,9 +96,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
 				});
 			}
 		}
-		Items.bexv = new NodeIndex();
-		Items.bexw = new UniqueItemList4();
-		Items.RemapStyleIndices(Items.bexv, Items.bexw);
+		Items.FontIndex = new NodeIndex();
+		Items.FormatIndex = new UniqueItemList4();
+		Items.RemapStyleIndices(Items.FontIndex, Items.FormatIndex);
 		try
 		{
 			for (int n = 0; n < Items.Sheets.circ; n++)
@@ -123,8 +123,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		}
 		finally
 		{
-			Items.bexv = null;
-			Items.bexw = null;
+			Items.FontIndex = null;
+			Items.FormatIndex = null;
 		}
 		return fileNames;
 	}

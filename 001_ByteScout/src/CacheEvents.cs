@@ -335,7 +335,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
             throw new Bytescout.Spreadsheet.SpreadsheetException(string.Format(ResourceStrings.DecodeString("", 63281), fileName));
 
         Items.Cache = this;
-        Items.Directory = directory;
+        Items.SourceName = directory;
     }
 
     public void LoadStream(Stream stream)

@@ -1283,7 +1283,7 @@ SpreadsheetException("WARNING: Unmerging this cell will remove the merge region 
 	}
 
 	public void Recalculate() {
-		if(!worksheet.Workbook.Settings.Calculation.Enabled) {
+		if(!worksheet.Workbook.Cache.Settings.Enabled) {
 			throw new Exception("sdcoe");
 		}
 

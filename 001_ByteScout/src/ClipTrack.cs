@@ -284,7 +284,7 @@ internal class ClipTrack : TrackItem
             // Sums the bdfx values of the columns before the index, adds Truncate(128 / bexf),
             // divides by 256, then multiplies by bexf and bexd. For example, with bexf = 7 the
             // added term is Truncate(18.28) = 18.
-            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.bexf)) / 256.0) * (double)this.worksheet.Workbook.bexf * (double)this.worksheet.Workbook.bexd;
+            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.MaxDigitWidth)) / 256.0) * (double)this.worksheet.Workbook.MaxDigitWidth * (double)this.worksheet.Workbook.HorizontalScale;
         }
     }
     public int EndIndex
@@ -339,7 +339,7 @@ internal class ClipTrack : TrackItem
                 {
                     num += (uint)this.worksheet.Columns[i].chzw;
                 }
-                return (double)(num * this.worksheet.Workbook.bexe / 20u);
+                return (double)(num * this.worksheet.Workbook.VerticalScale / 20u);
             }
             return this.StartTicks / 20.0;
         }
@@ -347,7 +347,7 @@ internal class ClipTrack : TrackItem
         {
             if (this.Proportional)
             {
-                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.bexe);
+                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.VerticalScale);
                 this.StartTicks = 0.0;
                 while (num > 0.0)
                 {

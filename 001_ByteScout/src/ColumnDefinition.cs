@@ -17,7 +17,7 @@ internal class ColumnDefinition
         this.package = package;
         minIndex = -1;
         maxIndex = -1;
-        if (column.widthRaw != sheet.CharacterLimit || column.IsSelected || column.borderFormat != sheet.Workbook.Formats[0])
+        if (column.widthRaw != sheet.CharacterLimit || column.IsSelected || column.borderFormat != sheet.Workbook.FormatIndex[0])
         {
             minIndex = column.ColumnIndex + 1;
             maxIndex = column.ColumnIndex + 1;

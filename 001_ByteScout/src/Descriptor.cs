@@ -23,16 +23,16 @@ internal Descriptor(byte[] data, uint offset)
         m_numFonts = ReadUInt16(0);
         m_nameLength = ReadUInt16(2);
         if (m_numFonts == 0)
-            m_fontType = CellKind2.FontCollectionRecord;
+            m_fontType = CellKind2.OleLink;
         else if ((m_numFonts == 0x0001) && (m_nameLength == GOLDEN_SIGNATURE))
-            m_fontType = CellKind2.GoldenFontCollectionRecord;
+            m_fontType = CellKind2.AddIn;
         else if (m_nameLength == WINDOW2_SIGNATURE)
-            m_fontType = CellKind2.Window2FontCollectionRecord;
+            m_fontType = CellKind2.Local;
         else if ((m_nameLength > 0) && (m_nameLength < 256))
         {
             int i, pos;
 
-            m_fontType = CellKind2.FontRecord;
+            m_fontType = CellKind2.External;
             m_altFontNames = new StringList();
             pos = End + 4;
             m_fontName = StringCodec.ReadFlaggedString(this.data, pos, m_nameLength);
@@ -56,12 +56,12 @@ internal Descriptor(byte[] data, uint offset)
         System.BitConverter.GetBytes(nameLength).CopyTo(data, 4);
         m_nameLength = (ushort)WINDOW2_SIGNATURE;
         System.BitConverter.GetBytes(m_nameLength).CopyTo(data, 6);
-        m_fontType = CellKind2.Window2FontCollectionRecord;
+        m_fontType = CellKind2.Local;
     }
 
     internal Descriptor(CellKind2 type)
     {
-        if (type == CellKind2.GoldenFontCollectionRecord)
+        if (type == CellKind2.AddIn)
         {
             data = new byte[8];
             System.BitConverter.GetBytes((ushort)430).CopyTo(data, 0);
@@ -70,7 +70,7 @@ internal Descriptor(byte[] data, uint offset)
             System.BitConverter.GetBytes(m_numFonts).CopyTo(data, 4);
             m_nameLength = 14849;
             System.BitConverter.GetBytes((ushort)14849).CopyTo(data, 6);
-            m_fontType = CellKind2.GoldenFontCollectionRecord;
+            m_fontType = CellKind2.AddIn;
         }
         else
             throw new System.Exception(ResourceStrings.DecodeString("", 61670));
@@ -145,7 +145,7 @@ internal Descriptor(byte[] data, uint offset)
                 case (char)0x00:
                 case (char)0x04:
                     {
-                        m_fontType = CellKind2.Window2FontCollectionRecord;
+                        m_fontType = CellKind2.Local;
                         ushort numFonts = 0;
                         if( fontEntity != null )
                         {
@@ -161,7 +161,7 @@ internal Descriptor(byte[] data, uint offset)
                     break;
 
                 case ':':
-                    m_fontType = CellKind2.GoldenFontCollectionRecord;
+                    m_fontType = CellKind2.AddIn;
                     tmp.AddRange(System.BitConverter.GetBytes((ushort)1));
                     tmp.AddRange(System.BitConverter.GetBytes((ushort)(GOLDEN_SIGNATURE)));
                     break;
@@ -174,13 +174,13 @@ internal Descriptor(byte[] data, uint offset)
         {
             if (fontName[0] != (char)1 && System.Array.IndexOf(fontName, (char)3) > 0)
             {
-                m_fontType = CellKind2.FontCollectionRecord;
+                m_fontType = CellKind2.OleLink;
                 tmp.AddRange(System.BitConverter.GetBytes((ushort)0));
                 tmp.AddRange(StringCodec.EncodeWordString(new string(fontName)));
             }
             else if (fontName[0] != (char)3)
             {
-                m_fontType = CellKind2.Window2FontCollectionRecord;
+                m_fontType = CellKind2.Local;
                 ushort numFonts = 0;
                 if( fontEntity != null )
                 {
@@ -239,14 +239,14 @@ internal Descriptor(byte[] data, uint offset)
         ushort nameLength = ReadUInt16(2);
 
         if (numFonts == 0)
-            m_fontType = CellKind2.FontCollectionRecord;
+            m_fontType = CellKind2.OleLink;
         else if ((numFonts == 0x0001) && (nameLength == GOLDEN_SIGNATURE))
-            m_fontType = CellKind2.GoldenFontCollectionRecord;
+            m_fontType = CellKind2.AddIn;
         else if (nameLength == WINDOW2_SIGNATURE)
-            m_fontType = CellKind2.Window2FontCollectionRecord;
+            m_fontType = CellKind2.Local;
         else
         {
-            m_fontType = CellKind2.FontRecord;
+            m_fontType = CellKind2.External;
             m_altFontNames = new StringList();
             int pos = End + 2;
             if ((data[pos + 2] & 0x01) == 0x01)
@@ -281,7 +281,7 @@ internal Descriptor(byte[] data, uint offset)
 
             switch (m_fontType)
             {
-                case CellKind2.FontCollectionRecord:
+                case CellKind2.OleLink:
                     {
                         int leaf = name.IndexOf('\x03');
                         if (leaf > -1)
@@ -301,8 +301,8 @@ internal Descriptor(byte[] data, uint offset)
         {
             switch (m_fontType)
             {
-                case CellKind2.FontCollectionRecord:
-                case CellKind2.FontRecord:
+                case CellKind2.OleLink:
+                case CellKind2.External:
                     EncodedPathName rec = new EncodedPathName(data, (uint)(offset + 2));
                     return rec.DisplayName;
                 default:
@@ -315,8 +315,8 @@ internal Descriptor(byte[] data, uint offset)
     {
         switch (m_fontType)
         {
-            case CellKind2.FontCollectionRecord:
-			case CellKind2.FontRecord:
+            case CellKind2.OleLink:
+			case CellKind2.External:
                 EncodedPathName rec = new EncodedPathName(data, (uint)(offset + 2));
                 return rec.ResolveRelativeName(name);
             default:
@@ -330,8 +330,8 @@ internal Descriptor(byte[] data, uint offset)
         {
             switch (m_fontType)
             {
-                case CellKind2.FontCollectionRecord:
-                case CellKind2.FontRecord:
+                case CellKind2.OleLink:
+                case CellKind2.External:
                     if (m_fontName != null)
                         return m_fontName;
                     return RawText;
@@ -347,8 +347,8 @@ internal Descriptor(byte[] data, uint offset)
         {
             switch (m_fontType)
             {
-                case CellKind2.FontRecord:
-                case CellKind2.Window2FontCollectionRecord:
+                case CellKind2.External:
+                case CellKind2.Local:
                     return ReadUInt16(0);
                 default:
                     return 0;
@@ -358,8 +358,8 @@ internal Descriptor(byte[] data, uint offset)
         {
             switch (m_fontType)
             {
-                case CellKind2.FontRecord:
-                case CellKind2.Window2FontCollectionRecord:
+                case CellKind2.External:
+                case CellKind2.Local:
                     WriteUInt16(value, 0);
                     break;
             }
@@ -368,7 +368,7 @@ internal Descriptor(byte[] data, uint offset)
 
     public string GetStringAt(int index)
     {
-        if (m_fontType == CellKind2.FontRecord)
+        if (m_fontType == CellKind2.External)
             return m_altFontNames[index];
 
         return "";
@@ -376,7 +376,7 @@ internal Descriptor(byte[] data, uint offset)
 
     public void AddString(string str)
     {
-        if (m_fontType == CellKind2.FontRecord)
+        if (m_fontType == CellKind2.External)
         {
 		    if (m_altFontNames == null)
 		    {

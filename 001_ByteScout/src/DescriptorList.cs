@@ -43,7 +43,7 @@ internal class DescriptorList
             {
                 switch (tmp.Kind)
                 {
-                    case CellKind2.FontRecord:
+                    case CellKind2.External:
                         if (this[i].SourceName == tmp.SourceName)
                         {
                             instance.Index = i;
@@ -63,7 +63,7 @@ internal class DescriptorList
                             }
                         }
                         break;
-                    case CellKind2.Window2FontCollectionRecord:
+                    case CellKind2.Local:
                         instance.Index = i;
                         string insertName = new string(fontName);
                         int chop = insertName.IndexOf(']');
@@ -76,12 +76,12 @@ internal class DescriptorList
                             instance.Height = (short)chop;
                         }
                         break;
-                    case CellKind2.GoldenFontCollectionRecord:
+                    case CellKind2.AddIn:
                         instance.Index = i;
                         instance.Width = -2;
                         instance.Height = -2;
                         break;
-                    case CellKind2.FontCollectionRecord:
+                    case CellKind2.OleLink:
                         if (this[i].SourceName == tmp.SourceName)
                         {
                             instance.Index = i;
@@ -103,11 +103,11 @@ internal class DescriptorList
             instance.Index = m_items.Count - 1;
             switch (tmp.Kind)
             {
-                case CellKind2.FontRecord:
+                case CellKind2.External:
                     instance.Width = 0;
                     instance.Height = 0;
                     break;
-                case CellKind2.Window2FontCollectionRecord:
+                case CellKind2.Local:
                     string insertName = new string(fontName);
                     int chop = insertName.IndexOf(']');
                     if (chop > -1)
@@ -119,8 +119,8 @@ internal class DescriptorList
                         instance.Height = (short)chop;
                     }
                     break;
-                case CellKind2.GoldenFontCollectionRecord:
-                case CellKind2.FontCollectionRecord:
+                case CellKind2.AddIn:
+                case CellKind2.OleLink:
                     instance.Width = -2;
                     instance.Height = -2;
                     break;

@@ -45,7 +45,7 @@ class EncryptedContainer : SectorChainStream
         if (version.first == 4 && version.second == 4)
         {
             info = new ArchiveEntry(ResourceStrings.DecodeString("", 61067));
-            verifier = new RecordBlock(Level3.Aes);
+            verifier = new RecordBlock(Level3.RsaAes);
 
             agile = true;
 
@@ -95,7 +95,7 @@ class EncryptedContainer : SectorChainStream
             if (cipherAlgo != ResourceStrings.DecodeString("", 60054))
                 throw new SpreadsheetProtectionException("Malformed header XML");
 
-            info.Block = Level3.Aes;
+            info.Block = Level3.RsaAes;
 
             string keyBits = encryptedKeyAttrs["keyBits"].InnerText;
             if (keyBits == ResourceStrings.DecodeString("", 63582))
@@ -151,7 +151,7 @@ class EncryptedContainer : SectorChainStream
         verifier = verifierBlock;
 
         int encryptionInfoLen = 32 + info.Name.Length * 2 + 2;
-        int encryptionVerifierLen = info.Block == Level3.Rc4 ? 60 : 72;
+        int encryptionVerifierLen = info.Block == Level3.RsaFull ? 60 : 72;
 
         int encryptionHeaderLen = 12 + encryptionInfoLen + encryptionVerifierLen;
 

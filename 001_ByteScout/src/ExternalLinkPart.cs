@@ -59,12 +59,12 @@ internal class ExternalLinkPart
 		xml.BeginEntry(NewPath);
 		xml.WriteStartDocument(true);
 		xml.WriteStartElement(ResourceStrings.DecodeString("", 63212), ResourceStrings.DecodeString("", 61952));
-		if(e.Kind == CellKind2.ExternalBook)
+		if(e.Kind == CellKind2.External)
 		{
 			links = new RelationshipsPart(NewPath);
 			ExternalLinkSerializer.WriteExternalLink(xml, e, links);
 		}
-		else if(e.Kind == CellKind2.Link)
+		else if(e.Kind == CellKind2.OleLink)
 		{
 			if(e.Entries.Count > 0 && (e.GetEntry(0).Flags & 16) == 16)
 			{

@@ -18,7 +18,7 @@ internal partial class FormulaParser {
             int bookIndex;
             AreaReferenceToken area3d;
             int bookIndex3d;
-            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Reference)
+            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Control)
                 continue;
             switch (token.RecordKind) {
                 case Key.Name:
@@ -53,7 +53,7 @@ internal partial class FormulaParser {
                 case Key.NameX:
                 case Key.NameXV:
                 case Key.NameXA:
-                    if (workbook.FunctionNames[workbook.ExternSheets.GetBookIndex(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
+                    if (workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
                         break;
                     nameIndex = ((RangeRecord3)token).EndIndex;
                     if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
@@ -67,10 +67,10 @@ internal partial class FormulaParser {
                 case Key.Ref3dA:
                     cellRef3d = (MultiRangeEntry)token;
 
-                    bookIndex = sheet.Workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                    bookIndex = sheet.Workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                     if (sheet.Workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                         break;
-                    for (int sheetIndex = sheet.Workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier); sheetIndex++)
+                    for (int sheetIndex = sheet.Workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier); sheetIndex++)
                         if (sheetIndex < sheet.Workbook.Sheets.Count)
                             cells.AddCell(sheet.Workbook.Sheets[sheetIndex][(int)cellRef3d.Row, (int)cellRef3d.Column]);
                     break;
@@ -79,23 +79,23 @@ internal partial class FormulaParser {
                 case Key.Area3dA:
                     area3d = (AreaReferenceToken)token;
 
-                    bookIndex3d = workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                    bookIndex3d = workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                     if (workbook.FunctionNames[bookIndex3d].Kind != CellKind2.Local)
                         break;
 
                     if (area3d.RowFirst == 0 && area3d.RowLast == 0xffff)
-                        for (int sheetIndex=workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex); sheetIndex<=workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex);sheetIndex++)
+                        for (int sheetIndex=workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex); sheetIndex<=workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex);sheetIndex++)
                             for (int col=(int)area3d.ColumnFirst;col<= (int)area3d.ColumnLast; col++)
                                 if (sheetIndex < workbook.Sheets.Count)
                                     columns.AddIfMissing(workbook.Sheets[sheetIndex].Columns[col]);
                     if (area3d.ColumnFirst == 0 && area3d.ColumnLast == 256)
-                        for (int sheetIndex = workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex); sheetIndex <= workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex); sheetIndex++)
+                        for (int sheetIndex = workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex); sheetIndex <= workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex); sheetIndex++)
                             for (int row = (int)area3d.RowFirst; row <= (int)area3d.RowLast; row++)
                                 if (sheetIndex < workbook.Sheets.Count)
                                     rows.AddIfMissing(workbook.Sheets[sheetIndex].Rows[row]);
 
                     if ((area3d.RowFirst != 0 || area3d.RowLast != 0xffff) && (area3d.ColumnFirst != 0 || area3d.ColumnLast != 256))
-                        sheetAreas.AddIfMissing(new SheetArea(workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex), workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex), (int)area3d.RowFirst, (int)area3d.RowLast, (int)area3d.ColumnFirst, (int)area3d.ColumnLast));
+                        sheetAreas.AddIfMissing(new SheetArea(workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex), workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex), (int)area3d.RowFirst, (int)area3d.RowLast, (int)area3d.ColumnFirst, (int)area3d.ColumnLast));
 
                     break;
                 default:
@@ -135,7 +135,7 @@ internal partial class FormulaParser {
         Token3 token;
         while (position < end) {
             token = Token3.ParseToken(data, position);
-            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Reference) {
+            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Control) {
                 ushort nameIndex;
                 int bookIndex;
                 switch (token.RecordKind) {
@@ -184,7 +184,7 @@ internal partial class FormulaParser {
                     case Key.NameX:
                     case Key.NameXV:
                     case Key.NameXA:
-                        if (workbook.FunctionNames[workbook.ExternSheets.GetBookIndex(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
+                        if (workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
                             break;
                         nameIndex = ((RangeRecord3)token).EndIndex;
                         if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
@@ -196,10 +196,10 @@ internal partial class FormulaParser {
                     case Key.Ref3dV:
                     case Key.Ref3dA:
                         MultiRangeEntry cellRef3d = (MultiRangeEntry)token;
-                        bookIndex = sheet.Workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                        bookIndex = sheet.Workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                         if (sheet.Workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                             break;
-                        for (int sheetIndex = sheet.Workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier); sheetIndex++)
+                        for (int sheetIndex = sheet.Workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier); sheetIndex++)
                             if (sheetIndex < sheet.Workbook.Sheets.Count)
                                 cells.AddCell(sheet.Workbook.Sheets[sheetIndex][(int)cellRef3d.Row, (int)cellRef3d.Column]);
                         break;
@@ -208,23 +208,23 @@ internal partial class FormulaParser {
                     case Key.Area3dA:
                         AreaReferenceToken area3d = (AreaReferenceToken)token;
 
-                        bookIndex = workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                        bookIndex = workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                         if (workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                             break;
 
                         if (area3d.RowFirst == 0 && area3d.RowLast == 0xffff)
-                            for (int sheetIndex=workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex); sheetIndex<=workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex);sheetIndex++)
+                            for (int sheetIndex=workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex); sheetIndex<=workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex);sheetIndex++)
                                 for (int col=(int)area3d.ColumnFirst;col<= (int)area3d.ColumnLast; col++)
                                     if (sheetIndex < workbook.Sheets.Count)
                                         columns.AddIfMissing(workbook.Sheets[sheetIndex].Columns[col]);
                         if (area3d.ColumnFirst == 0 && area3d.ColumnLast == 256)
-                            for (int sheetIndex = workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex); sheetIndex <= workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex); sheetIndex++)
+                            for (int sheetIndex = workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex); sheetIndex <= workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex); sheetIndex++)
                                 for (int row = (int)area3d.RowFirst; row <= (int)area3d.RowLast; row++)
                                     if (sheetIndex < workbook.Sheets.Count)
                                         rows.AddIfMissing(workbook.Sheets[sheetIndex].Rows[row]);
 
                         if ((area3d.RowFirst != 0 || area3d.RowLast != 0xffff) && (area3d.ColumnFirst != 0 || area3d.ColumnLast != 256))
-                            sheetAreas.AddIfMissing(new SheetArea(workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex), workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex), (int)area3d.RowFirst, (int)area3d.RowLast, (int)area3d.ColumnFirst, (int)area3d.ColumnLast));
+                            sheetAreas.AddIfMissing(new SheetArea(workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex), workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex), (int)area3d.RowFirst, (int)area3d.RowLast, (int)area3d.ColumnFirst, (int)area3d.ColumnLast));
                         break;
                     default:
                         break;
@@ -257,7 +257,7 @@ internal partial class FormulaParser {
         CellList cells = new CellList();
         for (int index = 0; index < tokens.Count; index++) {
             Token3 token = tokens[index];
-            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Reference)
+            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Control)
                 continue;
             switch (token.RecordKind) {
                 case Key.Ref:
@@ -280,11 +280,11 @@ internal partial class FormulaParser {
                 case Key.Ref3dV:
                 case Key.Ref3dA:
                     MultiRangeEntry cellRef3d = (MultiRangeEntry)token;
-                    int bookIndex = sheet.Workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                    int bookIndex = sheet.Workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                     if (sheet.Workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                         break;
 
-                    for (int sheetIndex = sheet.Workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier); sheetIndex++)
+                    for (int sheetIndex = sheet.Workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier); sheetIndex++)
                         if (sheetIndex < sheet.Workbook.Sheets.Count)
                             cells.AddCell(sheet.Workbook.Sheets[sheetIndex][(int)cellRef3d.Row, (int)cellRef3d.Column]);
                     break;
@@ -294,10 +294,10 @@ internal partial class FormulaParser {
                     AreaReferenceToken area3d = (AreaReferenceToken)token;
                     if (area3d.RowFirst == 0 && area3d.RowLast == 0xffff || area3d.ColumnFirst == 0 && area3d.ColumnLast == 256)
                         break;
-                    int bookIndex3d = sheet.Workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                    int bookIndex3d = sheet.Workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                     if (sheet.Workbook.FunctionNames[bookIndex3d].Kind != CellKind2.Local || area3d.RowFirst == 0 || area3d.RowLast == 0xfffff || area3d.ColumnFirst == 0 || area3d.ColumnLast == 0xff)
                         break;
-                    for (int sheetIndex = sheet.Workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex); sheetIndex <= sheet.Workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex); sheetIndex++) {
+                    for (int sheetIndex = sheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex); sheetIndex <= sheet.Workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex); sheetIndex++) {
                         for (int row = (int)area3d.RowFirst; row <= (int)area3d.RowLast; row++)
                             for (int col = (int)area3d.ColumnFirst; col <= (int)area3d.ColumnLast; col++)
                                 if (sheetIndex < sheet.Workbook.Sheets.Count)
@@ -322,7 +322,7 @@ internal partial class FormulaParser {
         Token3 token;
         while (position < end) {
             token = Token3.ParseToken(data, position);
-            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Reference) {
+            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Control) {
                 switch (token.RecordKind) {
                     case Key.Ref:
                     case Key.RefV:
@@ -356,10 +356,10 @@ internal partial class FormulaParser {
                     case Key.Ref3dV:
                     case Key.Ref3dA:
                         MultiRangeEntry cellRef3d = (MultiRangeEntry)token;
-                        int bookIndex = sheet.Workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                        int bookIndex = sheet.Workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                         if (sheet.Workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                             break;
-                        for (int sheetIndex = sheet.Workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier); sheetIndex++)
+                        for (int sheetIndex = sheet.Workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier); sheetIndex <= sheet.Workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier); sheetIndex++)
                             if (sheetIndex < sheet.Workbook.Sheets.Count)
                                 cells.AddCell(sheet.Workbook.Sheets[sheetIndex][(int)cellRef3d.Row, (int)cellRef3d.Column]);
                         break;
@@ -369,11 +369,11 @@ internal partial class FormulaParser {
                         AreaReferenceToken area3d = (AreaReferenceToken)token;
                         if (area3d.RowFirst == 0 && area3d.RowLast == 0xffff || area3d.ColumnFirst == 0 && area3d.ColumnLast == 256)
                             break;
-                        int bookIndex3d = sheet.Workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                        int bookIndex3d = sheet.Workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                         if (sheet.Workbook.FunctionNames[bookIndex3d].Kind != CellKind2.Local)
                             break;
-                        int sheetIndex3d = sheet.Workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex);
-                        while (sheetIndex3d <= sheet.Workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex)) {
+                        int sheetIndex3d = sheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex);
+                        while (sheetIndex3d <= sheet.Workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex)) {
                             for (int row = (int)area3d.RowFirst; row <= (int)area3d.RowLast; row++)
                                 for (int col = (int)area3d.ColumnFirst; col <= (int)area3d.ColumnLast; col++)
                                     if (sheetIndex3d < sheet.Workbook.Sheets.Count)
@@ -396,19 +396,19 @@ internal partial class FormulaParser {
         int sheetIndex = -1;
         for (int index = 0; index < tokens.Size; index++) {
             Token3 token = tokens[index];
-            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Reference)
+            if (token.ExtensionInfo != Priority.Operand && token.ExtensionInfo != Priority.Control)
                 continue;
             switch (token.RecordKind) {
                 case Key.Ref3d:
                 case Key.Ref3dV:
                 case Key.Ref3dA:
                     MultiRangeEntry cellRef3d = (MultiRangeEntry)token;
-                    int bookIndex = workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                    int bookIndex = workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                     if (workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                         break;
-                    if (workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier) == workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier)) {
-                        if (sheetIndex == -1 || sheetIndex == workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier)) {
-                            sheetIndex = workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier);
+                    if (workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier) == workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier)) {
+                        if (sheetIndex == -1 || sheetIndex == workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier)) {
+                            sheetIndex = workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier);
                             break;
                         }
                     }
@@ -417,16 +417,16 @@ internal partial class FormulaParser {
                 case Key.Area3dV:
                 case Key.Area3dA:
                     AreaReferenceToken area3d = (AreaReferenceToken)token;
-                    int bookIndex3d = workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                    int bookIndex3d = workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                     if (workbook.FunctionNames[bookIndex3d].Kind != CellKind2.Local)
                         break;
-                    if (workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex) != workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex)) {
+                    if (workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex) != workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex)) {
                         return 0;
                     }
 
                     if (sheetIndex == -1) {
-                        sheetIndex = workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex);
-                    } else if (sheetIndex != workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex)) {
+                        sheetIndex = workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex);
+                    } else if (sheetIndex != workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)) {
                         return 0;
                     }
                     break;
@@ -445,18 +445,18 @@ internal partial class FormulaParser {
         Token3 token;
         while (position < end) {
             token = Token3.ParseToken(data, position);
-            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Reference) {
+            if (token.ExtensionInfo == Priority.Operand || token.ExtensionInfo == Priority.Control) {
                 switch (token.RecordKind) {
                     case Key.Ref3d:
                     case Key.Ref3dV:
                     case Key.Ref3dA:
                         MultiRangeEntry cellRef3d = (MultiRangeEntry)token;
-                        int bookIndex = workbook.ExternSheets.GetBookIndex(cellRef3d.Identifier);
+                        int bookIndex = workbook.ExternalSheets.GetFirstValue(cellRef3d.Identifier);
                         if (workbook.FunctionNames[bookIndex].Kind != CellKind2.Local)
                             break;
-                        if (workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier) == workbook.ExternSheets.GetLastSheet(cellRef3d.Identifier)) {
-                            if (sheetIndex == -1 || sheetIndex == workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier)) {
-                                sheetIndex = workbook.ExternSheets.GetFirstSheet(cellRef3d.Identifier);
+                        if (workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier) == workbook.ExternalSheets.GetThirdValue(cellRef3d.Identifier)) {
+                            if (sheetIndex == -1 || sheetIndex == workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier)) {
+                                sheetIndex = workbook.ExternalSheets.GetSecondValue(cellRef3d.Identifier);
                                 break;
                             }
                         }
@@ -465,15 +465,15 @@ internal partial class FormulaParser {
                     case Key.Area3dV:
                     case Key.Area3dA:
                         AreaReferenceToken area3d = (AreaReferenceToken)token;
-                        int bookIndex3d = workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+                        int bookIndex3d = workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
                         if (workbook.FunctionNames[bookIndex3d].Kind != CellKind2.Local)
                             break;
-                        if (workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex) != workbook.ExternSheets.GetLastSheet(area3d.ExternalSheetIndex)) {
+                        if (workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex) != workbook.ExternalSheets.GetThirdValue(area3d.ExternalSheetIndex)) {
                             return 0;
                         }
                         if (sheetIndex == -1) {
-                            sheetIndex = workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex);
-                        } else if (sheetIndex != workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex)) {
+                            sheetIndex = workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex);
+                        } else if (sheetIndex != workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)) {
                             return 0;
                         }
                         break;
@@ -489,9 +489,9 @@ internal partial class FormulaParser {
     internal static object ResolveReferenceValue(MultiRangeEntry reference, Cell cell) {
         ushort identifier = reference.Identifier;
         try {
-            int bookIndex = cell.Worksheet.Workbook.ExternSheets.GetBookIndex(identifier);
+            int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(identifier);
             if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
-                return cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternSheets.GetFirstSheet(identifier)][(int)reference.Row, (int)reference.Column].Value;
+                return cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(identifier)][(int)reference.Row, (int)reference.Column].Value;
             if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
                 return reference.GetValue();
         } catch (System.IndexOutOfRangeException) {
@@ -559,10 +559,10 @@ internal partial class FormulaParser {
 
         if (result is AreaReferenceToken) {
             AreaReferenceToken area3d = (AreaReferenceToken)result;
-            int bookIndex = cell.Worksheet.Workbook.ExternSheets.GetBookIndex(area3d.ExternalSheetIndex);
+            int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(area3d.ExternalSheetIndex);
             Worksheet target;
             if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local) {
-                target = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex)];
+                target = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)];
                 if (shared)
                     return target[(int)(area3d.RowFirst + rowOffset), (int)(area3d.ColumnFirst + columnOffset)];
                 else {
@@ -576,11 +576,11 @@ internal partial class FormulaParser {
             } else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External) {
                 Descriptor descriptor = cell.Worksheet.Workbook.FunctionNames[bookIndex];
                 CacheEvents external = new CacheEvents() {
-                    PrimaryText = cell.Worksheet.Workbook.Source.PrimaryText,
-                    SecondaryText = cell.Worksheet.Workbook.Source.SecondaryText
+                    PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText,
+                    SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText
                 };
                 external.LoadFile(descriptor.RawText);
-                target = external.Items.Sheets[cell.Worksheet.Workbook.ExternSheets.GetFirstSheet(area3d.ExternalSheetIndex)];
+                target = external.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)];
                 if (shared)
                     return target[(int)(area3d.RowFirst + rowOffset), (int)(area3d.ColumnFirst + columnOffset)];
                 else {

@@ -89,10 +89,10 @@ internal partial class FormulaParser
 		else if (result is AreaReferenceToken)
 		{
 			AreaReferenceToken reference = (AreaReferenceToken)result;
-			int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(reference.ExternalSheetIndex);
+			int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(reference.ExternalSheetIndex);
 			if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 			{
-				Worksheet sheet = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.ExternalSheetIndex)];
+				Worksheet sheet = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
 				if (shared)
 				{
 					return sheet[(int)(reference.RowFirst + rowOffset), (int)(reference.ColumnFirst + columnOffset)];
@@ -111,10 +111,10 @@ internal partial class FormulaParser
 			{
 				Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
 				CacheEvents loader = new CacheEvents();
-				loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-				loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+				loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+				loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 				loader.LoadFile(book.RawText);
-				Worksheet sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.ExternalSheetIndex)];
+				Worksheet sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
 				if (shared)
 				{
 					return sheet[(int)(reference.RowFirst + rowOffset), (int)(reference.ColumnFirst + columnOffset)];
@@ -208,14 +208,14 @@ internal partial class FormulaParser
 					else if (token.RecordKind == Key.NameX || token.RecordKind == Key.NameXV || token.RecordKind == Key.NameXA)
 					{
 						RangeRecord3 nameX = (RangeRecord3)token;
-						Descriptor book = cell.Worksheet.Workbook.FunctionNames[cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(nameX.StartIndex)];
+						Descriptor book = cell.Worksheet.Workbook.FunctionNames[cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(nameX.StartIndex)];
 						if (book.Kind == CellKind2.AddIn)
 						{
 							BiffRecord entry = book.GetEntry(nameX.EndIndex);
 							if (entry != null && entry is TextRecord) stack.Push(((TextRecord)entry).Text);
 							else break;
 						}
-						else if (book.Kind == CellKind2.Linked)
+						else if (book.Kind == CellKind2.OleLink)
 						{
 							string linkPath = book.RawText;
 							if (linkPath.LastIndexOf('\\') >= 0)
@@ -235,11 +235,11 @@ internal partial class FormulaParser
 							sheetReference = sheetReference.Trim('!');
 							if (fileName != null && fileName.Length > 0 && sheetReference.Length > 0)
 							{
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									Workbook linkedBook = loader.Items;
 									string sheetPart = sheetReference.Substring(0, sheetReference.LastIndexOf('!'));
@@ -274,7 +274,7 @@ internal partial class FormulaParser
 							StringBuilder path = new StringBuilder();
 							if (book.RawText.Substring(book.RawText.Length - 4).ToLower() == ".dll")
 							{
-								if (cell.Worksheet.Workbook.Owner.Info.ThrowOnError || changedHandler != null)
+								if (cell.Worksheet.Workbook.Cache.Info.ThrowOnError || changedHandler != null)
 									throw new Bytescout.Spreadsheet.FormulaCalculationException("Unable to calculate formula.");
 								else
 									return FormulaError.NameOverflow;
@@ -306,11 +306,11 @@ internal partial class FormulaParser
 						MultiRangeEntry reference = (MultiRangeEntry)token;
 						try
 						{
-							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(reference.Identifier);
+							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(reference.Identifier);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
 								EgkList sheets = new EgkList();
-								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
 								}
@@ -319,15 +319,15 @@ internal partial class FormulaParser
 							else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 							{
 								Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-								string fileName = book.ResolveText(cell.Worksheet.Workbook.BasePath);
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								string fileName = book.ResolveText(cell.Worksheet.Workbook.SourceName);
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									EgkList loadedSheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
 									}
@@ -336,7 +336,7 @@ internal partial class FormulaParser
 								else
 								{
 									EgkList sheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
 										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
@@ -367,11 +367,11 @@ internal partial class FormulaParser
 						AreaReferenceToken area = (AreaReferenceToken)token;
 						try
 						{
-							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(area.ExternalSheetIndex);
+							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(area.ExternalSheetIndex);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
 								EgkList sheets = new EgkList();
-								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
 								}
@@ -380,15 +380,15 @@ internal partial class FormulaParser
 							else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 							{
 								Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-								string fileName = book.ResolveText(cell.Worksheet.Workbook.BasePath);
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								string fileName = book.ResolveText(cell.Worksheet.Workbook.SourceName);
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									EgkList loadedSheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
 									}
@@ -397,7 +397,7 @@ internal partial class FormulaParser
 								else
 								{
 									EgkList sheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
 										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
@@ -459,11 +459,11 @@ internal partial class FormulaParser
 						TextPair structured = ((TextPair)token);
 						string tableName = structured.First;
 						CellFormatRecord table = null;
-						for (int tableIndex = 0; tableIndex < cell.Worksheet.Workbook.CellFormats.Count; tableIndex++)
+						for (int tableIndex = 0; tableIndex < cell.Worksheet.Workbook.CellFormatRecords.Count; tableIndex++)
 						{
-							if (cell.Worksheet.Workbook.CellFormats[tableIndex].Formula == tableName)
+							if (cell.Worksheet.Workbook.CellFormatRecords[tableIndex].Formula == tableName)
 							{
-								table = cell.Worksheet.Workbook.CellFormats[tableIndex];
+								table = cell.Worksheet.Workbook.CellFormatRecords[tableIndex];
 								break;
 							}
 						}

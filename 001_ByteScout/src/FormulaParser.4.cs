@@ -92,7 +92,7 @@ internal partial class FormulaParser
 
 						if (path != null && path.Length > 0 && range.Length > 0)
 						{
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								var external = new CacheEvents()
 								{
@@ -171,7 +171,7 @@ internal partial class FormulaParser
 
 						Cell target;
 
-						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Internal)
+						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
 							EgkList sheets = new EgkList();
 
@@ -186,9 +186,9 @@ internal partial class FormulaParser
 						else if (workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 						{
 							Descriptor book = workbook.FunctionNames[bookIndex];
-							string path = book.ResolveText(workbook.FileName);
+							string path = book.ResolveText(workbook.SourceName);
 
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
@@ -249,7 +249,7 @@ internal partial class FormulaParser
 					try
 					{
 						int bookIndex = workbook.ExternalSheets.GetFirstValue(reference.ExternalSheetIndex);
-						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Internal)
+						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
 							EgkList sheets = new EgkList();
 
@@ -264,9 +264,9 @@ internal partial class FormulaParser
 						else if (workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 						{
 							Descriptor book = workbook.FunctionNames[bookIndex];
-							string path = book.ResolveText(workbook.FileName);
+							string path = book.ResolveText(workbook.SourceName);
 
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
@@ -468,7 +468,7 @@ internal partial class FormulaParser
 		{
 			CellKind2 kind = workbook.FunctionNames[index].Kind;
 
-			if (kind == CellKind2.Internal)
+			if (kind == CellKind2.Local)
 			{
 				bookIndex = index;
 				for (ushort item = 0; item < workbook.ExternalSheets.EntryCount; item++)

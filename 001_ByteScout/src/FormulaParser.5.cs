@@ -68,13 +68,13 @@ internal partial class FormulaParser
 						}
 					}
 				}
-				if (workbook.SheetReferences == null)
+				if (workbook.ExternalSheets == null)
 				{
-					workbook.SheetReferences = new LookupTableRecord();
+					workbook.ExternalSheets = new LookupTableRecord();
 				}
-				for (ushort entry = 0; entry < workbook.SheetReferences.EntryCount; entry += 1)
+				for (ushort entry = 0; entry < workbook.ExternalSheets.EntryCount; entry += 1)
 				{
-					if ((int)workbook.SheetReferences.GetFirstValue(entry) == bookNumber - 1 && workbook.SheetReferences.GetSecondValue(entry) == firstSheet && workbook.SheetReferences.GetThirdValue(entry) == lastSheet)
+					if ((int)workbook.ExternalSheets.GetFirstValue(entry) == bookNumber - 1 && workbook.ExternalSheets.GetSecondValue(entry) == firstSheet && workbook.ExternalSheets.GetThirdValue(entry) == lastSheet)
 					{
 						existingEntry = (int)entry;
 						break;
@@ -84,8 +84,8 @@ internal partial class FormulaParser
 				{
 					return new LabelRecord2((ushort)existingEntry);
 				}
-				workbook.SheetReferences.InsertEntry((ushort)(bookNumber - 1), firstSheet, lastSheet);
-				return new LabelRecord2((ushort)(workbook.SheetReferences.EntryCount - 1));
+				workbook.ExternalSheets.InsertEntry((ushort)(bookNumber - 1), firstSheet, lastSheet);
+				return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 			}
 			CacheEvents externalBook = new CacheEvents();
 			externalBook.PrimaryText = workbook.Cache.PrimaryText;
@@ -109,17 +109,17 @@ internal partial class FormulaParser
 			}
 			if (bookIndex > -1)
 			{
-				workbook.SheetReferences.InsertEntry((ushort)bookIndex, firstSheet, lastSheet);
-				return new LabelRecord2((ushort)(workbook.SheetReferences.EntryCount - 1));
+				workbook.ExternalSheets.InsertEntry((ushort)bookIndex, firstSheet, lastSheet);
+				return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 			}
 			Descriptor descriptor = new Descriptor(text, externalBook.Worksheets);
 			workbook.FunctionNames.Add(descriptor);
-			if (workbook.SheetReferences == null)
+			if (workbook.ExternalSheets == null)
 			{
-				workbook.SheetReferences = new LookupTableRecord();
+				workbook.ExternalSheets = new LookupTableRecord();
 			}
-			workbook.SheetReferences.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), firstSheet, lastSheet);
-			return new LabelRecord2((ushort)(workbook.SheetReferences.EntryCount - 1));
+			workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), firstSheet, lastSheet);
+			return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 		}
 		ushort sheetIndex = workbook.Sheets.GetSheetIndex(reference.Trim(new char[]
 		{
@@ -134,16 +134,16 @@ internal partial class FormulaParser
 		}
 		if (freeIndex > -1)
 		{
-			workbook.SheetReferences.InsertEntry((ushort)freeIndex, sheetIndex, sheetIndex);
-			return new LabelRecord2((ushort)(workbook.SheetReferences.EntryCount - 1));
+			workbook.ExternalSheets.InsertEntry((ushort)freeIndex, sheetIndex, sheetIndex);
+			return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 		}
 		workbook.FunctionNames.Add(new Descriptor((ushort)workbook.Sheets.Count));
-		if (workbook.SheetReferences == null)
+		if (workbook.ExternalSheets == null)
 		{
-			workbook.SheetReferences = new LookupTableRecord();
+			workbook.ExternalSheets = new LookupTableRecord();
 		}
-		workbook.SheetReferences.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), sheetIndex, sheetIndex);
-		return new LabelRecord2((ushort)(workbook.SheetReferences.EntryCount - 1));
+		workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), sheetIndex, sheetIndex);
+		return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 	}
 
 	private static double ParseDouble(string text)

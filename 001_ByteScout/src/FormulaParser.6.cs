@@ -208,9 +208,9 @@ internal partial class FormulaParser
                                     }
                                     else
                                     {
-                                        if (stack.ContainsTarget(Key.OpenParenthesis))
+                                        if (stack.ContainsTarget(Key.OpenParen))
                                         {
-                                            while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                                            while ((stack.Peek().RecordKind != Key.OpenParen))
                                             {
                                                 tokens.Add(stack.Pop());
                                             }
@@ -243,7 +243,7 @@ internal partial class FormulaParser
                                     }
                                     else
                                     {
-                                        while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                                        while ((stack.Peek().RecordKind != Key.OpenParen))
                                         {
                                             if ((buffer.Length > 0))
                                             {
@@ -278,7 +278,7 @@ internal partial class FormulaParser
                     if ((buffer.Length > 0))
                     {
                         if (((op != null)
-                                    && (op.RecordKind == Key.OpenParenthesis)))
+                                    && (op.RecordKind == Key.OpenParen)))
                         {
                             string name = buffer.ToString();
                             int functionIndex = FindOperatorIndex(name);
@@ -299,9 +299,9 @@ internal partial class FormulaParser
                             {
                                 // check for defined functions
                                 bool isDefined = false;
-                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.bewo))
+                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.AddInLocaleCode))
                                 {
-                                    isDefined = ((SortedList)(FunctionRegistry.FunctionTablesByCode[workbook.bewo])).ContainsKey(name);
+                                    isDefined = ((SortedList)(FunctionRegistry.FunctionTablesByCode[workbook.AddInLocaleCode])).ContainsKey(name);
                                 }
                                 if ((isDefined == false))
                                 {
@@ -309,22 +309,22 @@ internal partial class FormulaParser
                                 }
                                 if ((isDefined == true))
                                 {
-                                    if ((workbook.bexb == -1))
+                                    if ((workbook.AddInSheetIndex == -1))
                                     {
                                         Descriptor descriptor = new Descriptor(CellKind2.AddIn);
                                         descriptor.AddEntry(new TextRecord(name));
                                         workbook.FunctionNames.Add(descriptor);
-                                        if ((workbook.bewx == null))
+                                        if ((workbook.ExternalSheets == null))
                                         {
-                                            workbook.bewx = new LookupTableRecord();
+                                            workbook.ExternalSheets = new LookupTableRecord();
                                         }
-                                        workbook.bewx.InsertEntry(((ushort)((workbook.FunctionNames.cjlj - 1))), 65534, 65534);
-                                        workbook.bexb = (workbook.bewx.EntryCount - 1);
-                                        tokens.Add(new RangeRecord3(((ushort)(workbook.bexb)), ((ushort)(1))));
+                                        workbook.ExternalSheets.InsertEntry(((ushort)((workbook.FunctionNames.cjlj - 1))), 65534, 65534);
+                                        workbook.AddInSheetIndex = (workbook.ExternalSheets.EntryCount - 1);
+                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(1))));
                                     }
                                     else
                                     {
-                                        Descriptor descriptor = workbook.FunctionNames[workbook.bewx.GetFirstValue(((ushort)(workbook.bexb)))];
+                                        Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((ushort)(workbook.AddInSheetIndex)))];
                                         int nameIndex = -1;
                                         int entry;
                                         for (entry = 0; (entry < descriptor.Entries.ckfl); entry++)
@@ -340,7 +340,7 @@ internal partial class FormulaParser
                                             descriptor.AddEntry(new TextRecord(buffer.ToString()));
                                             nameIndex = descriptor.Entries.ckfl;
                                         }
-                                        tokens.Add(new RangeRecord3(((ushort)(workbook.bexb)), ((ushort)(nameIndex))));
+                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(nameIndex))));
                                     }
                                 }
                                 else
@@ -381,7 +381,7 @@ internal partial class FormulaParser
                     }
                     if ((op != null))
                     {
-                        if ((op.RecordKind == Key.OpenParenthesis))
+                        if ((op.RecordKind == Key.OpenParen))
                         {
                             stack.Push(op);
                             if ((stack.Peek() is ReferenceToken))
@@ -395,9 +395,9 @@ internal partial class FormulaParser
                             }
                         }
                         // right parenthesis
-                        else if ((op.RecordKind == Key.CloseParenthesis))
+                        else if ((op.RecordKind == Key.CloseParen))
                         {
-                            while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                            while ((stack.Peek().RecordKind != Key.OpenParen))
                             {
                                 tokens.Add(stack.Pop());
                             }
@@ -443,7 +443,7 @@ internal partial class FormulaParser
                                         && (op.tagValue <= stack.Peek().tagValue)) 
                                         || ((stack.Peek() is UnaryOperatorBase) 
                                         && (op.tagValue < stack.Peek().tagValue))) 
-                                        && (op.RecordKind != Key.OpenParenthesis)))
+                                        && (op.RecordKind != Key.OpenParen)))
                             {
                                 tokens.Add(stack.Pop());
                             }
@@ -526,11 +526,11 @@ internal partial class FormulaParser
             {
                 if ((index == (tokens.Count - 1)))
                 {
-                    tokens[index].Kind = Key.ArrayValue;
+                    tokens[index].Kind = Key.ArrayV;
                 }
                 else
                 {
-                    tokens[index].Kind = Key.ArrayArray;
+                    tokens[index].Kind = Key.ArrayA;
                 }
             }
         }
@@ -551,9 +551,9 @@ internal partial class FormulaParser
             Key kind = tokens[index].Kind;
             switch (kind)
             {
-                case Key.ArrayReference:
-                case Key.ArrayValue:
-                case Key.ArrayArray:
+                case Key.Array:
+                case Key.ArrayV:
+                case Key.ArrayA:
                     ArrayConstantToken arrayToken = (ArrayConstantToken)(tokens[index]);
                     output.AddBuffer(arrayToken.ToBuffer());
                     arrays.AddRange(SerializeArray(arrayToken.Values));

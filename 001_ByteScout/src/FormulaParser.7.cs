@@ -299,14 +299,14 @@ internal partial class FormulaParser
                             }
                             else if (formula[pos] == '[')
                             {
-                                if (workbook.Tables != null && workbook.Tables.Count > 0)
+                                if (workbook.CellFormatRecords != null && workbook.CellFormatRecords.Count > 0)
                                 {
                                     tableIndex = -1;
                                     tableName = buffer.ToString();
 
-                                    for (index = 0; index < workbook.Tables.Count; index++)
+                                    for (index = 0; index < workbook.CellFormatRecords.Count; index++)
                                     {
-                                        if (tableName == workbook.Tables[index].Name)
+                                        if (tableName == workbook.CellFormatRecords[index].Formula)
                                         {
                                             tableIndex = index;
                                             break;
@@ -343,7 +343,7 @@ internal partial class FormulaParser
                                 }
                                 else
                                 {
-                                    if (workbook.ExternSheets != null && workbook.ExternSheets.EntryCount > 0 && workbook.FunctionNames != null && buffer.Length == 0)
+                                    if (workbook.ExternalSheets != null && workbook.ExternalSheets.EntryCount > 0 && workbook.FunctionNames != null && buffer.Length == 0)
                                     {
                                         offset = 1;
                                         digits = "";
@@ -399,9 +399,9 @@ internal partial class FormulaParser
                             {
                                 isAddIn = false;
 
-                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.LanguageCode))
+                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.AddInLocaleCode))
                                 {
-                                    isAddIn = ((System.Collections.SortedList)FunctionRegistry.FunctionTablesByCode[workbook.LanguageCode]).ContainsKey(functionName);
+                                    isAddIn = ((System.Collections.SortedList)FunctionRegistry.FunctionTablesByCode[workbook.AddInLocaleCode]).ContainsKey(functionName);
                                 }
 
                                 if (!isAddIn)
@@ -417,18 +417,18 @@ internal partial class FormulaParser
                                         descriptor.AddEntry(new TextRecord(functionName));
                                         workbook.FunctionNames.Add(descriptor);
 
-                                        if (workbook.ExternSheets == null)
+                                        if (workbook.ExternalSheets == null)
                                         {
-                                            workbook.ExternSheets = new LookupTableRecord();
+                                            workbook.ExternalSheets = new LookupTableRecord();
                                         }
 
-                                        workbook.ExternSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
-                                        workbook.AddInSheetIndex = workbook.ExternSheets.EntryCount - 1;
+                                        workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
+                                        workbook.AddInSheetIndex = workbook.ExternalSheets.EntryCount - 1;
                                         tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, (ushort)1));
                                     }
                                     else
                                     {
-                                        addInDescriptor = workbook.FunctionNames[workbook.ExternSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
+                                        addInDescriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
                                         nameIndex = -1;
 
                                         for (entryIndex = 0; entryIndex < addInDescriptor.Entries.Count; entryIndex++)

@@ -277,9 +277,9 @@ internal partial class FormulaParser
 						else
 						{
 							bool isAddIn = false;
-							if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.bewo))
+							if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.AddInLocaleCode))
 							{
-								isAddIn = ((SortedList)FunctionRegistry.FunctionTablesByCode[workbook.bewo]).ContainsKey(name);
+								isAddIn = ((SortedList)FunctionRegistry.FunctionTablesByCode[workbook.AddInLocaleCode]).ContainsKey(name);
 							}
 							if (!isAddIn)
 							{
@@ -287,22 +287,22 @@ internal partial class FormulaParser
 							}
 							if (isAddIn)
 							{
-								if (workbook.bexb == -1)
+								if (workbook.AddInSheetIndex == -1)
 								{
 									Descriptor descriptor = new Descriptor(CellKind2.AddIn);
 									descriptor.AddEntry(new TextRecord(name));
 									workbook.FunctionNames.Add(descriptor);
-									if (workbook.bewx == null)
+									if (workbook.ExternalSheets == null)
 									{
-										workbook.bewx = new LookupTableRecord();
+										workbook.ExternalSheets = new LookupTableRecord();
 									}
-									workbook.bewx.InsertEntry((ushort)(workbook.FunctionNames.cjlj - 1), 65534, 65534);
-									workbook.bexb = (int)(workbook.bewx.EntryCount - 1);
-									tokens.Add(new RangeRecord3((ushort)workbook.bexb, 1));
+									workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.cjlj - 1), 65534, 65534);
+									workbook.AddInSheetIndex = (int)(workbook.ExternalSheets.EntryCount - 1);
+									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, 1));
 								}
 								else
 								{
-									Descriptor descriptor = workbook.FunctionNames[(int)workbook.bewx.GetFirstValue((ushort)workbook.bexb)];
+									Descriptor descriptor = workbook.FunctionNames[(int)workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
 									int position = -1;
 									for (int j = 0; j < descriptor.Entries.ckfl; j++)
 									{
@@ -317,7 +317,7 @@ internal partial class FormulaParser
 										descriptor.AddEntry(new TextRecord(buffer.ToString()));
 										position = descriptor.Entries.ckfl;
 									}
-									tokens.Add(new RangeRecord3((ushort)workbook.bexb, (ushort)position));
+									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, (ushort)position));
 								}
 							}
 							else

@@ -61,11 +61,11 @@ internal partial class FormulaParser
         }
       }
     }
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
       {
         entryIndex = (int) index;
         break;
@@ -73,8 +73,8 @@ internal partial class FormulaParser
     }
     if (entryIndex <= -1)
     {
-      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new AreaReferenceToken((ushort) (workbook.bewx.EntryCount - 1), CellRange3.ParseRange(range));
+      workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new AreaReferenceToken((ushort) (workbook.ExternalSheets.EntryCount - 1), CellRange3.ParseRange(range));
     }
     return (Token3) new AreaReferenceToken((ushort) entryIndex, CellRange3.ParseRange(range));
   }
@@ -87,12 +87,12 @@ internal partial class FormulaParser
     if (index <= -1)
       throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", (object) bookName));
     workbook.FunctionNames[index].bgom(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
     int entryIndex = -1;
-    for (ushort entry = 0; (int) entry < (int) workbook.bewx.EntryCount; ++entry)
+    for (ushort entry = 0; (int) entry < (int) workbook.ExternalSheets.EntryCount; ++entry)
     {
-      if ((int) workbook.bewx.GetFirstValue(entry) == index && (int) workbook.bewx.GetSecondValue(entry) == 65534 && (int) workbook.bewx.GetThirdValue(entry) == 65534)
+      if ((int) workbook.ExternalSheets.GetFirstValue(entry) == index && (int) workbook.ExternalSheets.GetSecondValue(entry) == 65534 && (int) workbook.ExternalSheets.GetThirdValue(entry) == 65534)
       {
         entryIndex = (int) entry;
         break;
@@ -100,8 +100,8 @@ internal partial class FormulaParser
     }
     if (entryIndex > -1)
       return (Token3) new LabelRecord2((ushort) entryIndex);
-    workbook.bewx.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
-    return (Token3) new LabelRecord2((ushort) (workbook.bewx.EntryCount - 1));
+    workbook.ExternalSheets.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
+    return (Token3) new LabelRecord2((ushort) (workbook.ExternalSheets.EntryCount - 1));
   }
 
   internal static Token3 ParseCellToken(string reference, string cell, Workbook workbook)
@@ -160,11 +160,11 @@ internal partial class FormulaParser
         }
       }
     }
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
       {
         entryIndex = (int) index;
         break;
@@ -172,8 +172,8 @@ internal partial class FormulaParser
     }
     if (entryIndex <= -1)
     {
-      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new MultiRangeEntry((ushort) (workbook.bewx.EntryCount - 1), CellAddress.ParseA1(cell));
+      workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new MultiRangeEntry((ushort) (workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(cell));
     }
     return (Token3) new MultiRangeEntry((ushort) entryIndex, CellAddress.ParseA1(cell));
   }

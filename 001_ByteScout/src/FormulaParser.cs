@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
-internal class FormulaParser
+internal partial class FormulaParser
 {
 	public static event ResultCallback Changed
 	{
@@ -123,8 +123,8 @@ internal class FormulaParser
 					else if (token.RecordKind == Key.NameX || token.RecordKind == Key.NameXV || token.RecordKind == Key.NameXA)
 					{
 						StringBuilder stringBuilder2 = new StringBuilder();
-						Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetBookIndex(((RangeRecord3)token).StartIndex)];
-						if (descriptor.Kind == CellKind2.Internal)
+						Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)];
+						if (descriptor.Kind == CellKind2.Local)
 						{
 							BiffRecord record = descriptor.GetEntry(((RangeRecord3)token).EndIndex);
 							if (record != null && record is TextRecord)
@@ -163,7 +163,7 @@ internal class FormulaParser
 						}
 						else
 						{
-							if (descriptor.Kind == CellKind2.DdeOle)
+							if (descriptor.Kind == CellKind2.OleLink)
 							{
 								stringBuilder2.Append(descriptor.SourceName);
 								if (stringBuilder2.ToString().LastIndexOf('\\') >= 0)
@@ -244,7 +244,7 @@ internal class FormulaParser
 						stringBuilder6.Append(token.ToString());
 						stack.Push(stringBuilder6);
 					}
-					else if (token.RecordKind == Key.Literal)
+					else if (token.RecordKind == Key.Str)
 					{
 						stack.Push(token.ToString());
 					}
@@ -778,8 +778,8 @@ internal class FormulaParser
 					else if (token.RecordKind == Key.NameX || token.RecordKind == Key.NameXV || token.RecordKind == Key.NameXA)
 					{
 						StringBuilder stringBuilder10 = new StringBuilder();
-						Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetBookIndex(((RangeRecord3)token).StartIndex)];
-						if (descriptor.Kind == CellKind2.Internal)
+						Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)];
+						if (descriptor.Kind == CellKind2.Local)
 						{
 							BiffRecord record = descriptor.GetEntry(((RangeRecord3)token).EndIndex);
 							if (record != null && record is TextRecord)
@@ -806,7 +806,7 @@ internal class FormulaParser
 						}
 						else
 						{
-							if (descriptor.Kind == CellKind2.DdeOle)
+							if (descriptor.Kind == CellKind2.OleLink)
 							{
 								stringBuilder10.Append(descriptor.SourceName);
 								if (stringBuilder10.ToString().LastIndexOf('\\') >= 0)

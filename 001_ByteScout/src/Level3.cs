@@ -1,6 +1,6 @@
 internal enum Level3
 {
-	Option0,
-	Option1,
-	Option24 = 24
+	Standard,
+	RsaFull,
+	RsaAes = 24
 }

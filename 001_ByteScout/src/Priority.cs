@@ -1,9 +1,9 @@
 internal enum Priority
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5
+	Unary,
+	Binary,
+	Function,
+	Operand,
+	Constant,
+	Control
 }

@@ -90,9 +90,9 @@ class ProtectedContainer : SectorChainStream
         {
             for (int k = 0; k < workbook.Thumbnails.Length; k++)
             {
-                workbook.SectionEntries[k].Id = (ushort)index;
-                table.AddRange(workbook.SectionEntries[k].ToBytes());
-                key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.EncryptionSalt, workbook.Password, index);
+                workbook.Sections[k].Id = (ushort)index;
+                table.AddRange(workbook.Sections[k].ToBytes());
+                key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.RawData, workbook.Password, index);
                 body.AddRange(Rc4Cipher.TransformWithKey(key, workbook.Thumbnails[k]));
                 index++;
             }
@@ -104,7 +104,7 @@ class ProtectedContainer : SectorChainStream
         entry.DataOffset = (uint)(body.Length + 8);
         entry.DataSize = (uint)bytes.Length;
         table.AddRange(entry.ToBytes());
-        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.EncryptionSalt, workbook.Password, index);
+        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.RawData, workbook.Password, index);
         body.AddRange(Rc4Cipher.TransformWithKey(key, bytes));
         index++;
 
@@ -114,7 +114,7 @@ class ProtectedContainer : SectorChainStream
         entry.DataOffset = (uint)(body.Length + 8);
         entry.DataSize = (uint)bytes.Length;
         table.AddRange(entry.ToBytes());
-        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.EncryptionSalt, workbook.Password, index);
+        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.RawData, workbook.Password, index);
         body.AddRange(Rc4Cipher.TransformWithKey(key, bytes));
         index++;
 
@@ -122,7 +122,7 @@ class ProtectedContainer : SectorChainStream
         header.AddRange(BitConverter.GetBytes((uint)(body.Length + 8)));
         header.AddRange(BitConverter.GetBytes((uint)(table.Length + 4)));
         table.InsertRange(0, BitConverter.GetBytes((uint)index));
-        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.EncryptionSalt, workbook.Password, 0);
+        key = CryptoHelper2.DeriveKeyAtIndex(2, workbook.EncryptionKeySize, workbook.RawData, workbook.Password, 0);
         body.AddRange(Rc4Cipher.TransformWithKey(key, table.ToArray()));
         body.InsertRange(0, Rc4Cipher.TransformWithKey(key, header.ToArray()));
         return body.ToArray();

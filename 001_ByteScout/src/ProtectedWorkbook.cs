@@ -82,7 +82,7 @@ internal class ProtectedWorkbook : CompoundFile
 				i = Directory.AddEntry(writer, ResourceStrings.DecodeString("", 58849), DirectoryEntryType.Stream);
 				Directory.Entries[i].ColorFlag = ColorKind.Black;
 			}
-			if (workbook.Password != null && workbook.Password != "" && workbook.CalculationMode == Rule.Encrypted)
+			if (workbook.Password != null && workbook.Password != "" && workbook.CalculationMode == Rule.CryptoApi)
 			{
 				SectorChainStream containerStream = new SectorChainStream();
 				containerStream.WriteBytes(ProtectedContainer.BuildContainer(workbook));
@@ -115,7 +115,7 @@ internal class ProtectedWorkbook : CompoundFile
 		{
 			writer.WriteWorkbook(workbook);
 			FindWorkbookEntry().WriteStreamData(writer.OutputBuffer.ToArray());
-			if (workbook.Password != null && workbook.Password != "" && workbook.Password != CryptoHelper2.DefaultLabel && workbook.CalculationMode == Rule.Encrypted)
+			if (workbook.Password != null && workbook.Password != "" && workbook.Password != CryptoHelper2.DefaultLabel && workbook.CalculationMode == Rule.CryptoApi)
 			{
 				DirectoryEntry entry;
 				if ((entry = Directory.FindEntry(ResourceStrings.DecodeString("", 58571))) != null)
@@ -236,7 +236,7 @@ internal class ProtectedWorkbook : CompoundFile
 		else
 		{
 			entry = Directory.FindEntry(ResourceStrings.DecodeString("", 63514));
-			if (entry == null || workbook.ProtectionData == null)
+			if (entry == null || workbook.RawData == null)
 			{
 				return;
 			}
@@ -249,7 +249,7 @@ internal class ProtectedWorkbook : CompoundFile
 			{
 				container = new ProtectedContainer(ResultStream, MiniFat, Header.MiniSectorSize, entry.StartSector);
 			}
-			container.ReadSections(workbook.Password, workbook.EncryptionKeySize, workbook.ProtectionData);
+			container.ReadSections(workbook.Password, workbook.EncryptionKeySize, workbook.RawData);
 			if (container.Manifest != null)
 			{
 				workbook.DocumentProperties = container.Manifest;
@@ -260,7 +260,7 @@ internal class ProtectedWorkbook : CompoundFile
 			}
 			if (container.Sections != null)
 			{
-				workbook.ProtectedSections = container.Sections;
+				workbook.Sections = container.Sections;
 			}
 			if (container.SectionBytes != null)
 			{

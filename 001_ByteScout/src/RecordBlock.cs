@@ -12,7 +12,7 @@ class RecordBlock
 	public RecordBlock(Level3 level)
 	{
 		this.level = level;
-		global::System.Int32 num = ((level != Level3.pic) ? 72 : 60);
+		global::System.Int32 num = ((level != Level3.RsaFull) ? 72 : 60);
 		this.data = new global::System.Byte[num];
 		this.offset = 0;
 	}
@@ -90,7 +90,7 @@ class RecordBlock
 		get
 		{
 			int num;
-			if (this.level == Level3.pic)
+			if (this.level == Level3.RsaFull)
 			{
 				num = 20;
 			}
@@ -106,7 +106,7 @@ class RecordBlock
 		set
 		{
 			int num;
-			if (this.level == Level3.pic)
+			if (this.level == Level3.RsaFull)
 			{
 				num = 20;
 			}

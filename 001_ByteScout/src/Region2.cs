@@ -1,6 +1,6 @@
 internal enum Region2 : byte
 {
-	Option0,
-	Option1,
-	Option2
+	Raw,
+	Formatted,
+	FormattedCurrency
 }

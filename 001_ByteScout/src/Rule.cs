@@ -1,6 +1,6 @@
 internal enum Rule
 {
-	Option0,
-	Option1,
-	Option2
+	Xor,
+	Rc4,
+	CryptoApi
 }

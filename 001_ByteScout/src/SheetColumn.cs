@@ -41,18 +41,18 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     internal double WidthInPoints {
         get {
-            return (widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf * worksheet.Workbook.bexd / 20d;
+            return (widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.MaxDigitWidth)) / 256d * worksheet.Workbook.MaxDigitWidth * worksheet.Workbook.HorizontalScale / 20d;
         }
         set {
-            widthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d / worksheet.Workbook.bexd * 20d);
+            widthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.MaxDigitWidth * 100d + 0.5) / 100d * 256d / worksheet.Workbook.HorizontalScale * 20d);
         }
     }
     public uint WidthInPixels {
         get {
-            return (uint)MathUtil.Truncate((widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf);
+            return (uint)MathUtil.Truncate((widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.MaxDigitWidth)) / 256d * worksheet.Workbook.MaxDigitWidth);
         }
         set {
-            WidthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d);
+            WidthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.MaxDigitWidth * 100d + 0.5) / 100d * 256d);
         }
     }
     protected uint WidthRaw {
@@ -242,7 +242,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public ushort FontSize {
         get {
-            return fontFormat.benh(worksheet.Workbook.ciow);
+            return (ushort)fontFormat.Size;
         }
         set {
             CheckFormatCellsAllowed();

@@ -525,9 +525,9 @@ internal class SheetPart
 			if (relationId != null)
 			{
 				string target = relations[relationId].Target;
-				for (int i = 0; i < sheet.Workbook.bewy.Count; i++)
+				for (int i = 0; i < sheet.Workbook.CellFormatRecords.Count; i++)
 				{
-					if (target.Substring(2) == sheet.Workbook.bewy[i].cimh.Substring(2))
+					if (target.Substring(2) == sheet.Workbook.CellFormatRecords[i].cimh.Substring(2))
 					{
 						sheet.HiddenRows.Add(i);
 						break;
@@ -704,7 +704,7 @@ internal class SheetPart
 			for (int k = 0; k < sheet.HiddenRows.Count; k++)
 			{
 				writer.WriteStartElement(ResourceStrings.DecodeString("", 62898));
-				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.bewy[sheet.HiddenRows[k]].cimh);
+				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.CellFormatRecords[sheet.HiddenRows[k]].cimh);
 				string entryPrefix = ResourceStrings.DecodeString("", 58866);
 				writer.WriteAttributeString(entryPrefix, ResourceStrings.DecodeString("", 58158), null, entryId);
 				writer.WriteEndElement();

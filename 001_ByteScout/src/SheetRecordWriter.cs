@@ -83,7 +83,7 @@ internal class SheetRecordWriter : PacketBuilder {
 					}
 				}
 
-				WriteCalcMode(SourceSheet.Workbook.cioj);
+				WriteCalcMode(SourceSheet.Workbook.CalcAutomatic);
 
 				end = sheet.CellStyles[index].bmks;
 				chunk = new byte[end - start];
@@ -299,7 +299,7 @@ internal class SheetRecordWriter : PacketBuilder {
 
 			SendHandshake(ChartFlags.Worksheet);
 		} else {
-			WriteCalcMode(SourceSheet.Workbook.cioj);
+			WriteCalcMode(SourceSheet.Workbook.CalcAutomatic);
 			WriteCalcCount();
 			WriteRefMode();
 			WriteIteration();

@@ -89,11 +89,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.bexe);
+            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.VerticalScale);
         }
         set
         {
-            Height = value * worksheet.Workbook.bexe;
+            Height = value * worksheet.Workbook.VerticalScale;
         }
     }
 
@@ -173,7 +173,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             CheckRowFormatting();
             if (value)
             {
-                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.bexe);
+                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.VerticalScale);
                 flags &= 0xFFBF;
             }
         }
@@ -413,7 +413,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             }
             result++;
         }
-        return (uint)(result * worksheet.Workbook.bexe);
+        return (uint)(result * worksheet.Workbook.VerticalScale);
     }
 
     /// <summary>
@@ -687,7 +687,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public ushort FontSize
     {
-        get { return font.benh(worksheet.Workbook.ciow); }
+        get { return (ushort)font.Size; }
         set
         {
             CheckCellFormatting();

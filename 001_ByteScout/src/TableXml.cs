@@ -26,37 +26,37 @@ internal class TableXml
 				{
 					continue;
 				}
-				if (workbook.bewy == null)
+				if (workbook.CellFormatRecords == null)
 				{
-					workbook.bewy = new List<CellFormatRecord>();
+					workbook.CellFormatRecords = new List<CellFormatRecord>();
 				}
-				int count = workbook.bewy.Count;
-				workbook.bewy.Add(new CellFormatRecord());
-				workbook.bewy[count].Title = partPath;
+				int count = workbook.CellFormatRecords.Count;
+				workbook.CellFormatRecords.Add(new CellFormatRecord());
+				workbook.CellFormatRecords[count].Title = partPath;
 				string indexText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 62894));
 				if (indexText != null && indexText.Length > 0)
 				{
-					workbook.bewy[count].Index = int.Parse(indexText);
+					workbook.CellFormatRecords[count].Index = int.Parse(indexText);
 				}
 				string formulaText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 63201));
 				if (formulaText != null && formulaText.Length > 0)
 				{
-					workbook.bewy[count].Formula = formulaText;
+					workbook.CellFormatRecords[count].Formula = formulaText;
 				}
 				string messageText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 57636));
 				if (messageText != null && messageText.Length > 0)
 				{
-					workbook.bewy[count].Message = messageText;
+					workbook.CellFormatRecords[count].Message = messageText;
 				}
 				string enabledText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 60103));
 				if (enabledText != null && enabledText.Length > 0)
 				{
-					workbook.bewy[count].IsEnabled = ColorUtility.ParseYesNo(enabledText);
+					workbook.CellFormatRecords[count].IsEnabled = ColorUtility.ParseYesNo(enabledText);
 				}
 				string startText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 61263));
 				if (startText != null && startText.Length > 0)
 				{
-					workbook.bewy[count].StartFormat = CellRange3.ParseRange(startText);
+					workbook.CellFormatRecords[count].StartFormat = CellRange3.ParseRange(startText);
 				}
 				int depth = xmlTextReader.Depth;
 				while (xmlTextReader.Read() && xmlTextReader.Depth > depth)
@@ -71,7 +71,7 @@ internal class TableXml
 						string endText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 61263));
 						if (endText != null && endText.Length > 0)
 						{
-							workbook.bewy[count].EndFormat = CellRange3.ParseRange(endText);
+							workbook.CellFormatRecords[count].EndFormat = CellRange3.ParseRange(endText);
 						}
 					}
 					else if (localName == ResourceStrings.Decode("", 63267))
@@ -79,7 +79,7 @@ internal class TableXml
 						string middleText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 61263));
 						if (middleText != null && middleText.Length > 0)
 						{
-							workbook.bewy[count].MiddleFormat = CellRange3.ParseRange(middleText);
+							workbook.CellFormatRecords[count].MiddleFormat = CellRange3.ParseRange(middleText);
 						}
 						int depth2 = xmlTextReader.Depth;
 						while (xmlTextReader.Read() && xmlTextReader.Depth > depth2)
@@ -89,7 +89,7 @@ internal class TableXml
 								string defaultText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 61263));
 								if (defaultText != null && defaultText.Length > 0)
 								{
-									workbook.bewy[count].DefaultFormat = CellRange3.ParseRange(defaultText);
+									workbook.CellFormatRecords[count].DefaultFormat = CellRange3.ParseRange(defaultText);
 								}
 							}
 						}
@@ -101,38 +101,38 @@ internal class TableXml
 						{
 							int.Parse(countText);
 						}
-						ReadRules(xmlTextReader, workbook.bewy[count]);
+						ReadRules(xmlTextReader, workbook.CellFormatRecords[count]);
 					}
 					else if (localName == ResourceStrings.Decode("", 61456))
 					{
-						if (workbook.bewy[count].Protection == null)
+						if (workbook.CellFormatRecords[count].Protection == null)
 						{
-							workbook.bewy[count].Protection = new ProtectionOptions();
+							workbook.CellFormatRecords[count].Protection = new ProtectionOptions();
 						}
 						string passwordText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 63201));
 						if (passwordText != null && passwordText.Length > 0)
 						{
-							workbook.bewy[count].Protection.Password = passwordText;
+							workbook.CellFormatRecords[count].Protection.Password = passwordText;
 						}
 						string lockedText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 60132));
 						if (lockedText != null && lockedText.Length > 0)
 						{
-							workbook.bewy[count].Protection.Locked = ColorUtility.ParseYesNo(lockedText);
+							workbook.CellFormatRecords[count].Protection.Locked = ColorUtility.ParseYesNo(lockedText);
 						}
 						string hiddenText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 59912));
 						if (hiddenText != null && hiddenText.Length > 0)
 						{
-							workbook.bewy[count].Protection.Hidden = ColorUtility.ParseYesNo(hiddenText);
+							workbook.CellFormatRecords[count].Protection.Hidden = ColorUtility.ParseYesNo(hiddenText);
 						}
 						string selectableText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 60195));
 						if (selectableText != null && selectableText.Length > 0)
 						{
-							workbook.bewy[count].Protection.Selectable = ColorUtility.ParseYesNo(selectableText);
+							workbook.CellFormatRecords[count].Protection.Selectable = ColorUtility.ParseYesNo(selectableText);
 						}
 						string printableText = xmlTextReader.GetAttribute(ResourceStrings.Decode("", 63334));
 						if (printableText != null && printableText.Length > 0)
 						{
-							workbook.bewy[count].Protection.Printable = ColorUtility.ParseYesNo(printableText);
+							workbook.CellFormatRecords[count].Protection.Printable = ColorUtility.ParseYesNo(printableText);
 						}
 					}
 				}

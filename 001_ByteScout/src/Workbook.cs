@@ -25,7 +25,7 @@ internal class Workbook : WorkbookBase
 	internal FormatRegistry CellFormats;
 	internal DefinedNameCollection Names;
 	internal DescriptorList FunctionNames;
-	internal LookupTableRecord ExternalSheetTable;
+	internal LookupTableRecord ExternalSheets;
 	internal List<CellFormatRecord> CellFormatRecords;
 	internal List<CellFormat2> ExternalLinks;
 	private DefinedNameCollection2 formulas;
@@ -59,8 +59,8 @@ internal class Workbook : WorkbookBase
 	internal ushort AddInLocaleCode = 1;
 	private CultureInfo locale = CultureInfo.CurrentCulture;
 	internal EntryList2 Entries = new EntryList2();
-	internal int SelectedIndex = -1;
-	private Rule calculationMode = Rule.Automatic;
+	internal int AddInSheetIndex = -1;
+	private Rule calculationMode = Rule.CryptoApi;
 	private ushort encryptionKeySize = 128;
 	private SummaryInformation documentProperties = new SummaryInformation();
 	private VersionInfo sharedStrings = new VersionInfo();
@@ -263,7 +263,7 @@ internal class Workbook : WorkbookBase
 				newNames = FunctionRegistry.PrimaryFunctions;
 			for (int i = 0; i < FunctionNames.Count; i++)
 			{
-				if (FunctionNames[i].Kind != CellKind2.Function)
+				if (FunctionNames[i].Kind != CellKind2.AddIn)
 					continue;
 				for (int j = 0; j < FunctionNames[i].Entries.Count; j++)
 				{
@@ -514,15 +514,15 @@ internal class Workbook : WorkbookBase
 		StringBuilder jte = new StringBuilder();
 		try
 		{
-			int book = ExternalSheetTable.GetFirstValue(index);
+			int book = ExternalSheets.GetFirstValue(index);
 			CellKind2 kind = FunctionNames[book].Kind;
-			if (kind == CellKind2.Internal)
+			if (kind == CellKind2.Local)
 			{
-				jte.Append(Sheets[ExternalSheetTable.GetSecondValue(index)].Name);
-				if (ExternalSheetTable.GetSecondValue(index) < ExternalSheetTable.GetThirdValue(index))
+				jte.Append(Sheets[ExternalSheets.GetSecondValue(index)].Name);
+				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
 					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(Sheets[ExternalSheetTable.GetThirdValue(index)].Name);
+					jte.Append(Sheets[ExternalSheets.GetThirdValue(index)].Name);
 				}
 				if (jte.ToString().IndexOf(' ') > -1)
 				{
@@ -545,11 +545,11 @@ internal class Workbook : WorkbookBase
 					jte.Insert(0, ResourceStrings.DecodeString("", 61915));
 				}
 				jte.Append(ResourceStrings.DecodeString("", 62300));
-				jte.Append(FunctionNames[book].GetSheetName(ExternalSheetTable.GetSecondValue(index)));
-				if (ExternalSheetTable.GetSecondValue(index) < ExternalSheetTable.GetThirdValue(index))
+				jte.Append(FunctionNames[book].GetSheetName(ExternalSheets.GetSecondValue(index)));
+				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
 					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(FunctionNames[book].GetSheetName(ExternalSheetTable.GetThirdValue(index)));
+					jte.Append(FunctionNames[book].GetSheetName(ExternalSheets.GetThirdValue(index)));
 				}
 				if (i >= 0)
 				{

@@ -167,10 +167,10 @@ internal class WorkbookFile
 			}
 		}
 
-		if (workbook.bewy != null && workbook.bewy.Count > 0)
+		if (workbook.CellFormatRecords != null && workbook.CellFormatRecords.Count > 0)
 		{
-			for (int index = 0; index < workbook.bewy.Count; ++index)
-				TableXml.WriteTable(contentTypes, writer, index + 1, workbook.bewy[index]);
+			for (int index = 0; index < workbook.CellFormatRecords.Count; ++index)
+				TableXml.WriteTable(contentTypes, writer, index + 1, workbook.CellFormatRecords[index]);
 		}
 
 		for (int index = 0; index < this.chartsheets.Count; ++index)
@@ -421,7 +421,7 @@ internal class WorkbookFile
 
 		if (this.tablePartNames != null)
 		{
-			this.workbook.bewy = new System.Collections.Generic.List<CellFormatRecord>();
+			this.workbook.CellFormatRecords = new System.Collections.Generic.List<CellFormatRecord>();
 
 			for (int index = 0; index < this.tablePartNames.Count; ++index)
 				TableXml.ReadTables(this.package, this.tablePartNames[index], this.workbook);

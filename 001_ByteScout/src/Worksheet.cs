@@ -614,7 +614,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="quotedText">Ensure that strings are quoted.</param>
 	private void WriteCsv(StreamWriter writer, string separator, string quote, Region2 valueMode, bool quotedText)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59566));
 
 		string actualFieldStop = quote;
@@ -648,7 +648,7 @@ internal class Worksheet : IWorksheet
 				if (col < Rows[row].LastNonEmptyCellIndex)
 					writer.Write(separator);
 			}
-			if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+			if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 				writer.Write(separator + actualFieldStop + LicenseInfo2.BuildProductString() + actualFieldStop);
 			writer.WriteLine();
 		}
@@ -854,7 +854,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="quotedText">Ensure that strings are quoted.</param>
 	private void WriteRangeCsv(StreamWriter writer, string separator, string quote, Region2 valueMode, bool quotedText)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59309));
 
 		string actualFieldStop = quote;
@@ -893,7 +893,7 @@ internal class Worksheet : IWorksheet
 				if (col < lastCol)
 					writer.Write(separator);
 			}
-			if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+			if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 				writer.Write(separator + actualFieldStop + LicenseInfo2.BuildProductString() + actualFieldStop);
 			writer.WriteLine();
 		}
@@ -1098,17 +1098,17 @@ internal class Worksheet : IWorksheet
 	/// <param name="currentIndex">Index of the current sheet in the navigation.</param>
 	internal void WriteHtml(StreamWriter writer, string[] sheetNames, string[] fileNames, int currentIndex)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 57674));
 
 		bool bynowExport = false;
 		Regex regArrayConstant = new Regex(ResourceStrings.DecodeString("", 62859));
 		BorderFormat2 defaultFormat = new BorderFormat2(default(BiffVersion));
-		if (Workbook.Fonts == null && Workbook.Formats == null)
+		if (Workbook.FontIndex == null && Workbook.FormatIndex == null)
 		{
-			Workbook.Fonts = new NodeIndex();
-			Workbook.Formats = new UniqueItemList4();
-			Workbook.RemapStyleIndices(Workbook.Fonts, Workbook.Formats);
+			Workbook.FontIndex = new NodeIndex();
+			Workbook.FormatIndex = new UniqueItemList4();
+			Workbook.RemapStyleIndices(Workbook.FontIndex, Workbook.FormatIndex);
 			bynowExport = true;
 		}
 		try
@@ -1119,10 +1119,10 @@ internal class Worksheet : IWorksheet
 			writer.WriteLine(ResourceStrings.DecodeString("", 59923) + WebUtility.HtmlEncode(Name) + ResourceStrings.DecodeString("", 63014));
 			writer.WriteLine(ResourceStrings.DecodeString("", 60048));
 			int lastCol;
-			for (int i = 0; i < Workbook.Formats.Count; i++)
+			for (int i = 0; i < Workbook.FormatIndex.Count; i++)
 			{
-				Font2 font = Workbook.Fonts[Workbook.Formats[i].FontIndex];
-				BorderFormat2 format = Workbook.Formats[i];
+				Font2 font = Workbook.FontIndex[Workbook.FormatIndex[i].FontIndex];
+				BorderFormat2 format = Workbook.FormatIndex[i];
 				writer.WriteLine(ResourceStrings.DecodeString("", 57639) + i.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 62623));
 				writer.WriteLine(ResourceStrings.DecodeString("", 57802));
 				writer.WriteLine(ResourceStrings.DecodeString("", 58854) + SpreadsheetConversions.ToHtmlColor(font.Color) + ResourceStrings.DecodeString("", 61544));
@@ -1307,8 +1307,8 @@ internal class Worksheet : IWorksheet
 		{
 			if (bynowExport)
 			{
-				Workbook.Fonts = null;
-				Workbook.Formats = null;
+				Workbook.FontIndex = null;
+				Workbook.FormatIndex = null;
 			}
 		}
 		writer.Flush();
@@ -1460,7 +1460,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="writer">Writer to write to</param>
 	private void WriteXml(StreamWriter writer)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 60912));
 
 		writer.Write(ResourceStrings.DecodeString("", 60469));
@@ -1499,7 +1499,7 @@ internal class Worksheet : IWorksheet
 						writer.WriteLine(ResourceStrings.DecodeString("", 60601));
 					}
 				}
-				if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+				if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 					writer.Write(ResourceStrings.DecodeString("", 59007) + LicenseInfo2.BuildProductString() + ResourceStrings.DecodeString("", 60601));
 			}
 			writer.WriteLine(ResourceStrings.DecodeString("", 58729));
@@ -1659,7 +1659,7 @@ internal class Worksheet : IWorksheet
 	/// <returns>An instance of cell if found, otherwise null.</returns>
 	public Cell Find(string pattern, bool caseSensitive, bool useRegExp, bool searchBackward)
 	{
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		options.Separator = pattern;
 		options.IncludeHeader = caseSensitive;
 		options.QuoteValues = useRegExp;
@@ -1673,7 +1673,7 @@ internal class Worksheet : IWorksheet
 	/// <returns>An instance of cell if found, otherwise null.</returns>
 	public Cell Find()
 	{
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		lastFoundCell = null;
 		if (options.Separator == null || options.Separator.Length == 0)
 			return null;
@@ -1734,7 +1734,7 @@ internal class Worksheet : IWorksheet
 		if (lastFoundCell == null)
 			return null;
 
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		Cell foundCell = null;
 		Regex regex1 = options.QuoteValues ? new Regex(options.Separator, options.IncludeHeader ? RegexOptions.None : RegexOptions.IgnoreCase) : null;
 		int lastCol = StoredLastColumn + 10 < LastColumn ? StoredLastColumn : LastColumn;
@@ -1877,7 +1877,7 @@ internal class Worksheet : IWorksheet
 	/// </summary>
 	public void Compact()
 	{
-		if (!Workbook.Settings.License.CanUseEnvironment)
+		if (!Workbook.Cache.Settings.CanUseEnvironment)
 			throw new Exception(ResourceStrings.DecodeString("", 63597));
 		for (int row = 0; row <= LastRow; row++)
 		{
@@ -1919,13 +1919,13 @@ internal class Worksheet : IWorksheet
 
 	public void Export(Stream stream)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59001));
 	}
 
 	public void Export(Stream stream, bool option)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 58473));
 	}
 
@@ -1939,7 +1939,7 @@ internal class Worksheet : IWorksheet
 
 	public void Export(Stream stream, bool option, string text)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 63461));
 	}
 

@@ -268,7 +268,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 			try
 			{
 				tr.Delimiter = NumberSeparator;
-				tr.LoadWorksheet(worksheet, workbook.Settings.WriterHelper.StringFormat);
+				tr.LoadWorksheet(worksheet, workbook.Cache.Info.CompressOutput);
 			}
 			finally
 			{
@@ -301,14 +301,14 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 	private void AddInternal(Worksheet worksheet)
 	{
 		worksheets.Add(worksheet);
-		LookupTableRecord lookup = workbook.LookupTable;
+		LookupTableRecord lookup = workbook.ExternalSheets;
 		bool flag5 = lookup != null;
 		if (flag5)
 		{
 			for (ushort i = 0; i < lookup.EntryCount; i++)
 			{
 				Descriptor descriptor = workbook.FunctionNames[lookup.GetFirstValue(i)];
-				bool flag8 = descriptor.Kind == CellKind2.Sheet;
+				bool flag8 = descriptor.Kind == CellKind2.Local;
 				if (flag8)
 				{
 					descriptor.EntryCount = (ushort)worksheets.Count;
@@ -338,14 +338,14 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 	private Worksheet InsertWorksheet(int index, Worksheet worksheet)
 	{
 		worksheets.Insert(index, worksheet);
-		LookupTableRecord lookup = workbook.LookupTable;
+		LookupTableRecord lookup = workbook.ExternalSheets;
 		bool flag1 = lookup != null;
 		if (flag1)
 		{
 			for (ushort u = 0; u < lookup.EntryCount; u++)
 			{
 				Descriptor descriptor = workbook.FunctionNames[lookup.GetFirstValue(u)];
-				bool flag2 = descriptor.Kind == CellKind2.Sheet;
+				bool flag2 = descriptor.Kind == CellKind2.Local;
 				if (flag2)
 				{
 					bool flag3 = lookup.GetSecondValue(u) != 65535 && lookup.GetSecondValue(u) >= index;
@@ -389,7 +389,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 		worksheets.RemoveAt(from);
 		worksheets.Insert(to, worksheet);
 		worksheets[workbook.ActiveTabIndex].IsHidden = true;
-		LookupTableRecord lookup = workbook.LookupTable;
+		LookupTableRecord lookup = workbook.ExternalSheets;
 		bool flag1 = lookup == null;
 		if (flag1)
 		{
@@ -400,7 +400,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 		{
 			for (ushort u = 0; u < lookup.EntryCount; u++)
 			{
-				bool flag3 = workbook.FunctionNames[lookup.GetFirstValue(u)].Kind == CellKind2.Sheet;
+				bool flag3 = workbook.FunctionNames[lookup.GetFirstValue(u)].Kind == CellKind2.Local;
 				if (flag3)
 				{
 					if (lookup.GetSecondValue(u) == from)
@@ -425,7 +425,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 		}
 		for (ushort u = 0; u < lookup.EntryCount; u++)
 		{
-			bool flag4 = workbook.FunctionNames[lookup.GetFirstValue(u)].Kind == CellKind2.Sheet;
+			bool flag4 = workbook.FunctionNames[lookup.GetFirstValue(u)].Kind == CellKind2.Local;
 			if (flag4)
 			{
 				if (lookup.GetSecondValue(u) == from)
@@ -482,14 +482,14 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 	public void RemoveAt(int index)
 	{
 		worksheets.RemoveAt(index);
-		LookupTableRecord lookup = workbook.LookupTable;
+		LookupTableRecord lookup = workbook.ExternalSheets;
 		bool flag1 = lookup != null;
 		if (flag1)
 		{
 			for (ushort u = 0; u < lookup.EntryCount; u++)
 			{
 				Descriptor descriptor = workbook.FunctionNames[lookup.GetFirstValue(u)];
-				bool flag2 = descriptor.Kind == CellKind2.Sheet;
+				bool flag2 = descriptor.Kind == CellKind2.Local;
 				if (flag2)
 				{
 					if (lookup.GetSecondValue(u) == index)
@@ -553,7 +553,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 	public void ClearWorksheets()
 	{
 		worksheets.Clear();
-		workbook.LookupTable = null;
+		workbook.ExternalSheets = null;
 		workbook.FunctionNames = new DescriptorList();
 	}
 

@@ -669,7 +669,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
     [System.Runtime.InteropServices.ComVisible(false)]
     public ChartImage Add(double left, double top, System.Drawing.Image image)
     {
-        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.UnitWidth), (int)Math.Round(top * 20d / this.worksheet.Workbook.UnitHeight), image.Width, image.Height);
+        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.HorizontalScale), (int)Math.Round(top * 20d / this.worksheet.Workbook.VerticalScale), image.Width, image.Height);
     }
 
     /// <summary>
@@ -707,9 +707,9 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
         {
             throw new System.ArgumentException("left bigger than right!");
         }
-        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.UnitWidth),
-            (int)Math.Round(top * 20d / this.worksheet.Workbook.UnitHeight), (int)Math.Round((right - left) * 20d / this.worksheet.Workbook.UnitWidth),
-            (int)Math.Round((bottom - top) * 20d / this.worksheet.Workbook.UnitHeight));
+        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.HorizontalScale),
+            (int)Math.Round(top * 20d / this.worksheet.Workbook.VerticalScale), (int)Math.Round((right - left) * 20d / this.worksheet.Workbook.HorizontalScale),
+            (int)Math.Round((bottom - top) * 20d / this.worksheet.Workbook.VerticalScale));
     }
 
     internal ChartImage Add(System.Drawing.Image image)
