@@ -288,7 +288,7 @@ internal class NilToken : BaseRecord
 	/// <returns></returns>
 	internal override object GetValue()
 	{
-		return FormulaError.Ref;
+		return FormulaError.Reference;
 	}
 
 	/// <summary>
@@ -328,7 +328,7 @@ internal class TableReferenceToken : BaseRecord
 	/// <returns></returns>
 	internal override object GetValue()
 	{
-		return FormulaError.Ref;
+		return FormulaError.Reference;
 	}
 
 	/// <summary>

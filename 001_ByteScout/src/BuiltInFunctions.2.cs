@@ -134,7 +134,7 @@ internal partial class BuiltInFunctions
 			// does not.
 			if ((ra.RowLast - ra.RowFirst) > 0 && (ra.ColumnLast - ra.ColumnFirst) > 0)
 			{
-				return FormulaError.NA;
+				return FormulaError.NotAvailable;
 			}
 			for (int i = (int)ra.RowFirst; i <= ra.RowLast; i++)
 			{
@@ -158,7 +158,7 @@ internal partial class BuiltInFunctions
 			}
 			if ((ra2.RowLast - ra2.RowFirst) > 0 && (ra2.ColumnLast - ra2.ColumnFirst) > 0)
 			{
-				return FormulaError.NA;
+				return FormulaError.NotAvailable;
 			}
 			for (int i = (int)ra2.RowFirst; i <= ra2.RowLast; i++)
 			{
@@ -179,7 +179,7 @@ internal partial class BuiltInFunctions
 			object[,] obArr = (object[,])ra.GetValue();
 			if (obArr.GetLength(0) > 1 && obArr.GetLength(1) > 1)
 			{
-				return FormulaError.NA;
+				return FormulaError.NotAvailable;
 			}
 			for (int i = 0; i < obArr.GetLength(0); i++)
 			{
@@ -991,7 +991,7 @@ internal partial class BuiltInFunctions
 		}
 		if ((a[0] is BaseRecord ? ((BaseRecord)a[0]).GetValue() : a[0]) is FormulaError)
 		{
-			if ((FormulaError)(a[0] is BaseRecord ? ((BaseRecord)a[0]).GetValue() : a[0]) == FormulaError.NA)
+			if ((FormulaError)(a[0] is BaseRecord ? ((BaseRecord)a[0]).GetValue() : a[0]) == FormulaError.NotAvailable)
 			{
 				return true;
 			}

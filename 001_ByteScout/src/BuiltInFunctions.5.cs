@@ -260,7 +260,7 @@ internal partial class BuiltInFunctions
 
                 if (row >= values.GetLength(0) || column >= values.GetLength(1))
                 {
-                    return FormulaError.Ref;
+                    return FormulaError.Reference;
                 }
 
                 if (row < 0)
@@ -328,7 +328,7 @@ internal partial class BuiltInFunctions
                 OperandList list = (OperandList)args[0];
                 if (list.Items == null || area < 0 || area > list.Items.Count - 1)
                 {
-                    return FormulaError.Ref;
+                    return FormulaError.Reference;
                 }
 
                 return SliceReference(list.Items[area], row, column);
@@ -385,7 +385,7 @@ internal partial class BuiltInFunctions
 
         if (row > (rowLast - rowFirst) || column > (columnLast - columnFirst))
         {
-            return FormulaError.Ref;
+            return FormulaError.Reference;
         }
 
         if (row < 0)
@@ -1025,6 +1025,6 @@ internal partial class BuiltInFunctions
             return index + 1;
         }
 
-        return FormulaError.NA;
+        return FormulaError.NotAvailable;
     }
 }

@@ -83,7 +83,7 @@ internal partial class BuiltInFunctions {
             if (matchType != -1) {
                 if (matchType != 0) {
                     for (int m = 0; m < items.Length; m++) {
-                        if (SpreadsheetConversions.bmqj(items[m])) {
+                        if (SpreadsheetConversions.IsNumeric(items[m])) {
                             if (System.Collections.Comparer.Default.Compare(lookupValue, items[m]) < 0) {
                                 break;
                             }
@@ -92,7 +92,7 @@ internal partial class BuiltInFunctions {
                     }
                 } else {
                     for (int n = 0; n < items.Length; n++) {
-                        if (SpreadsheetConversions.bmqj(items[n]) && System.Collections.Comparer.Default.Compare(lookupValue, items[n]) == 0) {
+                        if (SpreadsheetConversions.IsNumeric(items[n]) && System.Collections.Comparer.Default.Compare(lookupValue, items[n]) == 0) {
                             position = n;
                             break;
                         }
@@ -100,7 +100,7 @@ internal partial class BuiltInFunctions {
                 }
             } else {
                 for (int i2 = 0; i2 < items.Length; i2++) {
-                    if (SpreadsheetConversions.bmqj(items[i2])) {
+                    if (SpreadsheetConversions.IsNumeric(items[i2])) {
                         if (System.Collections.Comparer.Default.Compare(lookupValue, items[i2]) > 0) {
                             break;
                         }

@@ -134,7 +134,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
             strH = LicenseInfo2.BuildProductString();
         if (!string.IsNullOrEmpty(strH))
         {
-            if (this.Items.Sheets.FindByName(ResourceStrings.DecodeString("䨾灀", 59918)) == null)
+            if (this.Items.Sheets.FindWorksheet(ResourceStrings.DecodeString("䨾灀", 59918)) == null)
             {
                 int intIndex;
                 Worksheet objSheet = this.Items.Sheets.Add(ResourceStrings.DecodeString("䨾灀", 59918));

@@ -67,8 +67,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			throw new ArgumentException(ResourceStrings.DecodeString("", 60822));
 		}
 		WriteHeaderRow();
-		string[] fileNames = new string[Items.Sheets.circ];
-		string[] sheetNames = new string[Items.Sheets.circ];
+		string[] fileNames = new string[Items.Sheets.Count];
+		string[] sheetNames = new string[Items.Sheets.Count];
 		string baseName = Path.GetFileNameWithoutExtension(path);
 		string extension = Path.GetExtension(path);
 		string directory = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -76,7 +76,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			extension = ResourceStrings.DecodeString("", 63267);
 		}
-		for (int i = 0; i < Items.Sheets.circ; i++)
+		for (int i = 0; i < Items.Sheets.Count; i++)
 		{
 			sheetNames[i] = Items.Sheets[i].cipr;
 			if (i == 0)
@@ -101,7 +101,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		Items.RemapStyleIndices(Items.FontIndex, Items.FormatIndex);
 		try
 		{
-			for (int n = 0; n < Items.Sheets.circ; n++)
+			for (int n = 0; n < Items.Sheets.Count; n++)
 			{
 				StreamWriter writer = new StreamWriter(fileNames[n], false, Encoding.UTF8);
 				try

@@ -14,7 +14,7 @@ internal class CellRange: CellFontTarget
 	private int firstColumn;
 	private int lastColumn;
 
-	private CellRangeList areas = new CellRangeList();
+	private CellAreaList areas = new CellAreaList();
 
 	private CellRange(CellRange source) {
 		areas.Add(this);
@@ -26,7 +26,7 @@ internal class CellRange: CellFontTarget
 	}
 
 	internal CellRange(string address, Worksheet sheet) {
-		areas = new CellRangeList();
+		areas = new CellAreaList();
 		worksheet = sheet;
 
 		EgqCollection references = ParseReferences(address);
@@ -185,7 +185,7 @@ internal class CellRange: CellFontTarget
 		return sb.ToString();
 	}
 
-	public CellRangeList Areas {
+	public CellAreaList Areas {
 		get { 
 			return this.areas;
 		}
@@ -1709,7 +1709,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 		}
 	}
 
-	private static CellRangeList BuildAreas(
+	private static CellAreaList BuildAreas(
 		ArrayList cells,
 		int minRow,
 		int maxRow,
@@ -1718,7 +1718,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 		Worksheet sheet
 	)
 	{
-		CellRangeList result = new CellRangeList();
+		CellAreaList result = new CellAreaList();
 		byte[,] map =
 			new byte[
 				maxRow + 1,

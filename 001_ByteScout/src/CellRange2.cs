@@ -87,7 +87,7 @@ class CellRange2 : ReferenceBase3 {
         System.Text.StringBuilder sbCol = new System.Text.StringBuilder();
         FirstRow = LastRow = -1;
         FirstColumn = LastColumn = -1;
-        FormulaParser.TokenClass state = FormulaParser.TokenClass.bgcq;
+        FormulaParser.TokenClass state = FormulaParser.TokenClass.Start;
         for (int i = 0; i < rr.Length; i ++) {
             if (rr[i] == ':') {
                 if (sbRow.Length > 0)
@@ -101,43 +101,43 @@ class CellRange2 : ReferenceBase3 {
                 hasColon = true;
                 sbRow.Remove(0, sbRow.Length);
                 sbCol.Remove(0, sbCol.Length);
-                state = FormulaParser.TokenClass.bgcq;
+                state = FormulaParser.TokenClass.Start;
                 i ++;
             }
             switch(state) {
-                case FormulaParser.TokenClass.bgcq:
+                case FormulaParser.TokenClass.Start:
                     if (rr[i] > 'A' - 1 &&
                         rr[i] < 'Z' + 1) {
                         sbCol.Append(rr[i]);
-                        state = FormulaParser.TokenClass.ymm;
+                        state = FormulaParser.TokenClass.ColumnLetters;
                     } else if (char.IsDigit(rr, i)) { 
                         sbRow.Append(rr[i]);
-                        state = FormulaParser.TokenClass.kkf;
+                        state = FormulaParser.TokenClass.Row;
                     } else if (rr[i] == '$') {
-                        state = FormulaParser.TokenClass.qo;
+                        state = FormulaParser.TokenClass.LeadingDollar;
                     } else {
                         throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(
                             StringTable.Text11 + ResourceStrings.DecodeString("", 57818) + r + ResourceStrings.DecodeString("", 61224)
                             );
                     }
                     break;
-                case FormulaParser.TokenClass.ymm:
+                case FormulaParser.TokenClass.ColumnLetters:
                     if (rr[i] > 'A' - 1 &&
                         rr[i] < 'Z' + 1) {
                         sbCol.Append(rr[i]);
-                        state = FormulaParser.TokenClass.ymm;
+                        state = FormulaParser.TokenClass.ColumnLetters;
                     } else if (char.IsDigit(rr, i)) {
                         sbRow.Append(rr[i]);
-                        state = FormulaParser.TokenClass.kkf;
+                        state = FormulaParser.TokenClass.Row;
                     } else if (rr[i] == '$') {
-                        state = FormulaParser.TokenClass.rp;
+                        state = FormulaParser.TokenClass.RowDollar;
                     } else {
                         throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(
                             StringTable.Text11 + ResourceStrings.DecodeString("", 57818) + r + ResourceStrings.DecodeString("", 61224)
                             );
                     }
                     break;
-                case FormulaParser.TokenClass.qo:
+                case FormulaParser.TokenClass.LeadingDollar:
                     if (rr[i] > 'A' - 1 &&
                         rr[i] < 'Z' + 1) {
                         if (hasColon) {
@@ -147,7 +147,7 @@ class CellRange2 : ReferenceBase3 {
                             FirstColumnRelative = false;
                         }
                         sbCol.Append(rr[i]);
-                        state = FormulaParser.TokenClass.ymm;
+                        state = FormulaParser.TokenClass.ColumnLetters;
                     } else if (char.IsDigit(rr, i)) {
                         if (hasColon) {
                             LastRowRelative = false;
@@ -156,14 +156,14 @@ class CellRange2 : ReferenceBase3 {
                             FirstRowRelative = false;
                         }
                         sbRow.Append(rr[i]);
-                        state = FormulaParser.TokenClass.kkf;
+                        state = FormulaParser.TokenClass.Row;
                     } else {
                         throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(
                             StringTable.Text11 + ResourceStrings.DecodeString("", 57818) + r + ResourceStrings.DecodeString("", 61224)
                             );
                     }
                     break;
-                case FormulaParser.TokenClass.rp:
+                case FormulaParser.TokenClass.RowDollar:
                     if (char.IsDigit(rr, i)) {
                         if (hasColon) {
                             LastRowRelative = false;
@@ -172,14 +172,14 @@ class CellRange2 : ReferenceBase3 {
                             FirstRowRelative = false;
                         }
                         sbRow.Append(rr[i]);
-                        state = FormulaParser.TokenClass.kkf;
+                        state = FormulaParser.TokenClass.Row;
                     } else {
                         throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(
                             StringTable.Text11 + ResourceStrings.DecodeString("", 57818) + r + ResourceStrings.DecodeString("", 61224)
                             );
                     }
                     break;
-                case FormulaParser.TokenClass.kkf:
+                case FormulaParser.TokenClass.Row:
                     if (char.IsDigit(rr, i)) {
                         sbRow.Append(rr[i]);
                     } else {

@@ -96,7 +96,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       this.worksheet.ProtectionState = 0;
       // move cells
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          if (this.worksheet.Rows[i].LastMarkedRow < index)
          {
@@ -139,7 +139,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       // move ranges
-      for (int i = 0; i < this.worksheet.Shapes.claq; i++)
+      for (int i = 0; i < this.worksheet.Shapes.Count; i++)
       {
          if (index <= this.worksheet.Shapes[i].LastColumn)
          {
@@ -164,7 +164,7 @@ internal class ColumnCollection : ColumnCollectionBase
          this.columns[j].Index += count;
       }
       // update cells' index
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
@@ -187,7 +187,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       this.worksheet.ProtectionState = 0;
       // cut cells
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          if (last <= this.worksheet.Rows[i].LastMarkedRow)
          {
@@ -201,7 +201,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       // cut ranges
-      for (int i = this.worksheet.Shapes.claq - 1; i >= 0; i--)
+      for (int i = this.worksheet.Shapes.Count - 1; i >= 0; i--)
       {
          if (first <= this.worksheet.Shapes[i].LastColumn)
          {
@@ -250,7 +250,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
 
       // update cells' index
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
@@ -371,7 +371,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          // the whole worksheet is affected
          startRow = 0;
-         endRow = this.worksheet.Rows.rows.ckef - 1;
+         endRow = this.worksheet.Rows.rows.Count - 1;
          if (this.columns.Count >= firstColumn)
          {
             moveColumns = true; // columns have to be moved too
@@ -470,7 +470,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
       // sort
       RowComparer comparer = new RowComparer(order[0], reference1, collation1, order[1], reference2, collation2, order[2], reference3, collation3, ascending);
-      keys.rows.bjqi(0, keys.rows.ckef, comparer);
+      keys.rows.bjqi(0, keys.rows.Count, comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;
@@ -481,7 +481,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          // the whole worksheet is affected
          startRow = 0;
-         endRow = this.worksheet.Rows.rows.ckef - 1;
+         endRow = this.worksheet.Rows.rows.Count - 1;
          if (columns.Count >= firstColumn)
          {
             moveColumns = true; // columns have to be moved too
@@ -491,7 +491,7 @@ internal class ColumnCollection : ColumnCollectionBase
             }
          }
       }
-      for (int k = 0; k < keys.rows.ckef; k++)
+      for (int k = 0; k < keys.rows.Count; k++)
       {
          int cellIndex = keys[k].SheetRow;
          if (cellIndex == firstColumn + k)

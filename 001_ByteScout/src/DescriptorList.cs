@@ -69,7 +69,7 @@ internal class DescriptorList
                         int chop = insertName.IndexOf(']');
                         if (chop > -1)
                             insertName = insertName.Substring(chop + 1);
-                        chop = curCollection.Sheets.IndexOf(insertName);
+                        chop = curCollection.Sheets.IndexOfWorksheet(insertName);
                         if (chop > -1)
                         {
                             instance.Width = (short)chop;
@@ -112,7 +112,7 @@ internal class DescriptorList
                     int chop = insertName.IndexOf(']');
                     if (chop > -1)
                         insertName = insertName.Substring(chop + 1);
-                    chop = curCollection.Sheets.IndexOf(insertName);
+                    chop = curCollection.Sheets.IndexOfWorksheet(insertName);
                     if (chop > -1)
                     {
                         instance.Width = (short)chop;

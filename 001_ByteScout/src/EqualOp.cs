@@ -17,7 +17,7 @@ using System.Security.Principal;
 
 			object p1 = o1, p2 = o2;
 
-			if (SpreadsheetConversions.bmqj(p1) && SpreadsheetConversions.bmqj(p2))
+			if (SpreadsheetConversions.IsNumeric(p1) && SpreadsheetConversions.IsNumeric(p2))
 				return Convert.ToDouble(p2) == Convert.ToDouble(p1);
 
 			if (p1 is string && p2 is string)
@@ -28,15 +28,15 @@ using System.Security.Principal;
 				{
 				if ( (p1 is string && (string)p1 == string.Empty) ||
 					 (p2 is string && (string)p2 == string.Empty) ||
-					 (SpreadsheetConversions.bmqj(p1) && Convert.ToDouble(p1) == 0) ||
-					 (SpreadsheetConversions.bmqj(p2) && Convert.ToDouble(p2) == 0) )
+					 (SpreadsheetConversions.IsNumeric(p1) && Convert.ToDouble(p1) == 0) ||
+					 (SpreadsheetConversions.IsNumeric(p2) && Convert.ToDouble(p2) == 0) )
 					 return true;
 				 return false;
 				}
 
-			if (SpreadsheetConversions.bmqj(p1) && p2 is bool) p1 = Convert.ToDouble(p1) == 0 ? false : true;
+			if (SpreadsheetConversions.IsNumeric(p1) && p2 is bool) p1 = Convert.ToDouble(p1) == 0 ? false : true;
 			else
-			if (p1 is bool && SpreadsheetConversions.bmqj(p2)) p2 = Convert.ToDouble(p2) == 0 ? false : true;
+			if (p1 is bool && SpreadsheetConversions.IsNumeric(p2)) p2 = Convert.ToDouble(p2) == 0 ? false : true;
 
 			return p1.Equals(p2);
 			}

@@ -83,7 +83,7 @@ internal partial class FormulaParser
 					return cell.Worksheet[address.Row, (int)area.ColumnFirst].Value;
 				else if (area.RowLast - area.RowFirst == 0 && address.Column >= area.ColumnFirst && address.Column <= area.ColumnLast)
 					return cell.Worksheet[(int)area.RowFirst, address.Column].Value;
-				else return FormulaError.ValueOverflow;
+				else return FormulaError.Value;
 			}
 		}
 		else if (result is AreaReferenceToken)
@@ -104,7 +104,7 @@ internal partial class FormulaParser
 						return sheet[address.Row, (int)reference.ColumnFirst].Value;
 					else if (reference.RowLast - reference.RowFirst == 0 && address.Column >= reference.ColumnFirst && address.Column <= reference.ColumnLast)
 						return sheet[(int)reference.RowFirst, address.Column].Value;
-					else return FormulaError.ValueOverflow;
+					else return FormulaError.Value;
 				}
 			}
 			else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
@@ -126,7 +126,7 @@ internal partial class FormulaParser
 						return sheet[address.Row, (int)reference.ColumnFirst].Value;
 					else if (reference.RowLast - reference.RowFirst == 0 && address.Column >= reference.ColumnFirst && address.Column <= reference.ColumnLast)
 						return sheet[(int)reference.RowFirst, address.Column].Value;
-					else return FormulaError.ValueOverflow;
+					else return FormulaError.Value;
 				}
 			}
 			else return result;
@@ -265,7 +265,7 @@ internal partial class FormulaParser
 							}
 							else
 							{
-								stack.Push(FormulaError.NameOverflow);
+								stack.Push(FormulaError.Name);
 								break;
 							}
 						}
@@ -277,7 +277,7 @@ internal partial class FormulaParser
 								if (cell.Worksheet.Workbook.Cache.Info.ThrowOnError || changedHandler != null)
 									throw new Bytescout.Spreadsheet.FormulaCalculationException("Unable to calculate formula.");
 								else
-									return FormulaError.NameOverflow;
+									return FormulaError.Name;
 							}
 							path.Append(book.RawText);
 							path.Append('!');
@@ -359,7 +359,7 @@ internal partial class FormulaParser
 						}
 						catch (IndexOutOfRangeException)
 						{
-							stack.Push(FormulaError.ReferenceOverflow);
+							stack.Push(FormulaError.Reference);
 						}
 					}
 					else if (token.RecordKind == Key.Area3d || token.RecordKind == Key.Area3dV || token.RecordKind == Key.Area3dA)
@@ -422,7 +422,7 @@ internal partial class FormulaParser
 						}
 						catch (IndexOutOfRangeException)
 						{
-							stack.Push(FormulaError.ReferenceOverflow);
+							stack.Push(FormulaError.Reference);
 						}
 					}
 					else if (token.RecordKind == Key.RefErr3d || token.RecordKind == Key.RefErr3dV || token.RecordKind == Key.RefErr3dA)
@@ -445,7 +445,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.RefErr || token.RecordKind == Key.RefErrV || token.RecordKind == Key.RefErrA)
 					{
-						return FormulaError.ReferenceOverflow;
+						return FormulaError.Reference;
 					}
 					else if (token.RecordKind == Key.Ref || token.RecordKind == Key.RefV || token.RecordKind == Key.RefA)
 					{
@@ -538,7 +538,7 @@ internal partial class FormulaParser
 								}
 							}
 						}
-						return FormulaError.ReferenceOverflow;
+						return FormulaError.Reference;
 					}
 					break;
 				case Priority.Constant:

@@ -239,7 +239,7 @@ internal partial class FormulaParser
 					}
 					catch (IndexOutOfRangeException)
 					{
-						stack.Push(FormulaError.Ref);
+						stack.Push(FormulaError.Reference);
 					}
 				}
 				else if (key == Key.Area3d || key == Key.Area3dV || key == Key.Area3dA)
@@ -317,7 +317,7 @@ internal partial class FormulaParser
 					}
 					catch (IndexOutOfRangeException)
 					{
-						stack.Push(FormulaError.Ref);
+						stack.Push(FormulaError.Reference);
 					}
 				}
 				else if (key == Key.RefErr3d ||
@@ -353,7 +353,7 @@ internal partial class FormulaParser
 						 key == Key.RefErrV ||
 						 key == Key.RefErrA)
 				{
-					return FormulaError.Ref;
+					return FormulaError.Reference;
 				}
 				else if (key == Key.Ref ||
 						 key == Key.RefV ||
@@ -688,12 +688,12 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(0, sheet.IndexOf(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(sheet.IndexOf(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOfWorksheet(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOfWorksheet(':') + 1));
 			}
 			else
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet);
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet);
 				lastSheet = firstSheet;
 			}
 
@@ -760,12 +760,12 @@ internal partial class FormulaParser
 				first = reference.Substring(0, colon);
 				last = reference.Substring(colon + 1);
 			}
-			firstIndex = workbook.Sheets.IndexOf(first);
-			lastIndex = workbook.Sheets.IndexOf(last);
+			firstIndex = workbook.Sheets.IndexOfWorksheet(first);
+			lastIndex = workbook.Sheets.IndexOfWorksheet(last);
 		}
 		else
 		{
-			firstIndex = workbook.Sheets.IndexOf(reference);
+			firstIndex = workbook.Sheets.IndexOfWorksheet(reference);
 			lastIndex = firstIndex;
 		}
 		// we must find is such external name is exists yet
@@ -964,12 +964,12 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(0, sheet.IndexOf(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(sheet.IndexOf(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOfWorksheet(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOfWorksheet(':') + 1));
 			}
 			else
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet);
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet);
 				lastSheet = firstSheet;
 			}
 
@@ -1009,7 +1009,7 @@ internal partial class FormulaParser
 			return new MultiRangeEntry((ushort)(workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(address));
 		}
 		// internal cells
-		ushort sheetIndex = workbook.Sheets.IndexOf(reference.Trim('\''));
+		ushort sheetIndex = workbook.Sheets.IndexOfWorksheet(reference.Trim('\''));
 		// Also can be defined name, so lets try to find it...
 		CellAddress cellAddress;
 		if (!SpreadsheetConversions.TryParseReference(address, out cellAddress))

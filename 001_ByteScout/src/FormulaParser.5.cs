@@ -93,12 +93,12 @@ internal partial class FormulaParser
 			externalBook.LoadFile(text);
 			if (sheetPart.IndexOf(':') > -1)
 			{
-				firstSheet = externalBook.Worksheets.Sheets.GetSheetIndex(sheetPart.Substring(0, sheetPart.IndexOf(':')));
-				lastSheet = externalBook.Worksheets.Sheets.GetSheetIndex(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
+				firstSheet = externalBook.Worksheets.Sheets.IndexOfWorksheet(sheetPart.Substring(0, sheetPart.IndexOf(':')));
+				lastSheet = externalBook.Worksheets.Sheets.IndexOfWorksheet(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
 			}
 			else
 			{
-				firstSheet = externalBook.Worksheets.Sheets.GetSheetIndex(sheetPart);
+				firstSheet = externalBook.Worksheets.Sheets.IndexOfWorksheet(sheetPart);
 				lastSheet = firstSheet;
 			}
 			int bookIndex;
@@ -121,7 +121,7 @@ internal partial class FormulaParser
 			workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), firstSheet, lastSheet);
 			return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
 		}
-		ushort sheetIndex = workbook.Sheets.GetSheetIndex(reference.Trim(new char[]
+		ushort sheetIndex = workbook.Sheets.IndexOfWorksheet(reference.Trim(new char[]
 		{
 			'\''
 		}));

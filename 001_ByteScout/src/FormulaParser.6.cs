@@ -318,7 +318,7 @@ internal partial class FormulaParser
                                         {
                                             workbook.ExternalSheets = new LookupTableRecord();
                                         }
-                                        workbook.ExternalSheets.InsertEntry(((ushort)((workbook.FunctionNames.cjlj - 1))), 65534, 65534);
+                                        workbook.ExternalSheets.InsertEntry(((ushort)((workbook.FunctionNames.Count - 1))), 65534, 65534);
                                         workbook.AddInSheetIndex = (workbook.ExternalSheets.EntryCount - 1);
                                         tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(1))));
                                     }
@@ -327,7 +327,7 @@ internal partial class FormulaParser
                                         Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((ushort)(workbook.AddInSheetIndex)))];
                                         int nameIndex = -1;
                                         int entry;
-                                        for (entry = 0; (entry < descriptor.Entries.ckfl); entry++)
+                                        for (entry = 0; (entry < descriptor.Entries.Count); entry++)
                                         {
                                             if ((descriptor.Entries[entry].Text == name))
                                             {
@@ -338,7 +338,7 @@ internal partial class FormulaParser
                                         if ((nameIndex == -1))
                                         {
                                             descriptor.AddEntry(new TextRecord(buffer.ToString()));
-                                            nameIndex = descriptor.Entries.ckfl;
+                                            nameIndex = descriptor.Entries.Count;
                                         }
                                         tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(nameIndex))));
                                     }

@@ -296,7 +296,7 @@ internal partial class FormulaParser
 									{
 										workbook.ExternalSheets = new LookupTableRecord();
 									}
-									workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.cjlj - 1), 65534, 65534);
+									workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
 									workbook.AddInSheetIndex = (int)(workbook.ExternalSheets.EntryCount - 1);
 									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, 1));
 								}
@@ -304,7 +304,7 @@ internal partial class FormulaParser
 								{
 									Descriptor descriptor = workbook.FunctionNames[(int)workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
 									int position = -1;
-									for (int j = 0; j < descriptor.Entries.ckfl; j++)
+									for (int j = 0; j < descriptor.Entries.Count; j++)
 									{
 										if (descriptor.Entries[j].Text == name)
 										{
@@ -315,7 +315,7 @@ internal partial class FormulaParser
 									if (position == -1)
 									{
 										descriptor.AddEntry(new TextRecord(buffer.ToString()));
-										position = descriptor.Entries.ckfl;
+										position = descriptor.Entries.Count;
 									}
 									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, (ushort)position));
 								}

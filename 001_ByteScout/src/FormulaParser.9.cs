@@ -23,7 +23,7 @@ internal partial class FormulaParser
     }
     catch
     {
-      bookIndex = workbook.FunctionNames.cjlj - 1;
+      bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
         if (bookName != workbook.FunctionNames[bookIndex].cjlf)
@@ -81,7 +81,7 @@ internal partial class FormulaParser
 
   internal static Token3 ParseExternalNameToken(string bookName, string name, Workbook workbook)
   {
-    int index = workbook.FunctionNames.cjlj - 1;
+    int index = workbook.FunctionNames.Count - 1;
     while (index > -1 && bookName != workbook.FunctionNames[index].cjlf)
       --index;
     if (index <= -1)
@@ -122,7 +122,7 @@ internal partial class FormulaParser
     }
     catch
     {
-      bookIndex = workbook.FunctionNames.cjlj - 1;
+      bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
         if (bookName != workbook.FunctionNames[bookIndex].cjlf)
@@ -288,29 +288,29 @@ internal partial class FormulaParser
 
   private enum OperandKind
   {
-    Kind0,
-    Kind1,
-    Kind2,
-    Kind3,
-    Kind4,
-    Kind5,
-    Kind6,
-    Kind7,
-    Kind8,
-    Kind9,
-    Kind10,
-    Kind11,
-    Kind12,
+    Invalid,
+    Number,
+    Integer,
+    String,
+    Boolean,
+    Error,
+    Array,
+    Cell,
+    Area,
+    Reference,
+    SheetReference,
+    SheetArea,
+    Function,
   }
 
   internal enum TokenClass
   {
-    Class0,
-    Class1,
-    Class2,
-    Class3,
-    Class4,
-    Class5,
+    Start,
+    ColumnLetters,
+    LeadingDollar,
+    RowDollar,
+    Row,
+    Column,
     Class6,
     Class7,
   }

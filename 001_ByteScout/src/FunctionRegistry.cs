@@ -72,14 +72,14 @@ internal partial class FunctionRegistry
     {
       if (!(a is ArrayConstantToken))
       {
-        return FormulaError.Num;
+        return FormulaError.Number;
       }
       object[,] l = (object[,])((ArrayConstantToken)a).GetValue();
       for (int m = 0; m < l.GetLength(0); m++)
       {
         for (int n = 0; n < l.GetLength(1); n++)
         {
-          if (SpreadsheetConversions.bmqj(l[m, n]))
+          if (SpreadsheetConversions.IsNumeric(l[m, n]))
           {
             b.Add(Convert.ToDouble(l[m, n]));
           }
@@ -145,7 +145,7 @@ internal partial class FunctionRegistry
     }
     else
     {
-      return FormulaError.Num;
+      return FormulaError.Number;
     }
     return b.ToArray();
   }
@@ -184,7 +184,7 @@ internal partial class FunctionRegistry
       {
         return m;
       }
-      return FormulaError.Num;
+      return FormulaError.Number;
     }
     else
     {
@@ -197,7 +197,7 @@ internal partial class FunctionRegistry
       {
         return m;
       }
-      return FormulaError.Num;
+      return FormulaError.Number;
     }
     else
     {
@@ -205,7 +205,7 @@ internal partial class FunctionRegistry
     }
     if (i.Length != k.Length)
     {
-      return FormulaError.Num;
+      return FormulaError.Number;
     }
     if (a.Length > 2)
     {
@@ -216,7 +216,7 @@ internal partial class FunctionRegistry
         {
           return m;
         }
-        return FormulaError.Num;
+        return FormulaError.Number;
       }
       else
       {

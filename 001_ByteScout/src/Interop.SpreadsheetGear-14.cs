@@ -177,7 +177,7 @@ internal class RowCollection : RowCollectionBase
 
         // Shapes that end at or after index are pushed down. A shape starting at or after index
         // moves whole, while one that spans index only grows at the bottom.
-        for (int d = 0; d < worksheet.Shapes.claq; d++)
+        for (int d = 0; d < worksheet.Shapes.Count; d++)
         {
             if (index <= worksheet.Shapes[d].LastRow)
             {
@@ -235,7 +235,7 @@ internal class RowCollection : RowCollectionBase
 
         // Iterates backwards because bmls(d) removes an entry and would skip the next one in a
         // forward loop.
-        for (int d = worksheet.Shapes.claq - 1; d >= 0; d--)
+        for (int d = worksheet.Shapes.Count - 1; d >= 0; d--)
         {
             if (first <= worksheet.Shapes[d].LastRow)
             {

@@ -83,10 +83,10 @@ internal class PictureRecordWriter
 
 	private void CollectImages()
 	{
-		for (int i = 0; i < workbook.Sheets.circ; i++)
+		for (int i = 0; i < workbook.Sheets.Count; i++)
 		{
 			Worksheet sheet = workbook.Sheets[i];
-			for (int j = 0; j < sheet.Formatting.Count2; j++)
+			for (int j = 0; j < sheet.Formatting.Count; j++)
 			{
 				ChartImage image = sheet.Formatting[j];
 				image.bjem = images.Add(image.Image);
@@ -163,14 +163,14 @@ internal class PictureRecordWriter
 		ByteBuffer2 clusters = new ByteBuffer2();
 		uint drawingCount = 0;
 		uint lastShapeCount = 0;
-		for (int i = 0; i < workbook.Sheets.circ; i++)
+		for (int i = 0; i < workbook.Sheets.Count; i++)
 		{
 			Worksheet sheet = workbook.Sheets[i];
-			if ((sheet.Formatting == null || sheet.Formatting.Count2 < 1) && (sheet.DataValidation == null || sheet.DataValidation.Count < 1))
+			if ((sheet.Formatting == null || sheet.Formatting.Count < 1) && (sheet.DataValidation == null || sheet.DataValidation.Count < 1))
 				continue;
 			drawingCount++;
 			clusters.AddRange(BitConverter.GetBytes(drawingCount));
-			uint shapeCount = (uint)(1 + ((sheet.Formatting != null) ? (uint)sheet.Formatting.Count2 : 0) + ((sheet.DataValidation != null) ? (uint)sheet.DataValidation.Count : 0));
+			uint shapeCount = (uint)(1 + ((sheet.Formatting != null) ? (uint)sheet.Formatting.Count : 0) + ((sheet.DataValidation != null) ? (uint)sheet.DataValidation.Count : 0));
 			clusters.AddRange(BitConverter.GetBytes(shapeCount));
 			lastShapeCount = shapeCount;
 			shapeTotal += shapeCount;

@@ -69,7 +69,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 IndexList following = new IndexList();
                 IndexList followingOffsets = new IndexList();
                 IndexList followingWidths = new IndexList();
-                for (int g = 0; g < worksheet.Formatting.ckeb; g++) {
+                for (int g = 0; g < worksheet.Formatting.Count; g++) {
                     if (worksheet.Formatting[g].ckas > index && worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
                         following.Add(g);
                         followingOffsets.Add(worksheet.Formatting[g].ckbe);
@@ -100,10 +100,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Cell this[int Index] {
         get {
-            if (Index < worksheet.Rows.rows.ckef) {
+            if (Index < worksheet.Rows.rows.Count) {
                 return worksheet.Rows[Index][ColumnIndex];
             }
-            while (Index > worksheet.Rows.rows.ckef - 1) {
+            while (Index > worksheet.Rows.rows.Count - 1) {
                 worksheet.Rows.Add(1);
             }
             if (Index < worksheet.FirstUsedRow || worksheet.FirstUsedRow == -1) {
@@ -196,7 +196,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(value, fontFormat));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
                     worksheet.Rows[a][ColumnIndex].Font = value;
                 }
@@ -219,7 +219,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
         fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
-        for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
+        for (int p = 0; p < worksheet.Rows.rows.Count; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
             }
@@ -232,7 +232,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
         }
@@ -247,7 +247,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
         }
@@ -259,7 +259,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
         }
@@ -271,7 +271,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
         }
@@ -292,7 +292,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Locked = value;
             }
         }
@@ -304,7 +304,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
         }
@@ -316,7 +316,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
         }
@@ -328,7 +328,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
         }
@@ -340,7 +340,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
         }
@@ -352,7 +352,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
         }
@@ -364,7 +364,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
         }
@@ -376,7 +376,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Indent = value;
             }
         }
@@ -388,7 +388,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
         }
@@ -400,7 +400,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
         }
@@ -412,7 +412,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
         }
@@ -424,7 +424,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
         }
@@ -436,7 +436,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
         }
@@ -448,7 +448,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
         }
@@ -460,7 +460,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
         }
@@ -472,7 +472,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
         }
@@ -484,7 +484,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
         }
@@ -496,7 +496,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
         }
@@ -508,7 +508,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
         }
@@ -520,7 +520,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
         }
@@ -532,7 +532,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
         }
@@ -544,7 +544,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
         }
@@ -556,7 +556,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
         }
@@ -576,7 +576,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
         }
@@ -597,7 +597,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             ushort a = worksheet.Workbook.Names.AddString(value);
             BorderFormat2 b = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
-            for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
+            for (int c = 0; c < worksheet.Rows.rows.Count; c++) {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }

@@ -154,7 +154,7 @@ internal class SheetPart
 
 	private void PrepareDrawing(Worksheet sheet)
 	{
-		if (sheet.Formatting.ckeb == 0)
+		if (sheet.Formatting.Count == 0)
 		{
 			if (sheet.DataValidation.Count > 0)
 			{

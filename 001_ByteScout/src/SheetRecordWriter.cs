@@ -16,8 +16,8 @@ internal class SheetRecordWriter : PacketBuilder {
 	private void CopySourceRecord(ushort recordType, int startIndex, Worksheet sheet, byte[] source) {
 		int found = -1;
 
-		for (int index = startIndex; index < sheet.CellStyles.clak; ++index) {
-			if (sheet.CellStyles[index].bmkr == recordType) {
+		for (int index = startIndex; index < sheet.CellStyles.Count; ++index) {
+			if (sheet.CellStyles[index].Code == recordType) {
 				found = index;
 				break;
 			}
@@ -27,8 +27,8 @@ internal class SheetRecordWriter : PacketBuilder {
 			return;
 		}
 
-		byte[] record = new byte[sheet.CellStyles[found + 1].bmks - sheet.CellStyles[found].bmks];
-		Array.Copy(source, sheet.CellStyles[found].bmks, record, 0, record.Length);
+		byte[] record = new byte[sheet.CellStyles[found + 1].Value - sheet.CellStyles[found].Value];
+		Array.Copy(source, sheet.CellStyles[found].Value, record, 0, record.Length);
 		AppendBytes(record);
 	}
 
@@ -41,7 +41,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		SharedStrings = writer.Images;
 		maxRow = sheet.LastRow > 65535? 65535 : sheet.LastRow;
 
-		if (source != null && sheet.CellStyles.clak > 0) {
+		if (source != null && sheet.CellStyles.Count > 0) {
 			buffer.Capacity = (Int32)((sheet.ColumnOffset - (Int64)sheet.SourceId) * 1.3);
 
 			Int32 start = 0;
@@ -49,43 +49,43 @@ internal class SheetRecordWriter : PacketBuilder {
 			Int32 index = 0;
 			byte[] chunk;
 
-			if ((BiffRecord.Create(source, (UInt32)sheet.CellStyles[0].bmks) as StyleRecord).Category != ChartFlags.Worksheet) {
-				start = sheet.CellStyles[0].bmks;
+			if ((BiffRecord.Create(source, (UInt32)sheet.CellStyles[0].Value) as StyleRecord).Category != ChartFlags.Worksheet) {
+				start = sheet.CellStyles[0].Value;
 
-				for (; sheet.CellStyles[index].bmkr != 10; index++) ;
+				for (; sheet.CellStyles[index].Code != 10; index++) ;
 
-				end = sheet.CellStyles[index].bmks + 4;
+				end = sheet.CellStyles[index].Value + 4;
 				chunk = new byte[end - start];
 				Array.Copy(source, start, chunk, 0, chunk.Length);
 				buffer.AddRange(chunk);
 				return;
 			} else {
-				for (; sheet.CellStyles[index].bmkr != 129 && sheet.CellStyles[index].bmkr != 27 && sheet.CellStyles[index].bmkr != 26 && sheet.CellStyles[index].bmkr != 20 && sheet.CellStyles[index].bmkr != 21 && sheet.CellStyles[index].bmkr != 131 && sheet.CellStyles[index].bmkr != 132 && sheet.CellStyles[index].bmkr != 38 && sheet.CellStyles[index].bmkr != 39 && sheet.CellStyles[index].bmkr != 40 && sheet.CellStyles[index].bmkr != 41 && sheet.CellStyles[index].bmkr != 161 && sheet.CellStyles[index].bmkr != 233 && sheet.CellStyles[index].bmkr != 18 && sheet.CellStyles[index].bmkr != 85 && sheet.CellStyles[index].bmkr != 125 && sheet.CellStyles[index].bmkr != 144 && sheet.CellStyles[index].bmkr != 512; index++) {
-					if (sheet.CellStyles[index].bmkr == 523) {
-						if (sheet.CellStyles[index + 1].bmkr == 13) {
-							start = sheet.CellStyles[index + 2].bmks;
+				for (; sheet.CellStyles[index].Code != 129 && sheet.CellStyles[index].Code != 27 && sheet.CellStyles[index].Code != 26 && sheet.CellStyles[index].Code != 20 && sheet.CellStyles[index].Code != 21 && sheet.CellStyles[index].Code != 131 && sheet.CellStyles[index].Code != 132 && sheet.CellStyles[index].Code != 38 && sheet.CellStyles[index].Code != 39 && sheet.CellStyles[index].Code != 40 && sheet.CellStyles[index].Code != 41 && sheet.CellStyles[index].Code != 161 && sheet.CellStyles[index].Code != 233 && sheet.CellStyles[index].Code != 18 && sheet.CellStyles[index].Code != 85 && sheet.CellStyles[index].Code != 125 && sheet.CellStyles[index].Code != 144 && sheet.CellStyles[index].Code != 512; index++) {
+					if (sheet.CellStyles[index].Code == 523) {
+						if (sheet.CellStyles[index + 1].Code == 13) {
+							start = sheet.CellStyles[index + 2].Value;
 						} else {
-							start = sheet.CellStyles[index + 1].bmks;
+							start = sheet.CellStyles[index + 1].Value;
 						}
 					}
 
-					if (sheet.CellStyles[index].bmkr == 43) {
-						FlagRecord2.SetFlag(source, sheet.CellStyles[index].bmks, sheet.PrintOptions.ShowHeader);
+					if (sheet.CellStyles[index].Code == 43) {
+						FlagRecord2.SetFlag(source, sheet.CellStyles[index].Value, sheet.PrintOptions.ShowHeader);
 					}
 				}
 
 				if (start == 0) {
-					Int32 first = sheet.CellStyles[1].bmkr == 94? 2 : 1;
-					if (sheet.CellStyles[first].bmkr == 13) {
-						start = sheet.CellStyles[first + 1].bmks;
+					Int32 first = sheet.CellStyles[1].Code == 94? 2 : 1;
+					if (sheet.CellStyles[first].Code == 13) {
+						start = sheet.CellStyles[first + 1].Value;
 					} else {
-						start = sheet.CellStyles[first].bmks;
+						start = sheet.CellStyles[first].Value;
 					}
 				}
 
 				WriteCalcMode(SourceSheet.Workbook.CalcAutomatic);
 
-				end = sheet.CellStyles[index].bmks;
+				end = sheet.CellStyles[index].Value;
 				chunk = new byte[end - start];
 				Array.Copy(source, start, chunk, 0, chunk.Length);
 				buffer.AddRange(chunk);
@@ -104,8 +104,8 @@ internal class SheetRecordWriter : PacketBuilder {
 					WriteWindowFlags();
 				}
 
-				for (Int32 scan = index; scan < sheet.CellStyles.clak; scan++) {
-					if (sheet.CellStyles[scan].bmkr == 85) {
+				for (Int32 scan = index; scan < sheet.CellStyles.Count; scan++) {
+					if (sheet.CellStyles[scan].Code == 85) {
 						index = scan;
 						break;
 					}
@@ -113,7 +113,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			}
 
 			Boolean writeDefaultRowHeight = true;
-			if (sheet.CellStyles[index].bmkr == 85) {
+			if (sheet.CellStyles[index].Code == 85) {
 				Double columnWidth = SourceSheet.characterLimit / 256.0;
 				if (columnWidth == Math.Round(columnWidth)) {
 					WriteDefaultColumnWidth((UInt16)columnWidth);
@@ -129,27 +129,27 @@ internal class SheetRecordWriter : PacketBuilder {
 			CopySourceRecord(144, index, sheet, source);
 			CopySourceRecord(157, index, sheet, source);
 
-			for (; sheet.CellStyles[index].bmkr != 512; index++) ;
+			for (; sheet.CellStyles[index].Code != 512; index++) ;
 			index++;
 
 			WriteDimensions();
 			WriteBlockRows();
 
-			for (Int32 scan = index; scan < sheet.CellStyles.clak; scan++) {
-				if (sheet.CellStyles[scan].bmkr == 215 || sheet.CellStyles[scan].bmkr == 517 || sheet.CellStyles[scan].bmkr == 516 || sheet.CellStyles[scan].bmkr == 253 || sheet.CellStyles[scan].bmkr == 214 || sheet.CellStyles[scan].bmkr == 515 || sheet.CellStyles[scan].bmkr == 513 || sheet.CellStyles[scan].bmkr == 190 || sheet.CellStyles[scan].bmkr == 638 || sheet.CellStyles[scan].bmkr == 189 || sheet.CellStyles[scan].bmkr == 6 || sheet.CellStyles[scan].bmkr == 545 || sheet.CellStyles[scan].bmkr == 1212) {
+			for (Int32 scan = index; scan < sheet.CellStyles.Count; scan++) {
+				if (sheet.CellStyles[scan].Code == 215 || sheet.CellStyles[scan].Code == 517 || sheet.CellStyles[scan].Code == 516 || sheet.CellStyles[scan].Code == 253 || sheet.CellStyles[scan].Code == 214 || sheet.CellStyles[scan].Code == 515 || sheet.CellStyles[scan].Code == 513 || sheet.CellStyles[scan].Code == 190 || sheet.CellStyles[scan].Code == 638 || sheet.CellStyles[scan].Code == 189 || sheet.CellStyles[scan].Code == 6 || sheet.CellStyles[scan].Code == 545 || sheet.CellStyles[scan].Code == 1212) {
 					index = scan + 1;
 				}
 
-				if (sheet.CellStyles[scan].bmkr == 2057) {
+				if (sheet.CellStyles[scan].Code == 2057) {
 					break;
 				}
 			}
 
-			start = sheet.CellStyles[index].bmks;
+			start = sheet.CellStyles[index].Value;
 
-			for (; sheet.CellStyles[index].bmkr != 574; index++) ;
+			for (; sheet.CellStyles[index].Code != 574; index++) ;
 
-			end = sheet.CellStyles[index].bmks;
+			end = sheet.CellStyles[index].Value;
 
 			if (!sheet.HasChanges) {
 				chunk = new byte[end - start];
@@ -157,7 +157,7 @@ internal class SheetRecordWriter : PacketBuilder {
 				buffer.AddRange(chunk);
 			}
 
-			if (!sheet.Workbook.bewn && sheet.Formatting != null && sheet.Formatting.ckeb > 0 && SharedStrings != null) {
+			if (!sheet.Workbook.bewn && sheet.Formatting != null && sheet.Formatting.Count > 0 && SharedStrings != null) {
 				WriteSharedFormulas(sheet);
 			}
 
@@ -190,27 +190,27 @@ internal class SheetRecordWriter : PacketBuilder {
 			}
 
 			index++;
-			start = sheet.CellStyles[index].bmks;
+			start = sheet.CellStyles[index].Value;
 
-			for (Int32 scan = index; scan < sheet.CellStyles.clak; scan++) {
-				if (sheet.CellStyles[scan].bmkr == 160 || sheet.CellStyles[scan].bmkr == 65 || sheet.CellStyles[scan].bmkr == 29) {
+			for (Int32 scan = index; scan < sheet.CellStyles.Count; scan++) {
+				if (sheet.CellStyles[scan].Code == 160 || sheet.CellStyles[scan].Code == 65 || sheet.CellStyles[scan].Code == 29) {
 					index = scan + 1;
 				}
 			}
 
-			end = sheet.CellStyles[index].bmks;
+			end = sheet.CellStyles[index].Value;
 
 			if (writeDefaultRowHeight) {
 				WriteDefaultRowHeight();
 			}
 
-			for (Int32 scan = 0; scan < sheet.CellStyles.clak; scan++) {
-				if (sheet.CellStyles[scan].bmkr == 426) {
-					start = sheet.CellStyles[scan].bmks;
+			for (Int32 scan = 0; scan < sheet.CellStyles.Count; scan++) {
+				if (sheet.CellStyles[scan].Code == 426) {
+					start = sheet.CellStyles[scan].Value;
 
 					Int32 last = scan + 1;
-					for (; sheet.CellStyles[last].bmkr != 427 || sheet.CellStyles[last + 1].bmkr == 426; last++) ;
-					end = sheet.CellStyles[last].bmks;
+					for (; sheet.CellStyles[last].Code != 427 || sheet.CellStyles[last + 1].Code == 426; last++) ;
+					end = sheet.CellStyles[last].Value;
 					chunk = new byte[end - start];
 					Array.Copy(source, start, chunk, 0, chunk.Length);
 					buffer.AddRange(chunk);
@@ -226,25 +226,25 @@ internal class SheetRecordWriter : PacketBuilder {
 
 			WriteMergedCells();
 
-			if (sheet.CellStyles[index].bmkr == 153) {
+			if (sheet.CellStyles[index].Code == 153) {
 				index++;
 			}
 
-			if (sheet.CellStyles[index].bmkr == 229) {
+			if (sheet.CellStyles[index].Code == 229) {
 				index++;
 			}
 
-			start = sheet.CellStyles[index].bmks;
-			for (; sheet.CellStyles[index].bmkr != 2152 && sheet.CellStyles[index].bmkr != 10; index++) ;
+			start = sheet.CellStyles[index].Value;
+			for (; sheet.CellStyles[index].Code != 2152 && sheet.CellStyles[index].Code != 10; index++) ;
 
-			if (sheet.CellStyles[index].bmkr == 2152) {
-				if (sheet.CellStyles[index - 1].bmkr == 2151) {
-					end = sheet.CellStyles[index - 1].bmks;
+			if (sheet.CellStyles[index].Code == 2152) {
+				if (sheet.CellStyles[index - 1].Code == 2151) {
+					end = sheet.CellStyles[index - 1].Value;
 				} else {
-					end = sheet.CellStyles[index].bmks;
+					end = sheet.CellStyles[index].Value;
 				}
 			} else {
-				end = sheet.CellStyles[index].bmks;
+				end = sheet.CellStyles[index].Value;
 			}
 
 			chunk = new byte[end - start];
@@ -254,40 +254,40 @@ internal class SheetRecordWriter : PacketBuilder {
 			if (sheet.ProtectionState > 0 || sheet.Permissions != ProtectionFlags.DefaultSelection) {
 				WriteFeatureHeader();
 
-				if (sheet.CellStyles[index].bmkr == 2152) {
-					start = sheet.CellStyles[index].bmks;
+				if (sheet.CellStyles[index].Code == 2152) {
+					start = sheet.CellStyles[index].Value;
 
-					for (; sheet.CellStyles[index].bmkr == 2152; index++) ;
-					end = sheet.CellStyles[index].bmks;
+					for (; sheet.CellStyles[index].Code == 2152; index++) ;
+					end = sheet.CellStyles[index].Value;
 					chunk = new byte[end - start];
 					Array.Copy(source, start, chunk, 0, chunk.Length);
 					buffer.AddRange(chunk);
 				}
-			} else if (sheet.CellStyles[index].bmkr == 2152 && sheet.CellStyles[index - 1].bmkr == 2151) {
-				start = sheet.CellStyles[index - 1].bmks;
+			} else if (sheet.CellStyles[index].Code == 2152 && sheet.CellStyles[index - 1].Code == 2151) {
+				start = sheet.CellStyles[index - 1].Value;
 
-				for (; sheet.CellStyles[index].bmkr == 2152; index++) ;
-				end = sheet.CellStyles[index].bmks;
+				for (; sheet.CellStyles[index].Code == 2152; index++) ;
+				end = sheet.CellStyles[index].Value;
 				chunk = new byte[end - start];
 				Array.Copy(source, start, chunk, 0, chunk.Length);
 				buffer.AddRange(chunk);
 			}
 
-			while (sheet.CellStyles[index].bmkr == 2151 || sheet.CellStyles[index].bmkr == 2152) {
+			while (sheet.CellStyles[index].Code == 2151 || sheet.CellStyles[index].Code == 2152) {
 				index++;
 			}
 
-			start = sheet.CellStyles[index].bmks;
-			for (; sheet.CellStyles[index].bmkr != 10; index++) ;
+			start = sheet.CellStyles[index].Value;
+			for (; sheet.CellStyles[index].Code != 10; index++) ;
 
-			end = sheet.CellStyles[index].bmks + 4;
+			end = sheet.CellStyles[index].Value + 4;
 			chunk = new byte[end - start];
 			Array.Copy(source, start, chunk, 0, chunk.Length);
 			buffer.AddRange(chunk);
 
 			WriteIndexRecord();
 
-			if (sheet.CellStyles[1].bmkr == 94) {
+			if (sheet.CellStyles[1].Code == 94) {
 				byte[] header = new byte[] {
 					94,
 					0,
@@ -329,7 +329,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			WriteDimensions();
 			WriteBlockRows();
 
-			if (sheet.Formatting != null && sheet.Formatting.ckeb > 0 && SharedStrings != null) {
+			if (sheet.Formatting != null && sheet.Formatting.Count > 0 && SharedStrings != null) {
 				WriteSharedFormulas(sheet);
 			}
 
@@ -598,7 +598,7 @@ internal class SheetRecordWriter : PacketBuilder {
 	}
 	internal void WriteArrayFormulas(Worksheet sheet) {
 		ByteBuffer2 records = new ByteBuffer2();
-		UInt16 sheetIndex = sheet.Workbook.cioc.bfht(sheet.Name);
+		UInt16 sheetIndex = sheet.Workbook.Sheets.IndexOfWorksheet(sheet.Name);
 		Int32 total = 0;
 
 		for (Int32 item = sheet.DataValidation.Count - 1; item > 0; item--) {
@@ -639,10 +639,10 @@ internal class SheetRecordWriter : PacketBuilder {
 	internal void WriteSharedFormulas(Worksheet sheet) {
 		ByteBuffer2 records = new ByteBuffer2();
 
-		UInt16 sheetIndex = sheet.Workbook.cioc.bfht(sheet.Name);
+		UInt16 sheetIndex = sheet.Workbook.Sheets.IndexOfWorksheet(sheet.Name);
 		Int32 total = 0;
 
-		for (Int32 item = sheet.Formatting.ckeb - 1; item > 0; item--) {
+		for (Int32 item = sheet.Formatting.Count - 1; item > 0; item--) {
 			byte[] header = BinaryRecordBuilder.BuildRecordWithFlags((UInt16)(item + 1), sheet.Formatting[item]);
 			byte[] objectRecord = SharedStrings.BuildObjectRecord(sheet.Formatting[item], sheetIndex, item);
 			records.InsertRange(0, header);
@@ -664,7 +664,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		total += section.Length;
 		records.InsertRange(0, section);
 
-		section = SharedStrings.BuildPageRecord(sheetIndex, sheet.Formatting.ckeb, total);
+		section = SharedStrings.BuildPageRecord(sheetIndex, sheet.Formatting.Count, total);
 		length += section.Length;
 		records.InsertRange(0, section);
 
@@ -1256,8 +1256,8 @@ internal class SheetRecordWriter : PacketBuilder {
 	}
 	internal void WriteMergedCells() {
 		Int32 item = 0;
-		for (Int32 block = 0; block < Math.Ceiling(SourceSheet.Shapes.claq / 1027d); block++) {
-			Int32 remaining = SourceSheet.Shapes.claq - (block * 1027);
+		for (Int32 block = 0; block < Math.Ceiling(SourceSheet.Shapes.Count / 1027d); block++) {
+			Int32 remaining = SourceSheet.Shapes.Count - (block * 1027);
 			Int32 count = remaining > 1027 ? 1027 : remaining;
 			byte[] record = new byte[6 + (count * 8)];
 			BitConverter.GetBytes((UInt16)229).CopyTo(record, 0);

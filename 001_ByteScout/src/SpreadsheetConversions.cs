@@ -85,6 +85,12 @@ internal class SpreadsheetConversions
         return Comparer.Default.Compare(empty, empty1);
     }
 
+    public static bool IsNumeric(object a)
+    {
+        return a is double || a is float || a is decimal || a is int || a is uint
+            || a is long || a is ulong || a is short || a is ushort || a is byte || a is sbyte;
+    }
+
     public static bool HasFractionalPart(double a)
     {
         double num2;

@@ -112,7 +112,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                 IndexList followingStarts = new IndexList();
                 IndexList followingValues = new IndexList();
 
-                for (int i = 0; i < worksheet.Formatting.ckeb; i++)
+                for (int i = 0; i < worksheet.Formatting.Count; i++)
                 {
                     if (worksheet.Formatting[i].ckar > index && worksheet.Formatting[i].ckbj == Scale2.Closed)
                     {

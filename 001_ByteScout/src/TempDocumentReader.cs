@@ -91,7 +91,7 @@ internal class TempDocumentReader : IDisposable
 		foreach (XmlNode table in document.GetElementsByTagName(ResourceStrings.DecodeString("", 58451)))
 		{
 			workbook.Sheets.Add(table.Attributes[ResourceStrings.DecodeString("", 62474)].Value);
-			this.ReadRows(table, workbook.Sheets[workbook.Sheets.circ - 1]);
+			this.ReadRows(table, workbook.Sheets[workbook.Sheets.Count - 1]);
 		}
 		content.Close();
 		return workbook;

@@ -149,13 +149,13 @@ internal class WorkbookFile
 			contentTypes.AddOverride(this.storagePartName, ResourceStrings.DecodeString("", 60393));
 		}
 
-		if (workbook.FunctionNames != null && workbook.FunctionNames.cjlj > 0)
+		if (workbook.FunctionNames != null && workbook.FunctionNames.Count > 0)
 		{
 			this.definedNames = new ErhCollection();
 			this.externalLinkIds = new StringList();
 			this.externalLinkNames = new StringList();
 
-			for (int index = 0; index < workbook.FunctionNames.cjlj; ++index)
+			for (int index = 0; index < workbook.FunctionNames.Count; ++index)
 			{
 				if (workbook.FunctionNames[index].cjld == (CellKind2)1 || workbook.FunctionNames[index].cjld == (CellKind2)8)
 				{

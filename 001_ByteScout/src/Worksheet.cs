@@ -193,7 +193,7 @@ internal class Worksheet : IWorksheet
 				for (int i = 0; i < Workbook.Sheets.Count; i++)
 					Workbook.Sheets[i].Layout.Flags = (ushort)(Workbook.Sheets[i].Layout.Flags & 0xf9ff);
 				Layout.Flags = (ushort)(Layout.Flags | 0x600);
-				Workbook.View.ActiveSheetIndex = Workbook.Sheets.IndexOf(name);
+				Workbook.View.ActiveSheetIndex = Workbook.Sheets.IndexOfWorksheet(name);
 			}
 		}
 	}
@@ -1817,7 +1817,7 @@ internal class Worksheet : IWorksheet
 		{
 			if (value != Justification.Visible && IsHidden)
 			{
-				int index = Workbook.Sheets.IndexOf(name);
+				int index = Workbook.Sheets.IndexOfWorksheet(name);
 				for (int i = index - 1; i > -1; i--)
 				{
 					if (Workbook.Sheets[i].visibility == Justification.Visible)

@@ -256,7 +256,7 @@ internal class FormatRegistry
             {
                 ((BorderFormat2)formats[j]).UsageCount = 0;
             }
-            for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.circ; worksheetNumber++)
+            for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.Count; worksheetNumber++)
             {
                 for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.bdgx.ckcu; column++)
                 {

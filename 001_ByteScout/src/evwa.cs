@@ -409,7 +409,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
     /// <summary>
     /// Количество элементов коллекции.
     /// </summary>
-    public int Count2
+    public int Count
     {
         get { return this.images.Count; }
     }
