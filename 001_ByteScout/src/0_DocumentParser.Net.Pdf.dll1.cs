@@ -173,22 +173,22 @@ internal class ChartImage
     {
         get
         {
-            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].Pixels * (double)worksheet.Workbook.TwipsPerPixel * 635.0);
+            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].Pixels * (double)worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            topFraction = (double)value / (double)(worksheet.Columns[row].Pixels * worksheet.Workbook.TwipsPerPixel * 635U);
+            topFraction = (double)value / (double)(worksheet.Columns[row].Pixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     internal uint BottomEmu
     {
         get
         {
-            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].Pixels * (double)worksheet.Workbook.TwipsPerPixel * 635.0);
+            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].Pixels * (double)worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].Pixels * worksheet.Workbook.TwipsPerPixel * 635U);
+            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].Pixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     public int LeftPixel

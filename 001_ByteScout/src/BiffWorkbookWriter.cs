@@ -396,7 +396,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						for (ushort i = 0; i < workbook.ExternalSheets.EntryCount; i++)
 						{
 							if ((int)workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(i)].Kind == 4)
-								workbook.SelfReferenceIndex = i;
+								workbook.AddInSheetIndex = i;
 						}
 					}
 					break;
@@ -805,7 +805,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						sheet.Rows[row.Signature].height = row.Length;
 						sheet.Rows[row.Signature].options = row.Checksum;
 						if ((row.Checksum & 128) == 128)
-							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].fontFormat, row.ExtraSize);
+							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].font, row.ExtraSize);
 					}
 					if (cellIndex.Offsets.Length != 0)
 					{
@@ -903,7 +903,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						sheet.Rows[row.Signature].height = row.Length;
 						sheet.Rows[row.Signature].options = row.Checksum;
 						if ((row.Checksum & 128) == 128)
-							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].fontFormat, row.ExtraSize);
+							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].font, row.ExtraSize);
 						break;
 					}
 					default:
@@ -1446,7 +1446,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			for (int r = sheet.FirstRow; r <= sheet.LastRow; r++)
 			{
 				StyledRange row = sheet.Rows[r];
-				row.formatIndex = GetFormatIndex(row.fontFormat, row.borderFormat, palette);
+				row.options = GetFormatIndex(row.font, row.borderFormat, palette);
 				for (int c = sheet.Rows[r].FirstMarkedRow; c > -1 && c <= sheet.Rows[r].LastMarkedRow; c++)
 				{
 					Cell cell = sheet.Rows[r][c];
@@ -1534,7 +1534,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						continue;
 					if (cell.kind != CellKind.Label)
 						continue;
-					if (workbook.Cache.Info.LimitChecks && cell.text.Length > 32767L)
+					if (workbook.Cache.Info.ThrowOnDataLoss && cell.text.Length > 32767L)
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.Text10, (object)32767u));
 					stringCount++;
 					Symbol2 entry;

@@ -30,7 +30,7 @@ internal class CellFormat2 : ICloneable
     }
 
     public CellFormat2(StyledRange range) :
-        this(new AlignmentSettings(range), new ChartSettings(range), new BorderSettings(range), range.fontFormat,
+        this(new AlignmentSettings(range), new ChartSettings(range), new BorderSettings(range), range.font,
              range.borderFormat.NumberFormatId, new ToggleSettings(range), range.borderFormat.Flag)
     {
     }

@@ -2038,7 +2038,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				(range.FirstRow <= region.FirstRow) &&
 				(range.LastRow >= region.LastRow)) == false) {
 				CellRange3 expanded;
-				switch(sheet.Workbook.MergeConflictMode) {
+				switch(sheet.Workbook.SelectionMethod) {
 					case(Fill2.Expand): 
 						expanded = new CellRange3(range.FirstRow, range.LastRow, range.FirstColumn, range.LastColumn);
 						if(range.FirstRow > region.FirstRow) {

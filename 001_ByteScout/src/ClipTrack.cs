@@ -297,11 +297,11 @@ internal class ClipTrack : TrackItem
             if (num == -1)
             {
                 num = 0;
-                uint num2 = (uint)this.worksheet.Rows[num].bect;
+                uint num2 = (uint)this.worksheet.Rows[num].height;
                 while (this.EndTicks > num2)
                 {
                     num++;
-                    num2 += (uint)this.worksheet.Rows[num].bect;
+                    num2 += (uint)this.worksheet.Rows[num].height;
                 }
                 return num;
             }
@@ -320,7 +320,7 @@ internal class ClipTrack : TrackItem
             this.EndTicks = 0.0;
             for (int i = 0; i < value; i++)
             {
-                this.EndTicks += (double)((int)this.worksheet.Rows[i].bect);
+                this.EndTicks += (double)((int)this.worksheet.Rows[i].height);
             }
         }
     }
@@ -376,7 +376,7 @@ internal class ClipTrack : TrackItem
                 int i;
                 for (i = 0; i < this.EndTicks; i++)
                 {
-                    num += (uint)this.worksheet.Rows[i].bect;
+                    num += (uint)this.worksheet.Rows[i].height;
                 }
                 // Integer division, so any fractional second is dropped.
                 return (double)(num / 20u);
@@ -394,7 +394,7 @@ internal class ClipTrack : TrackItem
                 // = 2.
                 while (num > 0.0)
                 {
-                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].bect;
+                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].height;
                     this.EndTicks += 1.0;
                 }
                 return;

@@ -113,9 +113,9 @@ internal class ColumnCollection : ColumnCollectionBase
          // apply formatting
          for (int j = index; j < index + count; j++)
          {
-            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.Fonts[0])
+            if (this.worksheet.Rows[i].font != this.worksheet.Workbook.Fonts[0])
             {
-               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].becp;
+               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].font;
             }
             if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.CellFormats[0])
             {

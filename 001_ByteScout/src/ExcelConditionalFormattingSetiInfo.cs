@@ -533,7 +533,7 @@ class SheetData
         {
             RowRecord c = encoding.GetByIndex(i);
     		// get current record collection
-			RecordCollection curContainers = RepeatedSheetProperties.Bindings.GetItem(RepeatedSheetProperties.Bindings.Count - 1);
+			RecordCollection curContainers = RepeatedSheetProperties.Bindings.ValueAt(RepeatedSheetProperties.Bindings.Count - 1);
 		    c.SplitBlocks(curContainers);
         }
     }

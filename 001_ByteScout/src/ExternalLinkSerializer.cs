@@ -85,7 +85,7 @@ internal class ExternalLinkSerializer
 		EscCollection worksheetSets = new EscCollection();
 		for (int i = 0; i < link.Bindings.Count; i++)
 		{
-			worksheetSets.Add(new SheetData(link.Bindings.GetAt(i)));
+			worksheetSets.Add(new SheetData(link.Bindings.ValueAt(i)));
 		}
 
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 60253));

@@ -25,7 +25,7 @@ internal partial class FormulaParser {
                 case Key.NameV:
                 case Key.NameA:
                     nameIndex = ((ShortRecord)token).ZeroBasedIndex;
-                    if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
+                    if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].FormulaTokens != null)) {
                         if (names.IndexOf(nameIndex)<0)
                             names.Add(nameIndex);
                     }
@@ -56,7 +56,7 @@ internal partial class FormulaParser {
                     if (workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
                         break;
                     nameIndex = ((RangeRecord3)token).EndIndex;
-                    if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
+                    if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].FormulaTokens != null)) {
                         if (names.IndexOf(nameIndex)<0)
                             names.Add(nameIndex);
 
@@ -143,7 +143,7 @@ internal partial class FormulaParser {
                     case Key.NameV:
                     case Key.NameA:
                         nameIndex = ((ShortRecord)token).ZeroBasedIndex;
-                        if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
+                        if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].FormulaTokens != null)) {
                             if (names.IndexOf(nameIndex) < 0)
                                 names.Add(nameIndex);
                         }
@@ -187,7 +187,7 @@ internal partial class FormulaParser {
                         if (workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((RangeRecord3)token).StartIndex)].Kind != CellKind2.Local)
                             break;
                         nameIndex = ((RangeRecord3)token).EndIndex;
-                        if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].Expression != null)) {
+                        if (nameIndex < workbook.Formulas.Count && (workbook.Formulas[nameIndex].FormulaTokens != null)) {
                             if (names.IndexOf(nameIndex) < 0)
                                 names.Add(nameIndex);
                         }

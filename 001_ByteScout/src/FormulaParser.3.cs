@@ -24,9 +24,9 @@ internal partial class FormulaParser
 		{
 			RangeIndexToken rangeIndex = (RangeIndexToken)Token3.ParseToken(tokens, position);
 			uint firstIndex = rangeIndex.FirstIndex, lastIndex = rangeIndex.LastIndex;
-			if (cell.Worksheet.Filter.Contains(firstIndex.ToString() + ":" + lastIndex.ToString()))
+			if (cell.Worksheet.Filter.ContainsKey(firstIndex.ToString() + ":" + lastIndex.ToString()))
 			{
-				formula = cell.Worksheet.Filter[firstIndex.ToString() + ":" + lastIndex.ToString()].Tokens;
+				formula = cell.Worksheet.Filter[firstIndex.ToString() + ":" + lastIndex.ToString()].Payload;
 				if (cell.Row - firstIndex != 0)
 					rowOffset = (int)(cell.Row - firstIndex);
 				else
@@ -339,13 +339,13 @@ internal partial class FormulaParser
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
-										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
+										RecordCollection records = book.Bindings[sheetIndex];
 										for (int recordIndex = 0; recordIndex < records.Count; recordIndex++)
 										{
-											if (reference.Row == records[recordIndex].Row && reference.Column >= records[recordIndex].FirstColumn && reference.Column <= records[recordIndex].LastColumn)
+											if (reference.Row == records[recordIndex].TotalLength2 && reference.Column >= records[recordIndex].DataOffset && reference.Column <= records[recordIndex].ItemCount)
 											{
 												sheets[sheets.Count - 1].GetCell((int)reference.Row, (int)reference.Column).Value =
-														records[recordIndex].GetValue((int)reference.Column);
+														records[recordIndex].ReadValue((int)reference.Column);
 											}
 										}
 									}
@@ -400,16 +400,16 @@ internal partial class FormulaParser
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
-										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
+										RecordCollection records = book.Bindings[sheetIndex];
 										for (int recordIndex = 0; recordIndex < records.Count; recordIndex++)
 										{
-											if (area.RowFirst <= records[recordIndex].Row && area.RowLast >= records[recordIndex].Row)
+											if (area.RowFirst <= records[recordIndex].TotalLength2 && area.RowLast >= records[recordIndex].TotalLength2)
 											{
-												for (int column = records[recordIndex].FirstColumn; column <= records[recordIndex].LastColumn; column++)
+												for (int column = records[recordIndex].DataOffset; column <= records[recordIndex].ItemCount; column++)
 												{
 													if (area.ColumnFirst <= column && area.ColumnLast >= column)
 													{
-														sheets[sheets.Count - 1].GetCell((int)records[recordIndex].Row, column).Value = records[recordIndex].GetValue(column);
+														sheets[sheets.Count - 1].GetCell((int)records[recordIndex].TotalLength2, column).Value = records[recordIndex].ReadValue(column);
 													}
 												}
 											}
@@ -490,13 +490,13 @@ internal partial class FormulaParser
 
 								for (int ruleIndex = 0; ruleIndex < table.Rules.Count; ruleIndex++)
 								{
-									if (firstName == table.Rules[ruleIndex].Name)
+									if (firstName == table.Rules[ruleIndex].Text)
 									{
-										firstColumn = table.Rules[ruleIndex].Index;
+										firstColumn = table.Rules[ruleIndex].Level;
 									}
-									if (lastName == table.Rules[ruleIndex].Name)
+									if (lastName == table.Rules[ruleIndex].Text)
 									{
-										lastColumn = table.Rules[ruleIndex].Index;
+										lastColumn = table.Rules[ruleIndex].Level;
 									}
 								}
 
@@ -514,9 +514,9 @@ internal partial class FormulaParser
 								int columnIndex = -1;
 								for (int ruleIndex = 0; ruleIndex < table.Rules.Count; ruleIndex++)
 								{
-									if (columnName == table.Rules[ruleIndex].Name)
+									if (columnName == table.Rules[ruleIndex].Text)
 									{
-										columnIndex = table.Rules[ruleIndex].Index;
+										columnIndex = table.Rules[ruleIndex].Level;
 										break;
 									}
 								}

@@ -132,7 +132,7 @@ internal partial class FormulaParser
 						if (book.RawText.Substring(book.RawText.Length - 4).ToLower() == "addin")
 						{
 							// if error handling is turned off we return #NAME? error as result
-							if (!workbook.Cache.Info.SuppressErrors && changedHandler == null)
+							if (workbook.Cache.Info.ThrowOnError && changedHandler == null)
 							{
 								throw new FormulaCalculationException("External functions are not supported (similar to Addin function) while parsing addin library");
 							}
@@ -215,7 +215,7 @@ internal partial class FormulaParser
 								{
 									sheets.Add(new Worksheet(book.GetStringAt(index), workbook));
 
-									RecordCollection records = book.Bindings.GetAt(index);
+									RecordCollection records = book.Bindings.ValueAt(index);
 
 									for (int item = 0; item < records.Count; item++)
 									{
@@ -294,7 +294,7 @@ internal partial class FormulaParser
 								{
 									sheets.Add(new Worksheet(book.GetStringAt(index), workbook));
 
-									RecordCollection records = book.Bindings.GetAt(index - first);
+									RecordCollection records = book.Bindings.ValueAt(index - first);
 
 									for (int item = 0; item < records.Count; item++)
 									{
@@ -540,7 +540,7 @@ internal partial class FormulaParser
 			bool found = false;
 			for (int index = 0; index < book.Bindings.Count; index++)
 			{
-				RecordCollection records = book.Bindings.GetAt(index);
+				RecordCollection records = book.Bindings.ValueAt(index);
 				if (records.Header.Value != sheet)
 					continue;
 
@@ -688,8 +688,8 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOfWorksheet(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOfWorksheet(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOf(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOf(':') + 1));
 			}
 			else
 			{
@@ -843,7 +843,7 @@ internal partial class FormulaParser
 					CellAddress parsed;
 					if (!SpreadsheetConversions.TryParseReference(address, out parsed))
 					{
-						int definedIndex = workbook.Formulas.IndexOf(address);
+						int definedIndex = workbook.Formulas.IndexOfName(address);
 						if (definedIndex > -1)
 						{
 							return new ShortRecord((ushort)(definedIndex + 1));
@@ -964,8 +964,8 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOfWorksheet(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOfWorksheet(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOf(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOf(':') + 1));
 			}
 			else
 			{
@@ -1014,7 +1014,7 @@ internal partial class FormulaParser
 		CellAddress cellAddress;
 		if (!SpreadsheetConversions.TryParseReference(address, out cellAddress))
 		{
-			int formulaIndex = workbook.Formulas.IndexOf(address);
+			int formulaIndex = workbook.Formulas.IndexOfName(address);
 			if (formulaIndex > -1)
 			{
 				return new ShortRecord((ushort)(formulaIndex + 1));

@@ -260,7 +260,7 @@ internal partial class FormulaParser
 			if (FormulaParser.IsEnabled)
 			{
 				workbook.Formulas.Add(new BiffNameRecord(text, workbook));
-				token = new ShortRecord((ushort)(workbook.Formulas.LastIndex + 1));
+				token = new ShortRecord((ushort)workbook.Formulas.Count);
 				return true;
 			}
 			return false;

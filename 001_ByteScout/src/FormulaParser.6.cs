@@ -284,7 +284,7 @@ internal partial class FormulaParser
                             int functionIndex = FindOperatorIndex(name);
                             if ((functionIndex > -1))
                             {
-                                if ((BuiltInFunctions.Entries[functionIndex].bkmp == BuiltInFunctions.Entries[functionIndex].bkmo))
+                                if ((BuiltInFunctions.Entries[functionIndex].FirstCode == BuiltInFunctions.Entries[functionIndex].SecondCode))
                                 {
                                     stack.Push(new FunctionIndexToken(((ushort)(functionIndex))));
                                 }
@@ -345,11 +345,11 @@ internal partial class FormulaParser
                                 }
                                 else
                                 {
-                                    int formulaIndex = workbook.Formulas.bjnb(name);
+                                    int formulaIndex = workbook.Formulas.IndexOfName(name);
                                     if ((formulaIndex == -1))
                                     {
                                         workbook.Formulas.Add(new BiffNameRecord(name, workbook));
-                                        formulaIndex = (workbook.Formulas.ckcz - 1);
+                                        formulaIndex = (workbook.Formulas.Count - 1);
                                     }
                                     tokens.Add(new ShortRecord(((ushort)((formulaIndex + 1)))));
                                 }
@@ -409,7 +409,7 @@ internal partial class FormulaParser
                                 if ((stack.Peek() is FunctionIndexToken))
                                 {
                                     FunctionIndexToken function = (stack.Pop() as FunctionIndexToken);
-                                    if ((BuiltInFunctions.Entries[(int)(function.Index)].bkmp == argCounts.Pop()))
+                                    if ((BuiltInFunctions.Entries[(int)(function.Index)].FirstCode == argCounts.Pop()))
                                     {
                                         tokens.Add(function);
                                         countPending = false;

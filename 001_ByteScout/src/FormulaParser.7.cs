@@ -383,7 +383,7 @@ internal partial class FormulaParser
 
                             if (functionIndex > -1)
                             {
-                                if (BuiltInFunctions.Entries[functionIndex].MinArguments == BuiltInFunctions.Entries[functionIndex].MaxArguments)
+                                if (BuiltInFunctions.Entries[functionIndex].FirstCode == BuiltInFunctions.Entries[functionIndex].SecondCode)
                                 {
                                     operatorStack.Push(new FunctionIndexToken((ushort)functionIndex));
                                 }
@@ -523,7 +523,7 @@ internal partial class FormulaParser
                                     {
                                         functionToken = operatorStack.Pop() as FunctionIndexToken;
 
-                                        if (BuiltInFunctions.Entries[(int)functionToken.Index].MinArguments == argumentCounts.Pop())
+                                        if (BuiltInFunctions.Entries[(int)functionToken.Index].FirstCode == argumentCounts.Pop())
                                         {
                                             tokens.Add(functionToken);
                                             argumentPending = false;

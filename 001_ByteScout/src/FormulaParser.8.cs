@@ -263,7 +263,7 @@ internal partial class FormulaParser
 						int index = FormulaParser.FindOperatorIndex(name);
 						if (index > -1)
 						{
-							if (BuiltInFunctions.Entries[index].bkmp == BuiltInFunctions.Entries[index].bkmo)
+							if (BuiltInFunctions.Entries[index].FirstCode == BuiltInFunctions.Entries[index].SecondCode)
 							{
 								operators.Push(new FunctionIndexToken((ushort)index));
 							}
@@ -322,11 +322,11 @@ internal partial class FormulaParser
 							}
 							else
 							{
-								int nameIndex = workbook.Formulas.bjnb(name);
+								int nameIndex = workbook.Formulas.IndexOfName(name);
 								if (nameIndex == -1)
 								{
 									workbook.Formulas.Add(new BiffNameRecord(name, workbook));
-									nameIndex = workbook.Formulas.ckcz - 1;
+									nameIndex = workbook.Formulas.Count - 1;
 								}
 								tokens.Add(new ShortRecord((ushort)(nameIndex + 1)));
 							}
@@ -391,7 +391,7 @@ internal partial class FormulaParser
 				if (operators.Peek() is FunctionIndexToken)
 				{
 					FunctionIndexToken function = operators.Pop() as FunctionIndexToken;
-					if (BuiltInFunctions.Entries[(int)function.Index].bkmp == argCounts.Pop())
+					if (BuiltInFunctions.Entries[(int)function.Index].FirstCode == argCounts.Pop())
 					{
 						tokens.Add(function);
 						inFunction = false;

@@ -26,7 +26,7 @@ internal partial class FormulaParser
       bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
-        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+        if (bookName != workbook.FunctionNames[bookIndex].RawText)
           --bookIndex;
         else
           break;
@@ -41,19 +41,19 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           lastSheet = index;
       }
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
           firstSheet = index;
           lastSheet = index;
@@ -82,11 +82,11 @@ internal partial class FormulaParser
   internal static Token3 ParseExternalNameToken(string bookName, string name, Workbook workbook)
   {
     int index = workbook.FunctionNames.Count - 1;
-    while (index > -1 && bookName != workbook.FunctionNames[index].cjlf)
+    while (index > -1 && bookName != workbook.FunctionNames[index].RawText)
       --index;
     if (index <= -1)
       throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", (object) bookName));
-    workbook.FunctionNames[index].bgom(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
+    workbook.FunctionNames[index].AddEntry(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
     if (workbook.ExternalSheets == null)
       workbook.ExternalSheets = new LookupTableRecord();
     int entryIndex = -1;
@@ -125,7 +125,7 @@ internal partial class FormulaParser
       bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
-        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+        if (bookName != workbook.FunctionNames[bookIndex].RawText)
           --bookIndex;
         else
           break;
@@ -140,19 +140,19 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           lastSheet = index;
       }
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
           firstSheet = index;
           lastSheet = index;

@@ -40,7 +40,7 @@ internal partial class FormulaParser
 	{
 		for (int i = 0; i < BuiltInFunctions.Entries.Length; i++)
 		{
-			if (name == BuiltInFunctions.Entries[i].Name)
+			if (name == BuiltInFunctions.Entries[i].Text)
 			{
 				return i;
 			}
@@ -113,7 +113,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.Name || token.RecordKind == Key.NameV || token.RecordKind == Key.NameA)
 					{
-						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Text;
+						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Name;
 						stack.Push(nameText);
 					}
 					else if (token.RecordKind == Key.Array || token.RecordKind == Key.ArrayV || token.RecordKind == Key.ArrayA)
@@ -154,7 +154,7 @@ internal partial class FormulaParser
 							int num2 = ((RangeRecord3)token).StartIndex;
 							if (num2 < workbook.Formulas.Count - 1)
 							{
-								stringBuilder2.Append(workbook.Formulas[num2 + 1].Text);
+								stringBuilder2.Append(workbook.Formulas[num2 + 1].Name);
 							}
 							else
 							{
@@ -287,10 +287,10 @@ internal partial class FormulaParser
 				if (token.RecordKind == Key.Func || token.RecordKind == Key.FuncV || token.RecordKind == Key.FuncA)
 				{
 					StringBuilder stringBuilder10 = new StringBuilder();
-					for (int j = 0; j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].ArgumentCount; j++)
+					for (int j = 0; j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode; j++)
 					{
 						stringBuilder10.Insert(0, stack.Pop().ToString());
-						if (j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].ArgumentCount - 1)
+						if (j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode - 1)
 						{
 							stringBuilder10.Insert(0, ResourceStrings.DecodeString("", 59968));
 						}
@@ -301,7 +301,7 @@ internal partial class FormulaParser
 						stringBuilder10.Insert(0, prefix);
 						prefix = "";
 					}
-					stringBuilder10.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Name);
+					stringBuilder10.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Text);
 					if (suffix != "")
 					{
 						stringBuilder10.Append(suffix);
@@ -343,7 +343,7 @@ internal partial class FormulaParser
 					}
 					else
 					{
-						sb.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Name);
+						sb.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Text);
 					}
 					if (suffix != "")
 					{
@@ -596,10 +596,10 @@ internal partial class FormulaParser
 					if (token.RecordKind == Key.Func || token.RecordKind == Key.FuncV || token.RecordKind == Key.FuncA)
 					{
 						StringBuilder stringBuilder4 = new StringBuilder();
-						for (int i = 0; i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].ArgumentCount; i++)
+						for (int i = 0; i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode; i++)
 						{
 							stringBuilder4.Insert(0, stack.Pop().ToString());
-							if (i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].ArgumentCount - 1)
+							if (i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode - 1)
 							{
 								stringBuilder4.Insert(0, ResourceStrings.DecodeString("", 62190));
 							}
@@ -610,7 +610,7 @@ internal partial class FormulaParser
 							stringBuilder4.Insert(0, text);
 							text = "";
 						}
-						stringBuilder4.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Name);
+						stringBuilder4.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Text);
 						if (text2 != "")
 						{
 							stringBuilder4.Append(text2);
@@ -652,7 +652,7 @@ internal partial class FormulaParser
 						}
 						else
 						{
-							stringBuilder5.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Name);
+							stringBuilder5.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Text);
 						}
 						if (text2 != "")
 						{
@@ -756,7 +756,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.Name || token.RecordKind == Key.NameV || token.RecordKind == Key.NameA)
 					{
-						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Text;
+						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Name;
 						stack.Push(nameText);
 					}
 					else if (token.RecordKind == Key.Array || token.RecordKind == Key.ArrayV || token.RecordKind == Key.ArrayA)

@@ -343,7 +343,7 @@ internal class RowCollection : RowCollectionBase
         {
             // A row counts as unformatted only when every style field equals the workbook default.
             // Any difference makes it a format-bounds row.
-            if (rows[a].becp == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].bect == worksheet.ReservedRowLimit && rows[a].becn == 256)
+            if (rows[a].font == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].height == worksheet.ReservedRowLimit && rows[a].flags == 256)
             {
                 continue;
             }

@@ -186,7 +186,7 @@ internal class ProtectedWorkbook : CompoundFile
 		}
 		for (int j = 0; j < workbook.Sheets.Count; j++)
 		{
-			if (workbook.Cache.Info.EnforceXlsLimits && (workbook.Sheets[j].RowCount > 65536 || workbook.Sheets[j].ColumnCount > 256))
+			if (workbook.Cache.Info.ThrowOnDataLoss && (workbook.Sheets[j].RowCount > 65536 || workbook.Sheets[j].ColumnCount > 256))
 			{
 				throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.SheetLimitsExceeded, 65536u, 256u));
 			}

@@ -890,7 +890,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		Int32 blockStart = buffer.Length;
 		UShortList cellOffsets = new UShortList();
 		for (Int32 row = firstRow; row < (firstRow + 32) && row <= maxRow; row++) {
-			if (!SourceSheet.Rows[row].ciic && SourceSheet.Rows[row].beco == 15 && SourceSheet.Rows[row].bect == SourceSheet.ReservedRowLimit && !SourceSheet.Rows[row].cihx && SourceSheet.Rows[row].becn == 256) {
+			if (!SourceSheet.Rows[row].HasMarkedRows && SourceSheet.Rows[row].options == 15 && SourceSheet.Rows[row].height == SourceSheet.ReservedRowLimit && !SourceSheet.Rows[row].HasCustomFormat && SourceSheet.Rows[row].flags == 256) {
 				continue;
 			}
 			WriteRowRecord(row);
@@ -898,10 +898,10 @@ internal class SheetRecordWriter : PacketBuilder {
 
 		UInt16 written = 0;
 		for (Int32 row = firstRow; row < (firstRow + 32) && row <= maxRow; row++) {
-			if (SourceSheet.Rows[row].ciic || SourceSheet.Rows[row].beco != 15 || SourceSheet.Rows[row].bect != SourceSheet.ReservedRowLimit) {
+			if (SourceSheet.Rows[row].HasMarkedRows || SourceSheet.Rows[row].options != 15 || SourceSheet.Rows[row].height != SourceSheet.ReservedRowLimit) {
 				cellOffsets.Add((UInt16)(buffer.Length - blockStart - 20 - written));
 				written += cellOffsets[cellOffsets.Count - 1];
-				for (Int32 column = SourceSheet.Rows[row].cihz; column <= SourceSheet.Rows[row].ciia && column != -1; column++) {
+				for (Int32 column = SourceSheet.Rows[row].FirstMarkedRow; column <= SourceSheet.Rows[row].LastMarkedRow && column != -1; column++) {
 					if (column > 255) {
 						break;
 					}
@@ -913,7 +913,7 @@ internal class SheetRecordWriter : PacketBuilder {
 						case CellKind.Integer:
 							break;
 						case CellKind.Blank:
-							if (column < SourceSheet.Rows[row].ciia && SourceSheet.Rows[row][column + 1] != null && SourceSheet.Rows[row][column + 1].Kind == CellKind.Blank && SourceSheet.Rows[row][column + 1].formatIndex != 15) {
+							if (column < SourceSheet.Rows[row].LastMarkedRow && SourceSheet.Rows[row][column + 1] != null && SourceSheet.Rows[row][column + 1].Kind == CellKind.Blank && SourceSheet.Rows[row][column + 1].formatIndex != 15) {
 								column = WriteMulBlankCells(row, column);
 							} else {
 								WriteBlankCell(row, column);
@@ -961,22 +961,22 @@ internal class SheetRecordWriter : PacketBuilder {
 		Buffer.BlockCopy(type, 0, record, 0, type.Length);
 		BitConverter.GetBytes((UInt16)16).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
-		if (SourceSheet.Rows[row].cihz == -1) {
+		if (SourceSheet.Rows[row].FirstMarkedRow == -1) {
 			BitConverter.GetBytes((UInt16)0).CopyTo(record, 6);
 			BitConverter.GetBytes((UInt16)1).CopyTo(record, 8);
 		} else {
-			BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].cihz).CopyTo(record, 6);
-			BitConverter.GetBytes((UInt16)((SourceSheet.Rows[row].ciia > 255? 255 : SourceSheet.Rows[row].ciia) + 1)).CopyTo(record, 8);
+			BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].FirstMarkedRow).CopyTo(record, 6);
+			BitConverter.GetBytes((UInt16)((SourceSheet.Rows[row].LastMarkedRow > 255? 255 : SourceSheet.Rows[row].LastMarkedRow) + 1)).CopyTo(record, 8);
 		}
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].bect).CopyTo(record, 10);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].height).CopyTo(record, 10);
 		BitConverter.GetBytes((UInt16)0).CopyTo(record, 12);
 		BitConverter.GetBytes((UInt16)0).CopyTo(record, 14);
-		if (SourceSheet.Rows[row].beco == 15) {
-			BitConverter.GetBytes((UInt16)(SourceSheet.Rows[row].becn & 0xff7f)).CopyTo(record, 16);
+		if (SourceSheet.Rows[row].options == 15) {
+			BitConverter.GetBytes((UInt16)(SourceSheet.Rows[row].flags & 0xff7f)).CopyTo(record, 16);
 		} else {
-			BitConverter.GetBytes((UInt16)(SourceSheet.Rows[row].becn | 0x0080)).CopyTo(record, 16);
+			BitConverter.GetBytes((UInt16)(SourceSheet.Rows[row].flags | 0x0080)).CopyTo(record, 16);
 		}
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].beco).CopyTo(record, 18);
+		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].options).CopyTo(record, 18);
 		AppendBytes(record);
 	}
 	internal void WriteIndexRecord() {
@@ -1016,7 +1016,7 @@ internal class SheetRecordWriter : PacketBuilder {
 	}
 	internal Int32 WriteMulBlankCells(Int32 row, Int32 column) {
 		ByteBuffer2 styles = new ByteBuffer2();
-		Int32 lastColumn = SourceSheet.Rows[row].ciia > 255? 255 : SourceSheet.Rows[row].ciia;
+		Int32 lastColumn = SourceSheet.Rows[row].LastMarkedRow > 255? 255 : SourceSheet.Rows[row].LastMarkedRow;
 		Int32 current = column;
 		for (; current <= lastColumn && SourceSheet.Rows[row][current] != null && SourceSheet.Rows[row][current].Kind == CellKind.Blank && SourceSheet.Rows[row][current].formatIndex != 15; current++) {
 			styles.AddRange(BitConverter.GetBytes(((UInt16) SourceSheet.Rows[row][current].formatIndex)));
@@ -1153,7 +1153,7 @@ internal class SheetRecordWriter : PacketBuilder {
 				RangeIndexToken range = (RangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].FormulaBytes, offset);
 				UInt32 first = range.FirstIndex;
 				UInt32 last = range.LastIndex;
-				if (SourceSheet.Filter.bjoi(first + ResourceStrings.DecodeString("", 59868) + last)) {
+				if (SourceSheet.Filter.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 					if (row == first && column == last) {
 						linked = SourceSheet.Filter[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 						AppendBytes(linked);
@@ -1177,7 +1177,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			RangeIndexToken range = (RangeIndexToken) SourceSheet.Rows[row][column].FormulaTokens[0];
 			UInt32 first = range.FirstIndex;
 			UInt32 last = range.LastIndex;
-			if (SourceSheet.Filter.bjoi(first + ResourceStrings.DecodeString("", 59868) + last)) {
+			if (SourceSheet.Filter.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 				if (row == first && column == last) {
 					linked = SourceSheet.Filter[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 					AppendBytes(linked);

@@ -196,7 +196,7 @@ internal class Workbook : WorkbookBase
 				while (k <= sheets[s].LastRow)
 				{
 					StyledRange row = sheets[s].Rows[k];
-					row.FormatIndex = ResolveStyleIndex(fonts, formats, row.Font, row.borderFormat);
+					row.options = ResolveStyleIndex(fonts, formats, row.Font, row.borderFormat);
 					for (int m = sheets[s].Rows[k].FirstMarkedRow; m > -1 && m <= sheets[s].Rows[k].LastMarkedRow; m++)
 					{
 						Cell cell = sheets[s].Rows[k][m];
@@ -316,11 +316,11 @@ internal class Workbook : WorkbookBase
 			if (formulas[n].Formula == null)
 				continue;
 			Worksheet sheet;
-			if (formulas[n].SheetIndex > -1)
-				sheet = sheets[formulas[n].SheetIndex];
+			if (formulas[n].Index > -1)
+				sheet = sheets[formulas[n].Index];
 			else
 				sheet = sheets[0];
-			CellList cells = FormulaParser.CollectCells(formulas[n].Formula, sheet);
+			CellList cells = FormulaParser.CollectCells(formulas[n].FormulaTokens, sheet);
 			for (int c = 0; c < cells.Count; c++)
 			{
 				if (cells[c].NameReferences == null)
@@ -359,11 +359,11 @@ internal class Workbook : WorkbookBase
 						}
 						for (int i = 0; i < datr.Count; i++)
 						{
-							if (formulas[datr[i]].Dependents == null)
+							if (formulas[datr[i]].rangeList == null)
 							{
-								formulas[datr[i]].Dependents = new CellList();
+								formulas[datr[i]].rangeList = new CellList();
 							}
-							formulas[datr[i]].Dependents.Append(row.Cells[k]);
+							formulas[datr[i]].rangeList.Append(row.Cells[k]);
 						}
 						for (int i = 0; i < datd.Count; i++)
 						{
@@ -533,7 +533,7 @@ internal class Workbook : WorkbookBase
 			}
 			else if (kind == CellKind2.External)
 			{
-				jte.Append(FunctionNames[book].Path);
+				jte.Append(FunctionNames[book].RawText);
 				int i = jte.ToString().LastIndexOf('\\');
 				if (i >= 0)
 				{
@@ -545,11 +545,11 @@ internal class Workbook : WorkbookBase
 					jte.Insert(0, ResourceStrings.DecodeString("", 61915));
 				}
 				jte.Append(ResourceStrings.DecodeString("", 62300));
-				jte.Append(FunctionNames[book].GetSheetName(ExternalSheets.GetSecondValue(index)));
+				jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetSecondValue(index)));
 				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
 					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(FunctionNames[book].GetSheetName(ExternalSheets.GetThirdValue(index)));
+					jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetThirdValue(index)));
 				}
 				if (i >= 0)
 				{

@@ -157,12 +157,12 @@ internal class WorkbookFile
 
 			for (int index = 0; index < workbook.FunctionNames.Count; ++index)
 			{
-				if (workbook.FunctionNames[index].cjld == (CellKind2)1 || workbook.FunctionNames[index].cjld == (CellKind2)8)
+				if (workbook.FunctionNames[index].Kind == (CellKind2)1 || workbook.FunctionNames[index].Kind == (CellKind2)8)
 				{
 					string partName = ExternalLinkPart.WriteSheetDrawing(contentTypes, writer, index, workbook.FunctionNames[index]);
 					string id = this.relationships.Add(ResourceStrings.DecodeString("", 61616), partName);
 					this.externalLinkIds.Add(id);
-					this.externalLinkNames.Add(workbook.FunctionNames[index].cjle);
+					this.externalLinkNames.Add(workbook.FunctionNames[index].RawText);
 				}
 			}
 		}

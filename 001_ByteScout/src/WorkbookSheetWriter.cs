@@ -263,7 +263,7 @@ internal class WorkbookSheetWriter
         string[][] array = new string[sheet.StoredLastRow + 1][];
         for (int rowIndex = 0; rowIndex < array.GetLength(0); rowIndex++)
         {
-            int lastColumn = sheet.Rows[rowIndex].LastColumn;
+            int lastColumn = sheet.Rows[rowIndex].LastMarkedRow;
             array[rowIndex] = new string[lastColumn + 1];
             for (int columnIndex = 0;
                 columnIndex < lastColumn + 1;

@@ -312,16 +312,16 @@ internal class Worksheet : IWorksheet
 		LastUsedColumn = -1;
 
 		for (int i = 0; i < Rows.rows.Count; i++)
-			if (Rows[i].IsUsed)
+			if (Rows[i].HasMarkedRows)
 			{
 				if (FirstUsedRow > i || FirstUsedRow == -1)
 					FirstUsedRow = i;
 				if (LastUsedRow < i)
 					LastUsedRow = i;
-				if (FirstUsedColumn > Rows[i].FirstNonEmptyCellIndex || FirstUsedColumn == -1)
-					FirstUsedColumn = Rows[i].FirstNonEmptyCellIndex;
-				if (LastUsedColumn < Rows[i].LastNonEmptyCellIndex)
-					LastUsedColumn = Rows[i].LastNonEmptyCellIndex;
+				if (FirstUsedColumn > Rows[i].FirstMarkedRow || FirstUsedColumn == -1)
+					FirstUsedColumn = Rows[i].FirstMarkedRow;
+				if (LastUsedColumn < Rows[i].LastMarkedRow)
+					LastUsedColumn = Rows[i].LastMarkedRow;
 			}
 		CachedFirstRow = FirstUsedRow;
 		CachedLastRow = LastUsedRow;
@@ -543,11 +543,11 @@ internal class Worksheet : IWorksheet
 		{
 			throw new Bytescout.Spreadsheet.SpreadsheetReferenceException();
 		}
-		int si = Workbook.Formulas.IndexOf(A1Range);
+		int si = Workbook.Formulas.IndexOfName(A1Range);
 		string rng;
 		if (si > -1)
 		{
-			rng = Workbook.Formulas[si].Reference;
+			rng = Workbook.Formulas[si].Formula;
 			int sep = rng.IndexOf('!');
 			if (name != rng.Substring(1, sep - 1))
 				throw new Bytescout.Spreadsheet.SpreadsheetReferenceException();
@@ -623,7 +623,7 @@ internal class Worksheet : IWorksheet
 		int lastRow = LastRow;
 		for (int row = 0; row <= lastRow; row++)
 		{
-			for (int col = 0; col <= Rows[row].LastNonEmptyCellIndex; col++)
+			for (int col = 0; col <= Rows[row].LastMarkedRow; col++)
 			{
 				if (GetCell(row, col).Value != null)
 				{
@@ -645,7 +645,7 @@ internal class Worksheet : IWorksheet
 				else if (quotedText)
 					writer.Write(actualFieldStop + actualFieldStop);
 
-				if (col < Rows[row].LastNonEmptyCellIndex)
+				if (col < Rows[row].LastMarkedRow)
 					writer.Write(separator);
 			}
 			if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
@@ -1255,8 +1255,8 @@ internal class Worksheet : IWorksheet
 			}
 			for (int row = 0; row <= LastRow; row++)
 			{
-				writer.Write(ResourceStrings.DecodeString("", 63662) + rowCollection[row].Number.ToString());
-				writer.WriteLine(ResourceStrings.DecodeString("", 58709) + (rowCollection[row].Height / 20d).ToString(ResourceStrings.DecodeString("", 63647), CultureInfo.InvariantCulture) + ResourceStrings.DecodeString("", 60895));
+				writer.Write(ResourceStrings.DecodeString("", 63662) + rowCollection[row].SheetRow.ToString());
+				writer.WriteLine(ResourceStrings.DecodeString("", 58709) + (rowCollection[row].height / 20d).ToString(ResourceStrings.DecodeString("", 63647), CultureInfo.InvariantCulture) + ResourceStrings.DecodeString("", 60895));
 				for (int col = 0; col <= lastCol; col++)
 				{
 					Cell cell = GetCell(row, col);
@@ -1469,9 +1469,9 @@ internal class Worksheet : IWorksheet
 		for (int row = FirstRow; row <= LastRow; row++)
 		{
 			writer.WriteLine(ResourceStrings.DecodeString("", 63530));
-			if (rowCollection[row].FirstNonEmptyCellIndex > -1)
+			if (rowCollection[row].FirstMarkedRow > -1)
 			{
-				for (int col = rowCollection[row].FirstNonEmptyCellIndex; col <= rowCollection[row].LastNonEmptyCellIndex; col++)
+				for (int col = rowCollection[row].FirstMarkedRow; col <= rowCollection[row].LastMarkedRow; col++)
 				{
 					if (GetCell(row, col).Value != null)
 					{
@@ -1633,7 +1633,7 @@ internal class Worksheet : IWorksheet
 		Worksheet dest = (Worksheet)MemberwiseClone();
 		if (Workbook != null)
 		{
-			dest.SheetId = Workbook.Sheets.NextSheetId();
+			dest.SheetId = Workbook.Sheets.GetNextId();
 		}
 		dest.rowCollection = rowCollection.Clone(dest);
 		dest.columnCollection = columnCollection.Clone(dest);
@@ -1881,7 +1881,7 @@ internal class Worksheet : IWorksheet
 			throw new Exception(ResourceStrings.DecodeString("", 63597));
 		for (int row = 0; row <= LastRow; row++)
 		{
-			for (int col = 0; col <= Rows[row].LastNonEmptyCellIndex; col++)
+			for (int col = 0; col <= Rows[row].LastMarkedRow; col++)
 			{
 				if (GetCell(row, col).Value != null && GetCell(row, col).Kind == CellKind.Formula)
 					GetCell(row, col).Calculate();
@@ -1896,8 +1896,8 @@ internal class Worksheet : IWorksheet
 	{
 		for (int row = StoredFirstRow; row <= StoredLastRow; row++)
 		{
-			if ((Rows[row].Flags & 64) != 64)
-				Rows[row].Reset();
+			if ((Rows[row].flags & 64) != 64)
+				Rows[row].AutoFitHeight();
 		}
 	}
 

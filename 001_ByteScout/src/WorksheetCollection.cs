@@ -520,7 +520,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 				BiffNameRecord name = workbook.Formulas[j];
 				if (name.Index == index)
 				{
-					workbook.Formulas.RemoveAt(j);
+					workbook.Formulas.RemoveAndReindex(j);
 				}
 				else if (name.Index > index)
 				{

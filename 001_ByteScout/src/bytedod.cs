@@ -264,7 +264,7 @@ internal class FormatRegistry
                 }
                 for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
                 {
-                    workbook.Sheets[worksheetNumber].Rows[row].becq.UsageCount++;
+                    workbook.Sheets[worksheetNumber].Rows[row].font.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
                         workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].Borders.UsageCount++;
@@ -617,7 +617,7 @@ class SheetTextExporter
             for (int col = 0; col <= sheet.LastColumn; col++)
             {
                 tmp = cellTemplate.Replace(ResourceStrings.DecodeString("", 62736), sheet.Columns[col].chzw.ToString());
-                tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].cihs.ToString());
+                tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].SheetRow.ToString());
 
 
                 string tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FillPatternForeColor);
