@@ -154,6 +154,7 @@ internal class BorderFormat2
 	public ushort FontIndex
 	{
 		get { return record.FontIndex; }
+		set { record.FontIndex = value; }
 	}
 
 	public ushort NumberFormatId

@@ -599,6 +599,25 @@ internal class SaveOptions : WriteOptionsBase
     uint maxColumnCount = CompatMaxColumns;
     uint maxStringCount = CompatMaxStrings;
 
+    private bool throwOnError = false;
+
+    /// <summary>
+    /// A formula that cannot be calculated (an add-in or external library function) throws a
+    /// FormulaCalculationException instead of giving #NAME?.
+    /// </summary>
+    public bool ThrowOnError
+    {
+        get
+        {
+            return throwOnError;
+        }
+
+        set
+        {
+            throwOnError = value;
+        }
+    }
+
     private bool throwOnDataLoss = false;
 
     [System.ComponentModel.Description("Throw exception if data can be corrupted while saving to the file or stream.")]

@@ -1,7 +1,7 @@
 /// <summary>
-/// Base of the spreadsheet's public item collections (WorksheetCollection); the collections hold
-/// their own lists, so the base adds no members of its own.
+/// The worksheet collection's interface (like the other *Base interfaces of the spreadsheet
+/// classes); its members are called on WorksheetCollection itself, so it declares none.
 /// </summary>
-internal abstract class ItemCollectionBase
+internal interface ItemCollectionBase
 {
 }

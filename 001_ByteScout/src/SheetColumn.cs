@@ -633,7 +633,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         return b;
     }
     public override string ToString() {
-        for (int a = 0; a < worksheet.Columns.bdgx.ckcu; a++) {
+        for (int a = 0; a < worksheet.Columns.columns.Count; a++) {
             if (ReferenceEquals(worksheet.Columns[a], this)) {
                 return string.Concat(worksheet.Name, ResourceStrings.DecodeString("", 62787), a.ToString());
             }

@@ -806,7 +806,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		AppendBytes(record);
 	}
 	internal void WriteRowBlocks() {
-		Int32 columnCount = SourceSheet.Columns.bdgx.ckcu > 256? 256 : SourceSheet.Columns.bdgx.ckcu;
+		Int32 columnCount = SourceSheet.Columns.columns.Count > 256? 256 : SourceSheet.Columns.columns.Count;
 
 		for (Int32 column = 0; column < columnCount; column++) {
 			UInt16 style = SourceSheet.Columns[column].bdft;

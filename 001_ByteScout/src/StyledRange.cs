@@ -462,7 +462,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         cells.Add(new Cell(worksheet, index, cells.Count));
         int last = cells.Count - 1;
-        if (worksheet.Columns.bdgx.ckcu >= cells.Count)
+        if (worksheet.Columns.columns.Count >= cells.Count)
         {
             if (worksheet.Columns[last].bdfu != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
             if (worksheet.Columns[last].bdfv != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
@@ -549,7 +549,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         CheckSheetProtected();
 
-        for (int i = Index; i < worksheet.Columns.bdgx.ckcu; i++)
+        for (int i = Index; i < worksheet.Columns.columns.Count; i++)
         {
             if (worksheet.Columns[i].bdfu != worksheet.Workbook.Fonts[0])
             {
@@ -1187,7 +1187,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public override string ToString()
     {
-        for (int i = 0; i < worksheet.Rows.beej.ckef; i++)
+        for (int i = 0; i < worksheet.Rows.rows.ckef; i++)
         {
             if (ReferenceEquals(this, worksheet.Rows[i])) return string.Concat(worksheet.Name, ResourceStrings.DecodeString("ք", 57688), i.ToString());
         }

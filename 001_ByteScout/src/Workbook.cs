@@ -54,6 +54,12 @@ internal class Workbook : WorkbookBase
 	private FileEncryptor encryptor;
 	internal UintStringMap StringMap;
 	internal List<System.Drawing.Image> Images;
+	// Flags of the file's global records (DATEMODE, COUNTRY, the drawing group), written back as read.
+	internal bool Date1904;
+	internal ushort CountryDefault = 1;
+	internal bool HasDrawing;
+	// Cached formula results are not taken from an OpenXML file; the formulas are calculated instead.
+	internal bool IgnoreFormulaResults;
 
 	private bool calcAutomatic = true;
 	internal ushort AddInLocaleCode = 1;
@@ -185,7 +191,7 @@ internal class Workbook : WorkbookBase
 		for (int s = 0; s < sheets.Count; s++)
 		{
 			int j;
-			for (j = 0; j < sheets[s].Columns.Items.Count; j++)
+			for (j = 0; j < sheets[s].Columns.columns.Count; j++)
 			{
 				SheetColumn column = sheets[s].Columns[j];
 				column.Outline = ResolveStyleIndex(fonts, formats, column.fontFormat, column.borderFormat);
@@ -196,7 +202,7 @@ internal class Workbook : WorkbookBase
 				while (k <= sheets[s].LastRow)
 				{
 					StyledRange row = sheets[s].Rows[k];
-					row.options = ResolveStyleIndex(fonts, formats, row.Font, row.borderFormat);
+					row.options = ResolveStyleIndex(fonts, formats, row.font, row.borderFormat);
 					for (int m = sheets[s].Rows[k].FirstMarkedRow; m > -1 && m <= sheets[s].Rows[k].LastMarkedRow; m++)
 					{
 						Cell cell = sheets[s].Rows[k][m];
@@ -337,7 +343,7 @@ internal class Workbook : WorkbookBase
 		for (int s = 0; s < sheets.Count; s++)
 		{
 			Worksheet ws = sheets[s];
-			for (int r = 0; r < ws.Rows.Items.Count; r++)
+			for (int r = 0; r < ws.Rows.rows.Count; r++)
 			{
 				StyledRange row = ws.Rows[r];
 				for (int k = 0; k < row.Cells.Count; k++)
@@ -367,11 +373,11 @@ internal class Workbook : WorkbookBase
 						}
 						for (int i = 0; i < datd.Count; i++)
 						{
-							if (datd[i].Dependents == null)
+							if (datd[i].spareCells == null)
 							{
-								datd[i].Dependents = new CellList();
+								datd[i].spareCells = new CellList();
 							}
-							datd[i].Dependents.Append(row.Cells[k]);
+							datd[i].spareCells.Append(row.Cells[k]);
 						}
 						for (int i = 0; i < intr.Count; i++)
 						{

@@ -258,11 +258,11 @@ internal class FormatRegistry
             }
             for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.Count; worksheetNumber++)
             {
-                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.bdgx.ckcu; column++)
+                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.columns.ckcu; column++)
                 {
                     workbook.Sheets[worksheetNumber].Columns[column].bdfv.UsageCount++;
                 }
-                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
+                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.rows.ckef; row++)
                 {
                     workbook.Sheets[worksheetNumber].Rows[row].font.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
