@@ -639,12 +639,12 @@ internal partial class BuiltInFunctions
             throw new BuiltInFuncException(StringTable.Text02);
         }
 
-        object[,] range = ToValueMatrix(args[0]);
+        object[,] range = GetRangeValues(args[0]);
         object criteria = GetScalarValue(args[1]);
         object[,] sumRange = null;
         if (args.Length == 3)
         {
-            sumRange = ToValueMatrix(args[2]);
+            sumRange = GetRangeValues(args[2]);
             if (range.GetLength(0) > sumRange.GetLength(0) || range.GetLength(1) > sumRange.GetLength(1))
             {
                 if (args[2] is RangeEntry || args[2] is AreaToken)
@@ -668,7 +668,7 @@ internal partial class BuiltInFunctions
                         area.ColumnLast = (uint)(area.ColumnFirst + range.GetLength(1));
                     }
 
-                    sumRange = ToValueMatrix(area);
+                    sumRange = GetRangeValues(area);
                 }
                 else if (args[2] is MultiRangeEntry || args[2] is AreaReferenceToken)
                 {
@@ -691,7 +691,7 @@ internal partial class BuiltInFunctions
                         area.ColumnLast = (uint)(area.ColumnFirst + range.GetLength(1));
                     }
 
-                    sumRange = ToValueMatrix(area);
+                    sumRange = GetRangeValues(area);
                 }
                 else
                 {
@@ -735,7 +735,7 @@ internal partial class BuiltInFunctions
             throw new BuiltInFuncException(string.Format(StringTable.Text03, 2));
         }
 
-        object[,] range = ToValueMatrix(args[1]);
+        object[,] range = GetRangeValues(args[1]);
         object criteriaValue;
         string criteriaOperator = ParseCriteria(GetScalarValue(args[0]), out criteriaValue);
         uint count = 0;
@@ -822,7 +822,7 @@ internal partial class BuiltInFunctions
             value = string.Empty;
         }
 
-        if (SpreadsheetConversions.IsNumber(criteriaValue))
+        if (SpreadsheetConversions.IsNumeric(criteriaValue))
         {
             double number;
             double expected;

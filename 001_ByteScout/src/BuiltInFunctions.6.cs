@@ -118,7 +118,7 @@ internal partial class BuiltInFunctions {
 
     public static object Trim2(object[] a, Cell b) {
         if (a.Length != 1) {
-            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.bdly, 1));
+            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.Text03, 1));
         }
         object operand = ToTextOperand(a[0]);
         string source = operand as string;
@@ -204,7 +204,7 @@ internal partial class BuiltInFunctions {
 
     public static object ValueType2(object[] a, Cell b) {
         if (a.Length != 1) {
-            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.bdly, 1));
+            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.Text03, 1));
         }
         BaseRecord record = a[0] as BaseRecord;
         // A record is read through GetValue so an error held in a referenced cell is numbered too.
@@ -240,12 +240,12 @@ internal partial class BuiltInFunctions {
 
     public static object IsBlank(object[] a, Cell b) {
         if (a.Length != 1) {
-            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.bdly, 1));
+            throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.Text03, 1));
         }
         RangeEntry entry = a[0] as RangeEntry;
         if (entry != null) {
             RangeEntry entry2 = (RangeEntry) a[0];
-            object value = entry2.Table[entry2.Row, entry2.Column].Value;
+            object value = entry2.Table[(int)entry2.Row, (int)entry2.Column].Value;
             if (value == null) {
                 return true;
             }

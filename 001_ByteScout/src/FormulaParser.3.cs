@@ -353,7 +353,7 @@ internal partial class FormulaParser
 								}
 							}
 							Cell target = reference.Cells[0][(int)reference.Row, (int)reference.Column];
-							if (target.Kind == CellKind.SheetFormula) target.Calculate();
+							if (target.Kind == CellKind.Formula) target.Calculate();
 							reference.SetValue(target.Value);
 							stack.Push(reference);
 						}

@@ -220,7 +220,7 @@ internal partial class FormulaParser
 									for (int item = 0; item < records.Count; item++)
 									{
 										if (reference.Row == records[item].TotalLength2 && reference.Column >= records[item].DataOffset && reference.Column <= records[item].ItemCount)
-											sheets[sheets.Count - 1].GetCell(reference.Row, reference.Column).Value = records[item].ReadValue(reference.Column);
+											sheets[sheets.Count - 1].GetCell((int)reference.Row, (int)reference.Column).Value = records[item].ReadValue((int)reference.Column);
 									}
 								}
 
@@ -228,7 +228,7 @@ internal partial class FormulaParser
 							}
 						}
 
-						target = reference.Cells[0][reference.Row, reference.Column];
+						target = reference.Cells[0][(int)reference.Row, (int)reference.Column];
 
 						if (target.Kind == CellKind.Formula)
 							target.Calculate();
@@ -361,7 +361,7 @@ internal partial class FormulaParser
 				{
 					RangeEntry entry = (RangeEntry)token;
 					entry.Table = cell.Worksheet;
-					entry.fallbackValue = cell.Worksheet[entry.Row, entry.Column].Value;
+					entry.fallbackValue = cell.Worksheet[(int)entry.Row, (int)entry.Column].Value;
 					stack.Push(entry);
 				}
 			}

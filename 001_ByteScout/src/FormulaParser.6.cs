@@ -515,11 +515,11 @@ internal partial class FormulaParser
             {
                 if ((index == (tokens.Count - 1)))
                 {
-                    tokens[index].Kind = Key.AreaValue;
+                    tokens[index].Kind = Key.AreaV;
                 }
                 else
                 {
-                    tokens[index].Kind = Key.AreaReference;
+                    tokens[index].Kind = Key.Area;
                 }
             }
             if ((tokens[index] is ArrayConstantToken))
