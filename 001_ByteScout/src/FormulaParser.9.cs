@@ -23,10 +23,10 @@ internal partial class FormulaParser
     }
     catch
     {
-      bookIndex = workbook.FunctionNames.cjlj - 1;
+      bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
-        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+        if (bookName != workbook.FunctionNames[bookIndex].RawText)
           --bookIndex;
         else
           break;
@@ -41,19 +41,19 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           lastSheet = index;
       }
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
           firstSheet = index;
           lastSheet = index;
@@ -61,11 +61,11 @@ internal partial class FormulaParser
         }
       }
     }
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
       {
         entryIndex = (int) index;
         break;
@@ -73,26 +73,26 @@ internal partial class FormulaParser
     }
     if (entryIndex <= -1)
     {
-      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new AreaReferenceToken((ushort) (workbook.bewx.EntryCount - 1), CellRange3.ParseRange(range));
+      workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new AreaReferenceToken((ushort) (workbook.ExternalSheets.EntryCount - 1), CellRange3.ParseRange(range));
     }
     return (Token3) new AreaReferenceToken((ushort) entryIndex, CellRange3.ParseRange(range));
   }
 
   internal static Token3 ParseExternalNameToken(string bookName, string name, Workbook workbook)
   {
-    int index = workbook.FunctionNames.cjlj - 1;
-    while (index > -1 && bookName != workbook.FunctionNames[index].cjlf)
+    int index = workbook.FunctionNames.Count - 1;
+    while (index > -1 && bookName != workbook.FunctionNames[index].RawText)
       --index;
     if (index <= -1)
       throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", (object) bookName));
-    workbook.FunctionNames[index].bgom(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
+    workbook.FunctionNames[index].AddEntry(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
     int entryIndex = -1;
-    for (ushort entry = 0; (int) entry < (int) workbook.bewx.EntryCount; ++entry)
+    for (ushort entry = 0; (int) entry < (int) workbook.ExternalSheets.EntryCount; ++entry)
     {
-      if ((int) workbook.bewx.GetFirstValue(entry) == index && (int) workbook.bewx.GetSecondValue(entry) == 65534 && (int) workbook.bewx.GetThirdValue(entry) == 65534)
+      if ((int) workbook.ExternalSheets.GetFirstValue(entry) == index && (int) workbook.ExternalSheets.GetSecondValue(entry) == 65534 && (int) workbook.ExternalSheets.GetThirdValue(entry) == 65534)
       {
         entryIndex = (int) entry;
         break;
@@ -100,8 +100,8 @@ internal partial class FormulaParser
     }
     if (entryIndex > -1)
       return (Token3) new LabelRecord2((ushort) entryIndex);
-    workbook.bewx.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
-    return (Token3) new LabelRecord2((ushort) (workbook.bewx.EntryCount - 1));
+    workbook.ExternalSheets.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
+    return (Token3) new LabelRecord2((ushort) (workbook.ExternalSheets.EntryCount - 1));
   }
 
   internal static Token3 ParseCellToken(string reference, string cell, Workbook workbook)
@@ -122,10 +122,10 @@ internal partial class FormulaParser
     }
     catch
     {
-      bookIndex = workbook.FunctionNames.cjlj - 1;
+      bookIndex = workbook.FunctionNames.Count - 1;
       while (bookIndex > -1)
       {
-        if (bookName != workbook.FunctionNames[bookIndex].cjlf)
+        if (bookName != workbook.FunctionNames[bookIndex].RawText)
           --bookIndex;
         else
           break;
@@ -140,19 +140,19 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].bgok(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           lastSheet = index;
       }
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].cjlh; ++index)
+      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (sheetName == workbook.FunctionNames[bookIndex].bgok(index))
+        if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
           firstSheet = index;
           lastSheet = index;
@@ -160,11 +160,11 @@ internal partial class FormulaParser
         }
       }
     }
-    if (workbook.bewx == null)
-      workbook.bewx = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.bewx.EntryCount; ++index)
+    if (workbook.ExternalSheets == null)
+      workbook.ExternalSheets = new LookupTableRecord();
+    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.bewx.GetFirstValue(index) == bookIndex && (int) workbook.bewx.GetSecondValue(index) == (int) firstSheet && (int) workbook.bewx.GetThirdValue(index) == (int) lastSheet)
+      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
       {
         entryIndex = (int) index;
         break;
@@ -172,8 +172,8 @@ internal partial class FormulaParser
     }
     if (entryIndex <= -1)
     {
-      workbook.bewx.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new MultiRangeEntry((ushort) (workbook.bewx.EntryCount - 1), CellAddress.ParseA1(cell));
+      workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
+      return (Token3) new MultiRangeEntry((ushort) (workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(cell));
     }
     return (Token3) new MultiRangeEntry((ushort) entryIndex, CellAddress.ParseA1(cell));
   }
@@ -288,29 +288,29 @@ internal partial class FormulaParser
 
   private enum OperandKind
   {
-    Kind0,
-    Kind1,
-    Kind2,
-    Kind3,
-    Kind4,
-    Kind5,
-    Kind6,
-    Kind7,
-    Kind8,
-    Kind9,
-    Kind10,
-    Kind11,
-    Kind12,
+    Invalid,
+    Number,
+    Integer,
+    String,
+    Boolean,
+    Error,
+    Array,
+    Cell,
+    Area,
+    Reference,
+    SheetReference,
+    SheetArea,
+    Function,
   }
 
   internal enum TokenClass
   {
-    Class0,
-    Class1,
-    Class2,
-    Class3,
-    Class4,
-    Class5,
+    Start,
+    ColumnLetters,
+    LeadingDollar,
+    RowDollar,
+    Row,
+    Column,
     Class6,
     Class7,
   }

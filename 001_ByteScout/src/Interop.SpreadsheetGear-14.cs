@@ -177,7 +177,7 @@ internal class RowCollection : RowCollectionBase
 
         // Shapes that end at or after index are pushed down. A shape starting at or after index
         // moves whole, while one that spans index only grows at the bottom.
-        for (int d = 0; d < worksheet.Shapes.claq; d++)
+        for (int d = 0; d < worksheet.Shapes.Count; d++)
         {
             if (index <= worksheet.Shapes[d].LastRow)
             {
@@ -235,7 +235,7 @@ internal class RowCollection : RowCollectionBase
 
         // Iterates backwards because bmls(d) removes an entry and would skip the next one in a
         // forward loop.
-        for (int d = worksheet.Shapes.claq - 1; d >= 0; d--)
+        for (int d = worksheet.Shapes.Count - 1; d >= 0; d--)
         {
             if (first <= worksheet.Shapes[d].LastRow)
             {
@@ -343,7 +343,7 @@ internal class RowCollection : RowCollectionBase
         {
             // A row counts as unformatted only when every style field equals the workbook default.
             // Any difference makes it a format-bounds row.
-            if (rows[a].becp == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].bect == worksheet.ReservedRowLimit && rows[a].becn == 256)
+            if (rows[a].font == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].height == worksheet.ReservedRowLimit && rows[a].flags == 256)
             {
                 continue;
             }
@@ -598,6 +598,25 @@ internal class SaveOptions : WriteOptionsBase
     uint maxRowCount = CompatMaxRows;
     uint maxColumnCount = CompatMaxColumns;
     uint maxStringCount = CompatMaxStrings;
+
+    private bool throwOnError = false;
+
+    /// <summary>
+    /// A formula that cannot be calculated (an add-in or external library function) throws a
+    /// FormulaCalculationException instead of giving #NAME?.
+    /// </summary>
+    public bool ThrowOnError
+    {
+        get
+        {
+            return throwOnError;
+        }
+
+        set
+        {
+            throwOnError = value;
+        }
+    }
 
     private bool throwOnDataLoss = false;
 

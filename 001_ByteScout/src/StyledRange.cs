@@ -89,11 +89,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.bexe);
+            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.VerticalScale);
         }
         set
         {
-            Height = value * worksheet.Workbook.bexe;
+            Height = value * worksheet.Workbook.VerticalScale;
         }
     }
 
@@ -112,7 +112,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                 IndexList followingStarts = new IndexList();
                 IndexList followingValues = new IndexList();
 
-                for (int i = 0; i < worksheet.Formatting.ckeb; i++)
+                for (int i = 0; i < worksheet.Formatting.Count; i++)
                 {
                     if (worksheet.Formatting[i].ckar > index && worksheet.Formatting[i].ckbj == Scale2.Closed)
                     {
@@ -173,7 +173,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             CheckRowFormatting();
             if (value)
             {
-                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.bexe);
+                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.VerticalScale);
                 flags &= 0xFFBF;
             }
         }
@@ -413,7 +413,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             }
             result++;
         }
-        return (uint)(result * worksheet.Workbook.bexe);
+        return (uint)(result * worksheet.Workbook.VerticalScale);
     }
 
     /// <summary>
@@ -462,7 +462,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         cells.Add(new Cell(worksheet, index, cells.Count));
         int last = cells.Count - 1;
-        if (worksheet.Columns.bdgx.ckcu >= cells.Count)
+        if (worksheet.Columns.columns.Count >= cells.Count)
         {
             if (worksheet.Columns[last].bdfu != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
             if (worksheet.Columns[last].bdfv != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
@@ -549,7 +549,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         CheckSheetProtected();
 
-        for (int i = Index; i < worksheet.Columns.bdgx.ckcu; i++)
+        for (int i = Index; i < worksheet.Columns.columns.Count; i++)
         {
             if (worksheet.Columns[i].bdfu != worksheet.Workbook.Fonts[0])
             {
@@ -687,7 +687,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public ushort FontSize
     {
-        get { return font.benh(worksheet.Workbook.ciow); }
+        get { return (ushort)font.Size; }
         set
         {
             CheckCellFormatting();
@@ -1187,7 +1187,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public override string ToString()
     {
-        for (int i = 0; i < worksheet.Rows.beej.ckef; i++)
+        for (int i = 0; i < worksheet.Rows.rows.ckef; i++)
         {
             if (ReferenceEquals(this, worksheet.Rows[i])) return string.Concat(worksheet.Name, ResourceStrings.DecodeString("ք", 57688), i.ToString());
         }

@@ -149,28 +149,28 @@ internal class WorkbookFile
 			contentTypes.AddOverride(this.storagePartName, ResourceStrings.DecodeString("", 60393));
 		}
 
-		if (workbook.FunctionNames != null && workbook.FunctionNames.cjlj > 0)
+		if (workbook.FunctionNames != null && workbook.FunctionNames.Count > 0)
 		{
 			this.definedNames = new ErhCollection();
 			this.externalLinkIds = new StringList();
 			this.externalLinkNames = new StringList();
 
-			for (int index = 0; index < workbook.FunctionNames.cjlj; ++index)
+			for (int index = 0; index < workbook.FunctionNames.Count; ++index)
 			{
-				if (workbook.FunctionNames[index].cjld == (CellKind2)1 || workbook.FunctionNames[index].cjld == (CellKind2)8)
+				if (workbook.FunctionNames[index].Kind == (CellKind2)1 || workbook.FunctionNames[index].Kind == (CellKind2)8)
 				{
 					string partName = ExternalLinkPart.WriteSheetDrawing(contentTypes, writer, index, workbook.FunctionNames[index]);
 					string id = this.relationships.Add(ResourceStrings.DecodeString("", 61616), partName);
 					this.externalLinkIds.Add(id);
-					this.externalLinkNames.Add(workbook.FunctionNames[index].cjle);
+					this.externalLinkNames.Add(workbook.FunctionNames[index].RawText);
 				}
 			}
 		}
 
-		if (workbook.bewy != null && workbook.bewy.Count > 0)
+		if (workbook.CellFormatRecords != null && workbook.CellFormatRecords.Count > 0)
 		{
-			for (int index = 0; index < workbook.bewy.Count; ++index)
-				TableXml.WriteTable(contentTypes, writer, index + 1, workbook.bewy[index]);
+			for (int index = 0; index < workbook.CellFormatRecords.Count; ++index)
+				TableXml.WriteTable(contentTypes, writer, index + 1, workbook.CellFormatRecords[index]);
 		}
 
 		for (int index = 0; index < this.chartsheets.Count; ++index)
@@ -421,7 +421,7 @@ internal class WorkbookFile
 
 		if (this.tablePartNames != null)
 		{
-			this.workbook.bewy = new System.Collections.Generic.List<CellFormatRecord>();
+			this.workbook.CellFormatRecords = new System.Collections.Generic.List<CellFormatRecord>();
 
 			for (int index = 0; index < this.tablePartNames.Count; ++index)
 				TableXml.ReadTables(this.package, this.tablePartNames[index], this.workbook);
