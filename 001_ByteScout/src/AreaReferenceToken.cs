@@ -705,6 +705,24 @@ internal abstract class BinaryOperatorToken : SizedRecord
 	}
 
 	/// <summary>
+	/// Numeric value of an operand for the arithmetic operators:
+	/// an error value is passed on, a value that is no number gives #VALUE!
+	/// </summary>
+	/// <param name="operand">token or plain value</param>
+	/// <param name="cell">cell being calculated</param>
+	/// <returns>double or FormulaError</returns>
+	internal object ResolveNumber(object operand, Cell cell)
+	{
+		object value = ResolveOperand(operand, cell);
+		if (value is FormulaError)
+			return value;
+		double number;
+		if (SpreadsheetConversions.TryConvertToDouble(value, cell.Worksheet.Workbook.Locale, out number))
+			return number;
+		return FormulaError.Value;
+	}
+
+	/// <summary>
 	/// Compare two values
 	/// </summary>
 	/// <param name="operand1"></param>

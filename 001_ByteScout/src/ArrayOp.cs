@@ -9,6 +9,16 @@ using System.Security.Principal;
 
     internal ArrayOp():base(6){tagValue=5;}
 
+		internal override object Evaluate(object operand1, object operand2, Cell cell)
+			{
+			object right = ResolveNumber(operand1, cell);
+			if (!(right is double)) return right;
+			object left = ResolveNumber(operand2, cell);
+			if (!(left is double)) return left;
+			if ((double)right == 0) return FormulaError.DivisionByZero;
+			return (double)left / (double)right;
+			}
+
 		public override string ToString()
 			{
 			return ResourceStrings.DecodeString("", 60458);

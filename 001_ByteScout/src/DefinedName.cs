@@ -394,6 +394,38 @@ internal class BiffNameRecord : BiffRecord2
         }
     }
 
+    public string Comment
+    {
+        get
+        {
+            return Description;
+        }
+        set
+        {
+            Description = value;
+        }
+    }
+
+    public bool Hidden
+    {
+        get
+        {
+            return IsHidden;
+        }
+        set
+        {
+            IsHidden = value;
+        }
+    }
+
+    int BiffRecord2.Index
+    {
+        get
+        {
+            return Index;
+        }
+    }
+
     public string FormulaText
     {
         get

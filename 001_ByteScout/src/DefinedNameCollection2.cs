@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// Workbook defined names; a name's position is also its reference number.
 /// </summary>
-internal class DefinedNameCollection2 : IDefinedNameCollection
+internal class DefinedNameCollection2 : INameList
 {
 	private Workbook workbook;
 

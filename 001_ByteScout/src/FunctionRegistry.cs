@@ -14,18 +14,21 @@ internal partial class FunctionRegistry
     SecondaryFunctions = new SortedList();
     TertiaryFunctions = new SortedList();
     FunctionTablesByCode = new Hashtable();
-    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0e7d\u0e7c\u0e7b\u0e7b\u0e78\u0e7c\u0e7c\u0e7b\u0e7d\u0e7d\u0e7c\u0e7d\u0e78\u0e7c\u0e7d\u0e7c\u0e7c\u0e7b\u0e7d\u0e7c\u0e7c\u0e7b", 59204), new Hook(bkhn));
-    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0eec\u0eed\u0eea\u0eeb\u0eec\u0eee\u0eed\u0eec\u0eea\u0eeb\u0eee\u0eee\u0eed\u0eea\u0eec", 60345), new Hook(bkhn));
-    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0edb\u0edc\u0eda\u0eda", 62858), new Hook(bkhn));
+    // Three add-in functions below have no body in the first commit and their names are hidden: they
+    // are registered with no hook, like the unsupported entries of BuiltInFunctions.Entries, so a
+    // formula still parses them and evaluating one reports the function as not supported.
+    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0e7d\u0e7c\u0e7b\u0e7b\u0e78\u0e7c\u0e7c\u0e7b\u0e7d\u0e7d\u0e7c\u0e7d\u0e78\u0e7c\u0e7d\u0e7c\u0e7c\u0e7b\u0e7d\u0e7c\u0e7c\u0e7b", 59204), null);
+    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0eec\u0eed\u0eea\u0eeb\u0eec\u0eee\u0eed\u0eec\u0eea\u0eeb\u0eee\u0eee\u0eed\u0eea\u0eec", 60345), null);
+    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0edb\u0edc\u0eda\u0eda", 62858), null);
     PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0e89\u0e8a\u0e8a\u0e8b\u0e89\u0e89\u0e88\u0e89\u0e89\u0e88\u0e8a\u0e8a\u0e88\u0e8b\u0e8a", 62316), new Hook(ComputeXirr));
     SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0ef1", 61356), new Hook(ComputeXirr));
     TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0ee6\u0ee5\u0ee5\u0ee5", 61617), new Hook(ComputeXirr));
-    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0eee\u0eef\u0eed\u0eec\u0ef2\u0eed\u0eef\u0eed\u0eec", 60231), new Hook(bkhm));
-    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0ea7\u0ea6\u0ea5\u0ea6\u0ea7\u0ea6\u0ea4\u0ea5\u0ea6", 60751), new Hook(bkhm));
-    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0eb0\u0eaf\u0eaf\u0eab", 63541), new Hook(bkhm));
-    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0ecd\u0eca\u0ec8", 62158), new Hook(bkho));
-    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0ec2\u0ec5\u0ec3\u0ec7\u0ec1\u0ec5\u0ec1\u0ec3\u0ec1\u0ec2", 60457), new Hook(bkho));
-    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0ec5\u0ec1\u0ec2", 61496), new Hook(bkho));
+    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0eee\u0eef\u0eed\u0eec\u0ef2\u0eed\u0eef\u0eed\u0eec", 60231), null);
+    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0ea7\u0ea6\u0ea5\u0ea6\u0ea7\u0ea6\u0ea4\u0ea5\u0ea6", 60751), null);
+    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0eb0\u0eaf\u0eaf\u0eab", 63541), null);
+    PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0ecd\u0eca\u0ec8", 62158), null);
+    SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0ec2\u0ec5\u0ec3\u0ec7\u0ec1\u0ec5\u0ec1\u0ec3\u0ec1\u0ec2", 60457), null);
+    TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0ec5\u0ec1\u0ec2", 61496), null);
     PrimaryFunctions.Add(ResourceStrings.DecodeString("\u0e6a\u0e68\u0e6e\u0e6b\u0e6d", 58777), new Hook(ReturnIfError));
     SecondaryFunctions.Add(ResourceStrings.DecodeString("\u0e80\u0e82\u0e82\u0e80\u0e85\u0e80\u0e83\u0e80\u0e80", 58590), new Hook(ReturnIfError));
     TertiaryFunctions.Add(ResourceStrings.DecodeString("\u0e8e\u0e89\u0e88\u0e89\u0e8b", 63207), new Hook(ReturnIfError));
@@ -281,7 +284,7 @@ internal partial class FunctionRegistry
     int d = 2;
     if (c != d)
     {
-      throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.bdly, 0x2));
+      throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(StringTable.Text03, 0x2));
     }
     object objA = a[0];
     if ((a[0] as BaseRecord) != null)
@@ -309,14 +312,14 @@ internal partial class FunctionRegistry
       {
         int d = a.Length / 2;
         object[] f = new object[d];
-        object[,] g = BuiltInFunctions.bkii(a[0]);
+        object[,] g = BuiltInFunctions.GetRangeValues(a[0]);
         int h = g.GetLength(0);
         int i = g.GetLength(1);
         for (int k = 0; k < d; k++)
         {
           object value;
           string l = BuiltInFunctions.ParseCriteria(BuiltInFunctions.GetScalarValue(a[(k * 2) + 1]), out value);
-          g = BuiltInFunctions.bkii(a[k * 2]);
+          g = BuiltInFunctions.GetRangeValues(a[k * 2]);
           if (h != g.GetLength(0) || i != g.GetLength(1))
           {
             return FormulaError.Value;
@@ -386,7 +389,7 @@ internal partial class FunctionRegistry
         object[] f = new object[d];
         string[] g = new string[d];
         object[] h = new object[d];
-        object[,] i = BuiltInFunctions.bkii(a[0]);
+        object[,] i = BuiltInFunctions.GetRangeValues(a[0]);
         int k = i.GetLength(0);
         int l = i.GetLength(1);
         for (int m = 0; m < d; m++)
@@ -395,7 +398,7 @@ internal partial class FunctionRegistry
           object p;
           g[m] = BuiltInFunctions.ParseCriteria(q, out p);
           h[m] = p;
-          i = BuiltInFunctions.bkii(a[m * 2]);
+          i = BuiltInFunctions.GetRangeValues(a[m * 2]);
           if (k != i.GetLength(0) || l != i.GetLength(1))
           {
             return FormulaError.Value;

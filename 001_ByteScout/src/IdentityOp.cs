@@ -9,6 +9,15 @@ using System.Security.Principal;
 
     internal IdentityOp():base(4){tagValue=4;}
 
+		internal override object Evaluate(object operand1, object operand2, Cell cell)
+			{
+			object right = ResolveNumber(operand1, cell);
+			if (!(right is double)) return right;
+			object left = ResolveNumber(operand2, cell);
+			if (!(left is double)) return left;
+			return (double)left - (double)right;
+			}
+
 		public override string ToString()
 			{
 			return ResourceStrings.DecodeString("", 61704);
