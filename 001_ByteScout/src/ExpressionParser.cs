@@ -78,7 +78,7 @@ internal class ExpressionParser
 				}
 				operand = Parse(list);
 			}
-			else if (OperatorRegistry.Operators.Contains(text))
+			else if (OperatorRegistry.OperatorNames.Contains(text))
 			{
 				operand = new OperatorNode(text);
 			}

@@ -24,11 +24,11 @@ internal class OperandStack
         if (items.Count != 0)
         {
             Operand top = Pop();
-            if (top.cgcn != ResizeAxis.csr) throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63714), name));
+            if (top.Kind != ResizeAxis.Number) throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63714), name));
             NumberOperand number = top as NumberOperand;
-            if (number.cgcm && number.cgcl >= 0)
+            if (number.IsInteger && number.Number >= 0)
             {
-                int count = (int)number.cgcl;
+                int count = (int)number.Number;
 
                 if (count == 0) return;
 
@@ -55,7 +55,7 @@ internal class OperandStack
     {
         if (items.Count >= 1)
         {
-            items.Insert(0, items[0].amor());
+            items.Insert(0, items[0].Clone());
             if (Count > Capacity) throw new CapacityExceededException();
         }
         else
@@ -79,15 +79,15 @@ internal class OperandStack
         if (items.Count != 0)
         {
             Operand top = Pop();
-            if (top.cgcn != ResizeAxis.csr) throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 58090), name));
+            if (top.Kind != ResizeAxis.Number) throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 58090), name));
             NumberOperand number = top as NumberOperand;
-            if (number.cgcm && number.cgcl >= 0)
+            if (number.IsInteger && number.Number >= 0)
             {
-                int index = (int)number.cgcl;
+                int index = (int)number.Number;
 
                 if (items.Count >= index + 1)
                 {
-                    items.Insert(0, items[index].amor());
+                    items.Insert(0, items[index].Clone());
                 }
                 else
                     throw new StackEmptyException(string.Format(ResourceStrings.DecodeString("", 58960), name));
@@ -108,31 +108,31 @@ internal class OperandStack
         {
             Operand c1 = Pop();
             Operand c2 = Pop();
-            if (c1.cgcn != ResizeAxis.csr || c2.cgcn != ResizeAxis.csr)
+            if (c1.Kind != ResizeAxis.Number || c2.Kind != ResizeAxis.Number)
                 throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63411), name));
 
             NumberOperand a1 = c2 as NumberOperand;
             NumberOperand a2 = c1 as NumberOperand;
 
-            if (!a1.cgcm || !a2.cgcm)
+            if (!a1.IsInteger || !a2.IsInteger)
                 throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63411), name));
 
             // noop
-            if (a2.cgcl == 0) return;
-            if (a1.cgcl == 0) return;
+            if (a2.Number == 0) return;
+            if (a1.Number == 0) return;
 
-            if (a1.cgcl < 0)
+            if (a1.Number < 0)
                 throw new DomainException(string.Format(ResourceStrings.DecodeString("", 59867), name));
 
-            if (items.Count < a1.cgcl)
+            if (items.Count < a1.Number)
                 throw new StackEmptyException(string.Format(ResourceStrings.DecodeString("", 58972), name));
 
-            int v1 = (int)a1.cgcl;
+            int v1 = (int)a1.Number;
 
-            for (int j = 0; j < Math.Abs((int)a2.cgcl); j++)
+            for (int j = 0; j < Math.Abs((int)a2.Number); j++)
             {
                 Operand c;
-                if (a2.cgcl > 0)
+                if (a2.Number > 0)
                 {
                     c = items[0];
                     items.RemoveAt(0);

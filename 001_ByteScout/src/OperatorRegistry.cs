@@ -75,7 +75,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		NumberOperand result = new NumberOperand(left.Value + right.Value, false);
+		NumberOperand result = new NumberOperand(left.Number + right.Number, false);
 		if (left.IsInteger)
 		{
 			if (right.IsInteger)
@@ -99,7 +99,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		NumberOperand result = new NumberOperand(left.Value - right.Value, false);
+		NumberOperand result = new NumberOperand(left.Number - right.Number, false);
 		if (left.IsInteger)
 		{
 			if (right.IsInteger)
@@ -123,7 +123,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		NumberOperand result = new NumberOperand(left.Value * right.Value, false);
+		NumberOperand result = new NumberOperand(left.Number * right.Number, false);
 		if (left.IsInteger)
 		{
 			if (right.IsInteger)
@@ -147,12 +147,12 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		if (right.Value == 0.0)
+		if (right.Number == 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 63270), name));
 		}
 
-		NumberOperand result = new NumberOperand(left.Value / right.Value, false);
+		NumberOperand result = new NumberOperand(left.Number / right.Number, false);
 		stack.Push(result);
 	}
 
@@ -173,12 +173,12 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 62287), name));
 		}
 
-		if (right.Value == 0.0)
+		if (right.Number == 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 58472), name));
 		}
 
-		NumberOperand result = new NumberOperand((int) left.Value / (int) right.Value, true);
+		NumberOperand result = new NumberOperand((int) left.Number / (int) right.Number, true);
 		stack.Push(result);
 	}
 
@@ -199,12 +199,12 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 57780), name));
 		}
 
-		if (right.Value == 0.0)
+		if (right.Number == 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 63528), name));
 		}
 
-		NumberOperand result = new NumberOperand((int) left.Value % (int) right.Value, true);
+		NumberOperand result = new NumberOperand((int) left.Number % (int) right.Number, true);
 		stack.Push(result);
 	}
 
@@ -218,8 +218,8 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(-number.Value, number.IsInteger);
-		if (number.Value == -2147483648.0)
+		NumberOperand result = new NumberOperand(-number.Number, number.IsInteger);
+		if (number.Number == -2147483648.0)
 		{
 			result.IsInteger = false;
 		}
@@ -237,8 +237,8 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(Math.Abs(number.Value), number.IsInteger);
-		if (number.Value == -2147483648.0)
+		NumberOperand result = new NumberOperand(Math.Abs(number.Number), number.IsInteger);
+		if (number.Number == -2147483648.0)
 		{
 			result.IsInteger = false;
 		}
@@ -256,7 +256,7 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(Math.Ceiling(number.Value), number.IsInteger);
+		NumberOperand result = new NumberOperand(Math.Ceiling(number.Number), number.IsInteger);
 		stack.Push(result);
 	}
 
@@ -270,7 +270,7 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(Math.Floor(number.Value), number.IsInteger);
+		NumberOperand result = new NumberOperand(Math.Floor(number.Number), number.IsInteger);
 		stack.Push(result);
 	}
 
@@ -284,7 +284,7 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(Math.Round(number.Value, MidpointRounding.AwayFromZero), number.IsInteger);
+		NumberOperand result = new NumberOperand(Math.Round(number.Number, MidpointRounding.AwayFromZero), number.IsInteger);
 		stack.Push(result);
 	}
 
@@ -298,7 +298,7 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		NumberOperand result = new NumberOperand(Math.Truncate(number.Value), number.IsInteger);
+		NumberOperand result = new NumberOperand(Math.Truncate(number.Number), number.IsInteger);
 		stack.Push(result);
 	}
 
@@ -312,12 +312,12 @@ internal static class OperatorRegistry
 		}
 
 		NumberOperand number = value as NumberOperand;
-		if (number.Value < 0.0)
+		if (number.Number < 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 61913), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Sqrt(number.Value), false);
+		NumberOperand result = new NumberOperand(Math.Sqrt(number.Number), false);
 		stack.Push(result);
 	}
 
@@ -330,7 +330,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 62348), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Sin(ToRadians((value as NumberOperand).Value)), false);
+		NumberOperand result = new NumberOperand(Math.Sin(ToRadians((value as NumberOperand).Number)), false);
 		stack.Push(result);
 	}
 
@@ -343,7 +343,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 61175), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Cos(ToRadians((value as NumberOperand).Value)), false);
+		NumberOperand result = new NumberOperand(Math.Cos(ToRadians((value as NumberOperand).Number)), false);
 		stack.Push(result);
 	}
 
@@ -359,12 +359,12 @@ internal static class OperatorRegistry
 
 		NumberOperand numerator = first as NumberOperand;
 		NumberOperand denominator = second as NumberOperand;
-		if (numerator.Value == 0.0 && denominator.Value == 0.0)
+		if (numerator.Number == 0.0 && denominator.Number == 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 57796), name));
 		}
 
-		double radians = Math.Atan2(numerator.Value, denominator.Value);
+		double radians = Math.Atan2(numerator.Number, denominator.Number);
 		double degrees = ToDegrees(radians) % 360.0;
 		if (degrees < 0.0)
 		{
@@ -387,12 +387,12 @@ internal static class OperatorRegistry
 
 		NumberOperand baseValue = first as NumberOperand;
 		NumberOperand exponent = second as NumberOperand;
-		if (baseValue.Value < 0.0 && exponent.Value - (int) exponent.Value != 0.0)
+		if (baseValue.Number < 0.0 && exponent.Number - (int) exponent.Number != 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 59115), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Pow(baseValue.Value, exponent.Value), false);
+		NumberOperand result = new NumberOperand(Math.Pow(baseValue.Number, exponent.Number), false);
 		stack.Push(result);
 	}
 
@@ -405,7 +405,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 60263), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Log((value as NumberOperand).Value, 2.718281828459045), false);
+		NumberOperand result = new NumberOperand(Math.Log((value as NumberOperand).Number, 2.718281828459045), false);
 		stack.Push(result);
 	}
 
@@ -418,7 +418,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 60965), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Log10((value as NumberOperand).Value), false);
+		NumberOperand result = new NumberOperand(Math.Log10((value as NumberOperand).Number), false);
 		stack.Push(result);
 	}
 
@@ -431,7 +431,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 62950), name));
 		}
 
-		NumberOperand result = new NumberOperand(Math.Truncate((value as NumberOperand).Value), true);
+		NumberOperand result = new NumberOperand(Math.Truncate((value as NumberOperand).Number), true);
 		stack.Push(result);
 	}
 
@@ -444,7 +444,7 @@ internal static class OperatorRegistry
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63723), name));
 		}
 
-		NumberOperand result = new NumberOperand((value as NumberOperand).Value, false);
+		NumberOperand result = new NumberOperand((value as NumberOperand).Number, false);
 		stack.Push(result);
 	}
 
@@ -457,7 +457,7 @@ internal static class OperatorRegistry
 		{
 			NumberOperand left = first as NumberOperand;
 			NumberOperand right = second as NumberOperand;
-			result = new BooleanOperand(left.Value == right.Value);
+			result = new BooleanOperand(left.Number == right.Number);
 		}
 		else if (first.Kind == ResizeAxis.Boolean && second.Kind == ResizeAxis.Boolean)
 		{
@@ -482,7 +482,7 @@ internal static class OperatorRegistry
 		{
 			NumberOperand left = first as NumberOperand;
 			NumberOperand right = second as NumberOperand;
-			result = new BooleanOperand(left.Value != right.Value);
+			result = new BooleanOperand(left.Number != right.Number);
 		}
 		else if (first.Kind == ResizeAxis.Boolean && second.Kind == ResizeAxis.Boolean)
 		{
@@ -510,7 +510,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		BooleanOperand result = new BooleanOperand(left.Value > right.Value);
+		BooleanOperand result = new BooleanOperand(left.Number > right.Number);
 		stack.Push(result);
 	}
 
@@ -526,7 +526,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		BooleanOperand result = new BooleanOperand(left.Value >= right.Value);
+		BooleanOperand result = new BooleanOperand(left.Number >= right.Number);
 		stack.Push(result);
 	}
 
@@ -542,7 +542,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		BooleanOperand result = new BooleanOperand(left.Value < right.Value);
+		BooleanOperand result = new BooleanOperand(left.Number < right.Number);
 		stack.Push(result);
 	}
 
@@ -558,7 +558,7 @@ internal static class OperatorRegistry
 
 		NumberOperand left = first as NumberOperand;
 		NumberOperand right = second as NumberOperand;
-		BooleanOperand result = new BooleanOperand(left.Value <= right.Value);
+		BooleanOperand result = new BooleanOperand(left.Number <= right.Number);
 		stack.Push(result);
 	}
 
@@ -572,7 +572,7 @@ internal static class OperatorRegistry
 		{
 			NumberOperand left = first as NumberOperand;
 			NumberOperand right = second as NumberOperand;
-			result = new NumberOperand((int) left.Value & (int) right.Value, true);
+			result = new NumberOperand((int) left.Number & (int) right.Number, true);
 		}
 		else if (first.Kind == ResizeAxis.Boolean && second.Kind == ResizeAxis.Boolean)
 		{
@@ -598,7 +598,7 @@ internal static class OperatorRegistry
 		{
 			NumberOperand left = first as NumberOperand;
 			NumberOperand right = second as NumberOperand;
-			result = new NumberOperand((int) left.Value | (int) right.Value, true);
+			result = new NumberOperand((int) left.Number | (int) right.Number, true);
 		}
 		else if (first.Kind == ResizeAxis.Boolean && second.Kind == ResizeAxis.Boolean)
 		{
@@ -624,7 +624,7 @@ internal static class OperatorRegistry
 		{
 			NumberOperand left = first as NumberOperand;
 			NumberOperand right = second as NumberOperand;
-			result = new NumberOperand((int) left.Value ^ (int) right.Value, true);
+			result = new NumberOperand((int) left.Number ^ (int) right.Number, true);
 		}
 		else if (first.Kind == ResizeAxis.Boolean && second.Kind == ResizeAxis.Boolean)
 		{
@@ -647,7 +647,7 @@ internal static class OperatorRegistry
 		Operand result;
 		if (value.Kind == ResizeAxis.Number && (value as NumberOperand).IsInteger)
 		{
-			result = new NumberOperand(~(int) (value as NumberOperand).Value, true);
+			result = new NumberOperand(~(int) (value as NumberOperand).Number, true);
 		}
 		else if (value.Kind == ResizeAxis.Boolean)
 		{
@@ -673,19 +673,19 @@ internal static class OperatorRegistry
 
 		NumberOperand value = first as NumberOperand;
 		NumberOperand shift = second as NumberOperand;
-		if (value.Value <= 0.0)
+		if (value.Number <= 0.0)
 		{
 			throw new DomainException(string.Format(ResourceStrings.DecodeString("", 62095), name));
 		}
 
-		NumberOperand result = new NumberOperand(value.Value, true);
-		if (shift.Value > 0.0)
+		NumberOperand result = new NumberOperand(value.Number, true);
+		if (shift.Number > 0.0)
 		{
-			result.Value = (int) value.Value << (int) shift.Value;
+			result.Number = (int) value.Number << (int) shift.Number;
 		}
-		else if (shift.Value < 0.0)
+		else if (shift.Number < 0.0)
 		{
-			result.Value = (int) value.Value >> -(int) shift.Value;
+			result.Number = (int) value.Number >> -(int) shift.Number;
 		}
 
 		stack.Push(result);
@@ -706,14 +706,14 @@ internal static class OperatorRegistry
 		string name = ResourceStrings.DecodeString("", 57944);
 		Operand procedure = stack.Pop();
 		Operand condition = stack.Pop();
-		if (condition.Kind != ResizeAxis.Boolean || procedure.Kind != ResizeAxis.Reference)
+		if (condition.Kind != ResizeAxis.Boolean || procedure.Kind != ResizeAxis.Procedure)
 		{
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 57744), name));
 		}
 
 		if ((condition as BooleanOperand).Value)
 		{
-			VariableOps.Execute(stack, procedure as VariableReference);
+			VariableOps.Flatten(stack, procedure as VariableReference);
 		}
 	}
 
@@ -723,18 +723,18 @@ internal static class OperatorRegistry
 		Operand elseProcedure = stack.Pop();
 		Operand thenProcedure = stack.Pop();
 		Operand condition = stack.Pop();
-		if (condition.Kind != ResizeAxis.Boolean || thenProcedure.Kind != ResizeAxis.Reference || elseProcedure.Kind != ResizeAxis.Reference)
+		if (condition.Kind != ResizeAxis.Boolean || thenProcedure.Kind != ResizeAxis.Procedure || elseProcedure.Kind != ResizeAxis.Procedure)
 		{
 			throw new EvaluationException(string.Format(ResourceStrings.DecodeString("", 63042), name));
 		}
 
 		if ((condition as BooleanOperand).Value)
 		{
-			VariableOps.Execute(stack, thenProcedure as VariableReference);
+			VariableOps.Flatten(stack, thenProcedure as VariableReference);
 			return;
 		}
 
-		VariableOps.Execute(stack, elseProcedure as VariableReference);
+		VariableOps.Flatten(stack, elseProcedure as VariableReference);
 	}
 
 	private static void Pop(OperandStack stack)

@@ -1,7 +1,7 @@
 internal enum ResizeAxis
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	Boolean,
+	Number,
+	Procedure,
+	Operator
 }
