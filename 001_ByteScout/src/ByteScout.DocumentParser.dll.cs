@@ -342,17 +342,18 @@ internal enum FontCharSet : ushort
     Subscript = 2
 }
 
+/// <summary>
+/// The kind of a cell's number format (ICellValue.BorderKind): the general format, a number,
+/// currency, percent or date format, or a custom format that is none of these (Unsupported).
+/// </summary>
 internal enum BorderStyleKind : byte
 {
-    None = 0,
-    Thin = 1,
-    Medium = 2,
-    Dashed = 3,
-    Dotted = 4,
-    Thick = 5,
-    Double = 6,
-    Hair = 7,
-    Custom = 255
+    GeneralFormat = 0,
+    Number = 1,
+    Currency = 2,
+    Percent = 3,
+    Date = 4,
+    Unsupported = 255
 }
 
 /// <summary>
@@ -588,11 +589,14 @@ internal enum AlignmentFlags : byte
     RightToLeft = 128
 }
 
+/// <summary>
+/// A sheet's visibility, the hsState of its BOUNDSHEET record.
+/// </summary>
 internal enum Justification : ushort
 {
-    Left = 0,
-    Center = 1,
-    Right = 2
+    Visible = 0,
+    Hidden = 1,
+    VeryHidden = 2
 }
 
 internal enum Collation : int
@@ -808,7 +812,7 @@ internal interface IRangeBounds
 
 internal interface IColumnFormat
 {
-    uint Width { get; set; }
+    uint WidthInPixels { get; set; }
     /// <summary>
     /// IndexerName makes the indexer appear as a property named Item to other .NET languages and to
     /// COM.
@@ -819,7 +823,7 @@ internal interface IColumnFormat
     bool HasContent { get; }
     bool IsDefaultWidth { get; }
     string NumberFormat { get; set; }
-    bool Hidden { get; set; }
+    bool IsSelected { get; set; }
 }
 
 internal interface ColumnCollectionBase
@@ -832,7 +836,7 @@ internal interface ColumnCollectionBase
     void RemoveColumns(int index);
     void MoveColumns(int sourceIndex, int targetIndex, int count);
     int Count { get; }
-    int LastColumnIndex { get; }
+    int LastDirtyIndex { get; }
 }
 
 /// <summary>
@@ -1069,15 +1073,15 @@ internal interface RowCollectionBase
     void DeleteRows(int index);
     void MoveRows(int sourceIndex, int targetIndex, int count);
     int Count { get; }
-    int LastRowIndex { get; }
+    int LastFormatRow { get; }
 }
 
 internal interface TextOptionsBase
 {
-    bool FirstRowIsHeader { get; set; }
+    bool IncludeHeader { get; set; }
     bool TrimValues { get; set; }
-    bool SkipEmptyRows { get; set; }
-    string Delimiter { get; set; }
+    bool QuoteValues { get; set; }
+    string Separator { get; set; }
 }
 
 /// <summary>

@@ -660,6 +660,45 @@ internal class Cell : CellFormatTarget
 		set { SetFormat(new BorderFormat2(borderFormat, borderFormat.Flag, worksheet.Workbook.Names.AddString(value))); }
 	}
 
+	/// <summary>
+	/// The kind of the cell's number format, from the built-in format ids of the BIFF format table:
+	/// 0 general; 1-4, 11-13, 37-40 and 48 numbers; 5-8, 42 and 44 currency; 9-10 percent; 14-22 and
+	/// 45-47 dates and times. Any other (custom) format is Unsupported. Setting a kind gives the cell
+	/// the built-in format 0, 2 (0.00), 7 (currency with decimals), 10 (0.00%) or 14 (date).
+	/// </summary>
+	public BorderStyleKind BorderKind
+	{
+		get
+		{
+			ushort id = borderFormat.NumberFormatId;
+			if (id == 0)
+				return BorderStyleKind.GeneralFormat;
+			if ((id >= 1 && id <= 4) || (id >= 11 && id <= 13) || (id >= 37 && id <= 40) || id == 48)
+				return BorderStyleKind.Number;
+			if ((id >= 5 && id <= 8) || id == 42 || id == 44)
+				return BorderStyleKind.Currency;
+			if (id == 9 || id == 10)
+				return BorderStyleKind.Percent;
+			if ((id >= 14 && id <= 22) || (id >= 45 && id <= 47))
+				return BorderStyleKind.Date;
+			return BorderStyleKind.Unsupported;
+		}
+		set
+		{
+			ushort id;
+			switch (value)
+			{
+				case BorderStyleKind.GeneralFormat: id = 0; break;
+				case BorderStyleKind.Number: id = 2; break;
+				case BorderStyleKind.Currency: id = 7; break;
+				case BorderStyleKind.Percent: id = 10; break;
+				case BorderStyleKind.Date: id = 14; break;
+				default: return;
+			}
+			SetFormat(new BorderFormat2(borderFormat, borderFormat.Flag, id));
+		}
+	}
+
 	public bool Locked
 	{
 		get { return borderFormat.IsLocked; }

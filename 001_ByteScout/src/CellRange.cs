@@ -1275,7 +1275,7 @@ SpreadsheetException("WARNING: Unmerging this cell will remove the merge region 
 								ii,
 								iii
 							);
-						cell.BorderStyle = value;
+						cell.BorderKind = value;
 					}
 				}
 			}
@@ -1575,7 +1575,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 					for(int ii=firstColumn; ii<=lastColumn; ii++) {
 						if(
 							!worksheet.Rows[i].IsWrapped &&
-							!worksheet.Columns[ii].Hidden)
+							!worksheet.Columns[ii].IsSelected)
 						{
 							cells.Add(new CellAddress(i, ii));
 							if(minRow > i) {minRow = i;}

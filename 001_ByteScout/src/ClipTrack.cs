@@ -257,11 +257,11 @@ internal class ClipTrack : TrackItem
             if (num == -1)
             {
                 num = 0;
-                uint num2 = (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                uint num2 = (uint)Math.Round(this.worksheet.Columns[num].WidthInPoints * 20.0);
                 while (this.StartTicks > num2)
                 {
                     num++;
-                    num2 += (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                    num2 += (uint)Math.Round(this.worksheet.Columns[num].WidthInPoints * 20.0);
                 }
                 return num;
             }
@@ -279,7 +279,7 @@ internal class ClipTrack : TrackItem
             int i;
             for (i = 0; i < value; i++)
             {
-                num += (double)this.worksheet.Columns[i].bdfx;
+                num += (double)this.worksheet.Columns[i].widthRaw;
             }
             // Sums the bdfx values of the columns before the index, adds Truncate(128 / bexf),
             // divides by 256, then multiplies by bexf and bexd. For example, with bexf = 7 the
@@ -337,7 +337,7 @@ internal class ClipTrack : TrackItem
                 // truncates. For example, 130 / 20 gives 6.
                 for (i = 0; i < this.StartTicks; i++)
                 {
-                    num += (uint)this.worksheet.Columns[i].chzw;
+                    num += (uint)this.worksheet.Columns[i].WidthInPixels;
                 }
                 return (double)(num * this.worksheet.Workbook.VerticalScale / 20u);
             }
@@ -354,11 +354,11 @@ internal class ClipTrack : TrackItem
                     // Stops on the column whose chzw covers what remains, so StartTicks ends on
                     // the column that contains the position. A zero chzw gives an infinite
                     // quotient, so that column is passed over.
-                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].chzw) <= 1.0)
+                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels) <= 1.0)
                     {
                         return;
                     }
-                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].chzw;
+                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels;
                     this.StartTicks += 1.0;
                 }
                 return;

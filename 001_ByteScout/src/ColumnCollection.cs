@@ -71,7 +71,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.EditObjects) != ProtectionFlags.EditObjects)
+         while ((this.worksheet.Permissions & ProtectionFlags.InsertColumns) != ProtectionFlags.InsertColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -83,7 +83,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.InsertDeleteRows) != ProtectionFlags.InsertDeleteRows)
+         while ((this.worksheet.Permissions & ProtectionFlags.DeleteColumns) != ProtectionFlags.DeleteColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -315,6 +315,14 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       this.needsRecalc = false;
+   }
+
+   public int Count
+   {
+      get
+      {
+         return this.columns.Count;
+      }
    }
 
    public int FirstDirtyIndex

@@ -364,6 +364,14 @@ internal class RowCollection : RowCollectionBase
         boundsDirty = false;
     }
 
+    public int Count
+    {
+        get
+        {
+            return rows.Count;
+        }
+    }
+
     public int FirstFormatRow
     {
         get
@@ -694,7 +702,7 @@ internal class SaveOptions : WriteOptionsBase
         }
     }
 
-    public uint MaxStringCount
+    public uint MaxCellTextLength
     {
         get
         {
@@ -739,6 +747,44 @@ internal class SaveOptions : WriteOptionsBase
         set
         {
             keepEmptyRows = value;
+        }
+    }
+
+    private bool saveFormulaValues = true;
+
+    /// <summary>
+    /// WriteOptionsBase option: formulas are saved with their calculated values. No writer of this
+    /// library reads it yet; every writer saves the values.
+    /// </summary>
+    public bool SaveFormulaValues
+    {
+        get
+        {
+            return saveFormulaValues;
+        }
+
+        set
+        {
+            saveFormulaValues = value;
+        }
+    }
+
+    private bool writeDocumentProperties = true;
+
+    /// <summary>
+    /// WriteOptionsBase option: the document properties (summary information) are written. No
+    /// writer of this library reads it yet; every writer writes them.
+    /// </summary>
+    public bool WriteDocumentProperties
+    {
+        get
+        {
+            return writeDocumentProperties;
+        }
+
+        set
+        {
+            writeDocumentProperties = value;
         }
     }
 

@@ -110,7 +110,7 @@ internal class PlotScale
 			double position = 0d;
 			for (int index = 0; index < this.xEndIndex; index++)
 			{
-				position += this.chart.Sheet.Columns[index].Width;
+				position += this.chart.Sheet.Columns[index].WidthInPoints;
 			}
 			position += this.xEndOffset / 12700d;
 			return position;
@@ -119,9 +119,9 @@ internal class PlotScale
 		{
 			double position = 0d;
 			int index = 0;
-			while (position + this.chart.Sheet.Columns[index].Width < value)
+			while (position + this.chart.Sheet.Columns[index].WidthInPoints < value)
 			{
-				position += this.chart.Sheet.Columns[index].Width;
+				position += this.chart.Sheet.Columns[index].WidthInPoints;
 				index++;
 			}
 			this.xEndIndex = index;
@@ -162,13 +162,13 @@ internal class PlotScale
 			double start = 0d;
 			for (int index = 0; index < this.xEndIndex; index++)
 			{
-				start += this.chart.Sheet.Columns[index].Width;
+				start += this.chart.Sheet.Columns[index].WidthInPoints;
 			}
 			start += this.xEndOffset / 12700d;
 			double end = 0d;
 			for (int index = 0; index < this.yEndIndex; index++)
 			{
-				end += this.chart.Sheet.Columns[index].Width;
+				end += this.chart.Sheet.Columns[index].WidthInPoints;
 			}
 			end += this.yEndOffset / 12700d;
 			return end - start;
@@ -178,9 +178,9 @@ internal class PlotScale
 			double target = this.XPosition + value;
 			double position = 0d;
 			int index = 0;
-			while (position + this.chart.Sheet.Columns[index].Width < target)
+			while (position + this.chart.Sheet.Columns[index].WidthInPoints < target)
 			{
-				position += this.chart.Sheet.Columns[index].Width;
+				position += this.chart.Sheet.Columns[index].WidthInPoints;
 				index++;
 			}
 			this.yEndIndex = index;

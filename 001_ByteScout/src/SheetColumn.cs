@@ -161,6 +161,14 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         return (uint)System.Math.Round(a);
     }
+    /// <summary>
+    /// Whether the column has the sheet's default width.
+    /// </summary>
+    public bool IsDefaultWidth {
+        get {
+            return widthRaw == worksheet.CharacterLimit;
+        }
+    }
     public bool HasCustomFont {
         get {
             return fontFormat != worksheet.Workbook.DefaultFont || borderFormat != worksheet.Workbook.CellFormats[0];
@@ -252,7 +260,20 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public FontCharSet FontFamily {
+    /// <summary>
+    /// The column's font colour as a colour index: the workbook palette holds the colours from
+    /// index 8 on; a colour not in the palette gives 0x7FFF (automatic).
+    /// </summary>
+    public ushort FontColorIndex {
+        get {
+            int a = GetColorIndex(FontColor);
+            return a < 0 ? (ushort)0x7FFF : (ushort)a;
+        }
+        set {
+            FontColor = worksheet.Workbook.Palette[value - 8];
+        }
+    }
+    public FontCharSet FontCharSet {
         get {
             return fontFormat.SuperSubScript;
         }
@@ -276,7 +297,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public BorderFormat2 Border {
+    public BorderFormat2 Borders {
         get {
             return borderFormat;
         }
@@ -285,7 +306,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
-    public bool BorderDiagonalUp {
+    public bool Locked {
         get {
             return borderFormat.IsLocked;
         }
@@ -297,7 +318,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public bool BorderDiagonalDown {
+    public bool FormulaHidden {
         get {
             return borderFormat.IsHidden;
         }
@@ -309,7 +330,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Flavor BorderStyle {
+    public Flavor Alignment {
         get {
             return borderFormat.HorizontalAlignment;
         }
@@ -321,7 +342,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public VerticalAlignment BorderColor {
+    public VerticalAlignment VerticalAlignment {
         get {
             return borderFormat.VerticalAlignment;
         }
@@ -333,7 +354,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public bool BorderVisible {
+    public bool WrapText {
         get {
             return borderFormat.WrapText;
         }
@@ -345,7 +366,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public bool BorderShadow {
+    public bool ShrinkToFit {
         get {
             return borderFormat.ShrinkToFit;
         }
@@ -357,7 +378,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public byte BorderWeight {
+    public byte Rotation {
         get {
             return borderFormat.Rotation;
         }
@@ -369,7 +390,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public byte BorderTint {
+    public byte Indent {
         get {
             return borderFormat.IndentLevel;
         }
@@ -381,7 +402,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public AlignmentFlags BorderPattern {
+    public AlignmentFlags TextDirection {
         get {
             return borderFormat.TextDirection;
         }
@@ -393,7 +414,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderTop {
+    public Bytescout.Spreadsheet.Constants.LineStyle LeftBorderStyle {
         get {
             return borderFormat.LeftBorderStyle;
         }
@@ -405,7 +426,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderBottom {
+    public Bytescout.Spreadsheet.Constants.LineStyle RightBorderStyle {
         get {
             return borderFormat.RightBorderStyle;
         }
@@ -417,7 +438,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderLeft {
+    public Bytescout.Spreadsheet.Constants.LineStyle TopBorderStyle {
         get {
             return borderFormat.TopBorderStyle;
         }
@@ -429,7 +450,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderRight {
+    public Bytescout.Spreadsheet.Constants.LineStyle BottomBorderStyle {
         get {
             return borderFormat.BottomBorderStyle;
         }
@@ -441,7 +462,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderFillStyle {
+    public Bytescout.Spreadsheet.Constants.LineStyle DiagonalBorderStyle {
         get {
             return borderFormat.DiagonalBorderStyle;
         }
@@ -453,7 +474,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color BorderTopColor {
+    public System.Drawing.Color LeftBorderColor {
         get {
             return borderFormat.LeftBorderColor;
         }
@@ -465,7 +486,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color BorderBottomColor {
+    public System.Drawing.Color RightBorderColor {
         get {
             return borderFormat.RightBorderColor;
         }
@@ -477,7 +498,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color BorderLeftColor {
+    public System.Drawing.Color TopBorderColor {
         get {
             return borderFormat.TopBorderColor;
         }
@@ -489,7 +510,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color BorderRightColor {
+    public System.Drawing.Color BottomBorderColor {
         get {
             return borderFormat.BottomBorderColor;
         }
@@ -501,7 +522,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color BorderDiagonalColor {
+    public System.Drawing.Color DiagonalBorderColor {
         get {
             return borderFormat.DiagonalBorderColor;
         }
@@ -513,7 +534,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public bool BorderTopSet {
+    public bool DiagonalUp {
         get {
             return borderFormat.HasDiagonalUp;
         }
@@ -525,7 +546,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public bool BorderBottomSet {
+    public bool DiagonalDown {
         get {
             return borderFormat.HasDiagonalDown;
         }
@@ -537,7 +558,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public FillPattern Fill {
+    public FillPattern FillPattern {
         get {
             return borderFormat.FillPattern;
         }
@@ -549,7 +570,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             }
         }
     }
-    public System.Drawing.Color FillColor {
+    public System.Drawing.Color FillPatternBackColor {
         get {
             return borderFormat.BackgroundColor;
         }
@@ -563,13 +584,13 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public int FillColorOle {
         get {
-            return System.Drawing.ColorTranslator.ToOle(FillColor);
+            return System.Drawing.ColorTranslator.ToOle(FillPatternBackColor);
         }
         set {
-            FillColor = System.Drawing.ColorTranslator.FromOle(value);
+            FillPatternBackColor = System.Drawing.ColorTranslator.FromOle(value);
         }
     }
-    public System.Drawing.Color PatternColor {
+    public System.Drawing.Color FillPatternForeColor {
         get {
             return borderFormat.ForegroundColor;
         }
@@ -583,13 +604,13 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public int PatternColorOle {
         get {
-            return System.Drawing.ColorTranslator.ToOle(PatternColor);
+            return System.Drawing.ColorTranslator.ToOle(FillPatternForeColor);
         }
         set {
-            PatternColor = System.Drawing.ColorTranslator.FromOle(value);
+            FillPatternForeColor = System.Drawing.ColorTranslator.FromOle(value);
         }
     }
-    public string StyleName {
+    public string NumberFormat {
         get {
             return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId);
         }
@@ -625,6 +646,33 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 return;
             }
             flags &= 65532;
+        }
+    }
+    // The workbook palette holds the colours from index 8 on, so palette entry i is colour
+    // index i + 8; a colour that is not in the palette has index -1.
+    private int GetColorIndex(System.Drawing.Color a) {
+        System.Drawing.Color[] b = worksheet.Workbook.Palette;
+        for (int c = 0; c < b.Length; c++) {
+            if (b[c].ToArgb() == a.ToArgb()) {
+                return c + 8;
+            }
+        }
+        return -1;
+    }
+    public int FillPatternForeColorIndex {
+        get {
+            return GetColorIndex(FillPatternForeColor);
+        }
+        set {
+            FillPatternForeColor = worksheet.Workbook.Palette[value - 8];
+        }
+    }
+    public int FillPatternBackColorIndex {
+        get {
+            return GetColorIndex(FillPatternBackColor);
+        }
+        set {
+            FillPatternBackColor = worksheet.Workbook.Palette[value - 8];
         }
     }
     internal SheetColumn Clone(Worksheet a) {

@@ -809,15 +809,15 @@ internal class SheetRecordWriter : PacketBuilder {
 		Int32 columnCount = SourceSheet.Columns.columns.Count > 256? 256 : SourceSheet.Columns.columns.Count;
 
 		for (Int32 column = 0; column < columnCount; column++) {
-			UInt16 style = SourceSheet.Columns[column].bdft;
-			if (style == 15 && SourceSheet.Columns[column].bdfx == SourceSheet.characterLimit && !SourceSheet.Columns[column].cibi) {
+			UInt16 style = SourceSheet.Columns[column].Outline;
+			if (style == 15 && SourceSheet.Columns[column].widthRaw == SourceSheet.characterLimit && !SourceSheet.Columns[column].IsSelected) {
 				continue;
 			}
 
 			Int32 first = column;
 			Int32 last = column + 1;
-			for (; last < columnCount && SourceSheet.Columns[first].bdft == SourceSheet.Columns[last].bdft && SourceSheet.Columns[first].bdfx ==
-			         SourceSheet.Columns[last].bdfx && SourceSheet.Columns[first].bdfs == SourceSheet.Columns[last].bdfs;) {
+			for (; last < columnCount && SourceSheet.Columns[first].Outline == SourceSheet.Columns[last].Outline && SourceSheet.Columns[first].widthRaw ==
+			         SourceSheet.Columns[last].widthRaw && SourceSheet.Columns[first].flags == SourceSheet.Columns[last].flags;) {
 				last++;
 			}
 			last--;
@@ -828,12 +828,12 @@ internal class SheetRecordWriter : PacketBuilder {
 			BitConverter.GetBytes((UInt16)12).CopyTo(record, 2);
 			BitConverter.GetBytes((UInt16)first).CopyTo(record, 4);
 			BitConverter.GetBytes((UInt16)last).CopyTo(record, 6);
-			BitConverter.GetBytes((UInt16)SourceSheet.Columns[first].bdfx).CopyTo(record, 8);
-			BitConverter.GetBytes(SourceSheet.Columns[first].bdft).CopyTo(record, 10);
-			if (SourceSheet.Columns[column].bdfx != SourceSheet.characterLimit) {
-				BitConverter.GetBytes((UInt16)(SourceSheet.Columns[first].bdfs | 2)).CopyTo(record, 12);
+			BitConverter.GetBytes((UInt16)SourceSheet.Columns[first].widthRaw).CopyTo(record, 8);
+			BitConverter.GetBytes(SourceSheet.Columns[first].Outline).CopyTo(record, 10);
+			if (SourceSheet.Columns[column].widthRaw != SourceSheet.characterLimit) {
+				BitConverter.GetBytes((UInt16)(SourceSheet.Columns[first].flags | 2)).CopyTo(record, 12);
 			} else {
-				BitConverter.GetBytes(SourceSheet.Columns[first].bdfs).CopyTo(record, 12);
+				BitConverter.GetBytes(SourceSheet.Columns[first].flags).CopyTo(record, 12);
 			}
 			AppendBytes(record);
 		}

@@ -97,7 +97,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    protected uint Height
+    public uint Height
     {
         get { return height; }
         set
@@ -153,6 +153,40 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
+    /// <summary>
+    /// Returns or sets whether the row's outline group is collapsed (bit 0x10 of the ROW record).
+    /// </summary>
+    public bool Collapsed
+    {
+        get
+        {
+            return (flags & 16) == 16;
+        }
+        set
+        {
+            CheckRowFormatting();
+            if (value) flags |= 16;
+            else flags &= 0xFFEF;
+        }
+    }
+
+    /// <summary>
+    /// Returns whether the row's height was set rather than fitted (bit 0x40, which Height sets
+    /// and AutoFitHeight clears).
+    /// </summary>
+    public bool HasCustomHeight
+    {
+        get { return (flags & 64) == 64; }
+    }
+
+    /// <summary>
+    /// Returns whether the row holds no cell with data or formatting.
+    /// </summary>
+    public bool IsEmpty
+    {
+        get { return !HasMarkedRows; }
+    }
+
     internal double HeightPoints
     {
         get { return height / 20d; }
@@ -187,7 +221,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets whether the row is wrapped.
     /// </summary>
-    public bool IsWrapped
+    public bool Hidden
     {
         get
         {
@@ -228,11 +262,11 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             graph.PageUnit = GraphicsUnit.Pixel;
             //get maximum cell height
-            if (LastMarkedRow > -1)
+            if (LastColumnIndex > -1)
             {
-                for (int col = FirstMarkedRow; col <= LastMarkedRow; col++)
+                for (int col = FirstColumnIndex; col <= LastColumnIndex; col++)
                 {
-                    int available = (int)worksheet.Columns[col].chzw + 5;
+                    int available = (int)worksheet.Columns[col].WidthInPixels + 5;
                     string text;
                     string part = "";
                     int breakPos = 0;
@@ -464,8 +498,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         int last = cells.Count - 1;
         if (worksheet.Columns.columns.Count >= cells.Count)
         {
-            if (worksheet.Columns[last].bdfu != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
-            if (worksheet.Columns[last].bdfv != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
+            if (worksheet.Columns[last].fontFormat != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].fontFormat;
+            if (worksheet.Columns[last].borderFormat != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].borderFormat;
         }
         cells[last].fontFormat = font;
         if (borderFormat != worksheet.Workbook.CellFormats[0]) cells[last].Borders = borderFormat;
@@ -493,7 +527,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns the position of the first non-empty or formatted cell in the row.
     /// </summary>
-    public int FirstMarkedRow
+    public int FirstColumnIndex
     {
         get
         {
@@ -505,7 +539,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns the position of the last non-empty or formatted cell in the row.
     /// </summary>
-    public int LastMarkedRow
+    public int LastColumnIndex
     {
         get
         {
@@ -551,13 +585,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = Index; i < worksheet.Columns.columns.Count; i++)
         {
-            if (worksheet.Columns[i].bdfu != worksheet.Workbook.Fonts[0])
+            if (worksheet.Columns[i].fontFormat != worksheet.Workbook.Fonts[0])
             {
-                cells[i].fontFormat = worksheet.Columns[i].bdfu;
+                cells[i].fontFormat = worksheet.Columns[i].fontFormat;
             }
-            if (worksheet.Columns[i].bdfv != worksheet.Workbook.CellFormats[0])
+            if (worksheet.Columns[i].borderFormat != worksheet.Workbook.CellFormats[0])
             {
-                cells[i].Borders = worksheet.Columns[i].bdfv;
+                cells[i].Borders = worksheet.Columns[i].borderFormat;
             }
         }
 
@@ -702,6 +736,20 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets the character set of the row's font.
     /// </summary>
+    /// <summary>
+    /// Returns or sets the row's font colour as a colour index: the workbook palette holds the
+    /// colours from index 8 on; a colour not in the palette gives 0x7FFF (automatic).
+    /// </summary>
+    public ushort FontColorIndex
+    {
+        get
+        {
+            int index = GetColorIndex(FontColor);
+            return index < 0 ? (ushort)0x7FFF : (ushort)index;
+        }
+        set { FontColor = worksheet.Workbook.Palette[value - 8]; }
+    }
+
     public FontCharSet FontCharSet
     {
         get { return font.SuperSubScript; }
@@ -736,7 +784,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets the row's formatting object.
     /// </summary>
-    public BorderFormat2 Border
+    public BorderFormat2 Borders
     {
         get { return borderFormat; }
         set
@@ -746,7 +794,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasDiagonalUp
+    public bool Locked
     {
         get { return borderFormat.IsLocked; }
         set
@@ -760,7 +808,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasDiagonalDown
+    public bool FormulaHidden
     {
         get { return borderFormat.IsHidden; }
         set
@@ -777,7 +825,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets the row's horizontal text alignment.
     /// </summary>
-    public Flavor HorizontalAlignment
+    public Flavor Alignment
     {
         get { return borderFormat.HorizontalAlignment; }
         set
@@ -808,7 +856,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasLeftBorder
+    public bool WrapText
     {
         get { return borderFormat.WrapText; }
         set
@@ -822,7 +870,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasRightBorder
+    public bool ShrinkToFit
     {
         get { return borderFormat.ShrinkToFit; }
         set
@@ -836,7 +884,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public byte TopBorderWeight
+    public byte Rotation
     {
         get { return borderFormat.Rotation; }
         set
@@ -850,7 +898,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public byte BottomBorderWeight
+    public byte Indent
     {
         get { return borderFormat.IndentLevel; }
         set
@@ -864,7 +912,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public AlignmentFlags BorderPattern
+    public AlignmentFlags TextDirection
     {
         get { return borderFormat.TextDirection; }
         set
@@ -1048,7 +1096,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasDiagonalUpVisible
+    public bool DiagonalUp
     {
         get { return borderFormat.HasDiagonalUp; }
         set
@@ -1062,7 +1110,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         }
     }
 
-    public bool HasDiagonalDownVisible
+    public bool DiagonalDown
     {
         get { return borderFormat.HasDiagonalDown; }
         set
@@ -1079,7 +1127,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets the row's fill pattern.
     /// </summary>
-    public FillPattern FillStyle
+    public FillPattern FillPattern
     {
         get { return borderFormat.FillPattern; }
         set
@@ -1096,7 +1144,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns or sets the row's fill color.
     /// </summary>
-    public System.Drawing.Color FillColor
+    public System.Drawing.Color FillPatternBackColor
     {
         get { return borderFormat.BackgroundColor; }
         set
@@ -1115,14 +1163,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public int FillColorOle
     {
-        get { return System.Drawing.ColorTranslator.ToOle(FillColor); }
-        set { FillColor = System.Drawing.ColorTranslator.FromOle(value); }
+        get { return System.Drawing.ColorTranslator.ToOle(FillPatternBackColor); }
+        set { FillPatternBackColor = System.Drawing.ColorTranslator.FromOle(value); }
     }
 
     /// <summary>
     /// Returns or sets the row's pattern color.
     /// </summary>
-    public System.Drawing.Color PatternColor
+    public System.Drawing.Color FillPatternForeColor
     {
         get { return borderFormat.ForegroundColor; }
         set
@@ -1141,8 +1189,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public int PatternColorOle
     {
-        get { return System.Drawing.ColorTranslator.ToOle(PatternColor); }
-        set { PatternColor = System.Drawing.ColorTranslator.FromOle(value); }
+        get { return System.Drawing.ColorTranslator.ToOle(FillPatternForeColor); }
+        set { FillPatternForeColor = System.Drawing.ColorTranslator.FromOle(value); }
     }
 
     /// <summary>
@@ -1163,6 +1211,31 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             }
             borderFormat = fo;
         }
+    }
+
+    // The workbook palette holds the colours from index 8 on, so palette entry i is colour
+    // index i + 8; a colour that is not in the palette has index -1.
+    private int GetColorIndex(System.Drawing.Color color)
+    {
+        System.Drawing.Color[] palette = worksheet.Workbook.Palette;
+        for (int i = 0; i < palette.Length; i++)
+        {
+            if (palette[i].ToArgb() == color.ToArgb())
+                return i + 8;
+        }
+        return -1;
+    }
+
+    public int FillPatternForeColorIndex
+    {
+        get { return GetColorIndex(FillPatternForeColor); }
+        set { FillPatternForeColor = worksheet.Workbook.Palette[value - 8]; }
+    }
+
+    public int FillPatternBackColorIndex
+    {
+        get { return GetColorIndex(FillPatternBackColor); }
+        set { FillPatternBackColor = worksheet.Workbook.Palette[value - 8]; }
     }
 
     internal StyledRange CloneForSheet(Worksheet target)

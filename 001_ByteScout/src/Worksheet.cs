@@ -193,7 +193,7 @@ internal class Worksheet : IWorksheet
 				for (int i = 0; i < Workbook.Sheets.Count; i++)
 					Workbook.Sheets[i].Layout.Flags = (ushort)(Workbook.Sheets[i].Layout.Flags & 0xf9ff);
 				Layout.Flags = (ushort)(Layout.Flags | 0x600);
-				Workbook.View.ActiveSheetIndex = Workbook.Sheets.IndexOfWorksheet(name);
+				Workbook.View.ActiveTab = Workbook.Sheets.IndexOfWorksheet(name);
 			}
 		}
 	}
@@ -634,7 +634,7 @@ internal class Worksheet : IWorksheet
 							value = GetCell(row, col).Value.ToString();
 							break;
 						case Region2.FormattedCurrency:
-							value = GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
+							value = GetCell(row, col).BorderKind == BorderStyleKind.Currency ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
 							break;
 						default:
 							value = GetCell(row, col).ValueAsString;
@@ -877,7 +877,7 @@ internal class Worksheet : IWorksheet
 							value = GetCell(row, col).Value.ToString();
 							break;
 						case Region2.FormattedCurrency:
-							value = GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
+							value = GetCell(row, col).BorderKind == BorderStyleKind.Currency ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
 							break;
 						default:
 							value = GetCell(row, col).ValueAsString;
@@ -1248,10 +1248,10 @@ internal class Worksheet : IWorksheet
 			for (int i = 0; i <= lastCol; i++)
 			{
 				writer.Write(ResourceStrings.DecodeString("", 61504));
-				if (columnCollection[i].StyleIndex > 0)
-					writer.Write(ResourceStrings.DecodeString("", 61186) + columnCollection[i].StyleIndex.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 61914));
-				writer.Write(ResourceStrings.DecodeString("", 59876) + columnCollection[i].Width.ToString() + ResourceStrings.DecodeString("", 61914));
-				writer.WriteLine(ResourceStrings.DecodeString("", 63427) + ((uint)Math.Floor((double)columnCollection[i].Width * (double)Workbook.DefaultCharWidth / 20d)).ToString() + ResourceStrings.DecodeString("", 59324));
+				if (columnCollection[i].Outline > 0)
+					writer.Write(ResourceStrings.DecodeString("", 61186) + columnCollection[i].Outline.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 61914));
+				writer.Write(ResourceStrings.DecodeString("", 59876) + columnCollection[i].WidthInPixels.ToString() + ResourceStrings.DecodeString("", 61914));
+				writer.WriteLine(ResourceStrings.DecodeString("", 63427) + ((uint)Math.Floor((double)columnCollection[i].WidthInPixels * (double)Workbook.HorizontalScale / 20d)).ToString() + ResourceStrings.DecodeString("", 59324));
 			}
 			for (int row = 0; row <= LastRow; row++)
 			{
@@ -1487,7 +1487,7 @@ internal class Worksheet : IWorksheet
 							|| dtType == ResourceStrings.DecodeString("", 61974)
 							|| dtType == ResourceStrings.DecodeString("", 61479))
 						{
-							if (GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue)
+							if (GetCell(row, col).BorderKind == BorderStyleKind.Currency)
 								writer.Write(ResourceStrings.DecodeString("", 60769) + GetCell(row, col).ValueAsDecimal.ToString(ResourceStrings.DecodeString("", 58449)));
 							else
 								writer.Write(ResourceStrings.DecodeString("", 58212) + GetCell(row, col).Value.ToString());
@@ -2013,11 +2013,11 @@ internal class Worksheet : IWorksheet
 			return false;
 		for (int i = 0; i < ProtectedRanges.Count; i++)
 		{
-			if (ProtectedRanges[i].Password == string.Empty)
+			if (ProtectedRanges[i].Value == string.Empty)
 			{
-				for (int j = 0; j < ProtectedRanges[i].Ranges.Count; j++)
+				for (int j = 0; j < ProtectedRanges[i].Owner.Count; j++)
 				{
-					CellRange2 range = ProtectedRanges[i].Ranges[j];
+					CellRange2 range = ProtectedRanges[i].Owner[j];
 					if (range.FirstRow <= row && range.LastRow >= row && range.FirstColumn <= col && range.LastColumn >= col)
 						return true;
 				}

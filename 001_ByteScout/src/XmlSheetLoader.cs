@@ -359,7 +359,7 @@ internal class XmlSheetLoader : IDisposable
                 var height = item.Attributes?[ "height" ]?.Value;
                 if ( height != null )
                 {
-                    worksheet.Columns[ rn ].Width = float.Parse( height, CultureInfo.InvariantCulture)*0.935;
+                    worksheet.Columns[ rn ].WidthInPoints = float.Parse( height, CultureInfo.InvariantCulture)*0.935;
                 }
 
                 var defaultStyle = item.Attributes?[ "defaultStyle" ]?.Value;
@@ -421,11 +421,11 @@ internal class XmlSheetLoader : IDisposable
                                 var nf = ParseBorderStyle( style.Comment );
                                 if ( nf == BorderStyleKind.Unsupported )
                                 {
-                                    cell.NumberFormatString = style.Comment;
+                                    cell.NumberFormat = style.Comment;
                                 }
                                 else
                                 {
-                                    cell.NumberFormat = nf;
+                                    cell.BorderKind = nf;
                                 }
                             }
                         }

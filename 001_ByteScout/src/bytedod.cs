@@ -260,7 +260,7 @@ internal class FormatRegistry
             {
                 for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.columns.ckcu; column++)
                 {
-                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.UsageCount++;
+                    workbook.Sheets[worksheetNumber].Columns[column].borderFormat.UsageCount++;
                 }
                 for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.rows.ckef; row++)
                 {
@@ -616,7 +616,7 @@ class SheetTextExporter
 
             for (int col = 0; col <= sheet.LastColumn; col++)
             {
-                tmp = cellTemplate.Replace(ResourceStrings.DecodeString("", 62736), sheet.Columns[col].chzw.ToString());
+                tmp = cellTemplate.Replace(ResourceStrings.DecodeString("", 62736), sheet.Columns[col].WidthInPixels.ToString());
                 tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].SheetRow.ToString());
 
 

@@ -485,14 +485,14 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             / (double)this.worksheet.Rows[a.EndColumnIndex].RowSpan * 255d);
         a.EndRowIndex = leftColumn;
 
-        uint colX = this.worksheet.Columns[leftColumn].ColumnSpan;
+        uint colX = this.worksheet.Columns[leftColumn].WidthInPixels;
         while (width > colX)
         {
             a.EndRowIndex++;
-            colX += this.worksheet.Columns[a.EndRowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].ColumnSpan - colX) + width)
-            / (double)this.worksheet.Columns[a.EndRowIndex].ColumnSpan * 1023d);
+        a.BottomFraction = (ushort)((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width)
+            / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
         images.Add(a);
@@ -622,24 +622,24 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
         a.RowIndex = 0;
 
 
-        uint colX = this.worksheet.Columns[0].ColumnSpan;
+        uint colX = this.worksheet.Columns[0].WidthInPixels;
         while (left > colX)
         {
             a.RowIndex++;
-            colX += this.worksheet.Columns[a.RowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.RowIndex].WidthInPixels;
         }
-        a.TopFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.RowIndex].ColumnSpan - colX) + left)
-            / (double)this.worksheet.Columns[a.RowIndex].ColumnSpan * 1023d);
+        a.TopFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.RowIndex].WidthInPixels - colX) + left)
+            / (double)this.worksheet.Columns[a.RowIndex].WidthInPixels * 1023d);
 
         a.EndRowIndex = a.RowIndex;
-        colX = this.worksheet.Columns[a.EndRowIndex].ColumnSpan - (uint)Math.Round(this.worksheet.Columns[a.EndRowIndex].ColumnSpan / 1023d * a.TopFraction);
+        colX = this.worksheet.Columns[a.EndRowIndex].WidthInPixels - (uint)Math.Round(this.worksheet.Columns[a.EndRowIndex].WidthInPixels / 1023d * a.TopFraction);
         while (width > colX)
         {
             a.EndRowIndex++;
-            colX += this.worksheet.Columns[a.EndRowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].ColumnSpan - colX) + width) 
-            / (double)this.worksheet.Columns[a.EndRowIndex].ColumnSpan * 1023d);
+        a.BottomFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width) 
+            / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
         images.Add(a);
