@@ -47,7 +47,7 @@ internal class AreaToken : AreaTokenBase
     this.Size = (ushort) 9;
     this.Data = new byte[(int) this.Size];
     this.Data[0] = (byte) 37;
-    this.RowFirst = (uint) range.bmle;
+    this.RowFirst = (uint) range.FirstRow;
     this.RowLast = (uint) range.LastRow;
     this.ColumnFirst = (uint) range.FirstColumn;
     this.ColumnLast = (uint) range.LastColumn;

@@ -605,10 +605,13 @@ internal enum Collation : int
     Descending = 1
 }
 
+/// <summary>
+/// A sort order (ascending 1, descending 2).
+/// </summary>
 internal enum RowReference : int
 {
-    ByRows = 1,
-    ByColumns = 2
+    Asc = 1,
+    Desc = 2
 }
 
 internal enum SortMethod : int
@@ -1054,8 +1057,8 @@ internal interface CellRangeBase
     void AutoFitHeight();
     [System.Runtime.CompilerServices.IndexerName("Item")]
     Cell this[int Index] { get; }
-    int FirstColumnIndex { get; }
-    int LastColumnIndex { get; }
+    int FirstMarkedRow { get; }
+    int LastMarkedRow { get; }
     bool IsEmpty { get; }
     bool HasCustomHeight { get; }
     void InsertRows(int index, int count);

@@ -235,7 +235,7 @@ internal class ColumnCollection : ColumnCollectionBase
                }
                else
                {
-                  this.worksheet.Shapes.bmls(i);
+                  this.worksheet.Shapes.RemoveAt(i);
                }
             }
          }
@@ -478,7 +478,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
       // sort
       RowComparer comparer = new RowComparer(order[0], reference1, collation1, order[1], reference2, collation2, order[2], reference3, collation3, ascending);
-      keys.rows.bjqi(0, keys.rows.Count, comparer);
+      keys.rows.SortRange(0, keys.rows.Count, comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;

@@ -6,9 +6,9 @@ internal class RowComparer : System.Collections.IComparer
     private int firstColumn = -1;
     private int secondColumn = -1;
     private int thirdColumn = -1;
-    private RowReference firstReference = RowReference.beex;
-    private RowReference secondReference = RowReference.beex;
-    private RowReference thirdReference = RowReference.beex;
+    private RowReference firstReference = RowReference.Asc;
+    private RowReference secondReference = RowReference.Asc;
+    private RowReference thirdReference = RowReference.Asc;
     private bool sortFlag = true;
 
     public RowComparer(int column, RowReference reference, Collation collation, bool flag)
@@ -138,7 +138,7 @@ internal class RowCollection : RowCollectionBase
     {
         if (worksheet.ProtectionState == 1)
         {
-            if ((worksheet.Permissions & ProtectionFlags.bemj) != ProtectionFlags.bemj)
+            if ((worksheet.Permissions & ProtectionFlags.InsertRows) != ProtectionFlags.InsertRows)
             {
                 throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
             }
@@ -149,7 +149,7 @@ internal class RowCollection : RowCollectionBase
     {
         if (worksheet.ProtectionState == 1)
         {
-            if ((worksheet.Permissions & ProtectionFlags.bemv) != ProtectionFlags.bemv)
+            if ((worksheet.Permissions & ProtectionFlags.DeleteRows) != ProtectionFlags.DeleteRows)
             {
                 throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
             }
@@ -181,7 +181,7 @@ internal class RowCollection : RowCollectionBase
         {
             if (index <= worksheet.Shapes[d].LastRow)
             {
-                if (index > worksheet.Shapes[d].bmle)
+                if (index > worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
                     range.LastRow += count;
@@ -190,7 +190,7 @@ internal class RowCollection : RowCollectionBase
                 else
                 {
                     CellRange3 range = worksheet.Shapes[d];
-                    range.bmle += count;
+                    range.FirstRow += count;
                     range.LastRow += count;
                     worksheet.Shapes[d] = range;
                 }
@@ -239,14 +239,14 @@ internal class RowCollection : RowCollectionBase
         {
             if (first <= worksheet.Shapes[d].LastRow)
             {
-                if (last < worksheet.Shapes[d].bmle)
+                if (last < worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
-                    range.bmle -= (last - first + 1);
+                    range.FirstRow -= (last - first + 1);
                     range.LastRow -= (last - first + 1);
                     worksheet.Shapes[d] = range;
                 }
-                else if (first > worksheet.Shapes[d].bmle)
+                else if (first > worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
 
@@ -277,7 +277,7 @@ internal class RowCollection : RowCollectionBase
                     }
                     else
                     {
-                        worksheet.Shapes.bmls(d);
+                        worksheet.Shapes.RemoveAt(d);
                     }
                 }
             }

@@ -1,6 +1,6 @@
 internal enum Scale2 : byte
 {
-	Option1 = 1,
-	Option2,
-	Option3
+	MoveAndSize = 1,
+	Move,
+	FreeFloating
 }

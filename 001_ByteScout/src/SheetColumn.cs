@@ -70,25 +70,25 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 IndexList followingOffsets = new IndexList();
                 IndexList followingWidths = new IndexList();
                 for (int g = 0; g < worksheet.Formatting.Count; g++) {
-                    if (worksheet.Formatting[g].ckas > index && worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                    if (worksheet.Formatting[g].ColumnIndex > index && worksheet.Formatting[g].Placement == Scale2.FreeFloating) {
                         following.Add(g);
-                        followingOffsets.Add(worksheet.Formatting[g].ckbe);
-                        followingWidths.Add(worksheet.Formatting[g].ckbg);
+                        followingOffsets.Add(worksheet.Formatting[g].LeftPixel);
+                        followingWidths.Add(worksheet.Formatting[g].RightPixel);
                     }
-                    if (worksheet.Formatting[g].ckas <= index && worksheet.Formatting[g].ckau >= index) {
-                        if (worksheet.Formatting[g].ckbj == Scale2.MoveNoSize || worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                    if (worksheet.Formatting[g].ColumnIndex <= index && worksheet.Formatting[g].EndColumnIndex >= index) {
+                        if (worksheet.Formatting[g].Placement == Scale2.Move || worksheet.Formatting[g].Placement == Scale2.FreeFloating) {
                             spanning.Add(g);
-                            spanningWidths.Add(worksheet.Formatting[g].ckbg);
+                            spanningWidths.Add(worksheet.Formatting[g].RightPixel);
                         }
                     }
                 }
                 widthRaw = value;
                 for (int h = 0; h < spanning.Count; h++) {
-                    worksheet.Formatting[spanning[h]].ckbg = spanningWidths[h];
+                    worksheet.Formatting[spanning[h]].RightPixel = spanningWidths[h];
                 }
                 for (int i = 0; i < following.Count; i++) {
-                    worksheet.Formatting[following[i]].ckbe = followingOffsets[i];
-                    worksheet.Formatting[following[i]].ckbg = followingWidths[i];
+                    worksheet.Formatting[following[i]].LeftPixel = followingOffsets[i];
+                    worksheet.Formatting[following[i]].RightPixel = followingWidths[i];
                 }
             }
             if (widthRaw != worksheet.CharacterLimit) {

@@ -461,7 +461,7 @@ internal class SheetPart
 		try
 		{
 			CellRange3 range = CellRange3.ParseRange(reader.GetAttribute(ResourceStrings.DecodeString("", 59546)));
-			result = range.LastRow - range.bmle + 1;
+			result = range.LastRow - range.FirstRow + 1;
 		}
 		catch (Exception)
 		{

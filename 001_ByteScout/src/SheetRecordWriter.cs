@@ -1265,7 +1265,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			BitConverter.GetBytes((UInt16)count).CopyTo(record, 4);
 			for (Int32 entry = 0; entry < count; entry++) {
 				item = (block * 1027) + entry;
-				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmle).CopyTo(record, 6 + (entry * 8));
+				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].FirstRow).CopyTo(record, 6 + (entry * 8));
 				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlf).CopyTo(record, 8 + (entry * 8));
 				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlg).CopyTo(record, 10 + (entry * 8));
 				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlh).CopyTo(record, 12 + (entry * 8));

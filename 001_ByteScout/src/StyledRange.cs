@@ -114,19 +114,19 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
                 for (int i = 0; i < worksheet.Formatting.Count; i++)
                 {
-                    if (worksheet.Formatting[i].ckar > index && worksheet.Formatting[i].ckbj == Scale2.Closed)
+                    if (worksheet.Formatting[i].RowIndex > index && worksheet.Formatting[i].Placement == Scale2.FreeFloating)
                     {
                         following.Add(i);
-                        followingStarts.Add(worksheet.Formatting[i].ckbd);
-                        followingValues.Add(worksheet.Formatting[i].ckbf);
+                        followingStarts.Add(worksheet.Formatting[i].TopPixel);
+                        followingValues.Add(worksheet.Formatting[i].BottomPixel);
                     }
 
-                    if (worksheet.Formatting[i].ckar <= index && worksheet.Formatting[i].ckat >= index)
+                    if (worksheet.Formatting[i].RowIndex <= index && worksheet.Formatting[i].EndRowIndex >= index)
                     {
-                        if (worksheet.Formatting[i].ckbj == Scale2.Open || worksheet.Formatting[i].ckbj == Scale2.Closed)
+                        if (worksheet.Formatting[i].Placement == Scale2.Move || worksheet.Formatting[i].Placement == Scale2.FreeFloating)
                         {
                             spanned.Add(i);
-                            spannedValues.Add(worksheet.Formatting[i].ckbf);
+                            spannedValues.Add(worksheet.Formatting[i].BottomPixel);
                         }
                     }
                 }
@@ -135,13 +135,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
                 for (int i = 0; i < spanned.Count; i++)
                 {
-                    worksheet.Formatting[spanned[i]].ckbf = spannedValues[i];
+                    worksheet.Formatting[spanned[i]].BottomPixel = spannedValues[i];
                 }
 
                 for (int i = 0; i < following.Count; i++)
                 {
-                    worksheet.Formatting[following[i]].ckbd = followingStarts[i];
-                    worksheet.Formatting[following[i]].ckbf = followingValues[i];
+                    worksheet.Formatting[following[i]].TopPixel = followingStarts[i];
+                    worksheet.Formatting[following[i]].BottomPixel = followingValues[i];
                 }
             }
             else
@@ -262,9 +262,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         {
             graph.PageUnit = GraphicsUnit.Pixel;
             //get maximum cell height
-            if (LastColumnIndex > -1)
+            if (LastMarkedRow > -1)
             {
-                for (int col = FirstColumnIndex; col <= LastColumnIndex; col++)
+                for (int col = FirstMarkedRow; col <= LastMarkedRow; col++)
                 {
                     int available = (int)worksheet.Columns[col].WidthInPixels + 5;
                     string text;
@@ -527,7 +527,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns the position of the first non-empty or formatted cell in the row.
     /// </summary>
-    public int FirstColumnIndex
+    public int FirstMarkedRow
     {
         get
         {
@@ -539,7 +539,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// <summary>
     /// Returns the position of the last non-empty or formatted cell in the row.
     /// </summary>
-    public int LastColumnIndex
+    public int LastMarkedRow
     {
         get
         {
@@ -1260,7 +1260,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     public override string ToString()
     {
-        for (int i = 0; i < worksheet.Rows.rows.ckef; i++)
+        for (int i = 0; i < worksheet.Rows.rows.Count; i++)
         {
             if (ReferenceEquals(this, worksheet.Rows[i])) return string.Concat(worksheet.Name, ResourceStrings.DecodeString("ք", 57688), i.ToString());
         }
