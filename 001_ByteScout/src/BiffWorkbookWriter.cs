@@ -697,10 +697,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				case 0x1C: // note
 				{
-					if (sheet.Notes == null)
-						sheet.Notes = new FemList();
+					if (sheet.Addresses == null)
+						sheet.Addresses = new FemList();
 					VersionRecord note = (VersionRecord)record;
-					sheet.Notes.Add(new CellAddress((int)note.Version, (int)note.Kind));
+					sheet.Addresses.Add(new CellAddress((int)note.Version, (int)note.Kind));
 					break;
 				}
 				case 0x3C: // continue

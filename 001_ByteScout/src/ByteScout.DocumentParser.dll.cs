@@ -1008,8 +1008,8 @@ internal interface CellFontTarget
     object Value { set; }
     string Formula { set; }
     string NumberFormatString { set; }
-    int TopRowIndex { get; }
-    int LeftColumnIndex { get; }
+    int FirstRow { get; }
+    int FirstColumn { get; }
     int RowsCount { get; }
     int ColumnsCount { get; }
     void CopyTo(int row, int column);

@@ -35,6 +35,7 @@ internal class Cell : CellFormatTarget
 	private bool calculating;
 
 	private IndexList nameReferences;
+	private string comment;
 	private CellList dependents;
 	private DataValidation validation;
 	private EeqSequence conditionalFormats;
@@ -638,6 +639,41 @@ internal class Cell : CellFormatTarget
 		{
 			FontStyle style = value ? fontFormat.Style | FontStyle.Strikeout : fontFormat.Style & ~FontStyle.Strikeout;
 			fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, style));
+		}
+	}
+
+	public bool FontShadow
+	{
+		get { return fontFormat.Shadow; }
+		set { fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value)); }
+	}
+
+	/// <summary>
+	/// The cell's comment (note). A cell with a comment is listed in the sheet's Addresses, the
+	/// cells CellRange.SpecialCells gives for comments; an empty or null comment takes it off.
+	/// </summary>
+	public string Comment
+	{
+		get { return comment; }
+		set
+		{
+			bool had = !string.IsNullOrEmpty(comment);
+			comment = value;
+			bool has = !string.IsNullOrEmpty(value);
+			if (has && !had)
+			{
+				if (worksheet.Addresses == null)
+					worksheet.Addresses = new FemList();
+				worksheet.Addresses.Add(new CellAddress(row, column));
+			}
+			else if (!has && had && worksheet.Addresses != null)
+			{
+				for (int i = worksheet.Addresses.Count - 1; i >= 0; i--)
+				{
+					if (worksheet.Addresses[i].Row == row && worksheet.Addresses[i].Column == column)
+						worksheet.Addresses.RemoveAt(i);
+				}
+			}
 		}
 	}
 

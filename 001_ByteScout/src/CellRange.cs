@@ -318,6 +318,84 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
+	public int RowsCount {
+		get {
+			return this.lastRow - this.firstRow + 1;
+		}
+	}
+
+	public int ColumnsCount {
+		get {
+			return this.lastColumn - this.firstColumn + 1;
+		}
+	}
+
+	/// <summary>
+	/// Whether the range is exactly one of the sheet's merged regions.
+	/// </summary>
+	public bool IsMerged {
+		get {
+			for(int i=0; i<worksheet.Shapes.Count; i++) {
+				CellRange3 region = worksheet.Shapes[i];
+				if(region.FirstRow == this.firstRow && region.LastRow == this.lastRow &&
+					region.FirstColumn == this.firstColumn && region.LastColumn == this.lastColumn) {
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+
+	public string Comment {
+		set {
+			for(int i=0; i<this.areas.Count; i++) {
+				CellRange area = this.areas[i];
+				for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
+					for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
+						this.worksheet.GetCell(ii, iii).Comment = value;
+					}
+				}
+			}
+		}
+	}
+
+	public void Clear() {
+		for(int i=0; i<this.areas.Count; i++) {
+			CellRange area = this.areas[i];
+			for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
+				for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
+					this.worksheet.GetCell(ii, iii).Clear();
+				}
+			}
+		}
+	}
+
+	public bool DiagonalUp {
+		set {
+			for(int i=0; i<Areas.Count; i++) {
+				CellRange area = Areas[i];
+				for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
+					for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
+						worksheet.GetCell(ii, iii).DiagonalUp = value;
+					}
+				}
+			}
+		}
+	}
+
+	public bool DiagonalDown {
+		set {
+			for(int i=0; i<Areas.Count; i++) {
+				CellRange area = Areas[i];
+				for(int ii=area.firstRow; ii<=area.lastRow; ii++) {
+					for(int iii=area.firstColumn; iii<=area.lastColumn; iii++) {
+						worksheet.GetCell(ii, iii).DiagonalDown = value;
+					}
+				}
+			}
+		}
+	}
+
 	public void CopyTo(int row, int column) {
 		int rowOffset, columnOffset;
 
@@ -499,7 +577,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public FontCharSet CharSet {
+	public FontCharSet FontCharSet {
 		set{
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -537,7 +615,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public BorderFormat2 BorderFormat {
+	public BorderFormat2 Borders {
 		set {
 			BorderFormat2 format = worksheet.Workbook.CellFormats.Add(value);
 			for(int i=0; i<Areas.Count; i++) {
@@ -592,7 +670,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public Flavor Flavor {
+	public Flavor Alignment {
 		set {
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -700,7 +778,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public AlignmentFlags Alignment {
+	public AlignmentFlags TextDirection {
 		set {
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -718,7 +796,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public LineStyle LeftLineStyle
+	public LineStyle LeftBorderStyle
 	{
 		set
 		{
@@ -738,7 +816,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public LineStyle RightLineStyle
+	public LineStyle RightBorderStyle
 	{
 		set
 		{
@@ -758,7 +836,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public LineStyle TopLineStyle {
+	public LineStyle TopBorderStyle {
 		set{
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -776,7 +854,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public LineStyle BottomLineStyle {
+	public LineStyle BottomBorderStyle {
 		set{
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -794,7 +872,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public LineStyle DiagonalLineStyle {
+	public LineStyle DiagonalBorderStyle {
 		set{
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -1074,7 +1152,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 	
-	public System.Drawing.Color FillForegroundColor
+	public System.Drawing.Color FillPatternForeColor
 	{
 		set {
 			for(int i=0; i<Areas.Count; i++) {
@@ -1093,7 +1171,7 @@ internal class CellRange: CellFontTarget
 		}
 	}
 
-	public System.Drawing.Color FillBackgroundColor
+	public System.Drawing.Color FillPatternBackColor
 	{
 		set {
 			for(int i=0; i<Areas.Count; i++) {
@@ -1245,7 +1323,7 @@ SpreadsheetException("WARNING: Unmerging this cell will remove the merge region 
 		}
 	}
 
-	public string NumberFormat
+	public string NumberFormatString
 	{
 		set {
 			for(int i=0; i<Areas.Count; i++) {
@@ -1264,7 +1342,7 @@ SpreadsheetException("WARNING: Unmerging this cell will remove the merge region 
 		}
 	}
 
-	public BorderStyleKind BorderStyle {
+	public BorderStyleKind BorderKind {
 		set {
 			for(int i=0; i<Areas.Count; i++) {
 				CellRange area = Areas[i];
@@ -1363,7 +1441,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				keyColumn = CellAddress.ParseA1(key).Column;
 			}
 
-			worksheet.Rows.Sort(
+			worksheet.Rows.SortRows(
 				keyColumn,
 				order,
 				collation,
@@ -1384,7 +1462,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 			keyRow = CellAddress.ParseA1(key).Row;
 		}
 		
-		worksheet.Columns.Sort(
+		worksheet.Columns.MoveCellRange(
 			keyRow,
 			order,
 			collation,
@@ -1431,7 +1509,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				column3 = CellAddress.ParseA1(key3).Column;
 			}
 			
-			worksheet.Rows.Sort(
+			worksheet.Rows.SortRowsByKeys(
 				column1,
 				order1,
 				collation1,
@@ -1466,7 +1544,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 			row3 = CellAddress.ParseA1(key3).Row;
 		}
 
-		worksheet.Columns.Sort(
+		worksheet.Columns.MoveRowCells(
 			row1,
 			order1,
 			collation1,
@@ -1574,7 +1652,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				for(int i=firstRow; i<=lastRow; i++) {
 					for(int ii=firstColumn; ii<=lastColumn; ii++) {
 						if(
-							!worksheet.Rows[i].IsWrapped &&
+							!worksheet.Rows[i].Hidden &&
 							!worksheet.Columns[ii].IsSelected)
 						{
 							cells.Add(new CellAddress(i, ii));
@@ -1616,9 +1694,9 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				result.areas = BuildAreas(cells, minRow, maxRow, minColumn, maxColumn, worksheet);
 				return result;
 			case(SpecialCellType.Comments):
-				if(worksheet.CommentedCells != null && worksheet.CommentedCells.Count > 0) {
-					for (int i=0; i<worksheet.CommentedCells.Count; i++) {
-						CellAddress address = worksheet.CommentedCells[i];
+				if(worksheet.Addresses != null && worksheet.Addresses.Count > 0) {
+					for (int i=0; i<worksheet.Addresses.Count; i++) {
+						CellAddress address = worksheet.Addresses[i];
 						if(address.Row >= firstRow && address.Row <= lastRow &&
 							address.Column >= firstColumn && address.Column <= lastColumn) {
 							cells.Add(address);

@@ -41,5 +41,10 @@ internal class FemList
 		}
 	}
 
+	public void RemoveAt(int index)
+	{
+		items.RemoveAt(index);
+	}
+
 	private ArrayList items = new ArrayList();
 }

@@ -1,6 +1,6 @@
 internal enum Fill2 : byte
 {
-	Option0,
-	Option1,
+	Expand,
+	Reject,
 	Option2
 }

@@ -21,6 +21,7 @@ internal class Font2
 	private FontCharSet superSubScript;
 	private byte charSet;
 	private byte family;
+	private bool shadow;
 	private Font font;
 
 	/// <summary>
@@ -138,6 +139,12 @@ internal class Font2
 		this.charSet = charSet;
 	}
 
+	public Font2(Font2 source, bool shadow)
+	{
+		CopyFrom(source);
+		this.shadow = shadow;
+	}
+
 	/// <summary>
 	/// Reads a BIFF FONT record (with its 4-byte header). <paramref name="unicode"/> tells a BIFF8
 	/// name (flagged string) from a BIFF5 one (ANSI). The colour is resolved against the default
@@ -157,6 +164,7 @@ internal class Font2
 		ushort count = record[start + 14];
 		this.name = unicode ? StringCodec.ReadFlaggedString(record, start + 15, count) : StringCodec.ReadAnsiString(record, start + 15, count);
 		this.style = ToStyle(weight >= 700, (flags & 0x02) != 0, (flags & 0x08) != 0);
+		this.shadow = (flags & 0x20) != 0;
 		if (this.underlineStyle != FontUnderlineStyle.None)
 			this.style |= FontStyle.Underline;
 		this.color = PaletteColors.LookupColor(this.colorIndex, true);
@@ -173,6 +181,7 @@ internal class Font2
 		this.superSubScript = source.superSubScript;
 		this.charSet = source.charSet;
 		this.family = source.family;
+		this.shadow = source.shadow;
 	}
 
 	private static FontStyle ToStyle(bool bold, bool italic, bool strikeout)
@@ -267,6 +276,14 @@ internal class Font2
 	/// <summary>
 	/// The font family kind (0: not given, 1: roman, 2: swiss, 3: modern, 4: script, 5: decorative).
 	/// </summary>
+	/// <summary>
+	/// The text is drawn with a shadow (bit 0x20 of the FONT record).
+	/// </summary>
+	public bool Shadow
+	{
+		get { return shadow; }
+	}
+
 	public byte Family
 	{
 		get { return family; }
@@ -297,6 +314,8 @@ internal class Font2
 			flags |= 0x02;
 		if (Strikeout)
 			flags |= 0x08;
+		if (shadow)
+			flags |= 0x20;
 		BitConverter.GetBytes(flags).CopyTo(record, 6);
 		ushort index = color == SystemColors.WindowText ? AutomaticColorIndex : PaletteColors.NearestIndexInMatcher(color, palette);
 		BitConverter.GetBytes(index).CopyTo(record, 8);
@@ -318,7 +337,7 @@ internal class Font2
 			return false;
 		return name == other.name && size == other.size && style == other.style && color == other.color
 			&& underlineStyle == other.underlineStyle && superSubScript == other.superSubScript
-			&& charSet == other.charSet && family == other.family;
+			&& charSet == other.charSet && family == other.family && shadow == other.shadow;
 	}
 
 	public override int GetHashCode()
