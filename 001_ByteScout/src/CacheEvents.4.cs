@@ -12,7 +12,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 63557));
 		}
-		Items.Sheets[sheetIndex].bfft(path);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path);
 	}
 
 	public void Append(string path, int sheetIndex, string separator)
@@ -22,7 +22,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 61892));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote)
@@ -32,7 +32,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 63602));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding)
@@ -42,7 +42,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 59724));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote, encoding);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding, bool flag)
@@ -52,7 +52,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 58451));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding, flag);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote, encoding, flag);
 	}
 
 	public string[] WriteSplitFiles(string path)
@@ -78,7 +78,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		}
 		for (int i = 0; i < Items.Sheets.Count; i++)
 		{
-			sheetNames[i] = Items.Sheets[i].cipr;
+			sheetNames[i] = Items.Sheets[i].Name;
 			if (i == 0)
 			{
 				fileNames[i] = Path.GetFullPath(path);
@@ -108,11 +108,11 @@ internal partial class CacheEvents : IDisposable, IDataSink
 				{
 					if (linkSheets)
 					{
-						Items.Sheets[n].bffx(writer, sheetNames, fileNames, n);
+						Items.Sheets[n].WriteHtml(writer, sheetNames, fileNames, n);
 					}
 					else
 					{
-						Items.Sheets[n].bffx(writer, null, null, -1);
+						Items.Sheets[n].WriteHtml(writer, null, null, -1);
 					}
 				}
 				finally

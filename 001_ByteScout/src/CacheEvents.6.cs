@@ -67,7 +67,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         {
             throw new Exception(ResourceStrings.DecodeString("", 57895));
         }
-        Items.Sheets[index].bfgc(stream);
+        Items.Sheets[index].SaveAsXml(stream);
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         {
             throw new Exception(ResourceStrings.DecodeString("", 61250));
         }
-        Items.Sheets[index].bfgc(stream, encoding);
+        Items.Sheets[index].SaveAsXml(stream, encoding);
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
         {
             throw new Exception(ResourceStrings.DecodeString("", 62999));
         }
-        Items.Sheets[0].bfga(stream);
+        Items.Sheets[0].SaveAsHtml(stream);
     }
 
     /// <summary>
@@ -111,6 +111,6 @@ internal partial class CacheEvents : IDisposable, IDataSink
         {
             throw new Exception(ResourceStrings.DecodeString("", 58201));
         }
-        Items.Sheets[index].bfga(stream);
+        Items.Sheets[index].SaveAsHtml(stream);
     }
 }

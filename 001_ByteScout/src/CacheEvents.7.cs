@@ -17,7 +17,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			WriteHeaderRow();
 			if(Settings.IsEnabled)
 			{
-				Items.Sheets[sheetIndex].WriteTo(stream, delimiter);
+				Items.Sheets[sheetIndex].SaveAsCsv(stream, delimiter);
 				break;
 			}
 			else throw new Exception(ResourceStrings.DecodeString("", 62606));
@@ -31,7 +31,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			WriteHeaderRow();
 			if(Settings.IsEnabled)
 			{
-				Items.Sheets[sheetIndex].WriteTo(stream, delimiter, textQualifier);
+				Items.Sheets[sheetIndex].SaveAsCsv(stream, delimiter, textQualifier);
 				break;
 			}
 			else throw new Exception(ResourceStrings.DecodeString("", 61562));
@@ -45,7 +45,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			WriteHeaderRow();
 			if(Settings.IsEnabled)
 			{
-				Items.Sheets[sheetIndex].WriteTo(stream, delimiter, textQualifier, encoding);
+				Items.Sheets[sheetIndex].SaveAsCsv(stream, delimiter, textQualifier, encoding);
 				break;
 			}
 			else throw new Exception(ResourceStrings.DecodeString("", 58543));
@@ -59,7 +59,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			WriteHeaderRow();
 			if(Settings.IsEnabled)
 			{
-				Items.Sheets[sheetIndex].WriteTo(stream, delimiter, textQualifier, encoding, quoteAll);
+				Items.Sheets[sheetIndex].SaveAsCsv(stream, delimiter, textQualifier, encoding, quoteAll);
 				break;
 			}
 			else throw new Exception(ResourceStrings.DecodeString("", 59079));
