@@ -270,10 +270,13 @@ internal static class ExcelConstants
     public const short None = -4142;
 }
 
+/// <summary>
+/// The colour of a compound file directory entry in the red-black tree of its siblings.
+/// </summary>
 internal enum ColorKind : byte
 {
-    Indexed = 0,
-    Rgb = 1
+    Red = 0,
+    Black = 1
 }
 
 /// <summary>

@@ -77,7 +77,7 @@ internal class ProtectedWorkbook : CompoundFile
 				Directory = new DirectoryTable();
 			}
 			int i;
-			if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 58849))) < 0)
+			if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 58849))) < 0)
 			{
 				i = Directory.AddEntry(writer, ResourceStrings.DecodeString("", 58849), DirectoryEntryType.Stream);
 				Directory.Entries[i].ColorFlag = ColorKind.Black;
@@ -86,7 +86,7 @@ internal class ProtectedWorkbook : CompoundFile
 			{
 				SectorChainStream containerStream = new SectorChainStream();
 				containerStream.WriteBytes(ProtectedContainer.BuildContainer(workbook));
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 58571))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 58571))) < 0)
 				{
 					i = Directory.AddEntry(containerStream, ResourceStrings.DecodeString("", 58571), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
@@ -95,14 +95,14 @@ internal class ProtectedWorkbook : CompoundFile
 			}
 			else
 			{
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 63600))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 63600))) < 0)
 				{
 					i = Directory.AddEntry(new SummaryInformationCodec(workbook.DocumentProperties), ResourceStrings.DecodeString("", 63600), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
 					Directory.Entries[i].LeftSiblingId = 1u;
 					Directory.Entries[i].RightSiblingId = 3u;
 				}
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 60473))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 60473))) < 0)
 				{
 					i = Directory.AddEntry(new VersionResource(workbook.SharedStrings), ResourceStrings.DecodeString("", 60473), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
@@ -114,7 +114,7 @@ internal class ProtectedWorkbook : CompoundFile
 		else
 		{
 			writer.WriteWorkbook(workbook);
-			FindWorkbookEntry().WriteStreamData(writer.OutputBuffer.ToArray());
+			FindWorkbookEntry().WriteStreamData(writer.OutputBuffer.ToBytes());
 			if (workbook.Password != null && workbook.Password != "" && workbook.Password != CryptoHelper2.DefaultLabel && workbook.CalculationMode == Rule.CryptoApi)
 			{
 				DirectoryEntry entry;

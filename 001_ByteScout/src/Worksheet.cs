@@ -397,6 +397,16 @@ internal class Worksheet : IWorksheet
 			return LastUsedColumn;
 		}
 	}
+	/// <summary>Number of rows up to the last used one.</summary>
+	internal int RowCount
+	{
+		get { return LastRow + 1; }
+	}
+	/// <summary>Number of columns up to the last used one.</summary>
+	internal int ColumnCount
+	{
+		get { return LastColumn + 1; }
+	}
 	/// <summary>Index of the first row holding cells.</summary>
 	public int StoredFirstRow
 	{
