@@ -103,8 +103,8 @@ internal class CellXmlSerializer
                 }
                 else if (name == ResourceStrings.DecodeString("", 61332))
                 {
-                    RichText richText = new RichText(reader, package.Theme.Fonts);
-                    int index = package.SharedStrings.Register(richText);
+                    RichText richText = new RichText(reader, package.Theme.Styles);
+                    int index = package.SharedStrings.AddItem(richText);
                     if (index != -1)
                     {
                         value = index.ToString(CultureInfo.InvariantCulture);
@@ -288,7 +288,7 @@ internal class CellXmlSerializer
                 if (cell.Kind != CellKind.Formula)
                 {
                     RichText richText = new RichText(cell);
-                    int index = package.SharedStrings.Register(richText);
+                    int index = package.SharedStrings.AddItem(richText);
                     if (index != -1)
                     {
                         if (richText.Runs == null)

@@ -7,7 +7,7 @@ internal class ContentTypesPart
 
 	private OrderedStringMap overrides;
 
-	public static string ContentTypesPartName { get; } = "/_rels/.rels";
+	public static string ContentTypesPartName { get; } = "[Content_Types].xml";
 
 	public ContentTypesPart()
 	{
@@ -19,7 +19,7 @@ internal class ContentTypesPart
 	{
 		defaults = new OrderedStringMap();
 		overrides = new OrderedStringMap();
-		Stream input = package.bhqj(ContentTypesPartName);
+		Stream input = package.GetPartStream(ContentTypesPartName);
 		ReadFrom(input);
 	}
 
@@ -57,6 +57,21 @@ internal class ContentTypesPart
 			return null;
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// The content type of a part: its Override entry, else the Default entry of its extension,
+	/// else an empty string.
+	/// </summary>
+	public string GetContentType(string partName)
+	{
+		string key = partName.StartsWith("/") ? partName : "/" + partName;
+		if (overrides.HasKey(key))
+			return overrides[key];
+		string extension = Path.GetExtension(partName).TrimStart('.');
+		if (defaults.HasKey(extension))
+			return defaults[extension];
+		return string.Empty;
 	}
 
 	public System.Collections.Generic.List<string> GetOverrideList(string id)

@@ -114,8 +114,8 @@ internal class ImageData
 			{
 				continue;
 			}
-			Relationship relationship = package.DrawingPart.Relationships[attribute];
-			string text = ColorUtility.ResolveRelativePath(package.DrawingPart.PartPath, relationship.Target);
+			Relationship relationship = package.CurrentDrawing.Relationships[attribute];
+			string text = ColorUtility.ResolveRelativePath(package.CurrentDrawing.PartName, relationship.Target);
 			Stream stream = package.GetPartStream(text);
 			data = new byte[stream.Length];
 			stream.Read(data, 0, (int)stream.Length);

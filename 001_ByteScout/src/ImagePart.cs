@@ -11,8 +11,8 @@ class ImagePart
         System.String path = a.GetAttribute(ResourceStrings.DecodeString("", 62185));
         if (path != null)
         {
-            Relationship c = b.CurrentPart.Relationships[path];
-            System.String d = ColorUtility.ResolveRelativePath(b.CurrentPart.Path, c.Target);
+            Relationship c = b.CurrentDrawing.Relationships[path];
+            System.String d = ColorUtility.ResolveRelativePath(b.CurrentDrawing.PartName, c.Target);
             System.IO.Stream e = b.GetPartStream(d);
             Image = new System.Drawing.Bitmap(e);
         }

@@ -39,13 +39,13 @@ internal class ProtectedWorkbook : CompoundFile
 			try
 			{
 				package.Load(DecryptStream(packageEntry, CryptoHelper2.DefaultLabel), option);
-				package.Settings.CacheEvents = cacheEvents;
+				package.Context.Owner = cacheEvents;
 				package.Workbook.Password = CryptoHelper2.DefaultLabel;
 			}
 			catch (Bytescout.Spreadsheet.InvalidPasswordException)
 			{
 				package.Load(DecryptStream(packageEntry, password), option);
-				package.Settings.CacheEvents = cacheEvents;
+				package.Context.Owner = cacheEvents;
 				package.Workbook.Password = password;
 			}
 			result = package.Workbook;

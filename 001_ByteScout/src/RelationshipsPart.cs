@@ -14,7 +14,7 @@ internal class RelationshipsPart
     {
         relationships = new EpzCollection();
         uri = BuildPartUri(path);
-        System.IO.Stream theStream = package.bhqj(uri);
+        System.IO.Stream theStream = package.GetPartStream(uri);
         if (theStream == null) return;
         System.Xml.XmlTextReader xmlReader = new System.Xml.XmlTextReader(theStream);
         xmlReader.XmlResolver = null;
@@ -166,6 +166,15 @@ internal class RelationshipsPart
             if (r.Type == type) return r;
         }
         return null;
+    }
+
+    /// <summary>
+    /// The target of the first relationship of the given type, or null.
+    /// </summary>
+    public string GetTargetByType(string type)
+    {
+        Relationship r = FindByType(type);
+        return r == null ? null : r.Target;
     }
 
     public string Uri

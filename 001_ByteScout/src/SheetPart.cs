@@ -183,7 +183,7 @@ internal class SheetPart
 		if (relationId != null)
 		{
 			this.drawingPath = this.relations[relationId].Target.Replace(ResourceStrings.DecodeString("", 63395), ResourceStrings.DecodeString("", 60018));
-			XmlTextReader drawingReader = new XmlTextReader(this.package.bhqj(this.drawingPath));
+			XmlTextReader drawingReader = new XmlTextReader(this.package.GetPartStream(this.drawingPath));
 			drawingReader.DtdProcessing = DtdProcessing.Prohibit;
 			new DrawingPart(this.package, drawingReader, this.drawingPath);
 		}
@@ -238,7 +238,7 @@ internal class SheetPart
 		if (sheet.BackgroundImage != null)
 		{
 			ColorUtility.EncodeImage(sheet.BackgroundImage, out this.backgroundImagePath, out this.backgroundImageData);
-			this.backgroundImagePath = string.Format(ResourceStrings.DecodeString("", 62436), ++this.package.cjsg, this.backgroundImagePath);
+			this.backgroundImagePath = string.Format(ResourceStrings.DecodeString("", 62436), ++this.package.BackgroundImageCount, this.backgroundImagePath);
 			this.relations.Add(ResourceStrings.DecodeString("", 57460), this.backgroundImagePath);
 		}
 	}
@@ -304,7 +304,7 @@ internal class SheetPart
 		this.ApplyStateToSheet(sheet);
 		sheet.SheetId = this.sheetId;
 		this.relations = new RelationshipsPart(this.package, this.partPath);
-		Stream stream = this.package.bhqj(this.partPath);
+		Stream stream = this.package.GetPartStream(this.partPath);
 		if (stream == null)
 		{
 			throw new Bytescout.Spreadsheet.OpenXMLParserException(string.Format(ResourceStrings.DecodeString("", 60832), this.sheetKey));
@@ -483,19 +483,19 @@ internal class SheetPart
 					continue;
 				}
 				SectionSerializer.ReadElement(this.package, this, reader, sheet);
-				if (this.package.cjsa.cjvi.behd != null)
+				if (this.package.Context.Owner.behd != null)
 				{
-					if (count % this.package.cjsa.cjvi.behe == 0 && this.rowCount != 0)
+					if (count % this.package.Context.Owner.behe == 0 && this.rowCount != 0)
 					{
-						this.package.cjsa.cjvi.behd.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.cjsa.bijv / 2.0 * 100.0);
+						this.package.Context.Owner.behd.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 					}
 					count++;
 				}
 			}
 		}
-		if (this.package.cjsa.cjvi.behd != null && this.rowCount == 0)
+		if (this.package.Context.Owner.behd != null && this.rowCount == 0)
 		{
-			this.package.cjsa.cjvi.behd.Invoke((1.0 + this.sheetIndex) / this.package.cjsa.bijv / 2.0 * 100.0);
+			this.package.Context.Owner.behd.Invoke((1.0 + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 		}
 	}
 
@@ -544,7 +544,7 @@ internal class SheetPart
 		{
 			Relationship relation = this.relations[relationId];
 			string imagePath = ColorUtility.ResolveRelativePath(this.PartPath, relation.Target);
-			Stream stream = this.package.bhqj(imagePath);
+			Stream stream = this.package.GetPartStream(imagePath);
 			byte[] data = new byte[stream.Length];
 			stream.Read(data, 0, data.Length);
 			sheet.BackgroundImage = new Bitmap(new MemoryStream(data));
@@ -633,7 +633,7 @@ internal class SheetPart
 				RowSerializer.WriteRow(writer, sheet.bfed[i]);
 			}
 		}
-		RowBreakSerializer.bhjo(this.package.cjsa, writer, sheet.bfec);
+		RowBreakSerializer.bhjo(this.package.Context, writer, sheet.bfec);
 		HyperlinkListSerializer.WriteHyperlinks(this.relations, writer, sheet);
 		BooleanOptionsXml.WriteExtendedOptions(writer, sheet.PrintOptions);
 		PageMarginsXml.WriteMargins(writer, sheet.PrintOptions);

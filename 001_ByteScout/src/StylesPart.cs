@@ -16,7 +16,7 @@ internal class StylesPart
 	public StylesPart(OpenXmlPackage package)
 	{
 		partName = ResourceStrings.DecodeString("", 59256);
-		string path = package.cjry.GetOverride(ResourceStrings.DecodeString("", 63423));
+		string path = package.ContentTypes.GetOverride(ResourceStrings.DecodeString("", 63423));
 		if (path == null)
 		{
 			InitializeDefaults();
@@ -24,8 +24,8 @@ internal class StylesPart
 		else
 		{
 			partName = path;
-			orderedEntries = package.cjsd.cjvf;
-			Stream stream = package.bhqj(path);
+			orderedEntries = package.Theme.Styles;
+			Stream stream = package.GetPartStream(path);
 			XmlTextReader reader = new XmlTextReader(stream);
 			reader.XmlResolver = null;
 			try

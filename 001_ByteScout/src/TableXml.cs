@@ -11,7 +11,7 @@ internal class TableXml
 	public static void ReadTables(OpenXmlPackage package, string partPath, Workbook workbook)
 	{
 		new RelationshipsPart(package, partPath);
-		Stream stream = package.bhqj(partPath);
+		Stream stream = package.GetPartStream(partPath);
 		if (stream == null)
 		{
 			throw new OpenXMLParserException(string.Format(ResourceStrings.Decode("", 58806), partPath));

@@ -11,7 +11,7 @@ internal class ThemeLoader
 
     public ThemeLoader(OpenXmlPackage doc)
 	{
-        String docrel = doc.rootrel.GetTargetByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/metadata/core-properties");
+        String docrel = doc.RootRelationships.GetTargetByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/metadata/core-properties");
         if (docrel != null)
         {
             docprop = new RelationshipsPart(doc, docrel);

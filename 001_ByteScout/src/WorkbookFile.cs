@@ -58,7 +58,7 @@ internal class WorkbookFile
 			}
 		}
 
-		this.relationships.Add(ResourceStrings.DecodeString("", 58532), this.package.cjsb.cjvc);
+		this.relationships.Add(ResourceStrings.DecodeString("", 58532), this.package.Styles.PartName);
 		if (options.Worksheets.Storage != null)
 		{
 			this.storagePartName = ResourceStrings.DecodeString("", 62593);
@@ -182,8 +182,8 @@ internal class WorkbookFile
 		writer.BeginEntry(this.PartPath);
 		this.WriteWorkbook(workbook, writer.Writer);
 
-		if (this.package.cjsc.cjuu != 0)
-			this.relationships.Add(ResourceStrings.DecodeString("", 63309), this.package.cjsc.cjus);
+		if (this.package.SharedStrings.Count != 0)
+			this.relationships.Add(ResourceStrings.DecodeString("", 63309), this.package.SharedStrings.PartName);
 
 		writer.BeginEntry(this.relationships.Uri);
 		this.relationships.WriteTo(this.PartPath, writer.Writer);
@@ -347,13 +347,13 @@ internal class WorkbookFile
 	private void Load()
 	{
 		this.sheets = new NamedTextList();
-		this.partPath = this.package.cjry.GetOverride(ResourceStrings.DecodeString("", 59845));
+		this.partPath = this.package.ContentTypes.GetOverride(ResourceStrings.DecodeString("", 59845));
 
 		if (this.partPath == null)
-			this.partPath = this.package.cjry.GetOverride(ResourceStrings.DecodeString("", 58078));
+			this.partPath = this.package.ContentTypes.GetOverride(ResourceStrings.DecodeString("", 58078));
 
 		this.relationships = new RelationshipsPart(this.package, this.partPath);
-		Stream stream = this.package.bhqj(this.partPath);
+		Stream stream = this.package.GetPartStream(this.partPath);
 
 		if (stream == null)
 			return;
@@ -361,12 +361,12 @@ internal class WorkbookFile
 		System.Collections.Generic.List<System.Drawing.Image> list = null;
 		this.encryptor = new FileEncryptor();
 
-		for (int count = 0; count < this.package.cjsk.chpn; ++count)
+		for (int count = 0; count < this.package.Parts.Count; ++count)
 		{
-			string contentType = this.package.cjsk[count].chpd;
+			string contentType = this.package.Parts[count].ContentType;
 
 			if (contentType.IndexOf(ResourceStrings.DecodeString("", 59623)) > -1 || contentType.IndexOf(ResourceStrings.DecodeString("", 59417)) > -1 || contentType.IndexOf(ResourceStrings.DecodeString("", 61548)) > -1 || contentType.IndexOf(ResourceStrings.DecodeString("", 61771)) > -1 || contentType.IndexOf(ResourceStrings.DecodeString("", 63471)) > -1 || contentType.IndexOf(ResourceStrings.DecodeString("", 60048)) > -1)
-				this.encryptor.Add(this.package.cjsk[count]);
+				this.encryptor.Add(this.package.Parts[count]);
 
 			if (contentType.IndexOf(ResourceStrings.DecodeString("", 62027)) > -1)
 				++this.drawingCount;
@@ -378,8 +378,8 @@ internal class WorkbookFile
 
 				try
 				{
-					this.package.cjsk[count].chpb.Position = 0L;
-					var image = System.Drawing.Image.FromStream(this.package.cjsk[count].chpb);
+					this.package.Parts[count].Stream.Position = 0L;
+					var image = System.Drawing.Image.FromStream(this.package.Parts[count].Stream);
 					list.Add(image);
 				}
 				catch (System.Exception)
@@ -388,8 +388,8 @@ internal class WorkbookFile
 			}
 		}
 
-		this.storagePartName = this.package.cjry.GetOverride(ResourceStrings.DecodeString("", 61539));
-		this.tablePartNames = this.package.cjry.GetOverrideList(ResourceStrings.DecodeString("", 60930));
+		this.storagePartName = this.package.ContentTypes.GetOverride(ResourceStrings.DecodeString("", 61539));
+		this.tablePartNames = this.package.ContentTypes.GetOverrideList(ResourceStrings.DecodeString("", 60930));
 		System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(stream);
 		reader.DtdProcessing = DtdProcessing.Ignore;
 		reader.XmlResolver = null;
@@ -398,26 +398,26 @@ internal class WorkbookFile
 		if (list != null)
 			this.workbook.beye = list;
 
-		if (this.encryptor.chpm > 0)
+		if (this.encryptor.Count > 0)
 			this.workbook.Encryptor = this.encryptor;
 
 		var cultureInfo1 = this.workbook.Locale;
 		this.workbook.Locale = new System.Globalization.CultureInfo(ResourceStrings.DecodeString("", 58606));
 		var cultureInfo2 = this.workbook.AddInFunctionLocale;
 		this.workbook.AddInFunctionLocale = new System.Globalization.CultureInfo(ResourceStrings.DecodeString("", 58606));
-		this.workbook.DefaultFont = this.package.cjsb.cjux[0].cjtx;
+		this.workbook.DefaultFont = this.package.Styles.Fonts[0];
 
-		if (this.package.cjsb.cjvb != null && this.package.cjsb.cjvb.Count > 0)
-			this.workbook.Names.ciez = this.package.cjsb.cjvb;
+		if (this.package.Styles.CustomProperties != null && this.package.Styles.CustomProperties.Count > 0)
+			this.workbook.Names.HighStrings = this.package.Styles.CustomProperties;
 
-		if (this.package.cjsb.cjvd != null)
+		if (this.package.Styles.IndexedColors != null)
 		{
-			for (int count = 0; count < this.package.cjsb.cjvd.Length - 10; ++count)
-				this.workbook.Palette[count] = this.package.cjsb.cjvd[count + 8];
+			for (int count = 0; count < this.package.Styles.IndexedColors.Length - 10; ++count)
+				this.workbook.Palette[count] = this.package.Styles.IndexedColors[count + 8];
 		}
 
-		if (this.package.cjsb.cjve != null)
-			this.workbook.ExternalLinks = this.package.cjsb.cjve;
+		if (this.package.Styles.DifferentialFormats != null)
+			this.workbook.ExternalLinks = this.package.Styles.DifferentialFormats;
 
 		if (this.tablePartNames != null)
 		{
@@ -523,7 +523,7 @@ internal class WorkbookFile
 			}
 
 			if (this.storagePartName != null)
-				this.workbook.Storage = this.package.bhqj(this.storagePartName);
+				this.workbook.Storage = this.package.GetPartStream(this.storagePartName);
 
 			if (this.pivotCaches != null)
 				this.workbook.beyb = this.pivotCaches;
