@@ -10,7 +10,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
             System.Collections.Generic.List<Worksheet> sheets = new System.Collections.Generic.List<Worksheet>();
             foreach (Worksheet Sheet in this.SheetItems)
             {
-                if (Sheet.Visibility == SheetVisibility.Visible)
+                if (Sheet.Visibility == Justification.Visible)
                 {
                     sheets.Add(Sheet);
                 }

@@ -42,6 +42,14 @@ internal class OpenXmlPackage : IDisposable
 	}
 
 	/// <summary>
+	/// A package whose workbook belongs to <paramref name="owner"/>.
+	/// </summary>
+	public OpenXmlPackage(CacheEvents owner)
+	{
+		context.Owner = owner;
+	}
+
+	/// <summary>
 	/// The document that owns the workbook (the reader gives it to the new Workbook) and the
 	/// number of sheets being read or written.
 	/// </summary>

@@ -741,6 +741,22 @@ internal class Worksheet : IWorksheet
 		}
 	}
 	/// <summary>
+	/// 	Exports all not empty cells to CSV in the given encoding to the specified path, with the
+	/// 	default separator and field stop.
+	/// </summary>
+	public void SaveAsCsv(string fileName, Encoding encoding)
+	{
+		StreamWriter sw = new StreamWriter(fileName, false, encoding);
+		try
+		{
+			WriteCsv(sw, ResourceStrings.DecodeString("", 57630), ResourceStrings.DecodeString("", 59090), Region2.Formatted, false);
+		}
+		finally
+		{
+			sw.Close();
+		}
+	}
+	/// <summary>
 	/// 	Exports all not empty cells to ANSI CSV to the specified path.
 	/// </summary>
 	/// <param name="fileName">Output filename.</param>
