@@ -23,7 +23,7 @@ return;
 partName = overridePartName;
 this.Load(
 stream,
-package.Styles.Fonts
+package.Theme.Styles
 );
 }
 public string PartName {
