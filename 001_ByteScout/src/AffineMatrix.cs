@@ -82,7 +82,7 @@ internal sealed class AffineMatrix
 	/// <param name="order">The MatrixOrder that specifies whether to append or prepend the rotation.</param>
 	public void RotateOrdered(double degre , System.Drawing.Drawing2D.MatrixOrder order)
 	{
-		double rad=PdfUtil.Degrees2Radians(degre);
+		double rad=PdfUtil.ToRadians(degre);
 		double cos=Math.Cos(rad);
 		double sin=Math.Sin(rad);
 

@@ -54,7 +54,7 @@ internal partial class BlockLayout : IDisposable
 				int resourcesNumber = 0;
 				// A three-token value such as "12 0 R" is treated as an indirect reference;
 				// anything else is parsed as an inline dictionary.
-				if (resourcesValue.Split(new char[] { ' ' }).Length == 3 && PdfUtil.aopm(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref resourcesNumber))
+				if (resourcesValue.Split(new char[] { ' ' }).Length == 3 && PdfUtil.TryParseInt(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref resourcesNumber))
 					resources = Document.anrb(resourcesNumber);
 				else
 					resources = new PdfDictionary(xObject["/Resources"]);
@@ -71,7 +71,7 @@ internal partial class BlockLayout : IDisposable
 			if (colorSpaces == null)
 				colorSpaces = PageContentReader.GetColorSpaceNames(PageDictionary, Document);
 			PageContentReader.ResolveResources(ref xObject, ref Document, out resourceStreams, out extraStreams);
-			byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.aopk(reference.Split(new char[] { ' ', '\n' })[0])), Document);
+			byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.ParseInt(reference.Split(new char[] { ' ', '\n' })[0])), Document);
 			if (data != null)
 			{
 				System.IO.MemoryStream stream = new System.IO.MemoryStream(data);
@@ -93,7 +93,7 @@ internal partial class BlockLayout : IDisposable
 					continue;
 				string value = xObject[(string)entry.Key];
 				int objectNumber = -1;
-				if (PdfUtil.aopm(value.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
+				if (PdfUtil.TryParseInt(value.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
 				{
 					PdfDictionary child = Document.anrb(objectNumber);
 					if (child.HasSubtype("/Form"))
@@ -109,7 +109,7 @@ internal partial class BlockLayout : IDisposable
 						if (colorSpaces == null)
 							colorSpaces = PageContentReader.GetColorSpaceNames(PageDictionary, Document);
 						PageContentReader.ResolveResources(ref child, ref Document, out resourceStreams, out extraStreams);
-						byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.aopk(value.Split(new char[] { ' ', '\n' })[0])), Document);
+						byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.ParseInt(value.Split(new char[] { ' ', '\n' })[0])), Document);
 
 						if (data != null)
 						{
@@ -137,8 +137,8 @@ internal partial class BlockLayout : IDisposable
 		string[] parts = richText.Split(new char[] { ' ' });
 		// A value of the form "n g R" is first replaced by the referenced object's content.
 		if (parts.Length == 3 && parts[2] == "R")
-			richText = Document.anrx(PdfUtil.aopk(parts[0]));
-		if (PdfUtil.aord(richText, '('))
+			richText = Document.anrx(PdfUtil.ParseInt(parts[0]));
+		if (PdfUtil.StartsWithChar(richText, '('))
 			richText = Document.anqo(richText)
 				.Replace("\r", "").Replace("\n", "").Trim();
 		richText = PdfUtil.aosw(richText);
@@ -159,7 +159,7 @@ internal partial class BlockLayout : IDisposable
 				if (richText[i] == '>')
 				{
 					insideTag = false;
-					if ((tag == "/p" || tag == "/ p" || tag == "p /") && !PdfUtil.aosh(text))
+					if ((tag == "/p" || tag == "/ p" || tag == "p /") && !PdfUtil.EndsWithNewLine(text))
 						text.AppendLine();
 					continue;
 				}
@@ -215,10 +215,10 @@ internal partial class BlockLayout : IDisposable
 					{
 						string actionValue = annotation["/A"];
 						PdfDictionary action = null;
-						if (PdfUtil.aorb(actionValue, "<<"))
+						if (PdfUtil.StartsWithText(actionValue, "<<"))
 							action = new PdfDictionary(actionValue);
 						else
-							action = Document.anrb(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
+							action = Document.anrb(PdfUtil.ParseInt(actionValue.Split(new char[] { ' ', '\n' })[0]));
 						if (action["/URI"] != null)
 						{
 							text.Append("[Link]");
@@ -273,7 +273,7 @@ internal partial class BlockLayout : IDisposable
 					}
 				}
 				// Each annotation's text ends with a line break so entries do not run together.
-				if (text.Length > 0 && !PdfUtil.aosh(text))
+				if (text.Length > 0 && !PdfUtil.EndsWithNewLine(text))
 					text.AppendLine();
 			}
 		}
@@ -339,10 +339,10 @@ internal partial class BlockLayout : IDisposable
 					link.Label = Document.anqo(annotation["/NM"]);
 				string actionValue = annotation["/A"];
 				PdfDictionary action = null;
-				if (PdfUtil.aorb(actionValue, "<<"))
+				if (PdfUtil.StartsWithText(actionValue, "<<"))
 					action = new PdfDictionary(actionValue);
 				else
-					action = Document.anrb(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
+					action = Document.anrb(PdfUtil.ParseInt(actionValue.Split(new char[] { ' ', '\n' })[0]));
 				if (annotation["/T"] != null)
 					link.Suffix = Document.anqo(annotation["/T"]);
 				if (action["/URI"] != null)
@@ -352,7 +352,7 @@ internal partial class BlockLayout : IDisposable
 				if (annotation["/Rect"] != null)
 				{
 					string rectValue = annotation["/Rect"];
-					if (PdfUtil.aosb(rectValue, 'R'))
+					if (PdfUtil.EndsWith(rectValue, 'R'))
 						rectValue = Document.anry(rectValue);
 					double[] rect = ParseRectangle(rectValue);
 					link.Bounds = new System.Drawing.RectangleF((float)rect[0], (float)rect[1], (float)rect[2], (float)rect[3]);
@@ -591,7 +591,7 @@ internal partial class BlockLayout : IDisposable
 		string group = form["/Group"];
 		int groupNumber = 0;
 		// The group is resolved or parsed here but its result is not kept.
-		if (PdfUtil.aope(group, out groupNumber))
+		if (PdfUtil.TryParseReference(group, out groupNumber))
 		{
 			document.anrb(groupNumber);
 		}
@@ -600,7 +600,7 @@ internal partial class BlockLayout : IDisposable
 			new PdfDictionary(group);
 		}
 
-		double[] bbox = PdfUtil.aopu(document.antd(form["/BBox"]));
+		double[] bbox = PdfUtil.ParseDoubleArray(document.antd(form["/BBox"]));
 		List<TextSegment> segments = new List<TextSegment>();
 		BlockLayout layout = Create(objectNumber, ref document, ScaleX, ScaleY, bbox);
 		List<TextSegment> extracted = layout.ExtractElements(flagA, flagB, flagC, interpreter);
@@ -612,7 +612,7 @@ internal partial class BlockLayout : IDisposable
 		{
 			int maskNumber = 0;
 			PdfDictionary mask = null;
-			if (PdfUtil.aope(interpreter.apog.apkb, out maskNumber))
+			if (PdfUtil.TryParseReference(interpreter.apog.apkb, out maskNumber))
 			{
 				mask = document.anrb(maskNumber);
 			}
@@ -620,7 +620,7 @@ internal partial class BlockLayout : IDisposable
 			{
 				mask = new PdfDictionary(interpreter.apog.apkb);
 			}
-			if (PdfUtil.aope(mask["/G"], out maskNumber))
+			if (PdfUtil.TryParseReference(mask["/G"], out maskNumber))
 			{
 				layout = Create(maskNumber, ref document, ScaleX, ScaleY, bbox);
 				layout.BoxLeft = Math.Min(bbox[0], bbox[2]);

@@ -63,7 +63,7 @@ internal partial class BlockLayout : IDisposable
                     int choiceFlagValue = 0;
                     if (!string.IsNullOrEmpty(choiceFlags))
                     {
-                        PdfUtil.aopm(choiceFlags, ref choiceFlagValue);
+                        PdfUtil.TryParseInt(choiceFlags, ref choiceFlagValue);
                     }
 
                     // BitArray index n is bit n+1 of /Ff counted from one, so index 17 is the
@@ -113,7 +113,7 @@ internal partial class BlockLayout : IDisposable
                     int buttonFlagValue = 0;
                     if (!string.IsNullOrEmpty(buttonFlags))
                     {
-                        PdfUtil.aopm(buttonFlags, ref buttonFlagValue);
+                        PdfUtil.TryParseInt(buttonFlags, ref buttonFlagValue);
                     }
 
                     // Index 16 is the Pushbutton flag (65536) and index 15 is the Radio flag
@@ -149,7 +149,7 @@ internal partial class BlockLayout : IDisposable
                         string appearanceRef = annotation["/AP"];
                         PdfDictionary appearance = null;
                         appearance = this.Document.anrc(appearanceRef);
-                        double[] rect = (annotation["/Rect"] != null) ? PdfUtil.aotr(annotation["/Rect"]) : null;
+                        double[] rect = (annotation["/Rect"] != null) ? PdfUtil.ParseDoubleArray(annotation["/Rect"]) : null;
                         if (!appearance.ContainsKey("/N"))
                         {
                             continue;
@@ -242,7 +242,7 @@ internal partial class BlockLayout : IDisposable
                     // unshifted AddRange below.
                     if (annotation.ContainsKey("/Rect"))
                     {
-                        double[] stampRect = PdfUtil.aotr(annotation["/Rect"]);
+                        double[] stampRect = PdfUtil.ParseDoubleArray(annotation["/Rect"]);
                         foreach (TextSegment segment in segments)
                         {
                             segment.StartMatrix.X += stampRect[0];
@@ -280,7 +280,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.anrb(PdfUtil.GetObjectNumber(item));
         }
 
         item = appearance["/N"];
@@ -295,7 +295,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.anrb(PdfUtil.GetObjectNumber(item));
         }
 
         var reader = new PageContentReader(this.ResourceTag, false, Rotation2, Width, Height, RotatedHeight, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom,
@@ -316,7 +316,7 @@ internal partial class BlockLayout : IDisposable
             return null;
         }
 
-        if (PdfUtil.aopd(boundingBoxText))
+        if (PdfUtil.IsReferenceValue(boundingBoxText))
         {
             boundingBoxText = this.Document.antd(boundingBoxText).Trim();
         }
@@ -337,10 +337,10 @@ internal partial class BlockLayout : IDisposable
         // All four BBox corners are transformed because a rotating or skewing /Matrix can move any
         // of them to an extreme. The min/max loop then takes the axis-aligned box around them.
         PointD[] corners = new PointD[4];
-        corners[0] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[1])));
-        corners[1] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[1])));
-        corners[2] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[3])));
-        corners[3] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[3])));
+        corners[0] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[0]), PdfUtil.ParseFloat(boundingBox[1])));
+        corners[1] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[2]), PdfUtil.ParseFloat(boundingBox[1])));
+        corners[2] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[2]), PdfUtil.ParseFloat(boundingBox[3])));
+        corners[3] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[0]), PdfUtil.ParseFloat(boundingBox[3])));
         PointD lowerLeft = corners[0];
         PointD upperRight = corners[2];
         for (int i = 0; i < corners.Length; i++)
@@ -367,15 +367,15 @@ internal partial class BlockLayout : IDisposable
         }
 
         string rectText = annotation["/Rect"];
-        if (PdfUtil.aopd(rectText))
+        if (PdfUtil.IsReferenceValue(rectText))
         {
             rectText = this.Document.antd(rectText).Trim();
         }
 
         rectText = rectText.Substring(1, rectText.Length - 2).Trim();
         string[] rectValues = rectText.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        PointD rectLowerLeft = new PointD(PdfUtil.aoqo(rectValues[0]), PdfUtil.aoqo(rectValues[1]));
-        PointD rectUpperRight = new PointD(PdfUtil.aoqo(rectValues[2]), PdfUtil.aoqo(rectValues[3]));
+        PointD rectLowerLeft = new PointD(PdfUtil.ParseFloat(rectValues[0]), PdfUtil.ParseFloat(rectValues[1]));
+        PointD rectUpperRight = new PointD(PdfUtil.ParseFloat(rectValues[2]), PdfUtil.ParseFloat(rectValues[3]));
         // This builds the mapping from the transformed BBox to /Rect. For example, a BBox of 0 0
         // 100 20 mapped into a Rect of 50 700 250 740 gives a scale of 2 and a translation of (50,
         // 700).
@@ -402,7 +402,7 @@ internal partial class BlockLayout : IDisposable
             {
                 string[] resourcesParts = resourcesText.Split(new[] { ' ', '\n' });
                 int resourcesNumber = 0;
-                if (PdfUtil.aopm(resourcesParts[0], ref resourcesNumber))
+                if (PdfUtil.TryParseInt(resourcesParts[0], ref resourcesNumber))
                 {
                     resources = this.Document.anrb(resourcesNumber);
                 }
@@ -445,7 +445,7 @@ internal partial class BlockLayout : IDisposable
         // item is still the /N entry, so its first token is the object number of the content
         // stream.
         item = item.Split(new[] { ' ', '\n' })[0];
-        contentStream = this.Document.anrh(PdfUtil.aopk(item));
+        contentStream = this.Document.anrh(PdfUtil.ParseInt(item));
         if (contentStream.Data == null)
         {
             return null;
@@ -486,7 +486,7 @@ internal partial class BlockLayout : IDisposable
             {
                 if (i > 0)
                 {
-                    PdfUtil.aopm(tokens[i - 1], ref fontSize);
+                    PdfUtil.TryParseInt(tokens[i - 1], ref fontSize);
                 }
             }
         }
@@ -518,13 +518,13 @@ internal partial class BlockLayout : IDisposable
             defaultAppearance = parent["/DA"];
         }
 
-        double[] rect = PdfUtil.aotr(this.Document.anqo(widget["/Rect"]));
+        double[] rect = PdfUtil.ParseDoubleArray(this.Document.anqo(widget["/Rect"]));
         // Offsets are relative to the box's left edge and BoxHeight. Bounds are added back only
         // when they match the box edges to within 0.01.
         double offsetX = rect[0] - this.BoxLeft;
         double offsetY = rect[1] - this.BoxHeight;
-        if (this.Bounds != null && (int)PdfUtil.aoql(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
-            (int)PdfUtil.aoql(this.Bounds[1], this.BoxHeight, 0.01) == 0)
+        if (this.Bounds != null && (int)PdfUtil.CompareWithTolerance(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
+            (int)PdfUtil.CompareWithTolerance(this.Bounds[1], this.BoxHeight, 0.01) == 0)
         {
             offsetX += this.Bounds[0];
             offsetY += this.Bounds[1];
@@ -709,7 +709,7 @@ internal partial class BlockLayout : IDisposable
         int fontObjectNumber;
         // Only a font that resolves to a stream object counts as embedded; anything else falls
         // back to standard Times New Roman.
-        if (PdfUtil.aope(fontRef, out fontObjectNumber))
+        if (PdfUtil.TryParseReference(fontRef, out fontObjectNumber))
         {
             fontStream = this.Document.anrh(fontObjectNumber);
         }

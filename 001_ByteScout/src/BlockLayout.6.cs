@@ -213,7 +213,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         double shift = Math.Abs(segment.CharWidths[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
                         Matrix2 origin = segment.StartMatrix.Clone();
-                        while (PdfUtil.StartsWith(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
+                        while (PdfUtil.StartsWithChar(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
                         {
                             segment.Builder.Remove(0, 1);
                             segment.CharWidths.RemoveAt(0);
@@ -444,13 +444,13 @@ internal partial class BlockLayout : IDisposable
             while (position < sorted.Count)
             {
                 CellRenderItem other = sorted[position];
-                if (Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Bottom, OffsetY * 0.01)
+                if (Sign2.Negative == PdfUtil.CompareWithTolerance(item.PageBounds.Top, other.PageBounds.Bottom, OffsetY * 0.01)
                     || PdfUtil.Truncate(item.PageBounds.Top) == PdfUtil.Truncate(other.PageBounds.Bottom))
                 {
                     position++;
                 }
                 else if (item.Segment.IsText && item.Segment.index != -1 && other.Segment.IsText && other.Segment.index != -1
-                         && Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Top, OffsetY * 0.01))
+                         && Sign2.Negative == PdfUtil.CompareWithTolerance(item.PageBounds.Top, other.PageBounds.Top, OffsetY * 0.01))
                 {
                     position++;
                 }
@@ -458,7 +458,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     // Stops at the first run this one is not entirely below, so equal runs keep
                     // their input order.
-                    if (Sign2.Negative != PdfUtil.Compare(item.PageBounds.Bottom, other.PageBounds.Top, OffsetY * 0.01))
+                    if (Sign2.Negative != PdfUtil.CompareWithTolerance(item.PageBounds.Bottom, other.PageBounds.Top, OffsetY * 0.01))
                     {
                         break;
                     }

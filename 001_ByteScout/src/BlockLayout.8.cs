@@ -110,8 +110,8 @@ internal partial class BlockLayout : IDisposable
             // Page box dimensions swapped by the page rotation. At 0° num equals BoxHeight and
             // num2 equals BoxLeft; at 90° the two trade places. Mixed angles blend both through
             // |cos| and |sin|.
-            double num = Math.Abs(Math.Cos(PdfUtil.aoqa(this.Rotation2))) * this.BoxHeight + Math.Abs(Math.Sin(PdfUtil.aoqa(this.Rotation2))) * this.BoxLeft;
-            double num2 = Math.Abs(Math.Sin(PdfUtil.aoqa(this.Rotation2))) * this.BoxHeight + Math.Abs(Math.Cos(PdfUtil.aoqa(this.Rotation2))) * this.BoxLeft;
+            double num = Math.Abs(Math.Cos(PdfUtil.ToRadians(this.Rotation2))) * this.BoxHeight + Math.Abs(Math.Sin(PdfUtil.ToRadians(this.Rotation2))) * this.BoxLeft;
+            double num2 = Math.Abs(Math.Sin(PdfUtil.ToRadians(this.Rotation2))) * this.BoxHeight + Math.Abs(Math.Cos(PdfUtil.ToRadians(this.Rotation2))) * this.BoxLeft;
             System.Drawing.Drawing2D.GraphicsPath shadingPath = null;
             // Only the last clip path of the scheme is filled with the shading. An empty clip list
             // draws nothing.
@@ -188,7 +188,7 @@ internal partial class BlockLayout : IDisposable
             else
             {
                 System.Drawing.Brush brush = null;
-                if (PdfUtil.aorb(a.Scheme.cgqz, "/Pattern"))
+                if (PdfUtil.StartsWithText(a.Scheme.cgqz, "/Pattern"))
                 {
                     // Skips the 8 characters of the "/Pattern" prefix to get the pattern resource
                     // name. A bare "/Pattern" falls back to a solid fill.
@@ -270,9 +270,9 @@ internal partial class BlockLayout : IDisposable
                         // position.
                         Bitmap image = BlendOps.Multiply(bitmap2, bitmap);
                         b.DrawImage(image, rectangleF.X, rectangleF.Y);
-                        PdfUtil.aooy(ref bitmap2);
-                        PdfUtil.aooy(ref bitmap);
-                        PdfUtil.aooy(ref image);
+                        PdfUtil.DisposeBitmap(ref bitmap2);
+                        PdfUtil.DisposeBitmap(ref bitmap);
+                        PdfUtil.DisposeBitmap(ref image);
                     }
                     else
                     {
@@ -431,7 +431,7 @@ internal partial class BlockLayout : IDisposable
     internal double[] ParseRectangle(string a)
     {
         int num;
-        bool flag = PdfUtil.aope(a, out num);
+        bool flag = PdfUtil.TryParseReference(a, out num);
         if (flag)
         {
             string text = this.Document.anrh(num).Data;
@@ -440,7 +440,7 @@ internal partial class BlockLayout : IDisposable
             text = PdfUtil.aoqq(text).Trim();
             a = text;
         }
-        double[] array = PdfUtil.aotr(a);
+        double[] array = PdfUtil.ParseDoubleArray(a);
         // Elements 0 and 1 are the origin and 2 and 3 are the size. The origin is shifted by the
         // box edges, and the size is only scaled.
         double num2 = array[0] - this.BoxLeft;
@@ -891,7 +891,7 @@ internal partial class BlockLayout : IDisposable
                     // Vertical pieces are joined when their left edges and widths match within 1,
                     // one ends within 1 of where the next starts, their colours are equal, and
                     // neither segment has clip paths.
-                    if (PdfUtil.aoql(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.aoql(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.CompareWithTolerance(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.CompareWithTolerance(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
                     {
                         cxm9 = cxm9.Merge(cxm10, false);
                     }
@@ -935,7 +935,7 @@ internal partial class BlockLayout : IDisposable
                     TextSegment currentSegment = (TextSegment)((object[])cxm13.Tag)[2];
                     // Same joining rule as for the vertical lines, applied along the x axis to
                     // horizontal rules.
-                    if (PdfUtil.aoql(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.aoql(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.CompareWithTolerance(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.CompareWithTolerance(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
                     {
                         cxm12 = cxm12.Merge(cxm13, false);
                     }

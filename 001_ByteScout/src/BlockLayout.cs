@@ -807,7 +807,7 @@ internal partial class BlockLayout : System.IDisposable
 			if (text != null)
 			{
 				string text2 = PageDictionary["/CropBox"];
-				if (PdfUtil.StartsWith(text2, '[') && PdfUtil.EndsWith(text2, ']'))
+				if (PdfUtil.StartsWithChar(text2, '[') && PdfUtil.EndsWith(text2, ']'))
 				{
 					Bounds = PdfUtil.ParseDoubleArray(text2);
 					if (Bounds.Length != 4)
@@ -1102,7 +1102,7 @@ internal partial class BlockLayout : System.IDisposable
 				if (cun2["/Opt"] != null)
 				{
 					string text = cun2["/Opt"];
-					if (!PdfUtil.StartsWith(text, '['))
+					if (!PdfUtil.StartsWithChar(text, '['))
 					{
 						text = Document.GetObjectText(PdfUtil.ParseInt(text.Split(new char[2] { ' ', '\n' })[0]));
 					}
@@ -1160,7 +1160,7 @@ internal partial class BlockLayout : System.IDisposable
 				if (IncludeComboBoxValues && cun2["/V"] == null && cun2["/I"] != null)
 				{
 					string text2 = cun2["/I"];
-					if (!PdfUtil.StartsWith(text2, '['))
+					if (!PdfUtil.StartsWithChar(text2, '['))
 					{
 						text2 = Document.GetObjectText(PdfUtil.ParseInt(text2.Split(new char[2] { ' ', '\n' })[0]));
 					}

@@ -170,18 +170,18 @@ class BoundingBox : IComparable
    /// </summary>
    public bool IsApproximatelyEqual(BoundingBox other)
    {
-      bool flag = Sign2.Positive != PdfUtil.CompareApproximately(this.Left, other.Left, this.Tolerance);
+      bool flag = Sign2.Positive != PdfUtil.CompareWithTolerance(this.Left, other.Left, this.Tolerance);
       if (flag)
       {
-         flag = (Sign2.Positive != PdfUtil.CompareApproximately(other.Left + other.Width, this.Left + this.Width, this.Tolerance));
+         flag = (Sign2.Positive != PdfUtil.CompareWithTolerance(other.Left + other.Width, this.Left + this.Width, this.Tolerance));
       }
       if (flag)
       {
-         flag = (Sign2.Positive != PdfUtil.CompareApproximately(this.Top, other.Top, this.Tolerance));
+         flag = (Sign2.Positive != PdfUtil.CompareWithTolerance(this.Top, other.Top, this.Tolerance));
       }
       if (flag)
       {
-         flag = (Sign2.Positive != PdfUtil.CompareApproximately(other.Top + other.Height, this.Top + this.Height, this.Tolerance));
+         flag = (Sign2.Positive != PdfUtil.CompareWithTolerance(other.Top + other.Height, this.Top + this.Height, this.Tolerance));
       }
       if (!flag)
       {

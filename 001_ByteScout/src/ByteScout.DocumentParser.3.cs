@@ -35,10 +35,10 @@ internal class PdfFilterDecoder
 		if(filter == null)
 			return result;
 		
-		if(PdfUtil.StartsWith(filter, '['))
+		if(PdfUtil.StartsWithChar(filter, '['))
 			filter = filter.Substring(1, filter.Length - 2).Replace(" ", "");
 		
-		if(PdfUtil.StartsWith(filter, '/'))
+		if(PdfUtil.StartsWithChar(filter, '/'))
 			filter = filter.Substring(1);
 		
 		string[] fltrs = filter.Split('/');

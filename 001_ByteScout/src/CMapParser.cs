@@ -446,10 +446,10 @@ internal class CMapParser {
 
     private byte[] ParseHex(string hex) {
         hex = hex.Trim();
-        if (PdfUtil.aord(hex, '<')) {
+        if (PdfUtil.StartsWithChar(hex, '<')) {
             List<byte> list = new List<byte>();
             hex = hex.Replace(" ", "");
-            hex = PdfUtil.aovh(hex);
+            hex = PdfUtil.StripAngleBrackets(hex);
             for (int i = 0; i < hex.Length; i += 2) {
                 try {
                     int len = 2;
@@ -470,7 +470,7 @@ internal class CMapParser {
         }
         byte[] outp = hex.Length > 1 ? new byte[2] : new byte[1];
 
-        Array.Copy(BitConverter.GetBytes(PdfUtil.aopk(hex)), 0, outp, 0, outp.Length);
+        Array.Copy(BitConverter.GetBytes(PdfUtil.ParseInt(hex)), 0, outp, 0, outp.Length);
         Array.Reverse(outp);
         return outp;
     }

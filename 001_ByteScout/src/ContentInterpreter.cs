@@ -238,13 +238,13 @@ internal class ContentInterpreter
 					string text = a.Label.Substring(num).Trim();
 					text = text.Substring(0, text.Length - 2).Trim();
 					int num2 = text.IndexOf("]");
-					double num3 = PdfUtil.aoqo(text.Substring(num2 + 1).Trim());
+					double num3 = PdfUtil.ParseFloat(text.Substring(num2 + 1).Trim());
 					text = text.Substring(1, num2 - 1).Trim();
 					string[] array = (text.Length > 0) ? text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
 					List<float> list = new List<float>(array.Length + 1);
 					for (int i = 0; i < array.Length; i++)
 					{
-						float num4 = PdfUtil.aoqo(array[i]);
+						float num4 = PdfUtil.ParseFloat(array[i]);
 						if (num4 == 0f)
 						{
 							if (i == 0)
@@ -254,7 +254,7 @@ internal class ContentInterpreter
 							if (i < array.Length - 1)
 							{
 								i++;
-								num4 = PdfUtil.aoqo(array[i]);
+								num4 = PdfUtil.ParseFloat(array[i]);
 								list[list.Count - 1] += num4;
 							}
 						}
@@ -273,11 +273,11 @@ internal class ContentInterpreter
 					int objectNumber = 0;
 					string shading = (string)this.Shadings[parts[parts.Length - 2]];
 					ShadingBrushFactory factory;
-					if (PdfUtil.aope(shading, out objectNumber))
+					if (PdfUtil.TryParseReference(shading, out objectNumber))
 					{
 						factory = new ShadingBrushFactory(objectNumber, ref this.document);
 					}
-					else if (PdfUtil.aorb(shading, "<<") && PdfUtil.aorq(shading, ">>"))
+					else if (PdfUtil.StartsWithText(shading, "<<") && PdfUtil.EndsWithText(shading, ">>"))
 					{
 						factory = new ShadingBrushFactory(new StreamObject(0L, 0, new PdfDictionary(shading), (byte[])null), ref this.document);
 					}
@@ -325,10 +325,10 @@ internal class ContentInterpreter
 			case ItemKind.Rectangle:
 				{
 					string[] array2 = a.Label.Split(' ');
-					double num5 = PdfUtil.aoqo(array2[array2.Length - 5]);
-					double num6 = PdfUtil.aoqo(array2[array2.Length - 4]);
-					double width = PdfUtil.aoqo(array2[array2.Length - 3]);
-					double height = PdfUtil.aoqo(array2[array2.Length - 2]);
+					double num5 = PdfUtil.ParseFloat(array2[array2.Length - 5]);
+					double num6 = PdfUtil.ParseFloat(array2[array2.Length - 4]);
+					double width = PdfUtil.ParseFloat(array2[array2.Length - 3]);
+					double height = PdfUtil.ParseFloat(array2[array2.Length - 2]);
 					// A zero width or height becomes 0.05, so hairline rectangles still keep an
 					// area. The rectangle is then re-expressed as m/l/l/l/h so it joins the path
 					// as plain segments.
@@ -358,7 +358,7 @@ internal class ContentInterpreter
 			case ItemKind.ClosePath:
 				{
 					TraceOperation(a.Label);
-					if (this.PendingRun != null && !PdfUtil.aorw(this.PendingRun.Builder, "h\r\n"))
+					if (this.PendingRun != null && !PdfUtil.EndsWith(this.PendingRun.Builder, "h\r\n"))
 					{
 						this.PendingRun.AppendText("h\r\n");
 					}
@@ -442,7 +442,7 @@ internal class ContentInterpreter
 					this.CurrentStyle.Paths.Add(paths3.OutlinePath);
 					this.pendingEvenOddClip = (this.pendingWindingClip = false);
 				}
-				if (!PdfUtil.aorw(this.PendingRun.Builder, "h\r\n"))
+				if (!PdfUtil.EndsWith(this.PendingRun.Builder, "h\r\n"))
 				{
 					this.PendingRun.AppendText("h\r\n");
 				}
@@ -487,7 +487,7 @@ internal class ContentInterpreter
 					this.pendingEvenOddClip = (this.pendingWindingClip = false);
 				}
 				// Only S leaves the path open. s closes it before stroking.
-				if (!PdfUtil.aorw(this.PendingRun.Builder, "h\r\n") && a.Kind != ItemKind.Stroke)
+				if (!PdfUtil.EndsWith(this.PendingRun.Builder, "h\r\n") && a.Kind != ItemKind.Stroke)
 				{
 					this.PendingRun.AppendText("h\r\n");
 				}
@@ -501,19 +501,19 @@ internal class ContentInterpreter
 			case ItemKind.LineJoin:
 				{
 					string[] array3 = a.Label.Split(' ');
-					this.CurrentStyle.Join = PdfUtil.aopk(array3[array3.Length - 2]);
+					this.CurrentStyle.Join = PdfUtil.ParseInt(array3[array3.Length - 2]);
 					break;
 				}
 			case ItemKind.LineCap:
 				{
 					string[] array4 = a.Label.Split(' ');
-					this.CurrentStyle.Cap = PdfUtil.aopk(array4[array4.Length - 2]);
+					this.CurrentStyle.Cap = PdfUtil.ParseInt(array4[array4.Length - 2]);
 					break;
 				}
 			case ItemKind.LineWidth:
 				{
 					string[] array5 = a.Label.Split(' ');
-					this.CurrentStyle.Weight = PdfUtil.aoqo(array5[array5.Length - 2]);
+					this.CurrentStyle.Weight = PdfUtil.ParseFloat(array5[array5.Length - 2]);
 					break;
 				}
 			case ItemKind.GraphicsState:
@@ -528,7 +528,7 @@ internal class ContentInterpreter
 					double tolerance = this.CurrentStyle.Tolerance;
 					try
 					{
-						this.CurrentStyle.Tolerance = PdfUtil.aoqo(array7[array7.Length - 2]);
+						this.CurrentStyle.Tolerance = PdfUtil.ParseFloat(array7[array7.Length - 2]);
 					}
 					catch
 					{
@@ -543,7 +543,7 @@ internal class ContentInterpreter
 					{
 						break;
 					}
-					this.CurrentStyle.Scale = PdfUtil.aoqo(array8[array8.Length - 2]);
+					this.CurrentStyle.Scale = PdfUtil.ParseFloat(array8[array8.Length - 2]);
 					break;
 				}
 			case ItemKind.BeginTextObject:
@@ -581,11 +581,11 @@ internal class ContentInterpreter
 		int num2 = 0;
 		int num3 = 0;
 		int alpha = 0;
-		if (PdfUtil.aorb(b, "/DeviceN"))
+		if (PdfUtil.StartsWithText(b, "/DeviceN"))
 		{
 			// A DeviceN space is evaluated through its tint transform, unless the operator is k or
 			// g. b.IndexOf("") is always 0, so that part of the test never blocks.
-			if ((!PdfUtil.aors(a.ToLower(), "k") && !PdfUtil.aors(a.ToLower(), "g")) || b.IndexOf("", StringComparison.Ordinal) <= -1)
+			if ((!PdfUtil.EndsWithText(a.ToLower(), "k") && !PdfUtil.EndsWithText(a.ToLower(), "g")) || b.IndexOf("", StringComparison.Ordinal) <= -1)
 			{
 				DeviceNColorSpace deviceN = new DeviceNColorSpace(b, this.document);
 				string[] array2 = PdfUtil.aopy(a);
@@ -614,31 +614,31 @@ internal class ContentInterpreter
 			}
 		}
 
-		if (PdfUtil.aors(a.ToLower(), "rg"))
+		if (PdfUtil.EndsWithText(a.ToLower(), "rg"))
 		{
 			b = "/DeviceRGB";
 		}
-		else if (PdfUtil.aors(a.ToLower(), "k"))
+		else if (PdfUtil.EndsWithText(a.ToLower(), "k"))
 		{
 			b = "/DeviceCMYK";
 		}
-		else if (PdfUtil.aors(a.ToLower(), "g"))
+		else if (PdfUtil.EndsWithText(a.ToLower(), "g"))
 		{
 			b = "/DeviceGray";
 		}
 
 		// A named pattern operand is resolved to its path from the Patterns table. An unknown name
 		// throws.
-		if (PdfUtil.aorb(b, "/Pattern"))
+		if (PdfUtil.StartsWithText(b, "/Pattern"))
 		{
-			if (PdfUtil.aord(array[array.Length - 2], '/'))
+			if (PdfUtil.StartsWithChar(array[array.Length - 2], '/'))
 			{
 				string a2 = array[array.Length - 2];
 				foreach (DictionaryEntry dictionaryEntry in this.Patterns)
 				{
 					if ((string)dictionaryEntry.Key == a2)
 					{
-						if (!PdfUtil.aorq(b, " "))
+						if (!PdfUtil.EndsWithText(b, " "))
 						{
 							b += " ";
 						}
@@ -654,17 +654,17 @@ internal class ContentInterpreter
 				{
 					if (array.Length - 5 >= 0)
 					{
-						num = (int)(PdfUtil.aoqo(array[array.Length - 5]) * 255f);
-						num2 = (int)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
-						num3 = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
+						num = (int)(PdfUtil.ParseFloat(array[array.Length - 5]) * 255f);
+						num2 = (int)(PdfUtil.ParseFloat(array[array.Length - 4]) * 255f);
+						num3 = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
 					}
 					else
 					{
 						if (array.Length == 4)
 						{
-							num = (int)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
-							num2 = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-							num3 = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f);
+							num = (int)(PdfUtil.ParseFloat(array[array.Length - 4]) * 255f);
+							num2 = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
+							num3 = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f);
 						}
 					}
 				}
@@ -672,9 +672,9 @@ internal class ContentInterpreter
 				{
 					if (b.IndexOf("/DeviceGray", StringComparison.Ordinal) > -1)
 					{
-						num = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-						num2 = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-						num3 = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
+						num = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
+						num2 = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
+						num3 = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
 					}
 					else
 					{
@@ -682,10 +682,10 @@ internal class ContentInterpreter
 						{
 							try
 							{
-								byte c2 = (byte)(PdfUtil.aoqo(array[array.Length - 6]) * 255f);
-								byte m = (byte)(PdfUtil.aoqo(array[array.Length - 5]) * 255f);
-								byte y = (byte)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
-								byte k = (byte)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
+								byte c2 = (byte)(PdfUtil.ParseFloat(array[array.Length - 6]) * 255f);
+								byte m = (byte)(PdfUtil.ParseFloat(array[array.Length - 5]) * 255f);
+								byte y = (byte)(PdfUtil.ParseFloat(array[array.Length - 4]) * 255f);
+								byte k = (byte)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
 								byte[] array4 = this.document.cgew.arks(c2, m, y, k);
 								num = array4[0];
 								num2 = array4[1];
@@ -693,7 +693,7 @@ internal class ContentInterpreter
 							}
 							catch
 							{
-								num3 = (num2 = (num = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f)));
+								num3 = (num2 = (num = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f)));
 							}
 						}
 					}
@@ -709,20 +709,20 @@ internal class ContentInterpreter
 				{
 					if (array.Length - 4 >= 0)
 					{
-						num = (int)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
-						num2 = (int)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-						num3 = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f);
+						num = (int)(PdfUtil.ParseFloat(array[array.Length - 4]) * 255f);
+						num2 = (int)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
+						num3 = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f);
 					}
 					else
 					{
-						num3 = (num2 = (num = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f)));
+						num3 = (num2 = (num = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f)));
 					}
 				}
 				catch
 				{
 					if (array.Length > 1)
 					{
-						num3 = (num2 = (num = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f)));
+						num3 = (num2 = (num = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f)));
 					}
 					else
 					{
@@ -734,7 +734,7 @@ internal class ContentInterpreter
 			{
 				if (b == "/DeviceGray" && array.Length >= 2)
 				{
-					num3 = (num2 = (num = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f)));
+					num3 = (num2 = (num = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f)));
 				}
 				else
 				{
@@ -742,10 +742,10 @@ internal class ContentInterpreter
 					{
 						try
 						{
-							byte c3 = (byte)(PdfUtil.aoqo(array[array.Length - 5]) * 255f);
-							byte m = (byte)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
-							byte y = (byte)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-							byte k = (byte)(PdfUtil.aoqo(array[array.Length - 2]) * 255f);
+							byte c3 = (byte)(PdfUtil.ParseFloat(array[array.Length - 5]) * 255f);
+							byte m = (byte)(PdfUtil.ParseFloat(array[array.Length - 4]) * 255f);
+							byte y = (byte)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
+							byte k = (byte)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f);
 							byte[] array5 = this.document.cgew.arks(c3, m, y, k);
 							num = (int)array5[0];
 							num2 = (int)array5[1];
@@ -753,15 +753,15 @@ internal class ContentInterpreter
 						}
 						catch
 						{
-							num3 = (num2 = (num = (int)(PdfUtil.aoqo(array[array.Length - 2]) * 255f)));
+							num3 = (num2 = (num = (int)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f)));
 						}
 					}
 					else
 					{
-						if (PdfUtil.aorb(b, "/Separation"))
+						if (PdfUtil.StartsWithText(b, "/Separation"))
 						{
 							LabColorSpace separation = new LabColorSpace(b, this.document);
-							double a3 = PdfUtil.aoqo(array[array.Length - 2]);
+							double a3 = PdfUtil.ParseFloat(array[array.Length - 2]);
 							int[] array6 = separation.EvaluateRgb(a3);
 							num = array6[0];
 							num2 = array6[1];
@@ -1047,7 +1047,7 @@ internal class ContentInterpreter
 		{
 			a = new CodedText40();
 			// TD also sets the leading to the negated ty, then continues as Td.
-			this.TextOptions.Rotation = -1f * PdfUtil.aoqo(parts[parts.Length - 2]);
+			this.TextOptions.Rotation = -1f * PdfUtil.ParseFloat(parts[parts.Length - 2]);
 			parts[parts.Length - 1] = "Td";
 		}
 		switch (a.Kind)
@@ -1114,12 +1114,12 @@ internal class ContentInterpreter
 				if (parts.Length >= 7)
 				{
 					Matrix2 matrix = new Matrix2();
-					matrix[0, 0] = PdfUtil.aoqo(parts[parts.Length - 7]);
-					matrix[0, 1] = PdfUtil.aoqo(parts[parts.Length - 6]);
-					matrix[1, 0] = PdfUtil.aoqo(parts[parts.Length - 5]);
-					matrix[1, 1] = PdfUtil.aoqo(parts[parts.Length - 4]);
-					double tx = PdfUtil.aoqo(parts[parts.Length - 3]);
-					double ty = PdfUtil.aoqo(parts[parts.Length - 2]);
+					matrix[0, 0] = PdfUtil.ParseFloat(parts[parts.Length - 7]);
+					matrix[0, 1] = PdfUtil.ParseFloat(parts[parts.Length - 6]);
+					matrix[1, 0] = PdfUtil.ParseFloat(parts[parts.Length - 5]);
+					matrix[1, 1] = PdfUtil.ParseFloat(parts[parts.Length - 4]);
+					double tx = PdfUtil.ParseFloat(parts[parts.Length - 3]);
+					double ty = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 					double originX = this.currentMatrix[2, 0];
 					double originY = this.currentMatrix[2, 1];
 					PointD point = this.currentMatrix.Transform(new PointD(tx, ty));
@@ -1135,8 +1135,8 @@ internal class ContentInterpreter
 					}
 					else
 					{
-						double dx = tx * PdfUtil.aoqd(this.currentMatrix.Rotation) + ty * PdfUtil.aoqc(this.currentMatrix.Rotation);
-						double dy = ty * PdfUtil.aoqd(this.currentMatrix.Rotation) + tx * PdfUtil.aoqc(this.currentMatrix.Rotation);
+						double dx = tx * PdfUtil.CosDegrees(this.currentMatrix.Rotation) + ty * PdfUtil.SinDegrees(this.currentMatrix.Rotation);
+						double dy = ty * PdfUtil.CosDegrees(this.currentMatrix.Rotation) + tx * PdfUtil.SinDegrees(this.currentMatrix.Rotation);
 						dx *= this.currentMatrix.Width;
 						dy *= this.currentMatrix.Height;
 						if (this.currentMatrix.Rotation == -90)
@@ -1171,30 +1171,30 @@ internal class ContentInterpreter
 				}
 				return null;
 			case ItemKind.TextRenderMode:
-				this.TextOptions.ScaleX = PdfUtil.aoqo(parts[parts.Length - 2]);
-				this.TextOptions.Smooth = PdfUtil.aopk(parts[parts.Length - 2]) == 0;
+				this.TextOptions.ScaleX = PdfUtil.ParseFloat(parts[parts.Length - 2]);
+				this.TextOptions.Smooth = PdfUtil.ParseInt(parts[parts.Length - 2]) == 0;
 				return null;
 			case ItemKind.CharSpacing:
-				this.TextOptions.ScaleY = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.ScaleY = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.HorizontalScaling:
-				this.TextOptions.apwo = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.apwo = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.WordSpacing:
-				this.TextOptions.apwn = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.apwn = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.TextLeading:
-				this.TextOptions.Rotation = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.Rotation = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.TextRise:
-				this.TextOptions.Tolerance = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.Tolerance = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.TextFont:
 				if (parts.Length >= 3)
 				{
 					TraceOperation(a.Label);
 					string fontName = parts[parts.Length - 3];
-					this.TextOptions.apwr = PdfUtil.aoqo(parts[parts.Length - 2]);
+					this.TextOptions.apwr = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 					if (this.fonts != null && this.fonts.ContainsKey(fontName))
 					{
 						this.currentFont = this.fonts[fontName];
@@ -1208,12 +1208,12 @@ internal class ContentInterpreter
 					{
 						this.TextMatrix = new Matrix2();
 					}
-					this.TextMatrix[0, 0] = PdfUtil.aoqo(parts[parts.Length - 7]);
-					this.TextMatrix[0, 1] = PdfUtil.aoqo(parts[parts.Length - 6]);
-					this.TextMatrix[1, 0] = PdfUtil.aoqo(parts[parts.Length - 5]);
-					this.TextMatrix[1, 1] = PdfUtil.aoqo(parts[parts.Length - 4]);
-					this.TextMatrix[2, 0] = PdfUtil.aoqo(parts[parts.Length - 3]);
-					this.TextMatrix[2, 1] = PdfUtil.aoqo(parts[parts.Length - 2]);
+					this.TextMatrix[0, 0] = PdfUtil.ParseFloat(parts[parts.Length - 7]);
+					this.TextMatrix[0, 1] = PdfUtil.ParseFloat(parts[parts.Length - 6]);
+					this.TextMatrix[1, 0] = PdfUtil.ParseFloat(parts[parts.Length - 5]);
+					this.TextMatrix[1, 1] = PdfUtil.ParseFloat(parts[parts.Length - 4]);
+					this.TextMatrix[2, 0] = PdfUtil.ParseFloat(parts[parts.Length - 3]);
+					this.TextMatrix[2, 1] = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 					this.lineMatrix = new Matrix2();
 				}
 				return null;
@@ -1224,8 +1224,8 @@ internal class ContentInterpreter
 					{
 						this.TextMatrix = new Matrix2();
 					}
-					double moveX = PdfUtil.aoqo(parts[parts.Length - 3]);
-					double moveY = PdfUtil.aoqo(parts[parts.Length - 2]);
+					double moveX = PdfUtil.ParseFloat(parts[parts.Length - 3]);
+					double moveY = PdfUtil.ParseFloat(parts[parts.Length - 2]);
 					this.TextMatrix[2, 0] = this.TextMatrix[2, 0] + (moveX * this.TextMatrix[0, 0] + moveY * this.TextMatrix[1, 0]);
 					this.TextMatrix[2, 1] = this.TextMatrix[2, 1] + (moveY * this.TextMatrix[1, 1] + moveX * this.TextMatrix[0, 1]);
 					this.lineMatrix = new Matrix2();
@@ -1497,7 +1497,7 @@ internal class ContentInterpreter
 									});
 									for (int k = 0; k < array.Length; k++)
 									{
-										num3 += (double)PdfUtil.aoqo(array[k]);
+										num3 += (double)PdfUtil.ParseFloat(array[k]);
 									}
 									num3 /= 1000.0;
 									num3 *= this.TextOptions.apwo / 100.0 * this.TextOptions.apwr;
@@ -1650,12 +1650,12 @@ internal class ContentInterpreter
 	private string NormalizeTextShow(string a)
 	{
 		StringBuilder builder = new StringBuilder();
-		if (PdfUtil.aorq(a, "TJ"))
+		if (PdfUtil.EndsWithText(a, "TJ"))
 		{
 			a = a.Substring(PdfUtil.aosv(a, "["));
 			a = a.Substring(1, a.Length - 3).Trim();
 			a = a.Substring(0, a.Length - 1).Trim();
-			if (!PdfUtil.aord(a, '(') && !PdfUtil.aord(a, '<'))
+			if (!PdfUtil.StartsWithChar(a, '(') && !PdfUtil.StartsWithChar(a, '<'))
 			{
 				a = "()" + a;
 			}
@@ -1670,7 +1670,7 @@ internal class ContentInterpreter
 
 			while (a.Length > 0)
 			{
-				if (!flag && PdfUtil.aord(a, '<'))
+				if (!flag && PdfUtil.StartsWithChar(a, '<'))
 				{
 					text2 = a.Substring(0, PdfUtil.aosv(a, ">") + 1);
 					a = a.Substring(PdfUtil.aosv(a, ">") + 1);
@@ -1717,7 +1717,7 @@ internal class ContentInterpreter
 							{
 								for (int i = 0; i < array.Length; i++)
 								{
-									num5 += (double)PdfUtil.aoqo(array[i]);
+									num5 += (double)PdfUtil.ParseFloat(array[i]);
 								}
 							}
 							catch
@@ -1743,7 +1743,7 @@ internal class ContentInterpreter
 							{
 								for (int j = 0; j < array2.Length; j++)
 								{
-									num6 += (double)PdfUtil.aoqo(array2[j]);
+									num6 += (double)PdfUtil.ParseFloat(array2[j]);
 								}
 							}
 							catch
@@ -1772,10 +1772,10 @@ internal class ContentInterpreter
 			}
 			builder.Append("]TJ");
 		}
-		else if (PdfUtil.aorq(a, "Tj"))
+		else if (PdfUtil.EndsWithText(a, "Tj"))
 		{
 			a = a.Substring(0, a.Length - 2).Trim();
-			if (PdfUtil.aosb(a, ')'))
+			if (PdfUtil.EndsWith(a, ')'))
 			{
 				int num7 = PdfUtil.aosv(a, "(");
 				if (num7 > -1)

@@ -45,7 +45,7 @@ class DeviceNColorSpace
         {
             int obj = 0;
 
-            if (Fields[index + 3] == "R" && PdfUtil.IsInteger(Fields[index + 2]) && PdfUtil.cIsInteger(Fields[index+1], ref obj))
+            if (Fields[index + 3] == "R" && PdfUtil.IsInteger(Fields[index + 2]) && PdfUtil.TryParseInt(Fields[index+1], ref obj))
             {
                 var referenceObj = decoder.ReadObject(obj);
 
@@ -58,7 +58,7 @@ class DeviceNColorSpace
                     var Fields2 = referenceObj.Dictionary["/ObjectAsArray"].Split();
                     if (Fields2[0] == "[/ICCBased" && Fields2.Length >= 4 && Fields2[3][0] == 'R')
                     {
-                        int inref = PdfUtil.ConvertToInt(Fields2[1]);
+                        int inref = PdfUtil.ParseInt(Fields2[1]);
 
                         var iccObject = decoder.ReadObject(inref);
 
@@ -80,7 +80,7 @@ class DeviceNColorSpace
         {
             int obj = 0;
 
-            if (Fields[index + 3] == "R" && PdfUtil.IsInteger(Fields[index + 2]) && PdfUtil.cIsInteger(Fields[index + 1], ref obj))
+            if (Fields[index + 3] == "R" && PdfUtil.IsInteger(Fields[index + 2]) && PdfUtil.TryParseInt(Fields[index + 1], ref obj))
             { 
                 TintSpace = new PdfFunction(obj, decoder);
             }
@@ -104,7 +104,7 @@ class DeviceNColorSpace
                 string[] icc = AlternativeColorSpace.Split(' ');
                 if (icc.Length == 4 && icc[3] == "R")
                 {
-                    int objectNum = PdfUtil.ConvertToInt(icc[1]);
+                    int objectNum = PdfUtil.ParseInt(icc[1]);
                     AlternativeColorSpace = DecoderRef.GetICCAlternativeSpace(objectNum);
                 }
             }
@@ -121,7 +121,7 @@ class DeviceNColorSpace
                 {
                     var rangeTemp = dic["/Range"];
                     rangeTemp = DecoderRef.ResolveIndirect(rangeTemp);
-                    double[] range = PdfUtil.ConvertToDouble4(rangeTemp);
+                    double[] range = PdfUtil.ParseDoubleArray(rangeTemp);
 
                     if (values[1] < range[0])
                         values[1] = range[0]; //min
@@ -133,7 +133,7 @@ class DeviceNColorSpace
 
                 var t = dic["/WhitePoint"];
                 t = DecoderRef.ResolveIndirect(t);
-                double[] whitepoint = PdfUtil.ConvertToDouble4(t);
+                double[] whitepoint = PdfUtil.ParseDoubleArray(t);
 
                 int[] CIE = LabColorSpace.XyzToSrgb(LabColorSpace.LabToXyz(values, whitepoint));
 

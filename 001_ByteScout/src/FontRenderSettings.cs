@@ -68,7 +68,7 @@ internal class FontRenderSettings
     {
         // PDF glyph names arrive with a leading slash, which the font's name table does not
         // contain.
-        if (PdfUtil.aorb(glyphname, "/"))
+        if (PdfUtil.StartsWithText(glyphname, "/"))
         {
             glyphname = glyphname.Substring(1);
         }

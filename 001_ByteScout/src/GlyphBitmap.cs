@@ -20,6 +20,6 @@ internal class GlyphBitmap : IDisposable
 
     public void Dispose()
     {
-        PdfUtil.aooy(ref this.Image);
+        PdfUtil.DisposeBitmap(ref this.Image);
     }
 }

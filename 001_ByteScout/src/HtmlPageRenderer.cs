@@ -1710,7 +1710,7 @@ internal class HtmlPageRenderer : BlockLayout
 					continue;
 				}
 				string rectText = annotation["/Rect"];
-				if (PdfUtil.IsIndirectReference(rectText))
+				if (PdfUtil.IsReferenceValue(rectText))
 				{
 					rectText = Document.ResolveValue(rectText).Trim();
 				}

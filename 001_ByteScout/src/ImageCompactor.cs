@@ -55,15 +55,15 @@ internal class ImageCompactor : System.IDisposable
             int curID = -1;
             // Each mask key counts only when its value reads as a reference; the referenced id is
             // matched against object Generation values in the second pass.
-            if (curObj.Dictionary["/Mask"] != null && PdfUtil.ReadRefValue(curObj.Dictionary["/Mask"], out curID))
+            if (curObj.Dictionary["/Mask"] != null && PdfUtil.TryParseReference(curObj.Dictionary["/Mask"], out curID))
             {
                 arrIDs.Add(curID);
             }
-            if (curObj.Dictionary["/ImageMask"] != null && PdfUtil.ReadRefValue(curObj.Dictionary["/ImageMask"], out curID))
+            if (curObj.Dictionary["/ImageMask"] != null && PdfUtil.TryParseReference(curObj.Dictionary["/ImageMask"], out curID))
             {
                 arrIDs.Add(curID);
             }
-            if (curObj.Dictionary["/SMask"] != null && PdfUtil.ReadRefValue(curObj.Dictionary["/SMask"], out curID))
+            if (curObj.Dictionary["/SMask"] != null && PdfUtil.TryParseReference(curObj.Dictionary["/SMask"], out curID))
             {
                 arrIDs.Add(curID);
             }

@@ -94,7 +94,7 @@ internal class ImageObject : BlockLayout
             sb.Append(rest);
             // A line break is added only after non-empty text that IsLineBreak rejects, so the two
             // parts do not run together.
-            if (rest.Length > 0 && !PdfUtil.IsLineBreak(rest))
+            if (rest.Length > 0 && !PdfUtil.EndsWithNewLine(rest))
                 sb.Append("\r\n");
         }
 
@@ -105,7 +105,7 @@ internal class ImageObject : BlockLayout
             rest = JoinText(CollectLines(AlternateOrder, AllowOverflow, false));
         sb.Append(rest);
         // The trailing line break is added only when the page had text to begin with.
-        if (hadText && rest.Length > 0 && !PdfUtil.IsLineBreak(rest))
+        if (hadText && rest.Length > 0 && !PdfUtil.EndsWithNewLine(rest))
             sb.Append("\r\n");
         return sb.ToString();
     }

@@ -9,7 +9,7 @@ public int EarlyChange
 private static int ReadEarlyChange(PdfDictionary parameters) {
 if(parameters!=null&&parameters["/EarlyChange"]!=null)
 return
-PdfUtil.aopk(parameters["/EarlyChange"]);
+PdfUtil.ParseInt(parameters["/EarlyChange"]);
 return 1;
 }
 }

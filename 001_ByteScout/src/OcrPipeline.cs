@@ -894,7 +894,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                 graphics.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
             }
 
-            PdfUtil.ReleaseImage(ref bitmap);
+            PdfUtil.DisposeBitmap(ref bitmap);
             bitmap = copy;
         }
     }

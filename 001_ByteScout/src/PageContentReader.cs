@@ -123,12 +123,12 @@ internal partial class PageContentReader
         if (owner["/Resources"] != null)
         {
             string key = owner["/Resources"];
-            if (PdfUtil.aord(key, '<'))
+            if (PdfUtil.StartsWithChar(key, '<'))
                 resources = new PdfDictionary(owner["/Resources"]);
             else
             {
                 int value = -1;
-                if (PdfUtil.aope(key, out value))
+                if (PdfUtil.TryParseReference(key, out value))
                     resources = document.anrb(value);
             }
         }
@@ -141,9 +141,9 @@ internal partial class PageContentReader
                 if (earlier["/Resources"] != null)
                 {
                     string earlier1 = earlier["/Resources"];
-                    if (!PdfUtil.aord(earlier1, '<'))
+                    if (!PdfUtil.StartsWithChar(earlier1, '<'))
                     {
-                        int earlier2 = PdfUtil.aopg(earlier1);
+                        int earlier2 = PdfUtil.GetObjectNumber(earlier1);
                         resources = document.anrb(earlier2);
                         break;
                     }
@@ -162,9 +162,9 @@ internal partial class PageContentReader
         {
             string xObjectValue = resources["/XObject"];
             PdfDictionary xObjects;
-            if (!PdfUtil.aord(xObjectValue, '<'))
+            if (!PdfUtil.StartsWithChar(xObjectValue, '<'))
             {
-                int value = PdfUtil.aopg(xObjectValue);
+                int value = PdfUtil.GetObjectNumber(xObjectValue);
                 xObjects = document.anrb(value);
             }
             else
@@ -177,7 +177,7 @@ internal partial class PageContentReader
     {
         foreach (DictionaryEntry dictionaryEntry in xObjects)
         {
-            int index = PdfUtil.aopg((string) dictionaryEntry.Value);
+            int index = PdfUtil.GetObjectNumber((string) dictionaryEntry.Value);
             string name = PdfUtil.aotd((string) dictionaryEntry.Key);
             if (skipIndex > -1 && skipIndex == index)
                 continue;
@@ -195,7 +195,7 @@ internal partial class PageContentReader
                 StreamObject image = document.anrh(index);
                 image.Comment = name;
                 imageList.Add(image);
-                if (entry["/Mask"] != null && PdfUtil.aopd(entry["/Mask"]))
+                if (entry["/Mask"] != null && PdfUtil.IsReferenceValue(entry["/Mask"]))
                 {
                     PdfDictionary mask = new PdfDictionary("<</Mask " + entry["/Mask"] + ">>");
                     CollectXObjects(ref document, mask, ref formList, ref imageList, index);
@@ -206,7 +206,7 @@ internal partial class PageContentReader
 
     private static PdfDictionary ResolveObject(string reference, ref PdfDocument document)
     {
-        int value = PdfUtil.aopg(reference);
+        int value = PdfUtil.GetObjectNumber(reference);
         return document.anrb(value);
     }
 
@@ -218,12 +218,12 @@ internal partial class PageContentReader
         if (owner["/Resources"] != null)
         {
             string id = owner["/Resources"];
-            if (PdfUtil.aord(id, '<'))
+            if (PdfUtil.StartsWithChar(id, '<'))
                 tuple2 = new PdfDictionary(id);
             else
             {
                 int icmd = -1;
-                if (PdfUtil.aope(id, out icmd))
+                if (PdfUtil.TryParseReference(id, out icmd))
                     tuple2 = document.anrb(icmd);
             }
         }
@@ -236,13 +236,13 @@ internal partial class PageContentReader
                 if (temp["/Resources"] != null)
                 {
                     string intemp = temp["/Resources"];
-                    if (PdfUtil.aord(intemp, '<'))
+                    if (PdfUtil.StartsWithChar(intemp, '<'))
                     {
                         tuple2 = new PdfDictionary(intemp);
                         break;
                     }
                         
-                    int intempvalue = PdfUtil.aopg(intemp);
+                    int intempvalue = PdfUtil.GetObjectNumber(intemp);
                     tuple2 = document.anrb(intempvalue);
                     break;
                 }
@@ -260,13 +260,13 @@ internal partial class PageContentReader
         {
             PdfDictionary tuple3;
             string ic = tuple2["/ColorSpace"];
-            if (PdfUtil.aord(ic, '<'))
+            if (PdfUtil.StartsWithChar(ic, '<'))
             {
                 tuple3 = new PdfDictionary(tuple2["/ColorSpace"]);
             }
             else
             {
-                int id1 = PdfUtil.aopg(ic);
+                int id1 = PdfUtil.GetObjectNumber(ic);
                 tuple3 = document.anrb(id1);
             }
             foreach (DictionaryEntry dictionaryEntry in tuple3)
@@ -280,7 +280,7 @@ internal partial class PageContentReader
                 }, StringSplitOptions.RemoveEmptyEntries);
                 if (strArray.Length == 3 && strArray[2] == "R")
                 {
-                    int objectNumber = PdfUtil.aopk(strArray[0]);
+                    int objectNumber = PdfUtil.ParseInt(strArray[0]);
                     PdfDictionary colorSpaceDictionary = null;
                     spaceOut = document.ansz(objectNumber, out colorSpaceDictionary);
                     if ((spaceOut == null || spaceOut.Length == 0) && colorSpaceDictionary.ContainsKey("/ColorSpace"))
@@ -288,7 +288,7 @@ internal partial class PageContentReader
                 }
                 else if (strArray[0] == "[/ICCBased" && strArray.Length >= 4 && strArray[3][0] == 'R')
                 {
-                    int objectNumber = PdfUtil.aopk(strArray[1]);
+                    int objectNumber = PdfUtil.ParseInt(strArray[1]);
                     spaceOut = PdfUtil.aowa(document.anrh(objectNumber).Dictionary);
                 }
                 else if (strArray[0] == "[/Indexed")
@@ -299,7 +299,7 @@ internal partial class PageContentReader
                 StreamObject streamObject = new StreamObject(0L, 0, stream, (byte[]) null);
                 string resolved = document.ansb(ref streamObject);
                 spaceOut = PdfUtil.aopr(spaceOut);
-                if (PdfUtil.aorb(spaceOut, "/Sep") || resolved.Length == 0)
+                if (PdfUtil.StartsWithText(spaceOut, "/Sep") || resolved.Length == 0)
                     resolved = spaceOut;
                 if (!(key == resolved) || !(resolved == "/CSpg") && !(resolved == "/CSp"))
                 {
@@ -319,12 +319,12 @@ internal partial class PageContentReader
         if (owner["/Resources"] != null)
         {
             string resourcesValue = owner["/Resources"];
-            if (PdfUtil.aord(resourcesValue, '<'))
+            if (PdfUtil.StartsWithChar(resourcesValue, '<'))
                 tuple2 = new PdfDictionary(resourcesValue);
             else
             {
                 int num = -1;
-                if (PdfUtil.aope(resourcesValue, out num))
+                if (PdfUtil.TryParseReference(resourcesValue, out num))
                     tuple2 = document.anrb(num);
             }
         }
@@ -337,12 +337,12 @@ internal partial class PageContentReader
                 if (earlier["/Resources"] != null)
                 {
                     string earlier1 = earlier["/Resources"];
-                    if (PdfUtil.aord(earlier1, '<'))
+                    if (PdfUtil.StartsWithChar(earlier1, '<'))
                     {
                         tuple2 = new PdfDictionary(earlier1);
                         break;
                     }
-                    int earlier2 = PdfUtil.aopg(earlier1);
+                    int earlier2 = PdfUtil.GetObjectNumber(earlier1);
                     tuple2 = document.anrb(earlier2);
                     break;
                 }
@@ -360,19 +360,19 @@ internal partial class PageContentReader
         {
             PdfDictionary tuple3;
             string ic = tuple2["/Font"];
-            if (PdfUtil.aord(ic, '<'))
+            if (PdfUtil.StartsWithChar(ic, '<'))
             {
                 tuple3 = new PdfDictionary(tuple2["/Font"]);
             }
             else
             {
-                int value = PdfUtil.aopg(ic);
+                int value = PdfUtil.GetObjectNumber(ic);
                 tuple3 = document.anrb(value);
             }
             foreach (DictionaryEntry dictionaryEntry in tuple3)
             {
                 string fontKey = PdfUtil.aotd((string) dictionaryEntry.Key);
-                if (PdfUtil.aorb((string) dictionaryEntry.Value, "<<") && PdfUtil.aorq((string) dictionaryEntry.Value, ">>"))
+                if (PdfUtil.StartsWithText((string) dictionaryEntry.Value, "<<") && PdfUtil.EndsWithText((string) dictionaryEntry.Value, ">>"))
                 {
                     dictionary.Add(fontKey, new PdfFont(new StreamObject(0L, 0, new PdfDictionary((string) dictionaryEntry.Value), (byte[]) null), document, name)
                     {
@@ -482,9 +482,9 @@ internal partial class PageContentReader
         if (str != null)
         {
             StreamObject panel = null;
-            if (!PdfUtil.aord(str, '['))
+            if (!PdfUtil.StartsWithChar(str, '['))
             {
-                int num = PdfUtil.aopg(str);
+                int num = PdfUtil.GetObjectNumber(str);
                 panel = document.anrh(num);
                 if (panel.Dictionary == null)
                 {
@@ -564,7 +564,7 @@ internal partial class PageContentReader
                 {
           ' ',
           '\n'
-                }).Length == 3 && PdfUtil.aopm(resourcesValue.Split(new char[2]
+                }).Length == 3 && PdfUtil.TryParseInt(resourcesValue.Split(new char[2]
                 {
           ' ',
           '\n'
@@ -581,7 +581,7 @@ internal partial class PageContentReader
             }
             else if (page["/Parent"] != null)
             {
-                int parentNumber = PdfUtil.aopg(page["/Parent"]);
+                int parentNumber = PdfUtil.GetObjectNumber(page["/Parent"]);
                 PdfDictionary parentDictionary = document.anrb(parentNumber);
                 if (parentDictionary["/Resources"] != null)
                 {
@@ -592,7 +592,7 @@ internal partial class PageContentReader
                     {
             ' ',
             '\n'
-                    }).Length == 3 && PdfUtil.aopm(resourcesValue.Split(new char[2]
+                    }).Length == 3 && PdfUtil.TryParseInt(resourcesValue.Split(new char[2]
                     {
             ' ',
             '\n'
@@ -636,10 +636,10 @@ internal partial class PageContentReader
         {
             if (dictionaryEntry.Key.Equals(name))
             {
-                if (PdfUtil.aorb((string) dictionaryEntry.Value, "<<"))
+                if (PdfUtil.StartsWithText((string) dictionaryEntry.Value, "<<"))
                     tuple = new PdfDictionary((string) dictionaryEntry.Value);
                 else
-                    tuple = document.anrb(PdfUtil.aopg((string) dictionaryEntry.Value));
+                    tuple = document.anrb(PdfUtil.GetObjectNumber((string) dictionaryEntry.Value));
                 break;
             }
         }
@@ -650,36 +650,36 @@ internal partial class PageContentReader
     {
         if (state["/OP"] != null)
         {
-            style.IsVisible = PdfUtil.aord(state["/OP"].ToLower(), 't');
+            style.IsVisible = PdfUtil.StartsWithChar(state["/OP"].ToLower(), 't');
             if (state["/op"] == null)
-                style.IsFilled = PdfUtil.aord(state["/OP"].ToLower(), 't');
+                style.IsFilled = PdfUtil.StartsWithChar(state["/OP"].ToLower(), 't');
         }
         if (state["/SMask"] != null)
             style.Label = state["/SMask"];
         if (state["/op"] != null)
-            style.IsFilled = PdfUtil.aorb(state["/op"].ToLower(), "true");
+            style.IsFilled = PdfUtil.StartsWithText(state["/op"].ToLower(), "true");
         if (state["/OPM"] != null)
-            style.apke = PdfUtil.aopk(state["/OPM"]);
+            style.apke = PdfUtil.ParseInt(state["/OPM"]);
         if (state["/CA"] != null)
-            style.StrokeAlpha = PdfUtil.aoqo(state["/CA"]);
+            style.StrokeAlpha = PdfUtil.ParseFloat(state["/CA"]);
         if (state["/ca"] != null)
-            style.FillAlpha = PdfUtil.aoqo(state["/ca"]);
+            style.FillAlpha = PdfUtil.ParseFloat(state["/ca"]);
         if (state["/LW"] != null)
-            style.Scale = PdfUtil.aoqo(state["/LW"]);
+            style.Scale = PdfUtil.ParseFloat(state["/LW"]);
         if (state["/LC"] != null)
-            style.Cap = PdfUtil.aopk(state["/LC"]);
+            style.Cap = PdfUtil.ParseInt(state["/LC"]);
         if (state["/SA"] != null)
-            style.IsStroked = PdfUtil.aorb(state["/SA"].ToLower(), "true");
+            style.IsStroked = PdfUtil.StartsWithText(state["/SA"].ToLower(), "true");
         if (state["/SM"] != null)
-            style.apks = PdfUtil.aoqo(state["/SM"]);
+            style.apks = PdfUtil.ParseFloat(state["/SM"]);
         if (state["/TR"] != null)
             style.Description = state["/TR"];
         if (state["/TR2"] != null)
             style.Description = state["/TR2"];
         if (state["/LJ"] != null)
-            style.Join = PdfUtil.aopk(state["/LJ"]);
+            style.Join = PdfUtil.ParseInt(state["/LJ"]);
         if (state["/ML"] != null)
-            style.Tolerance = PdfUtil.aoqo(state["/ML"]);
+            style.Tolerance = PdfUtil.ParseFloat(state["/ML"]);
         if (state["/BM"] != null)
         {
             try
@@ -695,7 +695,7 @@ internal partial class PageContentReader
             return;
         string dashValue = state["/D"];
         string trimmed = dashValue.Substring(0, dashValue.Length - 2).Trim();
-        double phase = PdfUtil.aoqo(trimmed.Substring(trimmed.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
+        double phase = PdfUtil.ParseFloat(trimmed.Substring(trimmed.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
         string lengths = trimmed.Substring(1, trimmed.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
         char[] chArray = new char[1]{ ' ' };
         string[] strArray = lengths.Split(chArray, StringSplitOptions.RemoveEmptyEntries);
@@ -704,7 +704,7 @@ internal partial class PageContentReader
         {
             if (strArray[index] == "0")
                 strArray[index] = "1";
-            style.DashPattern[index] = PdfUtil.aoqo(strArray[index]);
+            style.DashPattern[index] = PdfUtil.ParseFloat(strArray[index]);
         }
         style.DashPattern[strArray.Length] = (float) phase;
     }
@@ -881,7 +881,7 @@ internal partial class PageContentReader
                                     }
                                 }
                             }
-                            else if (PdfUtil.aorb(item.Label, "/Span"))
+                            else if (PdfUtil.StartsWithText(item.Label, "/Span"))
                             {
                                 int num = item.Label.IndexOf("/ActualText");
                                 if (num > -1)
@@ -1094,7 +1094,7 @@ internal partial class PageContentReader
                         if (resourcesValue.Split(new char[1]
                         {
             ' '
-                        }).Length == 3 && PdfUtil.aopm(resourcesValue.Split(new char[1]
+                        }).Length == 3 && PdfUtil.TryParseInt(resourcesValue.Split(new char[1]
                         {
             ' '
                         })[0], ref objectNumber))
@@ -1186,7 +1186,7 @@ internal partial class PageContentReader
                     if (image.Dictionary["/Mask"] != null)
                     {
                         int maskNumber = -1;
-                        if (PdfUtil.aope(image.Dictionary["/Mask"], out maskNumber))
+                        if (PdfUtil.TryParseReference(image.Dictionary["/Mask"], out maskNumber))
                         {
                             StreamObject mask = document.anrh(maskNumber);
                             this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.apog.Clone()));
@@ -1306,7 +1306,7 @@ internal partial class PageContentReader
                             }
                             stringBuilder.Append(next);
                         }
-                        while (!PdfUtil.aors(stringBuilder.ToString(), "BMC") && !PdfUtil.aors(stringBuilder.ToString(), "BDC"));
+                        while (!PdfUtil.EndsWithText(stringBuilder.ToString(), "BMC") && !PdfUtil.EndsWithText(stringBuilder.ToString(), "BDC"));
                         stream.Seek(-4L, SeekOrigin.Current);
                         ILabeledItem spanMarker = new CodedText26();
                         spanMarker.Label = "/Span";
@@ -1363,13 +1363,13 @@ internal partial class PageContentReader
                 string header = stringBuilder.ToString();
                 if (!this.inTextObject)
                 {
-                    if (PdfUtil.aors(header, "BT"))
+                    if (PdfUtil.EndsWithText(header, "BT"))
                     {
                         this.inTextObject = true;
                         result = new FooterText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BI") && (header.Length == 2 || header.Length > 2 && (char.IsWhiteSpace(header[header.Length - 2]) || char.IsControl(header[header.Length - 2]) || !char.IsLetterOrDigit(header[header.Length - 2]))))
+                    else if (PdfUtil.EndsWithText(header, "BI") && (header.Length == 2 || header.Length > 2 && (char.IsWhiteSpace(header[header.Length - 2]) || char.IsControl(header[header.Length - 2]) || !char.IsLetterOrDigit(header[header.Length - 2]))))
                     {
                         this.inlineImage = apik(ref stream, ref colorSpaceNames);
                         this.hasInlineImage = true;
@@ -1377,7 +1377,7 @@ internal partial class PageContentReader
                         result = new CaptionText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "c"))
+                    else if (PdfUtil.EndsWithText(header, "c"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'm')
@@ -1488,17 +1488,17 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "l"))
+                    else if (PdfUtil.EndsWithText(header, "l"))
                     {
                         result = new ErrorText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "m"))
+                    else if (PdfUtil.EndsWithText(header, "m"))
                     {
                         result = new HintText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "M"))
+                    else if (PdfUtil.EndsWithText(header, "M"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1515,27 +1515,27 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "sh"))
+                    else if (PdfUtil.EndsWithText(header, "sh"))
                     {
                         result = new CodedText29();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "re"))
+                    else if (PdfUtil.EndsWithText(header, "re"))
                     {
                         result = new ExampleText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "v"))
+                    else if (PdfUtil.EndsWithText(header, "v"))
                     {
                         result = new InfoText2();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "y"))
+                    else if (PdfUtil.EndsWithText(header, "y"))
                     {
                         result = new DetailText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "d"))
+                    else if (PdfUtil.EndsWithText(header, "d"))
                     {
                         if (stream.Position == stream.Length)
                         {
@@ -1563,87 +1563,87 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "w"))
+                    else if (PdfUtil.EndsWithText(header, "w"))
                     {
                         result = new CodedText16();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "J"))
+                    else if (PdfUtil.EndsWithText(header, "J"))
                     {
                         result = new CodedText17();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "j"))
+                    else if (PdfUtil.EndsWithText(header, "j"))
                     {
                         result = new CodedText18();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "CS"))
+                    else if (PdfUtil.EndsWithText(header, "CS"))
                     {
                         result = new LinkText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "re"))
+                    else if (PdfUtil.EndsWithText(header, "re"))
                     {
                         result = new ExampleText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "i"))
+                    else if (PdfUtil.EndsWithText(header, "i"))
                     {
                         result = new CodedText22();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "ri"))
+                    else if (PdfUtil.EndsWithText(header, "ri"))
                     {
                         result = new CodedText21();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "q"))
+                    else if (PdfUtil.EndsWithText(header, "q"))
                     {
                         result = new RemarkText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Q") || header == "Q")
+                    else if (PdfUtil.EndsWithText(header, "Q") || header == "Q")
                     {
                         result = new QuoteText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Do"))
+                    else if (PdfUtil.EndsWithText(header, "Do"))
                     {
                         result = new CodedText32();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tc"))
+                    else if (PdfUtil.EndsWithText(header, "Tc"))
                     {
                         result = new CodedText33();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tf"))
+                    else if (PdfUtil.EndsWithText(header, "Tf"))
                     {
                         result = new CodedText37();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tr"))
+                    else if (PdfUtil.EndsWithText(header, "Tr"))
                     {
                         result = new CodedText38();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tw"))
+                    else if (PdfUtil.EndsWithText(header, "Tw"))
                     {
                         result = new CodedText34();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tz"))
+                    else if (PdfUtil.EndsWithText(header, "Tz"))
                     {
                         result = new CodedText35();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "TL"))
+                    else if (PdfUtil.EndsWithText(header, "TL"))
                     {
                         result = new CodedText36();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "SC"))
+                    else if (PdfUtil.EndsWithText(header, "SC"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1659,7 +1659,7 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "sc"))
+                    else if (PdfUtil.EndsWithText(header, "sc"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1675,27 +1675,27 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "RG"))
+                    else if (PdfUtil.EndsWithText(header, "RG"))
                     {
                         result = new CodedText1();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "rg"))
+                    else if (PdfUtil.EndsWithText(header, "rg"))
                     {
                         result = new CodedText2();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "K"))
+                    else if (PdfUtil.EndsWithText(header, "K"))
                     {
                         result = new CodedText3();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "k"))
+                    else if (PdfUtil.EndsWithText(header, "k"))
                     {
                         result = new CodedText4();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "g"))
+                    else if (PdfUtil.EndsWithText(header, "g"))
                     {
                         data = stream.ReadByte();
                         if (data == -1)
@@ -1711,7 +1711,7 @@ internal partial class PageContentReader
                         stream.Seek(-1L, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.aors(header, "G"))
+                    else if (PdfUtil.EndsWithText(header, "G"))
                     {
                         data = stream.ReadByte();
                         if (data == -1)
@@ -1729,27 +1729,27 @@ internal partial class PageContentReader
                         stream.Seek(-1L, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BMC"))
+                    else if (PdfUtil.EndsWithText(header, "BMC"))
                     {
                         result = new CodedText26();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BDC"))
+                    else if (PdfUtil.EndsWithText(header, "BDC"))
                     {
                         result = new CodedText27();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "EMC"))
+                    else if (PdfUtil.EndsWithText(header, "EMC"))
                     {
                         result = new CodedText28();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BX"))
+                    else if (PdfUtil.EndsWithText(header, "BX"))
                     {
                         result = new CodedText48();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "EX"))
+                    else if (PdfUtil.EndsWithText(header, "EX"))
                     {
                         result = new CodedText49();
                         break;
@@ -1757,142 +1757,142 @@ internal partial class PageContentReader
                 }
                 else
                 {
-                    if (PdfUtil.aors(header, "ET"))
+                    if (PdfUtil.EndsWithText(header, "ET"))
                     {
                         result = new TitleText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "q"))
+                    else if (PdfUtil.EndsWithText(header, "q"))
                     {
                         result = new RemarkText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Q") || header == "Q")
+                    else if (PdfUtil.EndsWithText(header, "Q") || header == "Q")
                     {
                         result = new QuoteText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Do"))
+                    else if (PdfUtil.EndsWithText(header, "Do"))
                     {
                         result = new CodedText32();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tm"))
+                    else if (PdfUtil.EndsWithText(header, "Tm"))
                     {
                         result = new CodedText42();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tj"))
+                    else if (PdfUtil.EndsWithText(header, "Tj"))
                     {
                         result = new CodedText44();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "TJ"))
+                    else if (PdfUtil.EndsWithText(header, "TJ"))
                     {
                         result = new CodedText45();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Td"))
+                    else if (PdfUtil.EndsWithText(header, "Td"))
                     {
                         result = new CodedText40();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "TD"))
+                    else if (PdfUtil.EndsWithText(header, "TD"))
                     {
                         result = new CodedText41();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tr"))
+                    else if (PdfUtil.EndsWithText(header, "Tr"))
                     {
                         result = new CodedText38();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tf"))
+                    else if (PdfUtil.EndsWithText(header, "Tf"))
                     {
                         result = new CodedText37();
                         break;
                     }
-                    else if (PdfUtil.aorq(header, "T*"))
+                    else if (PdfUtil.EndsWithText(header, "T*"))
                     {
                         result = new CodedText43();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tc"))
+                    else if (PdfUtil.EndsWithText(header, "Tc"))
                     {
                         result = new CodedText33();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tw"))
+                    else if (PdfUtil.EndsWithText(header, "Tw"))
                     {
                         result = new CodedText34();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Tz"))
+                    else if (PdfUtil.EndsWithText(header, "Tz"))
                     {
                         result = new CodedText35();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "TL"))
+                    else if (PdfUtil.EndsWithText(header, "TL"))
                     {
                         result = new CodedText36();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "Ts"))
+                    else if (PdfUtil.EndsWithText(header, "Ts"))
                     {
                         result = new CodedText39();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "DP"))
+                    else if (PdfUtil.EndsWithText(header, "DP"))
                     {
                         result = new CodedText25();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "MP"))
+                    else if (PdfUtil.EndsWithText(header, "MP"))
                     {
                         result = new CodedText24();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BMC"))
+                    else if (PdfUtil.EndsWithText(header, "BMC"))
                     {
                         result = new CodedText26();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "BDC"))
+                    else if (PdfUtil.EndsWithText(header, "BDC"))
                     {
                         result = new CodedText27();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "EMC"))
+                    else if (PdfUtil.EndsWithText(header, "EMC"))
                     {
                         result = new CodedText28();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "SCN"))
+                    else if (PdfUtil.EndsWithText(header, "SCN"))
                     {
                         result = new ListText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "scn"))
+                    else if (PdfUtil.EndsWithText(header, "scn"))
                     {
                         result = new StepText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "w"))
+                    else if (PdfUtil.EndsWithText(header, "w"))
                     {
                         result = new CodedText16();
                         break;
                     }
-                    else if (PdfUtil.aorq(header, "'"))
+                    else if (PdfUtil.EndsWithText(header, "'"))
                     {
                         result = new CodedText46();
                         break;
                     }
-                    else if (PdfUtil.aorq(header, "\""))
+                    else if (PdfUtil.EndsWithText(header, "\""))
                     {
                         result = new CodedText47();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "c"))
+                    else if (PdfUtil.EndsWithText(header, "c"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'm')
@@ -1912,12 +1912,12 @@ internal partial class PageContentReader
                         }
                         break;
                     }
-                    else if (PdfUtil.aors(header, "CS"))
+                    else if (PdfUtil.EndsWithText(header, "CS"))
                     {
                         result = new LinkText();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "SC"))
+                    else if (PdfUtil.EndsWithText(header, "SC"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1933,7 +1933,7 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "sc"))
+                    else if (PdfUtil.EndsWithText(header, "sc"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'n' || next == ' ' || next == '\r' || next == '\n')
@@ -1943,27 +1943,27 @@ internal partial class PageContentReader
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.aors(header, "RG"))
+                    else if (PdfUtil.EndsWithText(header, "RG"))
                     {
                         result = new CodedText1();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "rg"))
+                    else if (PdfUtil.EndsWithText(header, "rg"))
                     {
                         result = new CodedText2();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "K"))
+                    else if (PdfUtil.EndsWithText(header, "K"))
                     {
                         result = new CodedText3();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "k"))
+                    else if (PdfUtil.EndsWithText(header, "k"))
                     {
                         result = new CodedText4();
                         break;
                     }
-                    else if (PdfUtil.aors(header, "g"))
+                    else if (PdfUtil.EndsWithText(header, "g"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 's')
@@ -1976,7 +1976,7 @@ internal partial class PageContentReader
                         stream.Seek(-1L, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.aors(header, "G"))
+                    else if (PdfUtil.EndsWithText(header, "G"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'S')

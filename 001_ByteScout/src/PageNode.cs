@@ -79,7 +79,7 @@ internal class PageNode
 				string text = node["/Resources"];
 				if(!PdfUtil.StartsWithChar(text, '<'))
 				{
-					int resourcesNumber = PdfUtil.ParseObjectNumber(text);
+					int resourcesNumber = PdfUtil.GetObjectNumber(text);
 					resources = this.document.GetObjectDictionary(resourcesNumber);
 					break;
 				}
@@ -98,7 +98,7 @@ internal class PageNode
 			PdfDictionary xObjects;
 			if(!PdfUtil.StartsWithChar(xObjectText, '<'))
 			{
-				int xObjectsNumber = PdfUtil.ParseObjectNumber(xObjectText);
+				int xObjectsNumber = PdfUtil.GetObjectNumber(xObjectText);
 				xObjects = this.document.GetObjectDictionary(xObjectsNumber);
 			}
 			else
@@ -109,7 +109,7 @@ internal class PageNode
 			foreach(DictionaryEntry entry in xObjects)
 			{
 				int id;
-				if(PdfUtil.TryParseObjectNumber((string)entry.Value, out id))
+				if(PdfUtil.TryParseReference((string)entry.Value, out id))
 				{
 					ids.Add(id);
 				}
@@ -119,7 +119,7 @@ internal class PageNode
 	}
 	protected PdfDictionary ResolveDictionary(string reference)
 	{
-		int number = PdfUtil.ParseObjectNumber(reference);
+		int number = PdfUtil.GetObjectNumber(reference);
 		return this.document.GetObjectDictionary(number);
 	}
 	#endregion

@@ -14,8 +14,8 @@ internal class PathConverter
         AffineMatrix transform = new AffineMatrix(segment.StartMatrix[0, 0], segment.StartMatrix[0, 1], segment.StartMatrix[1, 0], segment.StartMatrix[1, 1], segment.StartMatrix[2, 0], segment.StartMatrix[2, 1]);
         // Origin of the rotated page. With a rotation of 90 degrees, X and Y swap roles, so
         // originY takes minX and originX takes minY.
-        double originY = Math.Abs(Math.Cos(PdfUtil.aoqa(rotation))) * minY + Math.Abs(Math.Sin(PdfUtil.aoqa(rotation))) * minX;
-        double originX = Math.Abs(Math.Sin(PdfUtil.aoqa(rotation))) * minY + Math.Abs(Math.Cos(PdfUtil.aoqa(rotation))) * minX;
+        double originY = Math.Abs(Math.Cos(PdfUtil.ToRadians(rotation))) * minY + Math.Abs(Math.Sin(PdfUtil.ToRadians(rotation))) * minX;
+        double originX = Math.Abs(Math.Sin(PdfUtil.ToRadians(rotation))) * minY + Math.Abs(Math.Cos(PdfUtil.ToRadians(rotation))) * minX;
         PointD currentPoint = new PointD(0.0, 0.0);
         PointD startPoint = new PointD(0.0, 0.0);
         StringReader stringReader = new StringReader(segment.Text);
@@ -46,7 +46,7 @@ internal class PathConverter
             {
                 continue;
             }
-            if (PdfUtil.aors(text, "m"))
+            if (PdfUtil.EndsWithText(text, "m"))
             {
                 string[] array = text.Split(new char[]
                 {
@@ -58,8 +58,8 @@ internal class PathConverter
                 {
                     continue;
                 }
-                double x = PdfUtil.aoqo(array[array.Length - 3]);
-                double y = PdfUtil.aoqo(array[array.Length - 2]);
+                double x = PdfUtil.ParseFloat(array[array.Length - 3]);
+                double y = PdfUtil.ParseFloat(array[array.Length - 2]);
                 PointD[] points = new PointD[]
                 {
                     new PointD(x, y)
@@ -85,7 +85,7 @@ internal class PathConverter
                 current = points[0];
                 subpathStart = new PointD(current.X * 1.0, current.Y * 1.0);
             }
-            else if (PdfUtil.aors(text, "v"))
+            else if (PdfUtil.EndsWithText(text, "v"))
             {
                 hasSegments = true;
                 string[] array = text.Split(new char[]
@@ -96,10 +96,10 @@ internal class PathConverter
                 {
                     continue;
                 }
-                double endX = PdfUtil.aoqo(array[array.Length - 3]);
-                double endY = PdfUtil.aoqo(array[array.Length - 2]);
-                double controlX = PdfUtil.aoqo(array[array.Length - 5]);
-                double controlY = PdfUtil.aoqo(array[array.Length - 4]);
+                double endX = PdfUtil.ParseFloat(array[array.Length - 3]);
+                double endY = PdfUtil.ParseFloat(array[array.Length - 2]);
+                double controlX = PdfUtil.ParseFloat(array[array.Length - 5]);
+                double controlY = PdfUtil.ParseFloat(array[array.Length - 4]);
                 PointD[] points = new PointD[]
                 {
                     new PointD(endX, endY)
@@ -121,17 +121,17 @@ internal class PathConverter
                 fillPath.AddBezier(current.ToPointF(), current.ToPointF(), controlPoint.ToPointF(), endPoint.ToPointF());
                 current = endPoint;
             }
-            else if (PdfUtil.aors(text, "y"))
+            else if (PdfUtil.EndsWithText(text, "y"))
             {
                 hasSegments = true;
                 string[] array = text.Split(new char[]
                 {
                     ' '
                 });
-                double endX = PdfUtil.aoqo(array[array.Length - 3]);
-                double endY = PdfUtil.aoqo(array[array.Length - 2]);
-                double controlX = PdfUtil.aoqo(array[array.Length - 5]);
-                double controlY = PdfUtil.aoqo(array[array.Length - 4]);
+                double endX = PdfUtil.ParseFloat(array[array.Length - 3]);
+                double endY = PdfUtil.ParseFloat(array[array.Length - 2]);
+                double controlX = PdfUtil.ParseFloat(array[array.Length - 5]);
+                double controlY = PdfUtil.ParseFloat(array[array.Length - 4]);
                 PointD[] points = new PointD[]
                 {
                     new PointD(endX, endY)
@@ -153,7 +153,7 @@ internal class PathConverter
                 fillPath.AddBezier(current.ToPointF(), controlPoint.ToPointF(), endPoint.ToPointF(), endPoint.ToPointF());
                 current = endPoint;
             }
-            else if (PdfUtil.aors(text, "c"))
+            else if (PdfUtil.EndsWithText(text, "c"))
             {
                 string[] array = text.Split(new char[]
                 {
@@ -164,12 +164,12 @@ internal class PathConverter
                     continue;
                 }
                 hasSegments = true;
-                double endX = PdfUtil.aoqo(array[array.Length - 3]);
-                double endY = PdfUtil.aoqo(array[array.Length - 2]);
-                double control2X = PdfUtil.aoqo(array[array.Length - 5]);
-                double control2Y = PdfUtil.aoqo(array[array.Length - 4]);
-                double control1X = PdfUtil.aoqo(array[array.Length - 7]);
-                double control1Y = PdfUtil.aoqo(array[array.Length - 6]);
+                double endX = PdfUtil.ParseFloat(array[array.Length - 3]);
+                double endY = PdfUtil.ParseFloat(array[array.Length - 2]);
+                double control2X = PdfUtil.ParseFloat(array[array.Length - 5]);
+                double control2Y = PdfUtil.ParseFloat(array[array.Length - 4]);
+                double control1X = PdfUtil.ParseFloat(array[array.Length - 7]);
+                double control1Y = PdfUtil.ParseFloat(array[array.Length - 6]);
                 PointD[] points = new PointD[]
                 {
                     new PointD(endX, endY)
@@ -196,14 +196,14 @@ internal class PathConverter
                 fillPath.AddBezier(current.ToPointF(), controlPoint1.ToPointF(), controlPoint2.ToPointF(), endPoint.ToPointF());
                 current = endPoint;
             }
-            else if (PdfUtil.aors(text, "l"))
+            else if (PdfUtil.EndsWithText(text, "l"))
             {
                 string[] array = text.Split(new char[]
                 {
                     ' '
                 });
-                double endX = PdfUtil.aoqo(array[array.Length - 3]);
-                double endY = PdfUtil.aoqo(array[array.Length - 2]);
+                double endX = PdfUtil.ParseFloat(array[array.Length - 3]);
+                double endY = PdfUtil.ParseFloat(array[array.Length - 2]);
                 PointD[] points = new PointD[]
                 {
                     new PointD(endX, endY)
@@ -235,7 +235,7 @@ internal class PathConverter
                 }
                 current = endPoint;
             }
-            else if (PdfUtil.aorq(text, "h"))
+            else if (PdfUtil.EndsWithText(text, "h"))
             {
                 // Draws the closing edge only when the subpath has segments and does not already
                 // end at its start point, then moves the current point back to the start.

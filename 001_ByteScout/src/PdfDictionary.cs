@@ -60,7 +60,7 @@ internal class PdfDictionary : Hashtable
             string s = (this["/First"] != null) ? this["/First"] : ((this["/F"] != null) ? this["/F"] : null);
             if (s == null)
                 return -1;
-            PdfUtil.aopm(s, ref firstOffset);
+            PdfUtil.TryParseInt(s, ref firstOffset);
             return firstOffset;
         }
     }
@@ -100,7 +100,7 @@ internal class PdfDictionary : Hashtable
                 return null;
             // An array holds one dictionary per filter, as in "[<<...>> null]". Each element is
             // read in turn and the rest of the text is carried on after it.
-            if (PdfUtil.aord(s, '['))
+            if (PdfUtil.StartsWithChar(s, '['))
             {
                 s = s.Substring(1, s.Length - 2).Trim();
                 while (s.Length > 0)
@@ -130,7 +130,7 @@ internal class PdfDictionary : Hashtable
             string s = (this["/Predictor"] != null) ? this["/Predictor"] : this["/P"];
             if (s == null)
                 return -1;
-            PdfUtil.aopm(s, ref predictor);
+            PdfUtil.TryParseInt(s, ref predictor);
             return predictor;
         }
     }
@@ -145,7 +145,7 @@ internal class PdfDictionary : Hashtable
             string s = (this["/BitsPerComponent"] != null) ? this["/BitsPerComponent"] :  this["/BPC"];
             if (s == null)
                 return (bitsPerComponent = 8);
-            PdfUtil.aopm(s, ref bitsPerComponent);
+            PdfUtil.TryParseInt(s, ref bitsPerComponent);
             return bitsPerComponent;
         }
     }
@@ -159,7 +159,7 @@ internal class PdfDictionary : Hashtable
             string s = (this["/Colors"] != null) ? this["/Colors"]: this["/C"];
             if (s == null)
                 return -1;
-            PdfUtil.aopm(s, ref colors);
+            PdfUtil.TryParseInt(s, ref colors);
             return colors;
         }
     }
@@ -185,7 +185,7 @@ internal class PdfDictionary : Hashtable
             string s = (this["/Prev"] != null) ? this["/Prev"] : this["/Previous"];
             if (s == null)
                 return -1;
-            PdfUtil.aopm(s, ref previous);
+            PdfUtil.TryParseInt(s, ref previous);
             return previous;
         }
     }
@@ -295,7 +295,7 @@ internal class PdfDictionary : Hashtable
                 return earlyChange == 1;
             }
 
-            PdfUtil.aopm(s, ref earlyChange);
+            PdfUtil.TryParseInt(s, ref earlyChange);
             return earlyChange == 1;
         }
     }
@@ -321,7 +321,7 @@ internal class PdfDictionary : Hashtable
                 continue;
             // A value starting with '/' is written straight after its key, with no space between
             // them.
-            if (PdfUtil.aord((string)item.Value, '/'))
+            if (PdfUtil.StartsWithChar((string)item.Value, '/'))
                 str.Append((string)item.Key + (string)item.Value);
             else
                 str.Append((string)item.Key + " " + (string)item.Value);
@@ -397,7 +397,7 @@ internal class PdfDictionary : Hashtable
                 if (ch != '<')
                 {
                     head += ch;
-                    if (PdfUtil.aorq(head, "null"))
+                    if (PdfUtil.EndsWithText(head, "null"))
                     {
                         if (x < str.Length - 1 && str[x + 1] == ' ')
                             z = x + 1;

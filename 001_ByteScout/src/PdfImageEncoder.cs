@@ -72,7 +72,7 @@ using System.Drawing.Imaging;
                 if (o.Dictionary["/SMask"] != null)
                 {
                     if (o.Dictionary["/SMask"].StartsWith(pdfobject.Generation.ToString() + " ") == true &&
-                        PdfUtil.aosb(o.Dictionary["/SMask"], 'R') == true)
+                        PdfUtil.EndsWith(o.Dictionary["/SMask"], 'R') == true)
                     {
                         hasMask = true;
 
@@ -116,7 +116,7 @@ using System.Drawing.Imaging;
             //if mask is not none
             if (pdfobject.Dictionary["/Mask"] != null)
             {
-                if (PdfUtil.aord(pdfobject.Dictionary["/Mask"], '[') == true)
+                if (PdfUtil.StartsWithChar(pdfobject.Dictionary["/Mask"], '[') == true)
                 {
                     if (filter == ImageFilter.DCT)
                     {
@@ -161,7 +161,7 @@ using System.Drawing.Imaging;
 
             if (pdfobject.Dictionary["/ImageMask"] != null)
             {
-                if (PdfUtil.aorb(pdfobject.Dictionary["/ImageMask"], "true") == true)
+                if (PdfUtil.StartsWithText(pdfobject.Dictionary["/ImageMask"], "true") == true)
                 {
                     isMask = true;
 
@@ -295,7 +295,7 @@ using System.Drawing.Imaging;
             add.Add("/Height", bmp.Height.ToString());
             add.Add("/Width", bmp.Width.ToString());
 
-            PdfUtil.aooy(ref bmp);
+            PdfUtil.DisposeBitmap(ref bmp);
 
             return new StreamObject(0, 0, add, uu);
         }
@@ -314,7 +314,7 @@ using System.Drawing.Imaging;
                 if (o.Dictionary["/SMask"] != null)
                 {
                     if (o.Dictionary["/SMask"].StartsWith(pdfobject.Generation.ToString() + " ") == true &&
-                        PdfUtil.aosb(o.Dictionary["/SMask"], 'R') == true)
+                        PdfUtil.EndsWith(o.Dictionary["/SMask"], 'R') == true)
                     {
                         hasMask = true;
 
@@ -357,7 +357,7 @@ using System.Drawing.Imaging;
             //if mask is not none
             if (pdfobject.Dictionary["/Mask"] != null)
             {
-                if (PdfUtil.aord(pdfobject.Dictionary["/Mask"], '[') == true)
+                if (PdfUtil.StartsWithChar(pdfobject.Dictionary["/Mask"], '[') == true)
                 {
                     if (filter == ImageFilter.DCT)
                     {
@@ -398,7 +398,7 @@ using System.Drawing.Imaging;
 
             if (pdfobject.Dictionary["/ImageMask"] != null)
             {
-                if (PdfUtil.aorb(pdfobject.Dictionary["/ImageMask"], "true") == true)
+                if (PdfUtil.StartsWithText(pdfobject.Dictionary["/ImageMask"], "true") == true)
                 {
                     isMask = true;
 
@@ -468,7 +468,7 @@ using System.Drawing.Imaging;
             add.Add("/Height", newbmp.Height.ToString());
             add.Add("/Width", newbmp.Width.ToString());
 
-            PdfUtil.aooy(ref newbmp);
+            PdfUtil.DisposeBitmap(ref newbmp);
 
             return new StreamObject(0, 0, add, uu);
         }
@@ -664,6 +664,6 @@ using System.Drawing.Imaging;
 
         public void Dispose()
         {
-            PdfUtil.aooy(ref image);
+            PdfUtil.DisposeBitmap(ref image);
         }
     }

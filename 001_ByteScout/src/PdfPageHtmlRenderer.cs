@@ -63,8 +63,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         double x1 = Math.Abs(width * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
         double y1 = Math.Abs(width * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-        int newWidth = (int)cxd.aoqj(x1);
-        int newHeight = (int)cxd.aoqj(y1);
+        int newWidth = (int)PdfUtil.aoqj(x1);
+        int newHeight = (int)PdfUtil.aoqj(y1);
         if (angle != 0)
         {
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
@@ -90,8 +90,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             x1 = Math.Abs(nw * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
             y1 = Math.Abs(nw * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-            newWidth = Math.Max(1, (int)cxd.aoqj(x1));
-            newHeight = Math.Max(1, (int)cxd.aoqj(y1));
+            newWidth = Math.Max(1, (int)PdfUtil.aoqj(x1));
+            newHeight = Math.Max(1, (int)PdfUtil.aoqj(y1));
 
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics g3 = System.Drawing.Graphics.FromImage(newBitmap);
@@ -138,22 +138,22 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 // Images go to a "<name>.images" folder beside the document, and the file name is
                 // the percent-encoded segment text. OpenWrite does not truncate, so a shorter
                 // image saved over an older file keeps its old tail.
-                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.cgev), cxd.aote(Document.cgeu) + ".images" );
+                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.cgev), PdfUtil.GetBaseName(Document.cgeu) + ".images" );
                 if (!System.IO.Directory.Exists(tempDir)) System.IO.Directory.CreateDirectory(tempDir);
                 localFile = tempDir + "\\" + PercentEncode(segment.Text);
                 s = System.IO.File.OpenWrite(localFile);
             }
             switch (ImageFormat)
             {
-                case cxd.ImageType.jpg: b.Save(s, System.Drawing.Imaging.ImageFormat.Jpeg); break;
-                case cxd.ImageType.bmp: b.Save(s, System.Drawing.Imaging.ImageFormat.Bmp); break;
-                case cxd.ImageType.emf: b.Save(s, System.Drawing.Imaging.ImageFormat.Emf); break;
-                case cxd.ImageType.tif: b.Save(s, System.Drawing.Imaging.ImageFormat.Tiff); break;
-                case cxd.ImageType.gif: b.Save(s, System.Drawing.Imaging.ImageFormat.Gif); break;
-                case cxd.ImageType.png: b.Save(s, System.Drawing.Imaging.ImageFormat.Png); break;
+                case PdfUtil.ImageType.jpg: b.Save(s, System.Drawing.Imaging.ImageFormat.Jpeg); break;
+                case PdfUtil.ImageType.bmp: b.Save(s, System.Drawing.Imaging.ImageFormat.Bmp); break;
+                case PdfUtil.ImageType.emf: b.Save(s, System.Drawing.Imaging.ImageFormat.Emf); break;
+                case PdfUtil.ImageType.tif: b.Save(s, System.Drawing.Imaging.ImageFormat.Tiff); break;
+                case PdfUtil.ImageType.gif: b.Save(s, System.Drawing.Imaging.ImageFormat.Gif); break;
+                case PdfUtil.ImageType.png: b.Save(s, System.Drawing.Imaging.ImageFormat.Png); break;
                 // WebP is written only when the native library loads, with quality 75. Otherwise
                 // the stream stays empty and an empty file or data URI is returned.
-                case cxd.ImageType.webp:
+                case PdfUtil.ImageType.webp:
                     if (NativeLibraryLoader.IsLibWebpAvailable())
                     {
                         using (WebpEncoder enc = new WebpEncoder())
@@ -194,8 +194,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         adm[2, 0] = adm[2, 0] + OffsetX;
         adm[2, 1] = adm[2, 1] + OffsetY2;
 
-        int height = cxd.aoqk(im.Height * ScaleY);
-        int width = cxd.aoqk(im.Width * ScaleX);
+        int height = PdfUtil.RoundToInt(im.Height * ScaleY);
+        int width = PdfUtil.RoundToInt(im.Width * ScaleX);
         int angle = im.Rotation;
         double theta = angle * Math.PI / 180;
         bool invertX = im[0, 0] < 0 && im[0, 1] == 0 && im[1, 0] == 0 && im[1, 1] > 0;
@@ -238,16 +238,16 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         // These are the page crop offsets, mixed by the page rotation. The result in xoffset is
         // subtracted from y and the result in yoffset from x.
-        double xoffset = Math.Abs(Math.Cos(cxd.aoqa(Rotation2))) * BoxHeight + Math.Abs(Math.Sin(cxd.aoqa(Rotation2))) * BoxLeft;
-        double yoffset = Math.Abs(Math.Sin(cxd.aoqa(Rotation2))) * BoxHeight + Math.Abs(Math.Cos(cxd.aoqa(Rotation2))) * BoxLeft;
+        double xoffset = Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
+        double yoffset = Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
 
         // y is flipped against the rotated page height, so PDF bottom-up becomes HTML top-down.
-        int top = cxd.aoqk(ScaleY * (RotatedHeight - (im[2, 1] - xoffset)) + actualY + PageScale);
-        int left = cxd.aoqk(ScaleX * (im[2, 0] - yoffset) + actualX);
+        int top = PdfUtil.RoundToInt(ScaleY * (RotatedHeight - (im[2, 1] - xoffset)) + actualY + PageScale);
+        int left = PdfUtil.RoundToInt(ScaleX * (im[2, 0] - yoffset) + actualX);
         return "top:" + top.ToString() + "px;left:" + left.ToString() + "px;";
     }
 
-    public static PdfPageHtmlRenderer[] CreateForDocument(PdfDocument pdf, cxd.ImageType imageType)
+    public static PdfPageHtmlRenderer[] CreateForDocument(PdfDocument pdf, PdfUtil.ImageType imageType)
     {
         System.Collections.Generic.List<PdfPageHtmlRenderer> temp = new System.Collections.Generic.List<PdfPageHtmlRenderer>();
         for (int i = 0; i < pdf.cgfy.Count; i++)
@@ -259,13 +259,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
         return temp.ToArray();
     }
 
-    public static PdfPageHtmlRenderer CreateForPage(int objID, PdfDocument pdf, cxd.ImageType imageType)
+    public static PdfPageHtmlRenderer CreateForPage(int objID, PdfDocument pdf, PdfUtil.ImageType imageType)
     {
         PdfPageHtmlRenderer nnm = new PdfPageHtmlRenderer(objID, pdf, imageType) { AlternateOrder = true };
         return nnm;
     }
 
-    private PdfPageHtmlRenderer(int objID, PdfDocument pdf, cxd.ImageType imgType) : base(objID, pdf)
+    private PdfPageHtmlRenderer(int objID, PdfDocument pdf, PdfUtil.ImageType imgType) : base(objID, pdf)
     {
         ContextId = -1;
         for (int i = 0; i < pdf.cgfy.Count; i++)
@@ -301,16 +301,16 @@ internal class PdfPageHtmlRenderer : BlockLayout
         string result = "";
         string apRef = annot["/AP"];
         PdfDictionary form = null;
-        if (cxd.aorb(apRef, "<<"))
+        if (PdfUtil.StartsWithText(apRef, "<<"))
         {
             form = new PdfDictionary(apRef);
         }
         else
         {
-            form = Document.anrb(cxd.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+            form = Document.anrb(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
         }
         apRef = form["/N"];
-        form = Document.anrb(cxd.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        form = Document.anrb(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
 
         string bbox = form["/BBox"];
         bbox = bbox.Substring(1, bbox.Length - 2).Trim();
@@ -319,8 +319,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             bbox = bbox.Replace("  ", " ");
         }
         string[] coords = bbox.Split(new char[] { ' ' });
-        double x = cxd.aoqo(coords[0]) + offsetX;
-        double y = cxd.aoqo(coords[1]) + offsetY;
+        double x = PdfUtil.ParseFloat(coords[0]) + offsetX;
+        double y = PdfUtil.ParseFloat(coords[1]) + offsetY;
 
         PageContentReader reader = new PageContentReader(ResourceTag, false, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight, BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, false);
         // Fonts and color spaces come from the form's own resources, falling back to the page's
@@ -357,7 +357,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         List<StreamObject> pageStreams;
         PageContentReader.ResolveResources(ref form, ref Document, out extraStreams, out pageStreams);
 
-        StreamObject content = Document.anrh(cxd.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        StreamObject content = Document.anrh(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
         System.IO.MemoryStream data = new System.IO.MemoryStream(PdfFilterDecoder.DecodeStreamData(content, Document));
         List<TextSegment> segments = reader.ParseOperators(ref data, ref fonts, ref interpreter, ref pageStreams, ref extraStreams, ref colorSpaces, ref Document, true, false, new PageContentReader.FormXObjectHandler(aqrt), null);
         data.Close();
@@ -369,8 +369,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         foreach (TextSegment seg in segments)
         {
             result += "<DIV id=\"object" + content.Generation.ToString() + "\"style=\"" + GetTextStyle(seg.StartMatrix, seg, seg.EndMatrix, false) + "position:absolute;z-index:2;" + BuildPositionStyle(seg.EndMatrix, seg, seg.StartMatrix) + TextDecorationCss(seg) + BuildFontSizeStyle(seg) + FontFamilyCss(seg.Font) + "\"><nobr>";
-            seg.Text = cxd.aouj(seg.Text);
-            result += cxd.aoqf(seg.Text);
+            seg.Text = PdfUtil.aouj(seg.Text);
+            result += PdfUtil.HtmlEncode(seg.Text);
             result += "</nobr></DIV>\r\n";
         }
         return result;
@@ -408,8 +408,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     a += " title=\"" + EncodeText(Document.anqo(annot["/T"])) + "\r" + EncodeText(Document.anqo(annot["/Contents"])) + "\"></DIV>";
                     if (annot["/AP"] != null)
                     {
-                        double rectX = cxd.aoqo(parts[0]);
-                        double rectY = cxd.aoqo(parts[1]);
+                        double rectX = PdfUtil.ParseFloat(parts[0]);
+                        double rectY = PdfUtil.ParseFloat(parts[1]);
                         a += RenderAppearanceStream(annot, rectY, rectX);
                     }
                 }
@@ -427,8 +427,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int x = (int)Math.Round(xywh[0], 0);
                     int y = (int)Math.Round(xywh[1], 0);
 
-                    string contents = cxd.aoqf(Document.anqo(annot["/Contents"]));
-                    string title = cxd.aoqf(Document.anqo(annot["/T"]));
+                    string contents = PdfUtil.HtmlEncode(Document.anqo(annot["/Contents"]));
+                    string title = PdfUtil.HtmlEncode(Document.anqo(annot["/T"]));
                     string id = "annot" + annot["/MyAdictId"];
                     // Every CR/LF form is first normalised to LF, so each line break becomes
                     // exactly one <br />.
@@ -444,13 +444,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
             {
                 string actionRef = annot["/A"];
                 PdfDictionary action = null;
-                if (cxd.aorb(actionRef, "<<"))
+                if (PdfUtil.StartsWithText(actionRef, "<<"))
                 {
                     action = new PdfDictionary(actionRef);
                 }
                 else
                 {
-                    action = Document.anrb(cxd.aopk(actionRef.Split(new char[] { ' ', '\n' })[0]));
+                    action = Document.anrb(PdfUtil.ParseInt(actionRef.Split(new char[] { ' ', '\n' })[0]));
                 }
                 if (action["/URI"] != null)
                 {
@@ -462,12 +462,12 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int h = (int)Math.Round(xywh[3], 0);
 
                     a += "<DIV style=\"position:absolute;z-index:2;" + GetRotationStyle(Rotation2, w, h) + "left:" + x.ToString() + "px;top:" + y.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\"";
-                    a += " title=\"" + cxd.aoqf(Document.anqo(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.anqo(action["/URI"])) + "';\"></DIV>";
+                    a += " title=\"" + PdfUtil.HtmlEncode(Document.anqo(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.anqo(action["/URI"])) + "';\"></DIV>";
                 }
             }
 
             // Same end-of-item separator as for form fields, tested on the accumulated string.
-            if (a.Length > 0 && !cxd.aosf(a))
+            if (a.Length > 0 && !PdfUtil.aosf(a))
                 a += "\r\n";
         }
         return a;
@@ -491,9 +491,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         if (cun["/Opt"] != null)
                         {
                             var opt = cun["/Opt"];
-                            if (!cxd.aord(opt, '['))
+                            if (!PdfUtil.StartsWithChar(opt, '['))
                             {
-                                opt = Document.anrx(cxd.aopk(opt.Split(new char[] { ' ', '\n' })[0]));
+                                opt = Document.anrx(PdfUtil.ParseInt(opt.Split(new char[] { ' ', '\n' })[0]));
                             }
     
                             bool start = false;
@@ -558,11 +558,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             // whenever both are present.
                             if (cun["/DV"] != null)
                             {
-                                dv = cxd.aoqf(this.Document.anqo(cun["/DV"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.anqo(cun["/DV"]));
                             }
                             if (cun["/V"] != null)
                             {
-                                dv = cxd.aoqf(this.Document.anqo(cun["/V"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.anqo(cun["/V"]));
                             }
 
                             System.Collections.Generic.List<int> selected = new System.Collections.Generic.List<int>();
@@ -573,9 +573,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 var ss = cun["/I"];
 
-                                if (!cxd.aord(ss, '['))
+                                if (!PdfUtil.StartsWithChar(ss, '['))
                                 {
-                                    ss = this.Document.anrx(cxd.aopk(ss.Split(new char[] { ' ', '\n' })[0]));
+                                    ss = this.Document.anrx(PdfUtil.ParseInt(ss.Split(new char[] { ' ', '\n' })[0]));
                                 }
 
                                 // Removes the surrounding brackets and collapses runs of spaces so
@@ -588,7 +588,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 }
                                 foreach (var s in ss.Split(new char[] { ' ' }))
                                 {
-                                    selected.Add(cxd.aopk(s));
+                                    selected.Add(PdfUtil.ParseInt(s));
                                 }
                             }
                             
@@ -648,14 +648,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 content = this.Document.anqo(cun["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">" + cxd.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
                         }                        
                     }
                     else if (cun["/FT"] == "/Btn")
                     {
                         // A missing /Ff counts as 0, which leaves both bits clear and sends the
                         // field to the checkbox branch.
-                        int flags = cxd.aopk(cun["/Ff"] ?? "0");
+                        int flags = PdfUtil.ParseInt(cun["/Ff"] ?? "0");
 						// BitArray built from one int numbers bits from the least significant end,
 						// so barr[16] is mask 0x10000 and barr[15] is mask 0x8000. The push-button
 						// test runs first, so a field with both bits set renders as a button.
@@ -750,7 +750,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     var pobj = cun["/Parent"];
                     // Keeps only the object number of an indirect reference such as "12 0 R".
                     pobj = pobj.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary parent = this.Document.anrb(cxd.aopk(pobj));
+                    PdfDictionary parent = this.Document.anrb(PdfUtil.ParseInt(pobj));
                     if (parent["/FT"] == "/Tx")
                     {
 
@@ -778,14 +778,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 content = this.Document.anqo(parent["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(parent["/T"])) + "\">" + cxd.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(parent["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
                         }                        
                     }
                     else
                     {
 						if( parent["/Ff"] != null )
 						{
-							int flags = cxd.aopk( parent["/Ff"] );
+							int flags = PdfUtil.ParseInt( parent["/Ff"] );
 							// 0x8000 is bit 15, the same bit that the direct /Btn branch reads as
 							// barr[15] for radio buttons.
 							bool isRadio = (flags & 0x8000) != 0; // 16th bit (counting starts at 0)
@@ -824,7 +824,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             // The helper is given the builder so far and decides whether a line break is appended
             // after this annotation's markup. This runs once per annotation, including ones that
             // emit nothing.
-            if (a.Length > 0 && !cxd.aosh(a))
+            if (a.Length > 0 && !PdfUtil.EndsWithNewLine(a))
                 a.Append("\r\n");
         }
         return a.ToString();
@@ -834,7 +834,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         StringBuilder b = new StringBuilder();
 
-        int height = cxd.aoqk(ScaleY * RotatedHeight);
+        int height = PdfUtil.RoundToInt(ScaleY * RotatedHeight);
 
 		// height is the rotated page height in pixels, passed as the y limit of the text pass.
 		System.Text.StringBuilder text = this.HTMLChars ? this._private_ProcessHTMLGetText(0, height, 0) : this._private_ProcessGetText(0, height, 0);
@@ -887,11 +887,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (Searchable)
                 {
-                    lkm += cxd.aopp(cxd.aoqf(jj));
+                    lkm += PdfUtil.aopp(PdfUtil.HtmlEncode(jj));
                 }
                 else
                 {
-                    lkm += cxd.aoqf(jj);
+                    lkm += PdfUtil.HtmlEncode(jj);
                 }
 
                 // Steps back one, because the inner loop already moved past the run and the for
@@ -968,14 +968,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         string value = content.Substring(content.IndexOf("top:") + 4);
         value = value.Substring(0, value.IndexOf("px;"));
-        top = cxd.aopk(value);
+        top = PdfUtil.ParseInt(value);
 
         value = content.Substring(content.IndexOf("left:") + 5);
         value = value.Substring(0, value.IndexOf("px;"));
-        left = cxd.aopk(value);
+        left = PdfUtil.ParseInt(value);
 
         content = content.Substring(content.IndexOf(">") + 1);
-        if (cxd.aorb(content, "\r\n"))
+        if (PdfUtil.StartsWithText(content, "\r\n"))
         {
             content = content.Substring(2);
         }
@@ -1109,7 +1109,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             block = html.Substring(start, end);
             value = block.Substring(block.IndexOf("top:") + 4);
             value = value.Substring(0, value.IndexOf("px"));
-            top = cxd.aopk(value);
+            top = PdfUtil.ParseInt(value);
             html = html.Substring(end);
 
             while (block.IndexOf("\r\n&nbsp;") > -1)
@@ -1124,12 +1124,12 @@ internal class PdfPageHtmlRenderer : BlockLayout
         foreach (DictionaryEntry entry in blocks)
         {
             string text = (string)entry.Key;
-            if (first && cxd.aorb(text, "<P") && text.IndexOf("font-size:") > -1)
+            if (first && PdfUtil.StartsWithText(text, "<P") && text.IndexOf("font-size:") > -1)
             {
                 int blockTop = (int)entry.Value;
                 string size = text.Substring(text.IndexOf("font-size:") + 10);
                 size = size.Substring(0, size.IndexOf("px"));
-                int fontSize = cxd.aopk(size);
+                int fontSize = PdfUtil.ParseInt(size);
                 while (blockTop > fontSize)
                 {
                     blockTop -= fontSize * 2;
@@ -1212,7 +1212,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 if (dtx.appp.apsk[word] != double.MinValue)
                                 {
-                                    appendText.Append(cxd.aoqf(dtx.appp.Text[word].ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(dtx.appp.Text[word].ToString()));
                                 }
                                 else
                                 {
@@ -1235,7 +1235,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 }
                                 else
                                 {
-                                    appendText.Append(cxd.aoqf(s.ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(s.ToString()));
                                 }
                             }
                             else
@@ -1283,7 +1283,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     }
 
                     if (Searchable)
-                        txt = cxd.aopp(txt);
+                        txt = PdfUtil.aopp(txt);
 
                     if (txt.Length > 0)
                     {
@@ -1397,7 +1397,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private static string EncodeText(string value)
     {
-        return value == null ? null : cxd.aoqf(value);
+        return value == null ? null : PdfUtil.HtmlEncode(value);
     }
 
     private static string EscapeScriptString(string value)

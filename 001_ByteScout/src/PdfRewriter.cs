@@ -24,7 +24,7 @@ internal class PdfRewriter : System.IDisposable
 			return false;
 		}
 		int start = (int)stream.Position;
-		byte[] bytes = PdfUtil.aoqt(text);
+		byte[] bytes = PdfUtil.ToAsciiBytes(text);
 		stream.Seek((long)(-1 * bytes.Length), System.IO.SeekOrigin.Current);
 		for (int i = 0; i < bytes.Length; i++)
 		{
@@ -153,17 +153,17 @@ internal class PdfRewriter : System.IDisposable
 				this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
 				this.Document.antc();
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
 				this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 				memoryStream = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
@@ -207,9 +207,9 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				index++;
 			}
 			while (this.Document.anob.Position != this.Document.anob.Length)
@@ -236,7 +236,7 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
@@ -307,9 +307,9 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				objectIndex++;
 			}
 			else if (this.Document.anob.Position <= section.Size)
@@ -327,7 +327,7 @@ internal class PdfRewriter : System.IDisposable
 				if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
 				{
 					System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-					while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
@@ -338,15 +338,15 @@ internal class PdfRewriter : System.IDisposable
 						widthsText = widthsText.Replace("  ", " ");
 					}
 					uint[] widths = new uint[3];
-					widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[0]);
-					widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[1]);
-					widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[2]);
@@ -434,12 +434,12 @@ internal class PdfRewriter : System.IDisposable
 					int padding = 0;
 					string lengthText = section.Trailer["/Length"];
 					padding += lengthText.Length - entriesData.Length.ToString().Length;
-					padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+					padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 					System.IO.MemoryStream tail;
 					if (section.Trailer["/Prev"] != null)
 					{
 						string prevText = section.Trailer["/Prev"];
-						long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 						{
@@ -469,7 +469,7 @@ internal class PdfRewriter : System.IDisposable
 						if (prev < 0L)
 						{
 							padding -= prevText.Length - prev.ToString().Length;
-							prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						}
 						int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
 						sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
@@ -498,7 +498,7 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 					string widthsEntry = section.Trailer["/W"];
-					if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+					if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 					{
 						' '
 					})[1]) < 4)
@@ -543,7 +543,7 @@ internal class PdfRewriter : System.IDisposable
 						newWidths = newWidths + "4" + rest.Substring(1);
 						widthsInner = newWidths;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 						while (widthsTail.Position < widthsTail.Length)
 						{
 							sectionData.WriteByte((byte)widthsTail.ReadByte());
@@ -562,7 +562,7 @@ internal class PdfRewriter : System.IDisposable
 								string part = parts[p];
 								if (part != null && !(part == ""))
 								{
-									columns += PdfUtil.aopk(part);
+									columns += PdfUtil.ParseInt(part);
 								}
 							}
 							int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
@@ -582,7 +582,7 @@ internal class PdfRewriter : System.IDisposable
 							tail.Seek(-1L, System.IO.SeekOrigin.Current);
 							padding += columns.ToString().Length;
 							sectionData.Seek(0L, System.IO.SeekOrigin.End);
-							sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+							sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 							while (tail.Position < tail.Length)
 							{
 								sectionData.WriteByte((byte)tail.ReadByte());
@@ -602,7 +602,7 @@ internal class PdfRewriter : System.IDisposable
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					try
 					{
-						long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+						long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 						lengthDigits = lengthValue.ToString().Length;
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 						{
@@ -654,20 +654,20 @@ internal class PdfRewriter : System.IDisposable
 					}
 					this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 					entriesData.Close();
-					sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+					sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 					while (sectionData.Position != sectionData.Length)
 					{
 						this.Output.WriteByte((byte)sectionData.ReadByte());
 					}
 					sectionData.Close();
 					sectionData = new System.IO.MemoryStream();
-					while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
 					{
 						sectionData.WriteByte((byte)this.Document.anob.ReadByte());
 					}
-					if (PdfUtil.aoqu(ref sectionData, "startxref"))
+					if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 					{
-						while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+						while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 						{
 							sectionData.WriteByte(this.ReadSourceByte());
 						}
@@ -694,7 +694,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-						long startxref = PdfUtil.aopk(startxrefText);
+						long startxref = PdfUtil.ParseInt(startxrefText);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 						{
@@ -725,7 +725,7 @@ internal class PdfRewriter : System.IDisposable
 						if (startxref < 0L)
 						{
 							padding -= startxref.ToString().Length;
-							startxref = PdfUtil.aopk(startxrefText);
+							startxref = PdfUtil.ParseInt(startxrefText);
 							padding += startxref.ToString().Length;
 						}
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -771,7 +771,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					if (this.Document.anob.Position != this.Document.anob.Length)
 					{
-						this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+						this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 					}
 				}
 				else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
@@ -792,10 +792,10 @@ internal class PdfRewriter : System.IDisposable
 						});
 						if (parts.Length >= 3)
 						{
-							if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+							if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 							{
 								int width = parts[0].Length;
-								long entryOffset = PdfUtil.aopk(parts[0]);
+								long entryOffset = PdfUtil.ParseInt(parts[0]);
 								long tableShift = 0L;
 								using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 								{
@@ -823,7 +823,7 @@ internal class PdfRewriter : System.IDisposable
 								entryOffset += tableShift + objectShift;
 								if (entryOffset < 0L)
 								{
-									entryOffset = PdfUtil.aopk(parts[0]);
+									entryOffset = PdfUtil.ParseInt(parts[0]);
 								}
 								parts[0] = entryOffset.ToString();
 								while (parts[0].Length < width)
@@ -837,13 +837,13 @@ internal class PdfRewriter : System.IDisposable
 						{
 							lineText = lineText + " " + parts[p];
 						}
-						this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+						this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 					}
-					while (!PdfUtil.aoqu(ref line, "xref"))
+					while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 					{
 						line.WriteByte(this.ReadSourceByte());
 					}
-					if (!PdfUtil.aoqu(ref line, "startxref"))
+					if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
 						this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
 						line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
@@ -851,7 +851,7 @@ internal class PdfRewriter : System.IDisposable
 					int trailerPadding = 0;
 					if (section.Trailer["/Prev"] != null)
 					{
-						long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator11 = this.shifts.GetEnumerator())
 						{
@@ -882,7 +882,7 @@ internal class PdfRewriter : System.IDisposable
 						if (prev < 0L)
 						{
 							trailerPadding += prev.ToString().Length;
-							prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 							trailerPadding -= prev.ToString().Length;
 						}
 						int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
@@ -913,7 +913,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					if (section.Trailer["/XRefStm"] != null)
 					{
-						long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator13 = this.shifts.GetEnumerator())
 						{
@@ -930,7 +930,7 @@ internal class PdfRewriter : System.IDisposable
 						if (xrefStmOffset < 0L)
 						{
 							trailerPadding += xrefStmOffset.ToString().Length;
-							xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+							xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 							trailerPadding -= xrefStmOffset.ToString().Length;
 						}
 						long objectShift = 0L;
@@ -976,9 +976,9 @@ internal class PdfRewriter : System.IDisposable
 					int closePos = PdfUtil.aoqx(ref line, ">>");
 					System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
 					line = PdfUtil.aoqv(line, closePos);
-					if (PdfUtil.aoqu(ref line, "startxref"))
+					if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
-						long labelOffset = PdfUtil.aopk(section.Label);
+						long labelOffset = PdfUtil.ParseInt(section.Label);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator15 = this.shifts.GetEnumerator())
 						{
@@ -1009,7 +1009,7 @@ internal class PdfRewriter : System.IDisposable
 						if (labelOffset < 0L)
 						{
 							trailerPadding += labelOffset.ToString().Length;
-							labelOffset = PdfUtil.aopk(section.Label);
+							labelOffset = PdfUtil.ParseInt(section.Label);
 							trailerPadding -= labelOffset.ToString().Length;
 						}
 						char ch = ' ';
@@ -1026,7 +1026,7 @@ internal class PdfRewriter : System.IDisposable
 							ch = System.Convert.ToChar(this.Document.anob.ReadByte());
 						}
 						this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-						line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+						line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 					}
 					trailerPadding += 10;
 					while (trailerPadding > 0)
@@ -1070,9 +1070,9 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				objectIndex++;
 			}
 		}
@@ -1103,16 +1103,16 @@ internal class PdfRewriter : System.IDisposable
 		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
 		this.Document.antc();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 		{
-			if (PdfUtil.aoqu(ref memoryStream, "\r"))
+			if (PdfUtil.StreamEndsWith(ref memoryStream, "\r"))
 			{
 				memoryStream.WriteByte(this.ReadSourceByte());
-				if (PdfUtil.aoqu(ref memoryStream, "\n"))
+				if (PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 				{
 					break;
 				}
@@ -1126,7 +1126,7 @@ internal class PdfRewriter : System.IDisposable
 		}
 		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
@@ -1141,9 +1141,9 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
 			}
 			this.Document.anob.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			while (this.Document.anob.Position != this.Document.anob.Length)
 			{
 				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
@@ -1168,7 +1168,7 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
@@ -1214,9 +1214,9 @@ internal class PdfRewriter : System.IDisposable
 					this.Output.Write(buffer, 0, chunk);
 				}
 				this.Document.anob.Position = (long)objectEnd;
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			}
 			while (this.Document.anob.Position != section.Size)
 			{
@@ -1231,7 +1231,7 @@ internal class PdfRewriter : System.IDisposable
 			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 				{
 					sectionData.WriteByte(this.ReadSourceByte());
 				}
@@ -1242,16 +1242,16 @@ internal class PdfRewriter : System.IDisposable
 					widthsText = widthsText.Replace("  ", " ");
 				}
 				uint[] widths = new uint[3];
-				widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[0]);
-				widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[1]);
 				widths[1] = ((widths[1] < 4u) ? 4u : widths[1]);
-				widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[2]);
@@ -1331,12 +1331,12 @@ internal class PdfRewriter : System.IDisposable
 				int padding = 0;
 				string lengthText = section.Trailer["/Length"];
 				padding += lengthText.Length - entriesData.Length.ToString().Length;
-				padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+				padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 				System.IO.MemoryStream tail;
 				if (section.Trailer["/Prev"] != null)
 				{
 					string prevText = section.Trailer["/Prev"];
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator4 = this.shifts.GetEnumerator())
 					{
@@ -1358,7 +1358,7 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						padding -= prevText.Length - prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
 					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
@@ -1387,7 +1387,7 @@ internal class PdfRewriter : System.IDisposable
 					tail.Close();
 				}
 				string widthsEntry = section.Trailer["/W"];
-				if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+				if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 				{
 					' '
 				})[1]) < 4)
@@ -1432,7 +1432,7 @@ internal class PdfRewriter : System.IDisposable
 					newWidths = newWidths + "4" + rest.Substring(1);
 					widthsInner = newWidths;
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
-					sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+					sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 					while (widthsTail.Position < widthsTail.Length)
 					{
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
@@ -1451,7 +1451,7 @@ internal class PdfRewriter : System.IDisposable
 							string part = parts[p];
 							if (part != null && !(part == ""))
 							{
-								columns += PdfUtil.aopk(part);
+								columns += PdfUtil.ParseInt(part);
 							}
 						}
 						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
@@ -1471,7 +1471,7 @@ internal class PdfRewriter : System.IDisposable
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						padding += columns.ToString().Length;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 						while (tail.Position < tail.Length)
 						{
 							sectionData.WriteByte((byte)tail.ReadByte());
@@ -1491,7 +1491,7 @@ internal class PdfRewriter : System.IDisposable
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
 				{
-					long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+					long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 					lengthDigits = lengthValue.ToString().Length;
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -1543,20 +1543,20 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
 				{
 					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
 				}
-				if (PdfUtil.aoqu(ref sectionData, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 				{
-					while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
@@ -1583,7 +1583,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					tail.Seek(-1L, System.IO.SeekOrigin.Current);
 					startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-					long startxref = PdfUtil.aopk(startxrefText);
+					long startxref = PdfUtil.ParseInt(startxrefText);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 					{
@@ -1606,7 +1606,7 @@ internal class PdfRewriter : System.IDisposable
 					if (startxref < 0L)
 					{
 						padding -= startxref.ToString().Length;
-						startxref = PdfUtil.aopk(startxrefText);
+						startxref = PdfUtil.ParseInt(startxrefText);
 						padding += startxref.ToString().Length;
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -1663,7 +1663,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (this.Document.anob.Position != this.Document.anob.Length)
 				{
-					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 				}
 			}
 			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
@@ -1684,10 +1684,10 @@ internal class PdfRewriter : System.IDisposable
 					});
 					if (parts.Length >= 3)
 					{
-						if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+						if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 						{
 							int width = parts[0].Length;
-							long entryOffset = PdfUtil.aopk(parts[0]);
+							long entryOffset = PdfUtil.ParseInt(parts[0]);
 							long tableShift = 0L;
 							using (System.Collections.Generic.List<long[]>.Enumerator enumerator6 = this.shifts.GetEnumerator())
 							{
@@ -1707,7 +1707,7 @@ internal class PdfRewriter : System.IDisposable
 							}
 							if (entryOffset < 0L)
 							{
-								entryOffset = PdfUtil.aopk(parts[0]);
+								entryOffset = PdfUtil.ParseInt(parts[0]);
 							}
 							parts[0] = entryOffset.ToString();
 							while (parts[0].Length < width)
@@ -1721,13 +1721,13 @@ internal class PdfRewriter : System.IDisposable
 					{
 						lineText = lineText + " " + parts[p];
 					}
-					this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 				}
-				while (!PdfUtil.aoqu(ref line, "xref"))
+				while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 				{
 					line.WriteByte(this.ReadSourceByte());
 				}
-				if (!PdfUtil.aoqu(ref line, "startxref"))
+				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
 					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
@@ -1735,7 +1735,7 @@ internal class PdfRewriter : System.IDisposable
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
 				{
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 					{
@@ -1758,7 +1758,7 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						trailerPadding += prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
 					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
@@ -1789,7 +1789,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (section.Trailer["/XRefStm"] != null)
 				{
-					long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+					long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator8 = this.shifts.GetEnumerator())
 					{
@@ -1806,7 +1806,7 @@ internal class PdfRewriter : System.IDisposable
 					if (xrefStmOffset < 0L)
 					{
 						trailerPadding += xrefStmOffset.ToString().Length;
-						xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						trailerPadding -= xrefStmOffset.ToString().Length;
 					}
 					xrefStmOffset += tableShift;
@@ -1844,9 +1844,9 @@ internal class PdfRewriter : System.IDisposable
 				int closePos = PdfUtil.aoqx(ref line, ">>");
 				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
 				line = PdfUtil.aoqv(line, closePos);
-				if (PdfUtil.aoqu(ref line, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					long labelOffset = PdfUtil.aopk(section.Label);
+					long labelOffset = PdfUtil.ParseInt(section.Label);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 					{
@@ -1869,7 +1869,7 @@ internal class PdfRewriter : System.IDisposable
 					if (labelOffset < 0L)
 					{
 						trailerPadding += labelOffset.ToString().Length;
-						labelOffset = PdfUtil.aopk(section.Label);
+						labelOffset = PdfUtil.ParseInt(section.Label);
 						trailerPadding -= labelOffset.ToString().Length;
 					}
 					char ch = ' ';
@@ -1886,7 +1886,7 @@ internal class PdfRewriter : System.IDisposable
 						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
 					}
 					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+					line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
 				while (trailerPadding > 0)
@@ -1921,9 +1921,9 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.Write(buffer, 0, chunk);
 			}
 			this.Document.anob.Position = (long)objectEnd;
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 		}
 		while (this.Document.anob.Position < this.Document.anob.Length)
 		{
@@ -1952,17 +1952,17 @@ internal class PdfRewriter : System.IDisposable
 		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
 		this.Document.antc();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
 		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
@@ -1977,12 +1977,12 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
 			}
 			this.Document.anob.Seek(objectEnd, System.IO.SeekOrigin.Begin);
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
 				255
 			}, 0, 1);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			while (this.Document.anob.Position != this.Document.anob.Length)
 			{
 				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
@@ -2007,7 +2007,7 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
@@ -2053,12 +2053,12 @@ internal class PdfRewriter : System.IDisposable
 					this.Output.Write(buffer, 0, chunk);
 				}
 				this.Document.anob.Position = objectEnd;
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(new byte[]
 				{
 					255
 				}, 0, 1);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			}
 			while (this.Document.anob.Position != section.Size)
 			{
@@ -2073,7 +2073,7 @@ internal class PdfRewriter : System.IDisposable
 			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 				{
 					sectionData.WriteByte(this.ReadSourceByte());
 				}
@@ -2084,15 +2084,15 @@ internal class PdfRewriter : System.IDisposable
 					widthsText = widthsText.Replace("  ", " ");
 				}
 				uint[] widths = new uint[3];
-				widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[0]);
-				widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[1]);
-				widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[2]);
@@ -2172,12 +2172,12 @@ internal class PdfRewriter : System.IDisposable
 				int padding = 0;
 				string lengthText = section.Trailer["/Length"];
 				padding += lengthText.Length - entriesData.Length.ToString().Length;
-				padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+				padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 				System.IO.MemoryStream tail;
 				if (section.Trailer["/Prev"] != null)
 				{
 					string prevText = section.Trailer["/Prev"];
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator4 = this.shifts.GetEnumerator())
 					{
@@ -2199,7 +2199,7 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						padding -= prevText.Length - prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
 					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
@@ -2228,7 +2228,7 @@ internal class PdfRewriter : System.IDisposable
 					tail.Close();
 				}
 				string widthsEntry = section.Trailer["/W"];
-				if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+				if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 				{
 					' '
 				})[1]) < 4)
@@ -2273,7 +2273,7 @@ internal class PdfRewriter : System.IDisposable
 					newWidths = newWidths + "4" + rest.Substring(1);
 					widthsInner = newWidths;
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
-					sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+					sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 					while (widthsTail.Position < widthsTail.Length)
 					{
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
@@ -2292,7 +2292,7 @@ internal class PdfRewriter : System.IDisposable
 							string part = parts[p];
 							if (part != null && !(part == ""))
 							{
-								columns += PdfUtil.aopk(part);
+								columns += PdfUtil.ParseInt(part);
 							}
 						}
 						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
@@ -2312,7 +2312,7 @@ internal class PdfRewriter : System.IDisposable
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						padding += columns.ToString().Length;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 						while (tail.Position < tail.Length)
 						{
 							sectionData.WriteByte((byte)tail.ReadByte());
@@ -2332,7 +2332,7 @@ internal class PdfRewriter : System.IDisposable
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
 				{
-					long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+					long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 					lengthDigits = lengthValue.ToString().Length;
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -2384,20 +2384,20 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
 				{
 					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
 				}
-				if (PdfUtil.aoqu(ref sectionData, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 				{
-					while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
@@ -2424,7 +2424,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					tail.Seek(-1L, System.IO.SeekOrigin.Current);
 					startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-					long startxref = PdfUtil.aopk(startxrefText);
+					long startxref = PdfUtil.ParseInt(startxrefText);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 					{
@@ -2447,7 +2447,7 @@ internal class PdfRewriter : System.IDisposable
 					if (startxref < 0L)
 					{
 						padding -= startxref.ToString().Length;
-						startxref = PdfUtil.aopk(startxrefText);
+						startxref = PdfUtil.ParseInt(startxrefText);
 						padding += startxref.ToString().Length;
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -2497,7 +2497,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (this.Document.anob.Position != this.Document.anob.Length)
 				{
-					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 				}
 			}
 			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
@@ -2518,10 +2518,10 @@ internal class PdfRewriter : System.IDisposable
 					});
 					if (parts.Length >= 3)
 					{
-						if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+						if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 						{
 							int width = parts[0].Length;
-							long entryOffset = PdfUtil.aopk(parts[0]);
+							long entryOffset = PdfUtil.ParseInt(parts[0]);
 							long tableShift = 0L;
 							using (System.Collections.Generic.List<long[]>.Enumerator enumerator6 = this.shifts.GetEnumerator())
 							{
@@ -2541,7 +2541,7 @@ internal class PdfRewriter : System.IDisposable
 							}
 							if (entryOffset < 0L)
 							{
-								entryOffset = PdfUtil.aopk(parts[0]);
+								entryOffset = PdfUtil.ParseInt(parts[0]);
 							}
 							parts[0] = entryOffset.ToString();
 							while (parts[0].Length < width)
@@ -2555,13 +2555,13 @@ internal class PdfRewriter : System.IDisposable
 					{
 						lineText = lineText + " " + parts[p];
 					}
-					this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 				}
-				while (!PdfUtil.aoqu(ref line, "xref"))
+				while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 				{
 					line.WriteByte(this.ReadSourceByte());
 				}
-				if (!PdfUtil.aoqu(ref line, "startxref"))
+				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
 					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
@@ -2569,7 +2569,7 @@ internal class PdfRewriter : System.IDisposable
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
 				{
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 					{
@@ -2592,7 +2592,7 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						trailerPadding += prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
 					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
@@ -2623,7 +2623,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (section.Trailer["/XRefStm"] != null)
 				{
-					long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+					long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator8 = this.shifts.GetEnumerator())
 					{
@@ -2640,7 +2640,7 @@ internal class PdfRewriter : System.IDisposable
 					if (xrefStmOffset < 0L)
 					{
 						trailerPadding += xrefStmOffset.ToString().Length;
-						xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						trailerPadding -= xrefStmOffset.ToString().Length;
 					}
 					xrefStmOffset += tableShift;
@@ -2678,9 +2678,9 @@ internal class PdfRewriter : System.IDisposable
 				int closePos = PdfUtil.aoqx(ref line, ">>");
 				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
 				line = PdfUtil.aoqv(line, closePos);
-				if (PdfUtil.aoqu(ref line, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					long labelOffset = PdfUtil.aopk(section.Label);
+					long labelOffset = PdfUtil.ParseInt(section.Label);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 					{
@@ -2703,7 +2703,7 @@ internal class PdfRewriter : System.IDisposable
 					if (labelOffset < 0L)
 					{
 						trailerPadding += labelOffset.ToString().Length;
-						labelOffset = PdfUtil.aopk(section.Label);
+						labelOffset = PdfUtil.ParseInt(section.Label);
 						trailerPadding -= labelOffset.ToString().Length;
 					}
 					char ch = ' ';
@@ -2720,7 +2720,7 @@ internal class PdfRewriter : System.IDisposable
 						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
 					}
 					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+					line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
 				while (trailerPadding > 0)
@@ -2755,12 +2755,12 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.Write(buffer, 0, chunk);
 			}
 			this.Document.anob.Position = objectEnd;
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
 				255
 			}, 0, 1);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 		}
 		while (this.Document.anob.Position < this.Document.anob.Length)
 		{

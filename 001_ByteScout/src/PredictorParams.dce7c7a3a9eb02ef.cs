@@ -39,7 +39,7 @@ private static int ReadColumns(PdfDictionary parameters) {
 if(parameters!=null&&parameters["/Columns"]!=
 null)
 return
-PdfUtil.aopk(parameters["/Columns"]);
+PdfUtil.ParseInt(parameters["/Columns"]);
 return 1;
 }
 }

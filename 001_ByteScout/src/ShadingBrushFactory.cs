@@ -61,7 +61,7 @@ internal class ShadingBrushFactory
             {
                 string text = shading.Dictionary["/Coords"];
                 text = document.antd(text);
-                coords = PdfUtil.aopu(text);
+                coords = PdfUtil.ParseDoubleArray(text);
             }
             return coords;
         }
@@ -89,12 +89,12 @@ internal class ShadingBrushFactory
                     {
                         text = text.Replace("  ", " ");
                     }
-                    if (PdfUtil.aorb(text, "true"))
+                    if (PdfUtil.StartsWithText(text, "true"))
                     {
                         extend[0] = true;
                     }
                     text = text.Substring(text.IndexOf(" ")).Trim();
-                    if (PdfUtil.aorb(text, "true"))
+                    if (PdfUtil.StartsWithText(text, "true"))
                     {
                         extend[1] = true;
                     }
@@ -143,7 +143,7 @@ internal class ShadingBrushFactory
                     else
                     {
                         int num;
-                        if (PdfUtil.aope(text, out num))
+                        if (PdfUtil.TryParseReference(text, out num))
                         {
                             array = new object[]
                             {
@@ -183,7 +183,7 @@ internal class ShadingBrushFactory
             // Zero means not read yet. A dictionary value of zero makes every call parse it again.
             if (shadingType == 0)
             {
-                shadingType = (ShadingKind)PdfUtil.aopk(shading.Dictionary["/ShadingType"]);
+                shadingType = (ShadingKind)PdfUtil.ParseInt(shading.Dictionary["/ShadingType"]);
             }
             return shadingType;
         }
@@ -197,7 +197,7 @@ internal class ShadingBrushFactory
     {
         document = pdfDocument;
         shading = shadingObject;
-        if (shading.Dictionary["/AntiAlias"] != null && PdfUtil.aorb(shading.Dictionary["/AntiAlias"].ToLower(), "true"))
+        if (shading.Dictionary["/AntiAlias"] != null && PdfUtil.StartsWithText(shading.Dictionary["/AntiAlias"].ToLower(), "true"))
         {
             antiAlias = true;
         }
@@ -207,11 +207,11 @@ internal class ShadingBrushFactory
         {
             shading.Dictionary.Add("/MyAltColorSpace", pdfDocument.ansb(ref shading));
         }
-        if (PdfUtil.aorb(shading.Dictionary["/MyAltColorSpace"], "/Separation"))
+        if (PdfUtil.StartsWithText(shading.Dictionary["/MyAltColorSpace"], "/Separation"))
         {
             labColorSpace = new LabColorSpace(shading.Dictionary["/MyAltColorSpace"], pdfDocument);
         }
-        else if (PdfUtil.aorb(shading.Dictionary["/MyAltColorSpace"], "/DeviceN"))
+        else if (PdfUtil.StartsWithText(shading.Dictionary["/MyAltColorSpace"], "/DeviceN"))
         {
             deviceNColorSpace = new DeviceNColorSpace(shading.Dictionary["/MyAltColorSpace"], pdfDocument);
         }
@@ -245,7 +245,7 @@ internal class ShadingBrushFactory
                 };
                 // Angle of the gradient axis, reversed by pi, then corrected by the matrix's
                 // rotation so it matches device space.
-                double angle = PdfUtil.aoqe(Math.Atan2(points[1].Y - points[0].Y, points[1].X - points[0].X) - 3.1415926535897931);
+                double angle = PdfUtil.ToDegrees(Math.Atan2(points[1].Y - points[0].Y, points[1].X - points[0].X) - 3.1415926535897931);
                 angle -= matrix.Angle;
                 for (int i = 0; i < points.Length; i++)
                 {
@@ -262,16 +262,16 @@ internal class ShadingBrushFactory
                 // The four corners form a band running along the axis, offset FarDistance sideways
                 // on each side, so ShadingPath covers the whole strip the shading crosses.
                 PointD corner1 = new PointD(points[0].X * 1.0, points[0].Y * 1.0);
-                corner1.X -= 9600.0 * PdfUtil.aoqd(angle);
-                corner1.Y -= 9600.0 * PdfUtil.aoqc(angle);
+                corner1.X -= 9600.0 * PdfUtil.CosDegrees(angle);
+                corner1.Y -= 9600.0 * PdfUtil.SinDegrees(angle);
                 PointD corner2 = new PointD(corner1.X * 1.0, corner1.Y * 1.0);
                 corner2.X += points[1].X - points[0].X;
                 corner2.Y += points[1].Y - points[0].Y;
                 angle -= 90.0;
                 angle *= -1.0;
                 PointD corner3 = new PointD(points[0].X * 1.0, points[0].Y * 1.0);
-                corner3.X += 9600.0 * PdfUtil.aoqc(angle);
-                corner3.Y += 9600.0 * PdfUtil.aoqd(angle);
+                corner3.X += 9600.0 * PdfUtil.SinDegrees(angle);
+                corner3.Y += 9600.0 * PdfUtil.CosDegrees(angle);
                 PointD corner4 = new PointD(corner3.X * 1.0, corner3.Y * 1.0);
                 corner4.X += points[1].X - points[0].X;
                 corner4.Y += points[1].Y - points[0].Y;
@@ -304,12 +304,12 @@ internal class ShadingBrushFactory
                 angle += 90.0;
                 // Pushes both axis points FarDistance outward along the axis, so the solid halves
                 // reach past the visible area.
-                points[0].X -= 9600.0 * PdfUtil.aoqc(angle);
-                points[0].Y += 9600.0 * PdfUtil.aoqd(angle);
+                points[0].X -= 9600.0 * PdfUtil.SinDegrees(angle);
+                points[0].Y += 9600.0 * PdfUtil.CosDegrees(angle);
                 angle -= 90.0;
                 angle *= -1.0;
-                points[1].X += 9600.0 * PdfUtil.aoqd(angle);
-                points[1].Y -= 9600.0 * PdfUtil.aoqc(angle);
+                points[1].X += 9600.0 * PdfUtil.CosDegrees(angle);
+                points[1].Y -= 9600.0 * PdfUtil.SinDegrees(angle);
                 // Near-vertical axes get a small horizontal nudge, so the brush's start and end
                 // points never coincide on X.
                 if (Math.Abs(points[0].X - points[1].X) < minWidth)

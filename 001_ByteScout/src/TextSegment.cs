@@ -613,7 +613,7 @@ internal class TextSegment : IComparable
 		}
 		// Two runs that both satisfy the colon check are kept apart, so that each stays its own
 		// label.
-		if (PdfUtil.aorq(other.Text, ":") && PdfUtil.aorq(Text, ":"))
+		if (PdfUtil.EndsWithText(other.Text, ":") && PdfUtil.EndsWithText(Text, ":"))
 		{
 			return false;
 		}
@@ -782,11 +782,11 @@ internal class TextSegment : IComparable
 		// apart and do not overlap. Otherwise they are ordered by X. The arguments are reversed so
 		// that a larger Y sorts first. Both results are cast to int, so fractional differences
 		// truncate toward zero.
-		if (!OverlapsWith(other) && PdfUtil.aoql(num4, num2, VerticalTolerance * 0.01) != 0)
+		if (!OverlapsWith(other) && PdfUtil.CompareWithTolerance(num4, num2, VerticalTolerance * 0.01) != 0)
 		{
-			return (int)PdfUtil.aoql(num4, num2, VerticalTolerance * 0.01);
+			return (int)PdfUtil.CompareWithTolerance(num4, num2, VerticalTolerance * 0.01);
 		}
-		return (int)PdfUtil.aoql(num, num3, 0.0);
+		return (int)PdfUtil.CompareWithTolerance(num, num3, 0.0);
 	}
 
 	public double GetScaledLeadingWidth()
@@ -819,7 +819,7 @@ internal class TextSegment : IComparable
 		{
 			num2 = Style.Limit;
 		}
-		if (PdfUtil.aore(Builder, ' '))
+		if (PdfUtil.EndsWith(Builder, ' '))
 		{
 			int num3 = FindFirstSpace();
 			for (int i = 0; i < num3; i++)
@@ -1375,13 +1375,13 @@ internal class TextSegment : IComparable
 			double num2 = VerticalTolerance;
 			if (IsVerticalText)
 			{
-				PdfUtil.aouz(ref num, ref num2);
+				PdfUtil.Swap(ref num, ref num2);
 			}
 			// A run counts as aligned only when both its Y and its X differ between start and end
 			// beyond their tolerances. For vertical text, the two tolerances are swapped first.
-			if (PdfUtil.aoql(startMatrix.Y, endMatrix.Y, num2 * 0.01) != 0)
+			if (PdfUtil.CompareWithTolerance(startMatrix.Y, endMatrix.Y, num2 * 0.01) != 0)
 			{
-				return PdfUtil.aoql(startMatrix.X, endMatrix.X, num * 0.01) != 0;
+				return PdfUtil.CompareWithTolerance(startMatrix.X, endMatrix.X, num * 0.01) != 0;
 			}
 			return false;
 		}
@@ -1389,9 +1389,9 @@ internal class TextSegment : IComparable
 
 	internal bool HasSameAngleAndPosition(TextSegment other)
 	{
-		int num = PdfUtil.aoqk(StartMatrix.X);
-		int num2 = PdfUtil.aoqk(other.StartMatrix.X);
-		if (num == num2 && PdfUtil.aoqk(StartMatrix.Y) == PdfUtil.aoqk(other.StartMatrix.Y))
+		int num = PdfUtil.RoundToInt(StartMatrix.X);
+		int num2 = PdfUtil.RoundToInt(other.StartMatrix.X);
+		if (num == num2 && PdfUtil.RoundToInt(StartMatrix.Y) == PdfUtil.RoundToInt(other.StartMatrix.Y))
 		{
 			return StartMatrix.Angle == other.StartMatrix.Angle;
 		}
@@ -1402,7 +1402,7 @@ internal class TextSegment : IComparable
 	{
 		// Exact text plus all four corners within 0.6, angle within 0.006, the same font and size,
 		// and the same control status. Colour is ignored.
-		if (PdfUtil.aoql(StartMatrix.X, other.StartMatrix.X, 0.6) == 0 && PdfUtil.aoql(StartMatrix.Y, other.StartMatrix.Y, 0.6) == 0 && Text == other.Text && PdfUtil.aoql(EndMatrix.X, other.EndMatrix.X, 0.6) == 0 && PdfUtil.aoql(EndMatrix.Y, other.EndMatrix.Y, 0.6) == 0 && PdfUtil.aoql(Angle, other.Angle, 0.006) == 0 && IsSameAppearance(other, compareColor: false))
+		if (PdfUtil.CompareWithTolerance(StartMatrix.X, other.StartMatrix.X, 0.6) == 0 && PdfUtil.CompareWithTolerance(StartMatrix.Y, other.StartMatrix.Y, 0.6) == 0 && Text == other.Text && PdfUtil.CompareWithTolerance(EndMatrix.X, other.EndMatrix.X, 0.6) == 0 && PdfUtil.CompareWithTolerance(EndMatrix.Y, other.EndMatrix.Y, 0.6) == 0 && PdfUtil.CompareWithTolerance(Angle, other.Angle, 0.006) == 0 && IsSameAppearance(other, compareColor: false))
 		{
 			return IsControl == other.IsControl;
 		}

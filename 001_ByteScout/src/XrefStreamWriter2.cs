@@ -26,7 +26,7 @@ class XrefStreamWriter2
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
-                    if (PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]) < 4)
+                    if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
                         wd = (string)obj.Trailer["/W"];
@@ -34,9 +34,9 @@ class XrefStreamWriter2
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
-                        w[0] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[0]);
+                        w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
                         w[1] = (uint)4;	//normally one or two, but in fact no reach 4 gb
-                        w[2] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[2]);
+                        w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 
                         uint sum = w[0] + w[1] + w[2];
@@ -145,7 +145,7 @@ class XrefStreamWriter2
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
-                    if (PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]) < 4)
+                    if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
                         wd = (string)obj.Trailer["/W"];
@@ -153,10 +153,10 @@ class XrefStreamWriter2
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
-                        w[0] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[0]);
-                        w[1] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]);
+                        w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
+                        w[1] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]);
                         w[1] = w[1] < 4 ? (uint)4 : w[1];	//normally one or two, but in fact no reach 4 gb
-                        w[2] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[2]);
+                        w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 
                         uint sum = w[0] + w[1] + w[2];

@@ -80,7 +80,7 @@ internal class PatternColorSpace
 				{
 					break;
 				}
-				shadingType = (int)PdfUtil.aoqo(shadingStream.Dictionary["/ShadingType"]);
+				shadingType = (int)PdfUtil.ParseFloat(shadingStream.Dictionary["/ShadingType"]);
 				shadingTypeLoaded = true;
 			}
 			return shadingType;
@@ -91,7 +91,7 @@ internal class PatternColorSpace
 	{
 		get
 		{
-			if (PdfUtil.aoqo(patternStream.Dictionary["/PatternType"]) == 1f)
+			if (PdfUtil.ParseFloat(patternStream.Dictionary["/PatternType"]) == 1f)
 			{
 				return PatternType2.Tiling;
 			}
@@ -99,9 +99,9 @@ internal class PatternColorSpace
 		}
 	}
 
-	public int TilingType => patternStream.Dictionary["/PaintType"] != null ? ((int)PdfUtil.aoqo(patternStream.Dictionary["/TilingType"])) : (-1);
+	public int TilingType => patternStream.Dictionary["/PaintType"] != null ? ((int)PdfUtil.ParseFloat(patternStream.Dictionary["/TilingType"])) : (-1);
 
-	public int PaintType => patternStream.Dictionary["/PaintType"] != null ? ((int)PdfUtil.aoqo(patternStream.Dictionary["/PaintType"])) : (-1);
+	public int PaintType => patternStream.Dictionary["/PaintType"] != null ? ((int)PdfUtil.ParseFloat(patternStream.Dictionary["/PaintType"])) : (-1);
 
 	public double XStep
 	{
@@ -111,7 +111,7 @@ internal class PatternColorSpace
 			{
 				if (patternStream.Dictionary["/XStep"] != null)
 				{
-					xStep = PdfUtil.aoqo(patternStream.Dictionary["/XStep"]);
+					xStep = PdfUtil.ParseFloat(patternStream.Dictionary["/XStep"]);
 					xStepLoaded = true;
 				}
 			}
@@ -129,7 +129,7 @@ internal class PatternColorSpace
 				{
 					// The absolute value keeps the step positive, so image height and tile
 					// placement stay positive when the pattern steps downward.
-					yStep = Math.Abs(PdfUtil.aoqo(patternStream.Dictionary["/YStep"]));
+					yStep = Math.Abs(PdfUtil.ParseFloat(patternStream.Dictionary["/YStep"]));
 					yStepLoaded = true;
 				}
 			}
@@ -147,7 +147,7 @@ internal class PatternColorSpace
 				{
 					string box = patternStream.Dictionary["/BBox"];
 					box = document.antd(box);
-					double[] values = PdfUtil.aopu(box);
+					double[] values = PdfUtil.ParseDoubleArray(box);
 					// Converts the corner pair x1 y1 x2 y2 into width and height; a reversed x
 					// pair is flipped so the width is never negative. Example: 100 0 40 50 becomes
 					// X 40, width 60.
@@ -177,7 +177,7 @@ internal class PatternColorSpace
 				{
 					string text = patternStream.Dictionary["/Matrix"];
 					text = document.antd(text);
-					double[] values = PdfUtil.aopu(text);
+					double[] values = PdfUtil.ParseDoubleArray(text);
 					matrix[0, 0] = values[0];
 					matrix[0, 1] = values[1];
 					matrix[1, 0] = values[2];
@@ -208,7 +208,7 @@ internal class PatternColorSpace
 					}
 					string[] parts = text.Split(' ');
 					int objectNumber = 0;
-					if (parts.Length == 3 && parts[2] == "R" && PdfUtil.aopm(parts[0], ref objectNumber))
+					if (parts.Length == 3 && parts[2] == "R" && PdfUtil.TryParseInt(parts[0], ref objectNumber))
 					{
 						resources = document.anrb(objectNumber);
 					}
@@ -237,7 +237,7 @@ internal class PatternColorSpace
 		this.document = document;
 		try
 		{
-			if (parts[parts.Length - 1] == "R" && PdfUtil.aopm(parts[parts.Length - 3], ref objectNumber))
+			if (parts[parts.Length - 1] == "R" && PdfUtil.TryParseInt(parts[parts.Length - 3], ref objectNumber))
 			{
 				patternStream = document.anrh(objectNumber);
 				LoadPattern();
@@ -267,13 +267,13 @@ internal class PatternColorSpace
 		}
 		// A /Shading value starting with '<' is an inline dictionary; otherwise the first token is
 		// the object number.
-		if (patternStream.Dictionary["/Shading"] != null && PdfUtil.aord(patternStream.Dictionary["/Shading"], '<'))
+		if (patternStream.Dictionary["/Shading"] != null && PdfUtil.StartsWithChar(patternStream.Dictionary["/Shading"], '<'))
 		{
 			shadingStream = new StreamObject(-1L, -1, new PdfDictionary(patternStream.Dictionary["/Shading"]), null);
 		}
 		else if (patternStream.Dictionary["/Shading"] != null)
 		{
-			shadingStream = document.anrh(PdfUtil.aopk(patternStream.Dictionary["/Shading"].Split(' ', '\n')[0]));
+			shadingStream = document.anrh(PdfUtil.ParseInt(patternStream.Dictionary["/Shading"].Split(' ', '\n')[0]));
 		}
 		// The resolved alternate colour space is added to the shading dictionary so later brush
 		// code can read it under this key.
@@ -384,7 +384,7 @@ internal class PatternColorSpace
 				{
 					string text = shadingStream.Dictionary["/Coords"];
 					text = document.antd(text);
-					coords = PdfUtil.aopu(text);
+					coords = PdfUtil.ParseDoubleArray(text);
 				}
 			}
 			return coords;
@@ -400,7 +400,7 @@ internal class PatternColorSpace
 				if (shadingStream.Dictionary["/Function"] != null)
 				{
 					int objectNumber = 0;
-					if (PdfUtil.aope(shadingStream.Dictionary["/Function"], out objectNumber))
+					if (PdfUtil.TryParseReference(shadingStream.Dictionary["/Function"], out objectNumber))
 					{
 						function = new PdfFunction(objectNumber, document);
 					}
@@ -439,7 +439,7 @@ internal class PatternColorSpace
 		// output image.
 		float tileWidth = Math.Max(0.5f, Math.Min(Math.Min(BoundingBox.Width, 3000f), 3000f));
 		float tileHeight = Math.Max(0.5f, Math.Min(Math.Min(BoundingBox.Height, 3000f), 3000f));
-		Bitmap tile = new Bitmap(PdfUtil.aoqk(tileWidth), PdfUtil.aoqk(tileHeight), PixelFormat.Format32bppArgb);
+		Bitmap tile = new Bitmap(PdfUtil.RoundToInt(tileWidth), PdfUtil.RoundToInt(tileHeight), PixelFormat.Format32bppArgb);
 		using (Graphics graphics = Graphics.FromImage(tile))
 		{
 			graphics.Clear(Color.Transparent);
@@ -608,7 +608,7 @@ internal class PatternColorSpace
 					}
 					finally
 					{
-						PdfUtil.aooy(ref image);
+						PdfUtil.DisposeBitmap(ref image);
 					}
 				}
 				else
@@ -620,7 +620,7 @@ internal class PatternColorSpace
 						{
 							// A nested pattern fill builds its own PatternColorSpace from the last
 							// name after '/'.
-							Brush brush = ((!PdfUtil.aorb(segment.Scheme.ColorSpace, "/Pattern")) ? ((Brush)new SolidBrush(segment.Scheme.FillColor)) : new PatternColorSpace(segment.Scheme.ColorSpace.Substring(segment.Scheme.ColorSpace.LastIndexOf("/", StringComparison.Ordinal) + 1), document, segment.StartMatrix, layout).CreateBrush(segment.Scheme.FillColor, segment.Scheme.StrokeColor));
+							Brush brush = ((!PdfUtil.StartsWithText(segment.Scheme.ColorSpace, "/Pattern")) ? ((Brush)new SolidBrush(segment.Scheme.FillColor)) : new PatternColorSpace(segment.Scheme.ColorSpace.Substring(segment.Scheme.ColorSpace.LastIndexOf("/", StringComparison.Ordinal) + 1), document, segment.StartMatrix, layout).CreateBrush(segment.Scheme.FillColor, segment.Scheme.StrokeColor));
 							paths.OutlinePath.FillMode = (((segment.Orientation & PdfUtil.ItemFlags.EvenOddFill) == PdfUtil.ItemFlags.EvenOddFill) ? FillMode.Alternate : FillMode.Winding);
 							graphics.FillPath(brush, paths.OutlinePath);
 							brush.Dispose();
@@ -700,7 +700,7 @@ internal class PatternColorSpace
 				graphics.Clip = clip;
 			}
 		}
-		Bitmap result = new Bitmap(PdfUtil.aoqk(imageWidth), PdfUtil.aoqk(imageHeight), PixelFormat.Format32bppArgb);
+		Bitmap result = new Bitmap(PdfUtil.RoundToInt(imageWidth), PdfUtil.RoundToInt(imageHeight), PixelFormat.Format32bppArgb);
 		using (Graphics target = Graphics.FromImage(result))
 		{
 			target.Clear(Color.Transparent);

@@ -210,7 +210,7 @@ namespace ByteScout.DocumentParser {
 			while((iCurByte = memStrEncoded.ReadByte()) != -1) {
 				byte b = (byte)iCurByte;
 				// Each byte becomes two uppercase hex digits.
-				bufFirstByte = PdfUtil.aoqt(b.ToString("X2"));
+				bufFirstByte = PdfUtil.ToAsciiBytes(b.ToString("X2"));
 
 				memStrHexEncoded.Write(bufFirstByte, 0, 2);
 			}
@@ -253,7 +253,7 @@ namespace ByteScout.DocumentParser {
 						strNibble += c;
 
 					if (strNibble.Length == 2) {
-						memStrDecoded.WriteByte((byte)PdfUtil.aoqg(strNibble));
+						memStrDecoded.WriteByte((byte)PdfUtil.ParseHex(strNibble));
 						strNibble = "";
 					}
 				}

@@ -17,15 +17,15 @@ namespace ByteScout.DocumentParser
             alternateSpace = split[2];
 
             int iRef = 0;
-            if (split[split.Length - 1] == "R" && PdfUtil.aopn(split[split.Length - 2]) && PdfUtil.aopm(split[split.Length - 3], ref iRef))
+            if (split[split.Length - 1] == "R" && PdfUtil.IsInteger(split[split.Length - 2]) && PdfUtil.TryParseInt(split[split.Length - 3], ref iRef))
             {
                 Initialize(iRef, null, Parser);
 
                 iRef = 0;
                 // The second reference sits just before the first one, three tokens earlier, and
                 // names the alternate colour space object.
-                if (split[split.Length - 4] == "R" && PdfUtil.aopn(split[split.Length - 5]) &&
-                    PdfUtil.aopm(split[split.Length - 6], ref iRef))
+                if (split[split.Length - 4] == "R" && PdfUtil.IsInteger(split[split.Length - 5]) &&
+                    PdfUtil.TryParseInt(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
                     colorSpaceObject = Parser.anrh(iRef);
@@ -42,7 +42,7 @@ namespace ByteScout.DocumentParser
                     // token per value.
                     strFunc = strFunc.Replace("\r", " ").Replace("\n", " ").Trim();
                     strFunc = PdfUtil.aopq(strFunc);
-                    if (PdfUtil.aord(strFunc, '['))
+                    if (PdfUtil.StartsWithChar(strFunc, '['))
                         strFunc = strFunc.Substring(1, strFunc.Length - 2).Trim();
                     strFunc = PdfUtil.aoto(strFunc);
                     var startDictionary = strFunc.IndexOf("<<");
@@ -63,7 +63,7 @@ namespace ByteScout.DocumentParser
                         // Any other ICC form leaves colorSpaceObject set to the raw stream object.
                         if (itemSplit.Length == 4 && itemSplit[3] == "R")
                         {
-                            var iIccRef = PdfUtil.aopk(itemSplit[1]);
+                            var iIccRef = PdfUtil.ParseInt(itemSplit[1]);
 
                             colorSpaceObject = null;
                             alternateSpace = Parser.anse(iIccRef);
@@ -76,7 +76,7 @@ namespace ByteScout.DocumentParser
             else
             {
                 // do while we continue to strip input up to <
-                while (strWorking.Length > 0 && !PdfUtil.aord(strWorking, '<'))
+                while (strWorking.Length > 0 && !PdfUtil.StartsWithChar(strWorking, '<'))
                     strWorking = strWorking.Substring(1).Replace("\r", " ").Replace("\n", " ");
                 Initialize(-1, strWorking, Parser);
             }
@@ -92,8 +92,8 @@ namespace ByteScout.DocumentParser
 
                 iRef = 0;
 
-                if (split.Length > 5 && split[split.Length - 4] == "R" && PdfUtil.aopn(split[split.Length - 5]) &&
-                    PdfUtil.aopm(split[split.Length - 6], ref iRef))
+                if (split.Length > 5 && split[split.Length - 4] == "R" && PdfUtil.IsInteger(split[split.Length - 5]) &&
+                    PdfUtil.TryParseInt(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
                     var color = Parser.anrh(iRef);
@@ -105,7 +105,7 @@ namespace ByteScout.DocumentParser
                             aa = color.Dictionary["/ObjectAsArray"];
                     }
                     aa = aa.Replace("\r", " ").Replace("\n", " ").Trim();
-                    if (PdfUtil.aord(aa, '['))
+                    if (PdfUtil.StartsWithChar(aa, '['))
                         aa = aa.Substring(1, aa.Length - 2).Trim();
 
                     color = new StreamObject(-1, -1, new PdfDictionary("<</ColorSpace " + aa + ">>"), null);
@@ -113,7 +113,7 @@ namespace ByteScout.DocumentParser
                 }
                 else
                 {
-                    if (PdfUtil.aosb(aa, ']'))
+                    if (PdfUtil.EndsWith(aa, ']'))
                     {
                         aa = strWorking.Substring(strWorking.IndexOf("[") + 1);
                         aa = aa.Substring(0, aa.IndexOf("]")).Trim();
@@ -140,7 +140,7 @@ namespace ByteScout.DocumentParser
                 {
                     string strRange = colorSpaceObject.Dictionary["/Range"];
                     strRange = PdfArrayParser.antd(strRange);
-                    var dRange = PdfUtil.aopu(strRange);
+                    var dRange = PdfUtil.ParseDoubleArray(strRange);
                     // Index 0 is L and is never clipped here. Range gives the min and max for a,
                     // then for b, as four values.
                     if (aaa[1] < dRange[0]) aaa[1] = dRange[0];
@@ -151,7 +151,7 @@ namespace ByteScout.DocumentParser
 
                 string strWhitePoint = colorSpaceObject.Dictionary["/WhitePoint"];
                 strWhitePoint = PdfArrayParser.antd(strWhitePoint);
-                var dWhitePoint = PdfUtil.aopu(strWhitePoint);
+                var dWhitePoint = PdfUtil.ParseDoubleArray(strWhitePoint);
                 return XyzToSrgb(LabToXyz(aaa, dWhitePoint));
             }
 

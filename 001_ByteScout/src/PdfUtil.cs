@@ -1,0 +1,443 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+/// <summary>
+/// Helpers shared by the PDF reader, the content interpreter and the text layout: reading numbers,
+/// arrays and indirect references from the text of PDF objects, simple tests on strings, angle
+/// conversions and comparisons with a tolerance. Numbers are read with the invariant culture, as
+/// PDF writes them; text that is not a number reads as 0.
+/// </summary>
+internal static class PdfUtil
+{
+	private static readonly char[] ArraySeparators = new char[] { ' ', '\t', '\r', '\n', '\f', '\0', '[', ']' };
+
+	public static float ParseFloat(string text)
+	{
+		float value;
+		if (text != null && float.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+		{
+			return value;
+		}
+		return 0f;
+	}
+
+	public static double ParseDouble(string text)
+	{
+		double value;
+		if (text != null && double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+		{
+			return value;
+		}
+		return 0.0;
+	}
+
+	/// <summary>
+	/// Reads a whole number. A real number is cut to its whole part, as PDF readers do where an
+	/// integer is expected ("3.0" gives 3).
+	/// </summary>
+	public static int ParseInt(string text)
+	{
+		int value = 0;
+		TryParseInt(text, ref value);
+		return value;
+	}
+
+	/// <summary>
+	/// Reads a whole number into value and tells whether the text was one; value is left as it was
+	/// otherwise. A real number is accepted and cut to its whole part.
+	/// </summary>
+	public static bool TryParseInt(string text, ref int value)
+	{
+		if (text == null)
+		{
+			return false;
+		}
+		text = text.Trim();
+		int whole;
+		if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
+		{
+			value = whole;
+			return true;
+		}
+		double real;
+		if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out real) && real >= int.MinValue && real <= int.MaxValue)
+		{
+			value = (int)real;
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// True when the text is a whole number, such as the generation number of a reference.
+	/// </summary>
+	public static bool IsInteger(string text)
+	{
+		int value;
+		return text != null && int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+	}
+
+	/// <summary>
+	/// Reads the numbers of an array written as text, with or without its brackets
+	/// ("[0 0 612 792]" gives 0, 0, 612, 792). Null gives null.
+	/// </summary>
+	public static double[] ParseDoubleArray(string text)
+	{
+		if (text == null)
+		{
+			return null;
+		}
+		string[] parts = text.Split(ArraySeparators, StringSplitOptions.RemoveEmptyEntries);
+		double[] values = new double[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+		{
+			values[i] = ParseDouble(parts[i]);
+		}
+		return values;
+	}
+
+	public static float[] ParseFloatArray(string text)
+	{
+		if (text == null)
+		{
+			return null;
+		}
+		string[] parts = text.Split(ArraySeparators, StringSplitOptions.RemoveEmptyEntries);
+		float[] values = new float[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+		{
+			values[i] = ParseFloat(parts[i]);
+		}
+		return values;
+	}
+
+	public static int[] ParseIntArray(string text)
+	{
+		if (text == null)
+		{
+			return null;
+		}
+		string[] parts = text.Split(ArraySeparators, StringSplitOptions.RemoveEmptyEntries);
+		int[] values = new int[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+		{
+			values[i] = ParseInt(parts[i]);
+		}
+		return values;
+	}
+
+	/// <summary>
+	/// True when the text is an indirect reference, "12 0 R".
+	/// </summary>
+	public static bool IsReferenceValue(string text)
+	{
+		int objectNumber;
+		return TryParseReference(text, out objectNumber);
+	}
+
+	/// <summary>
+	/// Reads the object number of an indirect reference ("12 0 R" gives 12). False, and 0, for any
+	/// other text.
+	/// </summary>
+	public static bool TryParseReference(string text, out int objectNumber)
+	{
+		objectNumber = 0;
+		if (text == null)
+		{
+			return false;
+		}
+		string[] parts = text.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length != 3 || parts[2] != "R" || !IsInteger(parts[1]))
+		{
+			return false;
+		}
+		return int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out objectNumber);
+	}
+
+	/// <summary>
+	/// The object number of an indirect reference, or -1 when the text is none.
+	/// </summary>
+	public static int GetObjectNumber(string text)
+	{
+		int objectNumber;
+		if (TryParseReference(text, out objectNumber))
+		{
+			return objectNumber;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// True when the first character that is not white space is c.
+	/// </summary>
+	public static bool StartsWithChar(string text, char c)
+	{
+		if (text == null)
+		{
+			return false;
+		}
+		string trimmed = text.TrimStart();
+		return trimmed.Length > 0 && trimmed[0] == c;
+	}
+
+	/// <summary>
+	/// True when the last character that is not white space is c.
+	/// </summary>
+	public static bool EndsWith(string text, char c)
+	{
+		if (text == null)
+		{
+			return false;
+		}
+		string trimmed = text.TrimEnd();
+		return trimmed.Length > 0 && trimmed[trimmed.Length - 1] == c;
+	}
+
+	/// <summary>
+	/// True when the last character of the builder is c.
+	/// </summary>
+	public static bool EndsWith(StringBuilder builder, char c)
+	{
+		return builder != null && builder.Length > 0 && builder[builder.Length - 1] == c;
+	}
+
+	/// <summary>
+	/// True when the builder ends with the given text.
+	/// </summary>
+	public static bool EndsWith(StringBuilder builder, string text)
+	{
+		if (builder == null || builder.Length < text.Length)
+		{
+			return false;
+		}
+		int start = builder.Length - text.Length;
+		for (int i = 0; i < text.Length; i++)
+		{
+			if (builder[start + i] != text[i])
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Ordinal test of the start of text; false for null.
+	/// </summary>
+	public static bool StartsWithText(string text, string start)
+	{
+		return text != null && text.StartsWith(start, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// Ordinal test of the end of text; false for null.
+	/// </summary>
+	public static bool EndsWithText(string text, string end)
+	{
+		return text != null && text.EndsWith(end, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// True when the bytes written so far end with the ASCII text, as a reader copies a stream byte
+	/// by byte up to a keyword.
+	/// </summary>
+	public static bool StreamEndsWith(ref MemoryStream stream, string text)
+	{
+		long length = stream.Length;
+		if (length < text.Length)
+		{
+			return false;
+		}
+		byte[] buffer = stream.GetBuffer();
+		int start = (int)length - text.Length;
+		for (int i = 0; i < text.Length; i++)
+		{
+			if (buffer[start + i] != (byte)text[i])
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// True when the text ends with a line break.
+	/// </summary>
+	public static bool EndsWithNewLine(string text)
+	{
+		return text != null && text.Length > 0 && (text[text.Length - 1] == '\n' || text[text.Length - 1] == '\r');
+	}
+
+	public static bool EndsWithNewLine(StringBuilder builder)
+	{
+		return builder != null && builder.Length > 0 && (builder[builder.Length - 1] == '\n' || builder[builder.Length - 1] == '\r');
+	}
+
+	/// <summary>
+	/// The ASCII bytes of the text, one byte for each character.
+	/// </summary>
+	public static byte[] ToAsciiBytes(string text)
+	{
+		byte[] bytes = new byte[text.Length];
+		for (int i = 0; i < text.Length; i++)
+		{
+			bytes[i] = (byte)text[i];
+		}
+		return bytes;
+	}
+
+	/// <summary>
+	/// Reads hexadecimal digits ("1F" gives 31).
+	/// </summary>
+	public static int ParseHex(string text)
+	{
+		return int.Parse(text.Trim(), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// Removes the angle brackets around a hexadecimal string ("&lt;0041&gt;" gives "0041").
+	/// </summary>
+	public static string StripAngleBrackets(string text)
+	{
+		return text.Trim().TrimStart('<').TrimEnd('>');
+	}
+
+	/// <summary>
+	/// Removes the brackets around an array written as text ("[1 2]" gives "1 2").
+	/// </summary>
+	public static string StripArrayBrackets(string text)
+	{
+		return text.Trim().TrimStart('[').TrimEnd(']');
+	}
+
+	/// <summary>
+	/// Turns every run of white space into one space and trims the ends.
+	/// </summary>
+	public static string NormalizeSpaces(string text)
+	{
+		StringBuilder builder = new StringBuilder(text.Length);
+		bool space = false;
+		foreach (char c in text)
+		{
+			if (char.IsWhiteSpace(c))
+			{
+				space = true;
+				continue;
+			}
+			if (space && builder.Length > 0)
+			{
+				builder.Append(' ');
+			}
+			space = false;
+			builder.Append(c);
+		}
+		return builder.ToString();
+	}
+
+	/// <summary>
+	/// The bytes as text, one character for each byte. Null gives an empty string.
+	/// </summary>
+	public static string BytesToString(byte[] bytes)
+	{
+		if (bytes == null)
+		{
+			return "";
+		}
+		return AsciiHelper.ToAsciiString(bytes);
+	}
+
+	public static double ToRadians(double degrees)
+	{
+		return degrees * Math.PI / 180.0;
+	}
+
+	public static double ToDegrees(double radians)
+	{
+		return radians * 180.0 / Math.PI;
+	}
+
+	public static double CosDegrees(double degrees)
+	{
+		return Math.Cos(ToRadians(degrees));
+	}
+
+	public static double SinDegrees(double degrees)
+	{
+		return Math.Sin(ToRadians(degrees));
+	}
+
+	public static int RoundToInt(double value)
+	{
+		return (int)Math.Round(value);
+	}
+
+	/// <summary>
+	/// Compares a with b: Zero when they differ by no more than tolerance, else Negative when a is
+	/// the smaller and Positive when it is the larger.
+	/// </summary>
+	public static Sign2 CompareWithTolerance(double a, double b, double tolerance)
+	{
+		if (Math.Abs(a - b) <= tolerance)
+		{
+			return Sign2.Zero;
+		}
+		return a < b ? Sign2.Negative : Sign2.Positive;
+	}
+
+	public static void Swap(ref double first, ref double second)
+	{
+		double value = first;
+		first = second;
+		second = value;
+	}
+
+	/// <summary>
+	/// Disposes the bitmap, if any, and clears the reference.
+	/// </summary>
+	public static void DisposeBitmap(ref Bitmap bitmap)
+	{
+		if (bitmap != null)
+		{
+			bitmap.Dispose();
+			bitmap = null;
+		}
+	}
+
+	/// <summary>
+	/// Encodes the characters that HTML gives a meaning to (&amp;, &lt;, &gt;, quotes).
+	/// </summary>
+	public static string HtmlEncode(string text)
+	{
+		if (text == null)
+		{
+			return "";
+		}
+		return System.Net.WebUtility.HtmlEncode(text);
+	}
+
+	/// <summary>
+	/// The file name without folder and extension.
+	/// </summary>
+	public static string GetBaseName(string path)
+	{
+		return Path.GetFileNameWithoutExtension(path);
+	}
+
+	/// <summary>
+	/// Copies the whole source stream, from its start, to the target.
+	/// </summary>
+	public static void CopyStream(Stream source, Stream target)
+	{
+		source.Position = 0L;
+		byte[] buffer = new byte[81920];
+		int read;
+		while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
+		{
+			target.Write(buffer, 0, read);
+		}
+	}
+}
