@@ -141,7 +141,7 @@ internal partial class BlockLayout : IDisposable
 		if (PdfUtil.StartsWithChar(richText, '('))
 			richText = Document.anqo(richText)
 				.Replace("\r", "").Replace("\n", "").Trim();
-		richText = PdfUtil.aosw(richText);
+		richText = PdfUtil.NormalizeSpaces(richText);
 		// Spaces around angle brackets are removed, so a tag like "< /p >" is collected as "/p".
 		richText = richText.Replace("< ", "<").Replace(" >", ">")
 			.Replace("> <", "><").Replace(" <", "<").Replace("> ", ">");

@@ -506,7 +506,7 @@ internal partial class BlockLayout : IDisposable
 				if (part.Length == 0 && !item.Segment.IsControl)
 					continue;
 
-				part = new StringBuilder(PdfUtil.NormalizeWhitespace(part.ToString()));
+				part = new StringBuilder(PdfUtil.NormalizeSpaces(part.ToString()));
 
 				int spaces;
 				if (last == null)
@@ -749,7 +749,7 @@ internal partial class BlockLayout : IDisposable
 		}
 
 		// Whitespace is normalised before the "<<" test and the token split that follow.
-		value = PdfUtil.NormalizeWhitespace(value);
+		value = PdfUtil.NormalizeSpaces(value);
 
 		if (value.Length > 2 && value[0] == '<' && value[1] == '<')
 			return PdfUtil.ParseDictionaries(value, document);

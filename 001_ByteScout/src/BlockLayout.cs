@@ -466,7 +466,7 @@ internal partial class BlockLayout : System.IDisposable
 				a4 = a4.Substring(1, a4.Length - 2).Trim();
 				while (a4.IndexOf("  ") > -1)
 				{
-					a4 = PdfUtil.CollapseSpaces(a4);
+					a4 = PdfUtil.NormalizeSpaces(a4);
 				}
 				string[] array = a4.Split(new char[1] { ' ' });
 				boxLeft = PdfUtil.ParseFloat(array[0]);

@@ -203,7 +203,7 @@ internal class CMapParser {
                     } else {
                         k = ParseHex("<" + builder.ToString() + ">");
                         map.Add(from, k);
-                        keyLookupCount = PdfUtil.aoqs(from);
+                        keyLookupCount = PdfUtil.BytesToInt(from);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }
@@ -215,7 +215,7 @@ internal class CMapParser {
                             from = Increment(from);
                             k = Increment(k);
                             map.Add(from, k);
-                            keyLookupCount = PdfUtil.aoqs(from);
+                            keyLookupCount = PdfUtil.BytesToInt(from);
                             if (keyLookupCount > maxCount) {
                                 maxCount = keyLookupCount;
                             }
@@ -231,7 +231,7 @@ internal class CMapParser {
                     extraInBracket = false;
                     for (int e = 0; e < extraValues.Count; e++) {
                         map.Add(from, extraValues[e]);
-                        keyLookupCount = PdfUtil.aoqs(from);
+                        keyLookupCount = PdfUtil.BytesToInt(from);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }
@@ -351,7 +351,7 @@ internal class CMapParser {
                         defaultK = ParseHex("<" + builderk.ToString() + ">");
                     } else {
                         map.Add(defaultK, ParseHex("<" + builderk.ToString() + ">"));
-                        keyLookupCount = PdfUtil.aoqs(defaultK);
+                        keyLookupCount = PdfUtil.BytesToInt(defaultK);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }

@@ -202,7 +202,7 @@ internal class ContentInterpreter
 		// stay byte-exact for glyph decoding.
 		if (a.Kind != ItemKind.ShowTextArray && a.Kind != ItemKind.ShowText && a.Label[a.Label.Length - 1] != '\'' && a.Label[a.Label.Length - 1] != '"')
 		{
-			a.Label = PdfUtil.aosw(a.Label);
+			a.Label = PdfUtil.NormalizeSpaces(a.Label);
 		}
 		// When c is set, graphics operators skip path handling and fall through to text
 		// processing, which ignores them.
@@ -588,11 +588,11 @@ internal class ContentInterpreter
 			if ((!PdfUtil.EndsWithText(a.ToLower(), "k") && !PdfUtil.EndsWithText(a.ToLower(), "g")) || b.IndexOf("", StringComparison.Ordinal) <= -1)
 			{
 				DeviceNColorSpace deviceN = new DeviceNColorSpace(b, this.document);
-				string[] array2 = PdfUtil.aopy(a);
+				string[] array2 = PdfUtil.SplitTokens(a);
 				double[] array3 = new double[array2.Length - 1];
 				for (int i = 0; i < array3.Length; i++)
 				{
-					array3[i] = PdfUtil.aoqp(array2[i]);
+					array3[i] = PdfUtil.ParseDouble(array2[i]);
 				}
 				byte[] rgb = deviceN.ConvertToRgb(array3);
 				// The alpha is scaled from 0-1 to 0-255. A result above 255 is taken as already

@@ -159,7 +159,7 @@ class PdfFunction {
         text = PdfUtil.StripArrayBrackets( text);
         text = PdfUtil.NormalizeSpaces( text);
         System.Collections.Generic.List<PdfFunction> list = new System.Collections.Generic.List<PdfFunction>();
-        while ( PdfUtil.StartsWithChar( text, "<<") ) {
+        while ( PdfUtil.StartsWithText( text, "<<") ) {
             int end = text.IndexOf( ">>");
             PdfFunction inline = new PdfFunction( text.Substring( 2, end - 2).Trim(), document);
             list.Add( inline);

@@ -471,14 +471,14 @@ internal class PdfRewriter : System.IDisposable
 							padding -= prevText.Length - prev.ToString().Length;
 							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						}
-						int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+						int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 						sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 						{
@@ -503,17 +503,17 @@ internal class PdfRewriter : System.IDisposable
 						' '
 					})[1]) < 4)
 					{
-						int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+						int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 						if (widthsPos == -1)
 						{
-							widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+							widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 						}
 						sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 						while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 						{
 						}
-						System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						string widthsInner = "";
 						char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -549,7 +549,7 @@ internal class PdfRewriter : System.IDisposable
 							sectionData.WriteByte((byte)widthsTail.ReadByte());
 						}
 						widthsTail.Close();
-						if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+						if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 						{
 							string[] widthParts = widthsInner.Split(new char[]
 							{
@@ -565,15 +565,15 @@ internal class PdfRewriter : System.IDisposable
 									columns += PdfUtil.ParseInt(part);
 								}
 							}
-							int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-							columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+							int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+							columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 							sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 							while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 							{
 							}
 							sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-							tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-							sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+							tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+							sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 							tail.Seek(0L, System.IO.SeekOrigin.Begin);
 							while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 							{
@@ -590,14 +590,14 @@ internal class PdfRewriter : System.IDisposable
 							tail.Close();
 						}
 					}
-					int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+					int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 					sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					int lengthDigits = 0;
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					try
@@ -672,14 +672,14 @@ internal class PdfRewriter : System.IDisposable
 							sectionData.WriteByte(this.ReadSourceByte());
 						}
 						sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-						int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+						int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 						sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						string startxrefText = "";
 						char ch;
@@ -777,7 +777,7 @@ internal class PdfRewriter : System.IDisposable
 				else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
 				{
 					System.IO.MemoryStream line;
-					for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+					for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 					{
 						string lineText = "";
 						byte[] lineBytes = line.ToArray();
@@ -846,7 +846,7 @@ internal class PdfRewriter : System.IDisposable
 					if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
 						this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-						line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 					}
 					int trailerPadding = 0;
 					if (section.Trailer["/Prev"] != null)
@@ -885,14 +885,14 @@ internal class PdfRewriter : System.IDisposable
 							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 							trailerPadding -= prev.ToString().Length;
 						}
-						int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+						int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 						line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
 						line.Seek(-1L, System.IO.SeekOrigin.Current);
-						System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-						line = PdfUtil.aoqw(line, 0, (int)line.Position);
+						System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 						trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 						{
@@ -947,14 +947,14 @@ internal class PdfRewriter : System.IDisposable
 						}
 						xrefStmOffset += tableShift + objectShift;
 						trailerPadding -= xrefStmOffset.ToString().Length;
-						int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+						int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 						line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
 						line.Seek(-1L, System.IO.SeekOrigin.Current);
-						System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-						line = PdfUtil.aoqw(line, 0, (int)line.Position);
+						System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 						trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 						{
@@ -973,9 +973,9 @@ internal class PdfRewriter : System.IDisposable
 						}
 						trailerTail.Close();
 					}
-					int closePos = PdfUtil.aoqx(ref line, ">>");
-					System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-					line = PdfUtil.aoqv(line, closePos);
+					int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+					System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+					line = PdfUtil.CopyFrom(line, closePos);
 					if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
 						long labelOffset = PdfUtil.ParseInt(section.Label);
@@ -1360,14 +1360,14 @@ internal class PdfRewriter : System.IDisposable
 						padding -= prevText.Length - prev.ToString().Length;
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
-					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -1392,17 +1392,17 @@ internal class PdfRewriter : System.IDisposable
 					' '
 				})[1]) < 4)
 				{
-					int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+					int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 					if (widthsPos == -1)
 					{
-						widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
 					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
-					System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string widthsInner = "";
 					char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -1438,7 +1438,7 @@ internal class PdfRewriter : System.IDisposable
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
 					}
 					widthsTail.Close();
-					if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+					if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 					{
 						string[] widthParts = widthsInner.Split(new char[]
 						{
@@ -1454,15 +1454,15 @@ internal class PdfRewriter : System.IDisposable
 								columns += PdfUtil.ParseInt(part);
 							}
 						}
-						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-						columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 						{
@@ -1479,14 +1479,14 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 				}
-				int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
 				sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-				tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-				sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+				tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+				sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 				int lengthDigits = 0;
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
@@ -1561,14 +1561,14 @@ internal class PdfRewriter : System.IDisposable
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-					int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string startxrefText = "";
 					char ch;
@@ -1669,7 +1669,7 @@ internal class PdfRewriter : System.IDisposable
 			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
 			{
 				System.IO.MemoryStream line;
-				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+				for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 				{
 					string lineText = "";
 					byte[] lineBytes = line.ToArray();
@@ -1730,7 +1730,7 @@ internal class PdfRewriter : System.IDisposable
 				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
@@ -1761,14 +1761,14 @@ internal class PdfRewriter : System.IDisposable
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
-					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -1815,14 +1815,14 @@ internal class PdfRewriter : System.IDisposable
 						xrefStmOffset += (long)delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
-					int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -1841,9 +1841,9 @@ internal class PdfRewriter : System.IDisposable
 					}
 					trailerTail.Close();
 				}
-				int closePos = PdfUtil.aoqx(ref line, ">>");
-				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-				line = PdfUtil.aoqv(line, closePos);
+				int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+				System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+				line = PdfUtil.CopyFrom(line, closePos);
 				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					long labelOffset = PdfUtil.ParseInt(section.Label);
@@ -2201,14 +2201,14 @@ internal class PdfRewriter : System.IDisposable
 						padding -= prevText.Length - prev.ToString().Length;
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
-					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -2233,17 +2233,17 @@ internal class PdfRewriter : System.IDisposable
 					' '
 				})[1]) < 4)
 				{
-					int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+					int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 					if (widthsPos == -1)
 					{
-						widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
 					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
-					System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string widthsInner = "";
 					char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -2279,7 +2279,7 @@ internal class PdfRewriter : System.IDisposable
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
 					}
 					widthsTail.Close();
-					if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+					if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 					{
 						string[] widthParts = widthsInner.Split(new char[]
 						{
@@ -2295,15 +2295,15 @@ internal class PdfRewriter : System.IDisposable
 								columns += PdfUtil.ParseInt(part);
 							}
 						}
-						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-						columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 						{
@@ -2320,14 +2320,14 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 				}
-				int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
 				sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-				tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-				sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+				tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+				sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 				int lengthDigits = 0;
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
@@ -2402,14 +2402,14 @@ internal class PdfRewriter : System.IDisposable
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-					int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string startxrefText = "";
 					char ch;
@@ -2503,7 +2503,7 @@ internal class PdfRewriter : System.IDisposable
 			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
 			{
 				System.IO.MemoryStream line;
-				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+				for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 				{
 					string lineText = "";
 					byte[] lineBytes = line.ToArray();
@@ -2564,7 +2564,7 @@ internal class PdfRewriter : System.IDisposable
 				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
@@ -2595,14 +2595,14 @@ internal class PdfRewriter : System.IDisposable
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
-					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -2649,14 +2649,14 @@ internal class PdfRewriter : System.IDisposable
 						xrefStmOffset += (long)delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
-					int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -2675,9 +2675,9 @@ internal class PdfRewriter : System.IDisposable
 					}
 					trailerTail.Close();
 				}
-				int closePos = PdfUtil.aoqx(ref line, ">>");
-				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-				line = PdfUtil.aoqv(line, closePos);
+				int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+				System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+				line = PdfUtil.CopyFrom(line, closePos);
 				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
 					long labelOffset = PdfUtil.ParseInt(section.Label);

@@ -131,6 +131,28 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// The tokens of the text between runs of white space.
+	/// </summary>
+	public static string[] SplitTokens(string text)
+	{
+		return text.Split(new char[] { ' ', '\t', '\r', '\n', '\f', '\0' }, StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	/// <summary>
+	/// The bytes read as one unsigned big-endian number, as a character code of a CMap
+	/// (&lt;0102&gt; gives 258).
+	/// </summary>
+	public static int BytesToInt(byte[] bytes)
+	{
+		int value = 0;
+		for (int i = 0; i < bytes.Length; i++)
+		{
+			value = (value << 8) | bytes[i];
+		}
+		return value;
+	}
+
+	/// <summary>
 	/// True when the text is an indirect reference, "12 0 R".
 	/// </summary>
 	public static bool IsReferenceValue(string text)
@@ -156,6 +178,30 @@ internal static class PdfUtil
 			return false;
 		}
 		return int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out objectNumber);
+	}
+
+	/// <summary>
+	/// The object numbers of the indirect references in the text, boxed, in their order
+	/// ("[4 0 R 7 0 R]" gives 4 and 7). Tokens that do not form a reference are passed over.
+	/// </summary>
+	public static object[] ParseReferenceNumbers(string text)
+	{
+		List<object> numbers = new List<object>();
+		if (text == null)
+		{
+			return numbers.ToArray();
+		}
+		string[] parts = text.Split(ArraySeparators, StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i + 2 < parts.Length; i++)
+		{
+			int objectNumber;
+			if (parts[i + 2] == "R" && IsInteger(parts[i + 1]) && int.TryParse(parts[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out objectNumber))
+			{
+				numbers.Add(objectNumber);
+				i += 2;
+			}
+		}
+		return numbers.ToArray();
 	}
 
 	/// <summary>
@@ -257,6 +303,86 @@ internal static class PdfUtil
 		for (int i = 0; i < text.Length; i++)
 		{
 			if (buffer[start + i] != (byte)text[i])
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The position of the first occurrence of the ASCII text in the bytes of the stream, or -1.
+	/// </summary>
+	public static int IndexOf(ref MemoryStream stream, string text)
+	{
+		return IndexOf(ref stream, text, 0);
+	}
+
+	/// <summary>
+	/// The position of the first occurrence of the ASCII text at or after start, or -1.
+	/// </summary>
+	public static int IndexOf(ref MemoryStream stream, string text, int start)
+	{
+		byte[] buffer = stream.GetBuffer();
+		int last = (int)stream.Length - text.Length;
+		for (int i = Math.Max(start, 0); i <= last; i++)
+		{
+			if (MatchesAt(buffer, i, text))
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// The position of the last occurrence of the ASCII text in the bytes of the stream, or -1.
+	/// </summary>
+	public static int LastIndexOf(ref MemoryStream stream, string text)
+	{
+		byte[] buffer = stream.GetBuffer();
+		for (int i = (int)stream.Length - text.Length; i >= 0; i--)
+		{
+			if (MatchesAt(buffer, i, text))
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// True when the ASCII text occurs anywhere in the bytes of the stream.
+	/// </summary>
+	public static bool StreamContains(ref MemoryStream stream, string text)
+	{
+		return IndexOf(ref stream, text, 0) != -1;
+	}
+
+	/// <summary>
+	/// A new stream with the bytes from start to the end of the source.
+	/// </summary>
+	public static MemoryStream CopyFrom(MemoryStream source, int start)
+	{
+		return CopyRange(source, start, (int)source.Length - start);
+	}
+
+	/// <summary>
+	/// A new stream with count bytes of the source, from start on.
+	/// </summary>
+	public static MemoryStream CopyRange(MemoryStream source, int start, int count)
+	{
+		MemoryStream result = new MemoryStream();
+		result.Write(source.GetBuffer(), start, count);
+		result.Position = 0L;
+		return result;
+	}
+
+	private static bool MatchesAt(byte[] buffer, int index, string text)
+	{
+		for (int i = 0; i < text.Length; i++)
+		{
+			if (buffer[index + i] != (byte)text[i])
 			{
 				return false;
 			}

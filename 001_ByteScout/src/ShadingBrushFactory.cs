@@ -138,7 +138,7 @@ internal class ShadingBrushFactory
                     // object reference and anything else as an inline function.
                     if (text[0] == '[' && text[text.Length - 1] == ']')
                     {
-                        array = PdfUtil.aotq(text);
+                        array = PdfUtil.ParseReferenceNumbers(text);
                     }
                     else
                     {

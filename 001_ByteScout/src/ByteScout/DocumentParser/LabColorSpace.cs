@@ -13,7 +13,7 @@ namespace ByteScout.DocumentParser
             : base(Parser)
         {
             var strWorking = PdfUtil.aoto(strData);
-            var split = PdfUtil.aopy(strWorking);
+            var split = PdfUtil.SplitTokens(strWorking);
             alternateSpace = split[2];
 
             int iRef = 0;
