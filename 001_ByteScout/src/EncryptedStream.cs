@@ -64,7 +64,7 @@ internal class EncryptedStream : Stream
     if (baseStream.Length <= 0L)
       return;
     baseStream.Position = 0L;
-    this.length = CryptoHelper3.jxp(baseStream);
+    this.length = CryptoHelper3.ReadInt64(baseStream);
     this.MoveTo(0L, true);
   }
 
@@ -152,7 +152,7 @@ internal class EncryptedStream : Stream
         long alignedLength = this.AlignToBlock(this.Length);
         this.baseStream.SetLength(this.ToPhysicalOffset(alignedLength));
         this.baseStream.Position = 0L;
-        CryptoHelper3.jxs(this.baseStream, this.Length);
+        CryptoHelper3.WriteInt64(this.baseStream, this.Length);
       }
       else
         this.baseStream.SetLength(0L);
@@ -189,7 +189,7 @@ internal class EncryptedStream : Stream
       if (this.bufferDirty)
       {
         using (ICryptoTransform cryptoTransform = CryptoHelper3.jxx(this.cipherFactory, (int) currentBlock, 0))
-          CryptoHelper3.jyb(cryptoTransform, this.blockBuffer, 0, this.blockBuffer.Length);
+          CryptoHelper3.TransformInPlace(cryptoTransform, this.blockBuffer, 0, this.blockBuffer.Length);
         this.baseStream.Position = this.ToPhysicalOffset(currentBlock * (long) this.blockBuffer.Length);
         this.baseStream.Write(this.blockBuffer, 0, this.blockBuffer.Length);
         this.bufferDirty = false;
@@ -203,7 +203,7 @@ internal class EncryptedStream : Stream
         Array.Copy(numArray, 0, this.blockBuffer, length, numArray.Length);
       }
       using (ICryptoTransform cryptoTransform = CryptoHelper3.jxz(this.cipherFactory, (int) targetBlock, 0))
-        CryptoHelper3.jyb(cryptoTransform, this.blockBuffer, 0, length);
+        CryptoHelper3.TransformInPlace(cryptoTransform, this.blockBuffer, 0, length);
     }
     this.position = newPosition;
   }

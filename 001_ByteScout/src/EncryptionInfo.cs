@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using System.Xml;
-using Microsoft.Office.Crypto.Agile;
 
 internal class EncryptionInfo
 {

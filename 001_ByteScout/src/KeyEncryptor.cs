@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using Microsoft.Office.Crypto.Agile;
 
 internal class KeyEncryptor
 {
