@@ -1,7 +1,7 @@
 using System.IO;
 using System.IO.Compression;
 
-internal class LenientInflateStream : FilterStream2
+internal class LenientInflateStream : ReadOnlyStreamBase
 {
 	private readonly Stream innerStream;
 

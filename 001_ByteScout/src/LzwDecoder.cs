@@ -1,4 +1,4 @@
-internal class LzwDecoder : DecoderStreamBase
+internal class LzwDecoder : BufferedDecodeStream
 {
     private readonly System.IO.Stream _input;
     private int _earlyChange;
@@ -26,7 +26,7 @@ internal class LzwDecoder : DecoderStreamBase
         _previousCode = 0;
         _finished = false;
     }
-    protected override int bruh()
+    protected override int DecodeNext()
     {
         if (_finished)
         {
@@ -98,7 +98,7 @@ internal class LzwDecoder : DecoderStreamBase
     }
     private int SetOutput(byte[] data)
     {
-        bstb = data;
+        Buffer = data;
         return data.Length;
     }
     private void AddEntry(byte[] prefix, byte value)

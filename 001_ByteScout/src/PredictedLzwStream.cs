@@ -1,4 +1,4 @@
-internal class PredictedLzwStream : FilterStream2
+internal class PredictedLzwStream : ReadOnlyStreamBase
 {
     private readonly System.IO.Stream _source;
     internal PredictedLzwStream(System.IO.Stream input, PredictorParams2 predictorParams, EarlyChangeOption earlyChange)

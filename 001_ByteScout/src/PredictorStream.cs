@@ -1,4 +1,4 @@
-internal class PredictorStream : DecoderStreamBase
+internal class PredictorStream : BufferedDecodeStream
 {
     private const byte PredictorNone = 1;
     private const byte PredictorTiff = 2;
@@ -25,13 +25,13 @@ internal class PredictorStream : DecoderStreamBase
         _bytesPerPixel = System.Math.Max(1, BytesForBits(_colors * _bitsPerComponent));
         int rowLength = BytesForBits(checked(_columns * _colors * _bitsPerComponent));
         _previousRow = new byte[rowLength];
-        bstb = new byte[rowLength];
+        Buffer = new byte[rowLength];
     }
-    protected override int bruh()
+    protected override int DecodeNext()
     {
         byte[] swap = _previousRow;
-        _previousRow = bstb;
-        bstb = swap;
+        _previousRow = Buffer;
+        Buffer = swap;
         if (_predictor == PredictorNone)
         {
             int read = ReadRow();
@@ -55,7 +55,7 @@ internal class PredictorStream : DecoderStreamBase
                     int left = i - _colors;
                     if (left >= 0)
                     {
-                        bstb[i] += bstb[left];
+                        Buffer[i] += Buffer[left];
                     }
                 }
             }
@@ -76,22 +76,22 @@ internal class PredictorStream : DecoderStreamBase
         {
             return -1;
         }
-        if (length < bstb.Length)
+        if (length < Buffer.Length)
         {
-            byte[] rest = new byte[bstb.Length - length];
+            byte[] rest = new byte[Buffer.Length - length];
             int restRead = _input.Read(rest, 0, rest.Length);
-            for (int o = length; o < bstb.Length; o++)
+            for (int o = length; o < Buffer.Length; o++)
             {
                 if (restRead > o - length)
                 {
-                    bstb[o] = rest[o - length];
+                    Buffer[o] = rest[o - length];
                 }
                 else
                 {
-                    bstb[o] = 0;
+                    Buffer[o] = 0;
                 }
             }
-            length = bstb.Length;
+            length = Buffer.Length;
         }
         for (int p = 0; p < length; p++)
         {
@@ -103,13 +103,13 @@ internal class PredictorStream : DecoderStreamBase
             {
                 if (p - _bytesPerPixel >= 0)
                 {
-                    bstb[p] += bstb[p - _bytesPerPixel];
+                    Buffer[p] += Buffer[p - _bytesPerPixel];
                 }
                 continue;
             }
             if (filter == PngUp)
             {
-                bstb[p] += _previousRow[p];
+                Buffer[p] += _previousRow[p];
                 continue;
             }
             if (filter == PngAverage)
@@ -117,7 +117,7 @@ internal class PredictorStream : DecoderStreamBase
                 int left = 0;
                 if (p - _bytesPerPixel >= 0)
                 {
-                    left = bstb[p - _bytesPerPixel] & 255;
+                    left = Buffer[p - _bytesPerPixel] & 255;
                 }
                 int up = 0;
                 if (_previousRow != null)
@@ -125,7 +125,7 @@ internal class PredictorStream : DecoderStreamBase
                     up = _previousRow[p] & 255;
                 }
                 byte average = (byte)(left + up >> 1 & 255);
-                bstb[p] += average;
+                Buffer[p] += average;
                 continue;
             }
             if (filter != PngPaeth)
@@ -135,7 +135,7 @@ internal class PredictorStream : DecoderStreamBase
             int a = 0;
             if (p - _bytesPerPixel >= 0)
             {
-                a = bstb[p - _bytesPerPixel] & 255;
+                a = Buffer[p - _bytesPerPixel] & 255;
             }
             int b = 0;
             if (_previousRow != null)
@@ -152,13 +152,13 @@ internal class PredictorStream : DecoderStreamBase
             int distanceB = System.Math.Abs(estimate - b);
             int distanceC = System.Math.Abs(estimate - c);
             int predicted = distanceA <= distanceB && distanceA <= distanceC ? a : distanceB <= distanceC ? b : c;
-            bstb[p] += (byte)(predicted & 255);
+            Buffer[p] += (byte)(predicted & 255);
         }
         return length;
     }
     private int ReadRow()
     {
-        return _input.Read(bstb, 0, bstb.Length);
+        return _input.Read(Buffer, 0, Buffer.Length);
     }
     private void SetPredictor(int value)
     {

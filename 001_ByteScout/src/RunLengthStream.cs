@@ -1,4 +1,4 @@
-internal class RunLengthStream : FilterStream2
+internal class RunLengthStream : ReadOnlyStreamBase
 {
     private readonly System.IO.Stream _input;
     private bool _endOfData;
