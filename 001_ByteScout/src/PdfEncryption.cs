@@ -707,7 +707,7 @@ internal class PdfEncryption
 			byte[] head = new byte[16];
 			Array.Copy(encrypted, 0, head, 0, 16);
 			BigInteger number = new BigInteger(1, head);
-			int index = number.nxj(new BigInteger(ResourceStrings.DecodeString("", 59030))).IntValue;
+			int index = number.Mod(new BigInteger(ResourceStrings.DecodeString("", 59030))).IntValue;
 			HashAlgorithm hashAlgorithm = HashAlgorithm.Create(hashNames[index]);
 			hash = hashAlgorithm.ComputeHash(encrypted);
 		}

@@ -174,7 +174,7 @@ internal class PdfStream : PdfObject
     if (this.Depth != -1)
       return;
     Segment4 segment = new Segment4(0, 0);
-    segment.Value = (object) this;
+    segment.Value = (PdfObject) this;
     resources.Segments.Add(segment);
     this.Depth = resources.Segments.Count - 1;
     string[] keys = this.dictionary.GetKeys();
