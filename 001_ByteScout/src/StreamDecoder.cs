@@ -54,9 +54,9 @@ internal static class StreamDecoder
 			writer.WriteRawStrip(0, encoded, encoded.Length);
 			writer.WriteDirectory();
 		}
-		tiffData.Position = 0L;
+		// Closing the writer closed its stream; the bytes are still there to read.
 		MemoryStream output = new MemoryStream();
-		using (Tiff reader = Tiff.ClientOpen("ccitt", "r", tiffData, new TiffStream()))
+		using (Tiff reader = Tiff.ClientOpen("ccitt", "r", new MemoryStream(tiffData.ToArray()), new TiffStream()))
 		{
 			byte[] row = new byte[(columns + 7) / 8];
 			for (int i = 0; i < maxRows; i++)
