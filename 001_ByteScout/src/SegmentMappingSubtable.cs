@@ -21,7 +21,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
     /// </summary>
     public static byte[] Build(FontFile font)
     {
-        List<char> chars = font.Characters;
+        List<char> chars = font.CharacterList;
         // Segments need ascending codes, so the font's character list is sorted in place.
         chars.Sort();
 
@@ -34,7 +34,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
         {
             // Adding 65536 and truncating to 16 bits stores the delta modulo 65536. For example,
             // char 'A' (65) mapped to glyph 3 gives 3 - 65 + 65536 = 65474.
-            ushort delta = (ushort)(font.GetGlyphId(chars[start]) - chars[start] + 65536);
+            ushort delta = (ushort)(font.GetGlyphIndex(chars[start]) - chars[start] + 65536);
             starts.Add((ushort)chars[start]);
             deltas.Add(delta);
             rangeOffsets.Add(0);
@@ -43,7 +43,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
             {
                 // A segment ends at the last character, at a gap in codes, or where the next
                 // character needs a different delta.
-                if (i == chars.Count - 1 || chars[i] + 1 != chars[i + 1] || delta != font.GetGlyphId(chars[i + 1]) - chars[i + 1] + 65536)
+                if (i == chars.Count - 1 || chars[i] + 1 != chars[i + 1] || delta != font.GetGlyphIndex(chars[i + 1]) - chars[i + 1] + 65536)
                 {
                     break;
                 }

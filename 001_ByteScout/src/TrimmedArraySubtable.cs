@@ -27,7 +27,7 @@ class TrimmedArraySubtable : CmapSubtableHeader
     public static byte[] Build(FontFile font)
     {
         MemoryStream memoryStream = new MemoryStream();
-        List<char> chars = font.Characters;
+        List<char> chars = font.CharacterList;
         // The fill loop below walks the characters in order, so they must be sorted, and the sort
         // changes the font's list in place.
         chars.Sort();
@@ -41,7 +41,7 @@ class TrimmedArraySubtable : CmapSubtableHeader
         {
             if (i + (int)first == (int)chars[(int)next])
             {
-                memoryStream.Write(ByteConverter.ToUInt16Bytes(font.GetGlyphId(chars[(int)next])), 0, 2);
+                memoryStream.Write(ByteConverter.ToUInt16Bytes(font.GetGlyphIndex(chars[(int)next])), 0, 2);
                 next += 1;
             }
             else
