@@ -95,7 +95,7 @@ internal class CurveFile : CurveKind
         array.Add(new PdfName(this.Name));
         PdfArray element = array;
         element.Add(this.streamObject);
-        resourceName = cls.AddResource(ResourceKind.DeviceColorModel, element);
+        resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
         ((IContentOperator)new SetStrokeColorSpace(this.resourceName)).DecodeFromStream(memoryStream);
     }
 
@@ -110,7 +110,7 @@ internal class CurveFile : CurveKind
         array.Add(new PdfName(this.Name));
         PdfArray element = array;
         element.Add(this.streamObject);
-        resourceName = cls.AddResource(ResourceKind.DeviceColorModel, element);
+        resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
         ((IContentOperator)new SetFillColorSpace(this.resourceName)).DecodeFromStream(memoryStream);
     }
 
@@ -125,7 +125,7 @@ internal class CurveFile : CurveKind
         array.Add(new PdfName(this.Name));
         PdfArray element = array;
         element.Add(this.streamObject);
-        resourceName = cls.AddResource(ResourceKind.DeviceColorModel, element);
+        resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
         CurveFile curveFile = obj as CurveFile;
         if (curveFile == null)
         {
@@ -150,7 +150,7 @@ internal class CurveFile : CurveKind
         array.Add(new PdfName(this.Name));
         PdfArray element = array;
         element.Add(this.streamObject);
-        resourceName = cls.AddResource(ResourceKind.DeviceColorModel, element);
+        resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
         CurveFile curveFile = obj as CurveFile;
         if (curveFile == null)
         {

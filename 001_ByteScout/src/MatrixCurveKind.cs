@@ -254,7 +254,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override void WriteAlternate(MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         ((IContentOperator)new SetFillColorSpace(this.Name)).DecodeFromStream(memoryStream);
         ((IContentOperator)new SetFillColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
     }
@@ -266,7 +266,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override void WriteNormal(MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         ((IContentOperator)new SetStrokeColorSpace(this.Name)).DecodeFromStream(memoryStream);
         ((IContentOperator)new SetStrokeColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
     }
@@ -278,7 +278,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override bool WriteAlternateDiff(CurveKind obj, MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         MatrixCurveKind other = obj as MatrixCurveKind;
         if (other == null)
         {
@@ -302,7 +302,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     /// </summary>
     internal override bool WriteNormalDiff(CurveKind obj, MemoryStream memoryStream, FileOptions cls)
     {
-        resourceName = cls.AddResource(ResourceKind.Pattern, patternStream);
+        resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
         MatrixCurveKind other = obj as MatrixCurveKind;
         if (other == null)
         {

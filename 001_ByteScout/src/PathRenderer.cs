@@ -55,7 +55,7 @@ class PathRenderer
                     break;
 
                 case OperatorKind.InvokeXObject:
-                    var resource = options.GetResource(((XObjectOperator)operation).Name, ResourceKind.XOBJECT);
+                    var resource = options.Lookup(((XObjectOperator)operation).Name, ResourceKind.XObject);
                     var form = resource as PdfStream;
                     if (form == null || !(form.Dictionary[ResourceStrings.DecodeString("", 59703)] is PdfName) || (form.Dictionary[ResourceStrings.DecodeString("", 59703)] as PdfName).GetName() != ResourceStrings.DecodeString("", 58236))
                         continue;
@@ -589,7 +589,7 @@ class PathRenderer
 
     private static void SetFont(ref TextState state, FileOptions options, SetFontAndSize operation)
     {
-        var resource = options.GetResource(operation.FontName, ResourceKind.FONT);
+        var resource = options.Lookup(operation.FontName, ResourceKind.Font);
         var dictionary = resource as PdfDictionary2;
         if (dictionary != null)
         {

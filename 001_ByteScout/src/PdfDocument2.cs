@@ -564,7 +564,7 @@ internal class PdfDocument2 : IDisposable
         int i = 0;
         while (i < this.Pages.Count)
         {
-            string text = this.Pages[i].Resources.AddResource(ResourceKind.XObject, stream);
+            string text = this.Pages[i].Resources.Resolve(ResourceKind.XObject, stream);
             if (box != null && box.Count == 4)
             {
                 PdfNumber left = (PdfNumber)box[0];

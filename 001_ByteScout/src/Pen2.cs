@@ -209,27 +209,27 @@ internal class Pen2 : MatrixCurveKindBase
 
     internal override void WriteAlternate(MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetFillColorSpace(fileOptions.AddResource(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
+        ((IContentOperator)new SetFillColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
         ((IContentOperator)new SetFillColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
     }
 
     internal override void WriteNormal(MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetStrokeColorSpace(fileOptions.AddResource(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
+        ((IContentOperator)new SetStrokeColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
         ((IContentOperator)new SetStrokeColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
     }
 
     internal override bool WriteAlternateDiff(CurveKind previous, MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         Pen2 other = previous as Pen2;
         if (other == null)
         {
@@ -251,7 +251,7 @@ internal class Pen2 : MatrixCurveKindBase
 
     internal override bool WriteNormalDiff(CurveKind previous, MemoryStream stream, FileOptions fileOptions)
     {
-        patternName = fileOptions.AddResource(ResourceKind.Pattern, pattern);
+        patternName = fileOptions.Resolve(ResourceKind.Pattern, pattern);
         Pen2 other = previous as Pen2;
         if (other == null)
         {

@@ -73,7 +73,7 @@ internal class SolidFillShape : ShapeBase
         new NamedResourceOperator(brush).DecodeFromStream(stream);
         PdfDictionary2 state = new PdfDictionary2();
         state.Set(ResourceStrings.DecodeString("", 59114), new PdfNumber(opacity));
-        new GraphicsStateName(options.AddResource(ResourceKind.ExtGState, state)).DecodeFromStream(stream);
+        new GraphicsStateName(options.Resolve(ResourceKind.ExtGState, state)).DecodeFromStream(stream);
     }
 
     internal override void WriteDelta(ShapeBase other, System.IO.MemoryStream stream, FileOptions options)
@@ -101,6 +101,6 @@ internal class SolidFillShape : ShapeBase
 
         PdfDictionary2 state = new PdfDictionary2();
         state.Set(ResourceStrings.DecodeString("", 59229), new PdfNumber((other as SolidFillShape).opacity));
-        new GraphicsStateName(options.AddResource(ResourceKind.ExtGState, state)).DecodeFromStream(stream);
+        new GraphicsStateName(options.Resolve(ResourceKind.ExtGState, state)).DecodeFromStream(stream);
     }
 }

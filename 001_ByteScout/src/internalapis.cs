@@ -547,7 +547,7 @@ internal class PdfFont2
 
 	internal void WriteFontResource(MemoryStream a, FileOptions b)
 	{
-		new SetFontAndSize(b.AddResource(ResourceKind.Font, backend.GetContext()), Size).DecodeFromStream(a);
+		new SetFontAndSize(b.Resolve(ResourceKind.Font, backend.GetContext()), Size).DecodeFromStream(a);
 	}
 
 	internal object Clone()
