@@ -135,7 +135,7 @@ internal class AlignmentLocator
         int columnCount = (int)Math.Round((double)columns);
         int rowCount = (int)Math.Round((double)rows);
         Curve curve = new Curve(columnCount, rowCount, topLeft, bottomLeft, topRight, bottomRight, true);
-        GridPoint corner = (GridPoint)curve.GetCellPoint(columnCount - 1, rowCount - 1);
+        GridPoint corner = (GridPoint)curve.PixelCenterAt(columnCount - 1, rowCount - 1);
         bool standard = !_datamatrixBarcodeDetector.IsSet(corner.X, corner.Y);
 
         foreach (BlockLayout2 layout in BlockLayout2.FindNeighbors(columns, rows, standard))
@@ -155,7 +155,7 @@ internal class AlignmentLocator
                 values = QrDecoder.DecodeBlocks(segment.Bits, segment.Length, segment.Mode, segment.Checksum, _encoding);
 
             if (values != null)
-                return new Quad(topLeft, topRight, bottomLeft, bottomRight) { Data = values, Confidence = segment.Score };
+                return new Quad(topLeft, topRight, bottomLeft, bottomRight) { Values = values, Score = segment.Score };
         }
         return null;
     }

@@ -15,7 +15,7 @@ internal class AlignmentSettings: ICloneable
 	{
 	}
 
-	public AlignmentSettings(Cell t) : this(t.BorderStyle, t.BorderColor, t.BorderTint, t.BorderPattern, t.BorderWeight, t.BorderShadow, t.BorderVisible)
+	public AlignmentSettings(Cell t) : this(t.Alignment, t.VerticalAlignment, t.Indent, t.TextDirection, t.Rotation, t.ShrinkToFit, t.WrapText)
 	{
 	}
 	
@@ -27,7 +27,7 @@ internal class AlignmentSettings: ICloneable
 	{
 	}
 	
-	public AlignmentSettings(BorderFormat2 w) : this(w.BorderStyle, w.BorderColor, w.BorderTint, w.BorderPattern, w.BorderWeight, w.BorderShadow, w.BorderVisible)
+	public AlignmentSettings(BorderFormat2 w) : this(w.HorizontalAlignment, w.VerticalAlignment, w.IndentLevel, w.TextDirection, w.Rotation, w.ShrinkToFit, w.WrapText)
 	{
 	}
 

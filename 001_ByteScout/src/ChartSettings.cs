@@ -16,13 +16,13 @@ internal class ChartSettings {
         showGrid = false;
     }
     public ChartSettings(Cell cell) {
-        borderStyle = new StyleBlock(cell.BorderRight, cell.BorderRightColor);
-        fillStyle = new StyleBlock(cell.BorderFillStyle, cell.BorderDiagonalColor);
-        titleStyle = new StyleBlock(cell.BorderBottom, cell.BorderBottomColor);
-        axisStyle = new StyleBlock(cell.BorderTop, cell.BorderTopColor);
-        legendStyle = new StyleBlock(cell.BorderLeft, cell.BorderLeftColor);
-        showTitle = cell.BorderTopSet;
-        showGrid = cell.BorderBottomSet;
+        borderStyle = new StyleBlock(cell.BottomBorderStyle, cell.BottomBorderColor);
+        fillStyle = new StyleBlock(cell.DiagonalBorderStyle, cell.DiagonalBorderColor);
+        titleStyle = new StyleBlock(cell.RightBorderStyle, cell.RightBorderColor);
+        axisStyle = new StyleBlock(cell.LeftBorderStyle, cell.LeftBorderColor);
+        legendStyle = new StyleBlock(cell.TopBorderStyle, cell.TopBorderColor);
+        showTitle = cell.DiagonalUp;
+        showGrid = cell.DiagonalDown;
     }
     public ChartSettings(SheetColumn column) {
         borderStyle = new StyleBlock(column.BorderRight, column.BorderRightColor);
@@ -43,13 +43,13 @@ internal class ChartSettings {
         showGrid = range.HasDiagonalDownVisible;
     }
     public ChartSettings(BorderFormat2 format) {
-        borderStyle = new StyleBlock(format.BorderRight, format.BorderRightColor);
-        fillStyle = new StyleBlock(format.BorderFillStyle, format.BorderDiagonalColor);
-        titleStyle = new StyleBlock(format.BorderBottom, format.BorderBottomColor);
-        axisStyle = new StyleBlock(format.BorderTop, format.BorderTopColor);
-        legendStyle = new StyleBlock(format.BorderLeft, format.BorderLeftColor);
-        showTitle = format.BorderTopSet;
-        showGrid = format.BorderBottomSet;
+        borderStyle = new StyleBlock(format.BottomBorderStyle, format.BottomBorderColor);
+        fillStyle = new StyleBlock(format.DiagonalBorderStyle, format.DiagonalBorderColor);
+        titleStyle = new StyleBlock(format.RightBorderStyle, format.RightBorderColor);
+        axisStyle = new StyleBlock(format.LeftBorderStyle, format.LeftBorderColor);
+        legendStyle = new StyleBlock(format.TopBorderStyle, format.TopBorderColor);
+        showTitle = format.HasDiagonalUp;
+        showGrid = format.HasDiagonalDown;
     }
     public ChartSettings(OrderedEoaList list, System.Xml.XmlReader reader, System.Drawing.Color[] palette) : this() {
         while (reader.MoveToNextAttribute()) {
@@ -84,7 +84,7 @@ internal class ChartSettings {
         }
     }
     public object Clone() {
-        return new ChartSettings(){borderStyle = borderStyle.Clone() as StyleBlock, fillStyle = fillStyle.Clone() as StyleBlock, titleStyle = titleStyle.Clone() as StyleBlock, axisStyle = axisStyle.Clone() as StyleBlock, legendStyle = legendStyle.Clone() as StyleBlock, showTitle = showTitle, showGrid = showGrid};
+        return new ChartSettings(){borderStyle = borderStyle.Duplicate() as StyleBlock, fillStyle = fillStyle.Duplicate() as StyleBlock, titleStyle = titleStyle.Duplicate() as StyleBlock, axisStyle = axisStyle.Duplicate() as StyleBlock, legendStyle = legendStyle.Duplicate() as StyleBlock, showTitle = showTitle, showGrid = showGrid};
     }
     public override int GetHashCode() {
         return borderStyle.GetHashCode() ^ fillStyle.GetHashCode() ^ titleStyle.GetHashCode() ^ axisStyle.GetHashCode() ^ legendStyle.GetHashCode() ^ showTitle.GetHashCode() ^ showGrid.GetHashCode();
@@ -172,19 +172,19 @@ internal class ChartSettings {
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 63430), ColorUtility.FormatXmlBool(ShowTitle));
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 60286), ColorUtility.FormatXmlBool(ShowGrid));
         writer.WriteStartElement(ResourceStrings.DecodeString("", 57797));
-        AxisStyle.WriteXml(writer);
+        AxisStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 63269));
-        TitleStyle.WriteXml(writer);
+        TitleStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 63542));
-        LegendStyle.WriteXml(writer);
+        LegendStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 62902));
-        BorderStyle.WriteXml(writer);
+        BorderStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteStartElement(ResourceStrings.DecodeString("", 62000));
-        FillStyle.WriteXml(writer);
+        FillStyle.WriteBorderXml(writer);
         writer.WriteEndElement();
         writer.WriteEndElement();
     }

@@ -79,13 +79,13 @@ internal class ConfigStore {
         }
 
         options = new FileOptions(false);
-        root.Set(ResourceStrings.DecodeString("", 62058), options.cmtv);
+        root.Set(ResourceStrings.DecodeString("", 62058), options.Root);
     }
 
     private void AttachToGroup(FormField field) {
-        PdfDictionary2 group = FindGroup(field.cmbn);
+        PdfDictionary2 group = FindGroup(field.Title);
         if (group == null) {
-            group = CreateGroup(field.cmbn);
+            group = CreateGroup(field.Title);
         }
 
         PdfArray kids = group[ResourceStrings.DecodeString("", 59855)] as PdfArray;

@@ -1,13 +1,17 @@
 using System;
 
 /// <summary>
-/// Thrown when an object of the document (a function, a form control, a box) is not in the form its
-/// use requires; the message tells what was wrong.
+/// Thrown when extraction, rendering or OCR cannot go on; the message tells why.
 /// </summary>
 internal class ControlException : Exception
 {
 	public ControlException(string message)
 		: base(message)
+	{
+	}
+
+	public ControlException(string message, Exception innerException)
+		: base(message, innerException)
 	{
 	}
 }

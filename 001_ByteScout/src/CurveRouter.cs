@@ -33,21 +33,21 @@ internal class CurveRouter
     /// </summary>
     public void RegisterSegments(int row, BitRow bits)
     {
-        this.rowSearcher.Start(bits, 0, bits.chfr + 1, 1, 0);
+        this.rowSearcher.Start(bits, 0, bits.Length + 1, 1, 0);
         while (this.rowSearcher.GetCanvas() != null)
         {
-            GridPoint start = new GridPoint(this.rowSearcher.Rows, row);
-            GridPoint end = new GridPoint(this.rowSearcher.Columns, row);
-            Candidate3 probe = new Candidate3(null, start.axdr, end.axdr, row);
+            GridPoint start = new GridPoint(this.rowSearcher.StartIndex, row);
+            GridPoint end = new GridPoint(this.rowSearcher.EndIndex, row);
+            Candidate3 probe = new Candidate3(null, start.X, end.X, row);
             System.Collections.Generic.LinkedListNode<Candidate3> node = this.segments.Find(probe);
             if (node == null)
             {
-                PathCandidate created = new PathCandidate(null, start.axdr, end.axdr, row);
+                PathCandidate created = new PathCandidate(null, start.X, end.X, row);
                 this.segments.AddLast(created);
             }
             else if (node.Value.Score != row)
             {
-                ((PathCandidate)node.Value).Extend(start.axdr, end.axdr, row);
+                ((PathCandidate)node.Value).Extend(start.X, end.X, row);
             }
         }
 
@@ -115,8 +115,8 @@ internal class CurveRouter
         {
             foreach (Candidate found in candidates)
             {
-                int[] columnEdges = this.FindModuleEdges(found.bacm, found.bacn, found.baco, found.bacp, found.chfx / 7f, found.chfy / 7f);
-                int[] rowEdges = this.FindModuleEdges(found.bacn, found.bacp, found.bacm, found.baco, found.chfy / 7f, found.chfx / 7f);
+                int[] columnEdges = this.FindModuleEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f);
+                int[] rowEdges = this.FindModuleEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f);
                 // The symbol is 17 + 4 × version modules wide; with 45 edges there are 44 modules,
                 // so (44 − 17) / 4 rounds to version 7. The result is clamped to 1..44.
                 int version = (int)System.Math.Round((double)((columnEdges.Length - 1 - 17) / 4f));
@@ -141,7 +141,7 @@ internal class CurveRouter
                         Quad direct = this.Decode(grid, found);
                         // Any successful decode is taken at once, because best is still null here;
                         // the break skips the remaining candidates and the alignment-based passes.
-                        if ((direct != null) && ((best == null) || (best.bacv < direct.bacv)))
+                        if ((direct != null) && ((best == null) || (best.Score < direct.Score)))
                         {
                             best = direct;
                             break;
@@ -150,13 +150,13 @@ internal class CurveRouter
                 }
                 else
                 {
-                    columnEdges = this.FindEvenEdges(found.bacm, found.bacn, found.baco, found.bacp, found.chfx / 7f, found.chfy / 7f, grid.Dimension);
-                    rowEdges = this.FindEvenEdges(found.bacn, found.bacp, found.bacm, found.baco, found.chfy / 7f, found.chfx / 7f, grid.Dimension);
+                    columnEdges = this.FindEvenEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f, grid.Dimension);
+                    rowEdges = this.FindEvenEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f, grid.Dimension);
                     this.SampleModules(found, grid, columnEdges, rowEdges);
                     Quad resampled = this.Decode(grid, found);
                     if (resampled != null)
                     {
-                        if ((best == null) || (best.bacv < resampled.bacv))
+                        if ((best == null) || (best.Score < resampled.Score))
                         {
                             best = resampled;
                             break;
@@ -173,7 +173,7 @@ internal class CurveRouter
                     Quad curved = this.Decode(grid, found);
                     if (curved != null)
                     {
-                        if ((best == null) || (best.bacv < curved.bacv))
+                        if ((best == null) || (best.Score < curved.Score))
                         {
                             best = curved;
                             break;
@@ -185,7 +185,7 @@ internal class CurveRouter
                         curved = this.Decode(grid, found);
                         if (curved != null)
                         {
-                            if ((best == null) || (best.bacv < curved.bacv))
+                            if ((best == null) || (best.Score < curved.Score))
                             {
                                 best = curved;
                                 break;
@@ -236,15 +236,15 @@ internal class CurveRouter
     /// </summary>
     private void AlignCorners(Corridor corridor, SymbolGrid grid)
     {
-        FloatPoint[] corners = new[] { corridor.bacm, corridor.bacn, corridor.baco, corridor.bacp };
+        FloatPoint[] corners = new[] { corridor.TopLeft, corridor.TopRight, corridor.BottomRight, corridor.BottomLeft };
         Direction2 diagonal = corridor.bajo + corridor.UnitY;
-        FloatPoint far = new FloatPoint(-diagonal.axcu, -diagonal.axcv) * 100000f;
+        FloatPoint far = new FloatPoint(-diagonal.X, -diagonal.Y) * 100000f;
         float nearest = float.MaxValue;
-        FloatPoint origin = corridor.bacm;
+        FloatPoint origin = corridor.TopLeft;
         foreach (FloatPoint corner in corners)
         {
             Direction2 offset = corner - far;
-            float distance = offset.ches;
+            float distance = offset.Length;
             if (distance < nearest)
             {
                 origin = corner;
@@ -252,10 +252,10 @@ internal class CurveRouter
             }
         }
 
-        float width = (corridor.bajs.chet) * (grid.Dimension);
-        float height = (corridor.StepVectorY.chet) * (grid.Dimension);
-        FloatPoint across = new FloatPoint((corridor.bajo.axcu) * width, (corridor.bajo.axcv) * width);
-        FloatPoint down = new FloatPoint((corridor.UnitY.axcu) * height, (corridor.UnitY.axcv) * height);
+        float width = (corridor.bajs.Length) * (grid.Dimension);
+        float height = (corridor.StepVectorY.Length) * (grid.Dimension);
+        FloatPoint across = new FloatPoint((corridor.bajo.X) * width, (corridor.bajo.Y) * width);
+        FloatPoint down = new FloatPoint((corridor.UnitY.X) * height, (corridor.UnitY.Y) * height);
         FloatPoint topLeft = origin + down, topRight = (origin + down) + across, bottomLeft = origin, bottomRight = origin + across;
 
         corridor.SetCorners(topLeft, topRight, bottomLeft, bottomRight);
@@ -268,14 +268,14 @@ internal class CurveRouter
     /// </summary>
     private void SampleModules(Candidate candidate, SymbolGrid grid, int[] columnEdges, int[] rowEdges)
     {
-        FloatPoint topLeft = candidate.bacm;
-        FloatPoint topRight = candidate.bacn;
-        FloatPoint bottomLeft = candidate.baco;
-        FloatPoint bottomRight = candidate.bacp;
+        FloatPoint topLeft = candidate.TopLeft;
+        FloatPoint topRight = candidate.TopRight;
+        FloatPoint bottomLeft = candidate.BottomRight;
+        FloatPoint bottomRight = candidate.BottomLeft;
         // The top-right corner moves one pixel down and the bottom-left corner one pixel left
         // before interpolation.
-        topRight.axdj++;
-        bottomLeft.axdi--;
+        topRight.Y++;
+        bottomLeft.X--;
         Direction2 leftEdge = bottomLeft - topLeft, rightEdge = bottomRight - topRight;
 
         int rowSpan = (rowEdges[rowEdges.Length - 1] - rowEdges[0]);
@@ -312,13 +312,13 @@ internal class CurveRouter
 
         // One line is scanned per module height; lines sit at the middle of each band (t = step/2,
         // 3·step/2, …).
-        int lineCount = (int)System.Math.Round((double)(leftEdge.chet / moduleHeight));
-        int moduleCount = (int)System.Math.Round((double)(topEdge.chet / moduleWidth));
+        int lineCount = (int)System.Math.Round((double)(leftEdge.Length / moduleHeight));
+        int moduleCount = (int)System.Math.Round((double)(topEdge.Length / moduleWidth));
         float step = 1f / (1f * lineCount);
         int binsPerModule = 5, binCount = (moduleCount + 1) * binsPerModule;
         int[] histogram = new int[binCount];
         Direction2 across = end - start;
-        Direction2 unit = across.chev;
+        Direction2 unit = across.Normalized;
         start -= unit * (moduleWidth / 2);
         end += unit * (moduleWidth / 2);
         for (float t = step / 2; t <= 1; t += step)
@@ -326,7 +326,7 @@ internal class CurveRouter
             FloatPoint from = start + leftEdge * t, to = end + rightEdge * t;
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);
             Direction2 line = to - from;
-            float lineLength = line.chet;
+            float lineLength = line.Length;
             bool inside = this.analyzer.Overlaps(stepper.Current);
             while (!stepper.IsDone())
             {
@@ -335,7 +335,7 @@ internal class CurveRouter
                     Direction2 offset = stepper.SubpixelCenter - from;
                     // The transition's fraction of the line length is mapped into a bin and
                     // clamped into 0..binCount−1.
-                    int bin = (int)System.Math.Round((double)((offset.chet / lineLength) * binCount));
+                    int bin = (int)System.Math.Round((double)((offset.Length / lineLength) * binCount));
                     if (bin < 0)
                     {
                         bin = 0;
@@ -407,13 +407,13 @@ internal class CurveRouter
     {
         Direction2 leftEdge = startBottom - start, rightEdge = endBottom - end, topEdge = end - start;
 
-        int lineCount = (int)System.Math.Round((double)(leftEdge.chet / moduleHeight));
-        int moduleCount = (int)System.Math.Round((double)(topEdge.chet / moduleWidth));
+        int lineCount = (int)System.Math.Round((double)(leftEdge.Length / moduleHeight));
+        int moduleCount = (int)System.Math.Round((double)(topEdge.Length / moduleWidth));
         float step = 1f / (1f * lineCount);
         int binsPerModule = 5, binCount = (moduleCount + 1) * binsPerModule;
         int[] histogram = new int[binCount];
         Direction2 across = end - start;
-        Direction2 unit = across.chev;
+        Direction2 unit = across.Normalized;
         start -= unit * (moduleWidth / 2);
         end += unit * (moduleWidth / 2);
         for (float t = step / 2; t <= 1; t += step)
@@ -421,14 +421,14 @@ internal class CurveRouter
             FloatPoint from = start + leftEdge * t, to = end + rightEdge * t;
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);
             Direction2 line = to - from;
-            float lineLength = line.chet;
+            float lineLength = line.Length;
             bool inside = this.analyzer.Overlaps(stepper.Current);
             while (!stepper.IsDone())
             {
                 if (inside != this.analyzer.Overlaps(stepper.Current))
                 {
                     Direction2 offset = stepper.SubpixelCenter - from;
-                    int bin = (int)System.Math.Round((double)((offset.chet / lineLength) * binCount));
+                    int bin = (int)System.Math.Round((double)((offset.Length / lineLength) * binCount));
                     if (bin < 0)
                     {
                         bin = 0;
@@ -772,9 +772,9 @@ internal class CurveRouter
         Direction2 side = candidate.axll - candidate.axlm;
         // Module sizes are recomputed from the distances between finder centres, which lie
         // Dimension − 7 modules apart.
-        candidate.axlh = side.chet / ((grid.Dimension) - 7);
+        candidate.axlh = side.Length / ((grid.Dimension) - 7);
         side = candidate.axll - candidate.axln;
-        candidate.axli = side.chet / ((grid.Dimension) - 7);
+        candidate.axli = side.Length / ((grid.Dimension) - 7);
         if (grid.AlignmentCoords == null)
         {
             return null;
@@ -788,7 +788,7 @@ internal class CurveRouter
         }
 
         // The control grid holds one entry per alignment coordinate plus two more, one for each
-        // side's outer edge. Unknown points start as FloatPoint.chez and are filled in row by row.
+        // side's outer edge. Unknown points start as FloatPoint.Invalid and are filled in row by row.
         int size = count + 2;
         FloatPoint[][] points = grid.axph = new FloatPoint[size][];
         float[][] steps = grid.axpi = new float[size][];
@@ -800,7 +800,7 @@ internal class CurveRouter
             weights[r] = new float[size];
             for (int c = 0; c < size; c++)
             {
-                points[r][c] = FloatPoint.chez;
+                points[r][c] = FloatPoint.Invalid;
                 steps[r][c] = 0;
                 weights[r][c] = 0;
             }
@@ -870,9 +870,9 @@ internal class CurveRouter
         {
             for (int column = 1; column < size; column++)
             {
-                if (points[row][column].chex)
+                if (points[row][column].IsUndefined)
                 {
-                    FloatPoint guess = (FloatPoint)GridPoint.chfb;
+                    FloatPoint guess = (FloatPoint)GridPoint.Invalid;
                     if ((column > 1) && (row > 1))
                     {
                         Direction2 vertical = points[row - 1][column] - points[row - 2][column], horizontal = points[row][column - 1] - points[row][column - 2];
@@ -880,7 +880,7 @@ internal class CurveRouter
                         // pixels. Inner points come from crossing the lines through the two
                         // previous points; edge points extend the last step, scaled by how the
                         // adjacent row or column grew.
-                        if ((vertical.chet > 15f) && (horizontal.chet > 15f))
+                        if ((vertical.Length > 15f) && (horizontal.Length > 15f))
                         {
                             if ((column < size - 1) && (row < size - 1))
                             {
@@ -900,7 +900,7 @@ internal class CurveRouter
                                     Direction2 previousStep = points[row - 1][column - 1] - points[row - 2][column - 1];
                                     Direction2 nextStep = points[row][column - 1] - points[row - 1][column - 1];
                                     Direction2 columnStep = points[row - 1][column] - points[row - 2][column];
-                                    float scale = (nextStep.chet / previousStep.chet);
+                                    float scale = (nextStep.Length / previousStep.Length);
                                     guess = points[row - 1][column] + (columnStep * scale);
                                 }
                                 else
@@ -908,7 +908,7 @@ internal class CurveRouter
                                     Direction2 previousStep = points[row - 1][column - 1] - points[row - 1][column - 2];
                                     Direction2 nextStep = points[row - 1][column] - points[row - 1][column - 1];
                                     Direction2 rowStep = points[row][column - 1] - points[row][column - 2];
-                                    float scale = (nextStep.chet / previousStep.chet);
+                                    float scale = (nextStep.Length / previousStep.Length);
                                     guess = points[row][column - 1] + (rowStep * scale);
                                 }
                             }
@@ -917,7 +917,7 @@ internal class CurveRouter
 
                     // If there is still no guess, the point is completed as a parallelogram from
                     // its left, upper and upper-left neighbours.
-                    if (guess.chex)
+                    if (guess.IsUndefined)
                     {
                         guess = points[row][column - 1] + (points[row - 1][column] - points[row - 1][column - 1]);
                     }
@@ -958,7 +958,7 @@ internal class CurveRouter
         }
 
         // The far corner of the control grid becomes the candidate's bottom-right corner.
-        candidate.bacn = points[size - 1][size - 1];
+        candidate.TopRight = points[size - 1][size - 1];
         return grid;
     }
 
@@ -1049,8 +1049,8 @@ internal class CurveRouter
     /// </summary>
     private bool TryLocateAlignment(Candidate candidate, FloatPoint expected, GridPoint offset, float size, out FloatPoint center, out float width, out float height)
     {
-        FloatPoint probe = expected + (candidate.axlo) * (candidate.axlh * (0.5f + ((offset.axdr) / 2f))) + (candidate.axlp) * (candidate.axli * (0.5f + ((offset.axds) / 2f)));
-        GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+        FloatPoint probe = expected + (candidate.axlo) * (candidate.axlh * (0.5f + ((offset.X) / 2f))) + (candidate.axlp) * (candidate.axli * (0.5f + ((offset.Y) / 2f)));
+        GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
         int reach = (int)System.Math.Round((double)((size / 3f) / 2f)) - 1;
         if (reach < 0)
         {
@@ -1060,46 +1060,46 @@ internal class CurveRouter
         FloatPoint top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach), bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach), left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach), right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
         float horizontal, vertical;
         Direction2 extent = left - right;
-        horizontal = extent.chet;
+        horizontal = extent.Length;
         extent = top - bottom;
-        vertical = extent.chet;
+        vertical = extent.Length;
 
         if (!VectorMath.IsWithin((horizontal / vertical), 1f, 0.3f) || !VectorMath.IsWithin((horizontal / size), 1f, 0.2f))
         {
             if (horizontal > vertical)
             {
                 probe = left * 0.8333333f + right * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
                 top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach);
                 bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach);
                 extent = top - bottom;
-                vertical = extent.chet;
+                vertical = extent.Length;
             }
             else
             {
                 probe = top * 0.8333333f + bottom * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.axdi)), (int)System.Math.Truncate((double)(probe.axdj)));
+                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
                 left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach);
                 right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
                 extent = left - right;
-                horizontal = extent.chet;
+                horizontal = extent.Length;
             }
         }
 
         height = width = 0;
         if (!VectorMath.IsWithin((horizontal / vertical), 1f, 0.4f) || !VectorMath.IsWithin((horizontal / size), 1f, 0.3f))
         {
-            center = FloatPoint.chez;
+            center = FloatPoint.Invalid;
             return false;
         }
 
         Direction2 down = bottom - top;
-        probe = new FloatPoint(0.5f + pixel.axdr, 0.5f + pixel.axds);
+        probe = new FloatPoint(0.5f + pixel.X, 0.5f + pixel.Y);
         Direction2 across = right - left;
         extent = probe - top;
-        float toTop = extent.chet;
+        float toTop = extent.Length;
         extent = probe - bottom;
-        float toBottom = extent.chet;
+        float toBottom = extent.Length;
         float ratio = (toTop) / (toTop + toBottom);
         FloatPoint corner = left - down * ratio;
         center = corner + (down / 3f) + (across / 3f);
@@ -1139,8 +1139,8 @@ internal class CurveRouter
                     }
                 }
 
-                target.bacu = values;
-                target.bacv = confidence;
+                target.Values = values;
+                target.Score = confidence;
                 return target;
             }
         }

@@ -23,7 +23,7 @@ internal class LegacySearcher : IDrawTarget
     public void Start(BitRow row)
     {
         // Scans the whole row forward with depth 1.
-        Start(row, 0, row.chfr, 1, 1);
+        Start(row, 0, row.Length, 1, 1);
     }
     public void Start(BitRow row, int from, int to, int step, int depth)
     {
@@ -62,7 +62,7 @@ internal class LegacySearcher : IDrawTarget
     {
         get
         {
-            return matches.Current.azve;
+            return matches.Current.RightX;
         }
     }
     public int MidIndex
@@ -70,7 +70,7 @@ internal class LegacySearcher : IDrawTarget
         get
         {
             Candidate3 current = matches.Current;
-            return (current.X + current.azve) / 2;
+            return (current.X + current.RightX) / 2;
         }
     }
 }

@@ -225,7 +225,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
         dictionary.Set("BBox", element);
         dictionary.Set("XStep", new PdfNumber(this.xStep));
         dictionary.Set("YStep", new PdfNumber(this.yStep));
-        dictionary.Set("Resources", this.resources.ResourceDictionary);
+        dictionary.Set("Resources", this.resources.Root);
         PdfArray element2 = new PdfArray();
         for (int j = 0; j < 6; j++)
         {
@@ -238,7 +238,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     public override object Clone()
     {
         MatrixCurveKind copy = this.MemberwiseClone() as MatrixCurveKind;
-        copy.canvas.Resources.ResourceDictionary.CopyFrom(this.canvas.Resources.ResourceDictionary);
+        copy.canvas.Resources.Root.CopyFrom(this.canvas.Resources.Root);
         byte[] array = new byte[this.canvas.ContentStream.Length];
         this.canvas.ContentStream.Position = 0L;
         this.canvas.ContentStream.Read(array, 0, array.Length);

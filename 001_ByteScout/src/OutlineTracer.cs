@@ -12,11 +12,11 @@ class OutlineTracer : PathTracer
         Reset();
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousRow = Image.GetRow(0);
-        BitRow currentRow = Image.GetRow(1);
+        BitRow previousRow = Bits.GetColumn(0);
+        BitRow currentRow = Bits.GetColumn(1);
         for (int x = 2; x < PointCount; x += Step)
         {
-            BitRow nextRow = Image.GetRow(x);
+            BitRow nextRow = Bits.GetColumn(x);
             ClassifyEdges(x - 1, previousRow, currentRow, nextRow, true);
             previousRow = currentRow;
             currentRow = nextRow;
@@ -29,11 +29,11 @@ class OutlineTracer : PathTracer
         }
         recentSegments = new LinkedList<Segment>();
         finishedSegments = new LinkedList<Segment>();
-        BitRow previousColumn = Image.GetColumn(0);
-        BitRow currentColumn = Image.GetColumn(1);
-        for (int y = 2; y < ColumnLimit; y += Step)
+        BitRow previousColumn = Bits.GetOutputColumn(0);
+        BitRow currentColumn = Bits.GetOutputColumn(1);
+        for (int y = 2; y < LineCount; y += Step)
         {
-            BitRow nextColumn = Image.GetColumn(y);
+            BitRow nextColumn = Bits.GetOutputColumn(y);
             ClassifyEdges(y - 1, previousColumn, currentColumn, nextColumn, false);
             previousColumn = currentColumn;
             currentColumn = nextColumn;
@@ -121,7 +121,7 @@ class OutlineTracer : PathTracer
         tracerA.TraceCurve(pt, dirA, 3f, true);
         forwardA = tracerA.GetForwardSample();
         backwardA = tracerA.GetBackwardSample();
-        backwardA = backwardA - ((Direction2)alpha).Unit;
+        backwardA = backwardA - ((Direction2)alpha).Normalized;
         if (forwardA.IsEmpty || backwardA.IsEmpty)
         {
             return;
@@ -138,7 +138,7 @@ class OutlineTracer : PathTracer
         {
             return;
         }
-        backwardB = backwardB - ((Direction2)alpha).Unit;
+        backwardB = backwardB - ((Direction2)alpha).Normalized;
         lineB = tracerB.GetCurveBounds();
     }
 
@@ -155,7 +155,7 @@ class OutlineTracer : PathTracer
         {
             return false;
         }
-        if (!Image.IsInside((GridPoint)crossing, (ColumnLimit + PointCount) / 4))
+        if (!Bits.IsInsideMargin((GridPoint)crossing, (LineCount + PointCount) / 4))
         {
             return false;
         }
@@ -255,7 +255,7 @@ class OutlineTracer : PathTracer
                 {
                     p0.X++;
                 }
-                line2.Add(p0, line2.Angle);
+                line2.Add(p0, line2.AverageAngle);
                 recentSegments.AddLast(line2);
                 finishedSegments.AddLast(line2);
             }

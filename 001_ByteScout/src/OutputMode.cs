@@ -1,5 +1,5 @@
 /// <summary>
-/// How a document is written: Plain leaves unfiltered streams as they are, Compressed deflates them.
+/// Whether the writer compresses the streams it writes.
 /// </summary>
 internal enum OutputMode
 {

@@ -5,22 +5,22 @@ internal class PatternLocator : SegmentTracer {
 
     public PatternLocator() {
         levelTables = BarPatterns;
-        secondaryTables = null;
-        bidirectional = false;
+        trackTables = null;
+        useFastPath = false;
     }
 
-    public override Token GetFormatId() {
+    public override Token GetIterator() {
         return Token.Pharmacode;
     }
 
     protected override Quad CreateSegment(BitmapAnalyzer analyzer, int index, Quad quad, Candidate2 candidate) {
-        PatternMatcher matcher = new PatternMatcher((IRegionSet)analyzer, 2, new int[] {3, 5}, false, true, candidate.ScanOptions, ElementPatterns, bidirectional, (IAligner)null);
+        PatternMatcher matcher = new PatternMatcher((IRegionSet)analyzer, 2, new int[] {3, 5}, false, true, candidate.ModuleAngle, ElementPatterns, useFastPath, (IAligner)null);
         float minimumScore = 1e-07f;
         matcher.MinimumScore = minimumScore;
         Offset shift = Offset.Zero;
         int[] firstMatch = null;
         int agreeing = 0;
-        quad.Confidence = 0f;
+        quad.Score = 0f;
         float[] positions = scanPositions;
         for (int k = 0; k < positions.Length; k++) {
             float weight = positions[k];
@@ -29,7 +29,7 @@ internal class PatternLocator : SegmentTracer {
             float first, second, score;
             GridPoint found;
             int[] match = matcher.DecodeWithPattern((FloatPoint)start, (Direction2)(end - start), out first, out second, out score, out found);
-            quad.Confidence += score;
+            quad.Score += score;
             if (match != null && match.Length > 3) {
                 if (firstMatch == null) {
                     firstMatch = match;
@@ -52,7 +52,7 @@ internal class PatternLocator : SegmentTracer {
         if (agreeing >= 3 && StoreValue(quad, firstMatch)) {
             quad.TopRight = (FloatPoint)((GridPoint)quad.TopLeft + shift);
             quad.BottomRight = (FloatPoint)((GridPoint)quad.BottomLeft + shift);
-            quad.Confidence /= scanPositions.Length;
+            quad.Score /= scanPositions.Length;
             return quad;
         }
         return null;

@@ -870,16 +870,16 @@ internal class PdfPageHtmlRenderer : BlockLayout
         }
 
         string lkm = "";
-        for (int i = 0; i < text.apsk.Count; i++)
+        for (int i = 0; i < text.Advances.Count; i++)
         {
-            if (text.apsk[i] == double.MinValue)
+            if (text.Advances[i] == double.MinValue)
             {
                 lkm += text.Text[i];
             }
             else
             {
                 string jj = "";
-                while (i < text.apsk.Count && text.apsk[i] != double.MinValue)
+                while (i < text.Advances.Count && text.Advances[i] != double.MinValue)
                 {
                     jj += text.Text[i];
                     i++;
@@ -1196,7 +1196,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                         BlockLayout.ComputeRotatedOffset(Rotation2, dtx.appp, ref textX, ref textY);
 
-                        for (int word = 0; word < dtx.appp.apsk.Count; word++)
+                        for (int word = 0; word < dtx.appp.Advances.Count; word++)
                         {
                             bool wasFalse = false;
                             // Each char is added only if the pen position before and after it
@@ -1206,11 +1206,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 wasFalse = true;
                             }
 
-                            invCTM = invCTM.Advance(dtx.appp.apsk[word]);
+                            invCTM = invCTM.Advance(dtx.appp.Advances[word]);
 
                             if (wasFalse && invCTM[2, 0] >= ClipLeft && invCTM[2, 0] <= ClipRight && textY >= ClipTop && invCTM[2, 1] <= ClipBottom)
                             {
-                                if (dtx.appp.apsk[word] != double.MinValue)
+                                if (dtx.appp.Advances[word] != double.MinValue)
                                 {
                                     appendText.Append(PdfUtil.HtmlEncode(dtx.appp.Text[word].ToString()));
                                 }
@@ -1223,10 +1223,10 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     }
                     else if (dtx != null)
                     {
-                        int textlen = dtx.appp.apsk.Count;
+                        int textlen = dtx.appp.Advances.Count;
                         for (int word = 0; word < textlen; word++)
                         {
-                            if (dtx.appp.apsk[word] > double.MinValue)
+                            if (dtx.appp.Advances[word] > double.MinValue)
                             {
                                 char s = dtx.appp.Text[word];
                                 if (s == ' ')

@@ -3,7 +3,7 @@ using System.IO;
 
 internal class Pen2 : MatrixCurveKindBase
 {
-    private Color3 color;
+    private ColorModel color;
     private readonly PdfCanvas canvas;
     private readonly FileOptions options;
     private readonly MemoryStream content;
@@ -20,7 +20,7 @@ internal class Pen2 : MatrixCurveKindBase
     public override int Count =>
         color.Space.Count;
 
-    public Color3 Color
+    public ColorModel Color
     {
         get
         {
@@ -177,7 +177,7 @@ internal class Pen2 : MatrixCurveKindBase
         dictionary.Set(ResourceStrings.DecodeString(" ", 63618), bbox);
         dictionary.Set(ResourceStrings.DecodeString(" ", 62575), new PdfNumber((double)offsetX));
         dictionary.Set(ResourceStrings.DecodeString(" ", 61820), new PdfNumber((double)offsetY));
-        dictionary.Set(ResourceStrings.DecodeString(" ", 63569), options.Dictionary);
+        dictionary.Set(ResourceStrings.DecodeString(" ", 63569), options.Root);
         PdfArray matrixArray = new PdfArray();
         int num = 0;
         while (true)
@@ -197,8 +197,8 @@ internal class Pen2 : MatrixCurveKindBase
     public override object Clone()
     {
         Pen2 obj = MemberwiseClone() as Pen2;
-        obj.color = (color.Clone() as Color3);
-        obj.canvas.Resources.Dictionary.CopyFrom(canvas.Resources.Dictionary);
+        obj.color = (color.Clone() as ColorModel);
+        obj.canvas.Resources.Root.CopyFrom(canvas.Resources.Root);
         byte[] array = new byte[(int)canvas.ContentStream.Length];
         canvas.ContentStream.Position = (0L);
         canvas.ContentStream.Read(array, 0, array.Length);

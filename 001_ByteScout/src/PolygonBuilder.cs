@@ -22,7 +22,7 @@ abstract class PolygonBuilder: ShapeProvider {
     private const int CellSize = 10;
     public PolygonBuilder()
     {
-        this.SubKind = SubToken.QuadChips;
+        this.Mode = SubToken.Standard;
     }
     protected override DecodeResult[] BuildShapes()
     {
@@ -60,7 +60,7 @@ abstract class PolygonBuilder: ShapeProvider {
             {
                 continue;
             }
-            if (!(segment.Error + other.Error < 0.1f))
+            if (!(segment.Variance + other.Variance < 0.1f))
             {
                 continue;
             }

@@ -17,13 +17,13 @@ internal class QuadTrackDecoder : DataCharDecoder
     public QuadTrackDecoder(IMatcher a)
         : base(a)
     {
-        tableKind = Pair.afgc;
+        tableKind = Pair.Left;
         SearchForBlack = false;
         WideSearch = false;
     }
 
     // finds barcode in line
-    public override Token GetFormat()
+    public override Token GetIterator()
     {
         return Token.c1i14;
     }
@@ -66,7 +66,7 @@ internal class QuadTrackDecoder : DataCharDecoder
         }
 
         // decode letters
-        ArrayList e = FindCandidates(po, Pair.afgc);
+        ArrayList e = FindCandidates(po, Pair.Left);
 
         // check nothing found
         if (e.Count == 0)
@@ -94,7 +94,7 @@ internal class QuadTrackDecoder : DataCharDecoder
         }
 
         // decode letters and symbols as number
-        long number = 4537077L * (1597L * ((ScoredCandidate)q[0][d[0]]).ayhy + ((ScoredCandidate)q[1][d[1]]).ayhy) + 1597L * ((ScoredCandidate)q[2][d[2]]).ayhy + ((ScoredCandidate)q[3][d[3]]).ayhy;
+        long number = 4537077L * (1597L * ((ScoredCandidate)q[0][d[0]]).Flag + ((ScoredCandidate)q[1][d[1]]).Flag) + 1597L * ((ScoredCandidate)q[2][d[2]]).Flag + ((ScoredCandidate)q[3][d[3]]).Flag;
 
         // create token
         DecodeResult k = new DecodeResult();
@@ -110,10 +110,10 @@ internal class QuadTrackDecoder : DataCharDecoder
 
         // fill token
         // .data = string(number of letters and symbols)
-        k.chdv = new System.Drawing.Rectangle(a, y, b - a, 1);
-        k.chdt = BuildLookupKey(System.Convert.ToString(number));
-        k.chdz = (36f - f) / 36f;
-        k.chdu = BuildRuns(q, d);
+        k.Bounds = new System.Drawing.Rectangle(a, y, b - a, 1);
+        k.Text = BuildLookupKey(System.Convert.ToString(number));
+        k.Confidence = (36f - f) / 36f;
+        k.Data = BuildRuns(q, d);
 
         // return token
         return k;

@@ -16,12 +16,12 @@ partial class RegionAnnotator : ShapeProvider
   private bool useOutline = true;
   private int neighborRange = 1;
 
-  public override Token Kind()
+  public override Token GetIterator()
   {
     return Token.RegionGroup;
   }
 
-  protected override DecodeResult[] BuildAnnotations()
+  protected override DecodeResult[] BuildShapes()
   {
     this.analyzer = new BitmapAnalyzer(BitMatrix);
     PathSmoother smoother = new PathSmoother(this.BitMatrix);

@@ -1,6 +1,5 @@
 /// <summary>
-/// The categories of a resource dictionary (/Font, /XObject, /ColorSpace, /Pattern, /Shading,
-/// /ExtGState, /Properties) under which a page or form names the resources its content uses.
+/// Categories of a resource dictionary (see FileOptions).
 /// </summary>
 internal enum ResourceKind
 {

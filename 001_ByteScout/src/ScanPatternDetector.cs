@@ -1,36 +1,36 @@
 internal class ScanPatternDetector : ShapeProvider
 {
-    public override Token Kind() {
+    public override Token GetIterator() {
         return Token.PDF417;
     }
 
-    protected override DecodeResult[] CreateResults() {
-        analyzer = new BitmapAnalyzer(chfj);
+    protected override DecodeResult[] BuildShapes() {
+        analyzer = new BitmapAnalyzer(BitMatrix);
         scanner = new SplitSearcher(scanPatterns, true, true, 2, -1f, -1f);
-        tracker = new PathTracker(chfj, trackPattern, false, 2);
+        tracker = new PathTracker(BitMatrix, trackPattern, false, 2);
         System.Collections.Generic.LinkedList<Candidate3> candidates = new System.Collections.Generic.LinkedList<Candidate3>();
-        for (int y = 0; y < chfj.chdm; y += chfk) {
-            if (axgv()) {
+        for (int y = 0; y < BitMatrix.Height; y += ScanStep) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
-            BitRow row = chfj.awxy(y);
+            BitRow row = BitMatrix.GetColumn(y);
             scanner.Start(row);
             Candidate2 match;
             while ((match = scanner.GetCanvas()) != null) {
-                if (axgv()) {
+                if (IsCancelled()) {
                     throw new CancelledException2();
                 }
-                GridPoint left = new GridPoint(scanner.Rows, y);
-                GridPoint right = new GridPoint(scanner.Columns, y);
-                Candidate3 segment = new Candidate3(match, left.axdr, right.axdr, y);
+                GridPoint left = new GridPoint(scanner.StartIndex, y);
+                GridPoint right = new GridPoint(scanner.EndIndex, y);
+                Candidate3 segment = new Candidate3(match, left.X, right.X, y);
                 System.Collections.Generic.LinkedListNode<Candidate3> node = candidates.Find(segment);
                 if (node != null) {
                     if (node.Value.Score != y) {
-                        ((PathCandidate)node.Value).Extend(left.axdr, right.axdr, y);
+                        ((PathCandidate)node.Value).Extend(left.X, right.X, y);
                     }
                 }
                 else {
-                    PathCandidate created = new PathCandidate(match, left.axdr, right.axdr, y);
+                    PathCandidate created = new PathCandidate(match, left.X, right.X, y);
                     candidates.AddLast(created);
                 }
             }
@@ -38,7 +38,7 @@ internal class ScanPatternDetector : ShapeProvider
                 if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                     VerifyCandidate(path);
                 }
-                if (axgv()) {
+                if (IsCancelled()) {
                     throw new CancelledException2();
                 }
             }
@@ -48,7 +48,7 @@ internal class ScanPatternDetector : ShapeProvider
             if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                 VerifyCandidate(path);
             }
-            if (axgv()) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
         }
@@ -57,18 +57,18 @@ internal class ScanPatternDetector : ShapeProvider
         int index = 0;
         foreach (Quad quad in Results) {
             DecodeResult result = new DecodeResult();
-            result.chdx = Token.PDF417;
-            result.chdw = new System.Drawing.Point[] {
-                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
-                (System.Drawing.Point)quad.baco, (System.Drawing.Point)quad.bacp,
-                (System.Drawing.Point)quad.bacm
+            result.Kind = Token.PDF417;
+            result.Points = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.TopLeft, (System.Drawing.Point)quad.TopRight,
+                (System.Drawing.Point)quad.BottomRight, (System.Drawing.Point)quad.BottomLeft,
+                (System.Drawing.Point)quad.TopLeft
             };
-            result.chdy = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
-            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
-            result.chdt = quad.bacu != null ? quad.bacu[0].ToString() : ResourceStrings.DecodeString("", 57968);
-            result.chdz = quad.bacv;
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
+            result.Bounds = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.Text = quad.Values != null ? quad.Values[0].ToString() : ResourceStrings.DecodeString("", 57968);
+            result.Confidence = quad.Score;
             results[index++] = result;
         }
 
@@ -78,7 +78,7 @@ internal class ScanPatternDetector : ShapeProvider
     private void VerifyCandidate(PathCandidate candidate) {
         candidate.GetMedianPair(out GridPoint start, out GridPoint finish);
         GridPoint probe = start;
-        probe.axdr = start.axdr + (int)candidate.AverageLength();
+        probe.X = start.X + (int)candidate.AverageLength();
         float moduleWidth = candidate.AverageLength() / 11f;
         foreach (Quad quad in Results) {
             if (quad.Contains(probe)) {
@@ -91,10 +91,10 @@ internal class ScanPatternDetector : ShapeProvider
         FloatPoint forward = tracer.GetForwardSample();
         FloatPoint backward = tracer.GetBackwardSample();
         Direction2 along = forward - backward;
-        along = along.chev;
-        Direction2 across = new Direction2(-along.axcv, along.axcu);
-        float scale = moduleWidth * (float)System.Math.Cos((double)across.cheu) * (float)System.Math.Cos((double)across.cheu);
-        candidate.Owner.azok = scale;
+        along = along.Normalized;
+        Direction2 across = new Direction2(-along.Y, along.X);
+        float scale = moduleWidth * (float)System.Math.Cos((double)across.Angle) * (float)System.Math.Cos((double)across.Angle);
+        candidate.Owner.ModuleAngle = scale;
         float[] ratios = Scales;
         for (int i = 0; i < ratios.Length; i++) {
             float ratio = ratios[i];
@@ -115,9 +115,9 @@ internal class ScanPatternDetector : ShapeProvider
 
                 float otherLength;
                 Direction2 span = forward - backward;
-                float length = span.chet;
+                float length = span.Length;
                 span = otherForward - otherBackward;
-                otherLength = span.chet;
+                otherLength = span.Length;
                 if (!VectorMath.IsWithin(length / otherLength, 1f, MaxLengthDeviation)) {
                     continue;
                 }

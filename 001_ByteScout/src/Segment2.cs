@@ -211,7 +211,7 @@ internal class Segment2 : System.IComparable
                 GridPoint from0 = (GridPoint)Start;
                 GridPoint to0 = (GridPoint)End;
                 Offset diff = to0 - from0;
-                radians = diff.YDiff;
+                radians = diff.Angle;
                 hasAngle = true;
             }
 
@@ -237,6 +237,15 @@ internal class Segment2 : System.IComparable
         get
         {
             return rangesError;
+        }
+    }
+
+    // weight the segments are sorted by (see CompareTo)
+    public float Weight
+    {
+        get
+        {
+            return errorResult;
         }
     }
 }

@@ -214,16 +214,16 @@ internal abstract class SegmentTracer : ShapeProvider {
     }
         
     /// <summary>
-    /// Rebuilds the analyzer, searcher and tracker for the current Matrix, so settings changed
-    /// since the last call take effect here. Rows are sampled every RowStep lines, and each result
+    /// Rebuilds the analyzer, searcher and tracker for the current BitMatrix, so settings changed
+    /// since the last call take effect here. Rows are sampled every ScanStep lines, and each result
     /// is then labeled with a kind and merged by known region.
     /// </summary>
-    protected override DecodeResult[] BuildRenderItems() {
+    protected override DecodeResult[] BuildShapes() {
         // Known regions are cleared on every run, so merging only sees regions that subclasses add
         // during this run.
         this.knownRegions.Clear();
 
-        this.analyzer = new BitmapAnalyzer(this.Matrix);
+        this.analyzer = new BitmapAnalyzer(this.BitMatrix);
         
         if (this.isFinished) {
             // The simplified search uses only the first level table; any other tables are ignored
@@ -236,7 +236,7 @@ internal abstract class SegmentTracer : ShapeProvider {
         if (this.trackTables != null) {
             // Without track tables the tracker stays null, which sends ProcessCandidate down the
             // single-quad path and skips cross-line tracking.
-            this.tracker = new PathTracker(this.Matrix, this.trackTables, this.useFastPath, Thickness);
+            this.tracker = new PathTracker(this.BitMatrix, this.trackTables, this.useFastPath, Thickness);
         }
 
         System.Collections.Generic.LinkedList<Candidate3> candidates = new System.Collections.Generic.LinkedList<Candidate3>();
@@ -250,8 +250,8 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         this.segments.Clear();
 
-        for (int row = 0; row < Matrix.Height; row += RowStep) {
-            BitRow bitRow = this.Matrix.GetRow(row);
+        for (int row = 0; row < BitMatrix.Height; row += ScanStep) {
+            BitRow bitRow = this.BitMatrix.GetColumn(row);
 
             if (this.IsCancelled()) {
                 throw new CancelledException2();
@@ -263,12 +263,12 @@ internal abstract class SegmentTracer : ShapeProvider {
 
             while ((canvas = this.searcher.GetCanvas()) != null) {
                 // With bound checking on, a hit is kept only when the searcher reports IsDirty.
-                if (this.checkBounds && !this.searcher.IsDirty) {
+                if (this.checkBounds && !this.searcher.IsExact) {
                     continue;
                 }
 
-                GridPoint left = new GridPoint(this.searcher.Rows, row);
-                GridPoint right = new GridPoint(this.searcher.Columns, row);
+                GridPoint left = new GridPoint(this.searcher.StartIndex, row);
+                GridPoint right = new GridPoint(this.searcher.EndIndex, row);
 
                 if (this.zeroStartIndex) {
                     // Forcing level 0 makes every hit fall under the first level, whatever level
@@ -293,7 +293,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                     candidates.AddLast(created);
                 }
 
-                if (this.StopAtFirst) {
+                if (this.Enabled) {
                     break;
                 }
             }
@@ -339,7 +339,7 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         foreach (Quad segment in this.segments) {
             DecodeResult result = new DecodeResult();
-            result.Region = segment;
+            result.Shape = segment;
 
             // The concrete subclass decides the reported kind; only types outside this chain fall
             // back to GetFormatId.
@@ -364,14 +364,14 @@ internal abstract class SegmentTracer : ShapeProvider {
             } else if (this is PatternLocator) {
                 result.Kind = Token.C2of5;
             } else {
-                result.Kind = GetFormatId();
+                result.Kind = GetIterator();
             }
 
             // The first corner is repeated so the five points form a closed outline A-B-C-D-A.
             result.Points = new System.Drawing.Point[] {
-                (System.Drawing.Point)segment.PointA, (System.Drawing.Point)segment.PointB,
-                (System.Drawing.Point)segment.PointC, (System.Drawing.Point)segment.PointD,
-                (System.Drawing.Point)segment.PointA
+                (System.Drawing.Point)segment.TopLeft, (System.Drawing.Point)segment.TopRight,
+                (System.Drawing.Point)segment.BottomRight, (System.Drawing.Point)segment.BottomLeft,
+                (System.Drawing.Point)segment.TopLeft
             };
 
             result.Color = System.Drawing.Color.Blue;
@@ -385,7 +385,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             // Only the first decoded value becomes the text; a segment without values gives an
             // empty string.
             result.Text = ((segment.Values != null) ? segment.Values[0].ToString() : "");
-            result.Confidence = segment.Confidence;
+            result.Confidence = segment.Score;
 
             results[index++] = result;
         }
@@ -411,7 +411,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             // Each result is assigned to the first known region it overlaps, even if it overlaps
             // several.
             foreach (Quad known in this.knownRegions) {
-                if (known.Overlaps(result.Region, 10f)) {
+                if (known.Overlaps(result.Shape, 10f)) {
                     region = known;
                     break;
                 }
@@ -813,7 +813,7 @@ internal abstract class SegmentTracer : ShapeProvider {
                     } else {
                         // Ties keep the earlier candidate, and only the A-B side length is
                         // compared.
-                        if ((best.PointB - best.PointA).Length < (candidate.PointB - candidate.PointA).Length) {
+                        if ((best.TopRight - best.TopLeft).Length < (candidate.TopRight - candidate.TopLeft).Length) {
                             best = candidate;
                         }
                     }

@@ -18,7 +18,7 @@ internal struct SetFillGray : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetFillGray; }
     }

@@ -23,7 +23,7 @@ internal struct SetSpacingNextLineShowTextObject : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetSpacingNextLineShowTextObject; }
     }

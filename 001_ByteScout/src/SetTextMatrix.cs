@@ -28,7 +28,7 @@ internal struct SetTextMatrix : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetTextMatrix; }
     }

@@ -11,8 +11,8 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     internal SheetColumn(Worksheet a, int b) {
         Outline = (ushort)15;
         worksheet = a;
-        fontFormat = a.Workbook.bewt[0];
-        borderFormat = a.Workbook.bewu[0];
+        fontFormat = a.Workbook.Fonts[0];
+        borderFormat = a.Workbook.CellFormats[0];
         widthRaw = a.characterLimit;
         index = b;
     }
@@ -83,10 +83,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                     }
                 }
                 widthRaw = value;
-                for (int h = 0; h < spanning.ckdp; h++) {
+                for (int h = 0; h < spanning.Count; h++) {
                     worksheet.Formatting[spanning[h]].ckbg = spanningWidths[h];
                 }
-                for (int i = 0; i < following.ckdp; i++) {
+                for (int i = 0; i < following.Count; i++) {
                     worksheet.Formatting[following[i]].ckbe = followingOffsets[i];
                     worksheet.Formatting[following[i]].ckbg = followingWidths[i];
                 }
@@ -136,21 +136,21 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             using (System.Drawing.Graphics d = System.Drawing.Graphics.FromImage(c)) {
                 d.PageUnit = System.Drawing.GraphicsUnit.Pixel;
                 for (int f = worksheet.FirstUsedRow; f <= worksheet.LastUsedRow; f++) {
-                    if (!worksheet[f, ColumnIndex].chxk && worksheet[f, ColumnIndex].chwf != null && !worksheet[f, ColumnIndex].chyg) {
+                    if (!worksheet[f, ColumnIndex].WrapText && worksheet[f, ColumnIndex].Value != null && !worksheet[f, ColumnIndex].IsMerged) {
                         if (b) {
                             b = false;
                             a = 0d;
                         }
                         double g = 0d;
-                        if (worksheet[f, ColumnIndex].bcrc != null && worksheet[f, ColumnIndex].bcrc != "") {
+                        if (worksheet[f, ColumnIndex].Markup != null && worksheet[f, ColumnIndex].Markup != "") {
                             StringList h;
                             UniqueItemList3 i;
-                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].bcrc, worksheet.Workbook.cioe, out h, out i);
+                            TextMeasurer.ParseMarkup(worksheet[f, ColumnIndex].Markup, worksheet.Workbook.DefaultFont, out h, out i);
                             for (int k = 0; k < h.Count; k++) {
-                                g += System.Math.Floor((double)d.MeasureString(h[k], i[k].cikt).Width);
+                                g += System.Math.Floor((double)d.MeasureString(h[k], i[k].Font).Width);
                             }
                         } else {
-                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].chwg, worksheet[f, ColumnIndex].chxa).Width);
+                            g = System.Math.Floor((double)d.MeasureString(worksheet[f, ColumnIndex].Text, worksheet[f, ColumnIndex].Font).Width);
                         }
                         if (g > a) {
                             a = g;
@@ -163,7 +163,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public bool HasCustomFont {
         get {
-            return fontFormat != worksheet.Workbook.cioe || borderFormat != worksheet.Workbook.bewu[0];
+            return fontFormat != worksheet.Workbook.DefaultFont || borderFormat != worksheet.Workbook.CellFormats[0];
         }
     }
     public bool HasContent {
@@ -179,10 +179,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 if (Index < b.FirstMarkedRow || Index > b.LastMarkedRow) {
                     continue;
                 }
-                if (b[Index].chwf != null || b[Index].bcrh != worksheet.Workbook.cioe) {
+                if (b[Index].Value != null || b[Index].fontFormat != worksheet.Workbook.DefaultFont) {
                     return true;
                 }
-                if (b[Index].bcri != worksheet.Workbook.bewu[0]) {
+                if (b[Index].Borders != worksheet.Workbook.CellFormats[0]) {
                     return true;
                 }
             }
@@ -191,14 +191,14 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Font Font {
         get {
-            return fontFormat.cikt;
+            return fontFormat.Font;
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(value, fontFormat));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(value, fontFormat));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                if (worksheet.Rows[a].becr.ckcl > ColumnIndex) {
-                    worksheet.Rows[a][ColumnIndex].chxa = value;
+                if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
+                    worksheet.Rows[a][ColumnIndex].Font = value;
                 }
             }
         }
@@ -218,22 +218,22 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             style |= System.Drawing.FontStyle.Underline;
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
-        fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontName, size, style, color, FontCharSet.Ansi, underlineStyle, (byte)0));
+        fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
         for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
-            if (worksheet.Rows[p].becr.ckcl > ColumnIndex) {
-                worksheet.Rows[p][ColumnIndex].bcrh = fontFormat;
+            if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
+                worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
             }
         }
     }
     public System.Drawing.Color FontColor {
         get {
-            return fontFormat.cikx;
+            return fontFormat.Color;
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxb = value;
+                worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
         }
     }
@@ -246,33 +246,33 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, (float)value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxc = value;
+                worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
         }
     }
     public FontCharSet FontFamily {
         get {
-            return fontFormat.cila;
+            return fontFormat.SuperSubScript;
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxd = value;
+                worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.FontUnderlineStyle FontUnderline {
         get {
-            return fontFormat.cilb;
+            return fontFormat.UnderlineStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.bewt.Add(new Font2(fontFormat, value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxe = value;
+                worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
         }
     }
@@ -282,282 +282,282 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(value);
+            borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
     public bool BorderDiagonalUp {
         get {
-            return borderFormat.cicu;
+            return borderFormat.IsLocked;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxg = value;
+                worksheet.Rows[a][ColumnIndex].Locked = value;
             }
         }
     }
     public bool BorderDiagonalDown {
         get {
-            return borderFormat.cicv;
+            return borderFormat.IsHidden;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxh = value;
+                worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
         }
     }
     public Flavor BorderStyle {
         get {
-            return borderFormat.cicy;
+            return borderFormat.HorizontalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxi = value;
+                worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
         }
     }
     public VerticalAlignment BorderColor {
         get {
-            return borderFormat.cicz;
+            return borderFormat.VerticalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxj = value;
+                worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
         }
     }
     public bool BorderVisible {
         get {
-            return borderFormat.cida;
+            return borderFormat.WrapText;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxk = value;
+                worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
         }
     }
     public bool BorderShadow {
         get {
-            return borderFormat.cidd;
+            return borderFormat.ShrinkToFit;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxl = value;
+                worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
         }
     }
     public byte BorderWeight {
         get {
-            return borderFormat.cidb;
+            return borderFormat.Rotation;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxm = value;
+                worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
         }
     }
     public byte BorderTint {
         get {
-            return borderFormat.cidc;
+            return borderFormat.IndentLevel;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxn = value;
+                worksheet.Rows[a][ColumnIndex].Indent = value;
             }
         }
     }
     public AlignmentFlags BorderPattern {
         get {
-            return borderFormat.cidf;
+            return borderFormat.TextDirection;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxo = value;
+                worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderTop {
         get {
-            return borderFormat.cidg;
+            return borderFormat.LeftBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxp = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderBottom {
         get {
-            return borderFormat.cidh;
+            return borderFormat.RightBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxq = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderLeft {
         get {
-            return borderFormat.cidi;
+            return borderFormat.TopBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxr = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderRight {
         get {
-            return borderFormat.cidj;
+            return borderFormat.BottomBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxs = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
         }
     }
     public Bytescout.Spreadsheet.Constants.LineStyle BorderFillStyle {
         get {
-            return borderFormat.cidr;
+            return borderFormat.DiagonalBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxt = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
         }
     }
     public System.Drawing.Color BorderTopColor {
         get {
-            return borderFormat.cidm;
+            return borderFormat.LeftBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxu = value;
+                worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
         }
     }
     public System.Drawing.Color BorderBottomColor {
         get {
-            return borderFormat.cidn;
+            return borderFormat.RightBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxv = value;
+                worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
         }
     }
     public System.Drawing.Color BorderLeftColor {
         get {
-            return borderFormat.cido;
+            return borderFormat.TopBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxw = value;
+                worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
         }
     }
     public System.Drawing.Color BorderRightColor {
         get {
-            return borderFormat.cidp;
+            return borderFormat.BottomBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxx = value;
+                worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
         }
     }
     public System.Drawing.Color BorderDiagonalColor {
         get {
-            return borderFormat.cidq;
+            return borderFormat.DiagonalBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxy = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
         }
     }
     public bool BorderTopSet {
         get {
-            return borderFormat.cidk;
+            return borderFormat.HasDiagonalUp;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chxz = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
         }
     }
     public bool BorderBottomSet {
         get {
-            return borderFormat.cidl;
+            return borderFormat.HasDiagonalDown;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chya = value;
+                worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
         }
     }
     public FillPattern Fill {
         get {
-            return borderFormat.cids;
+            return borderFormat.FillPattern;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyb = value;
+                worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
         }
     }
     public System.Drawing.Color FillColor {
         get {
-            return borderFormat.cidu;
+            return borderFormat.BackgroundColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chyc = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
         }
     }
@@ -571,13 +571,13 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public System.Drawing.Color PatternColor {
         get {
-            return borderFormat.cidt;
+            return borderFormat.ForegroundColor;
         }
         set {
             CheckFormatCellsAllowed();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
             for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
-                worksheet.Rows[a][ColumnIndex].chye = value;
+                worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
         }
     }
@@ -591,21 +591,21 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public string StyleName {
         get {
-            return worksheet.Workbook.bewv.bdvf(borderFormat.cict);
+            return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId);
         }
         set {
             CheckFormatCellsAllowed();
-            ushort a = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 b = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, a));
+            ushort a = worksheet.Workbook.Names.AddString(value);
+            BorderFormat2 b = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
             for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
-                if (worksheet.Rows[c].becr.ckcl <= ColumnIndex) {
+                if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }
-                if (worksheet.Rows[c][ColumnIndex].bcri == borderFormat) {
-                    worksheet.Rows[c][ColumnIndex].bcri = b;
+                if (worksheet.Rows[c][ColumnIndex].Borders == borderFormat) {
+                    worksheet.Rows[c][ColumnIndex].Borders = b;
                     continue;
                 }
-                worksheet.Rows[c][ColumnIndex].chyl = value;
+                worksheet.Rows[c][ColumnIndex].NumberFormat = value;
             }
             borderFormat = b;
         }

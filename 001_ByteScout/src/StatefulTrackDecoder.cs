@@ -24,7 +24,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
     }
 
     // finds barcode in line
-    public override Token GetFormat()
+    public override Token GetIterator()
     {
         return Token.c1i14s;
     }
@@ -42,7 +42,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
             this.Reset();
         }
 
-        tableKind = (passIndex == 0) ? Pair.afgc : Pair.afgd;
+        tableKind = (passIndex == 0) ? Pair.Left : Pair.Right;
         SearchForBlack = (passIndex == 1);
         WideSearch = (passIndex == 1);
     }
@@ -116,8 +116,8 @@ internal class StatefulTrackDecoder : DataCharDecoder
         }
 
         // decode letters and symbols as number
-        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).ayhy + ((ScoredCandidate)candidates[1][d[1]]).ayhy;
-        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).ayhy + ((ScoredCandidate)candidates[3][d[3]]).ayhy;
+        int j = 1597 * ((ScoredCandidate)candidates[0][d[0]]).Flag + ((ScoredCandidate)candidates[1][d[1]]).Flag;
+        int k = 1597 * ((ScoredCandidate)candidates[2][d[2]]).Flag + ((ScoredCandidate)candidates[3][d[3]]).Flag;
 
         // compose for backward
         long number = 4537077L * j + k;
@@ -140,10 +140,10 @@ internal class StatefulTrackDecoder : DataCharDecoder
 
         // fill token
         // .data = string(number of letters and symbols)
-        h.chdv = new System.Drawing.Rectangle(a, g, b - a, f);
-        h.chdt = BuildLookupKey(System.Convert.ToString(number));
-        h.chdz = (36f - e) / 36f;
-        h.chdu = BuildRuns(candidates, d);
+        h.Bounds = new System.Drawing.Rectangle(a, g, b - a, f);
+        h.Text = BuildLookupKey(System.Convert.ToString(number));
+        h.Confidence = (36f - e) / 36f;
+        h.Data = BuildRuns(candidates, d);
 
         // clear first-pass flag
         firstPassPending = false;

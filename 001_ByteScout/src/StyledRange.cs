@@ -38,10 +38,18 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         cells = new CellList();
 
         this.worksheet = worksheet;
-        font = worksheet.Workbook.bewt[0];
-        borderFormat = worksheet.Workbook.bewu[0];
+        font = worksheet.Workbook.Fonts[0];
+        borderFormat = worksheet.Workbook.CellFormats[0];
         height = worksheet.ReservedRowLimit;
         this.index = index;
+    }
+
+    /// <summary>
+    /// The row's cells, by column.
+    /// </summary>
+    internal CellList Cells
+    {
+        get { return cells; }
     }
 
     /// <summary>
@@ -125,12 +133,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
                 height = value;
 
-                for (int i = 0; i < spanned.ckdp; i++)
+                for (int i = 0; i < spanned.Count; i++)
                 {
                     worksheet.Formatting[spanned[i]].ckbf = spannedValues[i];
                 }
 
-                for (int i = 0; i < following.ckdp; i++)
+                for (int i = 0; i < following.Count; i++)
                 {
                     worksheet.Formatting[following[i]].ckbd = followingStarts[i];
                     worksheet.Formatting[following[i]].ckbf = followingValues[i];
@@ -173,7 +181,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal bool IsCustomFont
     {
-        get { return font != worksheet.Workbook.bewt[0] || borderFormat != worksheet.Workbook.bewu[0]; }
+        get { return font != worksheet.Workbook.Fonts[0] || borderFormat != worksheet.Workbook.CellFormats[0]; }
     }
 
     /// <summary>
@@ -233,14 +241,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     double total = 0d;
                     SizeF size;
 
-                    if (worksheet[(int)columnIndex, col].bcrc != null
-                        && worksheet[(int)columnIndex, col].bcrc != "")
+                    if (worksheet[(int)columnIndex, col].Markup != null
+                        && worksheet[(int)columnIndex, col].Markup != "")
                     {
                         StringList lines;
                         UniqueItemList3 fonts;
-                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].bcrc, worksheet.Workbook.cioe, out lines, out fonts);
+                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].Markup, worksheet.Workbook.DefaultFont, out lines, out fonts);
 
-                        if (cells[col].chxk)
+                        if (cells[col].WrapText)
                         {
                             int limit = available;
                             double lineHeight = 0d;
@@ -284,7 +292,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                 }
 
                                 part = lines[line].Substring(start, length);
-                                size = graph.MeasureString(part, fonts[line].cikt);
+                                size = graph.MeasureString(part, fonts[line].Font);
                                 partWidth = (int)size.Width; //cannot use XFs because text might contain another fonts
 
                                 if (lineHeight < size.Height)
@@ -328,7 +336,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                         {
                             for (int j = 0; j < fonts.Count; j++)
                             {
-                                size = graph.MeasureString(lines[j], fonts[j].cikt);
+                                size = graph.MeasureString(lines[j], fonts[j].Font);
 
                                 if (total < size.Height)
                                 {
@@ -345,16 +353,16 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     }
                     else
                     {
-                        text = cells[col].chwg;
+                        text = cells[col].Text;
                         int lineCount = 0;
 
-                        size = graph.MeasureString(text, cells[col].chxa);
-                        if (size.Width > available && cells[col].chxk)
+                        size = graph.MeasureString(text, cells[col].Font);
+                        if (size.Width > available && cells[col].WrapText)
                         {
                             foreach (string piece in text.Split(new char[] { '\n' }))
                             {
                                 text = piece;
-                                size = graph.MeasureString(text, cells[col].chxa);
+                                size = graph.MeasureString(text, cells[col].Font);
                                 if (size.Width > available)
                                 {
                                     while (text.Length > 0)
@@ -365,7 +373,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                             break;
                                         }
                                         part = text.Substring(0, length);
-                                        partWidth = (int)graph.MeasureString(part, cells[col].chxa).Width;
+                                        partWidth = (int)graph.MeasureString(part, cells[col].Font).Width;
                                         if (partWidth > available)
                                         {
                                             breakPos = part.LastIndexOf(ResourceStrings.DecodeString("֨", 58183));
@@ -397,7 +405,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                             lineCount += pieces.Length;
                         }
 
-                        size = graph.MeasureString(ResourceStrings.DecodeString("ք", 63011), cells[col].chxa);
+                        size = graph.MeasureString(ResourceStrings.DecodeString("ք", 63011), cells[col].Font);
                         total = lineCount * (size.Height + 1f);
                         if (result < total) result = (int)total;
                     }
@@ -417,12 +425,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            if (Index >= 0 && Index < cells.ckcl)
+            if (Index >= 0 && Index < cells.Count)
             {
                 return cells[Index];
             }
 
-            while (Index > cells.ckcl - 1)
+            while (Index > cells.Count - 1)
             {
                 AddCell();
             }
@@ -434,13 +442,13 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void SetCell(int position, Cell cell)
     {
-        if (position >= 0 && position < cells.ckcl)
+        if (position >= 0 && position < cells.Count)
         {
             cells[position] = cell;
         }
         else
         {
-            while (position > cells.ckcl)
+            while (position > cells.Count)
             {
                 AddCell();
             }
@@ -452,28 +460,28 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     private void AddCell()
     {
-        cells.Add(new Cell(worksheet, index, cells.ckcl));
-        int last = cells.ckcl - 1;
-        if (worksheet.Columns.bdgx.ckcu >= cells.ckcl)
+        cells.Add(new Cell(worksheet, index, cells.Count));
+        int last = cells.Count - 1;
+        if (worksheet.Columns.bdgx.ckcu >= cells.Count)
         {
-            if (worksheet.Columns[last].bdfu != worksheet.Workbook.bewt[0]) cells[last].bcrh = worksheet.Columns[last].bdfu;
-            if (worksheet.Columns[last].bdfv != worksheet.Workbook.bewu[0]) cells[last].bcri = worksheet.Columns[last].bdfv;
+            if (worksheet.Columns[last].bdfu != worksheet.Workbook.Fonts[0]) cells[last].fontFormat = worksheet.Columns[last].bdfu;
+            if (worksheet.Columns[last].bdfv != worksheet.Workbook.CellFormats[0]) cells[last].Borders = worksheet.Columns[last].bdfv;
         }
-        cells[last].bcrh = font;
-        if (borderFormat != worksheet.Workbook.bewu[0]) cells[last].bcri = borderFormat;
+        cells[last].fontFormat = font;
+        if (borderFormat != worksheet.Workbook.CellFormats[0]) cells[last].Borders = borderFormat;
     }
 
     private void UpdateMarks()
     {
         firstMarked = -1;
         lastMarked = -1;
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
-            object value = cells[i].chwf;
+            object value = cells[i].Value;
 
             if (value != null
-                || cells[i].bcrh != worksheet.Workbook.cioe
-                || cells[i].bcri != worksheet.Workbook.bewu[0])
+                || cells[i].fontFormat != worksheet.Workbook.DefaultFont
+                || cells[i].Borders != worksheet.Workbook.CellFormats[0])
             {
                 if (firstMarked > i || firstMarked == -1) firstMarked = i;
                 if (lastMarked < i) lastMarked = i;
@@ -513,8 +521,8 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            if (font != worksheet.Workbook.cioe) return true;
-            if (borderFormat != worksheet.Workbook.bewu[0]) return true;
+            if (font != worksheet.Workbook.DefaultFont) return true;
+            if (borderFormat != worksheet.Workbook.CellFormats[0]) return true;
             return false;
         }
     }
@@ -543,23 +551,23 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = Index; i < worksheet.Columns.bdgx.ckcu; i++)
         {
-            if (worksheet.Columns[i].bdfu != worksheet.Workbook.bewt[0])
+            if (worksheet.Columns[i].bdfu != worksheet.Workbook.Fonts[0])
             {
-                cells[i].bcrh = worksheet.Columns[i].bdfu;
+                cells[i].fontFormat = worksheet.Columns[i].bdfu;
             }
-            if (worksheet.Columns[i].bdfv != worksheet.Workbook.bewu[0])
+            if (worksheet.Columns[i].bdfv != worksheet.Workbook.CellFormats[0])
             {
-                cells[i].bcri = worksheet.Columns[i].bdfv;
+                cells[i].Borders = worksheet.Columns[i].bdfv;
             }
         }
 
         for (int i = 0; i < Number; i++)
         {
-            cells.bjlf(Index, new Cell(worksheet, index, Index));
+            cells.Insert(Index, new Cell(worksheet, index, Index));
         }
-        for (int i = Index + Number; i < cells.ckcl; i++)
+        for (int i = Index + Number; i < cells.Count; i++)
         {
-            cells[i].chwd += Number;
+            cells[i].Column += Number;
         }
 
         marksDirty = true;
@@ -577,14 +585,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
         for (int i = LastIndex; i >= FirstIndex; i--)
         {
-            cells.bjlh(i);
+            cells.RemoveAt(i);
         }
 
         int N = LastIndex - FirstIndex + 1;
         //renumber cells
-        for (int i = FirstIndex; i < cells.ckcl; i++)
+        for (int i = FirstIndex; i < cells.Count; i++)
         {
-            cells[i].chwd -= N;
+            cells[i].Column -= N;
         }
 
         marksDirty = true;
@@ -596,15 +604,15 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Font Font
     {
-        get { return font.cikt; }
+        get { return font.Font; }
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(value, font));
+            font = worksheet.Workbook.Fonts.Add(new Font2(value, font));
 
-            for (int i = 0; i < cells.ckcl; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxa = value;
+                cells[i].Font = value;
             }
         }
     }
@@ -639,10 +647,10 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             fs |= FontStyle.Underline;
             fontunder = FontUnderlineStyle.Single;
         }
-        font = worksheet.Workbook.bewt.Add(new Font2(Name, Size, fs, color, FontCharSet.Ansi, fontunder, 0));
-        for (int i = 0; i < cells.ckcl; i++)
+        font = worksheet.Workbook.Fonts.Add(new Font2(Name, Size, fs, color, FontCharSet.Normal, fontunder, 0));
+        for (int i = 0; i < cells.Count; i++)
         {
-            cells[i].bcrh = font;
+            cells[i].fontFormat = font;
         }
     }
 
@@ -651,14 +659,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FontColor
     {
-        get { return font.cikx; }
+        get { return font.Color; }
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxb = value;
+                cells[i].FontColor = value;
             }
         }
     }
@@ -683,10 +691,10 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, (float)value));
-            for (int i = 0; i < cells.ckcl; i++)
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, (float)value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxc = value;
+                cells[i].FontSize = value;
             }
         }
     }
@@ -696,14 +704,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontCharSet FontCharSet
     {
-        get { return font.cila; }
+        get { return font.SuperSubScript; }
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxd = value;
+                cells[i].FontCharSet = value;
             }
         }
     }
@@ -713,14 +721,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FontUnderlineStyle FontUnderline
     {
-        get { return font.cilb; }
+        get { return font.UnderlineStyle; }
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.bewt.Add(new Font2(font, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxe = value;
+                cells[i].FontUnderline = value;
             }
         }
     }
@@ -734,34 +742,34 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(value);
+            borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
 
     public bool HasDiagonalUp
     {
-        get { return borderFormat.cicu; }
+        get { return borderFormat.IsLocked; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cicv));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxg = value;
+                cells[i].Locked = value;
             }
         }
     }
 
     public bool HasDiagonalDown
     {
-        get { return borderFormat.cicv; }
+        get { return borderFormat.IsHidden; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cicu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxh = value;
+                cells[i].FormulaHidden = value;
             }
         }
     }
@@ -771,14 +779,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public Flavor HorizontalAlignment
     {
-        get { return borderFormat.cicy; }
+        get { return borderFormat.HorizontalAlignment; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxi = value;
+                cells[i].Alignment = value;
             }
         }
     }
@@ -788,84 +796,84 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public VerticalAlignment VerticalAlignment
     {
-        get { return borderFormat.cicz; }
+        get { return borderFormat.VerticalAlignment; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxj = value;
+                cells[i].VerticalAlignment = value;
             }
         }
     }
 
     public bool HasLeftBorder
     {
-        get { return borderFormat.cida; }
+        get { return borderFormat.WrapText; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidd, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxk = value;
+                cells[i].WrapText = value;
             }
         }
     }
 
     public bool HasRightBorder
     {
-        get { return borderFormat.cidd; }
+        get { return borderFormat.ShrinkToFit; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cida, value, borderFormat.cide));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxl = value;
+                cells[i].ShrinkToFit = value;
             }
         }
     }
 
     public byte TopBorderWeight
     {
-        get { return borderFormat.cidb; }
+        get { return borderFormat.Rotation; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidc));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxm = value;
+                cells[i].Rotation = value;
             }
         }
     }
 
     public byte BottomBorderWeight
     {
-        get { return borderFormat.cidc; }
+        get { return borderFormat.IndentLevel; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidb, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxn = value;
+                cells[i].Indent = value;
             }
         }
     }
 
     public AlignmentFlags BorderPattern
     {
-        get { return borderFormat.cidf; }
+        get { return borderFormat.TextDirection; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxo = value;
+                cells[i].TextDirection = value;
             }
         }
     }
@@ -875,14 +883,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle LeftBorderStyle
     {
-        get { return borderFormat.cidg; }
+        get { return borderFormat.LeftBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidh, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxp = value;
+                cells[i].LeftBorderStyle = value;
             }
         }
     }
@@ -892,14 +900,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle RightBorderStyle
     {
-        get { return borderFormat.cidh; }
+        get { return borderFormat.RightBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, value, borderFormat.cidi, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxq = value;
+                cells[i].RightBorderStyle = value;
             }
         }
     }
@@ -909,14 +917,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle TopBorderStyle
     {
-        get { return borderFormat.cidi; }
+        get { return borderFormat.TopBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, value, borderFormat.cidj));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxr = value;
+                cells[i].TopBorderStyle = value;
             }
         }
     }
@@ -926,14 +934,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle BottomBorderStyle
     {
-        get { return borderFormat.cidj; }
+        get { return borderFormat.BottomBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidg, borderFormat.cidh, borderFormat.cidi, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxs = value;
+                cells[i].BottomBorderStyle = value;
             }
         }
     }
@@ -943,14 +951,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public LineStyle DiagonalBorderStyle
     {
-        get { return borderFormat.cidr; }
+        get { return borderFormat.DiagonalBorderStyle; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, value, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxt = value;
+                cells[i].DiagonalBorderStyle = value;
             }
         }
     }
@@ -960,14 +968,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color LeftBorderColor
     {
-        get { return borderFormat.cidm; }
+        get { return borderFormat.LeftBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidn, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxu = value;
+                cells[i].LeftBorderColor = value;
             }
         }
     }
@@ -977,14 +985,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color RightBorderColor
     {
-        get { return borderFormat.cidn; }
+        get { return borderFormat.RightBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, value, borderFormat.cido, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxv = value;
+                cells[i].RightBorderColor = value;
             }
         }
     }
@@ -994,14 +1002,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color TopBorderColor
     {
-        get { return borderFormat.cido; }
+        get { return borderFormat.TopBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, value, borderFormat.cidp));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxw = value;
+                cells[i].TopBorderColor = value;
             }
         }
     }
@@ -1011,14 +1019,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color BottomBorderColor
     {
-        get { return borderFormat.cidp; }
+        get { return borderFormat.BottomBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidm, borderFormat.cidn, borderFormat.cido, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxx = value;
+                cells[i].BottomBorderColor = value;
             }
         }
     }
@@ -1028,42 +1036,42 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color DiagonalBorderColor
     {
-        get { return borderFormat.cidq; }
+        get { return borderFormat.DiagonalBorderColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, borderFormat.cidl, borderFormat.cidr, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxy = value;
+                cells[i].DiagonalBorderColor = value;
             }
         }
     }
 
     public bool HasDiagonalUpVisible
     {
-        get { return borderFormat.cidk; }
+        get { return borderFormat.HasDiagonalUp; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidl, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chxz = value;
+                cells[i].DiagonalUp = value;
             }
         }
     }
 
     public bool HasDiagonalDownVisible
     {
-        get { return borderFormat.cidl; }
+        get { return borderFormat.HasDiagonalDown; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidk, value, borderFormat.cidr, borderFormat.cidq));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chya = value;
+                cells[i].DiagonalDown = value;
             }
         }
     }
@@ -1073,14 +1081,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public FillPattern FillStyle
     {
-        get { return borderFormat.cids; }
+        get { return borderFormat.FillPattern; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chyb = value;
+                cells[i].FillPattern = value;
             }
         }
     }
@@ -1090,14 +1098,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color FillColor
     {
-        get { return borderFormat.cidu; }
+        get { return borderFormat.BackgroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, value, borderFormat.cidt));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chyc = value;
+                cells[i].FillPatternBackColor = value;
             }
         }
     }
@@ -1116,14 +1124,14 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public System.Drawing.Color PatternColor
     {
-        get { return borderFormat.cidt; }
+        get { return borderFormat.ForegroundColor; }
         set
         {
             CheckCellFormatting();
-            borderFormat = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cidu, value));
-            for (int i = 0; i < cells.ckcl; i++)
+            borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
+            for (int i = 0; i < cells.Count; i++)
             {
-                cells[i].chye = value;
+                cells[i].FillPatternForeColor = value;
             }
         }
     }
@@ -1142,16 +1150,16 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     /// </summary>
     public string NumberFormat
     {
-        get { return worksheet.Workbook.bewv.bdvf(borderFormat.cict); }
+        get { return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId); }
         set
         {
             CheckCellFormatting();
-            ushort u = worksheet.Workbook.bewv.bdve(value);
-            BorderFormat2 fo = worksheet.Workbook.bewu.Add(new BorderFormat2(borderFormat, borderFormat.cics, u));
-            for (int i = 0; i < cells.ckcl; i++)
+            ushort u = worksheet.Workbook.Names.AddString(value);
+            BorderFormat2 fo = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, u));
+            for (int i = 0; i < cells.Count; i++)
             {
-                if (cells[i].bcri == borderFormat) cells[i].bcri = fo;
-                else cells[i].chyl = value;
+                if (cells[i].Borders == borderFormat) cells[i].Borders = fo;
+                else cells[i].NumberFormat = value;
             }
             borderFormat = fo;
         }
@@ -1163,9 +1171,9 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         ws.worksheet = target;
 
         CellList insr = new CellList();
-        for (int i = 0; i < cells.ckcl; i++)
+        for (int i = 0; i < cells.Count; i++)
         {
-            insr.Add(cells[i].bcwo(target));
+            insr.Add(cells[i].Clone(target));
         }
         ws.cells = insr;
 
@@ -1174,7 +1182,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
 
     internal void ClearCells()
     {
-        cells.bjli();
+        cells.Clear();
     }
 
     public override string ToString()

@@ -1,36 +1,36 @@
 internal class SymbolBuilder : ShapeProvider
 {
-    public override Token Kind() {
+    public override Token GetIterator() {
         return Token.Aztec;
     }
 
-    protected override DecodeResult[] CreateResults() {
-        width = chfj.chdl;
-        height = chfj.chdm;
+    protected override DecodeResult[] BuildShapes() {
+        width = BitMatrix.Width;
+        height = BitMatrix.Height;
         return FindSymbols();
     }
 
     private DecodeResult[] FindSymbols() {
-        analyzer = new BitmapAnalyzer(chfj);
+        analyzer = new BitmapAnalyzer(BitMatrix);
         rowScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
         edgeScanner = new SplitSearcher(ModulePattern.FinderPattern, true, false, 2, -1f, -1f);
-        verticalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
-        horizontalTracker = new PathTracker(chfj, ModulePattern.FinderPattern[0], false, 2);
+        verticalTracker = new PathTracker(BitMatrix, ModulePattern.FinderPattern[0], false, 2);
+        horizontalTracker = new PathTracker(BitMatrix, ModulePattern.FinderPattern[0], false, 2);
         found = new System.Collections.Generic.LinkedList<Quad>();
         located = new System.Collections.Generic.LinkedList<Quad>();
         segments = new System.Collections.Generic.LinkedList<Candidate3>();
         for (int y = 0; y < height; y += RowStep) {
-            if (axgv()) {
+            if (IsCancelled()) {
                 throw new CancelledException2();
             }
 
-            BitRow row = chfj.awxy(y);
+            BitRow row = BitMatrix.GetColumn(y);
             ScanRow(y, row);
-            if (chfn <= 0) {
+            if (MaxResults <= 0) {
                 continue;
             }
 
-            if (found.Count >= chfn) {
+            if (found.Count >= MaxResults) {
                 break;
             }
         }
@@ -39,24 +39,24 @@ internal class SymbolBuilder : ShapeProvider
         foreach (Quad quad in found) {
             DecodeResult result = new DecodeResult();
             string text = "";
-            if (quad.bacu != null) {
-                foreach (DataValue value in quad.bacu) {
+            if (quad.Values != null) {
+                foreach (DataValue value in quad.Values) {
                     text += value.ToString();
                 }
             }
 
-            result.chdx = Token.Aztec;
-            result.chdt = text;
-            result.chdw = new System.Drawing.Point[] {
-                (System.Drawing.Point)quad.bacm, (System.Drawing.Point)quad.bacn,
-                (System.Drawing.Point)quad.bacp, (System.Drawing.Point)quad.baco,
-                (System.Drawing.Point)quad.bacm
+            result.Kind = Token.Aztec;
+            result.Text = text;
+            result.Points = new System.Drawing.Point[] {
+                (System.Drawing.Point)quad.TopLeft, (System.Drawing.Point)quad.TopRight,
+                (System.Drawing.Point)quad.BottomLeft, (System.Drawing.Point)quad.BottomRight,
+                (System.Drawing.Point)quad.TopLeft
             };
-            result.chdy = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
-            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.chdw, pointTypes);
-            result.chdv = System.Drawing.Rectangle.Round(outline.GetBounds());
-            result.chdz = quad.bacv;
+            System.Drawing.Drawing2D.GraphicsPath outline = new System.Drawing.Drawing2D.GraphicsPath(result.Points, pointTypes);
+            result.Bounds = System.Drawing.Rectangle.Round(outline.GetBounds());
+            result.Confidence = quad.Score;
             results.Add(result);
         }
 
@@ -66,19 +66,19 @@ internal class SymbolBuilder : ShapeProvider
     private void ScanRow(int y, BitRow row) {
         rowScanner.Start(row);
         while (rowScanner.GetCanvas() != null) {
-            GridPoint left = new GridPoint(rowScanner.Rows, y);
-            GridPoint right = new GridPoint(rowScanner.Columns, y);
-            GridPoint middle = new GridPoint(rowScanner.Depth, left.axds);
-            int offset = (left.axdr + right.axdr) / 2 - middle.axdr;
+            GridPoint left = new GridPoint(rowScanner.StartIndex, y);
+            GridPoint right = new GridPoint(rowScanner.EndIndex, y);
+            GridPoint middle = new GridPoint(rowScanner.MidIndex, left.Y);
+            int offset = (left.X + right.X) / 2 - middle.X;
             if (offset < 0) {
                 offset = -offset;
             }
 
-            if (!VectorMath.IsWithin(offset, 0f, (float)(right.axdr - left.axdr) * CenterTolerance) && offset >= MaxCenterOffset) {
+            if (!VectorMath.IsWithin(offset, 0f, (float)(right.X - left.X) * CenterTolerance) && offset >= MaxCenterOffset) {
                 continue;
             }
 
-            Candidate3 segment = new Candidate3(null, left.axdr, right.axdr, left.axds);
+            Candidate3 segment = new Candidate3(null, left.X, right.X, left.Y);
             System.Collections.Generic.LinkedListNode<Candidate3> node = segments.Find(segment);
             if (node != null) {
                 node.Value = segment;
@@ -128,8 +128,8 @@ internal class SymbolBuilder : ShapeProvider
                 continue;
             }
 
-            pattern.bacu = values;
-            pattern.bacv = confidence;
+            pattern.Values = values;
+            pattern.Score = confidence;
             found.AddFirst(pattern);
             located.AddFirst(pattern);
         }
@@ -139,7 +139,7 @@ internal class SymbolBuilder : ShapeProvider
 
     private EncodedSymbol BuildSymbol(BitmapAnalyzer image, ref ModulePattern pattern) {
         bool[][] samples = ArrayUtils.CreateBoolMatrix(15, 15);
-        Curve grid = new Curve(7, 7, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+        Curve grid = new Curve(7, 7, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
         grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 11, 11);
         int darkCount = 0;
         for (int i = 0; i < 10; i++) {
@@ -177,7 +177,7 @@ internal class SymbolBuilder : ShapeProvider
             ElevenModuleSpec spec = new ElevenModuleSpec();
             pattern = (ModulePattern)GridCell.FitQuadrilateral(image, left, right, top, bottom, spec);
             if (pattern != null) {
-                grid = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+                grid = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
                 grid.azpf(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
                 symbol = EncodedSymbol.bban(samples, pattern);
             }
@@ -195,10 +195,10 @@ internal class SymbolBuilder : ShapeProvider
             Curve sampler = new Curve(pattern.GetCenter(), pattern.bajs, pattern.StepVectorY);
             int size = symbol.bazz;
             sampler.azpe(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
-            pattern.bacm = sampler.azpb(-(float)size / 2f, size / 2f);
-            pattern.bacn = sampler.azpb(size / 2f, size / 2f);
-            pattern.baco = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
-            pattern.bacp = sampler.azpb(size / 2f, -(float)size / 2f);
+            pattern.TopLeft = sampler.azpb(-(float)size / 2f, size / 2f);
+            pattern.TopRight = sampler.azpb(size / 2f, size / 2f);
+            pattern.BottomRight = sampler.azpb(-(float)size / 2f, -(float)size / 2f);
+            pattern.BottomLeft = sampler.azpb(size / 2f, -(float)size / 2f);
         }
         else {
             int size = symbol.bazz;
@@ -229,7 +229,7 @@ internal class SymbolBuilder : ShapeProvider
 
                 centers[row] = new FloatPoint[count];
                 for (int column = 0; column < count; column++) {
-                    centers[row][column] = FloatPoint.chez;
+                    centers[row][column] = FloatPoint.Invalid;
                 }
             }
 
@@ -238,7 +238,7 @@ internal class SymbolBuilder : ShapeProvider
             FloatPoint center = centers[radius][radius] = pattern.GetCenter();
             float lengthX = pattern.StepX;
             float lengthY = pattern.bajr;
-            Curve core = new Curve(11, 11, pattern.baco, pattern.bacm, pattern.bacp, pattern.bacn, true);
+            Curve core = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
             TraceArm(center, core.azpc(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
             TraceArm(center, core.azpc(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
             TraceArm(center, core.azpc(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
@@ -247,10 +247,10 @@ internal class SymbolBuilder : ShapeProvider
             FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
             FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
             FillQuadrant(center, stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, 1));
-            pattern.baco = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
-            pattern.bacp = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
-            pattern.bacm = centers[count - 1][0] - stepX * 0.5f + stepY * 0.5f;
-            pattern.bacn = centers[count - 1][count - 1] + stepX * 0.5f + stepY * 0.5f;
+            pattern.BottomRight = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
+            pattern.BottomLeft = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
+            pattern.TopLeft = centers[count - 1][0] - stepX * 0.5f + stepY * 0.5f;
+            pattern.TopRight = centers[count - 1][count - 1] + stepX * 0.5f + stepY * 0.5f;
             for (int row = 1; row < count; row++) {
                 for (int column = 1; column < count; column++) {
                     int columns = offsets[column] - offsets[column - 1];
@@ -273,26 +273,26 @@ internal class SymbolBuilder : ShapeProvider
         for (int i = 6; i < count; i++) {
             refined = analyzer.RefineCorner(point, i % 2 != 0, stepLength, crossLength, step, cross);
             if ((i + 1) % 16 == 0) {
-                grid[cell.axds][cell.axdr] = refined;
+                grid[cell.Y][cell.X] = refined;
                 cell += direction;
             }
 
-            step = step.chev * (refined - center).chet / (float)(i + 1);
+            step = step.Normalized * (refined - center).Length / (float)(i + 1);
             point = refined + step;
         }
 
-        grid[cell.axds][cell.axdr] = refined;
+        grid[cell.Y][cell.X] = refined;
     }
 
     private void FillQuadrant(FloatPoint center, Direction2 stepX, Direction2 stepY, float lengthX, float lengthY, int count, FloatPoint[][] grid, GridPoint centerCell, Offset direction) {
         for (int row = 0; row < count; row++) {
             for (int column = 0; column < count; column++) {
-                int x = count + column * direction.axci;
-                int y = count + row * direction.axcj;
-                FloatPoint estimate = grid[y][x + direction.axci] + (grid[y + direction.axcj][x] - grid[y][x]);
-                grid[y + direction.axcj][x + direction.axci] = estimate;
+                int x = count + column * direction.X;
+                int y = count + row * direction.Y;
+                FloatPoint estimate = grid[y][x + direction.X] + (grid[y + direction.Y][x] - grid[y][x]);
+                grid[y + direction.Y][x + direction.X] = estimate;
                 if (column != count - 1 && row != count - 1) {
-                    grid[y + direction.axcj][x + direction.axci] = analyzer.RefineCorner(estimate, true, lengthX, lengthY, stepX, stepY);
+                    grid[y + direction.Y][x + direction.X] = analyzer.RefineCorner(estimate, true, lengthX, lengthY, stepX, stepY);
                 }
             }
         }
@@ -314,13 +314,13 @@ internal class SymbolBuilder : ShapeProvider
             for (int side = 0; side < 4; side++) {
                 for (int i = 0; i < layer * 4 + baseLength; i++) {
                     if (index < bits.Count) {
-                        bits[index++] = symbol.bbai[position.axds][position.axdr];
+                        bits[index++] = symbol.bbai[position.Y][position.X];
                         GridPoint pair = position + step;
                         if (symbol.bbak(pair)) {
                             pair += step;
                         }
 
-                        bits[index++] = symbol.bbai[pair.axds][pair.axdr];
+                        bits[index++] = symbol.bbai[pair.Y][pair.X];
                         position += advance;
                         if (symbol.bbak(position)) {
                             position += advance;
@@ -362,14 +362,14 @@ internal class SymbolBuilder : ShapeProvider
     private DataValue[] DecodeData(EncodedSymbol symbol, System.Collections.BitArray bits) {
         Engine mode = symbol.bbaf;
         if (mode == Engine.Rune) {
-            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, chfq)};
+            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, TextEncoding)};
         }
 
         if (bits == null) {
             return null;
         }
 
-        return SegmentBuilder2.bbat(bits, chfq);
+        return SegmentBuilder2.bbat(bits, TextEncoding);
     }
 
     protected int RowStep = 1;

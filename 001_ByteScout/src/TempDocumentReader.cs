@@ -21,7 +21,7 @@ internal class TempDocumentReader : IDisposable
 			string fileName = ((FileStream)stream).Name;
 			stream.Close();
 			PackageArchive archive = new PackageArchive(fileName, true);
-			archive.bbwi(this.tempDirectory);
+			archive.ExtractTo(this.tempDirectory);
 		}
 		else
 		{
@@ -36,13 +36,13 @@ internal class TempDocumentReader : IDisposable
 			file.Write(data, 0, (int)stream.Length);
 			file.Close();
 			PackageArchive archive = new PackageArchive(file.Name, true);
-			archive.bbwi(this.tempDirectory);
+			archive.ExtractTo(this.tempDirectory);
 		}
 	}
 	internal TempDocumentReader(PackageArchive archive)
 	{
 		this.tempDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(ResourceStrings.DecodeString("", 62431)));
-		archive.bbwi(this.tempDirectory);
+		archive.ExtractTo(this.tempDirectory);
 	}
 	public CacheEvents Model
 	{
@@ -189,7 +189,7 @@ internal class TempDocumentReader : IDisposable
 		{
 			if (value != null)
 			{
-				sheet.bffl(row, column).chwf = value.Value;
+				sheet.GetCell(row, column).Value = value.Value;
 			}
 			return;
 		}
@@ -198,11 +198,11 @@ internal class TempDocumentReader : IDisposable
 		{
 			if (value.Value == ResourceStrings.DecodeString("", 59376))
 			{
-				sheet.bffl(row, column).chwl = true;
+				sheet.GetCell(row, column).Value = true;
 			}
 			else
 			{
-				sheet.bffl(row, column).chwl = false;
+				sheet.GetCell(row, column).Value = false;
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59628))
@@ -210,7 +210,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute dateValue = cell.Attributes[ResourceStrings.DecodeString("", 58623)];
 			if (dateValue != null)
 			{
-				sheet.bffl(row, column).chwn = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).ValueAsDateTime = DateTime.Parse(dateValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 59625) || type == ResourceStrings.DecodeString("", 61309))
@@ -218,7 +218,7 @@ internal class TempDocumentReader : IDisposable
 			XmlAttribute numberValue = cell.Attributes[ResourceStrings.DecodeString("", 61058)];
 			if (numberValue != null)
 			{
-				sheet.bffl(row, column).chwj = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
+				sheet.GetCell(row, column).NumericValue = double.Parse(numberValue.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 61108))
@@ -226,16 +226,16 @@ internal class TempDocumentReader : IDisposable
 			XmlNode text = cell.SelectSingleNode(ResourceStrings.DecodeString("", 59327), this.namespaceManager);
 			if (text != null)
 			{
-				sheet.bffl(row, column).chwf = text.InnerText;
+				sheet.GetCell(row, column).Value = text.InnerText;
 			}
 		}
 		else if (type == ResourceStrings.DecodeString("", 58843))
 		{
-			sheet.bffl(row, column).chwn = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
+			sheet.GetCell(row, column).ValueAsDateTime = DateTime.Parse(value.Value, CultureInfo.InvariantCulture);
 		}
 		else if (value != null)
 		{
-			sheet.bffl(row, column).chwf = value.Value;
+			sheet.GetCell(row, column).Value = value.Value;
 		}
 	}
 	~TempDocumentReader()

@@ -114,7 +114,7 @@ internal class UpcEanReader : DecoderBase
     ///   you need to know which barcode formats reader is able to decode. For this purpose, 
     ///   this property can be used.</para>
     /// </remarks>
-    public override Token GetBarcodeFormat()
+    public override Token GetIterator()
     {
         return format;
     }
@@ -144,21 +144,21 @@ internal class UpcEanReader : DecoderBase
                 {
                     break;
                 }
-                // Only when chfg is set, the quiet-zone check spans twice the guard width before
+                // Only when AllowInverted is set, the quiet-zone check spans twice the guard width before
                 // the guard.
-                if (chfg && !axfm(b, patternStart + 2 * (patternEnd - patternStart), patternStart))
+                if (AllowInverted && !IsQuietBefore(b, patternStart + 2 * (patternEnd - patternStart), patternStart))
                 {
                     continue;
                 }
                 DecodeResult d = DecodeMain(a, b);
                 if (d != null)
                 {
-                    if (d.chdx == Token.EAN13)
+                    if (d.Kind == Token.EAN13)
                     {
                         // An EAN-13 main result arms add-on pairing and records its bounds, so a
                         // later add-on can be matched against it.
                         pendingAddOn = true;
-                        mainBounds = d.chdv;
+                        mainBounds = d.Bounds;
                         if (!scanForAddOn)
                         {
                             return new DecodeResult[] { d };
@@ -185,7 +185,7 @@ internal class UpcEanReader : DecoderBase
                 }
                 if (f != null)
                 {
-                    Rectangle g = f.chdv;
+                    Rectangle g = f.Bounds;
                     // An add-on is paired only when it does not overlap the main code and lies
                     // just past it: to the right by under half the main width for a horizontal
                     // code, or below by under half the height for a vertical one.
@@ -240,7 +240,7 @@ internal class UpcEanReader : DecoderBase
     {
         if (c)
         {
-            while (b < a.chfr)
+            while (b < a.Length)
             {
                 if (!a[b])
                 {
@@ -251,7 +251,7 @@ internal class UpcEanReader : DecoderBase
         }
         else
         {
-            for (; b < a.chfr; b++)
+            for (; b < a.Length; b++)
             {
                 if (a[b])
                 {
@@ -262,7 +262,7 @@ internal class UpcEanReader : DecoderBase
         bool f = c;
         int[] g = new int[d.Length];
         int h = 0;
-        for (int i = b; i < a.chfr; i++)
+        for (int i = b; i < a.Length; i++)
         {
             if (a[i] != f)
             {
@@ -270,17 +270,17 @@ internal class UpcEanReader : DecoderBase
             }
             else
             {
-                // Once every width is filled, test the window; on a mismatch axfp shifts it along
+                // Once every width is filled, test the window; on a mismatch ShiftCounters shifts it along
                 // by one bar-space pair and the search keeps going.
                 if (h == d.Length - 1)
                 {
-                    if (DecoderBase.axfi(g, d, MaxIndividualVariance) < MaxAverageVariance)
+                    if (DecoderBase.PatternMatchVariance(g, d, MaxIndividualVariance) < MaxAverageVariance)
                     {
                         patternStart = b;
                         patternEnd = i;
                         return true;
                     }
-                    axfp(ref b, g);
+                    ShiftCounters(ref b, g);
                     h--;
                 }
                 else
@@ -311,37 +311,37 @@ internal class UpcEanReader : DecoderBase
 
     private DecodeResult BuildResult(BitRow a, int b, int c)
     {
-        // Only when chfg is set, the quiet zone must be at least three guard widths wide after the
+        // Only when AllowInverted is set, the quiet zone must be at least three guard widths wide after the
         // symbol.
         int d = 3 * (patternEnd - patternStart);
-        if (chfg && !axfo(a, patternEnd - d, patternEnd))
+        if (AllowInverted && !IsQuietAfter(a, patternEnd - d, patternEnd))
         {
             return null;
         }
-        int[] g = axfr(digits);
+        int[] g = ToIntArray(digits);
         if (!CheckChecksum(g))
         {
             return null;
         }
         DecodeResult h = new DecodeResult();
-        h.chdx = format;
-        h.chdt = DigitsToString(g);
+        h.Kind = format;
+        h.Text = DigitsToString(g);
         // Bounds are one row high: from c to patternEnd, with b as the row y.
-        h.chdv = new Rectangle(c, b, patternEnd - c, 1);
-        h.chdu = g;
+        h.Bounds = new Rectangle(c, b, patternEnd - c, 1);
+        h.Data = g;
         if (format == Token.EAN13)
         {
             // A 13-digit code starting with 0 comes back as 12-digit UPC-A without that digit, but
             // only when stripLeadingZero is set; other 13-digit codes come back only when
             // returnEan13 is set.
-            if (!returnEan13 && h.chdt[0] == '0')
+            if (!returnEan13 && h.Text[0] == '0')
             {
                 if (!stripLeadingZero)
                 {
                     return null;
                 }
-                h.chdt = h.chdt.Substring(1);
-                h.chdx = Token.UPCA;
+                h.Text = h.Text.Substring(1);
+                h.Kind = Token.UPCA;
             }
             else if (!returnEan13)
             {
@@ -566,7 +566,7 @@ internal class UpcEanReader : DecoderBase
     /// </summary>
     protected int DecodeBestDigit(BitRow a, int b, int[][] c, double d, double f)
     {
-        if (!axfh(a, b, counters))
+        if (!RecordPattern(a, b, counters))
         {
             return -1;
         }
@@ -574,7 +574,7 @@ internal class UpcEanReader : DecoderBase
         int h = -1;
         for (int i = 0; i < c.Length; i++)
         {
-            double k = DecoderBase.axfi(counters, c[i], d);
+            double k = DecoderBase.PatternMatchVariance(counters, c[i], d);
             if (k < g)
             {
                 h = i;
@@ -595,7 +595,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LAndGPatterns);
             if (g < 0 || g > 19)
@@ -626,7 +626,7 @@ internal class UpcEanReader : DecoderBase
             return false;
         }
         d = patternEnd;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LPatterns);
             if (g < 0 || g > 9)
@@ -652,7 +652,7 @@ internal class UpcEanReader : DecoderBase
         digits.Clear();
         Array.Clear(counters, 0, 4);
         int c = b;
-        for (int d = 0; d < 4 && c < a.chfr; d++)
+        for (int d = 0; d < 4 && c < a.Length; d++)
         {
             int f = DecodeDigit(a, c, LPatterns);
             if (f < 0 || f > 9)
@@ -670,7 +670,7 @@ internal class UpcEanReader : DecoderBase
             return false;
         }
         c = patternEnd;
-        for (int d = 0; d < 4 && c < a.chfr; d++)
+        for (int d = 0; d < 4 && c < a.Length; d++)
         {
             int i = DecodeDigit(a, c, LPatterns);
             if (i < 0 || i > 9)
@@ -697,7 +697,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 6 && d < a.chfr; f++)
+        for (int f = 0; f < 6 && d < a.Length; f++)
         {
             int g = DecodeDigit(a, d, LAndGPatterns);
             if (g < 0 || g > 19)
@@ -731,7 +731,7 @@ internal class UpcEanReader : DecoderBase
         bool c = false;
         bool d = false;
         int f = b;
-        for (int g = 0; g < 2 && f < a.chfr; g++)
+        for (int g = 0; g < 2 && f < a.Length; g++)
         {
             int h = DecodeBestDigit(a, f, LAndGPatterns, MaxIndividualVariance, MaxAverageVariance);
             if (h < 0 || h > 19)
@@ -760,11 +760,11 @@ internal class UpcEanReader : DecoderBase
                 break;
             }
             int[] k = new int[2];
-            if (!axfh(a, f, k))
+            if (!RecordPattern(a, f, k))
             {
                 return false;
             }
-            if (DecoderBase.axfi(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
+            if (DecoderBase.PatternMatchVariance(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
             {
                 return false;
             }
@@ -794,7 +794,7 @@ internal class UpcEanReader : DecoderBase
         Array.Clear(counters, 0, 4);
         int c = 0;
         int d = b;
-        for (int f = 0; f < 5 && d < a.chfr; f++)
+        for (int f = 0; f < 5 && d < a.Length; f++)
         {
             int digit = DecodeBestDigit(a, d, LAndGPatterns, MaxIndividualVariance, MaxAverageVariance);
             if (digit < 0 || digit > 19)
@@ -818,11 +818,11 @@ internal class UpcEanReader : DecoderBase
                 break;
             }
             int[] k = new int[2];
-            if (!axfh(a, d, k))
+            if (!RecordPattern(a, d, k))
             {
                 return false;
             }
-            if (DecoderBase.axfi(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
+            if (DecoderBase.PatternMatchVariance(k, ExtensionSeparatorPattern, MaxIndividualVariance) > MaxAverageVariance)
             {
                 return false;
             }

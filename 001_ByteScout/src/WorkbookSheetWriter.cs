@@ -59,7 +59,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58175));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63604));
@@ -73,7 +73,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58849));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59062));
@@ -116,7 +116,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 60446));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59090));
@@ -130,7 +130,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 61032));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63741));
@@ -187,7 +187,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58212));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59971));
@@ -201,7 +201,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58159));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 57947));
@@ -236,7 +236,7 @@ internal class WorkbookSheetWriter
 
     public string[][] ReadJaggedFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62412));
@@ -246,7 +246,7 @@ internal class WorkbookSheetWriter
 
     public string[][] ReadJaggedFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 57953));
@@ -298,7 +298,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 58968));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61635));
@@ -312,7 +312,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 63355));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59041));
@@ -350,7 +350,7 @@ internal class WorkbookSheetWriter
 
     public string[,] ReadMatrixFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 60437));
@@ -360,7 +360,7 @@ internal class WorkbookSheetWriter
 
     public string[,] ReadMatrixFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 59836));
@@ -439,7 +439,7 @@ internal class WorkbookSheetWriter
 
     public int ImportDataTableToNamedSheet(DataTable table, string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61918));
@@ -449,7 +449,7 @@ internal class WorkbookSheetWriter
 
     public int ImportDataTableToSheet(DataTable table, int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62023));
@@ -477,7 +477,7 @@ internal class WorkbookSheetWriter
         {
             if (rowIndex > 0L && rowIndex % (long) chunkSize == 0L)
             {
-                sheet = sheet.Workbook.Book.SheetItems.Add(
+                sheet = sheet.Workbook.Cache.SheetItems.Add(
                     table.TableName + ResourceStrings.DecodeString("", 63182) + (rowIndex / (long) chunkSize + 1L).ToString());
                 targetRow = 0;
                 sheetCount++;
@@ -498,7 +498,7 @@ internal class WorkbookSheetWriter
 
     public DataTable ReadDataTableFromSheet(int sheetIndex, bool firstRowIsHeader)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 58008));
@@ -508,7 +508,7 @@ internal class WorkbookSheetWriter
 
     public DataTable ReadDataTableFromNamedSheet(string sheetName, bool firstRowIsHeader)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62616));
@@ -615,7 +615,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 59940));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 62232));
@@ -629,7 +629,7 @@ internal class WorkbookSheetWriter
         {
             throw new ArgumentNullException(ResourceStrings.DecodeString("", 62672));
         }
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 61778));
@@ -665,27 +665,27 @@ internal class WorkbookSheetWriter
 
     private DataTable ParseJsonTable(string json)
     {
-        JsonNode root;
+        Newtonsoft.Json.Linq.JToken root;
         try
         {
-            root = ElementNode.Parse(ResourceStrings.DecodeString("", 59572) + json + ResourceStrings.DecodeString("", 61678)).Property(ResourceStrings.DecodeString("", 57405)).Value;
+            root = Newtonsoft.Json.Linq.JObject.Parse(ResourceStrings.DecodeString("", 59572) + json + ResourceStrings.DecodeString("", 61678)).Property(ResourceStrings.DecodeString("", 57405)).Value;
         }
         catch (JsonReaderException ex)
         {
             throw new InvalidDataException(
                 ResourceStrings.DecodeString("", 59035) + ex.LineNumber.ToString() + ResourceStrings.DecodeString("", 61667) + ex.LinePosition.ToString());
         }
-        List<JsonNode> list = FindFirstArray(root);
+        List<Newtonsoft.Json.Linq.JToken> list = FindFirstArray(root);
         if (list == null)
         {
-            list = new List<JsonNode>();
+            list = new List<Newtonsoft.Json.Linq.JToken>();
             list.Add(root);
         }
-        string text = DataSerializer.SerializeObject(list);
+        string text = Newtonsoft.Json.JsonConvert.SerializeObject(list);
         DataTable result;
         try
         {
-            result = DataSerializer.DeserializeObject<DataTable>(text);
+            result = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(text);
         }
         catch
         {
@@ -701,7 +701,7 @@ internal class WorkbookSheetWriter
 
     public string ReadJsonFromNamedSheet(string sheetName)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetName];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetName];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 60943));
@@ -711,7 +711,7 @@ internal class WorkbookSheetWriter
 
     public string ReadJsonFromSheet(int sheetIndex)
     {
-        Worksheet sheet = this.Book.Worksheets.Items[sheetIndex];
+        Worksheet sheet = this.Book.Worksheets.Sheets[sheetIndex];
         if (sheet == null)
         {
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63702));
@@ -747,12 +747,12 @@ internal class WorkbookSheetWriter
 
     private string SerializeTable(DataTable table)
     {
-        return DataSerializer.SerializeObjectFormatted(table, SerializationFormat.Indented);
+        return Newtonsoft.Json.JsonConvert.SerializeObject(table, Newtonsoft.Json.Formatting.Indented);
     }
 
-    private static List<JsonNode> FindFirstArray(JsonNode node)
+    private static List<Newtonsoft.Json.Linq.JToken> FindFirstArray(Newtonsoft.Json.Linq.JToken node)
     {
-        List<List<JsonNode>> list = new List<List<JsonNode>>();
+        List<List<Newtonsoft.Json.Linq.JToken>> list = new List<List<Newtonsoft.Json.Linq.JToken>>();
         CollectArrays(node, list);
         if (list.Count > 0)
         {
@@ -761,15 +761,15 @@ internal class WorkbookSheetWriter
         return null;
     }
 
-    private static void CollectArrays(JsonNode node, List<List<JsonNode>> arrays)
+    private static void CollectArrays(Newtonsoft.Json.Linq.JToken node, List<List<Newtonsoft.Json.Linq.JToken>> arrays)
     {
         switch (node.Type)
         {
             case JTokenType.Array:
             {
-                JsonArray array = (JsonArray) node;
-                List<JsonNode> list = new List<JsonNode>();
-                foreach (JsonNode item in array)
+                Newtonsoft.Json.Linq.JArray array = (Newtonsoft.Json.Linq.JArray) node;
+                List<Newtonsoft.Json.Linq.JToken> list = new List<Newtonsoft.Json.Linq.JToken>();
+                foreach (Newtonsoft.Json.Linq.JToken item in array)
                 {
                     list.Add(item);
                 }
@@ -779,15 +779,15 @@ internal class WorkbookSheetWriter
             default:
                 if (node.Type == JTokenType.Object)
                 {
-                    using (IEnumerator<JsonChild> enumerator = node.Children<JsonChild>().GetEnumerator())
+                    using (IEnumerator<Newtonsoft.Json.Linq.JProperty> enumerator = node.Children<Newtonsoft.Json.Linq.JProperty>().GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
-                            JsonChild current = enumerator.Current;
+                            Newtonsoft.Json.Linq.JProperty current = enumerator.Current;
                             if (current.Type == JTokenType.Array)
                             {
-                                List<JsonNode> list2 = new List<JsonNode>();
-                                foreach (JsonNode item2 in (JsonArray)
+                                List<Newtonsoft.Json.Linq.JToken> list2 = new List<Newtonsoft.Json.Linq.JToken>();
+                                foreach (Newtonsoft.Json.Linq.JToken item2 in (Newtonsoft.Json.Linq.JArray)
                                     current.Value)
                                 {
                                     list2.Add(item2);

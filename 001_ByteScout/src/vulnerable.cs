@@ -94,7 +94,7 @@ class PatternFillBuilder : ShapeProvider
 		"6", "9", "B", "E", "G", "R"
 	};
 
-    public override Token Kind()
+    public override Token GetIterator()
     {
         return Token.PatternFill;
     }
@@ -110,20 +110,20 @@ class PatternFillBuilder : ShapeProvider
         LinkedList<Candidate3> pp = new LinkedList<Candidate3>();
         LinkedList<Quad> ff = new LinkedList<Quad>();
 
-        for (int sy = 0; sy < BitMatrix.Height; sy += RowStep)
+        for (int sy = 0; sy < BitMatrix.Height; sy += ScanStep)
         {
             if (IsCancelled())
                 throw new CancelledException2();
 
-            BitRow cx = BitMatrix.GetRow(sy);
+            BitRow cx = BitMatrix.GetColumn(sy);
 
             s.Start(cx);
 
             for (Candidate2 cp; (cp = s.GetCanvas()) != null; )
             {
-                int lx = s.Rows, ty = sy;
+                int lx = s.StartIndex, ty = sy;
 
-                GridPoint b = new GridPoint(s.Columns, sy), t = new GridPoint(lx, ty);
+                GridPoint b = new GridPoint(s.EndIndex, sy), t = new GridPoint(lx, ty);
 
                 Candidate3 elp = new Candidate3(cp, t.X, b.X, ty);
 
@@ -150,7 +150,7 @@ class PatternFillBuilder : ShapeProvider
                         {
                             Quad m = new Quad((FloatPoint)new GridPoint(l.StartX, l.Slack),
                                               (FloatPoint)new GridPoint(l.EndX, l.Slack),
-                                              (FloatPoint)new GridPoint(l.Right, l.Score),
+                                              (FloatPoint)new GridPoint(l.RightX, l.Score),
                                               (FloatPoint)new GridPoint(l.X, l.Score));
 
                             m.Values = new DataValue[] { new TextValue(Labels[l.OwnerId]) };
@@ -172,9 +172,9 @@ class PatternFillBuilder : ShapeProvider
         {
             DecodeResult k = new DecodeResult();
 
-            k.TokenType = Token.PatternFill;
+            k.Kind = Token.PatternFill;
 
-            k.Outline = new Point[]
+            k.Points = new Point[]
             {
 				(Point)m.TopLeft,
 				(Point)m.TopRight,
@@ -183,16 +183,16 @@ class PatternFillBuilder : ShapeProvider
 				(Point)m.TopLeft
 			};
 
-            k.DrawColor = Color.Blue;
+            k.Color = Color.Blue;
 
             byte[] bl = { 0, 1, 1, 1, 1 };
 
-            GraphicsPath gp = new GraphicsPath(k.Outline, bl);
+            GraphicsPath gp = new GraphicsPath(k.Points, bl);
 
             k.Bounds = Rectangle.Round(gp.GetBounds());
 
             k.Text = (m.Values != null ? m.Values[0].ToString() : "");
-            k.Payload = m.Payload;
+            k.Shape = m;
 
             df[dc++] = k;
         }

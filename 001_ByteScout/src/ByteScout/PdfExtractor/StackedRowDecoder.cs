@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Bytescout.PdfExtractor
 {
-    internal class StackedRowDecoder : RowDecoderCore
+    internal class StackedRowDecoder : ReaderBase
     {
         public StackedRowDecoder() : this((IMatcher) null)
         {
@@ -18,12 +18,12 @@ namespace Bytescout.PdfExtractor
 
         public StackedRowDecoder(IMatcher matcher) : base(matcher) {}
 
-        public override Token axby()
+        public override Token GetIterator()
         {
             return Token.DataBarExpandedStacked;
         }
 
-        public override void axfa()
+        public override void Reset()
         {
             this.paths = null;
             this.rowWidth = -1;
@@ -36,7 +36,7 @@ namespace Bytescout.PdfExtractor
         {
             if (row == 0)
             {
-                this.axfa();
+                this.Reset();
             }
         }
 
@@ -56,7 +56,7 @@ namespace Bytescout.PdfExtractor
                 return (null);
             }
             System.Collections.ArrayList solutions;
-            solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+            solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
             if (solutions.Count == 0) {
                 return (null);
             }
@@ -73,7 +73,7 @@ namespace Bytescout.PdfExtractor
                     done = true;
                     continue;
                 }
-                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Inside, PreferStrict);
+                solutions = this.OddDecoder.FindSolutions(widths, 17, Bucket.Odd, PreferStrict);
                 if (solutions.Count == 0) {
                     done = true;
                     continue;
@@ -122,10 +122,10 @@ namespace Bytescout.PdfExtractor
                         if (text == null) {
                             return null;
                         }
-                        DecodeResult result = new DecodeResult() {chdv = new System.Drawing.Rectangle(this.leftBound, this.topRow, this.rightBound - this.leftBound, row - this.topRow), chdt = text};
+                        DecodeResult result = new DecodeResult() {Bounds = new System.Drawing.Rectangle(this.leftBound, this.topRow, this.rightBound - this.leftBound, row - this.topRow), Text = text};
                         float maxCost = (float)(path.Rows2.Length * 7 + path.Rows2.Length / 2 * 4);
-                        result.chdz = (maxCost - cost) / maxCost;
-                        result.chdu = this.BuildRuns(path.Rows2, indices);
+                        result.Confidence = (maxCost - cost) / maxCost;
+                        result.Data = this.BuildRuns(path.Rows2, indices);
                         this.topRow = row;
                         return result;
                     }
@@ -140,8 +140,8 @@ namespace Bytescout.PdfExtractor
             this.ReadRunWidths(bits, ref right, finderCount % 2 == 0 ? 2 : 1, true, true);
             if (IsSecondPass) {
                 int previousRight = right;
-                right = bits.chfr - left;
-                left = bits.chfr - previousRight;
+                right = bits.Length - left;
+                left = bits.Length - previousRight;
             }
             if (this.leftBound == -1 || left < this.leftBound) {
                 this.leftBound = left;
@@ -172,7 +172,7 @@ namespace Bytescout.PdfExtractor
             }
             public static StackedRowDecoder.CandidatePath Create(System.Collections.ArrayList characters, int index, System.Collections.ArrayList finders)
             {
-                int size = (((ScoredCandidate)(((System.Collections.ArrayList)characters[0])[index]))).ayhy/211    + 4;
+                int size = (((ScoredCandidate)(((System.Collections.ArrayList)characters[0])[index]))).Flag/211    + 4;
                 if (size < 4 || size > 22) {
                     return null;
                 }
@@ -183,7 +183,7 @@ namespace Bytescout.PdfExtractor
                     bool found;
                     found = false;
                     foreach (object option in options) {
-                        if (((ScoredCandidate)option).ayhy == sequence[i]) {
+                        if (((ScoredCandidate)option).Flag == sequence[i]) {
                             found = true;
                             break;
                         }
@@ -203,7 +203,7 @@ namespace Bytescout.PdfExtractor
                 System.Collections.ArrayList firstFinders = (System.Collections.ArrayList)finders[0];
                 bool found = false;
                 foreach (object option in firstFinders) {
-                    if (((ScoredCandidate)option).ayhy == 0) {
+                    if (((ScoredCandidate)option).Flag == 0) {
                         found = true;
                         break;
                     }
@@ -219,7 +219,7 @@ namespace Bytescout.PdfExtractor
                 int k;
                 for (k = 0;k < options.Count;k++) {
                     int value;
-                    value = ((ScoredCandidate)options[k]).ayhy;
+                    value = ((ScoredCandidate)options[k]).Flag;
                     if (!seen.ContainsKey(value)) {
                         StackedRowDecoder.CandidatePath path;
                         path = StackedRowDecoder.CandidatePath.Create(characters, k, finders);
@@ -244,7 +244,7 @@ namespace Bytescout.PdfExtractor
                     bool found;
                     found = false;
                     foreach (object option in options) {
-                        if (((ScoredCandidate)option).ayhy == expectedFinders[position]) {
+                        if (((ScoredCandidate)option).Flag == expectedFinders[position]) {
                             found = true;
                             break;
                         }
