@@ -186,11 +186,11 @@ partial class BlockLayout : IDisposable
             // Adjustments list advance by their plain width.
             if (UseRawValues && index < segment.Adjustments.Count)
             {
-                cursor = cursor.Translate(segment.Advances[index] - segment.Adjustments[index]);
+                cursor = cursor.Advance(segment.Advances[index] - segment.Adjustments[index]);
             }
             else
             {
-                cursor = cursor.Translate(segment.Advances[index]);
+                cursor = cursor.Advance(segment.Advances[index]);
             }
 
             // The new part starts after the cursor has moved past the current glyph. This matches
@@ -925,7 +925,7 @@ partial class BlockLayout : IDisposable
                 // into MaxValue here, so on this prefix walk placeholders are not skipped.
                 double step = Math.Abs(segment.Advances[i]) + segment.ScaledDescent;
                 if (step != double.MinValue)
-                    from = from.Translate(step);
+                    from = from.Advance(step);
             }
         }
 
@@ -936,7 +936,7 @@ partial class BlockLayout : IDisposable
             {
                 double step = segment.Advances[n] + segment.ScaledDescent;
                 if (step != double.MinValue)
-                    to = to.Translate(step);
+                    to = to.Advance(step);
             }
         }
         else

@@ -213,7 +213,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         double shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
                         Matrix2 origin = segment.StartMatrix.Clone();
-                        while (PdfUtil.StartsWithChar(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
+                        while (PdfUtil.StartsWithChar(segment.Builder, ' ') && origin.Advance(shift).DistanceTo(previous.EndMatrix) < 0d)
                         {
                             segment.Builder.Remove(0, 1);
                             segment.Advances.RemoveAt(0);
@@ -824,7 +824,7 @@ internal partial class BlockLayout : IDisposable
             double top = cursor.Y;
             // Each glyph's right edge is found by advancing the cursor by the scaled descent plus
             // the absolute char width.
-            cursor = cursor.Translate(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
+            cursor = cursor.Advance(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
             double right = cursor.X;
             RectangleF glyph = RectangleF.FromLTRB((float)left, (float)top, (float)right, (float)y);
             if (IntersectMode == ScaleQuality.Intersect)
@@ -871,7 +871,7 @@ internal partial class BlockLayout : IDisposable
         }
         if (inside & apply)
         {
-            segment.StartMatrix = segment.StartMatrix.Translate(skipped);
+            segment.StartMatrix = segment.StartMatrix.Advance(skipped);
             segment.Text = builder.ToString();
             segment.Advances.Clear();
             foreach (double width in widths)

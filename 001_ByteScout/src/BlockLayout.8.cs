@@ -179,7 +179,7 @@ internal partial class BlockLayout : IDisposable
         }
         // Either fill flag enables filling. The even-odd flag then also selects the fill mode
         // below.
-        if ((a.Orientation & PdfUtil.ItemFlags.FillEvenOdd) == PdfUtil.ItemFlags.FillEvenOdd || (a.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill)
+        if ((a.Orientation & PdfUtil.ItemFlags.EvenOddFill) == PdfUtil.ItemFlags.EvenOddFill || (a.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill)
         {
             if (c)
             {
@@ -224,7 +224,7 @@ internal partial class BlockLayout : IDisposable
                     }
                     brush = new SolidBrush(color);
                 }
-                if ((a.Orientation & PdfUtil.ItemFlags.FillEvenOdd) == PdfUtil.ItemFlags.FillEvenOdd)
+                if ((a.Orientation & PdfUtil.ItemFlags.EvenOddFill) == PdfUtil.ItemFlags.EvenOddFill)
                 {
                     dbh.OutlinePath.FillMode = System.Drawing.Drawing2D.FillMode.Alternate;
                 }

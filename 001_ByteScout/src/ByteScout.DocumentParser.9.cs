@@ -81,14 +81,14 @@ internal class SimpleFont : FontBackend
 	{
 		if (string.IsNullOrEmpty(s))
 		{
-			return new PdfString(new byte[0], isCID: false);
+			return new PdfString(new byte[0], hex: false);
 		}
 		byte[] array = new byte[s.Length];
 		for (int i = 0; i < s.Length; i++)
 		{
 			array[i] = EncodeChar(s[i]);
 		}
-		return new PdfString(array, isCID: false);
+		return new PdfString(array, hex: false);
 	}
 
 	internal override bool HasGlyph(char ch)
@@ -479,7 +479,7 @@ internal class CompositeFont : FontBackend
 	{
 		if (string.IsNullOrEmpty(s))
 		{
-			return new PdfString(new byte[0], isCID: false);
+			return new PdfString(new byte[0], hex: false);
 		}
 		byte[] array = new byte[s.Length * 2];
 		for (int i = 0; i < s.Length; i++)
@@ -488,7 +488,7 @@ internal class CompositeFont : FontBackend
 			array[i * 2] = (byte)(code / 256);
 			array[i * 2 + 1] = (byte)(code - array[i * 2] * 256);
 		}
-		return new PdfString(array, isCID: false);
+		return new PdfString(array, hex: false);
 	}
 
 	internal override bool HasGlyph(char ch)

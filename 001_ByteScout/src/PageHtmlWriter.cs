@@ -296,7 +296,7 @@ class PageHtmlWriter : BlockLayout {
                             // If both estimates are unusable, spaceEnd stays null and no gap-based
                             // space is inserted.
                             if (widthGap != System.Double.MaxValue || advanceGap != System.Double.MaxValue) {
-                                spaceEnd = previous.EndMatrix.Translate(spaceWidth);
+                                spaceEnd = previous.EndMatrix.Advance(spaceWidth);
                             }
                             // A vertical move of at least 84% of the combined extents counts as a
                             // new line, and twice that as a paragraph. Example: extents 10 and 12
@@ -340,7 +340,7 @@ class PageHtmlWriter : BlockLayout {
                             // of the previous last advance past its end, also gets a space.
                             // Advances must not be empty here.
                             double lastAdvance = previous.Advances[previous.Advances.Count - 1];
-                            double overlapLimit = previous.EndMatrix.Translate(lastAdvance).DistanceX(previous.EndMatrix) * 0.89f;
+                            double overlapLimit = previous.EndMatrix.Advance(lastAdvance).DistanceX(previous.EndMatrix) * 0.89f;
                             if (spaceEnd != null && offsetX > overlapLimit && current.EndMatrix[2, 0] < previous.StartMatrix[2, 0]) {
                                 if (html.Length > 0) {
                                     html.Append(" ");
@@ -361,7 +361,7 @@ class PageHtmlWriter : BlockLayout {
                                 if (position[2, 0] >= left && position[2, 0] <= right && rotatedY >= top && position[2, 1] <= bottom) {
                                     startsInside = true;
                                 }
-                                position = position.Translate(current.Advances[l]);
+                                position = position.Advance(current.Advances[l]);
                                 if (startsInside && position[2, 0] >= left && position[2, 0] <= right && rotatedY >= top && position[2, 1] <= bottom) {
                                     visibleText.Append(current.Builder[l]);
                                 }

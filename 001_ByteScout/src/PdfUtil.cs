@@ -13,6 +13,36 @@ using System.Text;
 /// </summary>
 internal static class PdfUtil
 {
+	/// <summary>
+	/// The file formats a page element's image can be saved in; the names are the file
+	/// extensions.
+	/// </summary>
+	internal enum ImageType
+	{
+		png,
+		jpg,
+		bmp,
+		gif,
+		tif,
+		emf,
+		webp
+	}
+
+	/// <summary>
+	/// What a collected content item is. Text runs are Horizontal (no flag set); a path is Path,
+	/// and painting it adds Fill (non-zero winding), EvenOddFill, Stroke or Draw.
+	/// </summary>
+	[Flags]
+	internal enum ItemFlags
+	{
+		Horizontal = 0,
+		Path = 1,
+		Fill = 2,
+		EvenOddFill = 4,
+		Stroke = 8,
+		Draw = 16
+	}
+
 	private static readonly char[] ArraySeparators = new char[] { ' ', '\t', '\r', '\n', '\f', '\0', '[', ']' };
 
 	public static float ParseFloat(string text)
