@@ -59,11 +59,11 @@ class OperandStack
         // result for null.
         NumberOperand constNonRepeatCommand = nonRepeatCommand as NumberOperand; //"as" funktioniert nur mit Objekten ohne Primitive Types!
 
-        if (!constNonRepeatCommand.HasValue || constNonRepeatCommand.Value < 0)
+        if (!constNonRepeatCommand.IsInteger || constNonRepeatCommand.Number < 0)
         {
             throw new EvaluationException(REPEAT_COMMAND_NAME);
         }
-        int intNonRepeatValue = (int)constNonRepeatCommand.Value;//Laut MSDN: Convert a double to an int. The fractional part is discarded when the conversion is performed.
+        int intNonRepeatValue = (int)constNonRepeatCommand.Number;//Laut MSDN: Convert a double to an int. The fractional part is discarded when the conversion is performed.
         // A count that truncates to 0, such as 0.7, only consumes the count operand.
         if (intNonRepeatValue == 0)
         {
@@ -112,7 +112,7 @@ class OperandStack
         }
 
         // Clone before the capacity check, in the same way as Push.
-        this.mCommands.Insert(0, this.mCommands[0].makeClone());
+        this.mCommands.Insert(0, this.mCommands[0].Clone());
 
         if (this.Length > this.Capacity)
         {
@@ -149,11 +149,11 @@ class OperandStack
         }
         NumberOperand constNonMoveCommand = nonMoveCommand as NumberOperand; //"as" funktioniert nur mit Objekten ohne Primitive Types!
 
-        if (!constNonMoveCommand.HasValue || constNonMoveCommand.Value < 0)
+        if (!constNonMoveCommand.IsInteger || constNonMoveCommand.Number < 0)
         {
             throw new EvaluationException(commandName);
         }
-        int intNonMoveValue = (int)constNonMoveCommand.Value;//Laut MSDN: Convert a double to an int. The fractional part is discarded when the conversion is performed.
+        int intNonMoveValue = (int)constNonMoveCommand.Number;//Laut MSDN: Convert a double to an int. The fractional part is discarded when the conversion is performed.
 
         // Depth 0 copies the current top, so depth d needs d+1 remaining items.
         if (this.mCommands.Count < intNonMoveValue + 1)
@@ -162,7 +162,7 @@ class OperandStack
         }
 
         // The copy is a clone, so the new top and its source are distinct operands.
-        this.mCommands.Insert(0, this.mCommands[intNonMoveValue].makeClone());
+        this.mCommands.Insert(0, this.mCommands[intNonMoveValue].Clone());
     }
 
     /// Zieht den ersten Command aus dem Programm
@@ -199,13 +199,13 @@ class OperandStack
         NumberOperand constNonValueCommand = nonValueCommand as NumberOperand;//"as" funktioniert nur mit Objekten ohne Primitive Types!
         NumberOperand constValueCommand = valueCommand as NumberOperand; //"as" funktioniert nur mit Objekten ohne Primitive Types!
 
-        if (!(constNonValueCommand.HasValue) || !(constValueCommand.HasValue))
+        if (!(constNonValueCommand.IsInteger) || !(constValueCommand.IsInteger))
         {
             throw new EvaluationException(COMMAND_NAME);
         }
 
-        double nonValue = constNonValueCommand.Value;
-        double value = constValueCommand.Value;
+        double nonValue = constNonValueCommand.Number;
+        double value = constValueCommand.Number;
 
         // Both operands are already popped, so a zero count or a zero step returns with the stack
         // two items shorter.

@@ -95,9 +95,9 @@ internal static class OperatorTable
         NumberOperand right = second as NumberOperand;
         // The result starts with the flag cleared and gets it only when both operands carry it.
         // For example, 2 (flagged) + 2.5 (unflagged) gives 4.5, unflagged.
-        NumberOperand result = new NumberOperand(left.bhrf + right.bhrf, false);
-        if (left.bhrg && right.bhrg)
-            result.bhrg = true;
+        NumberOperand result = new NumberOperand(left.Number + right.Number, false);
+        if (left.IsInteger && right.IsInteger)
+            result.IsInteger = true;
 
         stack.Push(result);
     }
@@ -113,9 +113,9 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        NumberOperand result = new NumberOperand(left.bhrf - right.bhrf, false);
-        if (left.bhrg && right.bhrg)
-            result.bhrg = true;
+        NumberOperand result = new NumberOperand(left.Number - right.Number, false);
+        if (left.IsInteger && right.IsInteger)
+            result.IsInteger = true;
 
         stack.Push(result);
     }
@@ -131,9 +131,9 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        NumberOperand result = new NumberOperand(left.bhrf * right.bhrf, false);
-        if (left.bhrg && right.bhrg)
-            result.bhrg = true;
+        NumberOperand result = new NumberOperand(left.Number * right.Number, false);
+        if (left.IsInteger && right.IsInteger)
+            result.IsInteger = true;
 
         stack.Push(result);
     }
@@ -151,10 +151,10 @@ internal static class OperatorTable
         NumberOperand right = second as NumberOperand;
         // Dividing a double by zero would give Infinity or NaN instead of failing, so zero
         // divisors are rejected here. The quotient is never flagged, even for 6 / 3.
-        if (right.bhrf == 0d)
+        if (right.Number == 0d)
             throw new MathException(string.Format(StringTable.bdnr(208787), name));
 
-        NumberOperand result = new NumberOperand(left.bhrf / right.bhrf, false);
+        NumberOperand result = new NumberOperand(left.Number / right.Number, false);
         stack.Push(result);
     }
 
@@ -169,15 +169,15 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        if (!right.bhrg && !right.bhrg)
+        if (!right.IsInteger && !right.IsInteger)
             throw new EvaluationException(string.Format(StringTable.bdnr(208839), name));
 
-        if (right.bhrf == 0d)
+        if (right.Number == 0d)
             throw new MathException(string.Format(StringTable.bdnr(208703), name));
 
         // Both casts truncate toward zero before dividing, and integer division also truncates
         // toward zero. For example, 7 and -2 give -3, and 7.9 and 2 give 7 / 2 = 3.
-        NumberOperand result = new NumberOperand((int)left.bhrf / (int)right.bhrf, true);
+        NumberOperand result = new NumberOperand((int)left.Number / (int)right.Number, true);
         stack.Push(result);
     }
 
@@ -192,15 +192,15 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        if (!right.bhrg && !right.bhrg)
+        if (!right.IsInteger && !right.IsInteger)
             throw new EvaluationException(string.Format(StringTable.bdnr(208658), name));
 
-        if (right.bhrf == 0d)
+        if (right.Number == 0d)
             throw new MathException(string.Format(StringTable.bdnr(208714), name));
 
         // The sign of the remainder follows the dividend. For example, -7 and 3 give -1, and 7 and
         // -3 give 1.
-        NumberOperand result = new NumberOperand((int)left.bhrf % (int)right.bhrf, true);
+        NumberOperand result = new NumberOperand((int)left.Number % (int)right.Number, true);
         stack.Push(result);
     }
 
@@ -213,12 +213,12 @@ internal static class OperatorTable
             throw new EvaluationException(string.Format(StringTable.bdnr(208061), name));
 
         NumberOperand value = operand as NumberOperand;
-        NumberOperand result = new NumberOperand(-value.bhrf, value.bhrg);
+        NumberOperand result = new NumberOperand(-value.Number, value.IsInteger);
         // Negating -2147483648 gives 2147483648, which is outside the int range. The flag is
         // therefore cleared so later integer casts are not applied to it as though it still
         // fitted.
-        if (value.bhrf == -2147483648d)
-            result.bhrg = false;
+        if (value.Number == -2147483648d)
+            result.IsInteger = false;
 
         stack.Push(result);
     }
@@ -232,11 +232,11 @@ internal static class OperatorTable
             throw new EvaluationException(string.Format(StringTable.bdnr(208019), name));
 
         NumberOperand value = operand as NumberOperand;
-        NumberOperand result = new NumberOperand(Math.Abs(value.bhrf), value.bhrg);
+        NumberOperand result = new NumberOperand(Math.Abs(value.Number), value.IsInteger);
         // Math.Abs of -2147483648 as a double is 2147483648, which is again past int.MaxValue, so
         // the flag is dropped for the same reason as in Neg.
-        if (value.bhrf == -2147483648d)
-            result.bhrg = false;
+        if (value.Number == -2147483648d)
+            result.IsInteger = false;
 
         stack.Push(result);
     }
@@ -253,7 +253,7 @@ internal static class OperatorTable
         // Ceiling, Floor, Round and Truncate keep the operand's flag unchanged. They only ever
         // produce whole numbers, but an unflagged input stays unflagged. For example, 2.3 gives
         // 3.0, unflagged.
-        NumberOperand result = new NumberOperand(Math.Ceiling(value.bhrf), value.bhrg);
+        NumberOperand result = new NumberOperand(Math.Ceiling(value.Number), value.IsInteger);
         stack.Push(result);
     }
 
@@ -266,7 +266,7 @@ internal static class OperatorTable
             throw new EvaluationException(string.Format(StringTable.bdnr(207885), name));
 
         NumberOperand value = operand as NumberOperand;
-        NumberOperand result = new NumberOperand(Math.Floor(value.bhrf), value.bhrg);
+        NumberOperand result = new NumberOperand(Math.Floor(value.Number), value.IsInteger);
         stack.Push(result);
     }
 
@@ -281,7 +281,7 @@ internal static class OperatorTable
         NumberOperand value = operand as NumberOperand;
         // Midpoints round away from zero: 2.5 gives 3 and -2.5 gives -3. Math.Round's default mode
         // would give 2 and -2.
-        NumberOperand result = new NumberOperand(Math.Round(value.bhrf, MidpointRounding.AwayFromZero), value.bhrg);
+        NumberOperand result = new NumberOperand(Math.Round(value.Number, MidpointRounding.AwayFromZero), value.IsInteger);
         stack.Push(result);
     }
 
@@ -294,7 +294,7 @@ internal static class OperatorTable
             throw new EvaluationException(string.Format(StringTable.bdnr(208296), name));
 
         NumberOperand value = operand as NumberOperand;
-        NumberOperand result = new NumberOperand(Math.Truncate(value.bhrf), value.bhrg);
+        NumberOperand result = new NumberOperand(Math.Truncate(value.Number), value.IsInteger);
         stack.Push(result);
     }
 
@@ -309,10 +309,10 @@ internal static class OperatorTable
         NumberOperand value = operand as NumberOperand;
         // A negative operand would make Math.Sqrt return NaN, so it is rejected. Negative zero
         // passes this test and gives -0.
-        if (value.bhrf < 0d)
+        if (value.Number < 0d)
             throw new MathException(string.Format(StringTable.bdnr(208368), name));
 
-        NumberOperand result = new NumberOperand(Math.Sqrt(value.bhrf), false);
+        NumberOperand result = new NumberOperand(Math.Sqrt(value.Number), false);
         stack.Push(result);
     }
 
@@ -326,7 +326,7 @@ internal static class OperatorTable
 
         // The operand is taken in degrees. For example, 90 gives 1 and 30 gives about 0.5, within
         // floating-point error.
-        NumberOperand result = new NumberOperand(Math.Sin(ToRadians((operand as NumberOperand).bhrf)), false);
+        NumberOperand result = new NumberOperand(Math.Sin(ToRadians((operand as NumberOperand).Number)), false);
         stack.Push(result);
     }
 
@@ -338,7 +338,7 @@ internal static class OperatorTable
         if (operand.Type != ItemType.Number)
             throw new EvaluationException(string.Format(StringTable.bdnr(208237), name));
 
-        NumberOperand result = new NumberOperand(Math.Cos(ToRadians((operand as NumberOperand).bhrf)), false);
+        NumberOperand result = new NumberOperand(Math.Cos(ToRadians((operand as NumberOperand).Number)), false);
         stack.Push(result);
     }
 
@@ -357,10 +357,10 @@ internal static class OperatorTable
         NumberOperand denominator = second as NumberOperand;
         // Math.Atan2(0, 0) returns 0 instead of failing. This case is rejected so an undefined
         // angle is never reported as 0.
-        if (numerator.bhrf == 0d && denominator.bhrf == 0d)
+        if (numerator.Number == 0d && denominator.Number == 0d)
             throw new MathException(string.Format(StringTable.bdnr(209589), name));
 
-        double radians = Math.Atan2(numerator.bhrf, denominator.bhrf);
+        double radians = Math.Atan2(numerator.Number, denominator.Number);
         // Atan2 yields -180 to 180 degrees. The modulo and the correction below map this to 0 up
         // to but not including 360. For example, -90 becomes 270 and 180 stays 180.
         double angle = ToDegrees(radians) % 360d;
@@ -384,12 +384,12 @@ internal static class OperatorTable
         NumberOperand exponent = second as NumberOperand;
         // A negative base with a fractional exponent would make Math.Pow return NaN, so it is
         // rejected. For example, -8 with 0.5 fails, while -2 with 3 gives -8.
-        if (baseValue.bhrf < 0d && exponent.bhrf - (int)exponent.bhrf != 0d)
+        if (baseValue.Number < 0d && exponent.Number - (int)exponent.Number != 0d)
             throw new MathException(string.Format(StringTable.bdnr(209445), name));
 
         // The power is never flagged, even when both operands are whole numbers. For example, 2
         // with 10 gives 1024, unflagged.
-        NumberOperand result = new NumberOperand(Math.Pow(baseValue.bhrf, exponent.bhrf), false);
+        NumberOperand result = new NumberOperand(Math.Pow(baseValue.Number, exponent.Number), false);
         stack.Push(result);
     }
 
@@ -403,7 +403,7 @@ internal static class OperatorTable
 
         // There is no domain check here. Math.Log returns negative infinity for 0 and NaN for a
         // negative operand, and that value is pushed as is. Log below behaves the same way.
-        NumberOperand result = new NumberOperand(Math.Log((operand as NumberOperand).bhrf, Math.E), false);
+        NumberOperand result = new NumberOperand(Math.Log((operand as NumberOperand).Number, Math.E), false);
         stack.Push(result);
     }
 
@@ -415,7 +415,7 @@ internal static class OperatorTable
         if (operand.Type != ItemType.Number)
             throw new EvaluationException(string.Format(StringTable.bdnr(209833), name));
 
-        NumberOperand result = new NumberOperand(Math.Log10((operand as NumberOperand).bhrf), false);
+        NumberOperand result = new NumberOperand(Math.Log10((operand as NumberOperand).Number), false);
         stack.Push(result);
     }
 
@@ -429,7 +429,7 @@ internal static class OperatorTable
 
         // The value is truncated toward zero and always flagged. For example, 3.7 gives 3 and -3.7
         // gives -3. Nothing here checks the int range.
-        NumberOperand result = new NumberOperand(Math.Truncate((operand as NumberOperand).bhrf), true);
+        NumberOperand result = new NumberOperand(Math.Truncate((operand as NumberOperand).Number), true);
         stack.Push(result);
     }
 
@@ -442,7 +442,7 @@ internal static class OperatorTable
             throw new EvaluationException(string.Format(StringTable.bdnr(209907), name));
 
         // Only the flag changes. The numeric value is kept exactly.
-        NumberOperand result = new NumberOperand((operand as NumberOperand).bhrf, false);
+        NumberOperand result = new NumberOperand((operand as NumberOperand).Number, false);
         stack.Push(result);
     }
 
@@ -460,13 +460,13 @@ internal static class OperatorTable
         {
             NumberOperand left = first as NumberOperand;
             NumberOperand right = second as NumberOperand;
-            result = new BoolOperand(left.bhrf == right.bhrf);
+            result = new BoolOperand(left.Number == right.Number);
         }
         else if (first.Type == ItemType.Boolean && second.Type == ItemType.Boolean)
         {
             BoolOperand left = first as BoolOperand;
             BoolOperand right = second as BoolOperand;
-            result = new BoolOperand(left.bhre == right.bhre);
+            result = new BoolOperand(left.Flag == right.Flag);
         }
         else
         {
@@ -489,13 +489,13 @@ internal static class OperatorTable
         {
             NumberOperand left = first as NumberOperand;
             NumberOperand right = second as NumberOperand;
-            result = new BoolOperand(!(left.bhrf == right.bhrf));
+            result = new BoolOperand(!(left.Number == right.Number));
         }
         else if (first.Type == ItemType.Boolean && second.Type == ItemType.Boolean)
         {
             BoolOperand left = first as BoolOperand;
             BoolOperand right = second as BoolOperand;
-            result = new BoolOperand(!(left.bhre == right.bhre));
+            result = new BoolOperand(!(left.Flag == right.Flag));
         }
         else
         {
@@ -519,7 +519,7 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        BoolOperand result = new BoolOperand(left.bhrf > right.bhrf);
+        BoolOperand result = new BoolOperand(left.Number > right.Number);
         stack.Push(result);
     }
 
@@ -534,7 +534,7 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        BoolOperand result = new BoolOperand(left.bhrf >= right.bhrf);
+        BoolOperand result = new BoolOperand(left.Number >= right.Number);
         stack.Push(result);
     }
 
@@ -549,7 +549,7 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        BoolOperand result = new BoolOperand(left.bhrf < right.bhrf);
+        BoolOperand result = new BoolOperand(left.Number < right.Number);
         stack.Push(result);
     }
 
@@ -564,7 +564,7 @@ internal static class OperatorTable
 
         NumberOperand left = first as NumberOperand;
         NumberOperand right = second as NumberOperand;
-        BoolOperand result = new BoolOperand(left.bhrf <= right.bhrf);
+        BoolOperand result = new BoolOperand(left.Number <= right.Number);
         stack.Push(result);
     }
 
@@ -579,12 +579,12 @@ internal static class OperatorTable
         // unflagged number such as 3.5, or a number mixed with a Boolean, falls through to the
         // error.
         if (first.Type == ItemType.Number && second.Type == ItemType.Number
-            && (first as NumberOperand).bhrg && (second as NumberOperand).bhrg)
+            && (first as NumberOperand).IsInteger && (second as NumberOperand).IsInteger)
         {
             NumberOperand left = first as NumberOperand;
             NumberOperand right = second as NumberOperand;
             // For example, 12 and 10 give 8 (1100 & 1010 = 1000).
-            result = new NumberOperand((int)left.bhrf & (int)right.bhrf, true);
+            result = new NumberOperand((int)left.Number & (int)right.Number, true);
         }
         else if (first.Type == ItemType.Boolean && second.Type == ItemType.Boolean)
         {
@@ -592,7 +592,7 @@ internal static class OperatorTable
             BoolOperand right = second as BoolOperand;
             // Both operands have already been popped and evaluated, so the non-short-circuit
             // operator changes nothing here.
-            result = new BoolOperand(left.bhre & right.bhre);
+            result = new BoolOperand(left.Flag & right.Flag);
         }
         else
         {
@@ -610,18 +610,18 @@ internal static class OperatorTable
         Operand result = null;
 
         if (first.Type == ItemType.Number && second.Type == ItemType.Number
-            && (first as NumberOperand).bhrg && (second as NumberOperand).bhrg)
+            && (first as NumberOperand).IsInteger && (second as NumberOperand).IsInteger)
         {
             NumberOperand left = first as NumberOperand;
             NumberOperand right = second as NumberOperand;
             // For example, 12 and 10 give 14 (1100 | 1010 = 1110).
-            result = new NumberOperand((int)left.bhrf | (int)right.bhrf, true);
+            result = new NumberOperand((int)left.Number | (int)right.Number, true);
         }
         else if (first.Type == ItemType.Boolean && second.Type == ItemType.Boolean)
         {
             BoolOperand left = first as BoolOperand;
             BoolOperand right = second as BoolOperand;
-            result = new BoolOperand(left.bhre | right.bhre);
+            result = new BoolOperand(left.Flag | right.Flag);
         }
         else
         {
@@ -639,18 +639,18 @@ internal static class OperatorTable
         Operand result = null;
 
         if (first.Type == ItemType.Number && second.Type == ItemType.Number
-            && (first as NumberOperand).bhrg && (second as NumberOperand).bhrg)
+            && (first as NumberOperand).IsInteger && (second as NumberOperand).IsInteger)
         {
             NumberOperand left = first as NumberOperand;
             NumberOperand right = second as NumberOperand;
             // For example, 12 and 10 give 6 (1100 ^ 1010 = 0110).
-            result = new NumberOperand((int)left.bhrf ^ (int)right.bhrf, true);
+            result = new NumberOperand((int)left.Number ^ (int)right.Number, true);
         }
         else if (first.Type == ItemType.Boolean && second.Type == ItemType.Boolean)
         {
             BoolOperand left = first as BoolOperand;
             BoolOperand right = second as BoolOperand;
-            result = new BoolOperand(left.bhre ^ right.bhre);
+            result = new BoolOperand(left.Flag ^ right.Flag);
         }
         else
         {
@@ -666,14 +666,14 @@ internal static class OperatorTable
         Operand operand = stack.Pop();
         Operand result = null;
 
-        if (operand.Type == ItemType.Number && (operand as NumberOperand).bhrg)
+        if (operand.Type == ItemType.Number && (operand as NumberOperand).IsInteger)
         {
             // The complement is taken in two's complement: 5 gives -6 and 0 gives -1.
-            result = new NumberOperand(~(int)(operand as NumberOperand).bhrf, true);
+            result = new NumberOperand(~(int)(operand as NumberOperand).Number, true);
         }
         else if (operand.Type == ItemType.Boolean)
         {
-            result = new BoolOperand(!(operand as BoolOperand).bhre);
+            result = new BoolOperand(!(operand as BoolOperand).Flag);
         }
         else
         {
@@ -690,23 +690,23 @@ internal static class OperatorTable
         Operand shiftOperand = stack.Pop();
         Operand valueOperand = stack.Pop();
 
-        if (valueOperand.Type != ItemType.Number || !(valueOperand as NumberOperand).bhrg
-            || shiftOperand.Type != ItemType.Number || !(shiftOperand as NumberOperand).bhrg)
+        if (valueOperand.Type != ItemType.Number || !(valueOperand as NumberOperand).IsInteger
+            || shiftOperand.Type != ItemType.Number || !(shiftOperand as NumberOperand).IsInteger)
             throw new EvaluationException(string.Format(StringTable.bdnr(208976), name));
 
         NumberOperand value = valueOperand as NumberOperand;
         NumberOperand shift = shiftOperand as NumberOperand;
         // Only positive values are accepted. Zero and negative values are rejected before any
         // shift.
-        if (value.bhrf <= 0d)
+        if (value.Number <= 0d)
             throw new MathException(string.Format(StringTable.bdnr(209290), name));
 
         // The value is copied first, so a shift count of zero returns the value unchanged.
-        NumberOperand result = new NumberOperand(value.bhrf, true);
-        if (shift.bhrf > 0d)
-            result.bhrf = (int)value.bhrf << (int)shift.bhrf;
-        if (shift.bhrf < 0d)
-            result.bhrf = (int)value.bhrf >> -(int)shift.bhrf;
+        NumberOperand result = new NumberOperand(value.Number, true);
+        if (shift.Number > 0d)
+            result.Number = (int)value.Number << (int)shift.Number;
+        if (shift.Number < 0d)
+            result.Number = (int)value.Number >> -(int)shift.Number;
 
         stack.Push(result);
     }
@@ -736,8 +736,8 @@ internal static class OperatorTable
         Script procedure = procedureOperand as Script;
         // The procedure runs on the same stack, so anything it pushes or pops stays in effect
         // after If returns. When the condition is false, both operands are simply consumed.
-        if (condition.bhre)
-            ScriptRunner.adiw(stack, procedure);
+        if (condition.Flag)
+            ScriptRunner.CollectLeaves(stack, procedure);
     }
 
     private static void IfElse(OperandStack stack)
@@ -755,14 +755,14 @@ internal static class OperatorTable
         BoolOperand condition = conditionOperand as BoolOperand;
         Script thenProcedure = thenOperand as Script;
         Script elseProcedure = elseOperand as Script;
-        if (condition.bhre)
+        if (condition.Flag)
         {
-            ScriptRunner.adiw(stack, thenProcedure);
+            ScriptRunner.CollectLeaves(stack, thenProcedure);
             // The return makes sure exactly one branch runs.
             return;
         }
 
-        ScriptRunner.adiw(stack, elseProcedure);
+        ScriptRunner.CollectLeaves(stack, elseProcedure);
     }
 
     /// <summary>
