@@ -65,37 +65,37 @@
             return false;
          }
 
-         int script_state_char_pos_0 = script_state_buffer[0].avcp;
+         int script_state_char_pos_0 = script_state_buffer[0].CharPosition;
 
          if (0 != script_state_char_pos_0)
          {
             return false;
          }
 
-         bool script_state_fRTL_0_ok = script_state_buffer[0].bkkz.bklb;
+         bool script_state_fRTL_0_ok = script_state_buffer[0].Analysis.IsRightToLeft;
 
          if (false != script_state_fRTL_0_ok)
          {
             return false;
          }
 
-         bool script_state_fRTL_1_ok = script_state_buffer[1].bkkz.bklb;
+         bool script_state_fRTL_1_ok = script_state_buffer[1].Analysis.IsRightToLeft;
 
-         if (6 != script_state_buffer[1].avcp || false == script_state_fRTL_1_ok)
+         if (6 != script_state_buffer[1].CharPosition || false == script_state_fRTL_1_ok)
          {
             return false;
          }
 
-         bool script_state_fRTL_2_ok = script_state_buffer[2].bkkz.bklb;
+         bool script_state_fRTL_2_ok = script_state_buffer[2].Analysis.IsRightToLeft;
 
-         if (14 != script_state_buffer[2].avcp || false != script_state_fRTL_2_ok)
+         if (14 != script_state_buffer[2].CharPosition || false != script_state_fRTL_2_ok)
          {
             return false;
          }
 
-         bool script_state_fRTL_3_ok = script_state_buffer[3].bkkz.bklb;
+         bool script_state_fRTL_3_ok = script_state_buffer[3].Analysis.IsRightToLeft;
 
-         if (15 != script_state_buffer[3].avcp || false != script_state_fRTL_3_ok)
+         if (15 != script_state_buffer[3].CharPosition || false != script_state_fRTL_3_ok)
          {
             return false;
          }
@@ -109,9 +109,9 @@
             return false;
          }
 
-         // A run's bkla is used as an index into the face list, so it must be below the number of
+         // A run's Script is used as an index into the face list, so it must be below the number of
          // faces returned.
-         var script_item_property = script_items[script_state_buffer[1].bkkz.bkla].bklv;
+         var script_item_property = script_items[script_state_buffer[1].Analysis.Script].LanguageId;
 
          return true;
       }
@@ -286,10 +286,10 @@
 
          for (int item_index = 0; item_index < script_visattr_buffer.Count; item_index++)
          {
-            // Each item is given a fixed target width of 10. Its space width is avdm from the
+            // Each item is given a fixed target width of 10. Its space width is KashidaWidth from the
             // metrics read for the same font.
             item_gdi_widths.Add(10);
-            item_space_widths.Add(script_cache.avdm);
+            item_space_widths.Add(script_cache.KashidaWidth);
 
          }
 
@@ -304,7 +304,7 @@
 
          FontNative.ItemInfo[] tab_def_buffer;
          // Clusters are read for the whole text using the analysis of the first run only.
-         dll_successful = TryGetClusters(test_name, test_name.Length, script_state_buffer[0].bkkz, out tab_def_buffer);
+         dll_successful = TryGetClusters(test_name, test_name.Length, script_state_buffer[0].Analysis, out tab_def_buffer);
 
          if (false == dll_successful)
          {
@@ -330,7 +330,7 @@
          List<FontNative.ShapeParams> script_items = new List<FontNative.ShapeParams>();
          // The closing entry is left out, so this list has one entry per drawn item.
          for (int i = 0; i < script_state_buffer.Length - 1; i++)
-            script_items.Add(script_state_buffer[i].bkkz);
+            script_items.Add(script_state_buffer[i].Analysis);
 
          NativeGdi.DrawContext empty_clip_rect = default(NativeGdi.DrawContext);
 
@@ -374,7 +374,7 @@
                
                // The first call goes out with a null context, and later calls use the context
                // created in the handler below.
-               Retval = FontNative.avbk(new_font_handle, ref font_handle, test_name, test_name.Length, 0u, switching_glyph_buffer);
+               Retval = FontNative.ScriptGetCMap(new_font_handle, ref font_handle, test_name, test_name.Length, 0u, switching_glyph_buffer);
 
 
                if (Retval != 0u)
@@ -396,9 +396,9 @@
             }
             catch (System.ArgumentException)
             {
-               dc_handle = NativeGdi.avgi(System.IntPtr.Zero);
-               new_font_handle = NativeGdi.avgn(dc_handle);
-               old_font = NativeGdi.avgl(new_font_handle, device_font_handle);
+               dc_handle = NativeGdi.GetDC(System.IntPtr.Zero);
+               new_font_handle = NativeGdi.CreateCompatibleDC(dc_handle);
+               old_font = NativeGdi.SelectObject(new_font_handle, device_font_handle);
                continue;
             }
             catch (System.Exception e)
@@ -411,12 +411,12 @@
          // The old font is restored only if a selection happened. The context and font handles are
          // then passed to their release calls whether or not they were created.
          if (old_font != System.IntPtr.Zero)
-            NativeGdi.avgl(new_font_handle, old_font);
-         NativeGdi.avgj(System.IntPtr.Zero, new_font_handle);
+            NativeGdi.SelectObject(new_font_handle, old_font);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, new_font_handle);
 
-         NativeGdi.avgj(System.IntPtr.Zero, dc_handle);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, dc_handle);
 
-         NativeGdi.avgm(device_font_handle);
+         NativeGdi.DeleteObject(device_font_handle);
 
 
          // Only a status of 0 counts as success. Statuses that are not mapped to an exception also
@@ -433,7 +433,7 @@
             IntPtr pScriptItemBuffer = System.IntPtr.Zero;
             int iNumberOfScriptItems = 0;
 
-            Retval = FontNative.avbn(ref pScriptItemBuffer, ref iNumberOfScriptItems);
+            Retval = FontNative.ScriptGetProperties(ref pScriptItemBuffer, ref iNumberOfScriptItems);
             if (0 != Retval) throw new Exception();
 
 
@@ -468,7 +468,7 @@
 
          try
          {
-            Retval = FontNative.avbm(test_name, test_name.Length, 1u);
+            Retval = FontNative.ScriptIsComplex(test_name, test_name.Length, 1u);
             if (Retval != 0)
             {
                // Status 1 is not logged, but it still makes the result false, because only 0
@@ -505,12 +505,12 @@
          // Length.
          for (index = 0; index < script_state_buffer.Length - 1; index++)
          {
-            int script_item_text_length = (script_state_buffer[index + 1].avcp - script_state_buffer[index].avcp);
+            int script_item_text_length = (script_state_buffer[index + 1].CharPosition - script_state_buffer[index].CharPosition);
 
             ushort[] glyph_indices;
             ushort[] log_clust;
             FontNative.GlyphInfo[] visattr;
-            item_get_glyphs_successful = TryShapeItem(test_name.Substring(script_state_buffer[index].avcp, script_item_text_length), script_item_text_length, ref font_handle, ref dc_handle, script_state_buffer[index].bkkz, out glyph_indices, out log_clust, out visattr);
+            item_get_glyphs_successful = TryShapeItem(test_name.Substring(script_state_buffer[index].CharPosition, script_item_text_length), script_item_text_length, ref font_handle, ref dc_handle, script_state_buffer[index].Analysis, out glyph_indices, out log_clust, out visattr);
 
             // Failed items are skipped. The output lists then hold only successful items, so their
             // indices match run indices only when every item succeeds.
@@ -524,8 +524,8 @@
 
          }
          
-         // The handle made by ToHfont above is passed to avgm once all items are shaped.
-         NativeGdi.avgm(font_handle);
+         // The handle made by ToHfont above is passed to DeleteObject once all items are shaped.
+         NativeGdi.DeleteObject(font_handle);
 
          // The result reflects only the last item shaped. An earlier failure followed by a success
          // still returns true.
@@ -556,7 +556,7 @@
                int out_glyph_count = 0;
                Retval = 0;
 
-               Retval = FontNative.avbl(attrStateHandle, ref dc_handle, text, item_len, buff_size, ref string_in_item_info, glyph_indices, log_clust, visattr_buffer, ref out_glyph_count);
+               Retval = FontNative.ScriptShape(attrStateHandle, ref dc_handle, text, item_len, buff_size, ref string_in_item_info, glyph_indices, log_clust, visattr_buffer, ref out_glyph_count);
 
                if (Retval != 0u)
                {
@@ -571,10 +571,10 @@
                   }
                   else if (Retval == 0x80040200)
                   {
-                     // For this status, bkla on the local copy is cleared and shaping is retried.
+                     // For this status, Script on the local copy is cleared and shaping is retried.
                      // The caller's run array is not changed, because string_in_item_info is
                      // passed by value to this method.
-                     string_in_item_info.bkla = 0;
+                     string_in_item_info.Script = 0;
                      continue;
                   }
                   else
@@ -601,9 +601,9 @@
                // The 0x8000000A status is turned into ArgumentException. This catch answers it by
                // creating a device context, selecting the font into it, and retrying, so the first
                // call is always made with null handles.
-               dcHandle = NativeGdi.avgi(System.IntPtr.Zero);
-               attrStateHandle = NativeGdi.avgn(dcHandle);
-               old_font = NativeGdi.avgl(attrStateHandle, font_handle);
+               dcHandle = NativeGdi.GetDC(System.IntPtr.Zero);
+               attrStateHandle = NativeGdi.CreateCompatibleDC(dcHandle);
+               old_font = NativeGdi.SelectObject(attrStateHandle, font_handle);
                continue;
             }
             catch (OutOfMemoryException)
@@ -626,10 +626,10 @@
          // The previously selected font is put back before the context is released, and only if a
          // selection actually happened.
          if (old_font != System.IntPtr.Zero)
-            NativeGdi.avgl(attrStateHandle, old_font);
-         NativeGdi.avgj(System.IntPtr.Zero, attrStateHandle);
+            NativeGdi.SelectObject(attrStateHandle, old_font);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, attrStateHandle);
 
-         NativeGdi.avgj(System.IntPtr.Zero, dcHandle);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, dcHandle);
 
          return (0 == Retval);
       }
@@ -655,15 +655,15 @@
             int[] item_advance;
             FontNative.ClusterInfo[] item_offset;
             FontNative.LayoutInfo abd;
-            FontNative.ShapeParams Script = script_state_buffer[item_index].bkkz;
+            FontNative.ShapeParams Script = script_state_buffer[item_index].Analysis;
 
             item_place_successful = TryPlaceItem(ref font_handle, ref dc_handle, glyph_indices_buffer[item_index], glyph_counts[item_index], script_visattr_buffer[item_index], ref Script, out item_advance, out item_offset, out abd);
 
             if (true == item_place_successful)
             {
-               // Placement may change the analysis (bklf is set at the start of TryPlaceItem), so
+               // Placement may change the analysis (LogicalOrder is set at the start of TryPlaceItem), so
                // the updated copy is written back into the run array for use when drawing.
-               script_state_buffer[item_index].bkkz = Script;
+               script_state_buffer[item_index].Analysis = Script;
                item_advances.Add(item_advance);
                item_offsets.Add(item_offset);
                item_abd.Add(abd);
@@ -671,7 +671,7 @@
 
          }
 
-         NativeGdi.avgm(font_handle);
+         NativeGdi.DeleteObject(font_handle);
 
          // As with shaping, only the last item's result is returned.
          return item_place_successful;
@@ -679,9 +679,9 @@
 
       private static bool TryPlaceItem(ref IntPtr font_handle, ref IntPtr dc_handle, ushort[] glyph_ids, int out_glyph_count, FontNative.GlyphInfo[] visattr, ref FontNative.ShapeParams Script, out int[] item_advances, out FontNative.ClusterInfo[] item_offsets, out FontNative.LayoutInfo abd)
       {
-         // bklf is forced to true on the caller's analysis before placement, and the change goes
+         // LogicalOrder is forced to true on the caller's analysis before placement, and the change goes
          // back to the caller through ref.
-         Script.bklf = true;
+         Script.LogicalOrder = true;
 
          item_advances = new int[out_glyph_count];
          item_offsets = new FontNative.ClusterInfo[out_glyph_count];
@@ -698,7 +698,7 @@
             {
                Retval = 0;
 
-               Retval = FontNative.avbo(attrStateHandle, ref dc_handle, glyph_ids, out_glyph_count, visattr, ref Script, item_advances, item_offsets, ref abd);
+               Retval = FontNative.ScriptPlace(attrStateHandle, ref dc_handle, glyph_ids, out_glyph_count, visattr, ref Script, item_advances, item_offsets, ref abd);
 
                
                if (Retval != 0u)
@@ -715,9 +715,9 @@
             }
             catch (System.ArgumentException)
             {
-               dcHandle = NativeGdi.avgi(System.IntPtr.Zero);
-               attrStateHandle = NativeGdi.avgn(dcHandle);
-               old_font = NativeGdi.avgl(attrStateHandle, font_handle);
+               dcHandle = NativeGdi.GetDC(System.IntPtr.Zero);
+               attrStateHandle = NativeGdi.CreateCompatibleDC(dcHandle);
+               old_font = NativeGdi.SelectObject(attrStateHandle, font_handle);
                continue;
             }
             catch (Exception e)
@@ -728,10 +728,10 @@
          }
 
          if (old_font != System.IntPtr.Zero)
-            NativeGdi.avgl(attrStateHandle, old_font);
-         NativeGdi.avgj(System.IntPtr.Zero, attrStateHandle);
+            NativeGdi.SelectObject(attrStateHandle, old_font);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, attrStateHandle);
 
-         NativeGdi.avgj(System.IntPtr.Zero, dcHandle);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, dcHandle);
 
          return (0 == Retval);
       }
@@ -773,7 +773,7 @@
          {
             Retval = 0;
 
-            Retval = FontNative.avbp(pVisattr, item_advance, cGlyphs, dx, iSpaceWidth, pGoffset);
+            Retval = FontNative.ScriptJustify(pVisattr, item_advance, cGlyphs, dx, iSpaceWidth, pGoffset);
 
          }
          catch (Exception)
@@ -794,7 +794,7 @@
          {
             Retval = 0;
 
-            Retval = FontNative.avbq(test_name, length, scriptAnalysis, tab_def_buffer);
+            Retval = FontNative.ScriptBreak(test_name, length, ref scriptAnalysis, tab_def_buffer);
 
             if (Retval != 0u)
             {
@@ -836,19 +836,19 @@
          
          // The font must be selected into the bitmap's context before drawing. The previous font
          // is put back before ReleaseHdc.
-         oldFont = NativeGdi.avgl(dc_handle, font_handle);
+         oldFont = NativeGdi.SelectObject(dc_handle, font_handle);
 
          // Text color is set to black and background color to yellow. The returned previous colors
          // are converted but not kept.
-         ColorTranslator.FromWin32(NativeGdi.avgo(dc_handle, ColorTranslator.ToWin32(Color.Black)));
+         ColorTranslator.FromWin32(NativeGdi.SetTextColor(dc_handle, ColorTranslator.ToWin32(Color.Black)));
 
-         ColorTranslator.FromWin32(NativeGdi.avgp(dc_handle, ColorTranslator.ToWin32(Color.Yellow)));
+         ColorTranslator.FromWin32(NativeGdi.SetBkColor(dc_handle, ColorTranslator.ToWin32(Color.Yellow)));
 
          string text_Render = StringTable.bdnr(274500);
 
          NativeGdi.DrawContext tab_in_clip_rect = new NativeGdi.DrawContext(rect);
          int interval = 37;
-         NativeGdi.avgk(dc_handle, text_Render, text_Render.Length, ref tab_in_clip_rect, interval);
+         NativeGdi.DrawText(dc_handle, text_Render, text_Render.Length, ref tab_in_clip_rect, interval);
 
          IntPtr pSIP = IntPtr.Zero;
          // Drawing goes by psa.Count, so every other list must have at least as many entries. A
@@ -859,7 +859,7 @@
          }
 
          if (oldFont != System.IntPtr.Zero)
-            NativeGdi.avgl(dc_handle, oldFont);
+            NativeGdi.SelectObject(dc_handle, oldFont);
          // The HDC has to be released before the bitmap is saved through System.Drawing.
          graphics.ReleaseHdc(dc_handle);
 
@@ -910,7 +910,7 @@
 
             // The position, flags and clip values passed in are not forwarded. The engine gets
             // zeros and nulls for them, and pSIP starts at zero for each item.
-            Retval = FontNative.avbr(dc_handle, ref pSIP, 0, 0, 0u, null, script_analysis, System.IntPtr.Zero, 0, glyph_indices, cGlyphs, item_advances, text_justified_offsets, visattr);
+            Retval = FontNative.ScriptTextOut(dc_handle, ref pSIP, 0, 0, 0u, System.IntPtr.Zero, ref script_analysis, System.IntPtr.Zero, 0, glyph_indices, cGlyphs, item_advances, text_justified_offsets, visattr);
 
          }
          catch (Exception)
@@ -938,7 +938,7 @@
          script_cache = default(FontNative.FontMetrics);
          // The size field is set to the struct's marshalled size before the call, and it stays set
          // across the retry.
-         script_cache.avdh = System.Runtime.InteropServices.Marshal.SizeOf(typeof(FontNative.FontMetrics));
+         script_cache.Size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(FontNative.FontMetrics));
 
          // Only two attempts are made: the first with no context, and the second after a context
          // with the font is created in the ArgumentException handler.
@@ -950,7 +950,7 @@
 
                // script_cache_handle is local, so any cache the engine fills in is not kept once
                // this method returns.
-               Retval = FontNative.avbj(attrStateHandle, ref script_cache_handle, ref script_cache);
+               Retval = FontNative.ScriptGetFontProperties(attrStateHandle, ref script_cache_handle, ref script_cache);
                if (Retval != 0u)
                {
 
@@ -966,9 +966,9 @@
             }
             catch (System.ArgumentException)
             {
-               dc_handle = NativeGdi.avgi(System.IntPtr.Zero);
-               attrStateHandle = NativeGdi.avgn(dc_handle);
-               oldFont = NativeGdi.avgl(attrStateHandle, font_handle);
+               dc_handle = NativeGdi.GetDC(System.IntPtr.Zero);
+               attrStateHandle = NativeGdi.CreateCompatibleDC(dc_handle);
+               oldFont = NativeGdi.SelectObject(attrStateHandle, font_handle);
                continue;
             }
             catch (Exception e)
@@ -979,13 +979,13 @@
          }
 
          if (oldFont != System.IntPtr.Zero)
-            NativeGdi.avgl(attrStateHandle, oldFont);
-         NativeGdi.avgj(System.IntPtr.Zero, attrStateHandle);
+            NativeGdi.SelectObject(attrStateHandle, oldFont);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, attrStateHandle);
 
-         NativeGdi.avgj(System.IntPtr.Zero, dc_handle);
+         NativeGdi.ReleaseDC(System.IntPtr.Zero, dc_handle);
 
 
-         NativeGdi.avgm(font_handle);
+         NativeGdi.DeleteObject(font_handle);
 
          return (0 == Retval);
       }
@@ -997,7 +997,7 @@
          byte[] levels = new byte[script_state_buffer.Length];
          for (int state_index = 0; state_index < script_state_buffer.Length - 1; state_index ++)
          {
-               levels[state_index] = script_state_buffer[state_index].bkkz.bklh.bkkq;
+               levels[state_index] = script_state_buffer[state_index].Analysis.State.BidiLevel;
          }
        
          int[] indices = new int[script_state_buffer.Length - 1];
@@ -1009,7 +1009,7 @@
          {
             Retval = 0;
 
-            Retval = FontNative.avbi(script_state_buffer.Length - 1, levels, indices, output_levels);
+            Retval = FontNative.ScriptLayout(script_state_buffer.Length - 1, levels, indices, output_levels);
             if (Retval != 0)
             {
                throw new System.Exception();
@@ -1037,11 +1037,11 @@
          FontNative.RunInfo[] out_script_state_buffer = null;
          script_state = out_script_state_buffer;
 
-         FontNative.dqz script_control = default(FontNative.dqz); // Initializes all bitfields to 0.
+         FontNative.ScriptControl script_control = default(FontNative.ScriptControl); // Initializes all bitfields to 0.
          FontNative.ScriptState script_state_input = default(FontNative.ScriptState);
-         // bkkq is 1 only when bidi reordering is requested. RenderText asks for it, while the
+         // BidiLevel is 1 only when bidi reordering is requested. RenderText asks for it, while the
          // run-checking tests pass false.
-         script_state_input.bkkq = (byte)(to_bidi_reorder ? 1 : 0);
+         script_state_input.BidiLevel = (byte)(to_bidi_reorder ? 1 : 0);
 
          int cMaxItems = 16;
          uint Retval = 0;
@@ -1057,7 +1057,7 @@
                // The engine is told it may fill cMaxItems - 1 items while the buffer holds
                // cMaxItems + 1, so there is always room for the closing entry written after the
                // last run.
-               Retval = FontNative.avbh(text_to_itemize, text_to_itemize.Length, cMaxItems - 1, ref script_control, ref script_state_input, map_script_itemize_outputs, ref number_of_script_itemize_outputs);
+               Retval = FontNative.ScriptItemize(text_to_itemize, text_to_itemize.Length, cMaxItems - 1, ref script_control, ref script_state_input, map_script_itemize_outputs, ref number_of_script_itemize_outputs);
                if (Retval != 0)
                {
                   if (Retval == 0x8007000e)
