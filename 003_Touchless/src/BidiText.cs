@@ -16,7 +16,7 @@ internal class BidiText
         {
             if (words[i].Equals(string.Empty))
                 continue;
-            if (DirectionClassifier.auvs(words[i][0]))
+            if (DirectionClassifier.IsArabicCharacter(words[i][0]))
                 return Direction.Arabic;
             if (HebrewShaper.IsHebrewCharacter(words[i][0]))
                 return Direction.Hebrew;
@@ -95,12 +95,12 @@ internal class BidiText
         string result = word;
         char first = word[0];
 
-        if (!HebrewShaper.IsHebrewCharacter(first) && !DirectionClassifier.auvs(first))
+        if (!HebrewShaper.IsHebrewCharacter(first) && !DirectionClassifier.IsArabicCharacter(first))
             return result;
 
         if (HebrewShaper.IsHebrewCharacter(first))
             result = ShapeText(word, Direction.Hebrew);
-        else if (DirectionClassifier.auvs(first))
+        else if (DirectionClassifier.IsArabicCharacter(first))
             result = ShapeText(word, Direction.Arabic);
 
         if (!result.Equals(word))
@@ -156,10 +156,10 @@ internal class BidiText
     {
         return HebrewShaper.IsHebrewPointOrMark(ch)
             || HebrewShaper.IsHebrewAccent(ch)
-            || DirectionClassifier.auvq(ch)
-            || DirectionClassifier.auvp(ch)
-            || DirectionClassifier.auvn(ch)
-            || DirectionClassifier.auvo(ch);
+            || DirectionClassifier.IsArabicSign(ch)
+            || DirectionClassifier.IsHarakat(ch)
+            || DirectionClassifier.IsSuperscriptAlef(ch)
+            || DirectionClassifier.IsQuranicMark(ch);
     }
 
     public static string ShapeText(string text, Direction direction)
@@ -175,7 +175,7 @@ internal class BidiText
         int length = 0;
 
         if (direction == Direction.Arabic)
-            length = DirectionClassifier.auwb(text.ToCharArray(), 0, text.Length, output, 0, 0, 0);
+            length = DirectionClassifier.Shape(text.ToCharArray(), 0, text.Length, output, 0, 0, 0);
         else if (direction == Direction.Hebrew)
             length = HebrewShaper.Shape(text.ToCharArray(), 0, text.Length, output, 0, 0, 0);
 
