@@ -206,7 +206,10 @@ internal class XrefStreamWriter {
 
     public enum EntryType2 {
       Free = 0,
-      InUse = 1
+      InUse = 1,
+      // the kind of a section read from the file: a classic "xref" table, or a cross reference stream
+      Table = 2,
+      Stream = 3
     }
 }
 internal class NativeLibraryLoader : IDisposable {

@@ -238,7 +238,7 @@ internal class PdfRewriter : System.IDisposable
 				{
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
@@ -324,7 +324,7 @@ internal class PdfRewriter : System.IDisposable
 					this.Document.anob.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+				if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 				{
 					System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
 					while (!PdfUtil.aoqu(ref sectionData, "endobj"))
@@ -774,7 +774,7 @@ internal class PdfRewriter : System.IDisposable
 						this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 					}
 				}
-				else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+				else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 				{
 					System.IO.MemoryStream line;
 					for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
@@ -1170,7 +1170,7 @@ internal class PdfRewriter : System.IDisposable
 				{
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
@@ -1228,7 +1228,7 @@ internal class PdfRewriter : System.IDisposable
 				this.Document.anob.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
 				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
@@ -1666,7 +1666,7 @@ internal class PdfRewriter : System.IDisposable
 					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 				}
 			}
-			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+			else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 			{
 				System.IO.MemoryStream line;
 				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
@@ -2009,7 +2009,7 @@ internal class PdfRewriter : System.IDisposable
 				{
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
 					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
@@ -2070,7 +2070,7 @@ internal class PdfRewriter : System.IDisposable
 				this.Document.anob.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
 				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
@@ -2500,7 +2500,7 @@ internal class PdfRewriter : System.IDisposable
 					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 				}
 			}
-			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+			else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 			{
 				System.IO.MemoryStream line;
 				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())

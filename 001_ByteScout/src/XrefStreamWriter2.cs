@@ -20,7 +20,7 @@ class XrefStreamWriter2
 
             switch (obj.EntryType)
             {
-                case XrefStreamWriter.EntryType2.Type1:
+                case XrefStreamWriter.EntryType2.Stream:
 
                     string wd = (string)obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
@@ -139,7 +139,7 @@ class XrefStreamWriter2
 
             switch (obj.EntryType)
             {
-                case XrefStreamWriter.EntryType2.Type1:
+                case XrefStreamWriter.EntryType2.Stream:
 
                     string wd = (string)obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
