@@ -13,7 +13,7 @@ internal partial class BlockLayout : IDisposable
 	/// </summary>
 	protected List<TextSegment> GetXObjectElements(string name, string excludedKeys)
 	{
-		PdfDictionary xObject = Document.anrc(name);
+		PdfDictionary xObject = Document.ResolveDictionary(name);
 		if (xObject == null)
 			return null;
 		string normal = xObject["/N"];
@@ -36,7 +36,7 @@ internal partial class BlockLayout : IDisposable
 	private List<List<TextSegment>> CollectXObjectElements(string reference, string excludedKeys)
 	{
 		List<List<TextSegment>> results = new List<List<TextSegment>>();
-		PdfDictionary xObject = Document.anrc(reference);
+		PdfDictionary xObject = Document.ResolveDictionary(reference);
 
 		#region Form xobject
 
@@ -55,7 +55,7 @@ internal partial class BlockLayout : IDisposable
 				// A three-token value such as "12 0 R" is treated as an indirect reference;
 				// anything else is parsed as an inline dictionary.
 				if (resourcesValue.Split(new char[] { ' ' }).Length == 3 && PdfUtil.aopm(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref resourcesNumber))
-					resources = Document.anrb(resourcesNumber);
+					resources = Document.GetObject(resourcesNumber);
 				else
 					resources = new PdfDictionary(xObject["/Resources"]);
 				if (resources["/ExtGState"] != null)
@@ -71,7 +71,7 @@ internal partial class BlockLayout : IDisposable
 			if (colorSpaces == null)
 				colorSpaces = PageContentReader.GetColorSpaceNames(PageDictionary, Document);
 			PageContentReader.ResolveResources(ref xObject, ref Document, out resourceStreams, out extraStreams);
-			byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.aopk(reference.Split(new char[] { ' ', '\n' })[0])), Document);
+			byte[] data = PdfFilterDecoder.DecodeStreamData(Document.GetStreamByNumber(PdfUtil.aopk(reference.Split(new char[] { ' ', '\n' })[0])), Document);
 			if (data != null)
 			{
 				System.IO.MemoryStream stream = new System.IO.MemoryStream(data);
@@ -95,7 +95,7 @@ internal partial class BlockLayout : IDisposable
 				int objectNumber = -1;
 				if (PdfUtil.aopm(value.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
 				{
-					PdfDictionary child = Document.anrb(objectNumber);
+					PdfDictionary child = Document.GetObject(objectNumber);
 					if (child.HasSubtype("/Form"))
 					{
 						PageContentReader reader = new PageContentReader(ResourceTag, AlternateOrder, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight, BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, false);
@@ -109,7 +109,7 @@ internal partial class BlockLayout : IDisposable
 						if (colorSpaces == null)
 							colorSpaces = PageContentReader.GetColorSpaceNames(PageDictionary, Document);
 						PageContentReader.ResolveResources(ref child, ref Document, out resourceStreams, out extraStreams);
-						byte[] data = PdfFilterDecoder.DecodeStreamData(Document.anrh(PdfUtil.aopk(value.Split(new char[] { ' ', '\n' })[0])), Document);
+						byte[] data = PdfFilterDecoder.DecodeStreamData(Document.GetStreamByNumber(PdfUtil.aopk(value.Split(new char[] { ' ', '\n' })[0])), Document);
 
 						if (data != null)
 						{
@@ -137,9 +137,9 @@ internal partial class BlockLayout : IDisposable
 		string[] parts = richText.Split(new char[] { ' ' });
 		// A value of the form "n g R" is first replaced by the referenced object's content.
 		if (parts.Length == 3 && parts[2] == "R")
-			richText = Document.anrx(PdfUtil.aopk(parts[0]));
+			richText = Document.FormatReference(PdfUtil.aopk(parts[0]));
 		if (PdfUtil.aord(richText, '('))
-			richText = Document.anqo(richText)
+			richText = Document.DecodeText(richText)
 				.Replace("\r", "").Replace("\n", "").Trim();
 		richText = PdfUtil.aosw(richText);
 		// Spaces around angle brackets are removed, so a tag like "< /p >" is collected as "/p".
@@ -191,12 +191,12 @@ internal partial class BlockLayout : IDisposable
 					if (annotation["/T"] != null && IncludeTitles)
 					{
 						text.Append(" ");
-						text.Append(Document.anqo(annotation["/T"]));
+						text.Append(Document.DecodeText(annotation["/T"]));
 					}
 					if (annotation["/Contents"] != null)
 					{
 						text.AppendLine();
-						text.Append(Document.anqo(annotation["/Contents"]));
+						text.Append(Document.DecodeText(annotation["/Contents"]));
 					}
 					else if (annotation["/RC"] != null)
 					{
@@ -218,17 +218,17 @@ internal partial class BlockLayout : IDisposable
 						if (PdfUtil.aorb(actionValue, "<<"))
 							action = new PdfDictionary(actionValue);
 						else
-							action = Document.anrb(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
+							action = Document.GetObject(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
 						if (action["/URI"] != null)
 						{
 							text.Append("[Link]");
 							if (IncludeLinkTitles && annotation["/T"] != null)
 							{
 								text.Append(" ");
-								text.Append(Document.anqo(annotation["/T"]));
+								text.Append(Document.DecodeText(annotation["/T"]));
 							}
 							text.AppendLine();
-							text.Append(Document.anqo(action["/URI"]));
+							text.Append(Document.DecodeText(action["/URI"]));
 						}
 					}
 					if (annotation["/AP"] != null && IncludeLinkAppearance)
@@ -244,12 +244,12 @@ internal partial class BlockLayout : IDisposable
 					if (annotation["/T"] != null && IncludeTitles)
 					{
 						text.Append(" ");
-						text.Append(Document.anqo(annotation["/T"]));
+						text.Append(Document.DecodeText(annotation["/T"]));
 					}
 					if (annotation["/Contents"] != null)
 					{
 						text.AppendLine();
-						text.Append(Document.anqo(annotation["/Contents"]));
+						text.Append(Document.DecodeText(annotation["/Contents"]));
 					}
 					else if (annotation["/Name"] != null)
 					{
@@ -283,7 +283,7 @@ internal partial class BlockLayout : IDisposable
 
 	protected virtual string RenderContent()
 	{
-		if (Document.anmz == Toggle.On)
+		if (Document.ImageMode == Toggle.Enabled)
 			return "";
 		return BuildFormText() + BuildAnnotationText();
 	}
@@ -311,11 +311,11 @@ internal partial class BlockLayout : IDisposable
 				if (info.Prefix != null)
 					info.Prefix = info.Prefix.Substring(1);
 				if (annotation["/NM"] != null)
-					info.Label = Document.anqo(annotation["/NM"]);
+					info.Label = Document.DecodeText(annotation["/NM"]);
 				if (annotation["/T"] != null)
-					info.Suffix = Document.anqo(annotation["/T"]);
+					info.Suffix = Document.DecodeText(annotation["/T"]);
 				if (annotation["/Contents"] != null)
-					info.Caption = Document.anqo(annotation["/Contents"]);
+					info.Caption = Document.DecodeText(annotation["/Contents"]);
 				else if (annotation["/RC"] != null)
 					info.Caption = StripRichText(annotation["/RC"]);
 				// When there is no /Contents or rich text, the appearance stream's text is used as
@@ -336,24 +336,24 @@ internal partial class BlockLayout : IDisposable
 				AnnotationInfo link = default(AnnotationInfo);
 				link.Prefix = "Link";
 				if (annotation["/NM"] != null)
-					link.Label = Document.anqo(annotation["/NM"]);
+					link.Label = Document.DecodeText(annotation["/NM"]);
 				string actionValue = annotation["/A"];
 				PdfDictionary action = null;
 				if (PdfUtil.aorb(actionValue, "<<"))
 					action = new PdfDictionary(actionValue);
 				else
-					action = Document.anrb(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
+					action = Document.GetObject(PdfUtil.aopk(actionValue.Split(new char[] { ' ', '\n' })[0]));
 				if (annotation["/T"] != null)
-					link.Suffix = Document.anqo(annotation["/T"]);
+					link.Suffix = Document.DecodeText(annotation["/T"]);
 				if (action["/URI"] != null)
-					link.Caption = Document.anqo(action["/URI"]);
+					link.Caption = Document.DecodeText(action["/URI"]);
 				if (string.IsNullOrEmpty(link.Caption) && annotation["/AP"] != null)
 					link.Caption = ReadAppearance(annotation["/AP"]);
 				if (annotation["/Rect"] != null)
 				{
 					string rectValue = annotation["/Rect"];
 					if (PdfUtil.aosb(rectValue, 'R'))
-						rectValue = Document.anry(rectValue);
+						rectValue = Document.ResolveReferences(rectValue);
 					double[] rect = ParseRectangle(rectValue);
 					link.Bounds = new System.Drawing.RectangleF((float)rect[0], (float)rect[1], (float)rect[2], (float)rect[3]);
 				}
@@ -499,7 +499,7 @@ internal partial class BlockLayout : IDisposable
 		ClipBottom = RotatedHeight + BoxHeight;
 		if (Rotation)
 		{
-			if (Document.anmz != Toggle.On)
+			if (Document.ImageMode != Toggle.Enabled)
 				ApplyCropBox();
 		}
 	}
@@ -593,14 +593,14 @@ internal partial class BlockLayout : IDisposable
 		// The group is resolved or parsed here but its result is not kept.
 		if (PdfUtil.aope(group, out groupNumber))
 		{
-			document.anrb(groupNumber);
+			document.GetObject(groupNumber);
 		}
 		else
 		{
 			new PdfDictionary(group);
 		}
 
-		double[] bbox = PdfUtil.aopu(document.antd(form["/BBox"]));
+		double[] bbox = PdfUtil.aopu(document.ResolveIndirect(form["/BBox"]));
 		List<TextSegment> segments = new List<TextSegment>();
 		BlockLayout layout = Create(objectNumber, ref document, ScaleX, ScaleY, bbox);
 		List<TextSegment> extracted = layout.ExtractElements(flagA, flagB, flagC, interpreter);
@@ -614,7 +614,7 @@ internal partial class BlockLayout : IDisposable
 			PdfDictionary mask = null;
 			if (PdfUtil.aope(interpreter.apog.apkb, out maskNumber))
 			{
-				mask = document.anrb(maskNumber);
+				mask = document.GetObject(maskNumber);
 			}
 			else
 			{
@@ -652,7 +652,7 @@ internal partial class BlockLayout : IDisposable
 
 		// For FieldKind Code4, or when the document toggle anmz is On, the content stream is not
 		// parsed and the list is reset to empty.
-		if (FieldKind == ErrorCode2.Code4 || Document.anmz == Toggle.On)
+		if (FieldKind == ErrorCode2.Code4 || Document.ImageMode == Toggle.Enabled)
 		{
 			if (aqns != null)
 			{

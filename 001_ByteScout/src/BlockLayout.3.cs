@@ -36,7 +36,7 @@ internal partial class BlockLayout : IDisposable
                 PdfDictionary parent = null;
                 if (parentRef != null)
                 {
-                    parent = this.Document.anrc(parentRef);
+                    parent = this.Document.ResolveDictionary(parentRef);
                 }
 
                 // A widget with no field type on either itself or its parent is not a form field
@@ -148,7 +148,7 @@ internal partial class BlockLayout : IDisposable
 
                         string appearanceRef = annotation["/AP"];
                         PdfDictionary appearance = null;
-                        appearance = this.Document.anrc(appearanceRef);
+                        appearance = this.Document.ResolveDictionary(appearanceRef);
                         double[] rect = (annotation["/Rect"] != null) ? PdfUtil.aotr(annotation["/Rect"]) : null;
                         if (!appearance.ContainsKey("/N"))
                         {
@@ -228,7 +228,7 @@ internal partial class BlockLayout : IDisposable
 
                 string stampAppearanceRef = annotation["/AP"];
                 PdfDictionary stampAppearance = null;
-                stampAppearance = this.Document.anrc(stampAppearanceRef);
+                stampAppearance = this.Document.ResolveDictionary(stampAppearanceRef);
                 if (!stampAppearance.ContainsKey("/N"))
                 {
                     continue;
@@ -280,7 +280,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.GetObject(PdfUtil.aopg(item));
         }
 
         item = appearance["/N"];
@@ -295,7 +295,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.GetObject(PdfUtil.aopg(item));
         }
 
         var reader = new PageContentReader(this.ResourceTag, false, Rotation2, Width, Height, RotatedHeight, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom,
@@ -318,7 +318,7 @@ internal partial class BlockLayout : IDisposable
 
         if (PdfUtil.aopd(boundingBoxText))
         {
-            boundingBoxText = this.Document.antd(boundingBoxText).Trim();
+            boundingBoxText = this.Document.ResolveIndirect(boundingBoxText).Trim();
         }
 
         boundingBoxText = PdfUtil.aopr(boundingBoxText);
@@ -369,7 +369,7 @@ internal partial class BlockLayout : IDisposable
         string rectText = annotation["/Rect"];
         if (PdfUtil.aopd(rectText))
         {
-            rectText = this.Document.antd(rectText).Trim();
+            rectText = this.Document.ResolveIndirect(rectText).Trim();
         }
 
         rectText = rectText.Substring(1, rectText.Length - 2).Trim();
@@ -404,7 +404,7 @@ internal partial class BlockLayout : IDisposable
                 int resourcesNumber = 0;
                 if (PdfUtil.aopm(resourcesParts[0], ref resourcesNumber))
                 {
-                    resources = this.Document.anrb(resourcesNumber);
+                    resources = this.Document.GetObject(resourcesNumber);
                 }
                 else
                 {
@@ -445,7 +445,7 @@ internal partial class BlockLayout : IDisposable
         // item is still the /N entry, so its first token is the object number of the content
         // stream.
         item = item.Split(new[] { ' ', '\n' })[0];
-        contentStream = this.Document.anrh(PdfUtil.aopk(item));
+        contentStream = this.Document.GetStreamByNumber(PdfUtil.aopk(item));
         if (contentStream.Data == null)
         {
             return null;
@@ -491,7 +491,7 @@ internal partial class BlockLayout : IDisposable
             }
         }
 
-        PdfDictionary fonts = this.Document.anrc(fontResource);
+        PdfDictionary fonts = this.Document.ResolveDictionary(fontResource);
         string[] fontNames = new string[fonts.Count];
         fonts.Keys.CopyTo(fontNames, 0);
         for (int j = 0; j < fontNames.Length; j++)
@@ -518,7 +518,7 @@ internal partial class BlockLayout : IDisposable
             defaultAppearance = parent["/DA"];
         }
 
-        double[] rect = PdfUtil.aotr(this.Document.anqo(widget["/Rect"]));
+        double[] rect = PdfUtil.aotr(this.Document.DecodeText(widget["/Rect"]));
         // Offsets are relative to the box's left edge and BoxHeight. Bounds are added back only
         // when they match the box edges to within 0.01.
         double offsetX = rect[0] - this.BoxLeft;
@@ -548,21 +548,21 @@ internal partial class BlockLayout : IDisposable
             fontSize = (int)(10.0 * this.FontScale);
         }
 
-        string value = this.Document.anqo(widget["/V"]);
+        string value = this.Document.DecodeText(widget["/V"]);
         List<TextSegment> appearanceSegments = null;
         // The value falls back in order: widget /V, then widget /DV, then parent /DV, then parent
         // /V. A blank /V is treated the same as a missing one, and the final value is never null.
         if (value == null || value.Trim().Length == 0)
         {
-            value = this.Document.anqo(widget["/DV"]);
+            value = this.Document.DecodeText(widget["/DV"]);
         }
 
         if (value == null && parent != null)
         {
-            value = this.Document.anqo(parent["/DV"]);
+            value = this.Document.DecodeText(parent["/DV"]);
             if (value == null || value.Trim().Length == 0)
             {
-                value = this.Document.anqo(parent["/V"]);
+                value = this.Document.DecodeText(parent["/V"]);
             }
 
             if (value == null)
@@ -593,10 +593,10 @@ internal partial class BlockLayout : IDisposable
                 stateNames.Append("/Off/No");
             }
 
-            PdfDictionary appearance = this.Document.anrc(widget["/AP"]);
+            PdfDictionary appearance = this.Document.ResolveDictionary(widget["/AP"]);
             if (appearance != null && appearance.ContainsKey("/N"))
             {
-                PdfDictionary normalAppearance = this.Document.anrc(appearance["/N"]);
+                PdfDictionary normalAppearance = this.Document.ResolveDictionary(appearance["/N"]);
                 // The last non-/Off key in the /N dictionary becomes the on-state name, without
                 // its leading slash.
                 foreach (DictionaryEntry entry in normalAppearance)
@@ -634,35 +634,35 @@ internal partial class BlockLayout : IDisposable
             string selectedValue = widget["/V"];
             if (selectedValue != null)
             {
-                selectedValue = this.Document.anqo(this.Document.antd(selectedValue));
+                selectedValue = this.Document.DecodeText(this.Document.ResolveIndirect(selectedValue));
             }
 
             string optionsText = widget["/Opt"];
             if (!string.IsNullOrEmpty(optionsText))
             {
-                optionsText = this.Document.antd(optionsText);
+                optionsText = this.Document.ResolveIndirect(optionsText);
                 options = PdfUtil.aopx(optionsText);
             }
 
             string indicesText = widget["/I"];
             if (!string.IsNullOrEmpty(indicesText))
             {
-                indicesText = this.Document.antd(indicesText);
+                indicesText = this.Document.ResolveIndirect(indicesText);
                 selectedIndices = PdfUtil.aopv(indicesText);
             }
         }
 
-        string fieldName = this.Document.anqo(widget["/T"]) ?? string.Empty;
+        string fieldName = this.Document.DecodeText(widget["/T"]) ?? string.Empty;
         // Radio kids usually have no /T of their own, so their name comes from the parent field.
         if (fieldName == string.Empty && kind == Step.RadioButton)
         {
             string parentRef = widget["/Parent"];
             if (parentRef != null)
             {
-                PdfDictionary parentField = this.Document.anrc(parentRef);
+                PdfDictionary parentField = this.Document.ResolveDictionary(parentRef);
                 if (parentField != null)
                 {
-                    fieldName = (this.Document.anqo(parentField["/T"]) ?? string.Empty);
+                    fieldName = (this.Document.DecodeText(parentField["/T"]) ?? string.Empty);
                 }
             }
         }
@@ -675,7 +675,7 @@ internal partial class BlockLayout : IDisposable
         endMatrix.Y = offsetY + height;
         double scale = endMatrix.Y - startMatrix.Y;
         var gradientOptions = new GradientOptions();
-        string resourcesText = this.Document.anqo(widget["/DR"]);
+        string resourcesText = this.Document.DecodeText(widget["/DR"]);
         string fontRef = "";
         // Fonts are looked up in the widget /DR first, then in the document-level dictionary. If
         // /DA names no font in /DR, the first /DR font is used.
@@ -684,7 +684,7 @@ internal partial class BlockLayout : IDisposable
             var resources = new PdfDictionary(resourcesText);
             if (resources.Count > 0 && resources.ContainsKey("/Font"))
             {
-                string fontResource = this.Document.antd(resources["/Font"]);
+                string fontResource = this.Document.ResolveIndirect(resources["/Font"]);
                 if (defaultAppearance != null)
                 {
                     fontRef = this.FindFontResource(defaultAppearance, fontResource, ref fontSize);
@@ -692,16 +692,16 @@ internal partial class BlockLayout : IDisposable
 
                 if (fontRef == null || fontRef == "")
                 {
-                    fontRef = this.Document.anrc(fontResource).GetFirstValue();
+                    fontRef = this.Document.ResolveDictionary(fontResource).GetFirstValue();
                 }
             }
         }
-        else if (this.Document.cggb != null && this.Document.cggb.ContainsKey("/Font"))
+        else if (this.Document.DefaultResources != null && this.Document.DefaultResources.ContainsKey("/Font"))
         {
-            this.Document.anrc(this.Document.cggb["/Font"]);
+            this.Document.ResolveDictionary(this.Document.DefaultResources["/Font"]);
             if (defaultAppearance != null)
             {
-                fontRef = this.FindFontResource(defaultAppearance, this.Document.cggb["/Font"], ref fontSize);
+                fontRef = this.FindFontResource(defaultAppearance, this.Document.DefaultResources["/Font"], ref fontSize);
             }
         }
 
@@ -711,7 +711,7 @@ internal partial class BlockLayout : IDisposable
         // back to standard Times New Roman.
         if (PdfUtil.aope(fontRef, out fontObjectNumber))
         {
-            fontStream = this.Document.anrh(fontObjectNumber);
+            fontStream = this.Document.GetStreamByNumber(fontObjectNumber);
         }
 
         bool hasEmbeddedFont = false;
@@ -789,7 +789,7 @@ internal partial class BlockLayout : IDisposable
         bool isRadio = false;
         bool isPushbutton = false;
         bool radiosInUnison = false;
-        string flagsText = this.Document.anqo(widget["/Ff"]);
+        string flagsText = this.Document.DecodeText(widget["/Ff"]);
         if (flagsText != null)
         {
             int flagValue = 0;
@@ -984,7 +984,7 @@ internal partial class BlockLayout : IDisposable
     /// </summary>
     private void ExtractFieldText()
     {
-        if (this.Document.anmz == Toggle.On)
+        if (this.Document.ImageMode == Toggle.Enabled)
         {
             return;
         }
@@ -1006,7 +1006,7 @@ internal partial class BlockLayout : IDisposable
             var reader = new PageContentReader(this.ResourceTag, true, Rotation2, Width, Height, RotatedHeight, this.BoxLeft, this.BoxRight,
                 this.BoxHeight, this.BoxBottom, this.ScaleX, this.ScaleY, PageScale, this.useCompression);
             reader.ApplyGroupTransparency = (this.HasSoftMask || this.HasBlendMode);
-            if (this.Document.anmz == Toggle.On)
+            if (this.Document.ImageMode == Toggle.Enabled)
             {
                 list = new List<TextSegment>();
             }

@@ -258,7 +258,7 @@ internal partial class BlockLayout : IDisposable
             {
                 if (perioda.index != -1)
                 {
-                    perioda.Text = Document.cgeu + ".object" + perioda.index + "." + Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat);
+                    perioda.Text = Document.FileName + ".object" + perioda.index + "." + Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat);
                 }
 
                 rect_zone.Add(perioda);
@@ -802,7 +802,7 @@ internal partial class BlockLayout : IDisposable
             {
                 if (perioda.index != -1)
                 {
-                    perioda.Text = Document.cgeu + ".object" + perioda.index + "." + Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat);
+                    perioda.Text = Document.FileName + ".object" + perioda.index + "." + Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat);
                 }
 
                 rect_zone.Add(perioda);
@@ -1047,7 +1047,7 @@ internal partial class BlockLayout : IDisposable
             case ErrorCode2.f:
             case ErrorCode2.k:
                 ExtractFieldText();
-                if (ItemCount <= 0 && Document.anmz != Toggle.b)
+                if (ItemCount <= 0 && Document.ImageMode != Toggle.Enabled)
                 {
                     return false;
                 }
@@ -1097,16 +1097,16 @@ internal partial class BlockLayout : IDisposable
     #region main
 
     /// <summary>
-    /// This is always true for Toggle.b. Otherwise it is true only when counting is enabled and
+    /// This is always true for Toggle.Enabled. Otherwise it is true only when counting is enabled and
     /// ItemCount is positive, after refreshing the field text.
     /// </summary>
     internal bool CanCount
     {
         get
         {
-            switch (Document.anmz)
+            switch (Document.ImageMode)
             {
-                case Toggle.b:
+                case Toggle.Enabled:
                     return true;
             }
             ExtractFieldText();

@@ -110,7 +110,7 @@ internal partial class BlockLayout : IDisposable
                 // ".image", the count, ".", and the image type name.
                 segment.Text = string.Concat(new string[]
                 {
-                    Document.Name, ".page", ContextId.ToString(), ".image", imageCount.ToString(), ".",
+                    Document.FileName, ".page", ContextId.ToString(), ".image", imageCount.ToString(), ".",
                     Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat)
                 });
                 BoundingBox pageBox = new BoundingBox();
@@ -517,9 +517,9 @@ internal partial class BlockLayout : IDisposable
     private Bitmap RenderPageBitmap(float dpi)
     {
         Bitmap bitmap;
-        if (Document.Mode == Toggle.On)
+        if (Document.ImageMode == Toggle.Enabled)
         {
-            bitmap = Document.RenderPageImage(ContextId);
+            bitmap = Document.GetFrameBitmap(ContextId);
             return bitmap;
         }
         using (PdfPageRenderer renderer = PdfPageRenderer.CreateForPage2(ContextId, Document, PdfUtil.ImageType.png))

@@ -729,7 +729,7 @@ internal partial class BlockLayout : IDisposable
 		{
 			int objectNumber = PdfUtil.ParseInt(value.Split(' ', '\n')[0]);
 			PdfDictionary dictionary = null;
-			string content = document.GetObject(objectNumber, out dictionary);
+			string content = document.ResolveObjectText(objectNumber, out dictionary);
 
 			// If the object resolves to a dictionary, the reference is wrapped as a one-element
 			// array. Otherwise the object's content is taken as the array.
@@ -770,7 +770,7 @@ internal partial class BlockLayout : IDisposable
 
 		for (int i = 0; i < tokens.Length; i += 3)
 		{
-			PdfDictionary annotation = document.GetDictionary(PdfUtil.ParseInt(tokens[i]));
+			PdfDictionary annotation = document.GetObject(PdfUtil.ParseInt(tokens[i]));
 			// Each looked-up dictionary gets its object number stored under this key.
 			annotation.Add("/MyAdictId", tokens[i]);
 			annotations.Add(annotation);

@@ -434,7 +434,7 @@ internal partial class BlockLayout : IDisposable
         bool flag = PdfUtil.aope(a, out num);
         if (flag)
         {
-            string text = this.Document.anrh(num).Data;
+            string text = this.Document.GetStreamByNumber(num).Data;
             // An indirect reference is replaced by the trimmed text of the object it points to
             // before the numbers are parsed.
             text = PdfUtil.aoqq(text).Trim();

@@ -446,11 +446,11 @@ internal partial class BlockLayout : System.IDisposable
 	protected BlockLayout(PdfDictionary a, PdfDocument b)
 	{
 		Document = b;
-		if (b.ImageMode == Toggle.On)
+		if (b.ImageMode == Toggle.Enabled)
 		{
 			float a2;
 			float a3;
-			System.Drawing.Size size = b.GetImageSize(out a2, out a3);
+			System.Drawing.Size size = b.GetPageSize(out a2, out a3);
 			BoxRight = size.Width / a2 * 72f;
 			BoxBottom = size.Height / a3 * 72f;
 			pendingWidth = 0.0;
@@ -486,7 +486,7 @@ internal partial class BlockLayout : System.IDisposable
 				a5 = a6["/MediaBox"];
 				a = a6;
 			}
-			a5 = b.ResolveValue(a5);
+			a5 = b.ResolveIndirect(a5);
 			if (!string.IsNullOrEmpty(a5))
 			{
 				float[] array2 = PdfUtil.ParseFloatArray(a5);
@@ -517,9 +517,9 @@ internal partial class BlockLayout : System.IDisposable
 			}
 			if (PageDictionary["/Rotate"] == null)
 			{
-				if (b.HasDefaultRotation)
+				if (b.HasRotation)
 				{
-					Rotation2 = b.DefaultRotation;
+					Rotation2 = b.Rotation;
 					RotationApplied = Rotation2 != 0;
 				}
 			}
@@ -529,7 +529,7 @@ internal partial class BlockLayout : System.IDisposable
 				int reference;
 				if (PdfUtil.TryParseReference(PageDictionary["/Rotate"], out reference))
 				{
-					a7 = PdfUtil.NormalizeText(b.GetStream(reference).Data).Trim();
+					a7 = PdfUtil.NormalizeText(b.GetStreamByNumber(reference).Data).Trim();
 				}
 				else
 				{
@@ -824,7 +824,7 @@ internal partial class BlockLayout : System.IDisposable
 					}
 					else if (!string.IsNullOrEmpty(text2))
 					{
-						text2 = Document.ResolveValue(text2);
+						text2 = Document.ResolveIndirect(text2);
 						Bounds = PdfUtil.ParseDoubleArray(text2);
 					}
 					else
@@ -839,7 +839,7 @@ internal partial class BlockLayout : System.IDisposable
 				PdfDictionary cun3 = Document.GetObject(num);
 				if (cun3["/CropBox"] != null)
 				{
-					string a = Document.ResolveValue(cun3["/CropBox"]);
+					string a = Document.ResolveIndirect(cun3["/CropBox"]);
 					Bounds = PdfUtil.ParseDoubleArray(a);
 					if (Bounds.Length < 3)
 					{
@@ -897,7 +897,7 @@ internal partial class BlockLayout : System.IDisposable
 					string text5 = cun4["/MediaBox"];
 					if (!string.IsNullOrEmpty(text5))
 					{
-						text5 = Document.ResolveValue(text5);
+						text5 = Document.ResolveIndirect(text5);
 						array2 = PdfUtil.ParseDoubleArray(text5);
 					}
 				}
@@ -905,7 +905,7 @@ internal partial class BlockLayout : System.IDisposable
 		}
 		else
 		{
-			text3 = Document.ResolveValue(text3);
+			text3 = Document.ResolveIndirect(text3);
 			array2 = PdfUtil.ParseDoubleArray(text3);
 		}
 		if (array2 == null || array2.Length != 4 || (array2[0] == BoxLeft && array2[1] == BoxHeight && array2[2] == BoxRight && array2[3] == BoxBottom))
@@ -1104,7 +1104,7 @@ internal partial class BlockLayout : System.IDisposable
 					string text = cun2["/Opt"];
 					if (!PdfUtil.StartsWith(text, '['))
 					{
-						text = Document.GetObjectText(PdfUtil.ParseInt(text.Split(new char[2] { ' ', '\n' })[0]));
+						text = Document.FormatReference(PdfUtil.ParseInt(text.Split(new char[2] { ' ', '\n' })[0]));
 					}
 					bool flag = false;
 					StringBuilder stringBuilder2 = new StringBuilder();
@@ -1140,7 +1140,7 @@ internal partial class BlockLayout : System.IDisposable
 				string[] array2 = new string[list.Count];
 				for (int k = 0; k < list.Count; k++)
 				{
-					array2[k] = Document.DecodeString("(" + list[k] + ")");
+					array2[k] = Document.DecodeText("(" + list[k] + ")");
 				}
 				if (IncludeComboBoxValues || IncludeComboBoxTitles || IncludeComboBoxAppearance)
 				{
@@ -1149,20 +1149,20 @@ internal partial class BlockLayout : System.IDisposable
 				if (IncludeComboBoxTitles && cun2["/T"] != null)
 				{
 					stringBuilder.Append(" ");
-					stringBuilder.Append(Document.DecodeString(cun2["/T"]));
+					stringBuilder.Append(Document.DecodeText(cun2["/T"]));
 				}
 				stringBuilder.Append("]");
 				if (IncludeComboBoxValues && cun2["/V"] != null)
 				{
 					stringBuilder.Append(" ");
-					stringBuilder.Append(Document.DecodeString(cun2["/V"]));
+					stringBuilder.Append(Document.DecodeText(cun2["/V"]));
 				}
 				if (IncludeComboBoxValues && cun2["/V"] == null && cun2["/I"] != null)
 				{
 					string text2 = cun2["/I"];
 					if (!PdfUtil.StartsWith(text2, '['))
 					{
-						text2 = Document.GetObjectText(PdfUtil.ParseInt(text2.Split(new char[2] { ' ', '\n' })[0]));
+						text2 = Document.FormatReference(PdfUtil.ParseInt(text2.Split(new char[2] { ' ', '\n' })[0]));
 					}
 					text2 = text2.Substring(1, text2.Length - 2).Trim();
 					string[] array3 = text2.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);

@@ -30,7 +30,7 @@ internal class PdfFilterDecoder
 		if(dict == null)
 			return result;
 		
-		string filter = document.GetFilter(dict);
+		string filter = document.GetFilterName(dict);
 		
 		if(filter == null)
 			return result;
@@ -56,7 +56,7 @@ internal class PdfFilterDecoder
 			if(sdec.Length == 3 && sdec[2].ToUpper() == "R")
 			{
 				int objidx = PdfUtil.ParseInt(sdec[0]);
-				PdfDictionary dic = document.GetDictionary(objidx);
+				PdfDictionary dic = document.GetObject(objidx);
 				decparms = new List<PdfDictionary>{dic}.ToArray();
 			}
 			else
@@ -77,10 +77,10 @@ internal class PdfFilterDecoder
 				case "LZWDecode":
 				case "LZW":
 					
-					if(document.CheckCompliance == true)
+					if(document.StrictMode == true)
 					{
-						document.IsCompliant = false;
-						document.AddWarning(ErrorMessages.LzwNotAllowed);
+						document.IsValid = false;
+						document.AddMessage(ErrorMessages.LzwNotAllowed);
 					}
 
 					result = DecodeLzw(result, decp2);
@@ -170,13 +170,13 @@ internal class PdfFilterDecoder
 				{
 					try
 					{
-						result = ApplyPredictor(result, document.GetWidth(dict), colors, bitsPerComponent);
+						result = ApplyPredictor(result, document.GetImageWidth(dict), colors, bitsPerComponent);
 					}
 					catch(Exception ex)
 					{
 						if(ex.Message == "invalid predictor type" && colors == 1 && bitsPerComponent == 1) //Try again
 						{
-							result = ApplyPredictor(result, document.GetWidth(dict), 1, 8);
+							result = ApplyPredictor(result, document.GetImageWidth(dict), 1, 8);
 						}
 						else
 							throw;
@@ -257,7 +257,7 @@ internal class PdfFilterDecoder
 	
 	private static byte[] DecodeJpx(byte[] data, PdfDocument document, StreamObject stream)
 	{
-		string colorSpace = document.GetColorSpace(ref stream);
+		string colorSpace = document.GetColorSpaceName(ref stream);
 
 		if(colorSpace.IndexOf("/Indexed") > -1)
 			return ImageBytesConverter.ImageToBytes(data, false, true);
@@ -319,7 +319,7 @@ internal class PdfFilterDecoder
 		if(decodeParms["/JBIG2Globals"] != null)
 		{
 			int globalsObject = PdfUtil.GetObjectNumber(decodeParms["/JBIG2Globals"]);
-			byte[] deStr = DecodeStreamData(document.GetStreamObject(globalsObject), document);
+			byte[] deStr = DecodeStreamData(document.GetStreamByNumber(globalsObject), document);
 			
 			if(deStr != null && deStr.Length == 0)
 				deStr = null;
@@ -332,12 +332,12 @@ internal class PdfFilterDecoder
 	
 	private static byte[] DecodeCcittFax(byte[] data, StreamObject stream, PdfDictionary decodeParms, PdfDocument document)
 	{
-		int columns = document.GetWidth(stream.Dictionary);
+		int columns = document.GetImageWidth(stream.Dictionary);
 
 		if(decodeParms.ContainsKey("/Columns"))
 			PdfUtil.TryParseInt(decodeParms["/Columns"], ref columns);
 		
-		int rows = document.GetHeight(stream.Dictionary);
+		int rows = document.GetImageHeight(stream.Dictionary);
 		bool blackIs1 = false;
 		bool encodedByteAlign = false;
 		int k = 0;
@@ -483,7 +483,7 @@ internal class PdfFilterDecoder
 
 		int fcount = widths[0] + widths[1] + widths[2];
 		
-		if(document.GetFilter(stream.Dictionary) != null && decodeParms != null && decodeParms.Predictor >= 10)
+		if(document.GetFilterName(stream.Dictionary) != null && decodeParms != null && decodeParms.Predictor >= 10)
 			deStr = UndoPngPredictor(deStr, fcount);
 
 		if(stream.Dictionary.Contains("/Index") == true)

@@ -686,7 +686,7 @@ internal class ContentInterpreter
 								byte m = (byte)(PdfUtil.aoqo(array[array.Length - 5]) * 255f);
 								byte y = (byte)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
 								byte k = (byte)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
-								byte[] array4 = this.document.cgew.arks(c2, m, y, k);
+								byte[] array4 = this.document.CmykConverter.ConvertPixel(c2, m, y, k);
 								num = array4[0];
 								num2 = array4[1];
 								num3 = array4[2];
@@ -746,7 +746,7 @@ internal class ContentInterpreter
 							byte m = (byte)(PdfUtil.aoqo(array[array.Length - 4]) * 255f);
 							byte y = (byte)(PdfUtil.aoqo(array[array.Length - 3]) * 255f);
 							byte k = (byte)(PdfUtil.aoqo(array[array.Length - 2]) * 255f);
-							byte[] array5 = this.document.cgew.arks(c3, m, y, k);
+							byte[] array5 = this.document.CmykConverter.ConvertPixel(c3, m, y, k);
 							num = (int)array5[0];
 							num2 = (int)array5[1];
 							num3 = (int)array5[2];

@@ -47,7 +47,7 @@ class DeviceNColorSpace
 
             if (Fields[index + 3] == "R" && PdfUtil.IsInteger(Fields[index + 2]) && PdfUtil.cIsInteger(Fields[index+1], ref obj))
             {
-                var referenceObj = decoder.ReadObject(obj);
+                var referenceObj = decoder.GetStreamByNumber(obj);
 
                 if (referenceObj.Dictionary == null && referenceObj.Data != null && referenceObj.Data.Length > 0)
                 {
@@ -60,7 +60,7 @@ class DeviceNColorSpace
                     {
                         int inref = PdfUtil.ConvertToInt(Fields2[1]);
 
-                        var iccObject = decoder.ReadObject(inref);
+                        var iccObject = decoder.GetStreamByNumber(inref);
 
                         AlternativeColorSpace = PdfUtil.ParseReferenceToString(iccObject.Dictionary);
                     }
@@ -105,7 +105,7 @@ class DeviceNColorSpace
                 if (icc.Length == 4 && icc[3] == "R")
                 {
                     int objectNum = PdfUtil.ConvertToInt(icc[1]);
-                    AlternativeColorSpace = DecoderRef.GetICCAlternativeSpace(objectNum);
+                    AlternativeColorSpace = DecoderRef.GetIccColorSpace(objectNum);
                 }
             }
             else
@@ -143,7 +143,7 @@ class DeviceNColorSpace
             }
             if(AlternativeColorSpace=="/DeviceCMYK" && values.Length==4)
             {
-                return DecoderRef.cmykTable.ConvertPixelsToRGB(
+                return DecoderRef.CmykConverter.ConvertPixel(
                 (byte)(values[0]*255),
                 (byte)(values[1]*255),
                 (byte)(values[2]*255),

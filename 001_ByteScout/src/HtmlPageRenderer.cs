@@ -226,7 +226,7 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			else
 			{
-				string folder = Path.Combine(Path.GetDirectoryName(Document.OutputPath), PdfUtil.GetBaseName(Document.FileName) + ".images");
+				string folder = Path.Combine(Path.GetDirectoryName(Document.FilePath), PdfUtil.GetBaseName(Document.FileName) + ".images");
 				if (!Directory.Exists(folder))
 				{
 					Directory.CreateDirectory(folder);
@@ -350,7 +350,7 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			else
 			{
-				string folder = Path.Combine(Path.GetDirectoryName(Document.OutputPath), PdfUtil.GetBaseName(Document.FileName) + ".images");
+				string folder = Path.Combine(Path.GetDirectoryName(Document.FilePath), PdfUtil.GetBaseName(Document.FileName) + ".images");
 				if (!Directory.Exists(folder))
 				{
 					Directory.CreateDirectory(folder);
@@ -583,7 +583,7 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			if (string.IsNullOrEmpty(imagePath))
 			{
-				string folder = Path.Combine(Path.GetDirectoryName(Document.OutputPath), PdfUtil.GetBaseName(Document.FileName) + ".images");
+				string folder = Path.Combine(Path.GetDirectoryName(Document.FilePath), PdfUtil.GetBaseName(Document.FileName) + ".images");
 				source = folder + "\\\\" + ContextId + "i" + number + "." + Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat);
 			}
 			else
@@ -970,8 +970,8 @@ internal class HtmlPageRenderer : BlockLayout
 					rect[1],
 					rect[2],
 					rect[3],
-					PdfUtil.HtmlEncode(Document.DecodeString(annotation["/T"])),
-					PdfUtil.HtmlEncode(Document.DecodeString(annotation["/Contents"]))
+					PdfUtil.HtmlEncode(Document.DecodeText(annotation["/T"])),
+					PdfUtil.HtmlEncode(Document.DecodeText(annotation["/Contents"]))
 				}).AppendLine();
 				if (annotation["/AP"] == null)
 				{
@@ -994,8 +994,8 @@ internal class HtmlPageRenderer : BlockLayout
 				}
 				double[] rect = ParseRectangle(annotation["/Rect"]);
 				rect[0] -= 200.0 * ScaleX;
-				string contents = PdfUtil.HtmlEncode(Document.DecodeString(annotation["/Contents"])).Trim();
-				string author = PdfUtil.HtmlEncode(Document.DecodeString(annotation["/T"]));
+				string contents = PdfUtil.HtmlEncode(Document.DecodeText(annotation["/Contents"])).Trim();
+				string author = PdfUtil.HtmlEncode(Document.DecodeText(annotation["/T"]));
 				string id = "annot" + annotation["/MyAdictId"];
 				if (contents.Length <= 0)
 				{
@@ -1032,7 +1032,7 @@ internal class HtmlPageRenderer : BlockLayout
 				}
 				else
 				{
-					action = Document.GetDictionary(PdfUtil.ParseInt(actionText.Split(new char[2]
+					action = Document.GetObject(PdfUtil.ParseInt(actionText.Split(new char[2]
 					{
 						' ',
 						'\n'
@@ -1048,7 +1048,7 @@ internal class HtmlPageRenderer : BlockLayout
 						rect[1],
 						rect[2],
 						rect[3]
-					}).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==\" /></div>", PdfUtil.HtmlEncode(Document.DecodeString(action["/URI"])), EscapeScriptString(Document.DecodeString(action["/URI"])), PdfUtil.RoundToInt(rect[2]), PdfUtil.RoundToInt(rect[3]))
+					}).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==\" /></div>", PdfUtil.HtmlEncode(Document.DecodeText(action["/URI"])), EscapeScriptString(Document.DecodeText(action["/URI"])), PdfUtil.RoundToInt(rect[2]), PdfUtil.RoundToInt(rect[3]))
 						.AppendLine();
 				}
 			}
@@ -1080,7 +1080,7 @@ internal class HtmlPageRenderer : BlockLayout
 						string optionsText = field["/Opt"];
 						if (!PdfUtil.StartsWithChar(optionsText, '['))
 						{
-							optionsText = Document.GetObjectText(PdfUtil.ParseInt(optionsText.Split(new char[2]
+							optionsText = Document.FormatReference(PdfUtil.ParseInt(optionsText.Split(new char[2]
 							{
 								' ',
 								'\n'
@@ -1121,7 +1121,7 @@ internal class HtmlPageRenderer : BlockLayout
 					string[] values = new string[options.Count];
 					for (int j = 0; j < options.Count; j++)
 					{
-						values[j] = PdfUtil.HtmlEncode(Document.DecodeString("(" + options[j] + ")"));
+						values[j] = PdfUtil.HtmlEncode(Document.DecodeText("(" + options[j] + ")"));
 					}
 					if (!IncludeChoiceValues && !IncludeChoices && !IncludeChoiceStyles)
 					{
@@ -1148,16 +1148,16 @@ internal class HtmlPageRenderer : BlockLayout
 						rect[2],
 						rect[3],
 						multiple,
-						PdfUtil.HtmlEncode(Document.DecodeString(field["/T"]))
+						PdfUtil.HtmlEncode(Document.DecodeText(field["/T"]))
 					}).AppendLine();
 					string selectedValue = "";
 					if (field["/DV"] != null)
 					{
-						selectedValue = PdfUtil.HtmlEncode(Document.DecodeString(field["/DV"]));
+						selectedValue = PdfUtil.HtmlEncode(Document.DecodeText(field["/DV"]));
 					}
 					if (field["/V"] != null)
 					{
-						selectedValue = PdfUtil.HtmlEncode(Document.DecodeString(field["/V"]));
+						selectedValue = PdfUtil.HtmlEncode(Document.DecodeText(field["/V"]));
 					}
 					List<int> selectedIndexes = new List<int>();
 					if (field["/I"] != null)
@@ -1165,7 +1165,7 @@ internal class HtmlPageRenderer : BlockLayout
 						string indexesText = field["/I"];
 						if (!PdfUtil.StartsWithChar(indexesText, '['))
 						{
-							indexesText = Document.GetObjectText(PdfUtil.ParseInt(indexesText.Split(new char[2]
+							indexesText = Document.FormatReference(PdfUtil.ParseInt(indexesText.Split(new char[2]
 							{
 								' ',
 								'\n'
@@ -1221,8 +1221,8 @@ internal class HtmlPageRenderer : BlockLayout
 					{
 						continue;
 					}
-					string defaultValue = Document.DecodeString(field["/DV"]);
-					string value = Document.DecodeString(field["/V"]);
+					string defaultValue = Document.DecodeText(field["/DV"]);
+					string value = Document.DecodeText(field["/V"]);
 					if (!string.IsNullOrEmpty(defaultValue) && defaultValue.Trim().Length > 0)
 					{
 						continue;
@@ -1245,7 +1245,7 @@ internal class HtmlPageRenderer : BlockLayout
 					bool multiline = flags[12];
 					bool password = flags[13];
 					string inputType = ((!multiline) ? (password ? "password" : "text") : "");
-					string name = PdfUtil.HtmlEncode(Document.DecodeString(field["/T"]));
+					string name = PdfUtil.HtmlEncode(Document.DecodeText(field["/T"]));
 					if (multiline)
 					{
 						stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "<textarea class=\"control\" style=\"{0};font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\">", new object[7]
@@ -1292,7 +1292,7 @@ internal class HtmlPageRenderer : BlockLayout
 					' ',
 					'\n'
 				})[0];
-				PdfDictionary parent = Document.GetDictionary(PdfUtil.ParseInt(parentText));
+				PdfDictionary parent = Document.GetObject(PdfUtil.ParseInt(parentText));
 				if (parent["/FT"] == "/Tx")
 				{
 					if (!IncludeTextFields && !IncludeTextFieldValues && !IncludeTextFieldStyles)
@@ -1316,10 +1316,10 @@ internal class HtmlPageRenderer : BlockLayout
 							rect[2],
 							rect[3]
 						});
-						string value = Document.DecodeString(parent["/DV"]);
+						string value = Document.DecodeText(parent["/DV"]);
 						if (value == null || value.Trim().Length == 0)
 						{
-							value = Document.DecodeString(parent["/V"]);
+							value = Document.DecodeText(parent["/V"]);
 						}
 						if (value == null)
 						{
@@ -1338,16 +1338,16 @@ internal class HtmlPageRenderer : BlockLayout
 							rect[2],
 							rect[3]
 						});
-						string value = Document.DecodeString(parent["/DV"]);
+						string value = Document.DecodeText(parent["/DV"]);
 						if (value == null || value.Trim().Length == 0)
 						{
-							value = Document.DecodeString(parent["/V"]);
+							value = Document.DecodeText(parent["/V"]);
 						}
 						if (value == null)
 						{
 							value = "";
 						}
-						stringBuilder.Append("\" name=\"").Append(PdfUtil.HtmlEncode(Document.DecodeString(parent["/T"]))).Append("\">")
+						stringBuilder.Append("\" name=\"").Append(PdfUtil.HtmlEncode(Document.DecodeText(parent["/T"]))).Append("\">")
 							.Append(PdfUtil.HtmlEncode(value))
 							.AppendLine("</textarea>");
 					}
@@ -1381,7 +1381,7 @@ internal class HtmlPageRenderer : BlockLayout
 				fontSize = 10.0 * FontScale;
 			}
 			PdfDictionary appearance = Document.ResolveDictionary(field["/MK"]);
-			string caption = ((appearance != null) ? Document.DecodeString(appearance["/CA"]) : "");
+			string caption = ((appearance != null) ? Document.DecodeText(appearance["/CA"]) : "");
 			builder.AppendFormat(CultureInfo.InvariantCulture, "<input type=\"button\" class=\"control\" style=\"{0}font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\" value=\"{7}\"/>", new object[8]
 			{
 				BuildRotationStyle(Rotation2, rect[2], rect[3]),
@@ -1390,7 +1390,7 @@ internal class HtmlPageRenderer : BlockLayout
 				rect[1],
 				rect[2],
 				rect[3],
-				PdfUtil.HtmlEncode(Document.DecodeString(field["/T"])),
+				PdfUtil.HtmlEncode(Document.DecodeText(field["/T"])),
 				PdfUtil.HtmlEncode(caption)
 			}).AppendLine();
 		}
@@ -1402,8 +1402,8 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			double[] rect = ParseRectangle(field["/Rect"]);
 			PdfDictionary parent = Document.ResolveDictionary(field["/Parent"]);
-			string name = Document.DecodeString((parent != null) ? parent["/T"] : field["/T"]);
-			string selected = Document.DecodeString((parent != null) ? parent["/V"] : field["/T"]);
+			string name = Document.DecodeText((parent != null) ? parent["/T"] : field["/T"]);
+			string selected = Document.DecodeText((parent != null) ? parent["/V"] : field["/T"]);
 			if (selected != null)
 			{
 				selected = selected.TrimStart('/');
@@ -1712,7 +1712,7 @@ internal class HtmlPageRenderer : BlockLayout
 				string rectText = annotation["/Rect"];
 				if (PdfUtil.IsIndirectReference(rectText))
 				{
-					rectText = Document.ResolveValue(rectText).Trim();
+					rectText = Document.ResolveIndirect(rectText).Trim();
 				}
 				rectText = rectText.Substring(1, rectText.Length - 2).Trim();
 				string[] parts = rectText.Split(new char[1]

@@ -24,9 +24,9 @@ internal class ImageObject : BlockLayout
     public static ImageObject[] CreateAll(PdfDocument PdfFile)
     {
         var listRet = new List<ImageObject>();
-        for (int i = 0; i < PdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < PdfFile.Pages.Count; i++)
         {
-            PageNode pdfPage = PdfFile.m_pdfPages[i];
+            PageNode pdfPage = PdfFile.Pages[i];
             ImageObject tpage;
             // A page with no object number is matched by its dictionary instead.
             if (pdfPage.ObjectNumber == -1 && pdfPage.Dictionary != null)
@@ -50,9 +50,9 @@ internal class ImageObject : BlockLayout
         : base(object_number, pdfFile)
     {
         Searchable = false;
-        for (int i = 0; i < pdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < pdfFile.Pages.Count; i++)
         {
-            if (pdfFile.m_pdfPages[i].ObjectNumber == object_number)
+            if (pdfFile.Pages[i].ObjectNumber == object_number)
             {
                 // ContextId is the page's position in m_pdfPages. It is left unset when no page
                 // has this object number.
@@ -68,11 +68,11 @@ internal class ImageObject : BlockLayout
         : base(pageDict, pdfFile)
     {
         ContextId = -1;
-        for (int i = 0; i < pdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < pdfFile.Pages.Count; i++)
         {
             // Pages are matched by hash code, so two dictionaries with equal hashes take the first
             // index. ContextId stays -1 when none match.
-            if (pdfFile.m_pdfPages[i].Dictionary.GetHashCode() == pageDict.GetHashCode())
+            if (pdfFile.Pages[i].Dictionary.GetHashCode() == pageDict.GetHashCode())
             {
                 ContextId = i;
                 break;

@@ -437,9 +437,9 @@ You can download it from https://github.com/bytescout/ocrdata");
         
         pixels = null;
         
-        if (options.PdfDocument.SourceKind == Toggle.Pdf3DDoc)
+        if (options.PdfDocument.ImageMode == Toggle.Enabled)
         {
-            bitmap = options.PdfDocument.GetPageImage(options.PageIndex);
+            bitmap = options.PdfDocument.GetFrameBitmap(options.PageIndex);
             
             // This is the page height in points, taken from the image size and its own resolution.
             pageHeight = bitmap.Height / bitmap.VerticalResolution * 72f;

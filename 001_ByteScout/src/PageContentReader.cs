@@ -129,7 +129,7 @@ internal partial class PageContentReader
             {
                 int value = -1;
                 if (PdfUtil.aope(key, out value))
-                    resources = document.anrb(value);
+                    resources = document.GetObject(value);
             }
         }
         else if (owner["/Parent"] != null)
@@ -144,7 +144,7 @@ internal partial class PageContentReader
                     if (!PdfUtil.aord(earlier1, '<'))
                     {
                         int earlier2 = PdfUtil.aopg(earlier1);
-                        resources = document.anrb(earlier2);
+                        resources = document.GetObject(earlier2);
                         break;
                     }
                     else
@@ -165,7 +165,7 @@ internal partial class PageContentReader
             if (!PdfUtil.aord(xObjectValue, '<'))
             {
                 int value = PdfUtil.aopg(xObjectValue);
-                xObjects = document.anrb(value);
+                xObjects = document.GetObject(value);
             }
             else
                 xObjects = new PdfDictionary(xObjectValue);
@@ -181,18 +181,18 @@ internal partial class PageContentReader
             string name = PdfUtil.aotd((string) dictionaryEntry.Key);
             if (skipIndex > -1 && skipIndex == index)
                 continue;
-            PdfDictionary entry = document.anrb(index);
+            PdfDictionary entry = document.GetObject(index);
             if (entry == null)
                 continue;
             if (entry.IsForm)
             {
-                StreamObject form = document.anrh(index);
+                StreamObject form = document.GetStreamByNumber(index);
                 form.Comment = name;
                 formList.Add(form);
             }
             else if (entry.IsImage)
             {
-                StreamObject image = document.anrh(index);
+                StreamObject image = document.GetStreamByNumber(index);
                 image.Comment = name;
                 imageList.Add(image);
                 if (entry["/Mask"] != null && PdfUtil.aopd(entry["/Mask"]))
@@ -207,7 +207,7 @@ internal partial class PageContentReader
     private static PdfDictionary ResolveObject(string reference, ref PdfDocument document)
     {
         int value = PdfUtil.aopg(reference);
-        return document.anrb(value);
+        return document.GetObject(value);
     }
 
     public static List<string> GetColorSpaceNames(PdfDictionary owner, PdfDocument document)
@@ -224,7 +224,7 @@ internal partial class PageContentReader
             {
                 int icmd = -1;
                 if (PdfUtil.aope(id, out icmd))
-                    tuple2 = document.anrb(icmd);
+                    tuple2 = document.GetObject(icmd);
             }
         }
         else if (owner["/Parent"] != null)
@@ -243,7 +243,7 @@ internal partial class PageContentReader
                     }
                         
                     int intempvalue = PdfUtil.aopg(intemp);
-                    tuple2 = document.anrb(intempvalue);
+                    tuple2 = document.GetObject(intempvalue);
                     break;
                 }
                 if (temp["/Parent"] == null)
@@ -267,7 +267,7 @@ internal partial class PageContentReader
             else
             {
                 int id1 = PdfUtil.aopg(ic);
-                tuple3 = document.anrb(id1);
+                tuple3 = document.GetObject(id1);
             }
             foreach (DictionaryEntry dictionaryEntry in tuple3)
             {
@@ -282,14 +282,14 @@ internal partial class PageContentReader
                 {
                     int objectNumber = PdfUtil.aopk(strArray[0]);
                     PdfDictionary colorSpaceDictionary = null;
-                    spaceOut = document.ansz(objectNumber, out colorSpaceDictionary);
+                    spaceOut = document.ResolveObjectText(objectNumber, out colorSpaceDictionary);
                     if ((spaceOut == null || spaceOut.Length == 0) && colorSpaceDictionary.ContainsKey("/ColorSpace"))
                         spaceOut = colorSpaceDictionary["/ColorSpace"];
                 }
                 else if (strArray[0] == "[/ICCBased" && strArray.Length >= 4 && strArray[3][0] == 'R')
                 {
                     int objectNumber = PdfUtil.aopk(strArray[1]);
-                    spaceOut = PdfUtil.aowa(document.anrh(objectNumber).Dictionary);
+                    spaceOut = PdfUtil.aowa(document.GetStreamByNumber(objectNumber).Dictionary);
                 }
                 else if (strArray[0] == "[/Indexed")
                     spaceOut = value;
@@ -297,7 +297,7 @@ internal partial class PageContentReader
                     spaceOut = key;
                 PdfDictionary stream = new PdfDictionary("<</ColorSpace " + spaceOut + ">>");
                 StreamObject streamObject = new StreamObject(0L, 0, stream, (byte[]) null);
-                string resolved = document.ansb(ref streamObject);
+                string resolved = document.GetColorSpaceName(ref streamObject);
                 spaceOut = PdfUtil.aopr(spaceOut);
                 if (PdfUtil.aorb(spaceOut, "/Sep") || resolved.Length == 0)
                     resolved = spaceOut;
@@ -325,7 +325,7 @@ internal partial class PageContentReader
             {
                 int num = -1;
                 if (PdfUtil.aope(resourcesValue, out num))
-                    tuple2 = document.anrb(num);
+                    tuple2 = document.GetObject(num);
             }
         }
         else if (owner["/Parent"] != null)
@@ -343,7 +343,7 @@ internal partial class PageContentReader
                         break;
                     }
                     int earlier2 = PdfUtil.aopg(earlier1);
-                    tuple2 = document.anrb(earlier2);
+                    tuple2 = document.GetObject(earlier2);
                     break;
                 }
                 if (earlier["/Parent"] == null)
@@ -367,7 +367,7 @@ internal partial class PageContentReader
             else
             {
                 int value = PdfUtil.aopg(ic);
-                tuple3 = document.anrb(value);
+                tuple3 = document.GetObject(value);
             }
             foreach (DictionaryEntry dictionaryEntry in tuple3)
             {
@@ -385,9 +385,9 @@ internal partial class PageContentReader
                     if (PdfUtil.aopf((string) dictionaryEntry.Value, out tag))
                     {
                         PdfFont font;
-                        if (document.cgez.ContainsKey(tag))
+                        if (document.ObjectCache.ContainsKey(tag))
                         {
-                            StreamObject cached = document.cgez[tag];
+                            StreamObject cached = document.ObjectCache[tag];
                             if (cached is PdfFont)
                                 font = cached as PdfFont;
                             else
@@ -397,12 +397,12 @@ internal partial class PageContentReader
                         {
                             if (tag.Index == 0)
                                 continue;
-                            StreamObject loaded = document.anri(tag);
+                            StreamObject loaded = document.GetStreamByReference(tag);
                             if (loaded == null)
                                 continue;
                             font = new PdfFont(loaded, document, name);
                             font.Comment = fontKey;
-                            document.cgez.Add(tag, font);
+                            document.ObjectCache.Add(tag, font);
                         }
                         dictionary.Add(fontKey, font);
                     }
@@ -410,14 +410,14 @@ internal partial class PageContentReader
             }
         }
 
-        if (document.cgfc)
+        if (document.StrictMode)
         {
             foreach (PdfFont font in dictionary.Values)
             {
                 if (((font.Kind == FontType.CIDFontType2 && !font.Dictionary.Contains("/CIDToGIDMap")) || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType2 && !font.DescendantFont.Dictionary.Contains("/CIDToGIDMap"))))
                 {
-                    document.cgfd = false;
-                    document.anpf(ErrorMessages.aone);
+                    document.IsValid = false;
+                    document.AddMessage(ErrorMessages.aone);
                 }
                 if ((font.Kind == FontType.CIDFontType0 || font.Kind == FontType.CIDFontType2 || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType0)) || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType2))
                 {
@@ -425,8 +425,8 @@ internal partial class PageContentReader
                     {
                         if (font.Dictionary["/Encoding"] != "/Identity-H" && font.Dictionary["/Encoding"] != "/Identity-V")
                         {
-                            document.cgfd = false;
-                            document.anpf(ErrorMessages.aonf);
+                            document.IsValid = false;
+                            document.AddMessage(ErrorMessages.aonf);
                         }
                     }
                     else if (font.EncodingDictionary.Contains("/WMode"))
@@ -446,8 +446,8 @@ internal partial class PageContentReader
                                 });
                                 if (writingMode != str[1])
                                 {
-                                    document.cgfd = false;
-                                    document.anpf(ErrorMessages.aong);
+                                    document.IsValid = false;
+                                    document.AddMessage(ErrorMessages.aong);
                                 }
                             }
                         }
@@ -459,16 +459,16 @@ internal partial class PageContentReader
                     {
                         if ((font.DescendantFont == null || font.DescendantFont.Data == null) && (font.FontDescriptor == null || !font.FontDescriptor.Contains("/FontFile") && (!font.FontDescriptor.Contains("/FontFile2") && !font.FontDescriptor.Contains("/FontFile3"))))
                         {
-                            document.cgfd = false;
+                            document.IsValid = false;
                             string str = font.FontDescriptor == null || !font.FontDescriptor.Contains("/FontName") ? font.FontName : font.FontDescriptor["/FontName"];
-                            document.anpf(string.Format(ErrorMessages.aonh, (object)str));
+                            document.AddMessage(string.Format(ErrorMessages.aonh, (object)str));
                         }
                     }
                 }
                 if (font.Kind == FontType.Type1 && (font.FontDescriptor != null && !font.FontDescriptor.Contains("/CharSet")))
                 {
-                    document.cgfd = false;
-                    document.anpf(ErrorMessages.aoni);
+                    document.IsValid = false;
+                    document.AddMessage(ErrorMessages.aoni);
                 }
             }
         }
@@ -485,7 +485,7 @@ internal partial class PageContentReader
             if (!PdfUtil.aord(str, '['))
             {
                 int num = PdfUtil.aopg(str);
-                panel = document.anrh(num);
+                panel = document.GetStreamByNumber(num);
                 if (panel.Dictionary == null)
                 {
                     str = PdfUtil.aoqq(panel.Data);
@@ -496,7 +496,7 @@ internal partial class PageContentReader
             }
             foreach (PageContext context in PdfUtil.aouq(str, document))
             {
-                StreamObject panel1 = panel == null || panel.Generation != context.Location.Index ? document.anrh(context.Location.Index) : panel;
+                StreamObject panel1 = panel == null || panel.Generation != context.Location.Index ? document.GetStreamByNumber(context.Location.Index) : panel;
                 if (panel1.Data != null && panel1.Data.Length != 0)
                 {
                     byte[] bytes = PdfFilterDecoder.DecodeStreamData(panel1, document);
@@ -569,7 +569,7 @@ internal partial class PageContentReader
           ' ',
           '\n'
                 })[0], ref objectNumber))
-                    resources = document.anrb(objectNumber);
+                    resources = document.GetObject(objectNumber);
                 else
                     resources = new PdfDictionary(page["/Resources"]);
                 if (resources["/ExtGState"] != null)
@@ -582,7 +582,7 @@ internal partial class PageContentReader
             else if (page["/Parent"] != null)
             {
                 int parentNumber = PdfUtil.aopg(page["/Parent"]);
-                PdfDictionary parentDictionary = document.anrb(parentNumber);
+                PdfDictionary parentDictionary = document.GetObject(parentNumber);
                 if (parentDictionary["/Resources"] != null)
                 {
                     string resourcesValue = parentDictionary["/Resources"];
@@ -597,7 +597,7 @@ internal partial class PageContentReader
             ' ',
             '\n'
                     })[0], ref objectNumber))
-                        resources = document.anrb(objectNumber);
+                        resources = document.GetObject(objectNumber);
                     else
                         resources = new PdfDictionary(parentDictionary["/Resources"]);
                     if (resources["/ExtGState"] != null)
@@ -639,7 +639,7 @@ internal partial class PageContentReader
                 if (PdfUtil.aorb((string) dictionaryEntry.Value, "<<"))
                     tuple = new PdfDictionary((string) dictionaryEntry.Value);
                 else
-                    tuple = document.anrb(PdfUtil.aopg((string) dictionaryEntry.Value));
+                    tuple = document.GetObject(PdfUtil.aopg((string) dictionaryEntry.Value));
                 break;
             }
         }
@@ -736,7 +736,7 @@ internal partial class PageContentReader
                 {
                     hasInlineImage = false;
                     this.inlineImageCount += 1;
-                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.cgeu + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
+                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.FileName + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
                     imageSegment.Order = list.Count;
                     AddItem(list, imageSegment);
                     item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
@@ -779,7 +779,7 @@ internal partial class PageContentReader
                         catch (Exception ex)
                         {
                             bool t = true;
-                            document.antk(ex.ToString(), ref t);
+                            document.RaiseError(ex.ToString(), ref t);
                             if (t)
                                 throw;
                         }
@@ -1098,7 +1098,7 @@ internal partial class PageContentReader
                         {
             ' '
                         })[0], ref objectNumber))
-                            resources = document.anrb(objectNumber);
+                            resources = document.GetObject(objectNumber);
                         else
                             resources = new PdfDictionary(form.Dictionary["/Resources"]);
                         if (resources["/ExtGState"] != null)
@@ -1188,7 +1188,7 @@ internal partial class PageContentReader
                         int maskNumber = -1;
                         if (PdfUtil.aope(image.Dictionary["/Mask"], out maskNumber))
                         {
-                            StreamObject mask = document.anrh(maskNumber);
+                            StreamObject mask = document.GetStreamByNumber(maskNumber);
                             this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.apog.Clone()));
                             return;
                         }

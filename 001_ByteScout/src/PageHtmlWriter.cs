@@ -11,7 +11,7 @@ class PageHtmlWriter : BlockLayout {
     public static PageHtmlWriter[] CreateForAllPages(PdfDocument document, PdfUtil.ImageType imageType) {
         System.Collections.Generic.List<PageHtmlWriter> writers = new System.Collections.Generic.List<PageHtmlWriter>();
         for (int i = 0; i < document.Pages.Count; i++) {
-            writers.Add(new PageHtmlWriter(document.Pages[i].ObjectId, document, imageType));
+            writers.Add(new PageHtmlWriter(document.Pages[i].ObjectNumber, document, imageType));
         }
         return writers.ToArray();
     }
@@ -26,7 +26,7 @@ class PageHtmlWriter : BlockLayout {
         SkipHidden = false;
         ContextId = -1;
         for (int i = 0; i < document.Pages.Count; i++) {
-            if (document.Pages[i].ObjectId == pageId) {
+            if (document.Pages[i].ObjectNumber == pageId) {
                 ContextId = i;
                 break;
             }

@@ -33,7 +33,7 @@ internal class PageNode
 	{
 		this.objectNumber = objectNumber;
 		this.document = document;
-		this.dictionary = document.GetObjectDictionary(this.objectNumber);
+		this.dictionary = document.GetObject(this.objectNumber);
 		this.xObjectIds = this.CollectXObjectIds();
 	}
 	public PageNode(PdfDictionary dictionary, PdfDocument document)
@@ -80,7 +80,7 @@ internal class PageNode
 				if(!PdfUtil.StartsWithChar(text, '<'))
 				{
 					int resourcesNumber = PdfUtil.ParseObjectNumber(text);
-					resources = this.document.GetObjectDictionary(resourcesNumber);
+					resources = this.document.GetObject(resourcesNumber);
 					break;
 				}
 				resources = new PdfDictionary(node["/Resources"]);
@@ -99,7 +99,7 @@ internal class PageNode
 			if(!PdfUtil.StartsWithChar(xObjectText, '<'))
 			{
 				int xObjectsNumber = PdfUtil.ParseObjectNumber(xObjectText);
-				xObjects = this.document.GetObjectDictionary(xObjectsNumber);
+				xObjects = this.document.GetObject(xObjectsNumber);
 			}
 			else
 			{
@@ -120,7 +120,7 @@ internal class PageNode
 	protected PdfDictionary ResolveDictionary(string reference)
 	{
 		int number = PdfUtil.ParseObjectNumber(reference);
-		return this.document.GetObjectDictionary(number);
+		return this.document.GetObject(number);
 	}
 	#endregion
 }

@@ -160,8 +160,8 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     {
         if (this.spineDocument != null)
         {
-            this.spineDocument.DocumentLoading = null;
-            this.spineDocument.Password2Decrypt = null;
+            this.spineDocument.OnProgress = null;
+            this.spineDocument.OnError = null;
             this.spineDocument.Dispose();
             this.spineDocument = null;
         }
@@ -220,9 +220,9 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
                 throw new ExportCanceledException();
 
             this.spineDocument = new PdfDocument();
-            this.spineDocument.DocumentLoading = new PdfDocument.ProgressCallback(OnDocumentProgress);
-            this.spineDocument.Password2Decrypt = new PdfDocument.PasswordCallback(OnDocumentPasswordRequested);
-            this.spineDocument.OpenStream(stream, false);
+            this.spineDocument.OnProgress = new PdfDocument.ProgressHandler(OnDocumentProgress);
+            this.spineDocument.OnError = new PdfDocument.ErrorHandler(OnDocumentPasswordRequested);
+            this.spineDocument.Load(stream, false);
 
             if (this.spineDocument.IsEncrypted)
             {
@@ -271,9 +271,9 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
                 this.Begin();
 
                 this.spineDocument = new PdfDocument();
-                this.spineDocument.DocumentLoading = new PdfDocument.ProgressCallback(OnDocumentProgress);
-                this.spineDocument.OpenStream(decryptedStream, false);
-                this.spineDocument.SetFilePath(filePath); // The document opened, that is not encrypted anymore
+                this.spineDocument.OnProgress = new PdfDocument.ProgressHandler(OnDocumentProgress);
+                this.spineDocument.Load(decryptedStream, false);
+                this.spineDocument.FilePath = filePath; // The document opened, that is not encrypted anymore
             }
 
             OnProgress(RenderStage.Loading, 100.0, ref canceled);

@@ -381,7 +381,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 		if (this.document != null)
 		{
 			this.document.OnProgress = null;
-			this.document.OnPassword = null;
+			this.document.OnError = null;
 			this.document.Dispose();
 			this.document = null;
 		}
@@ -439,15 +439,15 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 				throw new ExtractionFailedException();
 			}
 			this.document = new PdfDocument();
-			this.document.OnProgress = new PdfDocument.ProgressCallback(this.OnDocumentProgress);
-			this.document.OnPassword = new PdfDocument.PasswordCallback(this.OnDocumentPassword);
-			this.document.Open(inputStream, lenient);
+			this.document.OnProgress = new PdfDocument.ProgressHandler(this.OnDocumentProgress);
+			this.document.OnError = new PdfDocument.ErrorHandler(this.OnDocumentPassword);
+			this.document.Load(inputStream, lenient);
 			if (this.document.IsEncrypted)
 			{
 				if (lenient)
 				{
-					this.document.IsComplete = false;
-					this.document.AddError(ErrorMessages.EncryptedDocument);
+					this.document.IsValid = false;
+					this.document.AddMessage(ErrorMessages.EncryptedDocument);
 				}
 				if (this.StrictMode && !this.document.IsUnsigned)
 				{
@@ -488,12 +488,12 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 				Stream stream = new MemoryStream();
 				pdfDocument.Save(stream);
 				pdfDocument.Dispose();
-				string sourcePath = this.document.SourcePath;
+				string sourcePath = this.document.FilePath;
 				this.Start();
 				this.document = new PdfDocument();
-				this.document.OnProgress = new PdfDocument.ProgressCallback(this.OnDocumentProgress);
-				this.document.Open(stream, lenient);
-				this.document.SetSourcePath(sourcePath);
+				this.document.OnProgress = new PdfDocument.ProgressHandler(this.OnDocumentProgress);
+				this.document.Load(stream, lenient);
+				this.document.FilePath = sourcePath;
 			}
 			this.RaiseProgress(ProgressStage.Loading, 100.0, ref flag);
 		}

@@ -39,9 +39,9 @@ class PdfFunction {
         if ( dictionaryText != null ) {
             stream = new StreamObject( -1L, -1, new PdfDictionary( dictionaryText), null);
         } else {
-            stream = pdfDocument.GetStreamObject( objectNumber);
+            stream = pdfDocument.GetStreamByNumber( objectNumber);
             if ( stream.Dictionary == null || stream.Dictionary.Count == 0 ) {
-                stream.Dictionary = pdfDocument.GetObjectDictionary( objectNumber);
+                stream.Dictionary = pdfDocument.GetObject( objectNumber);
             }
             if ( stream.Data == null ) {
                 stream.Data = PdfFilterDecoder.DecodeStreamData( stream, pdfDocument);
@@ -90,13 +90,13 @@ class PdfFunction {
             throw new ControlException( "PDFFunction: read FunctionType failed, " + ex.Message + ", Dictionary: " + stream.Dictionary.ToString());
         }
         try {
-            domain = PdfUtil.ParseDoubleArray( document.ResolveReference( stream.Dictionary["/Domain"]));
+            domain = PdfUtil.ParseDoubleArray( document.ResolveReferences( stream.Dictionary["/Domain"]));
         } catch( System.Exception ex ) {
             throw new ControlException( "PDFFunction: read Domain failed, " + ex.Message + ", Dictionary: " + stream.Dictionary.ToString());
         }
         try {
             if ( stream.Dictionary["/Range"] != null ) {
-                range = PdfUtil.ParseDoubleArray( document.ResolveReference( stream.Dictionary["/Range"]));
+                range = PdfUtil.ParseDoubleArray( document.ResolveReferences( stream.Dictionary["/Range"]));
                 componentCount = range.Length / 2;
             }
         } catch( System.Exception ex ) {
@@ -110,7 +110,7 @@ class PdfFunction {
     }
     private void ReadSampledEntries() {
         string value = stream.Dictionary["/Size"];
-        value = document.ResolveReference( value);
+        value = document.ResolveReferences( value);
         size = PdfUtil.ParseIntArray( value);
         bitsPerSample = PdfUtil.ParseInt( stream.Dictionary["/BitsPerSample"]);
         if ( stream.Dictionary["/Order"] != null ) {
@@ -118,7 +118,7 @@ class PdfFunction {
         }
         if ( stream.Dictionary["/Encode"] != null ) {
             value = stream.Dictionary["/Encode"];
-            value = document.ResolveReference( value);
+            value = document.ResolveReferences( value);
             encode = PdfUtil.ParseDoubleArray( value);
         } else {
             encode = new double[size.Length * 2];
@@ -129,7 +129,7 @@ class PdfFunction {
         }
         if ( stream.Dictionary["/Decode"] != null ) {
             value = stream.Dictionary["/Decode"];
-            value = document.ResolveReference( value);
+            value = document.ResolveReferences( value);
             decode = PdfUtil.ParseDoubleArray( value);
         } else {
             decode = range;
@@ -144,18 +144,18 @@ class PdfFunction {
         exponent = n;
         if ( stream.Dictionary["/C0"] != null ) {
             string start = stream.Dictionary["/C0"];
-            start = document.ResolveReference( start);
+            start = document.ResolveReferences( start);
             c0 = PdfUtil.ParseDoubleArray( start);
         }
         if ( stream.Dictionary["/C1"] != null ) {
             string end = stream.Dictionary["/C1"];
-            end = document.ResolveReference( end);
+            end = document.ResolveReferences( end);
             c1 = PdfUtil.ParseDoubleArray( end);
         }
     }
     private void ReadStitchingEntries() {
         string text = stream.Dictionary["/Functions"];
-        text = document.ResolveReference( text);
+        text = document.ResolveReferences( text);
         text = PdfUtil.StripArrayBrackets( text);
         text = PdfUtil.NormalizeSpaces( text);
         System.Collections.Generic.List<PdfFunction> list = new System.Collections.Generic.List<PdfFunction>();
@@ -167,7 +167,7 @@ class PdfFunction {
         }
         object[] references = PdfUtil.ParseReferenceNumbers( text);
         if ( references.Length == 1 ) {
-            StreamObject arrayObject = document.GetStreamObject( ( int)references[0]);
+            StreamObject arrayObject = document.GetStreamByNumber( ( int)references[0]);
             if ( arrayObject.Dictionary.Contains( "/ObjectAsArray") ) {
                 references = PdfUtil.ParseReferenceNumbers( arrayObject.Dictionary["/ObjectAsArray"]);
             }
@@ -179,12 +179,12 @@ class PdfFunction {
         functions = list.ToArray();
         if ( stream.Dictionary["/Bounds"] != null ) {
             string boundsText = stream.Dictionary["/Bounds"];
-            boundsText = document.ResolveReference( boundsText);
+            boundsText = document.ResolveReferences( boundsText);
             bounds = PdfUtil.ParseDoubleArray( boundsText);
         }
         if ( stream.Dictionary["/Encode"] != null ) {
             string encodeText = stream.Dictionary["/Encode"];
-            encodeText = document.ResolveReference( encodeText);
+            encodeText = document.ResolveReferences( encodeText);
             encode = PdfUtil.ParseDoubleArray( encodeText);
         }
     }

@@ -61,13 +61,13 @@ using System.Drawing.Imaging;
 
         public StreamObject BuildRenderedImage(StreamObject pdfobject, PdfDocument pdfParser)
         {
-            width = pdfParser.anso(pdfobject.Dictionary);
-            height = pdfParser.ansn(pdfobject.Dictionary);
+            width = pdfParser.GetImageWidth(pdfobject.Dictionary);
+            height = pdfParser.GetImageHeight(pdfobject.Dictionary);
             originalObject = pdfobject;
             pdf = pdfParser;
 
             //attempt to locate mask
-            foreach (StreamObject o in pdfParser.cggc)
+            foreach (StreamObject o in pdfParser.Streams)
             {
                 if (o.Dictionary["/SMask"] != null)
                 {
@@ -76,7 +76,7 @@ using System.Drawing.Imaging;
                     {
                         hasMask = true;
 
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -120,7 +120,7 @@ using System.Drawing.Imaging;
                 {
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -167,7 +167,7 @@ using System.Drawing.Imaging;
 
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -303,13 +303,13 @@ using System.Drawing.Imaging;
 
         public StreamObject BuildFromRawPixels(StreamObject pdfobject, PdfDocument pdfParser, int w, int h)
         {
-            width = pdfParser.anso(pdfobject.Dictionary);
-            height = pdfParser.ansn(pdfobject.Dictionary);
+            width = pdfParser.GetImageWidth(pdfobject.Dictionary);
+            height = pdfParser.GetImageHeight(pdfobject.Dictionary);
             originalObject = pdfobject;
             pdf = pdfParser;
 
             //attempt to locate mask
-            foreach (StreamObject o in pdfParser.cggc)
+            foreach (StreamObject o in pdfParser.Streams)
             {
                 if (o.Dictionary["/SMask"] != null)
                 {
@@ -318,7 +318,7 @@ using System.Drawing.Imaging;
                     {
                         hasMask = true;
 
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -361,7 +361,7 @@ using System.Drawing.Imaging;
                 {
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -404,7 +404,7 @@ using System.Drawing.Imaging;
 
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {

@@ -17,9 +17,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         SkipHidden = false;
         ContextId = -1;
-        for (int i = 0; i < doc.cgfy.Count; i++)
+        for (int i = 0; i < doc.Pages.Count; i++)
         {
-            if (doc.cgfy[i].cgho == objID)
+            if (doc.Pages[i].ObjectNumber == objID)
             {
                 ContextId = i;
                 break;
@@ -41,7 +41,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private string SaveImage(TextSegment segment)
     {
-        StreamObject image = Document.anrh(segment.index);
+        StreamObject image = Document.GetStreamByNumber(segment.index);
         Matrix2 im = segment.StartMatrix;
         System.Drawing.Bitmap b = null;
         try
@@ -138,7 +138,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 // Images go to a "<name>.images" folder beside the document, and the file name is
                 // the percent-encoded segment text. OpenWrite does not truncate, so a shorter
                 // image saved over an older file keeps its old tail.
-                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.cgev), PdfUtil.aote(Document.cgeu) + ".images" );
+                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.FilePath), PdfUtil.aote(Document.FileName) + ".images" );
                 if (!System.IO.Directory.Exists(tempDir)) System.IO.Directory.CreateDirectory(tempDir);
                 localFile = tempDir + "\\" + PercentEncode(segment.Text);
                 s = System.IO.File.OpenWrite(localFile);
@@ -250,9 +250,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
     public static PdfPageHtmlRenderer[] CreateForDocument(PdfDocument pdf, PdfUtil.ImageType imageType)
     {
         System.Collections.Generic.List<PdfPageHtmlRenderer> temp = new System.Collections.Generic.List<PdfPageHtmlRenderer>();
-        for (int i = 0; i < pdf.cgfy.Count; i++)
+        for (int i = 0; i < pdf.Pages.Count; i++)
         {
-            PdfPageHtmlRenderer np = new PdfPageHtmlRenderer(pdf.cgfy[i].cgho, pdf, imageType);
+            PdfPageHtmlRenderer np = new PdfPageHtmlRenderer(pdf.Pages[i].ObjectNumber, pdf, imageType);
             np.AlternateOrder = true;
             temp.Add(np);
         }
@@ -268,9 +268,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
     private PdfPageHtmlRenderer(int objID, PdfDocument pdf, PdfUtil.ImageType imgType) : base(objID, pdf)
     {
         ContextId = -1;
-        for (int i = 0; i < pdf.cgfy.Count; i++)
+        for (int i = 0; i < pdf.Pages.Count; i++)
         {   
-            if (pdf.cgfy[i].cgho == objID)
+            if (pdf.Pages[i].ObjectNumber == objID)
             {
                 ContextId = i;
                 break;
@@ -307,10 +307,10 @@ internal class PdfPageHtmlRenderer : BlockLayout
         }
         else
         {
-            form = Document.anrb(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+            form = Document.GetObject(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
         }
         apRef = form["/N"];
-        form = Document.anrb(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        form = Document.GetObject(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
 
         string bbox = form["/BBox"];
         bbox = bbox.Substring(1, bbox.Length - 2).Trim();
@@ -357,7 +357,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         List<StreamObject> pageStreams;
         PageContentReader.ResolveResources(ref form, ref Document, out extraStreams, out pageStreams);
 
-        StreamObject content = Document.anrh(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        StreamObject content = Document.GetStreamByNumber(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
         System.IO.MemoryStream data = new System.IO.MemoryStream(PdfFilterDecoder.DecodeStreamData(content, Document));
         List<TextSegment> segments = reader.ParseOperators(ref data, ref fonts, ref interpreter, ref pageStreams, ref extraStreams, ref colorSpaces, ref Document, true, false, new PageContentReader.FormXObjectHandler(aqrt), null);
         data.Close();
@@ -405,7 +405,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int h = (int)Math.Round(xywh[3], 0);
 
                     a += "<DIV style=\"position:absolute;z-index:3;" + GetRotationStyle(Rotation2, w, h) + "left:" + x.ToString() + "px;top:" + y.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\"";
-                    a += " title=\"" + EncodeText(Document.anqo(annot["/T"])) + "\r" + EncodeText(Document.anqo(annot["/Contents"])) + "\"></DIV>";
+                    a += " title=\"" + EncodeText(Document.DecodeText(annot["/T"])) + "\r" + EncodeText(Document.DecodeText(annot["/Contents"])) + "\"></DIV>";
                     if (annot["/AP"] != null)
                     {
                         double rectX = PdfUtil.aoqo(parts[0]);
@@ -427,8 +427,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int x = (int)Math.Round(xywh[0], 0);
                     int y = (int)Math.Round(xywh[1], 0);
 
-                    string contents = PdfUtil.aoqf(Document.anqo(annot["/Contents"]));
-                    string title = PdfUtil.aoqf(Document.anqo(annot["/T"]));
+                    string contents = PdfUtil.aoqf(Document.DecodeText(annot["/Contents"]));
+                    string title = PdfUtil.aoqf(Document.DecodeText(annot["/T"]));
                     string id = "annot" + annot["/MyAdictId"];
                     // Every CR/LF form is first normalised to LF, so each line break becomes
                     // exactly one <br />.
@@ -450,7 +450,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 }
                 else
                 {
-                    action = Document.anrb(PdfUtil.aopk(actionRef.Split(new char[] { ' ', '\n' })[0]));
+                    action = Document.GetObject(PdfUtil.aopk(actionRef.Split(new char[] { ' ', '\n' })[0]));
                 }
                 if (action["/URI"] != null)
                 {
@@ -462,7 +462,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int h = (int)Math.Round(xywh[3], 0);
 
                     a += "<DIV style=\"position:absolute;z-index:2;" + GetRotationStyle(Rotation2, w, h) + "left:" + x.ToString() + "px;top:" + y.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\"";
-                    a += " title=\"" + PdfUtil.aoqf(Document.anqo(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.anqo(action["/URI"])) + "';\"></DIV>";
+                    a += " title=\"" + PdfUtil.aoqf(Document.DecodeText(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.DecodeText(action["/URI"])) + "';\"></DIV>";
                 }
             }
 
@@ -493,7 +493,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             var opt = cun["/Opt"];
                             if (!PdfUtil.aord(opt, '['))
                             {
-                                opt = Document.anrx(PdfUtil.aopk(opt.Split(new char[] { ' ', '\n' })[0]));
+                                opt = Document.FormatReference(PdfUtil.aopk(opt.Split(new char[] { ' ', '\n' })[0]));
                             }
     
                             bool start = false;
@@ -531,7 +531,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 						// text is then used both as the option value and as its label.
 						string[] vals = new string[opts.Count];
 						for( int di = 0; di < opts.Count; di++ )
-							vals[di] = EncodeText(this.Document.anqo("(" + opts[di] + ")"));
+							vals[di] = EncodeText(this.Document.DecodeText("(" + opts[di] + ")"));
                         
                         if (aqkj || aqki || aqkk)
                         {
@@ -551,18 +551,18 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("<select style=\"position:absolute;z-index:5;font-size:" + fs.ToString() + "px;" + this.GetRotationStyle(Rotation2, w, h));
                             a.Append("left:" + x.ToString() + "px;");
                             a.Append("top:" + y.ToString() + "px;");
-                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">\r\n");
+                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">\r\n");
 
                             string dv = "";
                             // /V is read after /DV, so the current value wins over the default
                             // whenever both are present.
                             if (cun["/DV"] != null)
                             {
-                                dv = PdfUtil.aoqf(this.Document.anqo(cun["/DV"]));
+                                dv = PdfUtil.aoqf(this.Document.DecodeText(cun["/DV"]));
                             }
                             if (cun["/V"] != null)
                             {
-                                dv = PdfUtil.aoqf(this.Document.anqo(cun["/V"]));
+                                dv = PdfUtil.aoqf(this.Document.DecodeText(cun["/V"]));
                             }
 
                             System.Collections.Generic.List<int> selected = new System.Collections.Generic.List<int>();
@@ -575,7 +575,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                                 if (!PdfUtil.aord(ss, '['))
                                 {
-                                    ss = this.Document.anrx(PdfUtil.aopk(ss.Split(new char[] { ' ', '\n' })[0]));
+                                    ss = this.Document.FormatReference(PdfUtil.aopk(ss.Split(new char[] { ' ', '\n' })[0]));
                                 }
 
                                 // Removes the surrounding brackets and collapses runs of spaces so
@@ -642,13 +642,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                             // Unlike choice fields, the default /DV comes first here. /V is used
                             // only when /DV is missing or blank.
-                            string content = this.Document.anqo(cun["/DV"]);
+                            string content = this.Document.DecodeText(cun["/DV"]);
                             if (content == null || content.Trim().Length == 0)
                             {
-                                content = this.Document.anqo(cun["/V"]);
+                                content = this.Document.DecodeText(cun["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
                         }                        
                     }
                     else if (cun["/FT"] == "/Btn")
@@ -682,7 +682,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 a.Append("top:" + y.ToString() + "px;");
                                 a.Append("width:" + w.ToString() + "px;");
                                 a.Append("height:" + h.ToString() + "px;");
-                                a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.anqo(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
+                                a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.DecodeText(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
                             }
                         }
                         else if (barr[15]) // Radio
@@ -691,17 +691,17 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
-                                PdfDictionary parent = this.Document.anrc(cun["/Parent"]);
+                                PdfDictionary parent = this.Document.ResolveDictionary(cun["/Parent"]);
 
-                                var parentName = this.Document.anqo(parent != null ? parent["/T"] : cun["/T"]);
+                                var parentName = this.Document.DecodeText(parent != null ? parent["/T"] : cun["/T"]);
                                 // When there is no parent, /T stands in for the value too. The
                                 // button is then checked only if its own /T equals its appearance
                                 // state name.
-                                var parentValue = this.Document.anqo(parent != null ? parent["/V"] : cun["/T"]);
+                                var parentValue = this.Document.DecodeText(parent != null ? parent["/V"] : cun["/T"]);
                                 parentValue = parentValue?.TrimStart('/');
 
-                                var AP = this.Document.anrc( cun["/AP"] );                            
-                                var btnName = this.Document.anrc( AP["/N"] ).GetFirstKey().TrimStart('/');
+                                var AP = this.Document.ResolveDictionary( cun["/AP"] );                            
+                                var btnName = this.Document.ResolveDictionary( AP["/N"] ).GetFirstKey().TrimStart('/');
 							
 							    // The value of the radio group is compared with the first key of
 							    // the normal appearance dictionary, after the leading slash is
@@ -733,7 +733,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 							a.Append("left:" + (x-2).ToString() + "px;");
 							a.Append("top:" + y.ToString() + "px;");
 							a.Append("height:" + h.ToString() + "px;");
-							a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\" type=\"checkbox\"");
+							a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"checkbox\"");
 							
 							// Checked if either the appearance state or the value names any state
 							// other than /Off.
@@ -750,7 +750,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     var pobj = cun["/Parent"];
                     // Keeps only the object number of an indirect reference such as "12 0 R".
                     pobj = pobj.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary parent = this.Document.anrb(PdfUtil.aopk(pobj));
+                    PdfDictionary parent = this.Document.GetObject(PdfUtil.aopk(pobj));
                     if (parent["/FT"] == "/Tx")
                     {
 
@@ -772,13 +772,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("width:" + w.ToString() + "px;");
                             a.Append("height:" + h.ToString() + "px;");
 
-                            string content = this.Document.anqo(parent["/DV"]);
+                            string content = this.Document.DecodeText(parent["/DV"]);
                             if (content == null || content.Trim().Length == 0)
                             {
-                                content = this.Document.anqo(parent["/V"]);
+                                content = this.Document.DecodeText(parent["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(parent["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(parent["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
                         }                        
                     }
                     else

@@ -40,7 +40,7 @@ internal class PdfRewriter : System.IDisposable
 
 	private byte ReadSourceByte()
 	{
-		int value = this.Document.anob.ReadByte();
+		int value = this.Document.InputStream.ReadByte();
 		if (value < 0)
 		{
 			throw new System.IO.EndOfStreamException();
@@ -58,13 +58,13 @@ internal class PdfRewriter : System.IDisposable
 			current = this.ReadSourceByte();
 		}
 		memoryStream.WriteByte(current);
-		if (this.Document.anob.ReadByte() == 10)
+		if (this.Document.InputStream.ReadByte() == 10)
 		{
 			memoryStream.WriteByte(10);
 		}
 		else
 		{
-			this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+			this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 		}
 		return memoryStream;
 	}
@@ -79,16 +79,16 @@ internal class PdfRewriter : System.IDisposable
 			{
 				break;
 			}
-			current = System.Convert.ToChar(this.Document.anob.ReadByte());
+			current = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 			stringBuilder.Append(current);
 		}
-		if (System.Convert.ToChar(this.Document.anob.ReadByte()) == 10)
+		if (System.Convert.ToChar(this.Document.InputStream.ReadByte()) == 10)
 		{
 			stringBuilder.Append('\n');
 		}
 		else
 		{
-			this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+			this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 		}
 		return stringBuilder.ToString();
 	}
@@ -145,13 +145,13 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				int length = (source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n").Length + encoded.Data.Length + footer.Length;
-				int dataLength = this.Document.ansm(source.Dictionary);
-				this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-				while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+				int dataLength = this.Document.GetStreamLength(source.Dictionary);
+				this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+				while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 				{
 				}
-				this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-				this.Document.antc();
+				this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+				this.Document.ReadDictionary();
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 				while (!PdfUtil.aoqu(ref memoryStream, "stream"))
 				{
@@ -161,13 +161,13 @@ internal class PdfRewriter : System.IDisposable
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+				this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 				memoryStream = new System.IO.MemoryStream();
 				while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				long end = (long)((int)this.Document.anob.Position);
+				long end = (long)((int)this.Document.InputStream.Position);
 				memoryStream.Close();
 				int delta = length - (int)(end - offset);
 				replaced.Add(new long[]
@@ -181,10 +181,10 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		replaced.Sort(new PdfRewriter.OffsetComparer());
-		if (this.Document.anof || replaced.Count < 1)
+		if (this.Document.Repaired || replaced.Count < 1)
 		{
 			int index = 0;
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 			while (index < replaced.Count)
 			{
 				if (index % 10 == 0 && this.Progress != null)
@@ -194,11 +194,11 @@ internal class PdfRewriter : System.IDisposable
 				long[] item = replaced[index];
 				long start = item[0];
 				long end = item[1];
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+					this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
-				this.Document.anob.Seek(end, System.IO.SeekOrigin.Begin);
+				this.Document.InputStream.Seek(end, System.IO.SeekOrigin.Begin);
 				StreamObject source = byNumber[item[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -212,14 +212,14 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 				index++;
 			}
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -239,13 +239,13 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -262,7 +262,7 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntries(ref sections, replaced, this);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
@@ -286,19 +286,19 @@ internal class PdfRewriter : System.IDisposable
 			}
 			long start = entry[0];
 			long end = entry[1];
-			if (start < section.Size && this.Document.anob.Position <= start)
+			if (start < section.Size && this.Document.InputStream.Position <= start)
 			{
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					chunk = (int)(start - this.Document.anob.Position);
+					chunk = (int)(start - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = end;
+				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -312,16 +312,16 @@ internal class PdfRewriter : System.IDisposable
 				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 				objectIndex++;
 			}
-			else if (this.Document.anob.Position <= section.Size)
+			else if (this.Document.InputStream.Position <= section.Size)
 			{
-				while (this.Document.anob.Position != section.Size)
+				while (this.Document.InputStream.Position != section.Size)
 				{
-					chunk = (int)section.Size - (int)this.Document.anob.Position;
+					chunk = (int)section.Size - (int)this.Document.InputStream.Position;
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
 				if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
@@ -413,7 +413,7 @@ internal class PdfRewriter : System.IDisposable
 							entriesData.Write(generationBytes, 0, generationBytes.Length);
 						}
 					}
-					string filter = this.Document.ansp(section.Trailer);
+					string filter = this.Document.GetFilterName(section.Trailer);
 					int predictor = -1;
 					if (section.Trailer.DecodeParms != null)
 					{
@@ -661,9 +661,9 @@ internal class PdfRewriter : System.IDisposable
 					}
 					sectionData.Close();
 					sectionData = new System.IO.MemoryStream();
-					while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+					while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 					{
-						sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+						sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 					}
 					if (PdfUtil.aoqu(ref sectionData, "startxref"))
 					{
@@ -748,7 +748,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					else
 					{
-						this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+						this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 					}
 					long spaceCount = this.shifts[sectionIndex][1] - 2L;
 					string paddingText = "\r\n";
@@ -769,7 +769,7 @@ internal class PdfRewriter : System.IDisposable
 							padding--;
 						}
 					}
-					if (this.Document.anob.Position != this.Document.anob.Length)
+					if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 					{
 						this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 					}
@@ -845,7 +845,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					if (!PdfUtil.aoqu(ref line, "startxref"))
 					{
-						this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
+						this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
 						line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
 					}
 					int trailerPadding = 0;
@@ -1015,7 +1015,7 @@ internal class PdfRewriter : System.IDisposable
 						char ch = ' ';
 						while ("1234567890".IndexOf(ch) < 0)
 						{
-							ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+							ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 							if ("1234567890".IndexOf(ch) < 0)
 							{
 								line.WriteByte(System.Convert.ToByte(ch));
@@ -1023,9 +1023,9 @@ internal class PdfRewriter : System.IDisposable
 						}
 						while ("1234567890".IndexOf(ch) > -1)
 						{
-							ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+							ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						}
-						this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+						this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 						line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 					}
 					trailerPadding += 10;
@@ -1049,19 +1049,19 @@ internal class PdfRewriter : System.IDisposable
 				}
 				sectionIndex++;
 			}
-			else if (this.Document.anob.Position <= start)
+			else if (this.Document.InputStream.Position <= start)
 			{
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					chunk = (int)(start - this.Document.anob.Position);
+					chunk = (int)(start - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = end;
+				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -1076,14 +1076,14 @@ internal class PdfRewriter : System.IDisposable
 				objectIndex++;
 			}
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}
@@ -1095,13 +1095,13 @@ internal class PdfRewriter : System.IDisposable
 		string header = generation.ToString() + " 0 obj\n" + replacement.Dictionary.ToString() + "\nstream\n";
 		string footer = "\nendstream\nendobj";
 		int length = (header.Length + replacement.Data.Length + footer.Length);
-		int dataLength = this.Document.ansm(target.Dictionary);
-		this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-		while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+		int dataLength = this.Document.GetStreamLength(target.Dictionary);
+		this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+		while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 		{
 		}
-		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-		this.Document.antc();
+		this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+		this.Document.ReadDictionary();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
 		{
@@ -1116,7 +1116,7 @@ internal class PdfRewriter : System.IDisposable
 				{
 					break;
 				}
-				this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+				this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 				break;
 			}
 			else
@@ -1124,34 +1124,34 @@ internal class PdfRewriter : System.IDisposable
 				memoryStream.WriteByte(this.ReadSourceByte());
 			}
 		}
-		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		int objectEnd = (int)this.Document.anob.Position;
+		int objectEnd = (int)this.Document.InputStream.Position;
 		int delta = length - (int)((long)objectEnd - offset);
 		memoryStream.Close();
-		if (this.Document.anof)
+		if (this.Document.Repaired)
 		{
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
-			while (this.Document.anob.Position != offset)
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
+			while (this.Document.InputStream.Position != offset)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
-			this.Document.anob.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
+			this.Document.InputStream.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
 			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -1171,13 +1171,13 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -1194,38 +1194,38 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntriesWithShift(ref sections, offset, this, delta);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
 		for (int k = 0; k < sections.Count; k++)
 		{
 			XrefStreamWriter section = sections[k];
-			if (offset <= section.Size && this.Document.anob.Position <= offset)
+			if (offset <= section.Size && this.Document.InputStream.Position <= offset)
 			{
-				while (this.Document.anob.Position != offset)
+				while (this.Document.InputStream.Position != offset)
 				{
-					chunk = (int)(offset - this.Document.anob.Position);
+					chunk = (int)(offset - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = (long)objectEnd;
+				this.Document.InputStream.Position = (long)objectEnd;
 				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 				this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 			}
-			while (this.Document.anob.Position != section.Size)
+			while (this.Document.InputStream.Position != section.Size)
 			{
-				chunk = (int)(section.Size - this.Document.anob.Position);
+				chunk = (int)(section.Size - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
 			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
@@ -1310,7 +1310,7 @@ internal class PdfRewriter : System.IDisposable
 						entriesData.Write(generationBytes, 0, generationBytes.Length);
 					}
 				}
-				string filter = this.Document.ansp(section.Trailer);
+				string filter = this.Document.GetFilterName(section.Trailer);
 				int predictor = -1;
 				if (section.Trailer.DecodeParms != null)
 				{
@@ -1550,9 +1550,9 @@ internal class PdfRewriter : System.IDisposable
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+					sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
 				if (PdfUtil.aoqu(ref sectionData, "startxref"))
 				{
@@ -1629,7 +1629,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				else
 				{
-					this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 				}
 				long spaceCount = this.shifts[k][1] - 2L;
 				string paddingText = "\r\n";
@@ -1661,7 +1661,7 @@ internal class PdfRewriter : System.IDisposable
 						padding--;
 					}
 				}
-				if (this.Document.anob.Position != this.Document.anob.Length)
+				if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
 					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 				}
@@ -1729,7 +1729,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (!PdfUtil.aoqu(ref line, "startxref"))
 				{
-					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
 					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
@@ -1875,7 +1875,7 @@ internal class PdfRewriter : System.IDisposable
 					char ch = ' ';
 					while ("1234567890".IndexOf(ch) < 0)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						if ("1234567890".IndexOf(ch) < 0)
 						{
 							line.WriteByte(System.Convert.ToByte(ch));
@@ -1883,9 +1883,9 @@ internal class PdfRewriter : System.IDisposable
 					}
 					while ("1234567890".IndexOf(ch) > -1)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 					}
-					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
@@ -1908,31 +1908,31 @@ internal class PdfRewriter : System.IDisposable
 				line.Close();
 			}
 		}
-		if (this.Document.anob.Position <= offset)
+		if (this.Document.InputStream.Position <= offset)
 		{
-			while (this.Document.anob.Position != offset)
+			while (this.Document.InputStream.Position != offset)
 			{
-				chunk = (int)(offset - this.Document.anob.Position);
+				chunk = (int)(offset - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			this.Document.anob.Position = (long)objectEnd;
+			this.Document.InputStream.Position = (long)objectEnd;
 			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}
@@ -1944,13 +1944,13 @@ internal class PdfRewriter : System.IDisposable
 		string header = generation.ToString() + " 0 obj\n<<>>\nstream\n";
 		string footer = "\nendstream\nendobj";
 		int length = header.Length + 1 + footer.Length;
-		int dataLength = this.Document.ansm(target.Dictionary);
-		this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-		while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+		int dataLength = this.Document.GetStreamLength(target.Dictionary);
+		this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+		while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 		{
 		}
-		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-		this.Document.antc();
+		this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+		this.Document.ReadDictionary();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
 		{
@@ -1960,37 +1960,37 @@ internal class PdfRewriter : System.IDisposable
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		long objectEnd = this.Document.anob.Position;
+		long objectEnd = this.Document.InputStream.Position;
 		int delta = length - (int)(objectEnd - offset);
 		memoryStream.Close();
-		if (this.Document.anof)
+		if (this.Document.Repaired)
 		{
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
-			while (this.Document.anob.Position != offset)
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
+			while (this.Document.InputStream.Position != offset)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
-			this.Document.anob.Seek(objectEnd, System.IO.SeekOrigin.Begin);
+			this.Document.InputStream.Seek(objectEnd, System.IO.SeekOrigin.Begin);
 			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
 				255
 			}, 0, 1);
 			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -2010,13 +2010,13 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, generation, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -2033,26 +2033,26 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntriesWithShift(ref sections, offset, this, delta);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
 		for (int k = 0; k < sections.Count; k++)
 		{
 			XrefStreamWriter section = sections[k];
-			if (offset <= section.Size && this.Document.anob.Position <= offset)
+			if (offset <= section.Size && this.Document.InputStream.Position <= offset)
 			{
-				while (this.Document.anob.Position != offset)
+				while (this.Document.InputStream.Position != offset)
 				{
-					chunk = (int)(offset - this.Document.anob.Position);
+					chunk = (int)(offset - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = objectEnd;
+				this.Document.InputStream.Position = objectEnd;
 				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 				this.Output.Write(new byte[]
 				{
@@ -2060,14 +2060,14 @@ internal class PdfRewriter : System.IDisposable
 				}, 0, 1);
 				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 			}
-			while (this.Document.anob.Position != section.Size)
+			while (this.Document.InputStream.Position != section.Size)
 			{
-				chunk = (int)(section.Size - this.Document.anob.Position);
+				chunk = (int)(section.Size - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
 			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
@@ -2151,7 +2151,7 @@ internal class PdfRewriter : System.IDisposable
 						entriesData.Write(generationBytes, 0, generationBytes.Length);
 					}
 				}
-				string filter = this.Document.ansp(section.Trailer);
+				string filter = this.Document.GetFilterName(section.Trailer);
 				int predictor = -1;
 				if (section.Trailer.DecodeParms != null)
 				{
@@ -2391,9 +2391,9 @@ internal class PdfRewriter : System.IDisposable
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+					sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
 				if (PdfUtil.aoqu(ref sectionData, "startxref"))
 				{
@@ -2470,7 +2470,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				else
 				{
-					this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 				}
 				long spaceCount = this.shifts[k][1] - 2L;
 				string paddingText = "\r\n";
@@ -2495,7 +2495,7 @@ internal class PdfRewriter : System.IDisposable
 						padding--;
 					}
 				}
-				if (this.Document.anob.Position != this.Document.anob.Length)
+				if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
 					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
 				}
@@ -2563,7 +2563,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (!PdfUtil.aoqu(ref line, "startxref"))
 				{
-					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
 					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
@@ -2709,7 +2709,7 @@ internal class PdfRewriter : System.IDisposable
 					char ch = ' ';
 					while ("1234567890".IndexOf(ch) < 0)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						if ("1234567890".IndexOf(ch) < 0)
 						{
 							line.WriteByte(System.Convert.ToByte(ch));
@@ -2717,9 +2717,9 @@ internal class PdfRewriter : System.IDisposable
 					}
 					while ("1234567890".IndexOf(ch) > -1)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 					}
-					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
@@ -2742,19 +2742,19 @@ internal class PdfRewriter : System.IDisposable
 				line.Close();
 			}
 		}
-		if (this.Document.anob.Position <= offset)
+		if (this.Document.InputStream.Position <= offset)
 		{
-			while (this.Document.anob.Position != offset)
+			while (this.Document.InputStream.Position != offset)
 			{
-				chunk = (int)(offset - this.Document.anob.Position);
+				chunk = (int)(offset - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			this.Document.anob.Position = objectEnd;
+			this.Document.InputStream.Position = objectEnd;
 			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
@@ -2762,14 +2762,14 @@ internal class PdfRewriter : System.IDisposable
 			}, 0, 1);
 			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}

@@ -60,7 +60,7 @@ internal class ShadingBrushFactory
             if (coords == null)
             {
                 string text = shading.Dictionary["/Coords"];
-                text = document.antd(text);
+                text = document.ResolveIndirect(text);
                 coords = PdfUtil.aopu(text);
             }
             return coords;
@@ -189,7 +189,7 @@ internal class ShadingBrushFactory
         }
     }
 
-    public ShadingBrushFactory(int objectNumber, ref PdfDocument pdfDocument) : this(pdfDocument.anrh(objectNumber), ref pdfDocument)
+    public ShadingBrushFactory(int objectNumber, ref PdfDocument pdfDocument) : this(pdfDocument.GetStreamByNumber(objectNumber), ref pdfDocument)
     {
     }
 
@@ -205,7 +205,7 @@ internal class ShadingBrushFactory
         // same stream reuse it.
         if (shading.Dictionary["/MyAltColorSpace"] == null && shading.Dictionary["/ColorSpace"] != null)
         {
-            shading.Dictionary.Add("/MyAltColorSpace", pdfDocument.ansb(ref shading));
+            shading.Dictionary.Add("/MyAltColorSpace", pdfDocument.GetColorSpaceName(ref shading));
         }
         if (PdfUtil.aorb(shading.Dictionary["/MyAltColorSpace"], "/Separation"))
         {
@@ -480,9 +480,9 @@ internal class ShadingBrushFactory
         }
         if (startRgb.Length == 4 && endRgb.Length == 4)
         {
-            byte[] rgb = document.cgew.arks((byte)startRgb[0], (byte)startRgb[1], (byte)startRgb[2], (byte)startRgb[3]);
+            byte[] rgb = document.CmykConverter.ConvertPixel((byte)startRgb[0], (byte)startRgb[1], (byte)startRgb[2], (byte)startRgb[3]);
             startColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
-            rgb = document.cgew.arks((byte)endRgb[0], (byte)endRgb[1], (byte)endRgb[2], (byte)endRgb[3]);
+            rgb = document.CmykConverter.ConvertPixel((byte)endRgb[0], (byte)endRgb[1], (byte)endRgb[2], (byte)endRgb[3]);
             endColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
             return;
         }

@@ -746,7 +746,7 @@ internal class TextSegment : IComparable
 		{
 			return FixedArt;
 		}
-		return document.anrh(index);
+		return document.GetStreamByNumber(index);
 	}
 
 	public int CompareTo(object obj)

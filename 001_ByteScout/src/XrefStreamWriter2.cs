@@ -84,7 +84,7 @@ class XrefStreamWriter2
                             ms.Write(colgen, 0, colgen.Length);
                         }
 
-                        string flt = dd.Parser.GetFilter(obj.Trailer);
+                        string flt = dd.Document.GetFilterName(obj.Trailer);
                         int predictor = -1;
 
                         if (obj.Trailer.DecodeParms != null) predictor = obj.Trailer.DecodeParms[0].Predictor;
@@ -106,7 +106,7 @@ class XrefStreamWriter2
 
                         int len = (int)ms.Length;
                         ms.Close();
-                        len -= dd.Parser.GetLength(obj.Trailer);		//substract old ref len
+                        len -= dd.Document.GetStreamLength(obj.Trailer);		//substract old ref len
 
                         ret.Add(new long[] { obj.Size, len + 20 });
                         break;
@@ -196,7 +196,7 @@ class XrefStreamWriter2
                             ms.Write(colgen, 0, colgen.Length);
                         }
 
-                        string flt = dd.Parser.GetFilter(obj.Trailer);
+                        string flt = dd.Document.GetFilterName(obj.Trailer);
                         int predictor = -1;
 
                         if (obj.Trailer.DecodeParms != null) predictor = obj.Trailer.DecodeParms[0].Predictor;
@@ -219,7 +219,7 @@ class XrefStreamWriter2
                         int len = (int)ms.Length;
                         ms.Close();
 
-                        len -= dd.Parser.GetLength(obj.Trailer);		//substract old ref len
+                        len -= dd.Document.GetStreamLength(obj.Trailer);		//substract old ref len
 
                         ret.Add(new long[] { obj.Size, len + 20 });
                         break;

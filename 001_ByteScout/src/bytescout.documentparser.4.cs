@@ -146,7 +146,7 @@ internal class PatternColorSpace
 				if (patternStream.Dictionary["/BBox"] != null)
 				{
 					string box = patternStream.Dictionary["/BBox"];
-					box = document.antd(box);
+					box = document.ResolveIndirect(box);
 					double[] values = PdfUtil.aopu(box);
 					// Converts the corner pair x1 y1 x2 y2 into width and height; a reversed x
 					// pair is flipped so the width is never negative. Example: 100 0 40 50 becomes
@@ -176,7 +176,7 @@ internal class PatternColorSpace
 				if (patternStream.Dictionary["/Matrix"] != null)
 				{
 					string text = patternStream.Dictionary["/Matrix"];
-					text = document.antd(text);
+					text = document.ResolveIndirect(text);
 					double[] values = PdfUtil.aopu(text);
 					matrix[0, 0] = values[0];
 					matrix[0, 1] = values[1];
@@ -210,7 +210,7 @@ internal class PatternColorSpace
 					int objectNumber = 0;
 					if (parts.Length == 3 && parts[2] == "R" && PdfUtil.aopm(parts[0], ref objectNumber))
 					{
-						resources = document.anrb(objectNumber);
+						resources = document.GetObject(objectNumber);
 					}
 					else
 					{
@@ -239,7 +239,7 @@ internal class PatternColorSpace
 		{
 			if (parts[parts.Length - 1] == "R" && PdfUtil.aopm(parts[parts.Length - 3], ref objectNumber))
 			{
-				patternStream = document.anrh(objectNumber);
+				patternStream = document.GetStreamByNumber(objectNumber);
 				LoadPattern();
 				return;
 			}
@@ -273,11 +273,11 @@ internal class PatternColorSpace
 		}
 		else if (patternStream.Dictionary["/Shading"] != null)
 		{
-			shadingStream = document.anrh(PdfUtil.aopk(patternStream.Dictionary["/Shading"].Split(' ', '\n')[0]));
+			shadingStream = document.GetStreamByNumber(PdfUtil.aopk(patternStream.Dictionary["/Shading"].Split(' ', '\n')[0]));
 		}
 		// The resolved alternate colour space is added to the shading dictionary so later brush
 		// code can read it under this key.
-		shadingStream?.Dictionary.Add("/MyAltColorSpace", document.ansb(ref shadingStream));
+		shadingStream?.Dictionary.Add("/MyAltColorSpace", document.GetColorSpaceName(ref shadingStream));
 	}
 
 	public Brush CreateBrush(Color fillColor, Color strokeColor)
@@ -383,7 +383,7 @@ internal class PatternColorSpace
 				if (shadingStream.Dictionary["/Coords"] != null)
 				{
 					string text = shadingStream.Dictionary["/Coords"];
-					text = document.antd(text);
+					text = document.ResolveIndirect(text);
 					coords = PdfUtil.aopu(text);
 				}
 			}
@@ -516,7 +516,7 @@ internal class PatternColorSpace
 					double left = segmentMatrix[2, 0] + offsetX;
 					// int.MaxValue means the image stream is held on the segment instead of being
 					// an object number.
-					StreamObject imageStream = ((segment.index == int.MaxValue) ? segment.FixedArt : document.anrh(segment.index));
+					StreamObject imageStream = ((segment.index == int.MaxValue) ? segment.FixedArt : document.GetStreamByNumber(segment.index));
 					Bitmap image = ImageLoader.arpw(imageStream, document);
 					try
 					{

@@ -28,7 +28,7 @@ namespace ByteScout.DocumentParser
                     PdfUtil.aopm(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
-                    colorSpaceObject = Parser.anrh(iRef);
+                    colorSpaceObject = Parser.GetStreamByNumber(iRef);
                     var strFunc = "";
 
                     if (colorSpaceObject.Data != null)
@@ -66,7 +66,7 @@ namespace ByteScout.DocumentParser
                             var iIccRef = PdfUtil.aopk(itemSplit[1]);
 
                             colorSpaceObject = null;
-                            alternateSpace = Parser.anse(iIccRef);
+                            alternateSpace = Parser.GetIccColorSpace(iIccRef);
                         }
                     }
                     else
@@ -96,7 +96,7 @@ namespace ByteScout.DocumentParser
                     PdfUtil.aopm(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
-                    var color = Parser.anrh(iRef);
+                    var color = Parser.GetStreamByNumber(iRef);
                     if (color.Data != null)
                         aa = Encoding.ASCII.GetString(color.Data);
                     else
@@ -109,7 +109,7 @@ namespace ByteScout.DocumentParser
                         aa = aa.Substring(1, aa.Length - 2).Trim();
 
                     color = new StreamObject(-1, -1, new PdfDictionary("<</ColorSpace " + aa + ">>"), null);
-                    aa = Parser.ansb(ref color);
+                    aa = Parser.GetColorSpaceName(ref color);
                 }
                 else
                 {
@@ -120,7 +120,7 @@ namespace ByteScout.DocumentParser
                         aa = aa.Replace("\r", " ").Replace("\n", " ").Trim();
 
                         var color = new StreamObject(-1, -1, new PdfDictionary("<</ColorSpace " + aa + ">>"), null);
-                        aa = Parser.ansb(ref color);
+                        aa = Parser.GetColorSpaceName(ref color);
                     }
                 }
                 // Anything that is neither RGB nor CMYK counts as one output channel.
@@ -139,7 +139,7 @@ namespace ByteScout.DocumentParser
                 if (colorSpaceObject.Dictionary["/Range"] != null)
                 {
                     string strRange = colorSpaceObject.Dictionary["/Range"];
-                    strRange = PdfArrayParser.antd(strRange);
+                    strRange = PdfArrayParser.ResolveIndirect(strRange);
                     var dRange = PdfUtil.aopu(strRange);
                     // Index 0 is L and is never clipped here. Range gives the min and max for a,
                     // then for b, as four values.
@@ -150,7 +150,7 @@ namespace ByteScout.DocumentParser
                 }
 
                 string strWhitePoint = colorSpaceObject.Dictionary["/WhitePoint"];
-                strWhitePoint = PdfArrayParser.antd(strWhitePoint);
+                strWhitePoint = PdfArrayParser.ResolveIndirect(strWhitePoint);
                 var dWhitePoint = PdfUtil.aopu(strWhitePoint);
                 return XyzToSrgb(LabToXyz(aaa, dWhitePoint));
             }
