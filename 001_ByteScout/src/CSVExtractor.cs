@@ -333,11 +333,11 @@ internal class CsvExtractor : PdfExtractorBase2, IDocumentExtractor
 				if (KeepTemporaryFiles | doRepair)
 					AnalyzeScanInfo(extractedTextSamples.ToString());
 
-				if (doRepair && ScanInfo.RepairMode == AutoRepairMode.Repair && ScanInfo.NeedsOcr)
+				if (doRepair && ScanInfo.Info == AutoRepairMode.Analyzed && ScanInfo.IsReady)
 				{
 					OcrMode = OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
 					doRepair = false;
-					Pages2.Reset();
+					Pages2.DisposeAll();
 					pageCache = null;
 					continue;
 				}

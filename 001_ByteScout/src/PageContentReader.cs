@@ -417,7 +417,7 @@ internal partial class PageContentReader
                 if (((font.Kind == FontType.CIDFontType2 && !font.Dictionary.Contains("/CIDToGIDMap")) || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType2 && !font.DescendantFont.Dictionary.Contains("/CIDToGIDMap"))))
                 {
                     document.IsValid = false;
-                    document.AddMessage(ErrorMessages.aone);
+                    document.AddMessage(ErrorMessages.MissingCidToGidMap);
                 }
                 if ((font.Kind == FontType.CIDFontType0 || font.Kind == FontType.CIDFontType2 || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType0)) || (font.DescendantFont != null && font.DescendantFont.Kind == FontType.CIDFontType2))
                 {
@@ -426,7 +426,7 @@ internal partial class PageContentReader
                         if (font.Dictionary["/Encoding"] != "/Identity-H" && font.Dictionary["/Encoding"] != "/Identity-V")
                         {
                             document.IsValid = false;
-                            document.AddMessage(ErrorMessages.aonf);
+                            document.AddMessage(ErrorMessages.UnsupportedCMapEncoding);
                         }
                     }
                     else if (font.EncodingDictionary.Contains("/WMode"))
@@ -447,7 +447,7 @@ internal partial class PageContentReader
                                 if (writingMode != str[1])
                                 {
                                     document.IsValid = false;
-                                    document.AddMessage(ErrorMessages.aong);
+                                    document.AddMessage(ErrorMessages.WModeMismatch);
                                 }
                             }
                         }
@@ -461,14 +461,14 @@ internal partial class PageContentReader
                         {
                             document.IsValid = false;
                             string str = font.FontDescriptor == null || !font.FontDescriptor.Contains("/FontName") ? font.FontName : font.FontDescriptor["/FontName"];
-                            document.AddMessage(string.Format(ErrorMessages.aonh, (object)str));
+                            document.AddMessage(string.Format(ErrorMessages.FontNotEmbedded, (object)str));
                         }
                     }
                 }
                 if (font.Kind == FontType.Type1 && (font.FontDescriptor != null && !font.FontDescriptor.Contains("/CharSet")))
                 {
                     document.IsValid = false;
-                    document.AddMessage(ErrorMessages.aoni);
+                    document.AddMessage(ErrorMessages.MissingCharSet);
                 }
             }
         }

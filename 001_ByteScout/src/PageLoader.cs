@@ -11,7 +11,7 @@ internal class PageLoader : PdfExtractorBase {
         get {
             if (pages == null && document != null) {
                 pages = new DisposableList<BlockLayout>(ImageObject.CreateAll(document));
-                pages.OwnsItems = ExtractionMode == ContentKind.DocumentLevel;
+                pages.OwnsItems = ExtractionMode == ContentKind.Owned;
             }
 
             return pages;

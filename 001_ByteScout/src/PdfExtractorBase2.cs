@@ -77,7 +77,7 @@ internal abstract class PdfExtractorBase2 : PdfExtractorBase, ITextExtractionOpt
 			if (pageCache == null && document != null)
 			{
 				pageCache = new DisposableList<BlockLayout>(ImageObject.CreateAll(document));
-				pageCache.OwnsItems = ExtractionMode == ContentKind.Default;
+				pageCache.OwnsItems = ExtractionMode == ContentKind.Owned;
 			}
 			return pageCache;
 		}

@@ -213,11 +213,11 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
 
                 if (KeepTemporaryFiles || needRepairPass)
                     AnalyzeScanInfo(pageText);
-                if (needRepairPass && ScanInfo.Direction == AutoRepairMode.RightToLeft && ScanInfo.IsReady)
+                if (needRepairPass && ScanInfo.Info == AutoRepairMode.Analyzed && ScanInfo.IsReady)
                 {
                     OcrMode = OCRMode.TextFromImagesAndVectorsAndRepairedFonts;
                     needRepairPass = false;
-                    Pages2.ReleaseAll();
+                    Pages2.DisposeAll();
                     pageCache = null;
 
                     continue;

@@ -8,78 +8,78 @@ using System.IO;
 
 internal interface ITextExtractionOptions : IDocumentOptions
 {
-	double MarginLeft { get; set; }
-	double MarginTop { get; set; }
-	Int32 PageWidth { get; set; }
-	Int32 PageHeight { get; set; }
-	bool KeepLayout { get; set; }
-	bool DetectTables { get; set; }
-	bool MergeLines { get; set; }
-	bool RemoveHeaders { get; set; }
-	bool RemoveFooters { get; set; }
-	Bytescout.PDFExtractor.LineGroupingMode LineGrouping { get; set; }
-	Bytescout.PDFExtractor.ColumnDetectionMode ColumnDetection { get; set; }
-	bool SplitColumns { get; set; }
-	float ColumnSpacing { get; set; }
+	double XTolerance { get; set; }
+	double YTolerance { get; set; }
+	Int32 ColumnOverlap { get; set; }
+	Int32 RowOverlap { get; set; }
+	bool DetectRightToLeft { get; set; }
+	bool ExtractInvisibleText { get; set; }
+	bool ExtractShadowText { get; set; }
+	bool ExtractAnnotationText { get; set; }
+	bool AlignToHeader { get; set; }
+	Bytescout.PDFExtractor.LineGroupingMode LineGroupingMode { get; set; }
+	Bytescout.PDFExtractor.ColumnDetectionMode ColumnDetectionMode { get; set; }
+	bool ReconstructTables { get; set; }
+	float ColumnSpacingRatio { get; set; }
 	Bytescout.PDFExtractor.ColumnDetectionByTextAlignment ColumnAlignment { get; set; }
-	bool PreserveSpaces { get; set; }
-	bool TrimWhitespace { get; set; }
-	bool JoinHyphenated { get; set; }
-	bool ExtractImages { get; set; }
-	bool ExtractAnnotations { get; set; }
-	Int32 PageLimit { get; set; }
-	Bytescout.PDFExtractor.RotationAngle Rotation { get; set; }
-	bool IncludeHidden { get; set; }
-	bool IncludeBookmarks { get; set; }
-	bool ShowDebugBoxes { get; set; }
-	bool UseCache { get; set; }
-	bool SortByPosition { get; set; }
-	bool LogProgress { get; set; }
+	bool ConsiderFontNames { get; set; }
+	bool ConsiderFontSizes { get; set; }
+	bool ConsiderFontColors { get; set; }
+	bool ConsiderBackgroundColors { get; set; }
+	bool ConsiderVerticalBorders { get; set; }
+	Int32 CodePage { get; set; }
+	Bytescout.PDFExtractor.RotationAngle RotationAngle { get; set; }
+	bool PreserveFormatting { get; set; }
+	bool LegacyDetectLines { get; set; }
+	bool TrimCellText { get; set; }
+	bool ConsiderHorizontalBorders { get; set; }
+	bool UnwrapCells { get; set; }
+	bool RemoveHyphenation { get; set; }
 
-	void SetPageRotation(Int32 nRotation);
+	void DisposePage(Int32 nRotation);
 
 	/// <summary>
-	/// ColumnBounds and Metadata are read-only, while RowBounds can also be set.
+	/// DetectedColumns and ScanInfo are read-only, while CustomColumns can also be set.
 	/// </summary>
-	double[] ColumnBounds { get; }
+	double[] DetectedColumns { get; }
 
-	double[] RowBounds { get; set; }
+	double[] CustomColumns { get; set; }
 
-	bool AutoDeskew { get; set; }
+	bool ReplaceMultipleSpaces { get; set; }
 
-	bool UseOcr { get; set; }
+	bool KeepTemporaryFiles { get; set; }
 
-	ViewState Metadata { get; }
+	ViewState ScanInfo { get; }
 
-	float Scale { get; set; }
+	float ScanThreshold { get; set; }
 
-	bool IsEnabled2 { get; set; }
+	bool NormalizeText { get; set; }
 
-	void AddText(String sText, bool bfBold, bool bfNewLine);
+	void AddPatternFilter(String sText, bool bfBold, bool bfNewLine);
 
-	void AddText(String sText, String sFontName, bool bfBold, bool bfNewLine);
+	void AddReplaceFilter(String sText, String sFontName, bool bfBold, bool bfNewLine);
 
-	void AddText(String sText, Int32 nFontSize, bool bfNewLine);
+	void AddColorFilter(String sText, Int32 nFontSize, bool bfNewLine);
 
-	void AddText(String sText, Int32 nX, Int32 nY, Int32 nWidth, Int32 nHeight, bool bfNewLine);
+	void AddArgbColorFilter(String sText, Int32 nX, Int32 nY, Int32 nWidth, Int32 nHeight, bool bfNewLine);
 
 	/// <summary>
 	/// This overload is hidden from COM, so COM clients cannot pass a text colour through AddText.
 	/// </summary>
 	[ComVisible(false)]
-	void AddText(String sText, Int32 nFontSize, Color clrText, bool bfNewLine);
+	void AddNamedColorFilter(String sText, Int32 nFontSize, Color clrText, bool bfNewLine);
 
-	void ClearPage();
+	void ClearFilters();
 
-	void WriteRow(object[] arrValues);
+	void SetCustomColumns(object[] arrValues);
 
 	/// <summary>
 	/// Hidden from COM, so page images reach only .NET callers.
 	/// </summary>
 	[ComVisible(false)]
-	Bitmap GetPageImage(Int32 nPageNumber);
+	Bitmap RenderPage(Int32 nPageNumber);
 
-	void SetPageTitle(Int32 nPageNumber, String sTitle);
+	void SavePageImage(Int32 nPageNumber, String sTitle);
 }
 
 /// <summary>
@@ -88,84 +88,84 @@ internal interface ITextExtractionOptions : IDocumentOptions
 /// </summary>
 internal interface IDocumentExtractor
 {
-	String FileName { get; set; }
-	String Title { get; set; }
-	bool IsReadOnly { get; set; }
-	bool IsCompressed { get; set; }
-	String Password { get; set; }
-	bool AutoClose { get; set; }
-	bool KeepOpen { get; set; }
+	String CsvSeparator { get; set; }
+	String CsvQuote { get; set; }
+	bool AllowStandalonePunctuation { get; set; }
+	bool SameColumnCount { get; set; }
+	String PageSeparator { get; set; }
+	bool DetectUnderline { get; set; }
+	bool DetectStrikeout { get; set; }
 
-	String ReadText();
+	String ExtractText();
 
-	String ReadText(Int32 nStartPage, Int32 nEndPage);
+	String ExtractRange(Int32 nStartPage, Int32 nEndPage);
 
-	String ReadText(String sPageRange);
-
-	[ComVisible(false)]
-	String ReadText(IList<int> PageNumbers);
-
-	String ReadLine(Int32 nIndex);
-
-	void WriteText(String sTargetFilePath);
+	String ExtractRange(String sPageRange);
 
 	[ComVisible(false)]
-	void WriteText(String sTargetFilePath, System.Text.Encoding encoding);
+	String ExtractPages(IList<int> PageNumbers);
 
-	void WriteText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath);
+	String ExtractPage2(Int32 nIndex);
 
-	[ComVisible(false)]
-	void WriteText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath, System.Text.Encoding encoding);
-
-	void WriteText(String sPageRange, String sTargetFilePath);
+	void SaveText(String sTargetFilePath);
 
 	[ComVisible(false)]
-	void WriteText(String sPageRange, String sTargetFilePath, System.Text.Encoding encoding);
+	void SaveText(String sTargetFilePath, System.Text.Encoding encoding);
+
+	void SaveText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void WriteText(IList<int> PageNumbers, String sTargetFilePath);
+	void SaveText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath, System.Text.Encoding encoding);
+
+	void SaveText(String sPageRange, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void WriteText(IList<int> PageNumbers, String sTargetFilePath, System.Text.Encoding encoding);
+	void SaveText(String sPageRange, String sTargetFilePath, System.Text.Encoding encoding);
+
+	[ComVisible(false)]
+	void SaveText(IList<int> PageNumbers, String sTargetFilePath);
+
+	[ComVisible(false)]
+	void SaveText(IList<int> PageNumbers, String sTargetFilePath, System.Text.Encoding encoding);
 
 	/// <summary>
 	/// In this interface every Stream overload is hidden from COM, so COM clients write output
 	/// through WriteText to a file path.
 	/// </summary>
 	[ComVisible(false)]
-	void WriteStream(System.IO.Stream TargetStream);
+	void SaveToStream(System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void WriteStream(System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void SaveToStream(System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
 	[ComVisible(false)]
-	void WriteStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream);
+	void SaveToStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void WriteStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void SaveToStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
 	[ComVisible(false)]
-	void WriteStream(String sPageRange, System.IO.Stream TargetStream);
+	void SaveToStream(String sPageRange, System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void WriteStream(String sPageRange, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void SaveToStream(String sPageRange, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
 	[ComVisible(false)]
-	void WriteStream(IList<int> PageNumbers, System.IO.Stream TargetStream);
+	void SaveToStream(IList<int> PageNumbers, System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void WriteStream(IList<int> PageNumbers, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void SaveToStream(IList<int> PageNumbers, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
-	void WriteTextAt(Int32 nPageNumber, String sTargetFilePath);
-
-	[ComVisible(false)]
-	void WriteTextAt(Int32 nPageNumber, String sTargetFilePath, System.Text.Encoding encoding);
+	void SavePage(Int32 nPageNumber, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void WriteStreamAt(Int32 nPageNumber, System.IO.Stream TargetStream);
+	void SavePage(Int32 nPageNumber, String sTargetFilePath, System.Text.Encoding encoding);
 
 	[ComVisible(false)]
-	void WriteStreamAt(Int32 nPageNumber, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void SavePageToStream(Int32 nPageNumber, System.IO.Stream TargetStream);
+
+	[ComVisible(false)]
+	void SavePageToStream(Int32 nPageNumber, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 }
 
 internal interface Element3
@@ -228,95 +228,95 @@ internal interface IDataSource
 /// </summary>
 internal interface ITextExtractor
 {
-	Block RootLine { get; }
+	Block CurrentPage { get; }
 
-	bool IsOpen { get; set; }
+	bool WholeWordMatch { get; set; }
 
-	bool IsValid { get; set; }
+	bool Multiline { get; set; }
 
-	Int32 PageCount { get; set; }
+	Int32 ResultLimit { get; set; }
 
-	String Source { get; set; }
+	String Prefix { get; set; }
 
-	ExtractionMode ParseMode { get; set; }
+	ExtractionMode TextMode { get; set; }
 
-	String Language { get; set; }
+	String PageSeparator { get; set; }
 
-	String ExtractText();
+	String GetText();
 
-	String ExtractText(Int32 nStartPage, Int32 nEndPage);
+	String GetText(Int32 nStartPage, Int32 nEndPage);
 
-	String ExtractText(String sPageRange);
-
-	[ComVisible(false)]
-	String ExtractText(IList<int> PageNumbers);
-
-	String GetPageText(Int32 nPageNumber);
-
-	void SaveText(String sTargetFilePath);
+	String GetText(String sPageRange);
 
 	[ComVisible(false)]
-	void SaveText(String sTargetFilePath, System.Text.Encoding encoding);
+	String GetText(IList<int> PageNumbers);
 
-	void SaveText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath);
+	String GetTextFrom(Int32 nPageNumber);
 
-	[ComVisible(false)]
-	void SaveText(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath, System.Text.Encoding encoding);
-
-	void SaveText(String sPageRange, String sTargetFilePath);
+	void RecognizeTextAndSaveToFile(String sTargetFilePath);
 
 	[ComVisible(false)]
-	void SaveText(String sPageRange, String sTargetFilePath, System.Text.Encoding encoding);
+	void RecognizeTextAndSaveToFile(String sTargetFilePath, System.Text.Encoding encoding);
+
+	void RecognizeTextAndSaveToFile(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void SaveText(IList<int> PageNumbers, String sTargetFilePath);
+	void RecognizeTextAndSaveToFile(Int32 nStartPage, Int32 nEndPage, String sTargetFilePath, System.Text.Encoding encoding);
+
+	void RecognizeTextAndSaveToFile(String sPageRange, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void SaveText(IList<int> PageNumbers, String sTargetFilePath, System.Text.Encoding encoding);
-
-	void SaveStream(System.IO.Stream TargetStream);
+	void RecognizeTextAndSaveToFile(String sPageRange, String sTargetFilePath, System.Text.Encoding encoding);
 
 	[ComVisible(false)]
-	void SaveStream(System.IO.Stream TargetStream, System.Text.Encoding encoding);
-
-	void SaveStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream);
+	void RecognizeTextAndSaveToFile(IList<int> PageNumbers, String sTargetFilePath);
 
 	[ComVisible(false)]
-	void SaveStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void RecognizeTextAndSaveToFile(IList<int> PageNumbers, String sTargetFilePath, System.Text.Encoding encoding);
 
-	void SaveStream(String sPageRange, System.IO.Stream TargetStream);
-
-	[ComVisible(false)]
-	void SaveStream(String sPageRange, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void RecognizeTextAndSaveToStream(System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void SaveStream(IList<int> PageNumbers, System.IO.Stream TargetStream);
+	void RecognizeTextAndSaveToStream(System.IO.Stream TargetStream, System.Text.Encoding encoding);
+
+	void RecognizeTextAndSaveToStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void SaveStream(IList<int> PageNumbers, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void RecognizeTextAndSaveToStream(Int32 nStartPage, Int32 nEndPage, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
-	void SaveTextAt(Int32 nPageNumber, String sTargetFilePath);
-
-	[ComVisible(false)]
-	void SaveTextAt(Int32 nPageNumber, String sTargetFilePath, System.Text.Encoding encoding);
-
-	void SaveStreamAt(Int32 nPageNumber, System.IO.Stream TargetStream);
+	void RecognizeTextAndSaveToStream(String sPageRange, System.IO.Stream TargetStream);
 
 	[ComVisible(false)]
-	void SaveStreamAt(Int32 nPageNumber, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+	void RecognizeTextAndSaveToStream(String sPageRange, System.IO.Stream TargetStream, System.Text.Encoding encoding);
 
-	bool Search(Int32 nPageNumber, String sPattern, bool bfCaseSensitive);
+	[ComVisible(false)]
+	void RecognizeTextAndSaveToStream(IList<int> PageNumbers, System.IO.Stream TargetStream);
+
+	[ComVisible(false)]
+	void RecognizeTextAndSaveToStream(IList<int> PageNumbers, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+
+	void RecognizeTextFromPageAndSaveToFile(Int32 nPageNumber, String sTargetFilePath);
+
+	[ComVisible(false)]
+	void RecognizeTextFromPageAndSaveToFile(Int32 nPageNumber, String sTargetFilePath, System.Text.Encoding encoding);
+
+	void RecognizeTextFromPageAndSaveToStream(Int32 nPageNumber, System.IO.Stream TargetStream);
+
+	[ComVisible(false)]
+	void RecognizeTextFromPageAndSaveToStream(Int32 nPageNumber, System.IO.Stream TargetStream, System.Text.Encoding encoding);
+
+	bool FindLocation(Int32 nPageNumber, String sPattern, bool bfCaseSensitive);
 
 	/// <summary>
 	/// Hidden from COM, so COM callers can only choose case sensitivity and not other regex
 	/// options.
 	/// </summary>
 	[ComVisible(false)]
-	bool Search(Int32 nPageNumber, String sPattern, RegexOptions Options);
+	bool FindLocation(Int32 nPageNumber, String sPattern, RegexOptions Options);
 
-	bool IsEmpty();
+	bool FindNextLocation();
 
-	Block[] FindLines(Int32 nPageNumber, String sPattern, bool bfCaseSensitive);
+	Block[] FindAllLocations(Int32 nPageNumber, String sPattern, bool bfCaseSensitive);
 
 	String FindText(Int32 nPageNumber, String sPattern, bool bfCaseSensitive);
 }
