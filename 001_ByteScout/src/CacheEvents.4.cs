@@ -67,8 +67,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			throw new ArgumentException(ResourceStrings.DecodeString("", 60822));
 		}
 		WriteHeaderRow();
-		string[] fileNames = new string[Items.Sheets.circ];
-		string[] sheetNames = new string[Items.Sheets.circ];
+		string[] fileNames = new string[Items.Sheets.Count];
+		string[] sheetNames = new string[Items.Sheets.Count];
 		string baseName = Path.GetFileNameWithoutExtension(path);
 		string extension = Path.GetExtension(path);
 		string directory = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -76,7 +76,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			extension = ResourceStrings.DecodeString("", 63267);
 		}
-		for (int i = 0; i < Items.Sheets.circ; i++)
+		for (int i = 0; i < Items.Sheets.Count; i++)
 		{
 			sheetNames[i] = Items.Sheets[i].cipr;
 			if (i == 0)
@@ -96,12 +96,12 @@ internal partial class CacheEvents : IDisposable, IDataSink
 				});
 			}
 		}
-		Items.bexv = new NodeIndex();
-		Items.bexw = new UniqueItemList4();
-		Items.RemapStyleIndices(Items.bexv, Items.bexw);
+		Items.FontIndex = new NodeIndex();
+		Items.FormatIndex = new UniqueItemList4();
+		Items.RemapStyleIndices(Items.FontIndex, Items.FormatIndex);
 		try
 		{
-			for (int n = 0; n < Items.Sheets.circ; n++)
+			for (int n = 0; n < Items.Sheets.Count; n++)
 			{
 				StreamWriter writer = new StreamWriter(fileNames[n], false, Encoding.UTF8);
 				try
@@ -123,8 +123,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		}
 		finally
 		{
-			Items.bexv = null;
-			Items.bexw = null;
+			Items.FontIndex = null;
+			Items.FormatIndex = null;
 		}
 		return fileNames;
 	}

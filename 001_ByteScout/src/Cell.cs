@@ -35,6 +35,7 @@ internal class Cell : CellFormatTarget
 	private bool calculating;
 
 	private IndexList nameReferences;
+	private string comment;
 	private CellList dependents;
 	private DataValidation validation;
 	private EeqSequence conditionalFormats;
@@ -641,6 +642,41 @@ internal class Cell : CellFormatTarget
 		}
 	}
 
+	public bool FontShadow
+	{
+		get { return fontFormat.Shadow; }
+		set { fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value)); }
+	}
+
+	/// <summary>
+	/// The cell's comment (note). A cell with a comment is listed in the sheet's Addresses, the
+	/// cells CellRange.SpecialCells gives for comments; an empty or null comment takes it off.
+	/// </summary>
+	public string Comment
+	{
+		get { return comment; }
+		set
+		{
+			bool had = !string.IsNullOrEmpty(comment);
+			comment = value;
+			bool has = !string.IsNullOrEmpty(value);
+			if (has && !had)
+			{
+				if (worksheet.Addresses == null)
+					worksheet.Addresses = new FemList();
+				worksheet.Addresses.Add(new CellAddress(row, column));
+			}
+			else if (!has && had && worksheet.Addresses != null)
+			{
+				for (int i = worksheet.Addresses.Count - 1; i >= 0; i--)
+				{
+					if (worksheet.Addresses[i].Row == row && worksheet.Addresses[i].Column == column)
+						worksheet.Addresses.RemoveAt(i);
+				}
+			}
+		}
+	}
+
 	// ---- cell format ----
 
 	public BorderFormat2 Borders
@@ -658,6 +694,45 @@ internal class Cell : CellFormatTarget
 	{
 		get { return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId); }
 		set { SetFormat(new BorderFormat2(borderFormat, borderFormat.Flag, worksheet.Workbook.Names.AddString(value))); }
+	}
+
+	/// <summary>
+	/// The kind of the cell's number format, from the built-in format ids of the BIFF format table:
+	/// 0 general; 1-4, 11-13, 37-40 and 48 numbers; 5-8, 42 and 44 currency; 9-10 percent; 14-22 and
+	/// 45-47 dates and times. Any other (custom) format is Unsupported. Setting a kind gives the cell
+	/// the built-in format 0, 2 (0.00), 7 (currency with decimals), 10 (0.00%) or 14 (date).
+	/// </summary>
+	public BorderStyleKind BorderKind
+	{
+		get
+		{
+			ushort id = borderFormat.NumberFormatId;
+			if (id == 0)
+				return BorderStyleKind.GeneralFormat;
+			if ((id >= 1 && id <= 4) || (id >= 11 && id <= 13) || (id >= 37 && id <= 40) || id == 48)
+				return BorderStyleKind.Number;
+			if ((id >= 5 && id <= 8) || id == 42 || id == 44)
+				return BorderStyleKind.Currency;
+			if (id == 9 || id == 10)
+				return BorderStyleKind.Percent;
+			if ((id >= 14 && id <= 22) || (id >= 45 && id <= 47))
+				return BorderStyleKind.Date;
+			return BorderStyleKind.Unsupported;
+		}
+		set
+		{
+			ushort id;
+			switch (value)
+			{
+				case BorderStyleKind.GeneralFormat: id = 0; break;
+				case BorderStyleKind.Number: id = 2; break;
+				case BorderStyleKind.Currency: id = 7; break;
+				case BorderStyleKind.Percent: id = 10; break;
+				case BorderStyleKind.Date: id = 14; break;
+				default: return;
+			}
+			SetFormat(new BorderFormat2(borderFormat, borderFormat.Flag, id));
+		}
 	}
 
 	public bool Locked

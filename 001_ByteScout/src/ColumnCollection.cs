@@ -71,7 +71,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.EditObjects) != ProtectionFlags.EditObjects)
+         while ((this.worksheet.Permissions & ProtectionFlags.InsertColumns) != ProtectionFlags.InsertColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -83,7 +83,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.InsertDeleteRows) != ProtectionFlags.InsertDeleteRows)
+         while ((this.worksheet.Permissions & ProtectionFlags.DeleteColumns) != ProtectionFlags.DeleteColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -96,7 +96,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       this.worksheet.ProtectionState = 0;
       // move cells
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          if (this.worksheet.Rows[i].LastMarkedRow < index)
          {
@@ -113,9 +113,9 @@ internal class ColumnCollection : ColumnCollectionBase
          // apply formatting
          for (int j = index; j < index + count; j++)
          {
-            if (this.worksheet.Rows[i].becp != this.worksheet.Workbook.Fonts[0])
+            if (this.worksheet.Rows[i].font != this.worksheet.Workbook.Fonts[0])
             {
-               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].becp;
+               this.worksheet.Rows[i][j].fontFormat = this.worksheet.Rows[i].font;
             }
             if (this.worksheet.Rows[i].borderFormat != this.worksheet.Workbook.CellFormats[0])
             {
@@ -139,7 +139,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       // move ranges
-      for (int i = 0; i < this.worksheet.Shapes.claq; i++)
+      for (int i = 0; i < this.worksheet.Shapes.Count; i++)
       {
          if (index <= this.worksheet.Shapes[i].LastColumn)
          {
@@ -164,7 +164,7 @@ internal class ColumnCollection : ColumnCollectionBase
          this.columns[j].Index += count;
       }
       // update cells' index
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
@@ -187,7 +187,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       this.worksheet.ProtectionState = 0;
       // cut cells
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          if (last <= this.worksheet.Rows[i].LastMarkedRow)
          {
@@ -201,7 +201,7 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       // cut ranges
-      for (int i = this.worksheet.Shapes.claq - 1; i >= 0; i--)
+      for (int i = this.worksheet.Shapes.Count - 1; i >= 0; i--)
       {
          if (first <= this.worksheet.Shapes[i].LastColumn)
          {
@@ -235,7 +235,7 @@ internal class ColumnCollection : ColumnCollectionBase
                }
                else
                {
-                  this.worksheet.Shapes.bmls(i);
+                  this.worksheet.Shapes.RemoveAt(i);
                }
             }
          }
@@ -250,7 +250,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
 
       // update cells' index
-      for (int i = 0; i < this.worksheet.Rows.rows.ckef; i++)
+      for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
@@ -317,6 +317,14 @@ internal class ColumnCollection : ColumnCollectionBase
       this.needsRecalc = false;
    }
 
+   public int Count
+   {
+      get
+      {
+         return this.columns.Count;
+      }
+   }
+
    public int FirstDirtyIndex
    {
       get
@@ -371,7 +379,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          // the whole worksheet is affected
          startRow = 0;
-         endRow = this.worksheet.Rows.rows.ckef - 1;
+         endRow = this.worksheet.Rows.rows.Count - 1;
          if (this.columns.Count >= firstColumn)
          {
             moveColumns = true; // columns have to be moved too
@@ -470,7 +478,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
       // sort
       RowComparer comparer = new RowComparer(order[0], reference1, collation1, order[1], reference2, collation2, order[2], reference3, collation3, ascending);
-      keys.rows.bjqi(0, keys.rows.ckef, comparer);
+      keys.rows.SortRange(0, keys.rows.Count, comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;
@@ -481,7 +489,7 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          // the whole worksheet is affected
          startRow = 0;
-         endRow = this.worksheet.Rows.rows.ckef - 1;
+         endRow = this.worksheet.Rows.rows.Count - 1;
          if (columns.Count >= firstColumn)
          {
             moveColumns = true; // columns have to be moved too
@@ -491,7 +499,7 @@ internal class ColumnCollection : ColumnCollectionBase
             }
          }
       }
-      for (int k = 0; k < keys.rows.ckef; k++)
+      for (int k = 0; k < keys.rows.Count; k++)
       {
          int cellIndex = keys[k].SheetRow;
          if (cellIndex == firstColumn + k)

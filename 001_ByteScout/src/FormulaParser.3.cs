@@ -24,9 +24,9 @@ internal partial class FormulaParser
 		{
 			RangeIndexToken rangeIndex = (RangeIndexToken)Token3.ParseToken(tokens, position);
 			uint firstIndex = rangeIndex.FirstIndex, lastIndex = rangeIndex.LastIndex;
-			if (cell.Worksheet.Filter.Contains(firstIndex.ToString() + ":" + lastIndex.ToString()))
+			if (cell.Worksheet.Filter.ContainsKey(firstIndex.ToString() + ":" + lastIndex.ToString()))
 			{
-				formula = cell.Worksheet.Filter[firstIndex.ToString() + ":" + lastIndex.ToString()].Tokens;
+				formula = cell.Worksheet.Filter[firstIndex.ToString() + ":" + lastIndex.ToString()].Payload;
 				if (cell.Row - firstIndex != 0)
 					rowOffset = (int)(cell.Row - firstIndex);
 				else
@@ -83,16 +83,16 @@ internal partial class FormulaParser
 					return cell.Worksheet[address.Row, (int)area.ColumnFirst].Value;
 				else if (area.RowLast - area.RowFirst == 0 && address.Column >= area.ColumnFirst && address.Column <= area.ColumnLast)
 					return cell.Worksheet[(int)area.RowFirst, address.Column].Value;
-				else return FormulaError.ValueOverflow;
+				else return FormulaError.Value;
 			}
 		}
 		else if (result is AreaReferenceToken)
 		{
 			AreaReferenceToken reference = (AreaReferenceToken)result;
-			int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(reference.ExternalSheetIndex);
+			int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(reference.ExternalSheetIndex);
 			if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 			{
-				Worksheet sheet = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.ExternalSheetIndex)];
+				Worksheet sheet = cell.Worksheet.Workbook.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
 				if (shared)
 				{
 					return sheet[(int)(reference.RowFirst + rowOffset), (int)(reference.ColumnFirst + columnOffset)];
@@ -104,17 +104,17 @@ internal partial class FormulaParser
 						return sheet[address.Row, (int)reference.ColumnFirst].Value;
 					else if (reference.RowLast - reference.RowFirst == 0 && address.Column >= reference.ColumnFirst && address.Column <= reference.ColumnLast)
 						return sheet[(int)reference.RowFirst, address.Column].Value;
-					else return FormulaError.ValueOverflow;
+					else return FormulaError.Value;
 				}
 			}
 			else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 			{
 				Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
 				CacheEvents loader = new CacheEvents();
-				loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-				loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+				loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+				loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 				loader.LoadFile(book.RawText);
-				Worksheet sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.ExternalSheetIndex)];
+				Worksheet sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
 				if (shared)
 				{
 					return sheet[(int)(reference.RowFirst + rowOffset), (int)(reference.ColumnFirst + columnOffset)];
@@ -126,7 +126,7 @@ internal partial class FormulaParser
 						return sheet[address.Row, (int)reference.ColumnFirst].Value;
 					else if (reference.RowLast - reference.RowFirst == 0 && address.Column >= reference.ColumnFirst && address.Column <= reference.ColumnLast)
 						return sheet[(int)reference.RowFirst, address.Column].Value;
-					else return FormulaError.ValueOverflow;
+					else return FormulaError.Value;
 				}
 			}
 			else return result;
@@ -208,14 +208,14 @@ internal partial class FormulaParser
 					else if (token.RecordKind == Key.NameX || token.RecordKind == Key.NameXV || token.RecordKind == Key.NameXA)
 					{
 						RangeRecord3 nameX = (RangeRecord3)token;
-						Descriptor book = cell.Worksheet.Workbook.FunctionNames[cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(nameX.StartIndex)];
+						Descriptor book = cell.Worksheet.Workbook.FunctionNames[cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(nameX.StartIndex)];
 						if (book.Kind == CellKind2.AddIn)
 						{
 							BiffRecord entry = book.GetEntry(nameX.EndIndex);
 							if (entry != null && entry is TextRecord) stack.Push(((TextRecord)entry).Text);
 							else break;
 						}
-						else if (book.Kind == CellKind2.Linked)
+						else if (book.Kind == CellKind2.OleLink)
 						{
 							string linkPath = book.RawText;
 							if (linkPath.LastIndexOf('\\') >= 0)
@@ -235,11 +235,11 @@ internal partial class FormulaParser
 							sheetReference = sheetReference.Trim('!');
 							if (fileName != null && fileName.Length > 0 && sheetReference.Length > 0)
 							{
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									Workbook linkedBook = loader.Items;
 									string sheetPart = sheetReference.Substring(0, sheetReference.LastIndexOf('!'));
@@ -265,7 +265,7 @@ internal partial class FormulaParser
 							}
 							else
 							{
-								stack.Push(FormulaError.NameOverflow);
+								stack.Push(FormulaError.Name);
 								break;
 							}
 						}
@@ -274,10 +274,10 @@ internal partial class FormulaParser
 							StringBuilder path = new StringBuilder();
 							if (book.RawText.Substring(book.RawText.Length - 4).ToLower() == ".dll")
 							{
-								if (cell.Worksheet.Workbook.Owner.Info.ThrowOnError || changedHandler != null)
+								if (cell.Worksheet.Workbook.Cache.Info.ThrowOnError || changedHandler != null)
 									throw new Bytescout.Spreadsheet.FormulaCalculationException("Unable to calculate formula.");
 								else
-									return FormulaError.NameOverflow;
+									return FormulaError.Name;
 							}
 							path.Append(book.RawText);
 							path.Append('!');
@@ -306,11 +306,11 @@ internal partial class FormulaParser
 						MultiRangeEntry reference = (MultiRangeEntry)token;
 						try
 						{
-							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(reference.Identifier);
+							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(reference.Identifier);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
 								EgkList sheets = new EgkList();
-								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
 								}
@@ -319,15 +319,15 @@ internal partial class FormulaParser
 							else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 							{
 								Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-								string fileName = book.ResolveText(cell.Worksheet.Workbook.BasePath);
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								string fileName = book.ResolveText(cell.Worksheet.Workbook.SourceName);
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									EgkList loadedSheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
 									}
@@ -336,16 +336,16 @@ internal partial class FormulaParser
 								else
 								{
 									EgkList sheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
-										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
+										RecordCollection records = book.Bindings[sheetIndex];
 										for (int recordIndex = 0; recordIndex < records.Count; recordIndex++)
 										{
-											if (reference.Row == records[recordIndex].Row && reference.Column >= records[recordIndex].FirstColumn && reference.Column <= records[recordIndex].LastColumn)
+											if (reference.Row == records[recordIndex].TotalLength2 && reference.Column >= records[recordIndex].DataOffset && reference.Column <= records[recordIndex].ItemCount)
 											{
 												sheets[sheets.Count - 1].GetCell((int)reference.Row, (int)reference.Column).Value =
-														records[recordIndex].GetValue((int)reference.Column);
+														records[recordIndex].ReadValue((int)reference.Column);
 											}
 										}
 									}
@@ -353,13 +353,13 @@ internal partial class FormulaParser
 								}
 							}
 							Cell target = reference.Cells[0][(int)reference.Row, (int)reference.Column];
-							if (target.Kind == CellKind.SheetFormula) target.Calculate();
+							if (target.Kind == CellKind.Formula) target.Calculate();
 							reference.SetValue(target.Value);
 							stack.Push(reference);
 						}
 						catch (IndexOutOfRangeException)
 						{
-							stack.Push(FormulaError.ReferenceOverflow);
+							stack.Push(FormulaError.Reference);
 						}
 					}
 					else if (token.RecordKind == Key.Area3d || token.RecordKind == Key.Area3dV || token.RecordKind == Key.Area3dA)
@@ -367,11 +367,11 @@ internal partial class FormulaParser
 						AreaReferenceToken area = (AreaReferenceToken)token;
 						try
 						{
-							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetBookIndex(area.ExternalSheetIndex);
+							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(area.ExternalSheetIndex);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
 								EgkList sheets = new EgkList();
-								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
 								}
@@ -380,15 +380,15 @@ internal partial class FormulaParser
 							else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 							{
 								Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-								string fileName = book.ResolveText(cell.Worksheet.Workbook.BasePath);
-								if (cell.Worksheet.Workbook.AllowExternalLinks && System.IO.File.Exists(fileName))
+								string fileName = book.ResolveText(cell.Worksheet.Workbook.SourceName);
+								if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
 								{
 									CacheEvents loader = new CacheEvents();
-									loader.PrimaryText = cell.Worksheet.Workbook.Owner.PrimaryText;
-									loader.SecondaryText = cell.Worksheet.Workbook.Owner.SecondaryText;
+									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
 									EgkList loadedSheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
 									}
@@ -397,19 +397,19 @@ internal partial class FormulaParser
 								else
 								{
 									EgkList sheets = new EgkList();
-									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstSheetIndex(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetLastSheetIndex(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
+									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
-										RecordCollection records = book.Bindings.GetRecords(sheetIndex);
+										RecordCollection records = book.Bindings[sheetIndex];
 										for (int recordIndex = 0; recordIndex < records.Count; recordIndex++)
 										{
-											if (area.RowFirst <= records[recordIndex].Row && area.RowLast >= records[recordIndex].Row)
+											if (area.RowFirst <= records[recordIndex].TotalLength2 && area.RowLast >= records[recordIndex].TotalLength2)
 											{
-												for (int column = records[recordIndex].FirstColumn; column <= records[recordIndex].LastColumn; column++)
+												for (int column = records[recordIndex].DataOffset; column <= records[recordIndex].ItemCount; column++)
 												{
 													if (area.ColumnFirst <= column && area.ColumnLast >= column)
 													{
-														sheets[sheets.Count - 1].GetCell((int)records[recordIndex].Row, column).Value = records[recordIndex].GetValue(column);
+														sheets[sheets.Count - 1].GetCell((int)records[recordIndex].TotalLength2, column).Value = records[recordIndex].ReadValue(column);
 													}
 												}
 											}
@@ -422,7 +422,7 @@ internal partial class FormulaParser
 						}
 						catch (IndexOutOfRangeException)
 						{
-							stack.Push(FormulaError.ReferenceOverflow);
+							stack.Push(FormulaError.Reference);
 						}
 					}
 					else if (token.RecordKind == Key.RefErr3d || token.RecordKind == Key.RefErr3dV || token.RecordKind == Key.RefErr3dA)
@@ -445,7 +445,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.RefErr || token.RecordKind == Key.RefErrV || token.RecordKind == Key.RefErrA)
 					{
-						return FormulaError.ReferenceOverflow;
+						return FormulaError.Reference;
 					}
 					else if (token.RecordKind == Key.Ref || token.RecordKind == Key.RefV || token.RecordKind == Key.RefA)
 					{
@@ -459,11 +459,11 @@ internal partial class FormulaParser
 						TextPair structured = ((TextPair)token);
 						string tableName = structured.First;
 						CellFormatRecord table = null;
-						for (int tableIndex = 0; tableIndex < cell.Worksheet.Workbook.CellFormats.Count; tableIndex++)
+						for (int tableIndex = 0; tableIndex < cell.Worksheet.Workbook.CellFormatRecords.Count; tableIndex++)
 						{
-							if (cell.Worksheet.Workbook.CellFormats[tableIndex].Formula == tableName)
+							if (cell.Worksheet.Workbook.CellFormatRecords[tableIndex].Formula == tableName)
 							{
-								table = cell.Worksheet.Workbook.CellFormats[tableIndex];
+								table = cell.Worksheet.Workbook.CellFormatRecords[tableIndex];
 								break;
 							}
 						}
@@ -490,13 +490,13 @@ internal partial class FormulaParser
 
 								for (int ruleIndex = 0; ruleIndex < table.Rules.Count; ruleIndex++)
 								{
-									if (firstName == table.Rules[ruleIndex].Name)
+									if (firstName == table.Rules[ruleIndex].Text)
 									{
-										firstColumn = table.Rules[ruleIndex].Index;
+										firstColumn = table.Rules[ruleIndex].Level;
 									}
-									if (lastName == table.Rules[ruleIndex].Name)
+									if (lastName == table.Rules[ruleIndex].Text)
 									{
-										lastColumn = table.Rules[ruleIndex].Index;
+										lastColumn = table.Rules[ruleIndex].Level;
 									}
 								}
 
@@ -514,9 +514,9 @@ internal partial class FormulaParser
 								int columnIndex = -1;
 								for (int ruleIndex = 0; ruleIndex < table.Rules.Count; ruleIndex++)
 								{
-									if (columnName == table.Rules[ruleIndex].Name)
+									if (columnName == table.Rules[ruleIndex].Text)
 									{
-										columnIndex = table.Rules[ruleIndex].Index;
+										columnIndex = table.Rules[ruleIndex].Level;
 										break;
 									}
 								}
@@ -538,7 +538,7 @@ internal partial class FormulaParser
 								}
 							}
 						}
-						return FormulaError.ReferenceOverflow;
+						return FormulaError.Reference;
 					}
 					break;
 				case Priority.Constant:

@@ -92,7 +92,7 @@ internal partial class FormulaParser
 
 						if (path != null && path.Length > 0 && range.Length > 0)
 						{
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								var external = new CacheEvents()
 								{
@@ -132,7 +132,7 @@ internal partial class FormulaParser
 						if (book.RawText.Substring(book.RawText.Length - 4).ToLower() == "addin")
 						{
 							// if error handling is turned off we return #NAME? error as result
-							if (!workbook.Cache.Info.SuppressErrors && changedHandler == null)
+							if (workbook.Cache.Info.ThrowOnError && changedHandler == null)
 							{
 								throw new FormulaCalculationException("External functions are not supported (similar to Addin function) while parsing addin library");
 							}
@@ -171,7 +171,7 @@ internal partial class FormulaParser
 
 						Cell target;
 
-						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Internal)
+						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
 							EgkList sheets = new EgkList();
 
@@ -186,9 +186,9 @@ internal partial class FormulaParser
 						else if (workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 						{
 							Descriptor book = workbook.FunctionNames[bookIndex];
-							string path = book.ResolveText(workbook.FileName);
+							string path = book.ResolveText(workbook.SourceName);
 
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
@@ -215,12 +215,12 @@ internal partial class FormulaParser
 								{
 									sheets.Add(new Worksheet(book.GetStringAt(index), workbook));
 
-									RecordCollection records = book.Bindings.GetAt(index);
+									RecordCollection records = book.Bindings.ValueAt(index);
 
 									for (int item = 0; item < records.Count; item++)
 									{
 										if (reference.Row == records[item].TotalLength2 && reference.Column >= records[item].DataOffset && reference.Column <= records[item].ItemCount)
-											sheets[sheets.Count - 1].GetCell(reference.Row, reference.Column).Value = records[item].ReadValue(reference.Column);
+											sheets[sheets.Count - 1].GetCell((int)reference.Row, (int)reference.Column).Value = records[item].ReadValue((int)reference.Column);
 									}
 								}
 
@@ -228,7 +228,7 @@ internal partial class FormulaParser
 							}
 						}
 
-						target = reference.Cells[0][reference.Row, reference.Column];
+						target = reference.Cells[0][(int)reference.Row, (int)reference.Column];
 
 						if (target.Kind == CellKind.Formula)
 							target.Calculate();
@@ -239,7 +239,7 @@ internal partial class FormulaParser
 					}
 					catch (IndexOutOfRangeException)
 					{
-						stack.Push(FormulaError.Ref);
+						stack.Push(FormulaError.Reference);
 					}
 				}
 				else if (key == Key.Area3d || key == Key.Area3dV || key == Key.Area3dA)
@@ -249,7 +249,7 @@ internal partial class FormulaParser
 					try
 					{
 						int bookIndex = workbook.ExternalSheets.GetFirstValue(reference.ExternalSheetIndex);
-						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Internal)
+						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
 							EgkList sheets = new EgkList();
 
@@ -264,9 +264,9 @@ internal partial class FormulaParser
 						else if (workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 						{
 							Descriptor book = workbook.FunctionNames[bookIndex];
-							string path = book.ResolveText(workbook.FileName);
+							string path = book.ResolveText(workbook.SourceName);
 
-							if (workbook.LoadExternalFiles && System.IO.File.Exists(path))
+							if (workbook.UpdateExternalReferences && System.IO.File.Exists(path))
 							{
 								// external workbook
 								CacheEvents external = new CacheEvents();
@@ -294,7 +294,7 @@ internal partial class FormulaParser
 								{
 									sheets.Add(new Worksheet(book.GetStringAt(index), workbook));
 
-									RecordCollection records = book.Bindings.GetAt(index - first);
+									RecordCollection records = book.Bindings.ValueAt(index - first);
 
 									for (int item = 0; item < records.Count; item++)
 									{
@@ -317,7 +317,7 @@ internal partial class FormulaParser
 					}
 					catch (IndexOutOfRangeException)
 					{
-						stack.Push(FormulaError.Ref);
+						stack.Push(FormulaError.Reference);
 					}
 				}
 				else if (key == Key.RefErr3d ||
@@ -353,7 +353,7 @@ internal partial class FormulaParser
 						 key == Key.RefErrV ||
 						 key == Key.RefErrA)
 				{
-					return FormulaError.Ref;
+					return FormulaError.Reference;
 				}
 				else if (key == Key.Ref ||
 						 key == Key.RefV ||
@@ -361,7 +361,7 @@ internal partial class FormulaParser
 				{
 					RangeEntry entry = (RangeEntry)token;
 					entry.Table = cell.Worksheet;
-					entry.fallbackValue = cell.Worksheet[entry.Row, entry.Column].Value;
+					entry.fallbackValue = cell.Worksheet[(int)entry.Row, (int)entry.Column].Value;
 					stack.Push(entry);
 				}
 			}
@@ -468,7 +468,7 @@ internal partial class FormulaParser
 		{
 			CellKind2 kind = workbook.FunctionNames[index].Kind;
 
-			if (kind == CellKind2.Internal)
+			if (kind == CellKind2.Local)
 			{
 				bookIndex = index;
 				for (ushort item = 0; item < workbook.ExternalSheets.EntryCount; item++)
@@ -540,7 +540,7 @@ internal partial class FormulaParser
 			bool found = false;
 			for (int index = 0; index < book.Bindings.Count; index++)
 			{
-				RecordCollection records = book.Bindings.GetAt(index);
+				RecordCollection records = book.Bindings.ValueAt(index);
 				if (records.Header.Value != sheet)
 					continue;
 
@@ -688,12 +688,12 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(0, sheet.IndexOf(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(sheet.IndexOf(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOf(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOf(':') + 1));
 			}
 			else
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet);
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet);
 				lastSheet = firstSheet;
 			}
 
@@ -760,12 +760,12 @@ internal partial class FormulaParser
 				first = reference.Substring(0, colon);
 				last = reference.Substring(colon + 1);
 			}
-			firstIndex = workbook.Sheets.IndexOf(first);
-			lastIndex = workbook.Sheets.IndexOf(last);
+			firstIndex = workbook.Sheets.IndexOfWorksheet(first);
+			lastIndex = workbook.Sheets.IndexOfWorksheet(last);
 		}
 		else
 		{
-			firstIndex = workbook.Sheets.IndexOf(reference);
+			firstIndex = workbook.Sheets.IndexOfWorksheet(reference);
 			lastIndex = firstIndex;
 		}
 		// we must find is such external name is exists yet
@@ -843,7 +843,7 @@ internal partial class FormulaParser
 					CellAddress parsed;
 					if (!SpreadsheetConversions.TryParseReference(address, out parsed))
 					{
-						int definedIndex = workbook.Formulas.IndexOf(address);
+						int definedIndex = workbook.Formulas.IndexOfName(address);
 						if (definedIndex > -1)
 						{
 							return new ShortRecord((ushort)(definedIndex + 1));
@@ -964,12 +964,12 @@ internal partial class FormulaParser
 			// Range name can be single or two area
 			if (sheet.IndexOf(':') > -1)
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(0, sheet.IndexOf(':')));
-				lastSheet = external.Worksheets.Sheets.IndexOf(sheet.Substring(sheet.IndexOf(':') + 1));
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(0, sheet.IndexOf(':')));
+				lastSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet.Substring(sheet.IndexOf(':') + 1));
 			}
 			else
 			{
-				firstSheet = external.Worksheets.Sheets.IndexOf(sheet);
+				firstSheet = external.Worksheets.Sheets.IndexOfWorksheet(sheet);
 				lastSheet = firstSheet;
 			}
 
@@ -1009,12 +1009,12 @@ internal partial class FormulaParser
 			return new MultiRangeEntry((ushort)(workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(address));
 		}
 		// internal cells
-		ushort sheetIndex = workbook.Sheets.IndexOf(reference.Trim('\''));
+		ushort sheetIndex = workbook.Sheets.IndexOfWorksheet(reference.Trim('\''));
 		// Also can be defined name, so lets try to find it...
 		CellAddress cellAddress;
 		if (!SpreadsheetConversions.TryParseReference(address, out cellAddress))
 		{
-			int formulaIndex = workbook.Formulas.IndexOf(address);
+			int formulaIndex = workbook.Formulas.IndexOfName(address);
 			if (formulaIndex > -1)
 			{
 				return new ShortRecord((ushort)(formulaIndex + 1));

@@ -208,9 +208,9 @@ internal partial class FormulaParser
                                     }
                                     else
                                     {
-                                        if (stack.ContainsTarget(Key.OpenParenthesis))
+                                        if (stack.ContainsTarget(Key.OpenParen))
                                         {
-                                            while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                                            while ((stack.Peek().RecordKind != Key.OpenParen))
                                             {
                                                 tokens.Add(stack.Pop());
                                             }
@@ -243,7 +243,7 @@ internal partial class FormulaParser
                                     }
                                     else
                                     {
-                                        while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                                        while ((stack.Peek().RecordKind != Key.OpenParen))
                                         {
                                             if ((buffer.Length > 0))
                                             {
@@ -278,13 +278,13 @@ internal partial class FormulaParser
                     if ((buffer.Length > 0))
                     {
                         if (((op != null)
-                                    && (op.RecordKind == Key.OpenParenthesis)))
+                                    && (op.RecordKind == Key.OpenParen)))
                         {
                             string name = buffer.ToString();
                             int functionIndex = FindOperatorIndex(name);
                             if ((functionIndex > -1))
                             {
-                                if ((BuiltInFunctions.Entries[functionIndex].bkmp == BuiltInFunctions.Entries[functionIndex].bkmo))
+                                if ((BuiltInFunctions.Entries[functionIndex].FirstCode == BuiltInFunctions.Entries[functionIndex].SecondCode))
                                 {
                                     stack.Push(new FunctionIndexToken(((ushort)(functionIndex))));
                                 }
@@ -299,9 +299,9 @@ internal partial class FormulaParser
                             {
                                 // check for defined functions
                                 bool isDefined = false;
-                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.bewo))
+                                if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.AddInLocaleCode))
                                 {
-                                    isDefined = ((SortedList)(FunctionRegistry.FunctionTablesByCode[workbook.bewo])).ContainsKey(name);
+                                    isDefined = ((SortedList)(FunctionRegistry.FunctionTablesByCode[workbook.AddInLocaleCode])).ContainsKey(name);
                                 }
                                 if ((isDefined == false))
                                 {
@@ -309,25 +309,25 @@ internal partial class FormulaParser
                                 }
                                 if ((isDefined == true))
                                 {
-                                    if ((workbook.bexb == -1))
+                                    if ((workbook.AddInSheetIndex == -1))
                                     {
                                         Descriptor descriptor = new Descriptor(CellKind2.AddIn);
                                         descriptor.AddEntry(new TextRecord(name));
                                         workbook.FunctionNames.Add(descriptor);
-                                        if ((workbook.bewx == null))
+                                        if ((workbook.ExternalSheets == null))
                                         {
-                                            workbook.bewx = new LookupTableRecord();
+                                            workbook.ExternalSheets = new LookupTableRecord();
                                         }
-                                        workbook.bewx.InsertEntry(((ushort)((workbook.FunctionNames.cjlj - 1))), 65534, 65534);
-                                        workbook.bexb = (workbook.bewx.EntryCount - 1);
-                                        tokens.Add(new RangeRecord3(((ushort)(workbook.bexb)), ((ushort)(1))));
+                                        workbook.ExternalSheets.InsertEntry(((ushort)((workbook.FunctionNames.Count - 1))), 65534, 65534);
+                                        workbook.AddInSheetIndex = (workbook.ExternalSheets.EntryCount - 1);
+                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(1))));
                                     }
                                     else
                                     {
-                                        Descriptor descriptor = workbook.FunctionNames[workbook.bewx.GetFirstValue(((ushort)(workbook.bexb)))];
+                                        Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(((ushort)(workbook.AddInSheetIndex)))];
                                         int nameIndex = -1;
                                         int entry;
-                                        for (entry = 0; (entry < descriptor.Entries.ckfl); entry++)
+                                        for (entry = 0; (entry < descriptor.Entries.Count); entry++)
                                         {
                                             if ((descriptor.Entries[entry].Text == name))
                                             {
@@ -338,18 +338,18 @@ internal partial class FormulaParser
                                         if ((nameIndex == -1))
                                         {
                                             descriptor.AddEntry(new TextRecord(buffer.ToString()));
-                                            nameIndex = descriptor.Entries.ckfl;
+                                            nameIndex = descriptor.Entries.Count;
                                         }
-                                        tokens.Add(new RangeRecord3(((ushort)(workbook.bexb)), ((ushort)(nameIndex))));
+                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(nameIndex))));
                                     }
                                 }
                                 else
                                 {
-                                    int formulaIndex = workbook.Formulas.bjnb(name);
+                                    int formulaIndex = workbook.Formulas.IndexOfName(name);
                                     if ((formulaIndex == -1))
                                     {
                                         workbook.Formulas.Add(new BiffNameRecord(name, workbook));
-                                        formulaIndex = (workbook.Formulas.ckcz - 1);
+                                        formulaIndex = (workbook.Formulas.Count - 1);
                                     }
                                     tokens.Add(new ShortRecord(((ushort)((formulaIndex + 1)))));
                                 }
@@ -381,7 +381,7 @@ internal partial class FormulaParser
                     }
                     if ((op != null))
                     {
-                        if ((op.RecordKind == Key.OpenParenthesis))
+                        if ((op.RecordKind == Key.OpenParen))
                         {
                             stack.Push(op);
                             if ((stack.Peek() is ReferenceToken))
@@ -395,9 +395,9 @@ internal partial class FormulaParser
                             }
                         }
                         // right parenthesis
-                        else if ((op.RecordKind == Key.CloseParenthesis))
+                        else if ((op.RecordKind == Key.CloseParen))
                         {
-                            while ((stack.Peek().RecordKind != Key.OpenParenthesis))
+                            while ((stack.Peek().RecordKind != Key.OpenParen))
                             {
                                 tokens.Add(stack.Pop());
                             }
@@ -409,7 +409,7 @@ internal partial class FormulaParser
                                 if ((stack.Peek() is FunctionIndexToken))
                                 {
                                     FunctionIndexToken function = (stack.Pop() as FunctionIndexToken);
-                                    if ((BuiltInFunctions.Entries[(int)(function.Index)].bkmp == argCounts.Pop()))
+                                    if ((BuiltInFunctions.Entries[(int)(function.Index)].FirstCode == argCounts.Pop()))
                                     {
                                         tokens.Add(function);
                                         countPending = false;
@@ -443,7 +443,7 @@ internal partial class FormulaParser
                                         && (op.tagValue <= stack.Peek().tagValue)) 
                                         || ((stack.Peek() is UnaryOperatorBase) 
                                         && (op.tagValue < stack.Peek().tagValue))) 
-                                        && (op.RecordKind != Key.OpenParenthesis)))
+                                        && (op.RecordKind != Key.OpenParen)))
                             {
                                 tokens.Add(stack.Pop());
                             }
@@ -515,22 +515,22 @@ internal partial class FormulaParser
             {
                 if ((index == (tokens.Count - 1)))
                 {
-                    tokens[index].Kind = Key.AreaValue;
+                    tokens[index].Kind = Key.AreaV;
                 }
                 else
                 {
-                    tokens[index].Kind = Key.AreaReference;
+                    tokens[index].Kind = Key.Area;
                 }
             }
             if ((tokens[index] is ArrayConstantToken))
             {
                 if ((index == (tokens.Count - 1)))
                 {
-                    tokens[index].Kind = Key.ArrayValue;
+                    tokens[index].Kind = Key.ArrayV;
                 }
                 else
                 {
-                    tokens[index].Kind = Key.ArrayArray;
+                    tokens[index].Kind = Key.ArrayA;
                 }
             }
         }
@@ -551,9 +551,9 @@ internal partial class FormulaParser
             Key kind = tokens[index].Kind;
             switch (kind)
             {
-                case Key.ArrayReference:
-                case Key.ArrayValue:
-                case Key.ArrayArray:
+                case Key.Array:
+                case Key.ArrayV:
+                case Key.ArrayA:
                     ArrayConstantToken arrayToken = (ArrayConstantToken)(tokens[index]);
                     output.AddBuffer(arrayToken.ToBuffer());
                     arrays.AddRange(SerializeArray(arrayToken.Values));

@@ -41,18 +41,18 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     internal double WidthInPoints {
         get {
-            return (widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf * worksheet.Workbook.bexd / 20d;
+            return (widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.MaxDigitWidth)) / 256d * worksheet.Workbook.MaxDigitWidth * worksheet.Workbook.HorizontalScale / 20d;
         }
         set {
-            widthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d / worksheet.Workbook.bexd * 20d);
+            widthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.MaxDigitWidth * 100d + 0.5) / 100d * 256d / worksheet.Workbook.HorizontalScale * 20d);
         }
     }
     public uint WidthInPixels {
         get {
-            return (uint)MathUtil.Truncate((widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.bexf)) / 256d * worksheet.Workbook.bexf);
+            return (uint)MathUtil.Truncate((widthRaw + MathUtil.Truncate(128d / worksheet.Workbook.MaxDigitWidth)) / 256d * worksheet.Workbook.MaxDigitWidth);
         }
         set {
-            WidthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.bexf * 100d + 0.5) / 100d * 256d);
+            WidthRaw = (uint)(MathUtil.Truncate(value / worksheet.Workbook.MaxDigitWidth * 100d + 0.5) / 100d * 256d);
         }
     }
     protected uint WidthRaw {
@@ -69,26 +69,26 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
                 IndexList following = new IndexList();
                 IndexList followingOffsets = new IndexList();
                 IndexList followingWidths = new IndexList();
-                for (int g = 0; g < worksheet.Formatting.ckeb; g++) {
-                    if (worksheet.Formatting[g].ckas > index && worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                for (int g = 0; g < worksheet.Formatting.Count; g++) {
+                    if (worksheet.Formatting[g].ColumnIndex > index && worksheet.Formatting[g].Placement == Scale2.FreeFloating) {
                         following.Add(g);
-                        followingOffsets.Add(worksheet.Formatting[g].ckbe);
-                        followingWidths.Add(worksheet.Formatting[g].ckbg);
+                        followingOffsets.Add(worksheet.Formatting[g].LeftPixel);
+                        followingWidths.Add(worksheet.Formatting[g].RightPixel);
                     }
-                    if (worksheet.Formatting[g].ckas <= index && worksheet.Formatting[g].ckau >= index) {
-                        if (worksheet.Formatting[g].ckbj == Scale2.MoveNoSize || worksheet.Formatting[g].ckbj == Scale2.NoMoveNoSize) {
+                    if (worksheet.Formatting[g].ColumnIndex <= index && worksheet.Formatting[g].EndColumnIndex >= index) {
+                        if (worksheet.Formatting[g].Placement == Scale2.Move || worksheet.Formatting[g].Placement == Scale2.FreeFloating) {
                             spanning.Add(g);
-                            spanningWidths.Add(worksheet.Formatting[g].ckbg);
+                            spanningWidths.Add(worksheet.Formatting[g].RightPixel);
                         }
                     }
                 }
                 widthRaw = value;
                 for (int h = 0; h < spanning.Count; h++) {
-                    worksheet.Formatting[spanning[h]].ckbg = spanningWidths[h];
+                    worksheet.Formatting[spanning[h]].RightPixel = spanningWidths[h];
                 }
                 for (int i = 0; i < following.Count; i++) {
-                    worksheet.Formatting[following[i]].ckbe = followingOffsets[i];
-                    worksheet.Formatting[following[i]].ckbg = followingWidths[i];
+                    worksheet.Formatting[following[i]].LeftPixel = followingOffsets[i];
+                    worksheet.Formatting[following[i]].RightPixel = followingWidths[i];
                 }
             }
             if (widthRaw != worksheet.CharacterLimit) {
@@ -100,10 +100,10 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public Cell this[int Index] {
         get {
-            if (Index < worksheet.Rows.rows.ckef) {
+            if (Index < worksheet.Rows.rows.Count) {
                 return worksheet.Rows[Index][ColumnIndex];
             }
-            while (Index > worksheet.Rows.rows.ckef - 1) {
+            while (Index > worksheet.Rows.rows.Count - 1) {
                 worksheet.Rows.Add(1);
             }
             if (Index < worksheet.FirstUsedRow || worksheet.FirstUsedRow == -1) {
@@ -161,6 +161,14 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         return (uint)System.Math.Round(a);
     }
+    /// <summary>
+    /// Whether the column has the sheet's default width.
+    /// </summary>
+    public bool IsDefaultWidth {
+        get {
+            return widthRaw == worksheet.CharacterLimit;
+        }
+    }
     public bool HasCustomFont {
         get {
             return fontFormat != worksheet.Workbook.DefaultFont || borderFormat != worksheet.Workbook.CellFormats[0];
@@ -196,7 +204,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(value, fontFormat));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 if (worksheet.Rows[a].Cells.Count > ColumnIndex) {
                     worksheet.Rows[a][ColumnIndex].Font = value;
                 }
@@ -219,7 +227,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
         fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
-        for (int p = 0; p < worksheet.Rows.rows.ckef; p++) {
+        for (int p = 0; p < worksheet.Rows.rows.Count; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
             }
@@ -232,7 +240,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontColor = value;
             }
         }
@@ -242,24 +250,37 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     }
     public ushort FontSize {
         get {
-            return fontFormat.benh(worksheet.Workbook.ciow);
+            return (ushort)fontFormat.Size;
         }
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontSize = value;
             }
         }
     }
-    public FontCharSet FontFamily {
+    /// <summary>
+    /// The column's font colour as a colour index: the workbook palette holds the colours from
+    /// index 8 on; a colour not in the palette gives 0x7FFF (automatic).
+    /// </summary>
+    public ushort FontColorIndex {
+        get {
+            int a = GetColorIndex(FontColor);
+            return a < 0 ? (ushort)0x7FFF : (ushort)a;
+        }
+        set {
+            FontColor = worksheet.Workbook.Palette[value - 8];
+        }
+    }
+    public FontCharSet FontCharSet {
         get {
             return fontFormat.SuperSubScript;
         }
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontCharSet = value;
             }
         }
@@ -271,12 +292,12 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         set {
             CheckFormatCellsAllowed();
             fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontUnderline = value;
             }
         }
     }
-    public BorderFormat2 Border {
+    public BorderFormat2 Borders {
         get {
             return borderFormat;
         }
@@ -285,311 +306,311 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             borderFormat = worksheet.Workbook.CellFormats.Add(value);
         }
     }
-    public bool BorderDiagonalUp {
+    public bool Locked {
         get {
             return borderFormat.IsLocked;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IsHidden));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Locked = value;
             }
         }
     }
-    public bool BorderDiagonalDown {
+    public bool FormulaHidden {
         get {
             return borderFormat.IsHidden;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.IsLocked, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FormulaHidden = value;
             }
         }
     }
-    public Flavor BorderStyle {
+    public Flavor Alignment {
         get {
             return borderFormat.HorizontalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Alignment = value;
             }
         }
     }
-    public VerticalAlignment BorderColor {
+    public VerticalAlignment VerticalAlignment {
         get {
             return borderFormat.VerticalAlignment;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].VerticalAlignment = value;
             }
         }
     }
-    public bool BorderVisible {
+    public bool WrapText {
         get {
             return borderFormat.WrapText;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ShrinkToFit, borderFormat.JustifyLastLine));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].WrapText = value;
             }
         }
     }
-    public bool BorderShadow {
+    public bool ShrinkToFit {
         get {
             return borderFormat.ShrinkToFit;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.WrapText, value, borderFormat.JustifyLastLine));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].ShrinkToFit = value;
             }
         }
     }
-    public byte BorderWeight {
+    public byte Rotation {
         get {
             return borderFormat.Rotation;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.IndentLevel));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Rotation = value;
             }
         }
     }
-    public byte BorderTint {
+    public byte Indent {
         get {
             return borderFormat.IndentLevel;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Rotation, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].Indent = value;
             }
         }
     }
-    public AlignmentFlags BorderPattern {
+    public AlignmentFlags TextDirection {
         get {
             return borderFormat.TextDirection;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TextDirection = value;
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderTop {
+    public Bytescout.Spreadsheet.Constants.LineStyle LeftBorderStyle {
         get {
             return borderFormat.LeftBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderStyle = value;
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderBottom {
+    public Bytescout.Spreadsheet.Constants.LineStyle RightBorderStyle {
         get {
             return borderFormat.RightBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, value, borderFormat.TopBorderStyle, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderStyle = value;
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderLeft {
+    public Bytescout.Spreadsheet.Constants.LineStyle TopBorderStyle {
         get {
             return borderFormat.TopBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, value, borderFormat.BottomBorderStyle));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderStyle = value;
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderRight {
+    public Bytescout.Spreadsheet.Constants.LineStyle BottomBorderStyle {
         get {
             return borderFormat.BottomBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderStyle, borderFormat.RightBorderStyle, borderFormat.TopBorderStyle, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderStyle = value;
             }
         }
     }
-    public Bytescout.Spreadsheet.Constants.LineStyle BorderFillStyle {
+    public Bytescout.Spreadsheet.Constants.LineStyle DiagonalBorderStyle {
         get {
             return borderFormat.DiagonalBorderStyle;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, value, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderStyle = value;
             }
         }
     }
-    public System.Drawing.Color BorderTopColor {
+    public System.Drawing.Color LeftBorderColor {
         get {
             return borderFormat.LeftBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.RightBorderColor, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].LeftBorderColor = value;
             }
         }
     }
-    public System.Drawing.Color BorderBottomColor {
+    public System.Drawing.Color RightBorderColor {
         get {
             return borderFormat.RightBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, value, borderFormat.TopBorderColor, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].RightBorderColor = value;
             }
         }
     }
-    public System.Drawing.Color BorderLeftColor {
+    public System.Drawing.Color TopBorderColor {
         get {
             return borderFormat.TopBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, value, borderFormat.BottomBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].TopBorderColor = value;
             }
         }
     }
-    public System.Drawing.Color BorderRightColor {
+    public System.Drawing.Color BottomBorderColor {
         get {
             return borderFormat.BottomBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.LeftBorderColor, borderFormat.RightBorderColor, borderFormat.TopBorderColor, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].BottomBorderColor = value;
             }
         }
     }
-    public System.Drawing.Color BorderDiagonalColor {
+    public System.Drawing.Color DiagonalBorderColor {
         get {
             return borderFormat.DiagonalBorderColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalBorderColor = value;
             }
         }
     }
-    public bool BorderTopSet {
+    public bool DiagonalUp {
         get {
             return borderFormat.HasDiagonalUp;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.HasDiagonalDown, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalUp = value;
             }
         }
     }
-    public bool BorderBottomSet {
+    public bool DiagonalDown {
         get {
             return borderFormat.HasDiagonalDown;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.HasDiagonalUp, value, borderFormat.DiagonalBorderStyle, borderFormat.DiagonalBorderColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].DiagonalDown = value;
             }
         }
     }
-    public FillPattern Fill {
+    public FillPattern FillPattern {
         get {
             return borderFormat.FillPattern;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPattern = value;
             }
         }
     }
-    public System.Drawing.Color FillColor {
+    public System.Drawing.Color FillPatternBackColor {
         get {
             return borderFormat.BackgroundColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, value, borderFormat.ForegroundColor));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternBackColor = value;
             }
         }
     }
     public int FillColorOle {
         get {
-            return System.Drawing.ColorTranslator.ToOle(FillColor);
+            return System.Drawing.ColorTranslator.ToOle(FillPatternBackColor);
         }
         set {
-            FillColor = System.Drawing.ColorTranslator.FromOle(value);
+            FillPatternBackColor = System.Drawing.ColorTranslator.FromOle(value);
         }
     }
-    public System.Drawing.Color PatternColor {
+    public System.Drawing.Color FillPatternForeColor {
         get {
             return borderFormat.ForegroundColor;
         }
         set {
             CheckFormatCellsAllowed();
             borderFormat = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.BackgroundColor, value));
-            for (int a = 0; a < worksheet.Rows.rows.ckef; a++) {
+            for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FillPatternForeColor = value;
             }
         }
     }
     public int PatternColorOle {
         get {
-            return System.Drawing.ColorTranslator.ToOle(PatternColor);
+            return System.Drawing.ColorTranslator.ToOle(FillPatternForeColor);
         }
         set {
-            PatternColor = System.Drawing.ColorTranslator.FromOle(value);
+            FillPatternForeColor = System.Drawing.ColorTranslator.FromOle(value);
         }
     }
-    public string StyleName {
+    public string NumberFormat {
         get {
             return worksheet.Workbook.Names.GetString(borderFormat.NumberFormatId);
         }
@@ -597,7 +618,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             CheckFormatCellsAllowed();
             ushort a = worksheet.Workbook.Names.AddString(value);
             BorderFormat2 b = worksheet.Workbook.CellFormats.Add(new BorderFormat2(borderFormat, borderFormat.Flag, a));
-            for (int c = 0; c < worksheet.Rows.rows.ckef; c++) {
+            for (int c = 0; c < worksheet.Rows.rows.Count; c++) {
                 if (worksheet.Rows[c].Cells.Count <= ColumnIndex) {
                     continue;
                 }
@@ -627,13 +648,40 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             flags &= 65532;
         }
     }
+    // The workbook palette holds the colours from index 8 on, so palette entry i is colour
+    // index i + 8; a colour that is not in the palette has index -1.
+    private int GetColorIndex(System.Drawing.Color a) {
+        System.Drawing.Color[] b = worksheet.Workbook.Palette;
+        for (int c = 0; c < b.Length; c++) {
+            if (b[c].ToArgb() == a.ToArgb()) {
+                return c + 8;
+            }
+        }
+        return -1;
+    }
+    public int FillPatternForeColorIndex {
+        get {
+            return GetColorIndex(FillPatternForeColor);
+        }
+        set {
+            FillPatternForeColor = worksheet.Workbook.Palette[value - 8];
+        }
+    }
+    public int FillPatternBackColorIndex {
+        get {
+            return GetColorIndex(FillPatternBackColor);
+        }
+        set {
+            FillPatternBackColor = worksheet.Workbook.Palette[value - 8];
+        }
+    }
     internal SheetColumn Clone(Worksheet a) {
         SheetColumn b = (SheetColumn)MemberwiseClone();
         b.worksheet = a;
         return b;
     }
     public override string ToString() {
-        for (int a = 0; a < worksheet.Columns.bdgx.ckcu; a++) {
+        for (int a = 0; a < worksheet.Columns.columns.Count; a++) {
             if (ReferenceEquals(worksheet.Columns[a], this)) {
                 return string.Concat(worksheet.Name, ResourceStrings.DecodeString("", 62787), a.ToString());
             }
