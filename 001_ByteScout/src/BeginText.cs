@@ -6,7 +6,7 @@ internal struct BeginText : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.BeginText; }
     }

@@ -20,7 +20,7 @@ internal struct MoveTextPositionAndSetLeading : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.MoveTextPositionAndSetLeading; }
     }

@@ -17,9 +17,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         SkipHidden = false;
         ContextId = -1;
-        for (int i = 0; i < doc.cgfy.Count; i++)
+        for (int i = 0; i < doc.Pages.Count; i++)
         {
-            if (doc.cgfy[i].cgho == objID)
+            if (doc.Pages[i].ObjectNumber == objID)
             {
                 ContextId = i;
                 break;
@@ -41,7 +41,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private string SaveImage(TextSegment segment)
     {
-        StreamObject image = Document.anrh(segment.index);
+        StreamObject image = Document.GetStreamByNumber(segment.index);
         Matrix2 im = segment.StartMatrix;
         System.Drawing.Bitmap b = null;
         try
@@ -138,7 +138,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 // Images go to a "<name>.images" folder beside the document, and the file name is
                 // the percent-encoded segment text. OpenWrite does not truncate, so a shorter
                 // image saved over an older file keeps its old tail.
-                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.cgev), PdfUtil.aote(Document.cgeu) + ".images" );
+                string tempDir = System.IO.Path.Combine( System.IO.Path.GetDirectoryName(Document.FilePath), PdfUtil.GetBaseName(Document.FileName) + ".images" );
                 if (!System.IO.Directory.Exists(tempDir)) System.IO.Directory.CreateDirectory(tempDir);
                 localFile = tempDir + "\\" + PercentEncode(segment.Text);
                 s = System.IO.File.OpenWrite(localFile);
@@ -194,8 +194,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         adm[2, 0] = adm[2, 0] + OffsetX;
         adm[2, 1] = adm[2, 1] + OffsetY2;
 
-        int height = PdfUtil.aoqk(im.Height * ScaleY);
-        int width = PdfUtil.aoqk(im.Width * ScaleX);
+        int height = PdfUtil.RoundToInt(im.Height * ScaleY);
+        int width = PdfUtil.RoundToInt(im.Width * ScaleX);
         int angle = im.Rotation;
         double theta = angle * Math.PI / 180;
         bool invertX = im[0, 0] < 0 && im[0, 1] == 0 && im[1, 0] == 0 && im[1, 1] > 0;
@@ -238,21 +238,21 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         // These are the page crop offsets, mixed by the page rotation. The result in xoffset is
         // subtracted from y and the result in yoffset from x.
-        double xoffset = Math.Abs(Math.Cos(PdfUtil.aoqa(Rotation2))) * BoxHeight + Math.Abs(Math.Sin(PdfUtil.aoqa(Rotation2))) * BoxLeft;
-        double yoffset = Math.Abs(Math.Sin(PdfUtil.aoqa(Rotation2))) * BoxHeight + Math.Abs(Math.Cos(PdfUtil.aoqa(Rotation2))) * BoxLeft;
+        double xoffset = Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
+        double yoffset = Math.Abs(Math.Sin(PdfUtil.ToRadians(Rotation2))) * BoxHeight + Math.Abs(Math.Cos(PdfUtil.ToRadians(Rotation2))) * BoxLeft;
 
         // y is flipped against the rotated page height, so PDF bottom-up becomes HTML top-down.
-        int top = PdfUtil.aoqk(ScaleY * (RotatedHeight - (im[2, 1] - xoffset)) + actualY + PageScale);
-        int left = PdfUtil.aoqk(ScaleX * (im[2, 0] - yoffset) + actualX);
+        int top = PdfUtil.RoundToInt(ScaleY * (RotatedHeight - (im[2, 1] - xoffset)) + actualY + PageScale);
+        int left = PdfUtil.RoundToInt(ScaleX * (im[2, 0] - yoffset) + actualX);
         return "top:" + top.ToString() + "px;left:" + left.ToString() + "px;";
     }
 
     public static PdfPageHtmlRenderer[] CreateForDocument(PdfDocument pdf, PdfUtil.ImageType imageType)
     {
         System.Collections.Generic.List<PdfPageHtmlRenderer> temp = new System.Collections.Generic.List<PdfPageHtmlRenderer>();
-        for (int i = 0; i < pdf.cgfy.Count; i++)
+        for (int i = 0; i < pdf.Pages.Count; i++)
         {
-            PdfPageHtmlRenderer np = new PdfPageHtmlRenderer(pdf.cgfy[i].cgho, pdf, imageType);
+            PdfPageHtmlRenderer np = new PdfPageHtmlRenderer(pdf.Pages[i].ObjectNumber, pdf, imageType);
             np.AlternateOrder = true;
             temp.Add(np);
         }
@@ -268,9 +268,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
     private PdfPageHtmlRenderer(int objID, PdfDocument pdf, PdfUtil.ImageType imgType) : base(objID, pdf)
     {
         ContextId = -1;
-        for (int i = 0; i < pdf.cgfy.Count; i++)
+        for (int i = 0; i < pdf.Pages.Count; i++)
         {   
-            if (pdf.cgfy[i].cgho == objID)
+            if (pdf.Pages[i].ObjectNumber == objID)
             {
                 ContextId = i;
                 break;
@@ -301,16 +301,16 @@ internal class PdfPageHtmlRenderer : BlockLayout
         string result = "";
         string apRef = annot["/AP"];
         PdfDictionary form = null;
-        if (PdfUtil.aorb(apRef, "<<"))
+        if (PdfUtil.StartsWithText(apRef, "<<"))
         {
             form = new PdfDictionary(apRef);
         }
         else
         {
-            form = Document.anrb(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+            form = Document.GetObject(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
         }
         apRef = form["/N"];
-        form = Document.anrb(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        form = Document.GetObject(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
 
         string bbox = form["/BBox"];
         bbox = bbox.Substring(1, bbox.Length - 2).Trim();
@@ -319,8 +319,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             bbox = bbox.Replace("  ", " ");
         }
         string[] coords = bbox.Split(new char[] { ' ' });
-        double x = PdfUtil.aoqo(coords[0]) + offsetX;
-        double y = PdfUtil.aoqo(coords[1]) + offsetY;
+        double x = PdfUtil.ParseFloat(coords[0]) + offsetX;
+        double y = PdfUtil.ParseFloat(coords[1]) + offsetY;
 
         PageContentReader reader = new PageContentReader(ResourceTag, false, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight, BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, false);
         // Fonts and color spaces come from the form's own resources, falling back to the page's
@@ -357,7 +357,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         List<StreamObject> pageStreams;
         PageContentReader.ResolveResources(ref form, ref Document, out extraStreams, out pageStreams);
 
-        StreamObject content = Document.anrh(PdfUtil.aopk(apRef.Split(new char[] { ' ', '\n' })[0]));
+        StreamObject content = Document.GetStreamByNumber(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
         System.IO.MemoryStream data = new System.IO.MemoryStream(PdfFilterDecoder.DecodeStreamData(content, Document));
         List<TextSegment> segments = reader.ParseOperators(ref data, ref fonts, ref interpreter, ref pageStreams, ref extraStreams, ref colorSpaces, ref Document, true, false, new PageContentReader.FormXObjectHandler(aqrt), null);
         data.Close();
@@ -370,7 +370,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         {
             result += "<DIV id=\"object" + content.Generation.ToString() + "\"style=\"" + GetTextStyle(seg.StartMatrix, seg, seg.EndMatrix, false) + "position:absolute;z-index:2;" + BuildPositionStyle(seg.EndMatrix, seg, seg.StartMatrix) + TextDecorationCss(seg) + BuildFontSizeStyle(seg) + FontFamilyCss(seg.Font) + "\"><nobr>";
             seg.Text = PdfUtil.aouj(seg.Text);
-            result += PdfUtil.aoqf(seg.Text);
+            result += PdfUtil.HtmlEncode(seg.Text);
             result += "</nobr></DIV>\r\n";
         }
         return result;
@@ -405,11 +405,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int h = (int)Math.Round(xywh[3], 0);
 
                     a += "<DIV style=\"position:absolute;z-index:3;" + GetRotationStyle(Rotation2, w, h) + "left:" + x.ToString() + "px;top:" + y.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\"";
-                    a += " title=\"" + EncodeText(Document.anqo(annot["/T"])) + "\r" + EncodeText(Document.anqo(annot["/Contents"])) + "\"></DIV>";
+                    a += " title=\"" + EncodeText(Document.DecodeText(annot["/T"])) + "\r" + EncodeText(Document.DecodeText(annot["/Contents"])) + "\"></DIV>";
                     if (annot["/AP"] != null)
                     {
-                        double rectX = PdfUtil.aoqo(parts[0]);
-                        double rectY = PdfUtil.aoqo(parts[1]);
+                        double rectX = PdfUtil.ParseFloat(parts[0]);
+                        double rectY = PdfUtil.ParseFloat(parts[1]);
                         a += RenderAppearanceStream(annot, rectY, rectX);
                     }
                 }
@@ -427,8 +427,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int x = (int)Math.Round(xywh[0], 0);
                     int y = (int)Math.Round(xywh[1], 0);
 
-                    string contents = PdfUtil.aoqf(Document.anqo(annot["/Contents"]));
-                    string title = PdfUtil.aoqf(Document.anqo(annot["/T"]));
+                    string contents = PdfUtil.HtmlEncode(Document.DecodeText(annot["/Contents"]));
+                    string title = PdfUtil.HtmlEncode(Document.DecodeText(annot["/T"]));
                     string id = "annot" + annot["/MyAdictId"];
                     // Every CR/LF form is first normalised to LF, so each line break becomes
                     // exactly one <br />.
@@ -444,13 +444,13 @@ internal class PdfPageHtmlRenderer : BlockLayout
             {
                 string actionRef = annot["/A"];
                 PdfDictionary action = null;
-                if (PdfUtil.aorb(actionRef, "<<"))
+                if (PdfUtil.StartsWithText(actionRef, "<<"))
                 {
                     action = new PdfDictionary(actionRef);
                 }
                 else
                 {
-                    action = Document.anrb(PdfUtil.aopk(actionRef.Split(new char[] { ' ', '\n' })[0]));
+                    action = Document.GetObject(PdfUtil.ParseInt(actionRef.Split(new char[] { ' ', '\n' })[0]));
                 }
                 if (action["/URI"] != null)
                 {
@@ -462,7 +462,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     int h = (int)Math.Round(xywh[3], 0);
 
                     a += "<DIV style=\"position:absolute;z-index:2;" + GetRotationStyle(Rotation2, w, h) + "left:" + x.ToString() + "px;top:" + y.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\"";
-                    a += " title=\"" + PdfUtil.aoqf(Document.anqo(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.anqo(action["/URI"])) + "';\"></DIV>";
+                    a += " title=\"" + PdfUtil.HtmlEncode(Document.DecodeText(action["/URI"])) + "\" onclick=\"document.location='" + EscapeScriptString(Document.DecodeText(action["/URI"])) + "';\"></DIV>";
                 }
             }
 
@@ -491,9 +491,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         if (cun["/Opt"] != null)
                         {
                             var opt = cun["/Opt"];
-                            if (!PdfUtil.aord(opt, '['))
+                            if (!PdfUtil.StartsWithChar(opt, '['))
                             {
-                                opt = Document.anrx(PdfUtil.aopk(opt.Split(new char[] { ' ', '\n' })[0]));
+                                opt = Document.FormatReference(PdfUtil.ParseInt(opt.Split(new char[] { ' ', '\n' })[0]));
                             }
     
                             bool start = false;
@@ -531,7 +531,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 						// text is then used both as the option value and as its label.
 						string[] vals = new string[opts.Count];
 						for( int di = 0; di < opts.Count; di++ )
-							vals[di] = EncodeText(this.Document.anqo("(" + opts[di] + ")"));
+							vals[di] = EncodeText(this.Document.DecodeText("(" + opts[di] + ")"));
                         
                         if (aqkj || aqki || aqkk)
                         {
@@ -551,18 +551,18 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("<select style=\"position:absolute;z-index:5;font-size:" + fs.ToString() + "px;" + this.GetRotationStyle(Rotation2, w, h));
                             a.Append("left:" + x.ToString() + "px;");
                             a.Append("top:" + y.ToString() + "px;");
-                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">\r\n");
+                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">\r\n");
 
                             string dv = "";
                             // /V is read after /DV, so the current value wins over the default
                             // whenever both are present.
                             if (cun["/DV"] != null)
                             {
-                                dv = PdfUtil.aoqf(this.Document.anqo(cun["/DV"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(cun["/DV"]));
                             }
                             if (cun["/V"] != null)
                             {
-                                dv = PdfUtil.aoqf(this.Document.anqo(cun["/V"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(cun["/V"]));
                             }
 
                             System.Collections.Generic.List<int> selected = new System.Collections.Generic.List<int>();
@@ -573,9 +573,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 var ss = cun["/I"];
 
-                                if (!PdfUtil.aord(ss, '['))
+                                if (!PdfUtil.StartsWithChar(ss, '['))
                                 {
-                                    ss = this.Document.anrx(PdfUtil.aopk(ss.Split(new char[] { ' ', '\n' })[0]));
+                                    ss = this.Document.FormatReference(PdfUtil.ParseInt(ss.Split(new char[] { ' ', '\n' })[0]));
                                 }
 
                                 // Removes the surrounding brackets and collapses runs of spaces so
@@ -588,7 +588,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 }
                                 foreach (var s in ss.Split(new char[] { ' ' }))
                                 {
-                                    selected.Add(PdfUtil.aopk(s));
+                                    selected.Add(PdfUtil.ParseInt(s));
                                 }
                             }
                             
@@ -642,20 +642,20 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                             // Unlike choice fields, the default /DV comes first here. /V is used
                             // only when /DV is missing or blank.
-                            string content = this.Document.anqo(cun["/DV"]);
+                            string content = this.Document.DecodeText(cun["/DV"]);
                             if (content == null || content.Trim().Length == 0)
                             {
-                                content = this.Document.anqo(cun["/V"]);
+                                content = this.Document.DecodeText(cun["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
                         }                        
                     }
                     else if (cun["/FT"] == "/Btn")
                     {
                         // A missing /Ff counts as 0, which leaves both bits clear and sends the
                         // field to the checkbox branch.
-                        int flags = PdfUtil.aopk(cun["/Ff"] ?? "0");
+                        int flags = PdfUtil.ParseInt(cun["/Ff"] ?? "0");
 						// BitArray built from one int numbers bits from the least significant end,
 						// so barr[16] is mask 0x10000 and barr[15] is mask 0x8000. The push-button
 						// test runs first, so a field with both bits set renders as a button.
@@ -682,7 +682,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 a.Append("top:" + y.ToString() + "px;");
                                 a.Append("width:" + w.ToString() + "px;");
                                 a.Append("height:" + h.ToString() + "px;");
-                                a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.anqo(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
+                                a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.DecodeText(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
                             }
                         }
                         else if (barr[15]) // Radio
@@ -691,17 +691,17 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
-                                PdfDictionary parent = this.Document.anrc(cun["/Parent"]);
+                                PdfDictionary parent = this.Document.ResolveDictionary(cun["/Parent"]);
 
-                                var parentName = this.Document.anqo(parent != null ? parent["/T"] : cun["/T"]);
+                                var parentName = this.Document.DecodeText(parent != null ? parent["/T"] : cun["/T"]);
                                 // When there is no parent, /T stands in for the value too. The
                                 // button is then checked only if its own /T equals its appearance
                                 // state name.
-                                var parentValue = this.Document.anqo(parent != null ? parent["/V"] : cun["/T"]);
+                                var parentValue = this.Document.DecodeText(parent != null ? parent["/V"] : cun["/T"]);
                                 parentValue = parentValue?.TrimStart('/');
 
-                                var AP = this.Document.anrc( cun["/AP"] );                            
-                                var btnName = this.Document.anrc( AP["/N"] ).GetFirstKey().TrimStart('/');
+                                var AP = this.Document.ResolveDictionary( cun["/AP"] );                            
+                                var btnName = this.Document.ResolveDictionary( AP["/N"] ).GetFirstKey().TrimStart('/');
 							
 							    // The value of the radio group is compared with the first key of
 							    // the normal appearance dictionary, after the leading slash is
@@ -733,7 +733,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 							a.Append("left:" + (x-2).ToString() + "px;");
 							a.Append("top:" + y.ToString() + "px;");
 							a.Append("height:" + h.ToString() + "px;");
-							a.Append("\" name=\"" + EncodeText(this.Document.anqo(cun["/T"])) + "\" type=\"checkbox\"");
+							a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"checkbox\"");
 							
 							// Checked if either the appearance state or the value names any state
 							// other than /Off.
@@ -750,7 +750,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     var pobj = cun["/Parent"];
                     // Keeps only the object number of an indirect reference such as "12 0 R".
                     pobj = pobj.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary parent = this.Document.anrb(PdfUtil.aopk(pobj));
+                    PdfDictionary parent = this.Document.GetObject(PdfUtil.ParseInt(pobj));
                     if (parent["/FT"] == "/Tx")
                     {
 
@@ -772,20 +772,20 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("width:" + w.ToString() + "px;");
                             a.Append("height:" + h.ToString() + "px;");
 
-                            string content = this.Document.anqo(parent["/DV"]);
+                            string content = this.Document.DecodeText(parent["/DV"]);
                             if (content == null || content.Trim().Length == 0)
                             {
-                                content = this.Document.anqo(parent["/V"]);
+                                content = this.Document.DecodeText(parent["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.anqo(parent["/T"])) + "\">" + PdfUtil.aoqf(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(parent["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
                         }                        
                     }
                     else
                     {
 						if( parent["/Ff"] != null )
 						{
-							int flags = PdfUtil.aopk( parent["/Ff"] );
+							int flags = PdfUtil.ParseInt( parent["/Ff"] );
 							// 0x8000 is bit 15, the same bit that the direct /Btn branch reads as
 							// barr[15] for radio buttons.
 							bool isRadio = (flags & 0x8000) != 0; // 16th bit (counting starts at 0)
@@ -824,7 +824,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             // The helper is given the builder so far and decides whether a line break is appended
             // after this annotation's markup. This runs once per annotation, including ones that
             // emit nothing.
-            if (a.Length > 0 && !PdfUtil.aosh(a))
+            if (a.Length > 0 && !PdfUtil.EndsWithNewLine(a))
                 a.Append("\r\n");
         }
         return a.ToString();
@@ -834,7 +834,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         StringBuilder b = new StringBuilder();
 
-        int height = PdfUtil.aoqk(ScaleY * RotatedHeight);
+        int height = PdfUtil.RoundToInt(ScaleY * RotatedHeight);
 
 		// height is the rotated page height in pixels, passed as the y limit of the text pass.
 		System.Text.StringBuilder text = this.HTMLChars ? this._private_ProcessHTMLGetText(0, height, 0) : this._private_ProcessGetText(0, height, 0);
@@ -887,11 +887,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (Searchable)
                 {
-                    lkm += PdfUtil.aopp(PdfUtil.aoqf(jj));
+                    lkm += PdfUtil.aopp(PdfUtil.HtmlEncode(jj));
                 }
                 else
                 {
-                    lkm += PdfUtil.aoqf(jj);
+                    lkm += PdfUtil.HtmlEncode(jj);
                 }
 
                 // Steps back one, because the inner loop already moved past the run and the for
@@ -968,14 +968,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         string value = content.Substring(content.IndexOf("top:") + 4);
         value = value.Substring(0, value.IndexOf("px;"));
-        top = PdfUtil.aopk(value);
+        top = PdfUtil.ParseInt(value);
 
         value = content.Substring(content.IndexOf("left:") + 5);
         value = value.Substring(0, value.IndexOf("px;"));
-        left = PdfUtil.aopk(value);
+        left = PdfUtil.ParseInt(value);
 
         content = content.Substring(content.IndexOf(">") + 1);
-        if (PdfUtil.aorb(content, "\r\n"))
+        if (PdfUtil.StartsWithText(content, "\r\n"))
         {
             content = content.Substring(2);
         }
@@ -1109,7 +1109,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             block = html.Substring(start, end);
             value = block.Substring(block.IndexOf("top:") + 4);
             value = value.Substring(0, value.IndexOf("px"));
-            top = PdfUtil.aopk(value);
+            top = PdfUtil.ParseInt(value);
             html = html.Substring(end);
 
             while (block.IndexOf("\r\n&nbsp;") > -1)
@@ -1124,12 +1124,12 @@ internal class PdfPageHtmlRenderer : BlockLayout
         foreach (DictionaryEntry entry in blocks)
         {
             string text = (string)entry.Key;
-            if (first && PdfUtil.aorb(text, "<P") && text.IndexOf("font-size:") > -1)
+            if (first && PdfUtil.StartsWithText(text, "<P") && text.IndexOf("font-size:") > -1)
             {
                 int blockTop = (int)entry.Value;
                 string size = text.Substring(text.IndexOf("font-size:") + 10);
                 size = size.Substring(0, size.IndexOf("px"));
-                int fontSize = PdfUtil.aopk(size);
+                int fontSize = PdfUtil.ParseInt(size);
                 while (blockTop > fontSize)
                 {
                     blockTop -= fontSize * 2;
@@ -1212,7 +1212,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             {
                                 if (dtx.appp.Advances[word] != double.MinValue)
                                 {
-                                    appendText.Append(PdfUtil.aoqf(dtx.appp.Text[word].ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(dtx.appp.Text[word].ToString()));
                                 }
                                 else
                                 {
@@ -1235,7 +1235,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 }
                                 else
                                 {
-                                    appendText.Append(PdfUtil.aoqf(s.ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(s.ToString()));
                                 }
                             }
                             else
@@ -1397,7 +1397,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private static string EncodeText(string value)
     {
-        return value == null ? null : PdfUtil.aoqf(value);
+        return value == null ? null : PdfUtil.HtmlEncode(value);
     }
 
     private static string EscapeScriptString(string value)

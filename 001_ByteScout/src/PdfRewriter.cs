@@ -24,7 +24,7 @@ internal class PdfRewriter : System.IDisposable
 			return false;
 		}
 		int start = (int)stream.Position;
-		byte[] bytes = PdfUtil.aoqt(text);
+		byte[] bytes = PdfUtil.ToAsciiBytes(text);
 		stream.Seek((long)(-1 * bytes.Length), System.IO.SeekOrigin.Current);
 		for (int i = 0; i < bytes.Length; i++)
 		{
@@ -40,7 +40,7 @@ internal class PdfRewriter : System.IDisposable
 
 	private byte ReadSourceByte()
 	{
-		int value = this.Document.anob.ReadByte();
+		int value = this.Document.InputStream.ReadByte();
 		if (value < 0)
 		{
 			throw new System.IO.EndOfStreamException();
@@ -58,13 +58,13 @@ internal class PdfRewriter : System.IDisposable
 			current = this.ReadSourceByte();
 		}
 		memoryStream.WriteByte(current);
-		if (this.Document.anob.ReadByte() == 10)
+		if (this.Document.InputStream.ReadByte() == 10)
 		{
 			memoryStream.WriteByte(10);
 		}
 		else
 		{
-			this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+			this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 		}
 		return memoryStream;
 	}
@@ -79,16 +79,16 @@ internal class PdfRewriter : System.IDisposable
 			{
 				break;
 			}
-			current = System.Convert.ToChar(this.Document.anob.ReadByte());
+			current = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 			stringBuilder.Append(current);
 		}
-		if (System.Convert.ToChar(this.Document.anob.ReadByte()) == 10)
+		if (System.Convert.ToChar(this.Document.InputStream.ReadByte()) == 10)
 		{
 			stringBuilder.Append('\n');
 		}
 		else
 		{
-			this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+			this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 		}
 		return stringBuilder.ToString();
 	}
@@ -145,29 +145,29 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				int length = (source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n").Length + encoded.Data.Length + footer.Length;
-				int dataLength = this.Document.ansm(source.Dictionary);
-				this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-				while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+				int dataLength = this.Document.GetStreamLength(source.Dictionary);
+				this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+				while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 				{
 				}
-				this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-				this.Document.antc();
+				this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+				this.Document.ReadDictionary();
 				System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+				this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 				memoryStream = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				long end = (long)((int)this.Document.anob.Position);
+				long end = (long)((int)this.Document.InputStream.Position);
 				memoryStream.Close();
 				int delta = length - (int)(end - offset);
 				replaced.Add(new long[]
@@ -181,10 +181,10 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		replaced.Sort(new PdfRewriter.OffsetComparer());
-		if (this.Document.anof || replaced.Count < 1)
+		if (this.Document.Repaired || replaced.Count < 1)
 		{
 			int index = 0;
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 			while (index < replaced.Count)
 			{
 				if (index % 10 == 0 && this.Progress != null)
@@ -194,11 +194,11 @@ internal class PdfRewriter : System.IDisposable
 				long[] item = replaced[index];
 				long start = item[0];
 				long end = item[1];
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+					this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
-				this.Document.anob.Seek(end, System.IO.SeekOrigin.Begin);
+				this.Document.InputStream.Seek(end, System.IO.SeekOrigin.Begin);
 				StreamObject source = byNumber[item[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -207,19 +207,19 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				index++;
 			}
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -236,16 +236,16 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -262,7 +262,7 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntries(ref sections, replaced, this);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
@@ -286,19 +286,19 @@ internal class PdfRewriter : System.IDisposable
 			}
 			long start = entry[0];
 			long end = entry[1];
-			if (start < section.Size && this.Document.anob.Position <= start)
+			if (start < section.Size && this.Document.InputStream.Position <= start)
 			{
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					chunk = (int)(start - this.Document.anob.Position);
+					chunk = (int)(start - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = end;
+				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -307,27 +307,27 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				objectIndex++;
 			}
-			else if (this.Document.anob.Position <= section.Size)
+			else if (this.Document.InputStream.Position <= section.Size)
 			{
-				while (this.Document.anob.Position != section.Size)
+				while (this.Document.InputStream.Position != section.Size)
 				{
-					chunk = (int)section.Size - (int)this.Document.anob.Position;
+					chunk = (int)section.Size - (int)this.Document.InputStream.Position;
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+				if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 				{
 					System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-					while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
@@ -338,15 +338,15 @@ internal class PdfRewriter : System.IDisposable
 						widthsText = widthsText.Replace("  ", " ");
 					}
 					uint[] widths = new uint[3];
-					widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[0]);
-					widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[1]);
-					widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+					widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 					{
 						' '
 					})[2]);
@@ -413,7 +413,7 @@ internal class PdfRewriter : System.IDisposable
 							entriesData.Write(generationBytes, 0, generationBytes.Length);
 						}
 					}
-					string filter = this.Document.ansp(section.Trailer);
+					string filter = this.Document.GetFilterName(section.Trailer);
 					int predictor = -1;
 					if (section.Trailer.DecodeParms != null)
 					{
@@ -434,12 +434,12 @@ internal class PdfRewriter : System.IDisposable
 					int padding = 0;
 					string lengthText = section.Trailer["/Length"];
 					padding += lengthText.Length - entriesData.Length.ToString().Length;
-					padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+					padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 					System.IO.MemoryStream tail;
 					if (section.Trailer["/Prev"] != null)
 					{
 						string prevText = section.Trailer["/Prev"];
-						long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 						{
@@ -469,16 +469,16 @@ internal class PdfRewriter : System.IDisposable
 						if (prev < 0L)
 						{
 							padding -= prevText.Length - prev.ToString().Length;
-							prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						}
-						int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+						int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 						sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 						{
@@ -498,22 +498,22 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 					string widthsEntry = section.Trailer["/W"];
-					if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+					if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 					{
 						' '
 					})[1]) < 4)
 					{
-						int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+						int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 						if (widthsPos == -1)
 						{
-							widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+							widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 						}
 						sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 						while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 						{
 						}
-						System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						string widthsInner = "";
 						char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -543,13 +543,13 @@ internal class PdfRewriter : System.IDisposable
 						newWidths = newWidths + "4" + rest.Substring(1);
 						widthsInner = newWidths;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 						while (widthsTail.Position < widthsTail.Length)
 						{
 							sectionData.WriteByte((byte)widthsTail.ReadByte());
 						}
 						widthsTail.Close();
-						if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+						if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 						{
 							string[] widthParts = widthsInner.Split(new char[]
 							{
@@ -562,18 +562,18 @@ internal class PdfRewriter : System.IDisposable
 								string part = parts[p];
 								if (part != null && !(part == ""))
 								{
-									columns += PdfUtil.aopk(part);
+									columns += PdfUtil.ParseInt(part);
 								}
 							}
-							int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-							columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+							int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+							columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 							sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 							while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 							{
 							}
 							sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-							tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-							sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+							tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+							sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 							tail.Seek(0L, System.IO.SeekOrigin.Begin);
 							while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 							{
@@ -582,7 +582,7 @@ internal class PdfRewriter : System.IDisposable
 							tail.Seek(-1L, System.IO.SeekOrigin.Current);
 							padding += columns.ToString().Length;
 							sectionData.Seek(0L, System.IO.SeekOrigin.End);
-							sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+							sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 							while (tail.Position < tail.Length)
 							{
 								sectionData.WriteByte((byte)tail.ReadByte());
@@ -590,19 +590,19 @@ internal class PdfRewriter : System.IDisposable
 							tail.Close();
 						}
 					}
-					int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+					int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 					sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					int lengthDigits = 0;
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					try
 					{
-						long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+						long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 						lengthDigits = lengthValue.ToString().Length;
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 						{
@@ -654,32 +654,32 @@ internal class PdfRewriter : System.IDisposable
 					}
 					this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 					entriesData.Close();
-					sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+					sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 					while (sectionData.Position != sectionData.Length)
 					{
 						this.Output.WriteByte((byte)sectionData.ReadByte());
 					}
 					sectionData.Close();
 					sectionData = new System.IO.MemoryStream();
-					while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 					{
-						sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+						sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 					}
-					if (PdfUtil.aoqu(ref sectionData, "startxref"))
+					if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 					{
-						while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+						while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 						{
 							sectionData.WriteByte(this.ReadSourceByte());
 						}
 						sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-						int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+						int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 						sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						string startxrefText = "";
 						char ch;
@@ -694,7 +694,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-						long startxref = PdfUtil.aopk(startxrefText);
+						long startxref = PdfUtil.ParseInt(startxrefText);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 						{
@@ -725,7 +725,7 @@ internal class PdfRewriter : System.IDisposable
 						if (startxref < 0L)
 						{
 							padding -= startxref.ToString().Length;
-							startxref = PdfUtil.aopk(startxrefText);
+							startxref = PdfUtil.ParseInt(startxrefText);
 							padding += startxref.ToString().Length;
 						}
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -748,7 +748,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					else
 					{
-						this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+						this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 					}
 					long spaceCount = this.shifts[sectionIndex][1] - 2L;
 					string paddingText = "\r\n";
@@ -769,15 +769,15 @@ internal class PdfRewriter : System.IDisposable
 							padding--;
 						}
 					}
-					if (this.Document.anob.Position != this.Document.anob.Length)
+					if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 					{
-						this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+						this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 					}
 				}
-				else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+				else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 				{
 					System.IO.MemoryStream line;
-					for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+					for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 					{
 						string lineText = "";
 						byte[] lineBytes = line.ToArray();
@@ -792,10 +792,10 @@ internal class PdfRewriter : System.IDisposable
 						});
 						if (parts.Length >= 3)
 						{
-							if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+							if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 							{
 								int width = parts[0].Length;
-								long entryOffset = PdfUtil.aopk(parts[0]);
+								long entryOffset = PdfUtil.ParseInt(parts[0]);
 								long tableShift = 0L;
 								using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 								{
@@ -823,7 +823,7 @@ internal class PdfRewriter : System.IDisposable
 								entryOffset += tableShift + objectShift;
 								if (entryOffset < 0L)
 								{
-									entryOffset = PdfUtil.aopk(parts[0]);
+									entryOffset = PdfUtil.ParseInt(parts[0]);
 								}
 								parts[0] = entryOffset.ToString();
 								while (parts[0].Length < width)
@@ -837,21 +837,21 @@ internal class PdfRewriter : System.IDisposable
 						{
 							lineText = lineText + " " + parts[p];
 						}
-						this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+						this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 					}
-					while (!PdfUtil.aoqu(ref line, "xref"))
+					while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 					{
 						line.WriteByte(this.ReadSourceByte());
 					}
-					if (!PdfUtil.aoqu(ref line, "startxref"))
+					if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
-						this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-						line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+						this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 					}
 					int trailerPadding = 0;
 					if (section.Trailer["/Prev"] != null)
 					{
-						long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator11 = this.shifts.GetEnumerator())
 						{
@@ -882,17 +882,17 @@ internal class PdfRewriter : System.IDisposable
 						if (prev < 0L)
 						{
 							trailerPadding += prev.ToString().Length;
-							prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 							trailerPadding -= prev.ToString().Length;
 						}
-						int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+						int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 						line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
 						line.Seek(-1L, System.IO.SeekOrigin.Current);
-						System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-						line = PdfUtil.aoqw(line, 0, (int)line.Position);
+						System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 						trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 						{
@@ -913,7 +913,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					if (section.Trailer["/XRefStm"] != null)
 					{
-						long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator13 = this.shifts.GetEnumerator())
 						{
@@ -930,7 +930,7 @@ internal class PdfRewriter : System.IDisposable
 						if (xrefStmOffset < 0L)
 						{
 							trailerPadding += xrefStmOffset.ToString().Length;
-							xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+							xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 							trailerPadding -= xrefStmOffset.ToString().Length;
 						}
 						long objectShift = 0L;
@@ -947,14 +947,14 @@ internal class PdfRewriter : System.IDisposable
 						}
 						xrefStmOffset += tableShift + objectShift;
 						trailerPadding -= xrefStmOffset.ToString().Length;
-						int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+						int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 						line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
 						line.Seek(-1L, System.IO.SeekOrigin.Current);
-						System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-						line = PdfUtil.aoqw(line, 0, (int)line.Position);
+						System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+						line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 						trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 						{
@@ -973,12 +973,12 @@ internal class PdfRewriter : System.IDisposable
 						}
 						trailerTail.Close();
 					}
-					int closePos = PdfUtil.aoqx(ref line, ">>");
-					System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-					line = PdfUtil.aoqv(line, closePos);
-					if (PdfUtil.aoqu(ref line, "startxref"))
+					int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+					System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+					line = PdfUtil.CopyFrom(line, closePos);
+					if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 					{
-						long labelOffset = PdfUtil.aopk(section.Label);
+						long labelOffset = PdfUtil.ParseInt(section.Label);
 						long tableShift = 0L;
 						using (System.Collections.Generic.List<long[]>.Enumerator enumerator15 = this.shifts.GetEnumerator())
 						{
@@ -1009,13 +1009,13 @@ internal class PdfRewriter : System.IDisposable
 						if (labelOffset < 0L)
 						{
 							trailerPadding += labelOffset.ToString().Length;
-							labelOffset = PdfUtil.aopk(section.Label);
+							labelOffset = PdfUtil.ParseInt(section.Label);
 							trailerPadding -= labelOffset.ToString().Length;
 						}
 						char ch = ' ';
 						while ("1234567890".IndexOf(ch) < 0)
 						{
-							ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+							ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 							if ("1234567890".IndexOf(ch) < 0)
 							{
 								line.WriteByte(System.Convert.ToByte(ch));
@@ -1023,10 +1023,10 @@ internal class PdfRewriter : System.IDisposable
 						}
 						while ("1234567890".IndexOf(ch) > -1)
 						{
-							ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+							ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						}
-						this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-						line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+						this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+						line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 					}
 					trailerPadding += 10;
 					while (trailerPadding > 0)
@@ -1049,19 +1049,19 @@ internal class PdfRewriter : System.IDisposable
 				}
 				sectionIndex++;
 			}
-			else if (this.Document.anob.Position <= start)
+			else if (this.Document.InputStream.Position <= start)
 			{
-				while (this.Document.anob.Position != start)
+				while (this.Document.InputStream.Position != start)
 				{
-					chunk = (int)(start - this.Document.anob.Position);
+					chunk = (int)(start - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = end;
+				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
 				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
 				{
@@ -1070,20 +1070,20 @@ internal class PdfRewriter : System.IDisposable
 					PreserveAspect = false
 				}.BuildFromRawPixels(source, this.Document, 5, 5);
 				string header = source.Generation.ToString() + " 0 obj\n" + encoded.Dictionary.ToString() + "\nstream\n";
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(encoded.Data, 0, encoded.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 				objectIndex++;
 			}
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}
@@ -1095,28 +1095,28 @@ internal class PdfRewriter : System.IDisposable
 		string header = generation.ToString() + " 0 obj\n" + replacement.Dictionary.ToString() + "\nstream\n";
 		string footer = "\nendstream\nendobj";
 		int length = (header.Length + replacement.Data.Length + footer.Length);
-		int dataLength = this.Document.ansm(target.Dictionary);
-		this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-		while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+		int dataLength = this.Document.GetStreamLength(target.Dictionary);
+		this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+		while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 		{
 		}
-		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-		this.Document.antc();
+		this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+		this.Document.ReadDictionary();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 		{
-			if (PdfUtil.aoqu(ref memoryStream, "\r"))
+			if (PdfUtil.StreamEndsWith(ref memoryStream, "\r"))
 			{
 				memoryStream.WriteByte(this.ReadSourceByte());
-				if (PdfUtil.aoqu(ref memoryStream, "\n"))
+				if (PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 				{
 					break;
 				}
-				this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
+				this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
 				break;
 			}
 			else
@@ -1124,34 +1124,34 @@ internal class PdfRewriter : System.IDisposable
 				memoryStream.WriteByte(this.ReadSourceByte());
 			}
 		}
-		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		int objectEnd = (int)this.Document.anob.Position;
+		int objectEnd = (int)this.Document.InputStream.Position;
 		int delta = length - (int)((long)objectEnd - offset);
 		memoryStream.Close();
-		if (this.Document.anof)
+		if (this.Document.Repaired)
 		{
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
-			while (this.Document.anob.Position != offset)
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
+			while (this.Document.InputStream.Position != offset)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
-			this.Document.anob.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Document.InputStream.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -1168,16 +1168,16 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -1194,44 +1194,44 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntriesWithShift(ref sections, offset, this, delta);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
 		for (int k = 0; k < sections.Count; k++)
 		{
 			XrefStreamWriter section = sections[k];
-			if (offset <= section.Size && this.Document.anob.Position <= offset)
+			if (offset <= section.Size && this.Document.InputStream.Position <= offset)
 			{
-				while (this.Document.anob.Position != offset)
+				while (this.Document.InputStream.Position != offset)
 				{
-					chunk = (int)(offset - this.Document.anob.Position);
+					chunk = (int)(offset - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = (long)objectEnd;
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Document.InputStream.Position = (long)objectEnd;
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			}
-			while (this.Document.anob.Position != section.Size)
+			while (this.Document.InputStream.Position != section.Size)
 			{
-				chunk = (int)(section.Size - this.Document.anob.Position);
+				chunk = (int)(section.Size - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 				{
 					sectionData.WriteByte(this.ReadSourceByte());
 				}
@@ -1242,16 +1242,16 @@ internal class PdfRewriter : System.IDisposable
 					widthsText = widthsText.Replace("  ", " ");
 				}
 				uint[] widths = new uint[3];
-				widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[0]);
-				widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[1]);
 				widths[1] = ((widths[1] < 4u) ? 4u : widths[1]);
-				widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[2]);
@@ -1310,7 +1310,7 @@ internal class PdfRewriter : System.IDisposable
 						entriesData.Write(generationBytes, 0, generationBytes.Length);
 					}
 				}
-				string filter = this.Document.ansp(section.Trailer);
+				string filter = this.Document.GetFilterName(section.Trailer);
 				int predictor = -1;
 				if (section.Trailer.DecodeParms != null)
 				{
@@ -1331,12 +1331,12 @@ internal class PdfRewriter : System.IDisposable
 				int padding = 0;
 				string lengthText = section.Trailer["/Length"];
 				padding += lengthText.Length - entriesData.Length.ToString().Length;
-				padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+				padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 				System.IO.MemoryStream tail;
 				if (section.Trailer["/Prev"] != null)
 				{
 					string prevText = section.Trailer["/Prev"];
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator4 = this.shifts.GetEnumerator())
 					{
@@ -1358,16 +1358,16 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						padding -= prevText.Length - prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
-					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -1387,22 +1387,22 @@ internal class PdfRewriter : System.IDisposable
 					tail.Close();
 				}
 				string widthsEntry = section.Trailer["/W"];
-				if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+				if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 				{
 					' '
 				})[1]) < 4)
 				{
-					int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+					int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 					if (widthsPos == -1)
 					{
-						widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
 					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
-					System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string widthsInner = "";
 					char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -1432,13 +1432,13 @@ internal class PdfRewriter : System.IDisposable
 					newWidths = newWidths + "4" + rest.Substring(1);
 					widthsInner = newWidths;
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
-					sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+					sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 					while (widthsTail.Position < widthsTail.Length)
 					{
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
 					}
 					widthsTail.Close();
-					if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+					if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 					{
 						string[] widthParts = widthsInner.Split(new char[]
 						{
@@ -1451,18 +1451,18 @@ internal class PdfRewriter : System.IDisposable
 							string part = parts[p];
 							if (part != null && !(part == ""))
 							{
-								columns += PdfUtil.aopk(part);
+								columns += PdfUtil.ParseInt(part);
 							}
 						}
-						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-						columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 						{
@@ -1471,7 +1471,7 @@ internal class PdfRewriter : System.IDisposable
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						padding += columns.ToString().Length;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 						while (tail.Position < tail.Length)
 						{
 							sectionData.WriteByte((byte)tail.ReadByte());
@@ -1479,19 +1479,19 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 				}
-				int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
 				sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-				tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-				sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+				tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+				sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 				int lengthDigits = 0;
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
 				{
-					long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+					long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 					lengthDigits = lengthValue.ToString().Length;
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -1543,32 +1543,32 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+					sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
-				if (PdfUtil.aoqu(ref sectionData, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 				{
-					while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-					int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string startxrefText = "";
 					char ch;
@@ -1583,7 +1583,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					tail.Seek(-1L, System.IO.SeekOrigin.Current);
 					startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-					long startxref = PdfUtil.aopk(startxrefText);
+					long startxref = PdfUtil.ParseInt(startxrefText);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 					{
@@ -1606,7 +1606,7 @@ internal class PdfRewriter : System.IDisposable
 					if (startxref < 0L)
 					{
 						padding -= startxref.ToString().Length;
-						startxref = PdfUtil.aopk(startxrefText);
+						startxref = PdfUtil.ParseInt(startxrefText);
 						padding += startxref.ToString().Length;
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -1629,7 +1629,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				else
 				{
-					this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 				}
 				long spaceCount = this.shifts[k][1] - 2L;
 				string paddingText = "\r\n";
@@ -1661,15 +1661,15 @@ internal class PdfRewriter : System.IDisposable
 						padding--;
 					}
 				}
-				if (this.Document.anob.Position != this.Document.anob.Length)
+				if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 				}
 			}
-			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+			else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 			{
 				System.IO.MemoryStream line;
-				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+				for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 				{
 					string lineText = "";
 					byte[] lineBytes = line.ToArray();
@@ -1684,10 +1684,10 @@ internal class PdfRewriter : System.IDisposable
 					});
 					if (parts.Length >= 3)
 					{
-						if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+						if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 						{
 							int width = parts[0].Length;
-							long entryOffset = PdfUtil.aopk(parts[0]);
+							long entryOffset = PdfUtil.ParseInt(parts[0]);
 							long tableShift = 0L;
 							using (System.Collections.Generic.List<long[]>.Enumerator enumerator6 = this.shifts.GetEnumerator())
 							{
@@ -1707,7 +1707,7 @@ internal class PdfRewriter : System.IDisposable
 							}
 							if (entryOffset < 0L)
 							{
-								entryOffset = PdfUtil.aopk(parts[0]);
+								entryOffset = PdfUtil.ParseInt(parts[0]);
 							}
 							parts[0] = entryOffset.ToString();
 							while (parts[0].Length < width)
@@ -1721,21 +1721,21 @@ internal class PdfRewriter : System.IDisposable
 					{
 						lineText = lineText + " " + parts[p];
 					}
-					this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 				}
-				while (!PdfUtil.aoqu(ref line, "xref"))
+				while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 				{
 					line.WriteByte(this.ReadSourceByte());
 				}
-				if (!PdfUtil.aoqu(ref line, "startxref"))
+				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+					this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
 				{
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 					{
@@ -1758,17 +1758,17 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						trailerPadding += prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
-					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -1789,7 +1789,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (section.Trailer["/XRefStm"] != null)
 				{
-					long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+					long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator8 = this.shifts.GetEnumerator())
 					{
@@ -1806,7 +1806,7 @@ internal class PdfRewriter : System.IDisposable
 					if (xrefStmOffset < 0L)
 					{
 						trailerPadding += xrefStmOffset.ToString().Length;
-						xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						trailerPadding -= xrefStmOffset.ToString().Length;
 					}
 					xrefStmOffset += tableShift;
@@ -1815,14 +1815,14 @@ internal class PdfRewriter : System.IDisposable
 						xrefStmOffset += (long)delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
-					int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -1841,12 +1841,12 @@ internal class PdfRewriter : System.IDisposable
 					}
 					trailerTail.Close();
 				}
-				int closePos = PdfUtil.aoqx(ref line, ">>");
-				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-				line = PdfUtil.aoqv(line, closePos);
-				if (PdfUtil.aoqu(ref line, "startxref"))
+				int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+				System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+				line = PdfUtil.CopyFrom(line, closePos);
+				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					long labelOffset = PdfUtil.aopk(section.Label);
+					long labelOffset = PdfUtil.ParseInt(section.Label);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 					{
@@ -1869,13 +1869,13 @@ internal class PdfRewriter : System.IDisposable
 					if (labelOffset < 0L)
 					{
 						trailerPadding += labelOffset.ToString().Length;
-						labelOffset = PdfUtil.aopk(section.Label);
+						labelOffset = PdfUtil.ParseInt(section.Label);
 						trailerPadding -= labelOffset.ToString().Length;
 					}
 					char ch = ' ';
 					while ("1234567890".IndexOf(ch) < 0)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						if ("1234567890".IndexOf(ch) < 0)
 						{
 							line.WriteByte(System.Convert.ToByte(ch));
@@ -1883,10 +1883,10 @@ internal class PdfRewriter : System.IDisposable
 					}
 					while ("1234567890".IndexOf(ch) > -1)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 					}
-					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+					this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+					line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
 				while (trailerPadding > 0)
@@ -1908,31 +1908,31 @@ internal class PdfRewriter : System.IDisposable
 				line.Close();
 			}
 		}
-		if (this.Document.anob.Position <= offset)
+		if (this.Document.InputStream.Position <= offset)
 		{
-			while (this.Document.anob.Position != offset)
+			while (this.Document.InputStream.Position != offset)
 			{
-				chunk = (int)(offset - this.Document.anob.Position);
+				chunk = (int)(offset - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			this.Document.anob.Position = (long)objectEnd;
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Document.InputStream.Position = (long)objectEnd;
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}
@@ -1944,53 +1944,53 @@ internal class PdfRewriter : System.IDisposable
 		string header = generation.ToString() + " 0 obj\n<<>>\nstream\n";
 		string footer = "\nendstream\nendobj";
 		int length = header.Length + 1 + footer.Length;
-		int dataLength = this.Document.ansm(target.Dictionary);
-		this.Document.anob.Seek(offset, System.IO.SeekOrigin.Begin);
-		while (System.Convert.ToChar(this.Document.anob.ReadByte()) != '<')
+		int dataLength = this.Document.GetStreamLength(target.Dictionary);
+		this.Document.InputStream.Seek(offset, System.IO.SeekOrigin.Begin);
+		while (System.Convert.ToChar(this.Document.InputStream.ReadByte()) != '<')
 		{
 		}
-		this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-		this.Document.antc();
+		this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+		this.Document.ReadDictionary();
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "stream"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "stream"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		while (!PdfUtil.aoqu(ref memoryStream, "\n"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "\n"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		this.Document.anob.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
-		while (!PdfUtil.aoqu(ref memoryStream, "endobj"))
+		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		long objectEnd = this.Document.anob.Position;
+		long objectEnd = this.Document.InputStream.Position;
 		int delta = length - (int)(objectEnd - offset);
 		memoryStream.Close();
-		if (this.Document.anof)
+		if (this.Document.Repaired)
 		{
-			this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
-			while (this.Document.anob.Position != offset)
+			this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
+			while (this.Document.InputStream.Position != offset)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
-			this.Document.anob.Seek(objectEnd, System.IO.SeekOrigin.Begin);
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Document.InputStream.Seek(objectEnd, System.IO.SeekOrigin.Begin);
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
 				255
 			}, 0, 1);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
-			while (this.Document.anob.Position != this.Document.anob.Length)
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
+			while (this.Document.InputStream.Position != this.Document.InputStream.Length)
 			{
-				this.Output.WriteByte((byte)this.Document.anob.ReadByte());
+				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
 			return;
 		}
 		System.Collections.Generic.List<XrefStreamWriter> sections = new System.Collections.Generic.List<XrefStreamWriter>();
-		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.cgfb.GetEnumerator())
+		using (System.Collections.Generic.List<XrefStreamWriter>.Enumerator enumerator = this.Document.XrefSections.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -2007,16 +2007,16 @@ internal class PdfRewriter : System.IDisposable
 				sections.Insert(insertAt, current);
 				if (current.Trailer["/XRefStm"] != null)
 				{
-					int streamOffset = PdfUtil.aopk(current.Trailer["/XRefStm"]);
+					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
-					xrefStream.EntryType = XrefStreamWriter.EntryType2.Unknown;
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
-					this.Document.ansy(out streamGeneration, out dictionary);
-					int streamLength = this.Document.ansm(dictionary);
-					this.Document.anob.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
-					byte[] data = this.Document.anss(streamLength);
+					this.Document.ReadObject(out streamGeneration, out dictionary);
+					int streamLength = this.Document.GetStreamLength(dictionary);
+					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					byte[] data = this.Document.ReadStreamOfLength(streamLength);
 					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, generation, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
@@ -2033,47 +2033,47 @@ internal class PdfRewriter : System.IDisposable
 			}
 		}
 		this.shifts = XrefStreamWriter2.BuildXrefEntriesWithShift(ref sections, offset, this, delta);
-		this.Document.anob.Seek(0L, System.IO.SeekOrigin.Begin);
+		this.Document.InputStream.Seek(0L, System.IO.SeekOrigin.Begin);
 		int bufferSize = 8192;
 		int chunk = 0;
 		byte[] buffer = new byte[bufferSize];
 		for (int k = 0; k < sections.Count; k++)
 		{
 			XrefStreamWriter section = sections[k];
-			if (offset <= section.Size && this.Document.anob.Position <= offset)
+			if (offset <= section.Size && this.Document.InputStream.Position <= offset)
 			{
-				while (this.Document.anob.Position != offset)
+				while (this.Document.InputStream.Position != offset)
 				{
-					chunk = (int)(offset - this.Document.anob.Position);
+					chunk = (int)(offset - this.Document.InputStream.Position);
 					if (chunk > bufferSize)
 					{
 						chunk = bufferSize;
 					}
-					this.Document.anob.Read(buffer, 0, chunk);
+					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.anob.Position = objectEnd;
-				this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+				this.Document.InputStream.Position = objectEnd;
+				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(new byte[]
 				{
 					255
 				}, 0, 1);
-				this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 			}
-			while (this.Document.anob.Position != section.Size)
+			while (this.Document.InputStream.Position != section.Size)
 			{
-				chunk = (int)(section.Size - this.Document.anob.Position);
+				chunk = (int)(section.Size - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			if (section.EntryType == XrefStreamWriter.EntryType2.Unknown)
+			if (section.EntryType == XrefStreamWriter.EntryType2.Stream)
 			{
 				System.IO.MemoryStream sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "endobj"))
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "endobj"))
 				{
 					sectionData.WriteByte(this.ReadSourceByte());
 				}
@@ -2084,15 +2084,15 @@ internal class PdfRewriter : System.IDisposable
 					widthsText = widthsText.Replace("  ", " ");
 				}
 				uint[] widths = new uint[3];
-				widths[0] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[0] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[0]);
-				widths[1] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[1] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[1]);
-				widths[2] = (uint)PdfUtil.aopk(widthsText.Split(new char[]
+				widths[2] = (uint)PdfUtil.ParseInt(widthsText.Split(new char[]
 				{
 					' '
 				})[2]);
@@ -2151,7 +2151,7 @@ internal class PdfRewriter : System.IDisposable
 						entriesData.Write(generationBytes, 0, generationBytes.Length);
 					}
 				}
-				string filter = this.Document.ansp(section.Trailer);
+				string filter = this.Document.GetFilterName(section.Trailer);
 				int predictor = -1;
 				if (section.Trailer.DecodeParms != null)
 				{
@@ -2172,12 +2172,12 @@ internal class PdfRewriter : System.IDisposable
 				int padding = 0;
 				string lengthText = section.Trailer["/Length"];
 				padding += lengthText.Length - entriesData.Length.ToString().Length;
-				padding += PdfUtil.aopk(lengthText) - (int)entriesData.Length;
+				padding += PdfUtil.ParseInt(lengthText) - (int)entriesData.Length;
 				System.IO.MemoryStream tail;
 				if (section.Trailer["/Prev"] != null)
 				{
 					string prevText = section.Trailer["/Prev"];
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator4 = this.shifts.GetEnumerator())
 					{
@@ -2199,16 +2199,16 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						padding -= prevText.Length - prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
-					int prevPos = PdfUtil.aoqz(ref sectionData, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
 					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -2228,22 +2228,22 @@ internal class PdfRewriter : System.IDisposable
 					tail.Close();
 				}
 				string widthsEntry = section.Trailer["/W"];
-				if (PdfUtil.aopk(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
+				if (PdfUtil.ParseInt(widthsEntry.Substring(1, widthsEntry.Length - 2).Split(new char[]
 				{
 					' '
 				})[1]) < 4)
 				{
-					int widthsPos = PdfUtil.aoqz(ref sectionData, "/W ");
+					int widthsPos = PdfUtil.IndexOf(ref sectionData, "/W ");
 					if (widthsPos == -1)
 					{
-						widthsPos = PdfUtil.aoqz(ref sectionData, "/W[");
+						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
 					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
-					System.IO.MemoryStream widthsTail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					System.IO.MemoryStream widthsTail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					widthsTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string widthsInner = "";
 					char ch = System.Convert.ToChar((byte)widthsTail.ReadByte());
@@ -2273,13 +2273,13 @@ internal class PdfRewriter : System.IDisposable
 					newWidths = newWidths + "4" + rest.Substring(1);
 					widthsInner = newWidths;
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
-					sectionData.Write(PdfUtil.aoqt(widthsInner), 0, widthsInner.Length);
+					sectionData.Write(PdfUtil.ToAsciiBytes(widthsInner), 0, widthsInner.Length);
 					while (widthsTail.Position < widthsTail.Length)
 					{
 						sectionData.WriteByte((byte)widthsTail.ReadByte());
 					}
 					widthsTail.Close();
-					if (PdfUtil.aoqz(ref sectionData, "/DecodeParms") != -1 && PdfUtil.aoqz(ref sectionData, "/Predictor") != -1)
+					if (PdfUtil.IndexOf(ref sectionData, "/DecodeParms") != -1 && PdfUtil.IndexOf(ref sectionData, "/Predictor") != -1)
 					{
 						string[] widthParts = widthsInner.Split(new char[]
 						{
@@ -2292,18 +2292,18 @@ internal class PdfRewriter : System.IDisposable
 							string part = parts[p];
 							if (part != null && !(part == ""))
 							{
-								columns += PdfUtil.aopk(part);
+								columns += PdfUtil.ParseInt(part);
 							}
 						}
-						int columnsPos = PdfUtil.aoqz(ref sectionData, "/DecodeParms") + 12;
-						columnsPos = PdfUtil.aoqy(ref sectionData, "/Columns", columnsPos) + 8;
+						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
+						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
 						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
 						sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-						tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-						sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+						tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+						sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 						tail.Seek(0L, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar(tail.ReadByte())) > -1)
 						{
@@ -2312,7 +2312,7 @@ internal class PdfRewriter : System.IDisposable
 						tail.Seek(-1L, System.IO.SeekOrigin.Current);
 						padding += columns.ToString().Length;
 						sectionData.Seek(0L, System.IO.SeekOrigin.End);
-						sectionData.Write(PdfUtil.aoqt(columns.ToString()), 0, columns.ToString().Length);
+						sectionData.Write(PdfUtil.ToAsciiBytes(columns.ToString()), 0, columns.ToString().Length);
 						while (tail.Position < tail.Length)
 						{
 							sectionData.WriteByte((byte)tail.ReadByte());
@@ -2320,19 +2320,19 @@ internal class PdfRewriter : System.IDisposable
 						tail.Close();
 					}
 				}
-				int lengthPos = PdfUtil.aoqz(ref sectionData, "/Length") + 7;
+				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
 				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
 				sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-				tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-				sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+				tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+				sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 				int lengthDigits = 0;
 				tail.Seek(0L, System.IO.SeekOrigin.Begin);
 				try
 				{
-					long lengthValue = PdfUtil.aopk(section.Trailer["/Length"]);
+					long lengthValue = PdfUtil.ParseInt(section.Trailer["/Length"]);
 					lengthDigits = lengthValue.ToString().Length;
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)tail.ReadByte())) > -1)
 					{
@@ -2384,32 +2384,32 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.aopk(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
 				}
 				sectionData.Close();
 				sectionData = new System.IO.MemoryStream();
-				while (!PdfUtil.aoqu(ref sectionData, "xref") && !PdfUtil.aoqu(ref sectionData, "obj") && this.Document.anob.Position != this.Document.anob.Length)
+				while (!PdfUtil.StreamEndsWith(ref sectionData, "xref") && !PdfUtil.StreamEndsWith(ref sectionData, "obj") && this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					sectionData.WriteByte((byte)this.Document.anob.ReadByte());
+					sectionData.WriteByte((byte)this.Document.InputStream.ReadByte());
 				}
-				if (PdfUtil.aoqu(ref sectionData, "startxref"))
+				if (PdfUtil.StreamEndsWith(ref sectionData, "startxref"))
 				{
-					while (!PdfUtil.aoqu(ref sectionData, "%%EOF"))
+					while (!PdfUtil.StreamEndsWith(ref sectionData, "%%EOF"))
 					{
 						sectionData.WriteByte(this.ReadSourceByte());
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
-					int startxrefPos = PdfUtil.aoqz(ref sectionData, "startxref") + 9;
+					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
 					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
 					sectionData.Seek(-1L, System.IO.SeekOrigin.Current);
-					tail = PdfUtil.aoqv(sectionData, (int)sectionData.Position);
-					sectionData = PdfUtil.aoqw(sectionData, 0, (int)sectionData.Position);
+					tail = PdfUtil.CopyFrom(sectionData, (int)sectionData.Position);
+					sectionData = PdfUtil.CopyRange(sectionData, 0, (int)sectionData.Position);
 					tail.Seek(0L, System.IO.SeekOrigin.Begin);
 					string startxrefText = "";
 					char ch;
@@ -2424,7 +2424,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					tail.Seek(-1L, System.IO.SeekOrigin.Current);
 					startxrefText = startxrefText.Substring(0, startxrefText.Length - 1);
-					long startxref = PdfUtil.aopk(startxrefText);
+					long startxref = PdfUtil.ParseInt(startxrefText);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator5 = this.shifts.GetEnumerator())
 					{
@@ -2447,7 +2447,7 @@ internal class PdfRewriter : System.IDisposable
 					if (startxref < 0L)
 					{
 						padding -= startxref.ToString().Length;
-						startxref = PdfUtil.aopk(startxrefText);
+						startxref = PdfUtil.ParseInt(startxrefText);
 						padding += startxref.ToString().Length;
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.End);
@@ -2470,7 +2470,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				else
 				{
-					this.Document.anob.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
+					this.Document.InputStream.Seek(-1L * sectionData.Length, System.IO.SeekOrigin.Current);
 				}
 				long spaceCount = this.shifts[k][1] - 2L;
 				string paddingText = "\r\n";
@@ -2495,15 +2495,15 @@ internal class PdfRewriter : System.IDisposable
 						padding--;
 					}
 				}
-				if (this.Document.anob.Position != this.Document.anob.Length)
+				if (this.Document.InputStream.Position != this.Document.InputStream.Length)
 				{
-					this.Output.Write(PdfUtil.aoqt(paddingText), 0, paddingText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(paddingText), 0, paddingText.Length);
 				}
 			}
-			else if (section.EntryType == XrefStreamWriter.EntryType2.Reference)
+			else if (section.EntryType == XrefStreamWriter.EntryType2.Table)
 			{
 				System.IO.MemoryStream line;
-				for (line = this.ReadLine(); !PdfUtil.aora(ref line, "trailer"); line = this.ReadLine())
+				for (line = this.ReadLine(); !PdfUtil.StreamContains(ref line, "trailer"); line = this.ReadLine())
 				{
 					string lineText = "";
 					byte[] lineBytes = line.ToArray();
@@ -2518,10 +2518,10 @@ internal class PdfRewriter : System.IDisposable
 					});
 					if (parts.Length >= 3)
 					{
-						if (PdfUtil.aord(parts[2], 'n') || PdfUtil.aord(parts[2], 'f'))
+						if (PdfUtil.StartsWithChar(parts[2], 'n') || PdfUtil.StartsWithChar(parts[2], 'f'))
 						{
 							int width = parts[0].Length;
-							long entryOffset = PdfUtil.aopk(parts[0]);
+							long entryOffset = PdfUtil.ParseInt(parts[0]);
 							long tableShift = 0L;
 							using (System.Collections.Generic.List<long[]>.Enumerator enumerator6 = this.shifts.GetEnumerator())
 							{
@@ -2541,7 +2541,7 @@ internal class PdfRewriter : System.IDisposable
 							}
 							if (entryOffset < 0L)
 							{
-								entryOffset = PdfUtil.aopk(parts[0]);
+								entryOffset = PdfUtil.ParseInt(parts[0]);
 							}
 							parts[0] = entryOffset.ToString();
 							while (parts[0].Length < width)
@@ -2555,21 +2555,21 @@ internal class PdfRewriter : System.IDisposable
 					{
 						lineText = lineText + " " + parts[p];
 					}
-					this.Output.Write(PdfUtil.aoqt(lineText), 0, lineText.Length);
+					this.Output.Write(PdfUtil.ToAsciiBytes(lineText), 0, lineText.Length);
 				}
-				while (!PdfUtil.aoqu(ref line, "xref"))
+				while (!PdfUtil.StreamEndsWith(ref line, "xref"))
 				{
 					line.WriteByte(this.ReadSourceByte());
 				}
-				if (!PdfUtil.aoqu(ref line, "startxref"))
+				if (!PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					this.Document.anob.Seek(-4L, System.IO.SeekOrigin.Current);
-					line = PdfUtil.aoqw(line, 0, (int)line.Length - 4);
+					this.Document.InputStream.Seek(-4L, System.IO.SeekOrigin.Current);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Length - 4);
 				}
 				int trailerPadding = 0;
 				if (section.Trailer["/Prev"] != null)
 				{
-					long prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+					long prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator7 = this.shifts.GetEnumerator())
 					{
@@ -2592,17 +2592,17 @@ internal class PdfRewriter : System.IDisposable
 					if (prev < 0L)
 					{
 						trailerPadding += prev.ToString().Length;
-						prev = PdfUtil.aopk(section.Trailer["/Prev"]);
+						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						trailerPadding -= prev.ToString().Length;
 					}
-					int prevPos = PdfUtil.aoqz(ref line, "/Prev") + 5;
+					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
 					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -2623,7 +2623,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				if (section.Trailer["/XRefStm"] != null)
 				{
-					long xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+					long xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator8 = this.shifts.GetEnumerator())
 					{
@@ -2640,7 +2640,7 @@ internal class PdfRewriter : System.IDisposable
 					if (xrefStmOffset < 0L)
 					{
 						trailerPadding += xrefStmOffset.ToString().Length;
-						xrefStmOffset = PdfUtil.aopk(section.Trailer["/XRefStm"]);
+						xrefStmOffset = PdfUtil.ParseInt(section.Trailer["/XRefStm"]);
 						trailerPadding -= xrefStmOffset.ToString().Length;
 					}
 					xrefStmOffset += tableShift;
@@ -2649,14 +2649,14 @@ internal class PdfRewriter : System.IDisposable
 						xrefStmOffset += (long)delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
-					int xrefStmPos = PdfUtil.aoqz(ref line, "/XRefStm") + 8;
+					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
 					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
 					line.Seek(-1L, System.IO.SeekOrigin.Current);
-					System.IO.MemoryStream trailerTail = PdfUtil.aoqv(line, (int)line.Position);
-					line = PdfUtil.aoqw(line, 0, (int)line.Position);
+					System.IO.MemoryStream trailerTail = PdfUtil.CopyFrom(line, (int)line.Position);
+					line = PdfUtil.CopyRange(line, 0, (int)line.Position);
 					trailerTail.Seek(0L, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)trailerTail.ReadByte())) > -1)
 					{
@@ -2675,12 +2675,12 @@ internal class PdfRewriter : System.IDisposable
 					}
 					trailerTail.Close();
 				}
-				int closePos = PdfUtil.aoqx(ref line, ">>");
-				System.IO.MemoryStream head = PdfUtil.aoqw(line, 0, closePos);
-				line = PdfUtil.aoqv(line, closePos);
-				if (PdfUtil.aoqu(ref line, "startxref"))
+				int closePos = PdfUtil.LastIndexOf(ref line, ">>");
+				System.IO.MemoryStream head = PdfUtil.CopyRange(line, 0, closePos);
+				line = PdfUtil.CopyFrom(line, closePos);
+				if (PdfUtil.StreamEndsWith(ref line, "startxref"))
 				{
-					long labelOffset = PdfUtil.aopk(section.Label);
+					long labelOffset = PdfUtil.ParseInt(section.Label);
 					long tableShift = 0L;
 					using (System.Collections.Generic.List<long[]>.Enumerator enumerator9 = this.shifts.GetEnumerator())
 					{
@@ -2703,13 +2703,13 @@ internal class PdfRewriter : System.IDisposable
 					if (labelOffset < 0L)
 					{
 						trailerPadding += labelOffset.ToString().Length;
-						labelOffset = PdfUtil.aopk(section.Label);
+						labelOffset = PdfUtil.ParseInt(section.Label);
 						trailerPadding -= labelOffset.ToString().Length;
 					}
 					char ch = ' ';
 					while ("1234567890".IndexOf(ch) < 0)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 						if ("1234567890".IndexOf(ch) < 0)
 						{
 							line.WriteByte(System.Convert.ToByte(ch));
@@ -2717,10 +2717,10 @@ internal class PdfRewriter : System.IDisposable
 					}
 					while ("1234567890".IndexOf(ch) > -1)
 					{
-						ch = System.Convert.ToChar(this.Document.anob.ReadByte());
+						ch = System.Convert.ToChar(this.Document.InputStream.ReadByte());
 					}
-					this.Document.anob.Seek(-1L, System.IO.SeekOrigin.Current);
-					line.Write(PdfUtil.aoqt(labelOffset.ToString()), 0, labelOffset.ToString().Length);
+					this.Document.InputStream.Seek(-1L, System.IO.SeekOrigin.Current);
+					line.Write(PdfUtil.ToAsciiBytes(labelOffset.ToString()), 0, labelOffset.ToString().Length);
 				}
 				trailerPadding += 10;
 				while (trailerPadding > 0)
@@ -2742,34 +2742,34 @@ internal class PdfRewriter : System.IDisposable
 				line.Close();
 			}
 		}
-		if (this.Document.anob.Position <= offset)
+		if (this.Document.InputStream.Position <= offset)
 		{
-			while (this.Document.anob.Position != offset)
+			while (this.Document.InputStream.Position != offset)
 			{
-				chunk = (int)(offset - this.Document.anob.Position);
+				chunk = (int)(offset - this.Document.InputStream.Position);
 				if (chunk > bufferSize)
 				{
 					chunk = bufferSize;
 				}
-				this.Document.anob.Read(buffer, 0, chunk);
+				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			this.Document.anob.Position = objectEnd;
-			this.Output.Write(PdfUtil.aoqt(header), 0, header.Length);
+			this.Document.InputStream.Position = objectEnd;
+			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(new byte[]
 			{
 				255
 			}, 0, 1);
-			this.Output.Write(PdfUtil.aoqt(footer), 0, footer.Length);
+			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
 		}
-		while (this.Document.anob.Position < this.Document.anob.Length)
+		while (this.Document.InputStream.Position < this.Document.InputStream.Length)
 		{
-			chunk = (int)(this.Document.anob.Length - this.Document.anob.Position);
+			chunk = (int)(this.Document.InputStream.Length - this.Document.InputStream.Position);
 			if (chunk > bufferSize)
 			{
 				chunk = bufferSize;
 			}
-			this.Document.anob.Read(buffer, 0, chunk);
+			this.Document.InputStream.Read(buffer, 0, chunk);
 			this.Output.Write(buffer, 0, chunk);
 		}
 	}

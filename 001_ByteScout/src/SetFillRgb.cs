@@ -21,7 +21,7 @@ internal struct SetFillRgb : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetFillRgb; }
     }

@@ -28,7 +28,7 @@ internal struct SetType3GlyphBounds : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetType3GlyphBounds; }
     }

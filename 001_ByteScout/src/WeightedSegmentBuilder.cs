@@ -61,7 +61,7 @@ internal class WeightedSegmentBuilder
 
             for (int x = 0; x < height; x++)
             {
-                ScanLine(x, bmp.GetRow(x), false);
+                ScanLine(x, bmp.GetColumn(x), false);
             }
         }
 
@@ -75,7 +75,7 @@ internal class WeightedSegmentBuilder
 
             for (int x = 0; x < width; x++)
             {
-                ScanLine(x, bmp.GetColumn(x), true);
+                ScanLine(x, bmp.GetOutputColumn(x), true);
             }
         }
 
@@ -113,7 +113,7 @@ internal class WeightedSegmentBuilder
                         continue;
 
                     Segment2 n = curr[j1];
-                    if (n != null && n.Horizontal == newState &&
+                    if (n != null && n.IsHorizontal == newState &&
                         (rowChunk ? n.Add(y, i) : n.Add(i, y)))
                     {
                         blob = n;

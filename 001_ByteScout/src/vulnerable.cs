@@ -110,20 +110,20 @@ class PatternFillBuilder : ShapeProvider
         LinkedList<Candidate3> pp = new LinkedList<Candidate3>();
         LinkedList<Quad> ff = new LinkedList<Quad>();
 
-        for (int sy = 0; sy < BitMatrix.Height; sy += RowStep)
+        for (int sy = 0; sy < BitMatrix.Height; sy += ScanStep)
         {
             if (IsCancelled())
                 throw new CancelledException2();
 
-            BitRow cx = BitMatrix.GetRow(sy);
+            BitRow cx = BitMatrix.GetColumn(sy);
 
             s.Start(cx);
 
             for (Candidate2 cp; (cp = s.GetCanvas()) != null; )
             {
-                int lx = s.Rows, ty = sy;
+                int lx = s.StartIndex, ty = sy;
 
-                GridPoint b = new GridPoint(s.Columns, sy), t = new GridPoint(lx, ty);
+                GridPoint b = new GridPoint(s.EndIndex, sy), t = new GridPoint(lx, ty);
 
                 Candidate3 elp = new Candidate3(cp, t.X, b.X, ty);
 
@@ -150,7 +150,7 @@ class PatternFillBuilder : ShapeProvider
                         {
                             Quad m = new Quad((FloatPoint)new GridPoint(l.StartX, l.Slack),
                                               (FloatPoint)new GridPoint(l.EndX, l.Slack),
-                                              (FloatPoint)new GridPoint(l.Right, l.Score),
+                                              (FloatPoint)new GridPoint(l.RightX, l.Score),
                                               (FloatPoint)new GridPoint(l.X, l.Score));
 
                             m.Values = new DataValue[] { new TextValue(Labels[l.OwnerId]) };
@@ -192,7 +192,7 @@ class PatternFillBuilder : ShapeProvider
             k.Bounds = Rectangle.Round(gp.GetBounds());
 
             k.Text = (m.Values != null ? m.Values[0].ToString() : "");
-            k.Payload = m.Payload;
+            k.Shape = m;
 
             df[dc++] = k;
         }
