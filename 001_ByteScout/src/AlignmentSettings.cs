@@ -19,11 +19,11 @@ internal class AlignmentSettings: ICloneable
 	{
 	}
 	
-	public AlignmentSettings(SheetColumn f) : this(f.BorderStyle, f.BorderColor, f.BorderTint, f.BorderPattern, f.BorderWeight, f.BorderShadow, f.BorderVisible)
+	public AlignmentSettings(SheetColumn f) : this(f.Alignment, f.VerticalAlignment, f.Indent, f.TextDirection, f.Rotation, f.ShrinkToFit, f.WrapText)
 	{
 	}
 	
-	public AlignmentSettings(StyledRange c) : this(c.HorizontalAlignment, c.VerticalAlignment, c.BottomBorderWeight, c.BorderPattern, c.TopBorderWeight, c.HasRightBorder, c.HasLeftBorder)
+	public AlignmentSettings(StyledRange c) : this(c.Alignment, c.VerticalAlignment, c.Indent, c.TextDirection, c.Rotation, c.ShrinkToFit, c.WrapText)
 	{
 	}
 	

@@ -691,9 +691,9 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				}
 				case 0x1B0: // condfmt
-					if (sheet.ConditionalFormats == null)
-						sheet.ConditionalFormats = new SequenceCollection();
-					sheet.ConditionalFormats.Add(new EeqSequence((EntryListRecord)record));
+					if (sheet.Sequences == null)
+						sheet.Sequences = new SequenceCollection();
+					sheet.Sequences.Add(new EeqSequence((EntryListRecord)record));
 					break;
 				case 0x1C: // note
 				{

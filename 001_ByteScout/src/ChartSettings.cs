@@ -25,13 +25,13 @@ internal class ChartSettings {
         showGrid = cell.DiagonalDown;
     }
     public ChartSettings(SheetColumn column) {
-        borderStyle = new StyleBlock(column.BorderRight, column.BorderRightColor);
-        fillStyle = new StyleBlock(column.BorderFillStyle, column.BorderDiagonalColor);
-        titleStyle = new StyleBlock(column.BorderBottom, column.BorderBottomColor);
-        axisStyle = new StyleBlock(column.BorderTop, column.BorderTopColor);
-        legendStyle = new StyleBlock(column.BorderLeft, column.BorderLeftColor);
-        showTitle = column.BorderTopSet;
-        showGrid = column.BorderBottomSet;
+        borderStyle = new StyleBlock(column.BottomBorderStyle, column.BottomBorderColor);
+        fillStyle = new StyleBlock(column.DiagonalBorderStyle, column.DiagonalBorderColor);
+        titleStyle = new StyleBlock(column.RightBorderStyle, column.RightBorderColor);
+        axisStyle = new StyleBlock(column.LeftBorderStyle, column.LeftBorderColor);
+        legendStyle = new StyleBlock(column.TopBorderStyle, column.TopBorderColor);
+        showTitle = column.DiagonalUp;
+        showGrid = column.DiagonalDown;
     }
     public ChartSettings(StyledRange range) {
         borderStyle = new StyleBlock(range.BottomBorderStyle, range.BottomBorderColor);
@@ -39,8 +39,8 @@ internal class ChartSettings {
         titleStyle = new StyleBlock(range.RightBorderStyle, range.RightBorderColor);
         axisStyle = new StyleBlock(range.LeftBorderStyle, range.LeftBorderColor);
         legendStyle = new StyleBlock(range.TopBorderStyle, range.TopBorderColor);
-        showTitle = range.HasDiagonalUpVisible;
-        showGrid = range.HasDiagonalDownVisible;
+        showTitle = range.DiagonalUp;
+        showGrid = range.DiagonalDown;
     }
     public ChartSettings(BorderFormat2 format) {
         borderStyle = new StyleBlock(format.BottomBorderStyle, format.BottomBorderColor);

@@ -82,7 +82,7 @@ else
 {
 range.Height = (uint)(lineSpacing * 20);
 }
-range.IsWrapped = isAnchored;
+range.Hidden = isAnchored;
 }
 private static void ReadChildElements(OpenXmlPackage package, SheetPart part, System.Xml.XmlReader reader, Worksheet worksheet)
 {
@@ -128,7 +128,7 @@ double lineSpacing = ((double)range.Height / 20);
 writer.WriteAttributeString("LineSpacing", lineSpacing.ToString(System.Globalization.CultureInfo.InvariantCulture));
 writer.WriteAttributeString("IsInheritedPn", "N");
 }
-if ((range.IsWrapped))
+if ((range.Hidden))
 {
 writer.WriteAttributeString("IsAnchored", "N");
 }

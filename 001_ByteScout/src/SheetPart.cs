@@ -369,11 +369,11 @@ internal class SheetPart
 					}
 					else if (name == ResourceStrings.DecodeString("", 62599))
 					{
-						if (sheet.bfed == null)
+						if (sheet.Sequences == null)
 						{
-							sheet.bfed = new SequenceCollection();
+							sheet.Sequences = new SequenceCollection();
 						}
-						sheet.bfed.Add(RowSerializer.ReadRow(xmlTextReader));
+						sheet.Sequences.Add(RowSerializer.ReadRow(xmlTextReader));
 					}
 					else if (name == ResourceStrings.DecodeString("", 57456))
 					{
@@ -441,7 +441,7 @@ internal class SheetPart
 			{
 				string listPath = listRelation.Target.Replace(ResourceStrings.DecodeString("", 59470), ResourceStrings.DecodeString("", 58187));
 				SheetListReader listReader = new SheetListReader(this.package, listPath);
-				sheet.bfee = listReader.Entries;
+				sheet.Addresses = listReader.Entries;
 			}
 			Relationship tagRelation = this.relations.FindByType(ResourceStrings.DecodeString("", 58040));
 			if (tagRelation != null)
@@ -626,14 +626,14 @@ internal class SheetPart
 		AttributeSerializer.WriteAttributes(writer, sheet);
 		RecordListSerializer.WriteRecordList(writer, sheet.ProtectedRanges);
 		EntryListSerializer2.WriteEntries(writer, sheet);
-		if (sheet.bfed != null)
+		if (sheet.Sequences != null)
 		{
-			for (int i = 0; i < sheet.bfed.Count; i++)
+			for (int i = 0; i < sheet.Sequences.Count; i++)
 			{
-				RowSerializer.WriteRow(writer, sheet.bfed[i]);
+				RowSerializer.WriteRow(writer, sheet.Sequences[i]);
 			}
 		}
-		RowBreakSerializer.bhjo(this.package.Context, writer, sheet.bfec);
+		RowBreakSerializer.bhjo(this.package.Context, writer, sheet.Groups);
 		HyperlinkListSerializer.WriteHyperlinks(this.relations, writer, sheet);
 		BooleanOptionsXml.WriteExtendedOptions(writer, sheet.PrintOptions);
 		PageMarginsXml.WriteMargins(writer, sheet.PrintOptions);

@@ -370,10 +370,10 @@ internal class SheetRecordWriter : PacketBuilder {
 			WriteMergedCells();
 			WriteHyperlinks();
 
-			if (sheet.bfec != null && sheet.bfec.ckfb > 0) {
-				AppendBytes(SheetHeaderRecord.Create(sheet.bfec));
-				for (Int32 item = 0; item < sheet.bfec.ckfb; item++) {
-					AppendBytes(DescriptorRecord.CreateDescriptorBytes(sheet.bfec[item], sheet.Workbook));
+			if (sheet.Groups != null && sheet.Groups.Count > 0) {
+				AppendBytes(SheetHeaderRecord.Create(sheet.Groups));
+				for (Int32 item = 0; item < sheet.Groups.Count; item++) {
+					AppendBytes(DescriptorRecord.CreateDescriptorBytes(sheet.Groups[item], sheet.Workbook));
 				}
 			}
 

@@ -6,9 +6,9 @@ internal class ToggleSettings {
     }
     public ToggleSettings(Cell cell) : this(cell.FormulaHidden, cell.Locked) {
     }
-    public ToggleSettings(SheetColumn column) : this(column.BorderDiagonalDown, column.BorderDiagonalUp) {
+    public ToggleSettings(SheetColumn column) : this(column.FormulaHidden, column.Locked) {
     }
-    public ToggleSettings(StyledRange range) : this(range.HasDiagonalDown, range.HasDiagonalUp) {
+    public ToggleSettings(StyledRange range) : this(range.FormulaHidden, range.Locked) {
     }
     public ToggleSettings(BorderFormat2 format) : this(format.IsHidden, format.IsLocked) {
     }

@@ -49,7 +49,7 @@ internal class WorkbookFile
 		int sheetCount = options.GetSheetCount();
 		for (int i = 0; i < sheetCount; i++)
 		{
-			if (worksheets[i].bfct == 0)
+			if (worksheets[i].SourceFormat == 0)
 			{
 				SheetPart sheetFile = new SheetPart(this.package, i);
 				this.sheets.Add(sheetFile);
