@@ -691,16 +691,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				}
 				case 0x1B0: // condfmt
-					if (sheet.ConditionalFormats == null)
-						sheet.ConditionalFormats = new SequenceCollection();
-					sheet.ConditionalFormats.Add(new EeqSequence((EntryListRecord)record));
+					if (sheet.Sequences == null)
+						sheet.Sequences = new SequenceCollection();
+					sheet.Sequences.Add(new EeqSequence((EntryListRecord)record));
 					break;
 				case 0x1C: // note
 				{
-					if (sheet.Notes == null)
-						sheet.Notes = new FemList();
+					if (sheet.Addresses == null)
+						sheet.Addresses = new FemList();
 					VersionRecord note = (VersionRecord)record;
-					sheet.Notes.Add(new CellAddress((int)note.Version, (int)note.Kind));
+					sheet.Addresses.Add(new CellAddress((int)note.Version, (int)note.Kind));
 					break;
 				}
 				case 0x3C: // continue

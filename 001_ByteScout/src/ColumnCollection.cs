@@ -71,7 +71,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.EditObjects) != ProtectionFlags.EditObjects)
+         while ((this.worksheet.Permissions & ProtectionFlags.InsertColumns) != ProtectionFlags.InsertColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -83,7 +83,7 @@ internal class ColumnCollection : ColumnCollectionBase
       ushort state = this.worksheet.ProtectionState;
       if (state == 1)
       {
-         while ((this.worksheet.Permissions & ProtectionFlags.InsertDeleteRows) != ProtectionFlags.InsertDeleteRows)
+         while ((this.worksheet.Permissions & ProtectionFlags.DeleteColumns) != ProtectionFlags.DeleteColumns)
          {
             throw new SpreadsheetProtectionException(StringTable.Text06);
          }
@@ -235,7 +235,7 @@ internal class ColumnCollection : ColumnCollectionBase
                }
                else
                {
-                  this.worksheet.Shapes.bmls(i);
+                  this.worksheet.Shapes.RemoveAt(i);
                }
             }
          }
@@ -315,6 +315,14 @@ internal class ColumnCollection : ColumnCollectionBase
          }
       }
       this.needsRecalc = false;
+   }
+
+   public int Count
+   {
+      get
+      {
+         return this.columns.Count;
+      }
    }
 
    public int FirstDirtyIndex
@@ -470,7 +478,7 @@ internal class ColumnCollection : ColumnCollectionBase
       }
       // sort
       RowComparer comparer = new RowComparer(order[0], reference1, collation1, order[1], reference2, collation2, order[2], reference3, collation3, ascending);
-      keys.rows.bjqi(0, keys.rows.Count, comparer);
+      keys.rows.SortRange(0, keys.rows.Count, comparer);
 
       int startRow = firstRow;
       int endRow = lastRow;

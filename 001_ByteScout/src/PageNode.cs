@@ -33,7 +33,7 @@ internal class PageNode
 	{
 		this.objectNumber = objectNumber;
 		this.document = document;
-		this.dictionary = document.GetObjectDictionary(this.objectNumber);
+		this.dictionary = document.GetObject(this.objectNumber);
 		this.xObjectIds = this.CollectXObjectIds();
 	}
 	public PageNode(PdfDictionary dictionary, PdfDocument document)
@@ -79,8 +79,8 @@ internal class PageNode
 				string text = node["/Resources"];
 				if(!PdfUtil.StartsWithChar(text, '<'))
 				{
-					int resourcesNumber = PdfUtil.ParseObjectNumber(text);
-					resources = this.document.GetObjectDictionary(resourcesNumber);
+					int resourcesNumber = PdfUtil.GetObjectNumber(text);
+					resources = this.document.GetObject(resourcesNumber);
 					break;
 				}
 				resources = new PdfDictionary(node["/Resources"]);
@@ -98,8 +98,8 @@ internal class PageNode
 			PdfDictionary xObjects;
 			if(!PdfUtil.StartsWithChar(xObjectText, '<'))
 			{
-				int xObjectsNumber = PdfUtil.ParseObjectNumber(xObjectText);
-				xObjects = this.document.GetObjectDictionary(xObjectsNumber);
+				int xObjectsNumber = PdfUtil.GetObjectNumber(xObjectText);
+				xObjects = this.document.GetObject(xObjectsNumber);
 			}
 			else
 			{
@@ -109,7 +109,7 @@ internal class PageNode
 			foreach(DictionaryEntry entry in xObjects)
 			{
 				int id;
-				if(PdfUtil.TryParseObjectNumber((string)entry.Value, out id))
+				if(PdfUtil.TryParseReference((string)entry.Value, out id))
 				{
 					ids.Add(id);
 				}
@@ -119,8 +119,8 @@ internal class PageNode
 	}
 	protected PdfDictionary ResolveDictionary(string reference)
 	{
-		int number = PdfUtil.ParseObjectNumber(reference);
-		return this.document.GetObjectDictionary(number);
+		int number = PdfUtil.GetObjectNumber(reference);
+		return this.document.GetObject(number);
 	}
 	#endregion
 }

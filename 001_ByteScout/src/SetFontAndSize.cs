@@ -19,7 +19,7 @@ internal struct SetFontAndSize : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetFontAndSize; }
     }
