@@ -28,7 +28,7 @@ internal partial class TextFormatter
     public static string FormatValueWith(object value, string format, bool use1904)
     {
 
-        return FormatValueWithCulture(value, format, use1904, new CultureInfo(ResourceStrings.DecodeString("\x3", 57479)));
+        return FormatWithCulture(value, format, use1904, new CultureInfo(ResourceStrings.DecodeString("\x3", 57479)));
     }
 
     private static string FormatValueDefault(object value, string format)
