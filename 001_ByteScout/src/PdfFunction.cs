@@ -194,9 +194,9 @@ class PdfFunction {
             if ( length != 0 ) {
                 string program = PdfUtil.BytesToString( PdfFilterDecoder.DecodeStreamData( stream, document));
                 interpreter = new PostScriptInterpreter();
-                interpreter.SetDomain( domain);
-                interpreter.SetRange( range);
-                interpreter.LoadProgram( program);
+                interpreter.SetDomainFromValues( domain);
+                interpreter.SetRangeFromValues( range);
+                interpreter.SetExpression( program);
             }
         }
     }
@@ -868,7 +868,7 @@ class PdfFunction {
         if ( current == null ) {
             throw new ControlException( "PDFFunction: Postscript Interpretator == null");
         }
-        double[] values = interpreter.Execute( input);
+        double[] values = interpreter.Evaluate( input);
         if ( range.Length / 2 != values.Length ) {
             throw new ControlException( "PDFFunction: incorrect number of output values");
         }
