@@ -286,7 +286,7 @@ internal class WorkbookFile
 
 		for (int index = 0; index < workbook.Formulas.Count; ++index)
 		{
-			if (workbook.Formulas[index].cibw != null && workbook.Formulas[index].cibw.ckes > 0)
+			if (workbook.Formulas[index].FormulaTokens != null && workbook.Formulas[index].FormulaTokens.Size > 0)
 				DefinedNameXml.WriteDefinedName(writer, workbook.Formulas[index], workbook.Sheets[0], this);
 		}
 
