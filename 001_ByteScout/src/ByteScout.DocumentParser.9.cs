@@ -175,11 +175,11 @@ internal class SimpleFont : FontBackend
 		Bytescout.PDF.StandardFonts fontEnum;
 		if (TryGetStandardFont(out fontEnum))
 		{
-			GlyphMetrics2 w = GetStandardMetrics(fontEnum);
+			GlyphMetrics w = GetStandardMetrics(fontEnum);
 			string text = ToText(bytes);
 			for (int j = 0; j < text.Length; j++)
 			{
-				total += w.Classify(text[j]);
+				total += w.GetWidth(text[j]);
 			}
 		}
 		return total * size / 1000f;
@@ -208,7 +208,7 @@ internal class SimpleFont : FontBackend
 			Bytescout.PDF.StandardFonts fontEnum;
 			if (TryGetStandardFont(out fontEnum))
 			{
-				return GetStandardMetrics(fontEnum).Classify(ch) * size / 1000f;
+				return GetStandardMetrics(fontEnum).GetWidth(ch) * size / 1000f;
 			}
 		}
 		return 0f;
@@ -322,7 +322,7 @@ internal class SimpleFont : FontBackend
 		return false;
 	}
 
-	private GlyphMetrics2 GetStandardMetrics(Bytescout.PDF.StandardFonts f)
+	private GlyphMetrics GetStandardMetrics(Bytescout.PDF.StandardFonts f)
 	{
 		switch (f)
 		{

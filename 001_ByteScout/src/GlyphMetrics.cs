@@ -25,4 +25,18 @@ internal class GlyphMetrics
 		}
 		this.widthsByName[name] = width;
 	}
+
+	/// <summary>
+	/// The width of the glyph the character's code selects in the font's built-in encoding, in
+	/// thousandths of the em; 0 for a code the encoding leaves empty.
+	/// </summary>
+	public int GetWidth(char character)
+	{
+		int width;
+		if (this.widthsByCode.TryGetValue(character, out width))
+		{
+			return width;
+		}
+		return 0;
+	}
 }
