@@ -6,9 +6,9 @@ internal class RowComparer : System.Collections.IComparer
     private int firstColumn = -1;
     private int secondColumn = -1;
     private int thirdColumn = -1;
-    private RowReference firstReference = RowReference.beex;
-    private RowReference secondReference = RowReference.beex;
-    private RowReference thirdReference = RowReference.beex;
+    private RowReference firstReference = RowReference.Asc;
+    private RowReference secondReference = RowReference.Asc;
+    private RowReference thirdReference = RowReference.Asc;
     private bool sortFlag = true;
 
     public RowComparer(int column, RowReference reference, Collation collation, bool flag)
@@ -138,7 +138,7 @@ internal class RowCollection : RowCollectionBase
     {
         if (worksheet.ProtectionState == 1)
         {
-            if ((worksheet.Permissions & ProtectionFlags.bemj) != ProtectionFlags.bemj)
+            if ((worksheet.Permissions & ProtectionFlags.InsertRows) != ProtectionFlags.InsertRows)
             {
                 throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
             }
@@ -149,7 +149,7 @@ internal class RowCollection : RowCollectionBase
     {
         if (worksheet.ProtectionState == 1)
         {
-            if ((worksheet.Permissions & ProtectionFlags.bemv) != ProtectionFlags.bemv)
+            if ((worksheet.Permissions & ProtectionFlags.DeleteRows) != ProtectionFlags.DeleteRows)
             {
                 throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(StringTable.Text06);
             }
@@ -177,11 +177,11 @@ internal class RowCollection : RowCollectionBase
 
         // Shapes that end at or after index are pushed down. A shape starting at or after index
         // moves whole, while one that spans index only grows at the bottom.
-        for (int d = 0; d < worksheet.Shapes.claq; d++)
+        for (int d = 0; d < worksheet.Shapes.Count; d++)
         {
             if (index <= worksheet.Shapes[d].LastRow)
             {
-                if (index > worksheet.Shapes[d].bmle)
+                if (index > worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
                     range.LastRow += count;
@@ -190,7 +190,7 @@ internal class RowCollection : RowCollectionBase
                 else
                 {
                     CellRange3 range = worksheet.Shapes[d];
-                    range.bmle += count;
+                    range.FirstRow += count;
                     range.LastRow += count;
                     worksheet.Shapes[d] = range;
                 }
@@ -235,18 +235,18 @@ internal class RowCollection : RowCollectionBase
 
         // Iterates backwards because bmls(d) removes an entry and would skip the next one in a
         // forward loop.
-        for (int d = worksheet.Shapes.claq - 1; d >= 0; d--)
+        for (int d = worksheet.Shapes.Count - 1; d >= 0; d--)
         {
             if (first <= worksheet.Shapes[d].LastRow)
             {
-                if (last < worksheet.Shapes[d].bmle)
+                if (last < worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
-                    range.bmle -= (last - first + 1);
+                    range.FirstRow -= (last - first + 1);
                     range.LastRow -= (last - first + 1);
                     worksheet.Shapes[d] = range;
                 }
-                else if (first > worksheet.Shapes[d].bmle)
+                else if (first > worksheet.Shapes[d].FirstRow)
                 {
                     CellRange3 range = worksheet.Shapes[d];
 
@@ -277,7 +277,7 @@ internal class RowCollection : RowCollectionBase
                     }
                     else
                     {
-                        worksheet.Shapes.bmls(d);
+                        worksheet.Shapes.RemoveAt(d);
                     }
                 }
             }
@@ -343,7 +343,7 @@ internal class RowCollection : RowCollectionBase
         {
             // A row counts as unformatted only when every style field equals the workbook default.
             // Any difference makes it a format-bounds row.
-            if (rows[a].becp == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].bect == worksheet.ReservedRowLimit && rows[a].becn == 256)
+            if (rows[a].font == worksheet.Workbook.DefaultFont && rows[a].borderFormat == worksheet.Workbook.CellFormats[0] && rows[a].height == worksheet.ReservedRowLimit && rows[a].flags == 256)
             {
                 continue;
             }
@@ -362,6 +362,14 @@ internal class RowCollection : RowCollectionBase
         // The bounds are cached until an insert, delete or growth marks them dirty again. An empty
         // collection leaves both at -1.
         boundsDirty = false;
+    }
+
+    public int Count
+    {
+        get
+        {
+            return rows.Count;
+        }
     }
 
     public int FirstFormatRow
@@ -599,6 +607,25 @@ internal class SaveOptions : WriteOptionsBase
     uint maxColumnCount = CompatMaxColumns;
     uint maxStringCount = CompatMaxStrings;
 
+    private bool throwOnError = false;
+
+    /// <summary>
+    /// A formula that cannot be calculated (an add-in or external library function) throws a
+    /// FormulaCalculationException instead of giving #NAME?.
+    /// </summary>
+    public bool ThrowOnError
+    {
+        get
+        {
+            return throwOnError;
+        }
+
+        set
+        {
+            throwOnError = value;
+        }
+    }
+
     private bool throwOnDataLoss = false;
 
     [System.ComponentModel.Description("Throw exception if data can be corrupted while saving to the file or stream.")]
@@ -675,7 +702,7 @@ internal class SaveOptions : WriteOptionsBase
         }
     }
 
-    public uint MaxStringCount
+    public uint MaxCellTextLength
     {
         get
         {
@@ -720,6 +747,44 @@ internal class SaveOptions : WriteOptionsBase
         set
         {
             keepEmptyRows = value;
+        }
+    }
+
+    private bool saveFormulaValues = true;
+
+    /// <summary>
+    /// WriteOptionsBase option: formulas are saved with their calculated values. No writer of this
+    /// library reads it yet; every writer saves the values.
+    /// </summary>
+    public bool SaveFormulaValues
+    {
+        get
+        {
+            return saveFormulaValues;
+        }
+
+        set
+        {
+            saveFormulaValues = value;
+        }
+    }
+
+    private bool writeDocumentProperties = true;
+
+    /// <summary>
+    /// WriteOptionsBase option: the document properties (summary information) are written. No
+    /// writer of this library reads it yet; every writer writes them.
+    /// </summary>
+    public bool WriteDocumentProperties
+    {
+        get
+        {
+            return writeDocumentProperties;
+        }
+
+        set
+        {
+            writeDocumentProperties = value;
         }
     }
 

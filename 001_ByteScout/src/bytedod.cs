@@ -256,15 +256,15 @@ internal class FormatRegistry
             {
                 ((BorderFormat2)formats[j]).UsageCount = 0;
             }
-            for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.circ; worksheetNumber++)
+            for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.Count; worksheetNumber++)
             {
-                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.bdgx.ckcu; column++)
+                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.columns.ckcu; column++)
                 {
-                    workbook.Sheets[worksheetNumber].Columns[column].bdfv.UsageCount++;
+                    workbook.Sheets[worksheetNumber].Columns[column].borderFormat.UsageCount++;
                 }
-                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.beej.ckef; row++)
+                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.rows.ckef; row++)
                 {
-                    workbook.Sheets[worksheetNumber].Rows[row].becq.UsageCount++;
+                    workbook.Sheets[worksheetNumber].Rows[row].font.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
                     {
                         workbook.Sheets[worksheetNumber].Rows[row].Cells[cell].Borders.UsageCount++;
@@ -616,8 +616,8 @@ class SheetTextExporter
 
             for (int col = 0; col <= sheet.LastColumn; col++)
             {
-                tmp = cellTemplate.Replace(ResourceStrings.DecodeString("", 62736), sheet.Columns[col].chzw.ToString());
-                tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].cihs.ToString());
+                tmp = cellTemplate.Replace(ResourceStrings.DecodeString("", 62736), sheet.Columns[col].WidthInPixels.ToString());
+                tmp = tmp.Replace(ResourceStrings.DecodeString("", 58954), sheet.Rows[row].SheetRow.ToString());
 
 
                 string tmps = SpreadsheetConversions.ToHtmlColor(sheet.GetCell(row, col).FillPatternForeColor);
