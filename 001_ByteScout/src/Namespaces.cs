@@ -5,3 +5,9 @@ namespace Bytescout.PdfExtractor { }
 namespace Bytescout.PDFExtractor { }
 namespace Bytescout.Spreadsheet.Constants { }
 namespace Bytescout.Spreadsheet.Charts { }
+namespace Bytescout.Spreadsheet.OpenXML { }
+namespace Bytescout.Spreadsheet.OpenXML.Types { }
+namespace Bytescout.TableDetectorPT { }
+namespace PDFCore.Converter { }
+namespace PDFCore.Font { }
+namespace PDFCore.Rendering { }
