@@ -174,7 +174,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			workbook.Sheets.Add(new Worksheet(ResourceStrings.DecodeString("", 61330), workbook));
 			return;
 		}
-		if (bof.Category != ChartFlags.Workbook)
+		if (bof.Category != ChartFlags.WorkbookGlobals)
 			throw new Bytescout.Spreadsheet.XLSInvalidDataException(ResourceStrings.DecodeString("", 59945));
 		bool drawingOpen = false;
 		bool stringsOpen = false;
@@ -245,20 +245,20 @@ internal class BiffWorkbookWriter : SectorChainStream
 						if (CryptoHelper2.VerifyPassword(filePass, currentPassword))
 						{
 							encrypted = true;
-							if (filePass.Header.Version > 0x1)
+							if (filePass.Header.first > 0x1)
 							{
 								encryptionType = Rule.CryptoApi;
 								workbook.CalculationMode = Rule.CryptoApi;
 								workbook.EncryptionKeySize = (ushort)filePass.Table.Length;
 								workbook.RawData = filePass.Index.Salt;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
 							}
 							else
 							{
 								encryptionType = Rule.Rc4;
 								workbook.CalculationMode = Rule.Rc4;
 								workbook.RawData = filePass.FirstGuid;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, (uint)0x80, filePass.FirstGuid, currentPassword, data);
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, (uint)0x80, filePass.FirstGuid, currentPassword, data);
 							}
 						}
 						else
@@ -385,7 +385,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						LookupTableRecord externSheet = (LookupTableRecord)record;
 						externSheet.IsModifiable = false;
 						++externCount;
-						externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), workbook, null);
+						externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), workbook, null);
 						int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 						externIndices.Add(externCount);
 						externPositions.Add(entryIndex);
@@ -727,7 +727,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 					LookupTableRecord externSheet = (LookupTableRecord)record;
 					externSheet.IsModifiable = false;
 					externCount++;
-					externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), null, sheet);
+					externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), null, sheet);
 					int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 					externIndices.Add(externCount);
 					externPositions.Add(entryIndex);
@@ -1152,7 +1152,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		if (data != null && records.Count > 0)
 		{
 			OutputBuffer.Position = (int)workbook.Sheets[0].SourceId * 2;
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			index++;
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
@@ -1225,7 +1225,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		else
 		{
 			PrepareFormats(workbook, palette);
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
 			if (encrypted)
@@ -1436,7 +1436,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			Worksheet sheet = workbook.Sheets[s];
 			if (sheet.DefinedName != null && sheet.DefinedNameRef != null)
 				sheet.MaxOutlineLevel = GetFormatIndex(sheet.DefinedName, sheet.DefinedNameRef, palette);
-			for (int c = 0; c < sheet.Columns.Items.Count; c++)
+			for (int c = 0; c < sheet.Columns.columns.Count; c++)
 			{
 				SheetColumn column = sheet.Columns[c];
 				column.Outline = GetFormatIndex(column.fontFormat, column.borderFormat, palette);
@@ -1884,30 +1884,30 @@ internal class BiffWorkbookWriter : SectorChainStream
 		byte[] record = new byte[22];
 		BitConverter.GetBytes((ushort)61).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)18).CopyTo(record, 2);
-		BitConverter.GetBytes((short)workbook.View.X).CopyTo(record, 4);
-		BitConverter.GetBytes((short)workbook.View.Y).CopyTo(record, 6);
-		BitConverter.GetBytes((ushort)workbook.View.Width).CopyTo(record, 8);
-		BitConverter.GetBytes((ushort)workbook.View.Height).CopyTo(record, 10);
+		BitConverter.GetBytes((short)workbook.View.WindowX).CopyTo(record, 4);
+		BitConverter.GetBytes((short)workbook.View.WindowY).CopyTo(record, 6);
+		BitConverter.GetBytes((ushort)workbook.View.WindowWidth).CopyTo(record, 8);
+		BitConverter.GetBytes((ushort)workbook.View.WindowHeight).CopyTo(record, 10);
 		CellInfoRecord.SheetFlags flags = 0;
 		if ((int)workbook.View.Visibility == 0)
 			flags |= CellInfoRecord.SheetFlags.Hidden;
 		if (workbook.View.Minimized)
-			flags |= CellInfoRecord.SheetFlags.Minimized;
+			flags |= CellInfoRecord.SheetFlags.Locked;
 		if (workbook.View.Visibility == Bytescout.Spreadsheet.Constants.VisibilityTypes.veryHidden)
 			flags |= CellInfoRecord.SheetFlags.VeryHidden;
 		if (workbook.View.ShowHorizontalScroll)
-			flags |= CellInfoRecord.SheetFlags.HorizontalScroll;
+			flags |= CellInfoRecord.SheetFlags.Collapsed;
 		if (workbook.View.ShowVerticalScroll)
-			flags |= CellInfoRecord.SheetFlags.VerticalScroll;
-		if (workbook.View.ShowTabs)
+			flags |= CellInfoRecord.SheetFlags.Grouped;
+		if (workbook.View.ShowSheetTabs)
 			flags |= CellInfoRecord.SheetFlags.Tabs;
-		if (!workbook.View.AutoFilterDateGrouping)
-			flags |= CellInfoRecord.SheetFlags.NoAutoFilterDateGrouping;
+		if (!workbook.View.ShowStatusBar)
+			flags |= CellInfoRecord.SheetFlags.Visible;
 		BitConverter.GetBytes((ushort)flags).CopyTo(record, 12);
 		BitConverter.GetBytes(workbook.ActiveTabIndex).CopyTo(record, 14);
 		BitConverter.GetBytes(workbook.View.FirstVisibleTab).CopyTo(record, 16);
 		BitConverter.GetBytes(workbook.View.SelectedTabCount).CopyTo(record, 18);
-		BitConverter.GetBytes(workbook.View.TabRatio).CopyTo(record, 20);
+		BitConverter.GetBytes(workbook.View.TabBarWidth).CopyTo(record, 20);
 		OutputBuffer.AppendBytes(record);
 	}
 	private void WriteBackup()

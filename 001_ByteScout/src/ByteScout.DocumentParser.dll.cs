@@ -647,10 +647,14 @@ internal enum FileFormat : byte
     Pdf = 7
 }
 
+/// <summary>
+/// The kind of an XF record CellFormatRecord2 makes: a style XF or a cell XF (the default, 0, also
+/// makes a cell XF).
+/// </summary>
 internal enum BiffVersion : byte
 {
-    Biff5 = 1,
-    Biff8 = 2,
+    CellXf = 1,
+    StyleXf = 2,
     OpenXml = 4
 }
 

@@ -16,7 +16,7 @@ internal class CellFormatRecord2
 		BitConverter.GetBytes((ushort)num).CopyTo(this.Data, 2);
 		BitConverter.GetBytes((ushort)0).CopyTo(this.Data, 4);
 		BitConverter.GetBytes((ushort)0).CopyTo(this.Data, 6);
-		bool flag = version == BiffVersion.Biff8;
+		bool flag = version == BiffVersion.StyleXf;
 		if (flag)
 		{
 			BitConverter.GetBytes((ushort)65525).CopyTo(this.Data, 8);

@@ -109,11 +109,11 @@ class EncryptedContainer : SectorChainStream
 
             string hashAlgo = encryptedKeyAttrs[ResourceStrings.DecodeString("", 60717)].InnerText;
             if (hashAlgo == ResourceStrings.DecodeString("", 62604))
-                info.State = Flag2Set.SHA1;
+                info.State = Flag2Set.Sha1;
             else if (hashAlgo == ResourceStrings.DecodeString("", 63316))
-                info.State = Flag2Set.SHA256;
+                info.State = Flag2Set.Sha256;
             else if (hashAlgo == ResourceStrings.DecodeString("", 62563))
-                info.State = Flag2Set.SHA512;
+                info.State = Flag2Set.Sha512;
             else
                 throw new SpreadsheetProtectionException("Malformed header XML");
 
@@ -240,10 +240,10 @@ class EncryptedContainer : SectorChainStream
         xml.WriteAttributeString("cipherChaining", "ChainingModeCBC");
         switch (info.State)
         {
-            case Flag2Set.SHA256:
+            case Flag2Set.Sha256:
                 xml.WriteAttributeString("hashAlgorithm", "SHA256");
                 break;
-            case Flag2Set.SHA512:
+            case Flag2Set.Sha512:
                 xml.WriteAttributeString("hashAlgorithm", "SHA512");
                 break;
             default:
@@ -269,10 +269,10 @@ class EncryptedContainer : SectorChainStream
         xml.WriteAttributeString("cipherChaining", "ChainingModeCBC");
         switch (info.State)
         {
-            case Flag2Set.SHA256:
+            case Flag2Set.Sha256:
                 xml.WriteAttributeString("hashAlgorithm", "SHA256");
                 break;
-            case Flag2Set.SHA512:
+            case Flag2Set.Sha512:
                 xml.WriteAttributeString("hashAlgorithm", "SHA512");
                 break;
             default:

@@ -1,10 +1,10 @@
 /// <summary>
-/// Members are written in hex; the names give the decimal value, for example 0x8004 is 32772.
+/// CryptoAPI algorithm ids of the hashes an encrypted workbook names (ALG_ID, e.g. 0x8004 is SHA-1).
 /// </summary>
 internal enum Flag2Set
 {
 	Option0,
-	Code32772 = 0x8004,
-	Code32776 = 0x8008,
-	Code32784 = 0x8010
+	Sha1 = 0x8004,
+	Sha256 = 0x8008,
+	Sha512 = 0x8010
 }

@@ -1,11 +1,11 @@
 /// <summary>
-/// Members are written in hex; the names give the decimal value, for example 0x6801 is 26625.
+/// CryptoAPI algorithm ids of the ciphers an encrypted workbook names (ALG_ID, e.g. 0x6801 is RC4).
 /// </summary>
 internal enum Tag2
 {
 	Option0 = 0,
-	Code26625 = 0x6801,
-	Code26126 = 0x660E,
-	Code26127 = 0x660F,
-	Code26128 = 0x6610
+	Rc4 = 0x6801,
+	Aes128 = 0x660E,
+	Aes192 = 0x660F,
+	Aes256 = 0x6610
 }
