@@ -485,10 +485,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 					depth--;
 					break;
 				case 0x2A: // printheaders
-					sheet.PrintOptions.PrintHeadings = ((SwitchRecord)record).IsOn;
+					sheet.PrintOptions.ShowFooter = ((SwitchRecord)record).IsOn;
 					break;
 				case 0x2B: // printgridlines
-					sheet.PrintOptions.PrintGridlines = ((FlagRecord2)record).IsSet;
+					sheet.PrintOptions.ShowHeader = ((FlagRecord2)record).IsSet;
 					break;
 				case 0x1B: // horizontal page breaks
 					sheet.Window.AddRange(((CellRangeList)record).Ranges);
@@ -508,32 +508,32 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x83: // hcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterHorizontally = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.AutoFit = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x84: // vcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterVertically = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.ShowGridlines = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x26: // leftmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.LeftMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginLeft = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x27: // rightmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.RightMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginRight = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x28: // topmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.TopMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginBottom = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x29: // bottommargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.BottomMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginTop = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x4D: // printer settings
 				{
@@ -605,26 +605,26 @@ internal class BiffWorkbookWriter : SectorChainStream
 				{
 					StyleRecord3 window = (StyleRecord3)record;
 					window.IsModifiable = biffVersion == 1536;
-					sheet.Layout.Options = window.FirstRow;
+					sheet.Layout.Flags = window.FirstRow;
 					if (biffVersion == 1536)
-						sheet.Layout.GridlineColor = PaletteColors.LookupColor(window.RowHeight, true);
+						sheet.Layout.TintColor = PaletteColors.LookupColor(window.RowHeight, true);
 					else
-						sheet.Layout.GridlineColor = window.TextColor;
-					sheet.Layout.PageBreakZoom = window.ScaleX;
-					sheet.Layout.Zoom = window.ScaleY;
+						sheet.Layout.TintColor = window.TextColor;
+					sheet.Layout.HorizontalScale = window.ScaleX;
+					sheet.Layout.VerticalScale = window.ScaleY;
 					break;
 				}
 				case 0xA0: // scl
-					sheet.Layout.Zoom = (record as PercentRecord).Percent;
+					sheet.Layout.VerticalScale = (record as PercentRecord).Percent;
 					break;
 				case 0x41: // pane
 				{
 					HeaderRecord pane = (HeaderRecord)record;
 					sheet.Layout.ActivePane = pane.Kind;
-					sheet.Layout.LeftColumn = pane.FourthWord;
-					sheet.Layout.TopRow = pane.ThirdWord;
-					sheet.Layout.SplitY = pane.SecondWord;
-					sheet.Layout.SplitX = pane.FirstWord;
+					sheet.Layout.StartIndex = pane.FourthWord;
+					sheet.Layout.EndIndex = pane.ThirdWord;
+					sheet.Layout.EndTicks = pane.SecondWord;
+					sheet.Layout.StartTicks = pane.FirstWord;
 					break;
 				}
 				case 0x1D: // selection
@@ -634,16 +634,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 					switch ((int)selection.Kind)
 					{
 						case 0:
-							pane = sheet.Layout.GetPane(3);
+							pane = sheet.Layout.GetFormulaState(3);
 							break;
 						case 1:
-							pane = sheet.Layout.GetPane(1);
+							pane = sheet.Layout.GetFormulaState(1);
 							break;
 						case 2:
-							pane = sheet.Layout.GetPane(2);
+							pane = sheet.Layout.GetFormulaState(2);
 							break;
 						default:
-							pane = sheet.Layout.GetPane(0);
+							pane = sheet.Layout.GetFormulaState(0);
 							break;
 					}
 					pane.Owner = selection.Kind;

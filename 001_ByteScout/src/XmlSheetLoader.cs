@@ -325,7 +325,7 @@ internal class XmlSheetLoader : IDisposable
         var zoomNode = sheetNode.SelectSingleNode( ResourceStrings.DecodeString( "", 58480 ), _xmlnsManager );
         if ( zoomNode != null )
         {
-            worksheet.Layout.Zoom = ( uint )int.Parse( zoomNode.InnerText, CultureInfo.InvariantCulture );
+            worksheet.Layout.VerticalScale = ( uint )int.Parse( zoomNode.InnerText, CultureInfo.InvariantCulture );
         }
 
         var exceptRowsNode = sheetNode.SelectSingleNode( @".//common:exceptrows", _xmlnsManager );
