@@ -174,7 +174,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			workbook.Sheets.Add(new Worksheet(ResourceStrings.DecodeString("", 61330), workbook));
 			return;
 		}
-		if (bof.Category != ChartFlags.Workbook)
+		if (bof.Category != ChartFlags.WorkbookGlobals)
 			throw new Bytescout.Spreadsheet.XLSInvalidDataException(ResourceStrings.DecodeString("", 59945));
 		bool drawingOpen = false;
 		bool stringsOpen = false;
@@ -245,20 +245,20 @@ internal class BiffWorkbookWriter : SectorChainStream
 						if (CryptoHelper2.VerifyPassword(filePass, currentPassword))
 						{
 							encrypted = true;
-							if (filePass.Header.Version > 0x1)
+							if (filePass.Header.first > 0x1)
 							{
 								encryptionType = Rule.CryptoApi;
 								workbook.CalculationMode = Rule.CryptoApi;
 								workbook.EncryptionKeySize = (ushort)filePass.Table.Length;
 								workbook.RawData = filePass.Index.Salt;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
 							}
 							else
 							{
 								encryptionType = Rule.Rc4;
 								workbook.CalculationMode = Rule.Rc4;
 								workbook.RawData = filePass.FirstGuid;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, (uint)0x80, filePass.FirstGuid, currentPassword, data);
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, (uint)0x80, filePass.FirstGuid, currentPassword, data);
 							}
 						}
 						else
@@ -385,7 +385,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						LookupTableRecord externSheet = (LookupTableRecord)record;
 						externSheet.IsModifiable = false;
 						++externCount;
-						externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), workbook, null);
+						externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), workbook, null);
 						int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 						externIndices.Add(externCount);
 						externPositions.Add(entryIndex);
@@ -485,10 +485,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 					depth--;
 					break;
 				case 0x2A: // printheaders
-					sheet.PrintOptions.PrintHeadings = ((SwitchRecord)record).IsOn;
+					sheet.PrintOptions.ShowFooter = ((SwitchRecord)record).IsOn;
 					break;
 				case 0x2B: // printgridlines
-					sheet.PrintOptions.PrintGridlines = ((FlagRecord2)record).IsSet;
+					sheet.PrintOptions.ShowHeader = ((FlagRecord2)record).IsSet;
 					break;
 				case 0x1B: // horizontal page breaks
 					sheet.Window.AddRange(((CellRangeList)record).Ranges);
@@ -508,32 +508,32 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x83: // hcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterHorizontally = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.AutoFit = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x84: // vcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterVertically = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.ShowGridlines = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x26: // leftmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.LeftMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginLeft = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x27: // rightmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.RightMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginRight = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x28: // topmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.TopMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginBottom = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x29: // bottommargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.BottomMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginTop = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x4D: // printer settings
 				{
@@ -605,26 +605,26 @@ internal class BiffWorkbookWriter : SectorChainStream
 				{
 					StyleRecord3 window = (StyleRecord3)record;
 					window.IsModifiable = biffVersion == 1536;
-					sheet.Layout.Options = window.FirstRow;
+					sheet.Layout.Flags = window.FirstRow;
 					if (biffVersion == 1536)
-						sheet.Layout.GridlineColor = PaletteColors.LookupColor(window.RowHeight, true);
+						sheet.Layout.TintColor = PaletteColors.LookupColor(window.RowHeight, true);
 					else
-						sheet.Layout.GridlineColor = window.TextColor;
-					sheet.Layout.PageBreakZoom = window.ScaleX;
-					sheet.Layout.Zoom = window.ScaleY;
+						sheet.Layout.TintColor = window.TextColor;
+					sheet.Layout.HorizontalScale = window.ScaleX;
+					sheet.Layout.VerticalScale = window.ScaleY;
 					break;
 				}
 				case 0xA0: // scl
-					sheet.Layout.Zoom = (record as PercentRecord).Percent;
+					sheet.Layout.VerticalScale = (record as PercentRecord).Percent;
 					break;
 				case 0x41: // pane
 				{
 					HeaderRecord pane = (HeaderRecord)record;
 					sheet.Layout.ActivePane = pane.Kind;
-					sheet.Layout.LeftColumn = pane.FourthWord;
-					sheet.Layout.TopRow = pane.ThirdWord;
-					sheet.Layout.SplitY = pane.SecondWord;
-					sheet.Layout.SplitX = pane.FirstWord;
+					sheet.Layout.StartIndex = pane.FourthWord;
+					sheet.Layout.EndIndex = pane.ThirdWord;
+					sheet.Layout.EndTicks = pane.SecondWord;
+					sheet.Layout.StartTicks = pane.FirstWord;
 					break;
 				}
 				case 0x1D: // selection
@@ -634,16 +634,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 					switch ((int)selection.Kind)
 					{
 						case 0:
-							pane = sheet.Layout.GetPane(3);
+							pane = sheet.Layout.GetFormulaState(3);
 							break;
 						case 1:
-							pane = sheet.Layout.GetPane(1);
+							pane = sheet.Layout.GetFormulaState(1);
 							break;
 						case 2:
-							pane = sheet.Layout.GetPane(2);
+							pane = sheet.Layout.GetFormulaState(2);
 							break;
 						default:
-							pane = sheet.Layout.GetPane(0);
+							pane = sheet.Layout.GetFormulaState(0);
 							break;
 					}
 					pane.Owner = selection.Kind;
@@ -691,9 +691,9 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				}
 				case 0x1B0: // condfmt
-					if (sheet.ConditionalFormats == null)
-						sheet.ConditionalFormats = new SequenceCollection();
-					sheet.ConditionalFormats.Add(new EeqSequence((EntryListRecord)record));
+					if (sheet.Sequences == null)
+						sheet.Sequences = new SequenceCollection();
+					sheet.Sequences.Add(new EeqSequence((EntryListRecord)record));
 					break;
 				case 0x1C: // note
 				{
@@ -727,7 +727,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 					LookupTableRecord externSheet = (LookupTableRecord)record;
 					externSheet.IsModifiable = false;
 					externCount++;
-					externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), null, sheet);
+					externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), null, sheet);
 					int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 					externIndices.Add(externCount);
 					externPositions.Add(entryIndex);
@@ -1152,7 +1152,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		if (data != null && records.Count > 0)
 		{
 			OutputBuffer.Position = (int)workbook.Sheets[0].SourceId * 2;
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			index++;
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
@@ -1225,7 +1225,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		else
 		{
 			PrepareFormats(workbook, palette);
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
 			if (encrypted)
@@ -1436,7 +1436,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			Worksheet sheet = workbook.Sheets[s];
 			if (sheet.DefinedName != null && sheet.DefinedNameRef != null)
 				sheet.MaxOutlineLevel = GetFormatIndex(sheet.DefinedName, sheet.DefinedNameRef, palette);
-			for (int c = 0; c < sheet.Columns.Items.Count; c++)
+			for (int c = 0; c < sheet.Columns.columns.Count; c++)
 			{
 				SheetColumn column = sheet.Columns[c];
 				column.Outline = GetFormatIndex(column.fontFormat, column.borderFormat, palette);
@@ -1884,30 +1884,30 @@ internal class BiffWorkbookWriter : SectorChainStream
 		byte[] record = new byte[22];
 		BitConverter.GetBytes((ushort)61).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)18).CopyTo(record, 2);
-		BitConverter.GetBytes((short)workbook.View.X).CopyTo(record, 4);
-		BitConverter.GetBytes((short)workbook.View.Y).CopyTo(record, 6);
-		BitConverter.GetBytes((ushort)workbook.View.Width).CopyTo(record, 8);
-		BitConverter.GetBytes((ushort)workbook.View.Height).CopyTo(record, 10);
+		BitConverter.GetBytes((short)workbook.View.WindowX).CopyTo(record, 4);
+		BitConverter.GetBytes((short)workbook.View.WindowY).CopyTo(record, 6);
+		BitConverter.GetBytes((ushort)workbook.View.WindowWidth).CopyTo(record, 8);
+		BitConverter.GetBytes((ushort)workbook.View.WindowHeight).CopyTo(record, 10);
 		CellInfoRecord.SheetFlags flags = 0;
 		if ((int)workbook.View.Visibility == 0)
 			flags |= CellInfoRecord.SheetFlags.Hidden;
 		if (workbook.View.Minimized)
-			flags |= CellInfoRecord.SheetFlags.Minimized;
+			flags |= CellInfoRecord.SheetFlags.Locked;
 		if (workbook.View.Visibility == Bytescout.Spreadsheet.Constants.VisibilityTypes.veryHidden)
 			flags |= CellInfoRecord.SheetFlags.VeryHidden;
 		if (workbook.View.ShowHorizontalScroll)
-			flags |= CellInfoRecord.SheetFlags.HorizontalScroll;
+			flags |= CellInfoRecord.SheetFlags.Collapsed;
 		if (workbook.View.ShowVerticalScroll)
-			flags |= CellInfoRecord.SheetFlags.VerticalScroll;
-		if (workbook.View.ShowTabs)
+			flags |= CellInfoRecord.SheetFlags.Grouped;
+		if (workbook.View.ShowSheetTabs)
 			flags |= CellInfoRecord.SheetFlags.Tabs;
-		if (!workbook.View.AutoFilterDateGrouping)
-			flags |= CellInfoRecord.SheetFlags.NoAutoFilterDateGrouping;
+		if (!workbook.View.ShowStatusBar)
+			flags |= CellInfoRecord.SheetFlags.Visible;
 		BitConverter.GetBytes((ushort)flags).CopyTo(record, 12);
 		BitConverter.GetBytes(workbook.ActiveTabIndex).CopyTo(record, 14);
 		BitConverter.GetBytes(workbook.View.FirstVisibleTab).CopyTo(record, 16);
 		BitConverter.GetBytes(workbook.View.SelectedTabCount).CopyTo(record, 18);
-		BitConverter.GetBytes(workbook.View.TabRatio).CopyTo(record, 20);
+		BitConverter.GetBytes(workbook.View.TabBarWidth).CopyTo(record, 20);
 		OutputBuffer.AppendBytes(record);
 	}
 	private void WriteBackup()

@@ -270,10 +270,13 @@ internal static class ExcelConstants
     public const short None = -4142;
 }
 
+/// <summary>
+/// The colour of a compound file directory entry in the red-black tree of its siblings.
+/// </summary>
 internal enum ColorKind : byte
 {
-    Indexed = 0,
-    Rgb = 1
+    Red = 0,
+    Black = 1
 }
 
 /// <summary>
@@ -644,10 +647,14 @@ internal enum FileFormat : byte
     Pdf = 7
 }
 
+/// <summary>
+/// The kind of an XF record CellFormatRecord2 makes: a style XF or a cell XF (the default, 0, also
+/// makes a cell XF).
+/// </summary>
 internal enum BiffVersion : byte
 {
-    Biff5 = 1,
-    Biff8 = 2,
+    CellXf = 1,
+    StyleXf = 2,
     OpenXml = 4
 }
 

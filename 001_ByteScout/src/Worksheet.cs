@@ -397,6 +397,16 @@ internal class Worksheet : IWorksheet
 			return LastUsedColumn;
 		}
 	}
+	/// <summary>Number of rows up to the last used one.</summary>
+	internal int RowCount
+	{
+		get { return LastRow + 1; }
+	}
+	/// <summary>Number of columns up to the last used one.</summary>
+	internal int ColumnCount
+	{
+		get { return LastColumn + 1; }
+	}
 	/// <summary>Index of the first row holding cells.</summary>
 	public int StoredFirstRow
 	{
@@ -721,6 +731,22 @@ internal class Worksheet : IWorksheet
 	public void SaveAsCsv(string fileName)
 	{
 		StreamWriter sw = new StreamWriter(fileName, false, Encoding.Default);
+		try
+		{
+			WriteCsv(sw, ResourceStrings.DecodeString("", 57630), ResourceStrings.DecodeString("", 59090), Region2.Formatted, false);
+		}
+		finally
+		{
+			sw.Close();
+		}
+	}
+	/// <summary>
+	/// 	Exports all not empty cells to CSV in the given encoding to the specified path, with the
+	/// 	default separator and field stop.
+	/// </summary>
+	public void SaveAsCsv(string fileName, Encoding encoding)
+	{
+		StreamWriter sw = new StreamWriter(fileName, false, encoding);
 		try
 		{
 			WriteCsv(sw, ResourceStrings.DecodeString("", 57630), ResourceStrings.DecodeString("", 59090), Region2.Formatted, false);
