@@ -156,7 +156,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 	private void ReadWorkbookGlobals(Workbook workbook)
 	{
 		Seek(0, SeekOrigin.Begin);
-		workbook.RecordIndex.Clear();
+		workbook.Entries.Clear();
 		BiffRecord record = ReadRecord();
 		StyleRecord bof = record as StyleRecord;
 		if (bof == null)
@@ -174,11 +174,11 @@ internal class BiffWorkbookWriter : SectorChainStream
 			workbook.Sheets.Add(new Worksheet(ResourceStrings.DecodeString("", 61330), workbook));
 			return;
 		}
-		if (bof.Category != ChartFlags.Workbook)
+		if (bof.Category != ChartFlags.WorkbookGlobals)
 			throw new Bytescout.Spreadsheet.XLSInvalidDataException(ResourceStrings.DecodeString("", 59945));
 		bool drawingOpen = false;
 		bool stringsOpen = false;
-		workbook.RecordIndex.Add(new ValueEntry((ushort)record.RecordType, record.Start));
+		workbook.Entries.Add(new ValueEntry((ushort)record.RecordType, record.Start));
 		Formats = new UniqueItemList3();
 		CellFormatList = new KeyedEntryList();
 		Validations = new List<IndexedRecord>();
@@ -187,7 +187,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		int externCount = 0;
 		while ((record = ReadRecord()) != null)
 		{
-			workbook.RecordIndex.Add(new ValueEntry((ushort)record.RecordType, record.Start));
+			workbook.Entries.Add(new ValueEntry((ushort)record.RecordType, record.Start));
 			switch ((int)record.RecordType)
 			{
 				case 0x22: // date1904
@@ -245,20 +245,20 @@ internal class BiffWorkbookWriter : SectorChainStream
 						if (CryptoHelper2.VerifyPassword(filePass, currentPassword))
 						{
 							encrypted = true;
-							if (filePass.Header.Version > 0x1)
+							if (filePass.Header.first > 0x1)
 							{
 								encryptionType = Rule.CryptoApi;
 								workbook.CalculationMode = Rule.CryptoApi;
 								workbook.EncryptionKeySize = (ushort)filePass.Table.Length;
-								workbook.EncryptionSalt = filePass.Index.Salt;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
+								workbook.RawData = filePass.Index.Salt;
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, filePass.Table.Length, filePass.Index.Salt, currentPassword, data);
 							}
 							else
 							{
 								encryptionType = Rule.Rc4;
 								workbook.CalculationMode = Rule.Rc4;
-								workbook.EncryptionSalt = filePass.FirstGuid;
-								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.Version, (uint)0x80, filePass.FirstGuid, currentPassword, data);
+								workbook.RawData = filePass.FirstGuid;
+								cipherData = CryptoHelper2.ProcessPayload(filePass.Header.first, (uint)0x80, filePass.FirstGuid, currentPassword, data);
 							}
 						}
 						else
@@ -385,18 +385,18 @@ internal class BiffWorkbookWriter : SectorChainStream
 						LookupTableRecord externSheet = (LookupTableRecord)record;
 						externSheet.IsModifiable = false;
 						++externCount;
-						externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), workbook, null);
-						int entryIndex = workbook.ExternSheet.AddEntry(externEntry);
+						externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), workbook, null);
+						int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 						externIndices.Add(externCount);
 						externPositions.Add(entryIndex);
 					}
 					else
 					{
-						workbook.ExternSheet = new LookupTableRecord(record.CopyRecord());
-						for (ushort i = 0; i < workbook.ExternSheet.EntryCount; i++)
+						workbook.ExternalSheets = new LookupTableRecord(record.CopyRecord());
+						for (ushort i = 0; i < workbook.ExternalSheets.EntryCount; i++)
 						{
-							if ((int)workbook.FunctionNames[workbook.ExternSheet.GetFirstValue(i)].Kind == 4)
-								workbook.SelfReferenceIndex = i;
+							if ((int)workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue(i)].Kind == 4)
+								workbook.AddInSheetIndex = i;
 						}
 					}
 					break;
@@ -485,10 +485,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 					depth--;
 					break;
 				case 0x2A: // printheaders
-					sheet.PrintOptions.PrintHeadings = ((SwitchRecord)record).IsOn;
+					sheet.PrintOptions.ShowFooter = ((SwitchRecord)record).IsOn;
 					break;
 				case 0x2B: // printgridlines
-					sheet.PrintOptions.PrintGridlines = ((FlagRecord2)record).IsSet;
+					sheet.PrintOptions.ShowHeader = ((FlagRecord2)record).IsSet;
 					break;
 				case 0x1B: // horizontal page breaks
 					sheet.Window.AddRange(((CellRangeList)record).Ranges);
@@ -508,32 +508,32 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x83: // hcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterHorizontally = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.AutoFit = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x84: // vcenter
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.CenterVertically = ((ToggleRecord2)record).IsActive;
+					sheet.PrintOptions.ShowGridlines = ((ToggleRecord2)record).IsActive;
 					break;
 				case 0x26: // leftmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.LeftMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginLeft = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x27: // rightmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.RightMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginRight = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x28: // topmargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.TopMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginBottom = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x29: // bottommargin
 					if (depth != 0)
 						break;
-					sheet.PrintOptions.BottomMargin = ((MeasureRecord)record).MeasureValue;
+					sheet.PrintOptions.MarginTop = ((MeasureRecord)record).MeasureValue;
 					break;
 				case 0x4D: // printer settings
 				{
@@ -605,26 +605,26 @@ internal class BiffWorkbookWriter : SectorChainStream
 				{
 					StyleRecord3 window = (StyleRecord3)record;
 					window.IsModifiable = biffVersion == 1536;
-					sheet.Layout.Options = window.FirstRow;
+					sheet.Layout.Flags = window.FirstRow;
 					if (biffVersion == 1536)
-						sheet.Layout.GridlineColor = PaletteColors.LookupColor(window.RowHeight, true);
+						sheet.Layout.TintColor = PaletteColors.LookupColor(window.RowHeight, true);
 					else
-						sheet.Layout.GridlineColor = window.TextColor;
-					sheet.Layout.PageBreakZoom = window.ScaleX;
-					sheet.Layout.Zoom = window.ScaleY;
+						sheet.Layout.TintColor = window.TextColor;
+					sheet.Layout.HorizontalScale = window.ScaleX;
+					sheet.Layout.VerticalScale = window.ScaleY;
 					break;
 				}
 				case 0xA0: // scl
-					sheet.Layout.Zoom = (record as PercentRecord).Percent;
+					sheet.Layout.VerticalScale = (record as PercentRecord).Percent;
 					break;
 				case 0x41: // pane
 				{
 					HeaderRecord pane = (HeaderRecord)record;
 					sheet.Layout.ActivePane = pane.Kind;
-					sheet.Layout.LeftColumn = pane.FourthWord;
-					sheet.Layout.TopRow = pane.ThirdWord;
-					sheet.Layout.SplitY = pane.SecondWord;
-					sheet.Layout.SplitX = pane.FirstWord;
+					sheet.Layout.StartIndex = pane.FourthWord;
+					sheet.Layout.EndIndex = pane.ThirdWord;
+					sheet.Layout.EndTicks = pane.SecondWord;
+					sheet.Layout.StartTicks = pane.FirstWord;
 					break;
 				}
 				case 0x1D: // selection
@@ -634,16 +634,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 					switch ((int)selection.Kind)
 					{
 						case 0:
-							pane = sheet.Layout.GetPane(3);
+							pane = sheet.Layout.GetFormulaState(3);
 							break;
 						case 1:
-							pane = sheet.Layout.GetPane(1);
+							pane = sheet.Layout.GetFormulaState(1);
 							break;
 						case 2:
-							pane = sheet.Layout.GetPane(2);
+							pane = sheet.Layout.GetFormulaState(2);
 							break;
 						default:
-							pane = sheet.Layout.GetPane(0);
+							pane = sheet.Layout.GetFormulaState(0);
 							break;
 					}
 					pane.Owner = selection.Kind;
@@ -691,16 +691,16 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				}
 				case 0x1B0: // condfmt
-					if (sheet.ConditionalFormats == null)
-						sheet.ConditionalFormats = new SequenceCollection();
-					sheet.ConditionalFormats.Add(new EeqSequence((EntryListRecord)record));
+					if (sheet.Sequences == null)
+						sheet.Sequences = new SequenceCollection();
+					sheet.Sequences.Add(new EeqSequence((EntryListRecord)record));
 					break;
 				case 0x1C: // note
 				{
-					if (sheet.Notes == null)
-						sheet.Notes = new FemList();
+					if (sheet.Addresses == null)
+						sheet.Addresses = new FemList();
 					VersionRecord note = (VersionRecord)record;
-					sheet.Notes.Add(new CellAddress((int)note.Version, (int)note.Kind));
+					sheet.Addresses.Add(new CellAddress((int)note.Version, (int)note.Kind));
 					break;
 				}
 				case 0x3C: // continue
@@ -727,8 +727,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 					LookupTableRecord externSheet = (LookupTableRecord)record;
 					externSheet.IsModifiable = false;
 					externCount++;
-					externEntry = workbook.FunctionNames.AddReference(externSheet.ReadText(), null, sheet);
-					int entryIndex = workbook.ExternSheet.AddEntry(externEntry);
+					externEntry = workbook.FunctionNames.MatchOrAdd(externSheet.ReadText(), null, sheet);
+					int entryIndex = workbook.ExternalSheets.AddEntry(externEntry);
 					externIndices.Add(externCount);
 					externPositions.Add(entryIndex);
 					break;
@@ -805,7 +805,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						sheet.Rows[row.Signature].height = row.Length;
 						sheet.Rows[row.Signature].options = row.Checksum;
 						if ((row.Checksum & 128) == 128)
-							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].fontFormat, row.ExtraSize);
+							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].font, row.ExtraSize);
 					}
 					if (cellIndex.Offsets.Length != 0)
 					{
@@ -903,7 +903,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						sheet.Rows[row.Signature].height = row.Length;
 						sheet.Rows[row.Signature].options = row.Checksum;
 						if ((row.Checksum & 128) == 128)
-							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].fontFormat, row.ExtraSize);
+							ResolveFormat(sheet.Workbook, ref sheet.Rows[row.Signature].borderFormat, ref sheet.Rows[row.Signature].font, row.ExtraSize);
 						break;
 					}
 					default:
@@ -1145,14 +1145,14 @@ internal class BiffWorkbookWriter : SectorChainStream
 		OutputBuffer.Reset();
 		uint stringCount = 0u;
 		ByteBuffer2 stringBlock = new ByteBuffer2();
-		EntryList2 records = workbook.RecordIndex;
+		EntryList2 records = workbook.Entries;
 		int index = 0;
 		int start = 0;
 		byte[] chunk = new byte[0];
 		if (data != null && records.Count > 0)
 		{
 			OutputBuffer.Position = (int)workbook.Sheets[0].SourceId * 2;
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			index++;
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
@@ -1225,7 +1225,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		else
 		{
 			PrepareFormats(workbook, palette);
-			OutputBuffer.SendHandshake(ChartFlags.Workbook);
+			OutputBuffer.SendHandshake(ChartFlags.WorkbookGlobals);
 			if (workbook.ProtectionEnabled && workbook.ProtectionKey != 0)
 				WriteBookBoolean();
 			if (encrypted)
@@ -1279,11 +1279,11 @@ internal class BiffWorkbookWriter : SectorChainStream
 			}
 		}
 		WriteCountry(workbook.CountryDefault, SpreadsheetConversions.GetLanguageCode(workbook.Locale));
-		if (workbook.ExternSheet != null)
+		if (workbook.ExternalSheets != null)
 		{
 			for (int i = 0; i < workbook.FunctionNames.Count; i++)
 				OutputBuffer.AppendBytes(workbook.FunctionNames[i].Serialize());
-			OutputBuffer.AppendBytes(workbook.ExternSheet.CopyRecord());
+			OutputBuffer.AppendBytes(workbook.ExternalSheets.CopyRecord());
 		}
 		if (workbook.Formulas != null)
 		{
@@ -1436,7 +1436,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			Worksheet sheet = workbook.Sheets[s];
 			if (sheet.DefinedName != null && sheet.DefinedNameRef != null)
 				sheet.MaxOutlineLevel = GetFormatIndex(sheet.DefinedName, sheet.DefinedNameRef, palette);
-			for (int c = 0; c < sheet.Columns.Items.Count; c++)
+			for (int c = 0; c < sheet.Columns.columns.Count; c++)
 			{
 				SheetColumn column = sheet.Columns[c];
 				column.Outline = GetFormatIndex(column.fontFormat, column.borderFormat, palette);
@@ -1446,7 +1446,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 			for (int r = sheet.FirstRow; r <= sheet.LastRow; r++)
 			{
 				StyledRange row = sheet.Rows[r];
-				row.formatIndex = GetFormatIndex(row.fontFormat, row.borderFormat, palette);
+				row.options = GetFormatIndex(row.font, row.borderFormat, palette);
 				for (int c = sheet.Rows[r].FirstMarkedRow; c > -1 && c <= sheet.Rows[r].LastMarkedRow; c++)
 				{
 					Cell cell = sheet.Rows[r][c];
@@ -1534,7 +1534,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						continue;
 					if (cell.kind != CellKind.Label)
 						continue;
-					if (workbook.Cache.Info.LimitChecks && cell.text.Length > 32767L)
+					if (workbook.Cache.Info.ThrowOnDataLoss && cell.text.Length > 32767L)
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.Text10, (object)32767u));
 					stringCount++;
 					Symbol2 entry;
@@ -1814,7 +1814,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 		}
 		buffer.InsertRange(0, BitConverter.GetBytes((ushort)buffer.Length));
 		buffer.InsertRange(0, BitConverter.GetBytes((ushort)47));
-		workbook.EncryptionSalt = salt;
+		workbook.RawData = salt;
 		OutputBuffer.AppendBytes(buffer.ToArray());
 	}
 	internal void WriteBoundSheet(Worksheet sheet, int position)
@@ -1884,30 +1884,30 @@ internal class BiffWorkbookWriter : SectorChainStream
 		byte[] record = new byte[22];
 		BitConverter.GetBytes((ushort)61).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)18).CopyTo(record, 2);
-		BitConverter.GetBytes((short)workbook.View.X).CopyTo(record, 4);
-		BitConverter.GetBytes((short)workbook.View.Y).CopyTo(record, 6);
-		BitConverter.GetBytes((ushort)workbook.View.Width).CopyTo(record, 8);
-		BitConverter.GetBytes((ushort)workbook.View.Height).CopyTo(record, 10);
+		BitConverter.GetBytes((short)workbook.View.WindowX).CopyTo(record, 4);
+		BitConverter.GetBytes((short)workbook.View.WindowY).CopyTo(record, 6);
+		BitConverter.GetBytes((ushort)workbook.View.WindowWidth).CopyTo(record, 8);
+		BitConverter.GetBytes((ushort)workbook.View.WindowHeight).CopyTo(record, 10);
 		CellInfoRecord.SheetFlags flags = 0;
 		if ((int)workbook.View.Visibility == 0)
 			flags |= CellInfoRecord.SheetFlags.Hidden;
 		if (workbook.View.Minimized)
-			flags |= CellInfoRecord.SheetFlags.Minimized;
+			flags |= CellInfoRecord.SheetFlags.Locked;
 		if (workbook.View.Visibility == Bytescout.Spreadsheet.Constants.VisibilityTypes.veryHidden)
 			flags |= CellInfoRecord.SheetFlags.VeryHidden;
 		if (workbook.View.ShowHorizontalScroll)
-			flags |= CellInfoRecord.SheetFlags.HorizontalScroll;
+			flags |= CellInfoRecord.SheetFlags.Collapsed;
 		if (workbook.View.ShowVerticalScroll)
-			flags |= CellInfoRecord.SheetFlags.VerticalScroll;
-		if (workbook.View.ShowTabs)
+			flags |= CellInfoRecord.SheetFlags.Grouped;
+		if (workbook.View.ShowSheetTabs)
 			flags |= CellInfoRecord.SheetFlags.Tabs;
-		if (!workbook.View.AutoFilterDateGrouping)
-			flags |= CellInfoRecord.SheetFlags.NoAutoFilterDateGrouping;
+		if (!workbook.View.ShowStatusBar)
+			flags |= CellInfoRecord.SheetFlags.Visible;
 		BitConverter.GetBytes((ushort)flags).CopyTo(record, 12);
 		BitConverter.GetBytes(workbook.ActiveTabIndex).CopyTo(record, 14);
 		BitConverter.GetBytes(workbook.View.FirstVisibleTab).CopyTo(record, 16);
 		BitConverter.GetBytes(workbook.View.SelectedTabCount).CopyTo(record, 18);
-		BitConverter.GetBytes(workbook.View.TabRatio).CopyTo(record, 20);
+		BitConverter.GetBytes(workbook.View.TabBarWidth).CopyTo(record, 20);
 		OutputBuffer.AppendBytes(record);
 	}
 	private void WriteBackup()

@@ -36,7 +36,7 @@ internal partial class BlockLayout : IDisposable
                 PdfDictionary parent = null;
                 if (parentRef != null)
                 {
-                    parent = this.Document.anrc(parentRef);
+                    parent = this.Document.ResolveDictionary(parentRef);
                 }
 
                 // A widget with no field type on either itself or its parent is not a form field
@@ -63,7 +63,7 @@ internal partial class BlockLayout : IDisposable
                     int choiceFlagValue = 0;
                     if (!string.IsNullOrEmpty(choiceFlags))
                     {
-                        PdfUtil.aopm(choiceFlags, ref choiceFlagValue);
+                        PdfUtil.TryParseInt(choiceFlags, ref choiceFlagValue);
                     }
 
                     // BitArray index n is bit n+1 of /Ff counted from one, so index 17 is the
@@ -113,7 +113,7 @@ internal partial class BlockLayout : IDisposable
                     int buttonFlagValue = 0;
                     if (!string.IsNullOrEmpty(buttonFlags))
                     {
-                        PdfUtil.aopm(buttonFlags, ref buttonFlagValue);
+                        PdfUtil.TryParseInt(buttonFlags, ref buttonFlagValue);
                     }
 
                     // Index 16 is the Pushbutton flag (65536) and index 15 is the Radio flag
@@ -148,8 +148,8 @@ internal partial class BlockLayout : IDisposable
 
                         string appearanceRef = annotation["/AP"];
                         PdfDictionary appearance = null;
-                        appearance = this.Document.anrc(appearanceRef);
-                        double[] rect = (annotation["/Rect"] != null) ? PdfUtil.aotr(annotation["/Rect"]) : null;
+                        appearance = this.Document.ResolveDictionary(appearanceRef);
+                        double[] rect = (annotation["/Rect"] != null) ? PdfUtil.ParseDoubleArray(annotation["/Rect"]) : null;
                         if (!appearance.ContainsKey("/N"))
                         {
                             continue;
@@ -228,7 +228,7 @@ internal partial class BlockLayout : IDisposable
 
                 string stampAppearanceRef = annotation["/AP"];
                 PdfDictionary stampAppearance = null;
-                stampAppearance = this.Document.anrc(stampAppearanceRef);
+                stampAppearance = this.Document.ResolveDictionary(stampAppearanceRef);
                 if (!stampAppearance.ContainsKey("/N"))
                 {
                     continue;
@@ -242,7 +242,7 @@ internal partial class BlockLayout : IDisposable
                     // unshifted AddRange below.
                     if (annotation.ContainsKey("/Rect"))
                     {
-                        double[] stampRect = PdfUtil.aotr(annotation["/Rect"]);
+                        double[] stampRect = PdfUtil.ParseDoubleArray(annotation["/Rect"]);
                         foreach (TextSegment segment in segments)
                         {
                             segment.StartMatrix.X += stampRect[0];
@@ -280,7 +280,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.GetObject(PdfUtil.GetObjectNumber(item));
         }
 
         item = appearance["/N"];
@@ -295,7 +295,7 @@ internal partial class BlockLayout : IDisposable
         }
         else
         {
-            appearance = this.Document.anrb(PdfUtil.aopg(item));
+            appearance = this.Document.GetObject(PdfUtil.GetObjectNumber(item));
         }
 
         var reader = new PageContentReader(this.ResourceTag, false, Rotation2, Width, Height, RotatedHeight, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom,
@@ -316,9 +316,9 @@ internal partial class BlockLayout : IDisposable
             return null;
         }
 
-        if (PdfUtil.aopd(boundingBoxText))
+        if (PdfUtil.IsReferenceValue(boundingBoxText))
         {
-            boundingBoxText = this.Document.antd(boundingBoxText).Trim();
+            boundingBoxText = this.Document.ResolveIndirect(boundingBoxText).Trim();
         }
 
         boundingBoxText = PdfUtil.aopr(boundingBoxText);
@@ -337,10 +337,10 @@ internal partial class BlockLayout : IDisposable
         // All four BBox corners are transformed because a rotating or skewing /Matrix can move any
         // of them to an extreme. The min/max loop then takes the axis-aligned box around them.
         PointD[] corners = new PointD[4];
-        corners[0] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[1])));
-        corners[1] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[1])));
-        corners[2] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[2]), PdfUtil.aoqo(boundingBox[3])));
-        corners[3] = formMatrix.Transform(new PointD(PdfUtil.aoqo(boundingBox[0]), PdfUtil.aoqo(boundingBox[3])));
+        corners[0] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[0]), PdfUtil.ParseFloat(boundingBox[1])));
+        corners[1] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[2]), PdfUtil.ParseFloat(boundingBox[1])));
+        corners[2] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[2]), PdfUtil.ParseFloat(boundingBox[3])));
+        corners[3] = formMatrix.Transform(new PointD(PdfUtil.ParseFloat(boundingBox[0]), PdfUtil.ParseFloat(boundingBox[3])));
         PointD lowerLeft = corners[0];
         PointD upperRight = corners[2];
         for (int i = 0; i < corners.Length; i++)
@@ -367,15 +367,15 @@ internal partial class BlockLayout : IDisposable
         }
 
         string rectText = annotation["/Rect"];
-        if (PdfUtil.aopd(rectText))
+        if (PdfUtil.IsReferenceValue(rectText))
         {
-            rectText = this.Document.antd(rectText).Trim();
+            rectText = this.Document.ResolveIndirect(rectText).Trim();
         }
 
         rectText = rectText.Substring(1, rectText.Length - 2).Trim();
         string[] rectValues = rectText.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        PointD rectLowerLeft = new PointD(PdfUtil.aoqo(rectValues[0]), PdfUtil.aoqo(rectValues[1]));
-        PointD rectUpperRight = new PointD(PdfUtil.aoqo(rectValues[2]), PdfUtil.aoqo(rectValues[3]));
+        PointD rectLowerLeft = new PointD(PdfUtil.ParseFloat(rectValues[0]), PdfUtil.ParseFloat(rectValues[1]));
+        PointD rectUpperRight = new PointD(PdfUtil.ParseFloat(rectValues[2]), PdfUtil.ParseFloat(rectValues[3]));
         // This builds the mapping from the transformed BBox to /Rect. For example, a BBox of 0 0
         // 100 20 mapped into a Rect of 50 700 250 740 gives a scale of 2 and a translation of (50,
         // 700).
@@ -402,9 +402,9 @@ internal partial class BlockLayout : IDisposable
             {
                 string[] resourcesParts = resourcesText.Split(new[] { ' ', '\n' });
                 int resourcesNumber = 0;
-                if (PdfUtil.aopm(resourcesParts[0], ref resourcesNumber))
+                if (PdfUtil.TryParseInt(resourcesParts[0], ref resourcesNumber))
                 {
-                    resources = this.Document.anrb(resourcesNumber);
+                    resources = this.Document.GetObject(resourcesNumber);
                 }
                 else
                 {
@@ -445,7 +445,7 @@ internal partial class BlockLayout : IDisposable
         // item is still the /N entry, so its first token is the object number of the content
         // stream.
         item = item.Split(new[] { ' ', '\n' })[0];
-        contentStream = this.Document.anrh(PdfUtil.aopk(item));
+        contentStream = this.Document.GetStreamByNumber(PdfUtil.ParseInt(item));
         if (contentStream.Data == null)
         {
             return null;
@@ -486,12 +486,12 @@ internal partial class BlockLayout : IDisposable
             {
                 if (i > 0)
                 {
-                    PdfUtil.aopm(tokens[i - 1], ref fontSize);
+                    PdfUtil.TryParseInt(tokens[i - 1], ref fontSize);
                 }
             }
         }
 
-        PdfDictionary fonts = this.Document.anrc(fontResource);
+        PdfDictionary fonts = this.Document.ResolveDictionary(fontResource);
         string[] fontNames = new string[fonts.Count];
         fonts.Keys.CopyTo(fontNames, 0);
         for (int j = 0; j < fontNames.Length; j++)
@@ -518,13 +518,13 @@ internal partial class BlockLayout : IDisposable
             defaultAppearance = parent["/DA"];
         }
 
-        double[] rect = PdfUtil.aotr(this.Document.anqo(widget["/Rect"]));
+        double[] rect = PdfUtil.ParseDoubleArray(this.Document.DecodeText(widget["/Rect"]));
         // Offsets are relative to the box's left edge and BoxHeight. Bounds are added back only
         // when they match the box edges to within 0.01.
         double offsetX = rect[0] - this.BoxLeft;
         double offsetY = rect[1] - this.BoxHeight;
-        if (this.Bounds != null && (int)PdfUtil.aoql(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
-            (int)PdfUtil.aoql(this.Bounds[1], this.BoxHeight, 0.01) == 0)
+        if (this.Bounds != null && (int)PdfUtil.CompareWithTolerance(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
+            (int)PdfUtil.CompareWithTolerance(this.Bounds[1], this.BoxHeight, 0.01) == 0)
         {
             offsetX += this.Bounds[0];
             offsetY += this.Bounds[1];
@@ -548,21 +548,21 @@ internal partial class BlockLayout : IDisposable
             fontSize = (int)(10.0 * this.FontScale);
         }
 
-        string value = this.Document.anqo(widget["/V"]);
+        string value = this.Document.DecodeText(widget["/V"]);
         List<TextSegment> appearanceSegments = null;
         // The value falls back in order: widget /V, then widget /DV, then parent /DV, then parent
         // /V. A blank /V is treated the same as a missing one, and the final value is never null.
         if (value == null || value.Trim().Length == 0)
         {
-            value = this.Document.anqo(widget["/DV"]);
+            value = this.Document.DecodeText(widget["/DV"]);
         }
 
         if (value == null && parent != null)
         {
-            value = this.Document.anqo(parent["/DV"]);
+            value = this.Document.DecodeText(parent["/DV"]);
             if (value == null || value.Trim().Length == 0)
             {
-                value = this.Document.anqo(parent["/V"]);
+                value = this.Document.DecodeText(parent["/V"]);
             }
 
             if (value == null)
@@ -593,10 +593,10 @@ internal partial class BlockLayout : IDisposable
                 stateNames.Append("/Off/No");
             }
 
-            PdfDictionary appearance = this.Document.anrc(widget["/AP"]);
+            PdfDictionary appearance = this.Document.ResolveDictionary(widget["/AP"]);
             if (appearance != null && appearance.ContainsKey("/N"))
             {
-                PdfDictionary normalAppearance = this.Document.anrc(appearance["/N"]);
+                PdfDictionary normalAppearance = this.Document.ResolveDictionary(appearance["/N"]);
                 // The last non-/Off key in the /N dictionary becomes the on-state name, without
                 // its leading slash.
                 foreach (DictionaryEntry entry in normalAppearance)
@@ -634,35 +634,35 @@ internal partial class BlockLayout : IDisposable
             string selectedValue = widget["/V"];
             if (selectedValue != null)
             {
-                selectedValue = this.Document.anqo(this.Document.antd(selectedValue));
+                selectedValue = this.Document.DecodeText(this.Document.ResolveIndirect(selectedValue));
             }
 
             string optionsText = widget["/Opt"];
             if (!string.IsNullOrEmpty(optionsText))
             {
-                optionsText = this.Document.antd(optionsText);
+                optionsText = this.Document.ResolveIndirect(optionsText);
                 options = PdfUtil.aopx(optionsText);
             }
 
             string indicesText = widget["/I"];
             if (!string.IsNullOrEmpty(indicesText))
             {
-                indicesText = this.Document.antd(indicesText);
+                indicesText = this.Document.ResolveIndirect(indicesText);
                 selectedIndices = PdfUtil.aopv(indicesText);
             }
         }
 
-        string fieldName = this.Document.anqo(widget["/T"]) ?? string.Empty;
+        string fieldName = this.Document.DecodeText(widget["/T"]) ?? string.Empty;
         // Radio kids usually have no /T of their own, so their name comes from the parent field.
         if (fieldName == string.Empty && kind == Step.RadioButton)
         {
             string parentRef = widget["/Parent"];
             if (parentRef != null)
             {
-                PdfDictionary parentField = this.Document.anrc(parentRef);
+                PdfDictionary parentField = this.Document.ResolveDictionary(parentRef);
                 if (parentField != null)
                 {
-                    fieldName = (this.Document.anqo(parentField["/T"]) ?? string.Empty);
+                    fieldName = (this.Document.DecodeText(parentField["/T"]) ?? string.Empty);
                 }
             }
         }
@@ -675,7 +675,7 @@ internal partial class BlockLayout : IDisposable
         endMatrix.Y = offsetY + height;
         double scale = endMatrix.Y - startMatrix.Y;
         var gradientOptions = new GradientOptions();
-        string resourcesText = this.Document.anqo(widget["/DR"]);
+        string resourcesText = this.Document.DecodeText(widget["/DR"]);
         string fontRef = "";
         // Fonts are looked up in the widget /DR first, then in the document-level dictionary. If
         // /DA names no font in /DR, the first /DR font is used.
@@ -684,7 +684,7 @@ internal partial class BlockLayout : IDisposable
             var resources = new PdfDictionary(resourcesText);
             if (resources.Count > 0 && resources.ContainsKey("/Font"))
             {
-                string fontResource = this.Document.antd(resources["/Font"]);
+                string fontResource = this.Document.ResolveIndirect(resources["/Font"]);
                 if (defaultAppearance != null)
                 {
                     fontRef = this.FindFontResource(defaultAppearance, fontResource, ref fontSize);
@@ -692,16 +692,16 @@ internal partial class BlockLayout : IDisposable
 
                 if (fontRef == null || fontRef == "")
                 {
-                    fontRef = this.Document.anrc(fontResource).GetFirstValue();
+                    fontRef = this.Document.ResolveDictionary(fontResource).GetFirstValue();
                 }
             }
         }
-        else if (this.Document.cggb != null && this.Document.cggb.ContainsKey("/Font"))
+        else if (this.Document.DefaultResources != null && this.Document.DefaultResources.ContainsKey("/Font"))
         {
-            this.Document.anrc(this.Document.cggb["/Font"]);
+            this.Document.ResolveDictionary(this.Document.DefaultResources["/Font"]);
             if (defaultAppearance != null)
             {
-                fontRef = this.FindFontResource(defaultAppearance, this.Document.cggb["/Font"], ref fontSize);
+                fontRef = this.FindFontResource(defaultAppearance, this.Document.DefaultResources["/Font"], ref fontSize);
             }
         }
 
@@ -709,9 +709,9 @@ internal partial class BlockLayout : IDisposable
         int fontObjectNumber;
         // Only a font that resolves to a stream object counts as embedded; anything else falls
         // back to standard Times New Roman.
-        if (PdfUtil.aope(fontRef, out fontObjectNumber))
+        if (PdfUtil.TryParseReference(fontRef, out fontObjectNumber))
         {
-            fontStream = this.Document.anrh(fontObjectNumber);
+            fontStream = this.Document.GetStreamByNumber(fontObjectNumber);
         }
 
         bool hasEmbeddedFont = false;
@@ -789,7 +789,7 @@ internal partial class BlockLayout : IDisposable
         bool isRadio = false;
         bool isPushbutton = false;
         bool radiosInUnison = false;
-        string flagsText = this.Document.anqo(widget["/Ff"]);
+        string flagsText = this.Document.DecodeText(widget["/Ff"]);
         if (flagsText != null)
         {
             int flagValue = 0;
@@ -984,7 +984,7 @@ internal partial class BlockLayout : IDisposable
     /// </summary>
     private void ExtractFieldText()
     {
-        if (this.Document.anmz == Toggle.On)
+        if (this.Document.ImageMode == Toggle.Enabled)
         {
             return;
         }
@@ -1006,7 +1006,7 @@ internal partial class BlockLayout : IDisposable
             var reader = new PageContentReader(this.ResourceTag, true, Rotation2, Width, Height, RotatedHeight, this.BoxLeft, this.BoxRight,
                 this.BoxHeight, this.BoxBottom, this.ScaleX, this.ScaleY, PageScale, this.useCompression);
             reader.ApplyGroupTransparency = (this.HasSoftMask || this.HasBlendMode);
-            if (this.Document.anmz == Toggle.On)
+            if (this.Document.ImageMode == Toggle.Enabled)
             {
                 list = new List<TextSegment>();
             }

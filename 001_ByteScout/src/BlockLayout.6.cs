@@ -110,7 +110,7 @@ internal partial class BlockLayout : IDisposable
                 // ".image", the count, ".", and the image type name.
                 segment.Text = string.Concat(new string[]
                 {
-                    Document.Name, ".page", ContextId.ToString(), ".image", imageCount.ToString(), ".",
+                    Document.FileName, ".page", ContextId.ToString(), ".image", imageCount.ToString(), ".",
                     Enum.GetName(typeof(PdfUtil.ImageType), ImageFormat)
                 });
                 BoundingBox pageBox = new BoundingBox();
@@ -213,7 +213,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         double shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
                         Matrix2 origin = segment.StartMatrix.Clone();
-                        while (PdfUtil.StartsWith(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
+                        while (PdfUtil.StartsWithChar(segment.Builder, ' ') && origin.Advance(shift).DistanceTo(previous.EndMatrix) < 0d)
                         {
                             segment.Builder.Remove(0, 1);
                             segment.Advances.RemoveAt(0);
@@ -444,13 +444,13 @@ internal partial class BlockLayout : IDisposable
             while (position < sorted.Count)
             {
                 CellRenderItem other = sorted[position];
-                if (Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Bottom, OffsetY * 0.01)
+                if (Sign2.Negative == PdfUtil.CompareWithTolerance(item.PageBounds.Top, other.PageBounds.Bottom, OffsetY * 0.01)
                     || PdfUtil.Truncate(item.PageBounds.Top) == PdfUtil.Truncate(other.PageBounds.Bottom))
                 {
                     position++;
                 }
                 else if (item.Segment.IsText && item.Segment.index != -1 && other.Segment.IsText && other.Segment.index != -1
-                         && Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Top, OffsetY * 0.01))
+                         && Sign2.Negative == PdfUtil.CompareWithTolerance(item.PageBounds.Top, other.PageBounds.Top, OffsetY * 0.01))
                 {
                     position++;
                 }
@@ -458,7 +458,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     // Stops at the first run this one is not entirely below, so equal runs keep
                     // their input order.
-                    if (Sign2.Negative != PdfUtil.Compare(item.PageBounds.Bottom, other.PageBounds.Top, OffsetY * 0.01))
+                    if (Sign2.Negative != PdfUtil.CompareWithTolerance(item.PageBounds.Bottom, other.PageBounds.Top, OffsetY * 0.01))
                     {
                         break;
                     }
@@ -517,9 +517,9 @@ internal partial class BlockLayout : IDisposable
     private Bitmap RenderPageBitmap(float dpi)
     {
         Bitmap bitmap;
-        if (Document.Mode == Toggle.On)
+        if (Document.ImageMode == Toggle.Enabled)
         {
-            bitmap = Document.RenderPageImage(ContextId);
+            bitmap = Document.GetFrameBitmap(ContextId);
             return bitmap;
         }
         using (PdfPageRenderer renderer = PdfPageRenderer.CreateForPage2(ContextId, Document, PdfUtil.ImageType.png))
@@ -824,7 +824,7 @@ internal partial class BlockLayout : IDisposable
             double top = cursor.Y;
             // Each glyph's right edge is found by advancing the cursor by the scaled descent plus
             // the absolute char width.
-            cursor = cursor.Translate(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
+            cursor = cursor.Advance(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
             double right = cursor.X;
             RectangleF glyph = RectangleF.FromLTRB((float)left, (float)top, (float)right, (float)y);
             if (IntersectMode == ScaleQuality.Intersect)
@@ -871,7 +871,7 @@ internal partial class BlockLayout : IDisposable
         }
         if (inside & apply)
         {
-            segment.StartMatrix = segment.StartMatrix.Translate(skipped);
+            segment.StartMatrix = segment.StartMatrix.Advance(skipped);
             segment.Text = builder.ToString();
             segment.Advances.Clear();
             foreach (double width in widths)

@@ -260,7 +260,7 @@ internal partial class BuiltInFunctions
 
                 if (row >= values.GetLength(0) || column >= values.GetLength(1))
                 {
-                    return FormulaError.Ref;
+                    return FormulaError.Reference;
                 }
 
                 if (row < 0)
@@ -328,7 +328,7 @@ internal partial class BuiltInFunctions
                 OperandList list = (OperandList)args[0];
                 if (list.Items == null || area < 0 || area > list.Items.Count - 1)
                 {
-                    return FormulaError.Ref;
+                    return FormulaError.Reference;
                 }
 
                 return SliceReference(list.Items[area], row, column);
@@ -385,7 +385,7 @@ internal partial class BuiltInFunctions
 
         if (row > (rowLast - rowFirst) || column > (columnLast - columnFirst))
         {
-            return FormulaError.Ref;
+            return FormulaError.Reference;
         }
 
         if (row < 0)
@@ -524,10 +524,10 @@ internal partial class BuiltInFunctions
             return cell.Worksheet[address.Row, address.Column].Value;
         }
 
-        int index = cell.Worksheet.Workbook.DefinedNames.IndexOf(text);
+        int index = cell.Worksheet.Workbook.Formulas.IndexOfName(text);
         if (index > -1)
         {
-            BiffNameRecord name = cell.Worksheet.Workbook.DefinedNames[index];
+            BiffNameRecord name = cell.Worksheet.Workbook.Formulas[index];
             if (name.FormulaTokens != null)
             {
                 if (name.FormulaTokens.Count > 0)
@@ -639,12 +639,12 @@ internal partial class BuiltInFunctions
             throw new BuiltInFuncException(StringTable.Text02);
         }
 
-        object[,] range = ToValueMatrix(args[0]);
+        object[,] range = GetRangeValues(args[0]);
         object criteria = GetScalarValue(args[1]);
         object[,] sumRange = null;
         if (args.Length == 3)
         {
-            sumRange = ToValueMatrix(args[2]);
+            sumRange = GetRangeValues(args[2]);
             if (range.GetLength(0) > sumRange.GetLength(0) || range.GetLength(1) > sumRange.GetLength(1))
             {
                 if (args[2] is RangeEntry || args[2] is AreaToken)
@@ -668,7 +668,7 @@ internal partial class BuiltInFunctions
                         area.ColumnLast = (uint)(area.ColumnFirst + range.GetLength(1));
                     }
 
-                    sumRange = ToValueMatrix(area);
+                    sumRange = GetRangeValues(area);
                 }
                 else if (args[2] is MultiRangeEntry || args[2] is AreaReferenceToken)
                 {
@@ -691,7 +691,7 @@ internal partial class BuiltInFunctions
                         area.ColumnLast = (uint)(area.ColumnFirst + range.GetLength(1));
                     }
 
-                    sumRange = ToValueMatrix(area);
+                    sumRange = GetRangeValues(area);
                 }
                 else
                 {
@@ -735,7 +735,7 @@ internal partial class BuiltInFunctions
             throw new BuiltInFuncException(string.Format(StringTable.Text03, 2));
         }
 
-        object[,] range = ToValueMatrix(args[1]);
+        object[,] range = GetRangeValues(args[1]);
         object criteriaValue;
         string criteriaOperator = ParseCriteria(GetScalarValue(args[0]), out criteriaValue);
         uint count = 0;
@@ -822,7 +822,7 @@ internal partial class BuiltInFunctions
             value = string.Empty;
         }
 
-        if (SpreadsheetConversions.IsNumber(criteriaValue))
+        if (SpreadsheetConversions.IsNumeric(criteriaValue))
         {
             double number;
             double expected;
@@ -1025,6 +1025,6 @@ internal partial class BuiltInFunctions
             return index + 1;
         }
 
-        return FormulaError.NA;
+        return FormulaError.NotAvailable;
     }
 }

@@ -270,10 +270,13 @@ internal static class ExcelConstants
     public const short None = -4142;
 }
 
+/// <summary>
+/// The colour of a compound file directory entry in the red-black tree of its siblings.
+/// </summary>
 internal enum ColorKind : byte
 {
-    Indexed = 0,
-    Rgb = 1
+    Red = 0,
+    Black = 1
 }
 
 /// <summary>
@@ -342,17 +345,18 @@ internal enum FontCharSet : ushort
     Subscript = 2
 }
 
+/// <summary>
+/// The kind of a cell's number format (ICellValue.BorderKind): the general format, a number,
+/// currency, percent or date format, or a custom format that is none of these (Unsupported).
+/// </summary>
 internal enum BorderStyleKind : byte
 {
-    None = 0,
-    Thin = 1,
-    Medium = 2,
-    Dashed = 3,
-    Dotted = 4,
-    Thick = 5,
-    Double = 6,
-    Hair = 7,
-    Custom = 255
+    GeneralFormat = 0,
+    Number = 1,
+    Currency = 2,
+    Percent = 3,
+    Date = 4,
+    Unsupported = 255
 }
 
 /// <summary>
@@ -383,17 +387,16 @@ internal enum FontOptionFlags : byte
 }
 
 /// <summary>
-/// Combinable cell state bits, e.g. Locked | Merged = 5. None (0) is the empty set and is the one
-/// value that must be compared with equality rather than a bit test.
+/// The kind of a supporting-book record (Descriptor): another workbook, this workbook's own sheets,
+/// add-in functions, or an OLE/DDE link. None (0) is a kind not yet known.
 /// </summary>
-[System.Flags]
 internal enum CellKind2 : byte
 {
     None = 0,
-    Locked = 1,
-    Hidden = 2,
-    Merged = 4,
-    Styled = 8
+    External = 1,
+    Local = 2,
+    AddIn = 4,
+    OleLink = 8
 }
 
 internal enum SheetOption : byte
@@ -589,11 +592,14 @@ internal enum AlignmentFlags : byte
     RightToLeft = 128
 }
 
+/// <summary>
+/// A sheet's visibility, the hsState of its BOUNDSHEET record.
+/// </summary>
 internal enum Justification : ushort
 {
-    Left = 0,
-    Center = 1,
-    Right = 2
+    Visible = 0,
+    Hidden = 1,
+    VeryHidden = 2
 }
 
 internal enum Collation : int
@@ -602,10 +608,13 @@ internal enum Collation : int
     Descending = 1
 }
 
+/// <summary>
+/// A sort order (ascending 1, descending 2).
+/// </summary>
 internal enum RowReference : int
 {
-    ByRows = 1,
-    ByColumns = 2
+    Asc = 1,
+    Desc = 2
 }
 
 internal enum SortMethod : int
@@ -638,10 +647,14 @@ internal enum FileFormat : byte
     Pdf = 7
 }
 
+/// <summary>
+/// The kind of an XF record CellFormatRecord2 makes: a style XF or a cell XF (the default, 0, also
+/// makes a cell XF).
+/// </summary>
 internal enum BiffVersion : byte
 {
-    Biff5 = 1,
-    Biff8 = 2,
+    CellXf = 1,
+    StyleXf = 2,
     OpenXml = 4
 }
 
@@ -809,7 +822,7 @@ internal interface IRangeBounds
 
 internal interface IColumnFormat
 {
-    uint Width { get; set; }
+    uint WidthInPixels { get; set; }
     /// <summary>
     /// IndexerName makes the indexer appear as a property named Item to other .NET languages and to
     /// COM.
@@ -820,7 +833,7 @@ internal interface IColumnFormat
     bool HasContent { get; }
     bool IsDefaultWidth { get; }
     string NumberFormat { get; set; }
-    bool Hidden { get; set; }
+    bool IsSelected { get; set; }
 }
 
 internal interface ColumnCollectionBase
@@ -833,7 +846,7 @@ internal interface ColumnCollectionBase
     void RemoveColumns(int index);
     void MoveColumns(int sourceIndex, int targetIndex, int count);
     int Count { get; }
-    int LastColumnIndex { get; }
+    int LastDirtyIndex { get; }
 }
 
 /// <summary>
@@ -1002,8 +1015,8 @@ internal interface CellFontTarget
     object Value { set; }
     string Formula { set; }
     string NumberFormatString { set; }
-    int TopRowIndex { get; }
-    int LeftColumnIndex { get; }
+    int FirstRow { get; }
+    int FirstColumn { get; }
     int RowsCount { get; }
     int ColumnsCount { get; }
     void CopyTo(int row, int column);
@@ -1051,8 +1064,8 @@ internal interface CellRangeBase
     void AutoFitHeight();
     [System.Runtime.CompilerServices.IndexerName("Item")]
     Cell this[int Index] { get; }
-    int FirstColumnIndex { get; }
-    int LastColumnIndex { get; }
+    int FirstMarkedRow { get; }
+    int LastMarkedRow { get; }
     bool IsEmpty { get; }
     bool HasCustomHeight { get; }
     void InsertRows(int index, int count);
@@ -1070,15 +1083,15 @@ internal interface RowCollectionBase
     void DeleteRows(int index);
     void MoveRows(int sourceIndex, int targetIndex, int count);
     int Count { get; }
-    int LastRowIndex { get; }
+    int LastFormatRow { get; }
 }
 
 internal interface TextOptionsBase
 {
-    bool FirstRowIsHeader { get; set; }
+    bool IncludeHeader { get; set; }
     bool TrimValues { get; set; }
-    bool SkipEmptyRows { get; set; }
-    string Delimiter { get; set; }
+    bool QuoteValues { get; set; }
+    string Separator { get; set; }
 }
 
 /// <summary>

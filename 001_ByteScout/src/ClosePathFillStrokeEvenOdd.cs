@@ -7,7 +7,7 @@ internal struct ClosePathFillStrokeEvenOdd : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.ClosePathFillStrokeEvenOdd; }
     }

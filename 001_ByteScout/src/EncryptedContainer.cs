@@ -45,7 +45,7 @@ class EncryptedContainer : SectorChainStream
         if (version.first == 4 && version.second == 4)
         {
             info = new ArchiveEntry(ResourceStrings.DecodeString("", 61067));
-            verifier = new RecordBlock(Level3.Aes);
+            verifier = new RecordBlock(Level3.RsaAes);
 
             agile = true;
 
@@ -95,7 +95,7 @@ class EncryptedContainer : SectorChainStream
             if (cipherAlgo != ResourceStrings.DecodeString("", 60054))
                 throw new SpreadsheetProtectionException("Malformed header XML");
 
-            info.Block = Level3.Aes;
+            info.Block = Level3.RsaAes;
 
             string keyBits = encryptedKeyAttrs["keyBits"].InnerText;
             if (keyBits == ResourceStrings.DecodeString("", 63582))
@@ -109,11 +109,11 @@ class EncryptedContainer : SectorChainStream
 
             string hashAlgo = encryptedKeyAttrs[ResourceStrings.DecodeString("", 60717)].InnerText;
             if (hashAlgo == ResourceStrings.DecodeString("", 62604))
-                info.State = Flag2Set.SHA1;
+                info.State = Flag2Set.Sha1;
             else if (hashAlgo == ResourceStrings.DecodeString("", 63316))
-                info.State = Flag2Set.SHA256;
+                info.State = Flag2Set.Sha256;
             else if (hashAlgo == ResourceStrings.DecodeString("", 62563))
-                info.State = Flag2Set.SHA512;
+                info.State = Flag2Set.Sha512;
             else
                 throw new SpreadsheetProtectionException("Malformed header XML");
 
@@ -151,7 +151,7 @@ class EncryptedContainer : SectorChainStream
         verifier = verifierBlock;
 
         int encryptionInfoLen = 32 + info.Name.Length * 2 + 2;
-        int encryptionVerifierLen = info.Block == Level3.Rc4 ? 60 : 72;
+        int encryptionVerifierLen = info.Block == Level3.RsaFull ? 60 : 72;
 
         int encryptionHeaderLen = 12 + encryptionInfoLen + encryptionVerifierLen;
 
@@ -240,10 +240,10 @@ class EncryptedContainer : SectorChainStream
         xml.WriteAttributeString("cipherChaining", "ChainingModeCBC");
         switch (info.State)
         {
-            case Flag2Set.SHA256:
+            case Flag2Set.Sha256:
                 xml.WriteAttributeString("hashAlgorithm", "SHA256");
                 break;
-            case Flag2Set.SHA512:
+            case Flag2Set.Sha512:
                 xml.WriteAttributeString("hashAlgorithm", "SHA512");
                 break;
             default:
@@ -269,10 +269,10 @@ class EncryptedContainer : SectorChainStream
         xml.WriteAttributeString("cipherChaining", "ChainingModeCBC");
         switch (info.State)
         {
-            case Flag2Set.SHA256:
+            case Flag2Set.Sha256:
                 xml.WriteAttributeString("hashAlgorithm", "SHA256");
                 break;
-            case Flag2Set.SHA512:
+            case Flag2Set.Sha512:
                 xml.WriteAttributeString("hashAlgorithm", "SHA512");
                 break;
             default:

@@ -263,7 +263,7 @@ internal partial class FormulaParser
 						int index = FormulaParser.FindOperatorIndex(name);
 						if (index > -1)
 						{
-							if (BuiltInFunctions.Entries[index].bkmp == BuiltInFunctions.Entries[index].bkmo)
+							if (BuiltInFunctions.Entries[index].FirstCode == BuiltInFunctions.Entries[index].SecondCode)
 							{
 								operators.Push(new FunctionIndexToken((ushort)index));
 							}
@@ -277,9 +277,9 @@ internal partial class FormulaParser
 						else
 						{
 							bool isAddIn = false;
-							if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.bewo))
+							if (FunctionRegistry.FunctionTablesByCode.ContainsKey(workbook.AddInLocaleCode))
 							{
-								isAddIn = ((SortedList)FunctionRegistry.FunctionTablesByCode[workbook.bewo]).ContainsKey(name);
+								isAddIn = ((SortedList)FunctionRegistry.FunctionTablesByCode[workbook.AddInLocaleCode]).ContainsKey(name);
 							}
 							if (!isAddIn)
 							{
@@ -287,24 +287,24 @@ internal partial class FormulaParser
 							}
 							if (isAddIn)
 							{
-								if (workbook.bexb == -1)
+								if (workbook.AddInSheetIndex == -1)
 								{
 									Descriptor descriptor = new Descriptor(CellKind2.AddIn);
 									descriptor.AddEntry(new TextRecord(name));
 									workbook.FunctionNames.Add(descriptor);
-									if (workbook.bewx == null)
+									if (workbook.ExternalSheets == null)
 									{
-										workbook.bewx = new LookupTableRecord();
+										workbook.ExternalSheets = new LookupTableRecord();
 									}
-									workbook.bewx.InsertEntry((ushort)(workbook.FunctionNames.cjlj - 1), 65534, 65534);
-									workbook.bexb = (int)(workbook.bewx.EntryCount - 1);
-									tokens.Add(new RangeRecord3((ushort)workbook.bexb, 1));
+									workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
+									workbook.AddInSheetIndex = (int)(workbook.ExternalSheets.EntryCount - 1);
+									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, 1));
 								}
 								else
 								{
-									Descriptor descriptor = workbook.FunctionNames[(int)workbook.bewx.GetFirstValue((ushort)workbook.bexb)];
+									Descriptor descriptor = workbook.FunctionNames[(int)workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
 									int position = -1;
-									for (int j = 0; j < descriptor.Entries.ckfl; j++)
+									for (int j = 0; j < descriptor.Entries.Count; j++)
 									{
 										if (descriptor.Entries[j].Text == name)
 										{
@@ -315,18 +315,18 @@ internal partial class FormulaParser
 									if (position == -1)
 									{
 										descriptor.AddEntry(new TextRecord(buffer.ToString()));
-										position = descriptor.Entries.ckfl;
+										position = descriptor.Entries.Count;
 									}
-									tokens.Add(new RangeRecord3((ushort)workbook.bexb, (ushort)position));
+									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, (ushort)position));
 								}
 							}
 							else
 							{
-								int nameIndex = workbook.Formulas.bjnb(name);
+								int nameIndex = workbook.Formulas.IndexOfName(name);
 								if (nameIndex == -1)
 								{
 									workbook.Formulas.Add(new BiffNameRecord(name, workbook));
-									nameIndex = workbook.Formulas.ckcz - 1;
+									nameIndex = workbook.Formulas.Count - 1;
 								}
 								tokens.Add(new ShortRecord((ushort)(nameIndex + 1)));
 							}
@@ -391,7 +391,7 @@ internal partial class FormulaParser
 				if (operators.Peek() is FunctionIndexToken)
 				{
 					FunctionIndexToken function = operators.Pop() as FunctionIndexToken;
-					if (BuiltInFunctions.Entries[(int)function.Index].bkmp == argCounts.Pop())
+					if (BuiltInFunctions.Entries[(int)function.Index].FirstCode == argCounts.Pop())
 					{
 						tokens.Add(function);
 						inFunction = false;

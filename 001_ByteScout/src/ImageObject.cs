@@ -24,9 +24,9 @@ internal class ImageObject : BlockLayout
     public static ImageObject[] CreateAll(PdfDocument PdfFile)
     {
         var listRet = new List<ImageObject>();
-        for (int i = 0; i < PdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < PdfFile.Pages.Count; i++)
         {
-            PageNode pdfPage = PdfFile.m_pdfPages[i];
+            PageNode pdfPage = PdfFile.Pages[i];
             ImageObject tpage;
             // A page with no object number is matched by its dictionary instead.
             if (pdfPage.ObjectNumber == -1 && pdfPage.Dictionary != null)
@@ -50,9 +50,9 @@ internal class ImageObject : BlockLayout
         : base(object_number, pdfFile)
     {
         Searchable = false;
-        for (int i = 0; i < pdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < pdfFile.Pages.Count; i++)
         {
-            if (pdfFile.m_pdfPages[i].ObjectNumber == object_number)
+            if (pdfFile.Pages[i].ObjectNumber == object_number)
             {
                 // ContextId is the page's position in m_pdfPages. It is left unset when no page
                 // has this object number.
@@ -68,11 +68,11 @@ internal class ImageObject : BlockLayout
         : base(pageDict, pdfFile)
     {
         ContextId = -1;
-        for (int i = 0; i < pdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < pdfFile.Pages.Count; i++)
         {
             // Pages are matched by hash code, so two dictionaries with equal hashes take the first
             // index. ContextId stays -1 when none match.
-            if (pdfFile.m_pdfPages[i].Dictionary.GetHashCode() == pageDict.GetHashCode())
+            if (pdfFile.Pages[i].Dictionary.GetHashCode() == pageDict.GetHashCode())
             {
                 ContextId = i;
                 break;
@@ -94,7 +94,7 @@ internal class ImageObject : BlockLayout
             sb.Append(rest);
             // A line break is added only after non-empty text that IsLineBreak rejects, so the two
             // parts do not run together.
-            if (rest.Length > 0 && !PdfUtil.IsLineBreak(rest))
+            if (rest.Length > 0 && !PdfUtil.EndsWithNewLine(rest))
                 sb.Append("\r\n");
         }
 
@@ -105,7 +105,7 @@ internal class ImageObject : BlockLayout
             rest = JoinText(CollectLines(AlternateOrder, AllowOverflow, false));
         sb.Append(rest);
         // The trailing line break is added only when the page had text to begin with.
-        if (hadText && rest.Length > 0 && !PdfUtil.IsLineBreak(rest))
+        if (hadText && rest.Length > 0 && !PdfUtil.EndsWithNewLine(rest))
             sb.Append("\r\n");
         return sb.ToString();
     }

@@ -60,8 +60,8 @@ internal class ShadingBrushFactory
             if (coords == null)
             {
                 string text = shading.Dictionary["/Coords"];
-                text = document.antd(text);
-                coords = PdfUtil.aopu(text);
+                text = document.ResolveIndirect(text);
+                coords = PdfUtil.ParseDoubleArray(text);
             }
             return coords;
         }
@@ -89,12 +89,12 @@ internal class ShadingBrushFactory
                     {
                         text = text.Replace("  ", " ");
                     }
-                    if (PdfUtil.aorb(text, "true"))
+                    if (PdfUtil.StartsWithText(text, "true"))
                     {
                         extend[0] = true;
                     }
                     text = text.Substring(text.IndexOf(" ")).Trim();
-                    if (PdfUtil.aorb(text, "true"))
+                    if (PdfUtil.StartsWithText(text, "true"))
                     {
                         extend[1] = true;
                     }
@@ -138,12 +138,12 @@ internal class ShadingBrushFactory
                     // object reference and anything else as an inline function.
                     if (text[0] == '[' && text[text.Length - 1] == ']')
                     {
-                        array = PdfUtil.aotq(text);
+                        array = PdfUtil.ParseReferenceNumbers(text);
                     }
                     else
                     {
                         int num;
-                        if (PdfUtil.aope(text, out num))
+                        if (PdfUtil.TryParseReference(text, out num))
                         {
                             array = new object[]
                             {
@@ -183,13 +183,13 @@ internal class ShadingBrushFactory
             // Zero means not read yet. A dictionary value of zero makes every call parse it again.
             if (shadingType == 0)
             {
-                shadingType = (ShadingKind)PdfUtil.aopk(shading.Dictionary["/ShadingType"]);
+                shadingType = (ShadingKind)PdfUtil.ParseInt(shading.Dictionary["/ShadingType"]);
             }
             return shadingType;
         }
     }
 
-    public ShadingBrushFactory(int objectNumber, ref PdfDocument pdfDocument) : this(pdfDocument.anrh(objectNumber), ref pdfDocument)
+    public ShadingBrushFactory(int objectNumber, ref PdfDocument pdfDocument) : this(pdfDocument.GetStreamByNumber(objectNumber), ref pdfDocument)
     {
     }
 
@@ -197,7 +197,7 @@ internal class ShadingBrushFactory
     {
         document = pdfDocument;
         shading = shadingObject;
-        if (shading.Dictionary["/AntiAlias"] != null && PdfUtil.aorb(shading.Dictionary["/AntiAlias"].ToLower(), "true"))
+        if (shading.Dictionary["/AntiAlias"] != null && PdfUtil.StartsWithText(shading.Dictionary["/AntiAlias"].ToLower(), "true"))
         {
             antiAlias = true;
         }
@@ -205,13 +205,13 @@ internal class ShadingBrushFactory
         // same stream reuse it.
         if (shading.Dictionary["/MyAltColorSpace"] == null && shading.Dictionary["/ColorSpace"] != null)
         {
-            shading.Dictionary.Add("/MyAltColorSpace", pdfDocument.ansb(ref shading));
+            shading.Dictionary.Add("/MyAltColorSpace", pdfDocument.GetColorSpaceName(ref shading));
         }
-        if (PdfUtil.aorb(shading.Dictionary["/MyAltColorSpace"], "/Separation"))
+        if (PdfUtil.StartsWithText(shading.Dictionary["/MyAltColorSpace"], "/Separation"))
         {
             labColorSpace = new LabColorSpace(shading.Dictionary["/MyAltColorSpace"], pdfDocument);
         }
-        else if (PdfUtil.aorb(shading.Dictionary["/MyAltColorSpace"], "/DeviceN"))
+        else if (PdfUtil.StartsWithText(shading.Dictionary["/MyAltColorSpace"], "/DeviceN"))
         {
             deviceNColorSpace = new DeviceNColorSpace(shading.Dictionary["/MyAltColorSpace"], pdfDocument);
         }
@@ -245,7 +245,7 @@ internal class ShadingBrushFactory
                 };
                 // Angle of the gradient axis, reversed by pi, then corrected by the matrix's
                 // rotation so it matches device space.
-                double angle = PdfUtil.aoqe(Math.Atan2(points[1].Y - points[0].Y, points[1].X - points[0].X) - 3.1415926535897931);
+                double angle = PdfUtil.ToDegrees(Math.Atan2(points[1].Y - points[0].Y, points[1].X - points[0].X) - 3.1415926535897931);
                 angle -= matrix.Angle;
                 for (int i = 0; i < points.Length; i++)
                 {
@@ -262,16 +262,16 @@ internal class ShadingBrushFactory
                 // The four corners form a band running along the axis, offset FarDistance sideways
                 // on each side, so ShadingPath covers the whole strip the shading crosses.
                 PointD corner1 = new PointD(points[0].X * 1.0, points[0].Y * 1.0);
-                corner1.X -= 9600.0 * PdfUtil.aoqd(angle);
-                corner1.Y -= 9600.0 * PdfUtil.aoqc(angle);
+                corner1.X -= 9600.0 * PdfUtil.CosDegrees(angle);
+                corner1.Y -= 9600.0 * PdfUtil.SinDegrees(angle);
                 PointD corner2 = new PointD(corner1.X * 1.0, corner1.Y * 1.0);
                 corner2.X += points[1].X - points[0].X;
                 corner2.Y += points[1].Y - points[0].Y;
                 angle -= 90.0;
                 angle *= -1.0;
                 PointD corner3 = new PointD(points[0].X * 1.0, points[0].Y * 1.0);
-                corner3.X += 9600.0 * PdfUtil.aoqc(angle);
-                corner3.Y += 9600.0 * PdfUtil.aoqd(angle);
+                corner3.X += 9600.0 * PdfUtil.SinDegrees(angle);
+                corner3.Y += 9600.0 * PdfUtil.CosDegrees(angle);
                 PointD corner4 = new PointD(corner3.X * 1.0, corner3.Y * 1.0);
                 corner4.X += points[1].X - points[0].X;
                 corner4.Y += points[1].Y - points[0].Y;
@@ -304,12 +304,12 @@ internal class ShadingBrushFactory
                 angle += 90.0;
                 // Pushes both axis points FarDistance outward along the axis, so the solid halves
                 // reach past the visible area.
-                points[0].X -= 9600.0 * PdfUtil.aoqc(angle);
-                points[0].Y += 9600.0 * PdfUtil.aoqd(angle);
+                points[0].X -= 9600.0 * PdfUtil.SinDegrees(angle);
+                points[0].Y += 9600.0 * PdfUtil.CosDegrees(angle);
                 angle -= 90.0;
                 angle *= -1.0;
-                points[1].X += 9600.0 * PdfUtil.aoqd(angle);
-                points[1].Y -= 9600.0 * PdfUtil.aoqc(angle);
+                points[1].X += 9600.0 * PdfUtil.CosDegrees(angle);
+                points[1].Y -= 9600.0 * PdfUtil.SinDegrees(angle);
                 // Near-vertical axes get a small horizontal nudge, so the brush's start and end
                 // points never coincide on X.
                 if (Math.Abs(points[0].X - points[1].X) < minWidth)
@@ -480,9 +480,9 @@ internal class ShadingBrushFactory
         }
         if (startRgb.Length == 4 && endRgb.Length == 4)
         {
-            byte[] rgb = document.cgew.arks((byte)startRgb[0], (byte)startRgb[1], (byte)startRgb[2], (byte)startRgb[3]);
+            byte[] rgb = document.CmykConverter.ConvertPixel((byte)startRgb[0], (byte)startRgb[1], (byte)startRgb[2], (byte)startRgb[3]);
             startColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
-            rgb = document.cgew.arks((byte)endRgb[0], (byte)endRgb[1], (byte)endRgb[2], (byte)endRgb[3]);
+            rgb = document.CmykConverter.ConvertPixel((byte)endRgb[0], (byte)endRgb[1], (byte)endRgb[2], (byte)endRgb[3]);
             endColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
             return;
         }

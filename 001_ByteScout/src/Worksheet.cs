@@ -193,7 +193,7 @@ internal class Worksheet : IWorksheet
 				for (int i = 0; i < Workbook.Sheets.Count; i++)
 					Workbook.Sheets[i].Layout.Flags = (ushort)(Workbook.Sheets[i].Layout.Flags & 0xf9ff);
 				Layout.Flags = (ushort)(Layout.Flags | 0x600);
-				Workbook.View.ActiveSheetIndex = Workbook.Sheets.IndexOf(name);
+				Workbook.View.ActiveTab = Workbook.Sheets.IndexOfWorksheet(name);
 			}
 		}
 	}
@@ -312,16 +312,16 @@ internal class Worksheet : IWorksheet
 		LastUsedColumn = -1;
 
 		for (int i = 0; i < Rows.rows.Count; i++)
-			if (Rows[i].IsUsed)
+			if (Rows[i].HasMarkedRows)
 			{
 				if (FirstUsedRow > i || FirstUsedRow == -1)
 					FirstUsedRow = i;
 				if (LastUsedRow < i)
 					LastUsedRow = i;
-				if (FirstUsedColumn > Rows[i].FirstNonEmptyCellIndex || FirstUsedColumn == -1)
-					FirstUsedColumn = Rows[i].FirstNonEmptyCellIndex;
-				if (LastUsedColumn < Rows[i].LastNonEmptyCellIndex)
-					LastUsedColumn = Rows[i].LastNonEmptyCellIndex;
+				if (FirstUsedColumn > Rows[i].FirstMarkedRow || FirstUsedColumn == -1)
+					FirstUsedColumn = Rows[i].FirstMarkedRow;
+				if (LastUsedColumn < Rows[i].LastMarkedRow)
+					LastUsedColumn = Rows[i].LastMarkedRow;
 			}
 		CachedFirstRow = FirstUsedRow;
 		CachedLastRow = LastUsedRow;
@@ -396,6 +396,16 @@ internal class Worksheet : IWorksheet
 				RecalculateBounds();
 			return LastUsedColumn;
 		}
+	}
+	/// <summary>Number of rows up to the last used one.</summary>
+	internal int RowCount
+	{
+		get { return LastRow + 1; }
+	}
+	/// <summary>Number of columns up to the last used one.</summary>
+	internal int ColumnCount
+	{
+		get { return LastColumn + 1; }
 	}
 	/// <summary>Index of the first row holding cells.</summary>
 	public int StoredFirstRow
@@ -543,11 +553,11 @@ internal class Worksheet : IWorksheet
 		{
 			throw new Bytescout.Spreadsheet.SpreadsheetReferenceException();
 		}
-		int si = Workbook.Formulas.IndexOf(A1Range);
+		int si = Workbook.Formulas.IndexOfName(A1Range);
 		string rng;
 		if (si > -1)
 		{
-			rng = Workbook.Formulas[si].Reference;
+			rng = Workbook.Formulas[si].Formula;
 			int sep = rng.IndexOf('!');
 			if (name != rng.Substring(1, sep - 1))
 				throw new Bytescout.Spreadsheet.SpreadsheetReferenceException();
@@ -614,7 +624,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="quotedText">Ensure that strings are quoted.</param>
 	private void WriteCsv(StreamWriter writer, string separator, string quote, Region2 valueMode, bool quotedText)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59566));
 
 		string actualFieldStop = quote;
@@ -623,7 +633,7 @@ internal class Worksheet : IWorksheet
 		int lastRow = LastRow;
 		for (int row = 0; row <= lastRow; row++)
 		{
-			for (int col = 0; col <= Rows[row].LastNonEmptyCellIndex; col++)
+			for (int col = 0; col <= Rows[row].LastMarkedRow; col++)
 			{
 				if (GetCell(row, col).Value != null)
 				{
@@ -634,7 +644,7 @@ internal class Worksheet : IWorksheet
 							value = GetCell(row, col).Value.ToString();
 							break;
 						case Region2.FormattedCurrency:
-							value = GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
+							value = GetCell(row, col).BorderKind == BorderStyleKind.Currency ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
 							break;
 						default:
 							value = GetCell(row, col).ValueAsString;
@@ -645,10 +655,10 @@ internal class Worksheet : IWorksheet
 				else if (quotedText)
 					writer.Write(actualFieldStop + actualFieldStop);
 
-				if (col < Rows[row].LastNonEmptyCellIndex)
+				if (col < Rows[row].LastMarkedRow)
 					writer.Write(separator);
 			}
-			if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+			if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 				writer.Write(separator + actualFieldStop + LicenseInfo2.BuildProductString() + actualFieldStop);
 			writer.WriteLine();
 		}
@@ -721,6 +731,22 @@ internal class Worksheet : IWorksheet
 	public void SaveAsCsv(string fileName)
 	{
 		StreamWriter sw = new StreamWriter(fileName, false, Encoding.Default);
+		try
+		{
+			WriteCsv(sw, ResourceStrings.DecodeString("", 57630), ResourceStrings.DecodeString("", 59090), Region2.Formatted, false);
+		}
+		finally
+		{
+			sw.Close();
+		}
+	}
+	/// <summary>
+	/// 	Exports all not empty cells to CSV in the given encoding to the specified path, with the
+	/// 	default separator and field stop.
+	/// </summary>
+	public void SaveAsCsv(string fileName, Encoding encoding)
+	{
+		StreamWriter sw = new StreamWriter(fileName, false, encoding);
 		try
 		{
 			WriteCsv(sw, ResourceStrings.DecodeString("", 57630), ResourceStrings.DecodeString("", 59090), Region2.Formatted, false);
@@ -854,7 +880,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="quotedText">Ensure that strings are quoted.</param>
 	private void WriteRangeCsv(StreamWriter writer, string separator, string quote, Region2 valueMode, bool quotedText)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59309));
 
 		string actualFieldStop = quote;
@@ -877,7 +903,7 @@ internal class Worksheet : IWorksheet
 							value = GetCell(row, col).Value.ToString();
 							break;
 						case Region2.FormattedCurrency:
-							value = GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
+							value = GetCell(row, col).BorderKind == BorderStyleKind.Currency ? GetCell(row, col).ValueAsString : GetCell(row, col).Value.ToString();
 							break;
 						default:
 							value = GetCell(row, col).ValueAsString;
@@ -893,7 +919,7 @@ internal class Worksheet : IWorksheet
 				if (col < lastCol)
 					writer.Write(separator);
 			}
-			if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+			if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 				writer.Write(separator + actualFieldStop + LicenseInfo2.BuildProductString() + actualFieldStop);
 			writer.WriteLine();
 		}
@@ -1098,17 +1124,17 @@ internal class Worksheet : IWorksheet
 	/// <param name="currentIndex">Index of the current sheet in the navigation.</param>
 	internal void WriteHtml(StreamWriter writer, string[] sheetNames, string[] fileNames, int currentIndex)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 57674));
 
 		bool bynowExport = false;
 		Regex regArrayConstant = new Regex(ResourceStrings.DecodeString("", 62859));
 		BorderFormat2 defaultFormat = new BorderFormat2(default(BiffVersion));
-		if (Workbook.Fonts == null && Workbook.Formats == null)
+		if (Workbook.FontIndex == null && Workbook.FormatIndex == null)
 		{
-			Workbook.Fonts = new NodeIndex();
-			Workbook.Formats = new UniqueItemList4();
-			Workbook.RemapStyleIndices(Workbook.Fonts, Workbook.Formats);
+			Workbook.FontIndex = new NodeIndex();
+			Workbook.FormatIndex = new UniqueItemList4();
+			Workbook.RemapStyleIndices(Workbook.FontIndex, Workbook.FormatIndex);
 			bynowExport = true;
 		}
 		try
@@ -1119,10 +1145,10 @@ internal class Worksheet : IWorksheet
 			writer.WriteLine(ResourceStrings.DecodeString("", 59923) + WebUtility.HtmlEncode(Name) + ResourceStrings.DecodeString("", 63014));
 			writer.WriteLine(ResourceStrings.DecodeString("", 60048));
 			int lastCol;
-			for (int i = 0; i < Workbook.Formats.Count; i++)
+			for (int i = 0; i < Workbook.FormatIndex.Count; i++)
 			{
-				Font2 font = Workbook.Fonts[Workbook.Formats[i].FontIndex];
-				BorderFormat2 format = Workbook.Formats[i];
+				Font2 font = Workbook.FontIndex[Workbook.FormatIndex[i].FontIndex];
+				BorderFormat2 format = Workbook.FormatIndex[i];
 				writer.WriteLine(ResourceStrings.DecodeString("", 57639) + i.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 62623));
 				writer.WriteLine(ResourceStrings.DecodeString("", 57802));
 				writer.WriteLine(ResourceStrings.DecodeString("", 58854) + SpreadsheetConversions.ToHtmlColor(font.Color) + ResourceStrings.DecodeString("", 61544));
@@ -1248,15 +1274,15 @@ internal class Worksheet : IWorksheet
 			for (int i = 0; i <= lastCol; i++)
 			{
 				writer.Write(ResourceStrings.DecodeString("", 61504));
-				if (columnCollection[i].StyleIndex > 0)
-					writer.Write(ResourceStrings.DecodeString("", 61186) + columnCollection[i].StyleIndex.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 61914));
-				writer.Write(ResourceStrings.DecodeString("", 59876) + columnCollection[i].Width.ToString() + ResourceStrings.DecodeString("", 61914));
-				writer.WriteLine(ResourceStrings.DecodeString("", 63427) + ((uint)Math.Floor((double)columnCollection[i].Width * (double)Workbook.DefaultCharWidth / 20d)).ToString() + ResourceStrings.DecodeString("", 59324));
+				if (columnCollection[i].Outline > 0)
+					writer.Write(ResourceStrings.DecodeString("", 61186) + columnCollection[i].Outline.ToString(ResourceStrings.DecodeString("", 58119)) + ResourceStrings.DecodeString("", 61914));
+				writer.Write(ResourceStrings.DecodeString("", 59876) + columnCollection[i].WidthInPixels.ToString() + ResourceStrings.DecodeString("", 61914));
+				writer.WriteLine(ResourceStrings.DecodeString("", 63427) + ((uint)Math.Floor((double)columnCollection[i].WidthInPixels * (double)Workbook.HorizontalScale / 20d)).ToString() + ResourceStrings.DecodeString("", 59324));
 			}
 			for (int row = 0; row <= LastRow; row++)
 			{
-				writer.Write(ResourceStrings.DecodeString("", 63662) + rowCollection[row].Number.ToString());
-				writer.WriteLine(ResourceStrings.DecodeString("", 58709) + (rowCollection[row].Height / 20d).ToString(ResourceStrings.DecodeString("", 63647), CultureInfo.InvariantCulture) + ResourceStrings.DecodeString("", 60895));
+				writer.Write(ResourceStrings.DecodeString("", 63662) + rowCollection[row].SheetRow.ToString());
+				writer.WriteLine(ResourceStrings.DecodeString("", 58709) + (rowCollection[row].height / 20d).ToString(ResourceStrings.DecodeString("", 63647), CultureInfo.InvariantCulture) + ResourceStrings.DecodeString("", 60895));
 				for (int col = 0; col <= lastCol; col++)
 				{
 					Cell cell = GetCell(row, col);
@@ -1307,8 +1333,8 @@ internal class Worksheet : IWorksheet
 		{
 			if (bynowExport)
 			{
-				Workbook.Fonts = null;
-				Workbook.Formats = null;
+				Workbook.FontIndex = null;
+				Workbook.FormatIndex = null;
 			}
 		}
 		writer.Flush();
@@ -1460,7 +1486,7 @@ internal class Worksheet : IWorksheet
 	/// <param name="writer">Writer to write to</param>
 	private void WriteXml(StreamWriter writer)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 60912));
 
 		writer.Write(ResourceStrings.DecodeString("", 60469));
@@ -1469,9 +1495,9 @@ internal class Worksheet : IWorksheet
 		for (int row = FirstRow; row <= LastRow; row++)
 		{
 			writer.WriteLine(ResourceStrings.DecodeString("", 63530));
-			if (rowCollection[row].FirstNonEmptyCellIndex > -1)
+			if (rowCollection[row].FirstMarkedRow > -1)
 			{
-				for (int col = rowCollection[row].FirstNonEmptyCellIndex; col <= rowCollection[row].LastNonEmptyCellIndex; col++)
+				for (int col = rowCollection[row].FirstMarkedRow; col <= rowCollection[row].LastMarkedRow; col++)
 				{
 					if (GetCell(row, col).Value != null)
 					{
@@ -1487,7 +1513,7 @@ internal class Worksheet : IWorksheet
 							|| dtType == ResourceStrings.DecodeString("", 61974)
 							|| dtType == ResourceStrings.DecodeString("", 61479))
 						{
-							if (GetCell(row, col).ValueKind == BorderStyleKind.CurrencyValue)
+							if (GetCell(row, col).BorderKind == BorderStyleKind.Currency)
 								writer.Write(ResourceStrings.DecodeString("", 60769) + GetCell(row, col).ValueAsDecimal.ToString(ResourceStrings.DecodeString("", 58449)));
 							else
 								writer.Write(ResourceStrings.DecodeString("", 58212) + GetCell(row, col).Value.ToString());
@@ -1499,7 +1525,7 @@ internal class Worksheet : IWorksheet
 						writer.WriteLine(ResourceStrings.DecodeString("", 60601));
 					}
 				}
-				if (!Workbook.Settings.License.IsLicenseValid && row % 15 == 0)
+				if (!Workbook.Cache.Settings.IsLicenseValid && row % 15 == 0)
 					writer.Write(ResourceStrings.DecodeString("", 59007) + LicenseInfo2.BuildProductString() + ResourceStrings.DecodeString("", 60601));
 			}
 			writer.WriteLine(ResourceStrings.DecodeString("", 58729));
@@ -1633,7 +1659,7 @@ internal class Worksheet : IWorksheet
 		Worksheet dest = (Worksheet)MemberwiseClone();
 		if (Workbook != null)
 		{
-			dest.SheetId = Workbook.Sheets.NextSheetId();
+			dest.SheetId = Workbook.Sheets.GetNextId();
 		}
 		dest.rowCollection = rowCollection.Clone(dest);
 		dest.columnCollection = columnCollection.Clone(dest);
@@ -1659,7 +1685,7 @@ internal class Worksheet : IWorksheet
 	/// <returns>An instance of cell if found, otherwise null.</returns>
 	public Cell Find(string pattern, bool caseSensitive, bool useRegExp, bool searchBackward)
 	{
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		options.Separator = pattern;
 		options.IncludeHeader = caseSensitive;
 		options.QuoteValues = useRegExp;
@@ -1673,7 +1699,7 @@ internal class Worksheet : IWorksheet
 	/// <returns>An instance of cell if found, otherwise null.</returns>
 	public Cell Find()
 	{
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		lastFoundCell = null;
 		if (options.Separator == null || options.Separator.Length == 0)
 			return null;
@@ -1734,7 +1760,7 @@ internal class Worksheet : IWorksheet
 		if (lastFoundCell == null)
 			return null;
 
-		TextOptions options = Workbook.Settings.SearchOptions;
+		TextOptions options = Workbook.Cache.Settings2;
 		Cell foundCell = null;
 		Regex regex1 = options.QuoteValues ? new Regex(options.Separator, options.IncludeHeader ? RegexOptions.None : RegexOptions.IgnoreCase) : null;
 		int lastCol = StoredLastColumn + 10 < LastColumn ? StoredLastColumn : LastColumn;
@@ -1817,7 +1843,7 @@ internal class Worksheet : IWorksheet
 		{
 			if (value != Justification.Visible && IsHidden)
 			{
-				int index = Workbook.Sheets.IndexOf(name);
+				int index = Workbook.Sheets.IndexOfWorksheet(name);
 				for (int i = index - 1; i > -1; i--)
 				{
 					if (Workbook.Sheets[i].visibility == Justification.Visible)
@@ -1877,11 +1903,11 @@ internal class Worksheet : IWorksheet
 	/// </summary>
 	public void Compact()
 	{
-		if (!Workbook.Settings.License.CanUseEnvironment)
+		if (!Workbook.Cache.Settings.CanUseEnvironment)
 			throw new Exception(ResourceStrings.DecodeString("", 63597));
 		for (int row = 0; row <= LastRow; row++)
 		{
-			for (int col = 0; col <= Rows[row].LastNonEmptyCellIndex; col++)
+			for (int col = 0; col <= Rows[row].LastMarkedRow; col++)
 			{
 				if (GetCell(row, col).Value != null && GetCell(row, col).Kind == CellKind.Formula)
 					GetCell(row, col).Calculate();
@@ -1896,8 +1922,8 @@ internal class Worksheet : IWorksheet
 	{
 		for (int row = StoredFirstRow; row <= StoredLastRow; row++)
 		{
-			if ((Rows[row].Flags & 64) != 64)
-				Rows[row].Reset();
+			if ((Rows[row].flags & 64) != 64)
+				Rows[row].AutoFitHeight();
 		}
 	}
 
@@ -1919,13 +1945,13 @@ internal class Worksheet : IWorksheet
 
 	public void Export(Stream stream)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 59001));
 	}
 
 	public void Export(Stream stream, bool option)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 58473));
 	}
 
@@ -1939,7 +1965,7 @@ internal class Worksheet : IWorksheet
 
 	public void Export(Stream stream, bool option, string text)
 	{
-		if (!Workbook.Settings.License.CanRead)
+		if (!Workbook.Cache.Settings.CanRead)
 			throw new Exception(ResourceStrings.DecodeString("", 63461));
 	}
 
@@ -2013,11 +2039,11 @@ internal class Worksheet : IWorksheet
 			return false;
 		for (int i = 0; i < ProtectedRanges.Count; i++)
 		{
-			if (ProtectedRanges[i].Password == string.Empty)
+			if (ProtectedRanges[i].Value == string.Empty)
 			{
-				for (int j = 0; j < ProtectedRanges[i].Ranges.Count; j++)
+				for (int j = 0; j < ProtectedRanges[i].Owner.Count; j++)
 				{
-					CellRange2 range = ProtectedRanges[i].Ranges[j];
+					CellRange2 range = ProtectedRanges[i].Owner[j];
 					if (range.FirstRow <= row && range.LastRow >= row && range.FirstColumn <= col && range.LastColumn >= col)
 						return true;
 				}

@@ -409,7 +409,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
     /// <summary>
     /// Количество элементов коллекции.
     /// </summary>
-    public int Count2
+    public int Count
     {
         get { return this.images.Count; }
     }
@@ -485,14 +485,14 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             / (double)this.worksheet.Rows[a.EndColumnIndex].RowSpan * 255d);
         a.EndRowIndex = leftColumn;
 
-        uint colX = this.worksheet.Columns[leftColumn].ColumnSpan;
+        uint colX = this.worksheet.Columns[leftColumn].WidthInPixels;
         while (width > colX)
         {
             a.EndRowIndex++;
-            colX += this.worksheet.Columns[a.EndRowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].ColumnSpan - colX) + width)
-            / (double)this.worksheet.Columns[a.EndRowIndex].ColumnSpan * 1023d);
+        a.BottomFraction = (ushort)((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width)
+            / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
         images.Add(a);
@@ -622,24 +622,24 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
         a.RowIndex = 0;
 
 
-        uint colX = this.worksheet.Columns[0].ColumnSpan;
+        uint colX = this.worksheet.Columns[0].WidthInPixels;
         while (left > colX)
         {
             a.RowIndex++;
-            colX += this.worksheet.Columns[a.RowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.RowIndex].WidthInPixels;
         }
-        a.TopFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.RowIndex].ColumnSpan - colX) + left)
-            / (double)this.worksheet.Columns[a.RowIndex].ColumnSpan * 1023d);
+        a.TopFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.RowIndex].WidthInPixels - colX) + left)
+            / (double)this.worksheet.Columns[a.RowIndex].WidthInPixels * 1023d);
 
         a.EndRowIndex = a.RowIndex;
-        colX = this.worksheet.Columns[a.EndRowIndex].ColumnSpan - (uint)Math.Round(this.worksheet.Columns[a.EndRowIndex].ColumnSpan / 1023d * a.TopFraction);
+        colX = this.worksheet.Columns[a.EndRowIndex].WidthInPixels - (uint)Math.Round(this.worksheet.Columns[a.EndRowIndex].WidthInPixels / 1023d * a.TopFraction);
         while (width > colX)
         {
             a.EndRowIndex++;
-            colX += this.worksheet.Columns[a.EndRowIndex].ColumnSpan;
+            colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].ColumnSpan - colX) + width) 
-            / (double)this.worksheet.Columns[a.EndRowIndex].ColumnSpan * 1023d);
+        a.BottomFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width) 
+            / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
         images.Add(a);
@@ -669,7 +669,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
     [System.Runtime.InteropServices.ComVisible(false)]
     public ChartImage Add(double left, double top, System.Drawing.Image image)
     {
-        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.UnitWidth), (int)Math.Round(top * 20d / this.worksheet.Workbook.UnitHeight), image.Width, image.Height);
+        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.HorizontalScale), (int)Math.Round(top * 20d / this.worksheet.Workbook.VerticalScale), image.Width, image.Height);
     }
 
     /// <summary>
@@ -707,9 +707,9 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
         {
             throw new System.ArgumentException("left bigger than right!");
         }
-        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.UnitWidth),
-            (int)Math.Round(top * 20d / this.worksheet.Workbook.UnitHeight), (int)Math.Round((right - left) * 20d / this.worksheet.Workbook.UnitWidth),
-            (int)Math.Round((bottom - top) * 20d / this.worksheet.Workbook.UnitHeight));
+        return this.Add(image, (int)Math.Round(left * 20d / this.worksheet.Workbook.HorizontalScale),
+            (int)Math.Round(top * 20d / this.worksheet.Workbook.VerticalScale), (int)Math.Round((right - left) * 20d / this.worksheet.Workbook.HorizontalScale),
+            (int)Math.Round((bottom - top) * 20d / this.worksheet.Workbook.VerticalScale));
     }
 
     internal ChartImage Add(System.Drawing.Image image)
