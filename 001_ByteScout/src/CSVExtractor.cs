@@ -200,7 +200,7 @@ internal class CsvExtractor : PdfExtractorBase2, IDocumentExtractor
 	[ComVisible(false)]
 	public string ExtractPages(IList<int> pageIndexes)
 	{
-		if (Config.RequiresLicense && !Config.IsLicensed)
+		if (Config.IsTrial && !Config.IsLicensed)
 			throw new ExtractionException(ResourceStrings.DecodeString("", 61469));
 
 		if (null == document) {

@@ -68,7 +68,7 @@ internal class PageLoader : PdfExtractorBase {
 
     [ComVisible(false)]
     public RegionCollection ExtractPageList(IList<int> pageIndices) {
-        if (Config.IsRestricted && !Config.IsUnlocked) {
+        if (Config.IsTrial && !Config.IsLicensed) {
             throw new ExtractionException(ResourceStrings.DecodeString("", 61987));
         }
 

@@ -932,7 +932,7 @@ internal abstract class PdfExtractorBase2 : PdfExtractorBase, ITextExtractionOpt
 		if (OcrMode == OCRMode.Off)
 			return;
 
-		if (!(this is PdfTextExtractor) && Config.OcrRestricted && !Config.OcrAllowed)
+		if (!(this is PdfTextExtractor) && Config.IsTrial && !Config.IsLicensed)
 			throw new ExtractionException(ResourceStrings.DecodeString("", 57346));
 
 		if (string.IsNullOrEmpty(TessDataPath) || !Directory.Exists(TessDataPath))

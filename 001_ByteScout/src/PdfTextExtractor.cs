@@ -130,7 +130,7 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
     [ComVisible(false)]
     public string GetText(IList<int> pages)
     {
-        if (Config.RequiresActivation && !Config.IsActivated)
+        if (Config.IsTrial && !Config.IsLicensed)
             throw new ExtractionException(ResourceStrings.DecodeString("", 57611));
         if (document == null) throw new ExtractionException("Document is not loaded. Use the \"LoadDocument\" method.");
         if (pages == null) throw new ArgumentException("pages cannot be null");

@@ -40,7 +40,7 @@ internal class SeriesDocument : PdfExtractorBase2, IDataSource
     {
         base.ProcessInput(stream, flag);
 
-        Config.SetPosition(0L);
+        Config.AddOptionalCredits(0L);
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ internal class SeriesDocument : PdfExtractorBase2, IDataSource
     /// </param>
     public void ApplySelection(int tableIndex)
     {
-        if (Config.IsRestricted && !Config.IsAllowed)
+        if (Config.IsTrial && !Config.IsLicensed)
         {
             throw new ExtractionException(ResourceStrings.DecodeString(""/*674121959*/, 58024));
         }

@@ -40,6 +40,10 @@ internal class StringTable
 
 	public static string Text20;
 
+	public static string SheetLimitsExceeded;
+
+	public static string bdly;
+
 	static StringTable()
 	{
 		string text = ResourceStrings.DecodeString("", 57357);
@@ -65,5 +69,8 @@ internal class StringTable
 		Text18 = ResourceStrings.DecodeString("", 60113);
 		Text19 = ResourceStrings.DecodeString("", 57787);
 		Text20 = ResourceStrings.DecodeString("", 60488);
+		// The hidden texts of these two are not in the repository: each stands as its own name.
+		SheetLimitsExceeded = nameof(SheetLimitsExceeded);
+		bdly = nameof(bdly);
 	}
 }
