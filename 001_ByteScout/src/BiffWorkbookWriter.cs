@@ -541,7 +541,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 						break;
 					ExtendedRecord settings = (ExtendedRecord)record;
 					settings.IsModifiable = biffVersion == 1536;
-					sheet.PrintOptions.PrinterSettings = settings.Payload;
+					sheet.PrintOptions.LayoutSettings = settings.Payload;
 					break;
 				}
 				case 0xA1: // pagesetup
@@ -620,7 +620,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x41: // pane
 				{
 					HeaderRecord pane = (HeaderRecord)record;
-					sheet.Layout.ActivePane = pane.Kind;
+					sheet.Layout.Mode = pane.Kind;
 					sheet.Layout.StartIndex = pane.FourthWord;
 					sheet.Layout.EndIndex = pane.ThirdWord;
 					sheet.Layout.EndTicks = pane.SecondWord;
@@ -708,10 +708,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 					{
 						case 0x4D:
 						{
-							byte[] settings = new byte[sheet.PrintOptions.PrinterSettings.Data.Length + record.PayloadLength];
-							Array.Copy(sheet.PrintOptions.PrinterSettings.Data, 0, settings, 0, sheet.PrintOptions.PrinterSettings.Data.Length);
-							Array.Copy(record.ReadBytes(0, record.PayloadLength), 0, settings, sheet.PrintOptions.PrinterSettings.Data.Length, (int)record.PayloadLength);
-							sheet.PrintOptions.PrinterSettings = new EmbeddedBinaryPart(settings, workbook.CalcAutomatic);
+							byte[] settings = new byte[sheet.PrintOptions.LayoutSettings.Data.Length + record.PayloadLength];
+							Array.Copy(sheet.PrintOptions.LayoutSettings.Data, 0, settings, 0, sheet.PrintOptions.LayoutSettings.Data.Length);
+							Array.Copy(record.ReadBytes(0, record.PayloadLength), 0, settings, sheet.PrintOptions.LayoutSettings.Data.Length, (int)record.PayloadLength);
+							sheet.PrintOptions.LayoutSettings = new EmbeddedBinaryPart(settings, workbook.CalcAutomatic);
 							break;
 						}
 						case 0xE9: // bitmap
@@ -856,8 +856,8 @@ internal class BiffWorkbookWriter : SectorChainStream
 										}
 									}
 									ApplyCellRecord(sheet, cell);
-									if (workbook.Cache.ProgressCallback != null && lastRow % workbook.Cache.ProgressInterval == 0 && lastRow != cell.Major)
-										workbook.Cache.ProgressCallback.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
+									if (workbook.Cache.Progress != null && lastRow % workbook.Cache.percent == 0 && lastRow != cell.Major)
+										workbook.Cache.Progress.Invoke(((double)cell.Major / (double)rowSpan + sheetIndex) / workbook.Sheets.Count * 100d);
 									lastRow = cell.Major;
 								}
 							}
@@ -1590,7 +1590,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				byte[] encoded = StringCodec.EncodeRichText(Blocks[n]);
 				if (sstLength + encoded.Length > 8228)
 				{
-					bool hasRuns = Blocks[n].Runs != null && Blocks[n].Runs.Length != 0;
+					bool hasRuns = Blocks[n].Data != null && Blocks[n].Data.Length != 0;
 					int minimum = hasRuns ? 5 : 3;
 					int copied = 0;
 					int remaining = encoded.Length;
@@ -1607,12 +1607,12 @@ internal class BiffWorkbookWriter : SectorChainStream
 							sst.AddRange(BitConverter.GetBytes((ushort)0));
 							sstLength = 4;
 						}
-						else if (hasRuns && remaining - space <= Blocks[n].Runs.Length)
+						else if (hasRuns && remaining - space <= Blocks[n].Data.Length)
 						{
 							int padding = 0;
-							if ((Blocks[n].Runs.Length - remaining + space) % 4 != 0)
+							if ((Blocks[n].Data.Length - remaining + space) % 4 != 0)
 							{
-								padding = (Blocks[n].Runs.Length - remaining + space) % 4;
+								padding = (Blocks[n].Data.Length - remaining + space) % 4;
 								space -= padding;
 							}
 							part = new byte[space];
@@ -1642,7 +1642,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 							sst[sst.Length - (8228 - skip) + 3] = size[1];
 							sst.AddRange(BitConverter.GetBytes((ushort)60));
 							sst.AddRange(BitConverter.GetBytes((ushort)0));
-							if (Blocks[n].IsUnicode)
+							if (Blocks[n].Marked)
 								sst.Add(1);
 							else
 								sst.Add(0);

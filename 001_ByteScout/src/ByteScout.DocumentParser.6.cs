@@ -47,7 +47,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink {
     public void WriteFooter(System.IO.Stream stream, int index) {
         WriteHeaderRow();
         if (Settings.IsEnabled) {
-            Items.Sheets[index].Save(stream);
+            Items.Sheets[index].SaveAsHtml(stream);
             return;
         }
         throw new System.Exception(ResourceStrings.DecodeString("媮樰灙輦ŧἶĪ擸Ŷ㈧Ȳ甮ȩ", 62144));

@@ -160,15 +160,15 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
                 SaveSheet(FileName, 0);
                 break;
 
-            case FileFormat.Xlsb:
+            case FileFormat.Txt:
                 Dispatch(FileName, 0);
                 break;
 
-            case FileFormat.Ods:
+            case FileFormat.Xml:
                 Append(FileName, 0);
                 break;
 
-            case FileFormat.Tsv:
+            case FileFormat.Html:
                 WriteSplitFiles(FileName);
                 break;
 
@@ -211,19 +211,19 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
 
             case ".XLSB":
                 {
-                    type = FileFormat.Xlsb;
+                    type = FileFormat.Txt;
                 }
                 break;
 
             case ".ODS":
                 {
-                    type = FileFormat.Ods;
+                    type = FileFormat.Xml;
                 }
                 break;
 
             case ".TSV":
                 {
-                    type = FileFormat.Tsv;
+                    type = FileFormat.Html;
                 }
                 break;
 
@@ -237,7 +237,7 @@ internal partial class CacheEvents : System.IDisposable, IDataSink
                     }
                     else if (upper == ResourceStrings.DecodeString("", 58943))
                     {
-                        type = FileFormat.Xlsm;
+                        type = FileFormat.Html;
                     }
                 }
                 break;

@@ -397,6 +397,75 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		}
 	}
 
+	// The sink interface's names for the members above.
+	Workbook IDataSink.Workbook
+	{
+		get
+		{
+			return this.Worksheets;
+		}
+		set
+		{
+			this.Worksheets = value;
+		}
+	}
+
+	WorksheetCollection IDataSink.Worksheets
+	{
+		get
+		{
+			return this.SheetItems;
+		}
+	}
+
+	TextOptions IDataSink.TextOptions
+	{
+		get
+		{
+			return this.Settings2;
+		}
+	}
+
+	SaveOptions IDataSink.SaveOptions
+	{
+		get
+		{
+			return this.Info;
+		}
+	}
+
+	string IDataSink.RegistrationName
+	{
+		set
+		{
+			this.PrimaryText = value;
+		}
+	}
+
+	string IDataSink.RegistrationKey
+	{
+		set
+		{
+			this.SecondaryText = value;
+		}
+	}
+
+	string IDataSink.Version
+	{
+		get
+		{
+			return this.AssemblyVersion;
+		}
+	}
+
+	LicenseDetails IDataSink.LicenseDetails
+	{
+		get
+		{
+			return this.DocumentInfo;
+		}
+	}
+
 	public Marker Options
 	{
 		get

@@ -74,6 +74,30 @@ internal class CellAddress : ReferenceBase
 		}
 	}
 
+	bool ReferenceBase.RowAbsolute
+	{
+		get
+		{
+			return !rowRelative;
+		}
+		set
+		{
+			rowRelative = !value;
+		}
+	}
+
+	bool ReferenceBase.ColumnAbsolute
+	{
+		get
+		{
+			return !columnRelative;
+		}
+		set
+		{
+			columnRelative = !value;
+		}
+	}
+
 	public static CellAddress ParseA1(string reference)
 	{
 		string key = reference.ToUpper();

@@ -11,11 +11,11 @@ internal class CellFormatXml
 {
 	public static void ReadCellFormat(XmlReader r, ClipTrack track)
 	{
-		Wrap st = Wrap.None;
+		Wrap st = Wrap.Option0;
 
 		for(;;)
 		{
-			st = Wrap.None;
+			st = Wrap.Option0;
 
 			track.Highlighted = track.Hidden = false;
 
@@ -67,20 +67,20 @@ internal class CellFormatXml
 						switch(r.Value)
 						{
 							case "1":
-								st = Wrap.ColumnFirst;
+								st = Wrap.Option1;
 								break;
 							case "2":
-								st = Wrap.RowFirst;
+								st = Wrap.Option2;
 								break;
 							default:
-								st = Wrap.None;
+								st = Wrap.Option0;
 								break;
 						}
 						break;
 				}
 			}
 
-			track.Italic = st == Wrap.ColumnFirst;
+			track.Italic = st == Wrap.Option1;
 			r.MoveToElement();
 
 			if(r.IsEmptyElement)
@@ -110,8 +110,8 @@ internal class CellFormatXml
 	{
 		w.WriteStartElement("dataFields");
 		// showHeaders
-		if(sheet.Workbook.IsActive)
-			w.WriteAttributeString("showHeaders", ColorUtility.FormatXmlBool(sheet.Workbook.IsActive));
+		if(sheet.Workbook.LockWindows)
+			w.WriteAttributeString("showHeaders", ColorUtility.FormatXmlBool(sheet.Workbook.LockWindows));
 		// enabled
 		if(!sheet.Layout.Enabled)
 			w.WriteAttributeString("enabled", ColorUtility.FormatXmlBool(sheet.Layout.Enabled));
@@ -154,24 +154,24 @@ internal class CellFormatXml
 
 		if(sheet.Layout.StartTicks == 0 && sheet.Layout.EndTicks == 0)
 		{
-			RuleSerializer.WriteElement( w, sheet.Layout.GetRule( 0 ) );
+			RuleSerializer.WriteElement( w, sheet.Layout.GetFormulaState( 0 ) );
 		}
 		else
 		{
 			StyleOptionsXml.WriteStyleOptions( w, sheet.Layout );
 
-			RuleSerializer.WriteElement( w, sheet.Layout.GetRule( 0 ) );
+			RuleSerializer.WriteElement( w, sheet.Layout.GetFormulaState( 0 ) );
 
 			CellAddress f = CellAddress.ParseA1( ColorUtility.FormatCellAddress( sheet.Layout.StartIndex, sheet.Layout.EndIndex + 1 ) );
 
 			if(f.Column != 0)
-				RuleSerializer.WriteElement(w, sheet.Layout.GetRule( 1 ) );
+				RuleSerializer.WriteElement(w, sheet.Layout.GetFormulaState( 1 ) );
 
 			if(f.Row != 0)
-				RuleSerializer.WriteElement(w, sheet.Layout.GetRule( 2 ) );
+				RuleSerializer.WriteElement(w, sheet.Layout.GetFormulaState( 2 ) );
 
 			if(f.Row != 0 && f.Column != 0)
-				RuleSerializer.WriteElement(w, sheet.Layout.GetRule( 3 ) );
+				RuleSerializer.WriteElement(w, sheet.Layout.GetFormulaState( 3 ) );
 		}
 		w.WriteEndElement();
 	}

@@ -1,4 +1,4 @@
-class CellRange2 : ReferenceBase3 {
+class CellRange2 : IRangeBounds {
     public int FirstRow {
         get {
             return first_row;

@@ -406,7 +406,7 @@ internal class ClipTrack : TrackItem
     {
         this.horizontalScale = 100u;
         this.verticalScale = 100u;
-        this.mode = Direction22.bohk;
+        this.mode = Direction22.Option3;
         // -1 is the sentinel for no stored index. The StartIndex and EndIndex getters then derive
         // the index from the ticks fields.
         this.startIndex = -1;
@@ -417,10 +417,10 @@ internal class ClipTrack : TrackItem
         this.Flags = flags;
         this.worksheet = worksheet;
         this.Tint = SystemColors.WindowText;
-        this.formulaStates[0] = new FormulaState(Direction22.bohk);
-        this.formulaStates[1] = new FormulaState(Direction22.bohi);
-        this.formulaStates[2] = new FormulaState(Direction22.bohj);
-        this.formulaStates[3] = new FormulaState(Direction22.bohg);
+        this.formulaStates[0] = new FormulaState(Direction22.Option3);
+        this.formulaStates[1] = new FormulaState(Direction22.Option1);
+        this.formulaStates[2] = new FormulaState(Direction22.Option2);
+        this.formulaStates[3] = new FormulaState(Direction22.Option0);
     }
 
     /// <summary>
@@ -465,6 +465,218 @@ internal class ClipTrack : TrackItem
             this.horizontalScale = value;
         }
     }
+    // The view's interface names over the WINDOW2 flags and pane fields above.
+    Direction22 TrackItem.Direction
+    {
+        get
+        {
+            return this.Mode;
+        }
+        set
+        {
+            this.Mode = value;
+        }
+    }
+    bool TrackItem.UseDefaultGridlineColor
+    {
+        get
+        {
+            return this.Muted;
+        }
+        set
+        {
+            this.Muted = value;
+        }
+    }
+    Color TrackItem.GridlineColor
+    {
+        get
+        {
+            return this.TintColor;
+        }
+        set
+        {
+            this.TintColor = value;
+        }
+    }
+    bool TrackItem.ShowFormulas
+    {
+        get
+        {
+            return this.Visible;
+        }
+        set
+        {
+            this.Visible = value;
+        }
+    }
+    bool TrackItem.ShowGridlines
+    {
+        get
+        {
+            return this.Enabled;
+        }
+        set
+        {
+            this.Enabled = value;
+        }
+    }
+    bool TrackItem.ShowHeadings
+    {
+        get
+        {
+            return this.Bold;
+        }
+        set
+        {
+            this.Bold = value;
+        }
+    }
+    bool TrackItem.ShowZeros
+    {
+        get
+        {
+            return this.Pinned;
+        }
+        set
+        {
+            this.Pinned = value;
+        }
+    }
+    bool TrackItem.RightToLeft
+    {
+        get
+        {
+            return this.Hidden;
+        }
+        set
+        {
+            this.Hidden = value;
+        }
+    }
+    bool TrackItem.ShowOutline
+    {
+        get
+        {
+            return this.Expanded;
+        }
+        set
+        {
+            this.Expanded = value;
+        }
+    }
+    bool TrackItem.PageBreakPreview
+    {
+        get
+        {
+            return this.Italic;
+        }
+        set
+        {
+            this.Italic = value;
+        }
+    }
+    bool TrackItem.FreezePanes
+    {
+        get
+        {
+            return this.Proportional;
+        }
+        set
+        {
+            this.Proportional = value;
+        }
+    }
+    /// <summary>
+    /// Split (not frozen) panes with a split position. Setting it unfreezes the panes and keeps
+    /// their position as the split; clearing it removes the split.
+    /// </summary>
+    bool TrackItem.SplitPanes
+    {
+        get
+        {
+            return !this.Proportional && (this.StartTicks != 0.0 || this.EndTicks != 0.0);
+        }
+        set
+        {
+            if (value)
+            {
+                this.Proportional = false;
+                return;
+            }
+            if (!this.Proportional)
+            {
+                this.StartTicks = 0.0;
+                this.EndTicks = 0.0;
+            }
+        }
+    }
+    bool TrackItem.ShowRuler
+    {
+        get
+        {
+            return this.showRuler;
+        }
+        set
+        {
+            this.showRuler = value;
+        }
+    }
+    int TrackItem.TopRow
+    {
+        get
+        {
+            return this.EndIndex;
+        }
+        set
+        {
+            this.EndIndex = value;
+        }
+    }
+    double TrackItem.VerticalSplit
+    {
+        get
+        {
+            return this.StartSeconds;
+        }
+        set
+        {
+            this.StartSeconds = value;
+        }
+    }
+    int TrackItem.LeftColumn
+    {
+        get
+        {
+            return this.StartIndex;
+        }
+        set
+        {
+            this.StartIndex = value;
+        }
+    }
+    double TrackItem.HorizontalSplit
+    {
+        get
+        {
+            return this.EndSeconds;
+        }
+        set
+        {
+            this.EndSeconds = value;
+        }
+    }
+    uint TrackItem.Zoom
+    {
+        get
+        {
+            return this.VerticalScale;
+        }
+        set
+        {
+            this.VerticalScale = value;
+        }
+    }
     internal ushort Flags;
     internal Color Tint;
     internal double StartTicks;
@@ -476,4 +688,5 @@ internal class ClipTrack : TrackItem
     private int startIndex;
     private int endIndex;
     private FormulaState[] formulaStates;
+    private bool showRuler = true;
 }

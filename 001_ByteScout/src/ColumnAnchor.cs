@@ -17,7 +17,7 @@ internal class ColumnAnchor : Anchor3
 		}
 		set
 		{
-			Position = (uint)value.FirstColIndex;
+			Position = (uint)value.FirstColumn;
 		}
 	}
 }

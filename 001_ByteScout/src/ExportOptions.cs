@@ -85,27 +85,27 @@ internal class ExportOptions : OptionsBase
                 layoutSettings = new EmbeddedBinaryPart();
             }
             orientation = value;
-            if (layoutSettings != null) { layoutSettings.cisa = (short)(value == PageOrientation.Portrait ? 1 : 2); }
+            if (layoutSettings != null) { layoutSettings.Orientation = (short)(value == PageOrientation.Portrait ? 1 : 2); }
         }
     }
     public bool IsBold { get { return isBold; } set { isBold = value; } }
     public bool IsUnderlined { get { return isUnderlined; } set { isUnderlined = value; } }
     public CellErrorsMode FillMode
     {
-        get { return isFilled ? isShaded ? CellErrorsMode.Solid : CellErrorsMode.CrissCross : CellErrorsMode.None; }
+        get { return isFilled ? isShaded ? CellErrorsMode.SheetEnd : CellErrorsMode.InPlace : CellErrorsMode.NoComments; }
         set
         {
-            if (value == CellErrorsMode.None)
+            if (value == CellErrorsMode.NoComments)
             {
                 isFilled = false;
                 isShaded = false;
             }
-            else if (value == CellErrorsMode.Solid)
+            else if (value == CellErrorsMode.SheetEnd)
             {
                 isFilled = true;
                 isShaded = true;
             }
-            else if (value == CellErrorsMode.CrissCross)
+            else if (value == CellErrorsMode.InPlace)
             {
                 isFilled = true;
                 isShaded = false;
@@ -130,7 +130,7 @@ internal class ExportOptions : OptionsBase
             ushort flags = (byte)alignment;
             if (orientation == PageOrientation.Portrait) flags |= 2;
 
-            if (isStandardScale && (LayoutSettings == null || LayoutSettings.cirt.Length == 0)) flags |= 4;
+            if (isStandardScale && (LayoutSettings == null || LayoutSettings.Data.Length == 0)) flags |= 4;
             if (isBold) flags |= 8;
             if (isUnderlined) flags |= 16;
             if (isFilled) flags |= 32;
@@ -158,6 +158,32 @@ internal class ExportOptions : OptionsBase
     public string FooterLeft { get { return footerLeft; } set { footerLeft = value; } }
     public string FooterCenter { get { return footerCenter; } set { footerCenter = value; } }
     public string FooterRight { get { return footerRight; } set { footerRight = value; } }
+
+    // The page setup's interface names over the SETUP, WSBOOL, margin and print-flag fields above.
+    bool OptionsBase.CenterHorizontally { get { return AutoFit; } set { AutoFit = value; } }
+    double OptionsBase.FooterMargin { get { return PaddingRight; } set { PaddingRight = value; } }
+    bool OptionsBase.BlackAndWhite { get { return IsBold; } set { IsBold = value; } }
+    bool OptionsBase.Draft { get { return IsUnderlined; } set { IsUnderlined = value; } }
+    ushort OptionsBase.FirstPageNumber { get { return (ushort)Angle; } set { Angle = (short)value; } }
+    bool OptionsBase.UseFirstPageNumber { get { return IsCompressed; } set { IsCompressed = value; } }
+    short OptionsBase.Scale { get { return (short)Zoom; } set { Zoom = (ushort)value; } }
+    bool OptionsBase.FitToPage { get { return IsReadOnly; } set { IsReadOnly = value; } }
+    ushort OptionsBase.FitToPagesWide { get { return LeftOffset; } set { LeftOffset = value; } }
+    ushort OptionsBase.FitToPagesTall { get { return TopOffset; } set { TopOffset = value; } }
+    double OptionsBase.HeaderMargin { get { return PaddingLeft; } set { PaddingLeft = value; } }
+    double OptionsBase.LeftMargin { get { return MarginLeft; } set { MarginLeft = value; } }
+    double OptionsBase.RightMargin { get { return MarginRight; } set { MarginRight = value; } }
+    SheetOption OptionsBase.Order { get { return Alignment; } set { Alignment = value; } }
+    CellErrorsMode OptionsBase.PrintComments { get { return FillMode; } set { FillMode = value; } }
+    LineStyle3 OptionsBase.PrintErrors { get { return BorderStyle; } set { BorderStyle = value; } }
+    bool OptionsBase.PrintGridlines { get { return ShowHeader; } set { ShowHeader = value; } }
+    bool OptionsBase.PrintHeadings { get { return ShowFooter; } set { ShowFooter = value; } }
+    ushort OptionsBase.PrintQuality { get { return Width; } set { Width = value; } }
+    ushort OptionsBase.VerticalResolution { get { return Height; } set { Height = value; } }
+    double OptionsBase.TopMargin { get { return MarginBottom; } set { MarginBottom = value; } }
+    double OptionsBase.BottomMargin { get { return MarginTop; } set { MarginTop = value; } }
+    bool OptionsBase.CenterVertically { get { return ShowGridlines; } set { ShowGridlines = value; } }
+    ushort OptionsBase.Copies { get { return LineWeight; } set { LineWeight = value; } }
 
     internal string Header { get { return ComposeSections(TitleLeft, TitleCenter, TitleRight); } set { SplitSections(value, out titleLeft, out titleCenter, out titleRight); } }
     internal string Footer { get { return ComposeSections(FooterLeft, FooterCenter, FooterRight); } set { SplitSections(value, out footerLeft, out footerCenter, out footerRight); } }

@@ -26,4 +26,9 @@ internal class IndexList
     {
         return this.items.IndexOf(value);
     }
+
+    public void Remove(int value)
+    {
+        this.items.Remove(value);
+    }
 }

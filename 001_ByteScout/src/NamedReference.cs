@@ -2,7 +2,7 @@ using System;
 
 internal class NamedReference
 {
-   private Region2 valueType = Region2.Reference;
+   private Region2 valueType = Region2.Formatted;
 
    private string sheetName = ResourceStrings.DecodeString("", 59802);
 

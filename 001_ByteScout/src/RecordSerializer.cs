@@ -91,7 +91,7 @@ internal class RecordSerializer
 
                         for (int i = 0; i < record.Owner.Count; i++)
                         {
-                            builder.Append(record.Owner[i].bfkh());
+                            builder.Append(record.Owner[i].FormatCell());
                             if ((i + 1) < record.Owner.Count)
                             {
                                 builder.Append(ResourceStrings.DecodeString("", 59246));

@@ -17,7 +17,7 @@ internal class RowAnchor : Anchor3
 		}
 		set
 		{
-			Position = (uint)value.FirstRowIndex;
+			Position = (uint)value.FirstRow;
 		}
 	}
 }

@@ -52,7 +52,7 @@ internal class RowSerializer
 			int i;
 			for (i = 0x0; i < row.Cells.Count; i++)
 			{
-				builder.Append(row.Cells[i].ToRangeString());
+				builder.Append(row.Cells[i].FormatCell());
 				if (i + 0x1 >= row.Cells.Count)
 				{
 					continue;

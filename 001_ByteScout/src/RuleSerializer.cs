@@ -6,7 +6,7 @@ using System.Xml;
 
 internal class RuleSerializer {
     public static void ReadAttributes(XmlReader reader, ClipTrack track) {
-        Direction22 direction = Direction22.ecbh;
+        Direction22 direction = Direction22.Option3;
         string reference = ResourceStrings.DecodeString("", 59896);
         uint flags = 0;
         string tokens = ResourceStrings.DecodeString("", 59896);
@@ -19,11 +19,11 @@ internal class RuleSerializer {
             } else if (name == ResourceStrings.DecodeString("", 63539)) {
                 string value = reader.Value;
                 if (value == ResourceStrings.DecodeString("", 59746)) {
-                    direction = Direction22.ecbg;
+                    direction = Direction22.Option2;
                 } else if (value == ResourceStrings.DecodeString("", 61389)) {
-                    direction = Direction22.ecbe;
+                    direction = Direction22.Option0;
                 } else if (value == ResourceStrings.DecodeString("", 62696)) {
-                    direction = Direction22.ecbf;
+                    direction = Direction22.Option1;
                 }
             } else if (name == ResourceStrings.DecodeString("", 62477)) {
                 tokens = reader.Value;
@@ -32,17 +32,17 @@ internal class RuleSerializer {
         reader.MoveToElement();
         FormulaState state;
         switch (direction) {
-        case Direction22.ecbe:
-            state = track.bmrm(3);
+        case Direction22.Option0:
+            state = track.GetFormulaState(3);
             break;
-        case Direction22.ecbg:
-            state = track.bmrm(2);
+        case Direction22.Option2:
+            state = track.GetFormulaState(2);
             break;
-        case Direction22.ecbf:
-            state = track.bmrm(1);
+        case Direction22.Option1:
+            state = track.GetFormulaState(1);
             break;
         default:
-            state = track.bmrm(0);
+            state = track.GetFormulaState(0);
             break;
         }
          {
@@ -62,22 +62,22 @@ internal class RuleSerializer {
         string address = ColorUtility.FormatCellAddress(state.EndIndex, state.StartIndex + 1);
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         for (int index = 0; index < state.Tokens.Count; index++) {
-            builder.Append(state.Tokens[index].bfki());
+            builder.Append(state.Tokens[index].FormatCell());
             if (index < state.Tokens.Count - 1)
                 builder.Append(' ');
         }
         string ranges = builder.ToString();
-        if (address != ResourceStrings.DecodeString("", 60965) || ranges != ResourceStrings.DecodeString("", 60965) || state.Owner != Direction22.ecbh) {
+        if (address != ResourceStrings.DecodeString("", 60965) || ranges != ResourceStrings.DecodeString("", 60965) || state.Owner != Direction22.Option3) {
             {
                 writer.WriteStartElement(ResourceStrings.DecodeString("", 60223));
                 switch (state.Owner) {
-                case Direction22.ecbe:
+                case Direction22.Option0:
                     writer.WriteAttributeString(ResourceStrings.DecodeString("", 61571), ResourceStrings.DecodeString("", 59171));
                     break;
-                case Direction22.ecbf:
+                case Direction22.Option1:
                     writer.WriteAttributeString(ResourceStrings.DecodeString("", 61571), ResourceStrings.DecodeString("", 63349));
                     break;
-                case Direction22.ecbg:
+                case Direction22.Option2:
                     writer.WriteAttributeString(ResourceStrings.DecodeString("", 61571), ResourceStrings.DecodeString("", 58121));
                     break;
                 }

@@ -170,22 +170,22 @@ internal class SheetRecordWriter : PacketBuilder {
 			}
 
 			if (sheet.Layout.StartTicks == 0 && sheet.Layout.EndTicks == 0) {
-				WriteTextObject(sheet.Layout.bmrm(0));
+				WriteTextObject(sheet.Layout.GetFormulaState(0));
 			} else {
 				WritePane(sheet.Layout);
 
-				WriteTextObject(sheet.Layout.bmrm(0));
+				WriteTextObject(sheet.Layout.GetFormulaState(0));
 
 				if (sheet.Layout.StartTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(1));
+					WriteTextObject(sheet.Layout.GetFormulaState(1));
 				}
 
 				if (sheet.Layout.EndTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(2));
+					WriteTextObject(sheet.Layout.GetFormulaState(2));
 				}
 
 				if (sheet.Layout.EndTicks != 0 && sheet.Layout.StartTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(3));
+					WriteTextObject(sheet.Layout.GetFormulaState(3));
 				}
 			}
 
@@ -347,22 +347,22 @@ internal class SheetRecordWriter : PacketBuilder {
 			}
 
 			if (sheet.Layout.StartTicks == 0 && sheet.Layout.EndTicks == 0) {
-				WriteTextObject(sheet.Layout.bmrm(0));
+				WriteTextObject(sheet.Layout.GetFormulaState(0));
 			} else {
 				WritePane(sheet.Layout);
 
-				WriteTextObject(sheet.Layout.bmrm(0));
+				WriteTextObject(sheet.Layout.GetFormulaState(0));
 
 				if (sheet.Layout.StartTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(1));
+					WriteTextObject(sheet.Layout.GetFormulaState(1));
 				}
 
 				if (sheet.Layout.EndTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(2));
+					WriteTextObject(sheet.Layout.GetFormulaState(2));
 				}
 
 				if (sheet.Layout.EndTicks != 0 && sheet.Layout.StartTicks != 0) {
-					WriteTextObject(sheet.Layout.bmrm(3));
+					WriteTextObject(sheet.Layout.GetFormulaState(3));
 				}
 			}
 
@@ -540,20 +540,20 @@ internal class SheetRecordWriter : PacketBuilder {
 	}
 	internal void WriteSheetName(ExportOptions options) {
 		if (options.LayoutSettings != null) {
-			if (options.LayoutSettings.cirt.Length > 0) {
+			if (options.LayoutSettings.Data.Length > 0) {
 				byte[] header = new byte[6];
 				BitConverter.GetBytes((UInt16)77).CopyTo(header, 0);
-				BitConverter.GetBytes((UInt16)(options.LayoutSettings.cirt.Length + 2)).CopyTo(header, 2);
+				BitConverter.GetBytes((UInt16)(options.LayoutSettings.Data.Length + 2)).CopyTo(header, 2);
 				BitConverter.GetBytes((UInt16)0).CopyTo(header, 4);
 
-				if (options.LayoutSettings.cirt.Length > 8222) {
+				if (options.LayoutSettings.Data.Length > 8222) {
 					BitConverter.GetBytes((UInt16)8224).CopyTo(header, 2);
 					AppendBytes(header);
 
-					Int32 remaining = options.LayoutSettings.cirt.Length - 8224 + 2;
+					Int32 remaining = options.LayoutSettings.Data.Length - 8224 + 2;
 					Int32 block = 0;
 					byte[] chunk = new byte[8222];
-					Array.Copy(options.LayoutSettings.cirt, 0, chunk, 0, 8222);
+					Array.Copy(options.LayoutSettings.Data, 0, chunk, 0, 8222);
 					AppendBytes(chunk);
 
 					byte[] continueHeader = new byte[4];
@@ -562,13 +562,13 @@ internal class SheetRecordWriter : PacketBuilder {
 						if (remaining > 8224) {
 							BitConverter.GetBytes((UInt16)8224).CopyTo(continueHeader, 2);
 							chunk = new byte[8224];
-							Array.Copy(options.LayoutSettings.cirt, 8222 + (8224 * block), chunk, 0, 8224);
+							Array.Copy(options.LayoutSettings.Data, 8222 + (8224 * block), chunk, 0, 8224);
 							remaining -= 8224;
 							block++;
 						} else {
 							BitConverter.GetBytes((UInt16)remaining).CopyTo(continueHeader, 2);
 							chunk = new byte[remaining];
-							Array.Copy(options.LayoutSettings.cirt, 8222 + (8224 * block), chunk, 0, remaining);
+							Array.Copy(options.LayoutSettings.Data, 8222 + (8224 * block), chunk, 0, remaining);
 							remaining = 0;
 						}
 
@@ -579,9 +579,9 @@ internal class SheetRecordWriter : PacketBuilder {
 					return;
 				}
 
-				BitConverter.GetBytes((UInt16)(options.LayoutSettings.cirt.Length + 2)).CopyTo(header, 2);
+				BitConverter.GetBytes((UInt16)(options.LayoutSettings.Data.Length + 2)).CopyTo(header, 2);
 				AppendBytes(header);
-				AppendBytes(options.LayoutSettings.cirt);
+				AppendBytes(options.LayoutSettings.Data);
 			}
 		}
 	}

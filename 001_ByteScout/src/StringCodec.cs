@@ -49,9 +49,9 @@ internal class StringCodec
 
 	public static byte[] EncodeRichText( Symbol2 symbol ) {
 		ByteBuffer2 buffer = new ByteBuffer2();
-		buffer.AddRange( BitConverter.GetBytes( (ushort)symbol.Text.Length ) );
-		byte[] unicode = Encoding.Unicode.GetBytes( symbol.Text );
-		byte[] compressed = new byte[symbol.Text.Length];
+		buffer.AddRange( BitConverter.GetBytes( (ushort)symbol.Name.Length ) );
+		byte[] unicode = Encoding.Unicode.GetBytes( symbol.Name );
+		byte[] compressed = new byte[symbol.Name.Length];
 		bool isCompressed = true;
 		for ( int i = 0; i < compressed.Length; i++ ) {
 			if ( unicode[i * 2 + 1] != 0 ) {
@@ -62,8 +62,8 @@ internal class StringCodec
 			compressed[i] = unicode[i * 2];
 		}
 		// Records on the symbol whether the UTF-16 form was written.
-		symbol.IsUnicode = !isCompressed;
-		if ( symbol.Runs != null && symbol.Runs.Length != 0 ) {
+		symbol.Marked = !isCompressed;
+		if ( symbol.Data != null && symbol.Data.Length != 0 ) {
 			if ( isCompressed ) {
 				// Flag 8 marks formatting runs with single-byte text, 9 with UTF-16; each run is 4
 				// bytes, so the count is Runs.Length / 4.
@@ -71,9 +71,9 @@ internal class StringCodec
 			} else {
 				buffer.Add( 9 );
 			}
-			buffer.AddRange( BitConverter.GetBytes( (ushort)( symbol.Runs.Length / 4 ) ) );
+			buffer.AddRange( BitConverter.GetBytes( (ushort)( symbol.Data.Length / 4 ) ) );
 			buffer.AddRange( compressed );
-			buffer.AddRange( symbol.Runs );
+			buffer.AddRange( symbol.Data );
 			return buffer.ToArray();
 		}
 		if ( isCompressed ) {
@@ -87,23 +87,23 @@ internal class StringCodec
 
 	public static byte[] EncodeRichTextPlain( Symbol2 symbol ) {
 		ByteBuffer2 buffer = new ByteBuffer2();
-		buffer.AddRange( BitConverter.GetBytes( (ushort)symbol.Text.Length ) );
-		if ( symbol.Runs == null || symbol.Runs.Length == 0 ) {
+		buffer.AddRange( BitConverter.GetBytes( (ushort)symbol.Name.Length ) );
+		if ( symbol.Data == null || symbol.Data.Length == 0 ) {
 			// Always writes UTF-16 text regardless of content; flag 1 without runs, 9 with runs.
 			buffer.Add( 1 );
-			buffer.AddRange( Encoding.Unicode.GetBytes( symbol.Text ) );
+			buffer.AddRange( Encoding.Unicode.GetBytes( symbol.Name ) );
 		} else {
 			buffer.Add( 9 );
-			buffer.AddRange( BitConverter.GetBytes( (ushort)( symbol.Runs.Length / 4 ) ) );
-			buffer.AddRange( Encoding.Unicode.GetBytes( symbol.Text ) );
+			buffer.AddRange( BitConverter.GetBytes( (ushort)( symbol.Data.Length / 4 ) ) );
+			buffer.AddRange( Encoding.Unicode.GetBytes( symbol.Name ) );
 		}
 		return buffer.ToArray();
 	}
 
 	public static byte[] EncodeExtraData( Symbol2 symbol ) {
 		ByteBuffer2 buffer = new ByteBuffer2();
-		if ( symbol.Runs != null && symbol.Runs.Length != 0 ) {
-			buffer.AddRange( symbol.Runs );
+		if ( symbol.Data != null && symbol.Data.Length != 0 ) {
+			buffer.AddRange( symbol.Data );
 		}
 		return buffer.ToArray();
 	}

@@ -5,7 +5,7 @@ internal class StyleOptionsXml
 {
 	public static void ReadStyleOptions(XmlReader tr, ClipTrack track)
 	{
-		track.Mode = Direction22.None;
+		track.Mode = Direction22.Option3;
 		while (tr.MoveToNextAttribute())
 		{
 			string name = tr.Name;
@@ -14,19 +14,19 @@ internal class StyleOptionsXml
 				string value = tr.Value;
 				if (value == ResourceStrings.DecodeString("#", 61800))
 				{
-					track.Mode = Direction22.Both;
+					track.Mode = Direction22.Option0;
 				}
 				else if (value == ResourceStrings.DecodeString("%", 58733))
 				{
-					track.Mode = Direction22.Vertical;
+					track.Mode = Direction22.Option2;
 				}
 				else if (value == ResourceStrings.DecodeString("\"", 62340))
 				{
-					track.Mode = Direction22.None;
+					track.Mode = Direction22.Option3;
 				}
 				else
 				{
-					track.Mode = Direction22.None;
+					track.Mode = Direction22.Option3;
 				}
 			}
 			else if (name == ResourceStrings.DecodeString("$", 62573))
@@ -64,16 +64,16 @@ internal class StyleOptionsXml
 	public static void WriteStyleOptions(XmlWriter tw, ClipTrack track)
 	{
 		string address = ColorUtility.FormatCellAddress(track.StartIndex, track.EndIndex + 1);
-		Mode4 selection = Mode4.Unset;
+		Mode4 selection = Mode4.Option0;
 		if (track.Proportional)
 		{
 			if (track.Selected)
 			{
-				selection = Mode4.Enabled;
+				selection = Mode4.Option1;
 			}
 			else
 			{
-				selection = Mode4.Disabled;
+				selection = Mode4.Option2;
 			}
 		}
 		tw.WriteStartElement(ResourceStrings.DecodeString("+", 60551));
@@ -91,21 +91,21 @@ internal class StyleOptionsXml
 		}
 		switch (track.Mode)
 		{
-		case Direction22.Horizontal:
+		case Direction22.Option1:
 			tw.WriteAttributeString(ResourceStrings.DecodeString("*", 60989), ResourceStrings.DecodeString("\t", 63029));
 			break;
-		case Direction22.Vertical:
+		case Direction22.Option2:
 			tw.WriteAttributeString(ResourceStrings.DecodeString("*", 60989), ResourceStrings.DecodeString("\n", 61024));
 			break;
-		case Direction22.Both:
+		case Direction22.Option0:
 			tw.WriteAttributeString(ResourceStrings.DecodeString("*", 60989), ResourceStrings.DecodeString("\r", 59030));
 			break;
 		}
-		if (selection == Mode4.Enabled)
+		if (selection == Mode4.Option1)
 		{
 			tw.WriteAttributeString(ResourceStrings.DecodeString(".", 61634), ResourceStrings.DecodeString("\n", 63240));
 		}
-		else if (selection == Mode4.Disabled)
+		else if (selection == Mode4.Option2)
 		{
 			tw.WriteAttributeString(ResourceStrings.DecodeString(".", 61634), ResourceStrings.DecodeString("\n", 61037));
 		}

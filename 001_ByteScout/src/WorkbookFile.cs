@@ -65,13 +65,13 @@ internal class WorkbookFile
 			this.storageStream = options.Worksheets.Storage;
 			this.relationships.Add(ResourceStrings.DecodeString("", 57423), ResourceStrings.DecodeString("", 57638));
 		}
-		if (options.Worksheets.beyb != null)
+		if (options.Worksheets.StringMap != null)
 		{
 			this.pivotCaches = new UintStringMap();
-			for (int i = 0; i < options.Worksheets.beyb.Count; i++)
+			for (int i = 0; i < options.Worksheets.StringMap.Count; i++)
 			{
-				string id = this.relationships.Add(ResourceStrings.DecodeString("", 63340), options.Worksheets.beyb.GetValueAt(i));
-				this.pivotCaches.Add(options.Worksheets.beyb.GetKeyAt(i), id);
+				string id = this.relationships.Add(ResourceStrings.DecodeString("", 63340), options.Worksheets.StringMap.GetValueAt(i));
+				this.pivotCaches.Add(options.Worksheets.StringMap.GetKeyAt(i), id);
 			}
 		}
 	}
@@ -200,7 +200,7 @@ internal class WorkbookFile
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 62943), ResourceStrings.DecodeString("", 60302));
 		writer.WriteAttributeString(ResourceStrings.DecodeString("", 57452), ResourceStrings.DecodeString("", 58725), null, ResourceStrings.DecodeString("", 62245));
 		this.WriteFileVersion(writer);
-		eon.bhjx(writer, workbook);
+		FileSharingXml.WriteElement(writer, workbook);
 		ElementAttributeXml.WriteAttributes(writer, workbook);
 		SheetInfoXml.WriteSheetInfo(writer, workbook);
 		this.WriteSheets(writer);
@@ -323,7 +323,7 @@ internal class WorkbookFile
 			if (reader.IsStartElement() && reader.LocalName == ResourceStrings.DecodeString("", 58633))
 			{
 				string path = System.IO.Path.GetDirectoryName(this.partPath);
-				string partName = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 58455))].cjtg;
+				string partName = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 58455))].Target;
 				partName = System.IO.Path.Combine(path, partName);
 				partName = partName.Replace(System.IO.Path.DirectorySeparatorChar, '/');
 				SheetPart sheetFile = new SheetPart(this.package, reader, partName, index);
@@ -339,7 +339,7 @@ internal class WorkbookFile
 			this.pivotCaches = new UintStringMap();
 
 		uint cacheId = uint.Parse(reader.GetAttribute(ResourceStrings.DecodeString("", 61098)), System.Globalization.NumberStyles.Integer);
-		string targetUri = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 58115))].cjtg;
+		string targetUri = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 58115))].Target;
 		this.pivotCaches.Add(cacheId, targetUri);
 	}
 
@@ -396,7 +396,7 @@ internal class WorkbookFile
 		this.workbook = new Workbook(this.options);
 
 		if (list != null)
-			this.workbook.beye = list;
+			this.workbook.Images = list;
 
 		if (this.encryptor.Count > 0)
 			this.workbook.Encryptor = this.encryptor;
@@ -448,7 +448,7 @@ internal class WorkbookFile
 
 					if (localName == ResourceStrings.DecodeString("", 57903))
 					{
-						eon.bhjw(reader, this.workbook);
+						FileSharingXml.ReadAttributes(reader, this.workbook);
 					}
 					else if (localName == ResourceStrings.DecodeString("", 59719))
 					{
@@ -492,7 +492,7 @@ internal class WorkbookFile
 							if (reader.IsStartElement() && reader.LocalName == ResourceStrings.DecodeString("", 61573))
 							{
 								string path = System.IO.Path.GetDirectoryName(this.partPath);
-								string targetUri = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 62418))].cjtg;
+								string targetUri = this.relationships[reader.GetAttribute(ResourceStrings.DecodeString("", 62418))].Target;
 								targetUri = System.IO.Path.Combine(path, targetUri);
 								targetUri = targetUri.Replace(System.IO.Path.DirectorySeparatorChar, '/');
 								ExternalLinkPart.ReadExternalLink(this.package, targetUri, this.workbook);
@@ -526,15 +526,15 @@ internal class WorkbookFile
 				this.workbook.Storage = this.package.GetPartStream(this.storagePartName);
 
 			if (this.pivotCaches != null)
-				this.workbook.beyb = this.pivotCaches;
+				this.workbook.StringMap = this.pivotCaches;
 
-			this.workbook.Sheets[(int)this.workbook.View.cipb].ciqj.clcw = true;
-			this.workbook.View.cipd = 0;
+			this.workbook.Sheets[(int)this.workbook.View.ActiveTab].Layout.Bordered = true;
+			this.workbook.View.SelectedTabCount = 0;
 
 			for (int index = 0; index < this.workbook.Sheets.Count; ++index)
 			{
-				if (this.workbook.Sheets[index].ciqj.clcv)
-					this.workbook.View.cipd++;
+				if (this.workbook.Sheets[index].Layout.Highlighted)
+					this.workbook.View.SelectedTabCount++;
 			}
 
 			this.workbook.Locale = cultureInfo1;

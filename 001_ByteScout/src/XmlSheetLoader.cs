@@ -266,13 +266,13 @@ internal class XmlSheetLoader : IDisposable
                 var header = marginNode.Attributes?[ ResourceStrings.DecodeString( "", 58498 ) ]?.Value;
                 if ( header != null )
                 {
-                    worksheet.PrintOptions.MarginHeader = double.Parse( header, CultureInfo.InvariantCulture ) * 72;
+                    worksheet.PrintOptions.PaddingLeft = double.Parse( header, CultureInfo.InvariantCulture ) * 72;
                 }
 
                 var footer = marginNode.Attributes?[ ResourceStrings.DecodeString( "", 61169 ) ]?.Value;
                 if ( footer != null )
                 {
-                    worksheet.PrintOptions.MarginFooter = double.Parse( footer, CultureInfo.InvariantCulture ) * 72;
+                    worksheet.PrintOptions.PaddingRight = double.Parse( footer, CultureInfo.InvariantCulture ) * 72;
                 }
 
                 var left = marginNode.Attributes?[ ResourceStrings.DecodeString( "", 62151 ) ]?.Value;
@@ -291,7 +291,7 @@ internal class XmlSheetLoader : IDisposable
 
         if ( sheetNode.SelectSingleNode( @".//common:gridLines", _xmlnsManager ) != null )
         {
-            worksheet.PrintOptions.GridLines = true;
+            worksheet.PrintOptions.ShowHeader = true;
         }
 
         var rasterNode = sheetNode.SelectSingleNode( @".//common:raster", _xmlnsManager );
@@ -300,25 +300,25 @@ internal class XmlSheetLoader : IDisposable
             var fitToPagesY = rasterNode.SelectSingleNode( @".//common:fit-to-pages-y", _xmlnsManager );
             if ( fitToPagesY != null )
             {
-                worksheet.PrintOptions.FitToPagesY = ( ColorIndex )( ushort )int.Parse( fitToPagesY.InnerText, CultureInfo.InvariantCulture );
+                worksheet.PrintOptions.TopOffset = ( ushort )int.Parse( fitToPagesY.InnerText, CultureInfo.InvariantCulture );
             }
 
             var fitToPagesX = rasterNode.SelectSingleNode( @".//common:fit-to-pages-x", _xmlnsManager );
             if ( fitToPagesX != null )
             {
-                worksheet.PrintOptions.FitToPagesX = ( ushort )int.Parse( fitToPagesX.InnerText, CultureInfo.InvariantCulture );
+                worksheet.PrintOptions.LeftOffset = ( ushort )int.Parse( fitToPagesX.InnerText, CultureInfo.InvariantCulture );
             }
 
             var firstPageNumber = rasterNode.SelectSingleNode( @".//common:first-page-number", _xmlnsManager );
             if ( firstPageNumber != null )
             {
-                worksheet.PrintOptions.FirstPageNumber = ( ushort )int.Parse( firstPageNumber.InnerText, CultureInfo.InvariantCulture );
+                worksheet.PrintOptions.Angle = ( short )int.Parse( firstPageNumber.InnerText, CultureInfo.InvariantCulture );
             }
 
             var numberOfCopies = rasterNode.SelectSingleNode( @".//common:number-of-copies", _xmlnsManager );
             if ( numberOfCopies != null )
             {
-                worksheet.PrintOptions.PagesCount = ( ushort )int.Parse( numberOfCopies.InnerText, CultureInfo.InvariantCulture );
+                worksheet.PrintOptions.LineWeight = ( ushort )int.Parse( numberOfCopies.InnerText, CultureInfo.InvariantCulture );
             }
         }
 
@@ -331,7 +331,7 @@ internal class XmlSheetLoader : IDisposable
         var exceptRowsNode = sheetNode.SelectSingleNode( @".//common:exceptrows", _xmlnsManager );
         if ( exceptRowsNode != null )
         {
-            worksheet.Layout.ExportRowsAndColumns = false;
+            worksheet.Layout.Bold = false;
         }
 
         var sheetColumn = sheetNode.SelectSingleNode( @"./atom:sheetColumns", _xmlnsManager );
@@ -380,7 +380,7 @@ internal class XmlSheetLoader : IDisposable
                 rn = ( rAttr != null ) ? ( int.Parse( rAttr ) - 1 ) : ( rn + 1 );
 
                 var rowHeight = item.Attributes?[ ResourceStrings.DecodeString( "", 62555 ) ]?.Value;
-                worksheet.Rows[ rn ].Height = rowHeight != null ? float.Parse( rowHeight, CultureInfo.InvariantCulture ) : defWidth;
+                worksheet.Rows[ rn ].HeightPoints = rowHeight != null ? float.Parse( rowHeight, CultureInfo.InvariantCulture ) : defWidth;
 
                 var rowStyle = item.Attributes?[ "defaultStyle" ]?.Value;
                 if ( rowStyle != null )
@@ -477,7 +477,7 @@ internal class XmlSheetLoader : IDisposable
             //Alignment
             if ( style.Alignment != null )
             {
-                cr.HorizontalAlignment = style.Alignment.GetHorizontalCode();
+                cr.Alignment = style.Alignment.GetHorizontalCode();
                 cr.VerticalAlignment = style.Alignment.GetVerticalCode();
                 cr.Indent = ( byte )style.Alignment.IndentLevel;
                 cr.WrapText = style.Alignment.WrapText;
@@ -491,35 +491,35 @@ internal class XmlSheetLoader : IDisposable
                     switch ( bd.Position )
                     {
                         case CellBorder.BorderPositions.Left:
-                            cr.BorderLeftStyle = bd.ToLineStyle();
-                            cr.BorderLeftColor = bd.Color;
+                            cr.LeftBorderStyle = bd.ToLineStyle();
+                            cr.LeftBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Top:
-                            cr.BorderTopStyle = bd.ToLineStyle();
-                            cr.BorderTopColor = bd.Color;
+                            cr.TopBorderStyle = bd.ToLineStyle();
+                            cr.TopBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Right:
-                            cr.BorderRightStyle = bd.ToLineStyle();
-                            cr.BorderRightColor = bd.Color;
+                            cr.RightBorderStyle = bd.ToLineStyle();
+                            cr.RightBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Bottom:
-                            cr.BorderBottomStyle = bd.ToLineStyle();
-                            cr.BorderBottomColor = bd.Color;
+                            cr.BottomBorderStyle = bd.ToLineStyle();
+                            cr.BottomBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.DiagonalLeft:
-                            cr.BorderDiagonalStyle = bd.ToLineStyle();
-                            cr.BorderDiagonalColor = bd.Color;
-                            cr.IsBorderDiagonalDown = true;
+                            cr.DiagonalBorderStyle = bd.ToLineStyle();
+                            cr.DiagonalBorderColor = bd.Color;
+                            cr.DiagonalDown = true;
                             break;
 
                         case CellBorder.BorderPositions.DiagonalRight:
-                            cr.BorderDiagonalStyle = bd.ToLineStyle();
-                            cr.BorderDiagonalColor = bd.Color;
-                            cr.IsBorderDiagonalUp = true;
+                            cr.DiagonalBorderStyle = bd.ToLineStyle();
+                            cr.DiagonalBorderColor = bd.Color;
+                            cr.DiagonalUp = true;
                             break;
                     }
                 }
@@ -528,8 +528,8 @@ internal class XmlSheetLoader : IDisposable
             if ( style.Fill != null )
             {
                 cr.FillPattern = style.Fill.GetPatternCode();
-                cr.FillForeColor = style.Fill.ForegroundColor;
-                cr.FillBackColor = style.Fill.BackgroundColor;
+                cr.FillPatternForeColor = style.Fill.ForegroundColor;
+                cr.FillPatternBackColor = style.Fill.BackgroundColor;
             }
         }
 
@@ -558,7 +558,7 @@ internal class XmlSheetLoader : IDisposable
             //Alignment
             if ( style.Alignment != null )
             {
-                cr2.HorizontalAlignment = style.Alignment.GetHorizontalCode();
+                cr2.Alignment = style.Alignment.GetHorizontalCode();
                 cr2.VerticalAlignment = style.Alignment.GetVerticalCode();
                 cr2.Indent = ( byte )style.Alignment.IndentLevel;
                 cr2.WrapText = style.Alignment.WrapText;
@@ -572,35 +572,35 @@ internal class XmlSheetLoader : IDisposable
                     switch ( bd.Position )
                     {
                         case CellBorder.BorderPositions.Left:
-                            cr2.BorderLeftStyle = bd.ToLineStyle();
-                            cr2.BorderLeftColor = bd.Color;
+                            cr2.LeftBorderStyle = bd.ToLineStyle();
+                            cr2.LeftBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Top:
-                            cr2.BorderTopStyle = bd.ToLineStyle();
-                            cr2.BorderTopColor = bd.Color;
+                            cr2.TopBorderStyle = bd.ToLineStyle();
+                            cr2.TopBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Right:
-                            cr2.BorderRightStyle = bd.ToLineStyle();
-                            cr2.BorderRightColor = bd.Color;
+                            cr2.RightBorderStyle = bd.ToLineStyle();
+                            cr2.RightBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.Bottom:
-                            cr2.BorderBottomStyle = bd.ToLineStyle();
-                            cr2.BorderBottomColor = bd.Color;
+                            cr2.BottomBorderStyle = bd.ToLineStyle();
+                            cr2.BottomBorderColor = bd.Color;
                             break;
 
                         case CellBorder.BorderPositions.DiagonalLeft:
-                            cr2.BorderDiagonalStyle = bd.ToLineStyle();
-                            cr2.BorderDiagonalColor = bd.Color;
-                            cr2.IsBorderDiagonalDown = true;
+                            cr2.DiagonalBorderStyle = bd.ToLineStyle();
+                            cr2.DiagonalBorderColor = bd.Color;
+                            cr2.DiagonalDown = true;
                             break;
 
                         case CellBorder.BorderPositions.DiagonalRight:
-                            cr2.BorderDiagonalStyle = bd.ToLineStyle();
-                            cr2.BorderDiagonalColor = bd.Color;
-                            cr2.IsBorderDiagonalUp = true;
+                            cr2.DiagonalBorderStyle = bd.ToLineStyle();
+                            cr2.DiagonalBorderColor = bd.Color;
+                            cr2.DiagonalUp = true;
                             break;
                     }
                 }
@@ -609,8 +609,8 @@ internal class XmlSheetLoader : IDisposable
             if ( style.Fill != null )
             {
                 cr2.FillPattern = style.Fill.GetPatternCode();
-                cr2.FillForeColor = style.Fill.ForegroundColor;
-                cr2.FillBackColor = style.Fill.BackgroundColor;
+                cr2.FillPatternForeColor = style.Fill.ForegroundColor;
+                cr2.FillPatternBackColor = style.Fill.BackgroundColor;
             }
         }
     }
