@@ -87,20 +87,20 @@ internal class ArrayValueRecord
 					Item item = items[i];
 					switch (item.Kind)
 					{
-					case Hint.STATIC_STRING:
+					case Hint.Option0:
 						buffer.Add(2);
 						buffer.AddRange(StringCodec.EncodeWordString(item.Text));
 						break;
-					case Hint.STATIC_NUMBER:
+					case Hint.Option1:
 						buffer.Add(1);
 						buffer.AddRange(BitConverter.GetBytes(double.Parse(item.Text)));
 						break;
-					case Hint.STATIC_ERROR:
+					case Hint.Option2:
 						buffer.Add(16);
 						buffer.Add(ColorIndexCodes.ParseColorIndex(item.Text));
 						buffer.AddRange(new byte[7]);
 						break;
-					case Hint.STATIC_BOOL:
+					case Hint.Option3:
 						buffer.Add(4);
 						if (ColorUtility.ParseYesNo(item.Text))
 						{
@@ -112,7 +112,7 @@ internal class ArrayValueRecord
 						}
 						buffer.AddRange(new byte[7]);
 						break;
-					case Hint.STATIC_BLANK:
+					case Hint.Option4:
 						buffer.AddRange(new byte[9]);
 						break;
 					}

@@ -666,7 +666,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x800: // hlink tooltip
 					if (sheet.Hyperlinks.Count < 1)
 						throw new Bytescout.Spreadsheet.XLSInvalidDataException();
-					sheet.Hyperlinks[sheet.Hyperlinks.Count - 1].Tooltip = ((NameRecord)record).Name;
+					sheet.Hyperlinks[sheet.Hyperlinks.Count - 1].Prefix = ((NameRecord)record).Name;
 					break;
 				case 0xE9: // bitmap
 					picture = (PictureRecord)record;
@@ -955,7 +955,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				NamedRecord label = (NamedRecord)record;
 				cell.kind = CellKind.Label;
 				cell.text = label.Title;
-				cell.borderFormat = new BorderFormat2(cell.borderFormat, label.SheetType, label.SheetIndex);
+				cell.borderFormat = new BorderFormat2(cell.borderFormat, label.SheetType != 0, label.SheetIndex);
 				return;
 			}
 			case 0x204: // label

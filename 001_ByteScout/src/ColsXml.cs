@@ -6,7 +6,7 @@ internal class ColsXml
     public static void WriteCols(OpenXmlPackage package, XmlWriter writer, Worksheet sheet)
     {
         EqiCollection definitions = new EqiCollection();
-        for (int index = 0; index < sheet.Columns.List.Count; index++)
+        for (int index = 0; index < sheet.Columns.Count; index++)
         {
             ColumnDefinition definition = new ColumnDefinition(package, sheet, sheet.Columns[index]);
             if (definition.MinIndex != -1 && definition.MaxIndex != -1)
@@ -86,7 +86,7 @@ internal class ColsXml
                     }
                     if (format != null)
                     {
-                        sheet.DefinedNameRef = format.BorderFormat;
+                        sheet.DefinedNameRef = format.Snapshot;
                         sheet.DefinedName = format.Font;
                     }
                 }

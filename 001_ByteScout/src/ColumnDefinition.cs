@@ -83,7 +83,7 @@ internal class ColumnDefinition
             }
             if (format != null)
             {
-                column.borderFormat = format.BorderFormat;
+                column.borderFormat = format.Snapshot;
                 column.Font = format.Font.Font;
             }
         }

@@ -51,14 +51,14 @@ internal class FontCollection : IndexedItemList
 		for (j = 0; j < workbook.Sheets.Count; j++)
 		{
 			int i;
-			for (i = 0; i < workbook.Sheets[j].Columns.Items.Count; i++)
+			for (i = 0; i < workbook.Sheets[j].Columns.Count; i++)
 			{
-				workbook.Sheets[j].Columns[i].Font.UsageCount++;
+				workbook.Sheets[j].Columns[i].fontFormat.UsageCount++;
 			}
 			int n;
-			for (n = 0; n < workbook.Sheets[j].Rows.Items.Count; n++)
+			for (n = 0; n < workbook.Sheets[j].Rows.Count; n++)
 			{
-				workbook.Sheets[j].Rows[n].Font.UsageCount++;
+				workbook.Sheets[j].Rows[n].font.UsageCount++;
 				int l;
 				for (l = 0; l < workbook.Sheets[j].Rows[n].Cells.Count; l++)
 				{

@@ -89,7 +89,7 @@ internal class ItemList
 		{
 			writer.WriteAttributeString(ResourceStrings.DecodeString("", 63125), rowCount.ToString());
 		}
-		uint columnCount = data.ColumnCount + 1;
+		uint columnCount = (uint)(data.ColumnCount + 1);
 		if (columnCount != 1)
 		{
 			writer.WriteAttributeString(ResourceStrings.DecodeString("", 63173), columnCount.ToString());

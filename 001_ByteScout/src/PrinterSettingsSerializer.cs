@@ -21,15 +21,15 @@ internal class PrinterSettingsSerializer
                     p = c.Value;
                     if (p == ResourceStrings.DecodeString("", 63283))
                     {
-                        d.FillMode = CellErrorsMode.AsDisplayed;
+                        d.FillMode = CellErrorsMode.InPlace;
                     }
                     else if (p == ResourceStrings.DecodeString("", 59931))
                     {
-                        d.FillMode = CellErrorsMode.AtEnd;
+                        d.FillMode = CellErrorsMode.SheetEnd;
                     }
                     else
                     {
-                        d.FillMode = CellErrorsMode.None;
+                        d.FillMode = CellErrorsMode.NoComments;
                     }
                     break;
                 case "copies":
@@ -50,11 +50,11 @@ internal class PrinterSettingsSerializer
                     }
                     else if (p == "error")
                     {
-                        d.BorderStyle = LineStyle3.Error;
+                        d.BorderStyle = LineStyle3.NotAvailable;
                     }
                     else
                     {
-                        d.BorderStyle = LineStyle3.None;
+                        d.BorderStyle = LineStyle3.Displayed;
                     }
                     break;
                 case "firstPageNumber":
@@ -173,7 +173,7 @@ internal class PrinterSettingsSerializer
                     } while (b.FindEntryStream(f) != null);
                     b.BeginEntry(f);
                     b.WriteBytes(c.LayoutSettings.Data);
-                    a.Relationships.AddRelationship("http://schemas.openxmlformats.org/officeDocument/2006/relationships/printerSettings", "../printerSettings/" + System.IO.Path.GetFileName(f));
+                    a.RootRelationships.Add("http://schemas.openxmlformats.org/officeDocument/2006/relationships/printerSettings", "../printerSettings/" + System.IO.Path.GetFileName(f));
                     return f;
                 }
             }
@@ -191,14 +191,14 @@ internal class PrinterSettingsSerializer
             b.WriteAttributeString("blackAndWhite", "1");
         }
 
-        if (c.FillMode != CellErrorsMode.None)
+        if (c.FillMode != CellErrorsMode.NoComments)
         {
             switch (c.FillMode)
             {
-                case CellErrorsMode.AtEnd:
+                case CellErrorsMode.SheetEnd:
                     b.WriteAttributeString("cellComments", ResourceStrings.DecodeString("", 63270));
                     break;
-                case CellErrorsMode.AsDisplayed:
+                case CellErrorsMode.InPlace:
                     b.WriteAttributeString("cellComments", ResourceStrings.DecodeString("", 60093));
                     break;
             }
@@ -221,7 +221,7 @@ internal class PrinterSettingsSerializer
             b.WriteAttributeString("draft", "1");
         }
 
-        if (c.BorderStyle != LineStyle3.None)
+        if (c.BorderStyle != LineStyle3.Displayed)
         {
             switch (c.BorderStyle)
             {
@@ -231,7 +231,7 @@ internal class PrinterSettingsSerializer
                 case LineStyle3.Dash:
                     b.WriteAttributeString("errors", "dash");
                     break;
-                case LineStyle3.Error:
+                case LineStyle3.NotAvailable:
                     b.WriteAttributeString("errors", "error");
                     break;
             }
@@ -262,7 +262,7 @@ internal class PrinterSettingsSerializer
                 break;
         }
 
-        if (c.PaperSize != ColorIndex.Automatic)
+        if (c.PaperSize != ColorIndex.Letter)
         {
             b.WriteAttributeString("paperSize", ((ushort)c.PaperSize).ToString());
         }

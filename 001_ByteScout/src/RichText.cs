@@ -158,7 +158,7 @@ internal class RichText
 
 		StringList parts = new StringList();
 		UniqueItemList3 fonts = new UniqueItemList3();
-		TextMeasurer.ParseMarkup(cell.Markup, cell.Font, out parts, out fonts);
+		TextMeasurer.ParseMarkup(cell.Markup, cell.fontFormat, out parts, out fonts);
 
 		_formattingRuns = new EqbCollection();
 		for(int i = 0 ; i < parts.Count ; i ++)

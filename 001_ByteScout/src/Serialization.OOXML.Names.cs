@@ -132,7 +132,7 @@ internal class DefinedNameXml
 			}
 		}
 		string text = "";
-		if (definedName.FormulaTokens != null && definedName.FormulaTokens.ExprsCount > 0)
+		if (definedName.FormulaTokens != null && definedName.FormulaTokens.Count > 0)
 		{
 			text = FormulaParser.Render(definedName.FormulaTokens, worksheet, file);
 			text = text.Substring(1);

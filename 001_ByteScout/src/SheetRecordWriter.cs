@@ -157,7 +157,7 @@ internal class SheetRecordWriter : PacketBuilder {
 				buffer.AddRange(chunk);
 			}
 
-			if (!sheet.Workbook.bewn && sheet.Formatting != null && sheet.Formatting.Count > 0 && SharedStrings != null) {
+			if (!sheet.Workbook.HasDrawing && sheet.Formatting != null && sheet.Formatting.Count > 0 && SharedStrings != null) {
 				WriteSharedFormulas(sheet);
 			}
 
@@ -251,7 +251,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			Array.Copy(source, start, chunk, 0, chunk.Length);
 			buffer.AddRange(chunk);
 
-			if (sheet.ProtectionState > 0 || sheet.Permissions != ProtectionFlags.DefaultSelection) {
+			if (sheet.ProtectionState > 0 || sheet.Permissions != (ProtectionFlags.SelectLockedCells | ProtectionFlags.SelectUnlockedCells)) {
 				WriteFeatureHeader();
 
 				if (sheet.CellStyles[index].Code == 2152) {
@@ -910,7 +910,7 @@ internal class SheetRecordWriter : PacketBuilder {
 					}
 					if (SourceSheet.GetCell(row, column).Value != null || SourceSheet.GetCell(row, column).formatIndex != 15 || SourceSheet.GetCell(row, column).Kind == CellKind.Formula && SourceSheet.GetCell(row, column).FormulaTokens != null) {
 						switch (SourceSheet.Rows[row][column].Kind) {
-						case CellKind.Integer:
+						case CellKind.LabelSst:
 							break;
 						case CellKind.Blank:
 							if (column < SourceSheet.Rows[row].LastMarkedRow && SourceSheet.Rows[row][column + 1] != null && SourceSheet.Rows[row][column + 1].Kind == CellKind.Blank && SourceSheet.Rows[row][column + 1].formatIndex != 15) {
@@ -1142,7 +1142,7 @@ internal class SheetRecordWriter : PacketBuilder {
 				ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].FormulaBytes, offset);
 				UInt32 first = range.FirstIndex;
 				UInt32 last = range.LastIndex;
-				if (SourceSheet.SortState.bjol(first + ResourceStrings.DecodeString("", 59868) + last)) {
+				if (SourceSheet.SortState.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 					if (row == first && column == last) {
 						linked = SourceSheet.SortState[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 						AppendBytes(linked);
@@ -1166,7 +1166,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			ExtendedRangeIndexToken range = (ExtendedRangeIndexToken) SourceSheet.Rows[row][column].FormulaTokens[0];
 			UInt32 first = range.FirstIndex;
 			UInt32 last = range.LastIndex;
-			if (SourceSheet.SortState.bjol(first + ResourceStrings.DecodeString("", 59868) + last)) {
+			if (SourceSheet.SortState.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 				if (row == first && column == last) {
 					linked = SourceSheet.SortState[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 					AppendBytes(linked);
@@ -1237,9 +1237,9 @@ internal class SheetRecordWriter : PacketBuilder {
 		record.AddRange(BitConverter.GetBytes((UInt16)state.StartIndex));
 		record.AddRange(BitConverter.GetBytes((UInt16)state.EndIndex));
 		record.AddRange(BitConverter.GetBytes((UInt16)state.Flags));
-		record.AddRange(BitConverter.GetBytes((Int16)state.Tokens.ckcs));
-		for (Int32 item = 0; item < state.Tokens.ckcs; item++) {
-			record.AddRange(state.Tokens[item].bfkg());
+		record.AddRange(BitConverter.GetBytes((Int16)state.Tokens.Count));
+		for (Int32 item = 0; item < state.Tokens.Count; item++) {
+			record.AddRange(state.Tokens[item].ToCompactBytes());
 		}
 		record.InsertRange(0, BitConverter.GetBytes((UInt16)record.Length));
 		record.InsertRange(0, BitConverter.GetBytes((UInt16)29));
@@ -1266,9 +1266,9 @@ internal class SheetRecordWriter : PacketBuilder {
 			for (Int32 entry = 0; entry < count; entry++) {
 				item = (block * 1027) + entry;
 				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].FirstRow).CopyTo(record, 6 + (entry * 8));
-				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlf).CopyTo(record, 8 + (entry * 8));
-				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlg).CopyTo(record, 10 + (entry * 8));
-				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].bmlh).CopyTo(record, 12 + (entry * 8));
+				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].LastRow).CopyTo(record, 8 + (entry * 8));
+				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].FirstColumn).CopyTo(record, 10 + (entry * 8));
+				BitConverter.GetBytes((UInt16) SourceSheet.Shapes[item].LastColumn).CopyTo(record, 12 + (entry * 8));
 			}
 			AppendBytes(record);
 		}
@@ -1281,11 +1281,11 @@ internal class SheetRecordWriter : PacketBuilder {
 				byte[] bytes = record.CopyRecord();
 				AppendBytes(bytes);
 
-				if (SourceSheet.Hyperlinks[link].ciep == null) {
+				if (SourceSheet.Hyperlinks[link].Prefix == null) {
 					continue;
 				}
 
-				if (SourceSheet.Hyperlinks[link].ciep != string.Empty) {
+				if (SourceSheet.Hyperlinks[link].Prefix != string.Empty) {
 					NameRecord name = new NameRecord(SourceSheet.Hyperlinks[link]);
 					AppendBytes(name.CopyRecord());
 				}

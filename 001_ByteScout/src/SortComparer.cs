@@ -33,7 +33,7 @@ internal class SortComparer : IComparer
         if (o1 == null) return 1;
         if (o2 == null) return -1;
         var iOrder = (order == RowReference.Asc) ? 1 : -1;
-        if (fieldDataType == Collation.EnsureValidDouble)
+        if (fieldDataType == Collation.Descending)
         {
             var culture = a.Worksheet.Workbook.Locale;
             if (o1 is string)

@@ -171,4 +171,20 @@ lastSavedTimeValue.X = (int)(fileTime >> 32);
 }
 public SummaryInformation() {
 }
+string SummaryInformationBase.LastAuthor {
+get {
+return LastSavedBy;
+}
+set {
+LastSavedBy = value;
+}
+}
+System.DateTime SummaryInformationBase.TotalEditingTime {
+get {
+return EditTime;
+}
+set {
+EditTime = value;
+}
+}
 }

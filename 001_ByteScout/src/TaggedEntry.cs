@@ -18,4 +18,22 @@ internal class TaggedEntry : RecordBase {
             count = value;
         }
     }
+
+    int RecordBase.Index {
+        get {
+            return Count;
+        }
+        set {
+            Count = value;
+        }
+    }
+
+    string RecordBase.FormatString {
+        get {
+            return Label;
+        }
+        set {
+            Label = value;
+        }
+    }
 }
