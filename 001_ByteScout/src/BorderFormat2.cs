@@ -64,6 +64,49 @@ internal class BorderFormat2
 		flag = source.flag;
 	}
 
+	/// <summary>
+	/// Takes the full RGB colors of an XFEXT record (extension properties 4 and 5 for the fill's
+	/// foreground and background, 7 to 11 for the top, bottom, left, right and diagonal borders)
+	/// over the palette colors the XF record gave. Properties of other kinds, and colors given by
+	/// theme or palette index, are left as they are.
+	/// </summary>
+	public void ApplyStyle(IndexedRecord extension)
+	{
+		for (int i = 0; i < extension.ItemCount; i++)
+		{
+			ItemRecord item = extension.GetItem(i);
+			Color color;
+			if (!item.TryGetRgbColor(out color))
+			{
+				continue;
+			}
+			switch (item.Type)
+			{
+				case 4:
+					foregroundColor = color;
+					break;
+				case 5:
+					backgroundColor = color;
+					break;
+				case 7:
+					topBorderColor = color;
+					break;
+				case 8:
+					bottomBorderColor = color;
+					break;
+				case 9:
+					leftBorderColor = color;
+					break;
+				case 10:
+					rightBorderColor = color;
+					break;
+				case 11:
+					diagonalBorderColor = color;
+					break;
+			}
+		}
+	}
+
 	public BorderFormat2(BorderFormat2 source, bool flag, ushort numberFormatId) : this(source)
 	{
 		this.flag = flag;

@@ -188,7 +188,7 @@ internal class ProtectedWorkbook : CompoundFile
 		{
 			if (workbook.Cache.Info.ThrowOnDataLoss && (workbook.Sheets[j].RowCount > 65536 || workbook.Sheets[j].ColumnCount > 256))
 			{
-				throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.Text09, 65536u, 256u));
+				throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.SheetLimitsExceeded, 65536u, 256u));
 			}
 		}
 	}
