@@ -78,8 +78,8 @@ internal class CompoundFile {
 
         stream.Write(new byte[512], 0, 512);
         Header = new FileHeader();
-        for (int i = 1; i < Directory.Entries.ckdb; i++) {
-            if (Directory.Entries[i].ObjectType == DirectoryEntryType.STREAM && Directory.Entries[i].streamData == null) {
+        for (int i = 1; i < Directory.Entries.Count; i++) {
+            if (Directory.Entries[i].ObjectType == DirectoryEntryType.Stream && Directory.Entries[i].streamData == null) {
                 if (Directory.Entries[i].StreamSize < Header.MiniStreamCutoff) {
                     Directory.Entries[i].streamData = new SectorChainStream(ResultStream, MiniFat, Header.MiniSectorSize, Directory.Entries[i].StartSector);
                     byte[] chainData = Directory.Entries[i].streamData.GetData();
@@ -164,8 +164,8 @@ internal class CompoundFile {
             num += num3;
         }
 
-        for (int m = 1; m < Directory.Entries.ckdb; m++) {
-            if (Directory.Entries[m].ObjectType == DirectoryEntryType.STREAM && Directory.Entries[m].streamData != null && Directory.Entries[m].streamData.Length >= Header.MiniStreamCutoff) {
+        for (int m = 1; m < Directory.Entries.Count; m++) {
+            if (Directory.Entries[m].ObjectType == DirectoryEntryType.Stream && Directory.Entries[m].streamData != null && Directory.Entries[m].streamData.Length >= Header.MiniStreamCutoff) {
                 int num4 = Directory.Entries[m].streamData.Length;
                 stream.Write(Directory.Entries[m].streamData.GetData(), 0, num4);
                 if (num4 % Header.SectorSize != 0) {
@@ -187,7 +187,7 @@ internal class CompoundFile {
         }
 
         int num6 = 0;
-        for (int p = 0; p < Directory.Entries.ckdb; p++) {
+        for (int p = 0; p < Directory.Entries.Count; p++) {
             stream.Write(Directory.Entries[p].ToBytes(), 0, 128);
             num6 += 128;
         }

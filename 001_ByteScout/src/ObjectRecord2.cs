@@ -16,7 +16,7 @@ internal class ObjectRecord2 : BiffRecord
     {
         ByteBuffer2 buffer = new ByteBuffer2();
         Guid guid;
-        buffer.AddRange(reference.Owner.bfkf());
+        buffer.AddRange(reference.Owner.ToBytes());
         guid = new Guid(ResourceStrings.DecodeString("", 0xF3F1));
         buffer.AddRange(guid.ToByteArray());
         buffer.AddRange(new LinkObject(reference).CopyBytes());
