@@ -480,7 +480,7 @@ internal class BitSource {
   private static int bitCount;
   private static bool afterMarker;
   private static int remaining;
-  internal static bool ReadBits(System.IO.Stream stream, int count, ref int value) {
+  internal static bool TryRead(System.IO.Stream stream, int count, ref int value) {
     while (bitCount < count) {
       if (remaining == 0) {
         return false;
@@ -503,12 +503,12 @@ internal class BitSource {
     bitCount -= count;
     return true;
   }
-  internal static void Init(int length) {
+  internal static void Begin(int length) {
     bitCount = 0;
     afterMarker = false;
     remaining = length;
   }
-  internal static int DiscardPending(System.IO.Stream stream) {
+  internal static int End(System.IO.Stream stream) {
     if (afterMarker) {
       stream.ReadByte();
       remaining--;
@@ -525,7 +525,7 @@ internal class BoxReader {
   private BoxKind format;
   public BoxReader() {
   }
-  public bool ReadHeader(System.IO.Stream stream) {
+  public bool ReadNext(System.IO.Stream stream) {
     payloadLength = 0;
     payload = null;
     int kindValue = 0;
@@ -551,17 +551,17 @@ internal class BoxReader {
     }
     return false;
   }
-  public BoxKind Format {
+  public BoxKind Kind {
     get {
       return format;
     }
   }
-  public System.IO.MemoryStream Payload {
+  public System.IO.MemoryStream Content {
     get {
       return payload;
     }
   }
-  public int PayloadLength {
+  public int Length {
     get {
       return payloadLength;
     }
@@ -570,7 +570,7 @@ internal class BoxReader {
     if (kind == BoxKind.JP2Header || kind == BoxKind.Resolution || kind == BoxKind.UuidInfo) {
       return 1;
     }
-    if (kind == BoxKind.Codestream) {
+    if (kind == BoxKind.ContiguousCodestream) {
       return 2;
     }
     return 0;
@@ -603,7 +603,7 @@ internal class CodeBlock : System.ICloneable {
   private int stepY;
   private ArithmeticDecoder style;
   private ContextTable table;
-  public int LeftBound {
+  public int X0 {
     get {
       return leftBound;
     }
@@ -611,7 +611,7 @@ internal class CodeBlock : System.ICloneable {
       leftBound = value;
     }
   }
-  public int TopBound {
+  public int Y0 {
     get {
       return topBound;
     }
@@ -619,7 +619,7 @@ internal class CodeBlock : System.ICloneable {
       topBound = value;
     }
   }
-  public int RightBound {
+  public int X1 {
     get {
       return rightBound;
     }
@@ -627,7 +627,7 @@ internal class CodeBlock : System.ICloneable {
       rightBound = value;
     }
   }
-  public int BottomBound {
+  public int Y1 {
     get {
       return bottomBound;
     }
@@ -635,7 +635,7 @@ internal class CodeBlock : System.ICloneable {
       bottomBound = value;
     }
   }
-  public bool IsCoded {
+  public bool Included {
     get {
       return isCoded;
     }
@@ -643,7 +643,7 @@ internal class CodeBlock : System.ICloneable {
       isCoded = value;
     }
   }
-  public int Depth {
+  public int ZeroPlanes {
     get {
       return depth;
     }
@@ -651,7 +651,7 @@ internal class CodeBlock : System.ICloneable {
       depth = value;
     }
   }
-  public PassKind Quantizer {
+  public PassKind Pass {
     get {
       return quantizer;
     }
@@ -659,7 +659,7 @@ internal class CodeBlock : System.ICloneable {
       quantizer = value;
     }
   }
-  public int Precision {
+  public int LengthIndicator {
     get {
       return precision;
     }
@@ -667,7 +667,7 @@ internal class CodeBlock : System.ICloneable {
       precision = value;
     }
   }
-  public SampleState[] Passes {
+  public SampleState[] Samples {
     get {
       return passes;
     }
@@ -675,7 +675,7 @@ internal class CodeBlock : System.ICloneable {
       passes = value;
     }
   }
-  public int Levels {
+  public int PassCount {
     get {
       return levels;
     }
@@ -683,7 +683,7 @@ internal class CodeBlock : System.ICloneable {
       levels = value;
     }
   }
-  public int StepX {
+  public int DataLength {
     get {
       return stepX;
     }
@@ -691,7 +691,7 @@ internal class CodeBlock : System.ICloneable {
       stepX = value;
     }
   }
-  public int StepY {
+  public int Inclusion {
     get {
       return stepY;
     }
@@ -699,7 +699,7 @@ internal class CodeBlock : System.ICloneable {
       stepY = value;
     }
   }
-  public ArithmeticDecoder Style {
+  public ArithmeticDecoder Decoder {
     get {
       return style;
     }
@@ -707,7 +707,7 @@ internal class CodeBlock : System.ICloneable {
       style = value;
     }
   }
-  public ContextTable Table {
+  public ContextTable Contexts {
     get {
       return table;
     }
@@ -739,7 +739,7 @@ internal class HeaderInfo {
   public HeaderInfo() {
     frame = new ComponentParameters();
   }
-  public int Rows {
+  public int Method {
     get {
       return rows;
     }
@@ -747,7 +747,7 @@ internal class HeaderInfo {
       rows = value;
     }
   }
-  public int Columns {
+  public int Precedence {
     get {
       return columns;
     }
@@ -755,7 +755,7 @@ internal class HeaderInfo {
       columns = value;
     }
   }
-  public ComponentParameters Frame {
+  public ComponentParameters Parameters {
     get {
       return frame;
     }
@@ -770,7 +770,7 @@ internal class ComponentParameters {
   public ComponentParameters() {
     parameters = new ComponentParams();
   }
-  public MarkerKind Profile {
+  public MarkerKind ColourSpace {
     get {
       return profile;
     }
@@ -778,7 +778,7 @@ internal class ComponentParameters {
       profile = value;
     }
   }
-  public ComponentParams Parameters {
+  public ComponentParams Lab {
     get {
       return parameters;
     }
@@ -788,13 +788,13 @@ internal class ComponentParameters {
   }
 }
 internal class ComponentParams {
-  public int xOffset;
-  public int yOffset;
-  public int width;
-  public int height;
-  public int bitDepth;
-  public int flags;
-  public int count;
+  public int RangeL;
+  public int OffsetL;
+  public int RangeA;
+  public int OffsetA;
+  public int RangeB;
+  public int OffsetB;
+  public int Illuminant;
   public ComponentParams() {
   }
 }
@@ -813,7 +813,7 @@ internal class CodestreamInfo {
   public CodestreamInfo() {
     info = new HeaderInfo();
   }
-  public HeaderInfo Info {
+  public HeaderInfo ColourSpec {
     get {
       return info;
     }
@@ -834,7 +834,7 @@ internal class CodestreamInfo {
       height = value;
     }
   }
-  public int SubsampleX {
+  public int OffsetX {
     get {
       return subsampleX;
     }
@@ -842,7 +842,7 @@ internal class CodestreamInfo {
       subsampleX = value;
     }
   }
-  public int SubsampleY {
+  public int OffsetY {
     get {
       return subsampleY;
     }
@@ -882,7 +882,7 @@ internal class CodestreamInfo {
       tileOffsetY = value;
     }
   }
-  public int Depth {
+  public int ComponentCount {
     get {
       return depth;
     }
@@ -890,12 +890,12 @@ internal class CodestreamInfo {
       depth = value;
     }
   }
-  public int TileCountX {
+  public int TilesAcross {
     get {
       return (Width - TileOffsetX + TileWidth - 1) / TileWidth;
     }
   }
-  public int TileCountY {
+  public int TilesDown {
     get {
       return (Height - TileOffsetY + TileHeight - 1) / TileHeight;
     }
@@ -905,7 +905,7 @@ internal class CodestreamInfo {
       return tiles;
     }
   }
-  public void SetGeometry(int width, int height, int subsampleX, int subsampleY, int tileWidth, int tileHeight, int tileOffsetX, int tileOffsetY, int depth) {
+  public void SetSize(int width, int height, int subsampleX, int subsampleY, int tileWidth, int tileHeight, int tileOffsetX, int tileOffsetY, int depth) {
     this.width = width;
     this.height = height;
     this.subsampleX = subsampleX;
@@ -919,7 +919,7 @@ internal class CodestreamInfo {
   public void CreateTiles(int count) {
     tiles = new ChannelBank[count];
     for (int index = 0; index < count; index++) {
-      tiles[index] = new ChannelBank(Depth);
+      tiles[index] = new ChannelBank(ComponentCount);
     }
   }
 }
@@ -929,7 +929,7 @@ internal class Subband : System.ICloneable {
   private int sizeX;
   private int sizeY;
   private Precinct[] components;
-  public int OffsetX {
+  public int X0 {
     get {
       return offsetX;
     }
@@ -937,7 +937,7 @@ internal class Subband : System.ICloneable {
       offsetX = value;
     }
   }
-  public int OffsetY {
+  public int Y0 {
     get {
       return offsetY;
     }
@@ -945,7 +945,7 @@ internal class Subband : System.ICloneable {
       offsetY = value;
     }
   }
-  public int SizeX {
+  public int X1 {
     get {
       return sizeX;
     }
@@ -953,7 +953,7 @@ internal class Subband : System.ICloneable {
       sizeX = value;
     }
   }
-  public int SizeY {
+  public int Y1 {
     get {
       return sizeY;
     }
@@ -961,7 +961,7 @@ internal class Subband : System.ICloneable {
       sizeY = value;
     }
   }
-  public Precinct[] Components {
+  public Precinct[] Precincts {
     get {
       return components;
     }
@@ -971,7 +971,7 @@ internal class Subband : System.ICloneable {
   }
   public object Clone() {
     return new Subband() {
-      Components = (Precinct[])components.Clone(),
+      Precincts = (Precinct[])components.Clone(),
       offsetX = offsetX,
       offsetY = offsetY,
       sizeX = sizeX,
@@ -997,7 +997,7 @@ internal class ChannelTap : System.ICloneable {
     steps = new int[3];
     weights = new int[3];
   }
-  public int Mode {
+  public int PrecinctWidthExponent {
     get {
       return mode;
     }
@@ -1005,7 +1005,7 @@ internal class ChannelTap : System.ICloneable {
       mode = value;
     }
   }
-  public int Order {
+  public int PrecinctHeightExponent {
     get {
       return order;
     }
@@ -1013,7 +1013,7 @@ internal class ChannelTap : System.ICloneable {
       order = value;
     }
   }
-  public int Layers {
+  public int X0 {
     get {
       return layers;
     }
@@ -1021,7 +1021,7 @@ internal class ChannelTap : System.ICloneable {
       layers = value;
     }
   }
-  public int Levels {
+  public int Y0 {
     get {
       return levels;
     }
@@ -1029,7 +1029,7 @@ internal class ChannelTap : System.ICloneable {
       levels = value;
     }
   }
-  public int Flags {
+  public int X1 {
     get {
       return flags;
     }
@@ -1037,7 +1037,7 @@ internal class ChannelTap : System.ICloneable {
       flags = value;
     }
   }
-  public int Spacing {
+  public int Y1 {
     get {
       return spacing;
     }
@@ -1045,22 +1045,22 @@ internal class ChannelTap : System.ICloneable {
       spacing = value;
     }
   }
-  public int[] Exponents {
+  public int[] BandX0 {
     get {
       return exponents;
     }
   }
-  public int[] Mantissas {
+  public int[] BandY0 {
     get {
       return mantissas;
     }
   }
-  public int[] Steps {
+  public int[] BandX1 {
     get {
       return steps;
     }
   }
-  public int[] Weights {
+  public int[] BandY1 {
     get {
       return weights;
     }
@@ -1102,7 +1102,7 @@ internal class Precinct : System.ICloneable {
   private TagTreeNode[] resolutions;
   private TagTreeNode[] precincts;
   private CodeBlock[] codeBlocks;
-  public int OriginX {
+  public int X0 {
     get {
       return originX;
     }
@@ -1110,7 +1110,7 @@ internal class Precinct : System.ICloneable {
       originX = value;
     }
   }
-  public int OriginY {
+  public int Y0 {
     get {
       return originY;
     }
@@ -1118,7 +1118,7 @@ internal class Precinct : System.ICloneable {
       originY = value;
     }
   }
-  public int EndX {
+  public int X1 {
     get {
       return endX;
     }
@@ -1126,7 +1126,7 @@ internal class Precinct : System.ICloneable {
       endX = value;
     }
   }
-  public int EndY {
+  public int Y1 {
     get {
       return endY;
     }
@@ -1134,7 +1134,7 @@ internal class Precinct : System.ICloneable {
       endY = value;
     }
   }
-  public int Precision {
+  public int BlocksWide {
     get {
       return precision;
     }
@@ -1150,7 +1150,7 @@ internal class Precinct : System.ICloneable {
       levels = value;
     }
   }
-  public int Flags {
+  public int BlocksHigh {
     get {
       return flags;
     }
@@ -1158,7 +1158,7 @@ internal class Precinct : System.ICloneable {
       flags = value;
     }
   }
-  public TagTreeNode[] Resolutions {
+  public TagTreeNode[] InclusionTree {
     get {
       return resolutions;
     }
@@ -1166,7 +1166,7 @@ internal class Precinct : System.ICloneable {
       resolutions = value;
     }
   }
-  public TagTreeNode[] Precincts {
+  public TagTreeNode[] ZeroPlaneTree {
     get {
       return precincts;
     }
@@ -1174,7 +1174,7 @@ internal class Precinct : System.ICloneable {
       precincts = value;
     }
   }
-  public CodeBlock[] CodeBlocks {
+  public CodeBlock[] Blocks {
     get {
       return codeBlocks;
     }
@@ -1191,9 +1191,9 @@ internal class Precinct : System.ICloneable {
       precision = precision,
       levels = levels,
       flags = flags,
-      Resolutions = (TagTreeNode[])resolutions.Clone(),
-      Precincts = (TagTreeNode[])precincts.Clone(),
-      CodeBlocks = (CodeBlock[])codeBlocks.Clone()
+      InclusionTree = (TagTreeNode[])resolutions.Clone(),
+      ZeroPlaneTree = (TagTreeNode[])precincts.Clone(),
+      Blocks = (CodeBlock[])codeBlocks.Clone()
     };
   }
 }
