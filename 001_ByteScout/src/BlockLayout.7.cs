@@ -506,7 +506,7 @@ internal partial class BlockLayout : IDisposable
 				if (part.Length == 0 && !item.Segment.IsControl)
 					continue;
 
-				part = new StringBuilder(PdfUtil.NormalizeWhitespace(part.ToString()));
+				part = new StringBuilder(PdfUtil.NormalizeSpaces(part.ToString()));
 
 				int spaces;
 				if (last == null)
@@ -729,7 +729,7 @@ internal partial class BlockLayout : IDisposable
 		{
 			int objectNumber = PdfUtil.ParseInt(value.Split(' ', '\n')[0]);
 			PdfDictionary dictionary = null;
-			string content = document.GetObject(objectNumber, out dictionary);
+			string content = document.ResolveObjectText(objectNumber, out dictionary);
 
 			// If the object resolves to a dictionary, the reference is wrapped as a one-element
 			// array. Otherwise the object's content is taken as the array.
@@ -749,7 +749,7 @@ internal partial class BlockLayout : IDisposable
 		}
 
 		// Whitespace is normalised before the "<<" test and the token split that follow.
-		value = PdfUtil.NormalizeWhitespace(value);
+		value = PdfUtil.NormalizeSpaces(value);
 
 		if (value.Length > 2 && value[0] == '<' && value[1] == '<')
 			return PdfUtil.ParseDictionaries(value, document);
@@ -770,7 +770,7 @@ internal partial class BlockLayout : IDisposable
 
 		for (int i = 0; i < tokens.Length; i += 3)
 		{
-			PdfDictionary annotation = document.GetDictionary(PdfUtil.ParseInt(tokens[i]));
+			PdfDictionary annotation = document.GetObject(PdfUtil.ParseInt(tokens[i]));
 			// Each looked-up dictionary gets its object number stored under this key.
 			annotation.Add("/MyAdictId", tokens[i]);
 			annotations.Add(annotation);

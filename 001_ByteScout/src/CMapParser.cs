@@ -203,7 +203,7 @@ internal class CMapParser {
                     } else {
                         k = ParseHex("<" + builder.ToString() + ">");
                         map.Add(from, k);
-                        keyLookupCount = PdfUtil.aoqs(from);
+                        keyLookupCount = PdfUtil.BytesToInt(from);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }
@@ -215,7 +215,7 @@ internal class CMapParser {
                             from = Increment(from);
                             k = Increment(k);
                             map.Add(from, k);
-                            keyLookupCount = PdfUtil.aoqs(from);
+                            keyLookupCount = PdfUtil.BytesToInt(from);
                             if (keyLookupCount > maxCount) {
                                 maxCount = keyLookupCount;
                             }
@@ -231,7 +231,7 @@ internal class CMapParser {
                     extraInBracket = false;
                     for (int e = 0; e < extraValues.Count; e++) {
                         map.Add(from, extraValues[e]);
-                        keyLookupCount = PdfUtil.aoqs(from);
+                        keyLookupCount = PdfUtil.BytesToInt(from);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }
@@ -351,7 +351,7 @@ internal class CMapParser {
                         defaultK = ParseHex("<" + builderk.ToString() + ">");
                     } else {
                         map.Add(defaultK, ParseHex("<" + builderk.ToString() + ">"));
-                        keyLookupCount = PdfUtil.aoqs(defaultK);
+                        keyLookupCount = PdfUtil.BytesToInt(defaultK);
                         if (keyLookupCount > maxCount) {
                             maxCount = keyLookupCount;
                         }
@@ -446,10 +446,10 @@ internal class CMapParser {
 
     private byte[] ParseHex(string hex) {
         hex = hex.Trim();
-        if (PdfUtil.aord(hex, '<')) {
+        if (PdfUtil.StartsWithChar(hex, '<')) {
             List<byte> list = new List<byte>();
             hex = hex.Replace(" ", "");
-            hex = PdfUtil.aovh(hex);
+            hex = PdfUtil.StripAngleBrackets(hex);
             for (int i = 0; i < hex.Length; i += 2) {
                 try {
                     int len = 2;
@@ -470,7 +470,7 @@ internal class CMapParser {
         }
         byte[] outp = hex.Length > 1 ? new byte[2] : new byte[1];
 
-        Array.Copy(BitConverter.GetBytes(PdfUtil.aopk(hex)), 0, outp, 0, outp.Length);
+        Array.Copy(BitConverter.GetBytes(PdfUtil.ParseInt(hex)), 0, outp, 0, outp.Length);
         Array.Reverse(outp);
         return outp;
     }

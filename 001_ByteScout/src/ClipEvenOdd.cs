@@ -6,7 +6,7 @@ internal struct ClipEvenOdd : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.ClipEvenOdd; }
     }

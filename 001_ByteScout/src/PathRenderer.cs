@@ -55,7 +55,7 @@ class PathRenderer
                     break;
 
                 case OperatorKind.InvokeXObject:
-                    var resource = options.Lookup((operation as XObjectOperator).Name, ResourceKind.XObject);
+                    var resource = options.Lookup(((XObjectOperator)operation).Name, ResourceKind.XObject);
                     var form = resource as PdfStream;
                     if (form == null || !(form.Dictionary[ResourceStrings.DecodeString("", 59703)] is PdfName) || (form.Dictionary[ResourceStrings.DecodeString("", 59703)] as PdfName).GetName() != ResourceStrings.DecodeString("", 58236))
                         continue;

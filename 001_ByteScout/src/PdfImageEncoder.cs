@@ -61,22 +61,22 @@ using System.Drawing.Imaging;
 
         public StreamObject BuildRenderedImage(StreamObject pdfobject, PdfDocument pdfParser)
         {
-            width = pdfParser.anso(pdfobject.Dictionary);
-            height = pdfParser.ansn(pdfobject.Dictionary);
+            width = pdfParser.GetImageWidth(pdfobject.Dictionary);
+            height = pdfParser.GetImageHeight(pdfobject.Dictionary);
             originalObject = pdfobject;
             pdf = pdfParser;
 
             //attempt to locate mask
-            foreach (StreamObject o in pdfParser.cggc)
+            foreach (StreamObject o in pdfParser.Streams)
             {
                 if (o.Dictionary["/SMask"] != null)
                 {
                     if (o.Dictionary["/SMask"].StartsWith(pdfobject.Generation.ToString() + " ") == true &&
-                        PdfUtil.aosb(o.Dictionary["/SMask"], 'R') == true)
+                        PdfUtil.EndsWith(o.Dictionary["/SMask"], 'R') == true)
                     {
                         hasMask = true;
 
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -116,11 +116,11 @@ using System.Drawing.Imaging;
             //if mask is not none
             if (pdfobject.Dictionary["/Mask"] != null)
             {
-                if (PdfUtil.aord(pdfobject.Dictionary["/Mask"], '[') == true)
+                if (PdfUtil.StartsWithChar(pdfobject.Dictionary["/Mask"], '[') == true)
                 {
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -161,13 +161,13 @@ using System.Drawing.Imaging;
 
             if (pdfobject.Dictionary["/ImageMask"] != null)
             {
-                if (PdfUtil.aorb(pdfobject.Dictionary["/ImageMask"], "true") == true)
+                if (PdfUtil.StartsWithText(pdfobject.Dictionary["/ImageMask"], "true") == true)
                 {
                     isMask = true;
 
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -295,7 +295,7 @@ using System.Drawing.Imaging;
             add.Add("/Height", bmp.Height.ToString());
             add.Add("/Width", bmp.Width.ToString());
 
-            PdfUtil.aooy(ref bmp);
+            PdfUtil.DisposeBitmap(ref bmp);
 
             return new StreamObject(0, 0, add, uu);
         }
@@ -303,22 +303,22 @@ using System.Drawing.Imaging;
 
         public StreamObject BuildFromRawPixels(StreamObject pdfobject, PdfDocument pdfParser, int w, int h)
         {
-            width = pdfParser.anso(pdfobject.Dictionary);
-            height = pdfParser.ansn(pdfobject.Dictionary);
+            width = pdfParser.GetImageWidth(pdfobject.Dictionary);
+            height = pdfParser.GetImageHeight(pdfobject.Dictionary);
             originalObject = pdfobject;
             pdf = pdfParser;
 
             //attempt to locate mask
-            foreach (StreamObject o in pdfParser.cggc)
+            foreach (StreamObject o in pdfParser.Streams)
             {
                 if (o.Dictionary["/SMask"] != null)
                 {
                     if (o.Dictionary["/SMask"].StartsWith(pdfobject.Generation.ToString() + " ") == true &&
-                        PdfUtil.aosb(o.Dictionary["/SMask"], 'R') == true)
+                        PdfUtil.EndsWith(o.Dictionary["/SMask"], 'R') == true)
                     {
                         hasMask = true;
 
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -357,11 +357,11 @@ using System.Drawing.Imaging;
             //if mask is not none
             if (pdfobject.Dictionary["/Mask"] != null)
             {
-                if (PdfUtil.aord(pdfobject.Dictionary["/Mask"], '[') == true)
+                if (PdfUtil.StartsWithChar(pdfobject.Dictionary["/Mask"], '[') == true)
                 {
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -398,13 +398,13 @@ using System.Drawing.Imaging;
 
             if (pdfobject.Dictionary["/ImageMask"] != null)
             {
-                if (PdfUtil.aorb(pdfobject.Dictionary["/ImageMask"], "true") == true)
+                if (PdfUtil.StartsWithText(pdfobject.Dictionary["/ImageMask"], "true") == true)
                 {
                     isMask = true;
 
                     if (filter == ImageFilter.DCT)
                     {
-                        string pp = pdfParser.ansp(pdfobject.Dictionary);
+                        string pp = pdfParser.GetFilterName(pdfobject.Dictionary);
 
                         if (pp == null)
                         {
@@ -468,7 +468,7 @@ using System.Drawing.Imaging;
             add.Add("/Height", newbmp.Height.ToString());
             add.Add("/Width", newbmp.Width.ToString());
 
-            PdfUtil.aooy(ref newbmp);
+            PdfUtil.DisposeBitmap(ref newbmp);
 
             return new StreamObject(0, 0, add, uu);
         }
@@ -664,6 +664,6 @@ using System.Drawing.Imaging;
 
         public void Dispose()
         {
-            PdfUtil.aooy(ref image);
+            PdfUtil.DisposeBitmap(ref image);
         }
     }

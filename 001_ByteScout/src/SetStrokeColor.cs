@@ -17,7 +17,7 @@ internal struct SetStrokeColor : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetStrokeColor; }
     }

@@ -17,7 +17,7 @@ internal struct SetTextLeading : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetTextLeading; }
     }

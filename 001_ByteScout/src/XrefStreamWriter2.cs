@@ -20,13 +20,13 @@ class XrefStreamWriter2
 
             switch (obj.EntryType)
             {
-                case XrefStreamWriter.EntryType2.Type1:
+                case XrefStreamWriter.EntryType2.Stream:
 
                     string wd = (string)obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
-                    if (PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]) < 4)
+                    if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
                         wd = (string)obj.Trailer["/W"];
@@ -34,9 +34,9 @@ class XrefStreamWriter2
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
-                        w[0] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[0]);
+                        w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
                         w[1] = (uint)4;	//normally one or two, but in fact no reach 4 gb
-                        w[2] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[2]);
+                        w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 
                         uint sum = w[0] + w[1] + w[2];
@@ -84,7 +84,7 @@ class XrefStreamWriter2
                             ms.Write(colgen, 0, colgen.Length);
                         }
 
-                        string flt = dd.Parser.GetFilter(obj.Trailer);
+                        string flt = dd.Document.GetFilterName(obj.Trailer);
                         int predictor = -1;
 
                         if (obj.Trailer.DecodeParms != null) predictor = obj.Trailer.DecodeParms[0].Predictor;
@@ -106,7 +106,7 @@ class XrefStreamWriter2
 
                         int len = (int)ms.Length;
                         ms.Close();
-                        len -= dd.Parser.GetLength(obj.Trailer);		//substract old ref len
+                        len -= dd.Document.GetStreamLength(obj.Trailer);		//substract old ref len
 
                         ret.Add(new long[] { obj.Size, len + 20 });
                         break;
@@ -139,13 +139,13 @@ class XrefStreamWriter2
 
             switch (obj.EntryType)
             {
-                case XrefStreamWriter.EntryType2.Type1:
+                case XrefStreamWriter.EntryType2.Stream:
 
                     string wd = (string)obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
-                    if (PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]) < 4)
+                    if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
                         wd = (string)obj.Trailer["/W"];
@@ -153,10 +153,10 @@ class XrefStreamWriter2
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
-                        w[0] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[0]);
-                        w[1] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[1]);
+                        w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
+                        w[1] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]);
                         w[1] = w[1] < 4 ? (uint)4 : w[1];	//normally one or two, but in fact no reach 4 gb
-                        w[2] = (uint)PdfUtil.ToInt(wd.Split(new char[] { ' ' })[2]);
+                        w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 
                         uint sum = w[0] + w[1] + w[2];
@@ -196,7 +196,7 @@ class XrefStreamWriter2
                             ms.Write(colgen, 0, colgen.Length);
                         }
 
-                        string flt = dd.Parser.GetFilter(obj.Trailer);
+                        string flt = dd.Document.GetFilterName(obj.Trailer);
                         int predictor = -1;
 
                         if (obj.Trailer.DecodeParms != null) predictor = obj.Trailer.DecodeParms[0].Predictor;
@@ -219,7 +219,7 @@ class XrefStreamWriter2
                         int len = (int)ms.Length;
                         ms.Close();
 
-                        len -= dd.Parser.GetLength(obj.Trailer);		//substract old ref len
+                        len -= dd.Document.GetStreamLength(obj.Trailer);		//substract old ref len
 
                         ret.Add(new long[] { obj.Size, len + 20 });
                         break;

@@ -13,22 +13,22 @@ namespace ByteScout.DocumentParser
             : base(Parser)
         {
             var strWorking = PdfUtil.aoto(strData);
-            var split = PdfUtil.aopy(strWorking);
+            var split = PdfUtil.SplitTokens(strWorking);
             alternateSpace = split[2];
 
             int iRef = 0;
-            if (split[split.Length - 1] == "R" && PdfUtil.aopn(split[split.Length - 2]) && PdfUtil.aopm(split[split.Length - 3], ref iRef))
+            if (split[split.Length - 1] == "R" && PdfUtil.IsInteger(split[split.Length - 2]) && PdfUtil.TryParseInt(split[split.Length - 3], ref iRef))
             {
                 Initialize(iRef, null, Parser);
 
                 iRef = 0;
                 // The second reference sits just before the first one, three tokens earlier, and
                 // names the alternate colour space object.
-                if (split[split.Length - 4] == "R" && PdfUtil.aopn(split[split.Length - 5]) &&
-                    PdfUtil.aopm(split[split.Length - 6], ref iRef))
+                if (split[split.Length - 4] == "R" && PdfUtil.IsInteger(split[split.Length - 5]) &&
+                    PdfUtil.TryParseInt(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
-                    colorSpaceObject = Parser.anrh(iRef);
+                    colorSpaceObject = Parser.GetStreamByNumber(iRef);
                     var strFunc = "";
 
                     if (colorSpaceObject.Data != null)
@@ -42,7 +42,7 @@ namespace ByteScout.DocumentParser
                     // token per value.
                     strFunc = strFunc.Replace("\r", " ").Replace("\n", " ").Trim();
                     strFunc = PdfUtil.aopq(strFunc);
-                    if (PdfUtil.aord(strFunc, '['))
+                    if (PdfUtil.StartsWithChar(strFunc, '['))
                         strFunc = strFunc.Substring(1, strFunc.Length - 2).Trim();
                     strFunc = PdfUtil.aoto(strFunc);
                     var startDictionary = strFunc.IndexOf("<<");
@@ -63,10 +63,10 @@ namespace ByteScout.DocumentParser
                         // Any other ICC form leaves colorSpaceObject set to the raw stream object.
                         if (itemSplit.Length == 4 && itemSplit[3] == "R")
                         {
-                            var iIccRef = PdfUtil.aopk(itemSplit[1]);
+                            var iIccRef = PdfUtil.ParseInt(itemSplit[1]);
 
                             colorSpaceObject = null;
-                            alternateSpace = Parser.anse(iIccRef);
+                            alternateSpace = Parser.GetIccColorSpace(iIccRef);
                         }
                     }
                     else
@@ -76,7 +76,7 @@ namespace ByteScout.DocumentParser
             else
             {
                 // do while we continue to strip input up to <
-                while (strWorking.Length > 0 && !PdfUtil.aord(strWorking, '<'))
+                while (strWorking.Length > 0 && !PdfUtil.StartsWithChar(strWorking, '<'))
                     strWorking = strWorking.Substring(1).Replace("\r", " ").Replace("\n", " ");
                 Initialize(-1, strWorking, Parser);
             }
@@ -92,11 +92,11 @@ namespace ByteScout.DocumentParser
 
                 iRef = 0;
 
-                if (split.Length > 5 && split[split.Length - 4] == "R" && PdfUtil.aopn(split[split.Length - 5]) &&
-                    PdfUtil.aopm(split[split.Length - 6], ref iRef))
+                if (split.Length > 5 && split[split.Length - 4] == "R" && PdfUtil.IsInteger(split[split.Length - 5]) &&
+                    PdfUtil.TryParseInt(split[split.Length - 6], ref iRef))
                 {
                     // Read the function iref
-                    var color = Parser.anrh(iRef);
+                    var color = Parser.GetStreamByNumber(iRef);
                     if (color.Data != null)
                         aa = Encoding.ASCII.GetString(color.Data);
                     else
@@ -105,22 +105,22 @@ namespace ByteScout.DocumentParser
                             aa = color.Dictionary["/ObjectAsArray"];
                     }
                     aa = aa.Replace("\r", " ").Replace("\n", " ").Trim();
-                    if (PdfUtil.aord(aa, '['))
+                    if (PdfUtil.StartsWithChar(aa, '['))
                         aa = aa.Substring(1, aa.Length - 2).Trim();
 
                     color = new StreamObject(-1, -1, new PdfDictionary("<</ColorSpace " + aa + ">>"), null);
-                    aa = Parser.ansb(ref color);
+                    aa = Parser.GetColorSpaceName(ref color);
                 }
                 else
                 {
-                    if (PdfUtil.aosb(aa, ']'))
+                    if (PdfUtil.EndsWith(aa, ']'))
                     {
                         aa = strWorking.Substring(strWorking.IndexOf("[") + 1);
                         aa = aa.Substring(0, aa.IndexOf("]")).Trim();
                         aa = aa.Replace("\r", " ").Replace("\n", " ").Trim();
 
                         var color = new StreamObject(-1, -1, new PdfDictionary("<</ColorSpace " + aa + ">>"), null);
-                        aa = Parser.ansb(ref color);
+                        aa = Parser.GetColorSpaceName(ref color);
                     }
                 }
                 // Anything that is neither RGB nor CMYK counts as one output channel.
@@ -139,8 +139,8 @@ namespace ByteScout.DocumentParser
                 if (colorSpaceObject.Dictionary["/Range"] != null)
                 {
                     string strRange = colorSpaceObject.Dictionary["/Range"];
-                    strRange = PdfArrayParser.antd(strRange);
-                    var dRange = PdfUtil.aopu(strRange);
+                    strRange = PdfArrayParser.ResolveIndirect(strRange);
+                    var dRange = PdfUtil.ParseDoubleArray(strRange);
                     // Index 0 is L and is never clipped here. Range gives the min and max for a,
                     // then for b, as four values.
                     if (aaa[1] < dRange[0]) aaa[1] = dRange[0];
@@ -150,8 +150,8 @@ namespace ByteScout.DocumentParser
                 }
 
                 string strWhitePoint = colorSpaceObject.Dictionary["/WhitePoint"];
-                strWhitePoint = PdfArrayParser.antd(strWhitePoint);
-                var dWhitePoint = PdfUtil.aopu(strWhitePoint);
+                strWhitePoint = PdfArrayParser.ResolveIndirect(strWhitePoint);
+                var dWhitePoint = PdfUtil.ParseDoubleArray(strWhitePoint);
                 return XyzToSrgb(LabToXyz(aaa, dWhitePoint));
             }
 
