@@ -650,10 +650,10 @@ internal class ImageDeskewer {
         worker.threshold = threshold;
         worker.step = step;
         worker.maxShift = maxShift;
-        worker.width = worker.bitmap.cgjl;
-        worker.height = worker.bitmap.cgjm;
-        worker.bytesPerPixel = worker.bitmap.cgji;
-        worker.stride = worker.bitmap.cgjn;
+        worker.width = worker.bitmap.Width;
+        worker.height = worker.bitmap.Height;
+        worker.bytesPerPixel = worker.bitmap.PixelSize;
+        worker.stride = worker.bitmap.Stride;
         worker.histogram = new int[1 + worker.maxShift * 2];
         // Rows run in parallel and share one histogram with unsynchronised increments, so counts
         // can differ slightly between runs.
@@ -666,11 +666,11 @@ internal class ImageDeskewer {
         long max = 0;
         long total = 0;
         if (!useDefaults) {
-          int width = bitmap.cgjl;
-          int height = bitmap.cgjm;
-          int bytesPerPixel = bitmap.cgji;
+          int width = bitmap.Width;
+          int height = bitmap.Height;
+          int bytesPerPixel = bitmap.PixelSize;
           for (int y = 0; y < height; y++) {
-            byte* row = bitmap.cgjg + y * bitmap.cgjn;
+            byte* row = bitmap.Scan0 + y * bitmap.Stride;
             for (int x = 0; x < width; x++) {
               // Only the first byte of each pixel is sampled as the brightness value.
               byte value = row[x * bytesPerPixel];
@@ -704,7 +704,7 @@ internal class ImageDeskewer {
         public int[] histogram;
 
         internal unsafe void AccumulateRow(int row) {
-          byte* line = bitmap.cgjg + row * bitmap.cgjn;
+          byte* line = bitmap.Scan0 + row * bitmap.Stride;
           for (int x = 0; x < width; x++) {
             byte value = line[x * bytesPerPixel];
             // For each dark pixel, every dark pixel step columns right within ±maxShift rows votes

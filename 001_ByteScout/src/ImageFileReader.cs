@@ -258,7 +258,7 @@ internal class ImageFileReader : PdfStream
 		MemoryStream memoryStream = new MemoryStream();
 		memoryStream.Position = 0L;
 		this.CopyImageData(memoryStream, fileStream);
-		MemoryStream inflated = ZlibStreams.bsaw(memoryStream, null);
+		MemoryStream inflated = ZlibHelper.Inflate(memoryStream, null);
 		byte[] data = this.DecodeImageData(inflated, 1);
 		this.GetContentStream().Write(data, 0, data.Length);
 	}
@@ -348,7 +348,7 @@ internal class ImageFileReader : PdfStream
 		MemoryStream memoryStream = new MemoryStream();
 		memoryStream.Position = 0L;
 		this.CopyImageData(memoryStream, fileStream);
-		MemoryStream inflated = ZlibStreams.bsaw(memoryStream, null);
+		MemoryStream inflated = ZlibHelper.Inflate(memoryStream, null);
 		if (this.bitDepth == 16)
 		{
 			colors *= 2;
@@ -394,7 +394,7 @@ internal class ImageFileReader : PdfStream
 		MemoryStream memoryStream = new MemoryStream();
 		memoryStream.Position = 0L;
 		this.CopyImageData(memoryStream, fileStream);
-		MemoryStream inflated = ZlibStreams.bsaw(memoryStream, null);
+		MemoryStream inflated = ZlibHelper.Inflate(memoryStream, null);
 		int bytesPerSample = this.bitDepth / 8;
 		if (bytesPerSample == 0)
 		{

@@ -197,7 +197,7 @@ internal class LineFinder
 
         foreach (var point in points)
         {
-            byte* pixel = bitmap.PixelData + point.X * pixelSize + point.Y * stride;
+            byte* pixel = bitmap.Scan0 + point.X * pixelSize + point.Y * stride;
 
             // Pixel bytes are in GDI+ order (B, G, R, A). A single-byte pixel takes the green
             // channel. Other pixel sizes are left untouched.

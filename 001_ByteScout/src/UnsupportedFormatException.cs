@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Thrown when an image file or bitmap is of a kind or pixel format that the image readers cannot
+/// turn into a PDF image.
+/// </summary>
+internal class UnsupportedFormatException : Exception
+{
+}
