@@ -326,7 +326,7 @@ internal partial class BlockLayout : IDisposable
                 int w = bmpv.Width;
                 int h = bmpv.Height;
 
-                using (PixelSampler img_y = new PixelSampler(bmpv))
+                using (Argb32Bitmap img_y = new Argb32Bitmap(bmpv))
                 {
                     foreach (TextSegment item in blockItems)
                     {
@@ -343,9 +343,9 @@ internal partial class BlockLayout : IDisposable
                         
                         if (x >= 0 && x < w && y >= 0 && y < h)
                         {
-                            img_y.aofu(x, y);
+                            img_y.SetOffsets(x, y);
 
-                            item.FillColor = Color.FromArgb((int)img_y.cgiz, (int)img_y.cgja, (int)img_y.cgjb);
+                            item.FillColor = Color.FromArgb((int)img_y.Red, (int)img_y.Green, (int)img_y.Blue);
                         }
                     }
                 }

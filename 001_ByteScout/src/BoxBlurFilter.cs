@@ -47,8 +47,8 @@ internal class BoxBlurFilter
         int filterOffsetY = (filterSizeY - 1) / 2;
         // Reads go to an untouched clone so already blurred pixels don't feed later ones.
         Bitmap bitmapSource = (Bitmap)source.Clone();
-        PixelSampler clonedSource = new PixelSampler(bitmapSource);
-        PixelSampler clonedImage = new PixelSampler(source);
+        Argb32Bitmap clonedSource = new Argb32Bitmap(bitmapSource);
+        Argb32Bitmap clonedImage = new Argb32Bitmap(source);
         for (int y = 0; y < height; y++)
         {
             for (int x = 0; x < width; x++)

@@ -24,8 +24,8 @@ internal class ContrastAdjuster
         //create destination bitmap clone
         Bitmap destImage = (Bitmap)sourceImage.Clone();
 
-        PixelSampler resultImageData = new PixelSampler(destImage);
-        PixelSampler sourceImageData = new PixelSampler(sourceImage);
+        Argb32Bitmap resultImageData = new Argb32Bitmap(destImage);
+        Argb32Bitmap sourceImageData = new Argb32Bitmap(sourceImage);
         for (int y = 0; y < height; y++)
         {
             for (int x = 0; x < width; ++x)
