@@ -2,12 +2,12 @@ class ContentDecryptor
 {
 public static byte[] DecryptData(byte[] data,byte[] key) {
 try {
-StreamCipher cipher=new StreamCipher();
-cipher.assg(key);
-cipher.assj(data);
-return cipher.assq(0).atbg(true);
+Jbig2Decoder cipher=new Jbig2Decoder();
+cipher.AddGlobals(key);
+cipher.AddData(data);
+return cipher.GetPageData(0, true);
 }
-catch(CipherException){}
+catch(Jbig2Exception){}
 return null;
 }
 }
