@@ -776,7 +776,7 @@ internal class BarcodeScanner2 : IMatcher
 				}
 				catch (Exception ex)
 				{
-					throw new BarcodeException(ex.Message, ex);
+					Console.WriteLine(ResourceStrings.DecodeString("’™í¥²º°³\u009d—™ÄÅÉ™®²•ªÄ‰–—ˆ·ˆ°‚º‡±‘³", 59457), provider.GetType(), ex.Message);
 				}
 			}
 			job.results = list;

@@ -346,7 +346,7 @@ internal class TextLineDetector : ShapeProvider
 					string blockRecognized = "";
 					Rectangle realBlockArea = block.GetBounds();
 					if (m_recognizeText)
-						blockRecognized = googleNetDoubleRowLetterStrRecognizer.axyr(BitMatrix, ref realBlockArea);
+						blockRecognized = googleNetDoubleRowLetterStrRecognizer.ReadPageText(BitMatrix, ref realBlockArea);
 					DecodeResult dr = new DecodeResult();
 					dr.Kind = Token.RecognizerBestLines;
 					if (blockRecognized != null)
