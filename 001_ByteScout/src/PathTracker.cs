@@ -78,7 +78,7 @@ class PathTracker
         {
             return true;
         }
-        return !mGrid.GetPixel(mStepper.Current);
+        return !mGrid.Contains(mStepper.Current);
     }
 
     public void Begin(LineStepper aTrace)
@@ -91,7 +91,7 @@ class PathTracker
         mStepper = aTrace;
         RecursiveStrokeExpansionOnLowest = aRecurseOnLowest;
         mBrushWidth = aBrushWidth;
-        while (!aTrace.IsDone() && !mGrid.GetPixel(aTrace.Current))
+        while (!aTrace.IsDone() && !mGrid.Contains(aTrace.Current))
         {
             aTrace.Advance();
         }
