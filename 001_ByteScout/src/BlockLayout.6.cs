@@ -827,11 +827,11 @@ internal partial class BlockLayout : IDisposable
             cursor = cursor.Translate(segment.ScaledDescent + Math.Abs(segment.Advances[i]));
             double right = cursor.X;
             RectangleF glyph = RectangleF.FromLTRB((float)left, (float)top, (float)right, (float)y);
-            if (IntersectMode == ScaleQuality.Intersect)
+            if (IntersectMode == ScaleQuality.Intersecting)
             {
                 hit = glyph.IntersectsWith(clip);
             }
-            else if (IntersectMode == ScaleQuality.Contain)
+            else if (IntersectMode == ScaleQuality.Contained)
             {
                 hit = clip.Contains(glyph);
             }
@@ -860,11 +860,11 @@ internal partial class BlockLayout : IDisposable
         if (!inside && segment.IsControl)
         {
             RectangleF bounds = RectangleF.FromLTRB((float)segment.StartMatrix.X, (float)segment.StartMatrix.Y, (float)segment.EndMatrix.X, (float)segment.EndMatrix.Y);
-            if (IntersectMode == ScaleQuality.Intersect)
+            if (IntersectMode == ScaleQuality.Intersecting)
             {
                 inside = bounds.IntersectsWith(clip);
             }
-            else if (IntersectMode == ScaleQuality.Contain)
+            else if (IntersectMode == ScaleQuality.Contained)
             {
                 inside = clip.Contains(bounds);
             }

@@ -1,24 +1,25 @@
 /// <summary>
-/// Each member is a single bit, so members combine with bitwise OR; None is the empty set.
+/// The properties of a form field read from its /Ff flags (text, choice and button field
+/// flags). Each member is a single bit, so members combine with bitwise OR; None is the empty set.
 /// </summary>
 [System.Flags]
 internal enum ImageFlags2
 {
 	None = 0,
-	Flag1 = 1,
-	Flag2 = 2,
-	Flag4 = 4,
-	Flag8 = 8,
-	Flag16 = 0x10,
-	Flag32 = 0x20,
-	Flag64 = 0x40,
-	Flag128 = 0x80,
-	Flag256 = 0x100,
-	Flag512 = 0x200,
-	Flag1024 = 0x400,
-	Flag2048 = 0x800,
-	Flag4096 = 0x1000,
-	Flag8192 = 0x2000,
-	Flag16384 = 0x4000,
-	Flag32768 = 0x8000
+	Multiline = 1,
+	Password = 2,
+	FileSelect = 4,
+	DoNotSpellCheck = 8,
+	DoNotScroll = 0x10,
+	Comb = 0x20,
+	RichText = 0x40,
+	Combo = 0x80,
+	Edit = 0x100,
+	Sort = 0x200,
+	MultiSelect = 0x400,
+	CommitOnSelChange = 0x800,
+	NoToggleToOff = 0x1000,
+	Radio = 0x2000,
+	Pushbutton = 0x4000,
+	RadiosInUnison = 0x8000
 }

@@ -1,5 +1,5 @@
 internal enum ReadMode
 {
-	Option0,
-	Option1
+	Pattern,
+	Style
 }

@@ -1,5 +1,5 @@
 internal enum ScaleQuality
 {
-	Option0,
-	Option1
+	Intersecting,
+	Contained
 }
