@@ -64,7 +64,7 @@ internal class ImageShape : DocumentElement {
 			DocumentStore image;
 
 			if ((image = Image) != null) {
-				return image.Description;
+				return image.Name;
 			}
 
 			return "";
@@ -178,6 +178,6 @@ internal class ImageShape : DocumentElement {
 	void SetSource(DocumentStore source) {
 		Properties.Set("Font", new PdfName(""));
 		store = source;
-		Properties.Set("Parent", store.ToDictionary());
+		Properties.Set("Parent", store.ToPdfObject());
 	}
 }

@@ -128,7 +128,7 @@ internal class ResourceProperties
 		}
 		store = new DocumentSource(name);
 		properties = new PdfDictionary2();
-		properties.Set(ResourceStrings.DecodeString("", 60336), store.GetPdfObject());
+		properties.Set(ResourceStrings.DecodeString("", 60336), store.ToPdfObject());
 		properties.Set(ResourceStrings.DecodeString("", 58623), new PdfBoolean(true));
 	}
 	internal ResourceProperties(PdfDictionary2 dictionary)
