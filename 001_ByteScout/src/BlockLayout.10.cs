@@ -980,7 +980,7 @@ internal partial class BlockLayout : IDisposable
 
         double result_x = 0;
         double hh = charWidth;
-        if (word.Style != null && word.Style.HorizontalScale < 0)
+        if (word.Style != null && word.Style.Quality < 0)
         {
             hh = -1.0 * charWidth;
         }

@@ -726,7 +726,7 @@ internal partial class BlockLayout : IDisposable
             font = PdfFont.CreateStandardFont("TimesNewRoman", this.Document, "?");
         }
 
-        gradientOptions.apwr = fontSize;
+        gradientOptions.ZoomX = fontSize;
         var charWidths = new List<double>();
         // defaultWidth spreads the field width evenly over the characters (100 units across 4
         // characters gives 25 each); an empty value gets the whole width.

@@ -110,8 +110,8 @@ internal partial class BlockLayout : IDisposable
                 // places. For example, a scale of 0.001 gives nns = 1000, and the font metrics are
                 // divided by it to get text-space units.
                 double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.apwr * (perioda.Font.cgtu / nns) * (perioda.Style.apwo / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.cgtu / nns) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -133,7 +133,7 @@ internal partial class BlockLayout : IDisposable
 
                 for (int j = 0; j < perioda.Advances.Count; j++)
                 {
-                    double char_w = perioda.Style.apwv * (perioda.Style.apwo / 100.0);
+                    double char_w = perioda.Style.Limit * (perioda.Style.Quality / 100.0);
                     char_w = last_end_point.Advance(char_w).DistanceTo(last_end_point);
 
                     // Only 45% of the character's transformed width counts as one unit. A zero or
@@ -173,7 +173,7 @@ internal partial class BlockLayout : IDisposable
                             aaa.Add(-perioda.Offsets[j]);
                             bbb.Add(adv_w);
                             sbt.Append(' ');
-                            perioda.Style.apwu += 1;
+                            perioda.Style.Steps += 1;
                         }
                         else
                         {
@@ -186,7 +186,7 @@ internal partial class BlockLayout : IDisposable
                     }
                     else if (perioda.Offsets[j] > 0)
                     {
-                        double percpp = perioda.Advances[j] * 100.0 / perioda.Style.apwo;
+                        double percpp = perioda.Advances[j] * 100.0 / perioda.Style.Quality;
 
                         ppnt1 = ppnt1.Advance(-perioda.Offsets[j]);
                         last_end_point = last_end_point.Advance(-perioda.Offsets[j]);
@@ -490,8 +490,8 @@ internal partial class BlockLayout : IDisposable
                     {
                         double dist_x = i2.StartMatrix.X - i1.StartMatrix.X;
                         double dist_y = i2.StartMatrix.Y - i1.StartMatrix.Y;
-                        double sz1 = Math.Round(i1.Style.apwr, 2);
-                        double sz2 = Math.Round(i2.Style.apwr, 2);
+                        double sz1 = Math.Round(i1.Style.ZoomX, 2);
+                        double sz2 = Math.Round(i2.Style.ZoomX, 2);
 
                         // Two equal-text pieces of the same rounded size within a third of that
                         // size in both axes count as a shadow pair. The copy offset right and up
@@ -687,8 +687,8 @@ internal partial class BlockLayout : IDisposable
                 StringBuilder sbt = new StringBuilder();
 
                 double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.apwr * (perioda.Font.cgtu / nns) * (perioda.Style.apwo / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.cgtu / nns) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -743,7 +743,7 @@ internal partial class BlockLayout : IDisposable
                                 aaa.Add(adv_w);
                                 bbb.Add(adv_w);
                                 sbt.Append(' ');
-                                perioda.Style.apwu += 1;
+                                perioda.Style.Steps += 1;
                             }
                         }
                         else
@@ -766,7 +766,7 @@ internal partial class BlockLayout : IDisposable
                             aaa.Add(adv_w);
                             bbb.Add(adv_w);
                             sbt.Append(' ');
-                            perioda.Style.apwu += 1;
+                            perioda.Style.Steps += 1;
                         }
                     }
 
@@ -955,8 +955,8 @@ internal partial class BlockLayout : IDisposable
                         {
                             double dist_x = blockItems[i + 1].StartMatrix.X - blockItems[i].StartMatrix.X;
                             double dist_y = blockItems[i + 1].StartMatrix.Y - blockItems[i].StartMatrix.Y;
-                            double sz1 = Math.Round(blockItems[i].Style.apwr, 2);
-                            double sz2 = Math.Round(blockItems[i + 1].Style.apwr, 2);
+                            double sz1 = Math.Round(blockItems[i].Style.ZoomX, 2);
+                            double sz2 = Math.Round(blockItems[i + 1].Style.ZoomX, 2);
 
                             if (sz1 == sz2 && Math.Abs(dist_x) < sz1 / 2 && Math.Abs(dist_y) < sz1 / 2)
                             {

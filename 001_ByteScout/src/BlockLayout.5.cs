@@ -49,7 +49,7 @@ partial class BlockLayout : IDisposable
             // is used instead, and the change is written back into the segment.
             if (segment.Font.BaseFont == "/HYGoThic-Medium" && segment.Advances[index] == 0)
             {
-                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.FontSize * segment.Font.FontMatrix[0, 0];
+                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.ZoomX * segment.Font.FontMatrix[0, 0];
                 segment.GlyphWidths[index] = segment.Advances[index];
             }
 
@@ -266,7 +266,7 @@ partial class BlockLayout : IDisposable
             {
                 // Render mode 3 is invisible text in PDF. With RemoveOverlaps such pieces are
                 // dropped entirely.
-                if (current.Style.RenderMode == 3)
+                if (current.Style.ScaleX == 3)
                 {
                     current = null;
                     continue;
@@ -477,7 +477,7 @@ partial class BlockLayout : IDisposable
                             skipped = true;
                             current = null;
                         }
-                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.FontSize * previous.StartMatrix.Width))
+                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.ZoomX * previous.StartMatrix.Width))
                         {
                             // A piece lying above previous is emitted before it and both are
                             // closed, which keeps the above piece first in reading order.
@@ -631,7 +631,7 @@ partial class BlockLayout : IDisposable
             result = false;
         }
 
-        if (result && Math.Abs(previous.Style.CharSpacing - current.Style.CharSpacing) > Double.Epsilon)
+        if (result && Math.Abs(previous.Style.ScaleY - current.Style.ScaleY) > Double.Epsilon)
         {
             result = false;
         }

@@ -199,19 +199,19 @@ internal partial class BlockLayout : IDisposable
                             {
                                 // Each inserted space also gets a width entry, keeping CharWidths
                                 // the same length as the text.
-                                run.Segment.Advances.Add(previous.Style.SpaceWidth);
+                                run.Segment.Advances.Add(previous.Style.Limit);
                                 run.Segment.AppendText(" ");
                             }
                         }
                         else if (narrow & overlapped)
                         {
-                            run.Segment.Advances.Add(previous.Style.SpaceWidth);
+                            run.Segment.Advances.Add(previous.Style.Limit);
                             run.Segment.AppendText(" ");
                         }
                     }
                     else if (gap < 0d && segment.Advances.Count > 0)
                     {
-                        double shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
+                        double shift = Math.Abs(segment.Advances[0]) * segment.Style.ZoomX * (previous.Style.Quality / 100d);
                         Matrix2 origin = segment.StartMatrix.Clone();
                         while (PdfUtil.StartsWith(segment.Builder, ' ') && origin.Translate(shift).DistanceTo(previous.EndMatrix) < 0d)
                         {
@@ -221,7 +221,7 @@ internal partial class BlockLayout : IDisposable
                             {
                                 break;
                             }
-                            shift = Math.Abs(segment.Advances[0]) * segment.Style.FontSize * (previous.Style.HorizontalScaling / 100d);
+                            shift = Math.Abs(segment.Advances[0]) * segment.Style.ZoomX * (previous.Style.Quality / 100d);
                         }
                     }
                     // Closes the previous segment's inline tags, switches the span or font element

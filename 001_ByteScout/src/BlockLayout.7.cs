@@ -32,8 +32,8 @@ internal partial class BlockLayout : IDisposable
 
 		// HorizontalScaling is a percentage and only stretches x. Font size 12 at 50 gives an x
 		// factor of 6 and a y factor of 12.
-		fontMatrix[0, 0] = fontMatrix[0, 0] * (segment.Style.FontSize * (segment.Style.HorizontalScaling / 100d));
-		fontMatrix[1, 1] = fontMatrix[1, 1] * segment.Style.FontSize;
+		fontMatrix[0, 0] = fontMatrix[0, 0] * (segment.Style.ZoomX * (segment.Style.Quality / 100d));
+		fontMatrix[1, 1] = fontMatrix[1, 1] * segment.Style.ZoomX;
 
 		Matrix2 startGlyph = fontMatrix * start.Clone();
 		// Only the scale and rotation part comes from the product. The translation is put back
@@ -78,8 +78,8 @@ internal partial class BlockLayout : IDisposable
 			fontMatrix[1, 1] = fontMatrix[1, 1] * 1000d;
 		}
 
-		fontMatrix[0, 0] = fontMatrix[0, 0] * (segment.Style.FontSize * (segment.Style.HorizontalScaling / 100d));
-		fontMatrix[1, 1] = fontMatrix[1, 1] * segment.Style.FontSize;
+		fontMatrix[0, 0] = fontMatrix[0, 0] * (segment.Style.ZoomX * (segment.Style.Quality / 100d));
+		fontMatrix[1, 1] = fontMatrix[1, 1] * segment.Style.ZoomX;
 
 		Matrix2 startGlyph = fontMatrix * start.Clone();
 		startGlyph[2, 0] = start[2, 0];
@@ -229,7 +229,7 @@ internal partial class BlockLayout : IDisposable
 		string hex = "#";
 
 		// Rendering modes 1 and 5 take the stroke colour. Every other mode takes the fill colour.
-		if (segment.Style.RenderingMode == 1d || segment.Style.RenderingMode == 5d)
+		if (segment.Style.ScaleX == 1d || segment.Style.ScaleX == 5d)
 			hex = hex + segment.Scheme.StrokeColor.R.ToString("X2") + segment.Scheme.StrokeColor.G.ToString("X2") + segment.Scheme.StrokeColor.B.ToString("X2");
 		else
 			hex = hex + segment.Scheme.FillColor.R.ToString("X2") + segment.Scheme.FillColor.G.ToString("X2") + segment.Scheme.FillColor.B.ToString("X2");

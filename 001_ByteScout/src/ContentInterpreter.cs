@@ -908,7 +908,7 @@ internal class ContentInterpreter
 		// matrix x scale.
 		if (num5 != -1.0 || this.currentFont.Kind != PDFCore.Font.FontType.TrueType)
 		{
-			num5 *= this.TextOptions.apwr / g;
+			num5 *= this.TextOptions.ZoomX / g;
 		}
 		double num6 = num5;
 		// Character spacing (Tc) is added to each glyph before horizontal scaling is applied.
@@ -918,7 +918,7 @@ internal class ContentInterpreter
 		// scaled advance is divided evenly, so each unit gets its own width entry.
 		if (dby.Data.Length / 2 > 1 && this.expandLigatures)
 		{
-			num5 *= this.TextOptions.apwo / 100.0;
+			num5 *= this.TextOptions.Quality / 100.0;
 			num5 /= dby.Data.Length / 2;
 
 			for (int j = 0; j < dby.Data.Length / 2; j++)
@@ -986,13 +986,13 @@ internal class ContentInterpreter
 			// a plain space without the extra spacing.
 			if (text2 == " ")
 			{
-				num5 += this.TextOptions.apwn;
+				num5 += this.TextOptions.Offset;
 			}
 			if (dby.Data.Length > 1 && dby.Data[0] == 0 && dby.Data[1] == 160)
 			{
 				text2 = " ";
 			}
-			num5 *= this.TextOptions.apwo / 100.0;
+			num5 *= this.TextOptions.Quality / 100.0;
 			this.renderMatrix = this.renderMatrix.Advance(num5);
 			this.lineMatrix = this.lineMatrix.Advance(num5);
 
@@ -1094,14 +1094,14 @@ internal class ContentInterpreter
 					this.CurrentStyle.StrokeColor = Color.FromArgb(state.StrokeColor.A, state.StrokeColor);
 					this.CurrentStyle.ColorSpaceName = state.ColorSpaceName;
 					this.CurrentStyle.ColorSpace = state.ColorSpace;
-					this.TextOptions.apwr = state.OffsetX;
+					this.TextOptions.ZoomX = state.OffsetX;
 					this.TextOptions.ScaleY = state.OffsetY;
 					this.TextOptions.Reversed = true;
 					this.TextOptions.ScaleX = state.apmp;
-					this.TextOptions.apwo = state.apmm;
+					this.TextOptions.Quality = state.apmm;
 					this.TextOptions.Rotation = state.Rotation;
 					this.TextOptions.Tolerance = state.apmo;
-					this.TextOptions.apwn = state.ScaleX;
+					this.TextOptions.Offset = state.ScaleX;
 					this.TextOptions.Smooth = state.IsEnabled;
 					this.stateStack.RemoveAt(this.stateStack.Count - 1);
 					return null;
@@ -1178,10 +1178,10 @@ internal class ContentInterpreter
 				this.TextOptions.ScaleY = PdfUtil.aoqo(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.HorizontalScaling:
-				this.TextOptions.apwo = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.Quality = PdfUtil.aoqo(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.WordSpacing:
-				this.TextOptions.apwn = PdfUtil.aoqo(parts[parts.Length - 2]);
+				this.TextOptions.Offset = PdfUtil.aoqo(parts[parts.Length - 2]);
 				return null;
 			case ItemKind.TextLeading:
 				this.TextOptions.Rotation = PdfUtil.aoqo(parts[parts.Length - 2]);
@@ -1194,7 +1194,7 @@ internal class ContentInterpreter
 				{
 					TraceOperation(a.Label);
 					string fontName = parts[parts.Length - 3];
-					this.TextOptions.apwr = PdfUtil.aoqo(parts[parts.Length - 2]);
+					this.TextOptions.ZoomX = PdfUtil.aoqo(parts[parts.Length - 2]);
 					if (this.fonts != null && this.fonts.ContainsKey(fontName))
 					{
 						this.currentFont = this.fonts[fontName];
@@ -1308,9 +1308,9 @@ internal class ContentInterpreter
 		// at the current size.
 		double num = Math.Round(1.0 / this.currentFont.Transform[0, 0], 4);
 		double num2 = Math.Round(1.0 / this.currentFont.Transform[1, 1], 4);
-		this.TextOptions.Width = this.currentFont.GetFontDescent() / num2 * this.TextOptions.apwr;
-		this.TextOptions.apws = this.currentFont.aqej() / num2 * this.TextOptions.apwr;
-		this.TextOptions.Limit = this.currentFont.ComputeSpaceWidth() / num * this.TextOptions.apwr;
+		this.TextOptions.Width = this.currentFont.GetFontDescent() / num2 * this.TextOptions.ZoomX;
+		this.TextOptions.ZoomY = this.currentFont.aqej() / num2 * this.TextOptions.ZoomX;
+		this.TextOptions.Limit = this.currentFont.ComputeSpaceWidth() / num * this.TextOptions.ZoomX;
 		List<byte> list4 = new List<byte>();
 		List<byte> list5 = new List<byte>();
 		bool flag2 = false;
@@ -1500,7 +1500,7 @@ internal class ContentInterpreter
 										num3 += (double)PdfUtil.aoqo(array[k]);
 									}
 									num3 /= 1000.0;
-									num3 *= this.TextOptions.apwo / 100.0 * this.TextOptions.apwr;
+									num3 *= this.TextOptions.Quality / 100.0 * this.TextOptions.ZoomX;
 								}
 								if (list.Count == 0)
 								{

@@ -1,3 +1,9 @@
+/// <summary>
+/// The text state of the content interpreter: the text render mode (ScaleX; Smooth when it is 0),
+/// character spacing (ScaleY), word spacing (Offset), horizontal scaling in percent (Quality),
+/// leading (Rotation), rise (Tolerance) and font size (ZoomX), with metrics of the current font
+/// at that size (ZoomY, Width as the descent, Limit as the space width).
+/// </summary>
 internal class GradientOptions
 {
     public bool Reversed;

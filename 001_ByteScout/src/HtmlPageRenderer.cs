@@ -1924,8 +1924,8 @@ internal class HtmlPageRenderer : BlockLayout
 				resources.Add("/Contents", "[" + procNumber + " 0 obj]");
 				Matrix2 matrix = element.StartMatrix.Clone();
 				Matrix2 fontMatrix = element.Font.Transform.Clone();
-				fontMatrix[0, 0] *= element.Style.FontSize * (element.Style.HorizontalScaling / 100.0);
-				fontMatrix[1, 1] *= element.Style.FontSize;
+				fontMatrix[0, 0] *= element.Style.ZoomX * (element.Style.Quality / 100.0);
+				fontMatrix[1, 1] *= element.Style.ZoomX;
 				if (Math.Abs(fontMatrix[0, 0]) != 1.0 || Math.Abs(fontMatrix[1, 1]) != 1.0 || fontMatrix[0, 1] != 0.0 || fontMatrix[1, 0] != 0.0)
 				{
 					matrix *= fontMatrix;
@@ -1990,7 +1990,7 @@ internal class HtmlPageRenderer : BlockLayout
 			return;
 		}
 		Matrix2 charPosition = element.StartMatrix.Clone();
-		if (element.Style.FontSize < 0.0)
+		if (element.Style.ZoomX < 0.0)
 		{
 			Matrix2 mirror = new Matrix2();
 			mirror[0, 0] = -1.0;
@@ -2222,15 +2222,15 @@ internal class HtmlPageRenderer : BlockLayout
 			matrix[0, 0] *= 1000.0;
 			matrix[1, 1] *= 1000.0;
 		}
-		matrix[0, 0] *= element.Style.FontSize * (element.Style.HorizontalScaling / 100.0);
-		matrix[1, 1] *= element.Style.FontSize;
+		matrix[0, 0] *= element.Style.ZoomX * (element.Style.Quality / 100.0);
+		matrix[1, 1] *= element.Style.ZoomX;
 		matrix *= start.Clone();
 		double fontSize = GetScaledFontSize(element);
 		double dx = (end[2, 0] - start[2, 0]) * ScaleX;
 		double dy = (end[2, 1] - start[2, 1]) * ScaleY;
 		double length = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(dy, 2.0));
 		int angle = matrix.Angle;
-		string prefix = ((element.Style.RenderMode != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
+		string prefix = ((element.Style.ScaleX != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
 		return prefix + BuildRotationStyle(angle, length, fontSize);
 	}
 

@@ -210,7 +210,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                         
                         GradientOptions gradient = new GradientOptions()
                         {
-                            FontSize = height
+                            ZoomX = height
                         };
 
                         // OCR text has no real font, so a placeholder font is used. Every

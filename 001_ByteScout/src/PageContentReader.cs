@@ -964,7 +964,7 @@ internal partial class PageContentReader
                                         {
                                             if (dspaTextObj.Style.apwm != 0d)
                                             {
-                                                double shift = dspaTextObj.Style.apwm * dspaTextObj.Style.apwo / 100d;
+                                                double shift = dspaTextObj.Style.apwm * dspaTextObj.Style.Quality / 100d;
                                                 interpreter.apok = interpreter.apok.Advance(shift);
                                                 tabShift += shift;
                                             }

@@ -1437,8 +1437,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             dawLU[1, 1] *= 1000;
         }
 
-        dawLU[0, 0] *= text.Style.apwr * (text.Style.apwo / 100d);
-        dawLU[1, 1] *= text.Style.apwr;
+        dawLU[0, 0] *= text.Style.ZoomX * (text.Style.Quality / 100d);
+        dawLU[1, 1] *= text.Style.ZoomX;
 
         dawLU *= im.Clone();
 
@@ -1451,7 +1451,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         string spic = "";
         // Render mode 3 is invisible text. It stays in the page as fully transparent so it can
         // still be selected and found.
-        if (text.Style.apwl == 3)
+        if (text.Style.ScaleX == 3)
         {
             spic += "opacity:0;filter:alpha(opacity=0);";
         }

@@ -46,10 +46,10 @@ internal class RenderState
 		this.FillColor = Color.FromArgb((int)gss.FillColor.A, gss.FillColor);
 		// Cloned so that later changes to the caller's matrix do not move this captured state.
 		this.Context = matrix.Clone();
-		this.OffsetX = gps.OffsetX * 1.0;
+		this.OffsetX = gps.ZoomX * 1.0;
 		this.OffsetY = gps.ScaleY * 1.0;
-		this.ScaleX = gps.Extent * 1.0;
-		this.Shear = gps.Shear * 1.0;
+		this.ScaleX = gps.Offset * 1.0;
+		this.Shear = gps.Quality * 1.0;
 		this.Rotation = gps.Rotation * 1.0;
 		this.GradientTolerance = gps.Tolerance * 1.0;
 		this.IsEnabled = gps.Smooth;

@@ -354,14 +354,14 @@ internal class TextSegment : IComparable
 
 	public double GetScaledAdvance(int position)
 	{
-		return (Advances[position] * style.apwr + style.ScaleY) * style.apwo / 100.0;
+		return (Advances[position] * style.ZoomX + style.ScaleY) * style.Quality / 100.0;
 	}
 
 	public double ScaledAscent
 	{
 		get
 		{
-			return style.apwn * font.Transform.Width * startMatrix.Width;
+			return style.Offset * font.Transform.Width * startMatrix.Width;
 		}
 	}
 
@@ -847,7 +847,7 @@ internal class TextSegment : IComparable
 
 	internal double GetRightLimit()
 	{
-		double num = Style.apws;
+		double num = Style.ZoomY;
 		return StartMatrix.DistanceTo(StartMatrix.Translate(0.0, num));
 	}
 
@@ -905,7 +905,7 @@ internal class TextSegment : IComparable
 			{
 				num = GetAverageAdvance();
 			}
-			else if (num < 0.0 && Style.apwr < 0.0)
+			else if (num < 0.0 && Style.ZoomX < 0.0)
 			{
 				num *= -1.0;
 			}
@@ -1036,7 +1036,7 @@ internal class TextSegment : IComparable
 		double num = 12.0;
 		if (Style != null)
 		{
-			double num2 = Style.apwr * Style.apwo / 100.0;
+			double num2 = Style.ZoomX * Style.Quality / 100.0;
 			if (Font != null)
 			{
 				Matrix2 matrix = Font.Transform;
@@ -1060,7 +1060,7 @@ internal class TextSegment : IComparable
 					matrix[1, 1] *= 1000.0;
 				}
 				matrix[0, 0] *= num2;
-				matrix[1, 1] *= Style.apwr;
+				matrix[1, 1] *= Style.ZoomX;
 				matrix *= StartMatrix;
 				double num4 = matrix.Height;
 				// A zero vertical scale would make GetGapCount divide by zero, so it falls back to
@@ -1153,7 +1153,7 @@ internal class TextSegment : IComparable
 
 	internal bool IsSameSizeNear(TextSegment obj)
 	{
-		if (obj != null && obj.Style.apwr == Style.apwr)
+		if (obj != null && obj.Style.ZoomX == Style.ZoomX)
 		{
 			return IsNearby(obj);
 		}
@@ -1283,7 +1283,7 @@ internal class TextSegment : IComparable
 		{
 			return 12.0;
 		}
-		double num = Style.apwr * Style.apwo / 100.0;
+		double num = Style.ZoomX * Style.Quality / 100.0;
 		if (Font == null)
 		{
 			return num;
@@ -1307,7 +1307,7 @@ internal class TextSegment : IComparable
 			matrix[1, 1] *= 1000.0;
 		}
 		matrix[0, 0] *= num;
-		matrix[1, 1] *= Style.apwr;
+		matrix[1, 1] *= Style.ZoomX;
 		matrix *= StartMatrix;
 		double scaleX = matrix.Width;
 		double scaleY = matrix.Height;
