@@ -114,11 +114,11 @@ partial class BlockLayout : IDisposable
 
                                 // A gap lying within 1 unit of one of its owner's clip path bounds
                                 // is treated as clipped away and ignored.
-                                if (owner?.Scheme.ClipPaths.Count > 0)
+                                if (owner?.Scheme.Paths.Count > 0)
                                 {
                                     bool clipped = false;
                                     RectangleF area = new RectangleF((float) gapLeft, (float) box.Top, (float) (gapRight - gapLeft), (float) (box.Bottom - box.Top));
-                                    foreach (GraphicsPath path in owner.Scheme.ClipPaths)
+                                    foreach (GraphicsPath path in owner.Scheme.Paths)
                                     {
                                         RectangleF pathBounds = path.GetBounds();
 
@@ -271,11 +271,11 @@ partial class BlockLayout : IDisposable
                     current = null;
                     continue;
                 }
-                else if (current.Scheme.ClipPaths.Count > 0)
+                else if (current.Scheme.Paths.Count > 0)
                 {
                     bool visible = true;
                     BoundingBox bounds = GetBounds2(current, false);
-                    foreach (GraphicsPath path in current.Scheme.ClipPaths)
+                    foreach (GraphicsPath path in current.Scheme.Paths)
                     {
                         RectangleF clip = path.GetBounds();
 
@@ -331,7 +331,7 @@ partial class BlockLayout : IDisposable
                                     // A later filled or stroked element covering the piece's start
                                     // point hides it. A plain white-filled, solid black-stroked,
                                     // fully opaque, undashed shape does not count as covering.
-                                    if (!area.IsEmpty && area.Contains(origin.X, origin.Y) && ((element.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill || (element.Orientation & PdfUtil.ItemFlags.Draw) == PdfUtil.ItemFlags.Draw) && !(element.Scheme.FillColor.Name == "ffffffff" && element.Scheme.IsFilled && element.Scheme.StrokeColor.Name == "ff000000" && element.Scheme.FillOpacity == 1 && element.Scheme.StrokeOpacity == 1 && element.Scheme.DashCount == 0))
+                                    if (!area.IsEmpty && area.Contains(origin.X, origin.Y) && ((element.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill || (element.Orientation & PdfUtil.ItemFlags.Draw) == PdfUtil.ItemFlags.Draw) && !(element.Scheme.FillColor.Name == "ffffffff" && element.Scheme.IsFilled && element.Scheme.StrokeColor.Name == "ff000000" && element.Scheme.FillAlpha == 1 && element.Scheme.StrokeAlpha == 1 && (element.Scheme.DashPattern == null || element.Scheme.DashPattern.Length <= 1)))
                                     {
                                         current = null;
                                         break;

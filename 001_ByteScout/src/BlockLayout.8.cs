@@ -115,15 +115,15 @@ internal partial class BlockLayout : IDisposable
             System.Drawing.Drawing2D.GraphicsPath shadingPath = null;
             // Only the last clip path of the scheme is filled with the shading. An empty clip list
             // draws nothing.
-            if (a.Scheme.apkc.Count > 0)
+            if (a.Scheme.Paths.Count > 0)
             {
-                shadingPath = a.Scheme.apkc[a.Scheme.apkc.Count - 1];
+                shadingPath = a.Scheme.Paths[a.Scheme.Paths.Count - 1];
             }
             if (shadingPath != null)
             {
                 shadingPath.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
                 // A null brush ends the item with null, even in measuring mode.
-                System.Drawing.Brush shadingBrush = a.ShadingFactory.apxo(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.apkk.A);
+                System.Drawing.Brush shadingBrush = a.ShadingFactory.apxo(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.StrokeColor.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -168,8 +168,8 @@ internal partial class BlockLayout : IDisposable
             return null;
         }
         ShadingPaths dbh = PathConverter.BuildPath(ref a, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom, this.ScaleX, this.ScaleY, this.RotatedHeight, this.Rotation2, this.PageScale);
-        System.Drawing.Color color = a.Scheme.apkj;
-        System.Drawing.Color color2 = a.Scheme.apkk;
+        System.Drawing.Color color = a.Scheme.FillColor;
+        System.Drawing.Color color2 = a.Scheme.StrokeColor;
         if (this.invertColors)
         {
             // XOR with 0xFFFFFF flips the RGB channels and keeps alpha. For example, opaque black
@@ -188,11 +188,11 @@ internal partial class BlockLayout : IDisposable
             else
             {
                 System.Drawing.Brush brush = null;
-                if (PdfUtil.aorb(a.Scheme.cgqz, "/Pattern"))
+                if (PdfUtil.aorb(a.Scheme.ColorSpace, "/Pattern"))
                 {
                     // Skips the 8 characters of the "/Pattern" prefix to get the pattern resource
                     // name. A bare "/Pattern" falls back to a solid fill.
-                    string name = a.Scheme.cgqz.Substring(8);
+                    string name = a.Scheme.ColorSpace.Substring(8);
                     if (name != "")
                     {
                         PatternColorSpace dex = new PatternColorSpace(name, this.Document, a.StartMatrix, this);
@@ -205,13 +205,13 @@ internal partial class BlockLayout : IDisposable
                 }
                 else
                 {
-                    // A white fill with black apkk, full cgrb/cgra, apke 0 and at least one clip
+                    // A white fill with black StrokeColor, full FillAlpha/StrokeAlpha, RenderMode 0 and a clip
                     // path is dropped when its outline is a 5-point rectangle that lies inside the
                     // first clip path's bounds once rounded. The early return also skips this
                     // item's stroke.
-                    if (color.Name == "ffffffff" && a.Scheme.apkq && a.Scheme.apkk.Name == "ff000000" && a.Scheme.cgrb == 1.0 && a.Scheme.cgra == 1.0 && a.Scheme.apke == 0 && a.Scheme.apkc.Count > 0)
+                    if (color.Name == "ffffffff" && a.Scheme.IsFilled && a.Scheme.StrokeColor.Name == "ff000000" && a.Scheme.FillAlpha == 1.0 && a.Scheme.StrokeAlpha == 1.0 && a.Scheme.RenderMode == 0 && a.Scheme.Paths.Count > 0)
                     {
-                        RectangleF a2 = a.Scheme.apkc[0].GetBounds();
+                        RectangleF a2 = a.Scheme.Paths[0].GetBounds();
                         if (dbh.OutlinePath.PointCount == 5)
                         {
                             Rectangle rect = Rectangle.Round(a2);
@@ -237,7 +237,7 @@ internal partial class BlockLayout : IDisposable
                     // Multiply blending needs the pixels already drawn underneath. It is only
                     // possible when the destination bitmap d is supplied; otherwise the fill is
                     // drawn directly.
-                    if (d != null && a.Scheme.cgrc == PDFBlendModes.Multiply)
+                    if (d != null && a.Scheme.BlendMode == PDFBlendModes.Multiply)
                     {
                         RectangleF bounds = dbh.OutlinePath.GetBounds();
                         RectangleF rectangleF = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
@@ -304,11 +304,11 @@ internal partial class BlockLayout : IDisposable
                 // Line width is scaled by the render scale and by the average of the two matrix
                 // scale terms. For example, width 2, Scale 1.5 and terms 1 and 1 give a 3-pixel
                 // pen.
-                double num3 = (double)a.Scheme.apkp * this.Scale * (a.StartMatrix.Width + a.StartMatrix.Height) / 2.0;
+                double num3 = (double)a.Scheme.Weight * this.Scale * (a.StartMatrix.Width + a.StartMatrix.Height) / 2.0;
                 Pen pen = new Pen(color2, (float)num3);
                 // Cap style codes: 0 butt, 1 round, 2 projecting square. Any other value keeps the
                 // Pen defaults.
-                switch (a.Scheme.apkn)
+                switch (a.Scheme.Cap)
                 {
                 case 0:
                     pen.StartCap = LineCap.Flat;
@@ -326,16 +326,16 @@ internal partial class BlockLayout : IDisposable
                     pen.DashCap = DashCap.Flat;
                     break;
                 }
-                switch (a.Scheme.apko)
+                switch (a.Scheme.Join)
                 {
                 case 0:
                     // A miter limit of -1 means none was given, so plain Miter is used. Otherwise
                     // the limit is scaled by the average of ScaleX and ScaleY, and the joins are
                     // clipped.
-                    if (a.Scheme.apkl != -1.0)
+                    if (a.Scheme.Tolerance != -1.0)
                     {
                         pen.LineJoin = LineJoin.MiterClipped;
-                        pen.MiterLimit = (float)(a.Scheme.apkl * (this.ScaleX + this.ScaleY) / 2.0);
+                        pen.MiterLimit = (float)(a.Scheme.Tolerance * (this.ScaleX + this.ScaleY) / 2.0);
                     }
                     else
                     {
@@ -352,14 +352,14 @@ internal partial class BlockLayout : IDisposable
                     pen.StartCap = LineCap.Flat;
                     break;
                 }
-                // The last element of apkm is the dash phase and the rest is the dash array. A
+                // The last element of DashPattern is the dash phase and the rest is the dash array. A
                 // single element therefore means no dashes.
-                if (a.Scheme.apkm != null && a.Scheme.apkm.Length > 1)
+                if (a.Scheme.DashPattern != null && a.Scheme.DashPattern.Length > 1)
                 {
                     pen.DashStyle = DashStyle.Custom;
-                    float[] apkm = a.Scheme.apkm;
+                    float[] apkm = a.Scheme.DashPattern;
                     float[] array = new float[apkm.Length - 1];
-                    float num4 = (float)a.Scheme.apkp;
+                    float num4 = (float)a.Scheme.Weight;
                     // GDI+ measures dash lengths in multiples of the pen width, so each length is
                     // divided by the width. Widths under 0.6 use 0.511 instead, which avoids
                     // dividing by zero and keeps hairline dashes finite.
@@ -367,7 +367,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         num4 = 0.511f;
                     }
-                    // Example: apkm [3, 3, 0] with width 1 gives the pattern [3, 3] and offset 0.
+                    // Example: DashPattern [3, 3, 0] with width 1 gives the pattern [3, 3] and offset 0.
                     for (int e = 0; e < array.Length; e++)
                     {
                         array[e] = apkm[e] / num4;
@@ -663,7 +663,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         // Segments drawn under a clip path are skipped when PdfUtil.aorn gives a
                         // value under 1.0 for their bounds against any clip path.
-                        if (dbd.Scheme.apkc.Count > 0)
+                        if (dbd.Scheme.Paths.Count > 0)
                         {
                             bool flag = false;
                             BoundingBox cxm = PdfUtil.aovw(array);
@@ -677,7 +677,7 @@ internal partial class BlockLayout : IDisposable
                             {
                                 cxm.Width = 0.10000000149011612;
                             }
-                            foreach (System.Drawing.Drawing2D.GraphicsPath graphicsPath in dbd.Scheme.apkc)
+                            foreach (System.Drawing.Drawing2D.GraphicsPath graphicsPath in dbd.Scheme.Paths)
                             {
                                 if (PdfUtil.aorn(cxm.AsRectangleF, graphicsPath.GetBounds()) < 1.0)
                                 {
@@ -727,7 +727,7 @@ internal partial class BlockLayout : IDisposable
                                 cxm2.Tag = new object[]
                                 {
                                     dbd.Order,
-                                    dbd.Scheme.apkj,
+                                    dbd.Scheme.FillColor,
                                     dbd,
                                     false
                                 };
@@ -762,7 +762,7 @@ internal partial class BlockLayout : IDisposable
                                         cxm3.Tag = new object[]
                                         {
                                             dbd.Order,
-                                            dbd.Scheme.apkj,
+                                            dbd.Scheme.FillColor,
                                             dbd,
                                             false
                                         };
@@ -773,7 +773,7 @@ internal partial class BlockLayout : IDisposable
                                         cxm4.Tag = new object[]
                                         {
                                             dbd.Order,
-                                            dbd.Scheme.apkj,
+                                            dbd.Scheme.FillColor,
                                             dbd,
                                             false
                                         };
@@ -891,7 +891,7 @@ internal partial class BlockLayout : IDisposable
                     // Vertical pieces are joined when their left edges and widths match within 1,
                     // one ends within 1 of where the next starts, their colours are equal, and
                     // neither segment has clip paths.
-                    if (PdfUtil.aoql(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.aoql(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.aoql(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.aoql(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
                         cxm9 = cxm9.Merge(cxm10, false);
                     }
@@ -935,7 +935,7 @@ internal partial class BlockLayout : IDisposable
                     TextSegment currentSegment = (TextSegment)((object[])cxm13.Tag)[2];
                     // Same joining rule as for the vertical lines, applied along the x axis to
                     // horizontal rules.
-                    if (PdfUtil.aoql(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.aoql(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.aoql(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.aoql(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
                         cxm12 = cxm12.Merge(cxm13, false);
                     }

@@ -1069,7 +1069,7 @@ internal class ContentInterpreter
 					this.CurrentStyle.Paths.AddRange(state.GraphicsPaths.ToArray());
 					this.currentFont = state.apmi;
 					this.CurrentStyle.Description = state.Description;
-					this.CurrentStyle.apks = state.Offset;
+					this.CurrentStyle.Offset = state.Offset;
 					this.CurrentStyle.IsStroked = state.apng;
 					this.CurrentStyle.Weight = state.Weight;
 					this.CurrentStyle.IsVisible = state.IsVisible;
@@ -1081,7 +1081,7 @@ internal class ContentInterpreter
 					{
 						this.CurrentStyle.Label = null;
 					}
-					this.CurrentStyle.apke = state.apmy;
+					this.CurrentStyle.RenderMode = state.apmy;
 					this.CurrentStyle.IsFilled = state.IsFilled;
 					this.CurrentStyle.FillAlpha = state.apms;
 					this.CurrentStyle.StrokeAlpha = state.StrokeAlpha;

@@ -659,7 +659,7 @@ internal partial class PageContentReader
         if (state["/op"] != null)
             style.IsFilled = PdfUtil.aorb(state["/op"].ToLower(), "true");
         if (state["/OPM"] != null)
-            style.apke = PdfUtil.aopk(state["/OPM"]);
+            style.RenderMode = PdfUtil.aopk(state["/OPM"]);
         if (state["/CA"] != null)
             style.StrokeAlpha = PdfUtil.aoqo(state["/CA"]);
         if (state["/ca"] != null)
@@ -671,7 +671,7 @@ internal partial class PageContentReader
         if (state["/SA"] != null)
             style.IsStroked = PdfUtil.aorb(state["/SA"].ToLower(), "true");
         if (state["/SM"] != null)
-            style.apks = PdfUtil.aoqo(state["/SM"]);
+            style.Offset = PdfUtil.aoqo(state["/SM"]);
         if (state["/TR"] != null)
             style.Description = state["/TR"];
         if (state["/TR2"] != null)

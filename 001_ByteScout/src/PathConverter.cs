@@ -70,7 +70,7 @@ internal class PathConverter
                 // when the dash array is absent or is the single value 0.
                 if (hasSegments)
                 {
-                    if (!isReplay && (segment.Scheme.apkm == null || segment.Scheme.apkm.Length == 1 && segment.Scheme.apkm[0] == 0f))
+                    if (!isReplay && (segment.Scheme.DashPattern == null || segment.Scheme.DashPattern.Length == 1 && segment.Scheme.DashPattern[0] == 0f))
                     {
                         StringReader stringReader = new StringReader(subpath.ToString());
                         AppendOperators(ref segment, ref outlinePath, ref fillPath, true, ref stringReader, transform, current, subpathStart, true, yOffset, originX, originY, scaleX, scaleY, height);
@@ -211,11 +211,11 @@ internal class PathConverter
                 transform.TransformPoints(points);
                 PointD endPoint = new PointD((points[0].X - originX) * scaleX, (height - (points[0].Y - originY) + yOffset) * scaleY);
                 hasSegments = true;
-                // A zero-length line with a nonzero value in apkn is drawn as two tiny lines
+                // A zero-length line with a nonzero Cap is drawn as two tiny lines
                 // offset about 0.005 up and down. This gives the fill something to show where a
                 // point alone would vanish. Such lines are neither added to the outline nor
                 // recorded for replay.
-                if (current.X == endPoint.X && current.Y == endPoint.Y && segment.Scheme.apkn != 0)
+                if (current.X == endPoint.X && current.Y == endPoint.Y && segment.Scheme.Cap != 0)
                 {
                     PointD shifted = new PointD(current.X, current.Y);
                     shifted.Y -= 0.0049999998882412910;
