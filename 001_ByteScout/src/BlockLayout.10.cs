@@ -74,11 +74,11 @@ internal partial class BlockLayout : IDisposable
                                     if (nextChIndex != -1)
                                     {
                                         CellRenderItem currCh = LayoutRuns[currChIndex];
-                                        if (currCh.NextIndex > -1)
+                                        if (currCh.Index > -1)
                                         {
                                             currCh = ResolveNode(currCh);
                                         }
-                                        currCh.NextIndex = nextChIndex;
+                                        currCh.Index = nextChIndex;
                                         nextRow[z].Index = -1;
                                         processed = true;
                                     }
@@ -172,11 +172,11 @@ internal partial class BlockLayout : IDisposable
                                 else
                                 {
                                     CellRenderItem currCh = LayoutRuns[currChIndex];
-                                    if (currCh.NextIndex > -1)
+                                    if (currCh.Index > -1)
                                     {
                                         currCh = ResolveNode(currCh);
                                     }
-                                    currCh.NextIndex = nextChIndex;
+                                    currCh.Index = nextChIndex;
                                     nextRow[x].Index = -1;
                                     processed = true;
                                 }
@@ -297,7 +297,7 @@ internal partial class BlockLayout : IDisposable
                                 int index2 = (nextRow)[idx].Index;
                                 CellRenderItem chem1 = LayoutRuns[index1];
                                 chem1 = ResolveNode(chem1);
-                                chem1.NextIndex = index2;
+                                chem1.Index = index2;
                             }
                             nextRow.IsSorted = true;
                         }
@@ -324,15 +324,15 @@ internal partial class BlockLayout : IDisposable
         }
     }
     /// <summary>
-    /// Follows NextIndex links to the last run of the chain so new runs are always appended at its
+    /// Follows Index links to the last run of the chain so new runs are always appended at its
     /// end. A cycle in the links would never end this loop.
     /// </summary>
     private CellRenderItem ResolveNode(CellRenderItem a)
     {
         //Chain may be a > b > c>d
-        while (a.NextIndex > -1)
+        while (a.Index > -1)
         {
-            CellRenderItem b = LayoutRuns[a.NextIndex];
+            CellRenderItem b = LayoutRuns[a.Index];
             a = b;
         }
         return a;

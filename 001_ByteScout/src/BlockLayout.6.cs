@@ -327,7 +327,7 @@ internal partial class BlockLayout : IDisposable
                         run.Segment.EndMatrix = segment.EndMatrix.Clone();
                     }
                     // Grows both boxes to cover the merged segment. RenderingCell is offset and
-                    // scaled with Y flipped, so smaller means higher. PageBounds stays in page
+                    // scaled with Y flipped, so smaller means higher. SourceBox stays in page
                     // units with Y upward. The glyph scale is added on the side given by the text
                     // direction, except in the Alternate step mode.
                     double scale = segment.GetScale();
@@ -365,32 +365,32 @@ internal partial class BlockLayout : IDisposable
                     {
                         right += scale;
                     }
-                    if (right > run.PageBounds.Right)
+                    if (right > run.SourceBox.Right)
                     {
-                        run.PageBounds.Right = right;
+                        run.SourceBox.Right = right;
                     }
                     left = Math.Min(segment.StartMatrix.X, segment.EndMatrix.X);
-                    if (left < run.PageBounds.Left)
+                    if (left < run.SourceBox.Left)
                     {
-                        run.PageBounds.Left = left;
+                        run.SourceBox.Left = left;
                     }
                     bottom = Math.Min(segment.StartMatrix.Y, segment.EndMatrix.Y);
                     if (segment.IsVerticalText && shifted)
                     {
                         bottom += scale;
                     }
-                    if (bottom < run.PageBounds.Bottom)
+                    if (bottom < run.SourceBox.Bottom)
                     {
-                        run.PageBounds.Bottom = bottom;
+                        run.SourceBox.Bottom = bottom;
                     }
                     top = Math.Max(segment.StartMatrix.Y, segment.EndMatrix.Y);
                     if (!segment.IsVerticalText && shifted)
                     {
                         top += scale;
                     }
-                    if (top > run.PageBounds.Top)
+                    if (top > run.SourceBox.Top)
                     {
-                        run.PageBounds.Top = top;
+                        run.SourceBox.Top = top;
                     }
                 }
                 else
@@ -444,13 +444,13 @@ internal partial class BlockLayout : IDisposable
             while (position < sorted.Count)
             {
                 CellRenderItem other = sorted[position];
-                if (Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Bottom, OffsetY * 0.01)
-                    || PdfUtil.Truncate(item.PageBounds.Top) == PdfUtil.Truncate(other.PageBounds.Bottom))
+                if (Sign2.Negative == PdfUtil.Compare(item.SourceBox.Top, other.SourceBox.Bottom, OffsetY * 0.01)
+                    || PdfUtil.Truncate(item.SourceBox.Top) == PdfUtil.Truncate(other.SourceBox.Bottom))
                 {
                     position++;
                 }
                 else if (item.Segment.IsText && item.Segment.index != -1 && other.Segment.IsText && other.Segment.index != -1
-                         && Sign2.Negative == PdfUtil.Compare(item.PageBounds.Top, other.PageBounds.Top, OffsetY * 0.01))
+                         && Sign2.Negative == PdfUtil.Compare(item.SourceBox.Top, other.SourceBox.Top, OffsetY * 0.01))
                 {
                     position++;
                 }
@@ -458,7 +458,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     // Stops at the first run this one is not entirely below, so equal runs keep
                     // their input order.
-                    if (Sign2.Negative != PdfUtil.Compare(item.PageBounds.Bottom, other.PageBounds.Top, OffsetY * 0.01))
+                    if (Sign2.Negative != PdfUtil.Compare(item.SourceBox.Bottom, other.SourceBox.Top, OffsetY * 0.01))
                     {
                         break;
                     }
@@ -629,12 +629,12 @@ internal partial class BlockLayout : IDisposable
     }
 
     /// <summary>
-    /// For a chained run, the texts along NextIndex are joined with single spaces, or with
+    /// For a chained run, the texts along Index are joined with single spaces, or with
     /// WordSeparator when Enabled is off. No space is added before a final lone letter.
     /// </summary>
     public string BuildLineText(CellRenderItem run, bool format, bool clip)
     {
-        if (run != null && run.NextIndex > -1)
+        if (run != null && run.Index > -1)
         {
             StringBuilder builder = new StringBuilder();
             while (run != null)
@@ -655,7 +655,7 @@ internal partial class BlockLayout : IDisposable
                             {
                                 addSpace = true;
                             }
-                            if (addSpace && run.NextIndex == -1 && text.Length == 1 && char.IsLetter(text[0]))
+                            if (addSpace && run.Index == -1 && text.Length == 1 && char.IsLetter(text[0]))
                             {
                                 addSpace = false;
                             }
@@ -671,11 +671,11 @@ internal partial class BlockLayout : IDisposable
                     }
                     builder.Append(text);
                 }
-                if (run.NextIndex <= -1)
+                if (run.Index <= -1)
                 {
                     break;
                 }
-                run = NodeAtOffset(run.NextIndex, 0);
+                run = NodeAtOffset(run.Index, 0);
             }
             return builder.ToString();
         }
@@ -723,7 +723,7 @@ internal partial class BlockLayout : IDisposable
         CellRenderItem run = NodeAtOffset(index, offset);
         if (run != null)
         {
-            return run.PageBounds;
+            return run.SourceBox;
         }
         return null;
     }
@@ -899,7 +899,7 @@ internal partial class BlockLayout : IDisposable
     }
 
     /// <summary>
-    /// Returns the widest rendering cell along the NextIndex chain starting at run, or 0 for null.
+    /// Returns the widest rendering cell along the Index chain starting at run, or 0 for null.
     /// </summary>
     public double GetChainValue(CellRenderItem run)
     {
@@ -908,9 +908,9 @@ internal partial class BlockLayout : IDisposable
             return 0d;
         }
         double widest = run.RenderingCell.Width;
-        while (run.NextIndex > -1)
+        while (run.Index > -1)
         {
-            run = LayoutRuns[run.NextIndex];
+            run = LayoutRuns[run.Index];
             if (run.RenderingCell.Width > widest)
             {
                 widest = run.RenderingCell.Width;

@@ -515,11 +515,11 @@ internal partial class BlockLayout : IDisposable
 					// The first item's indent is counted in units of its own minimum width, and
 					// later items in the row reuse that width. A left of 40 with a clip of 0 and a
 					// width of 4 gives 10 spaces.
-					spaces = (int)Math.Round((item.Bounds.Left - ClipLeft) / charWidth);
+					spaces = (int)Math.Round((item.SourceBox.Left - ClipLeft) / charWidth);
 				}
 				else
 				{
-					spaces = (int)Math.Round(Math.Abs(item.Bounds.Left - last.Bounds.Right) / charWidth);
+					spaces = (int)Math.Round(Math.Abs(item.SourceBox.Left - last.SourceBox.Right) / charWidth);
 				}
 
 				// Two non-space texts that touch still get one separating space.
