@@ -566,7 +566,7 @@ internal partial class BlockLayout : IDisposable
 
     public TextBlock GetClippedLines()
     {
-        var mwt = CollectLines(false, false, false, null);
+        var mwt = ExtractElements(false, false, false, null);
         TextBlock res = new TextBlock();
         for (int i = 0; i < mwt.Count; i++)
         {

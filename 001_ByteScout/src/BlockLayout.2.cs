@@ -643,25 +643,25 @@ internal partial class BlockLayout : IDisposable
 	}
 
 	/// <summary>
-	/// Builds the page's element list once and caches it in aqns; later calls reuse the cached list
+	/// Builds the page's element list once and caches it in currentItems; later calls reuse the cached list
 	/// and only re-run the widget, recognition and layer steps.
 	/// </summary>
 	internal List<TextSegment> ExtractElements(bool includeText, bool includeImages, bool includeVectors, ContentInterpreter interpreter = null)
 	{
 		#region Elements
 
-		// For FieldKind Code4, or when the document toggle anmz is On, the content stream is not
+		// For FieldKind Code4, or when the document is a raster image, the content stream is not
 		// parsed and the list is reset to empty.
 		if (FieldKind == ErrorCode2.Code4 || Document.ImageMode == Toggle.Enabled)
 		{
-			if (aqns != null)
+			if (currentItems != null)
 			{
-				aqns.Clear();
-				aqns = null;
+				currentItems.Clear();
+				currentItems = null;
 			}
-			aqns = new List<TextSegment>();
+			currentItems = new List<TextSegment>();
 		}
-		else if (aqns == null)
+		else if (currentItems == null)
 		{
 			PageContentReader reader = new PageContentReader(ResourceTag, includeText, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight,
 				BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, useCompression);
@@ -676,19 +676,19 @@ internal partial class BlockLayout : IDisposable
 				FieldKind == ErrorCode2.Code8 || FieldKind == ErrorCode2.Code9 || FieldKind ==
 				ErrorCode2.Code2 || FieldKind == ErrorCode2.Code3 || FieldKind == ErrorCode2.Code10 ||
 				FieldKind == ErrorCode2.Code11;
-			aqns = reader.ParseContent(ref PageDictionary, ref Document, true, !(textOnly), new PageContentReader.FormXObjectHandler(HandleFormXObject), interpreter);
+			currentItems = reader.ParseContent(ref PageDictionary, ref Document, true, !(textOnly), new PageContentReader.FormXObjectHandler(HandleFormXObject), interpreter);
 
 			// In these modes, non-text segments that are neither floating nor flagged aprr are
 			// dropped. The loop runs backwards so RemoveAt does not shift indices still to be
 			// visited.
 			if (FieldKind == ErrorCode2.Code3 || FieldKind == ErrorCode2.Code10 || FieldKind == ErrorCode2.Code5 || FieldKind == ErrorCode2.Code7 || FieldKind == ErrorCode2.Code8 || FieldKind == ErrorCode2.Code9)
 			{
-				for (int i = aqns.Count - 1; i >= 0; i--)
+				for (int i = currentItems.Count - 1; i >= 0; i--)
 				{
-					TextSegment segment = aqns[i];
+					TextSegment segment = currentItems[i];
 					if (!segment.IsText && !segment.IsFloating && !segment.IsImage)
 					{
-						aqns.RemoveAt(i);
+						currentItems.RemoveAt(i);
 					}
 				}
 			}
@@ -698,9 +698,9 @@ internal partial class BlockLayout : IDisposable
 			// ASCII bytes first.
 			if (CodePage != 28591)
 			{
-				for (int i = aqns.Count - 1; i >= 0; i--)
+				for (int i = currentItems.Count - 1; i >= 0; i--)
 				{
-					TextSegment segment = aqns[i];
+					TextSegment segment = currentItems[i];
 					if (!segment.IsText && !segment.IsFloating && !segment.IsImage)
 					{
 						if (segment.IsControl)
@@ -718,12 +718,12 @@ internal partial class BlockLayout : IDisposable
 		#endregion
 		#region Output analysis
 
-		// Widgets are appended after parsing, so they are added again on every call even when aqns
+		// Widgets are appended after parsing, so they are added again on every call even when currentItems
 		// came from the cache.
 		List<TextSegment> widgets = CollectWidgets(Annotations);
 		if (widgets != null)
 		{
-			aqns.AddRange(widgets);
+			currentItems.AddRange(widgets);
 			widgets.Clear();
 			widgets = null;
 		}
@@ -794,21 +794,21 @@ internal partial class BlockLayout : IDisposable
 			{
 				// Recognized items are numbered to continue after the parsed elements. With 40
 				// parsed segments, the first recognized item gets aprx 40.
-				int nextIndex = aqns.Count;
+				int nextIndex = currentItems.Count;
 				for (int i = 0; i < pendingItems.Count; i++)
 				{
 					pendingItems[i].Order = nextIndex++;
 				}
 
 				// With no sampling the recognized items are shared by reference. Otherwise copies
-				// are added, so later edits to aqns leave pendingItems untouched.
+				// are added, so later edits to currentItems leave pendingItems untouched.
 				if (AppendMode == Sampling.None)
-					aqns.AddRange(pendingItems);
+					currentItems.AddRange(pendingItems);
 				else
 				{
 					for (int i = 0; i < pendingItems.Count; i++)
 					{
-						aqns.Add(pendingItems[i].Duplicate());
+						currentItems.Add(pendingItems[i].Duplicate());
 					}
 				}
 			}
@@ -823,12 +823,12 @@ internal partial class BlockLayout : IDisposable
 		{
 			// Segments rejected by the layer rules are removed, walking backwards so indices stay
 			// valid.
-			for (int i = aqns.Count - 1; i >= 0; i--)
+			for (int i = currentItems.Count - 1; i >= 0; i--)
 			{
-				TextSegment segment = aqns[i];
+				TextSegment segment = currentItems[i];
 				if (!ApplyRules(segment))
 				{
-					aqns.RemoveAt(i);
+					currentItems.RemoveAt(i);
 					segment = null;
 				}
 			}
@@ -836,7 +836,7 @@ internal partial class BlockLayout : IDisposable
 
 		#endregion
 
-		return aqns;
+		return currentItems;
 	}
 
 	#endregion Methods

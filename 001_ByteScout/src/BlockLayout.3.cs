@@ -156,7 +156,7 @@ internal partial class BlockLayout : IDisposable
                         }
 
                         string normalRef = appearance["/N"];
-                        foreach (var segments in this.aqqr(normalRef, ""))
+                        foreach (var segments in this.CollectXObjectElements(normalRef, ""))
                         {
                             foreach (TextSegment segment in segments)
                             {
@@ -235,7 +235,7 @@ internal partial class BlockLayout : IDisposable
                 }
 
                 string stampNormalRef = stampAppearance["/N"];
-                foreach (var segments in this.aqqr(stampNormalRef, ""))
+                foreach (var segments in this.CollectXObjectElements(stampNormalRef, ""))
                 {
                     // When /Rect is present, element 2 is written into the X scale and element 3
                     // into the Y scale. The segment is added, and then the outer loop skips the
@@ -453,7 +453,7 @@ internal partial class BlockLayout : IDisposable
 
         MemoryStream memoryStream = new MemoryStream(PdfFilterDecoder.DecodeStreamData(contentStream, this.Document));
         List<TextSegment> result = reader.ParseOperators(ref memoryStream, ref fonts, ref interpreter, ref streams, ref resolvedStreams, ref colorSpaceNames, ref this.Document, true, false,
-            new PageContentReader.FormXObjectHandler(aqrt), null);
+            new PageContentReader.FormXObjectHandler(HandleFormXObject), null);
         // Buffers and collections are released as soon as the result is built, because this can
         // run once for every stamp on the page.
         memoryStream.Close();
@@ -608,7 +608,7 @@ internal partial class BlockLayout : IDisposable
                 }
             }
 
-            appearanceSegments = this.aqqq(widget["/AP"], stateNames.ToString());
+            appearanceSegments = this.GetXObjectElements(widget["/AP"], stateNames.ToString());
             // A button with no rendered appearance reports an empty value.
             if (appearanceSegments == null || appearanceSegments.Count == 0)
             {
@@ -617,7 +617,7 @@ internal partial class BlockLayout : IDisposable
         }
         else if (kind == Step.TextBox)
         {
-            appearanceSegments = this.aqqq(widget["/AP"], "");
+            appearanceSegments = this.GetXObjectElements(widget["/AP"], "");
         }
         else if (kind == Step.Signature)
         {
@@ -994,9 +994,9 @@ internal partial class BlockLayout : IDisposable
         }
 
         List<TextSegment> list = null;
-        if (this.aqns != null)
+        if (this.currentItems != null)
         {
-            list = this.aqns;
+            list = this.currentItems;
         }
 
         if (list == null)
@@ -1014,7 +1014,7 @@ internal partial class BlockLayout : IDisposable
             {
                 bool grouped = this.GroupMode == Interpolation.Linear;
                 list = reader.ParseContent(ref this.PageDictionary,
-                    ref this.Document, true, grouped, new PageContentReader.FormXObjectHandler(aqrt), null);
+                    ref this.Document, true, grouped, new PageContentReader.FormXObjectHandler(HandleFormXObject), null);
             }
         }
 

@@ -49,7 +49,7 @@ internal partial class BlockLayout : IDisposable
         }
 
 
-        List<TextSegment> lst_all = aqru(includeAll, sortItems, splitWords, null);
+        List<TextSegment> lst_all = ExtractElements(includeAll, sortItems, splitWords, null);
 
         if (!SkipAnalysis)
         {
@@ -353,11 +353,11 @@ internal partial class BlockLayout : IDisposable
         }
 
         // The source lists are released here. Nothing after this point can read them, and
-        // SourceItems is null until the next fetch.
-        SourceItems.Clear();
+        // currentItems is null until the next fetch.
+        currentItems.Clear();
         lst_all.Clear();
         lst_all = null;
-        SourceItems = null;
+        currentItems = null;
 
         if (!SkipAnalysis && RemoveOverlaps)
         {
@@ -634,7 +634,7 @@ internal partial class BlockLayout : IDisposable
             }
         }
 
-        List<TextSegment> lst_all = aqru(includeAll, sortItems, splitWords, null);
+        List<TextSegment> lst_all = ExtractElements(includeAll, sortItems, splitWords, null);
 
         if (!SkipAnalysis)
         {
@@ -854,10 +854,10 @@ internal partial class BlockLayout : IDisposable
             }
         }
 
-        SourceItems.Clear();
+        currentItems.Clear();
         lst_all.Clear();
         lst_all = null;
-        SourceItems = null;
+        currentItems = null;
 
         if (!SkipAnalysis)
         {

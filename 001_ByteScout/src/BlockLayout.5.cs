@@ -364,7 +364,7 @@ partial class BlockLayout : IDisposable
 
             if (overlaps)
             {
-                if (!ApplyScale & mergeable)
+                if (!SkipAnalysis & mergeable)
                 {
                     double width = current.GetScaledWidth();
                     double averageAdvance = current.GetAverageAdvance();
@@ -975,7 +975,7 @@ partial class BlockLayout : IDisposable
                 bounds.Top -= scale;
         }
 
-        if (ApplyScale)
+        if (SkipAnalysis)
         {
             bounds.Right *= ScaleX;
             bounds.Left *= ScaleX;

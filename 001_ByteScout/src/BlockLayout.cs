@@ -15,6 +15,10 @@ internal partial class BlockLayout : System.IDisposable
 
 	private bool UseRawValues;
 
+	// Set, the text layout skips its analysis steps (bands, word splitting, overlaps) and item
+	// bounds are scaled to output units.
+	internal bool SkipAnalysis;
+
 	public ErrorCode2 FieldKind;
 
 	public Sampling AppendMode;
@@ -1213,7 +1217,7 @@ internal partial class BlockLayout : System.IDisposable
 		foreach (DictionaryEntry item in val)
 		{
 			string stream = val[(string)item.Key];
-			List<List<TextSegment>> list = ParseAppearanceStream(stream, č);
+			List<List<TextSegment>> list = CollectXObjectElements(stream, č);
 			bool found = false;
 			foreach (List<TextSegment> segments in list)
 			{
