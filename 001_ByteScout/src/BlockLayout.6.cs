@@ -331,7 +331,7 @@ internal partial class BlockLayout : IDisposable
                     // units with Y upward. The glyph scale is added on the side given by the text
                     // direction, except in the Alternate step mode.
                     double scale = segment.GetScale();
-                    bool shifted = segment.StepMode != Step.Alternate;
+                    bool shifted = segment.ControlKind != Step.Alternate;
                     double right = (Math.Max(segment.StartMatrix.X, segment.EndMatrix.X) - BoxLeft) * ScaleX;
                     if (segment.IsVerticalText && shifted)
                     {

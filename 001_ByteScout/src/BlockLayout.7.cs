@@ -244,7 +244,7 @@ internal partial class BlockLayout : IDisposable
 
 	public Color GetItemFillColor(CellRenderItem item)
 	{
-		return item.Segment.BackgroundColor;
+		return item.Segment.FillColor;
 	}
 
 	#endregion
