@@ -324,7 +324,7 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
             throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString("", 63736), ResourceStrings.DecodeString("", 59405));
         using (var currentPage = PdfPageRenderer.CreateForPage2(page, this.spineDocument, PdfUtil.ImageType.png))
         {
-            var imageSize = currentPage.GetPageDimensions(cropped);
+            var imageSize = currentPage.GetPageRectangle(cropped);
             return new RectangleF(0f, 0f, (float)Math.Round(imageSize.Width, 2), (float)Math.Round(imageSize.Height, 2));
         }
     }

@@ -552,7 +552,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 		{
 			throw new ArgumentOutOfRangeException("pageNumber", "The page number is not valid.");
 		}
-		RectangleF rectangleF = this.Pages2[pageNumber].GetBounds(actualSize);
+		RectangleF rectangleF = this.Pages2[pageNumber].GetPageRectangle(actualSize);
 		return new RectangleF(0f, 0f, (float)Math.Round((double)rectangleF.Width, 2), (float)Math.Round((double)rectangleF.Height, 2));
 	}
 
@@ -621,7 +621,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 		{
 			if (extractAreaRect != System.Drawing.Rectangle.Empty)
 			{
-				page.SetClip(extractAreaRect.Left, extractAreaRect.Top, extractAreaRect.Width, extractAreaRect.Height);
+				page.SetClipRegion(extractAreaRect.Left, extractAreaRect.Top, extractAreaRect.Width, extractAreaRect.Height);
 			}
 			else
 			{
@@ -762,7 +762,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 		BlockLayout page = this.Pages2[pageIndex];
 		page.ContextId = pageIndex;
 		this.OnPagePrepared(page);
-		page.IsCached = false;
+		page.IsRefreshed = false;
 		if (this.ApplyAreaToPage(page, this.ExtractionArea))
 		{
 			page.FilterByClip = true;
@@ -774,7 +774,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 	internal CellPlacement FindAnnotationAt(int pageNumber, PointF point)
 	{
 		BlockLayout page = this.Pages2[pageNumber];
-		List<TextSegment> list = page.GetSegments(true, true, false, null);
+		List<TextSegment> list = page.ExtractElements(true, true, false, null);
 		PointF pointF = new PointF((float)((double)point.X + page.BoxLeft), (float)((double)page.RotatedHeight - (double)point.Y + page.BoxHeight));
 		foreach (TextSegment current in list)
 		{
@@ -794,7 +794,7 @@ internal abstract partial class PdfExtractorBase : ExtractorBase, IDisposable, I
 	{
 		List<CellPlacement> list = new List<CellPlacement>();
 		BlockLayout page = this.Pages2[pageNumber];
-		List<TextSegment> list2 = page.GetSegments(true, true, false, null);
+		List<TextSegment> list2 = page.ExtractElements(true, true, false, null);
 		RectangleF rectangleF = new RectangleF((float)((double)rectangle.X + page.BoxLeft), (float)((double)page.RotatedHeight - (double)rectangle.Y - (double)rectangle.Height + page.BoxHeight), rectangle.Width, rectangle.Height);
 		foreach (TextSegment current in list2)
 		{
