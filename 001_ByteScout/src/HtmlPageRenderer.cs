@@ -415,7 +415,7 @@ internal class HtmlPageRenderer : BlockLayout
 		return result;
 	}
 
-	private void DrawElementImage(TextSegment element, ref Graphics graphics, ref object state)
+	protected void DrawElementImage(TextSegment element, ref Graphics graphics, ref object state)
 	{
 		DrawElementImage(element, ref graphics, false, default(Rectangle), ref state);
 	}
