@@ -59,11 +59,11 @@ internal partial class BlockLayout : IDisposable
 				else
 					resources = new PdfDictionary(xObject["/Resources"]);
 				if (resources["/ExtGState"] != null)
-					interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref Document);
+					interpreter.GraphicsStates = PdfUtil.aopa(resources["/ExtGState"], ref Document);
 				if (resources["/Pattern"] != null)
-					interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref Document);
+					interpreter.Patterns = PdfUtil.aopa(resources["/Pattern"], ref Document);
 				if (resources["/Shading"] != null)
-					interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref Document);
+					interpreter.Shadings = PdfUtil.aopa(resources["/Shading"], ref Document);
 			}
 			List<StreamObject> extraStreams = new List<StreamObject>();
 			List<StreamObject> resourceStreams = new List<StreamObject>();
@@ -608,17 +608,17 @@ internal partial class BlockLayout : IDisposable
 			segments.AddRange(extracted.ToArray());
 
 		//apply group attributes
-		if (interpreter.apog.apkb != null && interpreter.apog.apkb.ToLower() != "/none")
+		if (interpreter.CurrentStyle.Label != null && interpreter.CurrentStyle.Label.ToLower() != "/none")
 		{
 			int maskNumber = 0;
 			PdfDictionary mask = null;
-			if (PdfUtil.aope(interpreter.apog.apkb, out maskNumber))
+			if (PdfUtil.aope(interpreter.CurrentStyle.Label, out maskNumber))
 			{
 				mask = document.GetObject(maskNumber);
 			}
 			else
 			{
-				mask = new PdfDictionary(interpreter.apog.apkb);
+				mask = new PdfDictionary(interpreter.CurrentStyle.Label);
 			}
 			if (PdfUtil.aope(mask["/G"], out maskNumber))
 			{

@@ -418,17 +418,17 @@ internal partial class BlockLayout : IDisposable
 
             if (resources["/ExtGState"] != null)
             {
-                interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref this.Document);
+                interpreter.GraphicsStates = PdfUtil.aopa(resources["/ExtGState"], ref this.Document);
             }
 
             if (resources["/Pattern"] != null)
             {
-                interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref this.Document);
+                interpreter.Patterns = PdfUtil.aopa(resources["/Pattern"], ref this.Document);
             }
 
             if (resources["/Shading"] != null)
             {
-                interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref this.Document);
+                interpreter.Shadings = PdfUtil.aopa(resources["/Shading"], ref this.Document);
             }
         }
 

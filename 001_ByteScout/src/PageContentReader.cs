@@ -552,8 +552,8 @@ internal partial class PageContentReader
                 interpreter.SetCurrentMatrix(matrix);
             if (parent != null)
             {
-                interpreter.apog = parent.apog;
-                interpreter.apod = parent.apod;
+                interpreter.CurrentStyle = parent.CurrentStyle;
+                interpreter.GraphicsStates = parent.GraphicsStates;
             }
             if (page["/Resources"] != null)
             {
@@ -573,11 +573,11 @@ internal partial class PageContentReader
                 else
                     resources = new PdfDictionary(page["/Resources"]);
                 if (resources["/ExtGState"] != null)
-                    interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                    interpreter.GraphicsStates = PdfUtil.aopa(resources["/ExtGState"], ref document);
                 if (resources["/Pattern"] != null)
-                    interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                    interpreter.Patterns = PdfUtil.aopa(resources["/Pattern"], ref document);
                 if (resources["/Shading"] != null)
-                    interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                    interpreter.Shadings = PdfUtil.aopa(resources["/Shading"], ref document);
             }
             else if (page["/Parent"] != null)
             {
@@ -601,22 +601,22 @@ internal partial class PageContentReader
                     else
                         resources = new PdfDictionary(parentDictionary["/Resources"]);
                     if (resources["/ExtGState"] != null)
-                        interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                        interpreter.GraphicsStates = PdfUtil.aopa(resources["/ExtGState"], ref document);
                     if (resources["/Pattern"] != null)
-                        interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                        interpreter.Patterns = PdfUtil.aopa(resources["/Pattern"], ref document);
                     if (resources["/Shading"] != null)
-                        interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                        interpreter.Shadings = PdfUtil.aopa(resources["/Shading"], ref document);
                 }
             }
             if (strokeColor != null)
-                interpreter.apog.StrokeColor = (Color) strokeColor;
+                interpreter.CurrentStyle.StrokeColor = (Color) strokeColor;
             if (fillColor != null)
-                interpreter.apog.FillColor = (Color) fillColor;
+                interpreter.CurrentStyle.FillColor = (Color) fillColor;
             if (this.RootContext != null)
             {
-                if (interpreter.apod == null)
+                if (interpreter.GraphicsStates == null)
                 {
-                    interpreter.apod = this.RootContext.apod;
+                    interpreter.GraphicsStates = this.RootContext.GraphicsStates;
                 }
             }
             else
@@ -736,7 +736,7 @@ internal partial class PageContentReader
                 {
                     hasInlineImage = false;
                     this.inlineImageCount += 1;
-                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.FileName + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.apog.Clone());
+                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.FileName + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.CurrentStyle.Clone());
                     imageSegment.Order = list.Count;
                     AddItem(list, imageSegment);
                     item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
@@ -791,9 +791,9 @@ internal partial class PageContentReader
                         if (s == "/Pattern")
                         {
                             if (item.Kind == ItemKind.FillColorSpace)
-                                interpreter.apog.ColorSpace = s;
+                                interpreter.CurrentStyle.ColorSpace = s;
                             else
-                                interpreter.apog.ColorSpaceName = s;
+                                interpreter.CurrentStyle.ColorSpaceName = s;
                         }
                         else
                         {
@@ -807,12 +807,12 @@ internal partial class PageContentReader
 
                                     if (item.Kind == ItemKind.FillColorSpace)
                                     {
-                                        interpreter.apog.ColorSpace = spaceOut;
+                                        interpreter.CurrentStyle.ColorSpace = spaceOut;
                                         break;
                                     }
                                     else
                                     {
-                                        interpreter.apog.ColorSpaceName = spaceOut;
+                                        interpreter.CurrentStyle.ColorSpaceName = spaceOut;
                                         break;
                                     }
                                 }
@@ -856,9 +856,9 @@ internal partial class PageContentReader
                                 if (s == "/Pattern")
                                 {
                                     if (item.Kind == ItemKind.FillColorSpace)
-                                        interpreter.apog.ColorSpace = s;
+                                        interpreter.CurrentStyle.ColorSpace = s;
                                     else
-                                        interpreter.apog.ColorSpaceName = s;
+                                        interpreter.CurrentStyle.ColorSpaceName = s;
                                 }
                                 else
                                 {
@@ -869,12 +869,12 @@ internal partial class PageContentReader
                                             string spaceOut = PdfUtil.aopr(index.Substring(s.Length));
                                             if (item.Kind == ItemKind.FillColorSpace)
                                             {
-                                                interpreter.apog.ColorSpace = spaceOut;
+                                                interpreter.CurrentStyle.ColorSpace = spaceOut;
                                                 break;
                                             }
                                             else
                                             {
-                                                interpreter.apog.ColorSpaceName = spaceOut;
+                                                interpreter.CurrentStyle.ColorSpaceName = spaceOut;
                                                 break;
                                             }
                                         }
@@ -1051,7 +1051,7 @@ internal partial class PageContentReader
                 {
                     if (formHandler != null)
                     {
-                        GraphicsStyle style = interpreter.apog.Clone();
+                        GraphicsStyle style = interpreter.CurrentStyle.Clone();
                         TextSegment[] dArray;
                         this.activeForms.Add(form.Generation);
                         try
@@ -1083,8 +1083,8 @@ internal partial class PageContentReader
                     if (dictionary == null)
                         dictionary = this.fonts;
                     ContentInterpreter spaNew = new ContentInterpreter(ref document, this.contentName, dictionary, this.rotation, this.pageWidth, this.pageHeight, this.offsetX, this.offsetY, this.left, this.bottom, this.right, this.top, this.zoomX, this.zoomY, extended);
-                    spaNew.apof = interpreter.apof;
-                    spaNew.apog = interpreter.apog.Clone();
+                    spaNew.Patterns = interpreter.Patterns;
+                    spaNew.CurrentStyle = interpreter.CurrentStyle.Clone();
                     PdfDictionary stream;
                     if (form.Dictionary["/Resources"] != null)
                     {
@@ -1102,11 +1102,11 @@ internal partial class PageContentReader
                         else
                             resources = new PdfDictionary(form.Dictionary["/Resources"]);
                         if (resources["/ExtGState"] != null)
-                            spaNew.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                            spaNew.GraphicsStates = PdfUtil.aopa(resources["/ExtGState"], ref document);
                         if (resources["/Pattern"] != null)
-                            spaNew.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                            spaNew.Patterns = PdfUtil.aopa(resources["/Pattern"], ref document);
                         if (resources["/Shading"] != null)
-                            spaNew.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                            spaNew.Shadings = PdfUtil.aopa(resources["/Shading"], ref document);
                     }
                     if (form.Dictionary["/Matrix"] != null)
                     {
@@ -1169,7 +1169,7 @@ internal partial class PageContentReader
             {
                 if (image.Comment.Trim() == str)
                 {
-                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.apoc.apww(), interpreter.apog.Clone());
+                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.apoc.apww(), interpreter.CurrentStyle.Clone());
                     if (span != null)
                     {
                         for (int index = 0; index < span.Count; ++index)
@@ -1189,7 +1189,7 @@ internal partial class PageContentReader
                         if (PdfUtil.aope(image.Dictionary["/Mask"], out maskNumber))
                         {
                             StreamObject mask = document.GetStreamByNumber(maskNumber);
-                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.apog.Clone()));
+                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.CurrentStyle.Clone()));
                             return;
                         }
                         else
