@@ -435,7 +435,7 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
 
         if (needFilterRectangle)
         {
-            context.SetClip(rectangle.Left,
+            context.SetClipRegion(rectangle.Left,
                           rectangle.Top,
                           rectangle.Width,
                           rectangle.Height);

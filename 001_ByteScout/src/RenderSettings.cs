@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
+using System.Drawing;
 using Bytescout.PDFRenderer;
 
 internal class RenderSettings : RenderOptionsBase

@@ -1,0 +1,29 @@
+/// <summary>
+/// Root of the render settings (RenderSettings). Nothing in the library calls through it; the
+/// settings live on RenderSettings.
+/// </summary>
+internal abstract class RenderOptionsBase
+{
+}
+
+/// <summary>
+/// A document that writes its pages as images (PdfDocument3 and its page exporter). Nothing in the
+/// library calls through this interface.
+/// </summary>
+internal interface IImageWriter
+{
+}
+
+/// <summary>
+/// A document that exports its pages. Nothing in the library calls through this interface.
+/// </summary>
+internal interface IPageExporter
+{
+}
+
+/// <summary>
+/// An opened document of the renderer. Nothing in the library calls through this interface.
+/// </summary>
+internal interface IDocument
+{
+}
