@@ -173,7 +173,7 @@ internal class HtmlPageRenderer : BlockLayout
 			{
 				object state = bitmap;
 				RenderVectorImage(element, true, ref state, element.index, ref canvas);
-				element.RenderState = state;
+				element.Tag = state;
 				return "";
 			}
 			if (DownscaleImages)
@@ -449,7 +449,7 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			bitmap = state as Bitmap;
 		}
-		else if (element.HasPicture)
+		else if (element.IsImage)
 		{
 			bitmap = element.Picture;
 		}
@@ -898,7 +898,7 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					object state = null;
 					RenderVectorImage(item, true, ref state, item.ObjectNumber, ref canvas);
-					item.RenderState = state;
+					item.Tag = state;
 					pending = item;
 				}
 				else if ((!item.HasFixedArt || !pageOffsets.Contains(item.ObjectNumber)) && (item.HasFixedArt || !pageIndexes.Contains(item.index)) && SaveElementImage(item, ref canvas) != "")
@@ -911,16 +911,16 @@ internal class HtmlPageRenderer : BlockLayout
 					{
 						pageIndexes.Add(item.index);
 					}
-					item.Text = BuildImageMarkup(item, item.RenderState);
+					item.Text = BuildImageMarkup(item, item.Tag);
 					text += item.Text;
 				}
 			}
 			else if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
-				pending.RenderState = null;
-				if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+				pending.Tag = null;
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 				{
-					pending.Text = BuildImageMarkup(pending, pending.RenderState);
+					pending.Text = BuildImageMarkup(pending, pending.Tag);
 					text += pending.Text;
 				}
 				pending = null;
@@ -934,10 +934,10 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		if (pending != null)
 		{
-			pending.RenderState = null;
-			if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+			pending.Tag = null;
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 			{
-				pending.Text = BuildImageMarkup(pending, pending.RenderState);
+				pending.Text = BuildImageMarkup(pending, pending.Tag);
 				text += pending.Text;
 			}
 		}
@@ -1531,15 +1531,15 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					object state = null;
 					RenderVectorImage(segment, true, ref state, segment.ObjectNumber, ref canvas);
-					segment.RenderState = state;
+					segment.Tag = state;
 					pending = segment;
 				}
 				continue;
 			}
 			if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
-				pending.RenderState = null;
-				if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+				pending.Tag = null;
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 				{
 					vectors.Add(pending);
 				}
@@ -1623,8 +1623,8 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		if (pending != null)
 		{
-			pending.RenderState = null;
-			if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+			pending.Tag = null;
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 			{
 				vectors.Add(pending);
 			}
@@ -1661,7 +1661,7 @@ internal class HtmlPageRenderer : BlockLayout
 			for (int m = 0; m < images.Count; m++)
 			{
 				KeyValuePair<TextSegment, string> image = images[m];
-				stringBuilder.Append(BuildImageMarkup(image.Key, image.Key.RenderState, image.Value));
+				stringBuilder.Append(BuildImageMarkup(image.Key, image.Key.Tag, image.Value));
 			}
 		}
 		if (HasBlendMode)
@@ -1669,7 +1669,7 @@ internal class HtmlPageRenderer : BlockLayout
 			for (int n = 0; n < vectors.Count; n++)
 			{
 				TextSegment vector = vectors[n];
-				stringBuilder.Append(BuildImageMarkup(vector, vector.RenderState));
+				stringBuilder.Append(BuildImageMarkup(vector, vector.Tag));
 			}
 		}
 		PdfUtil.DisposeBitmap(ref canvas);
@@ -1964,7 +1964,7 @@ internal class HtmlPageRenderer : BlockLayout
 						string path = SaveElementImage(copy, ref canvas);
 						if (path != "")
 						{
-							copy.Text = BuildImageMarkup(copy, copy.RenderState, path);
+							copy.Text = BuildImageMarkup(copy, copy.Tag, path);
 							builder.Append(copy.Text);
 						}
 					}
