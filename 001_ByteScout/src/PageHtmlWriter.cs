@@ -138,7 +138,7 @@ class PageHtmlWriter : BlockLayout {
         }
         // The mask is applied after scaling and flipping, so it has to match the final bitmap
         // size.
-        ImageLoader.ApplyMask(stream.Dictionary, Document, ref bitmap, segment);
+        ImageLoader.ApplyImageMask(stream.Dictionary, Document, ref bitmap, segment);
         string path;
         // The extension is the enum member's name, so the name and the saved format must stay in
         // step. Any other ImageType value saves nothing.

@@ -46,7 +46,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         System.Drawing.Bitmap b = null;
         try
         {
-            b = ImageLoader.arpw(image, Document);
+            b = ImageLoader.LoadBitmap(image, Document);
         }
         catch { }
         if (b == null)
@@ -114,7 +114,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             // is drawn onto a white canvas of the target size, so transparent areas come out
             // white.
             System.Drawing.Bitmap sibe = new System.Drawing.Bitmap(newBitmap);
-            ImageLoader.arpx(image.Dictionary, Document, ref sibe, segment);
+            ImageLoader.ApplyImageMask(image.Dictionary, Document, ref sibe, segment);
             newBitmap.Dispose();
             newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics g2 = System.Drawing.Graphics.FromImage(newBitmap);

@@ -517,14 +517,14 @@ internal class PatternColorSpace
 					// int.MaxValue means the image stream is held on the segment instead of being
 					// an object number.
 					StreamObject imageStream = ((segment.index == int.MaxValue) ? segment.FixedArt : document.GetStreamByNumber(segment.index));
-					Bitmap image = ImageLoader.arpw(imageStream, document);
+					Bitmap image = ImageLoader.LoadBitmap(imageStream, document);
 					try
 					{
 						if (image == null)
 						{
 							continue;
 						}
-						ImageLoader.arpx(imageStream.Dictionary, document, ref image, segment);
+						ImageLoader.ApplyImageMask(imageStream.Dictionary, document, ref image, segment);
 						if ((mirroredY && angle == 0) || (mirroredX && angle != 0))
 						{
 							image.RotateFlip(RotateFlipType.Rotate180FlipX);
