@@ -288,7 +288,7 @@ internal class NilToken : BaseRecord
 	/// <returns></returns>
 	internal override object GetValue()
 	{
-		return FormulaError.Ref;
+		return FormulaError.Reference;
 	}
 
 	/// <summary>
@@ -328,7 +328,7 @@ internal class TableReferenceToken : BaseRecord
 	/// <returns></returns>
 	internal override object GetValue()
 	{
-		return FormulaError.Ref;
+		return FormulaError.Reference;
 	}
 
 	/// <summary>
@@ -652,14 +652,14 @@ internal abstract class BinaryOperatorToken : SizedRecord
 	internal BinaryOperatorToken(byte[] data, ushort offset)
 		: base(data, offset)
 	{
-		Extension = Priority.BinaryOperator;
+		Extension = Priority.Binary;
 	}
 
 	internal BinaryOperatorToken(byte atag)
 		: base(atag)
 	{
 		Data = new byte[] { atag };
-		Extension = Priority.BinaryOperator;
+		Extension = Priority.Binary;
 	}
 	#endregion
 
@@ -705,6 +705,24 @@ internal abstract class BinaryOperatorToken : SizedRecord
 	}
 
 	/// <summary>
+	/// Numeric value of an operand for the arithmetic operators:
+	/// an error value is passed on, a value that is no number gives #VALUE!
+	/// </summary>
+	/// <param name="operand">token or plain value</param>
+	/// <param name="cell">cell being calculated</param>
+	/// <returns>double or FormulaError</returns>
+	internal object ResolveNumber(object operand, Cell cell)
+	{
+		object value = ResolveOperand(operand, cell);
+		if (value is FormulaError)
+			return value;
+		double number;
+		if (SpreadsheetConversions.TryConvertToDouble(value, cell.Worksheet.Workbook.Locale, out number))
+			return number;
+		return FormulaError.Value;
+	}
+
+	/// <summary>
 	/// Compare two values
 	/// </summary>
 	/// <param name="operand1"></param>
@@ -728,7 +746,7 @@ internal abstract class BinaryOperatorToken : SizedRecord
 			resolved2 = record2.GetValue();
 
 		object value2 = resolved2;
-		CultureInfo culture = cell.Worksheet.Workbook.Culture;
+		CultureInfo culture = cell.Worksheet.Workbook.Locale;
 		if (SpreadsheetConversions.IsNumeric(value1) && value2 is bool)
 		{
 			value1 = !(Convert.ToDouble(value1) == 0);
@@ -956,7 +974,7 @@ internal class RangeIndexToken : Token3
 	internal RangeIndexToken(byte[] data, ushort offset)
 		: base(data, offset)
 	{
-		Extension = Priority.Reference;
+		Extension = Priority.Control;
 		Size = 5;
 	}
 	#endregion

@@ -470,7 +470,7 @@ internal partial class BlockLayout : System.IDisposable
 				a4 = a4.Substring(1, a4.Length - 2).Trim();
 				while (a4.IndexOf("  ") > -1)
 				{
-					a4 = PdfUtil.CollapseSpaces(a4);
+					a4 = PdfUtil.NormalizeSpaces(a4);
 				}
 				string[] array = a4.Split(new char[1] { ' ' });
 				boxLeft = PdfUtil.ParseFloat(array[0]);
@@ -811,7 +811,7 @@ internal partial class BlockLayout : System.IDisposable
 			if (text != null)
 			{
 				string text2 = PageDictionary["/CropBox"];
-				if (PdfUtil.StartsWith(text2, '[') && PdfUtil.EndsWith(text2, ']'))
+				if (PdfUtil.StartsWithChar(text2, '[') && PdfUtil.EndsWith(text2, ']'))
 				{
 					Bounds = PdfUtil.ParseDoubleArray(text2);
 					if (Bounds.Length != 4)
@@ -1106,7 +1106,7 @@ internal partial class BlockLayout : System.IDisposable
 				if (cun2["/Opt"] != null)
 				{
 					string text = cun2["/Opt"];
-					if (!PdfUtil.StartsWith(text, '['))
+					if (!PdfUtil.StartsWithChar(text, '['))
 					{
 						text = Document.FormatReference(PdfUtil.ParseInt(text.Split(new char[2] { ' ', '\n' })[0]));
 					}
@@ -1164,7 +1164,7 @@ internal partial class BlockLayout : System.IDisposable
 				if (IncludeComboBoxValues && cun2["/V"] == null && cun2["/I"] != null)
 				{
 					string text2 = cun2["/I"];
-					if (!PdfUtil.StartsWith(text2, '['))
+					if (!PdfUtil.StartsWithChar(text2, '['))
 					{
 						text2 = Document.FormatReference(PdfUtil.ParseInt(text2.Split(new char[2] { ' ', '\n' })[0]));
 					}

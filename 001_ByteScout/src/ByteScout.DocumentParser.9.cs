@@ -81,14 +81,14 @@ internal class SimpleFont : FontBackend
 	{
 		if (string.IsNullOrEmpty(s))
 		{
-			return new PdfString(new byte[0], isCID: false);
+			return new PdfString(new byte[0], hex: false);
 		}
 		byte[] array = new byte[s.Length];
 		for (int i = 0; i < s.Length; i++)
 		{
 			array[i] = EncodeChar(s[i]);
 		}
-		return new PdfString(array, isCID: false);
+		return new PdfString(array, hex: false);
 	}
 
 	internal override bool HasGlyph(char ch)
@@ -175,11 +175,11 @@ internal class SimpleFont : FontBackend
 		Bytescout.PDF.StandardFonts fontEnum;
 		if (TryGetStandardFont(out fontEnum))
 		{
-			GlyphMetrics2 w = GetStandardMetrics(fontEnum);
+			GlyphMetrics w = GetStandardMetrics(fontEnum);
 			string text = ToText(bytes);
 			for (int j = 0; j < text.Length; j++)
 			{
-				total += w.Classify(text[j]);
+				total += w.GetWidth(text[j]);
 			}
 		}
 		return total * size / 1000f;
@@ -208,7 +208,7 @@ internal class SimpleFont : FontBackend
 			Bytescout.PDF.StandardFonts fontEnum;
 			if (TryGetStandardFont(out fontEnum))
 			{
-				return GetStandardMetrics(fontEnum).Classify(ch) * size / 1000f;
+				return GetStandardMetrics(fontEnum).GetWidth(ch) * size / 1000f;
 			}
 		}
 		return 0f;
@@ -322,7 +322,7 @@ internal class SimpleFont : FontBackend
 		return false;
 	}
 
-	private GlyphMetrics2 GetStandardMetrics(Bytescout.PDF.StandardFonts f)
+	private GlyphMetrics GetStandardMetrics(Bytescout.PDF.StandardFonts f)
 	{
 		switch (f)
 		{
@@ -479,7 +479,7 @@ internal class CompositeFont : FontBackend
 	{
 		if (string.IsNullOrEmpty(s))
 		{
-			return new PdfString(new byte[0], isCID: false);
+			return new PdfString(new byte[0], hex: false);
 		}
 		byte[] array = new byte[s.Length * 2];
 		for (int i = 0; i < s.Length; i++)
@@ -488,7 +488,7 @@ internal class CompositeFont : FontBackend
 			array[i * 2] = (byte)(code / 256);
 			array[i * 2 + 1] = (byte)(code - array[i * 2] * 256);
 		}
-		return new PdfString(array, isCID: false);
+		return new PdfString(array, hex: false);
 	}
 
 	internal override bool HasGlyph(char ch)

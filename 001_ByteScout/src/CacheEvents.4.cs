@@ -12,7 +12,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 63557));
 		}
-		Items.Sheets[sheetIndex].bfft(path);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path);
 	}
 
 	public void Append(string path, int sheetIndex, string separator)
@@ -22,7 +22,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 61892));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote)
@@ -32,7 +32,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 63602));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding)
@@ -42,7 +42,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 59724));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote, encoding);
 	}
 
 	public void Append(string path, int sheetIndex, string separator, string quote, Encoding encoding, bool flag)
@@ -52,7 +52,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			throw new Exception(ResourceStrings.DecodeString("", 58451));
 		}
-		Items.Sheets[sheetIndex].bfft(path, separator, quote, encoding, flag);
+		Items.Sheets[sheetIndex].SaveRangeAsCsv(path, separator, quote, encoding, flag);
 	}
 
 	public string[] WriteSplitFiles(string path)
@@ -67,8 +67,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 			throw new ArgumentException(ResourceStrings.DecodeString("", 60822));
 		}
 		WriteHeaderRow();
-		string[] fileNames = new string[Items.Sheets.circ];
-		string[] sheetNames = new string[Items.Sheets.circ];
+		string[] fileNames = new string[Items.Sheets.Count];
+		string[] sheetNames = new string[Items.Sheets.Count];
 		string baseName = Path.GetFileNameWithoutExtension(path);
 		string extension = Path.GetExtension(path);
 		string directory = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -76,9 +76,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		{
 			extension = ResourceStrings.DecodeString("", 63267);
 		}
-		for (int i = 0; i < Items.Sheets.circ; i++)
+		for (int i = 0; i < Items.Sheets.Count; i++)
 		{
-			sheetNames[i] = Items.Sheets[i].cipr;
+			sheetNames[i] = Items.Sheets[i].Name;
 			if (i == 0)
 			{
 				fileNames[i] = Path.GetFullPath(path);
@@ -96,23 +96,23 @@ internal partial class CacheEvents : IDisposable, IDataSink
 				});
 			}
 		}
-		Items.bexv = new NodeIndex();
-		Items.bexw = new UniqueItemList4();
-		Items.RemapStyleIndices(Items.bexv, Items.bexw);
+		Items.FontIndex = new NodeIndex();
+		Items.FormatIndex = new UniqueItemList4();
+		Items.RemapStyleIndices(Items.FontIndex, Items.FormatIndex);
 		try
 		{
-			for (int n = 0; n < Items.Sheets.circ; n++)
+			for (int n = 0; n < Items.Sheets.Count; n++)
 			{
 				StreamWriter writer = new StreamWriter(fileNames[n], false, Encoding.UTF8);
 				try
 				{
 					if (linkSheets)
 					{
-						Items.Sheets[n].bffx(writer, sheetNames, fileNames, n);
+						Items.Sheets[n].WriteHtml(writer, sheetNames, fileNames, n);
 					}
 					else
 					{
-						Items.Sheets[n].bffx(writer, null, null, -1);
+						Items.Sheets[n].WriteHtml(writer, null, null, -1);
 					}
 				}
 				finally
@@ -123,8 +123,8 @@ internal partial class CacheEvents : IDisposable, IDataSink
 		}
 		finally
 		{
-			Items.bexv = null;
-			Items.bexw = null;
+			Items.FontIndex = null;
+			Items.FormatIndex = null;
 		}
 		return fileNames;
 	}

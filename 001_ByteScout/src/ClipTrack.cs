@@ -257,11 +257,11 @@ internal class ClipTrack : TrackItem
             if (num == -1)
             {
                 num = 0;
-                uint num2 = (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                uint num2 = (uint)Math.Round(this.worksheet.Columns[num].WidthInPoints * 20.0);
                 while (this.StartTicks > num2)
                 {
                     num++;
-                    num2 += (uint)Math.Round(this.worksheet.Columns[num].chzv * 20.0);
+                    num2 += (uint)Math.Round(this.worksheet.Columns[num].WidthInPoints * 20.0);
                 }
                 return num;
             }
@@ -279,12 +279,12 @@ internal class ClipTrack : TrackItem
             int i;
             for (i = 0; i < value; i++)
             {
-                num += (double)this.worksheet.Columns[i].bdfx;
+                num += (double)this.worksheet.Columns[i].widthRaw;
             }
             // Sums the bdfx values of the columns before the index, adds Truncate(128 / bexf),
             // divides by 256, then multiplies by bexf and bexd. For example, with bexf = 7 the
             // added term is Truncate(18.28) = 18.
-            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.bexf)) / 256.0) * (double)this.worksheet.Workbook.bexf * (double)this.worksheet.Workbook.bexd;
+            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.MaxDigitWidth)) / 256.0) * (double)this.worksheet.Workbook.MaxDigitWidth * (double)this.worksheet.Workbook.HorizontalScale;
         }
     }
     public int EndIndex
@@ -297,11 +297,11 @@ internal class ClipTrack : TrackItem
             if (num == -1)
             {
                 num = 0;
-                uint num2 = (uint)this.worksheet.Rows[num].bect;
+                uint num2 = (uint)this.worksheet.Rows[num].height;
                 while (this.EndTicks > num2)
                 {
                     num++;
-                    num2 += (uint)this.worksheet.Rows[num].bect;
+                    num2 += (uint)this.worksheet.Rows[num].height;
                 }
                 return num;
             }
@@ -320,7 +320,7 @@ internal class ClipTrack : TrackItem
             this.EndTicks = 0.0;
             for (int i = 0; i < value; i++)
             {
-                this.EndTicks += (double)((int)this.worksheet.Rows[i].bect);
+                this.EndTicks += (double)((int)this.worksheet.Rows[i].height);
             }
         }
     }
@@ -337,9 +337,9 @@ internal class ClipTrack : TrackItem
                 // truncates. For example, 130 / 20 gives 6.
                 for (i = 0; i < this.StartTicks; i++)
                 {
-                    num += (uint)this.worksheet.Columns[i].chzw;
+                    num += (uint)this.worksheet.Columns[i].WidthInPixels;
                 }
-                return (double)(num * this.worksheet.Workbook.bexe / 20u);
+                return (double)(num * this.worksheet.Workbook.VerticalScale / 20u);
             }
             return this.StartTicks / 20.0;
         }
@@ -347,18 +347,18 @@ internal class ClipTrack : TrackItem
         {
             if (this.Proportional)
             {
-                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.bexe);
+                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.VerticalScale);
                 this.StartTicks = 0.0;
                 while (num > 0.0)
                 {
                     // Stops on the column whose chzw covers what remains, so StartTicks ends on
                     // the column that contains the position. A zero chzw gives an infinite
                     // quotient, so that column is passed over.
-                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].chzw) <= 1.0)
+                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels) <= 1.0)
                     {
                         return;
                     }
-                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].chzw;
+                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels;
                     this.StartTicks += 1.0;
                 }
                 return;
@@ -376,7 +376,7 @@ internal class ClipTrack : TrackItem
                 int i;
                 for (i = 0; i < this.EndTicks; i++)
                 {
-                    num += (uint)this.worksheet.Rows[i].bect;
+                    num += (uint)this.worksheet.Rows[i].height;
                 }
                 // Integer division, so any fractional second is dropped.
                 return (double)(num / 20u);
@@ -394,7 +394,7 @@ internal class ClipTrack : TrackItem
                 // = 2.
                 while (num > 0.0)
                 {
-                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].bect;
+                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].height;
                     this.EndTicks += 1.0;
                 }
                 return;

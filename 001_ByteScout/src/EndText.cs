@@ -7,7 +7,7 @@ internal class EndText : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.EndText; }
     }

@@ -39,13 +39,13 @@ internal class ProtectedWorkbook : CompoundFile
 			try
 			{
 				package.Load(DecryptStream(packageEntry, CryptoHelper2.DefaultLabel), option);
-				package.Settings.CacheEvents = cacheEvents;
+				package.Context.Owner = cacheEvents;
 				package.Workbook.Password = CryptoHelper2.DefaultLabel;
 			}
 			catch (Bytescout.Spreadsheet.InvalidPasswordException)
 			{
 				package.Load(DecryptStream(packageEntry, password), option);
-				package.Settings.CacheEvents = cacheEvents;
+				package.Context.Owner = cacheEvents;
 				package.Workbook.Password = password;
 			}
 			result = package.Workbook;
@@ -77,16 +77,16 @@ internal class ProtectedWorkbook : CompoundFile
 				Directory = new DirectoryTable();
 			}
 			int i;
-			if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 58849))) < 0)
+			if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 58849))) < 0)
 			{
 				i = Directory.AddEntry(writer, ResourceStrings.DecodeString("", 58849), DirectoryEntryType.Stream);
 				Directory.Entries[i].ColorFlag = ColorKind.Black;
 			}
-			if (workbook.Password != null && workbook.Password != "" && workbook.CalculationMode == Rule.Encrypted)
+			if (workbook.Password != null && workbook.Password != "" && workbook.CalculationMode == Rule.CryptoApi)
 			{
 				SectorChainStream containerStream = new SectorChainStream();
 				containerStream.WriteBytes(ProtectedContainer.BuildContainer(workbook));
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 58571))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 58571))) < 0)
 				{
 					i = Directory.AddEntry(containerStream, ResourceStrings.DecodeString("", 58571), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
@@ -95,14 +95,14 @@ internal class ProtectedWorkbook : CompoundFile
 			}
 			else
 			{
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 63600))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 63600))) < 0)
 				{
 					i = Directory.AddEntry(new SummaryInformationCodec(workbook.DocumentProperties), ResourceStrings.DecodeString("", 63600), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
 					Directory.Entries[i].LeftSiblingId = 1u;
 					Directory.Entries[i].RightSiblingId = 3u;
 				}
-				if ((i = Directory.Entries.IndexOf(ResourceStrings.DecodeString("", 60473))) < 0)
+				if ((i = Directory.Entries.IndexOfName(ResourceStrings.DecodeString("", 60473))) < 0)
 				{
 					i = Directory.AddEntry(new VersionResource(workbook.SharedStrings), ResourceStrings.DecodeString("", 60473), DirectoryEntryType.Stream);
 					Directory.Entries[i].ColorFlag = ColorKind.Black;
@@ -114,8 +114,8 @@ internal class ProtectedWorkbook : CompoundFile
 		else
 		{
 			writer.WriteWorkbook(workbook);
-			FindWorkbookEntry().WriteStreamData(writer.OutputBuffer.ToArray());
-			if (workbook.Password != null && workbook.Password != "" && workbook.Password != CryptoHelper2.DefaultLabel && workbook.CalculationMode == Rule.Encrypted)
+			FindWorkbookEntry().WriteStreamData(writer.OutputBuffer.ToBytes());
+			if (workbook.Password != null && workbook.Password != "" && workbook.Password != CryptoHelper2.DefaultLabel && workbook.CalculationMode == Rule.CryptoApi)
 			{
 				DirectoryEntry entry;
 				if ((entry = Directory.FindEntry(ResourceStrings.DecodeString("", 58571))) != null)
@@ -186,7 +186,7 @@ internal class ProtectedWorkbook : CompoundFile
 		}
 		for (int j = 0; j < workbook.Sheets.Count; j++)
 		{
-			if (workbook.Cache.Info.EnforceXlsLimits && (workbook.Sheets[j].RowCount > 65536 || workbook.Sheets[j].ColumnCount > 256))
+			if (workbook.Cache.Info.ThrowOnDataLoss && (workbook.Sheets[j].RowCount > 65536 || workbook.Sheets[j].ColumnCount > 256))
 			{
 				throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException(string.Format(StringTable.SheetLimitsExceeded, 65536u, 256u));
 			}
@@ -236,7 +236,7 @@ internal class ProtectedWorkbook : CompoundFile
 		else
 		{
 			entry = Directory.FindEntry(ResourceStrings.DecodeString("", 63514));
-			if (entry == null || workbook.ProtectionData == null)
+			if (entry == null || workbook.RawData == null)
 			{
 				return;
 			}
@@ -249,7 +249,7 @@ internal class ProtectedWorkbook : CompoundFile
 			{
 				container = new ProtectedContainer(ResultStream, MiniFat, Header.MiniSectorSize, entry.StartSector);
 			}
-			container.ReadSections(workbook.Password, workbook.EncryptionKeySize, workbook.ProtectionData);
+			container.ReadSections(workbook.Password, workbook.EncryptionKeySize, workbook.RawData);
 			if (container.Manifest != null)
 			{
 				workbook.DocumentProperties = container.Manifest;
@@ -260,7 +260,7 @@ internal class ProtectedWorkbook : CompoundFile
 			}
 			if (container.Sections != null)
 			{
-				workbook.ProtectedSections = container.Sections;
+				workbook.Sections = container.Sections;
 			}
 			if (container.SectionBytes != null)
 			{

@@ -20,7 +20,7 @@ internal struct SetStrokeColorNamed : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetStrokeColorNamed; }
     }

@@ -19,7 +19,7 @@ internal struct SetType3GlyphWidth : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetType3GlyphWidth; }
     }

@@ -18,7 +18,7 @@ internal struct SetWordSpacing : IContentOperator
     /// <summary>
     /// Gets the identifier of the instruction.
     /// </summary>
-    public OperatorKind Code
+    public OperatorKind Kind
     {
         get { return OperatorKind.SetWordSpacing; }
     }

@@ -154,7 +154,7 @@ internal class SheetPart
 
 	private void PrepareDrawing(Worksheet sheet)
 	{
-		if (sheet.Formatting.ckeb == 0)
+		if (sheet.Formatting.Count == 0)
 		{
 			if (sheet.DataValidation.Count > 0)
 			{
@@ -183,7 +183,7 @@ internal class SheetPart
 		if (relationId != null)
 		{
 			this.drawingPath = this.relations[relationId].Target.Replace(ResourceStrings.DecodeString("", 63395), ResourceStrings.DecodeString("", 60018));
-			XmlTextReader drawingReader = new XmlTextReader(this.package.bhqj(this.drawingPath));
+			XmlTextReader drawingReader = new XmlTextReader(this.package.GetPartStream(this.drawingPath));
 			drawingReader.DtdProcessing = DtdProcessing.Prohibit;
 			new DrawingPart(this.package, drawingReader, this.drawingPath);
 		}
@@ -238,7 +238,7 @@ internal class SheetPart
 		if (sheet.BackgroundImage != null)
 		{
 			ColorUtility.EncodeImage(sheet.BackgroundImage, out this.backgroundImagePath, out this.backgroundImageData);
-			this.backgroundImagePath = string.Format(ResourceStrings.DecodeString("", 62436), ++this.package.cjsg, this.backgroundImagePath);
+			this.backgroundImagePath = string.Format(ResourceStrings.DecodeString("", 62436), ++this.package.BackgroundImageCount, this.backgroundImagePath);
 			this.relations.Add(ResourceStrings.DecodeString("", 57460), this.backgroundImagePath);
 		}
 	}
@@ -304,7 +304,7 @@ internal class SheetPart
 		this.ApplyStateToSheet(sheet);
 		sheet.SheetId = this.sheetId;
 		this.relations = new RelationshipsPart(this.package, this.partPath);
-		Stream stream = this.package.bhqj(this.partPath);
+		Stream stream = this.package.GetPartStream(this.partPath);
 		if (stream == null)
 		{
 			throw new Bytescout.Spreadsheet.OpenXMLParserException(string.Format(ResourceStrings.DecodeString("", 60832), this.sheetKey));
@@ -369,11 +369,11 @@ internal class SheetPart
 					}
 					else if (name == ResourceStrings.DecodeString("", 62599))
 					{
-						if (sheet.bfed == null)
+						if (sheet.Sequences == null)
 						{
-							sheet.bfed = new SequenceCollection();
+							sheet.Sequences = new SequenceCollection();
 						}
-						sheet.bfed.Add(RowSerializer.ReadRow(xmlTextReader));
+						sheet.Sequences.Add(RowSerializer.ReadRow(xmlTextReader));
 					}
 					else if (name == ResourceStrings.DecodeString("", 57456))
 					{
@@ -441,7 +441,7 @@ internal class SheetPart
 			{
 				string listPath = listRelation.Target.Replace(ResourceStrings.DecodeString("", 59470), ResourceStrings.DecodeString("", 58187));
 				SheetListReader listReader = new SheetListReader(this.package, listPath);
-				sheet.bfee = listReader.Entries;
+				sheet.Addresses = listReader.Entries;
 			}
 			Relationship tagRelation = this.relations.FindByType(ResourceStrings.DecodeString("", 58040));
 			if (tagRelation != null)
@@ -461,7 +461,7 @@ internal class SheetPart
 		try
 		{
 			CellRange3 range = CellRange3.ParseRange(reader.GetAttribute(ResourceStrings.DecodeString("", 59546)));
-			result = range.LastRow - range.bmle + 1;
+			result = range.LastRow - range.FirstRow + 1;
 		}
 		catch (Exception)
 		{
@@ -483,19 +483,19 @@ internal class SheetPart
 					continue;
 				}
 				SectionSerializer.ReadElement(this.package, this, reader, sheet);
-				if (this.package.cjsa.cjvi.behd != null)
+				if (this.package.Context.Owner.behd != null)
 				{
-					if (count % this.package.cjsa.cjvi.behe == 0 && this.rowCount != 0)
+					if (count % this.package.Context.Owner.behe == 0 && this.rowCount != 0)
 					{
-						this.package.cjsa.cjvi.behd.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.cjsa.bijv / 2.0 * 100.0);
+						this.package.Context.Owner.behd.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 					}
 					count++;
 				}
 			}
 		}
-		if (this.package.cjsa.cjvi.behd != null && this.rowCount == 0)
+		if (this.package.Context.Owner.behd != null && this.rowCount == 0)
 		{
-			this.package.cjsa.cjvi.behd.Invoke((1.0 + this.sheetIndex) / this.package.cjsa.bijv / 2.0 * 100.0);
+			this.package.Context.Owner.behd.Invoke((1.0 + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 		}
 	}
 
@@ -525,9 +525,9 @@ internal class SheetPart
 			if (relationId != null)
 			{
 				string target = relations[relationId].Target;
-				for (int i = 0; i < sheet.Workbook.bewy.Count; i++)
+				for (int i = 0; i < sheet.Workbook.CellFormatRecords.Count; i++)
 				{
-					if (target.Substring(2) == sheet.Workbook.bewy[i].cimh.Substring(2))
+					if (target.Substring(2) == sheet.Workbook.CellFormatRecords[i].cimh.Substring(2))
 					{
 						sheet.HiddenRows.Add(i);
 						break;
@@ -544,7 +544,7 @@ internal class SheetPart
 		{
 			Relationship relation = this.relations[relationId];
 			string imagePath = ColorUtility.ResolveRelativePath(this.PartPath, relation.Target);
-			Stream stream = this.package.bhqj(imagePath);
+			Stream stream = this.package.GetPartStream(imagePath);
 			byte[] data = new byte[stream.Length];
 			stream.Read(data, 0, data.Length);
 			sheet.BackgroundImage = new Bitmap(new MemoryStream(data));
@@ -626,14 +626,14 @@ internal class SheetPart
 		AttributeSerializer.WriteAttributes(writer, sheet);
 		RecordListSerializer.WriteRecordList(writer, sheet.ProtectedRanges);
 		EntryListSerializer2.WriteEntries(writer, sheet);
-		if (sheet.bfed != null)
+		if (sheet.Sequences != null)
 		{
-			for (int i = 0; i < sheet.bfed.Count; i++)
+			for (int i = 0; i < sheet.Sequences.Count; i++)
 			{
-				RowSerializer.WriteRow(writer, sheet.bfed[i]);
+				RowSerializer.WriteRow(writer, sheet.Sequences[i]);
 			}
 		}
-		RowBreakSerializer.bhjo(this.package.cjsa, writer, sheet.bfec);
+		RowBreakSerializer.bhjo(this.package.Context, writer, sheet.Groups);
 		HyperlinkListSerializer.WriteHyperlinks(this.relations, writer, sheet);
 		BooleanOptionsXml.WriteExtendedOptions(writer, sheet.PrintOptions);
 		PageMarginsXml.WriteMargins(writer, sheet.PrintOptions);
@@ -704,7 +704,7 @@ internal class SheetPart
 			for (int k = 0; k < sheet.HiddenRows.Count; k++)
 			{
 				writer.WriteStartElement(ResourceStrings.DecodeString("", 62898));
-				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.bewy[sheet.HiddenRows[k]].cimh);
+				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.CellFormatRecords[sheet.HiddenRows[k]].cimh);
 				string entryPrefix = ResourceStrings.DecodeString("", 58866);
 				writer.WriteAttributeString(entryPrefix, ResourceStrings.DecodeString("", 58158), null, entryId);
 				writer.WriteEndElement();

@@ -25,7 +25,7 @@ internal class Workbook : WorkbookBase
 	internal FormatRegistry CellFormats;
 	internal DefinedNameCollection Names;
 	internal DescriptorList FunctionNames;
-	internal LookupTableRecord ExternalSheetTable;
+	internal LookupTableRecord ExternalSheets;
 	internal List<CellFormatRecord> CellFormatRecords;
 	internal List<CellFormat2> ExternalLinks;
 	private DefinedNameCollection2 formulas;
@@ -54,13 +54,19 @@ internal class Workbook : WorkbookBase
 	private FileEncryptor encryptor;
 	internal UintStringMap StringMap;
 	internal List<System.Drawing.Image> Images;
+	// Flags of the file's global records (DATEMODE, COUNTRY, the drawing group), written back as read.
+	internal bool Date1904;
+	internal ushort CountryDefault = 1;
+	internal bool HasDrawing;
+	// Cached formula results are not taken from an OpenXML file; the formulas are calculated instead.
+	internal bool IgnoreFormulaResults;
 
 	private bool calcAutomatic = true;
 	internal ushort AddInLocaleCode = 1;
 	private CultureInfo locale = CultureInfo.CurrentCulture;
 	internal EntryList2 Entries = new EntryList2();
-	internal int SelectedIndex = -1;
-	private Rule calculationMode = Rule.Automatic;
+	internal int AddInSheetIndex = -1;
+	private Rule calculationMode = Rule.CryptoApi;
 	private ushort encryptionKeySize = 128;
 	private SummaryInformation documentProperties = new SummaryInformation();
 	private VersionInfo sharedStrings = new VersionInfo();
@@ -185,7 +191,7 @@ internal class Workbook : WorkbookBase
 		for (int s = 0; s < sheets.Count; s++)
 		{
 			int j;
-			for (j = 0; j < sheets[s].Columns.Items.Count; j++)
+			for (j = 0; j < sheets[s].Columns.columns.Count; j++)
 			{
 				SheetColumn column = sheets[s].Columns[j];
 				column.Outline = ResolveStyleIndex(fonts, formats, column.fontFormat, column.borderFormat);
@@ -196,7 +202,7 @@ internal class Workbook : WorkbookBase
 				while (k <= sheets[s].LastRow)
 				{
 					StyledRange row = sheets[s].Rows[k];
-					row.FormatIndex = ResolveStyleIndex(fonts, formats, row.Font, row.borderFormat);
+					row.options = ResolveStyleIndex(fonts, formats, row.font, row.borderFormat);
 					for (int m = sheets[s].Rows[k].FirstMarkedRow; m > -1 && m <= sheets[s].Rows[k].LastMarkedRow; m++)
 					{
 						Cell cell = sheets[s].Rows[k][m];
@@ -263,7 +269,7 @@ internal class Workbook : WorkbookBase
 				newNames = FunctionRegistry.PrimaryFunctions;
 			for (int i = 0; i < FunctionNames.Count; i++)
 			{
-				if (FunctionNames[i].Kind != CellKind2.Function)
+				if (FunctionNames[i].Kind != CellKind2.AddIn)
 					continue;
 				for (int j = 0; j < FunctionNames[i].Entries.Count; j++)
 				{
@@ -316,11 +322,11 @@ internal class Workbook : WorkbookBase
 			if (formulas[n].Formula == null)
 				continue;
 			Worksheet sheet;
-			if (formulas[n].SheetIndex > -1)
-				sheet = sheets[formulas[n].SheetIndex];
+			if (formulas[n].Index > -1)
+				sheet = sheets[formulas[n].Index];
 			else
 				sheet = sheets[0];
-			CellList cells = FormulaParser.CollectCells(formulas[n].Formula, sheet);
+			CellList cells = FormulaParser.CollectCells(formulas[n].FormulaTokens, sheet);
 			for (int c = 0; c < cells.Count; c++)
 			{
 				if (cells[c].NameReferences == null)
@@ -337,7 +343,7 @@ internal class Workbook : WorkbookBase
 		for (int s = 0; s < sheets.Count; s++)
 		{
 			Worksheet ws = sheets[s];
-			for (int r = 0; r < ws.Rows.Items.Count; r++)
+			for (int r = 0; r < ws.Rows.rows.Count; r++)
 			{
 				StyledRange row = ws.Rows[r];
 				for (int k = 0; k < row.Cells.Count; k++)
@@ -359,19 +365,19 @@ internal class Workbook : WorkbookBase
 						}
 						for (int i = 0; i < datr.Count; i++)
 						{
-							if (formulas[datr[i]].Dependents == null)
+							if (formulas[datr[i]].rangeList == null)
 							{
-								formulas[datr[i]].Dependents = new CellList();
+								formulas[datr[i]].rangeList = new CellList();
 							}
-							formulas[datr[i]].Dependents.Append(row.Cells[k]);
+							formulas[datr[i]].rangeList.Append(row.Cells[k]);
 						}
 						for (int i = 0; i < datd.Count; i++)
 						{
-							if (datd[i].Dependents == null)
+							if (datd[i].spareCells == null)
 							{
-								datd[i].Dependents = new CellList();
+								datd[i].spareCells = new CellList();
 							}
-							datd[i].Dependents.Append(row.Cells[k]);
+							datd[i].spareCells.Append(row.Cells[k]);
 						}
 						for (int i = 0; i < intr.Count; i++)
 						{
@@ -514,15 +520,15 @@ internal class Workbook : WorkbookBase
 		StringBuilder jte = new StringBuilder();
 		try
 		{
-			int book = ExternalSheetTable.GetFirstValue(index);
+			int book = ExternalSheets.GetFirstValue(index);
 			CellKind2 kind = FunctionNames[book].Kind;
-			if (kind == CellKind2.Internal)
+			if (kind == CellKind2.Local)
 			{
-				jte.Append(Sheets[ExternalSheetTable.GetSecondValue(index)].Name);
-				if (ExternalSheetTable.GetSecondValue(index) < ExternalSheetTable.GetThirdValue(index))
+				jte.Append(Sheets[ExternalSheets.GetSecondValue(index)].Name);
+				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
 					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(Sheets[ExternalSheetTable.GetThirdValue(index)].Name);
+					jte.Append(Sheets[ExternalSheets.GetThirdValue(index)].Name);
 				}
 				if (jte.ToString().IndexOf(' ') > -1)
 				{
@@ -533,7 +539,7 @@ internal class Workbook : WorkbookBase
 			}
 			else if (kind == CellKind2.External)
 			{
-				jte.Append(FunctionNames[book].Path);
+				jte.Append(FunctionNames[book].RawText);
 				int i = jte.ToString().LastIndexOf('\\');
 				if (i >= 0)
 				{
@@ -545,11 +551,11 @@ internal class Workbook : WorkbookBase
 					jte.Insert(0, ResourceStrings.DecodeString("", 61915));
 				}
 				jte.Append(ResourceStrings.DecodeString("", 62300));
-				jte.Append(FunctionNames[book].GetSheetName(ExternalSheetTable.GetSecondValue(index)));
-				if (ExternalSheetTable.GetSecondValue(index) < ExternalSheetTable.GetThirdValue(index))
+				jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetSecondValue(index)));
+				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
 					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(FunctionNames[book].GetSheetName(ExternalSheetTable.GetThirdValue(index)));
+					jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetThirdValue(index)));
 				}
 				if (i >= 0)
 				{

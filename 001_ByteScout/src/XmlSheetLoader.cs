@@ -325,7 +325,7 @@ internal class XmlSheetLoader : IDisposable
         var zoomNode = sheetNode.SelectSingleNode( ResourceStrings.DecodeString( "", 58480 ), _xmlnsManager );
         if ( zoomNode != null )
         {
-            worksheet.Layout.Zoom = ( uint )int.Parse( zoomNode.InnerText, CultureInfo.InvariantCulture );
+            worksheet.Layout.VerticalScale = ( uint )int.Parse( zoomNode.InnerText, CultureInfo.InvariantCulture );
         }
 
         var exceptRowsNode = sheetNode.SelectSingleNode( @".//common:exceptrows", _xmlnsManager );
@@ -359,7 +359,7 @@ internal class XmlSheetLoader : IDisposable
                 var height = item.Attributes?[ "height" ]?.Value;
                 if ( height != null )
                 {
-                    worksheet.Columns[ rn ].Width = float.Parse( height, CultureInfo.InvariantCulture)*0.935;
+                    worksheet.Columns[ rn ].WidthInPoints = float.Parse( height, CultureInfo.InvariantCulture)*0.935;
                 }
 
                 var defaultStyle = item.Attributes?[ "defaultStyle" ]?.Value;
@@ -421,11 +421,11 @@ internal class XmlSheetLoader : IDisposable
                                 var nf = ParseBorderStyle( style.Comment );
                                 if ( nf == BorderStyleKind.Unsupported )
                                 {
-                                    cell.NumberFormatString = style.Comment;
+                                    cell.NumberFormat = style.Comment;
                                 }
                                 else
                                 {
-                                    cell.NumberFormat = nf;
+                                    cell.BorderKind = nf;
                                 }
                             }
                         }
