@@ -238,11 +238,11 @@ internal class NativeLibraryLoader : IDisposable {
     }
 
     public void Dispose() {
-      foreach (IntPtr handle in cwp.aojw) {
-        cwp.aokh(handle);
+      foreach (IntPtr handle in NativeMethods._loadedHandles) {
+        NativeMethods.FreeLibrary(handle);
       }
 
-      cwp.aojw.Clear();
+      NativeMethods._loadedHandles.Clear();
     }
 
     public static string NativeDirectory {
@@ -282,13 +282,13 @@ internal class NativeLibraryLoader : IDisposable {
           // Load only when the file on disk is byte-identical to the embedded resource, so a stale
           // or foreign DLL with the same name is never loaded. bytes is null when the resource
           // could not be read, which also blocks loading.
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
                 // Only successfully loaded handles are recorded, so Dispose frees exactly those.
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -306,12 +306,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -331,12 +331,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -354,12 +354,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -379,12 +379,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -402,12 +402,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !cwp.aojv.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
             try {
-              IntPtr handle = cwp.aokg(path);
+              IntPtr handle = NativeMethods.LoadLibrary(path);
               if (handle != IntPtr.Zero) {
-                cwp.aojv.Add(Path.GetFileNameWithoutExtension(path));
-                cwp.aojw.Add(handle);
+                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
+                NativeMethods._loadedHandles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
