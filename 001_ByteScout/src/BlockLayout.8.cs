@@ -891,7 +891,7 @@ internal partial class BlockLayout : IDisposable
                     // Vertical pieces are joined when their left edges and widths match within 1,
                     // one ends within 1 of where the next starts, their colours are equal, and
                     // neither segment has clip paths.
-                    if (PdfUtil.CompareWithTolerance(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.CompareWithTolerance(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.CompareWithTolerance(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.CompareWithTolerance(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
                         cxm9 = cxm9.Merge(cxm10, false);
                     }
@@ -935,7 +935,7 @@ internal partial class BlockLayout : IDisposable
                     TextSegment currentSegment = (TextSegment)((object[])cxm13.Tag)[2];
                     // Same joining rule as for the vertical lines, applied along the x axis to
                     // horizontal rules.
-                    if (PdfUtil.CompareWithTolerance(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.CompareWithTolerance(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.apkc == null) && (currentSegment == null || currentSegment.Scheme.apkc == null))
+                    if (PdfUtil.CompareWithTolerance(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.CompareWithTolerance(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
                         cxm12 = cxm12.Merge(cxm13, false);
                     }

@@ -1893,12 +1893,12 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendTextElement(ref TextSegment element, ref TextSegment previous, ref StringBuilder builder)
 	{
-		if (element.Kind == Step.TextField)
+		if (element.ControlKind == Step.TextField)
 		{
 			AppendTextField(ref element, ref builder);
 			return;
 		}
-		if (element.Kind == Step.CheckBox)
+		if (element.ControlKind == Step.CheckBox)
 		{
 			AppendCheckBox(ref element, ref builder);
 			return;

@@ -921,12 +921,12 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 continue;
 
             // A <br/> is written whenever a run cannot be joined to the one before it.
-            if (prevText != null && !CanJoin(dtx.appp, prevText.appp))
+            if (prevText != null && !CanJoin(dtx.Segment, prevText.Segment))
             {
                 sb.Append("<br/>");
             }
 
-            string node = ProcessTextNode(dtx.appp);
+            string node = ProcessTextNode(dtx.Segment);
             if (node != null)
             {
                 sb.Append("<div>");
@@ -1170,7 +1170,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (firstFontInfo == null && dtx != null)
                 {
-                    firstFontInfo = dtx.appp;
+                    firstFontInfo = dtx.Segment;
                     if (prevFontInfo != null && !CanJoin(firstFontInfo, prevFontInfo))
                     {
                         newline = true;
@@ -1179,24 +1179,24 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (dtx != null)
                 {
-                    prevFontInfo = dtx.appp;
+                    prevFontInfo = dtx.Segment;
                 }
 
                 // A run is kept when output is preserved or KeepAllText is set, or when its start
                 // lies inside the clip box. A null cell still passes, so a gap is filled with
                 // spaces.
-                if (dtx == null || preserveSpaces || KeepAllText || (!(dtx.appp.StartMatrix[2, 0] < ClipLeft) && !(dtx.appp.StartMatrix[2, 0] > ClipRight) && !(dtx.appp.StartMatrix[2, 1] < ClipTop) && !(dtx.appp.StartMatrix[2, 1] > ClipBottom)))
+                if (dtx == null || preserveSpaces || KeepAllText || (!(dtx.Segment.StartMatrix[2, 0] < ClipLeft) && !(dtx.Segment.StartMatrix[2, 0] > ClipRight) && !(dtx.Segment.StartMatrix[2, 1] < ClipTop) && !(dtx.Segment.StartMatrix[2, 1] > ClipBottom)))
                 {
                     if (dtx != null && !preserveSpaces && KeepAllText)
                     {
-                        Matrix2 invCTM = dtx.appp.StartMatrix.Clone();
+                        Matrix2 invCTM = dtx.Segment.StartMatrix.Clone();
 
-                        double textX = dtx.appp.StartMatrix[2, 0];
-                        double textY = dtx.appp.StartMatrix[2, 1];
+                        double textX = dtx.Segment.StartMatrix[2, 0];
+                        double textY = dtx.Segment.StartMatrix[2, 1];
 
-                        BlockLayout.ComputeRotatedOffset(Rotation2, dtx.appp, ref textX, ref textY);
+                        BlockLayout.ComputeRotatedOffset(Rotation2, dtx.Segment, ref textX, ref textY);
 
-                        for (int word = 0; word < dtx.appp.Advances.Count; word++)
+                        for (int word = 0; word < dtx.Segment.Advances.Count; word++)
                         {
                             bool wasFalse = false;
                             // Each char is added only if the pen position before and after it
@@ -1206,29 +1206,29 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 wasFalse = true;
                             }
 
-                            invCTM = invCTM.Advance(dtx.appp.Advances[word]);
+                            invCTM = invCTM.Advance(dtx.Segment.Advances[word]);
 
                             if (wasFalse && invCTM[2, 0] >= ClipLeft && invCTM[2, 0] <= ClipRight && textY >= ClipTop && invCTM[2, 1] <= ClipBottom)
                             {
-                                if (dtx.appp.Advances[word] != double.MinValue)
+                                if (dtx.Segment.Advances[word] != double.MinValue)
                                 {
-                                    appendText.Append(PdfUtil.HtmlEncode(dtx.appp.Text[word].ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(dtx.Segment.Text[word].ToString()));
                                 }
                                 else
                                 {
-                                    appendText.Append(dtx.appp.Text[word]); // pass the space char through
+                                    appendText.Append(dtx.Segment.Text[word]); // pass the space char through
                                 }
                             }
                         }
                     }
                     else if (dtx != null)
                     {
-                        int textlen = dtx.appp.Advances.Count;
+                        int textlen = dtx.Segment.Advances.Count;
                         for (int word = 0; word < textlen; word++)
                         {
-                            if (dtx.appp.Advances[word] > double.MinValue)
+                            if (dtx.Segment.Advances[word] > double.MinValue)
                             {
-                                char s = dtx.appp.Text[word];
+                                char s = dtx.Segment.Text[word];
                                 if (s == ' ')
                                 {
                                     appendText.Append(s);
@@ -1240,7 +1240,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             }
                             else
                             {
-                                appendText.Append(dtx.appp.Text[word]); // pass the space char through
+                                appendText.Append(dtx.Segment.Text[word]); // pass the space char through
                             }
                         }
                     }
@@ -1257,7 +1257,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         {
                             // Gaps between runs become spaces at 4 units each. Example: a gap of
                             // 10 gives Round(2.5), which is 2 under banker's rounding.
-                            addSpaces = (int)System.Math.Round(System.Math.Abs(dtx.appr.cgkr - prevText.appr.cgks) / spaceWidth);
+                            addSpaces = (int)System.Math.Round(System.Math.Abs(dtx.RenderingCell.Left - prevText.RenderingCell.Right) / spaceWidth);
                         }
                     }
 

@@ -430,7 +430,7 @@ internal class PatternColorSpace
 		contents.Add("/Contents", "[" + patternStream.Generation + " 0 obj]");
 		// Paint type 1 keeps the pattern's own colours; otherwise the caller's fill and stroke
 		// colours are supplied.
-		List<TextSegment> segments = ((PaintType == 1) ? reader.ParseContentWithOptions(ref contents, ref document, false, new Matrix2(), null, null, false, new PageContentReader.FormXObjectHandler(layout.aqrt), null) : reader.ParseContentWithOptions(ref contents, ref document, false, new Matrix2(), fillColor, strokeColor, false, null, null));
+		List<TextSegment> segments = ((PaintType == 1) ? reader.ParseContentWithOptions(ref contents, ref document, false, new Matrix2(), null, null, false, new PageContentReader.FormXObjectHandler(layout.HandleFormXObject), null) : reader.ParseContentWithOptions(ref contents, ref document, false, new Matrix2(), fillColor, strokeColor, false, null, null));
 		// Output image spans from the origin to the box origin plus one step, clamped to 0.5..3000
 		// so GDI+ never receives a zero or huge bitmap. Example: Left 10, XStep 40 gives width 50.
 		float imageWidth = Math.Max(0.5f, Math.Min(Math.Abs((float)((double)BoundingBox.Left + XStep)), 3000f));
