@@ -47,7 +47,7 @@ internal class DocumentStore
 		{
 			// Text with characters outside Latin-1 is written as a text string; anything else as
 			// bytes in the system default code page, as Name is read back.
-			if (TextHelpers.ContainsNonLatin(value))
+			if (ContainsNonLatin(value))
 			{
 				values.Set("UF", new PdfString(value));
 				return;
@@ -84,6 +84,21 @@ internal class DocumentStore
 	internal DocumentStore(PdfDictionary2 values)
 	{
 		this.values = values;
+	}
+
+	/// <summary>
+	/// True when a character lies outside the single-byte Latin-1 range.
+	/// </summary>
+	private static bool ContainsNonLatin(string value)
+	{
+		foreach (char c in value)
+		{
+			if (c > 255)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// <summary>

@@ -57,8 +57,8 @@ internal class ImageSource : DocumentStore
 		}
 		parameters.Set("CheckSum", new PdfString(checksum, true));
 		// A stream with no file behind it has no file dates, so both dates are the current time.
-		parameters.Set("CreationDate", new PdfString(Encoding.ASCII.GetBytes(TextHelpers.FormatTimestamp(fileInfo != null ? fileInfo.CreationTime : DateTime.Now)), false));
-		parameters.Set("ModDate", new PdfString(Encoding.ASCII.GetBytes(TextHelpers.FormatTimestamp(fileInfo != null ? fileInfo.LastWriteTime : DateTime.Now)), false));
+		parameters.Set("CreationDate", new PdfString(Encoding.ASCII.GetBytes(DataFormatting.FormatTimestamp(fileInfo != null ? fileInfo.CreationTime : DateTime.Now)), false));
+		parameters.Set("ModDate", new PdfString(Encoding.ASCII.GetBytes(DataFormatting.FormatTimestamp(fileInfo != null ? fileInfo.LastWriteTime : DateTime.Now)), false));
 		parameters.Set("Size", new PdfNumber(read));
 		fileStream.Dictionary.Set("Params", parameters);
 		PdfDictionary2 files = new PdfDictionary2();
