@@ -1,5 +1,8 @@
+/// <summary>
+/// Whether a style filter removes the matching text (Exclude) or keeps only it (Include).
+/// </summary>
 internal enum AlignMode
 {
-	Option0,
-	Option1
+	Exclude,
+	Include
 }

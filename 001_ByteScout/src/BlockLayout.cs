@@ -949,11 +949,11 @@ internal partial class BlockLayout : System.IDisposable
 				List<double> widths = null;
 				if (pattern.IsRegex)
 				{
-					if (pattern.CachedRegex == null)
+					if (pattern.CompiledRegex == null)
 					{
-						pattern.CachedRegex = new Regex(pattern.Pattern, pattern.CaseSensitive ? RegexOptions.None : (RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
+						pattern.CompiledRegex = new Regex(pattern.Pattern, pattern.CaseSensitive ? RegexOptions.None : (RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
 					}
-					MatchCollection matches = pattern.CachedRegex.Matches(a.Text);
+					MatchCollection matches = pattern.CompiledRegex.Matches(a.Text);
 					if (matches.Count > 0)
 					{
 						text = new StringBuilder(a.Text);
@@ -1048,12 +1048,12 @@ internal partial class BlockLayout : System.IDisposable
 			else if (rule.Kind == ReadMode.Style)
 			{
 				StyleElement style = (StyleElement)rule;
-				if (style.Mode == 0)
+				if (style.Align == AlignMode.Exclude)
 				{
 					bool excluded = false;
-					if (style.FontSize > -1)
+					if (style.Size > -1)
 					{
-						excluded = GetFontSize(a) == style.FontSize;
+						excluded = GetFontSize(a) == style.Size;
 					}
 					if (!style.Color.IsEmpty)
 					{
@@ -1071,9 +1071,9 @@ internal partial class BlockLayout : System.IDisposable
 				}
 				styleRuleCount++;
 				bool matched = false;
-				if (style.FontSize > -1)
+				if (style.Size > -1)
 				{
-					matched = GetFontSize(a) == style.FontSize;
+					matched = GetFontSize(a) == style.Size;
 				}
 				if (!style.Color.IsEmpty)
 				{

@@ -47,7 +47,7 @@ internal partial class BlockLayout : IDisposable
         }
     }
     public delegate void ProgressHandler(double progress, ref bool cancel);
-    [StructLayout(LayoutKind.Auto)]
+    [StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
     private struct ColumnData
     {
         public List<KeyValuePair<int, int>> Pairs;
@@ -472,28 +472,30 @@ internal class PatternElement : ElementBase
 
     public bool IsRegex;
 
-    public bool IgnoreCase;
+    public bool CaseSensitive;
 
     public PatternElement()
     {
     }
 
-    public PatternElement(string pattern, bool isRegex, bool ignoreCase)
+    // The flags come in the order of the filter API (AddPatternFilter, AddReplaceFilter): case
+    // sensitivity, then whether the pattern is a regular expression.
+    public PatternElement(string pattern, bool caseSensitive, bool isRegex)
     {
         this.Pattern = pattern;
         // A null replacement marks this as a match-only pattern, as opposed to the overload that
         // sets a replacement.
         this.Replacement = null;
         this.IsRegex = isRegex;
-        this.IgnoreCase = ignoreCase;
+        this.CaseSensitive = caseSensitive;
     }
 
-    public PatternElement(string pattern, string replacement, bool isRegex, bool ignoreCase)
+    public PatternElement(string pattern, string replacement, bool caseSensitive, bool isRegex)
     {
         this.Pattern = pattern;
         this.Replacement = replacement;
         this.IsRegex = isRegex;
-        this.IgnoreCase = ignoreCase;
+        this.CaseSensitive = caseSensitive;
     }
 }
 
