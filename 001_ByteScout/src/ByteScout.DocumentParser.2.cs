@@ -238,11 +238,11 @@ internal class NativeLibraryLoader : IDisposable {
     }
 
     public void Dispose() {
-      foreach (IntPtr handle in NativeMethods._loadedHandles) {
-        NativeMethods.FreeLibrary(handle);
+      foreach (IntPtr handle in NativeModules.Handles) {
+        NativeModules.Free(handle);
       }
 
-      NativeMethods._loadedHandles.Clear();
+      NativeModules.Handles.Clear();
     }
 
     public static string NativeDirectory {
@@ -282,13 +282,13 @@ internal class NativeLibraryLoader : IDisposable {
           // Load only when the file on disk is byte-identical to the embedded resource, so a stale
           // or foreign DLL with the same name is never loaded. bytes is null when the resource
           // could not be read, which also blocks loading.
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
                 // Only successfully loaded handles are recorded, so Dispose frees exactly those.
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -306,12 +306,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -331,12 +331,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -354,12 +354,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -379,12 +379,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -402,12 +402,12 @@ internal class NativeLibraryLoader : IDisposable {
           } catch (Exception) {
           }
 
-          if (MatchesResource(path, bytes) && !NativeMethods._loadedLibraries.Contains(path)) {
+          if (MatchesResource(path, bytes) && !NativeModules.LoadedNames.Contains(path)) {
             try {
-              IntPtr handle = NativeMethods.LoadLibrary(path);
+              IntPtr handle = NativeModules.Load(path);
               if (handle != IntPtr.Zero) {
-                NativeMethods._loadedLibraries.Add(Path.GetFileNameWithoutExtension(path));
-                NativeMethods._loadedHandles.Add(handle);
+                NativeModules.LoadedNames.Add(Path.GetFileNameWithoutExtension(path));
+                NativeModules.Handles.Add(handle);
               }
             } catch (Exception) {
               System.Runtime.InteropServices.Marshal.GetLastWin32Error();
@@ -650,10 +650,10 @@ internal class ImageDeskewer {
         worker.threshold = threshold;
         worker.step = step;
         worker.maxShift = maxShift;
-        worker.width = worker.bitmap.cgjl;
-        worker.height = worker.bitmap.cgjm;
-        worker.bytesPerPixel = worker.bitmap.cgji;
-        worker.stride = worker.bitmap.cgjn;
+        worker.width = worker.bitmap.Width;
+        worker.height = worker.bitmap.Height;
+        worker.bytesPerPixel = worker.bitmap.PixelSize;
+        worker.stride = worker.bitmap.Stride;
         worker.histogram = new int[1 + worker.maxShift * 2];
         // Rows run in parallel and share one histogram with unsynchronised increments, so counts
         // can differ slightly between runs.
@@ -666,11 +666,11 @@ internal class ImageDeskewer {
         long max = 0;
         long total = 0;
         if (!useDefaults) {
-          int width = bitmap.cgjl;
-          int height = bitmap.cgjm;
-          int bytesPerPixel = bitmap.cgji;
+          int width = bitmap.Width;
+          int height = bitmap.Height;
+          int bytesPerPixel = bitmap.PixelSize;
           for (int y = 0; y < height; y++) {
-            byte* row = bitmap.cgjg + y * bitmap.cgjn;
+            byte* row = bitmap.Scan0 + y * bitmap.Stride;
             for (int x = 0; x < width; x++) {
               // Only the first byte of each pixel is sampled as the brightness value.
               byte value = row[x * bytesPerPixel];
@@ -704,7 +704,7 @@ internal class ImageDeskewer {
         public int[] histogram;
 
         internal unsafe void AccumulateRow(int row) {
-          byte* line = bitmap.cgjg + row * bitmap.cgjn;
+          byte* line = bitmap.Scan0 + row * bitmap.Stride;
           for (int x = 0; x < width; x++) {
             byte value = line[x * bytesPerPixel];
             // For each dark pixel, every dark pixel step columns right within ±maxShift rows votes

@@ -1,11 +1,11 @@
 namespace Bytescout.PDFRenderer
 {
-    /// <summary>
-    /// How strongly glyph outlines are hinted when text is rendered.
-    /// </summary>
-    internal enum FontHintingMode
-    {
-        Default,
-        Stronger
-    }
+	/// <summary>
+	/// Font hinting when glyphs are rendered: the normal hinting or a stronger one.
+	/// </summary>
+	public enum FontHintingMode
+	{
+		Default,
+		Stronger
+	}
 }

@@ -1,12 +1,12 @@
 namespace Bytescout.PDFRenderer
 {
-    /// <summary>
-    /// The quality of text smoothing, vector smoothing or image interpolation when a page is
-    /// rendered; the renderer takes 0 as the high-quality setting.
-    /// </summary>
-    internal enum GraphicsTransformationQuality
-    {
-        HighQuality = 0,
-        HighSpeed = 1
-    }
+	/// <summary>
+	/// Quality of text smoothing, vector smoothing and image interpolation when a page is rendered.
+	/// The page renderer takes the value as its WriteMode: 0 draws in high quality, 1 fast.
+	/// </summary>
+	public enum GraphicsTransformationQuality
+	{
+		HighQuality,
+		HighSpeed
+	}
 }

@@ -1,14 +1,14 @@
 namespace Bytescout.PDFRenderer
 {
-    /// <summary>
-    /// The file format a rendered page is saved in.
-    /// </summary>
-    internal enum ImageFormatKind
-    {
-        png,
-        jpeg,
-        bmp,
-        gif,
-        tiff
-    }
+	/// <summary>
+	/// File format of a rendered page image.
+	/// </summary>
+	public enum ImageFormatKind
+	{
+		bmp,
+		gif,
+		jpeg,
+		png,
+		tiff
+	}
 }

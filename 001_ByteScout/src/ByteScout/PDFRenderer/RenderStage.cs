@@ -1,11 +1,12 @@
 namespace Bytescout.PDFRenderer
 {
-    /// <summary>
-    /// The stage the renderer reports progress for: opening the document, then rendering a page.
-    /// </summary>
-    internal enum RenderStage
-    {
-        Loading,
-        Rendering
-    }
+	/// <summary>
+	/// The stage that a progress report of the renderer is about: loading the document or rendering
+	/// a page.
+	/// </summary>
+	public enum RenderStage
+	{
+		Loading,
+		Rendering
+	}
 }

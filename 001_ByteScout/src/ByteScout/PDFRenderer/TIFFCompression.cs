@@ -1,15 +1,15 @@
 namespace Bytescout.PDFRenderer
 {
-    /// <summary>
-    /// The compression of a rendered TIFF image (LZW by default).
-    /// </summary>
-    internal enum TIFFCompression
-    {
-        None,
-        LZW,
-        CCITT3,
-        CCITT4,
-        RLE,
-        JPEG
-    }
+	/// <summary>
+	/// Compression of rendered pages saved as TIFF images.
+	/// </summary>
+	public enum TIFFCompression
+	{
+		None,
+		LZW,
+		CCITT3,
+		CCITT4,
+		RLE,
+		JPEG
+	}
 }
