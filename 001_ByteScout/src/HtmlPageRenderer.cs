@@ -1217,7 +1217,7 @@ internal class HtmlPageRenderer : BlockLayout
 				}
 				else if (field["/FT"] == "/Tx")
 				{
-					if (!IncludeTextFields || FlattenFields)
+					if (!IncludeTextBoxTitles || FlattenFields)
 					{
 						continue;
 					}
@@ -1295,7 +1295,7 @@ internal class HtmlPageRenderer : BlockLayout
 				PdfDictionary parent = Document.GetObject(PdfUtil.ParseInt(parentText));
 				if (parent["/FT"] == "/Tx")
 				{
-					if (!IncludeTextFields && !IncludeTextFieldValues && !IncludeTextFieldStyles)
+					if (!IncludeTextBoxTitles && !IncludeTextBoxValues && !IncludeTextBoxAppearance)
 					{
 						continue;
 					}
@@ -1424,7 +1424,7 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		else
 		{
-			if (!IncludeCheckBoxes && !IncludeCheckBoxValues && !IncludeCheckBoxStyles)
+			if (!IncludeCheckBoxTitles && !IncludeCheckBoxValues && !IncludeCheckBoxAppearance)
 			{
 				return;
 			}
@@ -2017,7 +2017,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendCheckBox(ref TextSegment element, ref StringBuilder builder)
 	{
-		if (!IncludeCheckBoxes && !IncludeCheckBoxValues && !IncludeCheckBoxStyles)
+		if (!IncludeCheckBoxTitles && !IncludeCheckBoxValues && !IncludeCheckBoxAppearance)
 		{
 			return;
 		}
@@ -2061,7 +2061,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendTextField(ref TextSegment element, ref StringBuilder builder)
 	{
-		if (!IncludeTextFields && !IncludeTextFieldValues && !IncludeTextFieldStyles)
+		if (!IncludeTextBoxTitles && !IncludeTextBoxValues && !IncludeTextBoxAppearance)
 		{
 			return;
 		}
