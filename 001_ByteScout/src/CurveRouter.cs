@@ -209,8 +209,8 @@ internal class CurveRouter
 
                 // Rotates both axes a quarter turn (π/2) so that the next pass looks for the
                 // timing pattern on another side.
-                corridor.bajo = corridor.bajo.axde(1.5707964f);
-                corridor.UnitY = corridor.UnitY.axde(1.5707964f);
+                corridor.bajo = corridor.bajo.Rotate(1.5707964f);
+                corridor.UnitY = corridor.UnitY.Rotate(1.5707964f);
             }
         }
 
@@ -293,7 +293,7 @@ internal class CurveRouter
                 float across = (((columnEdges[column] + columnEdges[column + 1]) / 2f) - columnEdges[0]) / columnSpan;
                 FloatPoint sample = (left * (1f - across)) + (right * across);
                 bool dark = this.analyzer.IsBelowThreshold(sample, 0.0f);
-                grid.axpd[grid.Dimension - 1 - row][column] = dark;
+                grid.Modules[grid.Dimension - 1 - row][column] = dark;
                 column++;
             }
 
@@ -724,9 +724,9 @@ internal class CurveRouter
         }
 
         SymbolGrid grid = new SymbolGrid(39 + size);
-        int rows = grid.axpd.Length;
-        int columns = rows > 0 ? grid.axpd[0].Length : 0;
-        curve.FillSamples(analyzer, grid.axpd, new GridPoint(-3, -3), new GridPoint(0, 0), columns, rows);
+        int rows = grid.Modules.Length;
+        int columns = rows > 0 ? grid.Modules[0].Length : 0;
+        curve.FillSamples(analyzer, grid.Modules, new GridPoint(-3, -3), new GridPoint(0, 0), columns, rows);
         return grid;
     }
 
@@ -790,8 +790,8 @@ internal class CurveRouter
         // The control grid holds one entry per alignment coordinate plus two more, one for each
         // side's outer edge. Unknown points start as FloatPoint.Invalid and are filled in row by row.
         int size = count + 2;
-        FloatPoint[][] points = grid.axph = new FloatPoint[size][];
-        float[][] steps = grid.axpi = new float[size][];
+        FloatPoint[][] points = grid.SamplePoints = new FloatPoint[size][];
+        float[][] steps = grid.ModuleValues = new float[size][];
         float[][] weights = grid.ModuleWeights = new float[size][];
         for (int r = 0; r < size; r++)
         {
@@ -973,7 +973,7 @@ internal class CurveRouter
         if (count == 0)
         {
             GridSampler sampler = new GridSampler(grid.Dimension, grid.Dimension, 7, candidate.axle, candidate.axlf, candidate.axlg);
-            sampler.Fill(this.analyzer, grid.axpd);
+            sampler.Fill(this.analyzer, grid.Modules);
             return true;
         }
 
@@ -986,9 +986,9 @@ internal class CurveRouter
             for (int column = 1; column < size; column++)
             {
                 int right = column <= count ? grid.AlignmentCoords[column - 1] : grid.Dimension;
-                FloatPoint[][] points = grid.axph;
+                FloatPoint[][] points = grid.SamplePoints;
                 Curve curve = new Curve(right - left, bottom - top, points[row - 1][column - 1], points[row][column - 1], points[row - 1][column], points[row][column], true);
-                curve.FillSamplesCentered(this.analyzer, grid.axpd, new GridPoint(0, 0), new GridPoint(left, top), (right - left), (bottom - top));
+                curve.FillSamplesCentered(this.analyzer, grid.Modules, new GridPoint(0, 0), new GridPoint(left, top), (right - left), (bottom - top));
                 left = right;
             }
 
@@ -1010,11 +1010,11 @@ internal class CurveRouter
             return false;
         }
 
-        for (int r = 0; r < grid.axpd.Length; r++)
+        for (int r = 0; r < grid.Modules.Length; r++)
         {
-            for (int c = 0; c < grid.axpd[r].Length; c++)
+            for (int c = 0; c < grid.Modules[r].Length; c++)
             {
-                grid.axpd[r][c] = false;
+                grid.Modules[r][c] = false;
             }
         }
 
@@ -1027,10 +1027,10 @@ internal class CurveRouter
             for (int column = 1; column < size; column++)
             {
                 int right = column <= count ? grid.AlignmentCoords[column - 1] : grid.Dimension;
-                FloatPoint[][] points = grid.axph;
-                float[][] steps = grid.axpi, weights = grid.ModuleWeights;
+                FloatPoint[][] points = grid.SamplePoints;
+                float[][] steps = grid.ModuleValues, weights = grid.ModuleWeights;
                 PatchRasterizer patch = new PatchRasterizer(right - left, bottom - top, points[row - 1][column - 1], points[row][column - 1], points[row - 1][column], points[row][column], steps[row - 1][column - 1], steps[row][column - 1], steps[row - 1][column], steps[row][column], weights[row - 1][column - 1], weights[row][column - 1], weights[row - 1][column], weights[row][column]);
-                patch.Rasterize(this.analyzer, grid.axpd, new GridPoint(left, top));
+                patch.Rasterize(this.analyzer, grid.Modules, new GridPoint(left, top));
                 left = right;
             }
 
@@ -1178,13 +1178,13 @@ internal class CurveRouter
 
         int[] filled = new int[blockCount];
         int block = 0, skipped = 0, index = 0;
-        // Codewords are dealt round-robin across blocks. While index is below grid.axpa, a block
+        // Codewords are dealt round-robin across blocks. While index is below grid.DataCodewordCount, a block
         // that already holds its blocks[b][0] data words is passed over; once index reaches
-        // grid.axpa every block takes the next word. Passing over every block in turn without
+        // grid.DataCodewordCount every block takes the next word. Passing over every block in turn without
         // placing one ends the loop.
         while ((index < grid.CodewordCount) && (skipped < blockCount))
         {
-            if ((filled[block] < blocks[block][0]) || (index >= grid.axpa))
+            if ((filled[block] < blocks[block][0]) || (index >= grid.DataCodewordCount))
             {
                 // The guard keeps a block from writing past its own length when the stream holds
                 // more codewords than the blocks hold in total; the count still advances so the
@@ -1231,8 +1231,8 @@ internal class CurveRouter
 
         confidence = total / blockCount;
         // Only data words are emitted: for each block in order, blocks[q][0] words of 8 bits each,
-        // so the length is grid.axpa * 8.
-        System.Collections.BitArray bits = new System.Collections.BitArray(grid.axpa * 8);
+        // so the length is grid.DataCodewordCount * 8.
+        System.Collections.BitArray bits = new System.Collections.BitArray(grid.DataCodewordCount * 8);
         int position = 0;
         for (int q = 0; q < blockCount; q++)
         {
@@ -1309,7 +1309,7 @@ internal class CurveRouter
         // BitReader.axrj, or at mode 0.
         while (position < bits.Length && !BitReader.axrj(bits, position, grid.Version))
         {
-            int mode = BitReader.axri(bits, ref position, modeBits);
+            int mode = BitReader.ReadBits(bits, ref position, modeBits);
             if (decoders.ContainsKey(mode))
             {
                 DataValue value = ((RecognizeCallback)decoders[mode])(grid.Version, bits, charset, ref position);
@@ -1319,7 +1319,7 @@ internal class CurveRouter
                     // kept as output only when its text names no known charset.
                     if (mode == 7)
                     {
-                        charset = Charset.azog(value.ToString());
+                        charset = BitReader.GetEciEncoding(value.ToString());
                         if (charset == null)
                         {
                             values.Add(value);

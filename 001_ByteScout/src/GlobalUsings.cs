@@ -8,3 +8,4 @@ global using OCRMode = Bytescout.PDFExtractor.OCRMode;
 global using Bytescout.Spreadsheet.Constants;
 global using Bytescout.Spreadsheet.Charts;
 global using Tesseract4;
+global using ByteScout.Q2;

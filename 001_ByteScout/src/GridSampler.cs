@@ -29,8 +29,8 @@ class GridSampler
         mCellX = vx;
         mCellY = vy;
 
-        mRangeY = (v0.TopLeft - vy.BottomLeft).Distance;
-        mRangeX = (v0.TopLeft - vx.TopRight).Distance;
+        mRangeY = (v0.TopLeft - vy.BottomLeft).Length;
+        mRangeX = (v0.TopLeft - vx.TopRight).Length;
 
         mStep = mRangeY / height;
 

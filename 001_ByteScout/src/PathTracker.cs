@@ -78,7 +78,7 @@ class PathTracker
         {
             return true;
         }
-        return !mGrid.GetPixel(mStepper.Current);
+        return !mGrid.ContainsCell(mStepper.Current.X, mStepper.Current.Y);
     }
 
     public void Begin(LineStepper aTrace)
@@ -91,7 +91,7 @@ class PathTracker
         mStepper = aTrace;
         RecursiveStrokeExpansionOnLowest = aRecurseOnLowest;
         mBrushWidth = aBrushWidth;
-        while (!aTrace.IsDone() && !mGrid.GetPixel(aTrace.Current))
+        while (!aTrace.IsDone() && !mGrid.ContainsCell(aTrace.Current.X, aTrace.Current.Y))
         {
             aTrace.Advance();
         }

@@ -100,7 +100,7 @@ internal class QrSegmentDecoders {
         if (encoding != null) {
             return new EncodedTextValue(data, encoding);
         }
-        System.Text.Encoding detected = System.Text.Encoding.GetEncoding(Charset.Detect(data));
+        System.Text.Encoding detected = System.Text.Encoding.GetEncoding(Charset.DetectCharset(data));
         return new EncodedTextValue(data, detected);
     }
 

@@ -1,8 +1,8 @@
 internal enum Selection
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4
+	Low,
+	Medium,
+	Quartile,
+	High,
+	DetectionOnly
 }
