@@ -29,6 +29,13 @@ internal class BitRow
     {
         get
         {
+            // Reads outside the row return false instead of throwing; row scans run one cell
+            // past the end to close their last run.
+            if (index < 0 || index >= this.bits.Length)
+            {
+                return false;
+            }
+
             return this.bits[index];
         }
         set
