@@ -10,7 +10,7 @@ internal class ArcScanner : BarcodeLineReader, ITextWriter
 
     public override Token GetIterator()
     {
-        return Token.Bullet;
+        return Token.RoyalMail;
     }
 
     protected override bool UsesWideUnits()

@@ -6,7 +6,7 @@ internal class CornerScanner : ArcScanner
 {
     public override Token GetIterator()
     {
-        return Token.Crossword;
+        return Token.RoyalMailKIX;
     }
 
     protected override bool IsValidCount(int count)

@@ -38,7 +38,7 @@ internal class DualTrackDecoder : ReaderBase
     // finds barcode in line
     public override Token GetIterator()
     {
-        return Token.c1i20;
+        return Token.DataBarLimited;
     }
 
     // preprocesses barcode as tokens

@@ -42,7 +42,7 @@ internal class Ean13Reader : Ean13Writer
   /// </summary>
   public override Token GetIterator()
   {
-    return Token.cuc;
+    return Token.UPCE;
   }
 
   /// <summary>

@@ -12,6 +12,6 @@ internal class FirstVariantReader : UpcEanReaderBase
 
     public override Token GetIterator()
     {
-        return Token.FirstVariant;
+        return Token.Itf14;
     }
 }

@@ -14,7 +14,7 @@ internal class LineScanner : BarcodeLineReader, ITextWriter
 
     public override Token GetIterator()
     {
-        return Token.Figure;
+        return Token.AustralianPostCode;
     }
 
     protected override bool UsesWideUnits()

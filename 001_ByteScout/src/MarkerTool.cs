@@ -6,7 +6,7 @@ internal class MarkerTool : SegmentTracer
 {
     public override Token GetIterator()
     {
-        return Token.Ratiotal;
+        return Token.MSI;
     }
 
     protected override DecodeResult[] BuildShapes()

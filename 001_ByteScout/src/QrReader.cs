@@ -13,7 +13,7 @@ internal class QrReader : ShapeProvider
 
     public override Token GetIterator()
     {
-        return Token.QRCode;
+        return Token.DataMatrix;
     }
 
     protected override DecodeResult[] BuildShapes()

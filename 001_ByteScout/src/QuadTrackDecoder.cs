@@ -25,7 +25,7 @@ internal class QuadTrackDecoder : DataCharDecoder
     // finds barcode in line
     public override Token GetIterator()
     {
-        return Token.c1i14;
+        return Token.DataBarOmnidirectional;
     }
 
     // preprocesses barcode as tokens

@@ -92,31 +92,31 @@ internal abstract class RegionDetector : ShapeProvider
             DecodeResult result = new DecodeResult();
             if (this is LineScanner)
             {
-                result.Kind = Token.Figure;
+                result.Kind = Token.AustralianPostCode;
             }
             else
             {
                 if (this is CornerScanner)
                 {
-                    result.Kind = Token.Crossword;
+                    result.Kind = Token.RoyalMailKIX;
                 }
                 else
                 {
                     if (this is ArcScanner)
                     {
-                        result.Kind = Token.Bullet;
+                        result.Kind = Token.RoyalMail;
                     }
                     else
                     {
                         if (this is FourStateSymbology)
                         {
-                            result.Kind = Token.FilledRectangle;
+                            result.Kind = Token.IntelligentMail;
                         }
                         else
                         {
                             if (this is CodeFormatProfile)
                             {
-                                result.Kind = Token.Table;
+                                result.Kind = Token.Postnet;
                             }
                         }
                     }

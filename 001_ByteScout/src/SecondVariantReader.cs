@@ -12,6 +12,6 @@ internal class SecondVariantReader : UpcEanReaderBase
 
     public override Token GetIterator()
     {
-        return Token.SecondVariant;
+        return Token.Gtin14;
     }
 }

@@ -360,7 +360,7 @@ internal abstract class SegmentTracer : ShapeProvider {
             } else if (this is PictureTool) {
                 result.Kind = Token.RecognitionFail;
             } else if (this is MarkerTool) {
-                result.Kind = Token.Ratiotal;
+                result.Kind = Token.MSI;
             } else if (this is PatternLocator) {
                 result.Kind = Token.C2of5;
             } else {

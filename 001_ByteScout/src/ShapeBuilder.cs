@@ -16,7 +16,7 @@ class ShapeBuilder : ShapeProvider
 	protected int stepSize = 1;
 	public override Token GetIterator()
 	{
-		return Token.Table;
+		return Token.QRCode;
 	}
 	protected override DecodeResult[] BuildShapes()
 	{
@@ -85,7 +85,7 @@ class ShapeBuilder : ShapeProvider
 			if (!IsInsideOther(quad))
 			{
 				result = new DecodeResult();
-				result.Kind = Token.Table;
+				result.Kind = Token.QRCode;
 				var text  = new StringBuilder();
 				if (quad.Values != null)
 				{

@@ -26,7 +26,7 @@ internal class StatefulTrackDecoder : DataCharDecoder
     // finds barcode in line
     public override Token GetIterator()
     {
-        return Token.c1i14s;
+        return Token.DataBarStacked;
     }
 
     // initializes parser before line scanning

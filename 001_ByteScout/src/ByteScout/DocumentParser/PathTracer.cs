@@ -450,7 +450,7 @@ namespace ByteScout.DocumentParser
 				foreach (Quad quad in Quads)
 				{
 					DecodeResult result = new DecodeResult();
-					result.Kind = Token.chgp;
+					result.Kind = Token.DataMatrix;
 					string text = "";
 					if (quad.Values != null)
 					{
