@@ -78,7 +78,11 @@ class PathTracker
         {
             return true;
         }
+<<<<<<< HEAD
         return !mGrid.Contains(mStepper.Current);
+=======
+        return !mGrid.ContainsCell(mStepper.Current.X, mStepper.Current.Y);
+>>>>>>> p001barcode
     }
 
     public void Begin(LineStepper aTrace)
@@ -91,7 +95,11 @@ class PathTracker
         mStepper = aTrace;
         RecursiveStrokeExpansionOnLowest = aRecurseOnLowest;
         mBrushWidth = aBrushWidth;
+<<<<<<< HEAD
         while (!aTrace.IsDone() && !mGrid.Contains(aTrace.Current))
+=======
+        while (!aTrace.IsDone() && !mGrid.ContainsCell(aTrace.Current.X, aTrace.Current.Y))
+>>>>>>> p001barcode
         {
             aTrace.Advance();
         }
