@@ -78,11 +78,7 @@ class PathTracker
         {
             return true;
         }
-<<<<<<< HEAD
-        return !mGrid.Contains(mStepper.Current);
-=======
         return !mGrid.ContainsCell(mStepper.Current.X, mStepper.Current.Y);
->>>>>>> p001barcode
     }
 
     public void Begin(LineStepper aTrace)
@@ -95,11 +91,7 @@ class PathTracker
         mStepper = aTrace;
         RecursiveStrokeExpansionOnLowest = aRecurseOnLowest;
         mBrushWidth = aBrushWidth;
-<<<<<<< HEAD
-        while (!aTrace.IsDone() && !mGrid.Contains(aTrace.Current))
-=======
         while (!aTrace.IsDone() && !mGrid.ContainsCell(aTrace.Current.X, aTrace.Current.Y))
->>>>>>> p001barcode
         {
             aTrace.Advance();
         }
