@@ -6,7 +6,7 @@ public static void ReadAttributes(System.Xml.XmlReader reader, Worksheet workshe
 {
 ushort protectionState = 0;
 ushort passwordHash = 0;
-ProtectionFlags permissions = ProtectionFlags.ContainsMultiColumn | ProtectionFlags.IsGalleryTime;
+ProtectionFlags permissions = ProtectionFlags.SelectLockedCells | ProtectionFlags.SelectUnlockedCells;
 
 while (reader.MoveToNextAttribute())
 {
@@ -44,105 +44,105 @@ break;
 case "ContainsNegativeMargin":
 if (ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.ContainsNegativeMargin;
+permissions |= ProtectionFlags.Objects;
 }
 break;
 
 case "Background":
 if (ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.Background;
+permissions |= ProtectionFlags.Scenarios;
 }
 break;
 
 case "IsAnchorLink":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsAnchorLink;
+permissions |= ProtectionFlags.FormatCells;
 }
 break;
 
 case "IsRestartNumber":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsRestartNumber;
+permissions |= ProtectionFlags.FormatColumns;
 }
 break;
 
 case "IsRestartUnorderedBullet":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsRestartUnorderedBullet;
+permissions |= ProtectionFlags.FormatRows;
 }
 break;
 
 case "IsRestartBullet":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsRestartBullet;
+permissions |= ProtectionFlags.InsertColumns;
 }
 break;
 
 case "SpecialTabPos":
 if (reader.Value == "True" || reader.Value == "true")
 {
-permissions |= ProtectionFlags.SpecialTabPos;
+permissions |= ProtectionFlags.InsertRows;
 }
 break;
 
 case "IsNextNonAList":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsNextNonAList;
+permissions |= ProtectionFlags.InsertHyperlinks;
 }
 break;
 
 case "IsNextNonAnchoredCtr":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsNextNonAnchoredCtr;
+permissions |= ProtectionFlags.DeleteColumns;
 }
 break;
 
 case "IsGeneratedTrailImg":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsGeneratedTrailImg;
+permissions |= ProtectionFlags.DeleteRows;
 }
 break;
 
 case "ContainsMultiColumn":
 if (ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.ContainsMultiColumn;
+permissions |= ProtectionFlags.SelectLockedCells;
 }
 break;
 
 case "InGallery":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.InGallery;
+permissions |= ProtectionFlags.Sort;
 }
 break;
 
 case "IsGalleryAnchor":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsGalleryAnchor;
+permissions |= ProtectionFlags.AutoFilter;
 }
 break;
 
 case "IsGalleryRt":
 if (!ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsGalleryRt;
+permissions |= ProtectionFlags.PivotTables;
 }
 break;
 
 case "IsGalleryTime":
 if (ColorUtility.ParseYesNo(reader.Value))
 {
-permissions |= ProtectionFlags.IsGalleryTime;
+permissions |= ProtectionFlags.SelectUnlockedCells;
 }
 break;
 }
@@ -178,63 +178,63 @@ if (worksheet.PasswordHash != 0)
 writer.WriteAttributeString("Font", worksheet.PasswordHash.ToString("X4"));
 }
 writer.WriteAttributeString("CopyHotspots", "1");
-if ((worksheet.Permissions & ProtectionFlags.ContainsNegativeMargin) == ProtectionFlags.ContainsNegativeMargin)
+if ((worksheet.Permissions & ProtectionFlags.Objects) == ProtectionFlags.Objects)
 {
 writer.WriteAttributeString("ContainsNegativeMargin", "1");
 }
-if ((worksheet.Permissions & ProtectionFlags.Background) == ProtectionFlags.Background)
+if ((worksheet.Permissions & ProtectionFlags.Scenarios) == ProtectionFlags.Scenarios)
 {
 writer.WriteAttributeString("Background", "1");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsAnchorLink) == ProtectionFlags.IsAnchorLink)
+if ((worksheet.Permissions & ProtectionFlags.FormatCells) == ProtectionFlags.FormatCells)
 {
 writer.WriteAttributeString("IsAnchorLink", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsRestartNumber) == ProtectionFlags.IsRestartNumber)
+if ((worksheet.Permissions & ProtectionFlags.FormatColumns) == ProtectionFlags.FormatColumns)
 {
 writer.WriteAttributeString("IsRestartNumber", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsRestartUnorderedBullet) == ProtectionFlags.IsRestartUnorderedBullet)
+if ((worksheet.Permissions & ProtectionFlags.FormatRows) == ProtectionFlags.FormatRows)
 {
 writer.WriteAttributeString("IsRestartUnorderedBullet", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsRestartBullet) == ProtectionFlags.IsRestartBullet)
+if ((worksheet.Permissions & ProtectionFlags.InsertColumns) == ProtectionFlags.InsertColumns)
 {
 writer.WriteAttributeString("IsRestartBullet", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.SpecialTabPos) == ProtectionFlags.SpecialTabPos)
+if ((worksheet.Permissions & ProtectionFlags.InsertRows) == ProtectionFlags.InsertRows)
 {
 writer.WriteAttributeString("SpecialTabPos", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsNextNonAList) == ProtectionFlags.IsNextNonAList)
+if ((worksheet.Permissions & ProtectionFlags.InsertHyperlinks) == ProtectionFlags.InsertHyperlinks)
 {
 writer.WriteAttributeString("IsNextNonAList", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsNextNonAnchoredCtr) == ProtectionFlags.IsNextNonAnchoredCtr)
+if ((worksheet.Permissions & ProtectionFlags.DeleteColumns) == ProtectionFlags.DeleteColumns)
 {
 writer.WriteAttributeString("IsNextNonAnchoredCtr", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsGeneratedTrailImg) == ProtectionFlags.IsGeneratedTrailImg)
+if ((worksheet.Permissions & ProtectionFlags.DeleteRows) == ProtectionFlags.DeleteRows)
 {
 writer.WriteAttributeString("IsGeneratedTrailImg", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.InGallery) == ProtectionFlags.InGallery)
+if ((worksheet.Permissions & ProtectionFlags.Sort) == ProtectionFlags.Sort)
 {
 writer.WriteAttributeString("InGallery", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsGalleryAnchor) == ProtectionFlags.IsGalleryAnchor)
+if ((worksheet.Permissions & ProtectionFlags.AutoFilter) == ProtectionFlags.AutoFilter)
 {
 writer.WriteAttributeString("IsGalleryAnchor", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsGalleryRt) == ProtectionFlags.IsGalleryRt)
+if ((worksheet.Permissions & ProtectionFlags.PivotTables) == ProtectionFlags.PivotTables)
 {
 writer.WriteAttributeString("IsGalleryRt", "true");
 }
-if ((worksheet.Permissions & ProtectionFlags.ContainsMultiColumn) != ProtectionFlags.ContainsMultiColumn)
+if ((worksheet.Permissions & ProtectionFlags.SelectLockedCells) != ProtectionFlags.SelectLockedCells)
 {
 writer.WriteAttributeString("IsLandscapeLayout", "1");
 }
-if ((worksheet.Permissions & ProtectionFlags.IsGalleryTime) != ProtectionFlags.IsGalleryTime)
+if ((worksheet.Permissions & ProtectionFlags.SelectUnlockedCells) != ProtectionFlags.SelectUnlockedCells)
 {
 writer.WriteAttributeString("IsGalleryTime", "1");
 }

@@ -722,7 +722,18 @@ internal enum Comparison2 : int
     DoesNotEndWith = 10,
     Contains = 11,
     DoesNotContain = 12,
-    Custom = 13
+    Custom = 13,
+    // The kinds of a conditional formatting rule (FilterSerializer) that are not a comparison.
+    CellIs = 14,
+    Expression = 15,
+    ColorScale = 16,
+    DataBar = 17,
+    Top10 = 18,
+    IconSet = 19,
+    UniqueValues = 20,
+    DuplicateValues = 21,
+    ContainsBlanks = 22,
+    NotContainsBlanks = 23
 }
 
 internal enum StyleKind : int

@@ -88,31 +88,29 @@ internal class CellFill {
 		case CellFill.Patterns.Gray0625:
 			return FillPattern.Gray8;
 		case CellFill.Patterns.HorzStripe:
-			return FillPattern.Stripe;
-		case CellFill.Patterns.VertStripe:
-			return FillPattern.VertStripes;
-		case CellFill.Patterns.ReverseDiagStripe:
-			return FillPattern.DarkHorizontalDiagonal;
-		case CellFill.Patterns.DiagStripe:
-			return FillPattern.ThinBackwardDiagonal;
-		case CellFill.Patterns.DiagCross:
-			return FillPattern.DarkHorizontalCross;
-		case CellFill.Patterns.ThickDiagCross:
-			return FillPattern.DiagCross;
-		case CellFill.Patterns.ThinHorzStripe:
 			return FillPattern.Horizontal;
-		case CellFill.Patterns.ThinVertStripe:
+		case CellFill.Patterns.VertStripe:
 			return FillPattern.Vertical;
-		case CellFill.Patterns.ThinReverseDiagStripe:
-			return FillPattern.Up;
-		case CellFill.Patterns.ThinDiagStripe:
+		case CellFill.Patterns.ReverseDiagStripe:
 			return FillPattern.Down;
-		// ThickDiagCross, ThinHorzCross and ThinDiagCross all map to DiagCross, so the three
-		// cannot be told apart after conversion.
+		case CellFill.Patterns.DiagStripe:
+			return FillPattern.Up;
+		case CellFill.Patterns.DiagCross:
+			return FillPattern.Checker;
+		case CellFill.Patterns.ThickDiagCross:
+			return FillPattern.SemiGray75;
+		case CellFill.Patterns.ThinHorzStripe:
+			return FillPattern.LightHorizontal;
+		case CellFill.Patterns.ThinVertStripe:
+			return FillPattern.LightVertical;
+		case CellFill.Patterns.ThinReverseDiagStripe:
+			return FillPattern.LightDown;
+		case CellFill.Patterns.ThinDiagStripe:
+			return FillPattern.LightUp;
 		case CellFill.Patterns.ThinHorzCross:
-			return FillPattern.DiagCross;
+			return FillPattern.Grid;
 		case CellFill.Patterns.ThinDiagCross:
-			return FillPattern.DiagCross;
+			return FillPattern.CrissCross;
 		// Covers None and any value outside the enum.
 		default:
 			return FillPattern.None;

@@ -886,23 +886,23 @@ internal class ColorUtility
 		switch (value)
 		{
 		case "CustomColor":
-			return Flavor.CustomColor;
+			return Flavor.General;
 		case "Color":
-			return Flavor.Color;
+			return Flavor.Left;
 		case "indexed":
-			return Flavor.Indexed;
+			return Flavor.Fill;
 		case "OutlineColor":
-			return Flavor.OutlineColor;
+			return Flavor.CenterAcrossSelection;
 		case "systemColor":
-			return Flavor.SystemColor;
+			return Flavor.Center;
 		case "Background":
-			return Flavor.Background;
+			return Flavor.Right;
 		case "LineColor":
-			return Flavor.LineColor;
+			return Flavor.Justify;
 		case "themeColor":
-			return Flavor.ThemeColor;
+			return Flavor.Distributed;
 		default:
-			return Flavor.Indexed;
+			return Flavor.Fill;
 		}
 	}
 
@@ -939,25 +939,25 @@ internal class ColorUtility
 		}
 		else if (value == "Baseline")
 		{
-			result = VerticalAlignment.Baseline;
+			result = VerticalAlignment.Distributed;
 		}
 		return result;
 	}
 
 	public static AlignmentFlags ParseAlignmentFlags(string value)
 	{
-		AlignmentFlags result = AlignmentFlags.Left;
+		AlignmentFlags result = AlignmentFlags.Context;
 		if (value == "Left")
 		{
-			result = AlignmentFlags.Left;
+			result = AlignmentFlags.Context;
 		}
 		else if (value == "Justify")
 		{
-			result = AlignmentFlags.Justify;
+			result = AlignmentFlags.LeftToRight;
 		}
 		else if (value == "Distributed")
 		{
-			result = AlignmentFlags.Distributed;
+			result = AlignmentFlags.RightToLeft;
 		}
 		return result;
 	}
@@ -1329,13 +1329,13 @@ internal class ColorUtility
 	{
 		switch (kind)
 		{
-		case DisplayMode.Null:
+		case DisplayMode.Category:
 			return "null";
-		case DisplayMode.Int:
+		case DisplayMode.Value:
 			return "int";
-		case DisplayMode.Float:
+		case DisplayMode.Label:
 			return "float";
-		case DisplayMode.Object:
+		case DisplayMode.Series:
 			return "object";
 		default:
 			throw new InvalidCastException();
@@ -1346,13 +1346,13 @@ internal class ColorUtility
 	{
 		switch (kind)
 		{
-		case ChartLayoutKind.Sum:
+		case ChartLayoutKind.Cross:
 			return "sum";
-		case ChartLayoutKind.Count:
+		case ChartLayoutKind.Inside:
 			return "count";
-		case ChartLayoutKind.Average:
+		case ChartLayoutKind.None:
 			return "average";
-		case ChartLayoutKind.Difference:
+		case ChartLayoutKind.Outside:
 			return "diff";
 		default:
 			throw new InvalidCastException();
@@ -1378,7 +1378,7 @@ internal class ColorUtility
 	{
 		return string.Format("table:{0}[{1}{2}:{3}{4}]", new object[]
 		{
-			range.Worksheet.Name,
+			range.Sheet.Name,
 			SpreadsheetConversions.ColumnIndexToName(range.FirstColumn),
 			range.FirstRow + 1,
 			SpreadsheetConversions.ColumnIndexToName(range.LastColumn),
@@ -1465,14 +1465,14 @@ internal class ColorUtility
 
 	private static Flavor[] BorderStyles = new Flavor[]
 	{
-		Flavor.CustomColor,
-		Flavor.Color,
-		Flavor.SystemColor,
-		Flavor.Background,
-		Flavor.Indexed,
-		Flavor.LineColor,
-		Flavor.OutlineColor,
-		Flavor.ThemeColor
+		Flavor.General,
+		Flavor.Left,
+		Flavor.Center,
+		Flavor.Right,
+		Flavor.Fill,
+		Flavor.Justify,
+		Flavor.CenterAcrossSelection,
+		Flavor.Distributed
 	};
 
 	private static string[] BorderStyleNames = new string[]
@@ -1493,7 +1493,7 @@ internal class ColorUtility
 		VerticalAlignment.Top,
 		VerticalAlignment.Bottom,
 		VerticalAlignment.Center,
-		VerticalAlignment.Baseline
+		VerticalAlignment.Distributed
 	};
 
 	private static string[] VerticalAlignmentNames = new string[]

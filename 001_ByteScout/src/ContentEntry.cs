@@ -110,11 +110,11 @@ internal class ContentEntry
         if (target == null)
         {
             ElementTarget temp = new ElementTarget(font);
-            value = temp.bhxp();
+            value = temp.Describe();
         }
         else
         {
-            value = target.bhxp();
+            value = target.Describe();
         }
         return string.Format(value, content);
     }
@@ -124,7 +124,7 @@ internal class ContentEntry
         writer.WriteStartElement(ResourceStrings.DecodeString("", 58589));
         if (target != null)
         {
-            target.bhxq(writer);
+            target.WriteXml(writer);
         }
         writer.WriteStartElement(ResourceStrings.DecodeString("", 57841));
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 62879), ResourceStrings.DecodeString("", 62320));

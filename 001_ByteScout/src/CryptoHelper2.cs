@@ -57,9 +57,9 @@ internal class CryptoHelper2
 			return false;
 		}
 		byte[] key, verifier, verifierHash, buffer, expected;
-		if (a.Header.MajorVersion <= 1)
+		if (a.Header.first <= 1)
 		{
-			key = DeriveKey(a.Header.MajorVersion, 128u, a.FirstGuid, b);
+			key = DeriveKey(a.Header.first, 128u, a.FirstGuid, b);
 			Rc4Cipher cipher = new Rc4Cipher();
 			cipher.SetKey(key);
 			verifier = cipher.Transform(a.SecondGuid);
@@ -80,14 +80,14 @@ internal class CryptoHelper2
 			}
 			return true;
 		}
-		key = DeriveKey(a.Header.MajorVersion, a.Table.KeySize, a.Index.Salt, b);
+		key = DeriveKey(a.Header.first, a.Table.Length, a.Index.Salt, b);
 		Rc4Cipher rc4 = new Rc4Cipher();
 		rc4.SetKey(key);
-		verifier = rc4.Transform(a.Index.EncryptedVerifier);
+		verifier = rc4.Transform(a.Index.Nonce);
 		buffer = new byte[16];
 		Array.Copy(verifier, buffer, buffer.Length);
 		verifier = buffer;
-		verifierHash = rc4.Transform(a.Index.EncryptedVerifierHash);
+		verifierHash = rc4.Transform(a.Index.Payload);
 		buffer = new byte[20];
 		Array.Copy(verifierHash, buffer, buffer.Length);
 		verifierHash = buffer;

@@ -202,6 +202,23 @@ class DataValidationXml
         }
     }
 
+    // Writes the sheet's data validations in one dataValidations element, nothing when there are none.
+    public static void WriteDataValidations(
+        WorkbookFile openXml,
+        XmlWriter writer,
+        EghList dataValidations
+        )
+    {
+        if (dataValidations == null || dataValidations.Count == 0)
+            return;
+
+        writer.WriteStartElement("dataValidations");
+        writer.WriteAttributeString("count", dataValidations.Count.ToString());
+        for (int i = 0; i < dataValidations.Count; i++)
+            WriteDataValidation(openXml, writer, dataValidations[i]);
+        writer.WriteEndElement();
+    }
+
     public static void WriteDataValidation(
         WorkbookFile openXml,
         XmlWriter writer,

@@ -98,7 +98,7 @@ internal class ElementTarget
 		string fontStart = BuildStyleString(true);
 		string fontEnd = BuildStyleString(false);
 
-		return fontStart + "·" + fontEnd;
+		return fontStart + "{0}" + fontEnd;
 	}
 
 	public void WriteXml(XmlWriter xw)

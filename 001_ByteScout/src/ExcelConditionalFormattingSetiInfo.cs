@@ -61,20 +61,20 @@ internal class CellValue
 
     	switch (type)
     	{
-    		case Offset2.VAL_BOOL:
+    		case Offset2.Boolean:
     			bool flag = ColorUtility.ParseYesNo(data);
     			return CellValueWriter.EncodeBoolean(flag.ToString());
     			
-    		case Offset2.VAL_ERROR:
+    		case Offset2.Error:
     			return CellValueWriter.EncodeError(data);
     			
-    		case Offset2.VAL_INT:
-    		case Offset2.VAL_NUMERIC:
+    		case Offset2.SharedString:
+    		case Offset2.Number:
     			return CellValueWriter.EncodeNumber(double.Parse(data, CultureInfo.InvariantCulture));
     	
-    		case Offset2.VAL_DATE:
-    		case Offset2.VAL_DATETIME:
-    		case Offset2.VAL_STRING:
+    		case Offset2.Text:
+    		case Offset2.RichString:
+    		case Offset2.FormulaString:
     			return CellValueWriter.EncodeText(data);
     			
     		default:
@@ -96,12 +96,12 @@ internal class CellValue
 
 		switch (type)
 		{
-			case Offset2.VAL_BOOL: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 57569)); break;
-			case Offset2.VAL_INT: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 58622)); break;
-			case Offset2.VAL_ERROR: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 59527)); break;
-			case Offset2.VAL_DATE: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 58262)); break;
-			case Offset2.VAL_DATETIME: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 62198)); break;
-			case Offset2.VAL_STRING: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 60322)); break;
+			case Offset2.Boolean: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 57569)); break;
+			case Offset2.SharedString: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 58622)); break;
+			case Offset2.Error: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 59527)); break;
+			case Offset2.Text: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 58262)); break;
+			case Offset2.RichString: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 62198)); break;
+			case Offset2.FormulaString: writer.WriteAttributeString(ResourceStrings.DecodeString("", 59379), ResourceStrings.DecodeString("", 60322)); break;
 		}
 
 		// save index (if needed)
@@ -137,21 +137,21 @@ internal class CellValue
 	    if (value != null)
 	    {
 	        if (value == ResourceStrings.DecodeString("", 60041))
-	            type = Offset2.VAL_BOOL;
+	            type = Offset2.Boolean;
 	        else if (value == ResourceStrings.DecodeString("", 61239))
-	            type = Offset2.VAL_INT;
+	            type = Offset2.SharedString;
 	        else if (value == ResourceStrings.DecodeString("", 60593))
-	            type = Offset2.VAL_ERROR;
+	            type = Offset2.Error;
 	        else if (value == ResourceStrings.DecodeString("", 57630))
-	            type = Offset2.VAL_DATE;
+	            type = Offset2.Text;
 	        else if (value == ResourceStrings.DecodeString("", 58840))
-	            type = Offset2.VAL_NUMERIC;
+	            type = Offset2.Number;
 	        else if (value == ResourceStrings.DecodeString("", 59163))
-	            type = Offset2.VAL_DATETIME;
+	            type = Offset2.RichString;
 	        else if (value == ResourceStrings.DecodeString("", 62904))
-	            type = Offset2.VAL_STRING;
+	            type = Offset2.FormulaString;
 	        else
-	            type = Offset2.VAL_NUMERIC;
+	            type = Offset2.Number;
 	    }
 
 	    // test for absent optional index attribute
@@ -193,7 +193,7 @@ internal class CellValue
 
     private String data;
     private String name;
-    private Offset2 type = Offset2.VAL_NUMERIC;
+    private Offset2 type = Offset2.Number;
     private int index = -1;
     #endregion
 
@@ -273,39 +273,39 @@ internal class RowRecord
             {
                 case 0x00:	// empty string
                     name = "";
-                    cellType = Offset2.VAL_STRING;
+                    cellType = Offset2.FormulaString;
                     col += 9;
                     break;
 
                 case 0x01:	// number
                     name = BitConverter.ToDouble(range.Data, col + 1).ToString(CultureInfo.InvariantCulture);
-                    cellType = Offset2.VAL_NUMERIC;
+                    cellType = Offset2.Number;
                     col += 9;
                     break;
 
                 case 0x02:	// string
                     ValueRecord2 tmpUniStr = new ValueRecord2(range.Data, col + 1u);
 		    	    name = tmpUniStr.Text;
-		    	    cellType = Offset2.VAL_STRING;
+		    	    cellType = Offset2.FormulaString;
                     col += (ushort)(tmpUniStr.EndOffset + 1u);
                     break;
 
                 case 0x04:	// boolean
                 	if (range.Data[col + 1] == 0) name = ResourceStrings.DecodeString("", 63458);
                 	else name = ResourceStrings.DecodeString("", 61655);
-                	cellType = Offset2.VAL_BOOL;
+                	cellType = Offset2.Boolean;
                     col += 9;
                     break;
 
                 case 0x10:	// error
                     name = ColorIndexCodes.GetBorderGlyph(range.Data[col + 1]);
-                    cellType = Offset2.VAL_ERROR;
+                    cellType = Offset2.Error;
                     col += 9;
                     break;
 
                 default:	// type not supported
                     name = null;
-                    cellType = Offset2.VAL_NONE;
+                    cellType = Offset2.None;
                     col += 9;
                     break;
             }

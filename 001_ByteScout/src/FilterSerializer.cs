@@ -9,7 +9,7 @@ internal class FilterSerializer
 			return null;
 		}
 		bool hasContent = !reader.IsEmptyElement;
-		ValueKind kind = ValueKind.LessThan;
+		ValueKind kind = ValueKind.Less;
 		Comparison2 scope = Comparison2.CellIs;
 		int row = -0x1;
 		int column = -0x1;
@@ -40,21 +40,21 @@ internal class FilterSerializer
 					{
 						continue;
 					}
-					kind = ValueKind.GreaterThan;
+					kind = ValueKind.Greater;
 					continue;
 				case 73682142u:
 					if (!(reader.Value == "right"))
 					{
 						continue;
 					}
-					kind = ValueKind.GreaterThanOrEqual;
+					kind = ValueKind.GreaterOrEqual;
 					continue;
 				case 2767062895u:
 					if (!(reader.Value == "thick"))
 					{
 						continue;
 					}
-					kind = ValueKind.LessThan;
+					kind = ValueKind.Less;
 					continue;
 				case 3269608361u:
 					if (!(reader.Value == "medium"))
@@ -68,7 +68,7 @@ internal class FilterSerializer
 					{
 						continue;
 					}
-					kind = ValueKind.LessThanOrEqual;
+					kind = ValueKind.LessOrEqual;
 					continue;
 				case 3490498198u:
 					if (!(reader.Value == "thin"))
@@ -137,7 +137,7 @@ internal class FilterSerializer
 					{
 						continue;
 					}
-					scope = Comparison2.NotContainsText;
+					scope = Comparison2.DoesNotContain;
 					continue;
 				case 3661928773u:
 					if (!(reader.Value == "mediumDashed"))
@@ -158,7 +158,7 @@ internal class FilterSerializer
 					{
 						continue;
 					}
-					scope = Comparison2.ContainsText;
+					scope = Comparison2.Contains;
 					continue;
 				case 1744439176u:
 					if (!(reader.Value == "dashDotDot"))
@@ -261,10 +261,10 @@ internal class FilterSerializer
 		case Comparison2.DuplicateValues:
 			scopeText = ResourceStrings.DecodeString("", 59649);
 			break;
-		case Comparison2.ContainsText:
+		case Comparison2.Contains:
 			scopeText = ResourceStrings.DecodeString("", 58375);
 			break;
-		case Comparison2.NotContainsText:
+		case Comparison2.DoesNotContain:
 			scopeText = ResourceStrings.DecodeString("", 63578);
 			break;
 		case Comparison2.BeginsWith:
@@ -299,25 +299,25 @@ internal class FilterSerializer
 			string kindText = "";
 			switch (style.Kind)
 			{
-			case ValueKind.LessThan:
+			case ValueKind.Less:
 				kindText = ResourceStrings.DecodeString("", 60925);
 				break;
 			case ValueKind.Equal:
 				kindText = ResourceStrings.DecodeString("", 62188);
 				break;
-			case ValueKind.GreaterThanOrEqual:
+			case ValueKind.GreaterOrEqual:
 				kindText = ResourceStrings.DecodeString("", 57596);
 				break;
 			case ValueKind.Between:
 				kindText = ResourceStrings.DecodeString("", 58187);
 				break;
-			case ValueKind.GreaterThan:
+			case ValueKind.Greater:
 				kindText = ResourceStrings.DecodeString("", 62513);
 				break;
 			case ValueKind.NotBetween:
 				kindText = ResourceStrings.DecodeString("", 60257);
 				break;
-			case ValueKind.LessThanOrEqual:
+			case ValueKind.LessOrEqual:
 				kindText = ResourceStrings.DecodeString("", 62094);
 				break;
 			case ValueKind.NotEqual:

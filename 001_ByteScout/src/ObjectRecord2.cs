@@ -38,22 +38,22 @@ internal class ObjectRecord2 : BiffRecord
             }
             else
             {
-                FileMoniker fileMoniker = link.Moniker.bgyt;
+                FileMoniker fileMoniker = link.Moniker.fileMoniker;
                 if ( fileMoniker != null )
                 {
-                    reference.SheetName = link.Moniker.bgyt.path;
+                    reference.SheetName = link.Moniker.fileMoniker.path;
                 }
                 else
                 {
-                    if ( link.Moniker.bgyu != null )
+                    if ( link.Moniker.itemMoniker != null )
                     {
-                        if ( link.Moniker.bgyu.bgwv > 0 && link.Moniker.bgyu.bgwy.Length > 0 )
+                        if ( link.Moniker.itemMoniker.CompressedSize > 0 && link.Moniker.itemMoniker.Title.Length > 0 )
                         {
-                            reference.SheetName = link.Moniker.bgyu.bgwy;
+                            reference.SheetName = link.Moniker.itemMoniker.Title;
                         }
                         else
                         {
-                            reference.SheetName = link.Moniker.bgyu.bgws;
+                            reference.SheetName = link.Moniker.itemMoniker.FileName;
                         }
                     }
                 }

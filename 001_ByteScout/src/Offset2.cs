@@ -1,14 +1,15 @@
 /// <summary>
-/// Negative is -1, so default(Offset2) is Option0.
+/// The type of a cell value in a sheet part (the t attribute of a c element). None is -1, so
+/// default(Offset2) is Boolean.
 /// </summary>
 internal enum Offset2
 {
-	Negative = -1,
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6
+	None = -1,
+	Boolean,
+	Number,
+	Error,
+	SharedString,
+	FormulaString,
+	RichString,
+	Text
 }

@@ -1,14 +1,14 @@
 internal enum Position
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6,
-	Option7,
-	Option8,
-	Option9,
-	Option10
+	None,
+	Both,
+	FitPageHeight,
+	RowOrColumn,
+	FitPage,
+	PrintRow,
+	All,
+	PageLevel,
+	PrintColumn,
+	PrintPageWidth,
+	PrintColumnOnPage
 }

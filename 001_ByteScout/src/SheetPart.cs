@@ -210,7 +210,7 @@ internal class SheetPart
 		}
 		for (int i = 0; i < sheet.ViewSettings.Count; i++)
 		{
-			sheet.ViewSettings[i].cibo.Id = this.relations.Add(sheet.ViewSettings[i].cibo.Type, ResourceStrings.DecodeString("", 57644) + sheet.ViewSettings[i].cibo.Target);
+			sheet.ViewSettings[i].Formula.Id = this.relations.Add(sheet.ViewSettings[i].Formula.Type, ResourceStrings.DecodeString("", 57644) + sheet.ViewSettings[i].Formula.Target);
 		}
 	}
 
@@ -365,7 +365,7 @@ internal class SheetPart
 					}
 					else if (name == ResourceStrings.DecodeString("", 61852))
 					{
-						RowBreakSerializer.bhjn(xmlTextReader, sheet);
+						DataValidationXml.ReadDataValidation(xmlTextReader, sheet);
 					}
 					else if (name == ResourceStrings.DecodeString("", 62599))
 					{
@@ -483,19 +483,19 @@ internal class SheetPart
 					continue;
 				}
 				SectionSerializer.ReadElement(this.package, this, reader, sheet);
-				if (this.package.Context.Owner.behd != null)
+				if (this.package.Context.Owner.Progress != null)
 				{
-					if (count % this.package.Context.Owner.behe == 0 && this.rowCount != 0)
+					if (count % this.package.Context.Owner.percent == 0 && this.rowCount != 0)
 					{
-						this.package.Context.Owner.behd.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
+						this.package.Context.Owner.Progress.Invoke((count / (double)this.rowCount + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 					}
 					count++;
 				}
 			}
 		}
-		if (this.package.Context.Owner.behd != null && this.rowCount == 0)
+		if (this.package.Context.Owner.Progress != null && this.rowCount == 0)
 		{
-			this.package.Context.Owner.behd.Invoke((1.0 + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
+			this.package.Context.Owner.Progress.Invoke((1.0 + this.sheetIndex) / this.package.Context.SheetCount / 2.0 * 100.0);
 		}
 	}
 
@@ -527,7 +527,7 @@ internal class SheetPart
 				string target = relations[relationId].Target;
 				for (int i = 0; i < sheet.Workbook.CellFormatRecords.Count; i++)
 				{
-					if (target.Substring(2) == sheet.Workbook.CellFormatRecords[i].cimh.Substring(2))
+					if (target.Substring(2) == sheet.Workbook.CellFormatRecords[i].Title.Substring(2))
 					{
 						sheet.HiddenRows.Add(i);
 						break;
@@ -590,11 +590,11 @@ internal class SheetPart
 		{
 			for (int i = 0; i < sheet.ViewSettings.Count; i++)
 			{
-				if (sheet.ViewSettings[i].cibr != null)
+				if (sheet.ViewSettings[i].Format != null)
 				{
-					string entryPath = sheet.ViewSettings[i].cibo.Target.Replace(ResourceStrings.DecodeString("", 60225), ResourceStrings.DecodeString("", 59952));
+					string entryPath = sheet.ViewSettings[i].Formula.Target.Replace(ResourceStrings.DecodeString("", 60225), ResourceStrings.DecodeString("", 59952));
 					writer.BeginEntry(entryPath);
-					sheet.ViewSettings[i].cibr.bdre(writer.Writer);
+					sheet.ViewSettings[i].Format.WriteXml(writer.Writer);
 					contentTypes.AddOverride(entryPath, ResourceStrings.DecodeString("", 58269));
 				}
 			}
@@ -633,7 +633,7 @@ internal class SheetPart
 				RowSerializer.WriteRow(writer, sheet.Sequences[i]);
 			}
 		}
-		RowBreakSerializer.bhjo(this.package.Context, writer, sheet.Groups);
+		DataValidationXml.WriteDataValidations(this.package.WorkbookFile, writer, sheet.Groups);
 		HyperlinkListSerializer.WriteHyperlinks(this.relations, writer, sheet);
 		BooleanOptionsXml.WriteExtendedOptions(writer, sheet.PrintOptions);
 		PageMarginsXml.WriteMargins(writer, sheet.PrintOptions);
@@ -704,7 +704,7 @@ internal class SheetPart
 			for (int k = 0; k < sheet.HiddenRows.Count; k++)
 			{
 				writer.WriteStartElement(ResourceStrings.DecodeString("", 62898));
-				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.CellFormatRecords[sheet.HiddenRows[k]].cimh);
+				string entryId = this.relations.Add(ResourceStrings.DecodeString("", 59104), sheet.Workbook.CellFormatRecords[sheet.HiddenRows[k]].Title);
 				string entryPrefix = ResourceStrings.DecodeString("", 58866);
 				writer.WriteAttributeString(entryPrefix, ResourceStrings.DecodeString("", 58158), null, entryId);
 				writer.WriteEndElement();

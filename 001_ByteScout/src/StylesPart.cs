@@ -245,7 +245,7 @@ internal class StylesPart
 		result.Add(workbook.DefaultFont);
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
-			Font2 font = format.cjtx;
+			Font2 font = format.Font;
 			if (result.GetId(font) == -1)
 			{
 				result.Add(font);
@@ -261,7 +261,7 @@ internal class StylesPart
 		AddDefaultFills(result);
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
-			BorderSettings entry = format.cjtz;
+			BorderSettings entry = format.Fill;
 			if (result.IndexOf(entry) == -1)
 			{
 				result.Add(entry);
@@ -276,7 +276,7 @@ internal class StylesPart
 		EnwList result = new EnwList();
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
-			ChartSettings entry = format.cjty;
+			ChartSettings entry = format.Brush;
 			if (result.IndexOf(entry) == -1)
 			{
 				result.Add(entry);
@@ -288,15 +288,15 @@ internal class StylesPart
 
 	private void WriteNames(Workbook workbook, XmlWriter writer)
 	{
-		int count = workbook.Names.cifa;
+		int count = workbook.Names.Count;
 		if (count > 0)
 		{
 			writer.WriteStartElement(ResourceStrings.DecodeString("", 60005));
-			for (int i = 0; i < workbook.Names.cifa; i++)
+			for (int i = 0; i < workbook.Names.Count; i++)
 			{
 				writer.WriteStartElement(ResourceStrings.DecodeString("", 61572));
-				writer.WriteAttributeString(ResourceStrings.DecodeString("", 58449), workbook.Names.bdvg(i).ToString());
-				writer.WriteAttributeString(ResourceStrings.DecodeString("", 63275), workbook.Names.bdvh(i));
+				writer.WriteAttributeString(ResourceStrings.DecodeString("", 58449), workbook.Names.GetKeyAt(i).ToString());
+				writer.WriteAttributeString(ResourceStrings.DecodeString("", 63275), workbook.Names.GetValueAt(i));
 				writer.WriteEndElement();
 			}
 
@@ -437,7 +437,7 @@ internal class StylesPart
 		WriteDefaultCellFormat(writer, usedFonts);
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
-			format.bibo(writer, usedFonts, usedFills, usedBorders);
+			format.WriteXml(writer, usedFonts, usedFills, usedBorders);
 		}
 
 		writer.WriteEndElement();

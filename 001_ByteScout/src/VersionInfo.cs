@@ -52,4 +52,30 @@ class VersionInfo : ComExposedBase
     public string ProductVersion { get { return productVersion; } set { productVersion = value; } }
     private string privateBuildText;
     public string PrivateBuildText { get { return privateBuildText; } set { privateBuildText = value; } }
+
+    // ComExposedBase (the document summary properties) over the fields read and written under
+    // the same property ids by VersionResource.
+    int ComExposedBase.ByteCount { get { return FileMajorPart; } set { FileMajorPart = value; } }
+    string ComExposedBase.Category { get { return CompanyName; } set { CompanyName = value; } }
+    int ComExposedBase.CharacterCount { get { return ProductRevisionPart; } set { ProductRevisionPart = value; } }
+    string ComExposedBase.Company { get { return LegalTrademarks; } set { LegalTrademarks = value; } }
+    string ComExposedBase.Manager { get { return LegalCopyright; } set { LegalCopyright = value; } }
+    string ComExposedBase.ContentType { get { return InternalName; } set { InternalName = value; } }
+    string[] ComExposedBase.DocumentParts { get { return StringValues; } set { StringValues = value; } }
+    string ComExposedBase.ContentStatus { get { return ProductName; } set { ProductName = value; } }
+    TaggedEntry[] ComExposedBase.HeadingPairs { get { return ResourceItems; } set { ResourceItems = value; } }
+    int ComExposedBase.HiddenCount { get { return ProductMinorPart; } set { ProductMinorPart = value; } }
+    bool ComExposedBase.HyperlinksChanged { get { return IsInfoInferred; } set { IsInfoInferred = value; } }
+    string ComExposedBase.HyperlinkBase { get { return PrivateBuildText; } set { PrivateBuildText = value; } }
+    int ComExposedBase.LineCount { get { return FileMinorPart; } set { FileMinorPart = value; } }
+    bool ComExposedBase.LinksDirty { get { return IsSpecialBuild; } set { IsSpecialBuild = value; } }
+    string ComExposedBase.Language { get { return ProductVersion; } set { ProductVersion = value; } }
+    int ComExposedBase.MultimediaClipCount { get { return ProductBuildPart; } set { ProductBuildPart = value; } }
+    int ComExposedBase.NoteCount { get { return ProductMajorPart; } set { ProductMajorPart = value; } }
+    int ComExposedBase.ParagraphCount { get { return FileBuildPart; } set { FileBuildPart = value; } }
+    string ComExposedBase.PresentationFormat { get { return FileDescription; } set { FileDescription = value; } }
+    bool ComExposedBase.ScaleCrop { get { return IsDebug; } set { IsDebug = value; } }
+    bool ComExposedBase.SharedDocument { get { return IsPrivateBuild; } set { IsPrivateBuild = value; } }
+    int ComExposedBase.SlideCount { get { return FileRevisionPart; } set { FileRevisionPart = value; } }
+    int ComExposedBase.DocumentVersion { get { return FileType; } set { FileType = value; } }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
+using HtmlAgilityPack;
 
 internal class StyleKey
 {
@@ -123,7 +124,7 @@ internal class StyleKey
     private string formatCode;
     private string caption;
     private ChartStyle fill = new ChartStyle();
-    private ValueKind kind = ValueKind.bgqn;
+    private ValueKind kind = ValueKind.Less;
     private Comparison2 scope;
     internal bool isHidden = false;
     internal int rowIndex = -1;
@@ -258,11 +259,11 @@ internal class FormatRegistry
             }
             for (int worksheetNumber = 0; worksheetNumber < workbook.Sheets.Count; worksheetNumber++)
             {
-                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.columns.ckcu; column++)
+                for (int column = 0; column < workbook.Sheets[worksheetNumber].Columns.columns.Count; column++)
                 {
                     workbook.Sheets[worksheetNumber].Columns[column].borderFormat.UsageCount++;
                 }
-                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.rows.ckef; row++)
+                for (int row = 0; row < workbook.Sheets[worksheetNumber].Rows.rows.Count; row++)
                 {
                     workbook.Sheets[worksheetNumber].Rows[row].font.UsageCount++;
                     for (int cell = 0; cell < workbook.Sheets[worksheetNumber].Rows[row].Cells.Count; cell++)
@@ -301,8 +302,8 @@ internal class TableBuilder
 
     public TableBuilder(System.IO.Stream stream)
     {
-        XmlTree tree = new XmlTree();
-        tree.kel(stream);
+        HtmlDocument tree = new HtmlDocument();
+        tree.Load(stream);
         TableBuilder.TableEntry tables = ParseTables(tree);
         BuildDocument(tables);
     }
@@ -312,20 +313,20 @@ internal class TableBuilder
         get { return document; }
     }
 
-    private TableBuilder.TableEntry ParseTables(XmlTree tree)
+    private TableBuilder.TableEntry ParseTables(HtmlDocument tree)
     {
         TableBuilder.TableEntry tables = new TableBuilder.TableEntry();
 
         RemoveIgnoredNodes(tree);
-        TreeNode node = tree.cbye.klt(rootTag).cbzh;
+        HtmlNode node = tree.DocumentNode.SelectSingleNode(rootTag).ParentNode;
 
         // tables
-        if (node.cbyn != null)
+        if (node.ChildNodes != null)
         {
-            for (int j = 0; j < node.cbyn.Count; j++)
+            for (int j = 0; j < node.ChildNodes.Count; j++)
             {
-                if (node.cbyn[j].cbzb == tableTag) {
-                    ReadTable(node.cbyn[j], tables);
+                if (node.ChildNodes[j].Name == tableTag) {
+                    ReadTable(node.ChildNodes[j], tables);
                 }
             }
         }
@@ -334,51 +335,51 @@ internal class TableBuilder
     }
 
 
-    private void ReadTable(TreeNode node, TableBuilder.TableEntry table) 
+    private void ReadTable(HtmlNode node, TableBuilder.TableEntry table) 
     {
         if (node == null)
             return;
-        if (node.cbzb == tableTag)
+        if (node.Name == tableTag)
         {
             if (table == null)
                 table = new TableBuilder.TableEntry();
-            if (node.cbyn == null)
+            if (node.ChildNodes == null)
                 return;
-            foreach (TreeNode row in node.cbyn)
+            foreach (HtmlNode row in node.ChildNodes)
             {
-                if (row.cbzb == rowTag)
+                if (row.Name == rowTag)
                 {
                     // row
                     table.rows.Add(new TableBuilder.RowEntry());
                     TableBuilder.RowEntry inft_row = table.rows[table.rows.Count - 1];
                     int cellCount = 0;
-                    if (row.cbyn != null)
+                    if (row.ChildNodes != null)
                     {
-                        for (int j = 0; j < row.cbyn.Count; j++)
+                        for (int j = 0; j < row.ChildNodes.Count; j++)
                         {
-                            if (row.cbyn[j].cbzb == cellTag || row.cbyn[j].cbzb == headerCellTag)
+                            if (row.ChildNodes[j].Name == cellTag || row.ChildNodes[j].Name == headerCellTag)
                             {
                                 //cell
-                                TreeNode cell = row.cbyn[j];
+                                HtmlNode cell = row.ChildNodes[j];
                                 TableBuilder.CellEntry inft_cell = null;
 
-                                if (HasContent(cell.cbyx))
+                                if (HasContent(cell.InnerText))
                                 {
-                                    inft_cell = new CellEntry(cell.cbyx);
+                                    inft_cell = new CellEntry(cell.InnerText);
                                 }
                                 else 
                                 {
                                     inft_cell = new CellEntry("");
                                 }
-                                if (cell.cbym != null)
+                                if (cell.Attributes != null)
                                 {
-                                    for (int attr = 0; attr < cell.cbym.Count; attr++)
+                                    for (int attr = 0; attr < cell.Attributes.Count; attr++)
                                     {
-                                        if (cell.cbym[attr].cbxo == ResourceStrings.DecodeString("", 60580))
-                                            inft_cell.rowSpan = int.Parse(cell.cbym[attr].cbxu);
+                                        if (cell.Attributes[attr].Name == ResourceStrings.DecodeString("", 60580))
+                                            inft_cell.rowSpan = int.Parse(cell.Attributes[attr].Value);
 
-                                        else if (cell.cbym[attr].cbxo == ResourceStrings.DecodeString("", 63102))
-                                            inft_cell.colSpan = int.Parse(cell.cbym[attr].cbxu);
+                                        else if (cell.Attributes[attr].Name == ResourceStrings.DecodeString("", 63102))
+                                            inft_cell.colSpan = int.Parse(cell.Attributes[attr].Value);
                                     }
                                 }
                                 inft_row.cells.Add(inft_cell);
@@ -386,14 +387,14 @@ internal class TableBuilder
                                 while (table.columns.Count <= cellCount)
                                     table.columns.Add(new TableBuilder.ColumnEntry());
 
-                                if (cell.cbyn != null)
+                                if (cell.ChildNodes != null)
                                 {
-                                    for (int n = 0; n < cell.cbyn.Count; n++)
+                                    for (int n = 0; n < cell.ChildNodes.Count; n++)
                                     {
-                                        if (cell.cbyn[n].cbzb == tableTag)
+                                        if (cell.ChildNodes[n].Name == tableTag)
                                         {
                                             TableBuilder.TableEntry tbl = new TableBuilder.TableEntry();
-                                            ReadTable(cell.cbyn[n], tbl);
+                                            ReadTable(cell.ChildNodes[n], tbl);
 
                                             inft_row.cells[inft_row.cells.Count - 1].nested = tbl;
 
@@ -444,7 +445,7 @@ internal class TableBuilder
                         sheet[rowPos, colPos].Value = row.cells[cellNumber].text;
                     }
                     if (row.height > 1 || table.columns[cellNumber].width > 1 || row.cells[cellNumber].rowSpan > 1 || row.cells[cellNumber].colSpan > 1)
-                        sheet.bffm(rowPos, colPos, rowPos + row.height + row.cells[cellNumber].colSpan - 2, colPos + table.columns[cellNumber].width + row.cells[cellNumber].rowSpan - 2).bebs();
+                        sheet.GetRange(rowPos, colPos, rowPos + row.height + row.cells[cellNumber].colSpan - 2, colPos + table.columns[cellNumber].width + row.cells[cellNumber].rowSpan - 2).Merge();
                 }
                 else
                 {
@@ -458,14 +459,14 @@ internal class TableBuilder
     }
 
 
-    private void RemoveIgnoredNodes(XmlTree tree)
+    private void RemoveIgnoredNodes(HtmlDocument tree)
     {
-        NodeList nodes = tree.cbye.kls(ResourceStrings.DecodeString("", 63229));
+        HtmlNodeCollection nodes = tree.DocumentNode.SelectNodes(ResourceStrings.DecodeString("", 63229));
         if (nodes != null)
         {
-            foreach (TreeNode item in nodes)
+            foreach (HtmlNode item in nodes)
             {
-                item.cbzh.klp(item);
+                item.ParentNode.RemoveChild(item);
             }
         }
     }
@@ -769,6 +770,37 @@ internal class CellReference : ReferenceBase2
         }
     }
 
+
+    // ReferenceBase2 (a hyperlink): the target is SheetName, the location in it Suffix, the
+    // tooltip Prefix and the shown text Tag.
+    string ReferenceBase2.Address
+    {
+        get { return SheetName; }
+        set { SheetName = value; }
+    }
+
+    CellRange2 ReferenceBase2.Anchor
+    {
+        get { return Owner; }
+    }
+
+    string ReferenceBase2.SubAddress
+    {
+        get { return Suffix; }
+        set { Suffix = value; }
+    }
+
+    string ReferenceBase2.ScreenTip
+    {
+        get { return Prefix; }
+        set { Prefix = value; }
+    }
+
+    string ReferenceBase2.TextToDisplay
+    {
+        get { return Tag; }
+        set { Tag = value; }
+    }
 
     private string sheetName;
     private string prefix;
