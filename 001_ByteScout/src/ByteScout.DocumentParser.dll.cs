@@ -736,19 +736,22 @@ internal enum Comparison2 : int
     NotContainsBlanks = 23
 }
 
+/// <summary>
+/// The input method mode of a data validation (DataValidation.Style), the Excel IME mode numbers.
+/// </summary>
 internal enum StyleKind : int
 {
-    Hyperlink = 8,
-    CurrencyNoDecimals = 7,
-    Comma = 3,
-    Note = 10,
-    FollowedHyperlink = 9,
-    Currency = 4,
-    Percent = 5,
-    CommaNoDecimals = 6,
-    Normal = 0,
-    ColumnLevel = 2,
-    RowLevel = 1
+    Alpha = 8,
+    AlphaFull = 7,
+    Off = 2,
+    Hangul = 10,
+    HangulFull = 9,
+    Disable = 3,
+    Hiragana = 4,
+    Katakana = 5,
+    KatakanaHalf = 6,
+    NoControl = 0,
+    On = 1
 }
 
 /// <summary>

@@ -348,6 +348,30 @@ internal class Cell : CellFormatTarget
 		get { return formulaTokens != null && formulaTokens.Count > 0 && formulaTokens[0] is RangeIndexToken; }
 	}
 
+	/// <summary>
+	/// A tExp formula whose shared-formula flag (8) is clear points at an array formula: the
+	/// ARRAY record the sheet keeps under the row and column of the range's first cell.
+	/// </summary>
+	internal bool IsArrayFormula
+	{
+		get { return (formulaFlags & 8u) != 8u && IsSharedFormula; }
+	}
+
+	/// <summary>
+	/// The array formula record of the range the cell belongs to, or null when the cell holds no
+	/// array formula or the sheet has no record for it.
+	/// </summary>
+	internal CellPositionRecord ArrayRange
+	{
+		get
+		{
+			if (!IsArrayFormula || worksheet.Filter == null)
+				return null;
+			RangeIndexToken anchor = (RangeIndexToken)formulaTokens[0];
+			return worksheet.Filter[string.Concat(anchor.FirstIndex.ToString(), ResourceStrings.DecodeString("", 58702), anchor.LastIndex.ToString())];
+		}
+	}
+
 	public bool HasFormula
 	{
 		get { return kind == CellKind.Formula && formulaTokens != null; }

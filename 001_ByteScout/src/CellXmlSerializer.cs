@@ -15,7 +15,7 @@ internal class CellXmlSerializer
         }
         else
         {
-            row = sheet.Rows.List.Count - 1;
+            row = sheet.Rows.Count - 1;
             column = sheet.Rows[row].Cells.Count;
         }
 
@@ -39,7 +39,7 @@ internal class CellXmlSerializer
         }
         if (format != null)
         {
-            cell.Borders = sheet.Workbook.CellFormats.Add(format.BorderFormat);
+            cell.Borders = sheet.Workbook.CellFormats.Add(format.Snapshot);
             cell.fontFormat = sheet.Workbook.Fonts.Add(format.Font);
         }
 
@@ -166,7 +166,7 @@ internal class CellXmlSerializer
                     else
                     {
                         cell.Value = double.Parse(value, CultureInfo.InvariantCulture);
-                        if (cell.Kind == CellKind.DateTime)
+                        if (cell.BorderKind == BorderStyleKind.Date)
                         {
                             valueType = Offset2.Number;
                         }
@@ -352,11 +352,11 @@ internal class CellXmlSerializer
         CellFormat2 format = new CellFormat2(cell);
         bool isDefaultFont = cell.fontFormat == cell.Worksheet.Workbook.DefaultFont;
         if (isDefaultFont
-            && format.Alignment == new AlignmentSettings()
-            && format.Borders == new BorderSettings()
-            && format.NumberFormatIndex == 0
-            && format.Fill == new ChartSettings()
-            && format.Protection == new ToggleSettings())
+            && format.Layout == new AlignmentSettings()
+            && format.Fill == new BorderSettings()
+            && format.NumberFormatId == 0
+            && format.Brush == new ChartSettings()
+            && format.Border == new ToggleSettings())
         {
             return -1;
         }

@@ -16,10 +16,10 @@ class DataValidationXml
         {
             bool hasChildElements = !reader.IsEmptyElement;
 
-            EncodingKind type = EncodingKind.XLDataValidationTypeAnyValue;
-            ValueKind dataValidationOperator = ValueKind.XLDataValidationOperatorBetween;
-            ErrorStyleKind invalidDataType = ErrorStyleKind.XLDataValidationAlert;
-            StyleKind imeMode = StyleKind.XLIMEModeNoControl;
+            EncodingKind type = EncodingKind.InputOnly;
+            ValueKind dataValidationOperator = ValueKind.Between;
+            ErrorStyleKind invalidDataType = ErrorStyleKind.Stop;
+            StyleKind imeMode = StyleKind.NoControl;
             string errorTitle = string.Empty;
             string promptTitle = string.Empty;
             string errorText = string.Empty;
@@ -47,13 +47,13 @@ class DataValidationXml
                         switch (reader.Value)
                         {
                             case "information":
-                                invalidDataType = ErrorStyleKind.XLDataValidationInformation;
+                                invalidDataType = ErrorStyleKind.Information;
                                 break;
                             case "warning":
-                                invalidDataType = ErrorStyleKind.XLDataValidationWarning;
+                                invalidDataType = ErrorStyleKind.Warning;
                                 break;
                             default:
-                                invalidDataType = ErrorStyleKind.XLDataValidationAlert;
+                                invalidDataType = ErrorStyleKind.Stop;
                                 break;
                         }
                         break;
@@ -63,54 +63,54 @@ class DataValidationXml
                     case "imeMode":
                         string imeValue = reader.Value;
                         if (imeValue == ResourceStrings.DecodeString("", 57819))
-                            imeMode = StyleKind.XLIMEModeNoControl;
+                            imeMode = StyleKind.NoControl;
                         else if (imeValue == ResourceStrings.DecodeString("", 60404))
-                            imeMode = StyleKind.XLIMEModeOn;
+                            imeMode = StyleKind.On;
                         else if (imeValue == ResourceStrings.DecodeString("", 63658))
-                            imeMode = StyleKind.XLIMEModeOff;
+                            imeMode = StyleKind.Off;
                         else if (imeValue == ResourceStrings.DecodeString("", 61569))
-                            imeMode = StyleKind.XLIMEModeDisable;
+                            imeMode = StyleKind.Disable;
                         else if (imeValue == ResourceStrings.DecodeString("", 60483))
-                            imeMode = StyleKind.XLIMEModeHiragana;
+                            imeMode = StyleKind.Hiragana;
                         else if (imeValue == ResourceStrings.DecodeString("", 60011))
-                            imeMode = StyleKind.XLIMEModeKatakana;
+                            imeMode = StyleKind.Katakana;
                         else if (imeValue == ResourceStrings.DecodeString("", 58979))
-                            imeMode = StyleKind.XLIMEModeKatakanaHalf;
+                            imeMode = StyleKind.KatakanaHalf;
                         else if (imeValue == ResourceStrings.DecodeString("", 59952))
-                            imeMode = StyleKind.XLIMEModeAlphaFull;
+                            imeMode = StyleKind.AlphaFull;
                         else if (imeValue == ResourceStrings.DecodeString("", 60624))
-                            imeMode = StyleKind.XLIMEModeAlpha;
+                            imeMode = StyleKind.Alpha;
                         else if (imeValue == ResourceStrings.DecodeString("", 57364))
-                            imeMode = StyleKind.XLIMEModeHangulFull;
+                            imeMode = StyleKind.HangulFull;
                         else if (imeValue == ResourceStrings.DecodeString("", 58594))
-                            imeMode = StyleKind.XLIMEModeHangul;
+                            imeMode = StyleKind.Hangul;
                         break;
                     case "operator":
                         switch (reader.Value)
                         {
                             case "between":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorBetween;
+                                dataValidationOperator = ValueKind.Between;
                                 break;
                             case "notBetween":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorNotBetween;
+                                dataValidationOperator = ValueKind.NotBetween;
                                 break;
                             case "equal":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorEqual;
+                                dataValidationOperator = ValueKind.Equal;
                                 break;
                             case "notEqual":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorNotEqual;
+                                dataValidationOperator = ValueKind.NotEqual;
                                 break;
                             case "greaterThan":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorGreater;
+                                dataValidationOperator = ValueKind.Greater;
                                 break;
                             case "lessThan":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorLess;
+                                dataValidationOperator = ValueKind.Less;
                                 break;
                             case "greaterThanOrEqual":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorGreaterEqual;
+                                dataValidationOperator = ValueKind.GreaterOrEqual;
                                 break;
                             case "lessThanOrEqual":
-                                dataValidationOperator = ValueKind.XLDataValidationOperatorLessEqual;
+                                dataValidationOperator = ValueKind.LessOrEqual;
                                 break;
                         }
                         break;
@@ -138,28 +138,28 @@ class DataValidationXml
                         switch (reader.Value)
                         {
                             case "none":
-                                type = EncodingKind.XLDataValidationTypeAnyValue;
+                                type = EncodingKind.InputOnly;
                                 break;
                             case "whole":
-                                type = EncodingKind.XLDataValidationTypeWhole;
+                                type = EncodingKind.WholeNumber;
                                 break;
                             case "decimal":
-                                type = EncodingKind.XLDataValidationTypeDecimal;
+                                type = EncodingKind.Decimal;
                                 break;
                             case "list":
-                                type = EncodingKind.XLDataValidationTypeList;
+                                type = EncodingKind.List;
                                 break;
                             case "date":
-                                type = EncodingKind.XLDataValidationTypeDate;
+                                type = EncodingKind.Date;
                                 break;
                             case "time":
-                                type = EncodingKind.XLDataValidationTypeTime;
+                                type = EncodingKind.Time;
                                 break;
                             case "textLength":
-                                type = EncodingKind.XLDataValidationTypeTextLength;
+                                type = EncodingKind.TextLength;
                                 break;
                             case "custom":
-                                type = EncodingKind.XLDataValidationTypeCustom;
+                                type = EncodingKind.Custom;
                                 break;
                         }
                         break;
@@ -233,29 +233,29 @@ class DataValidationXml
 
         string attrValue = string.Empty;
 
-        if (dataValidation.Kind != EncodingKind.XLDataValidationTypeAnyValue)
+        if (dataValidation.Kind != EncodingKind.InputOnly)
         {
             switch (dataValidation.Kind)
             {
-                case EncodingKind.XLDataValidationTypeCustom:
+                case EncodingKind.Custom:
                     attrValue = "custom";
                     break;
-                case EncodingKind.XLDataValidationTypeDate:
+                case EncodingKind.Date:
                     attrValue = "date";
                     break;
-                case EncodingKind.XLDataValidationTypeDecimal:
+                case EncodingKind.Decimal:
                     attrValue = "decimal";
                     break;
-                case EncodingKind.XLDataValidationTypeList:
+                case EncodingKind.List:
                     attrValue = "list";
                     break;
-                case EncodingKind.XLDataValidationTypeTextLength:
+                case EncodingKind.TextLength:
                     attrValue = "textLength";
                     break;
-                case EncodingKind.XLDataValidationTypeTime:
+                case EncodingKind.Time:
                     attrValue = "time";
                     break;
-                case EncodingKind.XLDataValidationTypeWhole:
+                case EncodingKind.WholeNumber:
                     attrValue = "whole";
                     break;
                 default:
@@ -268,31 +268,31 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.Comparison != ValueKind.XLDataValidationOperatorBetween)
+        if (dataValidation.Comparison != ValueKind.Between)
         {
             attrValue = string.Empty;
 
             switch (dataValidation.Comparison)
             {
-                case ValueKind.XLDataValidationOperatorNotBetween:
+                case ValueKind.NotBetween:
                     attrValue = "notBetween";
                     break;
-                case ValueKind.XLDataValidationOperatorEqual:
+                case ValueKind.Equal:
                     attrValue = "equal";
                     break;
-                case ValueKind.XLDataValidationOperatorNotEqual:
+                case ValueKind.NotEqual:
                     attrValue = "notEqual";
                     break;
-                case ValueKind.XLDataValidationOperatorGreater:
+                case ValueKind.Greater:
                     attrValue = "greaterThan";
                     break;
-                case ValueKind.XLDataValidationOperatorLess:
+                case ValueKind.Less:
                     attrValue = "lessThan";
                     break;
-                case ValueKind.XLDataValidationOperatorGreaterEqual:
+                case ValueKind.GreaterOrEqual:
                     attrValue = "greaterThanOrEqual";
                     break;
-                case ValueKind.XLDataValidationOperatorLessEqual:
+                case ValueKind.LessOrEqual:
                     attrValue = "lessThanOrEqual";
                     break;
                 default:
@@ -305,16 +305,16 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.ErrorStyle != ErrorStyleKind.XLDataValidationAlert)
+        if (dataValidation.ErrorStyle != ErrorStyleKind.Stop)
         {
             attrValue = string.Empty;
 
             switch (dataValidation.ErrorStyle)
             {
-                case ErrorStyleKind.XLDataValidationInformation:
+                case ErrorStyleKind.Information:
                     attrValue = "information";
                     break;
-                case ErrorStyleKind.XLDataValidationWarning:
+                case ErrorStyleKind.Warning:
                     attrValue = "warning";
                     break;
                 default:
@@ -327,40 +327,40 @@ class DataValidationXml
                 throw new SpreadsheetException(ERROR_MESSAGE);
         }
 
-        if (dataValidation.Style != StyleKind.XLIMEModeNoControl)
+        if (dataValidation.Style != StyleKind.NoControl)
         {
             attrValue = string.Empty;
 
             switch (dataValidation.Style)
             {
-                case StyleKind.XLIMEModeAlpha:
+                case StyleKind.Alpha:
                     attrValue = ResourceStrings.DecodeString("", 63353);
                     break;
-                case StyleKind.XLIMEModeAlphaFull:
+                case StyleKind.AlphaFull:
                     attrValue = ResourceStrings.DecodeString("", 58496);
                     break;
-                case StyleKind.XLIMEModeDisable:
+                case StyleKind.Disable:
                     attrValue = ResourceStrings.DecodeString("", 61152);
                     break;
-                case StyleKind.XLIMEModeHangul:
+                case StyleKind.Hangul:
                     attrValue = ResourceStrings.DecodeString("", 58003);
                     break;
-                case StyleKind.XLIMEModeHangulFull:
+                case StyleKind.HangulFull:
                     attrValue = ResourceStrings.DecodeString("", 61915);
                     break;
-                case StyleKind.XLIMEModeHiragana:
+                case StyleKind.Hiragana:
                     attrValue = ResourceStrings.DecodeString("", 60380);
                     break;
-                case StyleKind.XLIMEModeKatakana:
+                case StyleKind.Katakana:
                     attrValue = ResourceStrings.DecodeString("", 63739);
                     break;
-                case StyleKind.XLIMEModeKatakanaHalf:
+                case StyleKind.KatakanaHalf:
                     attrValue = ResourceStrings.DecodeString("", 62682);
                     break;
-                case StyleKind.XLIMEModeOff:
+                case StyleKind.Off:
                     attrValue = ResourceStrings.DecodeString("", 63695);
                     break;
-                case StyleKind.XLIMEModeOn:
+                case StyleKind.On:
                     attrValue = ResourceStrings.DecodeString("", 58157);
                     break;
             }
@@ -398,7 +398,7 @@ class DataValidationXml
         StringBuilder sqref = new StringBuilder();
         for (int i = 0; i < dataValidation.Ranges.Count; i++)
         {
-            sqref.Append(dataValidation.Ranges[i].ConvertToString());
+            sqref.Append(dataValidation.Ranges[i].FormatAddress());
             if (i + 1 < dataValidation.Ranges.Count)
                 sqref.Append(" ");
         }

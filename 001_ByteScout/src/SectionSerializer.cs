@@ -62,13 +62,13 @@ catch (Exception)
 }
 if (page == -1)
 {
-page = (worksheet.Rows.Bounds.LastIndex + 1);
+page = (worksheet.Rows.Count + 1);
 }
 range = worksheet.Rows[page - 1];
 if ((isInherited) && (format != null))
 {
-range.borderFormat = format.BorderFormat;
-range.Font = format.FontEntry.Font;
+range.borderFormat = format.Snapshot;
+range.Font = format.Font.Font;
 }
 if (isInheritedPn)
 {
@@ -139,7 +139,7 @@ if ((column > range.LastMarkedRow))
 {
 break;
 }
-if ((range.Cells[column].HasContent) || (((range.Cells[column].Style != worksheet.Workbook.Styles[0]) && (range.Cells[column].Style != range.Style)) && ((worksheet.Columns.Count <= column) || (range.Cells[column].Style != worksheet.Columns[column].Style))) || (((range.Cells[column].BorderFormat != worksheet.Workbook.BorderFormats[0]) && (range.Cells[column].BorderFormat != range.borderFormat)) && ((worksheet.Columns.Count <= column) || (range.Cells[column].BorderFormat != worksheet.Columns[column].BorderFormat))))
+if ((range.Cells[column].HasContent) || (((range.Cells[column].fontFormat != worksheet.Workbook.Fonts[0]) && (range.Cells[column].fontFormat != range.font)) && ((worksheet.Columns.Count <= column) || (range.Cells[column].fontFormat != worksheet.Columns[column].fontFormat))) || (((range.Cells[column].borderFormat != worksheet.Workbook.CellFormats[0]) && (range.Cells[column].borderFormat != range.borderFormat)) && ((worksheet.Columns.Count <= column) || (range.Cells[column].borderFormat != worksheet.Columns[column].borderFormat))))
 {
 string address = ColorUtility.FormatCellAddress(column, rowIndex + 1);
 CellXmlSerializer.WriteCell(package, writer, range.Cells[column], address);

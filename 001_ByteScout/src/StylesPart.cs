@@ -461,7 +461,7 @@ internal class StylesPart
 			writer.WriteAttributeString(ResourceStrings.DecodeString("", 59397), formats.Count.ToString());
 			foreach (CellFormat2 format in formats)
 			{
-				DifferentialFormatCodec.bhjq(writer, format);
+				DifferentialFormatCodec.WriteFormat(writer, format);
 			}
 
 			writer.WriteEndElement();
@@ -539,7 +539,7 @@ internal class StylesPart
 			{
 				if (reader.IsStartElement() && reader.LocalName == ResourceStrings.DecodeString("", 58995))
 				{
-					fonts.AddUnchecked(fontReader.bhka(reader));
+					fonts.AddUnchecked(fontReader.ReadFont(reader));
 				}
 			}
 		}
@@ -687,7 +687,7 @@ internal class StylesPart
 			{
 				if (reader.IsStartElement() && reader.LocalName == ResourceStrings.DecodeString("", 60648))
 				{
-					differentialFormats.Add(DifferentialFormatCodec.bhjp(reader, orderedEntries, indexedColors));
+					differentialFormats.Add(DifferentialFormatCodec.ReadFormat(reader, orderedEntries, indexedColors));
 				}
 			}
 		}
