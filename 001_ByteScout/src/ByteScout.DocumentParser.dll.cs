@@ -722,22 +722,36 @@ internal enum Comparison2 : int
     DoesNotEndWith = 10,
     Contains = 11,
     DoesNotContain = 12,
-    Custom = 13
+    Custom = 13,
+    // The kinds of a conditional formatting rule (FilterSerializer) that are not a comparison.
+    CellIs = 14,
+    Expression = 15,
+    ColorScale = 16,
+    DataBar = 17,
+    Top10 = 18,
+    IconSet = 19,
+    UniqueValues = 20,
+    DuplicateValues = 21,
+    ContainsBlanks = 22,
+    NotContainsBlanks = 23
 }
 
+/// <summary>
+/// The input method mode of a data validation (DataValidation.Style), the Excel IME mode numbers.
+/// </summary>
 internal enum StyleKind : int
 {
-    Hyperlink = 8,
-    CurrencyNoDecimals = 7,
-    Comma = 3,
-    Note = 10,
-    FollowedHyperlink = 9,
-    Currency = 4,
-    Percent = 5,
-    CommaNoDecimals = 6,
-    Normal = 0,
-    ColumnLevel = 2,
-    RowLevel = 1
+    Alpha = 8,
+    AlphaFull = 7,
+    Off = 2,
+    Hangul = 10,
+    HangulFull = 9,
+    Disable = 3,
+    Hiragana = 4,
+    Katakana = 5,
+    KatakanaHalf = 6,
+    NoControl = 0,
+    On = 1
 }
 
 /// <summary>
