@@ -1,0 +1,9 @@
+// Stand-in for the missing Codablock F symbol locator: it recognises nothing.
+// Every call returns null, which ScanPatternDetector treats as "no symbol here" and tries the next edge.
+internal class PatternRefiner
+{
+    public Quad baxp(BitmapAnalyzer analyzer, FloatPoint forward, FloatPoint otherForward, FloatPoint otherBackward, FloatPoint backward, Candidate2 owner)
+    {
+        return null;
+    }
+}
