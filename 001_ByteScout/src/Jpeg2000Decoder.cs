@@ -58,8 +58,13 @@ internal class Jpeg2000Decoder
         foreach (ChannelBank tile in codestream.Tiles)
         {
 
-            for (int pixel = 0; pixel < codestream.Width * codestream.Height; pixel++)
+            int tileWidth = tile.Step5 - tile.Step4;
+
+            for (int pixel = 0; pixel < tileWidth * (tile.Step7 - tile.Step6); pixel++)
             {
+
+                // Each tile's pixels go to their place in the whole image
+                result.Position = ((tile.Step6 - codestream.OffsetY + pixel / tileWidth) * (codestream.Width - codestream.OffsetX) + tile.Step4 - codestream.OffsetX + pixel % tileWidth) * codestream.ComponentCount;
 
                 for (int component = 0; component < codestream.ComponentCount; component++)
                 {
