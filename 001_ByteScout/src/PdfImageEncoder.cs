@@ -290,7 +290,7 @@ using System.Drawing.Imaging;
                 add.Add("/Decode", pdfobject.Dictionary["/Decode"]);
 
 
-            byte[] uu = arrm(ref memory, bmp.Width, bmp.Height);
+            byte[] uu = EncodeImageData(ref memory, bmp.Width, bmp.Height);
 
             add.Add("/Height", bmp.Height.ToString());
             add.Add("/Width", bmp.Width.ToString());
@@ -463,7 +463,7 @@ using System.Drawing.Imaging;
             if (pdfobject.Dictionary["/Decode"] != null) add.Add("/Decode", pdfobject.Dictionary["/Decode"]);
 
 
-            byte[] uu = arrm(ref memory, newbmp.Width, newbmp.Height);
+            byte[] uu = EncodeImageData(ref memory, newbmp.Width, newbmp.Height);
 
             add.Add("/Height", newbmp.Height.ToString());
             add.Add("/Width", newbmp.Width.ToString());
