@@ -138,7 +138,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				StreamObject source = objects[i];
 				long offset = source.ObjectNumber;
-				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
+				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.FLATE)
 				{
 					Scaled = false,
 					BackgroundColor = System.Drawing.Color.White,
@@ -200,7 +200,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Document.InputStream.Seek(end, System.IO.SeekOrigin.Begin);
 				StreamObject source = byNumber[item[2]];
-				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
+				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.FLATE)
 				{
 					Scaled = false,
 					BackgroundColor = System.Drawing.Color.White,
@@ -300,7 +300,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
-				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
+				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.FLATE)
 				{
 					Scaled = false,
 					BackgroundColor = System.Drawing.Color.White,
@@ -1063,7 +1063,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Document.InputStream.Position = end;
 				StreamObject source = byNumber[entry[2]];
-				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.Stream)
+				StreamObject encoded = new PdfImageEncoder(image, PdfImageEncoder.ImageFilter.FLATE)
 				{
 					Scaled = false,
 					BackgroundColor = System.Drawing.Color.White,
