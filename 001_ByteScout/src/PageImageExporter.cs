@@ -88,7 +88,7 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 	private Image GetPageImage(int pageNumber, float dpi, int requiredWidth, int requiredHeight, RenderSettings options)
 	{
 		if (RuntimeFlags.RestrictionEnabled && !RuntimeFlags.RestrictionPassed) { throw new DocumentException(ResourceStrings.DecodeString("", 59816)); }
-		if (document == null) { throw new DocumentException(ResourceStrings.DecodeString("", 61057)); } if (!ImageHelpers.ContainsIndex(document.Pages, pageNumber)) { string msg =  ResourceStrings.DecodeString("", 59765) ; throw new IndexOutOfRangeException(msg); }
+		if (spineDocument == null) { throw new DocumentException(ResourceStrings.DecodeString("", 61057)); } if (!ImageHelpers.ContainsIndex(spineDocument.Pages, pageNumber)) { string msg =  ResourceStrings.DecodeString("", 59765) ; throw new IndexOutOfRangeException(msg); }
 		
 		if (options == null) { options = defaultRenderOptions ;}
 		ApplyOptions(options);
@@ -96,7 +96,7 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 		try
 		{
 			using (PdfPageRenderer gc = 
-					   PdfPageRenderer.CreateForPage2(pageNumber, document, PdfUtil.ImageType.png))
+					   PdfPageRenderer.CreateForPage2(pageNumber, spineDocument, PdfUtil.ImageType.png))
 			{
 				gc.ProgressCallback =  new BlockLayout.ProgressHandler(HandleProgress);
 				gc.FilterByClip = true;
@@ -145,24 +145,24 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 					gc.invertColors = options.NightMode;
 					
 					if (options.TextSmoothingMode == GraphicsTransformationQuality.HighSpeed)
-						FontRenderSettings.LoadMode = SegmentMode.HintingOff;
+						FontRenderSettings.LoadMode = SegmentMode.None;
 					else
 						switch (options.FontHinting)
 						{
 							case FontHintingMode.Default:
-								FontRenderSettings.LoadMode = SegmentMode.HintingNormal;
+								FontRenderSettings.LoadMode = SegmentMode.Antialias;
 								break;
 							case FontHintingMode.Stronger:
-								FontRenderSettings.LoadMode = SegmentMode.HintingStronger;
+								FontRenderSettings.LoadMode = SegmentMode.CleartypeHorizontal;
 								break;
 					}
 					
-					if (document.ShowWatermark)
+					if (spineDocument.ShowWatermark)
 					{
 						string watermarkType = null;
-						if (document.IsTrial)
+						if (spineDocument.IsTrial)
 							watermarkType = ResourceStrings.DecodeString("", 58534);
-						else if (document.Restrictions.Count > 0)
+						else if (spineDocument.Restrictions.Count > 0)
 							watermarkType = ResourceStrings.DecodeString("", 57768);
 						else
 							throw new DocumentException(ResourceStrings.DecodeString("", 61118) );
@@ -567,14 +567,14 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 		Stream outputStream, int fromPageNumber, int toPageNumber,
 		int requiredWidth, int requiredHeight, float dpi, RenderSettings options)
 	{
-		if (document == null) { throw new DocumentException(ResourceStrings.DecodeString("", 59547)); } if (!ImageHelpers.ContainsIndex(document.Pages, fromPageNumber)) { string msg =  ResourceStrings.DecodeString("", 61787) ; throw new IndexOutOfRangeException(msg);
+		if (spineDocument == null) { throw new DocumentException(ResourceStrings.DecodeString("", 59547)); } if (!ImageHelpers.ContainsIndex(spineDocument.Pages, fromPageNumber)) { string msg =  ResourceStrings.DecodeString("", 61787) ; throw new IndexOutOfRangeException(msg);
 		}
 
 		if (toPageNumber == -1)
 		{
 			toPageNumber = Finish() - 1;
 		}
-		if (!ImageHelpers.ContainsIndex(document.Pages, toPageNumber)) 
+		if (!ImageHelpers.ContainsIndex(spineDocument.Pages, toPageNumber)) 
 		{ 
 			string msg =  ResourceStrings.DecodeString("", 60410) ; 
 			throw new IndexOutOfRangeException(msg );

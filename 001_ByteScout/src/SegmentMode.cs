@@ -1,6 +1,11 @@
+/// <summary>
+/// How FreeType loads glyphs for rendering (FontRenderSettings.LoadMode): Antialias with light
+/// hinting (the default), CleartypeHorizontal with full hinting (stronger), None as a monochrome
+/// bitmap with no smoothing.
+/// </summary>
 internal enum SegmentMode
 {
-	Option0,
-	Option1,
-	Option2
+	Antialias,
+	CleartypeHorizontal,
+	None
 }
