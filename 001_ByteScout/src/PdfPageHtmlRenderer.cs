@@ -158,7 +158,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     {
                         using (WebpEncoder enc = new WebpEncoder())
                         {
-                            byte[] data = enc.amba(b, 75);
+                            byte[] data = enc.Encode(b, 75);
                             s.Write(data, 0, data.Length);
                         }
                     }
