@@ -32,7 +32,7 @@ partial class BlockLayout : IDisposable
         Matrix2 cursor = start.Clone();
         // For AlignCenter pieces the cursor takes the end Y so that the part matrices share the
         // line's end baseline.
-        if (segment.StepKind == Step.AlignCenter)
+        if (segment.ControlKind == Step.AlignCenter)
             cursor.Y = segment.EndMatrix.Y;
 
         double scale = segment.StartMatrix.Width;
@@ -49,7 +49,7 @@ partial class BlockLayout : IDisposable
             // is used instead, and the change is written back into the segment.
             if (segment.Font.BaseFont == "/HYGoThic-Medium" && segment.Advances[index] == 0)
             {
-                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.FontSize * segment.Font.FontMatrix[0, 0];
+                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.ZoomX * segment.Font.FontMatrix[0, 0];
                 segment.GlyphWidths[index] = segment.Advances[index];
             }
 
@@ -114,11 +114,11 @@ partial class BlockLayout : IDisposable
 
                                 // A gap lying within 1 unit of one of its owner's clip path bounds
                                 // is treated as clipped away and ignored.
-                                if (owner?.Scheme.ClipPaths.Count > 0)
+                                if (owner?.Scheme.Paths.Count > 0)
                                 {
                                     bool clipped = false;
                                     RectangleF area = new RectangleF((float) gapLeft, (float) box.Top, (float) (gapRight - gapLeft), (float) (box.Bottom - box.Top));
-                                    foreach (GraphicsPath path in owner.Scheme.ClipPaths)
+                                    foreach (GraphicsPath path in owner.Scheme.Paths)
                                     {
                                         RectangleF pathBounds = path.GetBounds();
 
@@ -266,16 +266,16 @@ partial class BlockLayout : IDisposable
             {
                 // Render mode 3 is invisible text in PDF. With RemoveOverlaps such pieces are
                 // dropped entirely.
-                if (current.Style.RenderMode == 3)
+                if (current.Style.ScaleX == 3)
                 {
                     current = null;
                     continue;
                 }
-                else if (current.Scheme.ClipPaths.Count > 0)
+                else if (current.Scheme.Paths.Count > 0)
                 {
                     bool visible = true;
                     BoundingBox bounds = GetBounds2(current, false);
-                    foreach (GraphicsPath path in current.Scheme.ClipPaths)
+                    foreach (GraphicsPath path in current.Scheme.Paths)
                     {
                         RectangleF clip = path.GetBounds();
 
@@ -331,7 +331,7 @@ partial class BlockLayout : IDisposable
                                     // A later filled or stroked element covering the piece's start
                                     // point hides it. A plain white-filled, solid black-stroked,
                                     // fully opaque, undashed shape does not count as covering.
-                                    if (!area.IsEmpty && area.Contains(origin.X, origin.Y) && ((element.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill || (element.Orientation & PdfUtil.ItemFlags.Draw) == PdfUtil.ItemFlags.Draw) && !(element.Scheme.FillColor.Name == "ffffffff" && element.Scheme.IsFilled && element.Scheme.StrokeColor.Name == "ff000000" && element.Scheme.FillOpacity == 1 && element.Scheme.StrokeOpacity == 1 && element.Scheme.DashCount == 0))
+                                    if (!area.IsEmpty && area.Contains(origin.X, origin.Y) && ((element.Orientation & PdfUtil.ItemFlags.Fill) == PdfUtil.ItemFlags.Fill || (element.Orientation & PdfUtil.ItemFlags.Draw) == PdfUtil.ItemFlags.Draw) && !(element.Scheme.FillColor.Name == "ffffffff" && element.Scheme.IsFilled && element.Scheme.StrokeColor.Name == "ff000000" && element.Scheme.FillAlpha == 1 && element.Scheme.StrokeAlpha == 1 && (element.Scheme.DashPattern == null || element.Scheme.DashPattern.Length <= 1)))
                                     {
                                         current = null;
                                         break;
@@ -364,7 +364,7 @@ partial class BlockLayout : IDisposable
 
             if (overlaps)
             {
-                if (!ApplyScale & mergeable)
+                if (!SkipAnalysis & mergeable)
                 {
                     double width = current.GetScaledWidth();
                     double averageAdvance = current.GetAverageAdvance();
@@ -404,7 +404,7 @@ partial class BlockLayout : IDisposable
                     // A gap equal to the width-based threshold within Tolerance percent closes
                     // previous as its own line. In strict mode this is skipped when a symbol
                     // prefix or suffix forces the break.
-                    if ((!strict || (strict && !symbolBreak)) && ((!PdfUtil.IsBlank(current.Text) && comparison == Sign2.Same) || comparison == Sign2.Same))
+                    if ((!strict || (strict && !symbolBreak)) && ((!PdfUtil.IsBlank(current.Text) && comparison == Sign2.Zero) || comparison == Sign2.Zero))
                     {
                         lines.Add(previous);
                         previous = current;
@@ -477,7 +477,7 @@ partial class BlockLayout : IDisposable
                             skipped = true;
                             current = null;
                         }
-                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.FontSize * previous.StartMatrix.Width))
+                        else if (AllowSplit || (previous.Advances.Count > 0 && -1 * gap < Math.Abs(previous.Advances[previous.Advances.Count - 1]) * previous.Style.ZoomX * previous.StartMatrix.Width))
                         {
                             // A piece lying above previous is emitted before it and both are
                             // closed, which keeps the above piece first in reading order.
@@ -631,7 +631,7 @@ partial class BlockLayout : IDisposable
             result = false;
         }
 
-        if (result && Math.Abs(previous.Style.CharSpacing - current.Style.CharSpacing) > Double.Epsilon)
+        if (result && Math.Abs(previous.Style.ScaleY - current.Style.ScaleY) > Double.Epsilon)
         {
             result = false;
         }
@@ -824,7 +824,7 @@ partial class BlockLayout : IDisposable
 
     public float GetIndent(CellRenderItem item)
     {
-        return item.Segment.StepKind == Step.AlignCenter ? item.Segment.Indent : 0;
+        return item.Segment.ControlKind == Step.AlignCenter ? item.Segment.Indent : 0;
     }
 
     CellRenderItem BuildRun(TextSegment segment)
@@ -944,14 +944,14 @@ partial class BlockLayout : IDisposable
 
         // Assigning Y here changes the segment's EndMatrix itself when start is -1, since `to` is
         // not cloned in that case.
-        if (segment.StepKind == Step.AlignCenter)
+        if (segment.ControlKind == Step.AlignCenter)
             to.Y = segment.EndMatrix.Y;
 
         if (raw)
         {
             bounds = new BoundingBox(Math.Min(from.X, to.X), Math.Max(from.Y, to.Y), Math.Max(from.X, to.X), Math.Min(from.Y, to.Y));
             bounds.Layer = segment;
-            if (segment.StepKind != Step.AlignCenter && start == -1)
+            if (segment.ControlKind != Step.AlignCenter && start == -1)
                 bounds.Top += segment.GetScale();
 
             return bounds;
@@ -964,18 +964,18 @@ partial class BlockLayout : IDisposable
 
         // The one-unit box is widened by the font scale toward the glyph body. It goes left for
         // upside-down text, right for vertical text, and up for normal text.
-        if (segment.StepKind != Step.AlignCenter)
+        if (segment.ControlKind != Step.AlignCenter)
         {
             double scale = segment.GetScale();
             if (segment.IsUpsideDown)
                 bounds.Left -= scale;
             else if (segment.IsVerticalText)
                 bounds.Right += scale;
-            else if (segment.StepKind != Step.AlignCenter)
+            else if (segment.ControlKind != Step.AlignCenter)
                 bounds.Top -= scale;
         }
 
-        if (ApplyScale)
+        if (SkipAnalysis)
         {
             bounds.Right *= ScaleX;
             bounds.Left *= ScaleX;

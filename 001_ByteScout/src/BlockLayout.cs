@@ -15,6 +15,10 @@ internal partial class BlockLayout : System.IDisposable
 
 	private bool UseRawValues;
 
+	// Set, the text layout skips its analysis steps (bands, word splitting, overlaps) and item
+	// bounds are scaled to output units.
+	internal bool SkipAnalysis;
+
 	public ErrorCode2 FieldKind;
 
 	public Sampling AppendMode;
@@ -945,11 +949,11 @@ internal partial class BlockLayout : System.IDisposable
 				List<double> widths = null;
 				if (pattern.IsRegex)
 				{
-					if (pattern.CachedRegex == null)
+					if (pattern.CompiledRegex == null)
 					{
-						pattern.CachedRegex = new Regex(pattern.Pattern, pattern.CaseSensitive ? RegexOptions.None : (RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
+						pattern.CompiledRegex = new Regex(pattern.Pattern, pattern.CaseSensitive ? RegexOptions.None : (RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
 					}
-					MatchCollection matches = pattern.CachedRegex.Matches(a.Text);
+					MatchCollection matches = pattern.CompiledRegex.Matches(a.Text);
 					if (matches.Count > 0)
 					{
 						text = new StringBuilder(a.Text);
@@ -1044,12 +1048,12 @@ internal partial class BlockLayout : System.IDisposable
 			else if (rule.Kind == ReadMode.Style)
 			{
 				StyleElement style = (StyleElement)rule;
-				if (style.Mode == 0)
+				if (style.Align == AlignMode.Exclude)
 				{
 					bool excluded = false;
-					if (style.FontSize > -1)
+					if (style.Size > -1)
 					{
-						excluded = GetFontSize(a) == style.FontSize;
+						excluded = GetFontSize(a) == style.Size;
 					}
 					if (!style.Color.IsEmpty)
 					{
@@ -1067,9 +1071,9 @@ internal partial class BlockLayout : System.IDisposable
 				}
 				styleRuleCount++;
 				bool matched = false;
-				if (style.FontSize > -1)
+				if (style.Size > -1)
 				{
-					matched = GetFontSize(a) == style.FontSize;
+					matched = GetFontSize(a) == style.Size;
 				}
 				if (!style.Color.IsEmpty)
 				{
@@ -1213,7 +1217,7 @@ internal partial class BlockLayout : System.IDisposable
 		foreach (DictionaryEntry item in val)
 		{
 			string stream = val[(string)item.Key];
-			List<List<TextSegment>> list = ParseAppearanceStream(stream, č);
+			List<List<TextSegment>> list = CollectXObjectElements(stream, č);
 			bool found = false;
 			foreach (List<TextSegment> segments in list)
 			{

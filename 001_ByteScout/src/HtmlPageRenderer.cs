@@ -173,7 +173,7 @@ internal class HtmlPageRenderer : BlockLayout
 			{
 				object state = bitmap;
 				RenderVectorImage(element, true, ref state, element.index, ref canvas);
-				element.RenderState = state;
+				element.Tag = state;
 				return "";
 			}
 			if (DownscaleImages)
@@ -415,7 +415,7 @@ internal class HtmlPageRenderer : BlockLayout
 		return result;
 	}
 
-	private void DrawElementImage(TextSegment element, ref Graphics graphics, ref object state)
+	protected void DrawElementImage(TextSegment element, ref Graphics graphics, ref object state)
 	{
 		DrawElementImage(element, ref graphics, false, default(Rectangle), ref state);
 	}
@@ -449,7 +449,7 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			bitmap = state as Bitmap;
 		}
-		else if (element.HasPicture)
+		else if (element.IsImage)
 		{
 			bitmap = element.Picture;
 		}
@@ -486,7 +486,7 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			catch (Exception innerException)
 			{
-				throw new RenderException(innerException.Message, innerException);
+				throw new RenderException2(innerException.Message, innerException);
 			}
 		}
 		if ((corners[0].X < 0.0 && corners[1].X < 0.0 && corners[3].X < 0.0) || (corners[0].X > (double)RotatedWidth && corners[1].X > (double)RotatedWidth && corners[3].X > (double)RotatedWidth) || (corners[0].Y < 0.0 && corners[1].Y < 0.0 && corners[3].Y < 0.0) || (corners[0].Y > (double)RotatedHeight && corners[1].Y > (double)RotatedHeight && corners[3].Y > (double)RotatedHeight))
@@ -898,7 +898,7 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					object state = null;
 					RenderVectorImage(item, true, ref state, item.ObjectNumber, ref canvas);
-					item.RenderState = state;
+					item.Tag = state;
 					pending = item;
 				}
 				else if ((!item.HasFixedArt || !pageOffsets.Contains(item.ObjectNumber)) && (item.HasFixedArt || !pageIndexes.Contains(item.index)) && SaveElementImage(item, ref canvas) != "")
@@ -911,16 +911,16 @@ internal class HtmlPageRenderer : BlockLayout
 					{
 						pageIndexes.Add(item.index);
 					}
-					item.Text = BuildImageMarkup(item, item.RenderState);
+					item.Text = BuildImageMarkup(item, item.Tag);
 					text += item.Text;
 				}
 			}
 			else if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
-				pending.RenderState = null;
-				if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+				pending.Tag = null;
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 				{
-					pending.Text = BuildImageMarkup(pending, pending.RenderState);
+					pending.Text = BuildImageMarkup(pending, pending.Tag);
 					text += pending.Text;
 				}
 				pending = null;
@@ -934,10 +934,10 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		if (pending != null)
 		{
-			pending.RenderState = null;
-			if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+			pending.Tag = null;
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 			{
-				pending.Text = BuildImageMarkup(pending, pending.RenderState);
+				pending.Text = BuildImageMarkup(pending, pending.Tag);
 				text += pending.Text;
 			}
 		}
@@ -1217,7 +1217,7 @@ internal class HtmlPageRenderer : BlockLayout
 				}
 				else if (field["/FT"] == "/Tx")
 				{
-					if (!IncludeTextFields || FlattenFields)
+					if (!IncludeTextBoxTitles || FlattenFields)
 					{
 						continue;
 					}
@@ -1295,7 +1295,7 @@ internal class HtmlPageRenderer : BlockLayout
 				PdfDictionary parent = Document.GetObject(PdfUtil.ParseInt(parentText));
 				if (parent["/FT"] == "/Tx")
 				{
-					if (!IncludeTextFields && !IncludeTextFieldValues && !IncludeTextFieldStyles)
+					if (!IncludeTextBoxTitles && !IncludeTextBoxValues && !IncludeTextBoxAppearance)
 					{
 						continue;
 					}
@@ -1424,7 +1424,7 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		else
 		{
-			if (!IncludeCheckBoxes && !IncludeCheckBoxValues && !IncludeCheckBoxStyles)
+			if (!IncludeCheckBoxTitles && !IncludeCheckBoxValues && !IncludeCheckBoxAppearance)
 			{
 				return;
 			}
@@ -1531,15 +1531,15 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					object state = null;
 					RenderVectorImage(segment, true, ref state, segment.ObjectNumber, ref canvas);
-					segment.RenderState = state;
+					segment.Tag = state;
 					pending = segment;
 				}
 				continue;
 			}
 			if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
-				pending.RenderState = null;
-				if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+				pending.Tag = null;
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 				{
 					vectors.Add(pending);
 				}
@@ -1623,8 +1623,8 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		if (pending != null)
 		{
-			pending.RenderState = null;
-			if (RenderVectorImage(null, false, ref pending.RenderState, pending.ObjectNumber, ref canvas))
+			pending.Tag = null;
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
 			{
 				vectors.Add(pending);
 			}
@@ -1661,7 +1661,7 @@ internal class HtmlPageRenderer : BlockLayout
 			for (int m = 0; m < images.Count; m++)
 			{
 				KeyValuePair<TextSegment, string> image = images[m];
-				stringBuilder.Append(BuildImageMarkup(image.Key, image.Key.RenderState, image.Value));
+				stringBuilder.Append(BuildImageMarkup(image.Key, image.Key.Tag, image.Value));
 			}
 		}
 		if (HasBlendMode)
@@ -1669,7 +1669,7 @@ internal class HtmlPageRenderer : BlockLayout
 			for (int n = 0; n < vectors.Count; n++)
 			{
 				TextSegment vector = vectors[n];
-				stringBuilder.Append(BuildImageMarkup(vector, vector.RenderState));
+				stringBuilder.Append(BuildImageMarkup(vector, vector.Tag));
 			}
 		}
 		PdfUtil.DisposeBitmap(ref canvas);
@@ -1893,12 +1893,12 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendTextElement(ref TextSegment element, ref TextSegment previous, ref StringBuilder builder)
 	{
-		if (element.Kind == Step.TextField)
+		if (element.ControlKind == Step.TextField)
 		{
 			AppendTextField(ref element, ref builder);
 			return;
 		}
-		if (element.Kind == Step.CheckBox)
+		if (element.ControlKind == Step.CheckBox)
 		{
 			AppendCheckBox(ref element, ref builder);
 			return;
@@ -1924,8 +1924,8 @@ internal class HtmlPageRenderer : BlockLayout
 				resources.Add("/Contents", "[" + procNumber + " 0 obj]");
 				Matrix2 matrix = element.StartMatrix.Clone();
 				Matrix2 fontMatrix = element.Font.Transform.Clone();
-				fontMatrix[0, 0] *= element.Style.FontSize * (element.Style.HorizontalScaling / 100.0);
-				fontMatrix[1, 1] *= element.Style.FontSize;
+				fontMatrix[0, 0] *= element.Style.ZoomX * (element.Style.Quality / 100.0);
+				fontMatrix[1, 1] *= element.Style.ZoomX;
 				if (Math.Abs(fontMatrix[0, 0]) != 1.0 || Math.Abs(fontMatrix[1, 1]) != 1.0 || fontMatrix[0, 1] != 0.0 || fontMatrix[1, 0] != 0.0)
 				{
 					matrix *= fontMatrix;
@@ -1964,7 +1964,7 @@ internal class HtmlPageRenderer : BlockLayout
 						string path = SaveElementImage(copy, ref canvas);
 						if (path != "")
 						{
-							copy.Text = BuildImageMarkup(copy, copy.RenderState, path);
+							copy.Text = BuildImageMarkup(copy, copy.Tag, path);
 							builder.Append(copy.Text);
 						}
 					}
@@ -1990,7 +1990,7 @@ internal class HtmlPageRenderer : BlockLayout
 			return;
 		}
 		Matrix2 charPosition = element.StartMatrix.Clone();
-		if (element.Style.FontSize < 0.0)
+		if (element.Style.ZoomX < 0.0)
 		{
 			Matrix2 mirror = new Matrix2();
 			mirror[0, 0] = -1.0;
@@ -2017,7 +2017,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendCheckBox(ref TextSegment element, ref StringBuilder builder)
 	{
-		if (!IncludeCheckBoxes && !IncludeCheckBoxValues && !IncludeCheckBoxStyles)
+		if (!IncludeCheckBoxTitles && !IncludeCheckBoxValues && !IncludeCheckBoxAppearance)
 		{
 			return;
 		}
@@ -2061,7 +2061,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendTextField(ref TextSegment element, ref StringBuilder builder)
 	{
-		if (!IncludeTextFields && !IncludeTextFieldValues && !IncludeTextFieldStyles)
+		if (!IncludeTextBoxTitles && !IncludeTextBoxValues && !IncludeTextBoxAppearance)
 		{
 			return;
 		}
@@ -2222,15 +2222,15 @@ internal class HtmlPageRenderer : BlockLayout
 			matrix[0, 0] *= 1000.0;
 			matrix[1, 1] *= 1000.0;
 		}
-		matrix[0, 0] *= element.Style.FontSize * (element.Style.HorizontalScaling / 100.0);
-		matrix[1, 1] *= element.Style.FontSize;
+		matrix[0, 0] *= element.Style.ZoomX * (element.Style.Quality / 100.0);
+		matrix[1, 1] *= element.Style.ZoomX;
 		matrix *= start.Clone();
 		double fontSize = GetScaledFontSize(element);
 		double dx = (end[2, 0] - start[2, 0]) * ScaleX;
 		double dy = (end[2, 1] - start[2, 1]) * ScaleY;
 		double length = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(dy, 2.0));
 		int angle = matrix.Angle;
-		string prefix = ((element.Style.RenderMode != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
+		string prefix = ((element.Style.ScaleX != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
 		return prefix + BuildRotationStyle(angle, length, fontSize);
 	}
 
