@@ -1,7 +1,7 @@
 internal enum Engine
 {
-	Option0,
-	Option1,
-	Option2,
+	Full,
+	Compact,
+	Rune,
 	Option3
 }
