@@ -1154,7 +1154,7 @@ internal partial class BlockLayout : IDisposable
                 bool split = false;
                 if (item.Text[i] == ' ')
                 {
-                    if (Sign2.aoqk == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
+                    if (Sign2.Positive == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
                     {
                         if (i > wordStart)
                         {

@@ -404,7 +404,7 @@ partial class BlockLayout : IDisposable
                     // A gap equal to the width-based threshold within Tolerance percent closes
                     // previous as its own line. In strict mode this is skipped when a symbol
                     // prefix or suffix forces the break.
-                    if ((!strict || (strict && !symbolBreak)) && ((!PdfUtil.IsBlank(current.Text) && comparison == Sign2.Same) || comparison == Sign2.Same))
+                    if ((!strict || (strict && !symbolBreak)) && ((!PdfUtil.IsBlank(current.Text) && comparison == Sign2.Zero) || comparison == Sign2.Zero))
                     {
                         lines.Add(previous);
                         previous = current;

@@ -830,13 +830,13 @@ using System.Linq;
 								{
 									continue;
 								}
-								if (PdfUtil.CompareWithTolerance(cxm4.Left, cxm2.Left, Tolerance * 0.01) == Sign2.Less)
+								if (PdfUtil.CompareWithTolerance(cxm4.Left, cxm2.Left, Tolerance * 0.01) == Sign2.Negative)
 								{
 									// A wider overlapping box pulls each edge halfway toward
 									// itself, e.g. Left 100 and 90 give 95.
 									cxm2.Left = (cxm2.Left + cxm4.Left) / 2.0;
 								}
-								if (PdfUtil.CompareWithTolerance(cxm4.Right, cxm2.Right, Tolerance * 0.01) == Sign2.Greater)
+								if (PdfUtil.CompareWithTolerance(cxm4.Right, cxm2.Right, Tolerance * 0.01) == Sign2.Positive)
 								{
 									cxm2.Right = (cxm2.Right + cxm4.Right) / 2.0;
 								}
@@ -907,7 +907,7 @@ using System.Linq;
 				double left = a[i].Left;
 				// The first Left is compared against 0, so a box starting at 0 within tolerance is
 				// not counted.
-				if (PdfUtil.CompareWithTolerance(left, num2, Tolerance * 0.01) != Sign2.Equal)
+				if (PdfUtil.CompareWithTolerance(left, num2, Tolerance * 0.01) != Sign2.Zero)
 				{
 					num++;
 					num2 = left;
@@ -986,7 +986,7 @@ using System.Linq;
 				}
 				// A leading piece that ends at or before the envelope's left edge is dropped, and
 				// the next piece may be pulled out to that edge.
-				if (PdfUtil.CompareWithTolerance(num4, b.Left, Tolerance) != Sign2.Greater)
+				if (PdfUtil.CompareWithTolerance(num4, b.Left, Tolerance) != Sign2.Positive)
 				{
 					list[0] = null;
 					list.RemoveAt(0);
@@ -1010,7 +1010,7 @@ using System.Linq;
 					double left = item2.Left;
 					// A trailing piece starting at or past the row's right edge is dropped and its
 					// Right passes to the piece before it.
-					if (PdfUtil.CompareWithTolerance(left, cxm.Right, Tolerance) != Sign2.Less)
+					if (PdfUtil.CompareWithTolerance(left, cxm.Right, Tolerance) != Sign2.Negative)
 					{
 						double right = item2.Right;
 						list.RemoveAt(list.Count - 1);
@@ -1061,7 +1061,7 @@ using System.Linq;
 						{
 							continue;
 						}
-						if (PdfUtil.CompareWithTolerance(item5.Left, cxm5.Left, Tolerance * 0.01) != Sign2.Greater && (cxm6 == null || cxm6.Left > item5.Left))
+						if (PdfUtil.CompareWithTolerance(item5.Left, cxm5.Left, Tolerance * 0.01) != Sign2.Positive && (cxm6 == null || cxm6.Left > item5.Left))
 						{
 							BoundingBox cxm7 = item5.Union(cxm5);
 							item5.Tag = true;

@@ -2,12 +2,12 @@ class ContentDecryptor
 {
 public static byte[] DecryptData(byte[] data,byte[] key) {
 try {
-StreamCipher cipher=new StreamCipher();
-cipher.assg(key);
-cipher.assj(data);
-return cipher.assq(0).atbg(true);
+JBig2Decoder.NETStandard.JBIG2StreamDecoder cipher=new JBig2Decoder.NETStandard.JBIG2StreamDecoder();
+cipher.SetGlobalData(key);
+cipher.DecodeJBIG2(data, out int width, out int height);
+return cipher.GetPageAsJBIG2Bitmap(0).GetData(true);
 }
-catch(CipherException){}
+catch(System.Exception){}
 return null;
 }
 }

@@ -27,7 +27,7 @@ internal class RecordLoader
 			PdfEncryption encryption = new PdfEncryption( encryptionDictionary, this.trailer[ ResourceStrings.DecodeString( "", 57761 ) ] as PdfArray );
 			if ( !encryption.TryAuthenticate( password ) )
 			{
-				throw new EncryptionException( new fri( encryption ) );
+				throw new EncryptionException( new PasswordChecker( encryption ) );
 			}
 			encryption.ComputeFileKey();
 			this.builder.Header = encryption;
