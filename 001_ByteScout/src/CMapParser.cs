@@ -208,8 +208,8 @@ internal class CMapParser {
                             maxCount = keyLookupCount;
                         }
                         if (from.Length != to.Length) {
-                            from = PdfUtil.aoqr(from);
-                            to = PdfUtil.aoqr(to);
+                            from = PdfUtil.ToTwoByteCode(from);
+                            to = PdfUtil.ToTwoByteCode(to);
                         }
                         while (HasNext(from, to)) {
                             from = Increment(from);

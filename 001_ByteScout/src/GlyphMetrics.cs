@@ -13,6 +13,8 @@ internal class GlyphMetrics
 
 	private readonly Dictionary<string, int> widthsByName = new Dictionary<string, int>();
 
+	private readonly Dictionary<int, string> namesByCode = new Dictionary<int, string>();
+
 	/// <summary>
 	/// Adds a glyph. A code of -1 marks a glyph that has no place in the font's built-in encoding;
 	/// it can be found by name only.
@@ -22,6 +24,7 @@ internal class GlyphMetrics
 		if (code != -1)
 		{
 			this.widthsByCode[code] = width;
+			this.namesByCode[code] = name;
 		}
 		this.widthsByName[name] = width;
 	}
@@ -38,5 +41,33 @@ internal class GlyphMetrics
 			return width;
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// The name (with its leading slash) of the glyph the code selects in the font's built-in
+	/// encoding; null for a code the encoding leaves empty.
+	/// </summary>
+	public string GetName(int code)
+	{
+		string name;
+		if (this.namesByCode.TryGetValue(code, out name))
+		{
+			return name;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The width of the named glyph (name with its leading slash) in thousandths of the em; -1 for
+	/// a glyph the font does not have.
+	/// </summary>
+	public int GetWidth(string glyphName)
+	{
+		int width;
+		if (this.widthsByName.TryGetValue(glyphName, out width))
+		{
+			return width;
+		}
+		return -1;
 	}
 }

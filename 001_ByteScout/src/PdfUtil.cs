@@ -183,6 +183,25 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// A CMap code of one byte widened to two, with a zero high byte (&lt;20&gt; gives
+	/// &lt;0020&gt;), so that the two ends of a range compare byte for byte; longer codes are
+	/// returned as they are.
+	/// </summary>
+	public static byte[] ToTwoByteCode(byte[] code)
+	{
+		if (code.Length >= 2)
+		{
+			return code;
+		}
+		byte[] result = new byte[2];
+		if (code.Length == 1)
+		{
+			result[1] = code[0];
+		}
+		return result;
+	}
+
+	/// <summary>
 	/// True when the text is an indirect reference, "12 0 R".
 	/// </summary>
 	public static bool IsReferenceValue(string text)
