@@ -13,7 +13,7 @@ class DeviceNColorSpace
     {
 
         DecoderRef = decoder;
-        var Fields = PdfUtil.SplitString(PdfUtil.RemoveComments2(value));
+        var Fields = PdfUtil.SplitArrayTokens(PdfUtil.StripArrayBrackets(value));
 
         if (Fields[0] != "/DeviceN" && Fields[1] != "[")
             throw new ControlException("Cannot create DeviceN Colorspace, Invalid String: " + value);
@@ -51,7 +51,7 @@ class DeviceNColorSpace
 
                 if (referenceObj.Dictionary == null && referenceObj.Data != null && referenceObj.Data.Length > 0)
                 {
-                    AlternativeColorSpace = PdfUtil.FromByteArray(referenceObj.Data).Trim();
+                    AlternativeColorSpace = PdfUtil.BytesToString(referenceObj.Data).Trim();
                 }
                 else if (referenceObj.Dictionary != null && referenceObj.Dictionary.ContainsKey("/ObjectAsArray")) //ICC
                 {
@@ -62,7 +62,7 @@ class DeviceNColorSpace
 
                         var iccObject = decoder.GetStreamByNumber(inref);
 
-                        AlternativeColorSpace = PdfUtil.ParseReferenceToString(iccObject.Dictionary);
+                        AlternativeColorSpace = PdfDocument.IccAlternateSpace(iccObject.Dictionary);
                     }
                     else
                         AlternativeColorSpace = referenceObj.Dictionary["/ObjectAsArray"];
@@ -99,7 +99,7 @@ class DeviceNColorSpace
             if ( AlternativeColorSpace.IndexOf("/ICCBased")>-1)
             {
                 if (PdfUtil.IsReferenceValue(AlternativeColorSpace))
-                    AlternativeColorSpace = PdfUtil.GetReferenceValue(AlternativeColorSpace);
+                    AlternativeColorSpace = PdfUtil.StripArrayBrackets(DecoderRef.ResolveIndirect(AlternativeColorSpace));
 
                 string[] icc = AlternativeColorSpace.Split(' ');
                 if (icc.Length == 4 && icc[3] == "R")
@@ -113,7 +113,7 @@ class DeviceNColorSpace
             {
                 // lab colour space gets converted first to CIE then to RGB.
                 if (PdfUtil.IsReferenceValue(AlternativeColorSpace))
-                    AlternativeColorSpace = PdfUtil.GetReferenceValue(AlternativeColorSpace);
+                    AlternativeColorSpace = PdfUtil.StripArrayBrackets(DecoderRef.ResolveIndirect(AlternativeColorSpace));
 
                 var dic = new PdfDictionary(AlternativeColorSpace.Trim().Substring(4));
 

@@ -1668,7 +1668,7 @@ internal class PdfDocument : IDisposable
 		return "/ICCDunno";
 	}
 
-	private static string IccAlternateSpace(PdfDictionary dictionary)
+	internal static string IccAlternateSpace(PdfDictionary dictionary)
 	{
 		if (dictionary == null)
 			return "/ICCDunno";

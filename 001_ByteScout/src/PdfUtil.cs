@@ -169,6 +169,43 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// The tokens of an array's text: white space separates them, each bracket is a token of its
+	/// own, and a name starts a new token ("/DeviceN [/Cyan/Magenta]" gives "/DeviceN", "[",
+	/// "/Cyan", "/Magenta", "]").
+	/// </summary>
+	public static string[] SplitArrayTokens(string text)
+	{
+		List<string> tokens = new List<string>();
+		StringBuilder token = new StringBuilder();
+		foreach (char c in text)
+		{
+			if (char.IsWhiteSpace(c) || c == '\0' || c == '[' || c == ']' || c == '/')
+			{
+				if (token.Length > 0)
+				{
+					tokens.Add(token.ToString());
+					token.Length = 0;
+				}
+				if (c == '[' || c == ']')
+				{
+					tokens.Add(c.ToString());
+				}
+				else if (c == '/')
+				{
+					token.Append(c);
+				}
+				continue;
+			}
+			token.Append(c);
+		}
+		if (token.Length > 0)
+		{
+			tokens.Add(token.ToString());
+		}
+		return tokens.ToArray();
+	}
+
+	/// <summary>
 	/// The bytes read as one unsigned big-endian number, as a character code of a CMap
 	/// (&lt;0102&gt; gives 258).
 	/// </summary>
