@@ -206,6 +206,92 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// True when the text is null, empty or only white space.
+	/// </summary>
+	public static bool IsBlank(string text)
+	{
+		return text == null || text.Trim().Length == 0;
+	}
+
+	/// <summary>
+	/// True when the characters from the position to the end are only white space (or there are
+	/// none).
+	/// </summary>
+	public static bool IsBlankFrom(string text, int position)
+	{
+		return IsBlankRange(text, position, text.Length - position);
+	}
+
+	/// <summary>
+	/// True when the count characters from start are only white space (or there are none). The
+	/// range is cut to the text.
+	/// </summary>
+	public static bool IsBlankRange(string text, int start, int count)
+	{
+		int end = Math.Min(text.Length, start + count);
+		for (int i = Math.Max(0, start); i < end; i++)
+		{
+			if (!char.IsWhiteSpace(text[i]))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The number of spaces the text starts with.
+	/// </summary>
+	public static int CountLeadingSpaces(string text)
+	{
+		int count = 0;
+		while (count < text.Length && text[count] == ' ')
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of spaces the text ends with.
+	/// </summary>
+	public static int CountTrailingSpaces(string text)
+	{
+		int count = 0;
+		while (count < text.Length && text[text.Length - 1 - count] == ' ')
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of times the character repeats at the start of the builder's text.
+	/// </summary>
+	public static int CountLeading(StringBuilder builder, char c)
+	{
+		int count = 0;
+		while (count < builder.Length && builder[count] == c)
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of times the character repeats at the end of the builder's text.
+	/// </summary>
+	public static int CountTrailing(StringBuilder builder, char c)
+	{
+		int count = 0;
+		while (count < builder.Length && builder[builder.Length - 1 - count] == c)
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
 	/// The bytes read as one unsigned big-endian number, as a character code of a CMap
 	/// (&lt;0102&gt; gives 258).
 	/// </summary>

@@ -758,23 +758,23 @@ internal class TextSegment : IComparable
 		double num4 = other.StartMatrix.Y;
 		if (IsVerticalText)
 		{
-			if (!PdfUtil.aotl(Text))
+			if (!PdfUtil.IsBlank(Text))
 			{
 				num2 -= GetScaledLeadingWidth();
 			}
 		}
-		else if (!PdfUtil.aotl(Text))
+		else if (!PdfUtil.IsBlank(Text))
 		{
 			num += GetScaledLeadingWidth();
 		}
 		if (other.IsVerticalText)
 		{
-			if (!PdfUtil.aotl(other.Text))
+			if (!PdfUtil.IsBlank(other.Text))
 			{
 				num4 -= other.GetScaledLeadingWidth();
 			}
 		}
-		else if (!PdfUtil.aotl(other.Text))
+		else if (!PdfUtil.IsBlank(other.Text))
 		{
 			num3 += other.GetScaledLeadingWidth();
 		}
@@ -949,7 +949,7 @@ internal class TextSegment : IComparable
 		}
 		// The count from FindLastSpace is walked backwards from the last character. Each advance
 		// is read at index (Length - 1 - i).
-		if (PdfUtil.aosd(Builder, ' '))
+		if (PdfUtil.EndsWith(Builder, ' '))
 		{
 			int num3 = FindLastSpace();
 			int num4 = Builder.Length - 1;
@@ -976,7 +976,7 @@ internal class TextSegment : IComparable
 		// recomputed on every call.
 		if (cachedLastSpace == -1)
 		{
-			cachedLastSpace = PdfUtil.aorg(Builder, ' ');
+			cachedLastSpace = PdfUtil.CountTrailing(Builder, ' ');
 		}
 		return cachedLastSpace;
 	}
@@ -985,7 +985,7 @@ internal class TextSegment : IComparable
 	{
 		if (cachedFirstSpace == -1)
 		{
-			cachedFirstSpace = PdfUtil.aorp(Builder, ' ');
+			cachedFirstSpace = PdfUtil.CountLeading(Builder, ' ');
 		}
 		return cachedFirstSpace;
 	}
