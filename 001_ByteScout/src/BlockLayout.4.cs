@@ -98,7 +98,7 @@ internal partial class BlockLayout : IDisposable
             // the width list. Otherwise the run keeps its text and widths as they are.
             if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
-                perioda.Font.aqbq = UseRawValues;
+                perioda.Font.UseRawWidths = UseRawValues;
 
                 double ppp = 0;
                 var aaa = new List<double>();
@@ -109,9 +109,9 @@ internal partial class BlockLayout : IDisposable
                 // The entry at [0,0] is the font's scale, so nns is its inverse rounded to four
                 // places. For example, a scale of 0.001 gives nns = 1000, and the font metrics are
                 // divided by it to get text-space units.
-                double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.apwr * (perioda.Font.cgtu / nns) * (perioda.Style.apwo / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
+                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.apwr * (perioda.Font.Height / nns) * (perioda.Style.apwo / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -674,11 +674,11 @@ internal partial class BlockLayout : IDisposable
             perioda = lst_all[i];
             // This dereferences perioda before the null check on the next line, so a null entry
             // fails here.
-            perioda.Font.aqbq = UseRawValues;
+            perioda.Font.UseRawWidths = UseRawValues;
 
             if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
-                perioda.Font.aqbq = UseRawValues;
+                perioda.Font.UseRawWidths = UseRawValues;
 
                 double ppp = 0;
                 var aaa = new List<double>();
@@ -686,9 +686,9 @@ internal partial class BlockLayout : IDisposable
 
                 StringBuilder sbt = new StringBuilder();
 
-                double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.apwr * (perioda.Font.cgtu / nns) * (perioda.Style.apwo / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
+                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.apwr * (perioda.Font.Height / nns) * (perioda.Style.apwo / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.apwo / 100.0) * perioda.Style.apwr);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();

@@ -47,9 +47,9 @@ partial class BlockLayout : IDisposable
             // A zero advance in this font would make the glyph zero-width and no break could ever
             // fall inside it. The default width scaled by font size and the font matrix's x-scale
             // is used instead, and the change is written back into the segment.
-            if (segment.Font.BaseFont == "/HYGoThic-Medium" && segment.Advances[index] == 0)
+            if (segment.Font.BaseFontName == "/HYGoThic-Medium" && segment.Advances[index] == 0)
             {
-                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.FontSize * segment.Font.FontMatrix[0, 0];
+                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.FontSize * segment.Font.Transform[0, 0];
                 segment.GlyphWidths[index] = segment.Advances[index];
             }
 

@@ -14,17 +14,17 @@ internal partial class BlockLayout : IDisposable
 	/// </summary>
 	protected double ComputeTop(Matrix2 start, Matrix2 end, TextSegment segment, double offset, double extent)
 	{
-		Matrix2 fontMatrix = segment.Font.FontMatrix.Clone();
+		Matrix2 fontMatrix = segment.Font.Transform.Clone();
 
 		// Type3 fonts with a MatrixScale strictly between 1 and 160 get their diagonal scaled by
 		// 100. Any font above 160 is scaled by 1000. A scale of exactly 160, or of 1 or less, is
 		// left as is. For example, a diagonal of 0.001 times 1000 gives 1.
-		if (segment.Font.MatrixScale > 1d && segment.Font.MatrixScale < 160d && segment.Font.FontType == FontType.Type3)
+		if (segment.Font.AverageWidth > 1d && segment.Font.AverageWidth < 160d && segment.Font.Kind == FontType.Type3)
 		{
 			fontMatrix[0, 0] = fontMatrix[0, 0] * 100d;
 			fontMatrix[1, 1] = fontMatrix[1, 1] * 100d;
 		}
-		else if (segment.Font.MatrixScale > 160d)
+		else if (segment.Font.AverageWidth > 160d)
 		{
 			fontMatrix[0, 0] = fontMatrix[0, 0] * 1000d;
 			fontMatrix[1, 1] = fontMatrix[1, 1] * 1000d;
@@ -63,16 +63,16 @@ internal partial class BlockLayout : IDisposable
 	/// </summary>
 	protected double ComputeLeft(Matrix2 start, Matrix2 end, TextSegment segment, double offset, double extent)
 	{
-		Matrix2 fontMatrix = segment.Font.FontMatrix.Clone();
+		Matrix2 fontMatrix = segment.Font.Transform.Clone();
 
 		// This must stay identical to the font matrix scaling in ComputeTop, or left and top will
 		// disagree for the same segment.
-		if (segment.Font.MatrixScale > 1d && segment.Font.MatrixScale < 160d && segment.Font.FontType == FontType.Type3)
+		if (segment.Font.AverageWidth > 1d && segment.Font.AverageWidth < 160d && segment.Font.Kind == FontType.Type3)
 		{
 			fontMatrix[0, 0] = fontMatrix[0, 0] * 100d;
 			fontMatrix[1, 1] = fontMatrix[1, 1] * 100d;
 		}
-		else if (segment.Font.MatrixScale > 160d)
+		else if (segment.Font.AverageWidth > 160d)
 		{
 			fontMatrix[0, 0] = fontMatrix[0, 0] * 1000d;
 			fontMatrix[1, 1] = fontMatrix[1, 1] * 1000d;

@@ -845,7 +845,7 @@ internal class ContentInterpreter
 					dby = this.currentFont.EncodeWithCMap(array);
 				}
 			}
-			else if (this.currentFont.toUnicodeCMap != null && dby.Data.Length == 1 && this.currentFont.toUnicodeCMap.cgsz == 1)
+			else if (this.currentFont.toUnicodeCMap != null && dby.Data.Length == 1 && this.currentFont.toUnicodeCMap.CodeSpaceWidth == 1)
 			{
 				dby = this.currentFont.EncodeWithToUnicode(dby.Data);
 			}
@@ -1309,7 +1309,7 @@ internal class ContentInterpreter
 		double num = Math.Round(1.0 / this.currentFont.Transform[0, 0], 4);
 		double num2 = Math.Round(1.0 / this.currentFont.Transform[1, 1], 4);
 		this.TextOptions.Width = this.currentFont.GetFontDescent() / num2 * this.TextOptions.apwr;
-		this.TextOptions.apws = this.currentFont.aqej() / num2 * this.TextOptions.apwr;
+		this.TextOptions.apws = this.currentFont.GetFontAscent() / num2 * this.TextOptions.apwr;
 		this.TextOptions.Limit = this.currentFont.ComputeSpaceWidth() / num * this.TextOptions.apwr;
 		List<byte> list4 = new List<byte>();
 		List<byte> list5 = new List<byte>();

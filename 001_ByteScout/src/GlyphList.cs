@@ -237,7 +237,8 @@ internal static class GlyphList
 					names = FromMetrics(StandardFontMetrics2.Symbol);
 					break;
 				default:
-					names = FromMetrics(StandardFontMetrics2.Helvetica);
+					// The Courier metrics give their glyphs the codes of StandardEncoding.
+					names = FromMetrics(StandardFontMetrics2.Courier);
 					break;
 			}
 			encodings[name] = names;

@@ -1050,7 +1050,7 @@ internal class TextSegment : IComparable
 				// 1000.
 				if (Font.Kind == FontType.Type3 && Font.AverageWidth > 1.0)
 				{
-					double num3 = Font.aqej();
+					double num3 = Font.GetFontAscent();
 					matrix[0, 0] *= num3;
 					matrix[1, 1] *= num3;
 				}
