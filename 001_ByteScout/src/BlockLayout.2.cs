@@ -59,11 +59,11 @@ internal partial class BlockLayout : IDisposable
 				else
 					resources = new PdfDictionary(xObject["/Resources"]);
 				if (resources["/ExtGState"] != null)
-					interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref Document);
+					interpreter.GraphicsStates = Document.ResolveDictionary(resources["/ExtGState"]);
 				if (resources["/Pattern"] != null)
-					interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref Document);
+					interpreter.Patterns = Document.ResolveDictionary(resources["/Pattern"]);
 				if (resources["/Shading"] != null)
-					interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref Document);
+					interpreter.Shadings = Document.ResolveDictionary(resources["/Shading"]);
 			}
 			List<StreamObject> extraStreams = new List<StreamObject>();
 			List<StreamObject> resourceStreams = new List<StreamObject>();

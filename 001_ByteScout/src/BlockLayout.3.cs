@@ -418,17 +418,17 @@ internal partial class BlockLayout : IDisposable
 
             if (resources["/ExtGState"] != null)
             {
-                interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref this.Document);
+                interpreter.GraphicsStates = this.Document.ResolveDictionary(resources["/ExtGState"]);
             }
 
             if (resources["/Pattern"] != null)
             {
-                interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref this.Document);
+                interpreter.Patterns = this.Document.ResolveDictionary(resources["/Pattern"]);
             }
 
             if (resources["/Shading"] != null)
             {
-                interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref this.Document);
+                interpreter.Shadings = this.Document.ResolveDictionary(resources["/Shading"]);
             }
         }
 

@@ -122,7 +122,7 @@ partial class BlockLayout : IDisposable
                                     {
                                         RectangleF pathBounds = path.GetBounds();
 
-                                        if (PdfUtil.RectangleDistance(area, pathBounds) < 1)
+                                        if (PdfUtil.CoveredPercent(area, pathBounds) < 1)
                                         {
                                             clipped = true;
                                             break;
@@ -281,7 +281,7 @@ partial class BlockLayout : IDisposable
 
                         // A clip path whose bounds are within 20 units of the piece hides the
                         // whole piece.
-                        if (PdfUtil.RectangleDistance(bounds.AsRectangleF, clip) < 20)
+                        if (PdfUtil.CoveredPercent(bounds.AsRectangleF, clip) < 20)
                         {
                             visible = false;
                             break;

@@ -679,7 +679,7 @@ internal partial class BlockLayout : IDisposable
                             }
                             foreach (System.Drawing.Drawing2D.GraphicsPath graphicsPath in dbd.Scheme.apkc)
                             {
-                                if (PdfUtil.aorn(cxm.AsRectangleF, graphicsPath.GetBounds()) < 1.0)
+                                if (PdfUtil.CoveredPercent(cxm.AsRectangleF, graphicsPath.GetBounds()) < 1.0)
                                 {
                                     flag = true;
                                     break;

@@ -815,7 +815,7 @@ internal class ContentInterpreter
 		string text = this.currentFont.Dictionary["/Encoding"];
 		// With a /KSC encoding, codes go through IntegerLookup. Unmapped codes below 128 pass
 		// through unchanged, and other unmapped codes fail so that more bytes get collected.
-		if (text != null && PdfUtil.aosv(text, "/KSC") == 0)
+		if (text != null && PdfUtil.IndexOfText(text, "/KSC") == 0)
 		{
 			if (IntegerLookup.Lookup.ContainsKey((int)num4))
 			{
@@ -944,7 +944,7 @@ internal class ContentInterpreter
 					i.Add(num6 / dby.Data.Length / 2.0);
 				}
 			}
-			if (this.ReverseRtlText && PdfUtil.aouu(text2[0]))
+			if (this.ReverseRtlText && PdfUtil.IsRightToLeft(text2[0]))
 			{
 				for (int j = text2.Length - 1; j >= 0; j--)
 				{
@@ -1652,7 +1652,7 @@ internal class ContentInterpreter
 		StringBuilder builder = new StringBuilder();
 		if (PdfUtil.EndsWithText(a, "TJ"))
 		{
-			a = a.Substring(PdfUtil.aosv(a, "["));
+			a = a.Substring(PdfUtil.IndexOfText(a, "["));
 			a = a.Substring(1, a.Length - 3).Trim();
 			a = a.Substring(0, a.Length - 1).Trim();
 			if (!PdfUtil.StartsWithChar(a, '(') && !PdfUtil.StartsWithChar(a, '<'))
@@ -1672,10 +1672,10 @@ internal class ContentInterpreter
 			{
 				if (!flag && PdfUtil.StartsWithChar(a, '<'))
 				{
-					text2 = a.Substring(0, PdfUtil.aosv(a, ">") + 1);
-					a = a.Substring(PdfUtil.aosv(a, ">") + 1);
-					int num3 = PdfUtil.aosv(a, "(");
-					int num4 = PdfUtil.aosv(a, "<");
+					text2 = a.Substring(0, PdfUtil.IndexOfText(a, ">") + 1);
+					a = a.Substring(PdfUtil.IndexOfText(a, ">") + 1);
+					int num3 = PdfUtil.IndexOfText(a, "(");
+					int num4 = PdfUtil.IndexOfText(a, "<");
 					if (num3 == -1 && num4 == -1)
 					{
 						text3 = a.Trim();
@@ -1683,21 +1683,21 @@ internal class ContentInterpreter
 					}
 					else if (num3 > -1 && (num4 == -1 || num3 < num4))
 					{
-						text3 = a.Substring(0, PdfUtil.aosv(a, "("));
-						a = a.Substring(PdfUtil.aosv(a, "("));
+						text3 = a.Substring(0, PdfUtil.IndexOfText(a, "("));
+						a = a.Substring(PdfUtil.IndexOfText(a, "("));
 					}
 					else if (num4 > -1 && (num3 == -1 || num4 < num3))
 					{
-						text3 = a.Substring(0, PdfUtil.aosv(a, "<"));
-						a = a.Substring(PdfUtil.aosv(a, "<"));
+						text3 = a.Substring(0, PdfUtil.IndexOfText(a, "<"));
+						a = a.Substring(PdfUtil.IndexOfText(a, "<"));
 					}
 				}
 				else
 				{
-					text2 += a.Substring(0, PdfUtil.aosv(a, ")") + 1);
-					a = a.Substring(PdfUtil.aosv(a, ")") + 1);
-					int num3 = PdfUtil.aosv(a, "(");
-					int num4 = PdfUtil.aosv(a, "<");
+					text2 += a.Substring(0, PdfUtil.IndexOfText(a, ")") + 1);
+					a = a.Substring(PdfUtil.IndexOfText(a, ")") + 1);
+					int num3 = PdfUtil.IndexOfText(a, "(");
+					int num4 = PdfUtil.IndexOfText(a, "<");
 					if (num3 == -1 && num4 == -1)
 					{
 						text3 = a.Trim();
@@ -1705,7 +1705,7 @@ internal class ContentInterpreter
 					}
 					else if (num3 > -1 && (num4 == -1 || num3 < num4))
 					{
-						text3 = a.Substring(0, PdfUtil.aosv(a, "(")).Trim();
+						text3 = a.Substring(0, PdfUtil.IndexOfText(a, "(")).Trim();
 						if (text3.Length > 0)
 						{
 							string[] array = text3.Split(new char[]
@@ -1727,11 +1727,11 @@ internal class ContentInterpreter
 							}
 						}
 						flag = false;
-						a = a.Substring(PdfUtil.aosv(a, "("));
+						a = a.Substring(PdfUtil.IndexOfText(a, "("));
 					}
 					else if (num4 > -1 && (num3 == -1 || num4 < num3))
 					{
-						text3 = a.Substring(0, PdfUtil.aosv(a, "<")).Trim();
+						text3 = a.Substring(0, PdfUtil.IndexOfText(a, "<")).Trim();
 						if (text3.Length > 0)
 						{
 							string[] array2 = text3.Split(new char[]
@@ -1753,7 +1753,7 @@ internal class ContentInterpreter
 							}
 						}
 						flag = false;
-						a = a.Substring(PdfUtil.aosv(a, "<"));
+						a = a.Substring(PdfUtil.IndexOfText(a, "<"));
 					}
 					text2 = text2.Substring(1, text2.Length - 2);
 					text2 = text2.Replace("\\(", "(").Replace("\\)", ")");
@@ -1777,7 +1777,7 @@ internal class ContentInterpreter
 			a = a.Substring(0, a.Length - 2).Trim();
 			if (PdfUtil.EndsWith(a, ')'))
 			{
-				int num7 = PdfUtil.aosv(a, "(");
+				int num7 = PdfUtil.IndexOfText(a, "(");
 				if (num7 > -1)
 				{
 					a = a.Substring(num7);

@@ -289,7 +289,7 @@ internal partial class PageContentReader
                 else if (strArray[0] == "[/ICCBased" && strArray.Length >= 4 && strArray[3][0] == 'R')
                 {
                     int objectNumber = PdfUtil.ParseInt(strArray[1]);
-                    spaceOut = PdfUtil.aowa(document.GetStreamByNumber(objectNumber).Dictionary);
+                    spaceOut = PdfDocument.IccAlternateSpace(document.GetStreamByNumber(objectNumber).Dictionary);
                 }
                 else if (strArray[0] == "[/Indexed")
                     spaceOut = value;
@@ -488,7 +488,7 @@ internal partial class PageContentReader
                 panel = document.GetStreamByNumber(num);
                 if (panel.Dictionary == null)
                 {
-                    str = PdfUtil.aoqq(panel.Data);
+                    str = PdfUtil.BytesToString(panel.Data);
                     str = PdfUtil.aosz(str).Trim();
                 }
                 else
@@ -553,7 +553,7 @@ internal partial class PageContentReader
             if (parent != null)
             {
                 interpreter.apog = parent.apog;
-                interpreter.apod = parent.apod;
+                interpreter.GraphicsStates = parent.GraphicsStates;
             }
             if (page["/Resources"] != null)
             {
@@ -573,11 +573,11 @@ internal partial class PageContentReader
                 else
                     resources = new PdfDictionary(page["/Resources"]);
                 if (resources["/ExtGState"] != null)
-                    interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                    interpreter.GraphicsStates = document.ResolveDictionary(resources["/ExtGState"]);
                 if (resources["/Pattern"] != null)
-                    interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                    interpreter.Patterns = document.ResolveDictionary(resources["/Pattern"]);
                 if (resources["/Shading"] != null)
-                    interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                    interpreter.Shadings = document.ResolveDictionary(resources["/Shading"]);
             }
             else if (page["/Parent"] != null)
             {
@@ -601,11 +601,11 @@ internal partial class PageContentReader
                     else
                         resources = new PdfDictionary(parentDictionary["/Resources"]);
                     if (resources["/ExtGState"] != null)
-                        interpreter.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                        interpreter.GraphicsStates = document.ResolveDictionary(resources["/ExtGState"]);
                     if (resources["/Pattern"] != null)
-                        interpreter.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                        interpreter.Patterns = document.ResolveDictionary(resources["/Pattern"]);
                     if (resources["/Shading"] != null)
-                        interpreter.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                        interpreter.Shadings = document.ResolveDictionary(resources["/Shading"]);
                 }
             }
             if (strokeColor != null)
@@ -614,9 +614,9 @@ internal partial class PageContentReader
                 interpreter.apog.FillColor = (Color) fillColor;
             if (this.RootContext != null)
             {
-                if (interpreter.apod == null)
+                if (interpreter.GraphicsStates == null)
                 {
-                    interpreter.apod = this.RootContext.apod;
+                    interpreter.GraphicsStates = this.RootContext.GraphicsStates;
                 }
             }
             else
@@ -919,7 +919,7 @@ internal partial class PageContentReader
                                             if (end1 == -1)
                                                 end1 = str.Length;
                                             str = str.Substring(4, end1 - 4);
-                                            byte[] bytesFromHex = PdfUtil.aoqi(str);
+                                            byte[] bytesFromHex = PdfUtil.HexToBytes(str);
                                             actualText = Encoding.BigEndianUnicode.GetString(bytesFromHex);
                                         }
                                         else if (str.IndexOf("FFFE", StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -928,7 +928,7 @@ internal partial class PageContentReader
                                             if (end1 == -1)
                                                 end1 = str.Length;
                                             str = str.Substring(4, end1 - 4);
-                                            byte[] bytesFromHex = PdfUtil.aoqi(str);
+                                            byte[] bytesFromHex = PdfUtil.HexToBytes(str);
                                             actualText = Encoding.Unicode.GetString(bytesFromHex);
                                         }
                                     }
@@ -1083,7 +1083,7 @@ internal partial class PageContentReader
                     if (dictionary == null)
                         dictionary = this.fonts;
                     ContentInterpreter spaNew = new ContentInterpreter(ref document, this.contentName, dictionary, this.rotation, this.pageWidth, this.pageHeight, this.offsetX, this.offsetY, this.left, this.bottom, this.right, this.top, this.zoomX, this.zoomY, extended);
-                    spaNew.apof = interpreter.apof;
+                    spaNew.Patterns = interpreter.Patterns;
                     spaNew.apog = interpreter.apog.Clone();
                     PdfDictionary stream;
                     if (form.Dictionary["/Resources"] != null)
@@ -1102,11 +1102,11 @@ internal partial class PageContentReader
                         else
                             resources = new PdfDictionary(form.Dictionary["/Resources"]);
                         if (resources["/ExtGState"] != null)
-                            spaNew.apod = PdfUtil.aopa(resources["/ExtGState"], ref document);
+                            spaNew.GraphicsStates = document.ResolveDictionary(resources["/ExtGState"]);
                         if (resources["/Pattern"] != null)
-                            spaNew.apof = PdfUtil.aopa(resources["/Pattern"], ref document);
+                            spaNew.Patterns = document.ResolveDictionary(resources["/Pattern"]);
                         if (resources["/Shading"] != null)
-                            spaNew.apoe = PdfUtil.aopa(resources["/Shading"], ref document);
+                            spaNew.Shadings = document.ResolveDictionary(resources["/Shading"]);
                     }
                     if (form.Dictionary["/Matrix"] != null)
                     {

@@ -292,6 +292,92 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// The index of the first occurrence of the value in the text, compared character by
+	/// character; -1 when it does not occur.
+	/// </summary>
+	public static int IndexOfText(string text, string value)
+	{
+		return text.IndexOf(value, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// The bytes that hexadecimal digits stand for, two digits a byte ("FEFF0041" gives FE FF 00
+	/// 41). White space is passed over, and an odd last digit is read as if a 0 followed it.
+	/// </summary>
+	public static byte[] HexToBytes(string hex)
+	{
+		List<byte> bytes = new List<byte>(hex.Length / 2);
+		int high = -1;
+		foreach (char c in hex)
+		{
+			int digit = HexDigitValue(c);
+			if (digit < 0)
+			{
+				continue;
+			}
+			if (high < 0)
+			{
+				high = digit;
+			}
+			else
+			{
+				bytes.Add((byte)((high << 4) | digit));
+				high = -1;
+			}
+		}
+		if (high >= 0)
+		{
+			bytes.Add((byte)(high << 4));
+		}
+		return bytes.ToArray();
+	}
+
+	private static int HexDigitValue(char c)
+	{
+		if (c >= '0' && c <= '9')
+		{
+			return c - '0';
+		}
+		if (c >= 'A' && c <= 'F')
+		{
+			return c - 'A' + 10;
+		}
+		if (c >= 'a' && c <= 'f')
+		{
+			return c - 'a' + 10;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// True for a letter of a script written from right to left: Hebrew, Arabic, Syriac, Thaana,
+	/// N'Ko and the other scripts up to U+08FF, and the Hebrew and Arabic presentation forms.
+	/// </summary>
+	public static bool IsRightToLeft(char c)
+	{
+		return (c >= '\u0590' && c <= '\u08FF') || (c >= '\uFB1D' && c <= '\uFDFF') || (c >= '\uFE70' && c <= '\uFEFF');
+	}
+
+	/// <summary>
+	/// How much of the first rectangle lies inside the second, in percent of its area (0 when it
+	/// has no area).
+	/// </summary>
+	public static double CoveredPercent(RectangleF rectangle, RectangleF other)
+	{
+		double area = (double)rectangle.Width * rectangle.Height;
+		if (area <= 0.0)
+		{
+			return 0.0;
+		}
+		RectangleF common = RectangleF.Intersect(rectangle, other);
+		if (common.IsEmpty)
+		{
+			return 0.0;
+		}
+		return (double)common.Width * common.Height * 100.0 / area;
+	}
+
+	/// <summary>
 	/// The bytes read as one unsigned big-endian number, as a character code of a CMap
 	/// (&lt;0102&gt; gives 258).
 	/// </summary>
