@@ -5,10 +5,10 @@ internal class PdfDocumentReader
 {
   private string path;
   private string password;
-  private PdfCatalog catalog;
-  private PdfPage[] pages;
+  private Org.BouncyCastle.Crypto.AsymmetricKeyParameter catalog;
+  private Org.BouncyCastle.X509.X509Certificate[] pages;
 
-  public PdfCatalog Catalog
+  public Org.BouncyCastle.Crypto.AsymmetricKeyParameter Catalog
   {
     get
     {
@@ -16,7 +16,7 @@ internal class PdfDocumentReader
     }
   }
 
-  public PdfPage[] Pages
+  public Org.BouncyCastle.X509.X509Certificate[] Pages
   {
     get
     {
@@ -33,7 +33,7 @@ internal class PdfDocumentReader
 
   private void Load()
   {
-    Pkcs12Store store = new Pkcs12Store((Stream) new FileStream(this.path, FileMode.Open, FileAccess.Read), this.password.ToCharArray());
+    Org.BouncyCastle.Pkcs.Pkcs12Store store = new Org.BouncyCastle.Pkcs.Pkcs12Store((Stream) new FileStream(this.path, FileMode.Open, FileAccess.Read), this.password.ToCharArray());
     IEnumerator enumerator = store.Aliases.GetEnumerator();
     string alias = (string) null;
     while (enumerator.MoveNext())
@@ -43,8 +43,8 @@ internal class PdfDocumentReader
         break;
     }
     this.catalog = store.GetKey(alias).Key;
-    X509CertificateEntry[] chain = store.GetCertificateChain(alias);
-    this.pages = new PdfPage[chain.Length];
+    Org.BouncyCastle.Pkcs.X509CertificateEntry[] chain = store.GetCertificateChain(alias);
+    this.pages = new Org.BouncyCastle.X509.X509Certificate[chain.Length];
     for (int index = 0; index < chain.Length; ++index)
       this.pages[index] = chain[index].Certificate;
   }

@@ -13,9 +13,9 @@ internal class PdfEncryptionDictionary
 		this.dictionary.Set(ResourceStrings.DecodeString("", 61904), new PdfName(ResourceStrings.DecodeString("", 62342)));
 		this.dictionary.Set(ResourceStrings.DecodeString("㯨ห劺阴쯊늑쫂忣ﮌ믅䍚", 61750), new PdfArray());
 		PdfKeyDerivation derivation = new PdfKeyDerivation(reader.Catalog, reader.Pages, null, ResourceStrings.DecodeString("㯨ห劸阾쯲닉쪅忻", 57410), true);
-		string text = PdfKeyDerivation.bvjl(derivation.cnhn).bvkg(ResourceStrings.DecodeString("㯨ห劸阶쯵늆쪏忣ﯣ빾픰", 63612));
+		string text = PdfKeyDerivation.GetSubjectFields(derivation.SigningCertificate).GetField(ResourceStrings.DecodeString("㯨ห劸阶쯵늆쪏忣ﯣ빾픰", 63612));
 		this.dictionary.Set(ResourceStrings.DecodeString("㯨ห雰阴쯷뜾쪅忧ﮦ빮핺믾说먨踂샀쥞镬", 58339), new PdfString(Encoding.Default.GetBytes(text), false));
-		byte[] placeholder = new byte[derivation.bvjj(null, System.DateTime.Now, null).Length];
+		byte[] placeholder = new byte[derivation.GetEncoded(null, System.DateTime.Now, null).Length];
 		this.dictionary.Set(ResourceStrings.DecodeString("㯨ห劰阐쯥늄쪜忥ﯫ빶픅", 63165), new PdfString(placeholder, true));
 	}
 

@@ -22,9 +22,9 @@ internal class SegmentReader
 			byte[] buffer = new byte[ this.ranges[ i + 1 ] ];
 			this.stream.Position = ( long )this.ranges[ i ];
 			int bytesRead = this.stream.Read( buffer, 0, this.ranges[ i + 1 ] );
-			derivation.bvjg( buffer, 0, buffer.Length );
+			derivation.Update( buffer, 0, buffer.Length );
 		}
-		PdfString result = new PdfString( derivation.bvjj( null, DateTime.Now, null ), true );
+		PdfString result = new PdfString( derivation.GetEncoded( null, DateTime.Now, null ), true );
 		result.Accept( new WriteContext( stream ) { output = { Position = ( long )this.ranges[ 1 ] } } );
 	}
 }
