@@ -764,17 +764,17 @@ internal interface ICertificateInfo : IAsn1Container
         get;
     }
 
-    IssuerName Issuer {
+    global::Org.BouncyCastle.X509.AttributeCertificateHolder Issuer {
         get;
     }
 
-    SubjectName Subject {
+    global::Org.BouncyCastle.X509.AttributeCertificateIssuer Subject {
         get;
     }
 
-    CertificateExtension[] GetExtensions();
+    global::Org.BouncyCastle.Asn1.X509.X509Extension[] GetExtensions();
 
-    CertificateExtension[] GetExtensions(string oid);
+    global::Org.BouncyCastle.Asn1.X509.X509Extension[] GetExtensions(string oid);
 
     bool[] GetKeyUsage();
 
@@ -790,7 +790,7 @@ internal interface ICertificateInfo : IAsn1Container
 
     byte[] GetEncoded();
 
-    void Sign(PdfCatalog catalog);
+    void Sign(global::Org.BouncyCastle.Crypto.AsymmetricKeyParameter catalog);
 
     byte[] GetSignature();
 }
@@ -802,9 +802,9 @@ internal interface IAsn1Container
     IItemCollection2 GetSortedItems();
 
     [System.Obsolete("Use version taking a DerObjectIdentifier instead")]
-    bgi GetObject(string oid);
+    global::Org.BouncyCastle.Asn1.Asn1OctetString GetObject(string oid);
 
-    bgi GetObject(ObjectIdentifier oid);
+    global::Org.BouncyCastle.Asn1.Asn1OctetString GetObject(global::Org.BouncyCastle.Asn1.DerObjectIdentifier oid);
 }
 
 internal interface IEquatableValue : System.ICloneable
@@ -826,12 +826,12 @@ internal interface IStateful
 
 internal interface IEncodableValue
 {
-    PrimitiveValue ToPrimitive();
+    global::Org.BouncyCastle.Asn1.Asn1Object ToPrimitive();
 }
 
 internal interface IValueDecoder
 {
-    object FromPrimitive(PrimitiveValue value);
+    object FromPrimitive(global::Org.BouncyCastle.Asn1.Asn1Object value);
 }
 
 internal interface IStreamCodec
@@ -926,12 +926,12 @@ internal interface IPolynomialExtensionField : IExtensionField, IFiniteField
 
 internal interface IReducer
 {
-    FieldElement Reduce(FieldElement element);
+    global::Org.BouncyCastle.Math.EC.ECFieldElement Reduce(global::Org.BouncyCastle.Math.EC.ECFieldElement element);
 }
 
 internal interface IExponentiator
 {
-    FieldElement Exponentiate(FieldElement element, global::Org.BouncyCastle.Math.BigInteger exponent);
+    global::Org.BouncyCastle.Math.EC.ECFieldElement Exponentiate(global::Org.BouncyCastle.Math.EC.ECFieldElement element, global::Org.BouncyCastle.Math.BigInteger exponent);
 }
 
 internal interface IReductionProvider
@@ -956,7 +956,7 @@ internal interface IBufferedCipher
         get;
     }
 
-    void Initialize(bool forEncryption, CipherParameters parameters);
+    void Initialize(bool forEncryption, global::Org.BouncyCastle.Crypto.ICipherParameters parameters);
 
     int GetInputSize();
 
