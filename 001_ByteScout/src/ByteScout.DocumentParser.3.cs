@@ -133,7 +133,7 @@ internal class PdfFilterDecoder
 						if(NativeLibraryLoader.IsOpenJpegAvailable() == true)
 							result = DecodeJpx(result, document, stream);
 						else
-							throw new RenderException("jpx");
+							throw new RenderException2("jpx");
 					}
 					catch { result = null; }
 

@@ -486,7 +486,7 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			catch (Exception innerException)
 			{
-				throw new RenderException(innerException.Message, innerException);
+				throw new RenderException2(innerException.Message, innerException);
 			}
 		}
 		if ((corners[0].X < 0.0 && corners[1].X < 0.0 && corners[3].X < 0.0) || (corners[0].X > (double)RotatedWidth && corners[1].X > (double)RotatedWidth && corners[3].X > (double)RotatedWidth) || (corners[0].Y < 0.0 && corners[1].Y < 0.0 && corners[3].Y < 0.0) || (corners[0].Y > (double)RotatedHeight && corners[1].Y > (double)RotatedHeight && corners[3].Y > (double)RotatedHeight))
