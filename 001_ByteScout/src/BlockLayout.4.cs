@@ -98,7 +98,7 @@ internal partial class BlockLayout : IDisposable
             // the width list. Otherwise the run keeps its text and widths as they are.
             if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
-                perioda.Font.aqbq = UseRawValues;
+                perioda.Font.UseRawWidths = UseRawValues;
 
                 double ppp = 0;
                 var aaa = new List<double>();
@@ -109,9 +109,9 @@ internal partial class BlockLayout : IDisposable
                 // The entry at [0,0] is the font's scale, so nns is its inverse rounded to four
                 // places. For example, a scale of 0.001 gives nns = 1000, and the font metrics are
                 // divided by it to get text-space units.
-                double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.ZoomX * (perioda.Font.cgtu / nns) * (perioda.Style.Quality / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
+                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / nns) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -674,11 +674,11 @@ internal partial class BlockLayout : IDisposable
             perioda = lst_all[i];
             // This dereferences perioda before the null check on the next line, so a null entry
             // fails here.
-            perioda.Font.aqbq = UseRawValues;
+            perioda.Font.UseRawWidths = UseRawValues;
 
             if (perioda != null && perioda.Offsets != null && perioda.Offsets.Count == perioda.Advances.Count)
             {
-                perioda.Font.aqbq = UseRawValues;
+                perioda.Font.UseRawWidths = UseRawValues;
 
                 double ppp = 0;
                 var aaa = new List<double>();
@@ -686,9 +686,9 @@ internal partial class BlockLayout : IDisposable
 
                 StringBuilder sbt = new StringBuilder();
 
-                double nns = Math.Round(1 / perioda.Font.aqbw[0, 0], 4);
-                double ftsize = perioda.Style.ZoomX * (perioda.Font.cgtu / nns) * (perioda.Style.Quality / 100.0);
-                double adv_w = Math.Abs(perioda.Font.cgto / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
+                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / nns) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -1154,7 +1154,7 @@ internal partial class BlockLayout : IDisposable
                 bool split = false;
                 if (item.Text[i] == ' ')
                 {
-                    if (Sign2.aoqk == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
+                    if (Sign2.Positive == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
                     {
                         if (i > wordStart)
                         {

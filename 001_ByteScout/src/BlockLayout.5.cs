@@ -47,9 +47,9 @@ partial class BlockLayout : IDisposable
             // A zero advance in this font would make the glyph zero-width and no break could ever
             // fall inside it. The default width scaled by font size and the font matrix's x-scale
             // is used instead, and the change is written back into the segment.
-            if (segment.Font.BaseFont == "/HYGoThic-Medium" && segment.Advances[index] == 0)
+            if (segment.Font.BaseFontName == "/HYGoThic-Medium" && segment.Advances[index] == 0)
             {
-                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.ZoomX * segment.Font.FontMatrix[0, 0];
+                segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.ZoomX * segment.Font.Transform[0, 0];
                 segment.GlyphWidths[index] = segment.Advances[index];
             }
 
@@ -122,7 +122,7 @@ partial class BlockLayout : IDisposable
                                     {
                                         RectangleF pathBounds = path.GetBounds();
 
-                                        if (PdfUtil.RectangleDistance(area, pathBounds) < 1)
+                                        if (PdfUtil.CoveredPercent(area, pathBounds) < 1)
                                         {
                                             clipped = true;
                                             break;
@@ -281,7 +281,7 @@ partial class BlockLayout : IDisposable
 
                         // A clip path whose bounds are within 20 units of the piece hides the
                         // whole piece.
-                        if (PdfUtil.RectangleDistance(bounds.AsRectangleF, clip) < 20)
+                        if (PdfUtil.CoveredPercent(bounds.AsRectangleF, clip) < 20)
                         {
                             visible = false;
                             break;

@@ -169,6 +169,215 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// The tokens of an array's text: white space separates them, each bracket is a token of its
+	/// own, and a name starts a new token ("/DeviceN [/Cyan/Magenta]" gives "/DeviceN", "[",
+	/// "/Cyan", "/Magenta", "]").
+	/// </summary>
+	public static string[] SplitArrayTokens(string text)
+	{
+		List<string> tokens = new List<string>();
+		StringBuilder token = new StringBuilder();
+		foreach (char c in text)
+		{
+			if (char.IsWhiteSpace(c) || c == '\0' || c == '[' || c == ']' || c == '/')
+			{
+				if (token.Length > 0)
+				{
+					tokens.Add(token.ToString());
+					token.Length = 0;
+				}
+				if (c == '[' || c == ']')
+				{
+					tokens.Add(c.ToString());
+				}
+				else if (c == '/')
+				{
+					token.Append(c);
+				}
+				continue;
+			}
+			token.Append(c);
+		}
+		if (token.Length > 0)
+		{
+			tokens.Add(token.ToString());
+		}
+		return tokens.ToArray();
+	}
+
+	/// <summary>
+	/// True when the text is null, empty or only white space.
+	/// </summary>
+	public static bool IsBlank(string text)
+	{
+		return text == null || text.Trim().Length == 0;
+	}
+
+	/// <summary>
+	/// True when the characters from the position to the end are only white space (or there are
+	/// none).
+	/// </summary>
+	public static bool IsBlankFrom(string text, int position)
+	{
+		return IsBlankRange(text, position, text.Length - position);
+	}
+
+	/// <summary>
+	/// True when the count characters from start are only white space (or there are none). The
+	/// range is cut to the text.
+	/// </summary>
+	public static bool IsBlankRange(string text, int start, int count)
+	{
+		int end = Math.Min(text.Length, start + count);
+		for (int i = Math.Max(0, start); i < end; i++)
+		{
+			if (!char.IsWhiteSpace(text[i]))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The number of spaces the text starts with.
+	/// </summary>
+	public static int CountLeadingSpaces(string text)
+	{
+		int count = 0;
+		while (count < text.Length && text[count] == ' ')
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of spaces the text ends with.
+	/// </summary>
+	public static int CountTrailingSpaces(string text)
+	{
+		int count = 0;
+		while (count < text.Length && text[text.Length - 1 - count] == ' ')
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of times the character repeats at the start of the builder's text.
+	/// </summary>
+	public static int CountLeading(StringBuilder builder, char c)
+	{
+		int count = 0;
+		while (count < builder.Length && builder[count] == c)
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The number of times the character repeats at the end of the builder's text.
+	/// </summary>
+	public static int CountTrailing(StringBuilder builder, char c)
+	{
+		int count = 0;
+		while (count < builder.Length && builder[builder.Length - 1 - count] == c)
+		{
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The index of the first occurrence of the value in the text, compared character by
+	/// character; -1 when it does not occur.
+	/// </summary>
+	public static int IndexOfText(string text, string value)
+	{
+		return text.IndexOf(value, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// The bytes that hexadecimal digits stand for, two digits a byte ("FEFF0041" gives FE FF 00
+	/// 41). White space is passed over, and an odd last digit is read as if a 0 followed it.
+	/// </summary>
+	public static byte[] HexToBytes(string hex)
+	{
+		List<byte> bytes = new List<byte>(hex.Length / 2);
+		int high = -1;
+		foreach (char c in hex)
+		{
+			int digit = HexDigitValue(c);
+			if (digit < 0)
+			{
+				continue;
+			}
+			if (high < 0)
+			{
+				high = digit;
+			}
+			else
+			{
+				bytes.Add((byte)((high << 4) | digit));
+				high = -1;
+			}
+		}
+		if (high >= 0)
+		{
+			bytes.Add((byte)(high << 4));
+		}
+		return bytes.ToArray();
+	}
+
+	private static int HexDigitValue(char c)
+	{
+		if (c >= '0' && c <= '9')
+		{
+			return c - '0';
+		}
+		if (c >= 'A' && c <= 'F')
+		{
+			return c - 'A' + 10;
+		}
+		if (c >= 'a' && c <= 'f')
+		{
+			return c - 'a' + 10;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// True for a letter of a script written from right to left: Hebrew, Arabic, Syriac, Thaana,
+	/// N'Ko and the other scripts up to U+08FF, and the Hebrew and Arabic presentation forms.
+	/// </summary>
+	public static bool IsRightToLeft(char c)
+	{
+		return (c >= '\u0590' && c <= '\u08FF') || (c >= '\uFB1D' && c <= '\uFDFF') || (c >= '\uFE70' && c <= '\uFEFF');
+	}
+
+	/// <summary>
+	/// How much of the first rectangle lies inside the second, in percent of its area (0 when it
+	/// has no area).
+	/// </summary>
+	public static double CoveredPercent(RectangleF rectangle, RectangleF other)
+	{
+		double area = (double)rectangle.Width * rectangle.Height;
+		if (area <= 0.0)
+		{
+			return 0.0;
+		}
+		RectangleF common = RectangleF.Intersect(rectangle, other);
+		if (common.IsEmpty)
+		{
+			return 0.0;
+		}
+		return (double)common.Width * common.Height * 100.0 / area;
+	}
+
+	/// <summary>
 	/// The bytes read as one unsigned big-endian number, as a character code of a CMap
 	/// (&lt;0102&gt; gives 258).
 	/// </summary>
@@ -180,6 +389,25 @@ internal static class PdfUtil
 			value = (value << 8) | bytes[i];
 		}
 		return value;
+	}
+
+	/// <summary>
+	/// A CMap code of one byte widened to two, with a zero high byte (&lt;20&gt; gives
+	/// &lt;0020&gt;), so that the two ends of a range compare byte for byte; longer codes are
+	/// returned as they are.
+	/// </summary>
+	public static byte[] ToTwoByteCode(byte[] code)
+	{
+		if (code.Length >= 2)
+		{
+			return code;
+		}
+		byte[] result = new byte[2];
+		if (code.Length == 1)
+		{
+			result[1] = code[0];
+		}
+		return result;
 	}
 
 	/// <summary>
