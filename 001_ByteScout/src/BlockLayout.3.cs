@@ -579,7 +579,7 @@ internal partial class BlockLayout : IDisposable
         string[][] options = null;
         int[] selectedIndices = null;
         string onStateName = "";
-        if (kind == Step.CheckBox || kind == Step.RadioButton || kind == Step.Button)
+        if (kind == Step.CheckBox || kind == Step.RadioButton || kind == Step.PushButton)
         {
             StringBuilder stateNames = new StringBuilder();
             // The appearance state names passed for the current state are the opposite ones

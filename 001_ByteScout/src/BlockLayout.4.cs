@@ -1139,7 +1139,7 @@ internal partial class BlockLayout : IDisposable
                 startPoint = startPoint.Advance(item.apuw());
             }
             Matrix2 endPoint = startPoint.Clone();
-            if (item.ControlKind == Step.a)
+            if (item.ControlKind == Step.ImageText)
             {
                 endPoint.Y = item.EndMatrix.Y;
             }

@@ -30,9 +30,9 @@ partial class BlockLayout : IDisposable
 
         Matrix2 start = segment.StartMatrix.Clone();
         Matrix2 cursor = start.Clone();
-        // For AlignCenter pieces the cursor takes the end Y so that the part matrices share the
+        // For OCR text (ImageText) pieces the cursor takes the end Y so that the part matrices share the
         // line's end baseline.
-        if (segment.ControlKind == Step.AlignCenter)
+        if (segment.ControlKind == Step.ImageText)
             cursor.Y = segment.EndMatrix.Y;
 
         double scale = segment.StartMatrix.Width;
@@ -824,7 +824,7 @@ partial class BlockLayout : IDisposable
 
     public float GetIndent(CellRenderItem item)
     {
-        return item.Segment.ControlKind == Step.AlignCenter ? item.Segment.Indent : 0;
+        return item.Segment.ControlKind == Step.ImageText ? item.Segment.Indent : 0;
     }
 
     CellRenderItem BuildRun(TextSegment segment)
@@ -944,14 +944,14 @@ partial class BlockLayout : IDisposable
 
         // Assigning Y here changes the segment's EndMatrix itself when start is -1, since `to` is
         // not cloned in that case.
-        if (segment.ControlKind == Step.AlignCenter)
+        if (segment.ControlKind == Step.ImageText)
             to.Y = segment.EndMatrix.Y;
 
         if (raw)
         {
             bounds = new BoundingBox(Math.Min(from.X, to.X), Math.Max(from.Y, to.Y), Math.Max(from.X, to.X), Math.Min(from.Y, to.Y));
             bounds.Layer = segment;
-            if (segment.ControlKind != Step.AlignCenter && start == -1)
+            if (segment.ControlKind != Step.ImageText && start == -1)
                 bounds.Top += segment.GetScale();
 
             return bounds;
@@ -964,14 +964,14 @@ partial class BlockLayout : IDisposable
 
         // The one-unit box is widened by the font scale toward the glyph body. It goes left for
         // upside-down text, right for vertical text, and up for normal text.
-        if (segment.ControlKind != Step.AlignCenter)
+        if (segment.ControlKind != Step.ImageText)
         {
             double scale = segment.GetScale();
             if (segment.IsUpsideDown)
                 bounds.Left -= scale;
             else if (segment.IsVerticalText)
                 bounds.Right += scale;
-            else if (segment.ControlKind != Step.AlignCenter)
+            else if (segment.ControlKind != Step.ImageText)
                 bounds.Top -= scale;
         }
 

@@ -329,9 +329,9 @@ internal partial class BlockLayout : IDisposable
                     // Grows both boxes to cover the merged segment. RenderingCell is offset and
                     // scaled with Y flipped, so smaller means higher. SourceBox stays in page
                     // units with Y upward. The glyph scale is added on the side given by the text
-                    // direction, except in the Alternate step mode.
+                    // direction, except for OCR text (ImageText).
                     double scale = segment.GetScale();
-                    bool shifted = segment.ControlKind != Step.Alternate;
+                    bool shifted = segment.ControlKind != Step.ImageText;
                     double right = (Math.Max(segment.StartMatrix.X, segment.EndMatrix.X) - BoxLeft) * ScaleX;
                     if (segment.IsVerticalText && shifted)
                     {

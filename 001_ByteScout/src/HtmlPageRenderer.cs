@@ -1893,7 +1893,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private void AppendTextElement(ref TextSegment element, ref TextSegment previous, ref StringBuilder builder)
 	{
-		if (element.ControlKind == Step.TextField)
+		if (element.ControlKind == Step.TextBox)
 		{
 			AppendTextField(ref element, ref builder);
 			return;

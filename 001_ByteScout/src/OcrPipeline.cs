@@ -239,7 +239,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                         
                         TextSegment segment = new TextSegment(bottomLeft, topRight, line, gradient, style, font, widths, widths, codes);
 
-                        segment.Source = Step.ImageText;
+                        segment.ControlKind = Step.ImageText;
                         segment.Confidence = word.Confidence;
 
                         // Colour comes from the captured original pixels, not the filtered image,

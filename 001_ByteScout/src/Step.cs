@@ -1,16 +1,20 @@
 /// <summary>
-/// Option9 is set to 9 explicitly, which matches its implicit position.
+/// What a text segment stands for (TextSegment.ControlKind). Plain content text is the default;
+/// form-field widgets take the kind BuildFieldWidgets was given; text recognised by OCR is
+/// ImageText: its box runs from the start to the end matrix, it is not widened by the font scale,
+/// and its space width is the average of its advances. Option9 was set to 9 explicitly, which
+/// matches its position.
 /// </summary>
 internal enum Step
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6,
-	Option7,
-	Option8,
-	Option9 = 9
+	Text,
+	Image,
+	ImageText,
+	TextBox,
+	CheckBox,
+	RadioButton,
+	PushButton,
+	ComboBox,
+	ListBox,
+	Signature = 9
 }

@@ -896,12 +896,12 @@ internal class TextSegment : IComparable
 
 	internal double GetRawWidth()
 	{
-		// When the control kind is Step.Text, the width is the scaled average of non-zero
+		// When the control kind is Step.ImageText, the width is the scaled average of non-zero
 		// advances. Otherwise it is Style.Limit, made positive when both it and apwr are negative.
 		if (cachedRawWidth < 0.0)
 		{
 			double num = Style.Limit;
-			if (ControlKind == Step.Text)
+			if (ControlKind == Step.ImageText)
 			{
 				num = GetAverageAdvance();
 			}
@@ -1086,7 +1086,7 @@ internal class TextSegment : IComparable
 	{
 		get
 		{
-			if (ControlKind != Step.TextField && ControlKind != Step.CheckBox && ControlKind != Step.ComboBox)
+			if (ControlKind != Step.TextBox && ControlKind != Step.CheckBox && ControlKind != Step.ComboBox)
 			{
 				if (ControlKind != Step.RadioButton && ControlKind != Step.ListBox)
 				{
@@ -1106,7 +1106,7 @@ internal class TextSegment : IComparable
 			throw new ControlException("the object is not a control so can not get text representation");
 		}
 		StringBuilder stringBuilder = new StringBuilder();
-		if (ControlKind == Step.TextField)
+		if (ControlKind == Step.TextBox)
 		{
 			stringBuilder.Append(innerText);
 		}
