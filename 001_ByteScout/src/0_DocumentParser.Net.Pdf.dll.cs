@@ -598,7 +598,7 @@ internal class AxisRecord : DataRecord
             0,
             0
         };
-        if (shape.Alignment == Weight22.Sigma)
+        if (shape.Alignment == Weight22.LineFillType)
         {
             BitConverter.GetBytes(1073741835).CopyTo(data, 2);
             return;

@@ -151,44 +151,44 @@ internal class ChartImage
     {
         get
         {
-            return (uint)Math.Round(leftFraction * (double)worksheet.Rows[column].Twips * 635.0);
+            return (uint)Math.Round(leftFraction * (double)worksheet.Rows[column].Height * 635.0);
         }
         set
         {
-            leftFraction = (double)value / (double)(worksheet.Rows[column].Twips * 635U);
+            leftFraction = (double)value / (double)(worksheet.Rows[column].Height * 635U);
         }
     }
     internal uint RightEmu
     {
         get
         {
-            return (uint)Math.Round(rightFraction * (double)worksheet.Rows[endColumn].Twips * 635.0);
+            return (uint)Math.Round(rightFraction * (double)worksheet.Rows[endColumn].Height * 635.0);
         }
         set
         {
-            rightFraction = (double)value / (double)(worksheet.Rows[endColumn].Twips * 635U);
+            rightFraction = (double)value / (double)(worksheet.Rows[endColumn].Height * 635U);
         }
     }
     internal uint TopEmu
     {
         get
         {
-            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].Pixels * (double)worksheet.Workbook.VerticalScale * 635.0);
+            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].WidthInPixels * (double)worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            topFraction = (double)value / (double)(worksheet.Columns[row].Pixels * worksheet.Workbook.VerticalScale * 635U);
+            topFraction = (double)value / (double)(worksheet.Columns[row].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     internal uint BottomEmu
     {
         get
         {
-            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].Pixels * (double)worksheet.Workbook.VerticalScale * 635.0);
+            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].WidthInPixels * (double)worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].Pixels * worksheet.Workbook.VerticalScale * 635U);
+            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     public int LeftPixel
@@ -198,21 +198,21 @@ internal class ChartImage
             int result = 0;
             for (int i = 0; i < column; i++)
             {
-                result += (int)worksheet.Rows[i].Pixels;
+                result += (int)worksheet.Rows[i].RowSpan;
             }
-            result += (int)Math.Round(worksheet.Rows[column].Pixels * leftFraction);
+            result += (int)Math.Round(worksheet.Rows[column].RowSpan * leftFraction);
             return result;
         }
         set
         {
             int index = 0;
-            uint total = worksheet.Rows[0].Pixels;
+            uint total = worksheet.Rows[0].RowSpan;
             while (value > total)
             {
                 index++;
-                total += worksheet.Rows[index].Pixels;
+                total += worksheet.Rows[index].RowSpan;
             }
-            double fraction = (double)(ushort)(worksheet.Rows[index].Pixels - total + value) / (double)worksheet.Rows[index].Pixels;
+            double fraction = (double)(ushort)(worksheet.Rows[index].RowSpan - total + value) / (double)worksheet.Rows[index].RowSpan;
             endColumn += index - column;
             column = index;
             rightFraction += (ushort)(fraction - leftFraction);
@@ -226,21 +226,21 @@ internal class ChartImage
             int result = 0;
             for (int i = 0; i < row; i++)
             {
-                result += (int)worksheet.Columns[i].Pixels;
+                result += (int)worksheet.Columns[i].WidthInPixels;
             }
-            result += (int)Math.Round(worksheet.Columns[row].Pixels * topFraction);
+            result += (int)Math.Round(worksheet.Columns[row].WidthInPixels * topFraction);
             return result;
         }
         set
         {
             int index = 0;
-            uint total = worksheet.Columns[0].Pixels;
+            uint total = worksheet.Columns[0].WidthInPixels;
             while (value > total)
             {
                 index++;
-                total += worksheet.Columns[index].Pixels;
+                total += worksheet.Columns[index].WidthInPixels;
             }
-            double fraction = (double)(ushort)(worksheet.Columns[index].Pixels - total + value) / (double)worksheet.Columns[index].Pixels;
+            double fraction = (double)(ushort)(worksheet.Columns[index].WidthInPixels - total + value) / (double)worksheet.Columns[index].WidthInPixels;
             endRow += index - row;
             row = index;
             bottomFraction += (ushort)(fraction - topFraction);
@@ -254,23 +254,23 @@ internal class ChartImage
             int result = 0;
             for (int i = 0; i < endColumn; i++)
             {
-                result += (int)worksheet.Rows[i].Pixels;
+                result += (int)worksheet.Rows[i].RowSpan;
             }
-            result += (int)Math.Round(worksheet.Rows[endColumn].Pixels * rightFraction);
+            result += (int)Math.Round(worksheet.Rows[endColumn].RowSpan * rightFraction);
             return result - LeftPixel;
         }
         set
         {
             int target = LeftPixel + value;
             int index = 0;
-            uint total = worksheet.Rows[0].Pixels;
+            uint total = worksheet.Rows[0].RowSpan;
             while (target > total)
             {
                 index++;
-                total += worksheet.Rows[index].Pixels;
+                total += worksheet.Rows[index].RowSpan;
             }
             endColumn = index;
-            rightFraction = (double)(ushort)(worksheet.Rows[index].Pixels - total + target) / (double)worksheet.Rows[index].Pixels;
+            rightFraction = (double)(ushort)(worksheet.Rows[index].RowSpan - total + target) / (double)worksheet.Rows[index].RowSpan;
         }
     }
     public int BottomPixel
@@ -280,23 +280,23 @@ internal class ChartImage
             int result = 0;
             for (int i = 0; i < endRow; i++)
             {
-                result += (int)worksheet.Columns[i].Pixels;
+                result += (int)worksheet.Columns[i].WidthInPixels;
             }
-            result += (int)Math.Round(worksheet.Columns[endRow].Pixels * bottomFraction);
+            result += (int)Math.Round(worksheet.Columns[endRow].WidthInPixels * bottomFraction);
             return result - TopPixel;
         }
         set
         {
             int target = TopPixel + value;
             int index = 0;
-            uint total = worksheet.Columns[0].Pixels;
+            uint total = worksheet.Columns[0].WidthInPixels;
             while (target > total)
             {
                 index++;
-                total += worksheet.Columns[index].Pixels;
+                total += worksheet.Columns[index].WidthInPixels;
             }
             endRow = index;
-            bottomFraction = (double)(ushort)(worksheet.Columns[index].Pixels - total + target) / (double)worksheet.Columns[index].Pixels;
+            bottomFraction = (double)(ushort)(worksheet.Columns[index].WidthInPixels - total + target) / (double)worksheet.Columns[index].WidthInPixels;
         }
     }
     public double Rotation

@@ -292,14 +292,14 @@ internal class ChartPart{
 		XmlWriter writer = anXmlWriter;
 
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 62839));
-		writer.WriteAttributeString(ResourceStrings.DecodeString("", 62350), ColorUtility.FormatListKind(chart_.Options.ListKind));
+		writer.WriteAttributeString(ResourceStrings.DecodeString("", 62350), ColorUtility.FormatListKind(chart_.Options.Position));
 		writer.WriteEndElement();
 
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 58382));
 		writer.WriteEndElement();
 
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 57642));
-		writer.WriteAttributeString(ResourceStrings.DecodeString("", 62350), ColorUtility.FormatXmlBool(chart_.Options.Enabled));
+		writer.WriteAttributeString(ResourceStrings.DecodeString("", 62350), ColorUtility.FormatXmlBool(chart_.Options.IsEnabled));
 		writer.WriteEndElement();
 	}
 

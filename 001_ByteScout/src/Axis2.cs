@@ -38,7 +38,7 @@ internal class Axis2
 	internal Axis2(ChartModel chart)
 	{
 		this.chart = chart;
-		this.styleId = chart.Document.Formatting.NextStyleId();
+		this.styleId = chart.Document.Formatting.NextId();
 		this.culture = chart.Document.Worksheets.Locale;
 		this.ticks = new NameEntry(chart.Document.Items.Names);
 	}

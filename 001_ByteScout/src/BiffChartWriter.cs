@@ -268,7 +268,7 @@ internal class BiffChartWriter : PacketBuilder {
         SpreadsheetConversions.MeasureTextWidthPixels(element.Text, element.Font.Font);
         // The position is scaled to 4000 units across the chart width. For example, Left 100 on a
         // 400-wide chart gives 1000.
-        int left = (int)System.Math.Round(element.Left / chart.Scale.Width * 4000d);
+        int left = (int)System.Math.Round(element.Left / chart.Scale.XSize * 4000d);
         // Kind 2 is the value-axis title; its text is rotated 90 degrees.
         if (kind == 2) {
             AppendBytes(PenRecord.CreatePenRecord(chart, left, 77, 611, 280, element.IsAuto, 90));
@@ -279,7 +279,7 @@ internal class BiffChartWriter : PacketBuilder {
         // The offset is measured from the centred position. For example, with width 400, element
         // width 100 and left 1000: centre = 150/400*4000 = 1500, so offset = -500. The short cast
         // truncates values outside its range.
-        short offset = (short)(left - System.Math.Round((chart.Scale.Width - element.Width) / 2d / chart.Scale.Width * 4000d));
+        short offset = (short)(left - System.Math.Round((chart.Scale.XSize - element.Width) / 2d / chart.Scale.XSize * 4000d));
         AppendBytes(RectRecord.CreateRect(2, 2, offset, 0, 93, 29));
         AppendBytes(CodepageRecord.Create(0));
         WriteSeriesFormula(0, 1, new byte[2], element.Text);
@@ -403,7 +403,7 @@ internal class BiffChartWriter : PacketBuilder {
     internal void WriteSeriesPoint(ChartModel chart, ChartSeries series, ushort order) {
         // The vary-colors flag always comes from the first series in SeriesList, whichever series
         // is being written.
-        AppendBytes(ToggleRecord.CreateToggleBytes(chart.SeriesList[0].VaryColors, order));
+        AppendBytes(ToggleRecord.CreateToggleBytes(chart.SeriesList[0].IsVisible, order));
         AppendBytes(SheetEndRecord.BuildEnd());
         ChartType type;
         // Kind 0 means the series has no kind of its own, so the chart type is used instead.
@@ -473,9 +473,9 @@ internal class BiffChartWriter : PacketBuilder {
             break;
         case ChartType.StockHLC:
         case ChartType.StockOHLC:
-            if (chart.SeriesList[0].HasHighLowLines) {
+            if (chart.SeriesList[0].HasBorder) {
                 AppendBytes(SignalRecord.CreateSignalBytes(1));
-                AppendBytes(BorderRecord.CreateBytes(chart.SeriesList[0].HighLowLines.Border));
+                AppendBytes(BorderRecord.CreateBytes(chart.SeriesList[0].Border.Border));
             }
             break;
         }

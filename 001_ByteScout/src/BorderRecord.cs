@@ -65,9 +65,9 @@ internal class BorderRecord : BiffRecord
         {
             unchecked
             {
-                ColorPacker.WriteColor(bytes, 4, PaletteColors.OffsetColor(format.chvy)); // color
+                ColorPacker.WriteColor(bytes, 4, PaletteColors.OffsetColor(format.ColorIndex)); // color
                 // line style
-                switch ( format.chvz )
+                switch ( format.LineStyle )
                 {
                     case Bytescout.Spreadsheet.Constants.BorderLineStyle.Dash:
                         BitConverter.GetBytes((ushort) 1).CopyTo(bytes, 8);
@@ -91,7 +91,7 @@ internal class BorderRecord : BiffRecord
 
                 // weight
                 short weight;
-                switch ( format.chwa )
+                switch ( format.Weight )
                 {
                     case BorderWeight.Thin:
                         weight = 0;
@@ -110,7 +110,7 @@ internal class BorderRecord : BiffRecord
 
                 // flags
                 ushort flags = 0;
-                if ( format.chvy == -4105 )
+                if ( format.ColorIndex == -4105 )
                 {
                     flags |= 0x0008;
                     if ( weight == (short) (-1) && BitConverter.ToUInt16(bytes, 8) == (ushort) 0 )
@@ -121,7 +121,7 @@ internal class BorderRecord : BiffRecord
                 BitConverter.GetBytes(flags).CopyTo(bytes, 12);
                 // color index
                 ushort colorIndex;
-                switch ( format.chvy )
+                switch ( format.ColorIndex )
                 {
                     case -4105:
                         colorIndex = 0x004D;
@@ -133,7 +133,7 @@ internal class BorderRecord : BiffRecord
                         colorIndex = 0x0040;
                         break;
                     default:
-                        colorIndex = (ushort) (format.chvy + 7);
+                        colorIndex = (ushort) (format.ColorIndex + 7);
                         break;
                 }
                 BitConverter.GetBytes(colorIndex).CopyTo(bytes, 14);

@@ -164,8 +164,8 @@ internal class ColorSchemeRecord : BiffRecord
 		BitConverter.GetBytes((ushort)4106).CopyTo(record, 0);
 		byte[] lengthBytes = BitConverter.GetBytes((ushort)length);
 		lengthBytes.CopyTo(record, 2);
-		ColorPacker.WriteColor(record, 4, scheme.BackgroundColor.ckxw);
-		ColorPacker.WriteColor(record, 8, scheme.ForegroundColor.ckxw);
+		ColorPacker.WriteColor(record, 4, scheme.BackgroundColor.Color);
+		ColorPacker.WriteColor(record, 8, scheme.ForegroundColor.Color);
 		ushort value;
 		switch (scheme.Pattern)
 		{
@@ -230,17 +230,17 @@ internal class ColorSchemeRecord : BiffRecord
 		BitConverter.GetBytes(value).CopyTo(record, 12);
 		value = 0;
 		// The flags word gets bit 1 only when both colours carry -4105; one alone leaves it 0.
-		if (scheme.BackgroundColor.ckxy == -4105 && scheme.ForegroundColor.ckxy == -4105)
+		if (scheme.BackgroundColor.ColorIndex == -4105 && scheme.ForegroundColor.ColorIndex == -4105)
 		{
 			value = (ushort)(value | 1);
 		}
 		BitConverter.GetBytes(value).CopyTo(record, 14);
 		// -4105 maps to 78 for the background but to 77 for the foreground below, so keep the two
 		// switches distinct.
-		switch (scheme.BackgroundColor.ckxy)
+		switch (scheme.BackgroundColor.ColorIndex)
 		{
 		default:
-			value = (ushort)(scheme.BackgroundColor.ckxy + 7);
+			value = (ushort)(scheme.BackgroundColor.ColorIndex + 7);
 			break;
 		case -4105:
 			value = 78;
@@ -253,10 +253,10 @@ internal class ColorSchemeRecord : BiffRecord
 			break;
 		}
 		BitConverter.GetBytes(value).CopyTo(record, 16);
-		switch (scheme.ForegroundColor.ckxy)
+		switch (scheme.ForegroundColor.ColorIndex)
 		{
 		default:
-			value = (ushort)(scheme.ForegroundColor.ckxy + 7);
+			value = (ushort)(scheme.ForegroundColor.ColorIndex + 7);
 			break;
 		case -4105:
 			value = 77;

@@ -33,16 +33,16 @@ internal struct CellMarker
 	{
 		if (singlecell)
 		{
-			Column = chart.Scale.FirstRow;
+			Column = chart.Scale.XEndIndex;
 			ColumnOffset = 0;
-			Row = chart.Scale.FirstColumn;
+			Row = chart.Scale.XStartIndex;
 			RowOffset = 0;
 		}
 		else
 		{
-			Column = chart.Scale.LastRow;
+			Column = chart.Scale.YEndIndex;
 			ColumnOffset = 0;
-			Row = chart.Scale.LastColumn;
+			Row = chart.Scale.YStartIndex;
 			RowOffset = 0;
 		}
 	}

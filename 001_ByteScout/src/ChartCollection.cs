@@ -122,7 +122,7 @@ internal class ChartCollection : ICollection, IEnumerable
 			chart.Scale.XPosition = DefaultLeft;
 			chart.Scale.YSize = DefaultHeight;
 			chart.Scale.XSize = DefaultWidth;
-			chart.SeriesSource = Scale2.ChartSheet;
+			chart.SeriesSource = Scale2.FreeFloating;
 		}
 		else
 		{
@@ -130,7 +130,7 @@ internal class ChartCollection : ICollection, IEnumerable
 			chart.Scale.XEndIndex = DefaultColumn;
 			chart.Scale.YStartIndex = DefaultRow + DefaultRowSpan;
 			chart.Scale.YEndIndex = DefaultColumn + DefaultColumnSpan;
-			chart.SeriesSource = Scale2.Embedded;
+			chart.SeriesSource = Scale2.MoveAndSize;
 		}
 		chart.Title = string.Format(ResourceStrings.DecodeString("", 59174), this.charts.Count + 1);
 		this.charts.Add(chart);

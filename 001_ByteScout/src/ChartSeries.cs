@@ -55,7 +55,7 @@ internal class ChartSeries {
                     if (marker.Style == Bytescout.Spreadsheet.Charts.MarkerStyle.None) {
                         marker = new MarkerOptions(Bytescout.Spreadsheet.Charts.MarkerStyle.Square, 7);
                     }
-                    border.chvz = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
+                    border.LineStyle = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
                     break;
                 case ChartType.PieExploded:
                 case ChartType.Pie3DExploded:
@@ -79,7 +79,7 @@ internal class ChartSeries {
                     isSmoothed = true;
                     break;
             }
-            border.chvx = System.Drawing.Color.Black;
+            border.LineColor = System.Drawing.Color.Black;
             kind = value;
         }
     }
@@ -140,8 +140,8 @@ internal class ChartSeries {
         get {
             if (shadow.Options == null) {
                 shadow.Options = new OutlineStyle();
-                shadow.Options.Color = border.chvx;
-                shadow.Options.Width = border.chwb;
+                shadow.Options.Color = border.LineColor;
+                shadow.Options.Width = border.WidthPoints;
             }
             return shadow;
         }
@@ -219,19 +219,19 @@ internal class ChartSeries {
     internal bool IsDefaultStyle() {
         switch (kind) {
             case ChartType.XYScatter:
-                if (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.Square || marker.Size != 7 || border.chvz != Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone) return false;
+                if (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.Square || marker.Size != 7 || border.LineStyle != Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone) return false;
                 return true;
             case ChartType.LineMarkers:
             case ChartType.LineMarkersStacked:
             case ChartType.LineMarkersStacked100:
                 if (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.None && (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.Square || marker.Size != 7)) return false;
-                if (border.chvz != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.chwa != BorderWeight.Hairline || border.chvx != System.Drawing.Color.Black) return false;
+                if (border.LineStyle != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.Weight != BorderWeight.Hairline || border.LineColor != System.Drawing.Color.Black) return false;
                 return true;
             case ChartType.XYScatterSmooth:
             case ChartType.XYScatterLines:
             case ChartType.RadarMarkers:
                 if (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.Square || marker.Size != 7) return false;
-                if (border.chvz != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.chwa != BorderWeight.Hairline || border.chvx != System.Drawing.Color.Black) return false;
+                if (border.LineStyle != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.Weight != BorderWeight.Hairline || border.LineColor != System.Drawing.Color.Black) return false;
                 return true;
             case ChartType.Pie3D: case ChartType.Line3D: case ChartType.Column3D: case ChartType.Area3D:
             case ChartType.Radar: case ChartType.Doughnut:
@@ -255,7 +255,7 @@ internal class ChartSeries {
             case ChartType.PyramidColClustered: case ChartType.PyramidColStacked: case ChartType.PyramidColStacked100:
             case ChartType.PyramidBarClustered: case ChartType.PyramidBarStacked: case ChartType.PyramidBarStacked100: case ChartType.PyramidCol:
                 if (marker.Style != Bytescout.Spreadsheet.Charts.MarkerStyle.None) return false;
-                if (border.chvz != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.chwa != BorderWeight.Hairline || border.chvx != System.Drawing.Color.Black) return false;
+                if (border.LineStyle != Bytescout.Spreadsheet.Constants.BorderLineStyle.Continuous || border.Weight != BorderWeight.Hairline || border.LineColor != System.Drawing.Color.Black) return false;
                 return true;
             default:
                 return false;

@@ -23,10 +23,10 @@ internal class ChartSeriesCollection : System.Collections.ICollection, System.Co
             item.Kind = model.ChartType;
         }
         if (model.ChartType == ChartType.StockHLC && items.Count == 2) {
-            item.Border.chvz = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
+            item.Border.LineStyle = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
             item.Marker.Style = Bytescout.Spreadsheet.Charts.MarkerStyle.Dot;
         } else if (model.ChartType == ChartType.StockOHLC && items.Count < 3) {
-            item.Border.chvz = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
+            item.Border.LineStyle = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
             item.Marker.Style = Bytescout.Spreadsheet.Charts.MarkerStyle.None;
         } else if (model.ChartType == ChartType.StockVHLC || model.ChartType == ChartType.StockVOHLC) {
             switch (items.Count) {
@@ -35,7 +35,7 @@ internal class ChartSeriesCollection : System.Collections.ICollection, System.Co
                         break;
                     }
                 case 3: {
-                        item.Border.chvz = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
+                        item.Border.LineStyle = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
                         if (model.ChartType == ChartType.StockVHLC) {
                             item.Marker.Style = Bytescout.Spreadsheet.Charts.MarkerStyle.Dot;
                         }
@@ -43,7 +43,7 @@ internal class ChartSeriesCollection : System.Collections.ICollection, System.Co
                         break;
                     }
                 default: {
-                        item.Border.chvz = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
+                        item.Border.LineStyle = Bytescout.Spreadsheet.Constants.BorderLineStyle.LineStyleNone;
                         item.Order = 2;
                         break;
                     }

@@ -430,7 +430,7 @@ internal class ChartXmlWriter
 		}
 		else
 		{
-			this.WriteColor(plotArea.Border.Color);
+			this.WriteColor(plotArea.Border.LineColor);
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 58589));
 			switch (plotArea.Border.LineStyle)
 			{
@@ -496,7 +496,7 @@ internal class ChartXmlWriter
 			}
 			else
 			{
-				this.WriteColor(border.Color);
+				this.WriteColor(border.LineColor);
 			}
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 57609));
 			switch (border.LineStyle)
@@ -638,7 +638,7 @@ internal class ChartXmlWriter
 			break;
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -714,7 +714,7 @@ internal class ChartXmlWriter
 			break;
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -725,10 +725,10 @@ internal class ChartXmlWriter
 				this.WriteBarSeries(this.chart.Layout[group[i]], group[i]);
 			}
 		}
-		if (this.chart.SeriesList[0].GapWidth != 150)
+		if (this.chart.SeriesList[0].Size != 150)
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63062));
-			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 59743), this.chart.SeriesList[0].GapWidth.ToString(CultureInfo.InvariantCulture));
+			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 59743), this.chart.SeriesList[0].Size.ToString(CultureInfo.InvariantCulture));
 			this.writer.WriteEndElement();
 		}
 		this.WriteUnsignedValue(this.chart.CategoryComponent.StyleId);
@@ -771,7 +771,7 @@ internal class ChartXmlWriter
 	private void WriteBubbleChart(IndexList group)
 	{
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63100));
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -780,15 +780,15 @@ internal class ChartXmlWriter
 			this.WriteBubbleSeries(this.chart.Layout[group[i]], group[i]);
 		}
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 60275));
-		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61453), this.chart.SeriesList[0].BubbleScale.ToString(CultureInfo.InvariantCulture));
+		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61453), this.chart.SeriesList[0].Spacing.ToString(CultureInfo.InvariantCulture));
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].ShowNegativeBubbles)
+		if (this.chart.SeriesList[0].IsLocked)
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 57671));
 			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61453), ResourceStrings.DecodeString("", 59867));
 			this.writer.WriteEndElement();
 		}
-		if (this.chart.SeriesList[0].SizeRepresents != 0)
+		if (this.chart.SeriesList[0].Theme != 0)
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63139));
 			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61453), ResourceStrings.DecodeString("", 58999));
@@ -845,7 +845,7 @@ internal class ChartXmlWriter
 	private void WriteDoughnutChart(IndexList group)
 	{
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 60087));
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -858,10 +858,10 @@ internal class ChartXmlWriter
 			this.WritePieSeries(this.chart.Layout[group[i]], group[i]);
 		}
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 59373));
-		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61399), this.chart.SeriesList[0].FirstSliceAngle.ToString(CultureInfo.InvariantCulture));
+		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61399), this.chart.SeriesList[0].Offset.ToString(CultureInfo.InvariantCulture));
 		this.writer.WriteEndElement();
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 57931));
-		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61399), this.chart.SeriesList[0].HoleSize.ToString(CultureInfo.InvariantCulture));
+		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61399), this.chart.SeriesList[0].Transparency.ToString(CultureInfo.InvariantCulture));
 		this.writer.WriteEndElement();
 		this.writer.WriteEndElement();
 	}
@@ -877,7 +877,7 @@ internal class ChartXmlWriter
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63244));
 		}
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -886,7 +886,7 @@ internal class ChartXmlWriter
 			this.WritePieSeries(this.chart.Layout[group[i]], group[i]);
 		}
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63354));
-		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 58613), this.chart.SeriesList[0].FirstSliceAngle.ToString(CultureInfo.InvariantCulture));
+		this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 58613), this.chart.SeriesList[0].Offset.ToString(CultureInfo.InvariantCulture));
 		this.writer.WriteEndElement();
 		this.writer.WriteEndElement();
 	}
@@ -904,7 +904,7 @@ internal class ChartXmlWriter
 			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 58278), ResourceStrings.DecodeString("", 63037));
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -972,7 +972,7 @@ internal class ChartXmlWriter
 			break;
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -1040,7 +1040,7 @@ internal class ChartXmlWriter
 			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 58304), ResourceStrings.DecodeString("", 61685));
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -1098,7 +1098,7 @@ internal class ChartXmlWriter
 			break;
 		}
 		this.writer.WriteEndElement();
-		if (this.chart.SeriesList[0].VaryColors)
+		if (this.chart.SeriesList[0].IsVisible)
 		{
 			this.WriteBoolValue(true);
 		}
@@ -1150,7 +1150,7 @@ internal class ChartXmlWriter
 		{
 			this.WriteLineSeries(this.chart.Layout[group[i]], i, group[i], true);
 		}
-		if (this.chart.SeriesList[0].HasHighLowLines)
+		if (this.chart.SeriesList[0].HasBorder)
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 60951));
 			this.writer.WriteEndElement();

@@ -198,10 +198,10 @@ internal class DrawingAnchor
 		case Scale2.FreeFloating:
 			editType = AnchorEditType.absolute;
 			anchorMode = Edge2.Absolute;
-			left = ColorUtility.PointsToEmus(chart.Scale.Left);
-			top = ColorUtility.PointsToEmus(chart.Scale.Top);
-			width = ColorUtility.PointsToEmus(chart.Scale.Width);
-			height = ColorUtility.PointsToEmus(chart.Scale.Height);
+			left = ColorUtility.PointsToEmus(chart.Scale.XPosition);
+			top = ColorUtility.PointsToEmus(chart.Scale.YPosition);
+			width = ColorUtility.PointsToEmus(chart.Scale.XSize);
+			height = ColorUtility.PointsToEmus(chart.Scale.YSize);
 			break;
 		case Scale2.Move:
 			editType = AnchorEditType.oneCell;

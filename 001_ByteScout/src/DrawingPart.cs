@@ -288,7 +288,7 @@ internal class DrawingPart
 		PageSetupSection Picture = Anchor.Picture2;
 		if(Picture == null)
 			return;
-		if(Anchor.Picture2.PrintOptions.BlipFill.Image == null)
+		if(Anchor.Picture2.PrintOptions.Options.Image == null)
 			return;
 		ChartImage image = null;
 		switch(Anchor.AnchorMode2)
@@ -297,7 +297,7 @@ internal class DrawingPart
 				break;
 			case Edge2.OneCell:
 				image = Sheet.Formatting.Add(Anchor.FromMarker2.Column, Anchor.FromMarker2.Row,
-					Anchor.Picture2.PrintOptions.BlipFill.Image);
+					Anchor.Picture2.PrintOptions.Options.Image);
 				if(image != null)
 				{
 					image.TopEmu = (uint)Anchor.FromMarker2.RowOffset;
@@ -305,7 +305,7 @@ internal class DrawingPart
 				}
 				break;
 			case Edge2.TwoCell:
-				image = Sheet.Formatting.Add(Anchor.Picture2.PrintOptions.BlipFill.Image);
+				image = Sheet.Formatting.Add(Anchor.Picture2.PrintOptions.Options.Image);
 				if(image != null)
 				{
 					image.RowIndex = Anchor.FromMarker2.Row;
@@ -323,7 +323,7 @@ internal class DrawingPart
 			return;
 
 		CompositeSection Info = Anchor.Picture2.HeaderFooter;
-		image.IsHidden = Info.Toggle.Hidden;
+		image.scaledFromOriginal = Info.Toggle.Enabled;
 		image.Description = Info.Properties.Description;
 		switch(Anchor.EditType2)
 		{
@@ -337,13 +337,13 @@ internal class DrawingPart
 				image.Placement = Scale2.MoveAndSize;
 				break;
 		}
-		image.IsLocked = Anchor.Locks2.Locked;
+		image.IsLocked = Anchor.Locks2.LocksWithSheet;
 		image.PrintObject = Anchor.Locks2.PrintsWithSheet;
-		image.TopMargin = Anchor.Picture2.PrintOptions.SourceRect.Left;
-		image.LeftMargin = Anchor.Picture2.PrintOptions.SourceRect.Top;
-		image.BottomMargin = Anchor.Picture2.PrintOptions.SourceRect.Right;
-		image.RightMargin = Anchor.Picture2.PrintOptions.SourceRect.Bottom;
-		image.IsMovable = Info.Toggle.Options.Movable;
+		image.TopMargin = Anchor.Picture2.PrintOptions.PrintArea.Left;
+		image.LeftMargin = Anchor.Picture2.PrintOptions.PrintArea.Top;
+		image.BottomMargin = Anchor.Picture2.PrintOptions.PrintArea.Right;
+		image.RightMargin = Anchor.Picture2.PrintOptions.PrintArea.Bottom;
+		image.IsMovable = Info.Toggle.Options.ThirdFlag;
 		image.Border = Anchor.Image2;
 	}
 	/// <summary>

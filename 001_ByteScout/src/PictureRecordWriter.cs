@@ -89,7 +89,7 @@ internal class PictureRecordWriter
 			for (int j = 0; j < sheet.Formatting.Count; j++)
 			{
 				ChartImage image = sheet.Formatting[j];
-				image.bjem = images.Add(image.Image);
+				image.shapeId = images.Add(image.Image);
 			}
 		}
 	}
@@ -375,7 +375,7 @@ internal class PictureRecordWriter
 	private TokenList BuildNameOptions(ChartImage image)
 	{
 		TokenList properties = new TokenList();
-		properties.Add(new IdRecord4((uint)(image.bjem + 1)));
+		properties.Add(new IdRecord4((uint)(image.shapeId + 1)));
 		properties.Add(new TextRecord3(image.Description));
 		return properties;
 	}
@@ -469,33 +469,33 @@ internal class PictureRecordWriter
 				properties.Add(new ShiftTwoRecord(image.TopMargin));
 			if (image.BottomMargin != 0.0)
 				properties.Add(new ScaleRecord2(image.BottomMargin));
-			properties.Add(new IdRecord4((uint)(image.bjem + 1)));
+			properties.Add(new IdRecord4((uint)(image.shapeId + 1)));
 			properties.Add(new TextRecord3(image.Description));
 			if (image.HorizontalRatio != 0.5)
 				properties.Add(new WidthRecord(image.HorizontalRatio));
 			if (image.VerticalRatio != 0.5)
 				properties.Add(new OffsetRecord4(image.VerticalRatio));
-			if (image.LineStyle != Density.Default)
+			if (image.LineStyle != Density.Automatic)
 				properties.Add(new LineStyleRecord(image));
-			if (image.Layout.cjyt)
+			if (image.Layout.Visible)
 			{
-				if (image.Layout.cjyl != 0)
-					properties.Add(new TypeRecord(image.Layout.cjyl));
+				if (image.Layout.ShapeType != 0)
+					properties.Add(new TypeRecord(image.Layout.ShapeType));
 				properties.Add(new ColorRecord(image.Layout));
-				if (image.Layout.cjys != 0.0)
+				if (image.Layout.Opacity2 != 0.0)
 					properties.Add(new TransparencyRecord(image.Layout));
-				if (image.Layout.cjyl == Layer.ShadeCenter || image.Layout.cjyl == Layer.ShadeShape || image.Layout.cjyl == Layer.ShadeScale)
+				if (image.Layout.ShapeType == Layer.ShadeCenter || image.Layout.ShapeType == Layer.ShadeShape || image.Layout.ShapeType == Layer.ShadeScale)
 				{
 					properties.Add(new FillColorRecord(image.Layout));
-					if (image.Layout.cjyq != 0.0)
+					if (image.Layout.Angle != 0.0)
 						properties.Add(new WeightRecord(image.Layout));
 					properties.Add(new AngleRecord(image.Layout));
 				}
-				if (image.Layout.cjym == Weight22.Gradient)
+				if (image.Layout.Alignment == Weight22.LineFillType)
 				{
-					if (image.Layout.cjyl == Layer.ShadeCenter || image.Layout.cjyl == Layer.ShadeScale)
+					if (image.Layout.ShapeType == Layer.ShadeCenter || image.Layout.ShapeType == Layer.ShadeScale)
 					{
-						switch (image.Layout.cjyp)
+						switch (image.Layout.Level)
 						{
 							case 2:
 								properties.Add(new LegendRecord(image.Layout));
@@ -516,24 +516,24 @@ internal class PictureRecordWriter
 						}
 					}
 				}
-				if (image.Layout.cjym == Weight22.Gradient)
+				if (image.Layout.Alignment == Weight22.LineFillType)
 					properties.Add(new AxisRecord(image.Layout));
-				properties.Add(new PlotRecord(image.Layout.cjyl));
+				properties.Add(new PlotRecord(image.Layout.ShapeType));
 			}
-			if (image.Position.ckah)
+			if (image.Position.Enabled)
 			{
 				properties.Add(new PlotRecord());
-				properties.Add(new BorderColorRecord(image.Position.ckad));
-				if (image.Position.ckag != 0.75)
+				properties.Add(new BorderColorRecord(image.Position.Color2));
+				if (image.Position.Width2 != 0.75)
 					properties.Add(new SizeRecord2(image.Position));
-				if (image.Position.ckaf != 0)
+				if (image.Position.Placement != 0)
 					properties.Add(new FontRecord(image.Position));
-				if (image.Position.ckae != 0)
+				if (image.Position.Style != 0)
 					properties.Add(new AlignRecord(image.Position));
 			}
-			if (image.Layout.cjyt)
+			if (image.Layout.Visible)
 				properties.Add(new FrameRecord(image.Layout));
-			else if (image.Position.ckah)
+			else if (image.Position.Enabled)
 				properties.Add(new FrameRecord());
 			if (image.RightPixel != image.Image.Height || image.BottomPixel != image.Image.Width || image.Rotation != 0)
 				properties.Add(new ScrollRecord(image));
@@ -582,14 +582,14 @@ internal class PictureRecordWriter
 	{
 		ByteBuffer2 buffer = new ByteBuffer2();
 		buffer.AddRange(BitConverter.GetBytes((ushort)0));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckvx));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckwc));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckvw));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckwa));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckvz));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckwd));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckvy));
-		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.ckwb));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.XEndIndex));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.XEndOffset));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.XStartIndex));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.XStartOffset));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.YEndIndex));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.YEndOffset));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.YStartIndex));
+		buffer.AddRange(BitConverter.GetBytes((ushort)chart.Scale.YStartOffset));
 		RecordHeader header = new RecordHeader(0, 0, 0xF010, (uint)buffer.Length);
 		buffer.InsertRange(0, header.Data);
 		return buffer.ToArray();

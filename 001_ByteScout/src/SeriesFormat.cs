@@ -71,4 +71,15 @@ internal class SeriesFormat : IGeometry
 			enabled = value;
 		}
 	}
+
+	// IGeometry over the line format's own members.
+	Color IGeometry.Color { get { return color; } set { color = value; } }
+
+	Pattern IGeometry.Pattern { get { return style; } set { style = value; } }
+
+	Joint IGeometry.Cap { get { return placement; } set { placement = value; } }
+
+	double IGeometry.Width { get { return width; } set { width = value; } }
+
+	bool IGeometry.IsClosed { get { return enabled; } set { enabled = value; } }
 }

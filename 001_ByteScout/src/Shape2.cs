@@ -134,25 +134,25 @@ internal class Shape2 : IStroke
 		switch (thickness)
 		{
 		case Thickness.GreenArrowType:
-			shapeType = Layer.GreenArrowType;
+			shapeType = Layer.ShadeShape;
 			break;
 		case Thickness.RedArrowType:
-			shapeType = Layer.RedArrowType;
+			shapeType = Layer.ShadeCenter;
 			break;
 		case Thickness.NormalArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -45.0;
 			break;
 		case Thickness.OpenArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -135.0;
 			break;
 		case Thickness.DoubleOpenArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -90.0;
 			break;
 		default:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			break;
 		}
 		if (count <= 1)
@@ -181,25 +181,25 @@ internal class Shape2 : IStroke
 		switch (thickness)
 		{
 		case Thickness.GreenArrowType:
-			shapeType = Layer.GreenArrowType;
+			shapeType = Layer.ShadeShape;
 			break;
 		case Thickness.RedArrowType:
-			shapeType = Layer.RedArrowType;
+			shapeType = Layer.ShadeCenter;
 			break;
 		case Thickness.NormalArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -45.0;
 			break;
 		case Thickness.OpenArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -135.0;
 			break;
 		case Thickness.DoubleOpenArrowType:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			angle = -90.0;
 			break;
 		default:
-			shapeType = Layer.OpenArrowType;
+			shapeType = Layer.ShadeScale;
 			break;
 		}
 		if (count <= 1)
@@ -233,4 +233,21 @@ internal class Shape2 : IStroke
 	{
 		shapeType = Layer.NoneArrowType;
 	}
+
+	// IStroke over the fill's own members.
+	Color IStroke.Fill { get { return fillColor; } set { fillColor = value; } }
+
+	Color IStroke.Stroke { get { return borderColor; } set { borderColor = value; } }
+
+	Weight22 IStroke.Pattern => alignment;
+
+	double IStroke.Weight => spacing;
+
+	Thickness IStroke.Kind => position;
+
+	int IStroke.Index => level;
+
+	double IStroke.Opacity { get { return Opacity2; } set { Opacity2 = value; } }
+
+	bool IStroke.IsVisible { get { return visible; } set { visible = value; } }
 }

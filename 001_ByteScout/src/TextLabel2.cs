@@ -30,10 +30,10 @@ internal class TextLabel2 : ChartElement {
     }
     public override double Left {
         get {
-            return left * model.Scale.ckwg;
+            return left * model.Scale.XSize;
         }
         set {
-            left = value / model.Scale.ckwg;
+            left = value / model.Scale.XSize;
             if (left + width > 1) left = 1 - width;
             isAuto = false;
         }
@@ -56,23 +56,23 @@ internal class TextLabel2 : ChartElement {
         set {
             text = value;
             if (isAuto) {
-                width = SpreadsheetConversions.MeasureTextWidthPoints(text, font.Font) / model.Scale.ckwg;
+                width = SpreadsheetConversions.MeasureTextWidthPoints(text, font.Font) / model.Scale.XSize;
                 left = (1 - width) / 2;
             }
         }
     }
     public override double Top {
         get {
-            return top * model.Scale.ckwf;
+            return top * model.Scale.YPosition;
         }
         set {
-            top = value / model.Scale.ckwf;
+            top = value / model.Scale.YPosition;
             isAuto = false;
         }
     }
     internal override double Width {
         get {
-            return width * model.Scale.ckwg;
+            return width * model.Scale.XSize;
         }
     }
     internal override bool IsAuto {

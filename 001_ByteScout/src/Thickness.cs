@@ -1,11 +1,17 @@
+/// <summary>
+/// A gradient's style (Shape2.Position): OutlineArrowType (1, horizontal, the default), the
+/// vertical DoubleOpenArrowType (angle -90), the diagonal NormalArrowType (-45) and OpenArrowType
+/// (-135), RedArrowType (5, from a corner, four variants), the style from the title (6) and
+/// GreenArrowType (7, from the centre, two variants).
+/// </summary>
 internal enum Thickness : byte
 {
-	Option1 = 1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
+	OutlineArrowType = 1,
+	DoubleOpenArrowType,
+	NormalArrowType,
+	OpenArrowType,
+	RedArrowType,
 	Option6,
-	Option7,
+	GreenArrowType,
 	Option8
 }

@@ -4,7 +4,7 @@ class ToggleSection
     private BooleanOptions options = new BooleanOptions();
     public ToggleSection(ChartImage a)
     {
-        enabled = a.Visible;
+        enabled = a.scaledFromOriginal;
         options = new BooleanOptions(a);
     }
 
