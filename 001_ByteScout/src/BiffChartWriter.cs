@@ -334,7 +334,7 @@ internal class BiffChartWriter : PacketBuilder {
             return;
         }
         AppendBytes(EmptyRecord2.CreateEmpty());
-        WriteLineAndFill(chart.Components.Border, chart.Components.Style);
+        WriteLineAndFill(chart.Components.Border, chart.Components.Fill);
     }
     internal void WriteDataFormat(ChartModel chart) {
         AppendBytes(DefaultRowHeightRecord.BuildHeight(0));
@@ -380,13 +380,13 @@ internal class BiffChartWriter : PacketBuilder {
         // When chart is null, only the brush record is written.
         if (chart != null) {
             if (axis == 0) {
-                string format = chart.CategoryComponent.NumberFormat.FormatString;
+                string format = chart.CategoryComponent.Ticks.Name;
                 if (format != null && format != string.Empty) {
-                    AppendBytes(IndexRecord.CreateBytes(chart.CategoryComponent.NumberFormat.FormatIndex));
+                    AppendBytes(IndexRecord.CreateBytes(chart.CategoryComponent.Ticks.NameId));
                 }
             } else if (axis == 1) {
-                if (chart.ValueComponent.NumberFormat.FormatString != null && chart.ValueComponent.NumberFormat.FormatString != string.Empty) {
-                    AppendBytes(IndexRecord.CreateBytes(chart.ValueComponent.NumberFormat.FormatIndex));
+                if (chart.ValueComponent.Ticks.Name != null && chart.ValueComponent.Ticks.Name != string.Empty) {
+                    AppendBytes(IndexRecord.CreateBytes(chart.ValueComponent.Ticks.NameId));
                 }
             }
         }

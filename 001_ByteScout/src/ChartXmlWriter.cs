@@ -226,7 +226,7 @@ internal class ChartXmlWriter
 		{
 			for (int row = range.FirstRow; row <= range.LastRow; row++)
 			{
-				double value = range.Cells[row, range.FirstColumn].Value;
+				double value = range.Sheet[row, range.FirstColumn].NumericValue;
 				this.WriteNumberPoint(row, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
@@ -234,13 +234,13 @@ internal class ChartXmlWriter
 		{
 			for (int column = range.FirstColumn; column <= range.LastColumn; column++)
 			{
-				double value = range.Cells[range.FirstRow, column].Value;
+				double value = range.Sheet[range.FirstRow, column].NumericValue;
 				this.WriteNumberPoint(column, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		else
 		{
-			double value = range.Cells[range.FirstRow, range.FirstColumn].Value;
+			double value = range.Sheet[range.FirstRow, range.FirstColumn].NumericValue;
 			this.WriteNumberPoint(0, value.ToString(CultureInfo.InvariantCulture));
 		}
 		this.writer.WriteEndElement();
@@ -341,10 +341,10 @@ internal class ChartXmlWriter
 		{
 			XmlElementWriter.WriteElement(this.writer, axis.Title);
 		}
-		if (axis.Ticks.FormatCode != null && axis.Ticks.FormatCode != string.Empty)
+		if (axis.Ticks.Name != null && axis.Ticks.Name != string.Empty)
 		{
 			this.writer.WriteStartElement(ResourceStrings.DecodeString("", 63320));
-			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 57580), axis.Ticks.FormatCode);
+			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 57580), axis.Ticks.Name);
 			this.writer.WriteAttributeString(ResourceStrings.DecodeString("", 61836), ResourceStrings.DecodeString("", 59766));
 			this.writer.WriteEndElement();
 		}
@@ -403,7 +403,7 @@ internal class ChartXmlWriter
 	protected void WriteBorder(PlotArea plotArea)
 	{
 		this.writer.WriteStartElement(ResourceStrings.DecodeString("", 62888));
-		if (plotArea.Fill.Pattern == FillPattern.Solid)
+		if (plotArea.Fill.Style == FillPattern.Solid)
 		{
 			this.WriteColor(plotArea.Fill.Color);
 		}

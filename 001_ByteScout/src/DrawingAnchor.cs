@@ -242,7 +242,7 @@ internal class DrawingAnchor
 	private void WriteRawImage(XmlWriter writer, string name)
 	{
 		image.Description = name;
-		image.Title = picture.HeaderFooter.DrawingProperties.Id.ToString(CultureInfo.InvariantCulture);
+		image.Title = picture.HeaderFooter.Properties.Order.ToString(CultureInfo.InvariantCulture);
 		writer.WriteRaw(image.RawXml);
 	}
 

@@ -282,13 +282,9 @@ internal class PictureRecordWriter
 			Buffer.BlockCopy(data, (int)(offset + 8 + 50), buffer, 0, (int)(header.Length - 50));
 		else
 			Buffer.BlockCopy(data, (int)(offset + 8 + 50 + 16), buffer, 0, (int)(header.Length - 66));
-		MemoryStream output = new MemoryStream();
-		using (ComponentAce.Compression.Libs.zlib.ZOutputStream inflater = new ComponentAce.Compression.Libs.zlib.ZOutputStream(output))
-		{
-			MemoryStream input = new MemoryStream(buffer);
-			CopyStream(input, inflater);
-			buffer = output.ToArray();
-		}
+		// The blip is zlib data: the library's own inflater (ZlibStreams, with no predictor) reads it.
+		MemoryStream output = ZlibStreams.DecompressToMemory(new MemoryStream(buffer), null);
+		buffer = output.ToArray();
 		MemoryStream result = new MemoryStream(buffer);
 		return Image.FromStream(result);
 	}

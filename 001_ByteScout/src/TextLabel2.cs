@@ -90,7 +90,7 @@ internal class TextLabel2 : ChartElement {
     }
     internal override string SheetName {
         get {
-            return model.Worksheet.ciof.Name;
+            return model.Worksheet.Locale.Name;
         }
     }
 }
