@@ -17,7 +17,9 @@ internal static class StreamDecoder
 		bool byteAlign = ReadBool(parameters, "EncodedByteAlign");
 		bool endOfLine = ReadBool(parameters, "EndOfLine");
 		bool blackIs1 = ReadBool(parameters, "BlackIs1");
-		byte[] decoded = CcittFaxDecoder.DecodeRows(data.ToArray(), k, columns, rows, byteAlign, endOfLine, 0);
+		byte[] decoded = endOfLine
+			? CcittFaxDecoder.DecodeWithDamagedRows(data.ToArray(), k, columns, rows, byteAlign, 0)
+			: CcittFaxDecoder.Decode(data.ToArray(), k, columns, rows, byteAlign);
 		if (!blackIs1)
 		{
 			// The fax codec writes black as 1.
