@@ -74,6 +74,6 @@ internal class FormulaState
 	{
 		this.owner = owner;
 		tokens = new EgqCollection();
-		tokens.Add(new CellRange2("XLS_NumberFormat"));
+		tokens.Add(new CellRange2(0, 0, 0, 0));
 	}
 }
