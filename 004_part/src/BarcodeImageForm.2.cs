@@ -692,9 +692,9 @@ internal sealed partial class BarcodeImageForm : Form
 
 		if (val > 0 && val <= 3600)
 		{
-			if (Options.Timeout != val)
+			if (Options.PDFRenderingResolution != val)
 			{
-				Options.Timeout = val;
+				Options.PDFRenderingResolution = val;
 				LoadImage();
 
 				// После установки свойства отрисовываем все на экран

@@ -24,9 +24,9 @@ internal sealed partial class BarcodeImageForm : Form
 		{
 			if(value > 0 && value <= 3600)
 			{
-				if(Options.ScanQuality != value)
+				if(Options.PDFRenderingResolution != value)
 				{
-					Options.ScanQuality = value;
+					Options.PDFRenderingResolution = value;
 
 					LoadImage();
 					RefreshPreview();
@@ -53,14 +53,14 @@ internal sealed partial class BarcodeImageForm : Form
 		int value;
 		if(int.TryParse(expectedCount, out value))
 		{
-			Options.BarCodeCount = value;
+			Options.MaxNumberOfBarcodesPerPage = value;
 		}
 		else
 		{
 			MessageBox.Show("Please specify numeric value for Expected Barcode Count field");
 			pageIndexBox.SelectedItem = "Default";
 
-			Options.BarCodeCount = 0;
+			Options.MaxNumberOfBarcodesPerPage = 0;
 		}
 
 		UpdateReport();
@@ -77,7 +77,7 @@ internal sealed partial class BarcodeImageForm : Form
 		int value;
 		if(int.TryParse(height, out value))
 		{
-			Options.BarCodeCount = value;
+			Options.MaxNumberOfBarcodesPerPage = value;
 		}
 
 		UpdateReport();
@@ -300,119 +300,119 @@ internal sealed partial class BarcodeImageForm : Form
 	{
 		StringBuilder sb = new StringBuilder();
 
-		if(Options.BarCodeCount > 0)
+		if(Options.MaxNumberOfBarcodesPerPage > 0)
 		{
-			sb.AppendLine(string.Format("Expecting up to {0} barcodes", Options.BarCodeCount));
+			sb.AppendLine(string.Format("Expecting up to {0} barcodes", Options.MaxNumberOfBarcodesPerPage));
 		}
 
-		if(Options.Orientations != OrientationType.Default)
+		if(Options.Orientation != OrientationType.Default)
 		{
 			List<string> orientations = new List<string>();
 
-			if(((int)Options.Orientations & 32768) == 32768)
+			if(((int)Options.Orientation & 32768) == 32768)
 			{
 				orientations.Add("Vertical flip");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomLeftToTopRight45) ==
 				OrientationType.DiagonalFromBottomLeftToTopRight45)
 			{
 				orientations.Add("Diagonal ↗ 45 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopRightToBottomLeft45) ==
 				OrientationType.DiagonalFromTopRightToBottomLeft45)
 			{
 				orientations.Add("Diagonal ↘ 45 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomLeftToTopRight22) ==
 				OrientationType.DiagonalFromBottomLeftToTopRight22)
 			{
 				orientations.Add("Diagonal ↗ 22 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopRightToBottomLeft22) ==
 				OrientationType.DiagonalFromTopRightToBottomLeft22)
 			{
 				orientations.Add("Diagonal ↘ 22 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomLeftToTopRight11) ==
 				OrientationType.DiagonalFromBottomLeftToTopRight11)
 			{
 				orientations.Add("Diagonal ↘ 11 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopRightToBottomLeft11) ==
 				OrientationType.DiagonalFromTopRightToBottomLeft11)
 			{
 				orientations.Add("Diagonal ↘ 11 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.HorizontalFromLeftToRight) ==
 				OrientationType.HorizontalFromLeftToRight)
 			{
 				orientations.Add("From left to right →");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.HorizontalFromRightToLeft) ==
 				OrientationType.HorizontalFromRightToLeft)
 			{
 				orientations.Add("From right to left ←");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopLeftToBottomRight11) ==
 				OrientationType.DiagonalFromTopLeftToBottomRight11)
 			{
 				orientations.Add("Diagonal ↘ 11 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomRightToTopLeft11) ==
 				OrientationType.DiagonalFromBottomRightToTopLeft11)
 			{
 				orientations.Add("Diagonal ↗ 11 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopLeftToBottomRight22) ==
 				OrientationType.DiagonalFromTopLeftToBottomRight22)
 			{
 				orientations.Add("Diagonal ↘ 22 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomRightToTopLeft22) ==
 				OrientationType.DiagonalFromBottomRightToTopLeft22)
 			{
 				orientations.Add("Diagonal ↗ 22 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromTopLeftToBottomRight45) ==
 				OrientationType.DiagonalFromTopLeftToBottomRight45)
 			{
 				orientations.Add("Diagonal ↘ 45 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.DiagonalFromBottomRightToTopLeft45) ==
 				OrientationType.DiagonalFromBottomRightToTopLeft45)
 			{
 				orientations.Add("Diagonal ↗ 45 degrees");
 			}
 
-			if((Options.Orientations &
+			if((Options.Orientation &
 				OrientationType.VerticalFromTopToBottom) ==
 				OrientationType.VerticalFromTopToBottom)
 			{
@@ -552,11 +552,11 @@ internal sealed partial class BarcodeImageForm : Form
 			sb.AppendLine("Filter out negative images");
 		}
 
-		if((int)Options.ColorConversionMode != 0)
+		if((int)Options.ColorConversion != 0)
 		{
 			sb.Append("Convert image to black & white using ");
 
-			switch(Options.ColorConversionMode)
+			switch(Options.ColorConversion)
 			{
 				case ColorConversionMode.Image:
 					sb.AppendLine("'Image' profile");
@@ -584,9 +584,9 @@ internal sealed partial class BarcodeImageForm : Form
 			sb.AppendLine("Decoding speed is prioritized over barcodes position/size reporting");
 		}
 
-		if(Options.ScanQuality != 300)
+		if(Options.PDFRenderingResolution != 300)
 		{
-			sb.AppendLine(string.Format("Scan frame quality is '{0}' ppi", Options.ScanQuality));
+			sb.AppendLine(string.Format("Scan frame quality is '{0}' ppi", Options.PDFRenderingResolution));
 		}
 
 		if(!Options.Advanced_EnableAutomaticFiltering)
@@ -610,10 +610,10 @@ internal sealed partial class BarcodeImageForm : Form
 		}
 
 		// character encoding
-		if(!object.Equals(Options.CharacterEncoding, Encoding.GetEncoding(28591)))
+		if(!object.Equals(Options.TextEncoding, Encoding.GetEncoding(28591)))
 		{
 			// put character encoding info if it's not default iso encoding
-			sb.AppendLine(string.Format("Character encoding is {0}", Options.CharacterEncoding.WebName));
+			sb.AppendLine(string.Format("Character encoding is {0}", Options.TextEncoding.WebName));
 		}
 
 		InfoLabel.ForeColor = HasCustomOptions() ? Color.Red : SystemColors.ControlText;

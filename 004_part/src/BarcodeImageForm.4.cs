@@ -15,14 +15,14 @@ internal sealed partial class BarcodeImageForm : Form
 {
 	public bool HasCustomOptions()
 	{
-		if ( Options.PageIndex > 0 ||
+		if ( Options.MaxNumberOfBarcodesPerPage > 0 ||
 			Options.Orientation != Bytescout.BarCodeReader.OrientationType.Default ||
 			Options.HeuristicMode ||
 			Options.ScanArea != Bytescout.BarCodeReader.ScanAreaType.WholePage ||
-			Options.MinLength > 0 || Options.MaxLength > 0 ||
-			Options.ExtraOptions.Count > 0 ||
-			Options.PdfReadingMode != Bytescout.BarCodeReader.PDFReadingMode.RenderPDF ||
-			Options.PdfResolution != 300 ||
+			Options.MinimalDataLength > 0 || Options.MaxLength > 0 ||
+			Options.ImageProcessingFilters.Count > 0 ||
+			Options.PDFReadingMode != Bytescout.BarCodeReader.PDFReadingMode.RenderPDF ||
+			Options.PDFRenderingResolution != 300 ||
 			!Options.AutoContrast || !Options.AutoRotate ||
 			!Options.VerifyChecksum || Options.AllowIncomplete ||
 			Options.ColorConversion != Bytescout.BarCodeReader.ColorConversionMode.ImageBlocks ||
@@ -34,20 +34,20 @@ internal sealed partial class BarcodeImageForm : Form
 
 	public void ResetOptions()
 	{
-		bool changed = ( Options.PdfResolution != 300 );
+		bool changed = ( Options.PDFRenderingResolution != 300 );
 
-		Options.PageIndex = 0;
+		Options.MaxNumberOfBarcodesPerPage = 0;
 		pageIndexBox.Text = StringLookup.Get( "", 59413 );
 
 		Options.Orientation = Bytescout.BarCodeReader.OrientationType.Default;
 		Options.HeuristicMode = false;
 
 		Options.ScanArea = Bytescout.BarCodeReader.ScanAreaType.WholePage;
-		Options.MinLength = 0;
+		Options.MinimalDataLength = 0;
 		Options.MaxLength = 0;
 
-		Options.PdfReadingMode = Bytescout.BarCodeReader.PDFReadingMode.RenderPDF;
-		Options.PdfResolution = 300;
+		Options.PDFReadingMode = Bytescout.BarCodeReader.PDFReadingMode.RenderPDF;
+		Options.PDFRenderingResolution = 300;
 		TimeoutBox.Text = StringLookup.Get( "", 58113 );
 
 		Options.AutoContrast = true;
@@ -56,7 +56,7 @@ internal sealed partial class BarcodeImageForm : Form
 		Options.VerifyChecksum = true;
 		Options.AllowIncomplete = false;
 
-		Options.ExtraOptions.ClearAll();
+		Options.ImageProcessingFilters.Clear();
 
 		Options.ColorConversion = Bytescout.BarCodeReader.ColorConversionMode.ImageBlocks;
 		Options.TextEncoding = Encoding.GetEncoding( 28591 );
@@ -67,7 +67,7 @@ internal sealed partial class BarcodeImageForm : Form
 			RefreshPreview();
 		}
 
-		pageIndexBox.Text = Options.PageIndex.ToString();
+		pageIndexBox.Text = Options.MaxNumberOfBarcodesPerPage.ToString();
 	}
 
 	private void OnResetLinkClicked( object sender, LinkLabelLinkClickedEventArgs args )

@@ -263,7 +263,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 		// Settings
 		//
 		Options.FileNameRequested += new ScanOptions.ResultHandler(GetDefaultFileName);
-		Options.OrientationType = AppConfig.Settings.OrientationType;
+		Options.Orientation = AppConfig.Settings.OrientationType;
 		Options.ScanArea = AppConfig.Settings.ScanArea;
 		Options.ScanArea = AppConfig.Settings.ScanArea;
 		Options.RequireQuietZones = AppConfig.Settings.RequireQuietZones;
@@ -311,7 +311,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 		AppConfig.Settings.TreeWidth = MainSplitter.SplitterDistance;
 		AppConfig.Settings.BottomPaneHeight = BottomPanel.Height;
 
-		AppConfig.Settings.OrientationType = Options.OrientationType;
+		AppConfig.Settings.OrientationType = Options.Orientation;
 		AppConfig.Settings.ScanArea = Options.ScanArea;
 		AppConfig.Settings.ScanArea = Options.ScanArea;
 		AppConfig.Settings.RequireQuietZones = Options.RequireQuietZones;

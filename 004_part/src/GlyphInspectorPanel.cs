@@ -185,13 +185,13 @@ internal sealed class GlyphInspectorPanel : UserControl
                         this.m_barafinder.ExportBarcodeSearchResultsAsExcel(dialog.FileName, true, null);
                         return;
                     case ".csv":
-                        this.m_barafinder.ExportBarcodeSearchResultsAsCSV(dialog.FileName);
+                        this.m_barafinder.SaveCsv(dialog.FileName, System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator, StringLookup.Get("", 58252));
                         return;
                     case ".xml":
-                        this.m_barafinder.ExportBarcodeSearchResultsAsXML(dialog.FileName);
+                        this.m_barafinder.SaveXml(dialog.FileName);
                         return;
                     case ".json":
-                        this.m_barafinder.ExportBarcodeSearchResultsAsJSON(dialog.FileName);
+                        this.m_barafinder.SaveJson(dialog.FileName);
                         return;
                 }
             }

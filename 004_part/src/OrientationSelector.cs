@@ -56,23 +56,23 @@ internal sealed class OrientationSelector : UserControl
             TextRenderer.DrawText(formGraphics, "", arrowBox.Font, arrowBox.ClientRectangle, SystemColors.GrayText, arrowBox.BackColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
         }
         arrowBox.Image = placeholderImage;
-        labelWarning.ForeColor = (!options.Recognition_1DCodes.IsAny1DSelected()) ? Color.Red : SystemColors.ControlText;
-        checkBoxVerticalBottomToTop.Checked = (options.Recognition_RecognitionDirection & OrientationType.VerticalFromBottomToTop) == OrientationType.VerticalFromBottomToTop;
-        checkBoxBottomLeftToTopRight45.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomLeftToTopRight45) == OrientationType.DiagonalFromBottomLeftToTopRight45;
-        checkBoxTopRightToBottomLeft45.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopRightToBottomLeft45) == OrientationType.DiagonalFromTopRightToBottomLeft45;
-        checkBoxBottomLeftToTopRight22.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomLeftToTopRight22) == OrientationType.DiagonalFromBottomLeftToTopRight22;
-        checkBoxTopRightToBottomLeft22.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopRightToBottomLeft22) == OrientationType.DiagonalFromTopRightToBottomLeft22;
-        checkBoxBottomLeftToTopRight11.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomLeftToTopRight11) == OrientationType.DiagonalFromBottomLeftToTopRight11;
-        checkBoxTopRightToBottomLeft11.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopRightToBottomLeft11) == OrientationType.DiagonalFromTopRightToBottomLeft11;
-        checkBoxLeftToRight.Checked = (options.Recognition_RecognitionDirection & OrientationType.HorizontalFromLeftToRight) == OrientationType.HorizontalFromLeftToRight;
-        checkBoxRightToLeft.Checked = (options.Recognition_RecognitionDirection & OrientationType.HorizontalFromRightToLeft) == OrientationType.HorizontalFromRightToLeft;
-        checkBoxTopLeftToBottomRight11.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopLeftToBottomRight11) == OrientationType.DiagonalFromTopLeftToBottomRight11;
-        checkBoxBottomRightToTopLeft11.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomRightToTopLeft11) == OrientationType.DiagonalFromBottomRightToTopLeft11;
-        checkBoxTopLeftToBottomRight22.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopLeftToBottomRight22) == OrientationType.DiagonalFromTopLeftToBottomRight22;
-        checkBoxBottomRightToTopLeft22.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomRightToTopLeft22) == OrientationType.DiagonalFromBottomRightToTopLeft22;
-        checkBoxTopLeftToBottomRight45.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromTopLeftToBottomRight45) == OrientationType.DiagonalFromTopLeftToBottomRight45;
-        checkBoxBottomRightToTopLeft45.Checked = (options.Recognition_RecognitionDirection & OrientationType.DiagonalFromBottomRightToTopLeft45) == OrientationType.DiagonalFromBottomRightToTopLeft45;
-        checkBoxVerticalTopToBottom.Checked = (options.Recognition_RecognitionDirection & OrientationType.VerticalFromTopToBottom) == OrientationType.VerticalFromTopToBottom;
+        labelWarning.ForeColor = (!options.TypeSelector.IsAny1DSelected()) ? Color.Red : SystemColors.ControlText;
+        checkBoxVerticalBottomToTop.Checked = (options.Orientation & OrientationType.VerticalFromBottomToTop) == OrientationType.VerticalFromBottomToTop;
+        checkBoxBottomLeftToTopRight45.Checked = (options.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight45) == OrientationType.DiagonalFromBottomLeftToTopRight45;
+        checkBoxTopRightToBottomLeft45.Checked = (options.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft45) == OrientationType.DiagonalFromTopRightToBottomLeft45;
+        checkBoxBottomLeftToTopRight22.Checked = (options.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight22) == OrientationType.DiagonalFromBottomLeftToTopRight22;
+        checkBoxTopRightToBottomLeft22.Checked = (options.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft22) == OrientationType.DiagonalFromTopRightToBottomLeft22;
+        checkBoxBottomLeftToTopRight11.Checked = (options.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight11) == OrientationType.DiagonalFromBottomLeftToTopRight11;
+        checkBoxTopRightToBottomLeft11.Checked = (options.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft11) == OrientationType.DiagonalFromTopRightToBottomLeft11;
+        checkBoxLeftToRight.Checked = (options.Orientation & OrientationType.HorizontalFromLeftToRight) == OrientationType.HorizontalFromLeftToRight;
+        checkBoxRightToLeft.Checked = (options.Orientation & OrientationType.HorizontalFromRightToLeft) == OrientationType.HorizontalFromRightToLeft;
+        checkBoxTopLeftToBottomRight11.Checked = (options.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight11) == OrientationType.DiagonalFromTopLeftToBottomRight11;
+        checkBoxBottomRightToTopLeft11.Checked = (options.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft11) == OrientationType.DiagonalFromBottomRightToTopLeft11;
+        checkBoxTopLeftToBottomRight22.Checked = (options.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight22) == OrientationType.DiagonalFromTopLeftToBottomRight22;
+        checkBoxBottomRightToTopLeft22.Checked = (options.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft22) == OrientationType.DiagonalFromBottomRightToTopLeft22;
+        checkBoxTopLeftToBottomRight45.Checked = (options.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight45) == OrientationType.DiagonalFromTopLeftToBottomRight45;
+        checkBoxBottomRightToTopLeft45.Checked = (options.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft45) == OrientationType.DiagonalFromBottomRightToTopLeft45;
+        checkBoxVerticalTopToBottom.Checked = (options.Orientation & OrientationType.VerticalFromTopToBottom) == OrientationType.VerticalFromTopToBottom;
         checkBoxVerticalBottomToTop.CheckedChanged += Direction_CheckedChanged;
         checkBoxVerticalBottomToTop.MouseEnter += Arrow_MouseEnter;
         checkBoxVerticalBottomToTop.MouseLeave += Arrow_MouseLeave;
@@ -190,7 +190,7 @@ internal sealed class OrientationSelector : UserControl
         {
             flag |= OrientationType.VerticalFromTopToBottom;
         }
-        options.Recognition_RecognitionDirection = flag;
+        options.Orientation = flag;
     }
 
     private void Arrow_MouseEnter(object sender, EventArgs e)
@@ -296,7 +296,7 @@ internal sealed class OrientationSelector : UserControl
         checkBoxTopLeftToBottomRight45.Checked = false;
         checkBoxBottomRightToTopLeft45.Checked = false;
         checkBoxVerticalTopToBottom.Checked = false;
-        options.Recognition_RecognitionDirection = OrientationType.Default;
+        options.Orientation = OrientationType.Default;
     }
 
     protected override void Dispose(bool disposing)

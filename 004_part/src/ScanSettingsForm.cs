@@ -152,29 +152,29 @@ internal sealed class ScanSettingsForm : Form
 	void ScanSettingsForm_Shown(object sender, EventArgs e)
 	{
 		// retrieve settings values
-		_checkVerticalFromBottomToTop.Checked = (_reader.ReadingOrientation & OrientationType.VerticalFromBottomToTop) == OrientationType.VerticalFromBottomToTop;
-		_checkDiagonalBold45FromBottomLeftToTopRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomLeftToTopRight45) == OrientationType.DiagonalFromBottomLeftToTopRight45;
-		_checkDiagonalBold45FromTopRightToBottomLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopRightToBottomLeft45) == OrientationType.DiagonalFromTopRightToBottomLeft45;
-		_checkDiagonalBold22FromBottomLeftToTopRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomLeftToTopRight22) == OrientationType.DiagonalFromBottomLeftToTopRight22;
-		_checkDiagonalBold22FromTopRightToBottomLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopRightToBottomLeft22) == OrientationType.DiagonalFromTopRightToBottomLeft22;
-		_checkDiagonalBold11FromBottomLeftToTopRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomLeftToTopRight11) == OrientationType.DiagonalFromBottomLeftToTopRight11;
-		_checkDiagonalBold11FromTopRightToBottomLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopRightToBottomLeft11) == OrientationType.DiagonalFromTopRightToBottomLeft11;
-		_checkHorizontalFromLeftToRight.Checked = (_reader.ReadingOrientation & OrientationType.HorizontalFromLeftToRight) == OrientationType.HorizontalFromLeftToRight;
-		_checkHorizontalFromRightToLeft.Checked = (_reader.ReadingOrientation & OrientationType.HorizontalFromRightToLeft) == OrientationType.HorizontalFromRightToLeft;
-		_checkDiagonalBold11FromTopLeftToBottomRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopLeftToBottomRight11) == OrientationType.DiagonalFromTopLeftToBottomRight11;
-		_checkDiagonalBold11FromBottomRightToTopLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomRightToTopLeft11) == OrientationType.DiagonalFromBottomRightToTopLeft11;
-		_checkDiagonalBold22FromTopLeftToBottomRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopLeftToBottomRight22) == OrientationType.DiagonalFromTopLeftToBottomRight22;
-		_checkDiagonalBold22FromBottomRightToTopLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomRightToTopLeft22) == OrientationType.DiagonalFromBottomRightToTopLeft22;
-		_checkDiagonalBold45FromTopLeftToBottomRight.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromTopLeftToBottomRight45) == OrientationType.DiagonalFromTopLeftToBottomRight45;
-		_checkDiagonalBold45FromBottomRightToTopLeft.Checked = (_reader.ReadingOrientation & OrientationType.DiagonalFromBottomRightToTopLeft45) == OrientationType.DiagonalFromBottomRightToTopLeft45;
-		_checkVerticalFromTopToBottom.Checked = (_reader.ReadingOrientation & OrientationType.VerticalFromTopToBottom) == OrientationType.VerticalFromTopToBottom;
+		_checkVerticalFromBottomToTop.Checked = (_reader.Orientation & OrientationType.VerticalFromBottomToTop) == OrientationType.VerticalFromBottomToTop;
+		_checkDiagonalBold45FromBottomLeftToTopRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight45) == OrientationType.DiagonalFromBottomLeftToTopRight45;
+		_checkDiagonalBold45FromTopRightToBottomLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft45) == OrientationType.DiagonalFromTopRightToBottomLeft45;
+		_checkDiagonalBold22FromBottomLeftToTopRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight22) == OrientationType.DiagonalFromBottomLeftToTopRight22;
+		_checkDiagonalBold22FromTopRightToBottomLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft22) == OrientationType.DiagonalFromTopRightToBottomLeft22;
+		_checkDiagonalBold11FromBottomLeftToTopRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomLeftToTopRight11) == OrientationType.DiagonalFromBottomLeftToTopRight11;
+		_checkDiagonalBold11FromTopRightToBottomLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopRightToBottomLeft11) == OrientationType.DiagonalFromTopRightToBottomLeft11;
+		_checkHorizontalFromLeftToRight.Checked = (_reader.Orientation & OrientationType.HorizontalFromLeftToRight) == OrientationType.HorizontalFromLeftToRight;
+		_checkHorizontalFromRightToLeft.Checked = (_reader.Orientation & OrientationType.HorizontalFromRightToLeft) == OrientationType.HorizontalFromRightToLeft;
+		_checkDiagonalBold11FromTopLeftToBottomRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight11) == OrientationType.DiagonalFromTopLeftToBottomRight11;
+		_checkDiagonalBold11FromBottomRightToTopLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft11) == OrientationType.DiagonalFromBottomRightToTopLeft11;
+		_checkDiagonalBold22FromTopLeftToBottomRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight22) == OrientationType.DiagonalFromTopLeftToBottomRight22;
+		_checkDiagonalBold22FromBottomRightToTopLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft22) == OrientationType.DiagonalFromBottomRightToTopLeft22;
+		_checkDiagonalBold45FromTopLeftToBottomRight.Checked = (_reader.Orientation & OrientationType.DiagonalFromTopLeftToBottomRight45) == OrientationType.DiagonalFromTopLeftToBottomRight45;
+		_checkDiagonalBold45FromBottomRightToTopLeft.Checked = (_reader.Orientation & OrientationType.DiagonalFromBottomRightToTopLeft45) == OrientationType.DiagonalFromBottomRightToTopLeft45;
+		_checkVerticalFromTopToBottom.Checked = (_reader.Orientation & OrientationType.VerticalFromTopToBottom) == OrientationType.VerticalFromTopToBottom;
 
 		_checkTopLeftQuarter.Checked = (_reader.ScanArea & ScanAreaType.TopLeftQuarter) == ScanAreaType.TopLeftQuarter;
 		_checkBottomLeftQuarter.Checked = (_reader.ScanArea & ScanAreaType.BottomLeftQuarter) == ScanAreaType.BottomLeftQuarter;
 		_checkTopRightQuarter.Checked = (_reader.ScanArea & ScanAreaType.TopRightQuarter) == ScanAreaType.TopRightQuarter;
 		_checkBottomRightQuarter.Checked = (_reader.ScanArea & ScanAreaType.BottomRightQuarter) == ScanAreaType.BottomRightQuarter;
 
-		_checkUseChecksumVerify.Checked = _reader.UseSkipChecksum;
+		_checkUseChecksumVerify.Checked = _reader.VerifyChecksum;
 		_checkMaximumReadingSpeedOverAccuracy.Checked = _reader.UseHighPerformance;
 		_numericAccuracyVsSpeed.Value = _reader.AccuracyVsSpeed;
 		_textTimeoutMs.Text = _reader.ScanTimeoutMs.ToString(CultureInfo.InvariantCulture);
@@ -183,7 +183,7 @@ internal sealed class ScanSettingsForm : Form
 		_comboRenderingPDFMode.SelectedIndex = (int)_reader.PDFReadingMode;
 		_checkRenderingPDFIncludeImages.Checked = _reader.PDFIncludeImagesWhenReading;
 		_checkRenderingPDFIncludeImages.Enabled = _reader.PDFReadingMode == PDFReadingMode.RenderPDF;
-		_textRenderingPDFQuality.Text = _reader.PDFRasterizingResolution.ToString(CultureInfo.InvariantCulture);
+		_textRenderingPDFQuality.Text = _reader.PDFRenderingResolution.ToString(CultureInfo.InvariantCulture);
 		_checkRenderingAutomaticallyScalePDF.Checked = _reader.AutomaticallyScaleDownLargePDFPagesBeforeReading;
 		_checkRenderingAutomaticallyScalePDF.Enabled = _reader.PDFReadingMode == PDFReadingMode.RenderPDF;
 
@@ -220,13 +220,13 @@ internal sealed class ScanSettingsForm : Form
 		_checkCropLight.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.CropLight);
 		_checkGrayscaleNegate.Checked = _reader.ImageProcessingFilters.Contains(ImageProcessingFilterType.Negate);
 
-		_comboColorConversionMode.SelectedIndex = (int)_reader.ColorConversionMode;
+		_comboColorConversionMode.SelectedIndex = (int)_reader.ColorConversion;
 
 		foreach (EncodingInfo info in Encoding.GetEncodings())
 		{
 			_comboDecoding.Items.Add(info.Name);
 		}
-		_comboDecoding.SelectedItem = _reader.Encoding.WebName;
+		_comboDecoding.SelectedItem = _reader.TextEncoding.WebName;
 	}
 
 	private void _buttonReset_Click(object sender, EventArgs e)
@@ -356,7 +356,7 @@ internal sealed class ScanSettingsForm : Form
 
 	private void ApplySettings(ScanOptions reader)
 	{
-		reader.BarcodeTypes.Reset();
+		reader.TypeSelector.Reset();
 
 		// apply settings values
 		OrientationType o = 0;
@@ -378,7 +378,7 @@ internal sealed class ScanSettingsForm : Form
 		if (_checkDiagonalBold45FromBottomRightToTopLeft.Checked) { o |= OrientationType.DiagonalFromBottomRightToTopLeft45; }
 		if (_checkVerticalFromTopToBottom.Checked) { o |= OrientationType.VerticalFromTopToBottom; }
 
-		reader.ReadingOrientation = o;
+		reader.Orientation = o;
 
 		ScanAreaType s = ScanAreaType.Custom;
 
@@ -388,7 +388,7 @@ internal sealed class ScanSettingsForm : Form
 		if (_checkBottomRightQuarter.Checked) { s |= ScanAreaType.BottomRightQuarter; }
 		reader.ScanArea = s;
 
-		reader.UseSkipChecksum = _checkUseChecksumVerify.Checked;
+		reader.VerifyChecksum = _checkUseChecksumVerify.Checked;
 		reader.UseHighPerformance = _checkMaximumReadingSpeedOverAccuracy.Checked;
 
 		try
@@ -483,13 +483,13 @@ internal sealed class ScanSettingsForm : Form
 		int resolution;
 		if (int.TryParse(_textRenderingPDFQuality.Text, out resolution))
 		{
-			reader.PDFRasterizingResolution = resolution;
+			reader.PDFRenderingResolution = resolution;
 		}
 		reader.AutomaticallyScaleDownLargePDFPagesBeforeReading = _checkRenderingAutomaticallyScalePDF.Checked;
 
-		reader.ColorConversionMode = (ColorConversionMode)_comboColorConversionMode.SelectedIndex;
+		reader.ColorConversion = (ColorConversionMode)_comboColorConversionMode.SelectedIndex;
 
-		reader.Encoding = Encoding.GetEncoding((string)_comboDecoding.SelectedItem);
+		reader.TextEncoding = Encoding.GetEncoding((string)_comboDecoding.SelectedItem);
 	}
 
 	protected override void Dispose(bool disposing)
