@@ -49,7 +49,7 @@ internal class ContentInterpreter
 
 	private Matrix2 renderMatrix;
 
-	private Matrix2 lineMatrix;
+	internal Matrix2 lineMatrix;
 
 	internal Matrix2 TextMatrix;
 
@@ -60,6 +60,14 @@ internal class ContentInterpreter
 	internal bool IgnoreCurves = false;
 
 	internal bool ReverseRtlText = false;
+
+	// The page reader's settings (images skipped, font metrics skipped, layout kept) handed on to
+	// the interpreter; no step of the interpreter reads them yet.
+	internal bool SkipImages;
+
+	internal bool SkipMetrics;
+
+	internal bool UseLayout;
 
 	private Dictionary<string, PdfFont> fonts;
 
@@ -869,9 +877,9 @@ internal class ContentInterpreter
 			if (text == "/Identity-H" && this.currentFont.DescendantFont.HasCidSystemInfo)
 			{
 				PdfDictionary systemInfo = new PdfDictionary(this.currentFont.DescendantFont.Dictionary["/CIDSystemInfo"]);
-				if (systemInfo["/Registry"] == "(Adobe)" && systemInfo["/Ordering"] == "(Japan1)" && array.Length == 2 && (int)num4 < Placeholder.apzz.Length)
+				if (systemInfo["/Registry"] == "(Adobe)" && systemInfo["/Ordering"] == "(Japan1)" && array.Length == 2 && (int)num4 < Placeholder.Japan1ToUnicode.Length)
 				{
-					array = BitConverter.GetBytes((ushort)Placeholder.apzz[(int)num4]);
+					array = BitConverter.GetBytes((ushort)Placeholder.Japan1ToUnicode[(int)num4]);
 					Array.Reverse(array);
 					dby = new ByteBuffer(array, 1);
 				}
@@ -1067,10 +1075,10 @@ internal class ContentInterpreter
 					this.currentMatrix = state.Context.Clone();
 					this.CurrentStyle.Paths = new List<GraphicsPath>();
 					this.CurrentStyle.Paths.AddRange(state.GraphicsPaths.ToArray());
-					this.currentFont = state.apmi;
+					this.currentFont = state.Clipping;
 					this.CurrentStyle.Description = state.Description;
 					this.CurrentStyle.Offset = state.Offset;
-					this.CurrentStyle.IsStroked = state.apng;
+					this.CurrentStyle.IsStroked = state.IsStroked;
 					this.CurrentStyle.Weight = state.Weight;
 					this.CurrentStyle.IsVisible = state.IsVisible;
 					if (state.Label != null)
@@ -1081,13 +1089,13 @@ internal class ContentInterpreter
 					{
 						this.CurrentStyle.Label = null;
 					}
-					this.CurrentStyle.RenderMode = state.apmy;
+					this.CurrentStyle.RenderMode = state.RenderMode;
 					this.CurrentStyle.IsFilled = state.IsFilled;
-					this.CurrentStyle.FillAlpha = state.apms;
+					this.CurrentStyle.FillAlpha = state.FillAlpha;
 					this.CurrentStyle.StrokeAlpha = state.StrokeAlpha;
-					this.CurrentStyle.Cap = state.apnc;
-					this.CurrentStyle.DashPattern = state.apne;
-					this.CurrentStyle.Join = state.apnd;
+					this.CurrentStyle.Cap = state.Cap;
+					this.CurrentStyle.DashPattern = state.DashPattern;
+					this.CurrentStyle.Join = state.Join;
 					this.CurrentStyle.Tolerance = state.Tolerance;
 					this.CurrentStyle.Scale = (float)state.Scale;
 					this.CurrentStyle.FillColor = Color.FromArgb(state.FillColor.A, state.FillColor);
@@ -1097,10 +1105,10 @@ internal class ContentInterpreter
 					this.TextOptions.ZoomX = state.OffsetX;
 					this.TextOptions.ScaleY = state.OffsetY;
 					this.TextOptions.Reversed = true;
-					this.TextOptions.ScaleX = state.apmp;
-					this.TextOptions.Quality = state.apmm;
+					this.TextOptions.ScaleX = state.GradientScale;
+					this.TextOptions.Quality = state.Shear;
 					this.TextOptions.Rotation = state.Rotation;
-					this.TextOptions.Tolerance = state.apmo;
+					this.TextOptions.Tolerance = state.GradientTolerance;
 					this.TextOptions.Offset = state.ScaleX;
 					this.TextOptions.Smooth = state.IsEnabled;
 					this.stateStack.RemoveAt(this.stateStack.Count - 1);

@@ -31,7 +31,7 @@ internal partial class PageContentReader
         this.graphicsOperators.Add(ItemKind.SaveState);
         this.graphicsOperators.Add(ItemKind.RestoreState);
         this.graphicsOperators.Add(ItemKind.MiterLimit);
-        this.graphicsOperators.Add(ItemKind.TextRenderingMode);
+        this.graphicsOperators.Add(ItemKind.TextRenderMode);
         this.graphicsOperators.Add(ItemKind.HorizontalScaling);
         this.graphicsOperators.Add(ItemKind.FillColor);
         this.graphicsOperators.Add(ItemKind.FillColorN);
@@ -50,8 +50,8 @@ internal partial class PageContentReader
         this.graphicsOperators.Add(ItemKind.LineCap);
         this.graphicsOperators.Add(ItemKind.Rectangle);
         this.graphicsOperators.Add(ItemKind.CurveTo);
-        this.graphicsOperators.Add(ItemKind.CurveToInitial);
-        this.graphicsOperators.Add(ItemKind.CurveToFinal);
+        this.graphicsOperators.Add(ItemKind.CurveToV);
+        this.graphicsOperators.Add(ItemKind.CurveToY);
         this.graphicsOperators.Add(ItemKind.Fill);
         this.graphicsOperators.Add(ItemKind.FillEvenOdd);
         this.graphicsOperators.Add(ItemKind.FillStroke);
@@ -70,7 +70,7 @@ internal partial class PageContentReader
         this.graphicsOperators.Add(ItemKind.GlyphWidth);
         this.graphicsOperators.Add(ItemKind.GlyphWidthBounds);
         this.graphicsOperators.Add(ItemKind.Shading);
-        this.graphicsOperators.Add(ItemKind.SetFont);
+        this.graphicsOperators.Add(ItemKind.TextFont);
         this.graphicsOperators.Add(ItemKind.WordSpacing);
 
         this.offsetY = offsetY;
@@ -178,7 +178,7 @@ internal partial class PageContentReader
         foreach (DictionaryEntry dictionaryEntry in xObjects)
         {
             int index = PdfUtil.GetObjectNumber((string) dictionaryEntry.Value);
-            string name = PdfUtil.aotd((string) dictionaryEntry.Key);
+            string name = ((string) dictionaryEntry.Key).Trim();
             if (skipIndex > -1 && skipIndex == index)
                 continue;
             PdfDictionary entry = document.GetObject(index);
@@ -298,7 +298,7 @@ internal partial class PageContentReader
                 PdfDictionary stream = new PdfDictionary("<</ColorSpace " + spaceOut + ">>");
                 StreamObject streamObject = new StreamObject(0L, 0, stream, (byte[]) null);
                 string resolved = document.GetColorSpaceName(ref streamObject);
-                spaceOut = PdfUtil.aopr(spaceOut);
+                spaceOut = PdfUtil.StripArrayBrackets(spaceOut);
                 if (PdfUtil.StartsWithText(spaceOut, "/Sep") || resolved.Length == 0)
                     resolved = spaceOut;
                 if (!(key == resolved) || !(resolved == "/CSpg") && !(resolved == "/CSp"))
@@ -371,7 +371,7 @@ internal partial class PageContentReader
             }
             foreach (DictionaryEntry dictionaryEntry in tuple3)
             {
-                string fontKey = PdfUtil.aotd((string) dictionaryEntry.Key);
+                string fontKey = ((string) dictionaryEntry.Key).Trim();
                 if (PdfUtil.StartsWithText((string) dictionaryEntry.Value, "<<") && PdfUtil.EndsWithText((string) dictionaryEntry.Value, ">>"))
                 {
                     dictionary.Add(fontKey, new PdfFont(new StreamObject(0L, 0, new PdfDictionary((string) dictionaryEntry.Value), (byte[]) null), document, name)
@@ -382,7 +382,7 @@ internal partial class PageContentReader
                 else
                 {
                     ObjectRef tag;
-                    if (PdfUtil.aopf((string) dictionaryEntry.Value, out tag))
+                    if (PdfUtil.TryParseObjectRef((string) dictionaryEntry.Value, out tag))
                     {
                         PdfFont font;
                         if (document.ObjectCache.ContainsKey(tag))
@@ -489,12 +489,12 @@ internal partial class PageContentReader
                 if (panel.Dictionary == null)
                 {
                     str = PdfUtil.BytesToString(panel.Data);
-                    str = PdfUtil.aosz(str).Trim();
+                    str = PdfUtil.NormalizeSpaces(str).Trim();
                 }
                 else
                     str = panel.Dictionary["/ObjectAsArray"] == null ? "[" + str + "]" : panel.Dictionary["/ObjectAsArray"];
             }
-            foreach (PageContext context in PdfUtil.aouq(str, document))
+            foreach (PageContext context in ReadContentReferences(str, document))
             {
                 StreamObject panel1 = panel == null || panel.Generation != context.Location.Index ? document.GetStreamByNumber(context.Location.Index) : panel;
                 if (panel1.Data != null && panel1.Data.Length != 0)
@@ -544,9 +544,9 @@ internal partial class PageContentReader
 
         ContentInterpreter interpreter = new ContentInterpreter(ref document, this.contentName, fonts, this.rotation, this.pageWidth, this.pageHeight, this.offsetX, this.offsetY, this.left, this.bottom, this.right, this.top, this.zoomX, this.zoomY, extended);
         interpreter.PreserveTextMatrix = this.UseCachedState;
-        interpreter.apon = this.SkipImages;
-        interpreter.apoo = this.SkipMetrics;
-        interpreter.apob = this.useLayout;
+        interpreter.SkipImages = this.SkipImages;
+        interpreter.SkipMetrics = this.SkipMetrics;
+        interpreter.UseLayout = this.useLayout;
       
             if (matrix != null)
                 interpreter.SetCurrentMatrix(matrix);
@@ -736,7 +736,7 @@ internal partial class PageContentReader
                 {
                     hasInlineImage = false;
                     this.inlineImageCount += 1;
-                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.FileName + ".inlineimage" + this.inlineImageCount + ".", interpreter.apoc.apww(), interpreter.CurrentStyle.Clone());
+                    TextSegment imageSegment = new TextSegment(interpreter.GetCurrentMatrix().Clone(), this.inlineImage, document.FileName + ".inlineimage" + this.inlineImageCount + ".", interpreter.TextOptions.Clone(), interpreter.CurrentStyle.Clone());
                     imageSegment.Order = list.Count;
                     AddItem(list, imageSegment);
                     item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
@@ -755,7 +755,7 @@ internal partial class PageContentReader
                     }
                     else if (this.graphicsOperators.Contains(item.Kind))
                     {
-                        item.Label = PdfUtil.aosz(item.Label).Trim();
+                        item.Label = PdfUtil.NormalizeSpaces(item.Label).Trim();
                         try
                         {
                             TextSegment taggedSegment = interpreter.ProcessOperation(item, extended, includeGraphics);
@@ -826,7 +826,7 @@ internal partial class PageContentReader
                     }
                     else
                     {
-                        if (item.Kind != ItemKind.BeginText)
+                        if (item.Kind != ItemKind.BeginTextObject)
                         {
                             item = this.ReadNextOperator(ref stream, ref colorSpaceNames);
                             continue;
@@ -837,13 +837,13 @@ internal partial class PageContentReader
                         long position2 = stream.Position;
                         if (item != null && item.Label != null)
                         {
-                            item.Label = PdfUtil.aosz(item.Label).Trim();
+                            item.Label = PdfUtil.NormalizeSpaces(item.Label).Trim();
                         }
                         string actualText = "";
                         bool hasActualText = false;
                         double tabShift = 0d;
 
-                        while (item != null && item.Kind != ItemKind.EndText)
+                        while (item != null && item.Kind != ItemKind.EndTextObject)
                         {
                             if (item.Kind == ItemKind.InvokeXObject)
                             {
@@ -866,7 +866,7 @@ internal partial class PageContentReader
                                     {
                                         if (index.StartsWith(s + "/") || index.StartsWith(s + "["))
                                         {
-                                            string spaceOut = PdfUtil.aopr(index.Substring(s.Length));
+                                            string spaceOut = PdfUtil.StripArrayBrackets(index.Substring(s.Length));
                                             if (item.Kind == ItemKind.FillColorSpace)
                                             {
                                                 interpreter.CurrentStyle.ColorSpace = spaceOut;
@@ -955,17 +955,17 @@ internal partial class PageContentReader
                                     if (actualText == "" && hasActualText)
                                     {
                                         hasActualText = false;
-                                        interpreter.apok = interpreter.apok.Advance(-tabShift);
+                                        interpreter.lineMatrix = interpreter.lineMatrix.Advance(-tabShift);
                                         tabShift = 0d;
                                     }
                                     if (actualText != "" && dspaTextObj.Text.Length == actualText.Length)
                                     {
                                         if (dspaTextObj.Text == " " && actualText == "\t")
                                         {
-                                            if (dspaTextObj.Style.apwm != 0d)
+                                            if (dspaTextObj.Style.Offset != 0d)
                                             {
-                                                double shift = dspaTextObj.Style.apwm * dspaTextObj.Style.Quality / 100d;
-                                                interpreter.apok = interpreter.apok.Advance(shift);
+                                                double shift = dspaTextObj.Style.Offset * dspaTextObj.Style.Quality / 100d;
+                                                interpreter.lineMatrix = interpreter.lineMatrix.Advance(shift);
                                                 tabShift += shift;
                                             }
                                         }
@@ -987,7 +987,7 @@ internal partial class PageContentReader
 
                             if (item != null && item.Label != null)
                             {
-                                item.Label = PdfUtil.aotb(item.Label).Trim();
+                                item.Label = PdfUtil.NormalizeOperatorSpaces(item.Label).Trim();
                             }
                         }
 
@@ -1169,7 +1169,7 @@ internal partial class PageContentReader
             {
                 if (image.Comment.Trim() == str)
                 {
-                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.apoc.apww(), interpreter.CurrentStyle.Clone());
+                    TextSegment spaCall = new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), image.Generation, str, interpreter.TextOptions.Clone(), interpreter.CurrentStyle.Clone());
                     if (span != null)
                     {
                         for (int index = 0; index < span.Count; ++index)
@@ -1189,7 +1189,7 @@ internal partial class PageContentReader
                         if (PdfUtil.TryParseReference(image.Dictionary["/Mask"], out maskNumber))
                         {
                             StreamObject mask = document.GetStreamByNumber(maskNumber);
-                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.apoc.apww(), interpreter.CurrentStyle.Clone()));
+                            this.AddItem(segments, new TextSegment(interpreter.GetCurrentMatrix().Rotate(this.pageWidth, this.pageHeight, this.rotation), mask.Generation, "/Mask", interpreter.TextOptions.Clone(), interpreter.CurrentStyle.Clone()));
                             return;
                         }
                         else
@@ -1371,7 +1371,7 @@ internal partial class PageContentReader
                     }
                     else if (PdfUtil.EndsWithText(header, "BI") && (header.Length == 2 || header.Length > 2 && (char.IsWhiteSpace(header[header.Length - 2]) || char.IsControl(header[header.Length - 2]) || !char.IsLetterOrDigit(header[header.Length - 2]))))
                     {
-                        this.inlineImage = apik(ref stream, ref colorSpaceNames);
+                        this.inlineImage = ReadInlineImage(ref stream, ref colorSpaceNames);
                         this.hasInlineImage = true;
                         stringBuilder = new StringBuilder();
                         result = new CaptionText();
@@ -2007,6 +2007,108 @@ internal partial class PageContentReader
         }
         result.Label = stringBuilder.ToString().Trim();
         return result;
+    }
+
+    /// <summary>
+    /// The indirect references of a page's /Contents value ("4 0 R" or "[4 0 R 7 0 R]"), in their
+    /// order: each with its location (object number, generation), its text and the dictionary of
+    /// the object it points at.
+    /// </summary>
+    private static List<PageContext> ReadContentReferences(string text, PdfDocument document)
+    {
+        List<PageContext> contexts = new List<PageContext>();
+        if (text == null)
+        {
+            return contexts;
+        }
+        string[] parts = text.Split(new char[] { ' ', '\t', '\r', '\n', '\f', '\0', '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i + 2 < parts.Length; i++)
+        {
+            int objectNumber;
+            if (parts[i + 2] == "R" && PdfUtil.IsInteger(parts[i + 1]) && int.TryParse(parts[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out objectNumber))
+            {
+                PageContext context = new PageContext();
+                context.Location = new ObjectRef(objectNumber, PdfUtil.ParseInt(parts[i + 1]));
+                context.Text = parts[i] + " " + parts[i + 1] + " R";
+                context.Dictionary = document.GetObject(objectNumber);
+                contexts.Add(context);
+                i += 2;
+            }
+        }
+        return contexts;
+    }
+
+    /// <summary>
+    /// Reads an inline image whose BI was just read: the parameters up to ID become a dictionary
+    /// (a /CS or /ColorSpace that names a page colour space is replaced by that space, from
+    /// colorSpaceNames), the bytes after ID's one white-space byte up to the white space before EI
+    /// are its data, and the stream is left after EI. The object number is the position of the
+    /// image in the content, so that each inline image has its own.
+    /// </summary>
+    private StreamObject ReadInlineImage(ref MemoryStream stream, ref List<string> colorSpaceNames)
+    {
+        long start = stream.Position;
+        StringBuilder parameters = new StringBuilder();
+        int data = stream.ReadByte();
+        while (data != -1)
+        {
+            parameters.Append((char)data);
+            int length = parameters.Length;
+            if (length >= 2 && parameters[length - 2] == 'I' && parameters[length - 1] == 'D' && (length == 2 || !char.IsLetterOrDigit(parameters[length - 3])))
+            {
+                int next = stream.ReadByte();
+                if (next == -1 || next == 32 || next == 13 || next == 10 || next == 9 || next == 12 || next == 0)
+                {
+                    if (next == 13 && stream.ReadByte() != 10)
+                        stream.Seek(-1L, SeekOrigin.Current);
+                    parameters.Length -= 2;
+                    break;
+                }
+                stream.Seek(-1L, SeekOrigin.Current);
+            }
+            data = stream.ReadByte();
+        }
+
+        PdfDictionary dictionary = new PdfDictionary("<<" + parameters.ToString().Trim() + ">>");
+        foreach (string key in new string[] { "/CS", "/ColorSpace" })
+        {
+            string value = dictionary[key];
+            if (value == null || !PdfUtil.StartsWithChar(value, '/'))
+                continue;
+            foreach (string name in colorSpaceNames)
+            {
+                if (name.StartsWith(value + "/") || name.StartsWith(value + "["))
+                {
+                    dictionary[key] = PdfUtil.StripArrayBrackets(name.Substring(value.Length));
+                    break;
+                }
+            }
+        }
+
+        long position = stream.Position;
+        byte[] buffer = new byte[stream.Length - position];
+        int end = stream.Read(buffer, 0, buffer.Length);
+        int index = 0;
+        while (index < end)
+        {
+            bool before = index == 0 || IsWhiteSpaceByte(buffer[index - 1]);
+            bool after = index + 2 >= end || IsWhiteSpaceByte(buffer[index + 2]);
+            if (before && after && index + 1 < end && buffer[index] == (byte)'E' && buffer[index + 1] == (byte)'I')
+                break;
+            index++;
+        }
+        int dataEnd = index;
+        if (dataEnd > 0 && IsWhiteSpaceByte(buffer[dataEnd - 1]))
+            dataEnd--;
+        byte[] image = new byte[dataEnd];
+        Array.Copy(buffer, image, dataEnd);
+        stream.Position = position + Math.Min(index + 2, end);
+        return new StreamObject(start, 0, dictionary, image);
+    }
+
+    private static bool IsWhiteSpaceByte(byte value)
+    {
+        return value == 32 || value == 13 || value == 10 || value == 9 || value == 12 || value == 0;
     }
 
     public delegate TextSegment[] FormXObjectHandler(PageContentReader reader, PdfDictionary dictionary, int generation, ref PdfDocument document, ContentInterpreter interpreter);

@@ -723,6 +723,75 @@ internal static class PdfUtil
 	}
 
 	/// <summary>
+	/// Like NormalizeSpaces for the text of a content-stream operator, but the inside of a literal
+	/// string, "(...)" with its escapes, is kept as it is, so spaces the text shows stay.
+	/// </summary>
+	public static string NormalizeOperatorSpaces(string text)
+	{
+		StringBuilder builder = new StringBuilder(text.Length);
+		bool space = false;
+		int depth = 0;
+		bool escaped = false;
+		foreach (char c in text)
+		{
+			if (depth > 0)
+			{
+				builder.Append(c);
+				if (escaped)
+				{
+					escaped = false;
+				}
+				else if (c == '\\')
+				{
+					escaped = true;
+				}
+				else if (c == '(')
+				{
+					depth++;
+				}
+				else if (c == ')')
+				{
+					depth--;
+				}
+				continue;
+			}
+			if (char.IsWhiteSpace(c))
+			{
+				space = true;
+				continue;
+			}
+			if (space && builder.Length > 0)
+			{
+				builder.Append(' ');
+			}
+			space = false;
+			builder.Append(c);
+			if (c == '(')
+			{
+				depth = 1;
+			}
+		}
+		return builder.ToString();
+	}
+
+	/// <summary>
+	/// Reads an indirect reference ("12 0 R") as an ObjectRef of object number and generation.
+	/// False, and the reference (0, 0), for any other text.
+	/// </summary>
+	public static bool TryParseObjectRef(string text, out ObjectRef reference)
+	{
+		reference = new ObjectRef(0, 0);
+		int objectNumber;
+		if (!TryParseReference(text, out objectNumber))
+		{
+			return false;
+		}
+		string[] parts = text.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		reference = new ObjectRef(objectNumber, ParseInt(parts[1]));
+		return true;
+	}
+
+	/// <summary>
 	/// The bytes as text, one character for each byte. Null gives an empty string.
 	/// </summary>
 	public static string BytesToString(byte[] bytes)
