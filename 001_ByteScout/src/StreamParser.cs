@@ -13,7 +13,7 @@ internal sealed class StreamParser
 		}
 		internal set
 		{
-			content.Dictionary.bvfs(ResourceStrings.DecodeString("", 61815), new PdfNumber(value));
+			content.Dictionary.Set(ResourceStrings.DecodeString("", 61815), new PdfNumber(value));
 		}
 	}
 
@@ -25,7 +25,7 @@ internal sealed class StreamParser
 		}
 		internal set
 		{
-			content.Dictionary.bvfs(ResourceStrings.DecodeString("", 60651), new PdfNumber(value));
+			content.Dictionary.Set(ResourceStrings.DecodeString("", 60651), new PdfNumber(value));
 		}
 	}
 
@@ -37,7 +37,7 @@ internal sealed class StreamParser
 		}
 		internal set
 		{
-			content.Dictionary.bvfs(ResourceStrings.DecodeString("", 62212), new PdfNumber(value));
+			content.Dictionary.Set(ResourceStrings.DecodeString("", 62212), new PdfNumber(value));
 		}
 	}
 
@@ -87,7 +87,7 @@ internal sealed class StreamParser
 		}
 		else
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 	}
 
@@ -107,36 +107,36 @@ internal sealed class StreamParser
 		}
 		else
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 	}
 
 	private void ParseAiff(Stream input, PdfStream target)
 	{
 		byte[] buffer = new byte[4];
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 61817), new PdfName(ResourceStrings.DecodeString("", 60646)));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 61817), new PdfName(ResourceStrings.DecodeString("", 60646)));
 		input.Read(buffer, 0, buffer.Length);
 		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 58618))
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 		input.Position += 4L;
 		byte[] fieldBuffer = new byte[2];
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		ReverseBytes(fieldBuffer);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 60171), new PdfNumber(System.BitConverter.ToInt16(fieldBuffer, 0)));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 60171), new PdfNumber(System.BitConverter.ToInt16(fieldBuffer, 0)));
 		input.Position += 4L;
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		ReverseBytes(fieldBuffer);
 		int sampleSize = System.BitConverter.ToInt16(fieldBuffer, 0);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 62060), new PdfNumber(sampleSize));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 62060), new PdfNumber(sampleSize));
 		fieldBuffer = new byte[10];
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 59430), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 59430), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
 		input.Read(buffer, 0, buffer.Length);
 		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 58847))
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 		input.Read(buffer, 0, buffer.Length);
 		ReverseBytes(buffer);
@@ -160,7 +160,7 @@ internal sealed class StreamParser
 		input.Read(buffer, 0, buffer.Length);
 		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 60180))
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 		input.Read(buffer, 0, buffer.Length);
 		ReverseBytes(buffer);
@@ -171,33 +171,33 @@ internal sealed class StreamParser
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		ReverseBytes(fieldBuffer);
 		int channels = System.BitConverter.ToInt16(fieldBuffer, 0);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 61558), new PdfNumber(channels));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 61558), new PdfNumber(channels));
 		input.Position += 4L;
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
 		ReverseBytes(fieldBuffer);
 		int sampleSize = System.BitConverter.ToInt16(fieldBuffer, 0);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 62080), new PdfNumber(sampleSize));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 62080), new PdfNumber(sampleSize));
 		fieldBuffer = new byte[10];
 		input.Read(fieldBuffer, 0, fieldBuffer.Length);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 58924), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 58924), new PdfNumber((float)ByteConverter.FromExtendedFloat(fieldBuffer)));
 		input.Read(buffer, 0, buffer.Length);
 		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 57516) && channels >= 2)
 		{
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59045)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59045)));
 		}
 		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 61189))
 		{
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 60889)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 60889)));
 		}
 		if (AsciiHelper.ToAsciiString(buffer) == ResourceStrings.DecodeString("", 61493))
 		{
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59833)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 57346), new PdfName(ResourceStrings.DecodeString("", 59833)));
 		}
 		input.Position = chunkEnd;
 		input.Read(buffer, 0, buffer.Length);
 		if (AsciiHelper.ToAsciiString(buffer) != ResourceStrings.DecodeString("", 62296))
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 		input.Read(buffer, 0, buffer.Length);
 		ReverseBytes(buffer);
@@ -224,20 +224,20 @@ internal sealed class StreamParser
 		switch (encoding)
 		{
 		case 0:
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 57366)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 57366)));
 			break;
 		case 1:
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 59988)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 59988)));
 			break;
 		case 27:
-			target.Dictionary.bvfs(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 62799)));
+			target.Dictionary.Set(ResourceStrings.DecodeString("", 63477), new PdfName(ResourceStrings.DecodeString("", 62799)));
 			break;
 		}
 		input.Read(buffer, 0, buffer.Length);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 57518), new PdfNumber(System.BitConverter.ToInt32(buffer, 0)));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 57518), new PdfNumber(System.BitConverter.ToInt32(buffer, 0)));
 		input.Read(buffer, 0, buffer.Length);
 		int channels = System.BitConverter.ToInt32(buffer, 0);
-		target.Dictionary.bvfs(ResourceStrings.DecodeString("", 61356), new PdfNumber(channels));
+		target.Dictionary.Set(ResourceStrings.DecodeString("", 61356), new PdfNumber(channels));
 		target.GetContentStream().SetLength(input.Length);
 		input.Read(target.GetContentStream().GetBuffer(), 0, target.GetContentStream().GetBuffer().Length);
 	}
@@ -260,25 +260,25 @@ internal sealed class StreamParser
 				input.Read(buffer, 0, buffer.Length);
 				short formatTag = System.BitConverter.ToInt16(buffer, 0);
 				int channels = System.BitConverter.ToInt16(buffer, 2);
-				target.Dictionary.bvfs(ResourceStrings.DecodeString("", 60277), new PdfNumber(channels));
+				target.Dictionary.Set(ResourceStrings.DecodeString("", 60277), new PdfNumber(channels));
 				input.Read(buffer, 0, buffer.Length);
-				target.Dictionary.bvfs(ResourceStrings.DecodeString("", 61468), new PdfNumber(System.BitConverter.ToInt32(buffer, 0)));
+				target.Dictionary.Set(ResourceStrings.DecodeString("", 61468), new PdfNumber(System.BitConverter.ToInt32(buffer, 0)));
 				input.Read(buffer, 0, buffer.Length);
 				input.Read(buffer, 0, buffer.Length);
 				bitsPerSample = System.BitConverter.ToInt16(buffer, 2);
-				target.Dictionary.bvfs(ResourceStrings.DecodeString("", 62185), new PdfNumber(bitsPerSample));
+				target.Dictionary.Set(ResourceStrings.DecodeString("", 62185), new PdfNumber(bitsPerSample));
 				switch (formatTag)
 				{
 				case 6:
-					target.Dictionary.bvfs(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 61282)));
+					target.Dictionary.Set(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 61282)));
 					break;
 				case 7:
-					target.Dictionary.bvfs(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 58961)));
+					target.Dictionary.Set(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 58961)));
 					break;
 				case 1:
 					if (channels >= 2)
 					{
-						target.Dictionary.bvfs(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 58324)));
+						target.Dictionary.Set(ResourceStrings.DecodeString("", 59532), new PdfName(ResourceStrings.DecodeString("", 58324)));
 					}
 					break;
 				}
@@ -315,7 +315,7 @@ internal sealed class StreamParser
 		}
 		if (count != 2)
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 	}
 
@@ -323,7 +323,7 @@ internal sealed class StreamParser
 	{
 		if (size < 0 || size > input.Length)
 		{
-			throw new InvalidFormatException();
+			throw new UnsupportedFormatException();
 		}
 	}
 
