@@ -22,7 +22,7 @@ internal partial class BlockLayout : IDisposable
         if (Columns.Count == 1) return;
         switch (RenderMode)
         {
-            case RotateMode.DontShrink:
+            case RotateMode.GroupByRows:
                 // Repeats full passes until one pass moves nothing; removing rows can make new
                 // neighbour pairs mergeable.
                 for (int i = 0; i < int.MaxValue; i++)
@@ -118,7 +118,7 @@ internal partial class BlockLayout : IDisposable
                     if (!shifted) break;
                 }
                 break;
-            case RotateMode.ShrinkBottomUp:
+            case RotateMode.JoinOrphanedRows:
                 // Works one column at a time; any change in a pass triggers removal of empty rows
                 // and another pass.
                 for (int i = 0; i < int.MaxValue; i++)
@@ -214,7 +214,7 @@ internal partial class BlockLayout : IDisposable
                     if (!changed) break;
                 }
                 break;
-            case RotateMode.ShrinkBottomDown:
+            case RotateMode.JoinTextLinesIntoParagraphs:
                 // Single pass: a run of mergeable rows is joined onto the first row of that run
                 // (deleteIndex), and joined rows are marked IsSorted and removed at the end.
                 List<bool> canEquals2 = new List<bool>();
@@ -793,7 +793,7 @@ internal partial class BlockLayout : IDisposable
                     var ga = match.GetSpaceCount(prevMatch, GapFactor);
 
                     bool donotjoins = CanJoin(match, prevMatch)
-                                      && !PdfUtil.HasEdgeChar(prevMatch.Text, '.', true);
+                                      && !PdfUtil.EndsWithChar(prevMatch.Text, '.', true);
                     string moe = "";
                     string foundPrev = sb.ToString();
                     // if found value is substring

@@ -650,9 +650,9 @@ internal partial class BlockLayout : IDisposable
 	{
 		#region Elements
 
-		// For FieldKind Code4, or when the document is a raster image, the content stream is not
+		// For TextFromImagesOnly, or when the document is a raster image, the content stream is not
 		// parsed and the list is reset to empty.
-		if (FieldKind == ErrorCode2.Code4 || Document.ImageMode == Toggle.Enabled)
+		if (FieldKind == ErrorCode2.TextFromImagesOnly || Document.ImageMode == Toggle.Enabled)
 		{
 			if (currentItems != null)
 			{
@@ -672,16 +672,16 @@ internal partial class BlockLayout : IDisposable
 			flagC = includeVectors;
 			// These modes pass false for the fourth ParseContent argument, so a page handled by
 			// recognition is not parsed for the full element set.
-			bool textOnly = GroupMode != Interpolation.Linear || FieldKind == ErrorCode2.Code1 ||
-				FieldKind == ErrorCode2.Code8 || FieldKind == ErrorCode2.Code9 || FieldKind ==
-				ErrorCode2.Code2 || FieldKind == ErrorCode2.Code3 || FieldKind == ErrorCode2.Code10 ||
-				FieldKind == ErrorCode2.Code11;
+			bool textOnly = GroupMode != Interpolation.None || FieldKind == ErrorCode2.Auto ||
+				FieldKind == ErrorCode2.TextFromImagesAndFonts || FieldKind == ErrorCode2.TextFromImagesAndRepairedFonts || FieldKind ==
+				ErrorCode2.AutoRepairFonts || FieldKind == ErrorCode2.Forced || FieldKind == ErrorCode2.TextFromImagesAndVectorsAndFonts ||
+				FieldKind == ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts;
 			currentItems = reader.ParseContent(ref PageDictionary, ref Document, true, !(textOnly), new PageContentReader.FormXObjectHandler(HandleFormXObject), interpreter);
 
 			// In these modes, non-text segments that are neither floating nor flagged aprr are
 			// dropped. The loop runs backwards so RemoveAt does not shift indices still to be
 			// visited.
-			if (FieldKind == ErrorCode2.Code3 || FieldKind == ErrorCode2.Code10 || FieldKind == ErrorCode2.Code5 || FieldKind == ErrorCode2.Code7 || FieldKind == ErrorCode2.Code8 || FieldKind == ErrorCode2.Code9)
+			if (FieldKind == ErrorCode2.Forced || FieldKind == ErrorCode2.TextFromImagesAndVectorsAndFonts || FieldKind == ErrorCode2.TextFromVectorsOnly || FieldKind == ErrorCode2.TextFromRepairedFontsOnly || FieldKind == ErrorCode2.TextFromImagesAndFonts || FieldKind == ErrorCode2.TextFromImagesAndRepairedFonts)
 			{
 				for (int i = currentItems.Count - 1; i >= 0; i--)
 				{
@@ -761,9 +761,9 @@ internal partial class BlockLayout : IDisposable
 				options.PageSegmentationMode = Delimiter;
 				// An empty region list is created only for the modes that read it back after
 				// recognition. A null list means the pipeline has nowhere to report regions.
-				if (HasGroup && GroupMode != Interpolation.Linear)
+				if (HasGroup && GroupMode != Interpolation.None)
 				{
-					if (CheckObstacles && GroupMode != Interpolation.Cubic)
+					if (CheckObstacles && GroupMode != Interpolation.Fixed)
 					{
 						options.PrimaryRegions = new List<BoundingBox>();
 					}
@@ -777,9 +777,9 @@ internal partial class BlockLayout : IDisposable
 				MeasuredWidth = recognizedWidth;
 				if (IsFieldVisible)
 					MeasuredLength = options.Rotation;
-				if (HasGroup && GroupMode != Interpolation.Linear)
+				if (HasGroup && GroupMode != Interpolation.None)
 				{
-					if (CheckObstacles && GroupMode != Interpolation.Cubic)
+					if (CheckObstacles && GroupMode != Interpolation.Fixed)
 					{
 						OpenMarkers = options.PrimaryRegions;
 					}

@@ -274,7 +274,7 @@ internal partial class BlockLayout : IDisposable
         PdfDictionary appearance = null;
         // /AP and /N may be inline dictionaries or indirect references, and each is resolved
         // either by parsing it in place or by looking up its object number.
-        if (PdfUtil.aouf(item))
+        if (PdfUtil.IsDictionary(item))
         {
             appearance = new PdfDictionary(item);
         }
@@ -289,7 +289,7 @@ internal partial class BlockLayout : IDisposable
             return null;
         }
 
-        if (PdfUtil.aouf(item))
+        if (PdfUtil.IsDictionary(item))
         {
             appearance = new PdfDictionary(item);
         }
@@ -321,7 +321,7 @@ internal partial class BlockLayout : IDisposable
             boundingBoxText = this.Document.ResolveIndirect(boundingBoxText).Trim();
         }
 
-        boundingBoxText = PdfUtil.aopr(boundingBoxText);
+        boundingBoxText = PdfUtil.StripArrayBrackets(boundingBoxText);
         string[] boundingBox = boundingBoxText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         // This is the identity matrix, [1 0 0 1 0 0], used when the form has no /Matrix. The
         // substring call strips the surrounding brackets.
@@ -641,14 +641,14 @@ internal partial class BlockLayout : IDisposable
             if (!string.IsNullOrEmpty(optionsText))
             {
                 optionsText = this.Document.ResolveIndirect(optionsText);
-                options = PdfUtil.aopx(optionsText);
+                options = PdfUtil.ParseOptionArray(optionsText);
             }
 
             string indicesText = widget["/I"];
             if (!string.IsNullOrEmpty(indicesText))
             {
                 indicesText = this.Document.ResolveIndirect(indicesText);
-                selectedIndices = PdfUtil.aopv(indicesText);
+                selectedIndices = PdfUtil.ParseIntArray(indicesText);
             }
         }
 
@@ -679,7 +679,7 @@ internal partial class BlockLayout : IDisposable
         string fontRef = "";
         // Fonts are looked up in the widget /DR first, then in the document-level dictionary. If
         // /DA names no font in /DR, the first /DR font is used.
-        if (PdfUtil.aouf(resourcesText))
+        if (PdfUtil.IsDictionary(resourcesText))
         {
             var resources = new PdfDictionary(resourcesText);
             if (resources.Count > 0 && resources.ContainsKey("/Font"))
@@ -954,7 +954,7 @@ internal partial class BlockLayout : IDisposable
         if (this.AppendMode == Sampling.Incremental)
         {
             var rectangle = new RectangleF((float)this.boundsLeft, (float)this.boundsTop, (float)(this.boundsRight - this.boundsLeft),
-                (float)(this.aqin - this.boundsTop));
+                (float)(this.boundsBottom - this.boundsTop));
             rectangle.Inflate(1f, 1f);
             var rectangle2 = new RectangleF((float)this.ClipLeft, (float)this.ClipTop, (float)(this.ClipRight - this.ClipLeft),
                 (float)(this.ClipBottom - this.ClipTop));
@@ -966,14 +966,14 @@ internal partial class BlockLayout : IDisposable
             this.boundsLeft = this.ClipLeft;
             this.boundsRight = this.ClipRight;
             this.boundsTop = this.ClipTop;
-            this.aqin = this.ClipBottom;
+            this.boundsBottom = this.ClipBottom;
         }
         else
         {
             this.boundsLeft = this.ClipLeft;
             this.boundsRight = this.ClipRight;
             this.boundsTop = this.ClipTop;
-            this.aqin = this.ClipBottom;
+            this.boundsBottom = this.ClipBottom;
         }
     }
 
@@ -1012,7 +1012,7 @@ internal partial class BlockLayout : IDisposable
             }
             else
             {
-                bool grouped = this.GroupMode == Interpolation.Linear;
+                bool grouped = this.GroupMode == Interpolation.None;
                 list = reader.ParseContent(ref this.PageDictionary,
                     ref this.Document, true, grouped, new PageContentReader.FormXObjectHandler(HandleFormXObject), null);
             }
@@ -1041,8 +1041,8 @@ internal partial class BlockLayout : IDisposable
         }
 
         string text = stringBuilder.ToString().Trim();
-        text = PdfUtil.aopq(text);
-        text = PdfUtil.aoul(text);
+        text = PdfUtil.CleanText(text);
+        text = PdfUtil.CompressWhitespace(text);
 
         this.IsCountEnabled = (text.Length < this.charSpacing);
     }

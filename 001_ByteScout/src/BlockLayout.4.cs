@@ -53,7 +53,7 @@ internal partial class BlockLayout : IDisposable
 
         if (!SkipAnalysis)
         {
-            if ((PreserveOrder && GroupMode != Interpolation.a) || (!PreserveOrder && RenderMode != RotateMode.a) || IsTrimming || IsMerging)
+            if ((PreserveOrder && GroupMode != Interpolation.None) || (!PreserveOrder && RenderMode != RotateMode.None) || IsTrimming || IsMerging)
             {
                 BuildBands(false, lst_all);
             }
@@ -425,7 +425,7 @@ internal partial class BlockLayout : IDisposable
                         // measure and more than 50% by the other. A box with a Tag hides it only
                         // when the tag's first element (an order number) is not below the piece's
                         // own order, so a cover drawn earlier than the text leaves it visible.
-                        if (PdfUtil.aork(xxx, sss) > 95 && PdfUtil.aorl(xxx, sss) > 50)
+                        if (PdfUtil.CoveredPercent(xxx, sss) > 95 && PdfUtil.CoveredHeightPercent(xxx, sss) > 50)
                         {
                             if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= oix[i])
                             {
@@ -638,7 +638,7 @@ internal partial class BlockLayout : IDisposable
 
         if (!SkipAnalysis)
         {
-            if ((PreserveOrder && GroupMode != Interpolation.a) || (!PreserveOrder && RenderMode != RotateMode.a) || IsTrimming || IsMerging)
+            if ((PreserveOrder && GroupMode != Interpolation.None) || (!PreserveOrder && RenderMode != RotateMode.None) || IsTrimming || IsMerging)
             {
                 BuildBands(false, lst_all);
             }
@@ -918,7 +918,7 @@ internal partial class BlockLayout : IDisposable
                         {
                             BoundingBox fit = src[j];
                             RectangleF sss = fit.AsRectangleF;
-                            if (PdfUtil.aork(xxx, sss) > 95 && PdfUtil.aorl(xxx, sss) > 50)
+                            if (PdfUtil.CoveredPercent(xxx, sss) > 95 && PdfUtil.CoveredHeightPercent(xxx, sss) > 50)
                             {
                                 if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= oix[i])
                                 {
@@ -1040,19 +1040,19 @@ internal partial class BlockLayout : IDisposable
         {
             case ErrorCode2.None:
                 return false;
-            case ErrorCode2.b:
-            case ErrorCode2.i:
-            case ErrorCode2.g:
-            case ErrorCode2.h:
-            case ErrorCode2.f:
-            case ErrorCode2.k:
+            case ErrorCode2.TextFromImagesOnly:
+            case ErrorCode2.TextFromImagesAndVectorsOnly:
+            case ErrorCode2.TextFromImagesAndFonts:
+            case ErrorCode2.TextFromImagesAndRepairedFonts:
+            case ErrorCode2.TextFromImagesAndVectorsAndFonts:
+            case ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts:
                 ExtractFieldText();
                 if (ItemCount <= 0 && Document.ImageMode != Toggle.Enabled)
                 {
                     return false;
                 }
                 return pendingItems != null ? HasGeometryChanged() : true;
-            case ErrorCode2.a:
+            case ErrorCode2.Auto:
                 ExtractFieldText();
                 if (CanCount)
                 {
@@ -1066,7 +1066,7 @@ internal partial class BlockLayout : IDisposable
 
     /// <summary>
     /// In Sampling.a mode, a change means the clip no longer fits inside the bounds grown by 1
-    /// unit. Other modes require each edge to match within PdfUtil.aouy's tolerance. A change in
+    /// unit. Other modes require each edge to match within PdfUtil.AreClose's tolerance. A change in
     /// kind, angle, caption, label or visibility also counts.
     /// </summary>
     private bool HasGeometryChanged()
@@ -1074,7 +1074,7 @@ internal partial class BlockLayout : IDisposable
         bool flag = false;
         switch (AppendMode)
         {
-            case Sampling.a:
+            case Sampling.Incremental:
                 {
                     var l = new RectangleF((float) this.boundsLeft, (float) this.boundsTop, (float) (this.boundsRight - this.boundsLeft),
                         (float) (this.boundsBottom - this.boundsTop));
@@ -1085,7 +1085,7 @@ internal partial class BlockLayout : IDisposable
                 }
             default:
                 {
-                    flag = !PdfUtil.aouy(this.ClipLeft, this.boundsLeft) || !PdfUtil.aouy(this.ClipRight, this.boundsRight) || !PdfUtil.aouy(this.ClipTop, this.boundsTop) || !PdfUtil.aouy(this.ClipBottom, this.boundsBottom);
+                    flag = !PdfUtil.AreClose(this.ClipLeft, this.boundsLeft) || !PdfUtil.AreClose(this.ClipRight, this.boundsRight) || !PdfUtil.AreClose(this.ClipTop, this.boundsTop) || !PdfUtil.AreClose(this.ClipBottom, this.boundsBottom);
                     break;
                 }
         }
@@ -1264,9 +1264,9 @@ internal partial class BlockLayout : IDisposable
         }
         if (item != null)
         {
-            // The kept remainder is passed through PdfUtil.aouj before it is added. Pieces split
+            // The kept remainder is passed through PdfUtil.CleanText before it is added. Pieces split
             // off above are not.
-            item.Text = PdfUtil.aouj(item.Text);
+            item.Text = PdfUtil.CleanText(item.Text);
             list.Add(item);
         }
         return list;

@@ -666,7 +666,7 @@ partial class BlockLayout : IDisposable
             result = false;
         }
 
-        if (result && (AlwaysMatch || GroupMode == Interpolation.Background || GroupMode == Interpolation.Foreground || GroupMode == Interpolation.Ignore))
+        if (result && (AlwaysMatch || GroupMode == Interpolation.Grouped || GroupMode == Interpolation.GroupedRows || GroupMode == Interpolation.Custom))
         {
             if (OverlapsObstacle(previous, current))
             {

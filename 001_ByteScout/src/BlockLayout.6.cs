@@ -102,10 +102,10 @@ internal partial class BlockLayout : IDisposable
                 ComputeGlyphBounds(segment.StartMatrix, out bounds[0], out bounds[1], out bounds[2], out bounds[3], false);
                 BoundingBox cellBox = new BoundingBox();
                 cellBox.Layer = segment;
-                cellBox.Top = PdfUtil.RoundCoordinate(bounds[0]);
-                cellBox.Left = PdfUtil.RoundCoordinate(bounds[1]);
-                cellBox.Right = PdfUtil.RoundCoordinate(bounds[1] + bounds[2]);
-                cellBox.Bottom = PdfUtil.RoundCoordinate(bounds[0] + bounds[3]);
+                cellBox.Top = PdfUtil.RoundValue(bounds[0]);
+                cellBox.Left = PdfUtil.RoundValue(bounds[1]);
+                cellBox.Right = PdfUtil.RoundValue(bounds[1] + bounds[2]);
+                cellBox.Bottom = PdfUtil.RoundValue(bounds[0] + bounds[3]);
                 // The placeholder name is the document name, then ".page", the context id,
                 // ".image", the count, ".", and the image type name.
                 segment.Text = string.Concat(new string[]
@@ -445,7 +445,7 @@ internal partial class BlockLayout : IDisposable
             {
                 CellRenderItem other = sorted[position];
                 if (Sign2.Negative == PdfUtil.CompareWithTolerance(item.SourceBox.Top, other.SourceBox.Bottom, OffsetY * 0.01)
-                    || PdfUtil.Truncate(item.SourceBox.Top) == PdfUtil.Truncate(other.SourceBox.Bottom))
+                    || Math.Truncate(item.SourceBox.Top) == Math.Truncate(other.SourceBox.Bottom))
                 {
                     position++;
                 }
@@ -535,8 +535,8 @@ internal partial class BlockLayout : IDisposable
             graphics.Clear(Color.White);
             // Zoom is set to the pixel width, so the renderer fits the page to the bitmap.
             renderer.Zoom = width;
-            renderer.RulesB = WriteMode.Append;
-            renderer.RulesC = WriteMode.Append;
+            renderer.RulesB = WriteMode.HighQuality;
+            renderer.RulesC = WriteMode.HighQuality;
             renderer.FieldKind = ErrorCode2.None;
             renderer.RenderPage(ref graphics, ref bitmap);
             bitmap.SetResolution(dpi, dpi);

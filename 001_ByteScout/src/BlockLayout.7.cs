@@ -644,7 +644,7 @@ internal partial class BlockLayout : IDisposable
 					clippedText = current.FormatControlText(clippedText);
 
 				if (useCompression)
-					clippedText = PdfUtil.CompressText(clippedText);
+					clippedText = PdfUtil.CompressWhitespace(clippedText);
 
 				int spaceCount = current.GetSpaceCount(previous, GapFactor);
 				bool overlaps = current.OverlapsWith(previous);
@@ -679,7 +679,7 @@ internal partial class BlockLayout : IDisposable
 				}
 
 				if (useCompression && !current.IsControl)
-					segmentText = PdfUtil.CompressText(segmentText);
+					segmentText = PdfUtil.CompressWhitespace(segmentText);
 
 				int spaceCount = current.GetSpaceCount(previous, GapFactor);
 				bool overlaps = current.OverlapsWith(previous);

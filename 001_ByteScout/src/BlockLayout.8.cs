@@ -434,10 +434,10 @@ internal partial class BlockLayout : IDisposable
         bool flag = PdfUtil.TryParseReference(a, out num);
         if (flag)
         {
-            string text = this.Document.GetStreamByNumber(num).Data;
+            string text = PdfUtil.BytesToString(this.Document.GetStreamByNumber(num).Data);
             // An indirect reference is replaced by the trimmed text of the object it points to
             // before the numbers are parsed.
-            text = PdfUtil.aoqq(text).Trim();
+            text = text.Trim();
             a = text;
         }
         double[] array = PdfUtil.ParseDoubleArray(a);
@@ -661,12 +661,12 @@ internal partial class BlockLayout : IDisposable
                 {
                     if (array.Length != 0)
                     {
-                        // Segments drawn under a clip path are skipped when PdfUtil.aorn gives a
+                        // Segments drawn under a clip path are skipped when PdfUtil.CoveredPercent gives a
                         // value under 1.0 for their bounds against any clip path.
                         if (dbd.Scheme.Paths.Count > 0)
                         {
                             bool flag = false;
-                            BoundingBox cxm = PdfUtil.aovw(array);
+                            BoundingBox cxm = PdfUtil.UnionBounds(array);
                             // Boxes are at least 0.1 in each direction so zero-thickness lines
                             // still have an area for containment and merging.
                             if (cxm.Height < 0.10000000149011612)
@@ -695,7 +695,7 @@ internal partial class BlockLayout : IDisposable
                             bool flag2 = false;
                             // In the grid and table modes, rules lying inside an image's bounds
                             // grown by 0.5 are ignored as part of the image.
-                            if (this.FieldKind == ErrorCode2.Grid || this.FieldKind == ErrorCode2.GridRows || this.FieldKind == ErrorCode2.GridColumns || this.FieldKind == ErrorCode2.TableRows || this.FieldKind == ErrorCode2.TableColumns || this.FieldKind == ErrorCode2.GridCells)
+                            if (this.FieldKind == ErrorCode2.TextFromImagesOnly || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsOnly || this.FieldKind == ErrorCode2.TextFromImagesAndFonts || this.FieldKind == ErrorCode2.TextFromImagesAndRepairedFonts || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsAndFonts || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts)
                             {
                                 foreach (TextSegment dbd2 in b)
                                 {
@@ -746,7 +746,7 @@ internal partial class BlockLayout : IDisposable
                                         this.Stamps.Add(cxm2);
                                     }
                                 }
-                                if (cxm2.Height > num2 && this.GroupMode != Interpolation.ColumnsOnly)
+                                if (cxm2.Height > num2 && this.GroupMode != Interpolation.Fixed)
                                 {
                                     // A box at least half the page wide becomes two 1-unit
                                     // vertical lines at its left and right edges instead of one

@@ -59,7 +59,7 @@ internal partial class BlockLayout : System.IDisposable
 
 	protected bool IsCountEnabled;
 
-	internal const ScaleQuality defaultTextMode = ScaleQuality.Normal;
+	internal const ScaleQuality defaultTextMode = ScaleQuality.Intersecting;
 
 	internal const RotateMode defaultKind = RotateMode.None;
 
@@ -143,7 +143,7 @@ internal partial class BlockLayout : System.IDisposable
 
 	internal Interpolation GroupMode;
 
-	internal const Endian defaultRenderMode = Endian.Little;
+	internal const Endian defaultRenderMode = Endian.Left;
 
 	internal Endian SnapMode;
 
@@ -533,7 +533,7 @@ internal partial class BlockLayout : System.IDisposable
 				int reference;
 				if (PdfUtil.TryParseReference(PageDictionary["/Rotate"], out reference))
 				{
-					a7 = PdfUtil.NormalizeText(b.GetStreamByNumber(reference).Data).Trim();
+					a7 = PdfUtil.BytesToString(b.GetStreamByNumber(reference).Data).Trim();
 				}
 				else
 				{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 
@@ -373,4 +374,80 @@ class BoundingBox : IComparable
       this.coordinates[0] = other.Left;
       this.coordinates[2] = other.Right;
    }
+}
+
+/// <summary>
+/// The text layout's helpers for boxes (the rest are in PdfUtil.Layout.cs); they stand here
+/// because they join the build with BoundingBox.
+/// </summary>
+internal static partial class PdfUtil
+{
+	/// <summary>
+	/// How much of the first box's width lies across the second box's width, in percent.
+	/// </summary>
+	public static double HorizontalOverlap(BoundingBox box, BoundingBox other)
+	{
+		return RangeOverlap(box.Left, box.Right, other.Left, other.Right, false);
+	}
+
+	/// <summary>
+	/// How much of the first box's area lies inside the second box, in percent.
+	/// </summary>
+	public static double OverlapPercent(BoundingBox box, BoundingBox other)
+	{
+		return CoveredPercent(box.AsRectangleF, other.AsRectangleF);
+	}
+
+	/// <summary>
+	/// The smallest box that holds all the rectangles (an empty box for none).
+	/// </summary>
+	public static BoundingBox UnionBounds(RectangleF[] areas)
+	{
+		if (areas.Length == 0)
+		{
+			return new BoundingBox();
+		}
+		BoundingBox bounds = new BoundingBox(areas[0]);
+		for (int i = 1; i < areas.Length; i++)
+		{
+			bounds = bounds.Union(new BoundingBox(areas[i]));
+		}
+		return bounds;
+	}
+
+	/// <summary>
+	/// The smallest box that holds all the boxes (an empty box for none). The result is a new box
+	/// with the first box's tag and style.
+	/// </summary>
+	public static BoundingBox GetBounds(List<BoundingBox> boxes)
+	{
+		if (boxes.Count == 0)
+		{
+			return new BoundingBox();
+		}
+		BoundingBox bounds = boxes[0].Clone();
+		for (int i = 1; i < boxes.Count; i++)
+		{
+			bounds = boxes[i].Union(bounds);
+		}
+		return bounds;
+	}
+
+	/// <summary>
+	/// The smallest box that holds every box of every group (an empty box for none).
+	/// </summary>
+	public static BoundingBox GetEnvelope(List<List<BoundingBox>> groups)
+	{
+		BoundingBox envelope = null;
+		foreach (List<BoundingBox> group in groups)
+		{
+			if (group.Count == 0)
+			{
+				continue;
+			}
+			BoundingBox bounds = GetBounds(group);
+			envelope = envelope == null ? bounds : bounds.Union(envelope);
+		}
+		return envelope ?? new BoundingBox();
+	}
 }

@@ -1,7 +1,11 @@
+/// <summary>
+/// The direction in which a table cell spreads over its neighbours (None, Forward, Backward);
+/// Flate is the layout's default constant.
+/// </summary>
 internal enum CompressionType
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	None,
+	Forward,
+	Backward,
+	Flate
 }

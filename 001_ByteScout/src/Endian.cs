@@ -1,6 +1,10 @@
+/// <summary>
+/// Which text edges mark a column (BlockLayout.SnapMode, from the extractor's
+/// ColumnDetectionByTextAlignment).
+/// </summary>
 internal enum Endian
 {
-	Option0,
-	Option1,
-	Option2
+	Left,
+	Right,
+	Both
 }

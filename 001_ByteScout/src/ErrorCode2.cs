@@ -1,15 +1,20 @@
+/// <summary>
+/// The layout's OCR mode (BlockLayout.FieldKind, set from the extractor's OCRMode, with
+/// AutoRepairFonts passed as Auto). None leaves the page to its content stream; the modes that read
+/// text from images recognise the page image when it holds images.
+/// </summary>
 internal enum ErrorCode2
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3,
-	Option4,
-	Option5,
-	Option6,
-	Option7,
-	Option8,
-	Option9,
-	Option10,
-	Option11
+	None,
+	Auto,
+	AutoRepairFonts,
+	Forced,
+	TextFromImagesOnly,
+	TextFromVectorsOnly,
+	TextFromImagesAndVectorsOnly,
+	TextFromRepairedFontsOnly,
+	TextFromImagesAndFonts,
+	TextFromImagesAndRepairedFonts,
+	TextFromImagesAndVectorsAndFonts,
+	TextFromImagesAndVectorsAndRepairedFonts
 }

@@ -650,9 +650,9 @@ You can download it from https://github.com/bytescout/ocrdata");
                 graphics.Clear(Color.White);
                 
                 renderer.Zoom = width;
-                renderer.RulesA = WriteMode.DCT;
-                renderer.RulesB = WriteMode.DCT;
-                renderer.RulesC = WriteMode.DCT;
+                renderer.RulesA = WriteMode.HighQuality;
+                renderer.RulesB = WriteMode.HighQuality;
+                renderer.RulesC = WriteMode.HighQuality;
 
                 // Each listed Orientation value selects whether images, soft masks and blend modes
                 // are drawn. Any other value keeps the renderer's own settings.
@@ -717,7 +717,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                     renderer.HasBlendMode = true;
                 }
                 
-                renderer.FieldKind = ErrorCode2.Flat;
+                renderer.FieldKind = ErrorCode2.None;
                 renderer.Gravity = Gravity.Bicubic1;
                 
                 // draws the image to the specified Graphics

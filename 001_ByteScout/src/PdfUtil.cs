@@ -11,7 +11,7 @@ using System.Text;
 /// conversions and comparisons with a tolerance. Numbers are read with the invariant culture, as
 /// PDF writes them; text that is not a number reads as 0.
 /// </summary>
-internal static class PdfUtil
+internal static partial class PdfUtil
 {
 	/// <summary>
 	/// The file formats a page element's image can be saved in; the names are the file

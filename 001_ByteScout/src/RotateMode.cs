@@ -1,7 +1,10 @@
+/// <summary>
+/// How the layout joins its rows (BlockLayout.RenderMode, from the extractor's LineGroupingMode).
+/// </summary>
 internal enum RotateMode
 {
-	Option0,
-	Option1,
-	Option2,
-	Option3
+	None,
+	GroupByRows,
+	JoinOrphanedRows,
+	JoinTextLinesIntoParagraphs
 }

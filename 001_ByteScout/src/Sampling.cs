@@ -1,5 +1,10 @@
+/// <summary>
+/// How recognised text is cached (BlockLayout.AppendMode, from the extractor's OCRCacheMode): None
+/// recognises the whole page again when the area changes; Incremental keeps the recognised area while
+/// the new one lies inside it.
+/// </summary>
 internal enum Sampling
 {
-	Option0,
-	Option1
+	None,
+	Incremental
 }

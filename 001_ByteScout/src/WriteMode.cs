@@ -1,5 +1,9 @@
+/// <summary>
+/// Rendering quality of text, vectors and images (the page renderer's RulesA/B/C, from
+/// GraphicsTransformationQuality).
+/// </summary>
 internal enum WriteMode
 {
-	Option0,
-	Option1
+	HighQuality,
+	HighSpeed
 }
