@@ -1136,7 +1136,7 @@ internal partial class BlockLayout : IDisposable
             int lastSpace = item.FindLastSpace();
             if (firstSpace > 0)
             {
-                startPoint = startPoint.Advance(item.apuw());
+                startPoint = startPoint.Advance(item.GetLeadingWidth());
             }
             Matrix2 endPoint = startPoint.Clone();
             if (item.ControlKind == Step.ImageText)

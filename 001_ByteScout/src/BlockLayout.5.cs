@@ -184,9 +184,9 @@ partial class BlockLayout : IDisposable
 
             // Raw mode subtracts the per-glyph adjustment only where one exists; glyphs beyond the
             // Adjustments list advance by their plain width.
-            if (UseRawValues && index < segment.Adjustments.Count)
+            if (UseRawValues && index < segment.Offsets.Count)
             {
-                cursor = cursor.Advance(segment.Advances[index] - segment.Adjustments[index]);
+                cursor = cursor.Advance(segment.Advances[index] - segment.Offsets[index]);
             }
             else
             {
@@ -565,7 +565,7 @@ partial class BlockLayout : IDisposable
                             {
                                 previous.AppendText(current.Text);
                                 previous.Advances.AddRange(current.Advances);
-                                previous.Adjustments.AddRange(current.Adjustments);
+                                previous.Offsets.AddRange(current.Offsets);
                                 previous.Segments.AddRange(current.Segments);
                             }
 
