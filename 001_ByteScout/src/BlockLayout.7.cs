@@ -739,7 +739,7 @@ internal partial class BlockLayout : IDisposable
 				value = content;
 		}
 
-		value = PdfUtil.TrimArray(value).Trim();
+		value = PdfUtil.StripArrayBrackets(value).Trim();
 		value = PdfUtil.RemoveComments(value);
 
 		if (PdfUtil.IsDictionary(value))

@@ -392,4 +392,88 @@ internal static partial class PdfUtil
 		i = end + 1;
 		return BytesToString(HexToBytes(hex));
 	}
+
+	/// <summary>
+	/// Removes the comments of PDF text: from a % outside a string to the end of its line. The
+	/// line break stays.
+	/// </summary>
+	public static string RemoveComments(string text)
+	{
+		if (text.IndexOf('%') < 0)
+		{
+			return text;
+		}
+		StringBuilder result = new StringBuilder(text.Length);
+		int nesting = 0;
+		for (int i = 0; i < text.Length; i++)
+		{
+			char c = text[i];
+			if (nesting > 0)
+			{
+				if (c == '\\' && i + 1 < text.Length)
+				{
+					result.Append(c);
+					c = text[++i];
+				}
+				else if (c == '(')
+				{
+					nesting++;
+				}
+				else if (c == ')')
+				{
+					nesting--;
+				}
+				result.Append(c);
+				continue;
+			}
+			if (c == '(')
+			{
+				nesting++;
+			}
+			else if (c == '%')
+			{
+				while (i + 1 < text.Length && text[i + 1] != '\r' && text[i + 1] != '\n')
+				{
+					i++;
+				}
+				continue;
+			}
+			result.Append(c);
+		}
+		return result.ToString();
+	}
+
+	/// <summary>
+	/// Takes the first inline dictionary ("&lt;&lt; ... &gt;&gt;", nested ones included) out of the
+	/// text: inline is its text, or null when there is none, and the rest of the text is returned.
+	/// </summary>
+	public static string ExtractDictionary(string text, out string inline)
+	{
+		inline = null;
+		int start = text.IndexOf("<<", StringComparison.Ordinal);
+		if (start < 0)
+		{
+			return text;
+		}
+		int depth = 0;
+		for (int i = start; i < text.Length - 1; i++)
+		{
+			if (text[i] == '<' && text[i + 1] == '<')
+			{
+				depth++;
+				i++;
+			}
+			else if (text[i] == '>' && text[i + 1] == '>')
+			{
+				depth--;
+				i++;
+				if (depth == 0)
+				{
+					inline = text.Substring(start, i + 1 - start);
+					return text.Substring(0, start) + " " + text.Substring(i + 1);
+				}
+			}
+		}
+		return text;
+	}
 }
