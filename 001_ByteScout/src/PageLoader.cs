@@ -93,7 +93,7 @@ internal class PageLoader : PdfExtractorBase {
             foreach (BlockGroup group in layout.columns) {
                 List<float> separators = new List<float>();
                 for (int h = 1; h < group.Ranges.Count; h++) {
-                    separators.Add((group.Ranges[h - 1].End + group.Ranges[h].Start) / 2f);
+                    separators.Add((group.Ranges[h - 1].Max + group.Ranges[h].Min) / 2f);
                 }
 
                 result.Add(pageIndices[c], group.Bounds, separators.ToArray());
@@ -129,7 +129,7 @@ internal class PageLoader : PdfExtractorBase {
                 CellRenderItem item = page.FindNode(i, k);
                 string text = page.BuildLineText(item, false, false) ?? string.Empty;
                 text = text.Trim();
-                if (item == null || item.Element.IsHidden || text.Length == 0) {
+                if (item == null || item.Segment.IsText || text.Length == 0) {
                     continue;
                 }
 

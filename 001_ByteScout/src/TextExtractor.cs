@@ -216,10 +216,10 @@ internal interface Block
 
 internal interface IDataSource
 {
-	void Initialize(Int32 nPageNumber);
-	Int32 MeasureWidth(Int32 nIndex);
-	Int32 MeasureGap(Int32 nFirstIndex, Int32 nSecondIndex);
-	String ExtractSegment(Int32 nPageNumber, Int32 nIndex, Int32 nCount);
+	void ApplySelection(Int32 nPageNumber);
+	Int32 GetItemSize(Int32 nIndex);
+	Int32 GetItemValueAt(Int32 nFirstIndex, Int32 nSecondIndex);
+	String GetItemText(Int32 nPageNumber, Int32 nIndex, Int32 nCount);
 }
 
 /// <summary>

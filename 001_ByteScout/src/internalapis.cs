@@ -229,7 +229,7 @@ internal class UniscribeInterop
 		public bool RejectInvalid { get { return (extraFlags & 0x10) != 0; } }
 	}
 
-	[StructLayout(LayoutKind.Sequential)]
+	[StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public struct ScriptFontProperties
 	{
 		public int Size;
@@ -306,7 +306,7 @@ internal class UniscribeInterop
 	public static extern uint ScriptTextOut(IntPtr p0, ref IntPtr p1, int p2, int p3, uint p4, ClipRectHandle p5, UniscribeInterop.ScriptAnalysis p6, IntPtr p7, int p8, [MarshalAs(UnmanagedType.LPArray)] ushort[] p9, int p10, [MarshalAs(UnmanagedType.LPArray)] int[] p11, [MarshalAs(UnmanagedType.LPArray)] int[] p12, [MarshalAs(UnmanagedType.LPArray)] UniscribeInterop.GlyphOffset[] p13);
 }
 
-[StructLayout(LayoutKind.Sequential)]
+[StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 internal class ClipRectHandle
 {
 }
@@ -599,7 +599,7 @@ internal abstract class FontBackend
 
 	internal static FontBackend CreateBackend(PdfDictionary2 a)
 	{
-		if (a[ResourceStrings.DecodeString("", 9311)] is PdfArray || a[ResourceStrings.DecodeString("", 9321)] is PdfInteger || a[ResourceStrings.DecodeString("", 9331)] is PdfReal || a[ResourceStrings.DecodeString("", 9341)] is PdfBoolean)
+		if (a[ResourceStrings.DecodeString("", 9311)] is PdfArray || a[ResourceStrings.DecodeString("", 9321)] is PdfNumber || a[ResourceStrings.DecodeString("", 9331)] is PdfNumber || a[ResourceStrings.DecodeString("", 9341)] is PdfBoolean)
 		{
 			return new CompositeFont(a);
 		}
