@@ -25,21 +25,21 @@ internal class LibraryLoader2 : INativeLibrary
         IntPtr handle = IntPtr.Zero;
         try
         {
-            Logger.Info("Loading library \'{0}\'...", fileName);
+            Logger2.Log("Loading library \'{0}\'...", fileName);
             handle = dlopen(fileName, RTLD_NOW);
             if (handle != IntPtr.Zero)
             {
-                Logger.Info("Loaded library \'{0}\' at address {1}.", fileName, handle);
+                Logger2.Log("Loaded library \'{0}\' at address {1}.", fileName, handle);
             }
             else
             {
-                Logger.Error("Failed to load library \'{0}\'.", fileName);
+                Logger2.Log("Failed to load library \'{0}\'.", fileName);
             }
         }
         catch (Exception loadLibEx)
         {
             IntPtr msgPtr = dlerror();
-            Logger.Error("Failed to load library \'{0}\': {1} ({2}).", fileName, msgPtr, loadLibEx.ToString());
+            Logger2.Log("Failed to load library \'{0}\': {1} ({2}).", fileName, msgPtr, loadLibEx.ToString());
         }
 
         return handle;
@@ -53,7 +53,7 @@ internal class LibraryLoader2 : INativeLibrary
     public IntPtr GetProcAddress(IntPtr libraryHandle, string functionName)
     {
         IntPtr msgPtr = dlerror();
-        Logger.Info("Loading function \'{0}\' from library at address {1}...", functionName, libraryHandle);
+        Logger2.Log("Loading function \'{0}\' from library at address {1}...", functionName, libraryHandle);
         IntPtr funcAddr = dlsym(libraryHandle, functionName);
         msgPtr = dlerror();
         if (msgPtr != IntPtr.Zero)
@@ -63,12 +63,12 @@ internal class LibraryLoader2 : INativeLibrary
 
         if (funcAddr == IntPtr.Zero || msgPtr != IntPtr.Zero)
         {
-            Logger.Error("Failed to load function [{0}] with address [{1}] -> [{2})].", functionName, funcAddr,
+            Logger2.Log("Failed to load function [{0}] with address [{1}] -> [{2})].", functionName, funcAddr,
                 msgPtr);
         }
         else
         {
-            Logger.Info("Loaded function \'{0}\' at address {1}.", functionName, funcAddr);
+            Logger2.Log("Loaded function \'{0}\' at address {1}.", functionName, funcAddr);
         }
 
         return funcAddr;

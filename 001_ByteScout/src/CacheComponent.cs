@@ -29,7 +29,7 @@ internal class CacheComponent : global::System.ComponentModel.Component
 
 	private void InitializeComponent()
 	{
-		components = new Container();
+		components = new System.ComponentModel.Container();
 	}
 
 	protected override void Dispose( bool disposing )

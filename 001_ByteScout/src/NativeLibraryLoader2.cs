@@ -21,7 +21,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
         try
         {
-            Logger.Info(ResourceStrings.DecodeString("", 60720), new object[] { fileName });
+            Logger2.Log(ResourceStrings.DecodeString("", 60720), new object[] { fileName });
             Log2.AppendLog(ResourceStrings.DecodeString("", 60720), new object[] { fileName });
 
             res = NativeLoadLibrary(fileName);
@@ -30,7 +30,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
             {
                 #region success trace
 
-                Logger.Info(ResourceStrings.DecodeString("", 60374), new object[] { fileName, res });
+                Logger2.Log(ResourceStrings.DecodeString("", 60374), new object[] { fileName, res });
                 Log2.AppendLog(ResourceStrings.DecodeString("", 60374), new object[] { fileName, res });
 
                 #endregion
@@ -41,7 +41,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
                 int errCode = GetLastError();
                 
-                Logger.Error(ResourceStrings.DecodeString("", 58743), new object[] { fileName, errCode });
+                Logger2.Log(ResourceStrings.DecodeString("", 58743), new object[] { fileName, errCode });
                 Log2.AppendLog(ResourceStrings.DecodeString("", 58743), new object[] { fileName, errCode });
 
                 #endregion
@@ -53,7 +53,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
             int errCode = GetLastError();
                 
-            Logger.Error(ResourceStrings.DecodeString("", 57348), new object[] { fileName, errCode, ex.ToString() });
+            Logger2.Log(ResourceStrings.DecodeString("", 57348), new object[] { fileName, errCode, ex.ToString() });
             Log2.AppendLog(ResourceStrings.DecodeString("", 57348), new object[] { fileName, errCode, ex.ToString() });
 
             #endregion
@@ -69,7 +69,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
         try
         {
-            Logger.Info(ResourceStrings.DecodeString("", 58851), new object[] { libraryHandle });
+            Logger2.Log(ResourceStrings.DecodeString("", 58851), new object[] { libraryHandle });
             Log2.AppendLog(ResourceStrings.DecodeString("", 58851), new object[] { libraryHandle });
 
             success = NativeFreeLibrary(libraryHandle);
@@ -78,7 +78,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
             {
             #region success trace
 
-                Logger.Info(ResourceStrings.DecodeString("", 57655), new object[] { libraryHandle });
+                Logger2.Log(ResourceStrings.DecodeString("", 57655), new object[] { libraryHandle });
                 Log2.AppendLog(ResourceStrings.DecodeString("", 57655), new object[] { libraryHandle });
 
             #endregion
@@ -87,7 +87,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
             {
             #region error trace
 
-                Logger.Error(ResourceStrings.DecodeString("", 58544), new object[] { libraryHandle });
+                Logger2.Log(ResourceStrings.DecodeString("", 58544), new object[] { libraryHandle });
                 Log2.AppendLog(ResourceStrings.DecodeString("", 58544), new object[] { libraryHandle });
 
             #endregion
@@ -100,7 +100,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
             int errCode = GetLastError();
                 
-            Logger.Error(ResourceStrings.DecodeString("", 59204), new object[] { libraryHandle, errCode, ex.ToString() });
+            Logger2.Log(ResourceStrings.DecodeString("", 59204), new object[] { libraryHandle, errCode, ex.ToString() });
             Log2.AppendLog(ResourceStrings.DecodeString("", 59204), new object[] { libraryHandle, errCode, ex.ToString() });
 
         #endregion
@@ -114,16 +114,16 @@ internal class NativeLibraryLoader2 : INativeLibrary
     {
         try
         {
-            Logger.Info(ResourceStrings.DecodeString("", 60337), new object[] { functionName, libraryHandle });
+            Logger2.Log(ResourceStrings.DecodeString("", 60337), new object[] { functionName, libraryHandle });
 
             IntPtr FunctionLocAddr = NativeGetProcAddress(libraryHandle, functionName);
             if (FunctionLocAddr != IntPtr.Zero)
             {
-                Logger.Info(ResourceStrings.DecodeString("", 57968), new object[] { functionName, FunctionLocAddr });
+                Logger2.Log(ResourceStrings.DecodeString("", 57968), new object[] { functionName, FunctionLocAddr });
             }
             else
             {
-                Logger.Error(ResourceStrings.DecodeString("", 60231), new object[] { functionName, FunctionLocAddr });
+                Logger2.Log(ResourceStrings.DecodeString("", 60231), new object[] { functionName, FunctionLocAddr });
                 Log2.AppendLog(ResourceStrings.DecodeString("", 60231), new object[] { functionName, FunctionLocAddr });
             }
             return FunctionLocAddr;
@@ -134,7 +134,7 @@ internal class NativeLibraryLoader2 : INativeLibrary
 
             int errCode = GetLastError();
                 
-            Logger.Error(ResourceStrings.DecodeString("", 63145), new object[] { libraryHandle, errCode, ex.ToString() });
+            Logger2.Log(ResourceStrings.DecodeString("", 63145), new object[] { libraryHandle, errCode, ex.ToString() });
             Log2.AppendLog(ResourceStrings.DecodeString("", 63145), new object[] { libraryHandle, errCode, ex.ToString() });
 
             #endregion

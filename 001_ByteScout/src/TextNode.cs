@@ -1,6 +1,6 @@
 internal class TextNode : ValueHolderBase {
     private string content;
-    internal TextNode(ValueSource owner) : base(owner, Mode3.Text) {
+    internal TextNode(ValueSource owner) : base(owner, NodeKind.Text) {
     }
     public string Content {
         get {

@@ -1,25 +1,25 @@
 /// <summary>
-/// Holds a text override; the base is always built with Mode3.CALL_BITMAP.
+/// Holds a text override; the base is always built with NodeKind.Tag.
 /// </summary>
 internal class TextOverride : ValueHolderBase
 {
     internal TextOverride(ValueSource a)
-        : base(a, Mode3.CALL_BITMAP)
+        : base(a, NodeKind.Tag)
     {
     }
 
     /// <summary>
-    /// Reads and writes the base field ccaq directly.
+    /// Reads and writes the base Text.
     /// </summary>
     public string Value
     {
         get
         {
-            return this.ccaq;
+            return this.Text;
         }
         set
         {
-            this.ccaq = value;
+            this.Text = value;
         }
     }
 }

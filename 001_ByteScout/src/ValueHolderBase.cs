@@ -5,12 +5,12 @@ internal abstract class ValueHolderBase {
     internal int Length;
     private int line;
     internal int ColumnNumber;
-    internal Mode3 Kind;
-    internal ValueHolderBase(ValueSource owner, Mode3 kind) {
+    internal NodeKind Kind;
+    internal ValueHolderBase(ValueSource owner, NodeKind kind) {
         Owner = owner;
         Kind = kind;
-        if (kind != Mode3.Text) {
-            if (kind == Mode3.Tag) {
+        if (kind != NodeKind.Text) {
+            if (kind == NodeKind.Tag) {
                 Owner.TagNodes.Add(this);
             }
         } else {
@@ -29,7 +29,7 @@ internal abstract class ValueHolderBase {
             text = value;
         }
     }
-    public Mode3 NodeType {
+    public NodeKind NodeType {
         get {
             return Kind;
         }

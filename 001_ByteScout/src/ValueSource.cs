@@ -27,10 +27,10 @@ internal class ValueSource {
             NodeList2.NodeEnumerator enumerator = Nodes.GetNodeEnumerator();
             while (enumerator.MoveNext()) {
                 ValueHolderBase node = enumerator.CurrentNode;
-                Mode3 kind = node.Kind;
-                if (kind == Mode3.Text) {
+                NodeKind kind = node.Kind;
+                if (kind == NodeKind.Text) {
                     result = result + ((TextNode)node).Content + ResourceStrings.DecodeString("", 58872);
-                } else if (kind == Mode3.Tag) {
+                } else if (kind == NodeKind.Tag) {
                     result = result + Placeholder + string.Format(tagFormat, tagIndex) + ResourceStrings.DecodeString("", 58872);
                     tagIndex++;
                 }
@@ -59,10 +59,10 @@ internal class ValueSource {
         }
     }
     public TextNode CreateTextNode() {
-        return (TextNode)CreateNode(Mode3.Text);
+        return (TextNode)CreateNode(NodeKind.Text);
     }
     public TextOverride CreateTagNode() {
-        return (TextOverride)CreateNode(Mode3.Tag);
+        return (TextOverride)CreateNode(NodeKind.Tag);
     }
     public void Load(System.IO.Stream stream) {
         ParseReader(new System.IO.StreamReader(stream));
@@ -132,11 +132,11 @@ internal class ValueSource {
     public void Flush(System.IO.TextWriter writer) {
         writer.Flush();
     }
-    internal ValueHolderBase CreateNode(Mode3 kind) {
-        if (kind == Mode3.Text) {
+    internal ValueHolderBase CreateNode(NodeKind kind) {
+        if (kind == NodeKind.Text) {
             return new TextNode(this);
         }
-        if (kind == Mode3.Tag) {
+        if (kind == NodeKind.Tag) {
             return new TextOverride(this);
         }
         throw new System.NotSupportedException();
@@ -156,7 +156,7 @@ internal class ValueSource {
     private void Parse() {
         state = ValueSource.ParseState.Outside;
         position = 0;
-        currentNode = CreateNode(Mode3.Tag);
+        currentNode = CreateNode(NodeKind.Tag);
         while (position < Source.Length) {
             currentChar = Source[position];
             Advance();
@@ -167,7 +167,7 @@ internal class ValueSource {
                 }
                 state = ValueSource.ParseState.Inside;
                 currentNode.Length = position - 1 - currentNode.StartIndex;
-                currentNode = CreateNode(Mode3.Text);
+                currentNode = CreateNode(NodeKind.Text);
                 BeginNode();
                 break;
             case ValueSource.ParseState.Inside:
@@ -178,7 +178,7 @@ internal class ValueSource {
                 currentNode.Length = position + CloseDelimiter.Length - currentNode.StartIndex;
                 position += CloseDelimiter.Length;
                 column += CloseDelimiter.Length;
-                currentNode = CreateNode(Mode3.Tag);
+                currentNode = CreateNode(NodeKind.Tag);
                 BeginNode();
                 break;
             }
