@@ -3,7 +3,7 @@
 /// </summary>
 internal class CodedText20 : ILabeledItem {
     private string text;
-    public string Text {
+    public string Label {
         get {
             return text;
         }
@@ -11,7 +11,7 @@ internal class CodedText20 : ILabeledItem {
             text = value;
         }
     }
-    public ItemKind Code {
+    public ItemKind Kind {
         get {
             return (ItemKind)43;
         }

@@ -3,7 +3,7 @@
 /// </summary>
 internal struct CodedText48 : ILabeledItem {
     private string text;
-    public string Text {
+    public string Label {
         [Persist]
         get {
             return text;
@@ -12,7 +12,7 @@ internal struct CodedText48 : ILabeledItem {
             text = value;
         }
     }
-    public ItemKind Code {
+    public ItemKind Kind {
         get {
             return (ItemKind)69;
         }
