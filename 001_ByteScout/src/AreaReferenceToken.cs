@@ -1039,7 +1039,7 @@ internal class FunctionIndexToken : ReferenceToken
 }
 
 /// <summary>
-/// Base for control tokens
+/// Base for function tokens
 /// </summary>
 internal abstract class ReferenceToken : SizedRecord
 {
@@ -1047,13 +1047,13 @@ internal abstract class ReferenceToken : SizedRecord
 	internal ReferenceToken(byte[] data, ushort offset)
 		: base(data, offset)
 	{
-		Extension = Priority.Control;
+		Extension = Priority.Function;
 	}
 
 	internal ReferenceToken(byte atag)
 		: base(atag)
 	{
-		Extension = Priority.Control;
+		Extension = Priority.Function;
 	}
 	#endregion
 }
