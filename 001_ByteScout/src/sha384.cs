@@ -4,7 +4,7 @@
 /// </summary>
 internal struct DecodeContext
 {
-	public crx Header;
+	public WebpFeatures Header;
 
 	public NativeNode Cursor;
 
@@ -17,7 +17,7 @@ internal struct DecodeContext
 /// </summary>
 internal struct NativeNode
 {
-	public crv Owner;
+	public WebpColorMode Owner;
 
 	public int Offset;
 
