@@ -1385,24 +1385,24 @@ internal class PdfObjectFactory {
 		return new LineAnnotation(x1, y1, x2, y2);
 	}
 
-	public PathElement CreatePathShape(PointPath path) {
-		return new PathElement(path);
+	public PolylineAnnotation CreatePathShape(PointPath path) {
+		return new PolylineAnnotation(path);
 	}
 
 	public RectangleAnnotation CreateImageMarker(StreamParser source, float x, float y, float width, float height) {
 		return new RectangleAnnotation(source, x, y, width, height);
 	}
 
-	public SizeSpec CreateSizeSpec(float width, float height) {
-		return new SizeSpec(width, height);
+	public LineShape CreateSizeSpec(float width, float height) {
+		return new LineShape(width, height);
 	}
 
 	public Source CreateTextBlock(ResourceProperties data, float x, float y, float width, float height) {
 		return new Source(data, x, y, width, height);
 	}
 
-	public BorderRectElement CreateBorderRect(float x, float y, float width, float height) {
-		return new BorderRectElement(x, y, width, height);
+	public ShapeBox CreateBorderRect(float x, float y, float width, float height) {
+		return new ShapeBox(x, y, width, height);
 	}
 
 	/// <summary>
