@@ -25,7 +25,7 @@ internal class PdfSamples
     {
         var document = new PdfDocument2()
         {
-            clnx =
+            Pages =
             {
                 new Annotation(PageSize.Letter)
             }
@@ -66,7 +66,7 @@ internal class PdfSamples
     {
         var document = new PdfDocument2()
         {
-            clnx =
+            Pages =
             {
                 new Annotation(PageSize.Letter)
             }
