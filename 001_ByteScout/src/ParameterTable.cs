@@ -1,27 +1,28 @@
 using System;
 using System.Collections;
+using Org.BouncyCastle.Asn1;
 
 class ParameterTable
 {
-	public static ObjectIdentifier Key01 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61957));
-	public static ObjectIdentifier Key02 = new ObjectIdentifier(ResourceStrings.DecodeString("", 58893));
-	public static ObjectIdentifier Key03 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61909));
-	public static ObjectIdentifier Key04 = new ObjectIdentifier(ResourceStrings.DecodeString("", 60210));
-	public static ObjectIdentifier Key05 = new ObjectIdentifier(ResourceStrings.DecodeString("", 63742));
-	public static ObjectIdentifier Key06 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61546));
-	public static ObjectIdentifier Key07 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61731));
-	public static ObjectIdentifier Key08 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61450));
-	public static ObjectIdentifier Key09 = new ObjectIdentifier(ResourceStrings.DecodeString("", 62702));
-	public static ObjectIdentifier Key10 = new ObjectIdentifier(ResourceStrings.DecodeString("", 60396));
-	public static ObjectIdentifier Key11 = new ObjectIdentifier(ResourceStrings.DecodeString("", 62398));
-	public static ObjectIdentifier Key12 = new ObjectIdentifier(ResourceStrings.DecodeString("", 60726));
+	public static DerObjectIdentifier Key01 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61957));
+	public static DerObjectIdentifier Key02 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 58893));
+	public static DerObjectIdentifier Key03 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61909));
+	public static DerObjectIdentifier Key04 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 60210));
+	public static DerObjectIdentifier Key05 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 63742));
+	public static DerObjectIdentifier Key06 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61546));
+	public static DerObjectIdentifier Key07 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61731));
+	public static DerObjectIdentifier Key08 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61450));
+	public static DerObjectIdentifier Key09 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 62702));
+	public static DerObjectIdentifier Key10 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 60396));
+	public static DerObjectIdentifier Key11 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 62398));
+	public static DerObjectIdentifier Key12 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 60726));
 
-	public static ObjectIdentifier Key13 = new ObjectIdentifier(ResourceStrings.DecodeString("", 57407));
-	public static ObjectIdentifier Key14 = new ObjectIdentifier(ResourceStrings.DecodeString("", 59177));
-	public static ObjectIdentifier Key15 = Key14;
+	public static DerObjectIdentifier Key13 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 57407));
+	public static DerObjectIdentifier Key14 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 59177));
+	public static DerObjectIdentifier Key15 = Key14;
 
-	public static ObjectIdentifier Key16 = new ObjectIdentifier(ResourceStrings.DecodeString("", 58797));
-	public static ObjectIdentifier Key17 = new ObjectIdentifier(ResourceStrings.DecodeString("", 61382));
+	public static DerObjectIdentifier Key16 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 58797));
+	public static DerObjectIdentifier Key17 = new DerObjectIdentifier(ResourceStrings.DecodeString("", 61382));
 
 
 	public static Hashtable KeyLabels = new Hashtable();
@@ -46,16 +47,16 @@ class ParameterTable
 		KeyLabels[Key12] = ResourceStrings.DecodeString("", 63635);
 	}
 
-	public ParameterTable( bgl pathObjectData )
+	public ParameterTable( Asn1Sequence pathObjectData )
 	{
 		IEnumerator e = pathObjectData.GetEnumerator();
 		while (e.MoveNext())
 		{
-			bgo oneEntry = (bgo)e.Current;
-			for (int i = 0; i < oneEntry.cebr; i++)
+			Asn1Set oneEntry = (Asn1Set)e.Current;
+			for (int i = 0; i < oneEntry.Count; i++)
 			{
-				bgl pathAndFile1;
-				pathAndFile1 = (bgl)oneEntry[i];
+				Asn1Sequence pathAndFile1;
+				pathAndFile1 = (Asn1Sequence)oneEntry[i];
 				string pathId = (string)ParameterTable.KeyLabels[pathAndFile1[0]];
 				if (pathId != null)
 				{
@@ -65,7 +66,7 @@ class ParameterTable
 						pathFiles = new System.Collections.ArrayList();
 						Values[pathId] = pathFiles;
 					}
-					pathFiles.Add(((biq)pathAndFile1[1]).zmk());
+					pathFiles.Add(((IAsn1String)pathAndFile1[1]).GetString());
 				}
 			}
 		}
