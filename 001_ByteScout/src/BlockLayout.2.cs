@@ -665,7 +665,7 @@ internal partial class BlockLayout : IDisposable
 		{
 			PageContentReader reader = new PageContentReader(ResourceTag, includeText, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight,
 				BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, useCompression);
-			reader.aphr = new PageContentReader.ProgressCallback(ApplyZoomRange);
+			reader.ProgressChanged = new PageContentReader.ProgressCallback(ApplyZoomRange);
 			reader.ApplyGroupTransparency = HasSoftMask || HasBlendMode;
 			flagA = includeText;
 			flagB = includeImages;
@@ -712,7 +712,7 @@ internal partial class BlockLayout : IDisposable
 				}
 			}
 
-			reader.aphr = null;
+			reader.ProgressChanged = null;
 		}
 
 		#endregion

@@ -169,17 +169,17 @@ internal class CurveFile : CurveKind
     /// 
     /// 
     /// </summary>
-    private string GetColorModelName(ColorModel colorModel)
+    private string GetColorModelName(MethodKind colorModel)
     {
         switch (colorModel)
         {
-        case ColorModel.Lab:
+        case MethodKind.Lab:
             return "Lab";
-        case ColorModel.CMYK:
+        case MethodKind.Cmyk:
             return "DeviceCMYK";
-        case ColorModel.RGB:
+        case MethodKind.Rgb:
             return "DeviceRGB";
-        case ColorModel.Gray:
+        case MethodKind.Gray:
             return "DeviceGray";
         default:
             return "";
@@ -213,18 +213,18 @@ internal class CurveFile : CurveKind
     /// 
     /// 
     /// </summary>
-    private ColorModel ParseColorModel(string csColorModel)
+    private MethodKind ParseColorModel(string csColorModel)
     {
         switch (csColorModel)
         {
             case "DeviceRGB":
-                return ColorModel.RGB;
+                return MethodKind.Rgb;
             case "DeviceGray":
-                return ColorModel.Gray;
+                return MethodKind.Gray;
             case "DeviceCMYK":
-                return ColorModel.CMYK;
+                return MethodKind.Cmyk;
             case "Lab":
-                return ColorModel.Lab;
+                return MethodKind.Lab;
             default:
                 throw new MissingPropertyException();
         }

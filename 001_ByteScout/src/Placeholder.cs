@@ -14,7 +14,7 @@ internal static class Placeholder
 
 	public static readonly int[] Japan1ToUnicode = Load(Japan1File);
 
-	private static int[] Load(string path)
+	internal static int[] Load(string path)
 	{
 		List<int> table = new List<int>();
 		if (!File.Exists(path))

@@ -443,7 +443,7 @@ internal class PatternColorSpace
 		using (Graphics graphics = Graphics.FromImage(tile))
 		{
 			graphics.Clear(Color.Transparent);
-			PdfUtil.aotx(graphics);
+			BlockLayout.ApplyRenderingHints(graphics, WriteMode.HighQuality, WriteMode.HighQuality, WriteMode.HighQuality);
 			Region clip = null;
 			for (int i = 0; i < segments.Count; i++)
 			{
@@ -704,7 +704,7 @@ internal class PatternColorSpace
 		using (Graphics target = Graphics.FromImage(result))
 		{
 			target.Clear(Color.Transparent);
-			PdfUtil.aotx(target);
+			BlockLayout.ApplyRenderingHints(target, WriteMode.HighQuality, WriteMode.HighQuality, WriteMode.HighQuality);
 			// Shifting by minus the box origin places the tile where the box starts, leaving the
 			// step gap transparent so tiling reproduces XStep and YStep spacing.
 			target.TranslateTransform(0f - BoundingBox.Left, 0f - BoundingBox.Top);

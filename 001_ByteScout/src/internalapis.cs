@@ -620,3 +620,170 @@ internal abstract class FontBackend
 		return dictionary;
 	}
 }
+
+/// <summary>
+/// Makes the font backends of PdfFont2: a font file or stream (TrueType and OpenType become an
+/// EmbeddedFont, anything else is read as a Type 1 font), an installed font found by its family
+/// name in the system's font folders, or one of the 14 standard fonts, which is never embedded and
+/// takes its widths from the standard metrics (SimpleFont).
+/// </summary>
+internal static class FontLoader
+{
+	private static readonly object sync = new object();
+
+	private static System.Collections.Generic.Dictionary<string, string> systemFonts;
+
+	public static FontBackend LoadFont(string path)
+	{
+		return LoadFontData(File.ReadAllBytes(path), true, true);
+	}
+
+	public static FontBackend LoadFontFromStream(Stream stream)
+	{
+		MemoryStream memoryStream = new MemoryStream();
+		stream.CopyTo(memoryStream);
+		return LoadFontData(memoryStream.ToArray(), true, true);
+	}
+
+	/// <summary>
+	/// The installed font of the family name (case is ignored); FileNotFoundException when no
+	/// font folder holds one.
+	/// </summary>
+	public static FontBackend LoadSystemFont(string name, bool embeddable, bool subsettable)
+	{
+		string path;
+		if (!GetSystemFonts().TryGetValue(name.Trim().ToLowerInvariant(), out path))
+		{
+			throw new FileNotFoundException(name);
+		}
+		return LoadFontData(File.ReadAllBytes(path), embeddable, subsettable);
+	}
+
+	/// <summary>
+	/// A standard font as an unembedded Type 1 font dictionary in WinAnsiEncoding (Symbol and
+	/// ZapfDingbats keep their built-in encodings). The face is the one the value names; bold and
+	/// italic are the PdfFont2's own style flags and change nothing here.
+	/// </summary>
+	public static FontBackend LoadStandardFont(Bytescout.PDF.StandardFonts font, bool bold, bool italic)
+	{
+		PdfDictionary2 dictionary = new PdfDictionary2();
+		dictionary.Set("Type", new PdfName("Font"));
+		dictionary.Set("Subtype", new PdfName("Type1"));
+		dictionary.Set("BaseFont", new PdfName(GetStandardFontName(font)));
+		if (font != Bytescout.PDF.StandardFonts.Symbol && font != Bytescout.PDF.StandardFonts.ZapfDingbats)
+		{
+			dictionary.Set("Encoding", new PdfName("WinAnsiEncoding"));
+		}
+		return new SimpleFont(dictionary);
+	}
+
+	private static string GetStandardFontName(Bytescout.PDF.StandardFonts font)
+	{
+		switch (font)
+		{
+			case Bytescout.PDF.StandardFonts.Courier:
+				return "Courier";
+			case Bytescout.PDF.StandardFonts.CourierBold:
+				return "Courier-Bold";
+			case Bytescout.PDF.StandardFonts.CourierBoldOblique:
+				return "Courier-BoldOblique";
+			case Bytescout.PDF.StandardFonts.CourierOblique:
+				return "Courier-Oblique";
+			case Bytescout.PDF.StandardFonts.Helvetica:
+				return "Helvetica";
+			case Bytescout.PDF.StandardFonts.HelveticaBold:
+				return "Helvetica-Bold";
+			case Bytescout.PDF.StandardFonts.HelveticaBoldOblique:
+				return "Helvetica-BoldOblique";
+			case Bytescout.PDF.StandardFonts.HelveticaOblique:
+				return "Helvetica-Oblique";
+			case Bytescout.PDF.StandardFonts.Symbol:
+				return "Symbol";
+			case Bytescout.PDF.StandardFonts.Times:
+				return "Times-Roman";
+			case Bytescout.PDF.StandardFonts.TimesBold:
+				return "Times-Bold";
+			case Bytescout.PDF.StandardFonts.TimesBoldItalic:
+				return "Times-BoldItalic";
+			case Bytescout.PDF.StandardFonts.TimesItalic:
+				return "Times-Italic";
+			default:
+				return "ZapfDingbats";
+		}
+	}
+
+	private static FontBackend LoadFontData(byte[] data, bool embeddable, bool subsettable)
+	{
+		if (FontFormatDetector.IsTrueTypeData(data) || FontFormatDetector.IsOpenTypeData(data))
+		{
+			return new EmbeddedFont(data, embeddable, subsettable, 0u);
+		}
+		return new EmbeddedFont2(data);
+	}
+
+	/// <summary>
+	/// Family name (lower case) to file of every TrueType or OpenType font in the font folders,
+	/// read once; the first file of a family wins.
+	/// </summary>
+	private static System.Collections.Generic.Dictionary<string, string> GetSystemFonts()
+	{
+		lock (sync)
+		{
+			if (systemFonts != null)
+			{
+				return systemFonts;
+			}
+			System.Collections.Generic.Dictionary<string, string> fonts = new System.Collections.Generic.Dictionary<string, string>();
+			foreach (string folder in GetFontFolders())
+			{
+				if (!Directory.Exists(folder))
+				{
+					continue;
+				}
+				foreach (string file in Directory.GetFiles(folder, "*.*", SearchOption.AllDirectories))
+				{
+					string extension = Path.GetExtension(file).ToLowerInvariant();
+					if (extension != ".ttf" && extension != ".otf")
+					{
+						continue;
+					}
+					try
+					{
+						byte[] data = File.ReadAllBytes(file);
+						if (!FontFormatDetector.IsTrueTypeData(data) && !FontFormatDetector.IsOpenTypeData(data))
+						{
+							continue;
+						}
+						string family = new FontSubsetter(data, 0L).FamilyName;
+						if (!string.IsNullOrEmpty(family) && !fonts.ContainsKey(family.Trim().ToLowerInvariant()))
+						{
+							fonts.Add(family.Trim().ToLowerInvariant(), file);
+						}
+					}
+					catch (Exception)
+					{
+						// A file that does not read as a font is skipped.
+					}
+				}
+			}
+			systemFonts = fonts;
+			return systemFonts;
+		}
+	}
+
+	private static System.Collections.Generic.IEnumerable<string> GetFontFolders()
+	{
+		string windows = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
+		if (!string.IsNullOrEmpty(windows))
+		{
+			yield return windows;
+		}
+		yield return "/usr/share/fonts";
+		yield return "/usr/local/share/fonts";
+		string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+		if (!string.IsNullOrEmpty(home))
+		{
+			yield return Path.Combine(home, ".fonts");
+		}
+	}
+}

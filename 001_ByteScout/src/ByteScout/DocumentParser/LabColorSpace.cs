@@ -12,7 +12,7 @@ namespace ByteScout.DocumentParser
         public LabColorSpace(string strData, PdfDocument Parser)
             : base(Parser)
         {
-            var strWorking = PdfUtil.aoto(strData);
+            var strWorking = PdfUtil.NormalizeSpaces(strData);
             var split = PdfUtil.SplitTokens(strWorking);
             alternateSpace = split[2];
 
@@ -41,10 +41,10 @@ namespace ByteScout.DocumentParser
                     // Line breaks become spaces so the later splits on a single space see one
                     // token per value.
                     strFunc = strFunc.Replace("\r", " ").Replace("\n", " ").Trim();
-                    strFunc = PdfUtil.aopq(strFunc);
+                    strFunc = PdfUtil.CleanText(strFunc);
                     if (PdfUtil.StartsWithChar(strFunc, '['))
                         strFunc = strFunc.Substring(1, strFunc.Length - 2).Trim();
-                    strFunc = PdfUtil.aoto(strFunc);
+                    strFunc = PdfUtil.NormalizeSpaces(strFunc);
                     var startDictionary = strFunc.IndexOf("<<");
                     var endDictionary = strFunc.IndexOf(">>");
 
@@ -86,7 +86,7 @@ namespace ByteScout.DocumentParser
             if (strWorking.IndexOf("/Black") > -1)
                 tintColor = Color.Black;
 
-            if (apil.Dictionary["/FunctionType"] == "0" || apil.Dictionary["/FunctionType"] == "2")
+            if (stream.Dictionary["/FunctionType"] == "0" || stream.Dictionary["/FunctionType"] == "2")
             {
                 var aa = split[split.Length - 4];
 
@@ -124,7 +124,7 @@ namespace ByteScout.DocumentParser
                     }
                 }
                 // Anything that is neither RGB nor CMYK counts as one output channel.
-                apio = aa == "/DeviceRGB" ? 3 : (aa == "/DeviceCMYK" ? 4 : 1);
+                componentCount = aa == "/DeviceRGB" ? 3 : (aa == "/DeviceCMYK" ? 4 : 1);
             }
         }
 
@@ -139,7 +139,7 @@ namespace ByteScout.DocumentParser
                 if (colorSpaceObject.Dictionary["/Range"] != null)
                 {
                     string strRange = colorSpaceObject.Dictionary["/Range"];
-                    strRange = PdfArrayParser.ResolveIndirect(strRange);
+                    strRange = document.ResolveIndirect(strRange);
                     var dRange = PdfUtil.ParseDoubleArray(strRange);
                     // Index 0 is L and is never clipped here. Range gives the min and max for a,
                     // then for b, as four values.
@@ -150,7 +150,7 @@ namespace ByteScout.DocumentParser
                 }
 
                 string strWhitePoint = colorSpaceObject.Dictionary["/WhitePoint"];
-                strWhitePoint = PdfArrayParser.ResolveIndirect(strWhitePoint);
+                strWhitePoint = document.ResolveIndirect(strWhitePoint);
                 var dWhitePoint = PdfUtil.ParseDoubleArray(strWhitePoint);
                 return XyzToSrgb(LabToXyz(aaa, dWhitePoint));
             }
@@ -161,7 +161,7 @@ namespace ByteScout.DocumentParser
             if (FunctionType != 4)
                 return color;
             // is this an indexed color using RGB mapped from CMYK?
-            if (apil.Dictionary.Contains("/Domain") && apil.Dictionary.Contains("/Range") && apil.Data != null)
+            if (stream.Dictionary.Contains("/Domain") && stream.Dictionary.Contains("/Range") && stream.Data != null)
             {
                 var colorTint = Evaluate(dTint);
                 color = new int[colorTint.Length];
