@@ -1311,6 +1311,7 @@ internal class ContentInterpreter
 		}
 		this.renderMatrix = this.renderMatrix.Translate(0.0, this.TextOptions.Tolerance);
 		this.startMatrix = this.renderMatrix.Clone();
+		this.startMatrix.Rise = this.TextOptions.Tolerance;
 		// These are the inverse font-matrix scales rounded to four places. For the usual 0.001
 		// matrix this gives 1000. They turn descent, ascent and space width into text-space units
 		// at the current size.

@@ -151,9 +151,18 @@ internal class Matrix2
 		}
 	}
 
+	/// <summary>
+	/// The text rise (Ts) in effect when the text engine made this glyph matrix; 0 for any other
+	/// matrix. The rise is already in the position (it moved the origin up): this keeps how much
+	/// of it came from the rise. Clone, Translate and Advance keep it; a product starts at 0.
+	/// </summary>
+	public double Rise { get; set; }
+
 	public Matrix2 Clone()
 	{
-		return new Matrix2(this.values[0], this.values[1], this.values[2], this.values[3], this.values[4], this.values[5]);
+		Matrix2 copy = new Matrix2(this.values[0], this.values[1], this.values[2], this.values[3], this.values[4], this.values[5]);
+		copy.Rise = this.Rise;
+		return copy;
 	}
 
 	public static Matrix2 operator *(Matrix2 first, Matrix2 second)
@@ -234,7 +243,9 @@ internal class Matrix2
 	/// </summary>
 	public Matrix2 Translate(double dx, double dy)
 	{
-		return new Matrix2(1.0, 0.0, 0.0, 1.0, dx, dy) * this;
+		Matrix2 moved = new Matrix2(1.0, 0.0, 0.0, 1.0, dx, dy) * this;
+		moved.Rise = this.Rise;
+		return moved;
 	}
 
 	/// <summary>
