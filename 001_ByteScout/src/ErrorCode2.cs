@@ -16,5 +16,7 @@ internal enum ErrorCode2
 	TextFromImagesAndFonts,
 	TextFromImagesAndRepairedFonts,
 	TextFromImagesAndVectorsAndFonts,
-	TextFromImagesAndVectorsAndRepairedFonts
+	TextFromImagesAndVectorsAndRepairedFonts,
+	TextFromVectorsAndFonts,
+	TextFromVectorsAndRepairedFonts
 }

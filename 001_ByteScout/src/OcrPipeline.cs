@@ -654,63 +654,63 @@ You can download it from https://github.com/bytescout/ocrdata");
                 renderer.RulesB = WriteMode.HighQuality;
                 renderer.RulesC = WriteMode.HighQuality;
 
-                // Each listed Orientation value selects whether images, soft masks and blend modes
-                // are drawn. Any other value keeps the renderer's own settings.
-                if (options.Orientation == ErrorCode2.JPEG20000)
+                // Each listed OCR mode selects whether text (SkipImages), images (HasSoftMask) and
+                // vector graphics (HasBlendMode) are drawn. Any other value keeps the renderer's own settings.
+                if (options.Orientation == ErrorCode2.TextFromImagesAndVectorsOnly)
                 {
                     renderer.SkipImages = false;
                     renderer.HasSoftMask = true;
                     renderer.HasBlendMode = true;
                 }
-                else if (options.Orientation == ErrorCode2.JP2DSolicit)
+                else if (options.Orientation == ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts)
                 {
                     renderer.SkipImages = true;
                     renderer.HasSoftMask = true;
                     renderer.HasBlendMode = true;
                 }
-                else if (options.Orientation == ErrorCode2.JBIG2Amend1)
-                {
-                    renderer.SkipImages = true;
-                    renderer.HasSoftMask = false;
-                    renderer.HasBlendMode = false;
-                }
-                else if (options.Orientation == ErrorCode2.JBIG2Amend2)
-                {
-                    renderer.SkipImages = true;
-                    renderer.HasSoftMask = true;
-                    renderer.HasBlendMode = false;
-                }
-                else if (options.Orientation == ErrorCode2.JPEGLSFDAM1)
-                {
-                    renderer.SkipImages = false;
-                    renderer.HasSoftMask = true;
-                    renderer.HasBlendMode = false;
-                }
-                else if (options.Orientation == ErrorCode2.JPEGLSFDAM2)
-                {
-                    renderer.SkipImages = false;
-                    renderer.HasSoftMask = true;
-                    renderer.HasBlendMode = false;
-                }
-                else if (options.Orientation == ErrorCode2.JBIG2Amend3)
-                {
-                    renderer.SkipImages = false;
-                    renderer.HasSoftMask = false;
-                    renderer.HasBlendMode = true;
-                }
-                else if (options.Orientation == ErrorCode2.JP2KAMD4)
-                {
-                    renderer.SkipImages = false;
-                    renderer.HasSoftMask = true;
-                    renderer.HasBlendMode = true;
-                }
-                else if (options.Orientation == ErrorCode2.JPXMETACOR1)
+                else if (options.Orientation == ErrorCode2.TextFromRepairedFontsOnly)
                 {
                     renderer.SkipImages = true;
                     renderer.HasSoftMask = false;
+                    renderer.HasBlendMode = false;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromImagesAndRepairedFonts)
+                {
+                    renderer.SkipImages = true;
+                    renderer.HasSoftMask = true;
+                    renderer.HasBlendMode = false;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromImagesOnly)
+                {
+                    renderer.SkipImages = false;
+                    renderer.HasSoftMask = true;
+                    renderer.HasBlendMode = false;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromImagesAndFonts)
+                {
+                    renderer.SkipImages = false;
+                    renderer.HasSoftMask = true;
+                    renderer.HasBlendMode = false;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromVectorsOnly)
+                {
+                    renderer.SkipImages = false;
+                    renderer.HasSoftMask = false;
                     renderer.HasBlendMode = true;
                 }
-                else if (options.Orientation == ErrorCode2.MMROrganizationA)
+                else if (options.Orientation == ErrorCode2.TextFromImagesAndVectorsAndFonts)
+                {
+                    renderer.SkipImages = false;
+                    renderer.HasSoftMask = true;
+                    renderer.HasBlendMode = true;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromVectorsAndRepairedFonts)
+                {
+                    renderer.SkipImages = true;
+                    renderer.HasSoftMask = false;
+                    renderer.HasBlendMode = true;
+                }
+                else if (options.Orientation == ErrorCode2.TextFromVectorsAndFonts)
                 {
                     renderer.SkipImages = false;
                     renderer.HasSoftMask = false;

@@ -20,7 +20,7 @@ class PathRenderer
     private static void CollectTextRuns(List<TextRun> runs, float[] matrix, PdfObject content, FileOptions options, HashSet<PdfObject> activeForms)
     {
         ContentParser parser = new ContentParser(content);
-        parser.SetSupportLevel(ContentParser.SupportLevel.TEXT);
+        parser.SetSupportLevel(ContentParser.SupportLevel.Extended);
         Stack<float[]> matrixStack = new Stack<float[]>();
         Stack<float[]> textMatrixStack = new Stack<float[]>();
         Stack<TextState> stateStack = new Stack<TextState>();

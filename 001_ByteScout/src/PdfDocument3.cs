@@ -13,7 +13,7 @@ using Bytescout.PDFRenderer;
 /// </summary>
 internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
 {
-    private LicenseManager options2 = new LicenseManager();
+    private LicenseManager2 options2 = new LicenseManager2();
 
     private string password = string.Empty;
 
@@ -58,7 +58,7 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     /// </summary>
     public event EventHandler PasswordInvalid;
 
-    internal LicenseManager Options2
+    internal LicenseManager2 Options2
     {
         get
         {
@@ -90,12 +90,12 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     {
         get
         {
-            return this.Options2.LicenseeId;
+            return this.Options2.LicenseeCompany;
         }
 
         set
         {
-            this.Options2.LicenseeId = value;
+            this.Options2.LicenseeCompany = value;
         }
     }
 
@@ -126,9 +126,9 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
     }
 
     [Browsable(false)]
-    public ReportRecord Metadata
+    public LicenseReport Metadata
     {
-        get { return this.Options2.BuildDetails(); }
+        get { return this.Options2.BuildLicenseReport(); }
     }
 
     [Browsable(false)]
@@ -262,9 +262,9 @@ internal abstract class PdfDocument3 : IImageWriter, IDisposable, IDocument
                     }
                 }
 
-                FasterParser.Configuration.ParsingMode = EncryptionLevel.Minimal; // Minimal parsing
+                FasterParser.Encryption.EncryptionType = EncryptionLevel.None; // Minimal parsing
                 decryptedStream = new MemoryStream();
-                FasterParser.DecryptToStream(decryptedStream);
+                FasterParser.Save(decryptedStream);
                 FasterParser.Dispose(); // This should totally overwrite the document
 
                 string filePath = this.spineDocument.FilePath;
