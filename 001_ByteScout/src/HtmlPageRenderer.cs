@@ -209,7 +209,7 @@ internal class HtmlPageRenderer : BlockLayout
 					bitmap = scaled;
 				}
 			}
-			int number = !element.HasFixedArt ? element.index : element.ObjectNumber;
+			int number = !element.HasFixedArt ? element.index : element.Order;
 			if (element.HasFixedArt)
 			{
 				number = nextImageId + 1;
@@ -544,7 +544,7 @@ internal class HtmlPageRenderer : BlockLayout
 	private string BuildImageMarkup(TextSegment element, object state, string imagePath)
 	{
 		Matrix2 matrix = element.StartMatrix.Clone();
-		int number = element.HasFixedArt ? element.ObjectNumber : element.index;
+		int number = element.HasFixedArt ? element.Order : element.index;
 		matrix[2, 0] += OffsetX;
 		matrix[2, 1] += OffsetY2;
 		string source = "";
@@ -590,7 +590,7 @@ internal class HtmlPageRenderer : BlockLayout
 			{
 				source = imagePath;
 			}
-			angle = matrix.Angle;
+			angle = matrix.Rotation;
 			radians = angle * Math.PI / 180.0;
 			flipH = matrix.IsFlippedHorizontally;
 			flipV = matrix.IsFlippedVertically;
@@ -897,15 +897,15 @@ internal class HtmlPageRenderer : BlockLayout
 				if (item.index == -1)
 				{
 					object state = null;
-					RenderVectorImage(item, true, ref state, item.ObjectNumber, ref canvas);
+					RenderVectorImage(item, true, ref state, item.Order, ref canvas);
 					item.Tag = state;
 					pending = item;
 				}
-				else if ((!item.HasFixedArt || !pageOffsets.Contains(item.ObjectNumber)) && (item.HasFixedArt || !pageIndexes.Contains(item.index)) && SaveElementImage(item, ref canvas) != "")
+				else if ((!item.HasFixedArt || !pageOffsets.Contains(item.Order)) && (item.HasFixedArt || !pageIndexes.Contains(item.index)) && SaveElementImage(item, ref canvas) != "")
 				{
 					if (item.HasFixedArt)
 					{
-						pageOffsets.Add(item.ObjectNumber);
+						pageOffsets.Add(item.Order);
 					}
 					else
 					{
@@ -918,7 +918,7 @@ internal class HtmlPageRenderer : BlockLayout
 			else if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
 				pending.Tag = null;
-				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.Order, ref canvas))
 				{
 					pending.Text = BuildImageMarkup(pending, pending.Tag);
 					text += pending.Text;
@@ -927,7 +927,7 @@ internal class HtmlPageRenderer : BlockLayout
 			}
 			else
 			{
-				item.Text = PdfUtil.NormalizeText(item.Text);
+				item.Text = PdfUtil.CleanText(item.Text);
 				text += PdfUtil.HtmlEncode(item.Text);
 			}
 			text += "</div>\r\n";
@@ -935,7 +935,7 @@ internal class HtmlPageRenderer : BlockLayout
 		if (pending != null)
 		{
 			pending.Tag = null;
-			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.Order, ref canvas))
 			{
 				pending.Text = BuildImageMarkup(pending, pending.Tag);
 				text += pending.Text;
@@ -1123,7 +1123,7 @@ internal class HtmlPageRenderer : BlockLayout
 					{
 						values[j] = PdfUtil.HtmlEncode(Document.DecodeText("(" + options[j] + ")"));
 					}
-					if (!IncludeChoiceValues && !IncludeChoices && !IncludeChoiceStyles)
+					if (!IncludeComboBoxValues && !IncludeComboBoxTitles && !IncludeComboBoxAppearance)
 					{
 						continue;
 					}
@@ -1370,7 +1370,7 @@ internal class HtmlPageRenderer : BlockLayout
 		});
 		if (flags[16])
 		{
-			if (!IncludeButtons && !IncludeButtonValues && !IncludeButtonStyles)
+			if (!IncludeRadioTitles && !IncludeRadioValues && !IncludeRadioAppearance)
 			{
 				return;
 			}
@@ -1396,7 +1396,7 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		else if (flags[15])
 		{
-			if (!IncludeRadioButtons && !IncludeRadioButtonValues && !IncludeRadioButtonStyles)
+			if (!IncludeListBoxTitles && !IncludeListBoxValues && !IncludeListBoxAppearance)
 			{
 				return;
 			}
@@ -1485,7 +1485,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private string BuildContentHtml()
 	{
-		bool ignoreClip = IgnoreClip();
+		bool ignoreClip = IsUnclipped();
 		GetElements();
 		List<TextSegment> textSegments = new List<TextSegment>();
 		List<KeyValuePair<TextSegment, string>> images = new List<KeyValuePair<TextSegment, string>>();
@@ -1510,14 +1510,14 @@ internal class HtmlPageRenderer : BlockLayout
 			{
 				if (segment.index != -1)
 				{
-					if (HasSoftMask && (ignoreClip || (!(segment.StartMatrix[2, 0] < left) && !(segment.StartMatrix[2, 0] > right) && !(segment.StartMatrix[2, 1] < top) && !(segment.StartMatrix[2, 1] > bottom))) && ((segment.HasFixedArt && !pageOffsets.Contains(segment.ObjectNumber)) || (!segment.HasFixedArt && !pageIndexes.Contains(segment.index))))
+					if (HasSoftMask && (ignoreClip || (!(segment.StartMatrix[2, 0] < left) && !(segment.StartMatrix[2, 0] > right) && !(segment.StartMatrix[2, 1] < top) && !(segment.StartMatrix[2, 1] > bottom))) && ((segment.HasFixedArt && !pageOffsets.Contains(segment.Order)) || (!segment.HasFixedArt && !pageIndexes.Contains(segment.index))))
 					{
 						string path = SaveElementImage(segment, ref canvas);
 						if (path != "")
 						{
 							if (segment.HasFixedArt)
 							{
-								pageOffsets.Add(segment.ObjectNumber);
+								pageOffsets.Add(segment.Order);
 							}
 							else
 							{
@@ -1530,7 +1530,7 @@ internal class HtmlPageRenderer : BlockLayout
 				else if (HasBlendMode)
 				{
 					object state = null;
-					RenderVectorImage(segment, true, ref state, segment.ObjectNumber, ref canvas);
+					RenderVectorImage(segment, true, ref state, segment.Order, ref canvas);
 					segment.Tag = state;
 					pending = segment;
 				}
@@ -1539,7 +1539,7 @@ internal class HtmlPageRenderer : BlockLayout
 			if (pending != null && (ImageFormat == PdfUtil.ImageType.bmp || ImageFormat == PdfUtil.ImageType.webp))
 			{
 				pending.Tag = null;
-				if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
+				if (RenderVectorImage(null, false, ref pending.Tag, pending.Order, ref canvas))
 				{
 					vectors.Add(pending);
 				}
@@ -1624,7 +1624,7 @@ internal class HtmlPageRenderer : BlockLayout
 		if (pending != null)
 		{
 			pending.Tag = null;
-			if (RenderVectorImage(null, false, ref pending.Tag, pending.ObjectNumber, ref canvas))
+			if (RenderVectorImage(null, false, ref pending.Tag, pending.Order, ref canvas))
 			{
 				vectors.Add(pending);
 			}
@@ -1682,7 +1682,7 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			return imageElements;
 		}
-		bool ignoreClip = IgnoreClip();
+		bool ignoreClip = IsUnclipped();
 		double left = ClipLeft;
 		double right = ClipRight;
 		double top = ClipTop;
@@ -1951,7 +1951,7 @@ internal class HtmlPageRenderer : BlockLayout
 					else if (glyphElement.IsFloating)
 					{
 						object state = null;
-						if (RenderVectorImage(glyphElement, false, ref state, glyphElement.ObjectNumber, ref canvas))
+						if (RenderVectorImage(glyphElement, false, ref state, glyphElement.Order, ref canvas))
 						{
 							glyphElement.Text = BuildImageMarkup(glyphElement, state);
 							builder.Append(glyphElement.Text);
@@ -2052,7 +2052,7 @@ internal class HtmlPageRenderer : BlockLayout
 			height,
 			PdfUtil.HtmlEncode(element.FieldName)
 		});
-		if (element.FieldValue == 1)
+		if (element.CheckState == 1)
 		{
 			builder.Append(" checked=\"true\"");
 		}
@@ -2229,7 +2229,7 @@ internal class HtmlPageRenderer : BlockLayout
 		double dx = (end[2, 0] - start[2, 0]) * ScaleX;
 		double dy = (end[2, 1] - start[2, 1]) * ScaleY;
 		double length = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(dy, 2.0));
-		int angle = matrix.Angle;
+		int angle = matrix.Rotation;
 		string prefix = ((element.Style.ScaleX != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
 		return prefix + BuildRotationStyle(angle, length, fontSize);
 	}

@@ -104,9 +104,9 @@ internal class TextLayout
         this.format = layout;
         this.font = textFormat;
         int num = text.Length;
-        if (FontRenderer.TryLoadFontResource(text) && ScriptHelper.bucn(text))
+        if (FontRenderer.IsComplexText(text) && BidiText.HasStrong(text))
         {
-            num = ScriptHelper.bucm(text);
+            num = BidiText.CountStrong(text);
         }
         float width = textFormat.Backend.BoundingBox.Width * (float)num;
         float fontSize = textFormat.GetLineHeight();
@@ -160,9 +160,9 @@ internal class TextLayout
 
     private float MeasureText(string text)
     {
-        if (this.isComplexScript && ScriptHelper.bucn(text))
+        if (this.isComplexScript && BidiText.HasStrong(text))
         {
-            text = ScriptHelper.bucl(text);
+            text = BidiText.RemoveNeutrals(text);
         }
         return this.MeasurePlainText(text);
     }
@@ -182,7 +182,7 @@ internal class TextLayout
 
     private void Relayout()
     {
-        this.isComplexScript = FontRenderer.TryLoadFontResource(this.text);
+        this.isComplexScript = FontRenderer.IsComplexText(this.text);
         if (this.isComplexScript && this.LayoutComplexText())
         {
             return;
@@ -399,8 +399,8 @@ internal class TextLayout
         {
             this.format.Top += this.lineExtraSpacing[lineIndex];
         }
-        bool flag = ScriptHelper.bucb(text) != ScriptHelper.ScriptKind.None;
-        bool flag2 = ScriptHelper.bucn(text);
+        bool flag = BidiText.ClassifyDirection(text) != BidiText.Direction.Neutral;
+        bool flag2 = BidiText.HasStrong(text);
         float[] array;
         float[] array2;
         this.ComputeKashidas(text, flag, flag2, out array, out array2);
@@ -498,7 +498,7 @@ internal class TextLayout
         {
             paddings[i] = 0f;
             kasheedas[i] = this.font.GetCharWidth(text[i]);
-            if (!ScriptHelper.buci(text[i]))
+            if (!BidiText.IsStrongChar(text[i]))
             {
                 num = kasheedas[i];
             }
@@ -763,7 +763,7 @@ internal class TextLayout
         }
         int num;
         string text = this.GetItemText(caretIndex, out num);
-        if (ScriptHelper.bucb(text) != ScriptHelper.ScriptKind.Arabic)
+        if (BidiText.ClassifyDirection(text) != BidiText.Direction.Arabic)
         {
             return false;
         }
@@ -816,7 +816,7 @@ internal class TextLayout
         array = new bool[segmentLength];
         for (int i = 0; i < segmentLength - 1; i++)
         {
-            if (CharacterClass.btyo(segment[i]) && CharacterClass.btyn(segment[i + 1]))
+            if (CharacterClass.JoinsToNext(segment[i]) && CharacterClass.JoinsToPrevious(segment[i + 1]))
             {
                 array[i] = true;
                 counts++;
@@ -910,7 +910,7 @@ internal class TextLayout
             items[0].CharPosition -= items[0].CharPosition;
         }
         int[] visualOrder;
-        if (!FontRenderer.TryComputeOrdering(line, items, out visualOrder, out order))
+        if (!FontRenderer.TryComputeOrdering(items, out visualOrder, out order))
         {
             return false;
         }
@@ -927,10 +927,10 @@ internal class TextLayout
             string text = line.Substring(item.CharPosition - items[0].CharPosition, items[index + 1].CharPosition - item.CharPosition);
             if (item.Analysis.IsRtl)
             {
-                text = ScriptHelper.buch(text);
-                if (ScriptHelper.bucb(text) != ScriptHelper.ScriptKind.None)
+                text = BidiText.ReverseNonDigitRuns(text);
+                if (BidiText.ClassifyDirection(text) != BidiText.Direction.Neutral)
                 {
-                    text = ScriptHelper.buce(text);
+                    text = BidiText.ReverseMarkRuns(text);
                 }
             }
             stringBuilder.Append(text);
@@ -968,7 +968,7 @@ internal class TextLayout
     private bool ParseItems()
     {
         UniscribeInterop.ScriptItem[] array;
-        if (!FontRenderer.TryParseGlyphTable(this.shapedText, out array, this.format.Enabled))
+        if (!FontRenderer.TryItemize(this.shapedText, out array, this.format.Enabled))
         {
             return false;
         }
@@ -1007,7 +1007,7 @@ internal class TextLayout
     private bool HasComplexItems()
     {
         UniscribeInterop.ScriptProperties[] array;
-        if (!FontRenderer.TryGetFontFaceList(out array))
+        if (!FontRenderer.TryGetScriptProperties(out array))
         {
             return false;
         }
@@ -1085,7 +1085,7 @@ internal class TextLayout
     private void ShapeItem(int caretIndex)
     {
         int length;
-        string text = ScriptHelper.bucc(this.GetItemText(caretIndex, out length), true);
+        string text = BidiText.ProcessWords(this.GetItemText(caretIndex, out length), true);
         this.font.Backend.RegisterText(text);
         this.shapedText = this.shapedText.Substring(0, this.scriptItems[caretIndex].CharPosition) + text + this.shapedText.Substring(this.scriptItems[caretIndex + 1].CharPosition);
         this.ShiftItems(caretIndex, length, text.Length);
