@@ -240,7 +240,7 @@ You can download it from https://github.com/bytescout/ocrdata");
                         TextSegment segment = new TextSegment(bottomLeft, topRight, line, gradient, style, font, widths, widths, codes);
 
                         segment.ControlKind = Step.ImageText;
-                        segment.Confidence = word.Confidence;
+                        segment.Level = word.Confidence;
 
                         // Colour comes from the captured original pixels, not the filtered image,
                         // so filters such as Invert or Grayscale do not change it.
