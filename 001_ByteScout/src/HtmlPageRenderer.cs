@@ -1985,7 +1985,7 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		if (!SplitCharacters)
 		{
-			builder.AppendFormat("<span class=\"text\" style=\"{0}{1}{2}\">", BuildTextRotationStyle(element.StartMatrix, element, element.EndMatrix), BuildPositionStyle(element.EndMatrix, element, element.StartMatrix), TextDecorationCss(element)).Append(Searchable ? PdfUtil.MarkSearchable(PdfUtil.HtmlEncode(element.Text)) : PdfUtil.HtmlEncode(element.Text))
+			builder.AppendFormat("<span class=\"text\" style=\"{0}{1}{2}\">", BuildTextRotationStyle(element.StartMatrix, element, element.EndMatrix), BuildPositionStyle(element.EndMatrix, element, element.StartMatrix), TextDecorationCss(element)).Append(Searchable ? PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(element.Text)) : PdfUtil.HtmlEncode(element.Text))
 				.AppendLine("</span>");
 			return;
 		}

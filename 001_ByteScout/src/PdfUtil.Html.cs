@@ -6,6 +6,21 @@ using System.Runtime.InteropServices;
 internal static partial class PdfUtil
 {
 	/// <summary>
+	/// Turns every space of HTML-encoded text into a non-breaking space, so that a browser keeps
+	/// the runs of spaces the page shows instead of folding them into one (the HTML writers do
+	/// this for text when their Searchable switch is on, and take the &amp;nbsp; that then starts
+	/// a line off again).
+	/// </summary>
+	public static string ToNonBreakingSpaces(string html)
+	{
+		if (html == null)
+		{
+			return "";
+		}
+		return html.Replace(" ", "&nbsp;");
+	}
+
+	/// <summary>
 	/// The part of a page-sized canvas that the HTML page renderer drew vector graphics on. The
 	/// canvas is cleared to transparent or to white before drawing, so those pixels are background;
 	/// the result is the smallest rectangle around all other pixels, and offset its top-left corner
