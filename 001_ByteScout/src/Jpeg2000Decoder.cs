@@ -48,6 +48,23 @@ internal class Jpeg2000Decoder
         get { return this.output; }
     }
 
+    // Size of the decoded image (the image area without its offset) and the samples a pixel in Output
+
+    internal int Width
+    {
+        get { return codestream.Width - codestream.OffsetX; }
+    }
+
+    internal int Height
+    {
+        get { return codestream.Height - codestream.OffsetY; }
+    }
+
+    internal int ComponentCount
+    {
+        get { return codestream.ComponentCount; }
+    }
+
     // Member Functions
 
     private MemoryStream BuildOutput()

@@ -217,7 +217,7 @@ using System.Drawing.Imaging;
                 g.Clear(background);
 
                 //set to draw gridlines if it is a mask type
-                PdfUtil.aotx(g);
+                BlockLayout.ApplyRenderingHints(g, WriteMode.HighQuality, WriteMode.HighQuality, WriteMode.HighQuality);
 
                 //draw unscaled, centered
                 if (sized == false)
