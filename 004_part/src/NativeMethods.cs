@@ -1,3 +1,4 @@
+// Replacement for the Windows shell calls of the file tree (shell32 is not there under Mono): item ID lists are full paths.
 using System;
 using System.Collections.Generic;
 using System.IO;
