@@ -108,4 +108,77 @@ internal class GroupBlock : Block
 		// Throws ArgumentOutOfRangeException when index is negative or not less than ChildCount.
 		return children[index];
 	}
+
+	// Block: the one caller (PdfTextExtractor.CreateGridSearch) builds a group from a found text
+	// block, with the block's text as the name and the page index as the depth; the children are
+	// the block's runs.
+	public string Text
+	{
+		get
+		{
+			return Name;
+		}
+	}
+
+	public double Left
+	{
+		get
+		{
+			return X;
+		}
+	}
+
+	public double Top
+	{
+		get
+		{
+			return Y;
+		}
+	}
+
+	public double Right
+	{
+		get
+		{
+			return X + Width;
+		}
+	}
+
+	public double Bottom
+	{
+		get
+		{
+			return Y + Height;
+		}
+	}
+
+	public int Index
+	{
+		get
+		{
+			return Depth;
+		}
+	}
+
+	public int CharCount
+	{
+		get
+		{
+			return ChildCount;
+		}
+	}
+
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public List<Element3> Glyphs
+	{
+		get
+		{
+			return Children;
+		}
+	}
+
+	public Element3 GetGlyph(int nIndex)
+	{
+		return GetChild(nIndex);
+	}
 }

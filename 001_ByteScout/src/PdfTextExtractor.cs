@@ -43,7 +43,7 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
     public int ResultLimit { get; set; } = 1;
 
     [Browsable(false)]
-    public ExtractionMode TextMode { get; set; } = ExtractionMode.Page;
+    public ExtractionMode TextMode { get; set; } = global::ExtractionMode.Default;
 
     [Browsable(false)]
     public string Prefix { get; set; } = "";
@@ -549,7 +549,7 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
         data.ClassPrefix = Prefix;
         data.UseLegacyMatch = Multiline;
         data.StartIndex = ResultLimit;
-        data.IgnoreSearch = false;
+        data.SkipAnalysis = false;
         data.hasCropBox = true;
 
         if (ApplyAreaToPage(data, ExtractionArea))
@@ -610,7 +610,7 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
         data.RegexFlags = regexOptions;
         data.MatchMode = (ConnectivityMode) TextMode;
         data.ClassPrefix = Prefix;
-        data.IgnoreSearch = false;
+        data.SkipAnalysis = false;
         data.hasCropBox = true;
 
         if (ApplyAreaToPage(data, ExtractionArea))
@@ -732,7 +732,7 @@ internal class PdfTextExtractor : PdfExtractorBase2, ITextExtractor
             data.ClassPrefix = Prefix;
             data.UseLegacyMatch = Multiline;
             data.StartIndex = ResultLimit;
-            data.IgnoreSearch = false;
+            data.SkipAnalysis = false;
             data.hasCropBox = true;
 
             if (ApplyAreaToPage(data, ExtractionArea))

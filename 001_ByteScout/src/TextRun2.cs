@@ -196,8 +196,8 @@ internal class TextRun2 : Element3
 	/// Index is stored last but comes first in the parameter list; all other values are kept
 	/// exactly as given, without validation.
 	/// </summary>
-	internal TextRun2(int index, double x, double y, double width, double height, double fontSize, string fontName, bool bold, bool italic,
-	          bool underline, string text, int angle, Color color, List<CellPlacement> glyphs, string tag, double offset, int order)
+	internal TextRun2(int index, double x, double y, double width, double height, double fontSize, string text, bool underline, bool bold,
+	          bool italic, string fontName, int angle, Color color, List<CellPlacement> glyphs, string tag, double offset, int order)
 	{
 		this.x = x;
 		this.y = y;
@@ -216,5 +216,105 @@ internal class TextRun2 : Element3
 		this.tag = tag;
 		this.offset = offset;
 		this.order = order;
+	}
+
+	// Element3: the one caller (PdfTextExtractor.CreateGridSearch) passes a text span's content,
+	// word-start flag, bold, italic, font name, span order, colour, marks, language, spacing and
+	// group id, in that order; so Angle holds the span order and Order the group id.
+	public int Code
+	{
+		get
+		{
+			return Index;
+		}
+	}
+
+	public double Left
+	{
+		get
+		{
+			return X;
+		}
+	}
+
+	public double Top
+	{
+		get
+		{
+			return Y;
+		}
+	}
+
+	public double Advance
+	{
+		get
+		{
+			return Width;
+		}
+	}
+
+	public bool IsBold
+	{
+		get
+		{
+			return Bold;
+		}
+	}
+
+	public bool IsItalic
+	{
+		get
+		{
+			return Italic;
+		}
+	}
+
+	public bool IsVisible
+	{
+		get
+		{
+			return TextColor.A != 0;
+		}
+	}
+
+	public string Value
+	{
+		get
+		{
+			return Text;
+		}
+	}
+
+	public int Level
+	{
+		get
+		{
+			return Order;
+		}
+	}
+
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public Color Color
+	{
+		get
+		{
+			return TextColor;
+		}
+	}
+
+	int Element3.Order
+	{
+		get
+		{
+			return Angle;
+		}
+	}
+
+	public string Label
+	{
+		get
+		{
+			return Tag;
+		}
 	}
 }
