@@ -665,7 +665,7 @@ internal partial class BlockLayout : IDisposable
 		{
 			PageContentReader reader = new PageContentReader(ResourceTag, includeText, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight,
 				BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, useCompression);
-			reader.aphr = new PageContentReader.ProgressCallback(ApplyZoomRange);
+			reader.ProgressChanged = new PageContentReader.ProgressCallback(ApplyZoomRange);
 			reader.ApplyGroupTransparency = HasSoftMask || HasBlendMode;
 			flagA = includeText;
 			flagB = includeImages;
@@ -712,7 +712,7 @@ internal partial class BlockLayout : IDisposable
 				}
 			}
 
-			reader.aphr = null;
+			reader.ProgressChanged = null;
 		}
 
 		#endregion
@@ -747,16 +747,16 @@ internal partial class BlockLayout : IDisposable
 				options.Dpi = Angle;
 				options.Orientation = FieldKind;
 				options.Left = ClipLeft;
-				options.aoid = ClipTop;
-				options.aoie = ClipRight;
+				options.Bottom = ClipTop;
+				options.Right = ClipRight;
 				options.Top = ClipBottom;
-				options.aoig.AddRange(SubPaths);
+				options.Filters.AddRange(SubPaths);
 				options.DetectOrientation = IsFieldVisible;
 				options.Replacements = Options;
 				options.UseVersion4Engine = IsClipped;
 				options.VariableWhitelist = FontFamily;
 				options.VariableBlacklist = TextLanguage;
-				options.aoin = CompareWeights;
+				options.DetectTextColor = CompareWeights;
 				options.PreserveLineBreaks = Autoscale;
 				options.PageSegmentationMode = Delimiter;
 				// An empty region list is created only for the modes that read it back after

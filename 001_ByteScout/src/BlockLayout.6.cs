@@ -17,7 +17,7 @@ internal partial class BlockLayout : IDisposable
         {
             return;
         }
-        bool unclipped = IsUnclipped();
+        bool unclipped = CoversFullPage();
         TextSegment previous = null;
         CellRenderItem run = null;
         bool overlapped = false;

@@ -461,7 +461,7 @@ internal partial class BlockLayout : IDisposable
 	protected string BuildMarkup()
 	{
 		StringBuilder result = new StringBuilder();
-		bool raw = IsRawOutput();
+		bool raw = CoversFullPage();
 
 		// The layout is computed between these SetPosition calls, and 99 is set only after all
 		// rows are built.
@@ -580,7 +580,7 @@ internal partial class BlockLayout : IDisposable
 	/// </summary>
 	protected string JoinTextRuns(List<TextSegment> segments, bool record)
 	{
-		bool raw = IsRawOutput();
+		bool raw = CoversFullPage();
 		TextSegment previous = null;
 		TextSegment current = null;
 		StringBuilder text = new StringBuilder();

@@ -447,6 +447,22 @@ internal partial class BlockLayout : System.IDisposable
 		PageOrdinal = a;
 	}
 
+	/// <summary>
+	/// Layout of a form XObject: the form has no /MediaBox, so the box is taken from its /BBox
+	/// (bbox), ordered as Create's callers order it, and the clip is reset to that box.
+	/// </summary>
+	protected BlockLayout(int a, PdfDocument b, double scaleX, double scaleY, double[] bbox)
+		: this(a, b)
+	{
+		ScaleX = scaleX;
+		ScaleY = scaleY;
+		BoxLeft = Math.Min(bbox[0], bbox[2]);
+		BoxRight = Math.Max(bbox[0], bbox[2]);
+		BoxHeight = Math.Min(bbox[1], bbox[3]);
+		BoxBottom = Math.Max(bbox[1], bbox[3]);
+		ResetClip();
+	}
+
 	protected BlockLayout(PdfDictionary a, PdfDocument b)
 	{
 		Document = b;
@@ -548,7 +564,7 @@ internal partial class BlockLayout : System.IDisposable
 		}
 		PdfUtil.NormalizeAngle(Rotation2);
 		Scale = baseSize / RotatedWidth;
-		InitializeLayout();
+		ResetClip();
 	}
 
 	public virtual void Dispose()

@@ -476,4 +476,13 @@ internal static partial class PdfUtil
 		}
 		return text;
 	}
+
+	/// <summary>
+	/// True when the builder's first character is the given one (no trimming, as for EndsWith on
+	/// a builder).
+	/// </summary>
+	public static bool StartsWithChar(StringBuilder builder, char c)
+	{
+		return builder != null && builder.Length > 0 && builder[0] == c;
+	}
 }
