@@ -603,7 +603,7 @@ internal partial class BlockLayout : IDisposable
                                false,
                                "",
                                0,
-                               mat.GetDisplayColor(), mat.Segments, "", mat.StartMatrix.Rise,
+                               mat.GetDisplayColor(), mat.Segments, "", mat.Style.Tolerance,
                                ContextId);
                 }
             }
@@ -803,13 +803,13 @@ internal partial class BlockLayout : IDisposable
                         double totallens = 0;
                         for (int j = 0; j < foundPrev.Length; j++)
                         {
-                            totallens += match.Advances[substringIndex + j] + match.CharSpacings[substringIndex + j];
+                            totallens += match.Advances[substringIndex + j] + match.Displacements[substringIndex + j];
                         }
                         int spaceindex = match.Text.IndexOf(" ");
                         // Fallback space width of one hundredth of the font size, used when the
                         // line has no space with a positive width. Example: size 12 gives 0.12, so
                         // a match 0.6 wide becomes 5 spaces.
-                        double spaceWidth = match.Font.Size / 100.0;
+                        double spaceWidth = match.Style.ZoomX / 100.0;
                         if (spaceindex != -1 && match.Advances[spaceindex] > 0)
                         {
                             spaceWidth = match.Advances[spaceindex];
@@ -842,7 +842,7 @@ internal partial class BlockLayout : IDisposable
                     match.Font.IsItalic,
                     GetFontName(match.Font),
                     (int)GetScaledFontSize(match),
-                    match.GetDisplayColor(), match.Segments, moe, match.StartMatrix.Rise,
+                    match.GetDisplayColor(), match.Segments, moe, match.Style.Tolerance,
                       ContextId);
              
                     prevMatch = match;

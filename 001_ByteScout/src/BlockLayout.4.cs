@@ -220,7 +220,7 @@ internal partial class BlockLayout : IDisposable
                     // Wide character spacing (more than 30% of the font size) can also separate
                     // words. In that case a space is split off the last width entry: the glyph
                     // keeps its raw width xa, and the remainder becomes the space.
-                    if (perioda.Text[j] != ' ' && perioda.Style.apwm > ftsize * 0.3f)
+                    if (perioda.Text[j] != ' ' && perioda.Style.ScaleY > ftsize * 0.3f)
                     {
                         double xa = perioda.Displacements[j];
 
@@ -243,7 +243,7 @@ internal partial class BlockLayout : IDisposable
 
                 // The end point is pulled back by one character spacing so the run does not extend
                 // past its last glyph.
-                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.apwm);
+                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.ScaleY);
             }
 
             perioda.HorizontalTolerance = Tolerance;
@@ -718,7 +718,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     // pp2 is the gap left after taking away the character spacing from the glyph's
                     // offset.
-                    double pp2 = -perioda.Offsets[j] - Math.Abs(perioda.Style.apwm);
+                    double pp2 = -perioda.Offsets[j] - Math.Abs(perioda.Style.ScaleY);
 
                     if (perioda.Offsets[j] < 0)
                     {
@@ -770,7 +770,7 @@ internal partial class BlockLayout : IDisposable
                         }
                     }
 
-                    if (perioda.Text[j] != ' ' && perioda.Style.apwm > ftsize * 0.3f)
+                    if (perioda.Text[j] != ' ' && perioda.Style.ScaleY > ftsize * 0.3f)
                     {
                         double xa = perioda.Displacements[j];
 
@@ -791,7 +791,7 @@ internal partial class BlockLayout : IDisposable
                 perioda.Displacements = bbb;
                 perioda.Text = sbt.ToString();
 
-                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.apwm);
+                perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.ScaleY);
             }
 
             perioda.HorizontalTolerance = Tolerance;

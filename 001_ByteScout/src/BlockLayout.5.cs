@@ -50,11 +50,11 @@ partial class BlockLayout : IDisposable
             if (segment.Font.BaseFontName == "/HYGoThic-Medium" && segment.Advances[index] == 0)
             {
                 segment.Advances[index] = segment.Font.DefaultWidth * segment.Style.ZoomX * segment.Font.Transform[0, 0];
-                segment.GlyphWidths[index] = segment.Advances[index];
+                segment.Offsets[index] = segment.Advances[index];
             }
 
             double advance = segment.Advances[index] * scale;
-            double width = segment.GlyphWidths[index] * scale;
+            double width = segment.Offsets[index] * scale;
             double right = left + advance;
             double glyphRight = left + width;
 
@@ -310,7 +310,7 @@ partial class BlockLayout : IDisposable
                     if (from < 0)
                         from = ~from;
 
-                    RectangleF origin = new RectangleF((float) current.StartMatrix.X, (float) (RotatedHeight - current.StartMatrix.Y), (float) (current.EndMatrix.X - current.StartMatrix.X), (float) current.Style.LineHeight);
+                    RectangleF origin = new RectangleF((float) current.StartMatrix.X, (float) (RotatedHeight - current.StartMatrix.Y), (float) (current.EndMatrix.X - current.StartMatrix.X), (float) current.Style.Rotation);
 
                     for (int elementIndex = from; elementIndex < elements.Count; elementIndex++)
                     {
@@ -824,7 +824,7 @@ partial class BlockLayout : IDisposable
 
     public float GetIndent(CellRenderItem item)
     {
-        return item.Segment.ControlKind == Step.ImageText ? item.Segment.Indent : 0;
+        return item.Segment.ControlKind == Step.ImageText ? item.Segment.Level : 0;
     }
 
     CellRenderItem BuildRun(TextSegment segment)

@@ -485,4 +485,133 @@ internal static partial class PdfUtil
 	{
 		return builder != null && builder.Length > 0 && builder[0] == c;
 	}
+
+	/// <summary>
+	/// Appends one run of text to the page text. A run on a new line (newLine) starts a new line,
+	/// unless join is set: then the line is unwrapped into the previous one with one space. A run on
+	/// the same line gets one space before it when spaced is set and neither side has one. With
+	/// removeHyphens, a line ending in a hyphenated word part ("infor-") is closed up with the word's
+	/// rest. A run that starts with one of the delimiters is never preceded by an added space.
+	/// </summary>
+	public static void AppendText(ref StringBuilder text, string piece, bool join, bool removeHyphens, string delimiters, bool newLine, bool spaced)
+	{
+		if (text == null)
+		{
+			text = new StringBuilder();
+		}
+		if (piece == null)
+		{
+			piece = "";
+		}
+		if (text.Length == 0)
+		{
+			text.Append(piece);
+			return;
+		}
+		if (newLine)
+		{
+			if (removeHyphens && EndsWithWordHyphen(text) && StartsWithWordPart(piece))
+			{
+				text.Length = text.Length - 1;
+				if (join)
+				{
+					text.Append(piece.TrimStart());
+					return;
+				}
+				// The rest of the word moves up to the hyphenated line; the new line keeps what
+				// follows it, with the piece's own indent.
+				string trimmed = piece.TrimStart();
+				string indent = piece.Substring(0, piece.Length - trimmed.Length);
+				int end = trimmed.IndexOf(' ');
+				if (end < 0)
+				{
+					text.Append(trimmed);
+					return;
+				}
+				text.Append(trimmed, 0, end);
+				text.AppendLine();
+				text.Append(indent).Append(trimmed.Substring(end + 1).TrimStart());
+				return;
+			}
+			if (join)
+			{
+				if (!EndsWith(text, ' ') && !StartsWithDelimiter(piece, delimiters))
+				{
+					text.Append(' ');
+				}
+				text.Append(piece.TrimStart());
+				return;
+			}
+			text.AppendLine();
+			text.Append(piece);
+			return;
+		}
+		if (spaced && !EndsWith(text, ' ') && !piece.StartsWith(" ", StringComparison.Ordinal) && !StartsWithDelimiter(piece, delimiters))
+		{
+			text.Append(' ');
+		}
+		text.Append(piece);
+	}
+
+	/// <summary>
+	/// Appends one row of the layout text: as AppendText, with the row's leading spaces (its
+	/// indent) dropped when trimStart is set.
+	/// </summary>
+	public static void AppendBlock(ref StringBuilder text, string row, bool join, bool removeHyphens, bool newLine, string delimiters, bool trimStart, bool spaced)
+	{
+		if (trimStart && row != null)
+		{
+			row = row.TrimStart();
+		}
+		AppendText(ref text, row, join, removeHyphens, delimiters, newLine, spaced);
+	}
+
+	/// <summary>
+	/// True when the text ends in a letter followed by a hyphen.
+	/// </summary>
+	private static bool EndsWithWordHyphen(StringBuilder text)
+	{
+		int length = text.Length;
+		return length > 1 && text[length - 1] == '-' && char.IsLetter(text[length - 2]);
+	}
+
+	/// <summary>
+	/// True when the text, after its leading spaces, starts with a lower-case letter, so it can be
+	/// the rest of a hyphenated word.
+	/// </summary>
+	private static bool StartsWithWordPart(string text)
+	{
+		string trimmed = text.TrimStart();
+		return trimmed.Length > 0 && char.IsLower(trimmed[0]);
+	}
+
+	private static bool StartsWithDelimiter(string text, string delimiters)
+	{
+		return !string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(delimiters) && IsDelimiter(text[0], delimiters);
+	}
+
+	/// <summary>
+	/// Reads an annotation array given as text: its inline dictionaries ("&lt;&lt; ... &gt;&gt;")
+	/// in order, then the objects of its "number generation R" references.
+	/// </summary>
+	public static PdfDictionary[] ParseDictionaries(string text, PdfDocument document)
+	{
+		List<PdfDictionary> dictionaries = new List<PdfDictionary>();
+		string inline;
+		text = ExtractDictionary(text, out inline);
+		while (inline != null)
+		{
+			dictionaries.Add(new PdfDictionary(inline));
+			text = ExtractDictionary(text, out inline);
+		}
+		string[] tokens = SplitTokens(text);
+		for (int i = 0; i + 2 < tokens.Length; i += 3)
+		{
+			// As in BlockLayout.LoadAnnotations, each looked-up dictionary keeps its object number.
+			PdfDictionary dictionary = document.GetObject(ParseInt(tokens[i]));
+			dictionary.Add("/MyAdictId", tokens[i]);
+			dictionaries.Add(dictionary);
+		}
+		return dictionaries.ToArray();
+	}
 }
