@@ -752,7 +752,7 @@ internal partial class BlockLayout : IDisposable
 		value = PdfUtil.NormalizeSpaces(value);
 
 		if (value.Length > 2 && value[0] == '<' && value[1] == '<')
-			return PdfUtil.ParseDictionaries(value, document);
+			return ParseDictionaries(value, document);
 
 		string inline;
 		value = PdfUtil.ExtractDictionary(value, out inline);
@@ -777,6 +777,31 @@ internal partial class BlockLayout : IDisposable
 		}
 
 		return annotations.ToArray();
+	}
+
+	/// <summary>
+	/// Reads an annotation array given as text: its inline dictionaries ("&lt;&lt; ... &gt;&gt;")
+	/// in order, then the objects of its "number generation R" references.
+	/// </summary>
+	private static PdfDictionary[] ParseDictionaries(string text, PdfDocument document)
+	{
+		List<PdfDictionary> dictionaries = new List<PdfDictionary>();
+		string inline;
+		text = PdfUtil.ExtractDictionary(text, out inline);
+		while (inline != null)
+		{
+			dictionaries.Add(new PdfDictionary(inline));
+			text = PdfUtil.ExtractDictionary(text, out inline);
+		}
+		string[] tokens = PdfUtil.SplitTokens(text);
+		for (int i = 0; i + 2 < tokens.Length; i += 3)
+		{
+			// As in LoadAnnotations, each looked-up dictionary keeps its object number.
+			PdfDictionary dictionary = document.GetObject(PdfUtil.ParseInt(tokens[i]));
+			dictionary.Add("/MyAdictId", tokens[i]);
+			dictionaries.Add(dictionary);
+		}
+		return dictionaries.ToArray();
 	}
 
 	#endregion

@@ -589,29 +589,4 @@ internal static partial class PdfUtil
 	{
 		return !string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(delimiters) && IsDelimiter(text[0], delimiters);
 	}
-
-	/// <summary>
-	/// Reads an annotation array given as text: its inline dictionaries ("&lt;&lt; ... &gt;&gt;")
-	/// in order, then the objects of its "number generation R" references.
-	/// </summary>
-	public static PdfDictionary[] ParseDictionaries(string text, PdfDocument document)
-	{
-		List<PdfDictionary> dictionaries = new List<PdfDictionary>();
-		string inline;
-		text = ExtractDictionary(text, out inline);
-		while (inline != null)
-		{
-			dictionaries.Add(new PdfDictionary(inline));
-			text = ExtractDictionary(text, out inline);
-		}
-		string[] tokens = SplitTokens(text);
-		for (int i = 0; i + 2 < tokens.Length; i += 3)
-		{
-			// As in BlockLayout.LoadAnnotations, each looked-up dictionary keeps its object number.
-			PdfDictionary dictionary = document.GetObject(ParseInt(tokens[i]));
-			dictionary.Add("/MyAdictId", tokens[i]);
-			dictionaries.Add(dictionary);
-		}
-		return dictionaries.ToArray();
-	}
 }
