@@ -999,7 +999,7 @@ partial class BlockLayout : IDisposable
     {
         if (LayoutRuns == null)
         {
-            CollectRuns(vertical, true, merge);
+            RefreshAppearance(vertical, true, merge);
             RefreshLayout(vertical);
         }
 

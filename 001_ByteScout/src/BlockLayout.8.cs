@@ -123,12 +123,12 @@ internal partial class BlockLayout : IDisposable
             {
                 shadingPath.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
                 // A null brush ends the item with null, even in measuring mode.
-                System.Drawing.Brush shadingBrush = a.ShadingFactory.apxo(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.StrokeColor.A);
+                System.Drawing.Brush shadingBrush = a.ShadingFactory.CreateBrush(a.StartMatrix, this.ScaleX, this.ScaleY, this.RotatedHeight, num2, num, a.Scheme.StrokeColor.A);
                 if (shadingBrush == null)
                 {
                     return null;
                 }
-                if (a.ShadingFactory.apxi != null)
+                if (a.ShadingFactory.ShadingPath != null)
                 {
                     if (c)
                     {
@@ -141,9 +141,9 @@ internal partial class BlockLayout : IDisposable
                             // When a second clip region exists, the path is first filled with
                             // apxg. The shading is then painted only where apxi intersects. The
                             // previous clip is restored afterwards so later items are not clipped.
-                            b.FillPath(a.ShadingFactory.apxg, shadingPath);
+                            b.FillPath(a.ShadingFactory.GradientBrush, shadingPath);
                             System.Drawing.Region clip = b.Clip;
-                            b.SetClip(a.ShadingFactory.apxi, System.Drawing.Drawing2D.CombineMode.Intersect);
+                            b.SetClip(a.ShadingFactory.ShadingPath, System.Drawing.Drawing2D.CombineMode.Intersect);
                             b.FillPath(shadingBrush, shadingPath);
                             b.Clip = clip;
                         }
@@ -282,8 +282,8 @@ internal partial class BlockLayout : IDisposable
                 catch (OverflowException innerException)
                 {
                     // A GDI+ overflow from extreme coordinates is reported to callers as a
-                    // ParseException.
-                    throw new ParseException("Parsing Error", innerException);
+                    // ParseException (003's ParseException takes no inner exception, so its message is kept).
+                    throw new ParseException("Parsing Error: " + innerException.Message);
                 }
                 catch (Exception)
                 {

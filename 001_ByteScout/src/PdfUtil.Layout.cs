@@ -589,4 +589,12 @@ internal static partial class PdfUtil
 	{
 		return !string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(delimiters) && IsDelimiter(text[0], delimiters);
 	}
+
+	/// <summary>
+	/// Index of the value in the array, or -1 when it is not there or there is no array.
+	/// </summary>
+	public static int IndexOf(int value, int[] values)
+	{
+		return values == null ? -1 : Array.IndexOf(values, value);
+	}
 }

@@ -203,7 +203,7 @@ internal class TextSegment : IComparable
 
 	internal bool ContainsIndex(int value)
 	{
-		return PdfUtil.aovn(value, SelectedIndices) > -1;
+		return PdfUtil.IndexOf(value, SelectedIndices) > -1;
 	}
 
 	public bool HasFixedArt
@@ -556,7 +556,7 @@ internal class TextSegment : IComparable
 		// Starts from the vertical overlap percentage of the two extents. Each extent has already
 		// been narrowed by its leading and trailing space widths, and has had its scale added when
 		// the run is not aligned.
-		bool overlaps = PdfUtil.aova(startY, endY, otherStartY, otherEndY) > OverlapPercent;
+		bool overlaps = PdfUtil.RangeOverlap(startY, endY, otherStartY, otherEndY, false) > OverlapPercent;
 		// Both shares divide by this run's own height, so a zero-height run yields infinity or
 		// NaN. NaN fails every comparison below.
 		double upperShare = (endY - otherStartY) / (endY - startY);
@@ -574,10 +574,10 @@ internal class TextSegment : IComparable
 		// Vertical runs get a second chance through the directional overlap test.
 		if (!overlaps && IsVerticalText && other.IsVerticalText)
 		{
-			overlaps = PdfUtil.aovb(startY, endY, otherStartY, otherEndX, true) >= OverlapPercent;
+			overlaps = PdfUtil.RangeOverlap(startY, endY, otherStartY, otherEndX, true) >= OverlapPercent;
 			if (!overlaps)
 			{
-				overlaps = PdfUtil.aovb(startX, endY, otherStartY, otherEndY, true) >= OverlapPercent;
+				overlaps = PdfUtil.RangeOverlap(startX, endY, otherStartY, otherEndY, true) >= OverlapPercent;
 			}
 		}
 		return overlaps;
