@@ -660,6 +660,18 @@ internal class TextSegment : IComparable
 		}
 	}
 
+	/// <summary>
+	/// Object number of the art held in FixedArt; a segment without it has its document index
+	/// (index) instead.
+	/// </summary>
+	public int ObjectNumber
+	{
+		get
+		{
+			return FixedArt != null ? (int)FixedArt.ObjectNumber : objectIndex;
+		}
+	}
+
 	public GradientOptions Style
 	{
 		get
