@@ -282,8 +282,8 @@ internal partial class BlockLayout : IDisposable
                 catch (OverflowException innerException)
                 {
                     // A GDI+ overflow from extreme coordinates is reported to callers as a
-                    // ParseException.
-                    throw new ParseException("Parsing Error", innerException);
+                    // ParseException (003's ParseException takes no inner exception, so its message is kept).
+                    throw new ParseException("Parsing Error: " + innerException.Message);
                 }
                 catch (Exception)
                 {
