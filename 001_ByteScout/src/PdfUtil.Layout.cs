@@ -597,4 +597,30 @@ internal static partial class PdfUtil
 	{
 		return values == null ? -1 : Array.IndexOf(values, value);
 	}
+
+	/// <summary>
+	/// The text with its characters in reverse order, for right-to-left runs stored in visual
+	/// order; a surrogate pair stays one character.
+	/// </summary>
+	public static string ReverseText(string text)
+	{
+		if (string.IsNullOrEmpty(text))
+		{
+			return text;
+		}
+		StringBuilder result = new StringBuilder(text.Length);
+		for (int i = text.Length - 1; i >= 0; i--)
+		{
+			if (i > 0 && char.IsSurrogatePair(text[i - 1], text[i]))
+			{
+				result.Append(text[i - 1]).Append(text[i]);
+				i--;
+			}
+			else
+			{
+				result.Append(text[i]);
+			}
+		}
+		return result.ToString();
+	}
 }
