@@ -87,7 +87,7 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 
 	private Image GetPageImage(int pageNumber, float dpi, int requiredWidth, int requiredHeight, RenderSettings options)
 	{
-		if (RuntimeFlags.RestrictionEnabled && !RuntimeFlags.RestrictionPassed) { throw new DocumentException(ResourceStrings.DecodeString("", 59816)); }
+		if (Options2.IsTrial && !Options2.IsLicensed) { throw new DocumentException(ResourceStrings.DecodeString("", 59816)); }
 		if (spineDocument == null) { throw new DocumentException(ResourceStrings.DecodeString("", 61057)); } if (!ImageHelpers.ContainsIndex(spineDocument.Pages, pageNumber)) { string msg =  ResourceStrings.DecodeString("", 59765) ; throw new IndexOutOfRangeException(msg); }
 		
 		if (options == null) { options = defaultRenderOptions ;}
@@ -157,12 +157,12 @@ internal class PageImageExporter : PdfDocument3, IPageExporter, IImageWriter, ID
 								break;
 					}
 					
-					if (spineDocument.ShowWatermark)
+					if (Options2.ShowWatermark)
 					{
 						string watermarkType = null;
-						if (spineDocument.IsTrial)
+						if (Options2.IsTrial)
 							watermarkType = ResourceStrings.DecodeString("", 58534);
-						else if (spineDocument.Restrictions.Count > 0)
+						else if (!Options2.AllowCopy || !Options2.AllowPrint || !Options2.CanWriteText)
 							watermarkType = ResourceStrings.DecodeString("", 57768);
 						else
 							throw new DocumentException(ResourceStrings.DecodeString("", 61118) );
