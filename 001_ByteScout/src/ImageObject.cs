@@ -61,7 +61,7 @@ internal class ImageObject : BlockLayout
             }
         }
         TrimOutput = true;
-        DetectColumns = false;
+        GroupMode = Interpolation.None;
     }
 
     private ImageObject(PdfDictionary pageDict, PdfDocument pdfFile)
@@ -79,7 +79,7 @@ internal class ImageObject : BlockLayout
             }
         }
         TrimOutput = true;
-        DetectColumns = false;
+        GroupMode = Interpolation.None;
     }
 
     public virtual string GetContent()
@@ -108,5 +108,27 @@ internal class ImageObject : BlockLayout
         if (hadText && rest.Length > 0 && !PdfUtil.EndsWithNewLine(rest))
             sb.Append("\r\n");
         return sb.ToString();
+    }
+
+    /// <summary>
+    /// Tells whether the page has annotations (form fields among them), whose text RenderContent
+    /// puts before the page text.
+    /// </summary>
+    private bool HasText()
+    {
+        return Annotations != null && Annotations.Length > 0;
+    }
+
+    /// <summary>
+    /// Rebuilds the page's lines with the given flags (RefreshAppearance caches them in
+    /// PreviousOutput) and returns copies, so joining runs does not change the stored output.
+    /// </summary>
+    private List<TextSegment> CollectLines(bool includeText, bool includeImages, bool includeVectors)
+    {
+        RefreshAppearance(includeText, includeImages, includeVectors);
+        List<TextSegment> lines = new List<TextSegment>();
+        foreach (TextSegment segment in PreviousOutput)
+            lines.Add(segment.Duplicate());
+        return lines;
     }
 }
