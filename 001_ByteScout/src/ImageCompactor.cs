@@ -27,9 +27,9 @@ internal class ImageCompactor : System.IDisposable
     protected void InitializePageFlags()
     {
         remAlphaObjIdx = null;
-        // One flag per object, indexed like m_pdfObjects. Objects added after this call have no
+        // One flag per object, indexed like Streams. Objects added after this call have no
         // flag.
-        remAlphaObjIdx = new bool[m_pdfFile.m_pdfObjects.Count];
+        remAlphaObjIdx = new bool[m_pdfFile.Streams.Count];
         for (int i = 0; i < remAlphaObjIdx.Length; i++)
         {
             remAlphaObjIdx[i] = false;
@@ -44,14 +44,14 @@ internal class ImageCompactor : System.IDisposable
 
         var arrIDs = new List<int>();
 
-        for (int i = 0; i < m_pdfFile.m_pdfObjects.Count; i++)
+        for (int i = 0; i < m_pdfFile.Streams.Count; i++)
         {
 
             if (i % 10 == 0 && OnWatermark != null)
                 OnWatermark();
 
             bool needFind = false;
-            var curObj = m_pdfFile.m_pdfObjects[i];
+            var curObj = m_pdfFile.Streams[i];
             int curID = -1;
             // Each mask key counts only when its value reads as a reference; the referenced id is
             // matched against object Generation values in the second pass.
@@ -84,9 +84,9 @@ internal class ImageCompactor : System.IDisposable
         }
 
         // mark objects referenced as masks
-        for (int i = 0; i < m_pdfFile.m_pdfObjects.Count; i++)
+        for (int i = 0; i < m_pdfFile.Streams.Count; i++)
         {
-            var curObj = m_pdfFile.m_pdfObjects[i];
+            var curObj = m_pdfFile.Streams[i];
             // Linear search per object, so the pass costs objects times collected ids. Duplicate
             // ids are harmless.
             if (arrIDs.IndexOf(curObj.Generation) < 0)
@@ -124,13 +124,13 @@ internal class ImageCompactor : System.IDisposable
             }
         }
 
-        for (int i = 0; i < m_pdfFile.m_pdfObjects.Count; i++)
+        for (int i = 0; i < m_pdfFile.Streams.Count; i++)
         {
 
             if (i % 10 == 0 && OnWatermark != null)
                 OnWatermark();
 
-            var curObj = m_pdfFile.m_pdfObjects[i];
+            var curObj = m_pdfFile.Streams[i];
             var findkey = new ObjectRef(curObj.Generation, 0);
             int endPg = m_pdfFile.m_pageImages.Count - 1;
             // Searches page images from the last page backwards and stops at the first page
@@ -153,9 +153,9 @@ internal class ImageCompactor : System.IDisposable
     {
         InitializePageFlags();
         // Flags build up across pages. No flag is ever cleared here.
-        for (int i = 0; i < m_pdfFile.m_pdfPages.Count; i++)
+        for (int i = 0; i < m_pdfFile.Pages.Count; i++)
         {
-            PageNode pdfPage = m_pdfFile.m_pdfPages[i];
+            PageNode pdfPage = m_pdfFile.Pages[i];
             MarkPageImages(pdfPage);
         }
         // The rewrite replaces m_pdfFile, so later calls act on the rebuilt document and not on
@@ -168,8 +168,8 @@ internal class ImageCompactor : System.IDisposable
 
         // Copies from the start whatever the current document stream holds. After Rebuild, that is
         // the rewritten output.
-        m_pdfFile.PdfFileStream.Seek(0, SeekOrigin.Begin);
-        PdfUtil.CopyStream(m_pdfFile.PdfFileStream, outStream);
+        m_pdfFile.InputStream.Seek(0, SeekOrigin.Begin);
+        PdfUtil.CopyStream(m_pdfFile.InputStream, outStream);
     }
     public void Rebuild()
     {
@@ -178,10 +178,10 @@ internal class ImageCompactor : System.IDisposable
             MemoryStream resPdfMs = new MemoryStream();
             using (var ad = new PdfRewriter(m_pdfFile, resPdfMs))
             {
-                ad.logMethod = CallDetectEvent_WM_FOUND;
-                ad.WriteDocument(m_pdfFile.m_pdfObjects, remAlphaObjIdx);
+                ad.Progress = CallDetectEvent_WM_FOUND;
+                ad.WriteDocument(m_pdfFile.Streams, remAlphaObjIdx);
             }
-            m_pdfFile.PdfFileStream = null;
+            m_pdfFile.InputStream = null;
             m_pdfFile = null;
             // The memory stream stays open as the source of the new document.
             m_pdfFile = new PdfDocument(resPdfMs);
