@@ -718,7 +718,9 @@ You can download it from https://github.com/bytescout/ocrdata");
                 }
                 
                 renderer.FieldKind = ErrorCode2.None;
-                renderer.Gravity = Gravity.Bicubic1;
+                // Glyphs are loaded with full hinting (the "Stronger" font hinting of the image exporter),
+                // so text edges come out crisp for recognition.
+                FontRenderSettings.LoadMode = SegmentMode.CleartypeHorizontal;
                 
                 // draws the image to the specified Graphics
                 renderer.RenderPage(ref graphics, ref bitmap);

@@ -60,7 +60,7 @@ class PageHtmlWriter : BlockLayout {
     /// must build the same path so that the link matches the file.
     /// </summary>
     private void SaveImage(TextSegment segment, int imageIndex) {
-        StreamObject stream = Document.GetObject(segment.index);
+        StreamObject stream = Document.GetStreamByNumber(segment.index);
         Matrix2 matrix = segment.StartMatrix;
         string baseName = PercentEncode(Document.FileName);
         if (!System.IO.Directory.Exists(baseName + ".images")) {
@@ -207,7 +207,7 @@ class PageHtmlWriter : BlockLayout {
     /// the next call parses again.
     /// </summary>
     private string BuildTextHtml() {
-        bool includeAll = HasNoClip();
+        bool includeAll = IsUnclipped();
         GetSegments();
         TextSegment previous = null;
         TextSegment current = null;
@@ -239,7 +239,7 @@ class PageHtmlWriter : BlockLayout {
                 }
             } else {
                 if (includeAll || KeepAllText || (!(current.StartMatrix.X < left) && !(current.StartMatrix.X > right) && !(current.StartMatrix.Y < top) && !(current.StartMatrix.Y > bottom))) {
-                    string normalized = PdfUtil.NormalizeText(current.Text);
+                    string normalized = Utilities.NormalizeText(current.Text);
                     bool blank = true;
                     // Text that is only spaces after normalizing is skipped. It also does not
                     // become previous, so spacing is measured from the last visible run.
@@ -367,14 +367,14 @@ class PageHtmlWriter : BlockLayout {
                                 }
                             }
                             if (Searchable) {
-                                html.Append(PdfUtil.ToSearchable(PdfUtil.HtmlEncode(visibleText.ToString())));
+                                html.Append(PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(visibleText.ToString())));
                             }else {
                                 html.Append(PdfUtil.HtmlEncode(visibleText.ToString()));
                             }
                             visibleText = null;
                         }else {
                             if (Searchable) {
-                                html.Append(PdfUtil.ToSearchable(PdfUtil.HtmlEncode(current.Text)));
+                                html.Append(PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(current.Text)));
                             }else {
                                 html.Append(PdfUtil.HtmlEncode(current.Text));
                             }
