@@ -63,8 +63,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         double x1 = Math.Abs(width * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
         double y1 = Math.Abs(width * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-        int newWidth = (int)PdfUtil.aoqj(x1);
-        int newHeight = (int)PdfUtil.aoqj(y1);
+        int newWidth = (int)PdfUtil.RoundToInt(x1);
+        int newHeight = (int)PdfUtil.RoundToInt(y1);
         if (angle != 0)
         {
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
@@ -90,8 +90,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             x1 = Math.Abs(nw * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
             y1 = Math.Abs(nw * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-            newWidth = Math.Max(1, (int)PdfUtil.aoqj(x1));
-            newHeight = Math.Max(1, (int)PdfUtil.aoqj(y1));
+            newWidth = Math.Max(1, (int)PdfUtil.RoundToInt(x1));
+            newHeight = Math.Max(1, (int)PdfUtil.RoundToInt(y1));
 
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics g3 = System.Drawing.Graphics.FromImage(newBitmap);
@@ -359,7 +359,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         StreamObject content = Document.GetStreamByNumber(PdfUtil.ParseInt(apRef.Split(new char[] { ' ', '\n' })[0]));
         System.IO.MemoryStream data = new System.IO.MemoryStream(PdfFilterDecoder.DecodeStreamData(content, Document));
-        List<TextSegment> segments = reader.ParseOperators(ref data, ref fonts, ref interpreter, ref pageStreams, ref extraStreams, ref colorSpaces, ref Document, true, false, new PageContentReader.FormXObjectHandler(aqrt), null);
+        List<TextSegment> segments = reader.ParseOperators(ref data, ref fonts, ref interpreter, ref pageStreams, ref extraStreams, ref colorSpaces, ref Document, true, false, new PageContentReader.FormXObjectHandler(HandleFormXObject), null);
         data.Close();
         // Clears the lists after parsing. The segments they produced have already been collected.
         pageStreams.Clear();
@@ -369,7 +369,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
         foreach (TextSegment seg in segments)
         {
             result += "<DIV id=\"object" + content.Generation.ToString() + "\"style=\"" + GetTextStyle(seg.StartMatrix, seg, seg.EndMatrix, false) + "position:absolute;z-index:2;" + BuildPositionStyle(seg.EndMatrix, seg, seg.StartMatrix) + TextDecorationCss(seg) + BuildFontSizeStyle(seg) + FontFamilyCss(seg.Font) + "\"><nobr>";
-            seg.Text = PdfUtil.aouj(seg.Text);
+            seg.Text = PdfUtil.CleanText(seg.Text);
             result += PdfUtil.HtmlEncode(seg.Text);
             result += "</nobr></DIV>\r\n";
         }
@@ -467,7 +467,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             }
 
             // Same end-of-item separator as for form fields, tested on the accumulated string.
-            if (a.Length > 0 && !PdfUtil.aosf(a))
+            if (a.Length > 0 && !PdfUtil.EndsWithNewLine(a))
                 a += "\r\n";
         }
         return a;
@@ -533,7 +533,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 						for( int di = 0; di < opts.Count; di++ )
 							vals[di] = EncodeText(this.Document.DecodeText("(" + opts[di] + ")"));
                         
-                        if (aqkj || aqki || aqkk)
+                        if (IncludeComboBoxValues || IncludeComboBoxTitles || IncludeComboBoxAppearance)
                         {
                             double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -622,7 +622,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     }
                     else if (cun["/FT"] == "/Tx")
                     {                        
-                        if (aqjw || aqjx || aqjy)
+                        if (IncludeTextBoxTitles || IncludeTextBoxValues || IncludeTextBoxAppearance)
                         {
                             double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -665,7 +665,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         {
                             PdfDictionary apdict = cun["/MK"] != null ? new PdfDictionary(cun["/MK"]) : null;                            
 
-                            if (aqkc || aqkd || aqke)
+                            if (IncludeRadioTitles || IncludeRadioValues || IncludeRadioAppearance)
                             {
                                 double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -687,7 +687,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         }
                         else if (barr[15]) // Radio
                         {                            
-                            if (aqkf || aqkg || aqkh)
+                            if (IncludeListBoxTitles || IncludeListBoxValues || IncludeListBoxAppearance)
                             {
                                 double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -720,7 +720,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
 							}
 						}
-						else if (aqjz || aqka || aqkb)
+						else if (IncludeCheckBoxTitles || IncludeCheckBoxValues || IncludeCheckBoxAppearance)
 						{
 							double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -754,7 +754,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     if (parent["/FT"] == "/Tx")
                     {
 
-                        if (aqjw || aqjx || aqjy)
+                        if (IncludeTextBoxTitles || IncludeTextBoxValues || IncludeTextBoxAppearance)
                         {
                             double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -792,7 +792,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 							
 							if( isRadio )
 							{
-							    if (aqkf || aqkg || aqkh)
+							    if (IncludeListBoxTitles || IncludeListBoxValues || IncludeListBoxAppearance)
 							    {
 								    double[] xywh = this.ParseRectangle(cun["/Rect"]);
 
@@ -887,7 +887,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (Searchable)
                 {
-                    lkm += PdfUtil.aopp(PdfUtil.HtmlEncode(jj));
+                    lkm += PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(jj));
                 }
                 else
                 {
@@ -907,7 +907,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         SkipHidden = false;
         PreserveOrder = false;
-        aqrp(AlternateOrder, false, true);
+        ExtractElements(AlternateOrder, false, true);
         BuildLines(AlternateOrder, true);
         List<CellRenderItem> items = GetRuns(AlternateOrder);
 
@@ -1147,7 +1147,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         StringBuilder sb = new StringBuilder();
 
-        bool preserveSpaces = aqri();
+        bool preserveSpaces = IsUnclipped();
         ComputeLayout(false);
 
         double spaceWidth = 4;
@@ -1283,7 +1283,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                     }
 
                     if (Searchable)
-                        txt = PdfUtil.aopp(txt);
+                        txt = PdfUtil.ToNonBreakingSpaces(txt);
 
                     if (txt.Length > 0)
                     {
