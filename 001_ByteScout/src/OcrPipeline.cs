@@ -718,8 +718,8 @@ You can download it from https://github.com/bytescout/ocrdata");
                 }
                 
                 renderer.FieldKind = ErrorCode2.None;
-                // Glyphs are loaded with full hinting (the "Stronger" font hinting of the image exporter),
-                // so text edges come out crisp for recognition.
+                // Glyphs are loaded with full hinting, as the image exporter does for its "Stronger" font
+                // hinting (the setting is static: it stays until the next render sets it).
                 FontRenderSettings.LoadMode = SegmentMode.CleartypeHorizontal;
                 
                 // draws the image to the specified Graphics
