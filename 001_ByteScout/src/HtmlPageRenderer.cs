@@ -1485,7 +1485,7 @@ internal class HtmlPageRenderer : BlockLayout
 
 	private string BuildContentHtml()
 	{
-		bool ignoreClip = IsUnclipped();
+		bool ignoreClip = CoversFullPage();
 		GetElements();
 		List<TextSegment> textSegments = new List<TextSegment>();
 		List<KeyValuePair<TextSegment, string>> images = new List<KeyValuePair<TextSegment, string>>();
@@ -1682,7 +1682,7 @@ internal class HtmlPageRenderer : BlockLayout
 		{
 			return imageElements;
 		}
-		bool ignoreClip = IsUnclipped();
+		bool ignoreClip = CoversFullPage();
 		double left = ClipLeft;
 		double right = ClipRight;
 		double top = ClipTop;

@@ -207,7 +207,7 @@ class PageHtmlWriter : BlockLayout {
     /// the next call parses again.
     /// </summary>
     private string BuildTextHtml() {
-        bool includeAll = IsUnclipped();
+        bool includeAll = CoversFullPage();
         GetSegments();
         TextSegment previous = null;
         TextSegment current = null;

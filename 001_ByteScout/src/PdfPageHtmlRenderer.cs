@@ -1147,7 +1147,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
     {
         StringBuilder sb = new StringBuilder();
 
-        bool preserveSpaces = IsUnclipped();
+        bool preserveSpaces = CoversFullPage();
         ComputeLayout(false);
 
         double spaceWidth = 4;
