@@ -718,7 +718,9 @@ You can download it from https://github.com/bytescout/ocrdata");
                 }
                 
                 renderer.FieldKind = ErrorCode2.None;
-                renderer.Gravity = Gravity.Bicubic1;
+                // Glyphs are loaded with full hinting, as the image exporter does for its "Stronger" font
+                // hinting (the setting is static: it stays until the next render sets it).
+                FontRenderSettings.LoadMode = SegmentMode.CleartypeHorizontal;
                 
                 // draws the image to the specified Graphics
                 renderer.RenderPage(ref graphics, ref bitmap);
