@@ -1,4 +1,5 @@
 extern alias ByteScout;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
@@ -53,5 +54,16 @@ public class ParserTests
             classifier.AddRule("Invoice", P.ClassifierRuleLogic.OR, new[] { "Invoice" });
             Assert.Throws<P.ParserException>(() => classifier.ClassifyDocument(pdf));
         }
+    }
+
+    [Fact]
+    public void ResultsExportAsCsvQuotingSeparatorsAndQuotes()
+    {
+        var result = new P.ParsingResult { TemplateName = "Invoice ACME" };
+        result.Objects = new List<P.ResultObject> { new P.ResultField("total", "1,250.00"), new P.ResultField("note", "say \"hi\"") };
+        string csv = P.DocumentParser.ExportResultsToCSV(new[] { result });
+        Assert.Equal(new[] { "total,note", "\"1,250.00\",\"say \"\"hi\"\"\"" }, csv.Trim().Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None));
+        var json = Newtonsoft.Json.Linq.JObject.Parse(P.DocumentParser.ExportResultsToJSON(new[] { result }));
+        Assert.Equal("1,250.00", (string)json["Objects"][0]["Value"]);
     }
 }
