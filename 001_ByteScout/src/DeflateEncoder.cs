@@ -65,7 +65,7 @@ internal class DeflateEncoder
                 window.Append(input.Buffer, input.Offset, count);
                 if (gzip)
                 {
-                    checksum = Adler32.Update(checksum, input.Buffer, input.Offset, count);
+                    checksum = GzipCrc32.Update(checksum, input.Buffer, input.Offset, count);
                     uint total = totalIn + (uint)count;
                     if (total < totalIn)
                     {
