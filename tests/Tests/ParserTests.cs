@@ -23,6 +23,7 @@ public class ParserTests
     [Theory]
     [InlineData(P.OutputFormat.JSON)]
     [InlineData(P.OutputFormat.YAML)]
+    [InlineData(P.OutputFormat.XML)]
     public void TemplateSavedByTheEditorLoadsBack(P.OutputFormat format)
     {
         string text = P.Template.SaveToString(InvoiceTemplate(), format);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using YamlDotNet.Core;
@@ -43,7 +44,8 @@ namespace ByteScout.DocumentParser
 
         /// <summary>
         /// Picks the format from the first character or two, as the V3 loader does: "[" is a JSON
-        /// array, "{" a JSON object, "- " a YAML sequence, anything else a YAML document stream.
+        /// array, "{" a JSON object, "<" XML as SaveToString writes it (read back as a JSON object),
+        /// "- " a YAML sequence, anything else a YAML document stream.
         /// Every template must carry the current TemplateVersion, or an exception is thrown.
         /// </summary>
         public static Template[] LoadFromString(string templateString)
@@ -58,6 +60,15 @@ namespace ByteScout.DocumentParser
             }
             else if (templateString.StartsWith("{"))
             {
+                isYaml = false;
+                isArray = false;
+            }
+            else if (templateString.StartsWith("<"))
+            {
+                var xml = new XmlDocument();
+                xml.LoadXml(templateString);
+                MarkArrays(xml.DocumentElement, typeof(Template));
+                templateString = JsonConvert.SerializeXmlNode(xml.DocumentElement, Newtonsoft.Json.Formatting.None, true);
                 isYaml = false;
                 isArray = false;
             }
@@ -130,6 +141,23 @@ namespace ByteScout.DocumentParser
             }
 
             return new[] { jsonTemplate };
+        }
+
+        // XML holds a one-item list as a single element: mark the elements of list and array
+        // properties as JSON arrays, so that the XML-to-JSON conversion keeps them lists.
+        private static void MarkArrays(XmlElement element, Type type)
+        {
+            foreach (XmlNode node in element.ChildNodes)
+            {
+                var property = type.GetProperty(node.Name);
+                if (!(node is XmlElement child) || property == null)
+                    continue;
+                Type propertyType = property.PropertyType;
+                Type itemType = propertyType.IsArray ? propertyType.GetElementType() : propertyType.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(List<>) ? propertyType.GetGenericArguments()[0] : null;
+                if (itemType != null)
+                    child.SetAttribute("Array", "http://james.newtonking.com/projects/json", "true");
+                MarkArrays(child, itemType ?? propertyType);
+            }
         }
     }
 }
