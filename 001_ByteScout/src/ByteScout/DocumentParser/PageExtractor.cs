@@ -19,11 +19,14 @@ namespace ByteScout.DocumentParser
             this.passwordHandler = passwordHandler;
         }
 
-        internal Stream Create(Stream input, int index, int count)
+        /// <summary>
+        /// Pages from index up to endPage (exclusive; -1 to the end), as ParseDocumentPageRange passes them.
+        /// </summary>
+        internal Stream Create(Stream input, int index, int endPage)
         {
             Open(input, null);
             MemoryStream output = new MemoryStream();
-            document.SavePages(output, index, count);
+            document.SavePages(output, index, (endPage == -1 ? document.Pages.Count : endPage) - index);
             output.Position = 0;
             return output;
         }
