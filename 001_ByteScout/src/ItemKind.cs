@@ -2,6 +2,7 @@
 /// The kind of an operator read from a content stream (ILabeledItem.Kind). None is the item the
 /// reader starts from; Option22 and Option23 are not produced. BeginCompatibility (BX) and
 /// EndCompatibility (EX) repeat the values of NextLineShowText (') and NextLineShowTextSpacing (").
+/// The interpreter reads a kerning array for ShowText, so ShowText is TJ (68) and ShowTextArray is Tj (67).
 /// </summary>
 internal enum ItemKind
 {
@@ -72,8 +73,8 @@ internal enum ItemKind
 	TextMoveSetLeading,
 	TextMatrix,
 	NextLine,
-	ShowText,
 	ShowTextArray,
+	ShowText,
 	NextLineShowText,
 	NextLineShowTextSpacing,
 	BeginCompatibility = 69,

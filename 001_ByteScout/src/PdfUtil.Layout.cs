@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 
 /// <summary>
@@ -600,11 +601,11 @@ internal static partial class PdfUtil
 
 	/// <summary>
 	/// The text with its characters in reverse order, for right-to-left runs stored in visual
-	/// order; a surrogate pair stays one character.
+	/// order; a surrogate pair stays one character. Text with no right-to-left letter stays as it is.
 	/// </summary>
 	public static string ReverseText(string text)
 	{
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(text) || !text.Any(PdfUtil.IsRightToLeft))
 		{
 			return text;
 		}

@@ -1,0 +1,56 @@
+extern alias ByteScout;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+using P = ByteScout::ByteScout.DocumentParser;
+
+// Text of ordinary PDFs: the content interpreter reads shown strings, and the extractor's search finds them.
+public class TextExtractionTests
+{
+    // A one-page PDF with Helvetica and the given content stream.
+    private static byte[] Pdf(string content)
+    {
+        string[] objects =
+        {
+            "<< /Type /Catalog /Pages 2 0 R >>",
+            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
+            "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+        };
+        var pdf = new StringBuilder("%PDF-1.4\n");
+        var xref = new StringBuilder("xref\n0 6\n0000000000 65535 f \n");
+        for (int i = 0; i < objects.Length; i++)
+        {
+            xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+            pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+        }
+        int start = pdf.Length;
+        pdf.Append(xref).Append("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
+        return Encoding.ASCII.GetBytes(pdf.ToString());
+    }
+
+    [Fact]
+    public void StringsShownWithTjAreExtracted()
+    {
+        using (var parser = new P.DocumentParser("demo", "demo"))
+        {
+            parser.OCRMode = P.OCRMode.Disabled;
+            byte[] pdf = Pdf("BT /F1 12 Tf 72 700 Td (Invoice 42) Tj ET");
+            Assert.Throws<P.ParserException>(() => parser.GetDocumentText(new MemoryStream(pdf)));
+            Assert.Contains("Invoice 42", parser.GetDocumentText(new MemoryStream(pdf)));
+        }
+    }
+
+    [Fact]
+    public void FoundTextReadsAsOnThePage()
+    {
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off })
+        {
+            extractor.Load(new MemoryStream(Pdf("BT /F1 12 Tf 72 700 Td [(Date 2024-10-15)] TJ ET")));
+            Assert.True(extractor.FindLocation(0, @"\d{4}-\d{2}-\d{2}", RegexOptions.IgnoreCase | RegexOptions.Multiline));
+            Assert.Equal("2024-10-15", extractor.CurrentPage.Text);
+        }
+    }
+}
