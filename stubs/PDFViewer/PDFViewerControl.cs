@@ -1,17 +1,13 @@
 // Stand-in for the PDF viewer control that the template editor hosts: outside code that no served package provides.
 // It draws each page plainly, as a blank sheet of the page's size, with the selection rectangles over it; it renders
-// no page content. The page count is read with part 001's DocumentParser; the page size is the first /MediaBox found
-// in the file (US Letter when there is none to read), the same for every page.
+// no page content. The page count and the page sizes are read with part 001's PDF text extractor (its PdfDocument reader).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.IO;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using ByteScout.DocumentParser;
 
 namespace Bytescout.PDFViewer
 {
@@ -30,7 +26,7 @@ namespace Bytescout.PDFViewer
         private int activeSelectionIndex = -1;
         private int currentPageIndex;
         private int pageCount;
-        private SizeF pageSize = LetterSize;
+        private SizeF[] pageSizes = new SizeF[0];
         private float scale = 100f;
         private string inputFile;
         private Stream inputStream;
@@ -38,6 +34,7 @@ namespace Bytescout.PDFViewer
 
         private DragKind dragKind = DragKind.None;
         private int dragHandle = -1;
+        private int dragPreviousIndex = -1;
         private PointF dragStart;
         private RectangleF dragOriginal;
         private RectangleF dragRectangle;
@@ -153,6 +150,7 @@ namespace Bytescout.PDFViewer
                     return;
                 currentPageIndex = index;
                 CancelDrag();
+                UpdateScrollSize();
                 AutoScrollPosition = new Point(-AutoScrollPosition.X, 0);
                 Invalidate();
                 CurrentPageIndexChanged?.Invoke(this, EventArgs.Empty);
@@ -204,8 +202,10 @@ namespace Bytescout.PDFViewer
         /// <summary>Size of the current page in points.</summary>
         public SizeF GetPageRectangle()
         {
-            return pageSize;
+            return PageSize;
         }
+
+        private SizeF PageSize => currentPageIndex < pageSizes.Length ? pageSizes[currentPageIndex] : LetterSize;
 
         private void LoadDocument(byte[] data)
         {
@@ -214,19 +214,22 @@ namespace Bytescout.PDFViewer
             activeSelectionIndex = -1;
             currentPageIndex = 0;
             pageCount = 0;
-            pageSize = LetterSize;
+            pageSizes = new SizeF[0];
             loadError = null;
             if (data != null)
             {
                 try
                 {
-                    using (var parser = new DocumentParser())
-                    using (var stream = new MemoryStream(data, false))
+                    using (var extractor = new PdfTextExtractor())
                     {
-                        parser.PasswordRequired += OnParserPasswordRequired;
-                        pageCount = parser.GetPageCount(stream);
+                        extractor.Password = DocumentPassword;
+                        extractor.Retrying += OnExtractorRetrying;
+                        extractor.Load(new MemoryStream(data, false));
+                        pageSizes = new SizeF[extractor.Count()];
+                        for (int i = 0; i < pageSizes.Length; i++)
+                            pageSizes[i] = extractor.GetPageRectangle(i).Size;
                     }
-                    pageSize = ReadPageSize(data);
+                    pageCount = pageSizes.Length;
                 }
                 catch (Exception ex)
                 {
@@ -240,28 +243,10 @@ namespace Bytescout.PDFViewer
             DocumentChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        private void OnParserPasswordRequired(object sender, out string password)
+        private void OnExtractorRetrying(object sender, EventArgs e)
         {
             PasswordRequired?.Invoke(this, EventArgs.Empty);
-            password = DocumentPassword;
-        }
-
-        private static SizeF ReadPageSize(byte[] data)
-        {
-            string text = Encoding.GetEncoding(28591).GetString(data);
-            Match match = Regex.Match(text, @"/MediaBox\s*\[\s*([-+]?[\d.]+)\s+([-+]?[\d.]+)\s+([-+]?[\d.]+)\s+([-+]?[\d.]+)\s*\]");
-            if (match.Success)
-            {
-                float[] box = new float[4];
-                bool parsed = true;
-                for (int i = 0; i < 4; i++)
-                    parsed &= float.TryParse(match.Groups[i + 1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out box[i]);
-                float width = Math.Abs(box[2] - box[0]);
-                float height = Math.Abs(box[3] - box[1]);
-                if (parsed && width > 0 && height > 0)
-                    return new SizeF(width, height);
-            }
-            return LetterSize;
+            ((PdfTextExtractor)sender).Password = DocumentPassword;
         }
 
         #endregion
@@ -349,7 +334,7 @@ namespace Bytescout.PDFViewer
 
         private float PixelsPerPoint => scale / 100f * 96f / 72f;
 
-        private Size PageSizeInPixels => new Size((int)Math.Ceiling(pageSize.Width * PixelsPerPoint), (int)Math.Ceiling(pageSize.Height * PixelsPerPoint));
+        private Size PageSizeInPixels => new Size((int)Math.Ceiling(PageSize.Width * PixelsPerPoint), (int)Math.Ceiling(PageSize.Height * PixelsPerPoint));
 
         private void UpdateScrollSize()
         {
@@ -503,6 +488,7 @@ namespace Bytescout.PDFViewer
                 return;
 
             dragStart = ToPoints(e.Location);
+            dragPreviousIndex = activeSelectionIndex;
             int handle = HitHandle(activeSelectionIndex, e.Location);
             if (handle != -1)
             {
@@ -587,7 +573,7 @@ namespace Bytescout.PDFViewer
             if (dragRectangle.Width < minimum || dragRectangle.Height < minimum)
                 selections[activeSelectionIndex].Rectangle = dragOriginal;
             Invalidate();
-            if (selections[activeSelectionIndex].Rectangle != dragOriginal)
+            if (selections[activeSelectionIndex].Rectangle != dragOriginal || activeSelectionIndex != dragPreviousIndex)
                 SelectionChanged?.Invoke(this, SelectionChange.Changed, activeSelectionIndex);
         }
 
@@ -638,7 +624,7 @@ namespace Bytescout.PDFViewer
                 return;
             }
 
-            RectangleF page = ToClient(new RectangleF(PointF.Empty, pageSize));
+            RectangleF page = ToClient(new RectangleF(PointF.Empty, PageSize));
             g.FillRectangle(Brushes.White, page);
             g.DrawRectangle(Pens.DimGray, page.X, page.Y, page.Width, page.Height);
             string number = (currentPageIndex + 1).ToString(CultureInfo.InvariantCulture) + " / " + pageCount.ToString(CultureInfo.InvariantCulture);

@@ -13,7 +13,7 @@ namespace Bytescout.PDFViewer
     /// <summary>How a selection rectangle changed under the user's hand.</summary>
     public enum SelectionChange
     {
-        /// <summary>An existing rectangle was moved or resized.</summary>
+        /// <summary>An existing rectangle was moved or resized, or a click made it the active one.</summary>
         Changed = 0,
         /// <summary>A new rectangle was drawn; it is the last one in the list.</summary>
         Added = 1

@@ -1,7 +1,10 @@
 extern alias ByteScout;
 extern alias TemplateEditor;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
+using Bytescout.PDFViewer;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
 
@@ -27,5 +30,51 @@ public class TemplateEditorTests
             Assert.Equal("Invoice ACME", reloaded.TemplateName);
             Assert.Equal("TOTAL {{Number}}", reloaded.Objects[0].FieldProperties.Expression);
         }
+    }
+
+    // The editor shows its embedded sample document in the viewer as one Letter page.
+    [Fact]
+    public void EditorViewerOpensTheSampleDocument()
+    {
+        TemplateEditor::Program.DefaultConfig = new TemplateEditor::TemplateEditor.Config();
+        using (var form = new TemplateEditor::MainForm(null, null))
+        {
+            form.Show();
+            Application.DoEvents();
+            var viewer = (PDFViewerControl)Field(form, "pdfViewer");
+            Assert.Equal(1, viewer.PageCount);
+            Assert.Equal(new SizeF(612, 792), viewer.GetPageRectangle());
+        }
+    }
+
+    // A click on a field's rectangle in the viewer selects that field in the editor's object list.
+    [Fact]
+    public void ClickOnARectangleSelectsItsObject()
+    {
+        var template = new P.Template { TemplateName = "Clicks" };
+        template.Objects.Add(new P.TemplateObject { Name = "small", ObjectType = P.TemplateObjectType.field, FieldProperties = new P.TemplateFieldProperties { PageIndex = 0, Rectangle = new float[] { 500, 700, 20, 20 } } });
+        template.Objects.Add(new P.TemplateObject { Name = "page", ObjectType = P.TemplateObjectType.field, FieldProperties = new P.TemplateFieldProperties { PageIndex = 0, Rectangle = new float[] { 0, 0, 612, 792 } } });
+        string file = Path.Combine(Path.GetTempPath(), "editor-test-clicks.json");
+        File.WriteAllText(file, P.Template.SaveToString(template, P.OutputFormat.JSON));
+
+        TemplateEditor::Program.DefaultConfig = new TemplateEditor::TemplateEditor.Config();
+        using (var form = new TemplateEditor::MainForm(file, null))
+        {
+            form.Show();
+            Application.DoEvents();
+            var list = (ListBox)Field(form, "objectListBox");
+            var viewer = (PDFViewerControl)Field(form, "pdfViewer");
+            list.SelectedIndex = 0;
+            var click = new MouseEventArgs(MouseButtons.Left, 1, viewer.ClientSize.Width / 2, 100, 0);
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(Control).GetMethod("OnMouseDown", flags).Invoke(viewer, new object[] { click });
+            typeof(Control).GetMethod("OnMouseUp", flags).Invoke(viewer, new object[] { click });
+            Assert.Equal("page", ((P.TemplateObject)list.SelectedItem).Name);
+        }
+    }
+
+    private static object Field(object form, string name)
+    {
+        return typeof(TemplateEditor::MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
     }
 }
