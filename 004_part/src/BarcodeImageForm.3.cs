@@ -145,7 +145,7 @@ internal sealed partial class BarcodeImageForm : Form
 		{
 			Image image;
 
-			if(extension == ".tif")
+			if(extension == ".tif" || extension == ".pdf")
 			{
 				image = Options.GetBitmap(CurrentFile, PageLimit, out pageCount);
 			}
@@ -230,13 +230,13 @@ internal sealed partial class BarcodeImageForm : Form
 
 			CurrentImage = image;
 		}
-		catch(ImageLoadException)
+		catch(ImageLoadException ex)
 		{
 			// remove filename which makes trouble already
 			defaultFileName = null;
 
 			MessageBox.Show(
-					"Image format parsing error occurred. See the detailed message below: \r\n\r\n",
+					"Image format parsing error occurred. See the detailed message below: \r\n\r\n" + ex.Message,
 					Path.GetFileName(CurrentFile));
 		}
 		finally

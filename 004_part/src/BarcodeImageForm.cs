@@ -430,7 +430,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form
 
 	void ScanImage()
 	{
-		if (Results != null)
+		if (Results != null && pictureBox.Image != null)
 		{
 			string strOutput = string.Empty;
 

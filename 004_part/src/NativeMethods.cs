@@ -41,14 +41,17 @@ internal static class NativeMethods
 	}
 
 	/// <summary>
-	/// Gives the ID list of a special folder; the drives' folder (and the desktop) is the
-	/// computer. Returns 0 (S_OK), or 1 for a folder it does not know.
+	/// Gives the ID list of a special folder: the desktop is the computer, the drives' folder
+	/// is the file system's root (one of the computer's folders, holding every drive).
+	/// Returns 0 (S_OK), or 1 for a folder it does not know.
 	/// </summary>
 	public static int SHGetSpecialFolderLocation(IntPtr owner, IconFlags folder, ref IntPtr idList)
 	{
 		switch (folder)
 		{
 			case IconFlags.Drives:
+				idList = GetIdList(Path.DirectorySeparatorChar.ToString());
+				return 0;
 			case IconFlags.Desktop:
 				idList = GetIdList(string.Empty);
 				return 0;

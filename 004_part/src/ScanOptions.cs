@@ -14,6 +14,7 @@ using Newtonsoft.Json.Linq;
 using BarcodeScanner2 = ByteScout::BarcodeScanner2;
 using FilterChain = ByteScout::FilterChain;
 using LicenseValidator = ByteScout::LicenseValidator;
+using PageImageExporter = ByteScout::PageImageExporter;
 using SpreadsheetDocument = ByteScout::CacheEvents;
 
 /// <summary>
@@ -184,8 +185,9 @@ internal sealed class ScanOptions : IDisposable
 	}
 
 	/// <summary>
-	/// Reads the barcodes of one page of an image file (pageIndex -1 reads every page) and keeps
-	/// them as the last results. The time spent loading pages and reading them goes to timing.
+	/// Reads the barcodes of one page of an image file or PDF document (pageIndex -1 reads every
+	/// page) and keeps them as the last results. The time spent loading pages and reading them
+	/// goes to timing.
 	/// </summary>
 	public BarcodeResult[] ReadFrom(string filePath, int pageIndex, DecoderOptions timing)
 	{
@@ -194,10 +196,6 @@ internal sealed class ScanOptions : IDisposable
 		LicenseIsInvalid = !CheckLicense();
 		if (LicenseIsInvalid)
 			return Results;
-
-		string extension = (Path.GetExtension(filePath) ?? string.Empty).ToLowerInvariant();
-		if (extension == ".pdf")
-			throw new NotSupportedException("Reading barcodes from PDF documents is not available in this build.");
 
 		Stopwatch loading = new Stopwatch();
 		Stopwatch reading = new Stopwatch();
@@ -242,8 +240,8 @@ internal sealed class ScanOptions : IDisposable
 	private bool CheckLicense()
 	{
 		LicenseValidator validator = new LicenseValidator();
-		validator.RegisteredName = RegistrationName;
-		validator.LicenseKey = RegistrationKey;
+		validator.LicenseKey = RegistrationName;
+		validator.RegisteredName = RegistrationKey;
 		try
 		{
 			return validator.IsLicenseValid;
@@ -328,12 +326,22 @@ internal sealed class ScanOptions : IDisposable
 	#region Images
 
 	/// <summary>
-	/// Loads one page (frame) of a multi-page image file, and tells how many pages it has.
+	/// Loads one page (frame) of a multi-page image file, or renders one page of a PDF document
+	/// at PDFRenderingResolution, and tells how many pages it has.
 	/// </summary>
 	public Bitmap GetBitmap(string filePath, int pageIndex, out int pageCount)
 	{
 		try
 		{
+			if (string.Equals(Path.GetExtension(filePath), ".pdf", StringComparison.OrdinalIgnoreCase))
+			{
+				using (PageImageExporter renderer = new PageImageExporter())
+				{
+					renderer.Feed(new MemoryStream(File.ReadAllBytes(filePath)));
+					pageCount = renderer.Finish();
+					return (Bitmap)renderer.RenderImage(pageIndex, PDFRenderingResolution);
+				}
+			}
 			using (Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(filePath))))
 			{
 				pageCount = image.GetFrameCount(FrameDimension.Page);
@@ -343,6 +351,10 @@ internal sealed class ScanOptions : IDisposable
 			}
 		}
 		catch (ArgumentException e)
+		{
+			throw new ImageLoadException(e.Message, e);
+		}
+		catch (ByteScout::DocumentException e)
 		{
 			throw new ImageLoadException(e.Message, e);
 		}

@@ -5,6 +5,8 @@ using System.IO;
 using Xunit;
 using BarcodeScanner2 = ByteScout::BarcodeScanner2;
 using BarcodeTypeSelector = ByteScout::Bytescout.BarCodeReader.BarcodeTypeSelector;
+using FileBrowser = BarCodeReader::FileBrowser;
+using ImageLoadException = BarCodeReader::ImageLoadException;
 using ScanOptions = BarCodeReader::ScanOptions;
 
 // The barcode program's read: its windows hand image files to ScanOptions, which reads them with the library's scanner.
@@ -39,5 +41,34 @@ public class BarcodeTests
             scanner.SymbologySelector = new BarcodeTypeSelector { QRCode = true };
             Assert.DoesNotContain(scanner.Scan(image, new Rectangle(0, 0, image.Width, image.Height)) ?? new ByteScout::ScanResult[0], r => r.Value == "ABC-12345");
         }
+    }
+
+    [Fact]
+    public void TheFileTreeFindsAFileAsTheOpenDialogDoes()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "tree-test");
+        string file = Path.Combine(folder, "code.png");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(file, new byte[0]);
+        using (var tree = new FileBrowser())
+        {
+            tree.FindNode(folder);
+            Assert.Same(tree.FindNode(file), tree.SelectedNode);
+            Assert.NotNull(tree.SelectedNode);
+        }
+    }
+
+    [Fact]
+    public void APdfPageGoesThroughThePageRenderer()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "page-test.pdf");
+        File.WriteAllText(file, "%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n"
+            + "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n"
+            + "3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 200 100] >> endobj\n"
+            + "trailer << /Root 1 0 R >>\n%%EOF\n");
+        int pageCount;
+        var e = Assert.Throws<ImageLoadException>(() => new ScanOptions().GetBitmap(file, 0, out pageCount));
+        Assert.IsAssignableFrom<ByteScout::DocumentException>(e.InnerException);
+        Assert.Equal(e.InnerException.Message, e.Message);
     }
 }
