@@ -1,6 +1,8 @@
 extern alias ByteScout;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
 
@@ -66,5 +68,56 @@ public class ParserTests
         Assert.Equal(new[] { "total,note", "\"1,250.00\",\"say \"\"hi\"\"\"" }, csv.Trim().Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None));
         var json = Newtonsoft.Json.Linq.JObject.Parse(P.DocumentParser.ExportResultsToJSON(new[] { result }));
         Assert.Equal("1,250.00", (string)json["Objects"][0]["Value"]);
+    }
+
+    private static P.TemplateObject Field(string name, P.TemplateFieldType type, string expression) =>
+        new P.TemplateObject { Name = name, ObjectType = P.TemplateObjectType.field, FieldProperties = new P.TemplateFieldProperties { FieldType = type, Expression = expression, Regex = true, PageIndex = 0 } };
+
+    private static P.Template Invoices(params P.TemplateObject[] fields)
+    {
+        var template = new P.Template { TemplateName = "Invoice ACME" };
+        template.DetectionRules.Keywords.Add("INVOICE");
+        template.Objects.AddRange(fields);
+        return template;
+    }
+
+    // Parses a one-page PDF of the given lines: the licence check refuses the first call, and later calls run in demo mode,
+    // which swaps about one value in five for its notice, so the parse is made 20 times.
+    private static List<T> Parse<T>(P.Template template, string[] lines, System.Func<P.DocumentParser, Stream, T> parse)
+    {
+        byte[] pdf = TextExtractionTests.Pdf("BT /F1 12 Tf 14 TL 72 700 Td" + string.Concat(lines.Select(line => " (" + line + ") '")) + " ET");
+        using (var parser = new P.DocumentParser("demo", "demo"))
+        {
+            parser.OCRMode = P.OCRMode.Disabled;
+            parser.AddTemplate(template);
+            Assert.Throws<P.ParserException>(() => parse(parser, new MemoryStream(pdf)));
+            return Enumerable.Range(0, 20).Select(attempt => parse(parser, new MemoryStream(pdf))).ToList();
+        }
+    }
+
+    [Fact]
+    public void FieldOnTheLastLineKeepsItsLastCharacter()
+    {
+        var attempts = Parse(Invoices(Field("total", P.TemplateFieldType.regex, "TOTAL ([0-9.]+)")), new[] { "INVOICE No. 1001", "TOTAL 45.50" }, (parser, pdf) => parser.ParseDocument(pdf));
+        Assert.Contains("45.50", attempts.Select(results => ((P.ResultField)results[0].Objects.Single()).Value));
+    }
+
+    [Fact]
+    public void DirectionKeyWithACharacterClassParses()
+    {
+        P.Template template = Invoices(Field("customer", P.TemplateFieldType.direction, "INVOICE No. [0-9]+"), Field("total", P.TemplateFieldType.regex, "TOTAL ([0-9.]+)"));
+        var attempts = Parse(template, new[] { "INVOICE No. 1001", "ACME Inc.", "TOTAL 45.50", "Thank you" }, (parser, pdf) => parser.ParseDocument(pdf));
+        Assert.Contains("ACME Inc.|45.50", attempts.Select(results => string.Join("|", results[0].Objects.Select(field => ((P.ResultField)field).Value))));
+    }
+
+    [Fact]
+    public void SeveralDocumentsExportAsXmlUnderRoot()
+    {
+        P.Template template = Invoices(Field("customer", P.TemplateFieldType.direction, "INVOICE No. [0-9]+"));
+        template.DocumentStart = "INVOICE No\\.";
+        string[] lines = { "INVOICE No. 1", "Customer A", "INVOICE No. 2", "Customer B", "INVOICE No. 3", "Customer C", "End" };
+        var xml = new XmlDocument();
+        xml.LoadXml(Parse(template, lines, (parser, pdf) => parser.ParseDocument(pdf, P.OutputFormat.XML))[0]);
+        Assert.Equal(3, xml.SelectNodes("/root/template[Objects/Name='customer']").Count);
     }
 }

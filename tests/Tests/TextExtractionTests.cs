@@ -9,7 +9,7 @@ using P = ByteScout::ByteScout.DocumentParser;
 public class TextExtractionTests
 {
     // A one-page PDF with Helvetica and the given content stream.
-    private static byte[] Pdf(string content)
+    internal static byte[] Pdf(string content)
     {
         string[] objects =
         {

@@ -237,7 +237,7 @@ namespace ByteScout.DocumentParser
 					allResults[resultIndex].Objects = new List<ResultObject>();
 					
 					int docStartIndex = indexes[resultIndex];
-					int docEndIndex = (resultIndex < indexes.Length - 1) ? indexes[resultIndex + 1] : pageText.Length - 1;
+					int docEndIndex = (resultIndex < indexes.Length - 1) ? indexes[resultIndex + 1] : pageText.Length;
 					int inc = increments[resultIndex];
 					int incNext = (resultIndex < increments.Length - 1) ? increments[resultIndex + 1] : (pageCount - 1);
 					
@@ -464,7 +464,7 @@ namespace ByteScout.DocumentParser
 												int valueOccurrence = Math.Max(1, field.ValueOrdinalNumber);
 
 												Regex keyRegex = new Regex(expression, RegexOptions.Multiline);
-												Match keyMatch = FindNthMatch(keyOccurrence, keyRegex, pageText, docStartIndex, docEndIndex - docStartIndex);
+												Match keyMatch = FindNthMatch(keyOccurrence, keyRegex, pageText, docStartIndex, docEndIndex);
 
 												if (keyMatch == null) // key or occurrence of this key is not found
 												{
@@ -474,7 +474,7 @@ namespace ByteScout.DocumentParser
 												else
 												{
 													Regex valueRegex = new Regex(notEmptyLineRegex, RegexOptions.Multiline);
-													Match valueMatch = FindNthMatch(valueOccurrence, valueRegex, pageText, keyMatch.Index + keyMatch.Length, docEndIndex - (keyMatch.Index + keyMatch.Length));
+													Match valueMatch = FindNthMatch(valueOccurrence, valueRegex, pageText, keyMatch.Index + keyMatch.Length, docEndIndex);
 
 													if (valueMatch == null) // value after key is not found
 													{

@@ -308,7 +308,7 @@ namespace ByteScout.DocumentParser
 		private static string ReplaceSpecialCharacters(string text)
 		{
 			StringBuilder stringBuilder = new StringBuilder(text);
-			stringBuilder.Replace("♠", "[").Replace("♣", "]").Replace("♣", ")").Replace("]", ")").Replace("♦", "(").Replace("]", "(").Replace("Â¦", "[").Replace("Â¦", "]").Replace("Â¦", "*").Replace("¦", "[").Replace("Â", "]").Replace("â", ".").Replace("♠", "[").Replace("♣", "]").Replace("♦", "^").Replace("Â", "{");
+			stringBuilder.Replace("♠", "[").Replace("♣", "]").Replace("♣", ")").Replace("♦", "(").Replace("Â¦", "[").Replace("Â¦", "]").Replace("Â¦", "*").Replace("¦", "[").Replace("Â", "]").Replace("â", ".").Replace("♠", "[").Replace("♣", "]").Replace("♦", "^").Replace("Â", "{");
 			return stringBuilder.ToString();
 		}
 

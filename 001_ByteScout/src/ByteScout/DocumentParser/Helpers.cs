@@ -82,13 +82,13 @@ namespace ByteScout.DocumentParser
 
             // WORKAROUND: begins
 
-            // Text templates have multiple fields and pages, so xml root node is set to root
-            // but template file based has only one template, so xml root node is set to template
+            // Several results are written under the xml root node root, each one under template
+            // as a single result or template is, whose xml root node is set to template
             XmlDocument doc;
             string serializedImproved=null;
-            if (serialized.StartsWith("{\"templates\"", StringComparison.Ordinal))//normal template pack
+            if (serialized.StartsWith("[", StringComparison.Ordinal))//several results
             {
-                serializedImproved = $@"<root>{serialized}</root>";
+                serializedImproved = $"{{\"template\":{serialized}}}";
                 doc = (XmlDocument)Newtonsoft.Json.JsonConvert.DeserializeXmlNode(serializedImproved, "root");                
             }
             else//or form field based file template
