@@ -46,6 +46,10 @@ class AdaptiveBinarizer : IPageSource
     }
     public void Reset()
     {
+        if (columns == null)
+        {
+            return;
+        }
         lock (columns)
         {
             for (int i = 0; i < source.Width; i++)
@@ -161,7 +165,7 @@ class AdaptiveBinarizer : IPageSource
                 int sum = 0;
                 for (int offset = -2; offset <= 2; offset++)
                 {
-                    if (centerY + offset >= 1 && centerX - 2 >= 0)
+                    if (centerY + offset >= 0 && centerX - 2 >= 0)
                     {
                         int[] blockRow = blockThresholds[centerY + offset];
                         sum += blockRow[centerX - 2];
@@ -196,7 +200,12 @@ class AdaptiveBinarizer : IPageSource
             {
                 for (int gx = 0; gx < blocksX / 6 + 1; gx++)
                 {
-                    groupAverages[gy, gx] = groupAverages[gy, gx] / 6 / 6;
+                    int countY = Math.Min(6, blocksY - gy * 6);
+                    int countX = Math.Min(6, blocksX - gx * 6);
+                    if (countY > 0 && countX > 0)
+                    {
+                        groupAverages[gy, gx] = groupAverages[gy, gx] / countY / countX;
+                    }
                 }
             }
         }
