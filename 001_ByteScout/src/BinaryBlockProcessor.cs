@@ -131,9 +131,13 @@ internal class BinaryBlockProcessor : IPageSource, IReadyState {
             }
             for (int row = 0; row < smoother.blockRows / groupSize + 1; row++) {
                 for (int column = 0; column < smoother.blockColumns / groupSize + 1; column++) {
-                    // Every group is divided by groupSize squared, which is 36 when groupSize is
-                    // 6.
-                    smoother.groupAverages[row, column] = smoother.groupAverages[row, column] / groupSize / groupSize;
+                    // Each group is divided by the blocks it holds, so a partial group at the right
+                    // or bottom edge is averaged over its own blocks.
+                    int groupRowCount = Math.Min(groupSize, smoother.blockRows - row * groupSize);
+                    int groupColumnCount = Math.Min(groupSize, smoother.blockColumns - column * groupSize);
+                    if (groupRowCount > 0 && groupColumnCount > 0) {
+                        smoother.groupAverages[row, column] = smoother.groupAverages[row, column] / groupRowCount / groupColumnCount;
+                    }
                 }
             }
         }
@@ -267,7 +271,7 @@ internal class BinaryBlockProcessor : IPageSource, IReadyState {
                 int sum = 0;
                 int count = 0;
                 for (int offset = -2; offset <= 2; offset++) {
-                    if (centerRow + offset >= 1 && centerColumn - 2 >= 0) {
+                    if (centerRow + offset >= 0 && centerColumn - 2 >= 0) {
                         int[] row = integralSums[centerRow + offset];
                         sum += row[centerColumn - 2];
                         sum += row[centerColumn - 1];
