@@ -158,6 +158,9 @@ internal class BitGrid : IDisposable
                 case SubToken.FixedThreshold:
                     pageSource = new ThresholdScreen(data, 127);
                     break;
+                case SubToken.Threshold:
+                    pageSource = new ThresholdScreen(data, level);
+                    break;
                 case SubToken.Diffusion:
                     pageSource = new DiffusionScreen(data, level);
                     break;
@@ -351,7 +354,7 @@ internal class BitGrid : IDisposable
         byte[] buffer = null;
         for (int y = 0; y < Height; ++y)
         {
-            BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, y, Width, 1), ImageLockMode.ReadOnly, PixelFormat.Format1bppIndexed);
+            BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, y, Width, 1), ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed);
             if (buffer == null)
                 buffer = new byte[bitmapData.Stride];
             // The buffer is reused for every row, so it is cleared before each one.
@@ -596,7 +599,8 @@ internal class BitGrid : IDisposable
     {
         // Only the page source's column cache is reset; the rotated rowCache and columnCache are
         // kept.
-        pageSource.Reset();
+        if (pageSource != null)
+            pageSource.Reset();
     }
 
     /// <summary>
