@@ -107,6 +107,8 @@ internal partial class BlockLayout : IDisposable
                                     dontInc = true;
                                     Columns.RemoveAt(idx);
                                     rows--;
+                                    canEquals.RemoveAt(--equalIndex);
+                                    if (idx < rows) canEquals[equalIndex] = CanSpanCells(x, idx);
                                 }
                             }
                         }
@@ -161,7 +163,7 @@ internal partial class BlockLayout : IDisposable
                                     }
                                 }
                             }
-                            if (!processed && canEquals[y])
+                            if (!processed && canEquals[y] && nextChIndex != -1)
                             {
                                 if (currChIndex == -1)
                                 {
@@ -660,6 +662,11 @@ internal partial class BlockLayout : IDisposable
                 m = CompiledRegex.Match(PlainText, currIndexUp);
                 if (m.Success)
                 {
+                    if (m.Length == 0)
+                    {
+                        SearchOffset = m.Index + 1;
+                        continue;
+                    }
                     indexOfNextChar = m.Index;
                     nextIndex = m.Length;
                 }
@@ -799,7 +806,7 @@ internal partial class BlockLayout : IDisposable
                     // if found value is substring
                     if (foundPrev.Length < match.Text.Length)
                     {
-                        int substringIndex = match.Text.IndexOf(foundPrev);
+                        int substringIndex = lindex;
                         double totallens = 0;
                         for (int j = 0; j < foundPrev.Length; j++)
                         {
@@ -816,7 +823,7 @@ internal partial class BlockLayout : IDisposable
                         }
                         int numspaces = (int)Math.Round(totallens / spaceWidth);
                         string rp = (" ").PadRight(numspaces);
-                        moe = match.Text.Replace(foundPrev, rp);
+                        moe = match.Text.Remove(substringIndex, foundPrev.Length).Insert(substringIndex, rp);
                     }
 
                     // add information to the result data set
