@@ -180,6 +180,8 @@ partial class BlockLayout : IDisposable
                 // With skip = 1 the boundary glyph was included in the part just emitted, so the
                 // next part starts after it.
                 partStart = index + skip;
+                if (skip == 0)
+                    start = cursor.Clone();
             }
 
             // Raw mode subtracts the per-glyph adjustment only where one exists; glyphs beyond the
@@ -193,9 +195,9 @@ partial class BlockLayout : IDisposable
                 cursor = cursor.Advance(segment.Advances[index]);
             }
 
-            // The new part starts after the cursor has moved past the current glyph. This matches
-            // partStart when skip is 1.
-            if (split)
+            // When skip is 1 the new part starts after the cursor has moved past the current
+            // glyph, matching partStart.
+            if (split && skip == 1)
                 start = cursor.Clone();
         }
 
@@ -549,15 +551,13 @@ partial class BlockLayout : IDisposable
 
                                 position += current.Advances.Count;
                                 // If only blanks follow the overwritten run, the end matrix is
-                                // pulled back over them. The original inline comment calls this
-                                // slicing, but Slice(position, Length - position) keeps the range
-                                // from position onward.
+                                // pulled back over them and they are sliced off.
                                 if (PdfUtil.IsBlankFrom(previous.Text, position))
                                 {
                                     for (int trailing = previous.Advances.Count - 1; trailing >= position; trailing--)
                                         previous.EndMatrix = previous.EndMatrix.Advance(previous.ScaledDescent + -1 * previous.GetScaledAdvance(trailing));
 
-                                    previous.Slice(position, previous.Length - position);
+                                    previous.Slice(0, position);
                                     lastEnd = previous.EndMatrix.Clone();
                                 }
                             }
@@ -589,8 +589,8 @@ partial class BlockLayout : IDisposable
             }
         }
 
-        // A single surviving piece with no predecessor is returned alone.
-        if (previous == null && current != null && work.Count == 1)
+        // A surviving piece with no predecessor is added as its own line.
+        if (previous == null && current != null)
         {
             lines.Add(current);
             return lines;
@@ -611,8 +611,8 @@ partial class BlockLayout : IDisposable
 
     /// <summary>
     /// Each enabled check can only veto the merge, and later checks are skipped once one fails.
-    /// KeepNonText lets control pieces merge and skips the null check on previous, so every later
-    /// check dereferences previous.
+    /// KeepNonText lets control pieces merge; a null previous never merges, so every later check
+    /// can dereference previous.
     /// </summary>
     bool CanMerge(TextSegment previous, TextSegment current)
     {
@@ -620,7 +620,7 @@ partial class BlockLayout : IDisposable
         bool result;
 
         if (keepNonText)
-            result = true;
+            result = previous != null;
         else if (current.IsControl || previous == null)
             result = false;
         else
