@@ -806,10 +806,10 @@ using System.Linq;
 					else if (dda == CompressionType.Backward)
 					{
 						num8 = c;
-						// Backward runs from c down to 1, since the loop stops when num11 reaches
-						// num9=0; row 0 is never swept.
+						// Backward runs from c down to 0, since the loop stops when num11 reaches
+						// num9=-1; row 0 is swept too.
 						num10 = -1;
-						num9 = 0;
+						num9 = -1;
 					}
 					int num11 = num8;
 					while (num11 != num9)
@@ -890,7 +890,7 @@ using System.Linq;
 				{
 					break;
 				}
-				num6 = 0;
+				num6 = count2;
 				cxm5.Tag = true;
 				num++;
 				list5.Add(cxm5);
