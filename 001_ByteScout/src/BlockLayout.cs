@@ -1066,7 +1066,7 @@ internal partial class BlockLayout : System.IDisposable
 				StyleElement style = (StyleElement)rule;
 				if (style.Align == AlignMode.Exclude)
 				{
-					bool excluded = false;
+					bool excluded = style.Size > -1 || !style.Color.IsEmpty || !string.IsNullOrEmpty(style.FontName);
 					if (style.Size > -1)
 					{
 						excluded = GetFontSize(a) == style.Size;
@@ -1086,7 +1086,7 @@ internal partial class BlockLayout : System.IDisposable
 					return false;
 				}
 				styleRuleCount++;
-				bool matched = false;
+				bool matched = style.Size > -1 || !style.Color.IsEmpty || !string.IsNullOrEmpty(style.FontName);
 				if (style.Size > -1)
 				{
 					matched = GetFontSize(a) == style.Size;
@@ -1230,6 +1230,10 @@ internal partial class BlockLayout : System.IDisposable
 		StringBuilder stringBuilder = new StringBuilder();
 		PdfDictionary val = null;
 		val = Document.ResolveDictionary(ò);
+		if (val == null)
+		{
+			return "";
+		}
 		foreach (DictionaryEntry item in val)
 		{
 			string stream = val[(string)item.Key];
