@@ -37,12 +37,13 @@ class BoundingBox2
     }
     
     /// <summary>
-    /// Only MinX, MaxX and MaxY are grown here; MinY never moves.
+    /// Grows the bounds on every side as needed to include the point.
     /// </summary>
     public void Add(int x, int y)
     {
         if (mMinX > x) mMinX = x;
         if (mMaxX < x) mMaxX = x;
+        if (mMinY > y) mMinY = y;
         if (mMaxY < y) mMaxY = y;
     }
 
