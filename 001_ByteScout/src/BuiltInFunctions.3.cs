@@ -444,7 +444,7 @@ partial class BuiltInFunctions
 		int digits = Convert.ToInt32(digitsValue);
 		if (digits == 0)
 		{
-			return Math.Floor(Convert.ToDouble(value));
+			return Math.Truncate(Convert.ToDouble(value));
 		}
 		// Rounding is toward zero: positive scaled values are floored and others ceiled. Example:
 		// -1.27 with 1 digit gives ceil(-12.7) = -12, so -1.2.
@@ -475,7 +475,8 @@ partial class BuiltInFunctions
 		int digits = Convert.ToInt32(digitsValue);
 		if (digits == 0)
 		{
-			return Math.Ceiling(Convert.ToDouble(value));
+			double whole = Convert.ToDouble(value);
+			return (whole > 0.0) ? Math.Ceiling(whole) : Math.Floor(whole);
 		}
 		// Rounding is away from zero, mirroring RoundDown. Example: -1.21 with 1 digit gives
 		// floor(-12.1) = -13, so -1.3.
@@ -575,6 +576,10 @@ partial class BuiltInFunctions
 			string text = Convert.ToString(textValue);
 			int start = Convert.ToInt32(startValue) - 1;
 			int length = Convert.ToInt32(lengthValue);
+			if (start < 0 || length < 0)
+			{
+				return FormulaError.Value;
+			}
 			// A start exactly one past the end passes this test, and Substring then returns an
 			// empty string.
 			if (start > text.Length)
@@ -682,11 +687,11 @@ partial class BuiltInFunctions
 			}
 			try
 			{
-				number = Convert.ToDouble(text);
+				number = Convert.ToDouble(ConvertToText(args[1]));
 			}
 			catch
 			{
-				object dateSerial = ConvertToDateSerial(args[0], cell);
+				object dateSerial = ConvertToDateSerial(args[1], cell);
 				if (dateSerial is FormulaError)
 				{
 					return (FormulaError)dateSerial;
@@ -713,6 +718,10 @@ partial class BuiltInFunctions
 		else
 		{
 			number = Convert.ToDouble(operand);
+		}
+		if (!(text is string))
+		{
+			return text;
 		}
 		return TextFormatter.FormatValueWith(number, (string)text, cell.Worksheet.Workbook.Date1904);
 	}
@@ -819,9 +828,9 @@ partial class BuiltInFunctions
 			}
 			else
 			{
-				// When a height is given, RowLast is set to RowFirst + height. Example: RowFirst 2
-				// with height 3 gives 2..5.
-				area.RowLast = area.RowFirst + height;
+				// When a height is given, RowLast is set to RowFirst + height - 1. Example: RowFirst 2
+				// with height 3 gives 2..4.
+				area.RowLast = area.RowFirst + height - 1;
 			}
 			if ((long)area.ColumnFirst + (long)columnOffset < 0L)
 			{
@@ -834,7 +843,7 @@ partial class BuiltInFunctions
 			}
 			else
 			{
-				area.ColumnLast = area.ColumnFirst + width;
+				area.ColumnLast = area.ColumnFirst + width - 1;
 			}
 			return area;
 		}
