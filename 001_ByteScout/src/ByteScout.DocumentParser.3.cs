@@ -528,7 +528,7 @@ internal class PdfFilterDecoder
 			Array.Copy(deStr, idx + typeField.Length + offsetField.Length, generationField, 0, generationField.Length);
 			Array.Reverse(generationField);
 
-			int ctyp = BitConverter.ToInt32(PadToFourBytes(typeField), 0);
+			int ctyp = widths[0] == 0 ? 1 : BitConverter.ToInt32(PadToFourBytes(typeField), 0);
 			int oct = BitConverter.ToInt32(PadToFourBytes(offsetField), 0);
 			int generation = BitConverter.ToInt32(PadToFourBytes(generationField), 0);
 			char entryKind = 'n';
@@ -579,7 +579,7 @@ internal class PdfFilterDecoder
 	{
 		MemoryStream input = new MemoryStream(data);
 		MemoryStream output = new MemoryStream(data.Length);
-		int bytesPerPixel = colors * bitsPerComponent / 8;
+		int bytesPerPixel = (colors * bitsPerComponent + 7) / 8;
 		int rowLength = (colors * columns * bitsPerComponent + 7) / 8;
 
 		byte[] curr = new byte[rowLength];
