@@ -145,6 +145,7 @@ internal class TextRecord : ModifiableRecord {
         if (picture) options |= 0x04;
         if (ole) options |= (ushort) 0x8000;
         buffer.AddRange(System.BitConverter.GetBytes(options));
+        buffer.AddRange(System.BitConverter.GetBytes(0u));
         buffer.AddRange(encodedName);
         buffer.InsertRange(0, System.BitConverter.GetBytes((ushort) buffer.Length));
         buffer.InsertRange(0, System.BitConverter.GetBytes((ushort) 35));
@@ -152,7 +153,7 @@ internal class TextRecord : ModifiableRecord {
         this.kind = CellKind2.OleLink;
     }
     /// <summary>
-    /// Unlike the previous overload, this one writes a 4-byte zero field after the options, and the
+    /// Like the previous overload, this one writes a 4-byte zero field after the options; here the
     /// optional extra bytes follow the name.
     /// </summary>
     internal TextRecord(string name, bool advise, bool ole, bool picture, byte[] extra) {
@@ -306,10 +307,10 @@ internal class TextRecord : ModifiableRecord {
                     if (base.IsModifiable) {
                         nameLength = new ValueRecord2(data, (uint) (offset + 6), false).EndOffset;
                     } else {
-                        nameLength = data[offset + 6];
+                        nameLength = data[offset + 6] + 1u;
                     }
-                    // Unlike Payload, the name length here is not counted with its length byte, so
-                    // for a 5-byte name the test is PayloadLength > 11.
+                    // As in Payload, the name length here is counted with its length byte, so
+                    // for a 5-byte name the test is PayloadLength > 12.
                     return base.PayloadLength > nameLength + 6u;
                 }
             }
@@ -327,7 +328,7 @@ internal class TextRecord : ModifiableRecord {
                     if (base.IsModifiable) {
                         var nameRecord = new ValueRecord2(data, (uint) offset + start, false);
                         start += nameRecord.EndOffset;
-                    } else start += data[offset + start];
+                    } else start += data[offset + start] + 1u;
                     if (start >= base.PayloadLength) {
                         return null;
                     }
