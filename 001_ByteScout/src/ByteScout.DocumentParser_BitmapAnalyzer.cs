@@ -357,6 +357,10 @@ internal class BitmapAnalyzer : IRegionSet
                 }
             }
         }
+        if (!stop)
+        {
+            first.X++;
+        }
         stop = false;
         drift = 0;
         count = 1;
@@ -381,6 +385,10 @@ internal class BitmapAnalyzer : IRegionSet
                 continue;
             }
             stop = true;
+            last.X--;
+        }
+        if (!stop)
+        {
             last.X--;
         }
     }
