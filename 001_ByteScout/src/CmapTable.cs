@@ -68,8 +68,8 @@ class CmapTable : Section
         memoryStream.Write(ByteConverter.ToUInt16Bytes(1), 0, 2);
         memoryStream.Write(ByteConverter.ToUInt32Bytes(12u), 0, 4);
         memoryStream.Write(ByteConverter.ToUInt16Bytes(4), 0, 2);
-        // Only the body length is written here, 6 bytes short of the subtable's full length.
-        memoryStream.Write(ByteConverter.ToUInt16Bytes((ushort)array.Length), 0, 2);
+        // The length written here is the body length plus the 6 header bytes.
+        memoryStream.Write(ByteConverter.ToUInt16Bytes((ushort)(array.Length + 6)), 0, 2);
         memoryStream.Write(ByteConverter.ToUInt16Bytes(0), 0, 2);
         memoryStream.Write(array, 0, array.Length);
         byte[] array2 = new byte[memoryStream.Length];
