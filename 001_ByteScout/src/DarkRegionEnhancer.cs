@@ -42,9 +42,9 @@ internal class DarkRegionEnhancer
 
         int[] vertExtent = new int[src.Width];
 
-        // Seeds each column's dark count for the window covering rows 0..100, so images shorter
-        // than 101 rows read past the buffer.
-        for (int x = halfCells; x < src.Width - halfCells; x++)
+        // Seeds each column's dark count for the window covering rows 0..100; images shorter
+        // than 101 rows are skipped.
+        for (int x = halfCells; src.Height >= numberOfRows && x < src.Width - halfCells; x++)
         {
             int dotCounter = 0;
             for (int j = -halfRows; j < halfRows + 1; j++)
