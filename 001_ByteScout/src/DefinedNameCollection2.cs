@@ -68,7 +68,7 @@ internal class DefinedNameCollection2 : INameList
 			nameRecord = new BiffNameRecord(name);
 			nameRecord.Workbook = workbook;
 			nameRecord.Formula = formula;
-			names.Add(nameRecord);
+			Add(nameRecord);
 		}
 		return nameRecord;
 	}
