@@ -137,7 +137,7 @@ class DeviceNColorSpace
 
                 int[] CIE = LabColorSpace.XyzToSrgb(LabColorSpace.LabToXyz(values, whitepoint));
 
-                return new byte[] { (byte)CIE[0], (byte)CIE[0], (byte)CIE[0] };
+                return new byte[] { (byte)CIE[0], (byte)CIE[1], (byte)CIE[2] };
 
 
             }
