@@ -74,6 +74,8 @@ internal class Ean13Reader : Ean13Writer
         }
 
         byte[] expanded = BuildParityFrame(digits);
+        expanded[0] = (byte)this.DecodeNumberSystem(elements);
+        expanded[11] = (byte)checkDigit;
         // The expanded 12-digit form is checked, not the six compressed digits.
         if (!IsValidChecksum(expanded))
           return false;
@@ -173,8 +175,8 @@ internal class Ean13Reader : Ean13Writer
 
   /// <summary>
   /// Weight 3 goes to every second digit counting back from the second-last one, and weight 1 to
-  /// the last digit and every second one before it. The result is 10 minus the sum modulo 10, so it
-  /// lies in 1..10.
+  /// the last digit and every second one before it. The result is 10 minus the sum modulo 10, taken
+  /// modulo 10 again, so it lies in 0..9.
   /// </summary>
   protected static int ComputeCheckDigit(byte[] from)
   {
@@ -188,7 +190,7 @@ internal class Ean13Reader : Ean13Writer
     for (int m = from.Length - 1; m >= 0; m -= 2)
       k += from[m];
 
-    int n = (10 - k % 10);
+    int n = (10 - k % 10) % 10;
 
     return n;
   }
