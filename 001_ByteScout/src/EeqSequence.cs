@@ -58,9 +58,8 @@ internal class EeqSequence
 			}
 			for (int i = 0; i < left.items.Count; i++)
 			{
-				// Uses the object reference operator on the boxed items, so elements match only
-				// when they are the same object.
-				if (left.items[i] != right.items[i])
+				// Compares the boxed items by value, so separately stored equal elements match.
+				if (!object.Equals(left.items[i], right.items[i]))
 				{
 					return false;
 				}
