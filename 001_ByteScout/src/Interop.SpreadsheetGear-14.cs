@@ -272,6 +272,7 @@ internal class RowCollection : RowCollectionBase
                     // Otherwise it is removed.
                     if (last < range.LastRow)
                     {
+                        range.FirstRow = first;
                         range.LastRow -= (last - first + 1);
                         worksheet.Shapes[d] = range;
                     }
@@ -313,7 +314,7 @@ internal class RowCollection : RowCollectionBase
     {
         int offset = target - first;
 
-        for (int d = 0; d <= last - first; d++)
+        for (int d = target > first ? last - first : 0; d >= 0 && d <= last - first; d += target > first ? -1 : 1)
         {
             SetRow(target + d, rows[first + d].CloneForSheet(worksheet));
             int cellIndex = rows[target + d].FirstMarkedRow;
