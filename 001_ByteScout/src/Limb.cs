@@ -171,18 +171,18 @@ internal class Limb
             }
         }
 
-        _scalex = arr[6];
-        _scaley = arr[7];
+        _scalex = arr[0];
+        _scaley = arr[1];
 
         _shiftx =
             (float)
             System.Math.Sqrt((arr[0] - arr[2])*(arr[0] - arr[2]) + (arr[1] - arr[3])*(arr[1] - arr[3]));
         _shifty =
             (float)
-            System.Math.Sqrt((arr[2] - arr[4])*(arr[2] - arr[4]) + (arr[3] - arr[5])*(arr[3] - arr[5]));
+            System.Math.Sqrt((arr[0] - arr[4])*(arr[0] - arr[4]) + (arr[1] - arr[5])*(arr[1] - arr[5]));
         // Acos yields 0 to 180 degrees only.
         _rotation =
-            (float)(System.Math.Acos((arr[4] - arr[6])/_shiftx)*180/System.Math.PI);
+            (float)(System.Math.Acos((arr[2] - arr[0])/_shiftx)*180/System.Math.PI);
     }
 
     private float _scalex;
