@@ -359,7 +359,7 @@ internal abstract class LineDetector : ShapeProvider {
                 if (result == null || result.Confidence < 0.7f) {
                     if (AllowReversed && IsSymmetric) {
                         var other = BuildMatch(pair, !reversed);
-                        if (result == null || result.Confidence < other.Confidence) {
+                        if (other != null && (result == null || result.Confidence < other.Confidence)) {
                             result = other;
                         }
                     }
@@ -392,7 +392,8 @@ internal abstract class LineDetector : ShapeProvider {
     /// is replaced.
     /// </summary>
     private void AddResult(List<DecodeResult> results, DecodeResult result) {
-        // The loop iterates over a copy because results may be removed inside it.
+        // Overlapped results are only removed once no existing result rejects the new one.
+        List<DecodeResult> replaced = new List<DecodeResult>();
         foreach (var existing in new List<DecodeResult>(results)) {
             if (existing.Shape.Overlaps(result.Shape, 5f)) {
                 if (existing.Text == result.Text) {
@@ -404,8 +405,11 @@ internal abstract class LineDetector : ShapeProvider {
                 if ((existing.Shape.TopLeft - existing.Shape.TopRight).Length > (result.Shape.TopLeft - result.Shape.TopRight).Length) {
                     return;
                 }
-                results.Remove(existing);
+                replaced.Add(existing);
             }
+        }
+        foreach (var existing in replaced) {
+            results.Remove(existing);
         }
         results.Add(result);
     }
@@ -422,6 +426,7 @@ internal abstract class LineDetector : ShapeProvider {
         int startIndex = start.Count / 2;
         int endIndex = end.Count / 2;
         bool first = true;
+        bool accepted = false;
         foreach (var fraction in SampleFractions) {
             startIndex = (int)(start.Count * fraction);
             endIndex = (int)(end.Count * fraction);
@@ -432,14 +437,18 @@ internal abstract class LineDetector : ShapeProvider {
             }
             Candidate3 startCandidate = start[startIndex];
             Candidate3 endCandidate = end[endIndex];
-            if (ValidateCandidate(outline, startCandidate, endCandidate, startPoint, endPoint, width, first) || !RefineEachCandidate) {
+            if (ValidateCandidate(outline, startCandidate, endCandidate, startPoint, endPoint, width, first)) {
+                accepted = true;
+                break;
+            }
+            if (!RefineEachCandidate) {
                 break;
             }
             first = false;
         }
-        // The outline is shared across all samples and carries the best accepted score. A score
-        // that stays at zero means no sample was accepted.
-        if (outline.Score <= float.Epsilon) {
+        // The outline is shared across all samples and carries the best accepted score. Only a
+        // sample accepted in this call yields a result.
+        if (!accepted) {
             return null;
         }
         ExtendEdge(start, width, ref outline.TopLeft, ref outline.BottomLeft);
