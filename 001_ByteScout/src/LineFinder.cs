@@ -18,7 +18,7 @@ internal class LineFinder
 
     public static void DetectAndDraw(ref Bitmap image, bool vertical)
     {
-        using (var bitmap = new LockedBitmap2(image, ImageLockMode.ReadOnly))
+        using (var bitmap = new LockedBitmap2(image, ImageLockMode.ReadWrite))
         {
             int threshold = ComputeThreshold(bitmap, false, 0.7f);
 
@@ -888,7 +888,10 @@ internal class LineFinder
                     line.SwapAxes();
                 }
 
-                Result.Add(line);
+                lock (Result)
+                {
+                    Result.Add(line);
+                }
             }
         }
     }
