@@ -6,8 +6,8 @@ using System.Drawing;
 internal class MedianFilter
 {
     /// <summary>
-    /// Filters in place using only the first channel, breadth wide by length tall; even sizes leave
-    /// one array slot unfilled.
+    /// Filters in place using only the first channel, breadth wide by length tall; even sizes put
+    /// the extra row and column before the centre pixel.
     /// </summary>
     public static void ApplyMedian(ref Bitmap a, int breadth, int length)
     {
@@ -34,9 +34,9 @@ internal class MedianFilter
             for (var j = block; j < a.Width - block; j++)
             {
                 var k1 = 0;
-                for (var kk = -width; kk < width + 1; kk++)
+                for (var kk = -width; kk < length - width; kk++)
                 {
-                    for (var ll = -block; ll < block + 1; ll++)
+                    for (var ll = -block; ll < breadth - block; ll++)
                     {
                         // Reads and writes tempPixels, so pixels to the left and above are already
                         // filtered.
