@@ -507,14 +507,16 @@ internal class PdfDictionary : Hashtable
     internal string GetFirstValue()
     {
         System.Collections.IEnumerator en = this.Values.GetEnumerator();
-        en.MoveNext();
+        if (!en.MoveNext())
+            return null;
         return en.Current as string;
     }
 
     internal string GetFirstKey()
     {
         System.Collections.IEnumerator en = this.Keys.GetEnumerator();
-        en.MoveNext();
+        if (!en.MoveNext())
+            return null;
         return en.Current as string;
     }
 
