@@ -249,9 +249,9 @@ class PdfFunction {
                 if ( range != null ) {
                     for ( int i = 0; i < range.Length / 2; i++ ) {
                         if ( range[i * 2] != 0d ) {
-                            scale[i, 0] = -( float)range[i * 2];
+                            scale[i, 0] = -( float)( range[i * 2] * 255d / ( range[i * 2 + 1] - range[i * 2]));
                         }
-                        if ( range[i * 2 + 1] != 1d ) {
+                        if ( range[i * 2 + 1] != 1d || range[i * 2] != 0d ) {
                             scale[i, 1] = ( float)( 255d / ( range[i * 2 + 1] - range[i * 2]));
                         }
                     }
@@ -303,10 +303,11 @@ class PdfFunction {
                     }
                 }
                 double[] encodeRange = new double[]{ encode[2 * index], encode[2 * index + 1] };
-                x = encodeRange[0] - segment[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * x;
+                x = encodeRange[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * ( x - segment[0]);
                 return functions[index].EvaluateRgb( x);
             }
         case 4:
+            return EvaluateRgb( new double[]{ x});
         default:
             {
                 blue = 0;
@@ -375,9 +376,9 @@ class PdfFunction {
                 if ( range != null ) {
                     for ( int i = 0; i < range.Length / 2; i++ ) {
                         if ( range[i * 2] != 0d ) {
-                            scale[i, 0] = -( float)range[i * 2];
+                            scale[i, 0] = -( float)( range[i * 2] * 255d / ( range[i * 2 + 1] - range[i * 2]));
                         }
-                        if ( range[i * 2 + 1] != 1d ) {
+                        if ( range[i * 2 + 1] != 1d || range[i * 2] != 0d ) {
                             scale[i, 1] = ( float)( 255d / ( range[i * 2 + 1] - range[i * 2]));
                         }
                     }
@@ -432,12 +433,15 @@ class PdfFunction {
                     }
                 }
                 double[] encodeRange = new double[]{ encode[2 * index], encode[2 * index + 1] };
-                input[0] = encodeRange[0] - segment[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * input[0];
+                input[0] = encodeRange[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * ( input[0] - segment[0]);
                 return functions[index].EvaluateRgb( input);
             }
         case 4:
             {
                 double[] values = EvaluatePostScript( input);
+                for ( int i = 0; i < values.Length; i++ ) {
+                    values[i] = System.Math.Round( values[i] * 255d);
+                }
                 switch ( componentCount ) {
                 case 4:
                     int inverse = 255 - ( int)values[3];
@@ -582,10 +586,8 @@ class PdfFunction {
             case 1:
                 {
                     byte bits = samples[lowByte];
-                    if ( lowBit != 0 ) {
-                        bits >>= 8 - lowBit;
-                        lowBit++;
-                    }
+                    bits >>= 7 - lowBit;
+                    lowBit++;
                     if ( lowBit == 8 ) {
                         lowByte++;
                         lowBit = 0;
@@ -595,10 +597,8 @@ class PdfFunction {
                         high[i] = 2u * low[i];
                     } else {
                         bits = samples[highByte];
-                        if ( highBit != 0 ) {
-                            bits >>= 8 - highBit;
-                            highBit++;
-                        }
+                        bits >>= 7 - highBit;
+                        highBit++;
                         if ( highBit == 8 ) {
                             highByte++;
                             highBit = 0;
@@ -637,19 +637,19 @@ class PdfFunction {
                 }
             case 16:
                 {
-                    low[i] = System.BitConverter.ToUInt16( samples, lowByte);
+                    low[i] = ReadBigEndian( samples, lowByte, 2);
                     lowByte += 2;
                     if ( highByte + 1 >= samples.Length ) {
                         high[i] = 2u * low[i];
                     } else {
-                        high[i] = System.BitConverter.ToUInt16( samples, highByte);
+                        high[i] = ReadBigEndian( samples, highByte, 2);
                     }
                     highByte += 2;
                     break;
                 }
             case 24:
                 {
-                    low[i] = System.BitConverter.ToUInt16( samples, lowByte);
+                    low[i] = ReadBigEndian( samples, lowByte, 2);
                     low[i] <<= 8;
                     lowByte += 2;
                     low[i] |= samples[lowByte];
@@ -657,7 +657,7 @@ class PdfFunction {
                     if ( highByte + 2 >= samples.Length ) {
                         high[i] = 2u * low[i];
                     } else {
-                        high[i] = System.BitConverter.ToUInt16( samples, highByte);
+                        high[i] = ReadBigEndian( samples, highByte, 2);
                         high[i] <<= 8;
                         highByte += 2;
                         high[i] |= samples[highByte];
@@ -667,12 +667,12 @@ class PdfFunction {
                 }
             case 32:
                 {
-                    low[i] = System.BitConverter.ToUInt32( samples, lowByte);
+                    low[i] = ReadBigEndian( samples, lowByte, 4);
                     lowByte += 4;
                     if ( highByte + 3 >= samples.Length ) {
                         high[i] = 2u * low[i];
                     } else {
-                        high[i] = System.BitConverter.ToUInt32( samples, highByte);
+                        high[i] = ReadBigEndian( samples, highByte, 4);
                     }
                     highByte += 4;
                     break;
@@ -752,10 +752,8 @@ class PdfFunction {
             case 1:
                 {
                     byte bits = samples[byteIndex];
-                    if ( bitIndex != 0 ) {
-                        bits >>= 8 - bitIndex;
-                        bitIndex++;
-                    }
+                    bits >>= 7 - bitIndex;
+                    bitIndex++;
                     if ( bitIndex == 8 ) {
                         byteIndex++;
                         bitIndex = 0;
@@ -783,13 +781,13 @@ class PdfFunction {
                 }
             case 16:
                 {
-                    values[i] = System.BitConverter.ToUInt16( samples, byteIndex);
+                    values[i] = ReadBigEndian( samples, byteIndex, 2);
                     byteIndex += 2;
                     break;
                 }
             case 24:
                 {
-                    values[i] = System.BitConverter.ToUInt16( samples, byteIndex);
+                    values[i] = ReadBigEndian( samples, byteIndex, 2);
                     values[i] <<= 8;
                     byteIndex += 2;
                     values[i] |= samples[byteIndex];
@@ -798,7 +796,7 @@ class PdfFunction {
                 }
             case 32:
                 {
-                    values[i] = System.BitConverter.ToUInt32( samples, byteIndex);
+                    values[i] = ReadBigEndian( samples, byteIndex, 4);
                     byteIndex += 4;
                     break;
                 }
@@ -859,7 +857,7 @@ class PdfFunction {
             }
         }
         double[] encodeRange = new double[]{ encode[2 * index], encode[2 * index + 1]};
-        x = encodeRange[0] - segment[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * x;
+        x = encodeRange[0] + ( encodeRange[0] - encodeRange[1]) / ( segment[0] - segment[1]) * ( x - segment[0]);
         double[] values = functions[index].Evaluate( new double[]{ x});
         return ClipToRange( values);
     }
@@ -896,5 +894,12 @@ class PdfFunction {
     }
     private double Interpolate( double x, double xMin, double xMax, double yMin, double yMax ) {
         return ( x - xMin) * ( yMax - yMin) / ( xMax - xMin) + yMin;
+    }
+    private static uint ReadBigEndian( byte[] data, int index, int count ) {
+        uint value = 0u;
+        for ( int i = 0; i < count; i++ ) {
+            value = ( value << 8) | data[index + i];
+        }
+        return value;
     }
 }
