@@ -169,9 +169,16 @@ return
 length;
 }
 private int ReadRow() {
+int total=0;
+while(total<Buffer.Length){
+int read=input.Read(Buffer,total,
+Buffer.Length-total);
+if(read<=0)
+break;
+total+=read;
+}
 return
-input.Read(Buffer,0,
-Buffer.Length);
+total;
 }
 private void SetPredictor(int value) {
 if(value==PredictorNone||value==PredictorTiff||
