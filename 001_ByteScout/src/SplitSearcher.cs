@@ -96,7 +96,7 @@ internal class SplitSearcher : IDrawTarget
     }
     public SplitSearcher Clone()
     {
-        return new SplitSearcher(patterns, combinePairs, invert, maxNodes);
+        return new SplitSearcher(patterns, combinePairs, invert, maxNodes, errorTolerance, scaleThreshold);
     }
     private bool IsAtEnd()
     {
@@ -125,7 +125,7 @@ internal class SplitSearcher : IDrawTarget
         bool found = false;
         position = from;
         // Skips pixels of the leading colour so the first run starts at a change of colour.
-        while (position >= rangeStart && (position < to && !found))
+        while (position >= rangeStart && (position < rangeEnd && !found))
         {
             if (row[position] ^ invert)
             {
