@@ -225,7 +225,7 @@ internal partial class StandardFontMetrics
 				metrics.Add(600, -1, "/dcaron");
 				metrics.Add(600, -1, "/Umacron");
 				metrics.Add(600, -1, "/uring");
-				metrics.Add(600, -1, "/threebaseior");
+				metrics.Add(600, -1, "/threesuperior");
 				metrics.Add(600, -1, "/Ograve");
 				metrics.Add(600, -1, "/Agrave");
 				metrics.Add(600, -1, "/Abreve");
@@ -276,7 +276,7 @@ internal partial class StandardFontMetrics
 				metrics.Add(600, -1, "/Ugrave");
 				metrics.Add(600, -1, "/Delta");
 				metrics.Add(600, -1, "/thorn");
-				metrics.Add(600, -1, "/twobaseior");
+				metrics.Add(600, -1, "/twosuperior");
 				metrics.Add(600, -1, "/Odieresis");
 				metrics.Add(600, -1, "/mu");
 				metrics.Add(600, -1, "/igrave");
@@ -336,7 +336,7 @@ internal partial class StandardFontMetrics
 				metrics.Add(600, -1, "/eth");
 				metrics.Add(600, -1, "/zcaron");
 				metrics.Add(600, -1, "/ncommaaccent");
-				metrics.Add(600, -1, "/onebaseior");
+				metrics.Add(600, -1, "/onesuperior");
 				metrics.Add(600, -1, "/imacron");
 				metrics.Add(600, -1, "/Euro");
 			}
@@ -526,6 +526,7 @@ internal partial class StandardFontMetrics
 			case "Helvetica":
 				return 225.0;
 			case "Courier":
+			case "CourierNew":
 				return 250.0;
 			case "Symbol":
 				return 293.0;
