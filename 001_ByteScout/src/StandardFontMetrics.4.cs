@@ -169,7 +169,7 @@ partial class StandardFontMetrics
             this.spareWidthsOne.Add(365, 235, "/ordmasculine");
             this.spareWidthsOne.Add(889, 241, "/ae");
             this.spareWidthsOne.Add(278, 245, "/dotlessi");
-            this.spareWidthsOne.Add(611, 248, "/lslash");
+            this.spareWidthsOne.Add(278, 248, "/lslash");
             this.spareWidthsOne.Add(611, 249, "/oslash");
             this.spareWidthsOne.Add(944, 250, "/oe");
             this.spareWidthsOne.Add(611, 251, "/germandbls");
@@ -228,7 +228,7 @@ partial class StandardFontMetrics
             this.spareWidthsOne.Add(743, -1, "/dcaron");
             this.spareWidthsOne.Add(722, -1, "/Umacron");
             this.spareWidthsOne.Add(611, -1, "/uring");
-            this.spareWidthsOne.Add(333, -1, "/threebaseior");
+            this.spareWidthsOne.Add(333, -1, "/threesuperior");
             this.spareWidthsOne.Add(778, -1, "/Ograve");
             this.spareWidthsOne.Add(722, -1, "/Agrave");
             this.spareWidthsOne.Add(722, -1, "/Abreve");
@@ -279,7 +279,7 @@ partial class StandardFontMetrics
             this.spareWidthsOne.Add(722, -1, "/Ugrave");
             this.spareWidthsOne.Add(612, -1, "/Delta");
             this.spareWidthsOne.Add(611, -1, "/thorn");
-            this.spareWidthsOne.Add(333, -1, "/twobaseior");
+            this.spareWidthsOne.Add(333, -1, "/twosuperior");
             this.spareWidthsOne.Add(778, -1, "/Odieresis");
             this.spareWidthsOne.Add(611, -1, "/mu");
             this.spareWidthsOne.Add(278, -1, "/igrave");
@@ -339,7 +339,7 @@ partial class StandardFontMetrics
             this.spareWidthsOne.Add(611, -1, "/eth");
             this.spareWidthsOne.Add(500, -1, "/zcaron");
             this.spareWidthsOne.Add(611, -1, "/ncommaaccent");
-            this.spareWidthsOne.Add(333, -1, "/onebaseior");
+            this.spareWidthsOne.Add(333, -1, "/onesuperior");
             this.spareWidthsOne.Add(278, -1, "/imacron");
             this.spareWidthsOne.Add(556, -1, "/Euro");
             // Kerning keys are the left glyph name followed directly by the right glyph name, each
