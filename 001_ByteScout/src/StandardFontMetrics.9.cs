@@ -184,7 +184,7 @@ internal partial class StandardFontMetrics
 				spareWidthsTwelve.Add(365, 235, "/ordmasculine");
 				spareWidthsTwelve.Add(889, 241, "/ae");
 				spareWidthsTwelve.Add(278, 245, "/dotlessi");
-				spareWidthsTwelve.Add(611, 248, "/lslash");
+				spareWidthsTwelve.Add(278, 248, "/lslash");
 				spareWidthsTwelve.Add(611, 249, "/oslash");
 				spareWidthsTwelve.Add(944, 250, "/oe");
 				spareWidthsTwelve.Add(611, 251, "/germandbls");
@@ -242,9 +242,9 @@ internal partial class StandardFontMetrics
 				spareWidthsTwelve.Add(743, -1, "/dcaron");
 				spareWidthsTwelve.Add(722, -1, "/Umacron");
 				spareWidthsTwelve.Add(611, -1, "/uring");
-				// The name "/threebaseior" is used as written. Pair keys and any name lookup must
+				// The name "/threesuperior" is used as written. Pair keys and any name lookup must
 				// match this exact spelling.
-				spareWidthsTwelve.Add(333, -1, "/threebaseior");
+				spareWidthsTwelve.Add(333, -1, "/threesuperior");
 				spareWidthsTwelve.Add(778, -1, "/Ograve");
 				spareWidthsTwelve.Add(722, -1, "/Agrave");
 				spareWidthsTwelve.Add(722, -1, "/Abreve");
@@ -295,9 +295,9 @@ internal partial class StandardFontMetrics
 				spareWidthsTwelve.Add(722, -1, "/Ugrave");
 				spareWidthsTwelve.Add(612, -1, "/Delta");
 				spareWidthsTwelve.Add(611, -1, "/thorn");
-				// "/twobaseior" is kept as written. A lookup using a different spelling for this
+				// "/twosuperior" is kept as written. A lookup using a different spelling for this
 				// glyph will not find it.
-				spareWidthsTwelve.Add(333, -1, "/twobaseior");
+				spareWidthsTwelve.Add(333, -1, "/twosuperior");
 				spareWidthsTwelve.Add(778, -1, "/Odieresis");
 				spareWidthsTwelve.Add(611, -1, "/mu");
 				spareWidthsTwelve.Add(278, -1, "/igrave");
@@ -357,8 +357,8 @@ internal partial class StandardFontMetrics
 				spareWidthsTwelve.Add(611, -1, "/eth");
 				spareWidthsTwelve.Add(500, -1, "/zcaron");
 				spareWidthsTwelve.Add(611, -1, "/ncommaaccent");
-				// "/onebaseior" is kept as written, like the two entries above.
-				spareWidthsTwelve.Add(333, -1, "/onebaseior");
+				// "/onesuperior" is kept as written, like the two entries above.
+				spareWidthsTwelve.Add(333, -1, "/onesuperior");
 				spareWidthsTwelve.Add(278, -1, "/imacron");
 				// This is the last width entry. "/Euro" has code -1, so a byte value in a string
 				// cannot reach it.
