@@ -257,10 +257,10 @@ internal partial class StandardFontMetrics {
 			widths.Add(588, -1, "/dcaron");
 			widths.Add(722, -1, "/Umacron");
 			widths.Add(500, -1, "/uring");
-			// Glyph names such as "/threebaseior", "/twobaseior" and "/onebaseior" are stored
+			// Glyph names such as "/threesuperior", "/twosuperior" and "/onesuperior" are stored
 			// exactly as written. A lookup by name only matches when the caller supplies the
 			// identical string.
-			widths.Add(300, -1, "/threebaseior");
+			widths.Add(300, -1, "/threesuperior");
 			widths.Add(722, -1, "/Ograve");
 			widths.Add(722, -1, "/Agrave");
 			widths.Add(722, -1, "/Abreve");
@@ -313,7 +313,7 @@ internal partial class StandardFontMetrics {
 			// Keep the exact numbers when editing, because layout measures against them directly.
 			widths.Add(612, -1, "/Delta");
 			widths.Add(500, -1, "/thorn");
-			widths.Add(300, -1, "/twobaseior");
+			widths.Add(300, -1, "/twosuperior");
 			widths.Add(722, -1, "/Odieresis");
 			widths.Add(500, -1, "/mu");
 			widths.Add(278, -1, "/igrave");
@@ -373,7 +373,7 @@ internal partial class StandardFontMetrics {
 			widths.Add(500, -1, "/eth");
 			widths.Add(444, -1, "/zcaron");
 			widths.Add(500, -1, "/ncommaaccent");
-			widths.Add(300, -1, "/onebaseior");
+			widths.Add(300, -1, "/onesuperior");
 			widths.Add(278, -1, "/imacron");
 			widths.Add(500, -1, "/Euro");
 			// The cache is only assigned after the whole table has been filled. If any Add call
