@@ -145,9 +145,12 @@ internal static class StringEncryptor
                             byte[]
         plainTextBytes
         = new byte[ciphertextBytes.Length];
-                            // A single Read is relied on to return the whole plaintext.
-                            int byteCount = crypt.Read(plainTextBytes, 0, 
-        plainTextBytes.Length);
+                            // Read is repeated until the stream returns no more plaintext.
+                            int byteCount = 0;
+                            int read;
+                            while ((read = crypt.Read(plainTextBytes, byteCount, 
+        plainTextBytes.Length - byteCount)) > 0)
+                                byteCount += read;
                             memory.Close();
                             crypt.Close();
                             return System.Text.Encoding.UTF8.GetString(
