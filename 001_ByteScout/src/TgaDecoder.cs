@@ -77,6 +77,9 @@ internal class TgaDecoder
             header.Read(br);
             attributes = new ImageSpec();
             attributes.Read(br);
+            br.ReadBytes(idLength);
+            if (ColorMapType != 0)
+                br.ReadBytes(header.cmap_length * ((header.cmap_size + 7) / 8));
         }
 
         public bool IsRunLength
