@@ -130,7 +130,7 @@ internal class XRefEntry
 	#region Methods
 	public override int GetHashCode()
 	{
-		return (int)(this.Offset << 5) ^ this.ObjectNumber ^ this.Generation;
+		return (int)(this.Offset << 5) ^ this.Generation;
 	}
 	/// <summary>
 	/// Entries are equal when offset and generation match; object number and type are ignored.
