@@ -705,9 +705,9 @@ internal class PatternColorSpace
 		{
 			target.Clear(Color.Transparent);
 			BlockLayout.ApplyRenderingHints(target, WriteMode.HighQuality, WriteMode.HighQuality, WriteMode.HighQuality);
-			// Shifting by minus the box origin places the tile where the box starts, leaving the
+			// The tile's pixels already sit at their pattern-space places (x from 0, y down from
+			// the box height, as the brush maps the image), so it is drawn unshifted, leaving the
 			// step gap transparent so tiling reproduces XStep and YStep spacing.
-			target.TranslateTransform(0f - BoundingBox.Left, 0f - BoundingBox.Top);
 			target.DrawImage(tile, 0f, 0f, tile.Width, tile.Height);
 		}
 		tile.Dispose();
