@@ -41,6 +41,7 @@ internal class AngleRecognizer : CodecBase
     protected override Annotation5[] CreateSegments()
     {
         walker = new EdgeSearcher(Layout);
+        contours.Clear();
         scanner = new EdgeScanner(patterns, true, true, 2, -1f, -1f);
         LinkedList<Candidate> lines = new LinkedList<Candidate>();
         for (int i = 0; i < Layout.Height; i += Scale)
