@@ -135,9 +135,8 @@ internal abstract class Annotation3 : AnnotationBase2
 				base.Properties.Remove("TU");
 			}
 			PdfDictionary2 parent = base.Properties["Parent"] as PdfDictionary2;
-			// The parent is not advanced inside this loop, so every remaining segment writes to
-			// the same direct parent, and the first segment processed is overwritten by later
-			// ones.
+			// The parent is advanced inside this loop, so each remaining segment writes to the
+			// next ancestor up the chain.
 			for (int i = array.Length - 2; i >= 0; i--)
 			{
 				bool flag4 = parent == null;
@@ -146,6 +145,7 @@ internal abstract class Annotation3 : AnnotationBase2
 					break;
 				}
 				parent.Set("TU", new PdfString(array[i], false));
+				parent = (parent["Parent"] as PdfDictionary2);
 			}
 		}
 	}
@@ -154,7 +154,7 @@ internal abstract class Annotation3 : AnnotationBase2
 	{
 		get
 		{
-			PdfString text = base.Properties["FontName"] as PdfString;
+			PdfString text = base.Properties["DefaultName"] as PdfString;
 			if (text != null)
 			{
 				return text.GetText();
