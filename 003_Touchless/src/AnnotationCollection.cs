@@ -224,6 +224,8 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
     /// </summary>
     private void Parse()
     {
+        List<AnnotationBase> earlier = new List<AnnotationBase>(this.annotations);
+        this.annotations.Clear();
         for (int i = 0; i < this.elements.Count; i++)
         {
             PdfDictionary2 entry = this.elements[i] as PdfDictionary2;
@@ -412,7 +414,15 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
             }
             if (annotation != null)
             {
-                annotation.AttachPage(this.page, false);
+                AnnotationBase known = earlier.Find(a => a.Properties == entry);
+                if (known != null)
+                {
+                    annotation = known;
+                }
+                else
+                {
+                    annotation.AttachPage(this.page, false);
+                }
                 this.annotations.Add(annotation);
             }
         }
@@ -478,7 +488,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
                         PdfDictionary2 appearance = (this.annotations[keyValuePair.Value[i]] as CheckBoxAnnotation).Properties[StringTable.bdnr(280511)] as PdfDictionary2;
                         PdfDictionary2 normal = appearance[StringTable.bdnr(280506)] as PdfDictionary2;
                         PdfDictionary2 down = appearance[StringTable.bdnr(280500)] as PdfDictionary2;
-                        string[] array = null;
+                        string[] array = new string[0];
                         if (normal != null && normal.Count > 0)
                         {
                             array = normal.GetKeys();
@@ -665,7 +675,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
                             suffix++;
                         }
                         incoming.FullName = text3;
-                        if (incoming is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
+                        if (incoming is LinkAnnotation2 && existing is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
                         {
                             incoming.AppearanceState = text3 + (existing as LinkAnnotation2).bjlt;
                         }
@@ -860,9 +870,9 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
         int num = 0;
         string fullName = pair.Key;
         string text2;
-        // The appearance name is the full name plus the LinkAnnotation2 suffix, when the incoming
-        // field has a non-empty one.
-        if (incoming is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
+        // The appearance name is the full name plus the existing field's LinkAnnotation2 suffix,
+        // when both fields are LinkAnnotation2 and the incoming one has a non-empty suffix.
+        if (incoming is LinkAnnotation2 && existing is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
         {
             text2 = fullName + (existing as LinkAnnotation2).bjlt;
         }
@@ -874,7 +884,7 @@ internal class AnnotationCollection : IEnumerable<AnnotationBase>, IEnumerable
         {
             fullName = pair.Key + num.ToString();
             num++;
-            if (incoming is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
+            if (incoming is LinkAnnotation2 && existing is LinkAnnotation2 && (incoming as LinkAnnotation2).bjlt != "")
             {
                 text2 = fullName + (existing as LinkAnnotation2).bjlt;
             }
