@@ -217,6 +217,11 @@ partial class AnnotationRenderer : IDisposable
                 var match = matchRegex.Match(agyn, start);
                 if (match.Success)
                 {
+                    if (match.Length == 0)
+                    {
+                        matchEnd = match.Index + 1;
+                        continue;
+                    }
                     found = match.Index;
                     length = match.Length;
                 }
@@ -353,7 +358,7 @@ partial class AnnotationRenderer : IDisposable
                     // its place.
                     if (matchedText.Length < segment.bibn.Length)
                     {
-                        int pos = segment.bibn.IndexOf(matchedText);
+                        int pos = from;
                         double alignwidth = 0;
                         // Width of the matched characters: each glyph width plus the value added
                         // after it.
@@ -371,7 +376,7 @@ partial class AnnotationRenderer : IDisposable
                         // tab string
                         int tabnr = (int)Math.Round(alignwidth / blankwidth);
                         string tabstring = " ".PadRight(tabnr);
-                        aligned = segment.bibn.Replace(matchedText, tabstring);
+                        aligned = segment.bibn.Remove(pos, matchedText.Length).Insert(pos, tabstring);
                     }
 
                     double top = bounds.Top;
