@@ -177,7 +177,7 @@ internal partial class AnnotationRenderer : IDisposable
 
         // Annotation text is produced only when agsl is set. Otherwise the result is an empty
         // string.
-        if (v_EOL)
+        if (v_EOL && Annotations3 != null)
         {
             foreach (PdfDictionary x_Dict in Annotations3)
             {
@@ -715,7 +715,7 @@ internal partial class AnnotationRenderer : IDisposable
                         if (v_CopiedText.bici)
                         {
                             v_CopiedText.agam = Encoding.GetEncoding(CodePage).GetString
-                                (Encoding.ASCII.GetBytes(v_CopiedText.agam));
+                                (Encoding.GetEncoding(28591).GetBytes(v_CopiedText.agam));
                         }
 
                         v_CopiedText.bibn = Encoding.GetEncoding(CodePage).GetString(v_CopiedText.agbr.ToArray());
