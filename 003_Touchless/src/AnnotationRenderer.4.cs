@@ -469,6 +469,10 @@ internal partial class AnnotationRenderer : IDisposable
             Output.AddRange(Finished);
             // The result is cached in Previous. Later calls with the same four flags return early
             // without recomputing.
+            CachedFlagA = transform;
+            CachedFlagB = make_one_obj;
+            CachedFlagC = line_fit;
+            CachedFlagD = no_heuristics;
             Previous = Output;
         }
         /// <summary>
@@ -795,6 +799,10 @@ internal partial class AnnotationRenderer : IDisposable
             Output = new List<TextSegment>();
             Output.AddRange(agws);
             Output.AddRange(Finished);
+            CachedFlagA = transform;
+            CachedFlagB = make_one_obj;
+            CachedFlagC = line_fit;
+            CachedFlagD = no_heuristics;
             Previous = Output;
         }
         /// <summary>
@@ -873,22 +881,16 @@ internal partial class AnnotationRenderer : IDisposable
                         // The space, plus any gap already built up, must be larger than the limit
                         // within a tolerance of 1% of agrp. The next character must not also be a
                         // space, so a run of spaces splits only at its last one.
-                        if (PdfHelpers.afae(ori_a.agbo[k] + gap, spaceLimit, agrp * 0.01) == CompareResult.Greater && k < end - 1 && ori_a.bibn[k + 1] != ' ')
+                        // A word that matches is not split off (unless KeepShortWords): its space
+                        // is passed as a narrow one, so the word joins the next and the pen still moves.
+                        if (PdfHelpers.afae(ori_a.agbo[k] + gap, spaceLimit, agrp * 0.01) == CompareResult.Greater && k < end - 1 && ori_a.bibn[k + 1] != ' '
+                            && !(k > wordStart && MatchesBoldFont(ori_a.bibn.Substring(wordStart, k - wordStart - spaces).Trim()) && !KeepShortWords))
                         {
                             if (k > wordStart)
                             {
                                 int length = k - wordStart;
                                 // Trailing spaces are taken off the word length, so the piece does
                                 // not include the spaces before the split point.
-                                string word = ori_a.bibn.Substring(wordStart, length - spaces);
-                                word = word.Trim();
-                                if (MatchesBoldFont(word) && !KeepShortWords)
-                                {
-                                    // A word that matches is skipped without creating a piece.
-                                    // continue also skips the position advance below, so current
-                                    // stops moving for this character.
-                                    continue;
-                                }
                                 TextSegment piece = ori_a.agct();
                                 piece.agcl(wordStart, length - spaces);
                                 piece.bich = start.afvd();
@@ -909,17 +911,12 @@ internal partial class AnnotationRenderer : IDisposable
                         spaces++;
                         gap += ori_a.agbo[k];
                     }
-                    else if (ori_a.agbo[k] < -50.0 * (double)Math.Abs(ori_a.agef()))
+                    else if (ori_a.agbo[k] < -50.0 * (double)Math.Abs(ori_a.agef())
+                        && !(k > wordStart && MatchesBoldFont(ori_a.bibn.Substring(wordStart, k + 1 - wordStart - spaces).Trim()) && !KeepShortWords))
                     {
                         if (k > wordStart)
                         {
                             int length = k + 1 - wordStart;
-                            string word = ori_a.bibn.Substring(wordStart, length - spaces);
-                            word = word.Trim();
-                            if (MatchesBoldFont(word) && !KeepShortWords)
-                            {
-                                continue;
-                            }
                             TextSegment piece = ori_a.agct();
                             piece.agcl(wordStart, length - spaces);
                             piece.bich = start.afvd();
@@ -942,7 +939,7 @@ internal partial class AnnotationRenderer : IDisposable
                     }
                     if (CompactSpacing)
                     {
-                        if (k < ori_a.agbq.Count)
+                        if (ori_a.agbq != null && k < ori_a.agbq.Count)
                         {
                             current = current.afvf(Math.Abs(ori_a.agbo[k] - ori_a.agbq[k]));
                         }
