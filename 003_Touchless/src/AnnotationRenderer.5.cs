@@ -150,11 +150,13 @@ internal partial class AnnotationRenderer
           list.Add(part);
           flag1 = true;
           num3 = index + num8;
+          if (num8 == 0)
+            position = ckhVar1.afvd();
         }
         // Positions advance by the raw advance unless compact spacing is on and a per-glyph
         // adjustment exists, which is then subtracted.
-        ckhVar1 = !this.CompactSpacing || index >= a.agbq.Count ? ckhVar1.afvf(a.agbo[index]) : ckhVar1.afvf(a.agbo[index] - a.agbq[index]);
-        if (flag1)
+        ckhVar1 = !this.CompactSpacing || a.agbq == null || index >= a.agbq.Count ? ckhVar1.afvf(a.agbo[index]) : ckhVar1.afvf(a.agbo[index] - a.agbq[index]);
+        if (flag1 && num8 == 1)
           position = ckhVar1.afvd();
       }
       // The original run keeps the remaining tail and is always the last element.
@@ -470,7 +472,7 @@ internal partial class AnnotationRenderer
                       // is cut.
                       TextContainerB.bicg = TextContainerB.bicg.afvf(TextContainerB.bibr + -1.0 * TextContainerB.agcq(index2));
                     }
-                    TextContainerB.agcl(num11, TextContainerB.bibo - num11);
+                    TextContainerB.agcl(0, num11);
                     ckhVar1 = TextContainerB.bicg.afvd();
                   }
                 }
@@ -498,9 +500,9 @@ internal partial class AnnotationRenderer
           a.Add(TextContainerB);
       }
     }
-    // A lone surviving run is emitted only when the input had exactly one element. Otherwise the
-    // final pending run is added.
-    if (TextContainerB == null && TextContainerA != null && ckoList1.Count == 1)
+    // A lone surviving run with no previous run is emitted. Otherwise the final pending run is
+    // added.
+    if (TextContainerB == null && TextContainerA != null)
       a.Add(TextContainerA);
     else if (TextContainerB != null && TextContainerA != null)
       a.Add(TextContainerA);
@@ -510,13 +512,12 @@ internal partial class AnnotationRenderer
   }
 
   /// <summary>
-  /// a is the previous run and may be null. Without SkipMarked a null a fails the first test. With
-  /// SkipMarked a null a throws at the next check.
+  /// a is the previous run and may be null. A null a fails the first test.
   /// </summary>
   private bool CanMerge(TextSegment a, TextSegment b)
   {
     bool flag1 = this.SkipMarked;
-    bool flag3 = flag1 || !b.bici && a != null && !a.bici;
+    bool flag3 = a != null && (flag1 || !b.bici && !a.bici);
     if (flag3 && a.bibw != b.bibw)
       flag3 = false;
     if (flag3 && Math.Abs(a.bicb.agft - b.bicb.agft) > Double.Epsilon)
@@ -642,9 +643,8 @@ internal partial class AnnotationRenderer
       position = a.bich.afvd();
       for (int i = 0; i < startIndex; ++i)
       {
-        double x = Math.Abs(a.agbo[i]) + (double) a.bibr;
-        // MinValue plus the offset is still MinValue for any ordinary offset, so markup entries
-        // are skipped.
+        double x = a.agbo[i] == double.MinValue ? double.MinValue : Math.Abs(a.agbo[i]) + (double) a.bibr;
+        // Markup entries keep MinValue, so they are skipped.
         if (x != double.MinValue)
           position = position.afvf(x);
       }
