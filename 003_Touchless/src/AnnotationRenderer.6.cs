@@ -194,7 +194,7 @@ internal partial class AnnotationRenderer : IDisposable
 							// With a space width of 1, a gap of 2.6 gives 2 spaces, 0.96 rounds to
 							// 1.0 and gives 1, and 0.94 rounds to 0.9 and gives 0.
 							int spaces = (int)Math.Round(gap / spaceWidth, 1, MidpointRounding.AwayFromZero);
-							if (spaces == 0 && ((gap - spaceWidth) > gap / 10d)) {
+							if (spaces == 0 && ((spaceWidth - gap) < gap / 10d)) {
 								singleSpace = true;
 							}
 							if (! singleSpace) {
@@ -274,6 +274,7 @@ internal partial class AnnotationRenderer : IDisposable
 									}
 								}
 							}
+							else {
 							if (current.bicd.bidi) {
 								tags = tags + "<I>";
 							}
@@ -285,6 +286,7 @@ internal partial class AnnotationRenderer : IDisposable
 							}
 							if (current.bicf) {
 								tags = tags + "<S>";
+							}
 							}
 							cell.Source.agci(tags);
 							for (int position = 0; position < tags.Length; position++) {
@@ -687,7 +689,7 @@ internal partial class AnnotationRenderer : IDisposable
 			return text;
 		}
 		for (int position = 0; position < a.Source.bibo; position++) {
-			if (Math.Abs(a.Source.agbo[position]) != double.MinValue) {
+			if (a.Source.agbo[position] != double.MinValue) {
 				if (ForceRefresh || (!ForceRefresh && (Math.Abs(a.Source.agbo[position]) > threshold))) {
 					text = text + a.Source.bibp[position].ToString();
 					continue ;
