@@ -142,7 +142,7 @@ internal partial class AnnotationRenderer : IDisposable
 						RectangleF area = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
 						// Negative origins are clamped to zero and the size shrunk by the same
 						// amount, so Clone never reads left of or above the bitmap; an area past
-						// the right or bottom edge is not clamped.
+						// the right or bottom edge is trimmed to the bitmap.
 						if (bounds.X < 0f)
 						{
 							area.X = 0f;
@@ -152,6 +152,14 @@ internal partial class AnnotationRenderer : IDisposable
 						{
 							area.Y = 0f;
 							area.Height += bounds.Y;
+						}
+						if (area.Right > targetBmp.Width)
+						{
+							area.Width = targetBmp.Width - area.X;
+						}
+						if (area.Bottom > targetBmp.Height)
+						{
+							area.Height = targetBmp.Height - area.Y;
 						}
 						Bitmap background = targetBmp.Clone(area, targetBmp.PixelFormat);
 						Bitmap layer = new Bitmap(background.Width, background.Height);
@@ -874,7 +882,7 @@ internal partial class AnnotationRenderer : IDisposable
 			{
 				columnBounds = Boundaries;
 			}
-			else if (Clustering == BreakMode.ByRows || Clustering == BreakMode.ByRowGroups)
+			else if ((Clustering == BreakMode.ByRows || Clustering == BreakMode.ByRowGroups) && rowGroups != null)
 			{
 				columnBounds = new List<double>();
 				foreach (DoubleRect box in copies[rowGroups[r]])
@@ -882,9 +890,13 @@ internal partial class AnnotationRenderer : IDisposable
 					columnBounds.Add(box.Left);
 				}
 			}
-			else
+			else if (Clustering == BreakMode.Custom && customBoundaries != null)
 			{
 				columnBounds = customBoundaries[r];
+			}
+			else
+			{
+				columnBounds = Boundaries;
 			}
 			int placed = 0;
 			for (int c = 0; c < rowWidth; c++)
