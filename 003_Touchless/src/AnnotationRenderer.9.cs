@@ -270,6 +270,7 @@ internal partial class AnnotationRenderer : IDisposable
         #region Main loop
         while (true)
         {
+            extraction.Clear();
             int lineCount = lines.Count; //effectively number of line candidates
 
             for (int row = 0; row < lineCount; row++)
@@ -320,10 +321,10 @@ internal partial class AnnotationRenderer : IDisposable
                 }
                 else if (direction == SnapDirection.ProcessNotAfter)
                 {
-                    // With inc -1 and iMax 0, column 0 itself is never visited in this direction.
+                    // With inc -1 and iMax -1, the walk ends after column 0.
                     iMin = indexOfLastColumn;
                     inc = -1;
-                    iMax = 0;
+                    iMax = -1;
                 }
 
                 // The loop stops on inequality, not on less-than, so iMin, iMax and inc must meet
@@ -858,9 +859,8 @@ internal partial class AnnotationRenderer : IDisposable
                         while (rowIndex < countFound - 1)
                         {
                             int nextIndex = rowIndex + 1;
-                            // errors was built before any rows were removed in this pass, so after
-                            // a RemoveAt its entries no longer line up with the shifted row
-                            // indices.
+                            // errors is kept in step with the rows, so after a RemoveAt the new
+                            // pair is tested again.
                             bool hasError = errors[errorIndex++];
                             bool removeRow = false;
 
@@ -927,6 +927,9 @@ internal partial class AnnotationRenderer : IDisposable
                                         //remove row as there is not more content it seems
                                         agxp.RemoveAt(nextIndex);
                                         countFound--;
+                                        errors.RemoveAt(--errorIndex);
+                                        if (nextIndex < countFound)
+                                            errors[errorIndex] = HasCell(rowIndex, nextIndex);
                                     }
                                 }
                             }
@@ -1007,7 +1010,7 @@ internal partial class AnnotationRenderer : IDisposable
                                 }
 
 
-                                if (!repaired && Errors[j])
+                                if (!repaired && Errors[j] && id2 != -1)
                                 {
                                     if (id1 == -1)
                                     {
