@@ -1153,9 +1153,10 @@ internal partial class AnnotationRenderer : IDisposable
 
                 if (fieldFilter.Mode == 0)
                 {
-                    // The checks are chained with AND starting from the font size result. If the
-                    // font size is -1, nothing later can make this true.
-                    bool excluded = false;
+                    // The checks for the criteria that are set are chained with AND. A filter with
+                    // no criteria set excludes nothing.
+                    bool excluded = fieldFilter.FontSize > -1 || !fieldFilter.Color.IsEmpty ||
+                                    !string.IsNullOrEmpty(fieldFilter.FontName);
                     if (fieldFilter.FontSize > -1)
                     {
                         excluded = GetRoundedFontSize(segment) == fieldFilter.FontSize;
@@ -1183,9 +1184,9 @@ internal partial class AnnotationRenderer : IDisposable
                 // least one inclusion filter exists.
                 requiredCount++;
 
-                // As with exclusion, the colour and font name checks only narrow a font size
-                // match.
-                bool matched = false;
+                // As with exclusion, every criterion that is set must match.
+                bool matched = fieldFilter.FontSize > -1 || !fieldFilter.Color.IsEmpty ||
+                               !string.IsNullOrEmpty(fieldFilter.FontName);
                 if (fieldFilter.FontSize > -1)
                 {
                     matched = GetRoundedFontSize(segment) == fieldFilter.FontSize;
@@ -1222,6 +1223,7 @@ internal partial class AnnotationRenderer : IDisposable
     protected virtual string GetFormFieldText()
     {
         StringBuilder a = new StringBuilder();
+        if (Annotations3 == null) return "";
         foreach (PdfDictionary b in Annotations3)
         {
             if (b.IsType("/Widget"))
@@ -1373,6 +1375,9 @@ internal partial class AnnotationRenderer : IDisposable
 
         PdfDictionary c = null;
         c = Document.ResolveDictionary(textEntityId);
+
+        if (c == null)
+            return "";
 
         foreach (DictionaryEntry d in c)
         {
