@@ -178,9 +178,25 @@ internal class AxialShading : ShadingPatternBase {
 	}
 
 	public override object Clone() {
-		// MemberwiseClone shares graphics, data and stream, so the merge and the content write
-		// below affect the same objects the original uses.
-		AxialShading copy = MemberwiseClone() as AxialShading;
+		// The copy gets its own graphics, data and stream, so the merge and the content write
+		// below leave the original untouched.
+		AxialShading copy = new AxialShading(originY, originX);
+		if (copy.blendMode != blendMode) {
+			copy.BlendMode = blendMode;
+		}
+		if (copy.radiusStart != radiusStart) {
+			copy.RadiusStart = radiusStart;
+		}
+		if (copy.radiusEnd != radiusEnd) {
+			copy.RadiusEnd = radiusEnd;
+		}
+		for (int i = 0; i < 6; i++) {
+			if (copy.matrix[i] != matrix[i]) {
+				copy.Matrix = (float[])matrix.Clone();
+				break;
+			}
+		}
+		copy.resourceName = resourceName;
 		copy.graphics.Resources.Root.Merge(graphics.Resources.Root);
 		byte[] content = new byte[graphics.Content.Length];
 		graphics.Content.Position = 0L;
