@@ -335,8 +335,8 @@ internal class AztecBarcodeReader : CodecBase
 			TraceAxis(anchors[rings][rings], sampleGrid.InterpolatePoint(-1, 5), -axisX, axisY, moduleWidth, moduleHeight, half, anchors, cell, new GridVector(-1, 0));
 			TraceAxis(anchors[rings][rings], sampleGrid.InterpolatePoint(5, -1), -axisY, axisX, moduleHeight, moduleWidth, half, anchors, cell, new GridVector(0, -1));
 			FillQuadrant(anchors[rings][rings], -axisX, -axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(-1, -1));
-			FillQuadrant(anchors[rings][rings], axisX, -axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(-1, 1));
-			FillQuadrant(anchors[rings][rings], -axisX, axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(1, -1));
+			FillQuadrant(anchors[rings][rings], -axisX, axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(-1, 1));
+			FillQuadrant(anchors[rings][rings], axisX, -axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(1, -1));
 			FillQuadrant(anchors[rings][rings], axisX, axisY, moduleWidth, moduleHeight, rings, anchors, cell, new GridVector(1, 1));
 			// Each outer corner lies half a module beyond its outermost anchor.
 			symbol.TopLeft = anchors[0][0] - axisX * 0.5f - axisY * 0.5f;
