@@ -30,6 +30,7 @@ internal class AztecSymbol
 	{
 		dataWordCount = words;
 		payload = value;
+		score = confidence;
 		layers = layerCount;
 		int num = 0;
 		Type = kind;
@@ -180,6 +181,7 @@ internal class AztecSymbol
 			{
 				return null;
 			}
+			array = decoder.CorrectedWord;
 			byte rune = (byte)(array[0] * 16 + array[1]);
 			return new AztecSymbol(SymbolKind.Rune, 1, 0, rune, confidence);
 		}
