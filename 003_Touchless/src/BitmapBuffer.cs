@@ -308,7 +308,7 @@ internal class Indexed8Buffer : BitmapBuffer
     public Indexed8Buffer( Bitmap bitmap) :  base(bitmap)
     {
         // Bitmap.Palette returns a copy. Changes to it reach the bitmap only if the palette is
-        // assigned back, which this class never does.
+        // assigned back, which StorePaletteColor does.
         this.palette = bitmap.Palette;
         this.LockData = bitmap.LockBits(new  Rectangle(0,                 0,  this.Width,  this.Height), ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
         this.ScanPointer =  this.LockData.Scan0;
@@ -419,6 +419,7 @@ internal class Indexed8Buffer : BitmapBuffer
     public void StorePaletteColor()
     {
          this.palette.Entries[ this.Bytes[ this.pixelIndex]] = Color.FromArgb(this.alpha,  this.red,  this.green,  this.blue);
+         this.SourceBitmap.Palette =  this.palette;
     }
 }
 
