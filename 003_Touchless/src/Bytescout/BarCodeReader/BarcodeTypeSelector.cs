@@ -185,10 +185,10 @@ namespace Bytescout.BarCodeReader
 
         public void Reset()
         {
-            // The group setters do not reach the nine extra 1D flags, so several of them are
-            // cleared explicitly here.
+            // The group setters do not reach the nine extra 1D flags or DPMDataMatrix, so these
+            // are cleared explicitly here.
             All1D = All2D = AllOMRElements = false;
-            Code39Mod43 = Code39Mod43Extended = Code39Extended = Pharmacode = CircularI2of5 = PatchCode = MSI = false;
+            Code39Mod43 = Code39Mod43Extended = Code39Extended = Pharmacode = CircularI2of5 = PatchCode = MSI = EAN2 = EAN5 = DPMDataMatrix = false;
         }
 
         public override string ToString()
@@ -319,6 +319,7 @@ namespace Bytescout.BarCodeReader
             if (Rectangle) jsonObject.Add("Rectangle", true);
             if (HorizontalLine) jsonObject.Add("HorizontalLine", true);
             if (VerticalLine) jsonObject.Add("VerticalLine", true);
+            if (UnderlinedField) jsonObject.Add("UnderlinedField", true);
             if (BorderedTable) jsonObject.Add("BorderedTable", true);
         }
 
