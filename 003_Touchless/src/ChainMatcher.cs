@@ -74,12 +74,12 @@ internal class ChainMatcher
   }
 
   /// <summary>
-  /// Passes chainCount where the constructors take maxChains, so the clone's chain array matches
-  /// the current chain count.
+  /// Passes maxChains where the constructors take maxChains, so the clone's chain array matches
+  /// this matcher's chain array.
   /// </summary>
   public ChainMatcher Clone()
   {
-    return new ChainMatcher(this.bitmap, this.patterns, this.invert, this.chainCount);
+    return new ChainMatcher(this.bitmap, this.patterns, this.invert, this.maxChains);
   }
 
   private bool IsDone()
