@@ -95,12 +95,12 @@ class CmykColor : ColorModel
 	}
 
 	/// <summary>
-	/// Equals compares channel values, but this hash is the base one, so equal colors may hash
-	/// differently.
+	/// Equals compares channel values, and this hash is built from the same four channels, so
+	/// equal colors hash alike.
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		return (this.cyan << 24) | (this.magenta << 16) | (this.yellow << 8) | this.black;
 	}
 
 	/// <summary>
