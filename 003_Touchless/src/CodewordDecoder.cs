@@ -60,7 +60,7 @@ internal class CodewordDecoder
         }
         // If the segment ends on a pending shift (last value 29) right before codeword 913, the
         // mode to come back to is saved instead of the shifted one.
-        if (position >= codewords.Length || codewords[position] != 913 || values[values.Length - 1] != 29 || mode == 0)
+        if (position >= codewords.Length || codewords[position] != 913 || values.Length == 0 || values[values.Length - 1] != 29 || mode == 0)
             this.savedMode = mode;
         else
             this.savedMode = shiftReturn;
