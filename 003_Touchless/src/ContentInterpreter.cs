@@ -860,7 +860,7 @@ internal class ContentInterpreter
 					glyph = new ByteBuffer(code, 1);
 				}
 			}
-			else if (code.Length > 1 && (encoding.IndexOf("/UniCNS-UTF16", StringComparison.Ordinal) == 0 || encoding.IndexOf("/UniGB-UCS2", StringComparison.Ordinal) == 0))
+			else if (code.Length > 1 && encoding != null && (encoding.IndexOf("/UniCNS-UTF16", StringComparison.Ordinal) == 0 || encoding.IndexOf("/UniGB-UCS2", StringComparison.Ordinal) == 0))
 			{
 				glyph = new ByteBuffer(code, 1);
 			}
@@ -914,7 +914,7 @@ internal class ContentInterpreter
 					if (splitLigatures)
 					{
 						widths.Add(width * 1.0);
-						glyphWidths.Add(glyphWidth / (double)glyph.Data.Length / 2.0);
+						glyphWidths.Add(glyphWidth / ((double)glyph.Data.Length / 2.0));
 					}
 				}
 				// Right-to-left characters from a split glyph are appended in reverse order.
@@ -1652,6 +1652,11 @@ internal class ContentInterpreter
 								// part of the current literal, and the scan continues to the next
 								// ')'.
 								numbersFailed = true;
+								if (++iterations > maxIterations)
+								{
+									stringBuilder.Append(segment).Append(operand);
+									break;
+								}
 								continue;
 							}
 						}
@@ -1675,6 +1680,11 @@ internal class ContentInterpreter
 							catch
 							{
 								numbersFailed = true;
+								if (++iterations > maxIterations)
+								{
+									stringBuilder.Append(segment).Append(operand);
+									break;
+								}
 								continue;
 							}
 						}
