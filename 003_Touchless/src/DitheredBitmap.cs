@@ -172,6 +172,9 @@ internal class DitheredBitmap : IDisposable
             case ErrorLevel.Cached:
                 this.sampler = new CachedSampler(this.source, 127);
                 break;
+            case ErrorLevel.CachedThreshold:
+                this.sampler = new CachedSampler(this.source, this.threshold);
+                break;
             case ErrorLevel.ClusterDither:
                 this.sampler = new ClusterDitherSampler(this.source, this.threshold);
                 break;
@@ -374,7 +377,7 @@ internal class DitheredBitmap : IDisposable
             int width = this.Width;
             int height = 1;
             Rectangle rect = new Rectangle(x, y, width, height);
-            BitmapData bitmapdata = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format1bppIndexed);
+            BitmapData bitmapdata = bitmap.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed);
             if (buffer == null)
             {
                 buffer = new byte[bitmapdata.Stride];
