@@ -312,7 +312,7 @@ internal partial class EditBoxField : Annotation3
             this.SetNormalAppearance(value);
             // Font sharing with siblings happens only once the document reports it is ready.
             bool copyFont = false;
-            if (this.Document != null)
+            if (this.Document is ItemView)
             {
                 copyFont = (this.Document as ItemView).IsReady();
             }
