@@ -74,10 +74,11 @@ internal class EmbeddedFileCollection : IEnumerable<EmbeddedFile>
    private void LoadEntries()
    {
       PdfArray existing;
-      // Without an existing array the fresh array is used, but it is never stored in the
-      // dictionary.
+      // Without an existing array the fresh array is used and stored in the dictionary.
       if ((existing = dictionary[StringTable.bdnr(279259)] as PdfArray) != null)
          entries = existing;
+      else
+         dictionary.Set(StringTable.bdnr(279259), entries);
       // Odd indexes are values and the element before each is its name. A trailing unpaired name
       // is ignored, while a repeated name throws.
       for (int i = 0; i < entries.Count; i++)
