@@ -377,7 +377,7 @@ internal class ErrorCorrector
             if (numerator != 0 && positions[root] < length + 1)
             {
                 int index = length - positions[root];
-                if (index < length + 1)
+                if (index < length)
                 {
                     Codewords[index] = (Codewords[index] + 929 - error) % 929;
                 }
