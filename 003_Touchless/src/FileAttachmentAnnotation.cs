@@ -229,7 +229,7 @@ internal class FileAttachmentAnnotation : Annotation
 
             rawOutput.WriteTo(outputStream);
         }
-        catch { }
+        catch { throw; }
     }
 
     void AttachEmbeddedFile(RecordBase embeddedFile)
