@@ -582,14 +582,14 @@
                      throw new Exception();
                   }
                }
-               // The buffers are cut down to the glyph count the engine reports, so later steps
-               // can use Length as the glyph count.
+               // The glyph buffers are cut down to the glyph count the engine reports, so later
+               // steps can use Length as the glyph count. log_clust keeps one entry per character.
                ushort[] shorten_glyphs = new ushort[out_glyph_count];
                Array.Copy(glyph_indices, shorten_glyphs, out_glyph_count);
                glyph_indices = shorten_glyphs;
 
-               ushort[] shorten_log_clust = new ushort[out_glyph_count];
-               Array.Copy(log_clust, shorten_log_clust, out_glyph_count);
+               ushort[] shorten_log_clust = new ushort[item_len];
+               Array.Copy(log_clust, shorten_log_clust, item_len);
                log_clust = shorten_log_clust;
 
                FontNative.GlyphInfo[] shorten_visattr = new FontNative.GlyphInfo[out_glyph_count];
