@@ -402,10 +402,10 @@ class GlyphExtractor : CodecBase
             float[] widths = reader.GetRunWidths();
             if (widths != null)
             {
-               // The cluster of a codeword is (b1 - b2 + b3 - b4 + 9) mod 9 over bar and space
+               // The cluster of a codeword is (b1 - b2 + b3 - b4 + 9) mod 9 over the bar
                // widths, giving 0, 3 or 6 for a clean read. This form rounds each width first; for
-               // example widths 3,1,1,1,3,2,... give (3-1+3-2+9)%9 = 3.
-               int clusterA = (int)(Math.Round(widths[0]) - Math.Round(widths[1]) + Math.Round(widths[4]) - Math.Round(widths[5]) + 9) % 9;
+               // example widths 3,1,1,1,3,2,2,... give (3-1+3-2+9)%9 = 3.
+               int clusterA = (int)(Math.Round(widths[0]) - Math.Round(widths[2]) + Math.Round(widths[4]) - Math.Round(widths[6]) + 9) % 9;
                // This second form uses element edges rather than single widths, so it can recover
                // the cluster when per-width rounding fails.
                int clusterB = (int)Math.Round(widths[0] - widths[2] + widths[4] - widths[6] + 9f) % 9;
@@ -1314,7 +1314,7 @@ class GlyphExtractor : CodecBase
       // The first codeword holds the symbol length including itself, so the payload is that count
       // minus one, copied from index 1; a count below 2 or past the array gives no value.
       int length = codewords[0] - 1;
-      if (length > codewords.Length || length < 1)
+      if (length >= codewords.Length || length < 1)
       {
          return null;
       }
