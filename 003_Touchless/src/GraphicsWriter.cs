@@ -117,7 +117,7 @@ internal class ArcSegment : IContentOperator
 		float tangent = (1f - halfCos) * 4f / 3f;
 		// Control points are mirrored across the mid angle: control1 takes +normal, control2 takes
 		// −normal in the rotated frame.
-		float normal = halfSin - tangent * halfCos / halfSin;
+		float normal = halfSin == 0f ? 0f : halfSin - tangent * halfCos / halfSin;
 		float midCos = (float)Math.Cos(startAngle + sweepAngle / 2f);
 		float midSin = (float)Math.Sin(startAngle + sweepAngle / 2f);
 		float control1X = x + radiusX * ((halfCos + tangent) * midCos + normal * midSin);
