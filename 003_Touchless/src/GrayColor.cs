@@ -51,11 +51,11 @@ class GrayColor : ColorModel
 	}
 
 	/// <summary>
-	/// The base hash does not follow value equality.
+	/// The hash follows value equality.
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		return this.gray.GetHashCode();
 	}
 
 	internal override float[] ToComponents()
