@@ -259,7 +259,7 @@ class HoughAccumulator {
                     x0 = (int)(rho / cos);
                     y0 = 0;
                     x1 = imageWidth;
-                    y1 = (int)((-rho - imageWidth * cos) / sin);
+                    y1 = (int)((rho - imageWidth * cos) / sin);
                 } else if (rho < diff) {
                     x0 = 0;
                     y0 = (int)(rho / sin);
