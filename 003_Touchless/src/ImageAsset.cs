@@ -67,8 +67,17 @@ internal class ImageAsset {
     public ImageAsset(string path, ImageMode imageMode, int quality) : this (path) {
         Mode = imageMode;
         if (imageMode == ImageMode.Jpeg) {
-            using (Image image = Image.FromFile(path)) {
-                ImageTools.WriteJpeg(image, stream.GetData(), quality);
+            Uri uri;
+            if (Uri.TryCreate(path, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)) {
+                using (WebClient client = new WebClient())
+                using (MemoryStream data = new MemoryStream(client.DownloadData(uri)))
+                using (Image image = Image.FromStream(data)) {
+                    ImageTools.WriteJpeg(image, stream.GetData(), quality);
+                }
+            } else {
+                using (Image image = Image.FromFile(path)) {
+                    ImageTools.WriteJpeg(image, stream.GetData(), quality);
+                }
             }
         }
     }
@@ -273,6 +282,9 @@ internal class ImageAsset {
             case PixelFormat.Format64bppPArgb:
             case PixelFormat.Canonical:
             case PixelFormat.Format64bppArgb:
+                using (Bitmap converted = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format32bppArgb)) {
+                    WriteArgb(converted);
+                }
                 break;
             default:
                 // This branch copies the locked rows as-is, stride padding included, with 8 bits
