@@ -62,8 +62,8 @@ internal class ImageBuffer
             return;
 
         int num = this.Width * this.Height;
-        // & binds tighter than ^, so this expression reduces to the XOR of the old and new flags.
-        int added = (int)this.Channels ^ (int)channels & (int)channels;
+        // Added flags are those present in the new flags but not in the old ones.
+        int added = ((int)this.Channels ^ (int)channels) & (int)channels;
         ChannelFlags removed = this.Channels ^ channels & this.Channels;
 
         if ((added & (int)ChannelFlags.Color) != 0)
@@ -74,7 +74,9 @@ internal class ImageBuffer
         }
         else if ((removed & ChannelFlags.Color) != 0)
         {
-            this.Red = null;
+            // Red stays when Gray remains, because it is the gray plane.
+            if ((channels & ChannelFlags.Gray) == 0)
+                this.Red = null;
             this.Green = null;
             this.Blue = null;
         }
@@ -173,8 +175,8 @@ internal class ImageBuffer
                         int target = (this.Height - 1 - y) * this.Width + x;
                         int source = y * this.Width + x;
                         rgbaArray[target * 4] = this.Red[source];
-                        rgbaArray[target * 4 + 1] = this.Green[source];
-                        rgbaArray[target * 4 + 2] = this.Blue[source];
+                        rgbaArray[target * 4 + 1] = (this.Green ?? this.Red)[source];
+                        rgbaArray[target * 4 + 2] = (this.Blue ?? this.Red)[source];
                         rgbaArray[target * 4 + 3] = this.Alpha[source];
                     }
                 }
@@ -198,7 +200,7 @@ internal class ImageBuffer
         }
         else
         {
-            // This branch reads Green and Blue, which exist only when Color was set without Gray.
+            // Green and Blue exist only when Color was set without Gray; otherwise Red is used.
             for (int y = 0; y < this.Height; y++)
             {
                 for (int x = 0; x < this.Width; x++)
@@ -206,8 +208,8 @@ internal class ImageBuffer
                     int target = (this.Height - 1 - y) * this.Width + x;
                     int source = y * this.Width + x;
                     rgbaArray[target * 4] = this.Red[source];
-                    rgbaArray[target * 4 + 1] = this.Green[source];
-                    rgbaArray[target * 4 + 2] = this.Blue[source];
+                    rgbaArray[target * 4 + 1] = (this.Green ?? this.Red)[source];
+                    rgbaArray[target * 4 + 2] = (this.Blue ?? this.Red)[source];
                     rgbaArray[target * 4 + 3] = 255;
                 }
             }
@@ -258,8 +260,8 @@ internal class ImageBuffer
                 for (int index = 0; index < num; index++)
                 {
                     // TGA stores pixels in B, G, R(, A) order.
-                    tgaArray[offset++] = this.Blue[index];
-                    tgaArray[offset++] = this.Green[index];
+                    tgaArray[offset++] = (this.Blue ?? this.Red)[index];
+                    tgaArray[offset++] = (this.Green ?? this.Red)[index];
                     tgaArray[offset++] = this.Red[index];
                     tgaArray[offset++] = this.Alpha[index];
                 }
@@ -279,8 +281,8 @@ internal class ImageBuffer
         {
             for (int index = 0; index < num; index++)
             {
-                tgaArray[offset++] = this.Blue[index];
-                tgaArray[offset++] = this.Green[index];
+                tgaArray[offset++] = (this.Blue ?? this.Red)[index];
+                tgaArray[offset++] = (this.Green ?? this.Red)[index];
                 tgaArray[offset++] = this.Red[index];
             }
         }
