@@ -80,6 +80,8 @@ internal static class LzwDecoder {
 		nextCode = count;
 	}
 	private static void AddEntry(Sequence<byte> entry) {
-		table[nextCode++] = entry;
+		if (nextCode < 1 << MaxCodeSize) {
+			table[nextCode++] = entry;
+		}
 	}
 }
