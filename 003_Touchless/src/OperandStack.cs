@@ -51,12 +51,12 @@ class OperandStack
 
         Operand nonRepeatCommand = this.Pop();
 
-        if (nonRepeatCommand.Type != ItemType.Constant)
+        if (!(nonRepeatCommand is NumberOperand))
         {
             throw new EvaluationException(REPEAT_COMMAND_NAME);
         }
-        // Type Constant is expected to mean a NumberOperand, and the code does not check the
-        // result for null.
+        // The operand is known to be a NumberOperand here, so the cast result is not
+        // null.
         NumberOperand constNonRepeatCommand = nonRepeatCommand as NumberOperand; //"as" funktioniert nur mit Objekten ohne Primitive Types!
 
         if (!constNonRepeatCommand.IsInteger || constNonRepeatCommand.Number < 0)
@@ -143,7 +143,7 @@ class OperandStack
 
         Operand nonMoveCommand = this.Pop();
 
-        if (nonMoveCommand.Type != ItemType.Constant)
+        if (!(nonMoveCommand is NumberOperand))
         {
             throw new EvaluationException(commandName);
         }
@@ -192,7 +192,7 @@ class OperandStack
         Operand valueCommand = this.Pop();
         Operand nonValueCommand = this.Pop();
 
-        if (nonValueCommand.Type != ItemType.Constant || valueCommand.Type != ItemType.Constant)
+        if (!(nonValueCommand is NumberOperand) || !(valueCommand is NumberOperand))
         {
             throw new EvaluationException(COMMAND_NAME);
         }
