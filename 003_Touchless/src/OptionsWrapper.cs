@@ -51,14 +51,13 @@ internal class OptionsWrapper
     }
 
     /// <summary>
-    /// The getter reads /Print but the setter writes /Printed. A value set here does not read back,
-    /// and this property shares its read with IsOption2.
+    /// The getter and the setter both use /Printed.
     /// </summary>
     public bool IsOption4
     {
         get
         {
-            var flag = store["/Print"] as PdfBoolean;
+            var flag = store["/Printed"] as PdfBoolean;
             if (flag != null)
             {
                 return flag.GetValue();
