@@ -699,11 +699,11 @@ internal class Page
             case IconType.Rotate0:
                 return new RectangleF(rectangle.Left, rectangle.Top, rectangle.Right - rectangle.Left, rectangle.Bottom - rectangle.Top);
             case IconType.Rotate90:
-                return new RectangleF(rectangle.Height - rectangle.Bottom, rectangle.Left, rectangle.Bottom - rectangle.Top, rectangle.Right - rectangle.Left);
+                return new RectangleF(Width - rectangle.Bottom, rectangle.Left, rectangle.Bottom - rectangle.Top, rectangle.Right - rectangle.Left);
             case IconType.Rotate180:
-                return new RectangleF(rectangle.Width - rectangle.Right, rectangle.Height - rectangle.Bottom, rectangle.Right - rectangle.Left, rectangle.Bottom - rectangle.Top);
+                return new RectangleF(Width - rectangle.Right, Height - rectangle.Bottom, rectangle.Right - rectangle.Left, rectangle.Bottom - rectangle.Top);
             case IconType.Rotate270:
-                return new RectangleF(rectangle.Top, rectangle.Width - rectangle.Right, rectangle.Bottom - rectangle.Top, rectangle.Right - rectangle.Left);
+                return new RectangleF(rectangle.Top, Height - rectangle.Right, rectangle.Bottom - rectangle.Top, rectangle.Right - rectangle.Left);
             // For any rotation other than the four cases, the input is ignored and the current
             // crop box is returned.
             default:
