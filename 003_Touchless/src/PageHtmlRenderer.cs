@@ -464,7 +464,10 @@ internal class PageHtmlRenderer : AnnotationRenderer
                     else
                     {
                         decoded = ImageDecoder.ahzm(stream, Document);
-                        imageCache[cacheKey] = new Bitmap(decoded);
+                        if (decoded != null)
+                        {
+                            imageCache[cacheKey] = new Bitmap(decoded);
+                        }
                     }
                 }
                 else
@@ -849,6 +852,8 @@ internal class PageHtmlRenderer : AnnotationRenderer
                         html += pendingVector.bibn;
                     }
                     pendingVector = null;
+                    item.bibn = PdfHelpers.afec(item.bibn);
+                    html += PdfHelpers.aezy(item.bibn);
                 }
                 else
                 {
@@ -871,7 +876,7 @@ internal class PageHtmlRenderer : AnnotationRenderer
                         {
                             agvv.Add(item.bica);
                         }
-                        item.bibn = BuildImageHtml(item, item.Tag);
+                        item.bibn = BuildImageHtml(item, item.Tag, source);
                         html += item.bibn;
                     }
                 }
@@ -969,12 +974,40 @@ internal class PageHtmlRenderer : AnnotationRenderer
                 {
                     continue;
                 }
+                if (!IsWebLink(Document.aemh(actionDictionary["/URI"])))
+                {
+                    continue;
+                }
                 double[] linkBounds = ParseBounds(annotation["/Rect"]);
                 stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationStyle(biew, linkBounds[2], linkBounds[3]), linkBounds[0], linkBounds[1], linkBounds[2], linkBounds[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==\" /></div>", (PdfHelpers.aezy(Document.aemh(actionDictionary["/URI"])) ?? "").Replace("\"", "&quot;"), EscapeScriptString(Document.aemh(actionDictionary["/URI"])), PdfHelpers.afad(linkBounds[2]), PdfHelpers.afad(linkBounds[3]))
                     .AppendLine();
             }
         }
         return stringBuilder.ToString();
+    }
+
+    private static bool IsWebLink(string uri)
+    {
+        if (uri == null)
+        {
+            return false;
+        }
+        StringBuilder compact = new StringBuilder(uri.Length);
+        foreach (char c in uri)
+        {
+            if (c > ' ' && !char.IsWhiteSpace(c))
+            {
+                compact.Append(c);
+            }
+        }
+        string value = compact.ToString();
+        int colon = value.IndexOf(':');
+        if (colon < 0 || value.IndexOfAny(new char[3] { '/', '?', '#' }, 0, colon) >= 0)
+        {
+            return true;
+        }
+        string scheme = value.Substring(0, colon).ToLowerInvariant();
+        return scheme != "javascript" && scheme != "vbscript" && scheme != "data";
     }
 
     private static string EscapeScriptString(string value)
