@@ -16,7 +16,7 @@ internal static partial class PageSizing
     private const float FactorCm = 28.346457f;
     private const float FactorIn = 72f;
     private const float FactorMm = 2.8346457f;
-    private const float FactorPt = 12f;
+    private const float FactorPt = 1f;
     private const float FactorMu = 0.75f;
 
     /// <summary>
@@ -172,7 +172,7 @@ internal static partial class PageSizing
         },
         {
             "pt",
-            12f
+            1f
         },
         {
             "mu",
