@@ -286,7 +286,7 @@ internal class PatternMatcher
                 }
                 // The shift averages the odd-minus-even surplus over the used elements; a dropped
                 // last element is taken back out of the sums.
-                shift = (oddSum - patternOdd - evenSum + patternEven - (dropped ? lastOdd + lastEven : 0f)) / count;
+                shift = (oddSum - patternOdd - evenSum + patternEven - (dropped ? lastOdd - lastEven : 0f)) / count;
             }
 
             float sum = 0f;
@@ -413,7 +413,7 @@ internal class PatternMatcher
             // offset does not count against a match.
             for (int n = wrap ? pattern.Length : pattern.Length - 1, o = 0; o < n; o++)
             {
-                float diff = ratios[(o + 1) % n] - ratios[o] - (pattern[(o + 1) % n] - pattern[o]);
+                float diff = ratios[(o + 1) % pattern.Length] - ratios[o] - (pattern[(o + 1) % pattern.Length] - pattern[o]);
                 diff *= diff;
                 if (diff < 8f)
                 {
