@@ -105,6 +105,7 @@ internal class PdfDocument : IDisposable
             {
                 this._extraMetaData = new Dictionary<string, string>();
 
+                if (_documentInfo != null)
                 foreach (DictionaryEntry entry in _documentInfo)
                 {
                     string key = (string)entry.Key;
@@ -518,6 +519,7 @@ internal class PdfDocument : IDisposable
 
     private void CheckObjectSyntax()
     {
+        InputStream.Seek(0L, SeekOrigin.Begin);
         StreamReader reader = new StreamReader(InputStream);
         while (true)
         {
@@ -831,7 +833,7 @@ internal class PdfDocument : IDisposable
     private void MatchPDFA1ActionDictionary(PdfDictionary annAA)
     {
         string actionType = annAA["/Type"];
-        if (actionType == null || actionType != "/Action")
+        if (actionType != null && actionType != "/Action")
             return;
 
         string actionOfOAction = annAA["/S"];
@@ -848,10 +850,10 @@ internal class PdfDocument : IDisposable
             case "/Named":
                 switch (annAA["/N"])
                 {
-                    case "LastPage":
-                    case "NextPage":
-                    case "PrevPage":
-                    case "FirstPage":
+                    case "/LastPage":
+                    case "/NextPage":
+                    case "/PrevPage":
+                    case "/FirstPage":
                         return;
                     default:
                         _isValid = false;
