@@ -291,8 +291,8 @@ internal class PdfDocument2 : IDisposable
 		}
 	}
 	/// <summary>
-	/// Scans line by line until a line containing "%%EOF" and returns a copy of everything after
-	/// the last line before it. If the first line already holds "%%EOF", or the stream is empty,
+	/// Scans line by line until a line containing "%PDF-" and returns a copy of everything after
+	/// the last line before it. If the first line already holds "%PDF-", or the stream is empty,
 	/// the original stream comes back unchanged.
 	/// </summary>
 	private static Stream SkipLeadingGarbage(Stream stream)
@@ -304,8 +304,8 @@ internal class PdfDocument2 : IDisposable
 
 		string s;
 		// ReadAsciiLine returning null marks end of stream; the loop then stops without having
-		// found "%%EOF".
-		for (s = TextHelpers.ReadAsciiLine(stream); s != null && s.IndexOf("%%EOF") == -1; s = TextHelpers.ReadAsciiLine(stream))
+		// found "%PDF-".
+		for (s = TextHelpers.ReadAsciiLine(stream); s != null && s.IndexOf("%PDF-") == -1; s = TextHelpers.ReadAsciiLine(stream))
 		{
 			if (startOffset == -1)
 				startOffset = 0;
