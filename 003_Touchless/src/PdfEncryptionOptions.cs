@@ -114,7 +114,7 @@ internal class PdfEncryptionOptions {
     this.canFillForms = (permissions >> 4) % 2 != 0;
     this.canExtractContent = (permissions >> 5) % 2 != 0;
 
-    if (this.revision == CipherType.RC4Bits128) {
+    if (this.revision == CipherType.RC4Bits40) {
       this.canAnnotate = true;
       this.canAssemble = true;
       this.canPrintHighQuality = true;
@@ -136,7 +136,7 @@ internal class PdfEncryptionOptions {
     if (this.canFillForms) value |= 16;
     if (this.canExtractContent) value |= 32;
 
-    if (this.revision == CipherType.RC4Bits128) {
+    if (this.revision == CipherType.RC4Bits40) {
       value |= 0xF00;
       return (int)value;
     }
