@@ -284,9 +284,9 @@ internal class PngReader : PdfStream2 {
             byte maximum = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                if (maximum < data[i])
+                if (data[i] < data[maximum])
                 {
-                    maximum = data[i];
+                    maximum = (byte)i;
                 }
             }
 
@@ -453,7 +453,7 @@ internal class PngReader : PdfStream2 {
                 int passRowLength = 0;
                 if (rows != 0)
                 {
-                    passRowLength = GetByteCount(rows, columns) / rows;
+                    passRowLength = GetByteCount(columns, rows) / rows;
                 }
 
                 int bitMask = 0;
