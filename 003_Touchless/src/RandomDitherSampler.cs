@@ -173,7 +173,7 @@ internal class RandomDitherSampler : ColumnSource
 				int num6 = 0;
 				for (int k = -2; k <= 2; k++)
 				{
-					if (num5 + k < 1 || num4 - 2 < 0)
+					if (num5 + k < 0 || num4 - 2 < 0)
 					{
 						continue;
 					}
@@ -209,9 +209,14 @@ internal class RandomDitherSampler : ColumnSource
 			{
 				for (int o = 0; o < blocksX / 6 + 1; o++)
 				{
-					// Integer division by 36 per group truncates. Partial edge groups are still
-					// divided by 36.
-					array2[n, o] = array2[n, o] / 6 / 6;
+					// Each group is divided by the blocks it holds, so a partial edge group is
+					// averaged over its own blocks. Integer division truncates.
+					int countY = Math.Min(6, blocksY - n * 6);
+					int countX = Math.Min(6, blocksX - o * 6);
+					if (countY > 0 && countX > 0)
+					{
+						array2[n, o] = array2[n, o] / countY / countX;
+					}
 				}
 			}
 		}
