@@ -357,7 +357,7 @@ internal class RewriteRefStm : IDisposable
 					int columns = -1;
 					if (currentxref.Dictionary.DecodeParms != null)
 					{
-						columns = currentxref.Dictionary.DecodeParms[0].Columns;
+						columns = currentxref.Dictionary.DecodeParms[0].Predictor;
 					}
 					if (columns >= 10)
 					{
@@ -1125,7 +1125,7 @@ internal class RewriteRefStm : IDisposable
 				int columns = -1;
 				if (currentxref.Dictionary.DecodeParms != null)
 				{
-					columns = currentxref.Dictionary.DecodeParms[0].Columns;
+					columns = currentxref.Dictionary.DecodeParms[0].Predictor;
 				}
 				if (columns >= 10)
 				{
@@ -1426,6 +1426,7 @@ internal class RewriteRefStm : IDisposable
 				while (dif > complete.Length - 2)
 				{
 					complete += " ";
+					dif--;
 				}
 				if (dif < 0)
 				{
@@ -1869,7 +1870,7 @@ internal class RewriteRefStm : IDisposable
 				int columns = -1;
 				if (currentxref.Dictionary.DecodeParms != null)
 				{
-					columns = currentxref.Dictionary.DecodeParms[0].Columns;
+					columns = currentxref.Dictionary.DecodeParms[0].Predictor;
 				}
 				if (columns >= 10)
 				{
