@@ -78,11 +78,11 @@ class RgbColor : ColorModel
 	}
 
 	/// <summary>
-	/// This hash is not derived from the channels, so equal colors can hash differently.
+	/// This hash is derived from the channels, so equal colors hash the same.
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		return ((int)this.red << 16) | ((int)this.green << 8) | (int)this.blue;
 	}
 
 	/// <summary>
