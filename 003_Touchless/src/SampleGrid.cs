@@ -15,14 +15,14 @@ class SampleGrid {
     bool centered;
 
     /// <summary>
-    /// The second corner is the origin PointAt uses; the first is the origin for InterpolatePoint.
+    /// The first corner is the origin both PointAt and InterpolatePoint use.
     /// Row steps are side length over rowCount; the column step is top length over columnCount.
     /// </summary>
     public SampleGrid(int columnCount, int rowCount, FloatPoint first, FloatPoint second, FloatPoint third, FloatPoint fourth, bool centerSamples) {
         columns = columnCount;
         rows = rowCount;
         topLeft = first;
-        gridOrigin = second;
+        gridOrigin = first;
         topRight = third;
         bottomRight = fourth;
         FloatVector left = second - first;
