@@ -148,9 +148,10 @@ internal class SampledFunction : FunctionBase {
 		channelCount = 0;
 		PdfArray array;
 		MethodKind colorSpace = ParseColorSpace(ByteConverter.BytesToString(buffer));
-		// Lab passes ParseColorSpace but has no case here, leaving channelCount at 0 and the
-		// alternate unset.
+		// Lab passes ParseColorSpace but has no alternate here, so loading it is rejected.
 		switch (colorSpace) {
+		case MethodKind.Lab:
+			throw new CacheErrorEleven();
 		case MethodKind.Rgb:
 			alternates[0] = StringTable.Get(283127);
 			channelCount = 3;
