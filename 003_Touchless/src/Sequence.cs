@@ -49,10 +49,18 @@ internal class Sequence<T0> {
 	}
 	public static bool operator ==(Sequence<T0> ba1, Sequence<T0> ba2) {
 		bool result;
-		if (ba1.Length != ba2.Length) {
+		if (object.ReferenceEquals(ba1, ba2)) {
+			return true;
+		} else if (object.ReferenceEquals(ba1, null) || object.ReferenceEquals(ba2, null) || ba1.Length != ba2.Length) {
 			return false;
 		} else {
-			result = object.Equals((object)ba1.items, (object)ba2.items);
+			result = true;
+			for (int i = 0; i < ba1.Length; i++) {
+				if (!object.Equals(ba1.items[i], ba2.items[i])) {
+					result = false;
+					break;
+				}
+			}
 			return result;
 		}
 	}
