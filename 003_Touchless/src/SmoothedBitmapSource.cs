@@ -143,6 +143,7 @@ internal class SmoothedBitmapSource : ISampleSource, IDisposable
     {
         int lastRow = height - 1;
         int lastColumn = width - 1;
+        byte[] source = (byte[])pixels.Clone();
         for (int i = 1; i < lastRow; i++)
         {
             for (int j = 1; j < lastColumn; j++)
@@ -152,9 +153,9 @@ internal class SmoothedBitmapSource : ISampleSource, IDisposable
                 {
                     for (int l = -1; l < 2; l++)
                     {
-                        // Because it works in place, neighbours above and to the left are already
-                        // sharpened when a pixel is read.
-                        sum += (int)pixels[(i + k) * stride + (j + l) * pixelSize] * this.Kernel[k + 1][l + 1];
+                        // Neighbours are read from an unmodified copy, so every pixel sees the
+                        // original values.
+                        sum += (int)source[(i + k) * stride + (j + l) * pixelSize] * this.Kernel[k + 1][l + 1];
                     }
                 }
 
