@@ -198,9 +198,9 @@ internal static class TextHelpers
     {
         string ret = null;
 
-        // Year is greedy \d+, so each optional two-digit group only matches when enough digits
+        // Year takes four digits, and each optional two-digit group only matches when enough digits
         // remain; missing parts default to month/day 1 and time 0.
-        const string ptn = @"D:(\d+)(\d{2})?(\d{2})?(\d{2})?(\d{2})?(\d{2})?(Z|[+-](\d{2}))?'?(\d{2})?";
+        const string ptn = @"D:(\d{4})(\d{2})?(\d{2})?(\d{2})?(\d{2})?(\d{2})?(Z|[+-](\d{2}))?'?(\d{2})?";
         var m = System.Text.RegularExpressions.Regex.Match(original, ptn);
         if (m.Success)
         {
@@ -226,7 +226,7 @@ internal static class TextHelpers
             ret = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000}-{1:00}-{2:00}T{3:00}:{4:00}:{5:00}", year, month, day, hr, min, sec);
             // An offset like "+05'30" becomes "+05:30". When the minutes are absent the result
             // ends in "+05:", which DateTime.Parse may reject.
-            if (zone != "") ret += zone == "Z" ? "Z" : String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}:{2}", zone, zonehr, zonemn);
+            if (zone != "") ret += zone == "Z" ? "Z" : String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}:{1}", zone, zonemn);
         }
 
         return ret;
@@ -317,20 +317,21 @@ internal static class TextHelpers
                     {
                         // Inserted two characters before the opening parenthesis, so ATTMAX lands
                         // ahead of the replaced argument.
-                        z = z.Insert(startpt - 2, System.Environment.NewLine + max.ToString() + ";ATTMAX" + System.Environment.NewLine);
+                        z = z.Insert(startpt - 2, System.Environment.NewLine + max.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";ATTMAX" + System.Environment.NewLine);
                     }
                     else
                     {
-                        // Walks back from ATTMAX past the separating space, then over digits and
+                        // Walks back from ATTMAX past the separating space or semicolon, then over digits and
                         // dots, to locate the old maximum.
-                        int f = z.LastIndexOf(' ', attMax - 2);
+                        int f = attMax;
+                        while (f > 0 && (Char.IsWhiteSpace(z[f - 1]) || z[f - 1] == ';')) f--;
                         f--;
                         int g = f;
 
                         for (; Char.IsDigit(z[g]) || z[g] == '.'; g--) ;
                         g++;
 
-                        z = z.Remove(g, f - g);
+                        z = z.Remove(g, f - g + 1);
                         z = z.Insert(g, max.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
@@ -376,8 +377,7 @@ internal static class TextHelpers
         if (kmanst == -1) return x;
 
         // Takes the space-delimited token just before KMATMANEUV as the number to replace.
-        // value.ToString uses the current culture, so the decimal separator may differ from the
-        // one ATTMAX receives.
+        // value is written with the invariant culture, matching the separator ATTMAX receives.
         int valEnd = z.LastIndexOf(' ', kmanst);
         int valStart = valEnd > 0 ? z.LastIndexOf(' ', valEnd - 1) : -1;
 
@@ -385,7 +385,7 @@ internal static class TextHelpers
         {
             valStart++;
             z = z.Remove(valStart, valEnd - valStart);
-            z = z.Insert(valStart, value.ToString());
+            z = z.Insert(valStart, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             return z;
         }
