@@ -21,7 +21,7 @@ internal static class TextSearch
 
         // correct input
         if (string.IsNullOrEmpty(pattern) || string.IsNullOrEmpty(text))
-            return 1;
+            return -1;
 
         Int32 aWordLength = pattern.Length;
 
