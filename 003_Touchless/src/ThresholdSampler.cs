@@ -6,6 +6,7 @@ internal class SimpleThresholder : ThresholdSampler
 		: base(source, contrastLimit)
 	{
 		SubsampleFactor = 1;
+		InitializeBlocks();
 	}
 }
 /// <summary>
@@ -172,9 +173,14 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 			{
 				for (int l = 0; l < state.BlockRows / SubsampleFactor + 1; l++)
 				{
-					// Each cell is divided by a full group (factor squared, e.g. 36), even when
-					// the edge group holds fewer blocks.
-					state.SmoothedGrid[k, l] = state.SmoothedGrid[k, l] / (double)SubsampleFactor / (double)SubsampleFactor;
+					// Each cell is divided by the blocks its group holds, so a partial edge group
+					// is averaged over its own blocks.
+					int countY = Math.Min(SubsampleFactor, state.BlockLines - k * SubsampleFactor);
+					int countX = Math.Min(SubsampleFactor, state.BlockRows - l * SubsampleFactor);
+					if (countY > 0 && countX > 0)
+					{
+						state.SmoothedGrid[k, l] = state.SmoothedGrid[k, l] / (double)countY / (double)countX;
+					}
 				}
 			}
 		}
@@ -327,8 +333,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 		{
 			for (int blockX = 0; blockX < BlockRows; blockX++)
 			{
-				// Clamps the centre so the 5x5 window stays inside the block grid. Grid row 0 is
-				// never summed.
+				// Clamps the centre so the 5x5 window stays inside the block grid.
 				int centerX = (blockX > 1) ? blockX : 2;
 				centerX = (centerX < BlockRows - 2) ? centerX : (BlockRows - 3);
 				int centerY = (blockY > 1) ? blockY : 2;
@@ -339,7 +344,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 				{
 					// With fewer than 5 blocks across, nothing is summed and the raw block
 					// threshold is kept.
-					if (centerY + k >= 1 && centerX - 2 >= 0)
+					if (centerY + k >= 0 && centerX - 2 >= 0)
 					{
 						int[] row = BlockThresholds[centerY + k];
 						sum += row[centerX - 2];
