@@ -252,7 +252,7 @@ internal partial class Type1FontMetricsProvider
 			timesBoldMetrics.Add(672, -1, "/dcaron");
 			timesBoldMetrics.Add(722, -1, "/Umacron");
 			timesBoldMetrics.Add(556, -1, "/uring");
-			timesBoldMetrics.Add(300, -1, "/threebaseior");
+			timesBoldMetrics.Add(300, -1, "/threesuperior");
 			timesBoldMetrics.Add(778, -1, "/Ograve");
 			timesBoldMetrics.Add(722, -1, "/Agrave");
 			timesBoldMetrics.Add(722, -1, "/Abreve");
@@ -303,7 +303,7 @@ internal partial class Type1FontMetricsProvider
 			timesBoldMetrics.Add(722, -1, "/Ugrave");
 			timesBoldMetrics.Add(612, -1, "/Delta");
 			timesBoldMetrics.Add(556, -1, "/thorn");
-			timesBoldMetrics.Add(300, -1, "/twobaseior");
+			timesBoldMetrics.Add(300, -1, "/twosuperior");
 			timesBoldMetrics.Add(778, -1, "/Odieresis");
 			timesBoldMetrics.Add(556, -1, "/mu");
 			timesBoldMetrics.Add(278, -1, "/igrave");
@@ -363,7 +363,7 @@ internal partial class Type1FontMetricsProvider
 			timesBoldMetrics.Add(500, -1, "/eth");
 			timesBoldMetrics.Add(444, -1, "/zcaron");
 			timesBoldMetrics.Add(556, -1, "/ncommaaccent");
-			timesBoldMetrics.Add(300, -1, "/onebaseior");
+			timesBoldMetrics.Add(300, -1, "/onesuperior");
 			timesBoldMetrics.Add(278, -1, "/imacron");
 			// The last glyph entry comes before the first pair. This keeps all widths added ahead
 			// of the kerning table, although the pair keys are plain strings and do not look
