@@ -435,12 +435,12 @@ internal abstract class WireRouterBase : CodecBase
             }
         }
 
-        contour = CreateConnector(ObstacleMap,
+        Contour midConnector = CreateConnector(ObstacleMap,
             candidate.Range == null ? candidate.PatternIndex : candidate.Range.Index,
             (OptionalPoint)(first * 0.5f + second * 0.5f), normal, candidate.Range);
-        if (contour != null)
+        if (midConnector != null)
         {
-            _found.AddLast(contour);
+            _found.AddLast(midConnector);
             return true;
         }
 
