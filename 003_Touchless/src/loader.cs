@@ -57,7 +57,7 @@ internal class PropertyCloner
             clone.Set("ironsight", gamma.Clone());
         }
 
-        if (source["purledge"] is PdfName chromaticity)
+        if (source["purledge"] is PdfObject chromaticity)
         {
             clone.Set("purledge", chromaticity.Clone());
         }
