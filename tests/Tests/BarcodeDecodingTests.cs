@@ -1,0 +1,57 @@
+extern alias Touchless;
+using System.Drawing;
+using System.Drawing.Imaging;
+using Xunit;
+using CodewordDecoder = Touchless::CodewordDecoder;
+using DitheredBitmap = Touchless::DitheredBitmap;
+using ErrorLevel = Touchless::ErrorLevel;
+using ImageBuffer = Touchless::ImageBuffer;
+using SmoothedBitmapSource = Touchless::SmoothedBitmapSource;
+
+public class BarcodeDecodingTests
+{
+    [Fact]
+    public void EmptyTextSegmentBeforeByteShiftDecodes()
+    {
+        int position = 0;
+        Assert.Null(new CodewordDecoder().DecodeText(new[] { 913, 65, 900 }, ref position, false));
+        Assert.Equal(0, position);
+    }
+
+    [Fact]
+    public void GrayImageBufferConvertsToRgbaAndTga()
+    {
+        var image = new ImageBuffer(1, 1, ImageBuffer.ChannelFlags.Gray);
+        image.Red[0] = 77;
+        Assert.Equal(new byte[] { 77, 77, 77, 255 }, image.ToRgbaBytes());
+        byte[] tga = image.ToTga();
+        Assert.Equal(new byte[] { 77, 77, 77 }, new[] { tga[18], tga[19], tga[20] });
+    }
+
+    [Fact]
+    public void DitheredBitmapToBitmapShowsTheImage()
+    {
+        using (var bitmap = new Bitmap(16, 16, PixelFormat.Format24bppRgb))
+        {
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                graphics.FillRectangle(Brushes.Black, 0, 0, 8, 16);
+            }
+            using (var result = new DitheredBitmap(bitmap, 1, ErrorLevel.Threshold, 24).ToBitmap())
+            {
+                Assert.Equal(Color.Black.ToArgb(), result.GetPixel(3, 4).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), result.GetPixel(12, 4).ToArgb());
+            }
+        }
+    }
+
+    [Fact]
+    public void SharpenReadsOriginalNeighbours()
+    {
+        byte[] pixels = { 0, 0, 0, 0, 0, 40, 40, 0, 0, 0, 0, 0 };
+        using (var bitmap = new Bitmap(3, 3))
+            new SmoothedBitmapSource(bitmap).ApplyKernel(pixels, 3, 4, 1, 1, 4);
+        Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 110, 110, 0, 0, 0, 0, 0 }, pixels);
+    }
+}
