@@ -240,13 +240,34 @@ class PlotDrawing : ShadingPatternBase
 	}
 
 	/// <summary>
-	/// A memberwise copy shares the graphics writer with the original, so the merge and content
-	/// copy below work on that same writer.
+	/// The copy gets its own graphics writer, data and pattern stream, so the merge and content
+	/// copy below leave the original untouched.
 	/// </summary>
 	public override object Clone()
 	{
-		PlotDrawing copy = base.MemberwiseClone() as PlotDrawing;
+		PlotDrawing copy = new PlotDrawing(this.boxWidth, this.boxHeight);
 		copy.color = (this.color.Clone() as ColorModel);
+		if (copy.blendMode != this.blendMode)
+		{
+			copy.BlendMode = this.blendMode;
+		}
+		if (copy.stepX != this.stepX)
+		{
+			copy.RadiusStart = this.stepX;
+		}
+		if (copy.stepY != this.stepY)
+		{
+			copy.RadiusEnd = this.stepY;
+		}
+		for (int i = 0; i < 6; i++)
+		{
+			if (copy.matrix[i] != this.matrix[i])
+			{
+				copy.Matrix = (float[])this.matrix.Clone();
+				break;
+			}
+		}
+		copy.patternName = this.patternName;
 		copy.graphics.Resources.Root.Merge(this.graphics.Resources.Root);
 		byte[] array = new byte[this.graphics.Content.Length];
 		// The content is rewound before reading so the whole stream is copied, not just what
