@@ -2,9 +2,16 @@ extern alias Touchless;
 using System.IO;
 using System.Text;
 using Xunit;
+using AxialShadingBrush = Touchless::AxialShadingBrush;
+using CipherType = Touchless::CipherType;
 using Crc32 = Touchless::Crc32;
 using Gs1DataDecoder = Touchless::Gs1DataDecoder;
+using NumberOperand = Touchless::NumberOperand;
+using OperandStack = Touchless::OperandStack;
+using PdfEncryptionOptions = Touchless::PdfEncryptionOptions;
+using PlotDrawingBrush = Touchless::PlotDrawingBrush;
 using Rc4Cipher = Touchless::Rc4Cipher;
+using TextHelpers = Touchless::TextHelpers;
 
 public class PdfEngineTests
 {
@@ -33,5 +40,55 @@ public class PdfEngineTests
     {
         Assert.Equal(2, Gs1DataDecoder.ComputeCheckDigit("1001234567890"));
         Assert.Equal(0, Gs1DataDecoder.ComputeCheckDigit("0000000000000"));
+    }
+
+    [Fact]
+    public void PermissionFlagsKeepRestrictionsFrom128BitOnAndForceReservedBitsFor40Bit()
+    {
+        foreach (var revision in new[] { CipherType.RC4Bits128, CipherType.Aes128 })
+        {
+            var options = new PdfEncryptionOptions { Revision = revision, CanAnnotate = false, CanAssemble = false };
+            Assert.Equal(0, options.GetPermissionFlags() & 0x300);
+        }
+        var rc40 = new PdfEncryptionOptions { Revision = CipherType.RC4Bits40, CanAnnotate = false };
+        Assert.Equal(0xF00, rc40.GetPermissionFlags() & 0xF00);
+    }
+
+    [Fact]
+    public void DocumentDateWithOffsetParses()
+    {
+        var date = TextHelpers.TryParseDate("D:20230115120000+05'30");
+        Assert.Equal(new System.DateTime(2023, 1, 15, 6, 30, 0), date.ToUniversalTime());
+    }
+
+    [Fact]
+    public void CalculatorStackRunsRepeatPickAndRoll()
+    {
+        var stack = new OperandStack();
+        stack.Push(new NumberOperand(1, true));
+        stack.Push(new NumberOperand(2, true));
+        stack.Push(new NumberOperand(2, true));
+        stack.DuplicateTop();
+        stack.Push(new NumberOperand(3, true));
+        stack.Pick();
+        stack.Push(new NumberOperand(2, true));
+        stack.Push(new NumberOperand(1, true));
+        stack.Roll();
+        Assert.Equal(5, stack.Length);
+        Assert.Equal(2d, ((NumberOperand)stack.Pop()).Number);
+        Assert.Equal(1d, ((NumberOperand)stack.Pop()).Number);
+    }
+
+    [Fact]
+    public void ClonedPatternBrushesDrawIntoTheirOwnContent()
+    {
+        var axial = new AxialShadingBrush(100, 50);
+        axial.Bounds.Content.Write(new byte[] { 1, 2 }, 0, 2);
+        ((AxialShadingBrush)axial.Clone()).Bounds.Content.Write(new byte[] { 3 }, 0, 1);
+        Assert.Equal(2, axial.Bounds.Content.Length);
+        var tiling = new PlotDrawingBrush(100, 50);
+        tiling.Extent.Content.Write(new byte[] { 1, 2 }, 0, 2);
+        ((PlotDrawingBrush)tiling.Clone()).Extent.Content.Write(new byte[] { 3 }, 0, 1);
+        Assert.Equal(2, tiling.Extent.Content.Length);
     }
 }
