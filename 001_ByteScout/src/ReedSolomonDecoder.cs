@@ -352,7 +352,7 @@ internal class ReedSolomonDecoder
             if (numerator != 0 && locations[root] < length + 1)
             {
                 int position = length - locations[root];
-                if (position < length + 1)
+                if (position < length)
                 {
                     CorrectedWord[position] = (CorrectedWord[position] + Modulus - magnitude) % Modulus;
                 }
