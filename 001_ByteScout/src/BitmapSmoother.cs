@@ -190,11 +190,12 @@ class BitmapSmoother : IBitmapSource, IDisposable
 
     public byte[] ApplyKernel(byte[] pixels, int rowCount, int columnCount, int channels, int pixelSize, int stride)
     {
-        // Border rows and columns are skipped and keep their values. The filter works in place, so
-        // neighbours above and to the left are already filtered when read. Only the first byte of
+        // Border rows and columns are skipped and keep their values. Neighbours are read from an
+        // unmodified copy, so every pixel sees the original values. Only the first byte of
         // each pixel is read, and the result goes to all channels.
         int lastRow = rowCount - 1;
         int lastColumn = columnCount - 1;
+        byte[] source = (byte[])pixels.Clone();
         /*  окрестность 3x3
          * 1 2 3
          * 4 5 6
@@ -208,7 +209,7 @@ class BitmapSmoother : IBitmapSource, IDisposable
                 for (int dy = -1; dy < 2; ++dy)
                 {
                     for (int dx = -1; dx < 2; ++dx)
-                        sum += pixels[(y + dy) * stride + (x + dx) * pixelSize] * this.kernel[dy + 1][dx + 1];
+                        sum += source[(y + dy) * stride + (x + dx) * pixelSize] * this.kernel[dy + 1][dx + 1];
                 }
                 // Negative sums clamp to 0 and results over 255 clamp to 255.
                 if (sum < 0)
