@@ -244,8 +244,8 @@ internal class SymbolBuilder : ShapeProvider
             TraceArm(center, core.PixelCenterAt(-1, 5), -stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(-1, 0));
             TraceArm(center, core.PixelCenterAt(5, -1), -stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, -1));
             FillQuadrant(center, -stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, -1));
-            FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
-            FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
+            FillQuadrant(center, -stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(-1, 1));
+            FillQuadrant(center, stepX, -stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, -1));
             FillQuadrant(center, stepX, stepY, lengthX, lengthY, radius, centers, centerCell, new Offset(1, 1));
             pattern.BottomRight = centers[0][0] - stepX * 0.5f - stepY * 0.5f;
             pattern.BottomLeft = centers[0][count - 1] + stepX * 0.5f - stepY * 0.5f;
