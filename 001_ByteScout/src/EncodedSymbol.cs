@@ -148,6 +148,7 @@ internal class EncodedSymbol
                 return null;
             }
 
+            words = decoder.CorrectedWord;
             byte rune = (byte)(words[0] * 16 + words[1]);
             return new EncodedSymbol(Engine.Rune, 1, 0, rune);
         }
