@@ -321,7 +321,7 @@ internal class PatternMatcher
                             templateOdd += (float)template[m];
                         }
                     }
-                    offset = (oddSum - templateOdd - evenSum + templateEven - (dropped ? (lastOdd + lastEven) : 0f)) / (float)count;
+                    offset = (oddSum - templateOdd - evenSum + templateEven - (dropped ? (lastOdd - lastEven) : 0f)) / (float)count;
                 }
                 float sum = 0f;
                 for (int n = 0; n < count; n++)
