@@ -695,7 +695,7 @@ internal partial class BlockLayout : IDisposable
 
 			// Code page 28591 skips re-decoding. Any other code page rebuilds the text of plain
 			// segments from their raw bytes in apsn, and control segments are remapped through
-			// ASCII bytes first.
+			// their ISO-8859-1 (28591) bytes first.
 			if (CodePage != 28591)
 			{
 				for (int i = currentItems.Count - 1; i >= 0; i--)
@@ -705,7 +705,7 @@ internal partial class BlockLayout : IDisposable
 					{
 						if (segment.IsControl)
 							segment.FieldName = System.Text.Encoding.GetEncoding(CodePage)
-								.GetString(System.Text.Encoding.ASCII.GetBytes(segment.FieldName));
+								.GetString(System.Text.Encoding.GetEncoding(28591).GetBytes(segment.FieldName));
 						segment.Text = System.Text.Encoding.GetEncoding(CodePage)
 							.GetString(segment.Codes.ToArray());
 					}
