@@ -599,6 +599,10 @@ internal partial class BlockLayout : IDisposable
         Output.AddRange(blockItems);
         Output.AddRange(SecondaryItems);
 
+        flagD = includeAll;
+        flagE = sortItems;
+        isMarked = splitWords;
+        isEmptyLine = keepDuplicates;
         PreviousOutput = Output;
     }
 
@@ -1026,6 +1030,10 @@ internal partial class BlockLayout : IDisposable
         Output.AddRange(blockItems);
         Output.AddRange(SecondaryItems);
 
+        flagD = includeAll;
+        flagE = sortItems;
+        isMarked = splitWords;
+        isEmptyLine = keepDuplicates;
         PreviousOutput = Output;
     }
 
@@ -1120,8 +1128,9 @@ internal partial class BlockLayout : IDisposable
 
     /// <summary>
     /// Splits a run at spaces whose width passes the GapFactor test, and at large negative offsets
-    /// (below -50 times the raw width). Pieces matching the prefix are skipped unless KeepNumeric
-    /// is set. The remainder reuses the item itself, or yields nothing when the run ends in spaces.
+    /// (below -50 times the raw width). Pieces matching the prefix are not split off but join the
+    /// next piece, unless KeepNumeric is set. The remainder reuses the item itself, or yields
+    /// nothing when the run ends in spaces.
     /// The result can be empty.
     /// </summary>
     private List<TextSegment> SplitWords(TextSegment item)
@@ -1154,18 +1163,14 @@ internal partial class BlockLayout : IDisposable
                 bool split = false;
                 if (item.Text[i] == ' ')
                 {
-                    if (Sign2.Positive == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' ')
+                    // A word of prefix symbols is not split off (unless KeepNumeric): its space is
+                    // passed as a narrow one, so the word joins the next and the pen still moves.
+                    if (Sign2.Positive == PdfUtil.CompareWithTolerance(item.Advances[i] + gapSum, spaceWidth, Tolerance * 0.01) && i < end - 1 && item.Text[i + 1] != ' '
+                        && !(i > wordStart && this.MatchesPrefix(item.Text.Substring(wordStart, i - wordStart - spaceCount)) && !this.KeepNumeric))
                     {
                         if (i > wordStart)
                         {
                             int wordLength = i - wordStart;
-                            string text = item.Text.Substring(wordStart, wordLength - spaceCount).Trim();
-                            if (this.MatchesPrefix(text) && !this.KeepNumeric)
-                            {
-                                // A skipped prefix word still moves the pen position: continue
-                                // jumps past the endPoint update, so its width is not added.
-                                continue;
-                            }
                             TextSegment charItem = item.Duplicate();
                             charItem.Slice(wordStart, wordLength - spaceCount);
                             charItem.StartMatrix = startPoint.Clone();
@@ -1186,16 +1191,12 @@ internal partial class BlockLayout : IDisposable
                     spaceCount++;
                     gapSum += (double)item.Advances[i];
                 }
-                else if ((double)item.Advances[i] < -50 * Math.Abs(item.GetRawWidth()))
+                else if ((double)item.Advances[i] < -50 * Math.Abs(item.GetRawWidth())
+                    && !(i > wordStart && this.MatchesPrefix(item.Text.Substring(wordStart, i + 1 - wordStart - spaceCount)) && !this.KeepNumeric))
                 {
                     if (i > wordStart)
                     {
                         int wordLength = i + 1 - wordStart;
-                        string text = item.Text.Substring(wordStart, wordLength - spaceCount).Trim();
-                        if (this.MatchesPrefix(text) && !this.KeepNumeric)
-                        {
-                            continue;
-                        }
                         TextSegment charItem = item.Duplicate();
                         charItem.Slice(wordStart, wordLength - spaceCount);
                         charItem.StartMatrix = startPoint.Clone();
