@@ -186,10 +186,10 @@ internal partial class BlockLayout : IDisposable
                         // spaceWidth = 2.5 gives 2.8, which becomes 2 after the int cast, so two
                         // spaces.
                         int spaces = (int)Math.Round(gap / spaceWidth, 1, MidpointRounding.AwayFromZero);
-                        // Zero spaces where the gap exceeds the space width by more than a tenth
-                        // of the gap counts as narrow. Then a single space is added only if a
-                        // skipped blank overlapped just before.
-                        if (spaces == 0 && gap - spaceWidth > gap / 10d)
+                        // Zero spaces where the gap falls short of the space width by less than a
+                        // tenth of the gap counts as narrow. Then a single space is added only if
+                        // a skipped blank overlapped just before.
+                        if (spaces == 0 && spaceWidth - gap < gap / 10d)
                         {
                             narrow = true;
                         }
