@@ -241,17 +241,26 @@ internal partial class BlockLayout : IDisposable
                     {
                         RectangleF bounds = dbh.OutlinePath.GetBounds();
                         RectangleF rectangleF = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
-                        // A negative origin is clamped to 0 before cloning, because Bitmap.Clone
-                        // cannot start outside the source.
+                        // A negative origin is clamped to 0 and the size shrunk by the same amount,
+                        // and an area past the right or bottom edge is trimmed, because
+                        // Bitmap.Clone cannot read outside the source.
                         if (bounds.X < 0f)
                         {
                             rectangleF.X = 0f;
-                            rectangleF.Width -= bounds.X;
+                            rectangleF.Width += bounds.X;
                         }
                         if (bounds.Y < 0f)
                         {
                             rectangleF.Y = 0f;
-                            rectangleF.Height -= bounds.Y;
+                            rectangleF.Height += bounds.Y;
+                        }
+                        if (rectangleF.Right > d.Width)
+                        {
+                            rectangleF.Width = d.Width - rectangleF.X;
+                        }
+                        if (rectangleF.Bottom > d.Height)
+                        {
+                            rectangleF.Height = d.Height - rectangleF.Y;
                         }
                         Bitmap bitmap = d.Clone(rectangleF, d.PixelFormat);
                         Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height);
