@@ -886,7 +886,7 @@ internal class ContentInterpreter
 			}
 			else
 			{
-				if (array.Length > 1)
+				if (array.Length > 1 && text != null)
 				{
 					if (text.IndexOf("/UniCNS-UTF16", StringComparison.Ordinal) == 0 || text.IndexOf("/UniGB-UCS2", StringComparison.Ordinal) == 0)
 					{
@@ -949,7 +949,7 @@ internal class ContentInterpreter
 				if (this.expandLigatures)
 				{
 					b.Add(num5 * 1.0);
-					i.Add(num6 / dby.Data.Length / 2.0);
+					i.Add(num6 / (dby.Data.Length / 2.0));
 				}
 			}
 			if (this.ReverseRtlText && PdfUtil.IsRightToLeft(text2[0]))
