@@ -395,7 +395,7 @@ internal class TraceRouter : ShapeProvider
                 float[] runs = scanner.ReadModuleRuns();
                 if (runs != null)
                 {
-                    int firstCluster = (int)(System.Math.Round((double)runs[0]) - System.Math.Round((double)runs[1]) + System.Math.Round((double)runs[4]) - System.Math.Round((double)runs[5]) + 9d) % 9;
+                    int firstCluster = (int)(System.Math.Round((double)runs[0]) - System.Math.Round((double)runs[2]) + System.Math.Round((double)runs[4]) - System.Math.Round((double)runs[6]) + 9d) % 9;
                     int secondCluster = (int)System.Math.Round((double)(runs[0] - runs[2] + runs[4] - runs[6] + 9f)) % 9;
                     int cluster = firstCluster % 3 == 0 ? firstCluster : secondCluster;
                     int codeword = codebook.FindNearest(cluster, runs);
