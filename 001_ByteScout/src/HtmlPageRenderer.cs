@@ -470,7 +470,10 @@ internal class HtmlPageRenderer : BlockLayout
 					else
 					{
 						loaded = ImageLoader.LoadBitmap(art, Document);
-						imageCache[key] = new Bitmap(loaded);
+						if (loaded != null)
+						{
+							imageCache[key] = new Bitmap(loaded);
+						}
 					}
 				}
 				else
