@@ -276,9 +276,7 @@ internal partial class StandardFontMetrics
 				metrics.Add(643, -1, "/dcaron");
 				metrics.Add(722, -1, "/Umacron");
 				metrics.Add(556, -1, "/uring");
-				// The name "/threebaseior", like "/twobaseior" and "/onebaseior", is kept exactly
-				// as written. A lookup must use this exact spelling to find the entry.
-				metrics.Add(333, -1, "/threebaseior");
+				metrics.Add(333, -1, "/threesuperior");
 				metrics.Add(778, -1, "/Ograve");
 				metrics.Add(667, -1, "/Agrave");
 				metrics.Add(667, -1, "/Abreve");
@@ -332,7 +330,7 @@ internal partial class StandardFontMetrics
 				// rounding it to a nearby common width.
 				metrics.Add(612, -1, "/Delta");
 				metrics.Add(556, -1, "/thorn");
-				metrics.Add(333, -1, "/twobaseior");
+				metrics.Add(333, -1, "/twosuperior");
 				metrics.Add(778, -1, "/Odieresis");
 				metrics.Add(556, -1, "/mu");
 				metrics.Add(278, -1, "/igrave");
@@ -392,7 +390,7 @@ internal partial class StandardFontMetrics
 				metrics.Add(556, -1, "/eth");
 				metrics.Add(500, -1, "/zcaron");
 				metrics.Add(556, -1, "/ncommaaccent");
-				metrics.Add(333, -1, "/onebaseior");
+				metrics.Add(333, -1, "/onesuperior");
 				metrics.Add(278, -1, "/imacron");
 				// "/Euro" has only a name entry and no code, so text that refers to it by a
 				// single-byte code cannot be measured from this table.
