@@ -237,7 +237,7 @@ internal partial class StandardFontMetrics
                 this.spareWidthsThree.Add(600, -1, "/uring");
                 // The glyph name is used exactly as written. Lookups by name must spell it the
                 // same way to find this width.
-                this.spareWidthsThree.Add(600, -1, "/threebaseior");
+                this.spareWidthsThree.Add(600, -1, "/threesuperior");
                 this.spareWidthsThree.Add(600, -1, "/Ograve");
                 this.spareWidthsThree.Add(600, -1, "/Agrave");
                 this.spareWidthsThree.Add(600, -1, "/Abreve");
@@ -288,7 +288,7 @@ internal partial class StandardFontMetrics
                 this.spareWidthsThree.Add(600, -1, "/Ugrave");
                 this.spareWidthsThree.Add(600, -1, "/Delta");
                 this.spareWidthsThree.Add(600, -1, "/thorn");
-                this.spareWidthsThree.Add(600, -1, "/twobaseior");
+                this.spareWidthsThree.Add(600, -1, "/twosuperior");
                 this.spareWidthsThree.Add(600, -1, "/Odieresis");
                 this.spareWidthsThree.Add(600, -1, "/mu");
                 this.spareWidthsThree.Add(600, -1, "/igrave");
@@ -348,7 +348,7 @@ internal partial class StandardFontMetrics
                 this.spareWidthsThree.Add(600, -1, "/eth");
                 this.spareWidthsThree.Add(600, -1, "/zcaron");
                 this.spareWidthsThree.Add(600, -1, "/ncommaaccent");
-                this.spareWidthsThree.Add(600, -1, "/onebaseior");
+                this.spareWidthsThree.Add(600, -1, "/onesuperior");
                 this.spareWidthsThree.Add(600, -1, "/imacron");
                 // This is the last name-only entry. New glyphs may be added anywhere with code -1
                 // and width 600. Any other width would break the rule that every glyph in this
