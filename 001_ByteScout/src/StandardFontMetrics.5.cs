@@ -251,9 +251,7 @@ internal partial class StandardFontMetrics
 			this.courierTable.Add(600, -1, "/dcaron");
 			this.courierTable.Add(600, -1, "/Umacron");
 			this.courierTable.Add(600, -1, "/uring");
-			// The glyph names are kept exactly as written, because a name lookup compares the text
-			// as it stands.
-			this.courierTable.Add(600, -1, "/threebaseior");
+			this.courierTable.Add(600, -1, "/threesuperior");
 			this.courierTable.Add(600, -1, "/Ograve");
 			this.courierTable.Add(600, -1, "/Agrave");
 			this.courierTable.Add(600, -1, "/Abreve");
@@ -304,7 +302,7 @@ internal partial class StandardFontMetrics
 			this.courierTable.Add(600, -1, "/Ugrave");
 			this.courierTable.Add(600, -1, "/Delta");
 			this.courierTable.Add(600, -1, "/thorn");
-			this.courierTable.Add(600, -1, "/twobaseior");
+			this.courierTable.Add(600, -1, "/twosuperior");
 			this.courierTable.Add(600, -1, "/Odieresis");
 			this.courierTable.Add(600, -1, "/mu");
 			this.courierTable.Add(600, -1, "/igrave");
@@ -364,7 +362,7 @@ internal partial class StandardFontMetrics
 			this.courierTable.Add(600, -1, "/eth");
 			this.courierTable.Add(600, -1, "/zcaron");
 			this.courierTable.Add(600, -1, "/ncommaaccent");
-			this.courierTable.Add(600, -1, "/onebaseior");
+			this.courierTable.Add(600, -1, "/onesuperior");
 			this.courierTable.Add(600, -1, "/imacron");
 			this.courierTable.Add(600, -1, "/Euro");
 			return this.courierTable;
