@@ -235,9 +235,7 @@ internal partial class StandardFontMetrics {
                 spareWidthsEight.Add(544, -1, "/dcaron");
                 spareWidthsEight.Add(722, -1, "/Umacron");
                 spareWidthsEight.Add(500, -1, "/uring");
-                // This name and /twobaseior and /onebaseior are spelled as written. A lookup that
-                // uses a different spelling will not find these entries.
-                spareWidthsEight.Add(300, -1, "/threebaseior");
+                spareWidthsEight.Add(300, -1, "/threesuperior");
                 spareWidthsEight.Add(722, -1, "/Ograve");
                 spareWidthsEight.Add(611, -1, "/Agrave");
                 spareWidthsEight.Add(611, -1, "/Abreve");
@@ -292,7 +290,7 @@ internal partial class StandardFontMetrics {
                 // normalized.
                 spareWidthsEight.Add(612, -1, "/Delta");
                 spareWidthsEight.Add(500, -1, "/thorn");
-                spareWidthsEight.Add(300, -1, "/twobaseior");
+                spareWidthsEight.Add(300, -1, "/twosuperior");
                 spareWidthsEight.Add(722, -1, "/Odieresis");
                 spareWidthsEight.Add(500, -1, "/mu");
                 spareWidthsEight.Add(278, -1, "/igrave");
@@ -353,7 +351,7 @@ internal partial class StandardFontMetrics {
                 spareWidthsEight.Add(500, -1, "/eth");
                 spareWidthsEight.Add(389, -1, "/zcaron");
                 spareWidthsEight.Add(500, -1, "/ncommaaccent");
-                spareWidthsEight.Add(300, -1, "/onebaseior");
+                spareWidthsEight.Add(300, -1, "/onesuperior");
                 spareWidthsEight.Add(278, -1, "/imacron");
                 spareWidthsEight.Add(500, -1, "/Euro");
                 // Kerning keys are the left glyph name followed directly by the right glyph name,
