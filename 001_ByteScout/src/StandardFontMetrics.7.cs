@@ -230,7 +230,7 @@ partial class StandardFontMetrics {
                 spareWidthsNine.Add(600, -1, "/dcaron");
                 spareWidthsNine.Add(600, -1, "/Umacron");
                 spareWidthsNine.Add(600, -1, "/uring");
-                spareWidthsNine.Add(600, -1, "/threebaseior");
+                spareWidthsNine.Add(600, -1, "/threesuperior");
                 spareWidthsNine.Add(600, -1, "/Ograve");
                 spareWidthsNine.Add(600, -1, "/Agrave");
                 spareWidthsNine.Add(600, -1, "/Abreve");
@@ -281,7 +281,7 @@ partial class StandardFontMetrics {
                 spareWidthsNine.Add(600, -1, "/Ugrave");
                 spareWidthsNine.Add(600, -1, "/Delta");
                 spareWidthsNine.Add(600, -1, "/thorn");
-                spareWidthsNine.Add(600, -1, "/twobaseior");
+                spareWidthsNine.Add(600, -1, "/twosuperior");
                 spareWidthsNine.Add(600, -1, "/Odieresis");
                 spareWidthsNine.Add(600, -1, "/mu");
                 spareWidthsNine.Add(600, -1, "/igrave");
@@ -341,7 +341,7 @@ partial class StandardFontMetrics {
                 spareWidthsNine.Add(600, -1, "/eth");
                 spareWidthsNine.Add(600, -1, "/zcaron");
                 spareWidthsNine.Add(600, -1, "/ncommaaccent");
-                spareWidthsNine.Add(600, -1, "/onebaseior");
+                spareWidthsNine.Add(600, -1, "/onesuperior");
                 spareWidthsNine.Add(600, -1, "/imacron");
                 spareWidthsNine.Add(600, -1, "/Euro");
             }
