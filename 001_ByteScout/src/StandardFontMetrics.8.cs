@@ -233,7 +233,7 @@ internal partial class StandardFontMetrics
             spareWidthsEleven.Add( 556, -1, "/uring" );
             // The name is used exactly as written. A lookup by any other spelling of this glyph
             // name will not find this entry.
-            spareWidthsEleven.Add( 300, -1, "/threebaseior" );
+            spareWidthsEleven.Add( 300, -1, "/threesuperior" );
             spareWidthsEleven.Add( 722, -1, "/Ograve" );
             spareWidthsEleven.Add( 667, -1, "/Agrave" );
             spareWidthsEleven.Add( 667, -1, "/Abreve" );
@@ -284,7 +284,7 @@ internal partial class StandardFontMetrics
             spareWidthsEleven.Add( 722, -1, "/Ugrave" );
             spareWidthsEleven.Add( 612, -1, "/Delta" );
             spareWidthsEleven.Add( 500, -1, "/thorn" );
-            spareWidthsEleven.Add( 300, -1, "/twobaseior" );
+            spareWidthsEleven.Add( 300, -1, "/twosuperior" );
             spareWidthsEleven.Add( 722, -1, "/Odieresis" );
             spareWidthsEleven.Add( 576, -1, "/mu" );
             spareWidthsEleven.Add( 278, -1, "/igrave" );
@@ -344,7 +344,7 @@ internal partial class StandardFontMetrics
             spareWidthsEleven.Add( 500, -1, "/eth" );
             spareWidthsEleven.Add( 389, -1, "/zcaron" );
             spareWidthsEleven.Add( 556, -1, "/ncommaaccent" );
-            spareWidthsEleven.Add( 300, -1, "/onebaseior" );
+            spareWidthsEleven.Add( 300, -1, "/onesuperior" );
             spareWidthsEleven.Add( 278, -1, "/imacron" );
             // The kerning table below refers to glyphs by name. A pair that names a glyph missing
             // from the list above has no width to attach to.
