@@ -272,7 +272,7 @@
 					spareWidthsFive.Add(556, -1, "/uring");
 					// These superior-figure names are used exactly as written. A lookup spelled
 					// differently will not find them.
-					spareWidthsFive.Add(300, -1, "/threebaseior");
+					spareWidthsFive.Add(300, -1, "/threesuperior");
 					spareWidthsFive.Add(778, -1, "/Ograve");
 					spareWidthsFive.Add(722, -1, "/Agrave");
 					spareWidthsFive.Add(722, -1, "/Abreve");
@@ -325,7 +325,7 @@
 					// the letter widths.
 					spareWidthsFive.Add(612, -1, "/Delta");
 					spareWidthsFive.Add(556, -1, "/thorn");
-					spareWidthsFive.Add(300, -1, "/twobaseior");
+					spareWidthsFive.Add(300, -1, "/twosuperior");
 					spareWidthsFive.Add(778, -1, "/Odieresis");
 					spareWidthsFive.Add(556, -1, "/mu");
 					spareWidthsFive.Add(278, -1, "/igrave");
@@ -388,7 +388,7 @@
 					spareWidthsFive.Add(500, -1, "/eth");
 					spareWidthsFive.Add(444, -1, "/zcaron");
 					spareWidthsFive.Add(556, -1, "/ncommaaccent");
-					spareWidthsFive.Add(300, -1, "/onebaseior");
+					spareWidthsFive.Add(300, -1, "/onesuperior");
 					spareWidthsFive.Add(278, -1, "/imacron");
 					// This is the last width entry. All pair adjustments below are keyed by glyph
 					// names that appear in this list.
