@@ -53,4 +53,31 @@ public class TextExtractionTests
             Assert.Equal("2024-10-15", extractor.CurrentPage.Text);
         }
     }
+
+    static string Text(string content, System.Action<ByteScout::PdfTextExtractor> setup)
+    {
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off })
+        {
+            setup(extractor);
+            extractor.Load(new MemoryStream(Pdf(content)));
+            return extractor.GetText();
+        }
+    }
+
+    [Fact]
+    public void FontNameFilterExcludesAndIncludesItsText()
+    {
+        string content = "BT /F1 12 Tf 72 700 Td (Keep me) Tj ET";
+        Assert.DoesNotContain("Keep me", Text(content, e => e.AddColorFilter("Helvetica", -1, false)));
+        Assert.Contains("Keep me", Text(content, e => e.AddColorFilter("Helvetica", -1, true)));
+    }
+
+    [Fact]
+    public void TextAfterHiddenTextIsKeptWhenInvisibleTextIsSkipped()
+    {
+        string content = "BT /F1 12 Tf 3 Tr 72 700 Td (Hidden) Tj ET BT /F1 12 Tf 0 Tr 300 700 Td (Visible) Tj ET";
+        string text = Text(content, e => e.ExtractInvisibleText = false);
+        Assert.Contains("Visible", text);
+        Assert.DoesNotContain("Hidden", text);
+    }
 }
