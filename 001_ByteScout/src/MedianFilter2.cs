@@ -25,9 +25,9 @@ class MedianFilter2
             for (int x = halfOfMatrixSize; x < bitmap.Width - halfOfMatrixSize; ++x)
             {
                 int k = 0;
-                for (int ky = -halfOfMatrixSize; ky <= halfOfMatrixSize; ++ky)
+                for (int ky = -halfOfMatrixSize; ky < matrixSize - halfOfMatrixSize; ++ky)
                 {
-                    for (int kx = -halfOfMatrixSize; kx <= halfOfMatrixSize; ++kx)
+                    for (int kx = -halfOfMatrixSize; kx < matrixSize - halfOfMatrixSize; ++kx)
                     {
                         buffer[k++] = source[(y + ky) * bmpData.Stride + (x + kx) * pixlWidth];
                     }
