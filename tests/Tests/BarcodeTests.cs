@@ -44,6 +44,39 @@ public class BarcodeTests
     }
 
     [Fact]
+    public void TheBinarizersKeepFaintBarsAtTheTopAndRightEdges()
+    {
+        // Gray bars on white: the top block rows and the partial block group at the right edge
+        // get the same threshold as the rest of the page.
+        using (var image = new Bitmap(200, 200))
+        {
+            for (int y = 0; y < 200; y++)
+                for (int x = 0; x < 200; x++)
+                    image.SetPixel(x, y, x % 8 < 4 ? Color.FromArgb(200, 200, 200) : Color.White);
+            foreach (var mode in new[] { ByteScout::SubToken.Block, ByteScout::SubToken.Adaptive })
+                using (var grid = new ByteScout::BitGrid(image, 1, mode, 24))
+                {
+                    Assert.True(grid.GetColumn(2)[82], mode + " top edge");
+                    Assert.True(grid.GetColumn(100)[194], mode + " right edge");
+                }
+        }
+    }
+
+    [Fact]
+    public void RemovingHorizontalLinesErasesARule()
+    {
+        var image = new Bitmap(300, 200, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+        using (var g = Graphics.FromImage(image))
+        {
+            g.Clear(Color.White);
+            g.FillRectangle(Brushes.Black, 10, 100, 280, 1);
+        }
+        ByteScout::LineFinder.DetectAndDraw(ref image, false);
+        using (image)
+            Assert.Equal(255, image.GetPixel(150, 100).R);
+    }
+
+    [Fact]
     public void TheFileTreeFindsAFileAsTheOpenDialogDoes()
     {
         string folder = Path.Combine(Path.GetTempPath(), "tree-test");
