@@ -230,6 +230,7 @@ internal class ColumnCollection : ColumnCollectionBase
                CellRange3 range = this.worksheet.Shapes[i];
                if (last < range.LastColumn)
                {
+                  range.FirstColumn = first;
                   range.LastColumn -= (last - first + 1);
                   this.worksheet.Shapes[i] = range;
                }
@@ -271,7 +272,7 @@ internal class ColumnCollection : ColumnCollectionBase
    {
       int offset;
       offset = target - first;
-      for (int i = 0; i <= last - first; i++)
+      for (int i = target > first ? last - first : 0; i >= 0 && i <= last - first; i += target > first ? -1 : 1)
       {
          int destination = target + i;
          SheetColumn column = this[first + i].Clone(this.worksheet); // get a clone of the column
