@@ -158,7 +158,17 @@ internal class PredictorStream : BufferedDecodeStream
     }
     private int ReadRow()
     {
-        return _input.Read(Buffer, 0, Buffer.Length);
+        int total = 0;
+        while (total < Buffer.Length)
+        {
+            int read = _input.Read(Buffer, total, Buffer.Length - total);
+            if (read <= 0)
+            {
+                break;
+            }
+            total += read;
+        }
+        return total;
     }
     private void SetPredictor(int value)
     {
