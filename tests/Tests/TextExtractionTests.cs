@@ -1,7 +1,9 @@
 extern alias ByteScout;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
 
@@ -51,6 +53,23 @@ public class TextExtractionTests
             extractor.Load(new MemoryStream(Pdf("BT /F1 12 Tf 72 700 Td [(Date 2024-10-15)] TJ ET")));
             Assert.True(extractor.FindLocation(0, @"\d{4}-\d{2}-\d{2}", RegexOptions.IgnoreCase | RegexOptions.Multiline));
             Assert.Equal("2024-10-15", extractor.CurrentPage.Text);
+        }
+    }
+
+    [Fact]
+    public void SearchWithPatternThatCanMatchEmptyFindsTheTextAndEnds()
+    {
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off })
+        {
+            extractor.Load(new MemoryStream(Pdf("BT /F1 12 Tf 72 700 Td (Invoice 42) Tj ET")));
+            var hits = new List<string>();
+            var search = Task.Run(() =>
+            {
+                for (bool found = extractor.FindLocation(0, @"\d*", RegexOptions.None); found; found = extractor.FindNextLocation())
+                    hits.Add(extractor.CurrentPage.Text);
+            });
+            Assert.True(search.Wait(5000), "search did not end");
+            Assert.Equal(new[] { "42" }, hits);
         }
     }
 
