@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The built-in functions that the function table (BuiltInFunctions.7) and the other pieces call
+/// The built-in functions that the function table (BuiltInFunctions.FunctionTable) and the other pieces call
 /// but no piece of the first commit holds: SUM, the date and time parts, ASIN, ACOS, CHOOSE,
 /// COUNTBLANK and the conversion of a range operand to its values. Fixed-argument functions get
 /// their arguments popped without reversing (last argument first), variable-argument functions in
