@@ -2,13 +2,13 @@
 /// A compound file's sector allocation table: entry i holds the sector that follows sector i in
 /// its chain (0xFFFFFFFE ends a chain). SectorTable reads the main table (FAT) through the DIFAT,
 /// MemorySectorTable holds a table read from a stream (the mini FAT). The derived tables keep the
-/// entries in bbwq and their count when read in bbwr.
+/// entries in entries and their count when read in entryCount.
 /// </summary>
 abstract class ISectorChain
 {
-	protected UintBuffer bbwq;
+	protected UintBuffer entries;
 
-	protected int bbwr;
+	protected int entryCount;
 
 	/// <summary>
 	/// The sector that follows <paramref name="sector"/> in its chain.

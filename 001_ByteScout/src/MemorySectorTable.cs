@@ -5,19 +5,19 @@ class MemorySectorTable : ISectorChain
 {
 	public MemorySectorTable()
 	{
-		this.bbwr = 0;
-		this.bbwq = new UintBuffer();
+		this.entryCount = 0;
+		this.entries = new UintBuffer();
 	}
 
 	public MemorySectorTable(SectorChainStream source)
 	{
 		MemoryStream memoryStream = new MemoryStream(source.ReadChain());
 		BinaryReader binaryReader = new BinaryReader(memoryStream);
-		this.bbwr = (int)memoryStream.Length / 4;
-		this.bbwq = new UintBuffer(this.bbwr);
-		for (int i = 0; i < this.bbwr; i++)
+		this.entryCount = (int)memoryStream.Length / 4;
+		this.entries = new UintBuffer(this.entryCount);
+		for (int i = 0; i < this.entryCount; i++)
 		{
-			this.bbwq.Add(binaryReader.ReadUInt32());
+			this.entries.Add(binaryReader.ReadUInt32());
 		}
 		binaryReader.Close();
 		memoryStream.Close();
@@ -25,13 +25,13 @@ class MemorySectorTable : ISectorChain
 
 	public override uint GetNext(uint sector)
 	{
-		long count = this.bbwq.Count;
+		long count = this.entries.Count;
 		ulong num = (ulong)sector;
 		if (count <= (long)num)
 		{
 			throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString(string.Empty, 62399));
 		}
-		uint num2 = this.bbwq[(int)sector];
+		uint num2 = this.entries[(int)sector];
 		uint num3 = num2;
 		if (num3 == 0xFFFFFFFD || num3 == 0xFFFFFFFC)
 		{
@@ -42,34 +42,34 @@ class MemorySectorTable : ISectorChain
 
 	public override void Append(uint value)
 	{
-		this.bbwq.Add(value);
+		this.entries.Add(value);
 	}
 
 	public override void Overwrite(int index, uint value)
 	{
-		while (index >= this.bbwq.Count)
+		while (index >= this.entries.Count)
 		{
-			this.bbwq.Add(uint.MaxValue);
+			this.entries.Add(uint.MaxValue);
 		}
-		this.bbwq[index] = value;
+		this.entries[index] = value;
 	}
 
 	public override void Flush()
 	{
-		this.bbwq.Clear();
+		this.entries.Clear();
 	}
 
 	public override int GetLength()
 	{
-		return this.bbwq.Count;
+		return this.entries.Count;
 	}
 
 	public byte[] ToBytes()
 	{
 		ByteBuffer2 bytes = new ByteBuffer2();
-		for (int i = 0; i < this.bbwq.Count; i++)
+		for (int i = 0; i < this.entries.Count; i++)
 		{
-			bytes.AddRange(BitConverter.GetBytes(this.bbwq[i]));
+			bytes.AddRange(BitConverter.GetBytes(this.entries[i]));
 		}
 		return bytes.ToArray();
 	}

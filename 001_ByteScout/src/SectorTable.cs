@@ -87,11 +87,11 @@ class SectorTable : ISectorChain
 				}
 				memoryStream.Seek(0L, SeekOrigin.Begin);
 				BinaryReader binaryReader = new BinaryReader(memoryStream);
-				this.bbwr = (int)memoryStream.Length / 4;
-				this.bbwq = new UintBuffer(this.bbwr);
-				for (int i = 0; i < this.bbwr; i++)
+				this.entryCount = (int)memoryStream.Length / 4;
+				this.entries = new UintBuffer(this.entryCount);
+				for (int i = 0; i < this.entryCount; i++)
 				{
-					this.bbwq.Add(binaryReader.ReadUInt32());
+					this.entries.Add(binaryReader.ReadUInt32());
 				}
 				binaryReader.Close();
 				memoryStream.Close();
@@ -101,17 +101,17 @@ class SectorTable : ISectorChain
 
 	public SectorTable()
 	{
-		this.bbwr = 0;
-		this.bbwq = new UintBuffer();
+		this.entryCount = 0;
+		this.entries = new UintBuffer();
 	}
 
 	public override uint GetNext(uint sector)
 	{
-		if ((ulong)(long)this.bbwq.Count <= (ulong)sector)
+		if ((ulong)(long)this.entries.Count <= (ulong)sector)
 		{
 			throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString(string.Empty, 62432));
 		}
-		uint num = this.bbwq[(int)sector];
+		uint num = this.entries[(int)sector];
 		uint num2 = num;
 		if (num2 == 0xFFFFFFFD || num2 == 0xFFFFFFFC)
 		{
@@ -122,36 +122,36 @@ class SectorTable : ISectorChain
 
 	public uint SectorAt(int index)
 	{
-		if (index >= this.bbwq.Count)
+		if (index >= this.entries.Count)
 		{
 			throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString(string.Empty, 59380));
 		}
-		return this.bbwq[index];
+		return this.entries[index];
 	}
 
 	public override void Append(uint value)
 	{
-		this.bbwq.Add(value);
+		this.entries.Add(value);
 	}
 
 	public override void Overwrite(int index, uint value)
 	{
-		if (index < this.bbwq.Count)
+		if (index < this.entries.Count)
 		{
-			this.bbwq[index] = value;
+			this.entries[index] = value;
 			return;
 		}
-		while (index >= this.bbwq.Count)
+		while (index >= this.entries.Count)
 		{
-			this.bbwq.Add(uint.MaxValue);
+			this.entries.Add(uint.MaxValue);
 		}
-		this.bbwq[index] = value;
+		this.entries[index] = value;
 		this.IsDirty = true;
 	}
 
 	public override void Flush()
 	{
-		this.bbwq.Clear();
+		this.entries.Clear();
 		if (this.difat != null)
 		{
 			this.difat.Clear();
@@ -168,15 +168,15 @@ class SectorTable : ISectorChain
 
 	public override int GetLength()
 	{
-		return this.bbwq.Count;
+		return this.entries.Count;
 	}
 
 	public byte[] ToBytes()
 	{
 		ByteBuffer2 bytes = new ByteBuffer2();
-		for (int i = 0; i < this.bbwq.Count; i++)
+		for (int i = 0; i < this.entries.Count; i++)
 		{
-			bytes.AddRange(BitConverter.GetBytes(this.bbwq[i]));
+			bytes.AddRange(BitConverter.GetBytes(this.entries[i]));
 		}
 		return bytes.ToArray();
 	}
