@@ -260,7 +260,7 @@ internal static class BitReader
 
     private static bool IsDark(BitmapAnalyzer analyzer, FloatPoint center, GridCell finder, int column, int row)
     {
-        FloatPoint point = center + finder.bajs * column + finder.StepVectorY * row;
+        FloatPoint point = center + finder.StepVectorX * column + finder.StepVectorY * row;
         return analyzer.IsInside(point) && analyzer.IsBelowThreshold(point, 0f);
     }
 

@@ -151,13 +151,13 @@ internal class Candidate : Quad
         // that side's corners.
         if (direction == Right)
         {
-            walk = origin.bajo;
+            walk = origin.UnitX;
             start = origin.TopRight;
             end = origin.BottomLeft;
         }
         else if (direction == Left)
         {
-            walk = -origin.bajo;
+            walk = -origin.UnitX;
             start = origin.TopLeft;
             end = origin.BottomRight;
         }
@@ -336,14 +336,14 @@ internal class Candidate : Quad
         // A dot product with the unit direction axlo of at most 0.5 in magnitude means the mark's X
         // axis lies closer to axlp. It is transposed first, so the flips below work on the
         // matching axis.
-        if (VectorMath.IsWithin(mark.bajo * axlo, 0f, AlignmentTolerance))
+        if (VectorMath.IsWithin(mark.UnitX * axlo, 0f, AlignmentTolerance))
         {
             mark.Transpose();
         }
 
         // After alignment the mark's X axis points along axlo and its Y axis along axlp. This lets
         // the corner names mean the same thing on all three marks.
-        if (mark.bajo * axlo < 0f)
+        if (mark.UnitX * axlo < 0f)
         {
             FloatPoint corner = mark.TopLeft;
             mark.TopLeft = mark.TopRight;
@@ -351,7 +351,7 @@ internal class Candidate : Quad
             corner = mark.BottomRight;
             mark.BottomRight = mark.BottomLeft;
             mark.BottomLeft = corner;
-            mark.bajo = -mark.bajo;
+            mark.UnitX = -mark.UnitX;
         }
 
         if (mark.UnitY * axlp < 0f)

@@ -209,7 +209,7 @@ internal class CurveRouter
 
                 // Rotates both axes a quarter turn (π/2) so that the next pass looks for the
                 // timing pattern on another side.
-                corridor.bajo = corridor.bajo.Rotate(1.5707964f);
+                corridor.UnitX = corridor.UnitX.Rotate(1.5707964f);
                 corridor.UnitY = corridor.UnitY.Rotate(1.5707964f);
             }
         }
@@ -237,7 +237,7 @@ internal class CurveRouter
     private void AlignCorners(Corridor corridor, SymbolGrid grid)
     {
         FloatPoint[] corners = new[] { corridor.TopLeft, corridor.TopRight, corridor.BottomRight, corridor.BottomLeft };
-        Direction2 diagonal = corridor.bajo + corridor.UnitY;
+        Direction2 diagonal = corridor.UnitX + corridor.UnitY;
         FloatPoint far = new FloatPoint(-diagonal.X, -diagonal.Y) * 100000f;
         float nearest = float.MaxValue;
         FloatPoint origin = corridor.TopLeft;
@@ -252,9 +252,9 @@ internal class CurveRouter
             }
         }
 
-        float width = (corridor.bajs.Length) * (grid.Dimension);
+        float width = (corridor.StepVectorX.Length) * (grid.Dimension);
         float height = (corridor.StepVectorY.Length) * (grid.Dimension);
-        FloatPoint across = new FloatPoint((corridor.bajo.X) * width, (corridor.bajo.Y) * width);
+        FloatPoint across = new FloatPoint((corridor.UnitX.X) * width, (corridor.UnitX.Y) * width);
         FloatPoint down = new FloatPoint((corridor.UnitY.X) * height, (corridor.UnitY.Y) * height);
         FloatPoint topLeft = origin + down, topRight = (origin + down) + across, bottomLeft = origin, bottomRight = origin + across;
 
@@ -677,7 +677,7 @@ internal class CurveRouter
         {
             new[] { false, false }
         };
-        Curve curve = new Curve(corridor.GetCenter(), ((corridor.bajo * corridor.AverageWidth) / 7f), (corridor.UnitY * corridor.AverageHeight) / 7f);
+        Curve curve = new Curve(corridor.GetCenter(), ((corridor.UnitX * corridor.AverageWidth) / 7f), (corridor.UnitY * corridor.AverageHeight) / 7f);
         int across = 0;
         for (; across < 5; across++)
         {
@@ -781,7 +781,7 @@ internal class CurveRouter
         }
 
         int count = grid.AlignmentCoords.Length;
-        Direction2 topLeftAcross = candidate.axle.bajo * candidate.axle.AverageWidth / 7f, topLeftDown = candidate.axle.UnitY * candidate.axle.AverageHeight / 7f, bottomLeftAcross = candidate.axlf.bajo * candidate.axlf.AverageWidth / 7f, bottomLeftDown = candidate.axlf.UnitY * candidate.axlf.AverageHeight / 7f, topRightAcross = candidate.axlg.bajo * candidate.axlg.AverageWidth / 7f, topRightDown = candidate.axlg.UnitY * candidate.axlg.AverageHeight / 7f;
+        Direction2 topLeftAcross = candidate.axle.UnitX * candidate.axle.AverageWidth / 7f, topLeftDown = candidate.axle.UnitY * candidate.axle.AverageHeight / 7f, bottomLeftAcross = candidate.axlf.UnitX * candidate.axlf.AverageWidth / 7f, bottomLeftDown = candidate.axlf.UnitY * candidate.axlf.AverageHeight / 7f, topRightAcross = candidate.axlg.UnitX * candidate.axlg.AverageWidth / 7f, topRightDown = candidate.axlg.UnitY * candidate.axlg.AverageHeight / 7f;
         if (count == 0)
         {
             return grid;
@@ -813,15 +813,15 @@ internal class CurveRouter
         points[1][0] = ((candidate.axll) - (topLeftAcross * 3.5f)) + (topLeftDown * 2.5f);
         points[1][1] = ((candidate.axll) + (topLeftAcross * 2.5f)) + (topLeftDown * 2.5f);
         steps[0][0] = steps[0][1] = steps[1][0] = steps[1][1] = (candidate.axle.StepX);
-        weights[0][0] = weights[0][1] = weights[1][0] = weights[1][1] = (candidate.axle.bajr);
+        weights[0][0] = weights[0][1] = weights[1][0] = weights[1][1] = (candidate.axle.StepY);
         points[0][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) - (topRightDown * 3.5f);
         points[1][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) + (topRightDown * 2.5f);
         steps[0][size - 1] = steps[1][size - 1] = (candidate.axlg.StepX);
-        weights[0][size - 1] = weights[1][size - 1] = (candidate.axlg.bajr);
+        weights[0][size - 1] = weights[1][size - 1] = (candidate.axlg.StepY);
         points[size - 1][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) + (bottomLeftDown * 3.5f);
         points[size - 1][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) + (bottomLeftDown * 3.5f);
         steps[size - 1][0] = steps[size - 1][1] = (candidate.axlf.StepX);
-        weights[size - 1][0] = weights[size - 1][1] = (candidate.axlf.bajr);
+        weights[size - 1][0] = weights[size - 1][1] = (candidate.axlf.StepY);
         // When the last alignment coordinate lies 11 modules or less from the far edge, the
         // top-right and bottom-left finders also give points for the second-to-last control row
         // and column.
@@ -832,11 +832,11 @@ internal class CurveRouter
             points[0][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) - (topRightDown * 3.5f);
             points[1][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) + (topRightDown * 2.5f);
             steps[0][size - 2] = steps[1][size - 2] = (candidate.axlg.StepX);
-            weights[0][size - 2] = weights[1][size - 2] = (candidate.axlg.bajr);
+            weights[0][size - 2] = weights[1][size - 2] = (candidate.axlg.StepY);
             points[size - 2][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) - (bottomLeftDown * shift);
             points[size - 2][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) - (bottomLeftDown * shift);
             steps[size - 2][0] = steps[size - 2][1] = (candidate.axlf.StepX);
-            weights[size - 2][0] = weights[size - 2][1] = (candidate.axlf.bajr);
+            weights[size - 2][0] = weights[size - 2][1] = (candidate.axlf.StepY);
         }
 
         for (int t = 1; t < count - 1; t++)

@@ -2,7 +2,7 @@
 /// A square finder mark of a matrix symbol (the QR corner mark, the Aztec bull's-eye): its four
 /// corners, its two axes and its size in modules, plus the search that finds such a mark from one
 /// run on a scan row.
-/// The corner names follow the readers that use them: with X along bajo and Y along UnitY,
+/// The corner names follow the readers that use them: with X along UnitX and Y along UnitY,
 /// BottomRight is the corner at −X −Y, BottomLeft at +X −Y, TopLeft at −X +Y and TopRight at +X +Y.
 /// </summary>
 internal class GridCell : Quad
@@ -10,7 +10,7 @@ internal class GridCell : Quad
     /// <summary>
     /// Unit axis along the mark's rows (X).
     /// </summary>
-    public Direction2 bajo;
+    public Direction2 UnitX;
 
     /// <summary>
     /// Unit axis along the mark's columns (Y).
@@ -41,7 +41,7 @@ internal class GridCell : Quad
 
     public GridCell(GridCell other) : base(other)
     {
-        bajo = other.bajo;
+        UnitX = other.UnitX;
         UnitY = other.UnitY;
         AverageWidth = other.AverageWidth;
         AverageHeight = other.AverageHeight;
@@ -59,7 +59,7 @@ internal class GridCell : Quad
     /// <summary>
     /// Module height.
     /// </summary>
-    public float bajr
+    public float StepY
     {
         get { return AverageHeight / Size; }
     }
@@ -67,9 +67,9 @@ internal class GridCell : Quad
     /// <summary>
     /// One module along X.
     /// </summary>
-    public Direction2 bajs
+    public Direction2 StepVectorX
     {
-        get { return bajo * StepX; }
+        get { return UnitX * StepX; }
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ internal class GridCell : Quad
     /// </summary>
     public Direction2 StepVectorY
     {
-        get { return UnitY * bajr; }
+        get { return UnitY * StepY; }
     }
 
     public FloatPoint GetCenter()
@@ -91,8 +91,8 @@ internal class GridCell : Quad
     /// </summary>
     public void Transpose()
     {
-        Direction2 axis = bajo;
-        bajo = UnitY;
+        Direction2 axis = UnitX;
+        UnitX = UnitY;
         UnitY = axis;
         float length = AverageWidth;
         AverageWidth = AverageHeight;
@@ -111,7 +111,7 @@ internal class GridCell : Quad
         Direction2 lowerX = BottomLeft - BottomRight;
         Direction2 leftY = TopLeft - BottomRight;
         Direction2 rightY = TopRight - BottomLeft;
-        bajo = (upperX + lowerX).Normalized;
+        UnitX = (upperX + lowerX).Normalized;
         UnitY = (leftY + rightY).Normalized;
         AverageWidth = (upperX.Length + lowerX.Length) / 2f;
         AverageHeight = (leftY.Length + rightY.Length) / 2f;

@@ -11,8 +11,8 @@ internal class ModulePattern : GridCell
     /// so the sample grid's first corner moves to the old −X +Y corner (TopLeft).
     /// </summary>
     public void Rotate() {
-        Direction2 axis = bajo;
-        bajo = -UnitY;
+        Direction2 axis = UnitX;
+        UnitX = -UnitY;
         UnitY = axis;
         float length = AverageWidth;
         AverageWidth = AverageHeight;

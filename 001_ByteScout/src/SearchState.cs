@@ -31,7 +31,7 @@ internal class SearchState : IFactory
     public GridCell CreateRenderer(BitmapAnalyzer analyzer, FloatPoint topLeft, FloatPoint topRight, FloatPoint bottomLeft, FloatPoint bottomRight)
     {
         Corridor mark = new Corridor(topLeft, topRight, bottomLeft, bottomRight);
-        Direction2 stepX = mark.AverageWidth * mark.bajo / 7f;
+        Direction2 stepX = mark.AverageWidth * mark.UnitX / 7f;
         Direction2 stepY = mark.AverageHeight * mark.UnitY / 7f;
         Curve grid = new Curve(mark.GetCenter(), stepX, stepY);
         return RingTest.Passes(analyzer, grid) ? mark : null;
@@ -71,7 +71,7 @@ internal class NarrowSearchState : IFactory
     public GridCell CreateRenderer(BitmapAnalyzer analyzer, FloatPoint topLeft, FloatPoint topRight, FloatPoint bottomLeft, FloatPoint bottomRight)
     {
         Corridor mark = new Corridor(topLeft, topRight, bottomLeft, bottomRight);
-        Direction2 stepX = mark.AverageWidth * mark.bajo / 5f;
+        Direction2 stepX = mark.AverageWidth * mark.UnitX / 5f;
         Direction2 stepY = mark.AverageHeight * mark.UnitY / 5f;
         Curve grid = new Curve(mark.GetCenter(), stepX, stepY);
         if (!RingTest.Passes(analyzer, grid))

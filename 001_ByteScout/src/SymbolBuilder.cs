@@ -172,8 +172,8 @@ internal class SymbolBuilder : ShapeProvider
             GridPoint bottom = (GridPoint)grid.PixelCenterAt(3, 8);
             left = (GridPoint)image.FindEdgeCenter((FloatPoint)left, new Direction2(-1, 0), pattern.StepX, false);
             right = (GridPoint)image.FindEdgeCenter((FloatPoint)right, new Direction2(1, 0), pattern.StepX, false);
-            top = (GridPoint)image.FindEdgeCenter((FloatPoint)top, new Direction2(0, -1), pattern.bajr, false);
-            bottom = (GridPoint)image.FindEdgeCenter((FloatPoint)bottom, new Direction2(0, 1), pattern.bajr, false);
+            top = (GridPoint)image.FindEdgeCenter((FloatPoint)top, new Direction2(0, -1), pattern.StepY, false);
+            bottom = (GridPoint)image.FindEdgeCenter((FloatPoint)bottom, new Direction2(0, 1), pattern.StepY, false);
             ElevenModuleSpec spec = new ElevenModuleSpec();
             pattern = (ModulePattern)GridCell.FitQuadrilateral(image, left, right, top, bottom, spec);
             if (pattern != null) {
@@ -192,7 +192,7 @@ internal class SymbolBuilder : ShapeProvider
         }
 
         if (symbol.bbag.Length == 1) {
-            Curve sampler = new Curve(pattern.GetCenter(), pattern.bajs, pattern.StepVectorY);
+            Curve sampler = new Curve(pattern.GetCenter(), pattern.StepVectorX, pattern.StepVectorY);
             int size = symbol.bazz;
             sampler.FillSamples(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
             pattern.TopLeft = sampler.PointAt(-(float)size / 2f, size / 2f);
@@ -203,7 +203,7 @@ internal class SymbolBuilder : ShapeProvider
         else {
             int size = symbol.bazz;
             int half = (size - 1) / 2;
-            Direction2 stepX = pattern.bajs;
+            Direction2 stepX = pattern.StepVectorX;
             Direction2 stepY = pattern.StepVectorY;
             int blocks = half / 16;
             int extra;
@@ -237,7 +237,7 @@ internal class SymbolBuilder : ShapeProvider
             GridPoint centerCell = new GridPoint(radius, radius);
             FloatPoint center = centers[radius][radius] = pattern.GetCenter();
             float lengthX = pattern.StepX;
-            float lengthY = pattern.bajr;
+            float lengthY = pattern.StepY;
             Curve core = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
             TraceArm(center, core.PixelCenterAt(11, 5), stepX, stepY, lengthX, lengthY, half, centers, centerCell, new Offset(1, 0));
             TraceArm(center, core.PixelCenterAt(5, 11), stepY, stepX, lengthY, lengthX, half, centers, centerCell, new Offset(0, 1));
