@@ -1,16 +1,16 @@
 using System.Collections;
 
 /// <summary>
-/// A QR symbol region spanned by three corner marks: axle at the right-angle corner, axlg along
-/// the symbol's X axis from it and axlf along its Y axis. After alignment every mark has its X
+/// A QR symbol region spanned by three corner marks: TopLeftMark at the right-angle corner, TopRightMark along
+/// the symbol's X axis from it and BottomLeftMark along its Y axis. After alignment every mark has its X
 /// axis along axlo and its Y axis along axlp, so the corner names mean the same on all three.
 /// </summary>
 internal class Candidate : Quad
 {
     #region Fields And Properties
-    public Corridor axle;
-    public Corridor axlf;
-    public Corridor axlg;
+    public Corridor TopLeftMark;
+    public Corridor BottomLeftMark;
+    public Corridor TopRightMark;
 
     /// <summary>
     /// Module width and height.
@@ -19,27 +19,27 @@ internal class Candidate : Quad
     public float axli;
 
     /// <summary>
-    /// Distance between the centres of axle and axlg.
+    /// Distance between the centres of TopLeftMark and TopRightMark.
     /// </summary>
     public float axlj;
 
     /// <summary>
-    /// Centres of axle, axlg and axlf.
+    /// Centres of TopLeftMark, TopRightMark and BottomLeftMark.
     /// </summary>
     public FloatPoint axll;
     public FloatPoint axlm;
     public FloatPoint axln;
 
     /// <summary>
-    /// Unit directions from axle's centre to axlg's and to axlf's.
+    /// Unit directions from TopLeftMark's centre to TopRightMark's and to BottomLeftMark's.
     /// </summary>
     public Direction2 axlo;
     public Direction2 axlp;
 
     private const float AlignmentTolerance = 0.5f;
 
-    public float chfx { get { return axlf.AverageWidth; } }
-    public float chfy { get { return axlf.AverageHeight; } }
+    public float chfx { get { return BottomLeftMark.AverageWidth; } }
+    public float chfy { get { return BottomLeftMark.AverageHeight; } }
 
     private static readonly Offset Right = new Offset(1, 0);
     private static readonly Offset Left = new Offset(-1, 0);
@@ -49,13 +49,13 @@ internal class Candidate : Quad
     #endregion
 
     /// <summary>
-    /// The fourth corner completes a parallelogram: the outer corner of axlf moved by the vector
-    /// from the outer corner of axle to that of axlg.
+    /// The fourth corner completes a parallelogram: the outer corner of BottomLeftMark moved by the vector
+    /// from the outer corner of TopLeftMark to that of TopRightMark.
     /// </summary>
     public Candidate(Corridor first, Corridor second, Corridor third)
     {
         Initialize(first, second, third);
-        SetCorners(axlf.TopLeft, axlf.TopLeft + (axlg.BottomLeft - axle.BottomRight), axle.BottomRight, axlg.BottomLeft);
+        SetCorners(BottomLeftMark.TopLeft, BottomLeftMark.TopLeft + (TopRightMark.BottomLeft - TopLeftMark.BottomRight), TopLeftMark.BottomRight, TopRightMark.BottomLeft);
     }
 
     #region Neighbour Search
@@ -368,12 +368,12 @@ internal class Candidate : Quad
 
     private void Initialize(Corridor first, Corridor second, Corridor third)
     {
-        axle = first;
-        axlf = second;
-        axlg = third;
+        TopLeftMark = first;
+        BottomLeftMark = second;
+        TopRightMark = third;
 
         // axll is the right-angle corner. axlm comes from the third mark and axln from the second,
-        // so axlo runs toward axlg and axlp toward axlf.
+        // so axlo runs toward TopRightMark and axlp toward BottomLeftMark.
         axll = first.GetCenter();
         axlm = third.GetCenter();
         axln = second.GetCenter();
@@ -383,14 +383,14 @@ internal class Candidate : Quad
 
         // Alignment must happen before the scales are read, because they use the aligned widths
         // and heights.
-        Align(axle);
-        Align(axlf);
-        Align(axlg);
+        Align(TopLeftMark);
+        Align(BottomLeftMark);
+        Align(TopRightMark);
 
         // Two marks of seven modules each are added, so dividing by 14 gives the module size. For
         // example, widths of 70 and 70 give a module width of 10.
-        axlh = (axlg.AverageWidth + axle.AverageWidth) / 14f;
-        axli = (axle.AverageHeight + axlf.AverageHeight) / 14f;
+        axlh = (TopRightMark.AverageWidth + TopLeftMark.AverageWidth) / 14f;
+        axli = (TopLeftMark.AverageHeight + BottomLeftMark.AverageHeight) / 14f;
 
         axlj = (axll - axlm).Length;
     }

@@ -781,7 +781,7 @@ internal class CurveRouter
         }
 
         int count = grid.AlignmentCoords.Length;
-        Direction2 topLeftAcross = candidate.axle.UnitX * candidate.axle.AverageWidth / 7f, topLeftDown = candidate.axle.UnitY * candidate.axle.AverageHeight / 7f, bottomLeftAcross = candidate.axlf.UnitX * candidate.axlf.AverageWidth / 7f, bottomLeftDown = candidate.axlf.UnitY * candidate.axlf.AverageHeight / 7f, topRightAcross = candidate.axlg.UnitX * candidate.axlg.AverageWidth / 7f, topRightDown = candidate.axlg.UnitY * candidate.axlg.AverageHeight / 7f;
+        Direction2 topLeftAcross = candidate.TopLeftMark.UnitX * candidate.TopLeftMark.AverageWidth / 7f, topLeftDown = candidate.TopLeftMark.UnitY * candidate.TopLeftMark.AverageHeight / 7f, bottomLeftAcross = candidate.BottomLeftMark.UnitX * candidate.BottomLeftMark.AverageWidth / 7f, bottomLeftDown = candidate.BottomLeftMark.UnitY * candidate.BottomLeftMark.AverageHeight / 7f, topRightAcross = candidate.TopRightMark.UnitX * candidate.TopRightMark.AverageWidth / 7f, topRightDown = candidate.TopRightMark.UnitY * candidate.TopRightMark.AverageHeight / 7f;
         if (count == 0)
         {
             return grid;
@@ -812,16 +812,16 @@ internal class CurveRouter
         points[0][1] = ((candidate.axll) + (topLeftAcross * 2.5f)) - (topLeftDown * 3.5f);
         points[1][0] = ((candidate.axll) - (topLeftAcross * 3.5f)) + (topLeftDown * 2.5f);
         points[1][1] = ((candidate.axll) + (topLeftAcross * 2.5f)) + (topLeftDown * 2.5f);
-        steps[0][0] = steps[0][1] = steps[1][0] = steps[1][1] = (candidate.axle.StepX);
-        weights[0][0] = weights[0][1] = weights[1][0] = weights[1][1] = (candidate.axle.StepY);
+        steps[0][0] = steps[0][1] = steps[1][0] = steps[1][1] = (candidate.TopLeftMark.StepX);
+        weights[0][0] = weights[0][1] = weights[1][0] = weights[1][1] = (candidate.TopLeftMark.StepY);
         points[0][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) - (topRightDown * 3.5f);
         points[1][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) + (topRightDown * 2.5f);
-        steps[0][size - 1] = steps[1][size - 1] = (candidate.axlg.StepX);
-        weights[0][size - 1] = weights[1][size - 1] = (candidate.axlg.StepY);
+        steps[0][size - 1] = steps[1][size - 1] = (candidate.TopRightMark.StepX);
+        weights[0][size - 1] = weights[1][size - 1] = (candidate.TopRightMark.StepY);
         points[size - 1][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) + (bottomLeftDown * 3.5f);
         points[size - 1][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) + (bottomLeftDown * 3.5f);
-        steps[size - 1][0] = steps[size - 1][1] = (candidate.axlf.StepX);
-        weights[size - 1][0] = weights[size - 1][1] = (candidate.axlf.StepY);
+        steps[size - 1][0] = steps[size - 1][1] = (candidate.BottomLeftMark.StepX);
+        weights[size - 1][0] = weights[size - 1][1] = (candidate.BottomLeftMark.StepY);
         // When the last alignment coordinate lies 11 modules or less from the far edge, the
         // top-right and bottom-left finders also give points for the second-to-last control row
         // and column.
@@ -831,12 +831,12 @@ internal class CurveRouter
             float shift = lastGap - 3.5f;
             points[0][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) - (topRightDown * 3.5f);
             points[1][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) + (topRightDown * 2.5f);
-            steps[0][size - 2] = steps[1][size - 2] = (candidate.axlg.StepX);
-            weights[0][size - 2] = weights[1][size - 2] = (candidate.axlg.StepY);
+            steps[0][size - 2] = steps[1][size - 2] = (candidate.TopRightMark.StepX);
+            weights[0][size - 2] = weights[1][size - 2] = (candidate.TopRightMark.StepY);
             points[size - 2][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) - (bottomLeftDown * shift);
             points[size - 2][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) - (bottomLeftDown * shift);
-            steps[size - 2][0] = steps[size - 2][1] = (candidate.axlf.StepX);
-            weights[size - 2][0] = weights[size - 2][1] = (candidate.axlf.StepY);
+            steps[size - 2][0] = steps[size - 2][1] = (candidate.BottomLeftMark.StepX);
+            weights[size - 2][0] = weights[size - 2][1] = (candidate.BottomLeftMark.StepY);
         }
 
         for (int t = 1; t < count - 1; t++)
@@ -972,7 +972,7 @@ internal class CurveRouter
         int count = grid.AlignmentCoords.Length;
         if (count == 0)
         {
-            GridSampler sampler = new GridSampler(grid.Dimension, grid.Dimension, 7, candidate.axle, candidate.axlf, candidate.axlg);
+            GridSampler sampler = new GridSampler(grid.Dimension, grid.Dimension, 7, candidate.TopLeftMark, candidate.BottomLeftMark, candidate.TopRightMark);
             sampler.Fill(this.analyzer, grid.Modules);
             return true;
         }
