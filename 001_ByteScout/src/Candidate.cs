@@ -15,13 +15,13 @@ internal class Candidate : Quad
     /// <summary>
     /// Module width and height.
     /// </summary>
-    public float axlh;
-    public float axli;
+    public float ModuleWidth;
+    public float ModuleHeight;
 
     /// <summary>
     /// Distance between the centres of TopLeftMark and TopRightMark.
     /// </summary>
-    public float axlj;
+    public float FinderSpacing;
 
     /// <summary>
     /// Centres of TopLeftMark, TopRightMark and BottomLeftMark.
@@ -389,10 +389,10 @@ internal class Candidate : Quad
 
         // Two marks of seven modules each are added, so dividing by 14 gives the module size. For
         // example, widths of 70 and 70 give a module width of 10.
-        axlh = (TopRightMark.AverageWidth + TopLeftMark.AverageWidth) / 14f;
-        axli = (TopLeftMark.AverageHeight + BottomLeftMark.AverageHeight) / 14f;
+        ModuleWidth = (TopRightMark.AverageWidth + TopLeftMark.AverageWidth) / 14f;
+        ModuleHeight = (TopLeftMark.AverageHeight + BottomLeftMark.AverageHeight) / 14f;
 
-        axlj = (axll - axlm).Length;
+        FinderSpacing = (axll - axlm).Length;
     }
     #endregion
 

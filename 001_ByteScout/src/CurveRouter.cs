@@ -732,10 +732,10 @@ internal class CurveRouter
 
     private SymbolGrid BuildAlignmentGrid(Candidate candidate)
     {
-        // The finder spacing gives about (dimension − 7) modules; that comes to version (axlj /
-        // axlh − 10) / 4. From version 7 on, the version bits are read; on a read failure, an
+        // The finder spacing gives about (dimension − 7) modules; that comes to version (FinderSpacing /
+        // ModuleWidth − 10) / 4. From version 7 on, the version bits are read; on a read failure, an
         // estimate of 7 falls back to 6.
-        int estimatedVersion = (int)System.Math.Round((double)(((candidate.axlj / candidate.axlh) - 10f) / 4f));
+        int estimatedVersion = (int)System.Math.Round((double)(((candidate.FinderSpacing / candidate.ModuleWidth) - 10f) / 4f));
         if (estimatedVersion < 1)
         {
             return null;
@@ -772,9 +772,9 @@ internal class CurveRouter
         Direction2 side = candidate.axll - candidate.axlm;
         // Module sizes are recomputed from the distances between finder centres, which lie
         // Dimension − 7 modules apart.
-        candidate.axlh = side.Length / ((grid.Dimension) - 7);
+        candidate.ModuleWidth = side.Length / ((grid.Dimension) - 7);
         side = candidate.axll - candidate.axln;
-        candidate.axli = side.Length / ((grid.Dimension) - 7);
+        candidate.ModuleHeight = side.Length / ((grid.Dimension) - 7);
         if (grid.AlignmentCoords == null)
         {
             return null;
@@ -932,7 +932,7 @@ internal class CurveRouter
                     if ((column != (size - 1)) && (row != (size - 1)))
                     {
                         FloatPoint expected = guess;
-                        float searchSize = candidate.axlh * 3.0f;
+                        float searchSize = candidate.ModuleWidth * 3.0f;
                         foreach (GridPoint offset in new[] { new GridPoint(0, 0), new GridPoint(1, 0), new GridPoint(-1, 0), new GridPoint(0, 1), new GridPoint(0, -1), new GridPoint(2, 0), new GridPoint(-2, 0), new GridPoint(0, 2), new GridPoint(0, -2) })
                         {
                             float width, height;
@@ -1049,7 +1049,7 @@ internal class CurveRouter
     /// </summary>
     private bool TryLocateAlignment(Candidate candidate, FloatPoint expected, GridPoint offset, float size, out FloatPoint center, out float width, out float height)
     {
-        FloatPoint probe = expected + (candidate.axlo) * (candidate.axlh * (0.5f + ((offset.X) / 2f))) + (candidate.axlp) * (candidate.axli * (0.5f + ((offset.Y) / 2f)));
+        FloatPoint probe = expected + (candidate.axlo) * (candidate.ModuleWidth * (0.5f + ((offset.X) / 2f))) + (candidate.axlp) * (candidate.ModuleHeight * (0.5f + ((offset.Y) / 2f)));
         GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
         int reach = (int)System.Math.Round((double)((size / 3f) / 2f)) - 1;
         if (reach < 0)
