@@ -234,7 +234,7 @@ internal static class BitReader
         {
             for (int column = -5; column >= -7; column--)
             {
-                bits = (bits << 1) | (IsDark(analyzer, candidate.axlm, candidate.TopRightMark, column, row) ? 1 : 0);
+                bits = (bits << 1) | (IsDark(analyzer, candidate.TopRightCenter, candidate.TopRightMark, column, row) ? 1 : 0);
             }
         }
 
@@ -250,7 +250,7 @@ internal static class BitReader
         {
             for (int row = -5; row >= -7; row--)
             {
-                bits = (bits << 1) | (IsDark(analyzer, candidate.axln, candidate.BottomLeftMark, column, row) ? 1 : 0);
+                bits = (bits << 1) | (IsDark(analyzer, candidate.BottomLeftCenter, candidate.BottomLeftMark, column, row) ? 1 : 0);
             }
         }
 

@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// A QR symbol region spanned by three corner marks: TopLeftMark at the right-angle corner, TopRightMark along
 /// the symbol's X axis from it and BottomLeftMark along its Y axis. After alignment every mark has its X
-/// axis along axlo and its Y axis along axlp, so the corner names mean the same on all three.
+/// axis along AxisX and its Y axis along AxisY, so the corner names mean the same on all three.
 /// </summary>
 internal class Candidate : Quad
 {
@@ -26,15 +26,15 @@ internal class Candidate : Quad
     /// <summary>
     /// Centres of TopLeftMark, TopRightMark and BottomLeftMark.
     /// </summary>
-    public FloatPoint axll;
-    public FloatPoint axlm;
-    public FloatPoint axln;
+    public FloatPoint TopLeftCenter;
+    public FloatPoint TopRightCenter;
+    public FloatPoint BottomLeftCenter;
 
     /// <summary>
     /// Unit directions from TopLeftMark's centre to TopRightMark's and to BottomLeftMark's.
     /// </summary>
-    public Direction2 axlo;
-    public Direction2 axlp;
+    public Direction2 AxisX;
+    public Direction2 AxisY;
 
     private const float AlignmentTolerance = 0.5f;
 
@@ -333,17 +333,17 @@ internal class Candidate : Quad
     #region Region Data Calculations
     private void Align(Corridor mark)
     {
-        // A dot product with the unit direction axlo of at most 0.5 in magnitude means the mark's X
-        // axis lies closer to axlp. It is transposed first, so the flips below work on the
+        // A dot product with the unit direction AxisX of at most 0.5 in magnitude means the mark's X
+        // axis lies closer to AxisY. It is transposed first, so the flips below work on the
         // matching axis.
-        if (VectorMath.IsWithin(mark.UnitX * axlo, 0f, AlignmentTolerance))
+        if (VectorMath.IsWithin(mark.UnitX * AxisX, 0f, AlignmentTolerance))
         {
             mark.Transpose();
         }
 
-        // After alignment the mark's X axis points along axlo and its Y axis along axlp. This lets
+        // After alignment the mark's X axis points along AxisX and its Y axis along AxisY. This lets
         // the corner names mean the same thing on all three marks.
-        if (mark.UnitX * axlo < 0f)
+        if (mark.UnitX * AxisX < 0f)
         {
             FloatPoint corner = mark.TopLeft;
             mark.TopLeft = mark.TopRight;
@@ -354,7 +354,7 @@ internal class Candidate : Quad
             mark.UnitX = -mark.UnitX;
         }
 
-        if (mark.UnitY * axlp < 0f)
+        if (mark.UnitY * AxisY < 0f)
         {
             FloatPoint corner = mark.TopLeft;
             mark.TopLeft = mark.BottomRight;
@@ -372,14 +372,14 @@ internal class Candidate : Quad
         BottomLeftMark = second;
         TopRightMark = third;
 
-        // axll is the right-angle corner. axlm comes from the third mark and axln from the second,
-        // so axlo runs toward TopRightMark and axlp toward BottomLeftMark.
-        axll = first.GetCenter();
-        axlm = third.GetCenter();
-        axln = second.GetCenter();
+        // TopLeftCenter is the right-angle corner. TopRightCenter comes from the third mark and BottomLeftCenter from the second,
+        // so AxisX runs toward TopRightMark and AxisY toward BottomLeftMark.
+        TopLeftCenter = first.GetCenter();
+        TopRightCenter = third.GetCenter();
+        BottomLeftCenter = second.GetCenter();
 
-        axlo = (axlm - axll).Normalized;
-        axlp = (axln - axll).Normalized;
+        AxisX = (TopRightCenter - TopLeftCenter).Normalized;
+        AxisY = (BottomLeftCenter - TopLeftCenter).Normalized;
 
         // Alignment must happen before the scales are read, because they use the aligned widths
         // and heights.
@@ -392,7 +392,7 @@ internal class Candidate : Quad
         ModuleWidth = (TopRightMark.AverageWidth + TopLeftMark.AverageWidth) / 14f;
         ModuleHeight = (TopLeftMark.AverageHeight + BottomLeftMark.AverageHeight) / 14f;
 
-        FinderSpacing = (axll - axlm).Length;
+        FinderSpacing = (TopLeftCenter - TopRightCenter).Length;
     }
     #endregion
 

@@ -769,11 +769,11 @@ internal class CurveRouter
             grid = new SymbolGrid(version);
         }
 
-        Direction2 side = candidate.axll - candidate.axlm;
+        Direction2 side = candidate.TopLeftCenter - candidate.TopRightCenter;
         // Module sizes are recomputed from the distances between finder centres, which lie
         // Dimension − 7 modules apart.
         candidate.ModuleWidth = side.Length / ((grid.Dimension) - 7);
-        side = candidate.axll - candidate.axln;
+        side = candidate.TopLeftCenter - candidate.BottomLeftCenter;
         candidate.ModuleHeight = side.Length / ((grid.Dimension) - 7);
         if (grid.AlignmentCoords == null)
         {
@@ -808,18 +808,18 @@ internal class CurveRouter
 
         // The finder corners lie 3.5 modules out and 2.5 modules in from the finder centre, so
         // they border the 7-module finder.
-        points[0][0] = ((candidate.axll) - (topLeftAcross * 3.5f)) - (topLeftDown * 3.5f);
-        points[0][1] = ((candidate.axll) + (topLeftAcross * 2.5f)) - (topLeftDown * 3.5f);
-        points[1][0] = ((candidate.axll) - (topLeftAcross * 3.5f)) + (topLeftDown * 2.5f);
-        points[1][1] = ((candidate.axll) + (topLeftAcross * 2.5f)) + (topLeftDown * 2.5f);
+        points[0][0] = ((candidate.TopLeftCenter) - (topLeftAcross * 3.5f)) - (topLeftDown * 3.5f);
+        points[0][1] = ((candidate.TopLeftCenter) + (topLeftAcross * 2.5f)) - (topLeftDown * 3.5f);
+        points[1][0] = ((candidate.TopLeftCenter) - (topLeftAcross * 3.5f)) + (topLeftDown * 2.5f);
+        points[1][1] = ((candidate.TopLeftCenter) + (topLeftAcross * 2.5f)) + (topLeftDown * 2.5f);
         steps[0][0] = steps[0][1] = steps[1][0] = steps[1][1] = (candidate.TopLeftMark.StepX);
         weights[0][0] = weights[0][1] = weights[1][0] = weights[1][1] = (candidate.TopLeftMark.StepY);
-        points[0][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) - (topRightDown * 3.5f);
-        points[1][size - 1] = ((candidate.axlm) + (topRightAcross * 3.5f)) + (topRightDown * 2.5f);
+        points[0][size - 1] = ((candidate.TopRightCenter) + (topRightAcross * 3.5f)) - (topRightDown * 3.5f);
+        points[1][size - 1] = ((candidate.TopRightCenter) + (topRightAcross * 3.5f)) + (topRightDown * 2.5f);
         steps[0][size - 1] = steps[1][size - 1] = (candidate.TopRightMark.StepX);
         weights[0][size - 1] = weights[1][size - 1] = (candidate.TopRightMark.StepY);
-        points[size - 1][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) + (bottomLeftDown * 3.5f);
-        points[size - 1][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) + (bottomLeftDown * 3.5f);
+        points[size - 1][0] = ((candidate.BottomLeftCenter) - (bottomLeftAcross * 3.5f)) + (bottomLeftDown * 3.5f);
+        points[size - 1][1] = ((candidate.BottomLeftCenter) + (bottomLeftAcross * 2.5f)) + (bottomLeftDown * 3.5f);
         steps[size - 1][0] = steps[size - 1][1] = (candidate.BottomLeftMark.StepX);
         weights[size - 1][0] = weights[size - 1][1] = (candidate.BottomLeftMark.StepY);
         // When the last alignment coordinate lies 11 modules or less from the far edge, the
@@ -829,12 +829,12 @@ internal class CurveRouter
         if (lastGap <= 11)
         {
             float shift = lastGap - 3.5f;
-            points[0][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) - (topRightDown * 3.5f);
-            points[1][size - 2] = ((candidate.axlm) - (topRightAcross * shift)) + (topRightDown * 2.5f);
+            points[0][size - 2] = ((candidate.TopRightCenter) - (topRightAcross * shift)) - (topRightDown * 3.5f);
+            points[1][size - 2] = ((candidate.TopRightCenter) - (topRightAcross * shift)) + (topRightDown * 2.5f);
             steps[0][size - 2] = steps[1][size - 2] = (candidate.TopRightMark.StepX);
             weights[0][size - 2] = weights[1][size - 2] = (candidate.TopRightMark.StepY);
-            points[size - 2][0] = ((candidate.axln) - (bottomLeftAcross * 3.5f)) - (bottomLeftDown * shift);
-            points[size - 2][1] = ((candidate.axln) + (bottomLeftAcross * 2.5f)) - (bottomLeftDown * shift);
+            points[size - 2][0] = ((candidate.BottomLeftCenter) - (bottomLeftAcross * 3.5f)) - (bottomLeftDown * shift);
+            points[size - 2][1] = ((candidate.BottomLeftCenter) + (bottomLeftAcross * 2.5f)) - (bottomLeftDown * shift);
             steps[size - 2][0] = steps[size - 2][1] = (candidate.BottomLeftMark.StepX);
             weights[size - 2][0] = weights[size - 2][1] = (candidate.BottomLeftMark.StepY);
         }
@@ -1049,7 +1049,7 @@ internal class CurveRouter
     /// </summary>
     private bool TryLocateAlignment(Candidate candidate, FloatPoint expected, GridPoint offset, float size, out FloatPoint center, out float width, out float height)
     {
-        FloatPoint probe = expected + (candidate.axlo) * (candidate.ModuleWidth * (0.5f + ((offset.X) / 2f))) + (candidate.axlp) * (candidate.ModuleHeight * (0.5f + ((offset.Y) / 2f)));
+        FloatPoint probe = expected + (candidate.AxisX) * (candidate.ModuleWidth * (0.5f + ((offset.X) / 2f))) + (candidate.AxisY) * (candidate.ModuleHeight * (0.5f + ((offset.Y) / 2f)));
         GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
         int reach = (int)System.Math.Round((double)((size / 3f) / 2f)) - 1;
         if (reach < 0)
@@ -1057,7 +1057,7 @@ internal class CurveRouter
             reach = 0;
         }
 
-        FloatPoint top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach), bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach), left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach), right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
+        FloatPoint top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisY), reach), bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisY, reach), left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisX), reach), right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisX, reach);
         float horizontal, vertical;
         Direction2 extent = left - right;
         horizontal = extent.Length;
@@ -1070,8 +1070,8 @@ internal class CurveRouter
             {
                 probe = left * 0.8333333f + right * 0.16666667f;
                 pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
-                top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlp), reach);
-                bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlp, reach);
+                top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisY), reach);
+                bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisY, reach);
                 extent = top - bottom;
                 vertical = extent.Length;
             }
@@ -1079,8 +1079,8 @@ internal class CurveRouter
             {
                 probe = top * 0.8333333f + bottom * 0.16666667f;
                 pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
-                left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.axlo), reach);
-                right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.axlo, reach);
+                left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisX), reach);
+                right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisX, reach);
                 extent = left - right;
                 horizontal = extent.Length;
             }
