@@ -7,12 +7,12 @@ internal class Corridor : GridCell
     /// Run-length ratios across a corner mark: dark, light, dark core three times as wide, light,
     /// dark.
     /// </summary>
-    public static readonly int[][] axlb = { new int[] { 1, 1, 3, 1, 1 } };
+    public static readonly int[][] FinderPattern = { new int[] { 1, 1, 3, 1, 1 } };
 
     /// <summary>
     /// The mark seen from inside its outer ring: light, dark core, light.
     /// </summary>
-    public static readonly int[][] axlc = { new int[] { 1, 3, 1 } };
+    public static readonly int[][] CorePattern = { new int[] { 1, 3, 1 } };
 
     /// <summary>
     /// The trailing 7 passes the mark's width in modules to the base class.

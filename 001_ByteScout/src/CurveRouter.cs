@@ -18,12 +18,12 @@ internal class CurveRouter
         this.results = results;
         this.encoding = encoding;
         this.segments = new System.Collections.Generic.LinkedList<Candidate3>();
-        this.rowSearcher = new SplitSearcher(Corridor.axlb, true, true, 2, -1.0f, -1.0f);
-        this.edgeSearcher = new SplitSearcher(Corridor.axlb, true, true, 2, -1.0f, -1.0f);
-        this.trackerA = new PathTracker(grid, Corridor.axlb[0], true, 2);
-        this.trackerB = new PathTracker(grid, Corridor.axlb[0], true, 2);
-        this.trackerC = new PathTracker(grid, Corridor.axlc[0], false, 2);
-        this.trackerD = new PathTracker(grid, Corridor.axlc[0], false, 2);
+        this.rowSearcher = new SplitSearcher(Corridor.FinderPattern, true, true, 2, -1.0f, -1.0f);
+        this.edgeSearcher = new SplitSearcher(Corridor.FinderPattern, true, true, 2, -1.0f, -1.0f);
+        this.trackerA = new PathTracker(grid, Corridor.FinderPattern[0], true, 2);
+        this.trackerB = new PathTracker(grid, Corridor.FinderPattern[0], true, 2);
+        this.trackerC = new PathTracker(grid, Corridor.CorePattern[0], false, 2);
+        this.trackerD = new PathTracker(grid, Corridor.CorePattern[0], false, 2);
         this.visited = new System.Collections.Generic.LinkedList<Quad>();
     }
 
