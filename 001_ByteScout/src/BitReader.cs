@@ -225,7 +225,7 @@ internal static class BitReader
     /// failing that, beside the lower-left one (3 rows of 6 modules above it). Returns the version
     /// whose word lies within three bits, or -1.
     /// </summary>
-    public static int axre(BitmapAnalyzer analyzer, Candidate candidate)
+    public static int ReadVersion(BitmapAnalyzer analyzer, Candidate candidate)
     {
         int bits = 0;
         // Offsets in modules from the finder centre, which is module 3 of its seven; bit 17 comes
@@ -268,7 +268,7 @@ internal static class BitReader
     /// True when the bits from position on are a terminator: all zero up to its length (4 bits, or
     /// 3, 5, 7 and 9 for M1 to M4) or to the end of the stream.
     /// </summary>
-    public static bool axrj(System.Collections.BitArray bits, int position, int version)
+    public static bool IsTerminator(System.Collections.BitArray bits, int position, int version)
     {
         int length = version > 40 ? 3 + 2 * (version - 41) : 4;
         for (int i = position; i < bits.Length && i < position + length; i++)

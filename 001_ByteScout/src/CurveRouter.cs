@@ -748,7 +748,7 @@ internal class CurveRouter
         }
         else
         {
-            int version = BitReader.axre(this.analyzer, candidate);
+            int version = BitReader.ReadVersion(this.analyzer, candidate);
             if (version < 0)
             {
                 if (estimatedVersion == 7)
@@ -1306,8 +1306,8 @@ internal class CurveRouter
 
         System.Text.Encoding charset = null;
         // Parsing stops at the end of the bits, at a terminator pattern recognised by
-        // BitReader.axrj, or at mode 0.
-        while (position < bits.Length && !BitReader.axrj(bits, position, grid.Version))
+        // BitReader.IsTerminator, or at mode 0.
+        while (position < bits.Length && !BitReader.IsTerminator(bits, position, grid.Version))
         {
             int mode = BitReader.ReadBits(bits, ref position, modeBits);
             if (decoders.ContainsKey(mode))
