@@ -5,13 +5,13 @@ ChannelBuffer channels=null;
 System.Drawing.Image image=null;
 if(!convertDirectly){
 if(!convertRaw){
-ImageCodec.armz(data, out channels,
+ImageCodec.DecodeImage(data, out channels,
 out image);
 }else
-return ImageCodec.armx(data);
+return ImageCodec.ReadIndexedSamples(data);
 }
 else
-return ImageCodec.arna(data);
+return ImageCodec.ReadCmykSamples(data);
 System.IO.MemoryStream
 output=new
 System.IO.MemoryStream();

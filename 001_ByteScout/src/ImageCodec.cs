@@ -11,7 +11,7 @@ internal class ImageCodec
 {
     // Decodes the data to an image: 1 component is grey, 2 grey and alpha, 3 RGB, 4 RGB and alpha.
     // channels holds the same pixels as separate alpha, red, green and blue planes (alpha 255 where the data has none).
-    public static void armz(byte[] data, out ChannelBuffer channels, out Image image)
+    public static void DecodeImage(byte[] data, out ChannelBuffer channels, out Image image)
     {
         Jpeg2000Decoder decoder = Decode(data);
         byte[] samples = decoder.Output.ToArray();
@@ -82,13 +82,13 @@ internal class ImageCodec
     }
 
     // The decoded samples as they are (the palette indices of an indexed image), one byte a sample, rows from the top.
-    public static byte[] armx(byte[] data)
+    public static byte[] ReadIndexedSamples(byte[] data)
     {
         return Decode(data).Output.ToArray();
     }
 
     // The decoded samples as they are (cyan, magenta, yellow and black of a CMYK image), one byte a sample, rows from the top.
-    public static byte[] arna(byte[] data)
+    public static byte[] ReadCmykSamples(byte[] data)
     {
         return Decode(data).Output.ToArray();
     }
