@@ -122,7 +122,7 @@ internal class ScanPatternDetector : ShapeProvider
                     continue;
                 }
 
-                Quad region = refiner.baxp(analyzer, forward, otherForward, otherBackward, backward, candidate.Owner);
+                Quad region = refiner.LocateSymbol(analyzer, forward, otherForward, otherBackward, backward, candidate.Owner);
                 if (region == null) {
                     continue;
                 }
