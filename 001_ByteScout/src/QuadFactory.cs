@@ -2,7 +2,7 @@
 // Every call returns null, which ShapeBuilder3 treats as "no symbol here" and adds no quad.
 internal class QuadFactory
 {
-    public Quad bauv(BitmapAnalyzer analyzer, FloatPoint forward, FloatPoint backward, Candidate2 owner)
+    public Quad LocateSymbol(BitmapAnalyzer analyzer, FloatPoint forward, FloatPoint backward, Candidate2 owner)
     {
         return null;
     }

@@ -131,7 +131,7 @@ else
 if(clear)
 {
 candidate.Owner.ModuleAngle=scaledModule;
-Quad quad=this.quadFactory.bauv(this.analyzer,forward,backward,candidate.Owner);
+Quad quad=this.quadFactory.LocateSymbol(this.analyzer,forward,backward,candidate.Owner);
 if(quad!=null){
 this.Quads.AddLast(quad);
 }
