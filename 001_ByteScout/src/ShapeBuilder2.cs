@@ -129,7 +129,7 @@ internal class ShapeBuilder2 : ShapeProvider
     foreach (Quad quad in quads)
     {
       float confidence;
-      string text = SymbolDecoder.DecodeSymbol(ShapeRenderer.ayfx(this.analyzer, quad), out confidence);
+      string text = SymbolDecoder.DecodeSymbol(ShapeRenderer.GetCodewords(this.analyzer, quad), out confidence);
       if (text != null)
       {
         quad.Values = new DataValue[1]

@@ -20,7 +20,7 @@ internal static class ShapeRenderer
 	/// <summary>
 	/// The codewords of the symbol whose outline is the quad (top left corner first, clockwise).
 	/// </summary>
-	public static byte[] ayfx(BitmapAnalyzer analyzer, Quad quad)
+	public static byte[] GetCodewords(BitmapAnalyzer analyzer, Quad quad)
 	{
 		ZXing.Common.BitMatrix modules = new ZXing.Common.BitMatrix(Columns, Rows);
 		Direction2 across = quad.TopRight - quad.TopLeft;
