@@ -62,7 +62,7 @@ internal class Candidate : Quad
     /// <summary>
     /// Searches the neighbouring corner marks of the given mark and builds all regions they span.
     /// </summary>
-    public static ArrayList axmg(BitmapAnalyzer analyzer, PathTracker wideScanner, PathTracker wideMatcher,
+    public static ArrayList FindRegions(BitmapAnalyzer analyzer, PathTracker wideScanner, PathTracker wideMatcher,
                                  PathTracker narrowScanner, PathTracker narrowMatcher, Corridor origin)
     {
         // The root holds the starting mark and has four children, in the order of AllDirections:

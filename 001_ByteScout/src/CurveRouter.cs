@@ -108,7 +108,7 @@ internal class CurveRouter
         this.visited.AddFirst(corridor);
         // A non-empty list means finder patterns were found, which suggests a full QR symbol. An
         // empty list falls through to the Micro QR path, which tries four rotations.
-        System.Collections.ArrayList candidates = Candidate.axmg(this.analyzer, this.trackerA, this.trackerB, this.trackerC, this.trackerD, corridor);
+        System.Collections.ArrayList candidates = Candidate.FindRegions(this.analyzer, this.trackerA, this.trackerB, this.trackerC, this.trackerD, corridor);
         SymbolGrid grid = null;
         Quad best = null;
         if ((candidates != null) && (candidates.Count > 0))
