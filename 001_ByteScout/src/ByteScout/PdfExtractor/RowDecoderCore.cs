@@ -7,7 +7,7 @@ namespace Bytescout.PdfExtractor
     /// Base of the GS1 DataBar Expanded row readers. A symbol is a run of pairs: a data character
     /// of 17 modules left of a finder of 15 modules and (but in the last pair, maybe) one right of
     /// it. The first character is the check character: 211 times (characters - 4) plus the
-    /// weighted sum of the others modulo 211. The finders name their places: aymh holds the finder
+    /// weighted sum of the others modulo 211. The finders name their places: FinderSequences holds the finder
     /// sequence for each symbol size. The data characters hold 12 bits each, and the general
     /// purpose decoding of those bits into element strings is handed on to ZXing.Net.
     /// </summary>
@@ -28,7 +28,7 @@ namespace Bytescout.PdfExtractor
         /// The finder sequence (0 for A to 5 for F) of a symbol of size characters, at
         /// (size - 3) / 2: two finders for 4 characters up to eleven for 21 and 22.
         /// </summary>
-        internal static readonly int[][] aymh = new int[][] {
+        internal static readonly int[][] FinderSequences = new int[][] {
             new int[] {0, 0},
             new int[] {0, 1, 1},
             new int[] {0, 2, 1, 3},
@@ -99,7 +99,7 @@ namespace Bytescout.PdfExtractor
             int size = chosen[0].Flag / 211 + 4;
             if (size != firstCount || size < 4 || size > 22)
                 return false;
-            int[] finders = aymh[(size - 3) / 2];
+            int[] finders = FinderSequences[(size - 3) / 2];
             int checksum = 0;
             for (int index = 1; index < firstCount; index++)
             {
@@ -120,7 +120,7 @@ namespace Bytescout.PdfExtractor
         /// characters (all but the first, the check character) give 12 bits each, high bit first,
         /// and ZXing.Net reads the element strings from them. Null when it cannot.
         /// </summary>
-        protected string aymj(ArrayList[] characters, int count, int[] indices)
+        protected string DecodeText(ArrayList[] characters, int count, int[] indices)
         {
             if (count < 2)
                 return null;

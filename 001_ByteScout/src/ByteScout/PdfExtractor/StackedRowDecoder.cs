@@ -118,7 +118,7 @@ namespace Bytescout.PdfExtractor
                         }
                         path.Restore();
                         string text;
-                        text = aymj(path.Rows2, path.Rows2.Length, indices);
+                        text = DecodeText(path.Rows2, path.Rows2.Length, indices);
                         if (text == null) {
                             return null;
                         }
@@ -176,7 +176,7 @@ namespace Bytescout.PdfExtractor
                 if (size < 4 || size > 22) {
                     return null;
                 }
-                int[] sequence = RowDecoderCore.aymh[(size - 3) / 2];
+                int[] sequence = RowDecoderCore.FinderSequences[(size - 3) / 2];
                 int i = 1;
                 while(i < finders.Count) {
                     System.Collections.ArrayList options = (System.Collections.ArrayList )finders[i];

@@ -67,7 +67,7 @@ namespace Bytescout.PdfExtractor
                 return null;
             }
             string text;
-            text = aymj(characters, characterCount, indices);
+            text = DecodeText(characters, characterCount, indices);
             if (text == null) {
                 return null;
             }
