@@ -142,16 +142,16 @@ internal class DualTrackDecoder : ReaderBase
         }
 
         // copy to local array
-        int[] akse = new int[7 * 2];
+        int[] middleWidths = new int[7 * 2];
 
         for (int n = 0; n < 7 * 2; n++)
         {
             // copy letter or symbol size
-            akse[n] = dark[7 * 2 + n];
+            middleWidths[n] = dark[7 * 2 + n];
         }
 
         // return list of all sizes
-        return EvenDecoder.FindSolutions(akse, 9 * 2, (Bucket)(2), PreferStrict);
+        return EvenDecoder.FindSolutions(middleWidths, 9 * 2, (Bucket)(2), PreferStrict);
     }
 
     // checks boundary characters
