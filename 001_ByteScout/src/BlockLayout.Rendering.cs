@@ -366,8 +366,8 @@ internal partial class BlockLayout : IDisposable
                 if (a.Scheme.DashPattern != null && a.Scheme.DashPattern.Length > 1)
                 {
                     pen.DashStyle = DashStyle.Custom;
-                    float[] apkm = a.Scheme.DashPattern;
-                    float[] array = new float[apkm.Length - 1];
+                    float[] dashPattern = a.Scheme.DashPattern;
+                    float[] array = new float[dashPattern.Length - 1];
                     float num4 = (float)a.Scheme.Weight;
                     // GDI+ measures dash lengths in multiples of the pen width, so each length is
                     // divided by the width. Widths under 0.6 use 0.511 instead, which avoids
@@ -379,9 +379,9 @@ internal partial class BlockLayout : IDisposable
                     // Example: DashPattern [3, 3, 0] with width 1 gives the pattern [3, 3] and offset 0.
                     for (int e = 0; e < array.Length; e++)
                     {
-                        array[e] = apkm[e] / num4;
+                        array[e] = dashPattern[e] / num4;
                     }
-                    pen.DashOffset = (float)(apkm[apkm.Length - 1] / num4);
+                    pen.DashOffset = (float)(dashPattern[dashPattern.Length - 1] / num4);
                     // A zero-length first dash in a two-entry pattern is replaced by the gap
                     // length, because GDI+ rejects zero entries.
                     if (array[0] == 0f && array.Length == 2)
