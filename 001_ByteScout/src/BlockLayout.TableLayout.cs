@@ -41,8 +41,8 @@ using System.Linq;
 			for (int i = 0; i < list.Count; i++)
 			{
 				CellRenderItem daz = list[i];
-				BoundingBox appq = daz.RenderingCell;
-				appq.Style = daz;
+				BoundingBox cellBox = daz.RenderingCell;
+				cellBox.Style = daz;
 				if (i % 200 == 0)
 				{
 					// Progress moves from 60 to 80 over this loop and is reported every 200 items,
@@ -53,17 +53,17 @@ using System.Linq;
 				{
 					// Vertical text is trimmed along Top/Bottom instead of Left/Right, and the
 					// horizontal trim below is skipped for it.
-					appq.Bottom += daz.Segment.GetScaledLeadingWidth();
-					appq.Top -= daz.Segment.GetScaledTrailingWidth();
+					cellBox.Bottom += daz.Segment.GetScaledLeadingWidth();
+					cellBox.Top -= daz.Segment.GetScaledTrailingWidth();
 					continue;
 				}
-				double num5 = appq.Left + daz.Segment.GetScaledLeadingWidth();
-				double num6 = appq.Right - daz.Segment.GetScaledTrailingWidth();
+				double num5 = cellBox.Left + daz.Segment.GetScaledLeadingWidth();
+				double num6 = cellBox.Right - daz.Segment.GetScaledTrailingWidth();
 				// Right is clamped to at least the new Left, so trimming wider than the box leaves
 				// zero width instead of a negative one, e.g. Left 10 + lead 8 = 18, Right 20 -
 				// trail 5 = 15 gives 18..18.
-				appq.Right = Math.Max(num5, num6);
-				appq.Left = num5;
+				cellBox.Right = Math.Max(num5, num6);
+				cellBox.Left = num5;
 			}
 			int num7 = CountSegments();
 			if (num7 == 0)
@@ -540,11 +540,11 @@ using System.Linq;
 						continue;
 					}
 				}
-				BoundingBox appq = daz.RenderingCell;
+				BoundingBox cellBox = daz.RenderingCell;
 				if (daz2 != null)
 				{
 					num6++;
-					BoundingBox appq2 = daz2.RenderingCell;
+					BoundingBox cellBox2 = daz2.RenderingCell;
 					bool flag2 = false;
 					if (Annotations2 != null && CheckObstacles)
 					{
@@ -553,23 +553,23 @@ using System.Linq;
 							// An obstacle blocks the join when it overlaps either text
 							// horizontally, lies more than one unit below a's top, and reaches b's
 							// top within one unit.
-							flag2 = (PdfUtil.RangeOverlap(item.Left, item.Right, appq.Left, appq.Right) > 0 || PdfUtil.RangeOverlap(item.Left, item.Right, appq2.Left, appq2.Right) > 0) && item.Top - appq.Top > 1.0 && (item.Top - appq2.Top < 1.0 || item.Bottom - appq2.Top < 1.0);
+							flag2 = (PdfUtil.RangeOverlap(item.Left, item.Right, cellBox.Left, cellBox.Right) > 0 || PdfUtil.RangeOverlap(item.Left, item.Right, cellBox2.Left, cellBox2.Right) > 0) && item.Top - cellBox.Top > 1.0 && (item.Top - cellBox2.Top < 1.0 || item.Bottom - cellBox2.Top < 1.0);
 							if (flag2 && CompareColors)
 							{
 								Color c2 = (Color)((object[])item.Tag)[1];
-								if (item.Top - appq.Top > 1.0 && daz.Segment.HasFillColor(c2))
+								if (item.Top - cellBox.Top > 1.0 && daz.Segment.HasFillColor(c2))
 								{
 									flag2 = false;
 								}
-								if (flag2 && (item.Top - appq2.Top < 1.0 || item.Bottom - appq2.Top < 1.0) && daz2.Segment.HasFillColor(c2))
+								if (flag2 && (item.Top - cellBox2.Top < 1.0 || item.Bottom - cellBox2.Top < 1.0) && daz2.Segment.HasFillColor(c2))
 								{
 									flag2 = false;
 								}
 							}
 							if (!flag2 && !CompareColors && item.Height > 5.0)
 							{
-								double num8 = PdfUtil.OverlapPercent(appq, item);
-								double num9 = PdfUtil.OverlapPercent(appq2, item);
+								double num8 = PdfUtil.OverlapPercent(cellBox, item);
+								double num9 = PdfUtil.OverlapPercent(cellBox2, item);
 								// For tall obstacles with no colour check, a block means covering
 								// one cell above 30 percent while covering the other below 5
 								// percent.
