@@ -7,7 +7,7 @@ internal class FirstVariantReader : UpcEanReaderBase
 
     public FirstVariantReader(IMatcher a) : base(a)
     {
-        bbff = Backend.FirstVariant;
+        backend = Backend.FirstVariant;
     }
 
     public override Token GetIterator()

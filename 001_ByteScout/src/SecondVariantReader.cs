@@ -7,7 +7,7 @@ internal class SecondVariantReader : UpcEanReaderBase
 
     public SecondVariantReader(IMatcher a) : base(a)
     {
-        bbff = Backend.SecondVariant;
+        backend = Backend.SecondVariant;
     }
 
     public override Token GetIterator()

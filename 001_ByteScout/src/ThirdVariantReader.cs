@@ -7,7 +7,7 @@ internal class ThirdVariantReader : UpcEanReaderBase
 
     public ThirdVariantReader(IMatcher a) : base(a)
     {
-        bbff = Backend.ChinaPost;
+        backend = Backend.ChinaPost;
         bbet = 2.2f;
         bbeu = 0.1f;
         bbev = 0.5f;

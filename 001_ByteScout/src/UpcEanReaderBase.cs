@@ -1,12 +1,12 @@
 /// <summary>
-/// Row reader for Interleaved 2 of 5 and the symbols built on it; bbff picks which. Each pixel row
+/// Row reader for Interleaved 2 of 5 and the symbols built on it; backend picks which. Each pixel row
 /// is handed on to ZXing.Net's ITF reader: Interleaved2of5 takes any length that reader allows,
 /// FirstVariant (ITF-14) and SecondVariant (GTIN-14) need 14 digits with a right GS1 check digit.
 /// ChinaPost has no reader here, so such a backend reads nothing.
 /// </summary>
 internal class UpcEanReaderBase : DecoderBase
 {
-    protected Backend bbff = Backend.Interleaved2of5;
+    protected Backend backend = Backend.Interleaved2of5;
 
     /// <summary>
     /// Width ratio tolerances a subclass sets for its symbol. ZXing's ITF reader applies its own
@@ -32,7 +32,7 @@ internal class UpcEanReaderBase : DecoderBase
 
     public override DecodeResult[] DecodeRow(int row, BitRow bits)
     {
-        if (bbff == Backend.ChinaPost)
+        if (backend == Backend.ChinaPost)
             return null;
         DecodeResult result = ZXingRowBridge.ReadRow(reader, row, bits, GetIterator(), Validate);
         return result == null ? null : new DecodeResult[] { result };
@@ -45,7 +45,7 @@ internal class UpcEanReaderBase : DecoderBase
     /// </summary>
     private string Validate(string text)
     {
-        if (bbff != Backend.FirstVariant && bbff != Backend.SecondVariant)
+        if (backend != Backend.FirstVariant && backend != Backend.SecondVariant)
             return text;
         if (text.Length != 14)
             return null;
