@@ -7,59 +7,59 @@ internal class EncodedSymbol
     /// <summary>
     /// Modules on a side.
     /// </summary>
-    public readonly int bazz;
+    public readonly int Size;
 
     /// <summary>
     /// Data words (the rest of the words are check words).
     /// </summary>
-    public readonly int bbaa;
+    public readonly int DataWords;
 
     /// <summary>
     /// The mode message's value; for a rune, the rune's byte.
     /// </summary>
-    public readonly int bbab;
+    public readonly int ModeValue;
 
     /// <summary>
     /// Bits in the data layers.
     /// </summary>
-    public readonly int bbac;
+    public readonly int DataBits;
 
     /// <summary>
     /// Bits in a word.
     /// </summary>
-    public readonly int bbad;
+    public readonly int WordSize;
 
-    public readonly int bbae;
+    public readonly int Layers;
 
-    public readonly Engine bbaf;
+    public readonly Engine Kind;
 
     /// <summary>
     /// Sampling blocks between the reference grid lines (one for compact symbols and runes).
     /// </summary>
-    public readonly Curve[][] bbag;
+    public readonly Curve[][] Blocks;
 
     /// <summary>
     /// The modules, [row][column].
     /// </summary>
-    public readonly bool[][] bbai;
+    public readonly bool[][] Modules;
 
     private EncodedSymbol(Engine kind, int words, int layerCount, int value) {
-        bbaa = words;
-        bbab = value;
-        bbae = layerCount;
+        DataWords = words;
+        ModeValue = value;
+        Layers = layerCount;
         int blocks;
-        bbaf = kind;
-        switch (bbaf) {
+        Kind = kind;
+        switch (Kind) {
         case Engine.Full:
-            bbad = BitMath.FullWordSizes[bbae];
-            bbac = BitMath.FullBitCounts[bbae];
-            bazz = BitMath.FullSizes[bbae];
-            blocks = BitMath.FullBlockCounts[bbae];
+            WordSize = BitMath.FullWordSizes[Layers];
+            DataBits = BitMath.FullBitCounts[Layers];
+            Size = BitMath.FullSizes[Layers];
+            blocks = BitMath.FullBlockCounts[Layers];
             break;
         case Engine.Compact:
-            bbad = BitMath.CompactWordSizes[bbae];
-            bbac = BitMath.CompactBitCounts[bbae];
-            bazz = BitMath.CompactSizes[bbae];
+            WordSize = BitMath.CompactWordSizes[Layers];
+            DataBits = BitMath.CompactBitCounts[Layers];
+            Size = BitMath.CompactSizes[Layers];
             blocks = 1;
             break;
         default:
@@ -67,14 +67,14 @@ internal class EncodedSymbol
             break;
         }
 
-        bbag = new Curve[blocks][];
+        Blocks = new Curve[blocks][];
         for (int i = 0; i < blocks; i++) {
-            bbag[i] = new Curve[blocks];
+            Blocks[i] = new Curve[blocks];
         }
 
-        bbai = new bool[bazz][];
-        for (int i = 0; i < bazz; i++) {
-            bbai[i] = new bool[bazz];
+        Modules = new bool[Size][];
+        for (int i = 0; i < Size; i++) {
+            Modules[i] = new bool[Size];
         }
     }
 
@@ -83,12 +83,12 @@ internal class EncodedSymbol
     /// multiple of 16 from the centre.
     /// </summary>
     public bool bbak(GridPoint point) {
-        if (bbaf != Engine.Full) {
+        if (Kind != Engine.Full) {
             return false;
         }
 
-        if ((point.X - bazz / 2) % 16 != 0) {
-            return (point.Y - bazz / 2) % 16 == 0;
+        if ((point.X - Size / 2) % 16 != 0) {
+            return (point.Y - Size / 2) % 16 == 0;
         }
 
         return true;

@@ -119,7 +119,7 @@ internal class SymbolBuilder : ShapeProvider
 
             System.Collections.BitArray bits = null;
             float confidence = 1f;
-            if (symbol.bbaf != Engine.Rune) {
+            if (symbol.Kind != Engine.Rune) {
                 bits = ReadBits(symbol, out confidence);
             }
 
@@ -187,21 +187,21 @@ internal class SymbolBuilder : ShapeProvider
             return null;
         }
 
-        if (symbol.bbaf == Engine.Rune) {
+        if (symbol.Kind == Engine.Rune) {
             return symbol;
         }
 
-        if (symbol.bbag.Length == 1) {
+        if (symbol.Blocks.Length == 1) {
             Curve sampler = new Curve(pattern.GetCenter(), pattern.StepVectorX, pattern.StepVectorY);
-            int size = symbol.bazz;
-            sampler.FillSamples(image, symbol.bbai, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
+            int size = symbol.Size;
+            sampler.FillSamples(image, symbol.Modules, new GridPoint(-size / 2, -size / 2), new GridPoint(0, 0), size, size);
             pattern.TopLeft = sampler.PointAt(-(float)size / 2f, size / 2f);
             pattern.TopRight = sampler.PointAt(size / 2f, size / 2f);
             pattern.BottomRight = sampler.PointAt(-(float)size / 2f, -(float)size / 2f);
             pattern.BottomLeft = sampler.PointAt(size / 2f, -(float)size / 2f);
         }
         else {
-            int size = symbol.bazz;
+            int size = symbol.Size;
             int half = (size - 1) / 2;
             Direction2 stepX = pattern.StepVectorX;
             Direction2 stepY = pattern.StepVectorY;
@@ -257,7 +257,7 @@ internal class SymbolBuilder : ShapeProvider
                     int rows = offsets[row] - offsets[row - 1];
                     Curve patch = new Curve(columns, rows, centers[row - 1][column - 1], centers[row][column - 1],
                         centers[row - 1][column], centers[row][column], false);
-                    patch.FillSamplesCentered(image, symbol.bbai, new GridPoint(0, 0), new GridPoint(offsets[column - 1], offsets[row - 1]), columns + 1,
+                    patch.FillSamplesCentered(image, symbol.Modules, new GridPoint(0, 0), new GridPoint(offsets[column - 1], offsets[row - 1]), columns + 1,
                         rows + 1);
                 }
             }
@@ -300,27 +300,27 @@ internal class SymbolBuilder : ShapeProvider
 
     private System.Collections.BitArray ReadBits(EncodedSymbol symbol, out float confidence) {
         confidence = 1;
-        if (symbol.bbaf == Engine.Rune) {
+        if (symbol.Kind == Engine.Rune) {
             return null;
         }
 
-        System.Collections.BitArray bits = new System.Collections.BitArray(symbol.bbac);
+        System.Collections.BitArray bits = new System.Collections.BitArray(symbol.DataBits);
         int index = 0;
         GridPoint position = new GridPoint(0, 0);
         Offset step = new Offset(1, 0);
         Offset advance = new Offset(0, 1);
-        int baseLength = symbol.bbaf == Engine.Full ? 12 : 9;
-        for (int layer = symbol.bbae; layer > 0; layer--) {
+        int baseLength = symbol.Kind == Engine.Full ? 12 : 9;
+        for (int layer = symbol.Layers; layer > 0; layer--) {
             for (int side = 0; side < 4; side++) {
                 for (int i = 0; i < layer * 4 + baseLength; i++) {
                     if (index < bits.Count) {
-                        bits[index++] = symbol.bbai[position.Y][position.X];
+                        bits[index++] = symbol.Modules[position.Y][position.X];
                         GridPoint pair = position + step;
                         if (symbol.bbak(pair)) {
                             pair += step;
                         }
 
-                        bits[index++] = symbol.bbai[pair.Y][pair.X];
+                        bits[index++] = symbol.Modules[pair.Y][pair.X];
                         position += advance;
                         if (symbol.bbak(position)) {
                             position += advance;
@@ -345,24 +345,24 @@ internal class SymbolBuilder : ShapeProvider
             }
         }
 
-        int[] codewords = BitMath.bbbp(bits, symbol.bbad, symbol.bbac % symbol.bbad);
+        int[] codewords = BitMath.bbbp(bits, symbol.WordSize, symbol.DataBits % symbol.WordSize);
         BchDecoder decoder =
-            new BchDecoder(codewords, codewords.Length - symbol.bbaa, symbol.bbad, BitMath.bbbe[symbol.bbad], 1);
+            new BchDecoder(codewords, codewords.Length - symbol.DataWords, symbol.WordSize, BitMath.bbbe[symbol.WordSize], 1);
         decoder.DecodeWithConfidence(out confidence);
         if (!decoder.Succeeded) {
             return null;
         }
 
-        int[] data = new int[symbol.bbaa];
-        System.Array.Copy(decoder.CorrectedWord, data, symbol.bbaa);
-        bits = BitMath.bbbq(data, symbol.bbad);
+        int[] data = new int[symbol.DataWords];
+        System.Array.Copy(decoder.CorrectedWord, data, symbol.DataWords);
+        bits = BitMath.bbbq(data, symbol.WordSize);
         return bits;
     }
 
     private DataValue[] DecodeData(EncodedSymbol symbol, System.Collections.BitArray bits) {
-        Engine mode = symbol.bbaf;
+        Engine mode = symbol.Kind;
         if (mode == Engine.Rune) {
-            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.bbab}, TextEncoding)};
+            return new DataValue[] {new EncodedTextValue(new byte[] {(byte)symbol.ModeValue}, TextEncoding)};
         }
 
         if (bits == null) {
