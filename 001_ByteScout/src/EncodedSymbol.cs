@@ -82,7 +82,7 @@ internal class EncodedSymbol
     /// Whether the module lies on a reference grid line: in full symbols, every row and column a
     /// multiple of 16 from the centre.
     /// </summary>
-    public bool bbak(GridPoint point) {
+    public bool IsOnReferenceGrid(GridPoint point) {
         if (Kind != Engine.Full) {
             return false;
         }
@@ -98,7 +98,7 @@ internal class EncodedSymbol
     /// Reads a full symbol's mode message from the ring two modules outside the 11 x 11 core
     /// (samples is 15 x 15) and turns the pattern to the symbol's orientation.
     /// </summary>
-    public static EncodedSymbol bban(bool[][] samples, ModulePattern pattern) {
+    public static EncodedSymbol ReadFull(bool[][] samples, ModulePattern pattern) {
         FormatBitDecoder corners = FindOrientation(samples, 15);
         if (!corners.IsAligned) {
             return null;
@@ -126,7 +126,7 @@ internal class EncodedSymbol
     /// (samples is 11 x 11). A message that fails its check but passes with every word XORed with
     /// 10 is a rune, whose byte the first two words give.
     /// </summary>
-    public static EncodedSymbol bbao(bool[][] samples, ModulePattern pattern) {
+    public static EncodedSymbol ReadCompact(bool[][] samples, ModulePattern pattern) {
         FormatBitDecoder corners = FindOrientation(samples, 11);
         if (!corners.IsAligned) {
             return null;

@@ -162,7 +162,7 @@ internal class SymbolBuilder : ShapeProvider
 
         EncodedSymbol symbol = null;
         if (darkCount > 3) {
-            symbol = EncodedSymbol.bbao(samples, pattern);
+            symbol = EncodedSymbol.ReadCompact(samples, pattern);
         }
 
         if (symbol == null) {
@@ -179,7 +179,7 @@ internal class SymbolBuilder : ShapeProvider
             if (pattern != null) {
                 grid = new Curve(11, 11, pattern.BottomRight, pattern.TopLeft, pattern.BottomLeft, pattern.TopRight, true);
                 grid.FillSamplesCentered(image, samples, new GridPoint(-2, -2), new GridPoint(0, 0), 15, 15);
-                symbol = EncodedSymbol.bban(samples, pattern);
+                symbol = EncodedSymbol.ReadFull(samples, pattern);
             }
         }
 
@@ -316,20 +316,20 @@ internal class SymbolBuilder : ShapeProvider
                     if (index < bits.Count) {
                         bits[index++] = symbol.Modules[position.Y][position.X];
                         GridPoint pair = position + step;
-                        if (symbol.bbak(pair)) {
+                        if (symbol.IsOnReferenceGrid(pair)) {
                             pair += step;
                         }
 
                         bits[index++] = symbol.Modules[pair.Y][pair.X];
                         position += advance;
-                        if (symbol.bbak(position)) {
+                        if (symbol.IsOnReferenceGrid(position)) {
                             position += advance;
                         }
                     }
                 }
 
                 position += advance;
-                if (symbol.bbak(position)) {
+                if (symbol.IsOnReferenceGrid(position)) {
                     position += advance;
                 }
 
@@ -339,7 +339,7 @@ internal class SymbolBuilder : ShapeProvider
 
             for (int i = 0; i < 2; i++) {
                 position += new Offset(1, 1);
-                if (symbol.bbak(position)) {
+                if (symbol.IsOnReferenceGrid(position)) {
                     i--;
                 }
             }
