@@ -58,20 +58,20 @@ internal static class BitMath
     /// Field polynomials by word size: x^4 + x + 1 for the mode message, then those of the 6, 8,
     /// 10 and 12 bit data words.
     /// </summary>
-    public static readonly int[] bbbe = new int[] {0, 0, 0, 0, 0x13, 0, 0x43, 0, 0x12D, 0, 0x409, 0, 0x1069};
+    public static readonly int[] FieldPolynomials = new int[] {0, 0, 0, 0, 0x13, 0, 0x43, 0, 0x12D, 0, 0x409, 0, 0x1069};
 
     /// <summary>
     /// Turns a step a quarter turn: (x, y) becomes (y, -x), so right becomes up and down becomes
     /// right on the sample grid.
     /// </summary>
-    public static Offset bbbn(Offset offset) {
+    public static Offset RotateStep(Offset offset) {
         return new Offset(offset.Y, -offset.X);
     }
 
     /// <summary>
     /// Turns a step a quarter turn the other way: (x, y) becomes (-y, x).
     /// </summary>
-    public static Offset bbbo(Offset offset) {
+    public static Offset RotateStepBack(Offset offset) {
         return new Offset(-offset.Y, offset.X);
     }
 
@@ -79,7 +79,7 @@ internal static class BitMath
     /// Cuts the bits into words of wordSize bits, most significant first, starting at bit skip
     /// (the bits before it fill out the layers and carry no word).
     /// </summary>
-    public static int[] bbbp(System.Collections.BitArray bits, int wordSize, int skip) {
+    public static int[] ToWords(System.Collections.BitArray bits, int wordSize, int skip) {
         int[] words = new int[bits.Length / wordSize];
         int position = skip;
         for (int i = 0; i < words.Length; i++) {
@@ -102,7 +102,7 @@ internal static class BitMath
     /// of wordSize - 1 zeros followed by a one (or ones followed by a zero) holds only the
     /// wordSize - 1 equal bits.
     /// </summary>
-    public static System.Collections.BitArray bbbq(int[] words, int wordSize) {
+    public static System.Collections.BitArray ToDataBits(int[] words, int wordSize) {
         int mask = (1 << wordSize) - 1;
         int stuffed = 0;
         foreach (int word in words) {

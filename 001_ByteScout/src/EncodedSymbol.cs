@@ -106,7 +106,7 @@ internal class EncodedSymbol
 
         corners.ResetFlags(pattern);
         int[] words = ReadModeWords(corners, samples, 11, true);
-        BchDecoder decoder = new BchDecoder(words, 6, 4, BitMath.bbbe[4], 1);
+        BchDecoder decoder = new BchDecoder(words, 6, 4, BitMath.FieldPolynomials[4], 1);
         float confidence;
         decoder.DecodeWithConfidence(out confidence);
         if (!decoder.Succeeded) {
@@ -134,7 +134,7 @@ internal class EncodedSymbol
 
         int[] words = ReadModeWords(corners, samples, 7, false);
         corners.ResetFlags(pattern);
-        BchDecoder decoder = new BchDecoder(words, 5, 4, BitMath.bbbe[4], 1);
+        BchDecoder decoder = new BchDecoder(words, 5, 4, BitMath.FieldPolynomials[4], 1);
         float confidence;
         decoder.DecodeWithConfidence(out confidence);
         if (!decoder.Succeeded) {
@@ -142,7 +142,7 @@ internal class EncodedSymbol
                 words[i] ^= 10;
             }
 
-            decoder = new BchDecoder(words, 5, 4, BitMath.bbbe[4], 1);
+            decoder = new BchDecoder(words, 5, 4, BitMath.FieldPolynomials[4], 1);
             decoder.DecodeWithConfidence(out confidence);
             if (!decoder.Succeeded) {
                 return null;

@@ -82,7 +82,7 @@ internal class FormatBitDecoder
     }
 
     public Offset ApplyRotation(Offset offset) {
-        return this.order != BitOrder.MostSignificantFirst ? BitMath.bbbn(offset) : BitMath.bbbo(offset);
+        return this.order != BitOrder.MostSignificantFirst ? BitMath.RotateStep(offset) : BitMath.RotateStepBack(offset);
     }
 
     private int CountFilled() {

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// The field GF(2^m) that ReedSolomonDecoder2 corrects codewords over, built from a primitive
-/// polynomial (see BitMath.bbbe). Polynomials are coefficient arrays with the highest power first.
+/// polynomial (see BitMath.FieldPolynomials). Polynomials are coefficient arrays with the highest power first.
 /// </summary>
 internal class GaloisField
 {

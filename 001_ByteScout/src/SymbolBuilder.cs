@@ -333,8 +333,8 @@ internal class SymbolBuilder : ShapeProvider
                     position += advance;
                 }
 
-                step = BitMath.bbbn(step);
-                advance = BitMath.bbbn(advance);
+                step = BitMath.RotateStep(step);
+                advance = BitMath.RotateStep(advance);
             }
 
             for (int i = 0; i < 2; i++) {
@@ -345,9 +345,9 @@ internal class SymbolBuilder : ShapeProvider
             }
         }
 
-        int[] codewords = BitMath.bbbp(bits, symbol.WordSize, symbol.DataBits % symbol.WordSize);
+        int[] codewords = BitMath.ToWords(bits, symbol.WordSize, symbol.DataBits % symbol.WordSize);
         BchDecoder decoder =
-            new BchDecoder(codewords, codewords.Length - symbol.DataWords, symbol.WordSize, BitMath.bbbe[symbol.WordSize], 1);
+            new BchDecoder(codewords, codewords.Length - symbol.DataWords, symbol.WordSize, BitMath.FieldPolynomials[symbol.WordSize], 1);
         decoder.DecodeWithConfidence(out confidence);
         if (!decoder.Succeeded) {
             return null;
@@ -355,7 +355,7 @@ internal class SymbolBuilder : ShapeProvider
 
         int[] data = new int[symbol.DataWords];
         System.Array.Copy(decoder.CorrectedWord, data, symbol.DataWords);
-        bits = BitMath.bbbq(data, symbol.WordSize);
+        bits = BitMath.ToDataBits(data, symbol.WordSize);
         return bits;
     }
 
