@@ -19,7 +19,7 @@ internal static class SegmentBuilder2
 
     private const int DigitMode = 4;
 
-    public static DataValue[] bbat(BitArray bits, Encoding encoding) {
+    public static DataValue[] Decode(BitArray bits, Encoding encoding) {
         ArrayList values = new ArrayList();
         StringBuilder text = new StringBuilder();
         int shiftedFrom = -1;

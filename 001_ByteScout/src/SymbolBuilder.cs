@@ -369,7 +369,7 @@ internal class SymbolBuilder : ShapeProvider
             return null;
         }
 
-        return SegmentBuilder2.bbat(bits, TextEncoding);
+        return SegmentBuilder2.Decode(bits, TextEncoding);
     }
 
     protected int RowStep = 1;
