@@ -606,19 +606,19 @@ internal class PngReader : PdfStream2 {
         {
             for (int i = 0; i < bytesPerPixel; i++)
             {
-                byte pacha = 0;
-                byte baba = 0;
-                byte papa = 0;
-                byte mama = 0;
+                byte left = 0;
+                byte above = 0;
+                byte aboveLeft = 0;
+                byte filtered = 0;
                 if (pixel != 0)
                 {
                     data.Position -= bytesPerPixel;
-                    pacha = (byte)data.ReadByte();
+                    left = (byte)data.ReadByte();
                     data.Position += bytesPerPixel - 1;
                     if (row != 1)
                     {
                         data.Position -= bytesPerPixel + rowLength + 1;
-                        papa = (byte)data.ReadByte();
+                        aboveLeft = (byte)data.ReadByte();
                         data.Position += bytesPerPixel + rowLength;
                     }
                 }
@@ -626,25 +626,25 @@ internal class PngReader : PdfStream2 {
                 if (row != 1)
                 {
                     data.Position -= rowLength + 1;
-                    baba = (byte)data.ReadByte();
+                    above = (byte)data.ReadByte();
                     data.Position += rowLength;
                 }
 
-                mama = (byte)data.ReadByte();
+                filtered = (byte)data.ReadByte();
                 data.Position -= 1L;
                 switch (filterType)
                 {
                     case 1:
-                        data.WriteByte(SubFilter(mama, pacha));
+                        data.WriteByte(SubFilter(filtered, left));
                         break;
                     case 2:
-                        data.WriteByte(UpFilter(mama, baba));
+                        data.WriteByte(UpFilter(filtered, above));
                         break;
                     case 3:
-                        data.WriteByte(AverageFilter(mama, pacha, baba));
+                        data.WriteByte(AverageFilter(filtered, left, above));
                         break;
                     case 4:
-                        data.WriteByte(PaethFilter(mama, pacha, baba, papa));
+                        data.WriteByte(PaethFilter(filtered, left, above, aboveLeft));
                         break;
                 }
             }
@@ -653,42 +653,42 @@ internal class PngReader : PdfStream2 {
         data.Position = position;
     }
 
-    private byte SubFilter(byte mama, byte pacha)
+    private byte SubFilter(byte filtered, byte left)
     {
-        return (byte)(mama + pacha);
+        return (byte)(filtered + left);
     }
 
-    private byte UpFilter(byte mama, byte baba)
+    private byte UpFilter(byte filtered, byte above)
     {
-        return (byte)(mama + baba);
+        return (byte)(filtered + above);
     }
 
-    private byte AverageFilter(byte mama, byte pacha, byte baba)
+    private byte AverageFilter(byte filtered, byte left, byte above)
     {
-        return (byte)(mama + (pacha + baba) / 2);
+        return (byte)(filtered + (left + above) / 2);
     }
 
-    private byte PaethFilter(byte mama, byte pacha, byte baba, byte papa)
+    private byte PaethFilter(byte filtered, byte left, byte above, byte aboveLeft)
     {
-        return (byte)(mama + PaethPredictor(pacha, baba, papa));
+        return (byte)(filtered + PaethPredictor(left, above, aboveLeft));
     }
 
-    private byte PaethPredictor(byte pacha, byte baba, byte papa)
+    private byte PaethPredictor(byte left, byte above, byte aboveLeft)
     {
-        int num = pacha + baba - papa;
-        int num2 = Math.Abs(num - pacha);
-        int num3 = Math.Abs(num - baba);
-        int num4 = Math.Abs(num - papa);
+        int num = left + above - aboveLeft;
+        int num2 = Math.Abs(num - left);
+        int num3 = Math.Abs(num - above);
+        int num4 = Math.Abs(num - aboveLeft);
         if (num2 <= num3 && num2 <= num4)
         {
-            return pacha;
+            return left;
         }
 
         if (num3 <= num4)
         {
-            return baba;
+            return above;
         }
 
-        return papa;
+        return aboveLeft;
     }
 }
