@@ -50,7 +50,7 @@ internal class DiffusionSampler : ThresholdSampler
     /// </summary>
     private void FairBinarization()
     {
-        var dwws = new LinkedList<PixelChange>();
+        var changes = new LinkedList<PixelChange>();
         var dString = new byte[5];
         for (int i = 1; i < Source.Height - 1; i++)
         {
@@ -70,12 +70,12 @@ internal class DiffusionSampler : ThresholdSampler
                 // 200, 30, 40, 50 the median is 40.
                 Array.Sort(d);
                 var med = d[2];
-                if (med != g[k]) { dwws.AddLast(new PixelChange() { X = k, Y = i, Value = med }); };
+                if (med != g[k]) { changes.AddLast(new PixelChange() { X = k, Y = i, Value = med }); };
             }
         }
         // Changes are written back only after the scan, so every median reads unfiltered
         // neighbours rather than values already replaced.
-        foreach (var bf in dwws)
+        foreach (var bf in changes)
         {
             Source.GetRow(bf.Y)[bf.X] = bf.Value;
         }
@@ -86,7 +86,7 @@ internal class DiffusionSampler : ThresholdSampler
     /// </summary>
     private void FairBinarization2()
     {
-        var dwws = new LinkedList<PixelChange>();
+        var changes = new LinkedList<PixelChange>();
         var dString = new byte[9];
         for (int i = 1; i < Source.Height - 1; i++)
         {
@@ -111,10 +111,10 @@ internal class DiffusionSampler : ThresholdSampler
 
                 Array.Sort(d);
                 var med = d[4];
-                if (med != g[k]) { dwws.AddLast(new PixelChange() { X = k, Y = i, Value = med }); };
+                if (med != g[k]) { changes.AddLast(new PixelChange() { X = k, Y = i, Value = med }); };
             }
         }
-        foreach (var bf in dwws)
+        foreach (var bf in changes)
         {
             Source.GetRow(bf.Y)[bf.X] = bf.Value;
         }
