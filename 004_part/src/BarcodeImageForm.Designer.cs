@@ -1202,7 +1202,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// 
 			this.nextPageButton.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
 			this.nextPageButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-			this.nextPageButton.Image = global::BarCodeReader.Properties.Resources.bhvn;
+			this.nextPageButton.Image = global::BarCodeReader.Properties.Resources.NextPageIcon;
 			this.nextPageButton.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.nextPageButton.Name = "MainToolNormalDecode";
 			this.nextPageButton.Size = new System.Drawing.Size (34, 28);

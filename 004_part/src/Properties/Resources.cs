@@ -26,7 +26,7 @@ namespace BarCodeReader.Properties
 
 		internal static Bitmap bhvm { get { return ToolImage(); } }
 
-		internal static Bitmap bhvn { get { return ToolImage(); } }
+		internal static Bitmap NextPageIcon { get { return ToolImage(); } }
 
 		internal static Bitmap bhwh { get { return ToolImage(); } }
 
