@@ -1214,7 +1214,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// 
 			this.prevPageButton.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
 			this.prevPageButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-			this.prevPageButton.Image = global::BarCodeReader.Properties.Resources.bhvl;
+			this.prevPageButton.Image = global::BarCodeReader.Properties.Resources.PreviousPageIcon;
 			this.prevPageButton.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.prevPageButton.Name = "MainToolBenchmarkDecode";
 			this.prevPageButton.Size = new System.Drawing.Size (34, 28);

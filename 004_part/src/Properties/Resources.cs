@@ -22,7 +22,7 @@ namespace BarCodeReader.Properties
 			return new Bitmap(PictureWidth, PictureHeight);
 		}
 
-		internal static Bitmap bhvl { get { return ToolImage(); } }
+		internal static Bitmap PreviousPageIcon { get { return ToolImage(); } }
 
 		internal static Bitmap bhvm { get { return ToolImage(); } }
 
