@@ -942,7 +942,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// 
 			// MainToolSelectedArea
 			// 
-			this.openButton.Image = global::BarCodeReader.Properties.Resources.bhwt;
+			this.openButton.Image = global::BarCodeReader.Properties.Resources.OpenIcon;
 			this.openButton.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.openButton.Name = "MainToolSelectedArea";
 			this.openButton.Size = new System.Drawing.Size (155, 29);

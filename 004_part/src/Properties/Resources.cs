@@ -41,7 +41,7 @@ namespace BarCodeReader.Properties
 
 		internal static Bitmap bhwr { get { return ToolImage(); } }
 
-		internal static Bitmap bhwt { get { return ToolImage(); } }
+		internal static Bitmap OpenIcon { get { return ToolImage(); } }
 
 		internal static Bitmap bhwx { get { return ToolImage(); } }
 
