@@ -957,7 +957,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// 
 			// MainToolDockToolSourceList
 			// 
-			this.pasteButton.Image = global::BarCodeReader.Properties.Resources.bhwx;
+			this.pasteButton.Image = global::BarCodeReader.Properties.Resources.DocumentationFileIcon;
 			this.pasteButton.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.pasteButton.Name = "MainToolDockToolSourceList";
 			this.pasteButton.Size = new System.Drawing.Size (248, 29);

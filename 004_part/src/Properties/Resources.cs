@@ -43,7 +43,7 @@ namespace BarCodeReader.Properties
 
 		internal static Bitmap OpenIcon { get { return ToolImage(); } }
 
-		internal static Bitmap bhwx { get { return ToolImage(); } }
+		internal static Bitmap DocumentationFileIcon { get { return ToolImage(); } }
 
 		internal static Bitmap Vertical_From_Bottom_To_Top { get { return Picture(); } }
 
