@@ -225,7 +225,7 @@ internal class BarcodeResultForm : Form
         // btnDocs
         // 
         btnDocs.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        btnDocs.Image = BarCodeReader.Properties.Resources.bhwq;
+        btnDocs.Image = BarCodeReader.Properties.Resources.DocsIcon;
         btnDocs.Location = new Point(1288, 137);
         btnDocs.Margin = new Padding(8, 9, 8, 9);
         btnDocs.Name = StringLookup.Get("", 61556);

@@ -37,7 +37,7 @@ namespace BarCodeReader.Properties
 
 		internal static Bitmap bhwm { get { return ToolImage(); } }
 
-		internal static Bitmap bhwq { get { return ToolImage(); } }
+		internal static Bitmap DocsIcon { get { return ToolImage(); } }
 
 		internal static Bitmap bhwr { get { return ToolImage(); } }
 
