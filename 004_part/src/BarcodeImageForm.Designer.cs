@@ -973,7 +973,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// MainToolInfomationDotNetLibVer
 			// 
 			this.saveButton.Font = new System.Drawing.Font ("Tahoma", 9F, System.Drawing.FontStyle.Bold);
-			this.saveButton.Image = global::BarCodeReader.Properties.Resources.bhwm;
+			this.saveButton.Image = global::BarCodeReader.Properties.Resources.SettingsIcon;
 			this.saveButton.ImageTransparentColor = System.Drawing.Color.Magenta;
 			this.saveButton.Name = "MainToolInfomationDotNetLibVer";
 			this.saveButton.Size = new System.Drawing.Size (193, 29);

@@ -323,7 +323,7 @@ internal class BarcodeResultForm : Form
         tsddbOptions.Alignment = ToolStripItemAlignment.Right;
         tsddbOptions.DisplayStyle = ToolStripItemDisplayStyle.Image;
         tsddbOptions.DropDownItems.AddRange(new ToolStripItem[] { tsbSimplified, tsbIndented, tsbSingleQuotes });
-        tsddbOptions.Image = BarCodeReader.Properties.Resources.bhwm;
+        tsddbOptions.Image = BarCodeReader.Properties.Resources.SettingsIcon;
         tsddbOptions.ImageTransparentColor = Color.Magenta;
         tsddbOptions.Name = StringLookup.Get("", 60293);
         tsddbOptions.Size = new Size(55, 28);

@@ -35,7 +35,7 @@ namespace BarCodeReader.Properties
 		/// </summary>
 		internal static Bitmap bhwk { get { return new Bitmap(16, 16); } }
 
-		internal static Bitmap bhwm { get { return ToolImage(); } }
+		internal static Bitmap SettingsIcon { get { return ToolImage(); } }
 
 		internal static Bitmap DocsIcon { get { return ToolImage(); } }
 
