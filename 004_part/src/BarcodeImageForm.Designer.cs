@@ -1357,7 +1357,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// panel6
 			// 
 			this.ImagePanel.AutoScroll = true;
-			this.ImagePanel.BackgroundImage = global::BarCodeReader.Properties.Resources.bhwk;
+			this.ImagePanel.BackgroundImage = global::BarCodeReader.Properties.Resources.BackgroundTile;
 			this.ImagePanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.ImagePanel.Controls.Add (this.pictureBox);
 			this.ImagePanel.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -1371,7 +1371,7 @@ internal sealed partial class BarcodeImageForm : System.Windows.Forms.Form {
 			// UserSamplingPictureBox
 			// 
 			this.pictureBox.BackColor = System.Drawing.SystemColors.ControlDark;
-			this.pictureBox.BackgroundImage = global::BarCodeReader.Properties.Resources.bhwk;
+			this.pictureBox.BackgroundImage = global::BarCodeReader.Properties.Resources.BackgroundTile;
 			this.pictureBox.Location = new System.Drawing.Point (0, 0);
 			this.pictureBox.Margin = new System.Windows.Forms.Padding (4, 5, 4, 5);
 			this.pictureBox.Name = "UserSamplingPictureBox";

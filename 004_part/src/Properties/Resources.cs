@@ -33,7 +33,7 @@ namespace BarCodeReader.Properties
 		/// <summary>
 		/// Tiled behind the image panel and the picture box.
 		/// </summary>
-		internal static Bitmap bhwk { get { return new Bitmap(16, 16); } }
+		internal static Bitmap BackgroundTile { get { return new Bitmap(16, 16); } }
 
 		internal static Bitmap SettingsIcon { get { return ToolImage(); } }
 
