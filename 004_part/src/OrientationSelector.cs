@@ -558,7 +558,7 @@ internal sealed class OrientationSelector : UserControl
         labelDescription.TabIndex = 36;
         labelDescription.Text = "Please select desired directions of barcode recognition:";
         okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        okButton.Image = Resources.bhvm;
+        okButton.Image = Resources.OkIcon;
         okButton.Location = new Point(722, 480);
         okButton.Margin = new Padding(4, 5, 4, 5);
         okButton.Name = "OKButton";

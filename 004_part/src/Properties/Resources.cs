@@ -24,7 +24,7 @@ namespace BarCodeReader.Properties
 
 		internal static Bitmap PreviousPageIcon { get { return ToolImage(); } }
 
-		internal static Bitmap bhvm { get { return ToolImage(); } }
+		internal static Bitmap OkIcon { get { return ToolImage(); } }
 
 		internal static Bitmap NextPageIcon { get { return ToolImage(); } }
 
