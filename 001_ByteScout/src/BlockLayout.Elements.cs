@@ -128,7 +128,7 @@ internal partial class BlockLayout : IDisposable
 
 	/// <summary>
 	/// Reduces rich text to plain text. Tags are dropped, and each closing paragraph tag adds a
-	/// line break unless aosh reports the text already ends in one.
+	/// line break unless EndsWithNewLine reports the text already ends in one.
 	/// </summary>
 	private string StripRichText(string richText)
 	{
@@ -678,7 +678,7 @@ internal partial class BlockLayout : IDisposable
 				FieldKind == ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts;
 			currentItems = reader.ParseContent(ref PageDictionary, ref Document, true, !(textOnly), new PageContentReader.FormXObjectHandler(HandleFormXObject), interpreter);
 
-			// In these modes, non-text segments that are neither floating nor flagged aprr are
+			// In these modes, non-text segments that are neither floating nor flagged IsImage are
 			// dropped. The loop runs backwards so RemoveAt does not shift indices still to be
 			// visited.
 			if (FieldKind == ErrorCode2.Forced || FieldKind == ErrorCode2.TextFromImagesAndVectorsAndFonts || FieldKind == ErrorCode2.TextFromVectorsOnly || FieldKind == ErrorCode2.TextFromRepairedFontsOnly || FieldKind == ErrorCode2.TextFromImagesAndFonts || FieldKind == ErrorCode2.TextFromImagesAndRepairedFonts)
@@ -694,7 +694,7 @@ internal partial class BlockLayout : IDisposable
 			}
 
 			// Code page 28591 skips re-decoding. Any other code page rebuilds the text of plain
-			// segments from their raw bytes in apsn, and control segments are remapped through
+			// segments from their raw bytes in Codes, and control segments are remapped through
 			// their ISO-8859-1 (28591) bytes first.
 			if (CodePage != 28591)
 			{
@@ -793,7 +793,7 @@ internal partial class BlockLayout : IDisposable
 			if (pendingItems != null && pendingItems.Count > 0)
 			{
 				// Recognized items are numbered to continue after the parsed elements. With 40
-				// parsed segments, the first recognized item gets aprx 40.
+				// parsed segments, the first recognized item gets Order 40.
 				int nextIndex = currentItems.Count;
 				for (int i = 0; i < pendingItems.Count; i++)
 				{

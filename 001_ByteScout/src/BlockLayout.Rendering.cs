@@ -139,7 +139,7 @@ internal partial class BlockLayout : IDisposable
                         try
                         {
                             // When a second clip region exists, the path is first filled with
-                            // apxg. The shading is then painted only where apxi intersects. The
+                            // GradientBrush. The shading is then painted only where ShadingPath intersects. The
                             // previous clip is restored afterwards so later items are not clipped.
                             b.FillPath(a.ShadingFactory.GradientBrush, shadingPath);
                             System.Drawing.Region clip = b.Clip;
@@ -731,7 +731,7 @@ internal partial class BlockLayout : IDisposable
                                 {
                                     cxm2.Width = 0.10000000149011612;
                                 }
-                                // Tag layout is [aprx, fill colour, segment, false]. The merge
+                                // Tag layout is [Order, fill colour, segment, false]. The merge
                                 // passes below read indexes 1 and 2.
                                 cxm2.Tag = new object[]
                                 {

@@ -1022,7 +1022,7 @@ internal partial class BlockLayout : IDisposable
         var stringBuilder = new StringBuilder();
         foreach (TextSegment segment in list)
         {
-            // Any segment that is text, floating, or flagged by aprr is counted as an item and
+            // Any segment that is text, floating, or flagged by IsImage is counted as an item and
             // adds no text.
             if (segment.IsImage || segment.IsText || segment.IsFloating)
             {

@@ -281,8 +281,8 @@ internal class ClipTrack : TrackItem
             {
                 num += (double)this.worksheet.Columns[i].widthRaw;
             }
-            // Sums the bdfx values of the columns before the index, adds Truncate(128 / bexf),
-            // divides by 256, then multiplies by bexf and bexd. For example, with bexf = 7 the
+            // Sums the widthRaw values of the columns before the index, adds Truncate(128 / MaxDigitWidth),
+            // divides by 256, then multiplies by MaxDigitWidth and HorizontalScale. For example, with MaxDigitWidth = 7 the
             // added term is Truncate(18.28) = 18.
             this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.MaxDigitWidth)) / 256.0) * (double)this.worksheet.Workbook.MaxDigitWidth * (double)this.worksheet.Workbook.HorizontalScale;
         }
@@ -292,7 +292,7 @@ internal class ClipTrack : TrackItem
         get
         {
             int num = this.endIndex;
-            // Same lookup as StartIndex, but it accumulates row bect values instead of column
+            // Same lookup as StartIndex, but it accumulates row height values instead of column
             // widths.
             if (num == -1)
             {
@@ -311,7 +311,7 @@ internal class ClipTrack : TrackItem
         {
             this.endIndex = value;
             // In proportional mode the ticks field stores the row index itself. Otherwise it holds
-            // the summed bect of the rows before it.
+            // the summed height of the rows before it.
             if (this.Proportional)
             {
                 this.EndTicks = (double)value;
@@ -332,7 +332,7 @@ internal class ClipTrack : TrackItem
             {
                 uint num = 0u;
                 int i;
-                // In proportional mode StartTicks is a column index, so this adds the chzw values
+                // In proportional mode StartTicks is a column index, so this adds the WidthInPixels values
                 // of the columns before it. The arithmetic is uint, and the division by 20
                 // truncates. For example, 130 / 20 gives 6.
                 for (i = 0; i < this.StartTicks; i++)
@@ -351,8 +351,8 @@ internal class ClipTrack : TrackItem
                 this.StartTicks = 0.0;
                 while (num > 0.0)
                 {
-                    // Stops on the column whose chzw covers what remains, so StartTicks ends on
-                    // the column that contains the position. A zero chzw gives an infinite
+                    // Stops on the column whose WidthInPixels covers what remains, so StartTicks ends on
+                    // the column that contains the position. A zero WidthInPixels gives an infinite
                     // quotient, so that column is passed over.
                     if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels) <= 1.0)
                     {

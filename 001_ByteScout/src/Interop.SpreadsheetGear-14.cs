@@ -233,7 +233,7 @@ internal class RowCollection : RowCollectionBase
             }
         }
 
-        // Iterates backwards because bmls(d) removes an entry and would skip the next one in a
+        // Iterates backwards because RemoveAt(d) removes an entry and would skip the next one in a
         // forward loop.
         for (int d = worksheet.Shapes.Count - 1; d >= 0; d--)
         {

@@ -186,7 +186,7 @@ internal class PatternColorSpace
 					matrix[2, 1] = values[5];
 				}
 			}
-			// The cached matrix is returned through aplz, and callers use that result rather than
+			// The cached matrix is returned through Matrix, and callers use that result rather than
 			// the field itself.
 			return matrix.Clone();
 		}

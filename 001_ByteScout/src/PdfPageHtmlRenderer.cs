@@ -110,7 +110,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
             if ((invertY && angle != 0) || (angle == 0 && invertX))
                 newBitmap.RotateFlip(System.Drawing.RotateFlipType.RotateNoneFlipX);
 
-            // Works on a copy because arpx takes the bitmap by ref and may replace it. The result
+            // Works on a copy because ApplyImageMask takes the bitmap by ref and may replace it. The result
             // is drawn onto a white canvas of the target size, so transparent areas come out
             // white.
             System.Drawing.Bitmap sibe = new System.Drawing.Bitmap(newBitmap);

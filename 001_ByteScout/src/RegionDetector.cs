@@ -129,7 +129,7 @@ internal abstract class RegionDetector : ShapeProvider
             byte[] pointTypes = new byte[] {0, 1, 1, 1, 1};
             GraphicsPath path = new GraphicsPath(result.Points, pointTypes);
             result.Bounds = Rectangle.Round(path.GetBounds());
-            // "-" is used when the region has no bacu entries.
+            // "-" is used when the region has no Values entries.
             result.Text = quad.Values != null ? quad.Values[0].ToString() : "-";
             result.Confidence = quad.Score;
             results[index++] = result;

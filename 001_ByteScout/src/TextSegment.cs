@@ -909,7 +909,7 @@ internal class TextSegment : IComparable
 	internal double GetRawWidth()
 	{
 		// When the control kind is Step.ImageText, the width is the scaled average of non-zero
-		// advances. Otherwise it is Style.Limit, made positive when both it and apwr are negative.
+		// advances. Otherwise it is Style.Limit, made positive when both it and ZoomX are negative.
 		if (cachedRawWidth < 0.0)
 		{
 			double num = Style.Limit;

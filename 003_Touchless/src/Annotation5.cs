@@ -53,7 +53,7 @@ class Annotation5
             // GetBounds returns float edges, and Rectangle.Round snaps them to whole pixels.
             Bounds = Rectangle.Round(path.GetBounds());
         }
-        // Only the first entry of bajo becomes the label. A non-null but empty bajo would throw
+        // Only the first entry of Values becomes the label. A non-null but empty Values would throw
         // here.
         Label = contour.Values != null ? contour.Values[0].ToString() : StringTable.bdnr(309665);
         Scale = contour.Score;

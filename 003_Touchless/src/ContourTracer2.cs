@@ -281,7 +281,7 @@ internal class ContourTracer2
                         {
                             bool already = false;
                             // Skips the pair if an already found contour reports the shared corner
-                            // through bajv, so one marker is not traced twice.
+                            // through Contains, so one marker is not traced twice.
                             foreach (Contour existing in contours)
                             {
                                 if (existing.Contains(adjacentEnd1))

@@ -1069,8 +1069,8 @@
                      throw new Exception();
                   }
                }
-               // The count is raised by one to keep that closing entry, whose avcp gives the text
-               // length. Later code depends on this: a run's length is the next entry's avcp minus
+               // The count is raised by one to keep that closing entry, whose CharPosition gives the text
+               // length. Later code depends on this: a run's length is the next entry's CharPosition minus
                // its own, and loops stop at Length - 1.
                number_of_script_itemize_outputs++;
 
