@@ -38,8 +38,8 @@ internal class Candidate : Quad
 
     private const float AlignmentTolerance = 0.5f;
 
-    public float chfx { get { return BottomLeftMark.AverageWidth; } }
-    public float chfy { get { return BottomLeftMark.AverageHeight; } }
+    public float MarkWidth { get { return BottomLeftMark.AverageWidth; } }
+    public float MarkHeight { get { return BottomLeftMark.AverageHeight; } }
 
     private static readonly Offset Right = new Offset(1, 0);
     private static readonly Offset Left = new Offset(-1, 0);

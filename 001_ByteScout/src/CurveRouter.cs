@@ -115,8 +115,8 @@ internal class CurveRouter
         {
             foreach (Candidate found in candidates)
             {
-                int[] columnEdges = this.FindModuleEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f);
-                int[] rowEdges = this.FindModuleEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f);
+                int[] columnEdges = this.FindModuleEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.MarkWidth / 7f, found.MarkHeight / 7f);
+                int[] rowEdges = this.FindModuleEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.MarkHeight / 7f, found.MarkWidth / 7f);
                 // The symbol is 17 + 4 × version modules wide; with 45 edges there are 44 modules,
                 // so (44 − 17) / 4 rounds to version 7. The result is clamped to 1..44.
                 int version = (int)System.Math.Round((double)((columnEdges.Length - 1 - 17) / 4f));
@@ -150,8 +150,8 @@ internal class CurveRouter
                 }
                 else
                 {
-                    columnEdges = this.FindEvenEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.chfx / 7f, found.chfy / 7f, grid.Dimension);
-                    rowEdges = this.FindEvenEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.chfy / 7f, found.chfx / 7f, grid.Dimension);
+                    columnEdges = this.FindEvenEdges(found.TopLeft, found.TopRight, found.BottomRight, found.BottomLeft, found.MarkWidth / 7f, found.MarkHeight / 7f, grid.Dimension);
+                    rowEdges = this.FindEvenEdges(found.TopRight, found.BottomLeft, found.TopLeft, found.BottomRight, found.MarkHeight / 7f, found.MarkWidth / 7f, grid.Dimension);
                     this.SampleModules(found, grid, columnEdges, rowEdges);
                     Quad resampled = this.Decode(grid, found);
                     if (resampled != null)
