@@ -568,14 +568,14 @@ internal partial class BlockLayout : IDisposable
 
     public TextBlock GetClippedLines()
     {
-        var mwt = ExtractElements(false, false, false, null);
+        var elements = ExtractElements(false, false, false, null);
         TextBlock res = new TextBlock();
-        for (int i = 0; i < mwt.Count; i++)
+        for (int i = 0; i < elements.Count; i++)
         {
-            TextSegment mat = mwt[i];
+            TextSegment mat = elements[i];
             if (mat.IsText && mat.IsFloating)
             {
-                bool toin = false;
+                bool insideClip = false;
                 // Only floating text lines are tested; a line is kept when any point of its fill
                 // path lies strictly inside the clip area, whose top and bottom are flipped
                 // against RotatedHeight.
@@ -587,11 +587,11 @@ internal partial class BlockLayout : IDisposable
                      && path.FillPath.PathPoints[j].X < ClipRight
                      && path.FillPath.PathPoints[j].Y < RotatedHeight - ClipTop)
                     {
-                        toin = true;
+                        insideClip = true;
                         break;
                     }
                 }
-                if (toin)
+                if (insideClip)
                 {
                     res.AddSpan("",
                                0,
@@ -776,15 +776,15 @@ internal partial class BlockLayout : IDisposable
                 {
                     TextSegment match = null;
                     match = VisibleLines[pos.End];
-                    BoundingBox ofpn = ComputeBounds(match, divideBySpaces, lindex, len);
+                    BoundingBox matchBounds = ComputeBounds(match, divideBySpaces, lindex, len);
 
-                    // Every segment of the line gets the bounds of the whole line, while ofpn
+                    // Every segment of the line gets the bounds of the whole line, while matchBounds
                     // holds only the bounds of the matched part.
                     BoundingBox lofwholeword = ComputeBounds(match, divideBySpaces, 0, match.Length);
 
-                    foreach (CellPlacement gme in match.Segments)
+                    foreach (CellPlacement segment in match.Segments)
                     {
-                        gme.Content = lofwholeword;
+                        segment.Content = lofwholeword;
                     }
                     for (int j = lindex; j < lindex + len; j++)
                     {
@@ -794,14 +794,14 @@ internal partial class BlockLayout : IDisposable
                         sb.Append(match.Text[j]);
                     }
 
-                    OffsetFragment(ofpn, divideBySpaces);
+                    OffsetFragment(matchBounds, divideBySpaces);
 
                     bool innerjoincancheck = !match.OverlapsWith(prevMatch);
                     var ga = match.GetSpaceCount(prevMatch, GapFactor);
 
                     bool donotjoins = CanJoin(match, prevMatch)
                                       && !PdfUtil.EndsWithChar(prevMatch.Text, '.', true);
-                    string moe = "";
+                    string blankedLineText = "";
                     string foundPrev = sb.ToString();
                     // if found value is substring
                     if (foundPrev.Length < match.Text.Length)
@@ -823,23 +823,23 @@ internal partial class BlockLayout : IDisposable
                         }
                         int numspaces = (int)Math.Round(totallens / spaceWidth);
                         string rp = (" ").PadRight(numspaces);
-                        moe = match.Text.Remove(substringIndex, foundPrev.Length).Insert(substringIndex, rp);
+                        blankedLineText = match.Text.Remove(substringIndex, foundPrev.Length).Insert(substringIndex, rp);
                     }
 
                     // add information to the result data set
-                    double top = ofpn.Top;
-                    double bottom = ofpn.Bottom;
+                    double top = matchBounds.Top;
+                    double bottom = matchBounds.Bottom;
                     if (Bounds != null)
                     {
                         // With Bounds set, top and bottom are shifted by the page height minus the
                         // height of the Bounds box, so positions are relative to that box.
-                        top = ofpn.Top - (RotatedHeight - Math.Abs(Bounds[3] - Bounds[1]));
-                        bottom = ofpn.Bottom - (RotatedHeight - Math.Abs(Bounds[3] - Bounds[1]));
+                        top = matchBounds.Top - (RotatedHeight - Math.Abs(Bounds[3] - Bounds[1]));
+                        bottom = matchBounds.Bottom - (RotatedHeight - Math.Abs(Bounds[3] - Bounds[1]));
                     }
                     sem.AddSpan(sb.ToString(),
-                      ofpn.Left - (Bounds != null && Bounds[0] > 0 ? Bounds[0] : 0),
+                      matchBounds.Left - (Bounds != null && Bounds[0] > 0 ? Bounds[0] : 0),
                         top,
-                      ofpn.Right - (Bounds != null && Bounds[0] > 0 ? Bounds[0] : 0),
+                      matchBounds.Right - (Bounds != null && Bounds[0] > 0 ? Bounds[0] : 0),
                       bottom,
                      match.StartMatrix.Angle,
                        innerjoincancheck,
@@ -849,7 +849,7 @@ internal partial class BlockLayout : IDisposable
                     match.Font.IsItalic,
                     GetFontName(match.Font),
                     (int)GetScaledFontSize(match),
-                    match.GetDisplayColor(), match.Segments, moe, match.Style.Tolerance,
+                    match.GetDisplayColor(), match.Segments, blankedLineText, match.Style.Tolerance,
                       ContextId);
              
                     prevMatch = match;
