@@ -183,18 +183,18 @@ internal sealed class AffineMatrix
 	/// Applies this matrix to each of the points in the array.
 	/// </summary>
 	/// <param name="ptsf"></param>
-	public void TransformPoints(PointD[] ptsf)
+	public void TransformPoints(PointD[] points)
 	{
-		if (ptsf==null) throw new ArgumentNullException("pts");
-		for (int i=0 ; i < ptsf.Length ; i++)
+		if (points==null) throw new ArgumentNullException("pts");
+		for (int i=0 ; i < points.Length ; i++)
 		{
-			double x = ptsf[i].X;
-			double y = ptsf[i].Y;
+			double x = points[i].X;
+			double y = points[i].Y;
 			// A point is treated as the row vector [x y 1], so e and f are added as the
 			// translation. The array is rewritten in place, and an empty array leaves it
 			// unchanged.
-			ptsf[i].X = x * m_Elements[0] + y * m_Elements[2] + m_Elements[4];
-			ptsf[i].Y = x * m_Elements[1] + y * m_Elements[3] + m_Elements[5];
+			points[i].X = x * m_Elements[0] + y * m_Elements[2] + m_Elements[4];
+			points[i].Y = x * m_Elements[1] + y * m_Elements[3] + m_Elements[5];
 		}
 	}
 
