@@ -17,8 +17,8 @@ internal class BoundingBox3
 		source = result;
 		minX = (minY = int.MaxValue);
 		maxX = (maxY = 0);
-		System.Drawing.Point[] chdw = result.Points;
-		foreach (System.Drawing.Point point in chdw)
+		System.Drawing.Point[] points = result.Points;
+		foreach (System.Drawing.Point point in points)
 		{
 			if (point.X < minX)
 			{
@@ -54,8 +54,8 @@ internal class BoundingBox3
 	public bool Overlaps(BoundingBox3 other)
 	{
 		int num = 0;
-		System.Drawing.Point[] chdw = other.source.Points;
-		foreach (System.Drawing.Point point in chdw)
+		System.Drawing.Point[] points = other.source.Points;
+		foreach (System.Drawing.Point point in points)
 		{
 			if (Contains(point))
 			{
