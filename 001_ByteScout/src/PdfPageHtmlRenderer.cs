@@ -113,14 +113,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
             // Works on a copy because ApplyImageMask takes the bitmap by ref and may replace it. The result
             // is drawn onto a white canvas of the target size, so transparent areas come out
             // white.
-            System.Drawing.Bitmap sibe = new System.Drawing.Bitmap(newBitmap);
-            ImageLoader.ApplyImageMask(image.Dictionary, Document, ref sibe, segment);
+            System.Drawing.Bitmap maskedBitmap = new System.Drawing.Bitmap(newBitmap);
+            ImageLoader.ApplyImageMask(image.Dictionary, Document, ref maskedBitmap, segment);
             newBitmap.Dispose();
             newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics g2 = System.Drawing.Graphics.FromImage(newBitmap);
             BlockLayout.ApplyRenderingHints(g2, RulesA, RulesB, RulesC);
             g2.Clear(System.Drawing.Color.White);
-            g2.DrawImage(sibe, new System.Drawing.RectangleF(0, 0, sibe.Width, sibe.Height), new System.Drawing.RectangleF(0, 0, sibe.Width, sibe.Height), System.Drawing.GraphicsUnit.Pixel);
+            g2.DrawImage(maskedBitmap, new System.Drawing.RectangleF(0, 0, maskedBitmap.Width, maskedBitmap.Height), new System.Drawing.RectangleF(0, 0, maskedBitmap.Width, maskedBitmap.Height), System.Drawing.GraphicsUnit.Pixel);
             g2.Dispose();
             b.Dispose(); b = newBitmap;
         }
@@ -261,8 +261,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
     public static PdfPageHtmlRenderer CreateForPage(int objID, PdfDocument pdf, PdfUtil.ImageType imageType)
     {
-        PdfPageHtmlRenderer nnm = new PdfPageHtmlRenderer(objID, pdf, imageType) { AlternateOrder = true };
-        return nnm;
+        PdfPageHtmlRenderer renderer = new PdfPageHtmlRenderer(objID, pdf, imageType) { AlternateOrder = true };
+        return renderer;
     }
 
     private PdfPageHtmlRenderer(int objID, PdfDocument pdf, PdfUtil.ImageType imgType) : base(objID, pdf)
@@ -479,18 +479,18 @@ internal class PdfPageHtmlRenderer : BlockLayout
         PdfDictionary[] c = this.Annotations;
         for (int i = 0; i < c.Length; i++)
         {
-            PdfDictionary cun = c[i];
-            if (cun.HasSubtype("/Widget"))
+            PdfDictionary annotation = c[i];
+            if (annotation.HasSubtype("/Widget"))
             {
-                if (cun["/FT"] != null)
+                if (annotation["/FT"] != null)
                 {
-                    if (cun["/FT"] == "/Ch")
+                    if (annotation["/FT"] == "/Ch")
                     {
                         var opts = new System.Collections.Generic.List<string>();
 
-                        if (cun["/Opt"] != null)
+                        if (annotation["/Opt"] != null)
                         {
-                            var opt = cun["/Opt"];
+                            var opt = annotation["/Opt"];
                             if (!PdfUtil.StartsWithChar(opt, '['))
                             {
                                 opt = Document.FormatReference(PdfUtil.ParseInt(opt.Split(new char[] { ' ', '\n' })[0]));
@@ -535,7 +535,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         
                         if (IncludeComboBoxValues || IncludeComboBoxTitles || IncludeComboBoxAppearance)
                         {
-                            double[] xywh = this.ParseRectangle(cun["/Rect"]);
+                            double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
                             int x = (int)Math.Round(xywh[0], 0);
                             int y = (int)Math.Round(xywh[1], 0);
@@ -551,27 +551,27 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("<select style=\"position:absolute;z-index:5;font-size:" + fs.ToString() + "px;" + this.GetRotationStyle(Rotation2, w, h));
                             a.Append("left:" + x.ToString() + "px;");
                             a.Append("top:" + y.ToString() + "px;");
-                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">\r\n");
+                            a.Append("font-size:" + fs.ToString() + "px;width:" + w.ToString() + "px;height:" + h.ToString() + "px;\" name=\"" + EncodeText(this.Document.DecodeText(annotation["/T"])) + "\">\r\n");
 
                             string dv = "";
                             // /V is read after /DV, so the current value wins over the default
                             // whenever both are present.
-                            if (cun["/DV"] != null)
+                            if (annotation["/DV"] != null)
                             {
-                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(cun["/DV"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(annotation["/DV"]));
                             }
-                            if (cun["/V"] != null)
+                            if (annotation["/V"] != null)
                             {
-                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(cun["/V"]));
+                                dv = PdfUtil.HtmlEncode(this.Document.DecodeText(annotation["/V"]));
                             }
 
                             System.Collections.Generic.List<int> selected = new System.Collections.Generic.List<int>();
                             // /I holds zero-based indices into the options. When it lists any
                             // index, those indices decide which options are selected. Otherwise an
                             // option is selected if its encoded text equals the encoded /V or /DV.
-                            if (cun["/I"] != null)
+                            if (annotation["/I"] != null)
                             {
-                                var ss = cun["/I"];
+                                var ss = annotation["/I"];
 
                                 if (!PdfUtil.StartsWithChar(ss, '['))
                                 {
@@ -620,11 +620,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             a.Append("</select></DIV>\r\n");
                         }                        
                     }
-                    else if (cun["/FT"] == "/Tx")
+                    else if (annotation["/FT"] == "/Tx")
                     {                        
                         if (IncludeTextBoxTitles || IncludeTextBoxValues || IncludeTextBoxAppearance)
                         {
-                            double[] xywh = this.ParseRectangle(cun["/Rect"]);
+                            double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
                             int x = (int)Math.Round(xywh[0], 0);
                             int y = (int)Math.Round(xywh[1], 0);
@@ -642,20 +642,20 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                             // Unlike choice fields, the default /DV comes first here. /V is used
                             // only when /DV is missing or blank.
-                            string content = this.Document.DecodeText(cun["/DV"]);
+                            string content = this.Document.DecodeText(annotation["/DV"]);
                             if (content == null || content.Trim().Length == 0)
                             {
-                                content = this.Document.DecodeText(cun["/V"]);
+                                content = this.Document.DecodeText(annotation["/V"]);
                             }
                             if (content == null) content = "";
-                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
+                            a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(annotation["/T"])) + "\">" + PdfUtil.HtmlEncode(content) + "</textarea>");
                         }                        
                     }
-                    else if (cun["/FT"] == "/Btn")
+                    else if (annotation["/FT"] == "/Btn")
                     {
                         // A missing /Ff counts as 0, which leaves both bits clear and sends the
                         // field to the checkbox branch.
-                        int flags = PdfUtil.ParseInt(cun["/Ff"] ?? "0");
+                        int flags = PdfUtil.ParseInt(annotation["/Ff"] ?? "0");
 						// BitArray built from one int numbers bits from the least significant end,
 						// so barr[16] is mask 0x10000 and barr[15] is mask 0x8000. The push-button
 						// test runs first, so a field with both bits set renders as a button.
@@ -663,11 +663,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                         if (barr[16]) // PushBtn
                         {
-                            PdfDictionary apdict = cun["/MK"] != null ? new PdfDictionary(cun["/MK"]) : null;                            
+                            PdfDictionary apdict = annotation["/MK"] != null ? new PdfDictionary(annotation["/MK"]) : null;                            
 
                             if (IncludeRadioTitles || IncludeRadioValues || IncludeRadioAppearance)
                             {
-                                double[] xywh = this.ParseRectangle(cun["/Rect"]);
+                                double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
                                 int x = (int)Math.Round(xywh[0], 0);
                                 int y = (int)Math.Round(xywh[1], 0);
@@ -682,25 +682,25 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 a.Append("top:" + y.ToString() + "px;");
                                 a.Append("width:" + w.ToString() + "px;");
                                 a.Append("height:" + h.ToString() + "px;");
-                                a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.DecodeText(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
+                                a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(annotation["/T"])) + "\" type=\"button\" value=\"" + EncodeText(this.Document.DecodeText(apdict != null ? apdict["/CA"] : null)) + "\"/>");                                
                             }
                         }
                         else if (barr[15]) // Radio
                         {                            
                             if (IncludeListBoxTitles || IncludeListBoxValues || IncludeListBoxAppearance)
                             {
-                                double[] xywh = this.ParseRectangle(cun["/Rect"]);
+                                double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
-                                PdfDictionary parent = this.Document.ResolveDictionary(cun["/Parent"]);
+                                PdfDictionary parent = this.Document.ResolveDictionary(annotation["/Parent"]);
 
-                                var parentName = this.Document.DecodeText(parent != null ? parent["/T"] : cun["/T"]);
+                                var parentName = this.Document.DecodeText(parent != null ? parent["/T"] : annotation["/T"]);
                                 // When there is no parent, /T stands in for the value too. The
                                 // button is then checked only if its own /T equals its appearance
                                 // state name.
-                                var parentValue = this.Document.DecodeText(parent != null ? parent["/V"] : cun["/T"]);
+                                var parentValue = this.Document.DecodeText(parent != null ? parent["/V"] : annotation["/T"]);
                                 parentValue = parentValue?.TrimStart('/');
 
-                                var AP = this.Document.ResolveDictionary( cun["/AP"] );                            
+                                var AP = this.Document.ResolveDictionary( annotation["/AP"] );                            
                                 var btnName = this.Document.ResolveDictionary( AP["/N"] ).GetFirstKey().TrimStart('/');
 							
 							    // The value of the radio group is compared with the first key of
@@ -722,7 +722,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 						}
 						else if (IncludeCheckBoxTitles || IncludeCheckBoxValues || IncludeCheckBoxAppearance)
 						{
-							double[] xywh = this.ParseRectangle(cun["/Rect"]);
+							double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
                             int x = (int)Math.Round(xywh[0], 0);
                             int y = (int)Math.Round(xywh[1], 0);
@@ -733,11 +733,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
 							a.Append("left:" + (x-2).ToString() + "px;");
 							a.Append("top:" + y.ToString() + "px;");
 							a.Append("height:" + h.ToString() + "px;");
-							a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(cun["/T"])) + "\" type=\"checkbox\"");
+							a.Append("\" name=\"" + EncodeText(this.Document.DecodeText(annotation["/T"])) + "\" type=\"checkbox\"");
 							
 							// Checked if either the appearance state or the value names any state
 							// other than /Off.
-							if( (cun["/AS"]!=null && cun["/AS"] != "/Off") || (cun["/V"]!=null && cun["/V"] != "/Off") )
+							if( (annotation["/AS"]!=null && annotation["/AS"] != "/Off") || (annotation["/V"]!=null && annotation["/V"] != "/Off") )
 								a.Append(" checked=\"checked\"");
 							
 							a.Append(" />");
@@ -745,9 +745,9 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                     }
                 }
-                else if (cun["/Parent"] != null)
+                else if (annotation["/Parent"] != null)
                 {
-                    var pobj = cun["/Parent"];
+                    var pobj = annotation["/Parent"];
                     // Keeps only the object number of an indirect reference such as "12 0 R".
                     pobj = pobj.Split(new char[] { ' ', '\n' })[0];
                     PdfDictionary parent = this.Document.GetObject(PdfUtil.ParseInt(pobj));
@@ -756,7 +756,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                         if (IncludeTextBoxTitles || IncludeTextBoxValues || IncludeTextBoxAppearance)
                         {
-                            double[] xywh = this.ParseRectangle(cun["/Rect"]);
+                            double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
                             int x = (int)Math.Round(xywh[0], 0);
                             int y = (int)Math.Round(xywh[1], 0);
@@ -794,7 +794,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 							{
 							    if (IncludeListBoxTitles || IncludeListBoxValues || IncludeListBoxAppearance)
 							    {
-								    double[] xywh = this.ParseRectangle(cun["/Rect"]);
+								    double[] xywh = this.ParseRectangle(annotation["/Rect"]);
 
 								    int x = (int)Math.Round(xywh[0], 0);
 								    int y = (int)Math.Round(xywh[1], 0);
@@ -810,7 +810,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
 								    // one exclusive set.
 								    a.Append("\" name=\"parentobject" + EncodeText(pobj) + "\" type=\"radio\"");
 								    
-								    if( (cun["/AS"]!=null && cun["/AS"] != "/Off") || (cun["/V"]!=null && cun["/V"] != "/Off") )
+								    if( (annotation["/AS"]!=null && annotation["/AS"] != "/Off") || (annotation["/V"]!=null && annotation["/V"] != "/Off") )
 									    a.Append(" checked=\"true\"");
                                     
 								    a.Append("/>");
@@ -869,12 +869,12 @@ internal class PdfPageHtmlRenderer : BlockLayout
             return "<img src=\"" + src + "\" />";
         }
 
-        string lkm = "";
+        string html = "";
         for (int i = 0; i < text.Advances.Count; i++)
         {
             if (text.Advances[i] == double.MinValue)
             {
-                lkm += text.Text[i];
+                html += text.Text[i];
             }
             else
             {
@@ -887,11 +887,11 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
                 if (Searchable)
                 {
-                    lkm += PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(jj));
+                    html += PdfUtil.ToNonBreakingSpaces(PdfUtil.HtmlEncode(jj));
                 }
                 else
                 {
-                    lkm += PdfUtil.HtmlEncode(jj);
+                    html += PdfUtil.HtmlEncode(jj);
                 }
 
                 // Steps back one, because the inner loop already moved past the run and the for
@@ -899,7 +899,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 i--;
             }
         }
-        return lkm;
+        return html;
 
     }
 
@@ -916,24 +916,24 @@ internal class PdfPageHtmlRenderer : BlockLayout
 
         for (int i = start; i < items.Count; i++)
         {
-            CellRenderItem dtx = items[i];
-            if (dtx == null)
+            CellRenderItem item = items[i];
+            if (item == null)
                 continue;
 
             // A <br/> is written whenever a run cannot be joined to the one before it.
-            if (prevText != null && !CanJoin(dtx.Segment, prevText.Segment))
+            if (prevText != null && !CanJoin(item.Segment, prevText.Segment))
             {
                 sb.Append("<br/>");
             }
 
-            string node = ProcessTextNode(dtx.Segment);
+            string node = ProcessTextNode(item.Segment);
             if (node != null)
             {
                 sb.Append("<div>");
                 sb.Append(node);
                 sb.Append("</div>");
             }
-            prevText = dtx;
+            prevText = item;
         }
         return sb;
     }
@@ -1166,37 +1166,37 @@ internal class PdfPageHtmlRenderer : BlockLayout
             {
                 StringBuilder appendText = new StringBuilder();
 
-                CellRenderItem dtx = FindNode(col, page);
+                CellRenderItem item = FindNode(col, page);
 
-                if (firstFontInfo == null && dtx != null)
+                if (firstFontInfo == null && item != null)
                 {
-                    firstFontInfo = dtx.Segment;
+                    firstFontInfo = item.Segment;
                     if (prevFontInfo != null && !CanJoin(firstFontInfo, prevFontInfo))
                     {
                         newline = true;
                     }
                 }
 
-                if (dtx != null)
+                if (item != null)
                 {
-                    prevFontInfo = dtx.Segment;
+                    prevFontInfo = item.Segment;
                 }
 
                 // A run is kept when output is preserved or KeepAllText is set, or when its start
                 // lies inside the clip box. A null cell still passes, so a gap is filled with
                 // spaces.
-                if (dtx == null || preserveSpaces || KeepAllText || (!(dtx.Segment.StartMatrix[2, 0] < ClipLeft) && !(dtx.Segment.StartMatrix[2, 0] > ClipRight) && !(dtx.Segment.StartMatrix[2, 1] < ClipTop) && !(dtx.Segment.StartMatrix[2, 1] > ClipBottom)))
+                if (item == null || preserveSpaces || KeepAllText || (!(item.Segment.StartMatrix[2, 0] < ClipLeft) && !(item.Segment.StartMatrix[2, 0] > ClipRight) && !(item.Segment.StartMatrix[2, 1] < ClipTop) && !(item.Segment.StartMatrix[2, 1] > ClipBottom)))
                 {
-                    if (dtx != null && !preserveSpaces && KeepAllText)
+                    if (item != null && !preserveSpaces && KeepAllText)
                     {
-                        Matrix2 invCTM = dtx.Segment.StartMatrix.Clone();
+                        Matrix2 invCTM = item.Segment.StartMatrix.Clone();
 
-                        double textX = dtx.Segment.StartMatrix[2, 0];
-                        double textY = dtx.Segment.StartMatrix[2, 1];
+                        double textX = item.Segment.StartMatrix[2, 0];
+                        double textY = item.Segment.StartMatrix[2, 1];
 
-                        BlockLayout.ComputeRotatedOffset(Rotation2, dtx.Segment, ref textX, ref textY);
+                        BlockLayout.ComputeRotatedOffset(Rotation2, item.Segment, ref textX, ref textY);
 
-                        for (int word = 0; word < dtx.Segment.Advances.Count; word++)
+                        for (int word = 0; word < item.Segment.Advances.Count; word++)
                         {
                             bool wasFalse = false;
                             // Each char is added only if the pen position before and after it
@@ -1206,29 +1206,29 @@ internal class PdfPageHtmlRenderer : BlockLayout
                                 wasFalse = true;
                             }
 
-                            invCTM = invCTM.Advance(dtx.Segment.Advances[word]);
+                            invCTM = invCTM.Advance(item.Segment.Advances[word]);
 
                             if (wasFalse && invCTM[2, 0] >= ClipLeft && invCTM[2, 0] <= ClipRight && textY >= ClipTop && invCTM[2, 1] <= ClipBottom)
                             {
-                                if (dtx.Segment.Advances[word] != double.MinValue)
+                                if (item.Segment.Advances[word] != double.MinValue)
                                 {
-                                    appendText.Append(PdfUtil.HtmlEncode(dtx.Segment.Text[word].ToString()));
+                                    appendText.Append(PdfUtil.HtmlEncode(item.Segment.Text[word].ToString()));
                                 }
                                 else
                                 {
-                                    appendText.Append(dtx.Segment.Text[word]); // pass the space char through
+                                    appendText.Append(item.Segment.Text[word]); // pass the space char through
                                 }
                             }
                         }
                     }
-                    else if (dtx != null)
+                    else if (item != null)
                     {
-                        int textlen = dtx.Segment.Advances.Count;
+                        int textlen = item.Segment.Advances.Count;
                         for (int word = 0; word < textlen; word++)
                         {
-                            if (dtx.Segment.Advances[word] > double.MinValue)
+                            if (item.Segment.Advances[word] > double.MinValue)
                             {
-                                char s = dtx.Segment.Text[word];
+                                char s = item.Segment.Text[word];
                                 if (s == ' ')
                                 {
                                     appendText.Append(s);
@@ -1240,14 +1240,14 @@ internal class PdfPageHtmlRenderer : BlockLayout
                             }
                             else
                             {
-                                appendText.Append(dtx.Segment.Text[word]); // pass the space char through
+                                appendText.Append(item.Segment.Text[word]); // pass the space char through
                             }
                         }
                     }
 
                     int addSpaces = 0;
 
-                    if (dtx != null)
+                    if (item != null)
                     {
                         if (TrimOutput)
                         {
@@ -1257,7 +1257,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         {
                             // Gaps between runs become spaces at 4 units each. Example: a gap of
                             // 10 gives Round(2.5), which is 2 under banker's rounding.
-                            addSpaces = (int)System.Math.Round(System.Math.Abs(dtx.RenderingCell.Left - prevText.RenderingCell.Right) / spaceWidth);
+                            addSpaces = (int)System.Math.Round(System.Math.Abs(item.RenderingCell.Left - prevText.RenderingCell.Right) / spaceWidth);
                         }
                     }
 
@@ -1290,7 +1290,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                         line.Append(txt);
                     }
 
-                    prevText = dtx;
+                    prevText = item;
                 }
             }
 
@@ -1421,47 +1421,47 @@ internal class PdfPageHtmlRenderer : BlockLayout
     /// </summary>
     private string GetTextStyle( Matrix2 im, TextSegment text, Matrix2 fontMatrix, bool zIndex )
     {
-        Matrix2 dawLU = text.Font.Transform.Clone();
+        Matrix2 rotationMatrix = text.Font.Transform.Clone();
 
         // The font transform is scaled up for Type3 fonts with an average width between 1 and 160,
         // and for any font with an average width above 160. This brings the transform to a common
         // scale before the angle is taken.
         if (text.Font.AverageWidth > 1 && text.Font.AverageWidth < 160 && text.Font.Kind == PDFCore.Font.FontType.Type3)
         {
-            dawLU[0, 0] *= 100;
-            dawLU[1, 1] *= 100;
+            rotationMatrix[0, 0] *= 100;
+            rotationMatrix[1, 1] *= 100;
         }
         else if (text.Font.AverageWidth > 160)
         {
-            dawLU[0, 0] *= 1000;
-            dawLU[1, 1] *= 1000;
+            rotationMatrix[0, 0] *= 1000;
+            rotationMatrix[1, 1] *= 1000;
         }
 
-        dawLU[0, 0] *= text.Style.ZoomX * (text.Style.Quality / 100d);
-        dawLU[1, 1] *= text.Style.ZoomX;
+        rotationMatrix[0, 0] *= text.Style.ZoomX * (text.Style.Quality / 100d);
+        rotationMatrix[1, 1] *= text.Style.ZoomX;
 
-        dawLU *= im.Clone();
+        rotationMatrix *= im.Clone();
 
         double fontSize = GetScaledFontSize(text);
         double dx = (fontMatrix[2, 0] - im[2, 0]) * ScaleX;
         double dy = (fontMatrix[2, 1] - im[2, 1]) * ScaleY;
         double length = Math.Sqrt(Math.Pow(dx, 2) + Math.Pow(dy, 2));
-        int angle = dawLU.Rotation;
+        int angle = rotationMatrix.Rotation;
 
-        string spic = "";
+        string style = "";
         // Render mode 3 is invisible text. It stays in the page as fully transparent so it can
         // still be selected and found.
         if (text.Style.ScaleX == 3)
         {
-            spic += "opacity:0;filter:alpha(opacity=0);";
+            style += "opacity:0;filter:alpha(opacity=0);";
         }
-        spic += GetRotationStyle(angle, length, fontSize);
+        style += GetRotationStyle(angle, length, fontSize);
 
         if( zIndex )
         {
-            spic += "z-index:1;";
+            style += "z-index:1;";
         }
 
-        return spic;
+        return style;
 	}
 }
