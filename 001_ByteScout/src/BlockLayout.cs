@@ -837,10 +837,10 @@ internal partial class BlockLayout : System.IDisposable
 				}
 				if (Bounds == null)
 				{
-					PdfDictionary cun2 = Document.ResolveDictionary(text2);
-					if (cun2 != null)
+					PdfDictionary cropBox = Document.ResolveDictionary(text2);
+					if (cropBox != null)
 					{
-						Bounds = ((cun2[""] != null) ? PdfUtil.ParseDoubleArray(cun2[""]) : null);
+						Bounds = ((cropBox[""] != null) ? PdfUtil.ParseDoubleArray(cropBox[""]) : null);
 					}
 					else if (!string.IsNullOrEmpty(text2))
 					{
@@ -856,10 +856,10 @@ internal partial class BlockLayout : System.IDisposable
 			else if (PageDictionary["/Parent"] != null)
 			{
 				int num = PdfUtil.ParseInt(PageDictionary["/Parent"].Split(new char[2] { ' ', '\n' })[0]);
-				PdfDictionary cun3 = Document.GetObject(num);
-				if (cun3["/CropBox"] != null)
+				PdfDictionary parent = Document.GetObject(num);
+				if (parent["/CropBox"] != null)
 				{
-					string a = Document.ResolveIndirect(cun3["/CropBox"]);
+					string a = Document.ResolveIndirect(parent["/CropBox"]);
 					Bounds = PdfUtil.ParseDoubleArray(a);
 					if (Bounds.Length < 3)
 					{
@@ -911,10 +911,10 @@ internal partial class BlockLayout : System.IDisposable
 			string text4 = PageDictionary["/Parent"];
 			if (!string.IsNullOrEmpty(text4))
 			{
-				PdfDictionary cun4 = Document.ResolveDictionary(text4);
-				if (cun4 != null)
+				PdfDictionary parent = Document.ResolveDictionary(text4);
+				if (parent != null)
 				{
-					string text5 = cun4["/MediaBox"];
+					string text5 = parent["/MediaBox"];
 					if (!string.IsNullOrEmpty(text5))
 					{
 						text5 = Document.ResolveIndirect(text5);
@@ -1115,13 +1115,13 @@ internal partial class BlockLayout : System.IDisposable
 		PdfDictionary[] array = Annotations;
 		for (int i = 0; i < array.Length; i++)
 		{
-			PdfDictionary cun2 = array[i];
-			if (cun2.HasSubtype("/Widget") && cun2["/FT"] != null && cun2["/FT"] == "/Ch")
+			PdfDictionary annotation = array[i];
+			if (annotation.HasSubtype("/Widget") && annotation["/FT"] != null && annotation["/FT"] == "/Ch")
 			{
 				List<string> list = new List<string>();
-				if (cun2["/Opt"] != null)
+				if (annotation["/Opt"] != null)
 				{
-					string text = cun2["/Opt"];
+					string text = annotation["/Opt"];
 					if (!PdfUtil.StartsWithChar(text, '['))
 					{
 						text = Document.FormatReference(PdfUtil.ParseInt(text.Split(new char[2] { ' ', '\n' })[0]));
@@ -1166,20 +1166,20 @@ internal partial class BlockLayout : System.IDisposable
 				{
 					stringBuilder.Append("[ComboBox");
 				}
-				if (IncludeComboBoxTitles && cun2["/T"] != null)
+				if (IncludeComboBoxTitles && annotation["/T"] != null)
 				{
 					stringBuilder.Append(" ");
-					stringBuilder.Append(Document.DecodeText(cun2["/T"]));
+					stringBuilder.Append(Document.DecodeText(annotation["/T"]));
 				}
 				stringBuilder.Append("]");
-				if (IncludeComboBoxValues && cun2["/V"] != null)
+				if (IncludeComboBoxValues && annotation["/V"] != null)
 				{
 					stringBuilder.Append(" ");
-					stringBuilder.Append(Document.DecodeText(cun2["/V"]));
+					stringBuilder.Append(Document.DecodeText(annotation["/V"]));
 				}
-				if (IncludeComboBoxValues && cun2["/V"] == null && cun2["/I"] != null)
+				if (IncludeComboBoxValues && annotation["/V"] == null && annotation["/I"] != null)
 				{
-					string text2 = cun2["/I"];
+					string text2 = annotation["/I"];
 					if (!PdfUtil.StartsWithChar(text2, '['))
 					{
 						text2 = Document.FormatReference(PdfUtil.ParseInt(text2.Split(new char[2] { ' ', '\n' })[0]));
@@ -1201,10 +1201,10 @@ internal partial class BlockLayout : System.IDisposable
 						stringBuilder.Append(text4);
 					}
 				}
-				if (IncludeComboBoxAppearance && cun2["/AP"] != null)
+				if (IncludeComboBoxAppearance && annotation["/AP"] != null)
 				{
 					stringBuilder.AppendLine();
-					stringBuilder.Append(ReadAppearance(cun2["/AP"]));
+					stringBuilder.Append(ReadAppearance(annotation["/AP"]));
 				}
 			}
 			if (stringBuilder.Length > 0 && !PdfUtil.EndsWithNewLine(stringBuilder))
