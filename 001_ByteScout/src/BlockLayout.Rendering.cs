@@ -167,7 +167,7 @@ internal partial class BlockLayout : IDisposable
             }
             return null;
         }
-        ShadingPaths dbh = PathConverter.BuildPath(ref a, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom, this.ScaleX, this.ScaleY, this.RotatedHeight, this.Rotation2, this.PageScale);
+        ShadingPaths shadingPaths = PathConverter.BuildPath(ref a, this.BoxLeft, this.BoxRight, this.BoxHeight, this.BoxBottom, this.ScaleX, this.ScaleY, this.RotatedHeight, this.Rotation2, this.PageScale);
         System.Drawing.Color color = a.Scheme.FillColor;
         System.Drawing.Color color2 = a.Scheme.StrokeColor;
         if (this.invertColors)
@@ -183,7 +183,7 @@ internal partial class BlockLayout : IDisposable
         {
             if (c)
             {
-                list.AddRange(this.GetPathBounds(dbh.OutlinePath));
+                list.AddRange(this.GetPathBounds(shadingPaths.OutlinePath));
             }
             else
             {
@@ -212,10 +212,10 @@ internal partial class BlockLayout : IDisposable
                     if (color.Name == "ffffffff" && a.Scheme.IsFilled && a.Scheme.StrokeColor.Name == "ff000000" && a.Scheme.FillAlpha == 1.0 && a.Scheme.StrokeAlpha == 1.0 && a.Scheme.RenderMode == 0 && a.Scheme.Paths.Count > 0)
                     {
                         RectangleF a2 = a.Scheme.Paths[0].GetBounds();
-                        if (dbh.OutlinePath.PointCount == 5)
+                        if (shadingPaths.OutlinePath.PointCount == 5)
                         {
                             Rectangle rect = Rectangle.Round(a2);
-                            Rectangle b2 = Rectangle.Round(dbh.OutlinePath.GetBounds());
+                            Rectangle b2 = Rectangle.Round(shadingPaths.OutlinePath.GetBounds());
                             if (rect == b2 || rect.Contains(b2))
                             {
                                 return null;
@@ -226,11 +226,11 @@ internal partial class BlockLayout : IDisposable
                 }
                 if ((a.Orientation & PdfUtil.ItemFlags.EvenOddFill) == PdfUtil.ItemFlags.EvenOddFill)
                 {
-                    dbh.OutlinePath.FillMode = System.Drawing.Drawing2D.FillMode.Alternate;
+                    shadingPaths.OutlinePath.FillMode = System.Drawing.Drawing2D.FillMode.Alternate;
                 }
                 else
                 {
-                    dbh.OutlinePath.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
+                    shadingPaths.OutlinePath.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
                 }
                 try
                 {
@@ -239,7 +239,7 @@ internal partial class BlockLayout : IDisposable
                     // drawn directly.
                     if (d != null && a.Scheme.BlendMode == PDFBlendModes.Multiply)
                     {
-                        RectangleF bounds = dbh.OutlinePath.GetBounds();
+                        RectangleF bounds = shadingPaths.OutlinePath.GetBounds();
                         RectangleF rectangleF = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height);
                         // A negative origin is clamped to 0 and the size shrunk by the same amount,
                         // and an area past the right or bottom edge is trimmed, because
@@ -266,13 +266,13 @@ internal partial class BlockLayout : IDisposable
                         Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height);
                         System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
                         // Moves the outline so it is drawn relative to the cloned patch. This
-                        // changes dbh.OutlinePath itself, so nothing later may rely on its old
+                        // changes shadingPaths.OutlinePath itself, so nothing later may rely on its old
                         // coordinates.
                         matrix.Translate(-rectangleF.X, -rectangleF.Y);
-                        dbh.OutlinePath.Transform(matrix);
+                        shadingPaths.OutlinePath.Transform(matrix);
                         using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap2))
                         {
-                            graphics.FillPath(brush, dbh.OutlinePath);
+                            graphics.FillPath(brush, shadingPaths.OutlinePath);
                         }
                         // The fill is drawn alone onto a blank bitmap, multiplied with the patch
                         // copied from the page, and the result is drawn back at the patch's
@@ -285,7 +285,7 @@ internal partial class BlockLayout : IDisposable
                     }
                     else
                     {
-                        b.FillPath(brush, dbh.OutlinePath);
+                        b.FillPath(brush, shadingPaths.OutlinePath);
                     }
                 }
                 catch (OverflowException innerException)
@@ -306,7 +306,7 @@ internal partial class BlockLayout : IDisposable
         {
             if (c)
             {
-                list.AddRange(this.GetPathBounds(dbh.FillPath));
+                list.AddRange(this.GetPathBounds(shadingPaths.FillPath));
             }
             else
             {
@@ -414,7 +414,7 @@ internal partial class BlockLayout : IDisposable
                 {
                     // Stroke failures are ignored so a single bad path does not stop the page. The
                     // pen is always disposed.
-                    b.DrawPath(pen, dbh.FillPath);
+                    b.DrawPath(pen, shadingPaths.FillPath);
                 }
                 catch
                 {
@@ -425,7 +425,7 @@ internal partial class BlockLayout : IDisposable
                 }
             }
         }
-        dbh.Dispose();
+        shadingPaths.Dispose();
         if (c)
         {
             return list.ToArray();
@@ -458,12 +458,12 @@ internal partial class BlockLayout : IDisposable
         double num5 = array[3] * this.ScaleY;
         if (this.AutoSize)
         {
-            Matrix2 daw = new Matrix2();
-            daw[2, 0] = num2;
-            daw[2, 1] = num4;
-            Matrix2 daw2 = daw.Rotate(this.Width, this.Height, this.Rotation2);
-            num2 = daw2[2, 0];
-            num4 = daw2[2, 1];
+            Matrix2 translation = new Matrix2();
+            translation[2, 0] = num2;
+            translation[2, 1] = num4;
+            Matrix2 rotated = translation.Rotate(this.Width, this.Height, this.Rotation2);
+            num2 = rotated[2, 0];
+            num4 = rotated[2, 1];
         }
         // Flips y so it grows downwards, as GDI+ coordinates do.
         num4 = this.RotatedHeight - num4;
@@ -550,25 +550,25 @@ internal partial class BlockLayout : IDisposable
     /// </summary>
     public string TextDecorationCss(TextSegment a)
     {
-        string cgte2 = "";
+        string decoration = "";
         if (a.IsSpaced)
         {
-            cgte2 = "underline";
+            decoration = "underline";
         }
         if (a.IsLocked)
         {
-            cgte2 = cgte2 + " line-through";
+            decoration = decoration + " line-through";
         }
-        if (cgte2 == null)
+        if (decoration == null)
         {
-            return cgte2;
+            return decoration;
         }
-        if (cgte2.Length <= 0)
+        if (decoration.Length <= 0)
         {
-            return cgte2;
+            return decoration;
         }
-        cgte2 = "text-decoration:" + cgte2;
-        return cgte2;
+        decoration = "text-decoration:" + decoration;
+        return decoration;
     }
 
     /// <summary>
@@ -661,34 +661,34 @@ internal partial class BlockLayout : IDisposable
             {
                 this.CheckCancelled();
             }
-            TextSegment dbd = b[i];
-            if (dbd.IsText && dbd.IsFloating)
+            TextSegment segment = b[i];
+            if (segment.IsText && segment.IsFloating)
             {
                 System.Drawing.Graphics graphics = null;
-                RectangleF[] array = this.RenderElementCore(ref dbd, ref graphics, true, null);
+                RectangleF[] array = this.RenderElementCore(ref segment, ref graphics, true, null);
                 if (array != null)
                 {
                     if (array.Length != 0)
                     {
                         // Segments drawn under a clip path are skipped when PdfUtil.CoveredPercent gives a
                         // value under 1.0 for their bounds against any clip path.
-                        if (dbd.Scheme.Paths.Count > 0)
+                        if (segment.Scheme.Paths.Count > 0)
                         {
                             bool flag = false;
-                            BoundingBox cxm = PdfUtil.UnionBounds(array);
+                            BoundingBox unionBounds = PdfUtil.UnionBounds(array);
                             // Boxes are at least 0.1 in each direction so zero-thickness lines
                             // still have an area for containment and merging.
-                            if (cxm.Height < 0.10000000149011612)
+                            if (unionBounds.Height < 0.10000000149011612)
                             {
-                                cxm.Height = 0.10000000149011612;
+                                unionBounds.Height = 0.10000000149011612;
                             }
-                            if (cxm.Width < 0.10000000149011612)
+                            if (unionBounds.Width < 0.10000000149011612)
                             {
-                                cxm.Width = 0.10000000149011612;
+                                unionBounds.Width = 0.10000000149011612;
                             }
-                            foreach (System.Drawing.Drawing2D.GraphicsPath graphicsPath in dbd.Scheme.Paths)
+                            foreach (System.Drawing.Drawing2D.GraphicsPath graphicsPath in segment.Scheme.Paths)
                             {
-                                if (PdfUtil.CoveredPercent(cxm.AsRectangleF, graphicsPath.GetBounds()) < 1.0)
+                                if (PdfUtil.CoveredPercent(unionBounds.AsRectangleF, graphicsPath.GetBounds()) < 1.0)
                                 {
                                     flag = true;
                                     break;
@@ -706,11 +706,11 @@ internal partial class BlockLayout : IDisposable
                             // grown by 0.5 are ignored as part of the image.
                             if (this.FieldKind == ErrorCode2.TextFromImagesOnly || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsOnly || this.FieldKind == ErrorCode2.TextFromImagesAndFonts || this.FieldKind == ErrorCode2.TextFromImagesAndRepairedFonts || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsAndFonts || this.FieldKind == ErrorCode2.TextFromImagesAndVectorsAndRepairedFonts)
                             {
-                                foreach (TextSegment dbd2 in b)
+                                foreach (TextSegment other in b)
                                 {
-                                    if (dbd2.ControlKind == Step.Image)
+                                    if (other.ControlKind == Step.Image)
                                     {
-                                        RectangleF rectangleF2 = this.GetBounds2(dbd2, false).AsRectangleF;
+                                        RectangleF rectangleF2 = this.GetBounds2(other, false).AsRectangleF;
                                         rectangleF2.Inflate(0.5f, 0.5f);
                                         if (rectangleF2.Contains(rectangleF))
                                         {
@@ -722,71 +722,71 @@ internal partial class BlockLayout : IDisposable
                             }
                             if (!flag2)
                             {
-                                BoundingBox cxm2 = new BoundingBox(rectangleF);
-                                if (cxm2.Height < 0.10000000149011612)
+                                BoundingBox box = new BoundingBox(rectangleF);
+                                if (box.Height < 0.10000000149011612)
                                 {
-                                    cxm2.Height = 0.10000000149011612;
+                                    box.Height = 0.10000000149011612;
                                 }
-                                if (cxm2.Width < 0.10000000149011612)
+                                if (box.Width < 0.10000000149011612)
                                 {
-                                    cxm2.Width = 0.10000000149011612;
+                                    box.Width = 0.10000000149011612;
                                 }
                                 // Tag layout is [Order, fill colour, segment, false]. The merge
                                 // passes below read indexes 1 and 2.
-                                cxm2.Tag = new object[]
+                                box.Tag = new object[]
                                 {
-                                    dbd.Order,
-                                    dbd.Scheme.FillColor,
-                                    dbd,
+                                    segment.Order,
+                                    segment.Scheme.FillColor,
+                                    segment,
                                     false
                                 };
                                 double num2 = this.GetTolerance();
                                 // Any box wider than the tolerance yields a horizontal rule. Any
                                 // box taller than it yields a vertical rule unless the mode is
                                 // ColumnsOnly, so a box can land in both lists.
-                                if (cxm2.Width > num2)
+                                if (box.Width > num2)
                                 {
-                                    if (cxm2.Height < halfHeight)
+                                    if (box.Height < halfHeight)
                                     {
-                                        this.Annotations2.Add(cxm2);
+                                        this.Annotations2.Add(box);
                                     }
                                     else
                                     {
-                                        this.Stamps.Add(cxm2);
+                                        this.Stamps.Add(box);
                                     }
                                 }
-                                if (cxm2.Height > num2 && this.GroupMode != Interpolation.Fixed)
+                                if (box.Height > num2 && this.GroupMode != Interpolation.Fixed)
                                 {
                                     // A box at least half the page wide becomes two 1-unit
                                     // vertical lines at its left and right edges instead of one
                                     // wide box.
-                                    if (cxm2.Width < halfWidth)
+                                    if (box.Width < halfWidth)
                                     {
-                                        this.Gaps.Add(cxm2);
+                                        this.Gaps.Add(box);
                                     }
                                     else
                                     {
-                                        BoundingBox cxm3 = new BoundingBox(cxm2);
-                                        cxm3.Width = 1.0;
-                                        cxm3.Tag = new object[]
+                                        BoundingBox leftLine = new BoundingBox(box);
+                                        leftLine.Width = 1.0;
+                                        leftLine.Tag = new object[]
                                         {
-                                            dbd.Order,
-                                            dbd.Scheme.FillColor,
-                                            dbd,
+                                            segment.Order,
+                                            segment.Scheme.FillColor,
+                                            segment,
                                             false
                                         };
-                                        this.Gaps.Add(cxm3);
-                                        BoundingBox cxm4 = new BoundingBox(cxm2);
-                                        cxm4.Left = cxm4.Right - 1.0;
-                                        cxm4.Width = 1.0;
-                                        cxm4.Tag = new object[]
+                                        this.Gaps.Add(leftLine);
+                                        BoundingBox rightLine = new BoundingBox(box);
+                                        rightLine.Left = rightLine.Right - 1.0;
+                                        rightLine.Width = 1.0;
+                                        rightLine.Tag = new object[]
                                         {
-                                            dbd.Order,
-                                            dbd.Scheme.FillColor,
-                                            dbd,
+                                            segment.Order,
+                                            segment.Scheme.FillColor,
+                                            segment,
                                             false
                                         };
-                                        this.Gaps.Add(cxm4);
+                                        this.Gaps.Add(rightLine);
                                     }
                                 }
                             }
@@ -814,8 +814,8 @@ internal partial class BlockLayout : IDisposable
             // duplicates its successor. The final box is never checked.
             while (j < this.Gaps.Count - 1)
             {
-                BoundingBox cxm5 = this.Gaps[j];
-                if ((cxm5.Left <= (double)this.BoxLeft && cxm5.Right >= y) || this.Gaps[j].IsSameBox(this.Gaps[j + 1]))
+                BoundingBox box = this.Gaps[j];
+                if ((box.Left <= (double)this.BoxLeft && box.Right >= y) || this.Gaps[j].IsSameBox(this.Gaps[j + 1]))
                 {
                     this.Gaps.RemoveAt(j);
                 }
@@ -834,8 +834,8 @@ internal partial class BlockLayout : IDisposable
             int k = 0;
             while (k < this.Redactions.Count - 1)
             {
-                BoundingBox cxm6 = this.Redactions[k];
-                if ((cxm6.Left <= (double)this.BoxLeft && cxm6.Right >= y2) || this.Redactions[k].IsSameBox(this.Redactions[k + 1]))
+                BoundingBox box = this.Redactions[k];
+                if ((box.Left <= (double)this.BoxLeft && box.Right >= y2) || this.Redactions[k].IsSameBox(this.Redactions[k + 1]))
                 {
                     this.Redactions.RemoveAt(k);
                 }
@@ -852,8 +852,8 @@ internal partial class BlockLayout : IDisposable
             int l = 0;
             while (l < this.Annotations2.Count - 1)
             {
-                BoundingBox cxm7 = this.Annotations2[l];
-                if ((cxm7.Top <= (double)this.BoxLeft && cxm7.Bottom >= y3) || this.Annotations2[l].IsSameBox(this.Annotations2[l + 1]))
+                BoundingBox box = this.Annotations2[l];
+                if ((box.Top <= (double)this.BoxLeft && box.Bottom >= y3) || this.Annotations2[l].IsSameBox(this.Annotations2[l + 1]))
                 {
                     this.Annotations2.RemoveAt(l);
                 }
@@ -871,8 +871,8 @@ internal partial class BlockLayout : IDisposable
             int m = 0;
             while (m < this.Stamps.Count - 1)
             {
-                BoundingBox cxm8 = this.Stamps[m];
-                if ((cxm8.Top <= (double)this.BoxLeft && cxm8.Bottom >= y4) || this.Stamps[m].IsSameBox(this.Stamps[m + 1]))
+                BoundingBox box = this.Stamps[m];
+                if ((box.Top <= (double)this.BoxLeft && box.Bottom >= y4) || this.Stamps[m].IsSameBox(this.Stamps[m + 1]))
                 {
                     this.Stamps.RemoveAt(m);
                 }
@@ -886,42 +886,42 @@ internal partial class BlockLayout : IDisposable
         {
             this.Gaps.Sort(new BoxComparerNarrow());
             List<BoundingBox> list = new List<BoundingBox>();
-            BoundingBox cxm9 = null;
-            foreach (BoundingBox cxm10 in this.Gaps)
+            BoundingBox merged = null;
+            foreach (BoundingBox line in this.Gaps)
             {
-                if (cxm9 == null)
+                if (merged == null)
                 {
-                    cxm9 = cxm10;
+                    merged = line;
                 }
                 else
                 {
-                    TextSegment previousSegment = (TextSegment)((object[])cxm9.Tag)[2];
-                    TextSegment currentSegment = (TextSegment)((object[])cxm10.Tag)[2];
+                    TextSegment previousSegment = (TextSegment)((object[])merged.Tag)[2];
+                    TextSegment currentSegment = (TextSegment)((object[])line.Tag)[2];
                     // Vertical pieces are joined when their left edges and widths match within 1,
                     // one ends within 1 of where the next starts, their colours are equal, and
                     // neither segment has clip paths.
-                    if (PdfUtil.CompareWithTolerance(cxm9.Left, cxm10.Left, 1.0) == 0 && Math.Abs(cxm9.Bottom - cxm10.Top) < 1.0 && PdfUtil.CompareWithTolerance(cxm9.Width, cxm10.Width, 1.0) == 0 && (Color)((object[])cxm9.Tag)[1] == (Color)((object[])cxm10.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
+                    if (PdfUtil.CompareWithTolerance(merged.Left, line.Left, 1.0) == 0 && Math.Abs(merged.Bottom - line.Top) < 1.0 && PdfUtil.CompareWithTolerance(merged.Width, line.Width, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])line.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
-                        cxm9 = cxm9.Merge(cxm10, false);
+                        merged = merged.Merge(line, false);
                     }
                     else
                     {
-                        list.Add(cxm9);
-                        cxm9 = cxm10;
+                        list.Add(merged);
+                        merged = line;
                     }
                 }
             }
-            if (cxm9 != null)
+            if (merged != null)
             {
-                list.Add(cxm9);
+                list.Add(merged);
             }
             this.Gaps.Clear();
-            foreach (BoundingBox cxm11 in list)
+            foreach (BoundingBox line in list)
             {
                 // Merged vertical lines shorter than 5 units are discarded.
-                if (!(cxm11.Height < 5.0))
+                if (!(line.Height < 5.0))
                 {
-                    this.Gaps.Add(cxm11);
+                    this.Gaps.Add(line);
                 }
             }
             this.Gaps.Sort(new BoxComparerNarrow());
@@ -931,41 +931,41 @@ internal partial class BlockLayout : IDisposable
         {
             this.Annotations2.Sort(new BoxComparerMedium());
             List<BoundingBox> list2 = new List<BoundingBox>();
-            BoundingBox cxm12 = null;
-            foreach (BoundingBox cxm13 in this.Annotations2)
+            BoundingBox merged = null;
+            foreach (BoundingBox rule in this.Annotations2)
             {
-                if (cxm12 == null)
+                if (merged == null)
                 {
-                    cxm12 = cxm13;
+                    merged = rule;
                 }
                 else
                 {
-                    TextSegment previousSegment = (TextSegment)((object[])cxm12.Tag)[2];
-                    TextSegment currentSegment = (TextSegment)((object[])cxm13.Tag)[2];
+                    TextSegment previousSegment = (TextSegment)((object[])merged.Tag)[2];
+                    TextSegment currentSegment = (TextSegment)((object[])rule.Tag)[2];
                     // Same joining rule as for the vertical lines, applied along the x axis to
                     // horizontal rules.
-                    if (PdfUtil.CompareWithTolerance(cxm12.Top, cxm13.Top, 1.0) == 0 && Math.Abs(cxm12.Right - cxm13.Left) < 1.0 && PdfUtil.CompareWithTolerance(cxm12.Height, cxm13.Height, 1.0) == 0 && (Color)((object[])cxm12.Tag)[1] == (Color)((object[])cxm13.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
+                    if (PdfUtil.CompareWithTolerance(merged.Top, rule.Top, 1.0) == 0 && Math.Abs(merged.Right - rule.Left) < 1.0 && PdfUtil.CompareWithTolerance(merged.Height, rule.Height, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])rule.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
                     {
-                        cxm12 = cxm12.Merge(cxm13, false);
+                        merged = merged.Merge(rule, false);
                     }
                     else
                     {
-                        list2.Add(cxm12);
-                        cxm12 = cxm13;
+                        list2.Add(merged);
+                        merged = rule;
                     }
                 }
             }
-            if (cxm12 != null)
+            if (merged != null)
             {
-                list2.Add(cxm12);
+                list2.Add(merged);
             }
             this.Annotations2.Clear();
-            foreach (BoundingBox cxm14 in list2)
+            foreach (BoundingBox rule in list2)
             {
                 // Horizontal rules narrower than the tolerance are discarded after merging.
-                if (!(cxm14.Width < num3))
+                if (!(rule.Width < num3))
                 {
-                    this.Annotations2.Add(cxm14);
+                    this.Annotations2.Add(rule);
                 }
             }
             this.Annotations2.Sort(new BoxComparerMedium());
@@ -987,27 +987,27 @@ internal partial class BlockLayout : IDisposable
             {
                 this.CheckCancelled();
             }
-            TextSegment dbd = this.SecondaryItems[i];
-            if (dbd.IsFloating)
+            TextSegment segment = this.SecondaryItems[i];
+            if (segment.IsFloating)
             {
                 System.Drawing.Graphics graphics = null;
-                RectangleF[] array = this.RenderElementCore(ref dbd, ref graphics, true, null);
+                RectangleF[] array = this.RenderElementCore(ref segment, ref graphics, true, null);
                 if (array != null)
                 {
                     if (array.Length != 0)
                     {
                         foreach (RectangleF a in array)
                         {
-                            BoundingBox cxm = new BoundingBox(a);
-                            if (cxm.Height < 1.0)
+                            BoundingBox box = new BoundingBox(a);
+                            if (box.Height < 1.0)
                             {
-                                cxm.Height = 1.0;
+                                box.Height = 1.0;
                             }
-                            if (cxm.Width < 1.0)
+                            if (box.Width < 1.0)
                             {
-                                cxm.Width = 1.0;
+                                box.Width = 1.0;
                             }
-                            list.Add(cxm);
+                            list.Add(box);
                         }
                     }
                 }
