@@ -40,25 +40,25 @@ using System.Linq;
 			List<CellRenderItem> list = GetRuns(AlternateOrder);
 			for (int i = 0; i < list.Count; i++)
 			{
-				CellRenderItem daz = list[i];
-				BoundingBox cellBox = daz.RenderingCell;
-				cellBox.Style = daz;
+				CellRenderItem run = list[i];
+				BoundingBox cellBox = run.RenderingCell;
+				cellBox.Style = run;
 				if (i % 200 == 0)
 				{
 					// Progress moves from 60 to 80 over this loop and is reported every 200 items,
 					// e.g. i=100 of 500 gives 60 + 0.2*100*0.2 = 64.
 					SetPosition(60.0 + (float)i / (float)list.Count * 100f * 0.2);
 				}
-				if (daz.Segment.IsVerticalText)
+				if (run.Segment.IsVerticalText)
 				{
 					// Vertical text is trimmed along Top/Bottom instead of Left/Right, and the
 					// horizontal trim below is skipped for it.
-					cellBox.Bottom += daz.Segment.GetScaledLeadingWidth();
-					cellBox.Top -= daz.Segment.GetScaledTrailingWidth();
+					cellBox.Bottom += run.Segment.GetScaledLeadingWidth();
+					cellBox.Top -= run.Segment.GetScaledTrailingWidth();
 					continue;
 				}
-				double num5 = cellBox.Left + daz.Segment.GetScaledLeadingWidth();
-				double num6 = cellBox.Right - daz.Segment.GetScaledTrailingWidth();
+				double num5 = cellBox.Left + run.Segment.GetScaledLeadingWidth();
+				double num6 = cellBox.Right - run.Segment.GetScaledTrailingWidth();
 				// Right is clamped to at least the new Left, so trimming wider than the box leaves
 				// zero width instead of a negative one, e.g. Left 10 + lead 8 = 18, Right 20 -
 				// trail 5 = 15 gives 18..18.
@@ -80,8 +80,8 @@ using System.Linq;
 				{
 					// A missing line box becomes an empty BoundingBox so row lengths stay equal to
 					// CountSegmentsAt and the running offset num8 stays aligned with LayoutRuns.
-					BoundingBox cxm = GetLineBox(j, k, num8) ?? new BoundingBox();
-					list3.Add(cxm);
+					BoundingBox lineBox = GetLineBox(j, k, num8) ?? new BoundingBox();
+					list3.Add(lineBox);
 				}
 				list2.Add(list3);
 				num8 += num9;
@@ -146,15 +146,15 @@ using System.Linq;
 							List<BoundingBox> list8 = list4[m];
 							if (list8.Count >= num10)
 							{
-								BoundingBox cxm2 = list8[num10 - 1];
+								BoundingBox box = list8[num10 - 1];
 								// Among rows with at least num10 boxes, the box at position
 								// num10-1 is compared with the best so far; a row wins only when
 								// that box reaches further right and starts further left.
-								if (cxm2.Right > num14 && cxm2.Left < num15)
+								if (box.Right > num14 && box.Left < num15)
 								{
 									num11 = m;
-									num14 = cxm2.Right;
-									num15 = cxm2.Left;
+									num14 = box.Right;
+									num15 = box.Left;
 								}
 							}
 						}
@@ -189,7 +189,7 @@ using System.Linq;
 						List<BoundingBox> list11 = list4[num17];
 						for (int num18 = 0; num18 < list11.Count; num18++)
 						{
-							BoundingBox cxm3 = list11[num18];
+							BoundingBox box = list11[num18];
 							for (int num19 = 0; num19 < list4.Count; num19++)
 							{
 								if (num19 == num17)
@@ -201,20 +201,20 @@ using System.Linq;
 								{
 									continue;
 								}
-								BoundingBox cxm4 = list12[num18];
+								BoundingBox otherBox = list12[num18];
 								// A box that ends before, or barely overlaps, the box at the same
 								// index in another row is copied into that row at that index, so
 								// each row gains a placeholder for a column it lacks.
-								if (cxm3.Left < cxm4.Left && (cxm3.Right < cxm4.Left || (cxm3.Right > cxm4.Left && cxm3.Right < cxm4.Right && PdfUtil.HorizontalOverlap(cxm3, cxm4) < (double)MinGap)))
+								if (box.Left < otherBox.Left && (box.Right < otherBox.Left || (box.Right > otherBox.Left && box.Right < otherBox.Right && PdfUtil.HorizontalOverlap(box, otherBox) < (double)MinGap)))
 								{
-									cxm4 = new BoundingBox(new double[4]
+									otherBox = new BoundingBox(new double[4]
 									{
-										cxm3.Left,
-										cxm4.Top,
-										cxm3.Right,
-										cxm4.Bottom
+										box.Left,
+										otherBox.Top,
+										box.Right,
+										otherBox.Bottom
 									});
-									list12.Insert(num18, cxm4);
+									list12.Insert(num18, otherBox);
 								}
 							}
 						}
@@ -325,12 +325,12 @@ using System.Linq;
 			Columns = new List<Column>(count);
 			for (int num27 = 0; num27 < count; num27++)
 			{
-				Column dci = new Column(num26);
+				Column column = new Column(num26);
 				for (int num28 = 0; num28 < num26; num28++)
 				{
-					dci.Add(new Cell(-1, this));
+					column.Add(new Cell(-1, this));
 				}
-				Columns.Add(dci);
+				Columns.Add(column);
 			}
 			for (int num29 = 0; num29 < count; num29++)
 			{
@@ -420,8 +420,8 @@ using System.Linq;
 		private List<int> FindBreakIndices(List<List<BoundingBox>> a)
 		{
 			int num4 = 0;
-			ColumnData dck = default(ColumnData);
-			dck.Pairs = new List<KeyValuePair<int, int>>();
+			ColumnData columnData = default(ColumnData);
+			columnData.Pairs = new List<KeyValuePair<int, int>>();
 			Dictionary<double, int> dictionary = new Dictionary<double, int>();
 			for (int i = 0; i < a.Count - 1; i++)
 			{
@@ -451,7 +451,7 @@ using System.Linq;
 						num6++;
 					}
 				}
-				dck.Pairs.Add(new KeyValuePair<int, int>(num4, list.Count));
+				columnData.Pairs.Add(new KeyValuePair<int, int>(num4, list.Count));
 				// A new block starts when fewer than half of the distinct Left values are shared
 				// by two adjacent rows; e.g. 2 shared of 5 distinct (0.4) splits.
 				if ((double)num6 / (double)dictionary.Count < 0.5)
@@ -462,29 +462,29 @@ using System.Linq;
 			}
 			// The last row is added here because the loop above pairs each row only with the row
 			// after it.
-			dck.Pairs.Add(new KeyValuePair<int, int>(num4, a[a.Count - 1].Count));
-			dck.Lines = new List<int>();
+			columnData.Pairs.Add(new KeyValuePair<int, int>(num4, a[a.Count - 1].Count));
+			columnData.Lines = new List<int>();
 			int num7 = 0;
 			int num8 = 0;
 			int num9 = 0;
-			for (int num10 = 0; num10 < dck.Pairs.Count; num10++)
+			for (int num10 = 0; num10 < columnData.Pairs.Count; num10++)
 			{
-				KeyValuePair<int, int> keyValuePair = dck.Pairs[num10];
+				KeyValuePair<int, int> keyValuePair = columnData.Pairs[num10];
 				if (keyValuePair.Key != num7)
 				{
 					num7 = keyValuePair.Key;
 					// When the block key changes, the previous block covers Pairs num8..num10-1,
 					// and CollectTopIndices picks its representative row from that range.
 					num9 = num10 - 1;
-					CollectTopIndices(num8, num9, ref dck);
+					CollectTopIndices(num8, num9, ref columnData);
 					num8 = num10;
 				}
-				if (num10 == dck.Pairs.Count - 1)
+				if (num10 == columnData.Pairs.Count - 1)
 				{
-					CollectTopIndices(num8, num10, ref dck);
+					CollectTopIndices(num8, num10, ref columnData);
 				}
 			}
-			return dck.Lines;
+			return columnData.Lines;
 		}
 
 		internal int ColumnCount
@@ -524,27 +524,27 @@ using System.Linq;
 			int num7 = 0;
 			for (int i = c; i <= d; i++)
 			{
-				CellRenderItem daz = FindNode(a, i);
-				CellRenderItem daz2 = FindNode(b, i);
-				if (daz == null && daz2 == null)
+				CellRenderItem cellA = FindNode(a, i);
+				CellRenderItem cellB = FindNode(b, i);
+				if (cellA == null && cellB == null)
 				{
 					continue;
 				}
-				if (daz == null)
+				if (cellA == null)
 				{
 					// When column a is empty at this row, a nearby cell of a stands in so the
 					// comparison with b can still happen.
-					daz = FindNearestCell(a, i);
-					if (daz == null)
+					cellA = FindNearestCell(a, i);
+					if (cellA == null)
 					{
 						continue;
 					}
 				}
-				BoundingBox cellBox = daz.RenderingCell;
-				if (daz2 != null)
+				BoundingBox cellBox = cellA.RenderingCell;
+				if (cellB != null)
 				{
 					num6++;
-					BoundingBox cellBox2 = daz2.RenderingCell;
+					BoundingBox cellBox2 = cellB.RenderingCell;
 					bool flag2 = false;
 					if (Annotations2 != null && CheckObstacles)
 					{
@@ -557,11 +557,11 @@ using System.Linq;
 							if (flag2 && CompareColors)
 							{
 								Color c2 = (Color)((object[])item.Tag)[1];
-								if (item.Top - cellBox.Top > 1.0 && daz.Segment.HasFillColor(c2))
+								if (item.Top - cellBox.Top > 1.0 && cellA.Segment.HasFillColor(c2))
 								{
 									flag2 = false;
 								}
-								if (flag2 && (item.Top - cellBox2.Top < 1.0 || item.Bottom - cellBox2.Top < 1.0) && daz2.Segment.HasFillColor(c2))
+								if (flag2 && (item.Top - cellBox2.Top < 1.0 || item.Bottom - cellBox2.Top < 1.0) && cellB.Segment.HasFillColor(c2))
 								{
 									flag2 = false;
 								}
@@ -583,15 +583,15 @@ using System.Linq;
 					}
 					if (!flag2 && CompareStyles)
 					{
-						flag2 = !daz.Segment.IsSameSizeNear(daz2.Segment);
+						flag2 = !cellA.Segment.IsSameSizeNear(cellB.Segment);
 					}
 					if (!flag2 && CompareWeights)
 					{
-						flag2 = !daz.Segment.HasSameColor(daz2.Segment);
+						flag2 = !cellA.Segment.HasSameColor(cellB.Segment);
 					}
 					if (!flag2 && CompareColors)
 					{
-						flag2 = !daz.Segment.HasSameFillColor(daz2.Segment);
+						flag2 = !cellA.Segment.HasSameFillColor(cellB.Segment);
 					}
 					if (!flag2)
 					{
@@ -679,37 +679,37 @@ using System.Linq;
 			{
 				foreach (TextSegment item in a)
 				{
-					BoundingBox cxm = GetBounds2(item, false);
-					if (cxm != null)
+					BoundingBox bounds = GetBounds2(item, false);
+					if (bounds != null)
 					{
-						if (cxm.Left < val)
+						if (bounds.Left < val)
 						{
-							val = cxm.Left;
+							val = bounds.Left;
 						}
-						if (cxm.Right > val2)
+						if (bounds.Right > val2)
 						{
-							val2 = cxm.Right;
+							val2 = bounds.Right;
 						}
-						if (cxm.Top < val3)
+						if (bounds.Top < val3)
 						{
-							val3 = cxm.Top;
+							val3 = bounds.Top;
 						}
-						if (cxm.Bottom > val4)
+						if (bounds.Bottom > val4)
 						{
-							val4 = cxm.Bottom;
+							val4 = bounds.Bottom;
 						}
 					}
 				}
 			}
-			BoundingBox cxm2 = new BoundingBox(val, val3, val2, val4);
-			return cxm2.AsRectangleF;
+			BoundingBox union = new BoundingBox(val, val3, val2, val4);
+			return union.AsRectangleF;
 		}
 
 		private double[] BuildGridLines(List<List<BoundingBox>> a, bool b, int c)
 		{
 			List<double> list = new List<double>();
 			int num = 0;
-			CompressionType dda = CompressionType.None;
+			CompressionType direction = CompressionType.None;
 			if (AutoSelectBest && c >= 0)
 			{
 				// The anchor row's position against the middle of the area picks the sweep
@@ -717,7 +717,7 @@ using System.Linq;
 				// rows at or below when it sits low.
 				if (a[c][0].Top < BoxHeight + (double)RotatedHeight / 2.0)
 				{
-					dda = CompressionType.Forward;
+					direction = CompressionType.Forward;
 					for (int num3 = c; num3 >= 0; num3--)
 					{
 						List<BoundingBox> list2 = a[num3];
@@ -730,7 +730,7 @@ using System.Linq;
 				}
 				else
 				{
-					dda = CompressionType.Backward;
+					direction = CompressionType.Backward;
 					for (int i = c; i < a.Count; i++)
 					{
 						List<BoundingBox> list3 = a[i];
@@ -758,9 +758,9 @@ using System.Linq;
 			if (c < 0)
 			{
 				list5 = new List<BoundingBox>();
-				BoundingBox cxm = list4[0];
-				cxm.Tag = true;
-				list5.Add(cxm);
+				BoundingBox seed = list4[0];
+				seed.Tag = true;
+				list5.Add(seed);
 				num++;
 				b = true;
 			}
@@ -775,7 +775,7 @@ using System.Linq;
 				int count2 = list5.Count;
 				for (int j = num6; j < count2; j++)
 				{
-					BoundingBox cxm2 = list5[j];
+					BoundingBox column = list5[j];
 					if (!b)
 					{
 						if (j == 0)
@@ -783,27 +783,27 @@ using System.Linq;
 							// Without growing, the first column is opened to the page origin,
 							// inner columns end one unit before the next one and the last column
 							// is unbounded.
-							cxm2.Left = 0.0;
+							column.Left = 0.0;
 						}
 						else if (j < count2 - 1)
 						{
-							BoundingBox cxm3 = list5[j + 1];
-							cxm2.Right = cxm3.Left - 1.0;
+							BoundingBox next = list5[j + 1];
+							column.Right = next.Left - 1.0;
 						}
 						else
 						{
-							cxm2.Right = double.MaxValue;
+							column.Right = double.MaxValue;
 						}
 					}
 					int num8 = 0;
 					int num9 = a.Count;
 					int num10 = 1;
-					if (dda == CompressionType.Forward)
+					if (direction == CompressionType.Forward)
 					{
 						num8 = c;
 						num10 = 1;
 					}
-					else if (dda == CompressionType.Backward)
+					else if (direction == CompressionType.Backward)
 					{
 						num8 = c;
 						// Backward runs from c down to 0, since the loop stops when num11 reaches
@@ -819,28 +819,28 @@ using System.Linq;
 							List<BoundingBox> list6 = a[num11];
 							for (int num12 = 0; num12 < list6.Count; num12++)
 							{
-								BoundingBox cxm4 = list6[num12];
-								if (cxm4.Tag != null && (bool)cxm4.Tag)
+								BoundingBox box = list6[num12];
+								if (box.Tag != null && (bool)box.Tag)
 								{
 									continue;
 								}
-								double num13 = PdfUtil.HorizontalOverlap(cxm4, cxm2);
-								double num14 = PdfUtil.HorizontalOverlap(cxm2, cxm4);
+								double num13 = PdfUtil.HorizontalOverlap(box, column);
+								double num14 = PdfUtil.HorizontalOverlap(column, box);
 								if (!(num13 > (double)MinGap) && !(num14 > (double)MinGap))
 								{
 									continue;
 								}
-								if (PdfUtil.CompareWithTolerance(cxm4.Left, cxm2.Left, Tolerance * 0.01) == Sign2.Negative)
+								if (PdfUtil.CompareWithTolerance(box.Left, column.Left, Tolerance * 0.01) == Sign2.Negative)
 								{
 									// A wider overlapping box pulls each edge halfway toward
 									// itself, e.g. Left 100 and 90 give 95.
-									cxm2.Left = (cxm2.Left + cxm4.Left) / 2.0;
+									column.Left = (column.Left + box.Left) / 2.0;
 								}
-								if (PdfUtil.CompareWithTolerance(cxm4.Right, cxm2.Right, Tolerance * 0.01) == Sign2.Positive)
+								if (PdfUtil.CompareWithTolerance(box.Right, column.Right, Tolerance * 0.01) == Sign2.Positive)
 								{
-									cxm2.Right = (cxm2.Right + cxm4.Right) / 2.0;
+									column.Right = (column.Right + box.Right) / 2.0;
 								}
-								cxm4.Tag = true;
+								box.Tag = true;
 								num++;
 							}
 						}
@@ -848,10 +848,10 @@ using System.Linq;
 					}
 					if (list.Count == 0)
 					{
-						list.Add(cxm2.Left);
+						list.Add(column.Left);
 						if (SnapMode == Endian.Right || SnapMode == Endian.Both)
 						{
-							list.Add(cxm2.Right);
+							list.Add(column.Right);
 						}
 					}
 					else
@@ -859,16 +859,16 @@ using System.Linq;
 						switch (SnapMode)
 						{
 						case Endian.Left:
-							list.Add(cxm2.Left);
+							list.Add(column.Left);
 							break;
 						case Endian.Right:
-							list.Add(cxm2.Right);
+							list.Add(column.Right);
 							break;
 						case Endian.Both:
 							// In Both mode the previous right edge and this left edge are averaged
 							// into one shared boundary.
-							list[list.Count - 1] = (list[list.Count - 1] + cxm2.Left) / 2.0;
-							list.Add(cxm2.Right);
+							list[list.Count - 1] = (list[list.Count - 1] + column.Left) / 2.0;
+							list.Add(column.Right);
 							break;
 						}
 					}
@@ -877,23 +877,23 @@ using System.Linq;
 				{
 					break;
 				}
-				BoundingBox cxm5 = null;
+				BoundingBox unused = null;
 				foreach (BoundingBox item5 in list4)
 				{
 					if (item5.Tag == null || !(bool)item5.Tag)
 					{
-						cxm5 = item5;
+						unused = item5;
 						break;
 					}
 				}
-				if (cxm5 == null)
+				if (unused == null)
 				{
 					break;
 				}
 				num6 = count2;
-				cxm5.Tag = true;
+				unused.Tag = true;
 				num++;
-				list5.Add(cxm5);
+				list5.Add(unused);
 			}
 			return list.ToArray();
 		}
@@ -933,31 +933,31 @@ using System.Linq;
 			{
 				return a;
 			}
-			BoundingBox cxm = PdfUtil.GetBounds(a);
-			BoundingBox cxm2 = new BoundingBox(BoxLeft, cxm.Top, BoxLeft + (double)RotatedWidth, cxm.Bottom);
+			BoundingBox rowBounds = PdfUtil.GetBounds(a);
+			BoundingBox band = new BoundingBox(BoxLeft, rowBounds.Top, BoxLeft + (double)RotatedWidth, rowBounds.Bottom);
 			List<BoundingBox> list = new List<BoundingBox>();
-			double num = cxm2.Left;
+			double num = band.Left;
 			double num2 = GetTolerance();
 			foreach (BoundingBox item in Gaps)
 			{
 				// Only gaps covering over 60 percent of the row band split it, and each piece runs
 				// from the previous split to the gap's Left.
-				if (cxm2.IntersectsBox(item) && PdfUtil.OverlapPercent(cxm2, item) > 60.0)
+				if (band.IntersectsBox(item) && PdfUtil.OverlapPercent(band, item) > 60.0)
 				{
-					BoundingBox cxm3 = new BoundingBox(Math.Min(num, item.Left), cxm2.Top, Math.Max(num, item.Left), cxm2.Bottom);
+					BoundingBox piece = new BoundingBox(Math.Min(num, item.Left), band.Top, Math.Max(num, item.Left), band.Bottom);
 					num = item.Left;
-					if (!(cxm3.Width < num2))
+					if (!(piece.Width < num2))
 					{
-						list.Add(cxm3);
+						list.Add(piece);
 					}
 				}
 			}
-			if (list.Count > 0 && num < cxm2.Right)
+			if (list.Count > 0 && num < band.Right)
 			{
-				BoundingBox cxm4 = new BoundingBox(num, cxm2.Top, cxm2.Right, cxm2.Bottom);
-				if (cxm4.Width > num2)
+				BoundingBox lastPiece = new BoundingBox(num, band.Top, band.Right, band.Bottom);
+				if (lastPiece.Width > num2)
 				{
-					list.Add(cxm4);
+					list.Add(lastPiece);
 				}
 			}
 			list.Sort();
@@ -1010,7 +1010,7 @@ using System.Linq;
 					double left = item2.Left;
 					// A trailing piece starting at or past the row's right edge is dropped and its
 					// Right passes to the piece before it.
-					if (PdfUtil.CompareWithTolerance(left, cxm.Right, Tolerance) != Sign2.Negative)
+					if (PdfUtil.CompareWithTolerance(left, rowBounds.Right, Tolerance) != Sign2.Negative)
 					{
 						double right = item2.Right;
 						list.RemoveAt(list.Count - 1);
@@ -1051,45 +1051,45 @@ using System.Linq;
 				{
 					for (int k = 0; k < a.Count; k++)
 					{
-						BoundingBox cxm5 = a[k];
-						if ((bool)cxm5.Tag)
+						BoundingBox box = a[k];
+						if ((bool)box.Tag)
 						{
 							continue;
 						}
-						BoundingBox cxm6 = ((k < a.Count - 1) ? a[k + 1] : null);
-						if (!(PdfUtil.HorizontalOverlap(item5, cxm5) > 0.0))
+						BoundingBox nextBox = ((k < a.Count - 1) ? a[k + 1] : null);
+						if (!(PdfUtil.HorizontalOverlap(item5, box) > 0.0))
 						{
 							continue;
 						}
-						if (PdfUtil.CompareWithTolerance(item5.Left, cxm5.Left, Tolerance * 0.01) != Sign2.Positive && (cxm6 == null || cxm6.Left > item5.Left))
+						if (PdfUtil.CompareWithTolerance(item5.Left, box.Left, Tolerance * 0.01) != Sign2.Positive && (nextBox == null || nextBox.Left > item5.Left))
 						{
-							BoundingBox cxm7 = item5.Union(cxm5);
+							BoundingBox joined = item5.Union(box);
 							item5.Tag = true;
-							cxm5.Tag = true;
-							if (cxm6 != null && cxm6.Left < cxm7.Right)
+							box.Tag = true;
+							if (nextBox != null && nextBox.Left < joined.Right)
 							{
-								cxm7.Right = cxm6.Left;
+								joined.Right = nextBox.Left;
 							}
-							list2.Add(cxm7);
+							list2.Add(joined);
 							break;
 						}
-						if (cxm5.Left < item5.Left)
+						if (box.Left < item5.Left)
 						{
-							BoundingBox cxm8 = cxm5.Clone();
-							cxm8.Right = item5.Left;
-							list2.Add(cxm8);
+							BoundingBox leftPart = box.Clone();
+							leftPart.Right = item5.Left;
+							list2.Add(leftPart);
 							list2.Add(item5.Clone());
 							item5.Tag = true;
-							cxm5.Tag = true;
+							box.Tag = true;
 							break;
 						}
-						if (cxm5.Right >= item5.Left)
+						if (box.Right >= item5.Left)
 						{
-							BoundingBox cxm9 = item5.Clone();
-							cxm9.Right = cxm5.Left;
-							if (cxm9.Width > num2)
+							BoundingBox trimmed = item5.Clone();
+							trimmed.Right = box.Left;
+							if (trimmed.Width > num2)
 							{
-								list2.Add(cxm9);
+								list2.Add(trimmed);
 								item5.Tag = true;
 								break;
 							}
@@ -1135,9 +1135,9 @@ using System.Linq;
 				}
 				else if (a[num].IsNearLeft(a[num + 1]))
 				{
-					BoundingBox cxm = a[num + 1];
-					cxm = cxm.Union(a[num]);
-					a[num + 1] = cxm;
+					BoundingBox merged = a[num + 1];
+					merged = merged.Union(a[num]);
+					a[num + 1] = merged;
 					a.RemoveAt(num);
 				}
 				else
