@@ -806,7 +806,7 @@ internal class ContentInterpreter
 	/// </summary>
 	private bool DecodeCharacter(ref List<byte> a, ref List<double> b, ref StringBuilder c, ref List<byte> d, ref byte f, ref double g, ref double h, ref List<double> i)
 	{
-		ByteBuffer dby = this.currentFont.EncodeChar(f);
+		ByteBuffer mapped = this.currentFont.EncodeChar(f);
 		byte[] array = a.ToArray();
 		uint num3;
 		if (array.Length > 1)
@@ -829,46 +829,46 @@ internal class ContentInterpreter
 			{
 				array = BitConverter.GetBytes((ushort)IntegerLookup.Lookup[(int)num4]);
 				Array.Reverse(array);
-				dby = new ByteBuffer(array, 1);
+				mapped = new ByteBuffer(array, 1);
 			}
 			else
 			{
 				if (num4 < 128)
 				{
-					dby = new ByteBuffer(array, 1);
+					mapped = new ByteBuffer(array, 1);
 				}
 				else
 				{
-					dby = null;
+					mapped = null;
 				}
 			}
 		}
 		else if (this.currentFont.Kind == PDFCore.Font.FontType.CIDFontType0 || this.currentFont.Kind == PDFCore.Font.FontType.CIDFontType2 || (this.currentFont.Kind == PDFCore.Font.FontType.Type0 && this.currentFont.DescendantFont != null && (this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType2 || this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType0)))
 		{
-			if (dby == null)
+			if (mapped == null)
 			{
-				dby = this.currentFont.EncodeWithToUnicode(array);
-				if (dby == null && this.currentFont.EncodingCMap != null)
+				mapped = this.currentFont.EncodeWithToUnicode(array);
+				if (mapped == null && this.currentFont.EncodingCMap != null)
 				{
-					dby = this.currentFont.EncodeWithCMap(array);
+					mapped = this.currentFont.EncodeWithCMap(array);
 				}
 			}
-			else if (this.currentFont.toUnicodeCMap != null && dby.Data.Length == 1 && this.currentFont.toUnicodeCMap.CodeSpaceWidth == 1)
+			else if (this.currentFont.toUnicodeCMap != null && mapped.Data.Length == 1 && this.currentFont.toUnicodeCMap.CodeSpaceWidth == 1)
 			{
-				dby = this.currentFont.EncodeWithToUnicode(dby.Data);
+				mapped = this.currentFont.EncodeWithToUnicode(mapped.Data);
 			}
-			else if (a.Count % 2 != 0 && dby.Data.Length == 2)
+			else if (a.Count % 2 != 0 && mapped.Data.Length == 2)
 			{
 				if (this.currentFont.EncodingDictionary != null)
 				{
 					if (this.currentFont.CidSystemInfo == null)
 					{
-						dby = null;
+						mapped = null;
 					}
 				}
 				else
 				{
-					dby = null;
+					mapped = null;
 				}
 			}
 		}
@@ -881,7 +881,7 @@ internal class ContentInterpreter
 				{
 					array = BitConverter.GetBytes((ushort)Placeholder.Japan1ToUnicode[(int)num4]);
 					Array.Reverse(array);
-					dby = new ByteBuffer(array, 1);
+					mapped = new ByteBuffer(array, 1);
 				}
 			}
 			else
@@ -890,25 +890,25 @@ internal class ContentInterpreter
 				{
 					if (text.IndexOf("/UniCNS-UTF16", StringComparison.Ordinal) == 0 || text.IndexOf("/UniGB-UCS2", StringComparison.Ordinal) == 0)
 					{
-						dby = new ByteBuffer(array, 1);
+						mapped = new ByteBuffer(array, 1);
 					}
 				}
 			}
 		}
-		if (dby == null)
+		if (mapped == null)
 		{
 			return false;
 		}
-		this.TextOptions.Steps += dby.Position;
+		this.TextOptions.Steps += mapped.Position;
 		byte[] array2 = a.ToArray();
 		double num5 = this.currentFont.GetCharWidth(array2);
 
 		if (this.currentFont.Kind == PDFCore.Font.FontType.Type0 && this.currentFont.DescendantFont != null && (this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType2 || this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType0))
 		{
-			ByteBuffer dby2 = this.currentFont.EncodeWithCMap(array);
-			if (dby2 != null && this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType0)
+			ByteBuffer cidMapped = this.currentFont.EncodeWithCMap(array);
+			if (cidMapped != null && this.currentFont.DescendantFont.Kind == PDFCore.Font.FontType.CIDFontType0)
 			{
-				num5 = this.currentFont.GetCharWidth(dby2.Data);
+				num5 = this.currentFont.GetCharWidth(cidMapped.Data);
 			}
 		}
 		// For a TrueType font, a width of -1 is left unscaled. In every other case the width is
@@ -924,17 +924,17 @@ internal class ContentInterpreter
 		string text2 = "";
 		// Output holding more than one UTF-16 unit, such as an expanded ligature, is split. The
 		// scaled advance is divided evenly, so each unit gets its own width entry.
-		if (dby.Data.Length / 2 > 1 && this.expandLigatures)
+		if (mapped.Data.Length / 2 > 1 && this.expandLigatures)
 		{
 			num5 *= this.TextOptions.Quality / 100.0;
-			num5 /= dby.Data.Length / 2;
+			num5 /= mapped.Data.Length / 2;
 
-			for (int j = 0; j < dby.Data.Length / 2; j++)
+			for (int j = 0; j < mapped.Data.Length / 2; j++)
 			{
 				byte[] array3 = new byte[]
 				{
-					dby.Data[j * 2],
-					dby.Data[j * 2 + 1]
+					mapped.Data[j * 2],
+					mapped.Data[j * 2 + 1]
 				};
 				if (a.Count > j * 2 + 1)
 				{
@@ -949,7 +949,7 @@ internal class ContentInterpreter
 				if (this.expandLigatures)
 				{
 					b.Add(num5 * 1.0);
-					i.Add(num6 / (dby.Data.Length / 2.0));
+					i.Add(num6 / (mapped.Data.Length / 2.0));
 				}
 			}
 			if (this.ReverseRtlText && PdfUtil.IsRightToLeft(text2[0]))
@@ -968,13 +968,13 @@ internal class ContentInterpreter
 		}
 		else
 		{
-			if (!this.expandLigatures && dby.Data.Length > 2)
+			if (!this.expandLigatures && mapped.Data.Length > 2)
 			{
 				text2 = Encoding.BigEndianUnicode.GetString(array2);
 			}
 			else
 			{
-				if (dby.Data.Length > 1)
+				if (mapped.Data.Length > 1)
 				{
 					if (text != null && text == "/UniKS-UTF16-H")
 					{
@@ -982,12 +982,12 @@ internal class ContentInterpreter
 					}
 					else
 					{
-						text2 = Encoding.BigEndianUnicode.GetString(dby.Data);
+						text2 = Encoding.BigEndianUnicode.GetString(mapped.Data);
 					}
 				}
 				else
 				{
-					text2 = Encoding.UTF8.GetString(dby.Data);
+					text2 = Encoding.UTF8.GetString(mapped.Data);
 				}
 			}
 			// Word spacing (Tw) applies only to a decoded single space. U+00A0 is then reported as
@@ -996,7 +996,7 @@ internal class ContentInterpreter
 			{
 				num5 += this.TextOptions.Offset;
 			}
-			if (dby.Data.Length > 1 && dby.Data[0] == 0 && dby.Data[1] == 160)
+			if (mapped.Data.Length > 1 && mapped.Data[0] == 0 && mapped.Data[1] == 160)
 			{
 				text2 = " ";
 			}
@@ -1019,15 +1019,15 @@ internal class ContentInterpreter
 				i.Add(num6);
 			}
 			c.Append(text2);
-			if (this.currentFont.CidSystemInfo != null && this.currentFont.CidSystemInfo["/Ordering"] == "(UTF-8)" && dby.Data.Length == 2 && dby.Data[0] == 0)
+			if (this.currentFont.CidSystemInfo != null && this.currentFont.CidSystemInfo["/Ordering"] == "(UTF-8)" && mapped.Data.Length == 2 && mapped.Data[0] == 0)
 			{
-				d.Add(dby.Data[1]);
+				d.Add(mapped.Data[1]);
 			}
 			else
 			{
 				if (this.currentFont.BaseFontName == "/ZapfDingbats")
 				{
-					d.AddRange(dby.Data);
+					d.AddRange(mapped.Data);
 				}
 				else
 				{
