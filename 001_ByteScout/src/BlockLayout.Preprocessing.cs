@@ -104,14 +104,14 @@ internal partial class BlockLayout : IDisposable
                 var aaa = new List<double>();
                 var bbb = new List<double>();
 
-                StringBuilder sbt = new StringBuilder();
+                StringBuilder textBuilder = new StringBuilder();
 
-                // The entry at [0,0] is the font's scale, so nns is its inverse rounded to four
-                // places. For example, a scale of 0.001 gives nns = 1000, and the font metrics are
+                // The entry at [0,0] is the font's scale, so unitsPerEm is its inverse rounded to four
+                // places. For example, a scale of 0.001 gives unitsPerEm = 1000, and the font metrics are
                 // divided by it to get text-space units.
-                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
-                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / nns) * (perioda.Style.Quality / 100.0);
-                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
+                double unitsPerEm = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / unitsPerEm) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / unitsPerEm * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
@@ -149,7 +149,7 @@ internal partial class BlockLayout : IDisposable
                     // trimmed by its own offset.
                     double pp2 = (j < perioda.Advances.Count - 1 ? perioda.Offsets[j] : 0);
 
-                    double wwt = Math.Min(adv_w, ftsize);
+                    double gapUnit = Math.Min(adv_w, ftsize);
 
                     if (perioda.Offsets[j] < 0)
                     {
@@ -158,28 +158,28 @@ internal partial class BlockLayout : IDisposable
                         double spd_pixels = now_point.DistanceTo(last_end_point);
 
                         // Because && binds tighter than ||, this reads as (spaced run and gap
-                        // above 1.5 units) or (unspaced run and offset above 0.4 of wwt). Changing
+                        // above 1.5 units) or (unspaced run and offset above 0.4 of gapUnit). Changing
                         // the brackets would change which runs get spaces.
                         if (is_cyrillic &&
-                            (spd_pixels / norm_w > 1.5) || (!is_cyrillic && (-perioda.Offsets[j] / wwt) > 0.4))
+                            (spd_pixels / norm_w > 1.5) || (!is_cyrillic && (-perioda.Offsets[j] / gapUnit) > 0.4))
                         {
                             aaa.Add(perioda.Advances[j]);
                             bbb.Add(perioda.Displacements[j]);
-                            sbt.Append(perioda.Text[j]);
+                            textBuilder.Append(perioda.Text[j]);
 
                             // The inserted space takes the gap as its width and adv_w as its raw
                             // width, and the space counter goes up so later width maths includes
                             // it.
                             aaa.Add(-perioda.Offsets[j]);
                             bbb.Add(adv_w);
-                            sbt.Append(' ');
+                            textBuilder.Append(' ');
                             perioda.Style.Steps += 1;
                         }
                         else
                         {
                             aaa.Add(perioda.Advances[j] - pp2);
                             bbb.Add(perioda.Displacements[j]);
-                            sbt.Append(perioda.Text[j]);
+                            textBuilder.Append(perioda.Text[j]);
                         }
 
                         last_end_point = now_point.Clone();
@@ -208,13 +208,13 @@ internal partial class BlockLayout : IDisposable
                         }
 
                         bbb.Add(perioda.Displacements[j]);
-                        sbt.Append(perioda.Text[j]);
+                        textBuilder.Append(perioda.Text[j]);
                     }
                     else
                     {
                         aaa.Add(perioda.Advances[j] - pp2);
                         bbb.Add(perioda.Displacements[j]);
-                        sbt.Append(perioda.Text[j]);
+                        textBuilder.Append(perioda.Text[j]);
                     }
 
                     // Wide character spacing (more than 30% of the font size) can also separate
@@ -226,7 +226,7 @@ internal partial class BlockLayout : IDisposable
 
                         if ((perioda.Advances[j] - xa) / 1 - perioda.Offsets[j] > adv_w / 1.1)
                         {
-                            sbt.Append(' ');
+                            textBuilder.Append(' ');
 
                             double xb = aaa[aaa.Count - 1] - xa;
                             aaa[aaa.Count - 1] = xa;
@@ -239,7 +239,7 @@ internal partial class BlockLayout : IDisposable
                 }
                 perioda.Advances = aaa;
                 perioda.Displacements = bbb;
-                perioda.Text = sbt.ToString();
+                perioda.Text = textBuilder.ToString();
 
                 // The end point is pulled back by one character spacing so the run does not extend
                 // past its last glyph.
@@ -330,10 +330,10 @@ internal partial class BlockLayout : IDisposable
                 {
                     foreach (TextSegment item in blockItems)
                     {
-                        BoundingBox ibd = GetBounds2(item, false);
+                        BoundingBox itemBounds = GetBounds2(item, false);
 
-                        double atoa1x = ibd.Left;
-                        double atoa1y = ibd.Top;
+                        double atoa1x = itemBounds.Left;
+                        double atoa1y = itemBounds.Top;
 
                         int x = (int)Math.Round((atoa1x * ratio72 + 0.5), 0);
                         // The sample is taken 2 pixels below the box's top-left corner, so it
@@ -366,7 +366,7 @@ internal partial class BlockLayout : IDisposable
             if (Annotations2 != null || Gaps != null)
             {
                 List<RectangleF> ls = new List<RectangleF>();
-                List<int> oix = new List<int>();
+                List<int> orders = new List<int>();
 
                 List<BoundingBox> src = new List<BoundingBox>();
 
@@ -394,25 +394,25 @@ internal partial class BlockLayout : IDisposable
                 {
                     TextSegment per = blockItems[i];
 
-                    RectangleF rtx = GetBounds2(per, false).AsRectangleF;
+                    RectangleF itemRect = GetBounds2(per, false).AsRectangleF;
 
-                    double minx = rtx.X;
-                    double miny = rtx.Y;
-                    double maxx = rtx.Right;
-                    double maxy = rtx.Bottom;
+                    double minx = itemRect.X;
+                    double miny = itemRect.Y;
+                    double maxx = itemRect.Right;
+                    double maxy = itemRect.Bottom;
 
                     // Both corners are mapped through the page rotation before being compared with
                     // the cover boxes, which are in the rotated space.
                     ComputeRotatedOffset(Rotation2, per, ref minx, ref miny);
                     ComputeRotatedOffset(Rotation2, per, ref maxx, ref maxy);
 
-                    rtx = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
+                    itemRect = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
 
-                    ls.Add(rtx);
-                    oix.Add(per.Order);
+                    ls.Add(itemRect);
+                    orders.Add(per.Order);
                 }
 
-                bool[] cmr = new bool[blockItems.Count];
+                bool[] removeFlags = new bool[blockItems.Count];
                 for (int i = 0; i < ls.Count; i++)
                 {
                     RectangleF xxx = ls[i];
@@ -427,20 +427,20 @@ internal partial class BlockLayout : IDisposable
                         // own order, so a cover drawn earlier than the text leaves it visible.
                         if (PdfUtil.CoveredPercent(xxx, sss) > 95 && PdfUtil.CoveredHeightPercent(xxx, sss) > 50)
                         {
-                            if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= oix[i])
+                            if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= orders[i])
                             {
-                                cmr[i] = true;
+                                removeFlags[i] = true;
                                 break;
                             }
                         }
                     }
                 }
 
-                // Removal runs backwards so that the flags in cmr still match the indexes in
+                // Removal runs backwards so that the flags in removeFlags still match the indexes in
                 // blockItems.
-                for (int i = cmr.Length - 1; i >= 0; i--)
+                for (int i = removeFlags.Length - 1; i >= 0; i--)
                 {
-                    if (cmr[i])
+                    if (removeFlags[i])
                     {
                         blockItems.RemoveAt(i);
                     }
@@ -452,16 +452,16 @@ internal partial class BlockLayout : IDisposable
         {
             if (!keepDuplicates)
             {
-                List<KeyValuePair<TextSegment, int>> lxx = new List<KeyValuePair<TextSegment, int>>(blockItems.Count);
+                List<KeyValuePair<TextSegment, int>> indexedItems = new List<KeyValuePair<TextSegment, int>>(blockItems.Count);
                 for (int i = 0; i < blockItems.Count; i++)
                 {
-                    lxx.Add(new KeyValuePair<TextSegment, int>(blockItems[i], i));
+                    indexedItems.Add(new KeyValuePair<TextSegment, int>(blockItems[i], i));
                 }
 
                 // Pieces are sorted by Y, with identical texts ordered by descending X and then by
                 // source order. This places shadow copies of the same text next to each other for
                 // the pairwise scan below.
-                lxx.Sort(delegate (KeyValuePair<TextSegment, int> aaaa, KeyValuePair<TextSegment, int> bbbb)
+                indexedItems.Sort(delegate (KeyValuePair<TextSegment, int> aaaa, KeyValuePair<TextSegment, int> bbbb)
                 {
                     if (aaaa.Key.Text == bbbb.Key.Text)
                     {
@@ -481,10 +481,10 @@ internal partial class BlockLayout : IDisposable
                 List<int> ignore = new List<int>();
 
 
-                for (int i = 0; i < lxx.Count - 1; i++)
+                for (int i = 0; i < indexedItems.Count - 1; i++)
                 {
-                    TextSegment i1 = lxx[i].Key;
-                    TextSegment i2 = lxx[i + 1].Key;
+                    TextSegment i1 = indexedItems[i].Key;
+                    TextSegment i2 = indexedItems[i + 1].Key;
 
                     if (i1.Text == i2.Text)
                     {
@@ -501,12 +501,12 @@ internal partial class BlockLayout : IDisposable
                         {
                             if (dist_x > 0 && dist_y <= 0)
                             {
-                                ignore.Add(lxx[i + 1].Value);
+                                ignore.Add(indexedItems[i + 1].Value);
                                 i++;
                             }
                             else if (dist_x < 0 && dist_y >= 0)
                             {
-                                ignore.Add(lxx[i].Value);
+                                ignore.Add(indexedItems[i].Value);
                                 i++;
                             }
                         }
@@ -537,8 +537,8 @@ internal partial class BlockLayout : IDisposable
             // merging is on.
             for (int i = Annotations2.Count - 1; i >= 0; i--)
             {
-                object[] hhh = Annotations2[i].Tag as object[];
-                if (hhh != null && (bool)hhh[3])
+                object[] tag = Annotations2[i].Tag as object[];
+                if (tag != null && (bool)tag[3])
                 {
                     Annotations2.RemoveAt(i);
                 }
@@ -608,7 +608,7 @@ internal partial class BlockLayout : IDisposable
 
     /// <summary>
     /// This is the same pipeline as RebuildLines for raw values. Spaces come from how far a glyph's
-    /// offset exceeds the character spacing, measured in units of wwt. Overlap removal runs only
+    /// offset exceeds the character spacing, measured in units of gapUnit. Overlap removal runs only
     /// when duplicates are dropped, and there is no colour sampling.
     /// </summary>
     protected void RebuildBlocks(bool includeAll, bool sortItems, bool splitWords, bool keepDuplicates)
@@ -688,21 +688,21 @@ internal partial class BlockLayout : IDisposable
                 var aaa = new List<double>();
                 var bbb = new List<double>();
 
-                StringBuilder sbt = new StringBuilder();
+                StringBuilder textBuilder = new StringBuilder();
 
-                double nns = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
-                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / nns) * (perioda.Style.Quality / 100.0);
-                double adv_w = Math.Abs(perioda.Font.SpaceWidth / nns * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
+                double unitsPerEm = Math.Round(1 / perioda.Font.Transform[0, 0], 4);
+                double ftsize = perioda.Style.ZoomX * (perioda.Font.Height / unitsPerEm) * (perioda.Style.Quality / 100.0);
+                double adv_w = Math.Abs(perioda.Font.SpaceWidth / unitsPerEm * (perioda.Style.Quality / 100.0) * perioda.Style.ZoomX);
 
                 Matrix2 ppnt1 = new Matrix2();
                 Matrix2 last_end_point = perioda.StartMatrix.Clone();
 
                 double thr_adv = 0.6;
 
-                // wwt is the unit for gap sizing. It is adv_w, unless the advance is at least the
+                // gapUnit is the unit for gap sizing. It is adv_w, unless the advance is at least the
                 // font size. In that case it is the font size when ftsize/adv_w is below 0.5, and
                 // otherwise half the font size. For example, adv_w 10 with ftsize 6 gives 3.
-                double wwt = adv_w;
+                double gapUnit = adv_w;
 
                 if (adv_w >= ftsize)
                 {
@@ -710,11 +710,11 @@ internal partial class BlockLayout : IDisposable
 
                     if (wT < 0.5)
                     {
-                        wwt = ftsize;
+                        gapUnit = ftsize;
                     }
                     else
                     {
-                        wwt = ftsize * 0.5;
+                        gapUnit = ftsize * 0.5;
                     }
                 }
 
@@ -728,15 +728,15 @@ internal partial class BlockLayout : IDisposable
                     {
                         Matrix2 now_point = last_end_point.Advance(-perioda.Offsets[j]);
 
-                        if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / wwt > thr_adv)
+                        if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / gapUnit > thr_adv)
                         {
                             aaa.Add(perioda.Advances[j]);
                             bbb.Add(perioda.Displacements[j]);
-                            sbt.Append(perioda.Text[j]);
+                            textBuilder.Append(perioda.Text[j]);
 
                             // A gap several units wide gets that many spaces, with at least one.
-                            // For example, a pp2 of 2.7 * wwt adds 2 spaces.
-                            int xxx = (int)(pp2 / wwt);
+                            // For example, a pp2 of 2.7 * gapUnit adds 2 spaces.
+                            int xxx = (int)(pp2 / gapUnit);
                             if (xxx == 0)
                             {
                                 xxx = 1;
@@ -746,7 +746,7 @@ internal partial class BlockLayout : IDisposable
                             {
                                 aaa.Add(adv_w);
                                 bbb.Add(adv_w);
-                                sbt.Append(' ');
+                                textBuilder.Append(' ');
                                 perioda.Style.Steps += 1;
                             }
                         }
@@ -754,7 +754,7 @@ internal partial class BlockLayout : IDisposable
                         {
                             aaa.Add(perioda.Advances[j] - perioda.Offsets[j]);
                             bbb.Add(perioda.Displacements[j]);
-                            sbt.Append(perioda.Text[j]);
+                            textBuilder.Append(perioda.Text[j]);
                         }
 
                         last_end_point = now_point.Clone();
@@ -763,13 +763,13 @@ internal partial class BlockLayout : IDisposable
                     {
                         aaa.Add(perioda.Advances[j] - perioda.Offsets[j]);
                         bbb.Add(perioda.Displacements[j]);
-                        sbt.Append(perioda.Text[j]);
+                        textBuilder.Append(perioda.Text[j]);
 
-                        if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / wwt > thr_adv)
+                        if (perioda.Text[j] != ' ' && pp2 > 0 && pp2 / gapUnit > thr_adv)
                         {
                             aaa.Add(adv_w);
                             bbb.Add(adv_w);
-                            sbt.Append(' ');
+                            textBuilder.Append(' ');
                             perioda.Style.Steps += 1;
                         }
                     }
@@ -780,7 +780,7 @@ internal partial class BlockLayout : IDisposable
 
                         if ((perioda.Advances[j] - xa) / 1 - perioda.Offsets[j] > adv_w / 1.1)
                         {
-                            sbt.Append(' ');
+                            textBuilder.Append(' ');
 
                             double xb = aaa[aaa.Count - 1] - xa;
                             aaa[aaa.Count - 1] = xa;
@@ -793,7 +793,7 @@ internal partial class BlockLayout : IDisposable
                 }
                 perioda.Advances = aaa;
                 perioda.Displacements = bbb;
-                perioda.Text = sbt.ToString();
+                perioda.Text = textBuilder.ToString();
 
                 perioda.EndMatrix = perioda.EndMatrix.Advance(-perioda.Style.ScaleY);
             }
@@ -870,7 +870,7 @@ internal partial class BlockLayout : IDisposable
                 if (Annotations2 != null || Gaps != null)
                 {
                     List<RectangleF> ls = new List<RectangleF>();
-                    List<int> oix = new List<int>();
+                    List<int> orders = new List<int>();
 
                     List<BoundingBox> src = new List<BoundingBox>();
 
@@ -897,23 +897,23 @@ internal partial class BlockLayout : IDisposable
                     {
                         TextSegment per = blockItems[i];
 
-                        RectangleF rtx = GetBounds2(per, false).AsRectangleF;
+                        RectangleF itemRect = GetBounds2(per, false).AsRectangleF;
 
-                        double minx = rtx.X;
-                        double miny = rtx.Y;
-                        double maxx = rtx.Right;
-                        double maxy = rtx.Bottom;
+                        double minx = itemRect.X;
+                        double miny = itemRect.Y;
+                        double maxx = itemRect.Right;
+                        double maxy = itemRect.Bottom;
 
                         ComputeRotatedOffset(Rotation2, per, ref minx, ref miny);
                         ComputeRotatedOffset(Rotation2, per, ref maxx, ref maxy);
 
-                        rtx = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
+                        itemRect = new RectangleF((float)minx, (float)miny, (float)(maxx - minx), (float)(maxy - miny));
 
-                        ls.Add(rtx);
-                        oix.Add(per.Order);
+                        ls.Add(itemRect);
+                        orders.Add(per.Order);
                     }
 
-                    bool[] cmr = new bool[blockItems.Count];
+                    bool[] removeFlags = new bool[blockItems.Count];
                     for(int i=0;i< ls.Count;i++)
                     {
                         RectangleF xxx = ls[i];
@@ -924,18 +924,18 @@ internal partial class BlockLayout : IDisposable
                             RectangleF sss = fit.AsRectangleF;
                             if (PdfUtil.CoveredPercent(xxx, sss) > 95 && PdfUtil.CoveredHeightPercent(xxx, sss) > 50)
                             {
-                                if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= oix[i])
+                                if (fit.Tag == null || (int)((object[])fit.Tag)[0] >= orders[i])
                                 {
-                                    cmr[i] = true;
+                                    removeFlags[i] = true;
                                     break;
                                 }
                             }
                         }
                     }
 
-                    for (int i = cmr.Length - 1; i >= 0; i--)
+                    for (int i = removeFlags.Length - 1; i >= 0; i--)
                     {
-                        if (cmr[i])
+                        if (removeFlags[i])
                         {
                             blockItems.RemoveAt(i);
                         }
