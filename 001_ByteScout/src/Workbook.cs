@@ -350,42 +350,42 @@ internal class Workbook : WorkbookBase
 				{
 					if (row.Cells[k].Kind == CellKind.Formula && row.Cells[k].FormulaTokens != null)
 					{
-						CellList dat;
-						IndexList datr;
-						ObjectList datd;
-						EegCollection intr;
-						FormulaParser.ExtractReferences(row.Cells[k].FormulaTokens, this, ws, out dat, out datr, out datd, out intr);
-						for (int i = 0; i < dat.Count; i++)
+						CellList referencedCells;
+						IndexList referencedNames;
+						ObjectList referencedRows;
+						EegCollection referencedColumns;
+						FormulaParser.ExtractReferences(row.Cells[k].FormulaTokens, this, ws, out referencedCells, out referencedNames, out referencedRows, out referencedColumns);
+						for (int i = 0; i < referencedCells.Count; i++)
 						{
-							if (dat[i].Dependents == null)
+							if (referencedCells[i].Dependents == null)
 							{
-								dat[i].Dependents = new CellList();
+								referencedCells[i].Dependents = new CellList();
 							}
-							dat[i].Dependents.Append(row.Cells[k]);
+							referencedCells[i].Dependents.Append(row.Cells[k]);
 						}
-						for (int i = 0; i < datr.Count; i++)
+						for (int i = 0; i < referencedNames.Count; i++)
 						{
-							if (formulas[datr[i]].rangeList == null)
+							if (formulas[referencedNames[i]].rangeList == null)
 							{
-								formulas[datr[i]].rangeList = new CellList();
+								formulas[referencedNames[i]].rangeList = new CellList();
 							}
-							formulas[datr[i]].rangeList.Append(row.Cells[k]);
+							formulas[referencedNames[i]].rangeList.Append(row.Cells[k]);
 						}
-						for (int i = 0; i < datd.Count; i++)
+						for (int i = 0; i < referencedRows.Count; i++)
 						{
-							if (datd[i].spareCells == null)
+							if (referencedRows[i].spareCells == null)
 							{
-								datd[i].spareCells = new CellList();
+								referencedRows[i].spareCells = new CellList();
 							}
-							datd[i].spareCells.Append(row.Cells[k]);
+							referencedRows[i].spareCells.Append(row.Cells[k]);
 						}
-						for (int i = 0; i < intr.Count; i++)
+						for (int i = 0; i < referencedColumns.Count; i++)
 						{
-							if (intr[i].fillFormat == null)
+							if (referencedColumns[i].fillFormat == null)
 							{
-								intr[i].fillFormat = new CellList();
+								referencedColumns[i].fillFormat = new CellList();
 							}
-							intr[i].fillFormat.Append(row.Cells[k]);
+							referencedColumns[i].fillFormat.Append(row.Cells[k]);
 						}
 					}
 				}
@@ -517,59 +517,59 @@ internal class Workbook : WorkbookBase
 
 	internal string FormatCellReference(ushort index)
 	{
-		StringBuilder jte = new StringBuilder();
+		StringBuilder reference = new StringBuilder();
 		try
 		{
 			int book = ExternalSheets.GetFirstValue(index);
 			CellKind2 kind = FunctionNames[book].Kind;
 			if (kind == CellKind2.Local)
 			{
-				jte.Append(Sheets[ExternalSheets.GetSecondValue(index)].Name);
+				reference.Append(Sheets[ExternalSheets.GetSecondValue(index)].Name);
 				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
-					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(Sheets[ExternalSheets.GetThirdValue(index)].Name);
+					reference.Append(ResourceStrings.DecodeString("", 62487));
+					reference.Append(Sheets[ExternalSheets.GetThirdValue(index)].Name);
 				}
-				if (jte.ToString().IndexOf(' ') > -1)
+				if (reference.ToString().IndexOf(' ') > -1)
 				{
-					jte = jte.Replace(ResourceStrings.DecodeString("", 60999), ResourceStrings.DecodeString("", 59148));
-					jte.Insert(0, ResourceStrings.DecodeString("", 60999));
-					jte.Append('\'');
+					reference = reference.Replace(ResourceStrings.DecodeString("", 60999), ResourceStrings.DecodeString("", 59148));
+					reference.Insert(0, ResourceStrings.DecodeString("", 60999));
+					reference.Append('\'');
 				}
 			}
 			else if (kind == CellKind2.External)
 			{
-				jte.Append(FunctionNames[book].RawText);
-				int i = jte.ToString().LastIndexOf('\\');
+				reference.Append(FunctionNames[book].RawText);
+				int i = reference.ToString().LastIndexOf('\\');
 				if (i >= 0)
 				{
-					jte.Insert(i + 1, ResourceStrings.DecodeString("", 61915));
-					jte.Insert(0, ResourceStrings.DecodeString("", 60999));
+					reference.Insert(i + 1, ResourceStrings.DecodeString("", 61915));
+					reference.Insert(0, ResourceStrings.DecodeString("", 60999));
 				}
 				else
 				{
-					jte.Insert(0, ResourceStrings.DecodeString("", 61915));
+					reference.Insert(0, ResourceStrings.DecodeString("", 61915));
 				}
-				jte.Append(ResourceStrings.DecodeString("", 62300));
-				jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetSecondValue(index)));
+				reference.Append(ResourceStrings.DecodeString("", 62300));
+				reference.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetSecondValue(index)));
 				if (ExternalSheets.GetSecondValue(index) < ExternalSheets.GetThirdValue(index))
 				{
-					jte.Append(ResourceStrings.DecodeString("", 62487));
-					jte.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetThirdValue(index)));
+					reference.Append(ResourceStrings.DecodeString("", 62487));
+					reference.Append(FunctionNames[book].GetStringAt(ExternalSheets.GetThirdValue(index)));
 				}
 				if (i >= 0)
 				{
-					jte.Append(ResourceStrings.DecodeString("", 60999));
+					reference.Append(ResourceStrings.DecodeString("", 60999));
 				}
 			}
-			jte.Append(ResourceStrings.DecodeString("", 58361));
+			reference.Append(ResourceStrings.DecodeString("", 58361));
 		}
 		catch (IndexOutOfRangeException)
 		{
-			jte.Remove(0, jte.Length);
-			jte.Append(ResourceStrings.DecodeString("", 59112));
+			reference.Remove(0, reference.Length);
+			reference.Append(ResourceStrings.DecodeString("", 59112));
 		}
-		return jte.ToString();
+		return reference.ToString();
 	}
 
 	internal ushort ActiveTabIndex { get { return View.FirstVisibleTab; } }
