@@ -130,11 +130,11 @@ internal class Annotation
         get
         {
 
-            AnnotationCollection dmh = children;
+            AnnotationCollection current = children;
 
-            if (dmh == null)
+            if (current == null)
             {
-                InitDMHField();
+                InitChildren();
             }
 
             return children;
@@ -152,11 +152,11 @@ internal class Annotation
         get
         {
 
-            PdfImage us = content;
+            PdfImage current = content;
 
-            if (us == null)
+            if (current == null)
 
-                InitPSField();
+                InitContent();
 
             return content;
         }
@@ -880,7 +880,7 @@ internal class Annotation
         renderer.ContentAdded += new ChangeHandler(OnContentAdded);
     }
 
-    private void InitDMHField()
+    private void InitChildren()
     {
 
         PdfArray arr = pageDict[ResourceStrings.DecodeString("", 60841)] as PdfArray;
@@ -899,7 +899,7 @@ internal class Annotation
         }
     }
 
-    private void InitPSField()
+    private void InitContent()
     {
         
         PdfStream stream = pageDict[ResourceStrings.DecodeString("", 60499)] as PdfStream;
