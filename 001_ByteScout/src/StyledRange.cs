@@ -1243,12 +1243,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         StyledRange ws = (StyledRange)this.MemberwiseClone();
         ws.worksheet = target;
 
-        CellList insr = new CellList();
+        CellList clonedCells = new CellList();
         for (int i = 0; i < cells.Count; i++)
         {
-            insr.Add(cells[i].Clone(target));
+            clonedCells.Add(cells[i].Clone(target));
         }
-        ws.cells = insr;
+        ws.cells = clonedCells;
 
         return ws;
     }
