@@ -222,9 +222,9 @@ internal partial class PageContentReader
                 tuple2 = new PdfDictionary(id);
             else
             {
-                int icmd = -1;
-                if (PdfUtil.TryParseReference(id, out icmd))
-                    tuple2 = document.GetObject(icmd);
+                int objectNumber = -1;
+                if (PdfUtil.TryParseReference(id, out objectNumber))
+                    tuple2 = document.GetObject(objectNumber);
             }
         }
         else if (owner["/Parent"] != null)
@@ -330,10 +330,10 @@ internal partial class PageContentReader
         }
         else if (owner["/Parent"] != null)
         {
-            string inif = owner["/Parent"];
+            string parentRef = owner["/Parent"];
             while (true)
             {
-                PdfDictionary earlier = ResolveObject(inif, ref document);
+                PdfDictionary earlier = ResolveObject(parentRef, ref document);
                 if (earlier["/Resources"] != null)
                 {
                     string earlier1 = earlier["/Resources"];
@@ -348,7 +348,7 @@ internal partial class PageContentReader
                 }
                 if (earlier["/Parent"] == null)
                     break;
-                inif = earlier["/Parent"];
+                parentRef = earlier["/Parent"];
             }
         }
 
