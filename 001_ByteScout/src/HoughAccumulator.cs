@@ -124,10 +124,10 @@ class HoughAccumulator
     {
         for (int r = angleIn; r < angleEnd; r++)
         {
-            float psin = (p.X * cosTable[r] + p.Y * sinTable[r]) / distanceStep;
-            int d = (int)Math.Floor(psin);
+            float lineDistance = (p.X * cosTable[r] + p.Y * sinTable[r]) / distanceStep;
+            int d = (int)Math.Floor(lineDistance);
 
-            float k = psin - d;        
+            float k = lineDistance - d;        
 
             d += distanceCount / 2;
             Add(r, (d), inc, o);
