@@ -63,11 +63,11 @@ class Candidate3
     public static LinkedList<Candidate3> TakeFiltered(LinkedList<Candidate3> fixedPoints, int heigth, float aRatio)
     {
         LinkedList<Candidate3> removed = new LinkedList<Candidate3>();
-        foreach (PathCandidate cdv in fixedPoints)
+        foreach (PathCandidate candidate in fixedPoints)
         {
-            if (heigth - cdv.Score > (int)((float)(cdv.Score - cdv.Slack) * aRatio))
+            if (heigth - candidate.Score > (int)((float)(candidate.Score - candidate.Slack) * aRatio))
             {
-                removed.AddLast(cdv);
+                removed.AddLast(candidate);
             }
         }
         foreach (Candidate3 cu in removed)
