@@ -37,10 +37,10 @@ class PathTracker
 
             int[] subprofile = mPairSums[iprofileindex] = new int[mPairCount];
 
-            for (int iat = 0; iat < mPairCount; iat++)
+            for (int pairIndex = 0; pairIndex < mPairCount; pairIndex++)
             {
-                subprofile[iat] = nowprofile[iat] + nowprofile[iat + 1];
-                total += nowprofile[iat];
+                subprofile[pairIndex] = nowprofile[pairIndex] + nowprofile[pairIndex + 1];
+                total += nowprofile[pairIndex];
             }
             mProfileTotals[iprofileindex] = total + nowprofile[mPairCount];
         }
