@@ -169,7 +169,7 @@ internal class CellFormat2 : ICloneable
 
     #region XML
 
-    public void WriteXml(XmlWriter writer, NodeIndex fonts, EpwCollection fills, EnwList brushes)
+    public void WriteXml(XmlWriter writer, NodeIndex fonts, BorderSettingsCollection fills, EnwList brushes)
     {
         writer.WriteStartElement(ResourceStrings.DecodeString("", 57469));
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 63234), NumberFormatId.ToString());

@@ -102,7 +102,7 @@ internal class StylesPart
 		cellFormats = new EqtCollection();
 		cellStyleFormats = new EqtCollection();
 		fonts = new NodeIndex();
-		fills = new EpwCollection();
+		fills = new BorderSettingsCollection();
 		borders = new EnwList();
 		orderedEntries = new OrderedEoaList();
 		customProperties = new SortedList();
@@ -152,7 +152,7 @@ internal class StylesPart
 		}
 	}
 
-	public EpwCollection Fills
+	public BorderSettingsCollection Fills
 	{
 		get
 		{
@@ -214,7 +214,7 @@ internal class StylesPart
 		WriteNames(workbook, writer);
 		NodeIndex usedFonts = CollectFonts(workbook);
 		WriteFonts(workbook, writer, usedFonts);
-		EpwCollection usedFills = CollectFills();
+		BorderSettingsCollection usedFills = CollectFills();
 		WriteFills(writer, usedFills);
 		EnwList usedBorders = CollectBorders();
 		WriteBorders(writer, usedBorders);
@@ -255,9 +255,9 @@ internal class StylesPart
 		return result;
 	}
 
-	private EpwCollection CollectFills()
+	private BorderSettingsCollection CollectFills()
 	{
-		EpwCollection result = new EpwCollection();
+		BorderSettingsCollection result = new BorderSettingsCollection();
 		AddDefaultFills(result);
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
@@ -391,7 +391,7 @@ internal class StylesPart
 		writer.WriteEndElement();
 	}
 
-	private void WriteFills(XmlWriter writer, EpwCollection usedFills)
+	private void WriteFills(XmlWriter writer, BorderSettingsCollection usedFills)
 	{
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 63578));
 		writer.WriteAttributeString(ResourceStrings.DecodeString("", 63430), usedFills.Count.ToString());
@@ -406,7 +406,7 @@ internal class StylesPart
 		writer.WriteEndElement();
 	}
 
-	private void AddDefaultFills(EpwCollection collection)
+	private void AddDefaultFills(BorderSettingsCollection collection)
 	{
 		collection.Add(new BorderSettings(FillPattern.None, SystemColors.Window, SystemColors.WindowText));
 		collection.Add(new BorderSettings(FillPattern.Gray16, SystemColors.Window, SystemColors.WindowText));
@@ -430,7 +430,7 @@ internal class StylesPart
 		writer.WriteEndElement();
 	}
 
-	private void WriteCellFormats(XmlWriter writer, NodeIndex usedFonts, EpwCollection usedFills, EnwList usedBorders)
+	private void WriteCellFormats(XmlWriter writer, NodeIndex usedFonts, BorderSettingsCollection usedFills, EnwList usedBorders)
 	{
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 61069));
 		writer.WriteAttributeString(ResourceStrings.DecodeString("", 58857), (CellStyleFormats.Count + 1).ToString());
@@ -547,7 +547,7 @@ internal class StylesPart
 
 	private void ReadFills(XmlReader reader)
 	{
-		fills = new EpwCollection();
+		fills = new BorderSettingsCollection();
 		if (reader != null)
 		{
 			bool isEmpty = reader.IsEmptyElement;
@@ -700,7 +700,7 @@ internal class StylesPart
 	private EqtCollection cellStyleFormats;
 	private EnyCollection namedStyles;
 	private NodeIndex fonts;
-	private EpwCollection fills;
+	private BorderSettingsCollection fills;
 	private EnwList borders;
 	private OrderedEoaList orderedEntries;
 	private SortedList customProperties;

@@ -1,6 +1,6 @@
 using System;
 
-class EpwCollection : System.Collections.IEnumerable
+class BorderSettingsCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
 
