@@ -169,7 +169,7 @@ internal class CellFormat2 : ICloneable
 
     #region XML
 
-    public void WriteXml(XmlWriter writer, NodeIndex fonts, BorderSettingsCollection fills, EnwList brushes)
+    public void WriteXml(XmlWriter writer, NodeIndex fonts, BorderSettingsCollection fills, ChartSettingsList brushes)
     {
         writer.WriteStartElement(ResourceStrings.DecodeString("", 57469));
         writer.WriteAttributeString(ResourceStrings.DecodeString("", 63234), NumberFormatId.ToString());

@@ -103,7 +103,7 @@ internal class StylesPart
 		cellStyleFormats = new EqtCollection();
 		fonts = new NodeIndex();
 		fills = new BorderSettingsCollection();
-		borders = new EnwList();
+		borders = new ChartSettingsList();
 		orderedEntries = new OrderedEoaList();
 		customProperties = new SortedList();
 	}
@@ -160,7 +160,7 @@ internal class StylesPart
 		}
 	}
 
-	public EnwList Borders
+	public ChartSettingsList Borders
 	{
 		get
 		{
@@ -216,7 +216,7 @@ internal class StylesPart
 		WriteFonts(workbook, writer, usedFonts);
 		BorderSettingsCollection usedFills = CollectFills();
 		WriteFills(writer, usedFills);
-		EnwList usedBorders = CollectBorders();
+		ChartSettingsList usedBorders = CollectBorders();
 		WriteBorders(writer, usedBorders);
 		WriteCellFormats(writer, usedFonts, usedFills, usedBorders);
 		WriteDifferentialFormats(writer, workbook.ExternalLinks);
@@ -271,9 +271,9 @@ internal class StylesPart
 		return result;
 	}
 
-	private EnwList CollectBorders()
+	private ChartSettingsList CollectBorders()
 	{
-		EnwList result = new EnwList();
+		ChartSettingsList result = new ChartSettingsList();
 		foreach (CellFormat2 format in CellStyleFormats)
 		{
 			ChartSettings entry = format.Brush;
@@ -412,7 +412,7 @@ internal class StylesPart
 		collection.Add(new BorderSettings(FillPattern.Gray16, SystemColors.Window, SystemColors.WindowText));
 	}
 
-	private void WriteBorders(XmlWriter writer, EnwList usedBorders)
+	private void WriteBorders(XmlWriter writer, ChartSettingsList usedBorders)
 	{
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 59565));
 		ChartSettings defaultEntry = new ChartSettings();
@@ -430,7 +430,7 @@ internal class StylesPart
 		writer.WriteEndElement();
 	}
 
-	private void WriteCellFormats(XmlWriter writer, NodeIndex usedFonts, BorderSettingsCollection usedFills, EnwList usedBorders)
+	private void WriteCellFormats(XmlWriter writer, NodeIndex usedFonts, BorderSettingsCollection usedFills, ChartSettingsList usedBorders)
 	{
 		writer.WriteStartElement(ResourceStrings.DecodeString("", 61069));
 		writer.WriteAttributeString(ResourceStrings.DecodeString("", 58857), (CellStyleFormats.Count + 1).ToString());
@@ -574,7 +574,7 @@ internal class StylesPart
 
 	private void ReadBorders(XmlReader reader)
 	{
-		borders = new EnwList();
+		borders = new ChartSettingsList();
 		if (reader != null)
 		{
 			bool isEmpty = reader.IsEmptyElement;
@@ -701,7 +701,7 @@ internal class StylesPart
 	private EnyCollection namedStyles;
 	private NodeIndex fonts;
 	private BorderSettingsCollection fills;
-	private EnwList borders;
+	private ChartSettingsList borders;
 	private OrderedEoaList orderedEntries;
 	private SortedList customProperties;
 	private Color[] indexedColors;

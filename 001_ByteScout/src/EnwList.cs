@@ -1,9 +1,0 @@
-using System.Collections.Generic;
-
-class EnwList : System.Collections.Generic.List<ChartSettings>
-{
-    public EnwList()
-        : base()
-    {
-    }
-}
