@@ -99,8 +99,8 @@ internal class StylesPart
 	private void Initialize()
 	{
 		namedStyles = new EnyCollection();
-		cellFormats = new EqtCollection();
-		cellStyleFormats = new EqtCollection();
+		cellFormats = new CellFormat2Collection();
+		cellStyleFormats = new CellFormat2Collection();
 		fonts = new NodeIndex();
 		fills = new BorderSettingsCollection();
 		borders = new ChartSettingsList();
@@ -128,7 +128,7 @@ internal class StylesPart
 		}
 	}
 
-	public EqtCollection CellFormats
+	public CellFormat2Collection CellFormats
 	{
 		get
 		{
@@ -136,7 +136,7 @@ internal class StylesPart
 		}
 	}
 
-	public EqtCollection CellStyleFormats
+	public CellFormat2Collection CellStyleFormats
 	{
 		get
 		{
@@ -591,7 +591,7 @@ internal class StylesPart
 
 	private void ReadCellFormats(XmlReader reader)
 	{
-		cellFormats = new EqtCollection();
+		cellFormats = new CellFormat2Collection();
 		if (reader != null)
 		{
 			bool isEmpty = reader.IsEmptyElement;
@@ -608,7 +608,7 @@ internal class StylesPart
 
 	private void ReadCellStyleFormats(XmlReader reader)
 	{
-		cellStyleFormats = new EqtCollection();
+		cellStyleFormats = new CellFormat2Collection();
 		if (reader != null)
 		{
 			bool isEmpty = reader.IsEmptyElement;
@@ -696,8 +696,8 @@ internal class StylesPart
 	public const string SpreadsheetNamespace = "http://schemas.openxmlformats.org/spreadsheetml/2006/mains";
 	public const string StylesRelationshipType = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles";
 	private string partName = ResourceStrings.DecodeString("", 58642);
-	private EqtCollection cellFormats;
-	private EqtCollection cellStyleFormats;
+	private CellFormat2Collection cellFormats;
+	private CellFormat2Collection cellStyleFormats;
 	private EnyCollection namedStyles;
 	private NodeIndex fonts;
 	private BorderSettingsCollection fills;

@@ -1,6 +1,6 @@
 using System;
 
-class EqtCollection : System.Collections.IEnumerable
+class CellFormat2Collection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
 
