@@ -12,7 +12,7 @@ internal class ExternalLinkSerializer
 
 		StringList labels = new StringList();
 		DefinedNameList definedNames = null;
-		EscCollection worksheetSets = new EscCollection();
+		SheetDataCollection worksheetSets = new SheetDataCollection();
 
 		if (reader.IsEmptyElement)
 		{
@@ -82,7 +82,7 @@ internal class ExternalLinkSerializer
 		}
 
 		DefinedNameList definedNames = new DefinedNameList(link.Entries, labels);
-		EscCollection worksheetSets = new EscCollection();
+		SheetDataCollection worksheetSets = new SheetDataCollection();
 		for (int i = 0; i < link.Bindings.Count; i++)
 		{
 			worksheetSets.Add(new SheetData(link.Bindings.ValueAt(i)));

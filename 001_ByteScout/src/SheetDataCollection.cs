@@ -1,11 +1,11 @@
-class EscCollection : System.Collections.IEnumerable
+class SheetDataCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EscCollection()
+    public SheetDataCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EscCollection(System.Collections.ICollection collection)
+    public SheetDataCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
