@@ -5,7 +5,7 @@ internal class ColsXml
 {
     public static void WriteCols(OpenXmlPackage package, XmlWriter writer, Worksheet sheet)
     {
-        EqiCollection definitions = new EqiCollection();
+        ColumnDefinitionCollection definitions = new ColumnDefinitionCollection();
         for (int index = 0; index < sheet.Columns.Count; index++)
         {
             ColumnDefinition definition = new ColumnDefinition(package, sheet, sheet.Columns[index]);
@@ -52,7 +52,7 @@ internal class ColsXml
 
     public static void ReadCols(OpenXmlPackage package, XmlReader reader, Worksheet sheet)
     {
-        EqiCollection definitions = new EqiCollection();
+        ColumnDefinitionCollection definitions = new ColumnDefinitionCollection();
         if (!reader.IsEmptyElement)
         {
             int depth = reader.Depth;

@@ -1,11 +1,11 @@
-class EqiCollection : System.Collections.IEnumerable
+class ColumnDefinitionCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EqiCollection()
+    public ColumnDefinitionCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EqiCollection(System.Collections.ICollection collection)
+    public ColumnDefinitionCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
