@@ -19,7 +19,7 @@ internal class DrawingPart
 	private OpenXmlPackage fSpreadsheet;
 	private RelationshipsPart fXMLReference;
 	private string fPPath = "drawings/drawing{0}.xml";
-	private EnnCollection fAnchorList;
+	private DrawingAnchorCollection fAnchorList;
 	private List<string> fFontList;
 
 	/// <summary>
@@ -35,7 +35,7 @@ internal class DrawingPart
 		fXMLReference = new RelationshipsPart(fPPath);
 
 		//store the worksheet list as an internal format
-		fAnchorList = new EnnCollection();
+		fAnchorList = new DrawingAnchorCollection();
 		foreach(ChartImage Image in Source.Formatting)
 		{
 			StoreImage(Image);
@@ -58,7 +58,7 @@ internal class DrawingPart
 		fXMLReference = new RelationshipsPart(fPPath);
 
 		//store the chart as internal format
-		fAnchorList = new EnnCollection();
+		fAnchorList = new DrawingAnchorCollection();
 		StoreChart(Source);
 	}
 	/// <summary>
@@ -253,7 +253,7 @@ internal class DrawingPart
 	/// </summary>
 	private void ReadDrawing(XmlReader XMLReader)
 	{
-		fAnchorList = new EnnCollection();
+		fAnchorList = new DrawingAnchorCollection();
 		if(XMLReader.IsEmptyElement)
 			return;
 		while(XMLReader.Read())

@@ -1,11 +1,11 @@
-class EnnCollection : System.Collections.IEnumerable
+class DrawingAnchorCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items;
-    public EnnCollection()
+    public DrawingAnchorCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EnnCollection(int capacity)
+    public DrawingAnchorCollection(int capacity)
     {
         items = new System.Collections.ArrayList(capacity);
     }
