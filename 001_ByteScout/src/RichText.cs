@@ -29,7 +29,7 @@ internal class RichText
 	}
 
 	//-----------------------------------------------------------------------
-	public EqbCollection Runs
+	public ContentEntryCollection Runs
 	{
 		get { return _formattingRuns; }
 		set { _formattingRuns = value; }
@@ -160,7 +160,7 @@ internal class RichText
 		UniqueItemList3 fonts = new UniqueItemList3();
 		TextMeasurer.ParseMarkup(cell.Markup, cell.fontFormat, out parts, out fonts);
 
-		_formattingRuns = new EqbCollection();
+		_formattingRuns = new ContentEntryCollection();
 		for(int i = 0 ; i < parts.Count ; i ++)
 		{
 			if(parts[i] != "")
@@ -172,7 +172,7 @@ internal class RichText
 	private void LoadFrom(XmlReader r, OrderedEoaList list)
 	{
 		bool hasRuns = false;
-		EqbCollection runs = new EqbCollection();
+		ContentEntryCollection runs = new ContentEntryCollection();
 		string text = null;
 		bool first = true;
 
@@ -217,6 +217,6 @@ internal class RichText
 
 #endregion
 
-	private EqbCollection _formattingRuns = null;
+	private ContentEntryCollection _formattingRuns = null;
 	private string _text = null;
 }

@@ -1,6 +1,6 @@
 using System;
 
-class EqbCollection : System.Collections.IEnumerable
+class ContentEntryCollection : System.Collections.IEnumerable
 {
     public System.Collections.IEnumerator GetEnumerator()
     {
