@@ -1,18 +1,18 @@
 internal class RelationshipsPart
 {
-    private EpzCollection relationships;
+    private RelationshipCollection relationships;
         
     private string uri;
 
     public RelationshipsPart(string path)
     {
-        relationships = new EpzCollection();
+        relationships = new RelationshipCollection();
         uri = BuildPartUri(path);
     }
 
     public RelationshipsPart(OpenXmlPackage package, string path)
     {
-        relationships = new EpzCollection();
+        relationships = new RelationshipCollection();
         uri = BuildPartUri(path);
         System.IO.Stream theStream = package.GetPartStream(uri);
         if (theStream == null) return;

@@ -1,16 +1,16 @@
 using System.Collections;
 
-class EpzCollection : System.Collections.IEnumerable
+class RelationshipCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EpzCollection()
+    public RelationshipCollection()
     {
     }
     public void Add(Relationship item)
     {
         items.Add(item.Clone());
     }
-    public EpzCollection(System.Collections.ICollection collection)
+    public RelationshipCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
