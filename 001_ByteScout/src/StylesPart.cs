@@ -98,7 +98,7 @@ internal class StylesPart
 
 	private void Initialize()
 	{
-		namedStyles = new EnyCollection();
+		namedStyles = new IndexedEntryCollection();
 		cellFormats = new CellFormat2Collection();
 		cellStyleFormats = new CellFormat2Collection();
 		fonts = new NodeIndex();
@@ -120,7 +120,7 @@ internal class StylesPart
 		namedStyles.Add(new IndexedEntry(ResourceStrings.DecodeString("", 59597), 0, 0));
 	}
 
-	public EnyCollection NamedStyles
+	public IndexedEntryCollection NamedStyles
 	{
 		get
 		{
@@ -627,7 +627,7 @@ internal class StylesPart
 
 	private void ReadNamedStyles(XmlReader reader)
 	{
-		namedStyles = new EnyCollection();
+		namedStyles = new IndexedEntryCollection();
 		if (reader != null)
 		{
 			bool isEmpty = reader.IsEmptyElement;
@@ -698,7 +698,7 @@ internal class StylesPart
 	private string partName = ResourceStrings.DecodeString("", 58642);
 	private CellFormat2Collection cellFormats;
 	private CellFormat2Collection cellStyleFormats;
-	private EnyCollection namedStyles;
+	private IndexedEntryCollection namedStyles;
 	private NodeIndex fonts;
 	private BorderSettingsCollection fills;
 	private ChartSettingsList borders;

@@ -1,6 +1,6 @@
 using System;
 
-class EnyCollection : System.Collections.IEnumerable
+class IndexedEntryCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
 
