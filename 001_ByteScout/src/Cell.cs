@@ -527,7 +527,7 @@ internal class Cell : CellFormatTarget
 		CellList cells;
 		IndexList names;
 		ObjectList rows;
-		EegCollection columns;
+		SheetColumnCollection columns;
 		if (previous != null)
 		{
 			FormulaParser.ExtractReferences(previous, worksheet.Workbook, worksheet, out cells, out names, out rows, out columns);

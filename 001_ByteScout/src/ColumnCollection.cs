@@ -7,7 +7,7 @@ internal class ColumnCollection : ColumnCollectionBase
    protected int firstDirtyIndex = -1;
    protected int lastDirtyIndex = -1;
    private bool needsRecalc = true;
-   internal EegCollection columns = new EegCollection();
+   internal SheetColumnCollection columns = new SheetColumnCollection();
 
    internal ColumnCollection(Worksheet sheet)
    {

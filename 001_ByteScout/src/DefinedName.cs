@@ -293,7 +293,7 @@ internal class BiffNameRecord : BiffRecord2
                 CellList cells;
                 IndexList indexes;
                 ObjectList objects;
-                EegCollection collection;
+                SheetColumnCollection collection;
                 FormulaParser.ExtractReferences(f_Expression.Clone(), _workbook, sheet, out cells, out indexes, out objects, out collection);
                 for (int h = 0; h < cells.Count; h++)
                 {
@@ -452,7 +452,7 @@ internal class BiffNameRecord : BiffRecord2
         CellList cells;
         IndexList indexes;
         ObjectList objects;
-        EegCollection collection;
+        SheetColumnCollection collection;
         if (oldFormula != null)
         {
             FormulaParser.ExtractReferencesFromBytes(oldFormula, _workbook, sheet, out cells, out indexes, out objects, out collection);

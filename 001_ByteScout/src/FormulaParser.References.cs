@@ -1,11 +1,11 @@
 #pragma warning disable 1591
 
 internal partial class FormulaParser {
-    public static void ExtractReferences(CloneableList tokens, Workbook workbook, Worksheet sheet, out CellList cells, out IndexList names, out ObjectList rows, out EegCollection columns) {
+    public static void ExtractReferences(CloneableList tokens, Workbook workbook, Worksheet sheet, out CellList cells, out IndexList names, out ObjectList rows, out SheetColumnCollection columns) {
         cells = new CellList();
         names = new IndexList();
         rows = new ObjectList();
-        columns = new EegCollection();
+        columns = new SheetColumnCollection();
         Token3 token;
         EgqCollection areas = new EgqCollection();
         EgrCollection sheetAreas = new EgrCollection();
@@ -121,11 +121,11 @@ internal partial class FormulaParser {
         }
     }
 
-    public static void ExtractReferencesFromBytes(byte[] data, Workbook workbook, Worksheet sheet, out CellList cells, out IndexList names, out ObjectList rows, out EegCollection columns) {
+    public static void ExtractReferencesFromBytes(byte[] data, Workbook workbook, Worksheet sheet, out CellList cells, out IndexList names, out ObjectList rows, out SheetColumnCollection columns) {
         cells = new CellList();
         names = new IndexList();
         rows = new ObjectList();
-        columns = new EegCollection();
+        columns = new SheetColumnCollection();
         ushort position = 2;
         ushort end = (ushort)(System.BitConverter.ToUInt16(data, 0) + position);
         ushort dataOffset = end;

@@ -353,7 +353,7 @@ internal class Workbook : WorkbookBase
 						CellList referencedCells;
 						IndexList referencedNames;
 						ObjectList referencedRows;
-						EegCollection referencedColumns;
+						SheetColumnCollection referencedColumns;
 						FormulaParser.ExtractReferences(row.Cells[k].FormulaTokens, this, ws, out referencedCells, out referencedNames, out referencedRows, out referencedColumns);
 						for (int i = 0; i < referencedCells.Count; i++)
 						{

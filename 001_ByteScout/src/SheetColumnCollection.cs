@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// List of SheetColumn items; order follows Insert and Add calls.
 /// </summary>
-internal class EegCollection
+internal class SheetColumnCollection
 {
 	private ArrayList items = new ArrayList();
 
