@@ -29,7 +29,7 @@ internal class CellRange: CellFontTarget
 		areas = new CellAreaList();
 		worksheet = sheet;
 
-		EgqCollection references = ParseReferences(address);
+		CellRange2Collection references = ParseReferences(address);
 
 		if(references.Count == 0) {
 			throw new Exception();
@@ -1885,8 +1885,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 		return result;
 	}
 
-	private static EgqCollection Intersect(EgqCollection first, EgqCollection second) {
-		EgqCollection result = new EgqCollection();
+	private static CellRange2Collection Intersect(CellRange2Collection first, CellRange2Collection second) {
+		CellRange2Collection result = new CellRange2Collection();
 		for(int ii=0; ii<first.Count; ii++) {
 			for(int iii=0; iii<second.Count; iii++) {
 				if(
@@ -1915,8 +1915,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 		return result;
 	}
 
-	private static EgqCollection Union(EgqCollection first, EgqCollection second) {
-		EgqCollection result = first;
+	private static CellRange2Collection Union(CellRange2Collection first, CellRange2Collection second) {
+		CellRange2Collection result = first;
 		for(int ii=0; ii<second.Count; ii++) {
 			result.Add(second[ii]);
 		}
@@ -1924,17 +1924,17 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 	}
 
 	private static void PushReference(Stack operands, StringBuilder token) {
-		EgqCollection references = new EgqCollection();
+		CellRange2Collection references = new CellRange2Collection();
 		references.Add(new CellRange2(token.ToString()));
 		operands.Push(references);
 	}
 
-	private static EgqCollection ParseReferences(string address) {
+	private static CellRange2Collection ParseReferences(string address) {
 		address = address.ToUpper();
 		StringBuilder token = new StringBuilder();
 		Stack operands = new Stack();
 		Stack operators = new Stack();
-		EgqCollection combined;
+		CellRange2Collection combined;
 		for(int i=0; i<address.Length; i++) {
 			char c = address[i];
 			switch(c) {
@@ -1955,8 +1955,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 						case(' '):
 							// space binds to previously added ref
 							combined = Intersect(
-								(EgqCollection)operands.Pop(),
-								(EgqCollection)operands.Pop()
+								(CellRange2Collection)operands.Pop(),
+								(CellRange2Collection)operands.Pop()
 							);
 							operands.Push(combined);
 							break;
@@ -1979,16 +1979,16 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 							break;
 						case(','):
 							combined = Union(
-								(EgqCollection)operands.Pop(),
-								(EgqCollection)operands.Pop()
+								(CellRange2Collection)operands.Pop(),
+								(CellRange2Collection)operands.Pop()
 							);
 							operands.Push(combined);
 							break;
 						case(' '):
 							while((char)operators.Peek() == ' ') {
 								combined = Intersect(
-									(EgqCollection)operands.Pop(),
-									(EgqCollection)operands.Pop()
+									(CellRange2Collection)operands.Pop(),
+									(CellRange2Collection)operands.Pop()
 								);
 								operands.Push(combined);
 								operators.Pop();
@@ -2019,8 +2019,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 						case(','):
 							while((char)operators.Peek() == ',') {
 								combined = Union(
-									(EgqCollection)operands.Pop(),
-									(EgqCollection)operands.Pop()
+									(CellRange2Collection)operands.Pop(),
+									(CellRange2Collection)operands.Pop()
 								);
 								operands.Push(combined);
 								operators.Pop();
@@ -2032,8 +2032,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 						case(' '):
 							while((char)operators.Peek() == ' ') {
 								combined = Intersect(
-									(EgqCollection)operands.Pop(),
-									(EgqCollection)operands.Pop()
+									(CellRange2Collection)operands.Pop(),
+									(CellRange2Collection)operands.Pop()
 								);
 								operands.Push(combined);
 								operators.Pop();
@@ -2041,8 +2041,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 							if((char)operators.Peek() == ',') {
 								while((char)operators.Peek() == ',') {
 									combined = Union(
-										(EgqCollection)operands.Pop(),
-										(EgqCollection)operands.Pop()
+										(CellRange2Collection)operands.Pop(),
+										(CellRange2Collection)operands.Pop()
 									);
 									operands.Push(combined);
 									operators.Pop();
@@ -2078,11 +2078,11 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 			char c = (char)operators.Pop();
 			switch(c) {
 				case(' '):
-					combined = Intersect((EgqCollection)operands.Pop(), (EgqCollection)operands.Pop());
+					combined = Intersect((CellRange2Collection)operands.Pop(), (CellRange2Collection)operands.Pop());
 					operands.Push(combined);
 						break;
 				case(','):
-					combined = Union((EgqCollection)operands.Pop(), (EgqCollection)operands.Pop());
+					combined = Union((CellRange2Collection)operands.Pop(), (CellRange2Collection)operands.Pop());
 					operands.Push(combined);
 						break;
 				default:
@@ -2094,8 +2094,8 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 			throw new SpreadsheetReferenceException();
 		}
 
-		EgqCollection parsed = (EgqCollection)operands.Pop();
-		EgqCollection result = new EgqCollection();
+		CellRange2Collection parsed = (CellRange2Collection)operands.Pop();
+		CellRange2Collection result = new CellRange2Collection();
 		for(
 			int i=parsed.Count-1;
 			i>=0;

@@ -20,7 +20,7 @@ internal class DataValidation
 	private string errorText;
 	private byte[] firstFormula;
 	private byte[] secondFormula;
-	private EgqCollection ranges = new EgqCollection();
+	private CellRange2Collection ranges = new CellRange2Collection();
 
 	public DataValidation(EncodingKind kind, ErrorStyleKind errorStyle, ValueKind comparison)
 	{
@@ -122,7 +122,7 @@ internal class DataValidation
 		set { secondFormula = value; }
 	}
 
-	public EgqCollection Ranges
+	public CellRange2Collection Ranges
 	{
 		get { return ranges; }
 		set { ranges = value; }

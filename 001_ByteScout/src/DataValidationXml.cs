@@ -28,7 +28,7 @@ class DataValidationXml
             bool showDropDown = false;
             bool errorBoxShow = false;
             bool promptBoxShow = false;
-            EgqCollection ranges = new EgqCollection();
+            CellRange2Collection ranges = new CellRange2Collection();
 
             int currentDepth = reader.Depth;
 

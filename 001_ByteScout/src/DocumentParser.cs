@@ -969,7 +969,7 @@ internal class DescriptorRecord: BiffRecord {
 #line 506
         ushort entryCount = this.EntryCount;
         int firstEntry = 4 + this.FirstNameSize + this.SecondSize + this.ThirdSize + this.FourthSize + this.FirstBlobSize + this.SecondBlobSize + 10;
-        EgqCollection ranges = new EgqCollection(((int)entryCount));
+        CellRange2Collection ranges = new CellRange2Collection(((int)entryCount));
 #line 507
         for (int index = 0; index < entryCount && firstEntry + ((index + 1) * 8) <= this.PayloadLength; index++) {
 #line 508

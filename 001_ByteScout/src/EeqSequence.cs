@@ -5,7 +5,7 @@ using System.Collections;
 /// </summary>
 internal class EeqSequence
 {
-	private EgqCollection cells;
+	private CellRange2Collection cells;
 
 	private ArrayList items = new ArrayList();
 
@@ -15,7 +15,7 @@ internal class EeqSequence
 
 	internal EeqSequence(EntryListRecord entries)
 	{
-		cells = new EgqCollection();
+		cells = new CellRange2Collection();
 		// Entries are copied up to Tail, which sets how many are taken.
 		for (int i = 0; i < entries.Tail; i++)
 		{
@@ -109,7 +109,7 @@ internal class EeqSequence
 		items.Add(item);
 	}
 
-	internal EgqCollection Cells
+	internal CellRange2Collection Cells
 	{
 		get
 		{

@@ -7,7 +7,7 @@ internal partial class FormulaParser {
         rows = new ObjectList();
         columns = new SheetColumnCollection();
         Token3 token;
-        EgqCollection areas = new EgqCollection();
+        CellRange2Collection areas = new CellRange2Collection();
         EgrCollection sheetAreas = new EgrCollection();
         for (int index = 0; index < tokens.Count; index++) {
             token = tokens[index];
@@ -129,7 +129,7 @@ internal partial class FormulaParser {
         ushort position = 2;
         ushort end = (ushort)(System.BitConverter.ToUInt16(data, 0) + position);
         ushort dataOffset = end;
-        EgqCollection areas = new EgqCollection();
+        CellRange2Collection areas = new CellRange2Collection();
         EgrCollection sheetAreas = new EgrCollection();
 
         Token3 token;

@@ -8,7 +8,7 @@ internal class FormulaState
 
 	private uint flags;
 
-	private EgqCollection tokens;
+	private CellRange2Collection tokens;
 
 	public Direction22 Owner
 	{
@@ -58,7 +58,7 @@ internal class FormulaState
 		}
 	}
 
-	public EgqCollection Tokens
+	public CellRange2Collection Tokens
 	{
 		get
 		{
@@ -73,7 +73,7 @@ internal class FormulaState
 	public FormulaState(Direction22 owner)
 	{
 		this.owner = owner;
-		tokens = new EgqCollection();
+		tokens = new CellRange2Collection();
 		tokens.Add(new CellRange2(0, 0, 0, 0));
 	}
 }

@@ -7,19 +7,19 @@ internal class Record
     private string category;
     private string description;
     private UInt32 number;
-    private EgqCollection owner;
+    private CellRange2Collection owner;
     private string note;
 
     internal Record() : this(null, string.Empty, string.Empty) { }
 
-    internal Record(EgqCollection owner, string category, string value)
+    internal Record(CellRange2Collection owner, string category, string value)
     {
         this.owner = owner;
         this.category = category;
         this.value = value;
     }
 
-    internal Record(EgqCollection owner, string category, UInt32 number)
+    internal Record(CellRange2Collection owner, string category, UInt32 number)
     {
         this.owner = owner;
         this.category = category;
@@ -59,7 +59,7 @@ internal class Record
         get { return number; }
         set { number = value; }
     }
-    public EgqCollection Owner
+    public CellRange2Collection Owner
     {
         get { return owner; }
         set { owner = value; }

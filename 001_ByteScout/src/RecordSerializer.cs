@@ -19,7 +19,7 @@ internal class RecordSerializer
 
                         {
                             string name = attributeName;
-                            EgqCollection owner;
+                            CellRange2Collection owner;
 
                             if (name == ResourceStrings.DecodeString("", 61163))
                             {
@@ -44,7 +44,7 @@ internal class RecordSerializer
                             else if (name == ResourceStrings.DecodeString("", 63204))
                             {
                                 string[] parts = reader.Value.Split(new char[] { ' ' });
-                                owner = new EgqCollection();
+                                owner = new CellRange2Collection();
 
                                 for (int i = 0; i < parts.Length; i++)
                                 {
@@ -81,7 +81,7 @@ internal class RecordSerializer
         {
             writer.WriteStartElement(ResourceStrings.DecodeString("", 57988));
             {
-                EgqCollection owner = record.Owner;
+                CellRange2Collection owner = record.Owner;
 
                 if (owner != null)
                 {

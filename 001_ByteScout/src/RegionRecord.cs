@@ -33,13 +33,13 @@ internal class RegionRecord : BiffRecord
         get { return ReadUInt16(7); }
     }
 
-    public EgqCollection Regions
+    public CellRange2Collection Regions
     {
         get
         {
             int cursor = 9;
             int count = Count;
-            EgqCollection regions = new EgqCollection(count);
+            CellRange2Collection regions = new CellRange2Collection(count);
             for (int i = 0; i < count; i++)
             {
                 regions.Add(new CellRange2((int)ReadUInt16(cursor), (int)ReadUInt16(cursor + 2), (int)ReadByte(cursor + 4), (int)ReadByte(cursor + 5)));

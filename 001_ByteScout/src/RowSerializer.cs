@@ -10,7 +10,7 @@ internal class RowSerializer
 			if (reader.LocalName == ResourceStrings.DecodeString("", 60221))
 			{
 				EeqSequence row = new EeqSequence();
-				EgqCollection ranges = new EgqCollection();
+				CellRange2Collection ranges = new CellRange2Collection();
 				bool hasContent = !reader.IsEmptyElement;
 				int depth = reader.Depth;
 				while (reader.MoveToNextAttribute())

@@ -52,7 +52,7 @@ internal class RuleSerializer {
             state.EndIndex = address.Column;
             state.Flags = flags;
             string[] parts = tokens.Split(new char[] { ' ' });
-            state.Tokens = new EgqCollection();
+            state.Tokens = new CellRange2Collection();
             for (int index = 0; index < parts.Length; index++) {
                 state.Tokens.Add(new CellRange2(parts[index]));
             }

@@ -520,9 +520,9 @@ internal class FormatTableRecord : BiffRecord {
         int position = 27 + (index * 8);
         return new CellRange2(base.Data, base.End + position);
     }
-    public EgqCollection Items {
+    public CellRange2Collection Items {
         get {
-            EgqCollection items = new EgqCollection();
+            CellRange2Collection items = new CellRange2Collection();
             for (var i = 0; i < SheetCount; i++) {
                 items.Add(GetItem(i));
             }

@@ -3,16 +3,16 @@ using System.Collections;
 /// <summary>
 /// List of CellRange2 items with insert, remove and copy support.
 /// </summary>
-internal class EgqCollection
+internal class CellRange2Collection
 {
 	private ArrayList items;
 
-	public EgqCollection()
+	public CellRange2Collection()
 	{
 		items = new ArrayList();
 	}
 
-	public EgqCollection(int capacity)
+	public CellRange2Collection(int capacity)
 	{
 		items = new ArrayList(capacity);
 	}
@@ -37,10 +37,10 @@ internal class EgqCollection
 		}
 	}
 
-	public EgqCollection Clone()
+	public CellRange2Collection Clone()
 	{
 		// Shallow copy: the new list is separate, but both share the same CellRange2 objects.
-		return new EgqCollection
+		return new CellRange2Collection
 		{
 			items = (ArrayList)items.Clone()
 		};
@@ -62,7 +62,7 @@ internal class EgqCollection
 		}
 	}
 
-	public void AddRange(EgqCollection other)
+	public void AddRange(CellRange2Collection other)
 	{
 		items.AddRange(other.items);
 	}
