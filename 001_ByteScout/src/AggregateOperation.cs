@@ -87,10 +87,10 @@ internal class AggregateOperation : BinaryOperatorToken
                 if (left is MultiRangeEntry)
                 {
                     MultiRangeEntry multi = (MultiRangeEntry)left;
-                    EgkList sheets;
+                    WorksheetList sheets;
                     if (result.Parts != null && result.Parts.Length > 0)
                     {
-                        sheets = new EgkList(result.Parts);
+                        sheets = new WorksheetList(result.Parts);
                         if (multi.Cells != null)
                         {
                             for (int i = 0; i < multi.Cells.Length; i++)
@@ -104,7 +104,7 @@ internal class AggregateOperation : BinaryOperatorToken
                     }
                     else
                     {
-                        sheets = new EgkList();
+                        sheets = new WorksheetList();
                         if (multi.Cells != null)
                         {
                             for (int i = 0; i < multi.Cells.Length; i++)
@@ -138,10 +138,10 @@ internal class AggregateOperation : BinaryOperatorToken
                 if (left is AreaReferenceToken)
                 {
                     AreaReferenceToken reference = (AreaReferenceToken)left;
-                    EgkList sheets;
+                    WorksheetList sheets;
                     if (result.Parts != null && result.Parts.Length > 0)
                     {
-                        sheets = new EgkList(result.Parts);
+                        sheets = new WorksheetList(result.Parts);
                         if (reference.Parts != null)
                         {
                             for (int i = 0; i < reference.Parts.Length; i++)
@@ -155,7 +155,7 @@ internal class AggregateOperation : BinaryOperatorToken
                     }
                     else
                     {
-                        sheets = new EgkList();
+                        sheets = new WorksheetList();
                         if (reference.Parts != null)
                         {
                             for (int i = 0; i < reference.Parts.Length; i++)

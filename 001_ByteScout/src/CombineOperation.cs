@@ -49,7 +49,7 @@ internal class CombineOperation : BinaryOperatorToken
             result.RowLast = 0;
             if (result.Parts != null && result.Parts.Length > 0 && first.Parts != null && first.Parts.Length > 0)
             {
-                EgkList shared = new EgkList();
+                WorksheetList shared = new WorksheetList();
                 for (int i = 0; i < first.Parts.Length; i++)
                 {
                     if (Array.IndexOf<Worksheet>(result.Parts, first.Parts[i]) > -1)

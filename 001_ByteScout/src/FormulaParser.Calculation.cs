@@ -173,7 +173,7 @@ internal partial class FormulaParser
 
 						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
-							EgkList sheets = new EgkList();
+							WorksheetList sheets = new WorksheetList();
 
 							// range
 							for (int index = workbook.ExternalSheets.GetSecondValue(reference.Identifier); index <= workbook.ExternalSheets.GetThirdValue(reference.Identifier); index++)
@@ -196,7 +196,7 @@ internal partial class FormulaParser
 								external.SecondaryText = workbook.Cache.SecondaryText;
 								external.LoadFile(path);
 
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 
 								// range
 								for (int index = workbook.ExternalSheets.GetSecondValue(reference.Identifier); index <= workbook.ExternalSheets.GetThirdValue(reference.Identifier); index++)
@@ -208,7 +208,7 @@ internal partial class FormulaParser
 							}
 							else
 							{
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 
 								// range
 								for (int index = workbook.ExternalSheets.GetSecondValue(reference.Identifier); index <= workbook.ExternalSheets.GetThirdValue(reference.Identifier); index++)
@@ -251,7 +251,7 @@ internal partial class FormulaParser
 						int bookIndex = workbook.ExternalSheets.GetFirstValue(reference.ExternalSheetIndex);
 						if (workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 						{
-							EgkList sheets = new EgkList();
+							WorksheetList sheets = new WorksheetList();
 
 							// range
 							for (int index = workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex); index <= workbook.ExternalSheets.GetThirdValue(reference.ExternalSheetIndex); index++)
@@ -274,7 +274,7 @@ internal partial class FormulaParser
 								external.SecondaryText = workbook.Cache.SecondaryText;
 								external.LoadFile(path);
 
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 
 								// range
 								for (int index = workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex); index <= workbook.ExternalSheets.GetThirdValue(reference.ExternalSheetIndex); index++)
@@ -286,7 +286,7 @@ internal partial class FormulaParser
 							}
 							else
 							{
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 
 								// range
 								int first = workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex);

@@ -309,7 +309,7 @@ internal partial class FormulaParser
 							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(reference.Identifier);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
@@ -326,7 +326,7 @@ internal partial class FormulaParser
 									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
 									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
-									EgkList loadedSheets = new EgkList();
+									WorksheetList loadedSheets = new WorksheetList();
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
@@ -335,7 +335,7 @@ internal partial class FormulaParser
 								}
 								else
 								{
-									EgkList sheets = new EgkList();
+									WorksheetList sheets = new WorksheetList();
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.Identifier), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(reference.Identifier); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));
@@ -370,7 +370,7 @@ internal partial class FormulaParser
 							int bookIndex = cell.Worksheet.Workbook.ExternalSheets.GetFirstValue(area.ExternalSheetIndex);
 							if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.Local)
 							{
-								EgkList sheets = new EgkList();
+								WorksheetList sheets = new WorksheetList();
 								for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 								{
 									sheets.Add(cell.Worksheet.Workbook.Sheets[sheetIndex]);
@@ -387,7 +387,7 @@ internal partial class FormulaParser
 									loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
 									loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
 									loader.LoadFile(fileName);
-									EgkList loadedSheets = new EgkList();
+									WorksheetList loadedSheets = new WorksheetList();
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										loadedSheets.Add(loader.Worksheets.Sheets[book.GetStringAt(sheetIndex)]);
@@ -396,7 +396,7 @@ internal partial class FormulaParser
 								}
 								else
 								{
-									EgkList sheets = new EgkList();
+									WorksheetList sheets = new WorksheetList();
 									for (int sheetIndex = cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area.ExternalSheetIndex), lastSheet = cell.Worksheet.Workbook.ExternalSheets.GetThirdValue(area.ExternalSheetIndex); sheetIndex <= lastSheet; sheetIndex++)
 									{
 										sheets.Add(new Worksheet(book.GetStringAt(sheetIndex), cell.Worksheet.Workbook));

@@ -13,7 +13,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 	/// <summary>
 	/// Collection of worksheets
 	/// </summary>
-	private EgkList worksheets = new EgkList();
+	private WorksheetList worksheets = new WorksheetList();
 
 	public WorksheetCollection(Workbook engine)
 	{

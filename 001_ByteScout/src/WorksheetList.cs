@@ -7,7 +7,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 
 
-class EgkList:System.Collections.IEnumerable{private System.Collections.ArrayList items=new System.Collections.ArrayList();
+class WorksheetList:System.Collections.IEnumerable{private System.Collections.ArrayList items=new System.Collections.ArrayList();
 
 public System.Collections.IEnumerator GetEnumerator(){return(items.GetEnumerator());}
 
@@ -15,11 +15,11 @@ public System.Collections.IEnumerator GetEnumerator(){return(items.GetEnumerator
 
  public int Count{get{return(items.Count);}}
 
- public EgkList(){items=new System.Collections.ArrayList();}
+ public WorksheetList(){items=new System.Collections.ArrayList();}
 
- public EgkList(int capacity){items=new System.Collections.ArrayList(capacity);}
+ public WorksheetList(int capacity){items=new System.Collections.ArrayList(capacity);}
 
- public EgkList(Worksheet[] worksheets){items=new System.Collections.ArrayList((System.Collections.ICollection)worksheets);}
+ public WorksheetList(Worksheet[] worksheets){items=new System.Collections.ArrayList((System.Collections.ICollection)worksheets);}
 
  public void Add(Worksheet item){items.Add((object)item);}
 
