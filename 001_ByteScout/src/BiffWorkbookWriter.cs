@@ -693,7 +693,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x1B0: // condfmt
 					if (sheet.Sequences == null)
 						sheet.Sequences = new SequenceCollection();
-					sheet.Sequences.Add(new EeqSequence((EntryListRecord)record));
+					sheet.Sequences.Add(new StyleKeySequence((EntryListRecord)record));
 					break;
 				case 0x1C: // note
 				{

@@ -38,7 +38,7 @@ internal class Cell : CellFormatTarget
 	private string comment;
 	private CellList dependents;
 	private DataValidation validation;
-	private EeqSequence conditionalFormats;
+	private StyleKeySequence conditionalFormats;
 
 	internal Cell(Worksheet worksheet, int row, int column)
 	{
@@ -573,7 +573,7 @@ internal class Cell : CellFormatTarget
 		set { validation = value; }
 	}
 
-	internal EeqSequence ConditionalFormats
+	internal StyleKeySequence ConditionalFormats
 	{
 		get { return conditionalFormats; }
 		set { conditionalFormats = value; }

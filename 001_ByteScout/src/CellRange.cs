@@ -1744,7 +1744,7 @@ SpreadsheetException(String.Format(StringTable.Text19, "Cells"));
 				result.areas = BuildAreas(cells, minRow, maxRow, minColumn, maxColumn, worksheet);
 				return result;
 			case(SpecialCellType.SameFormatConditions):
-				EeqSequence formats = worksheet[firstRow, firstColumn].ConditionalFormats;
+				StyleKeySequence formats = worksheet[firstRow, firstColumn].ConditionalFormats;
 				for(int i=firstRow; i<=lastRow; i++) {
 					for(int ii=firstColumn; ii<=lastColumn; ii++) {
 						if(worksheet[i, ii].ConditionalFormats != null) {

@@ -2,14 +2,14 @@ using System;
 using System.Xml;
 internal class RowSerializer
 {
-	public static EeqSequence ReadRow(XmlReader reader)
+	public static StyleKeySequence ReadRow(XmlReader reader)
 	{
 		bool isEmpty = reader.IsEmptyElement;
 		if (!isEmpty)
 		{
 			if (reader.LocalName == ResourceStrings.DecodeString("", 60221))
 			{
-				EeqSequence row = new EeqSequence();
+				StyleKeySequence row = new StyleKeySequence();
 				CellRange2Collection ranges = new CellRange2Collection();
 				bool hasContent = !reader.IsEmptyElement;
 				int depth = reader.Depth;
@@ -43,7 +43,7 @@ internal class RowSerializer
 		return null;
 	}
 
-	public static void WriteRow(XmlWriter writer, EeqSequence row)
+	public static void WriteRow(XmlWriter writer, StyleKeySequence row)
 	{
 		if (row.Count > 0x0)
 		{

@@ -7,11 +7,11 @@ internal class SequenceCollection
 {
 	private ArrayList items = new ArrayList();
 
-	public EeqSequence this[int index]
+	public StyleKeySequence this[int index]
 	{
 		get
 		{
-			return (EeqSequence)items[index];
+			return (StyleKeySequence)items[index];
 		}
 	}
 
@@ -23,7 +23,7 @@ internal class SequenceCollection
 		}
 	}
 
-	internal void Add(EeqSequence item)
+	internal void Add(StyleKeySequence item)
 	{
 		items.Add(item);
 	}

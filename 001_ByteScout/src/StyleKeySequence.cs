@@ -3,17 +3,17 @@ using System.Collections;
 /// <summary>
 /// Ordered StyleKey sequence; equality and hash depend only on items, never on Cells.
 /// </summary>
-internal class EeqSequence
+internal class StyleKeySequence
 {
 	private CellRange2Collection cells;
 
 	private ArrayList items = new ArrayList();
 
-	internal EeqSequence()
+	internal StyleKeySequence()
 	{
 	}
 
-	internal EeqSequence(EntryListRecord entries)
+	internal StyleKeySequence(EntryListRecord entries)
 	{
 		cells = new CellRange2Collection();
 		// Entries are copied up to Tail, which sets how many are taken.
@@ -44,7 +44,7 @@ internal class EeqSequence
 		return 0;
 	}
 
-	public static bool operator ==(EeqSequence left, EeqSequence right)
+	public static bool operator ==(StyleKeySequence left, StyleKeySequence right)
 	{
 		if ((object)left == (object)right)
 		{
@@ -69,7 +69,7 @@ internal class EeqSequence
 		return false;
 	}
 
-	public static bool operator !=(EeqSequence left, EeqSequence right)
+	public static bool operator !=(StyleKeySequence left, StyleKeySequence right)
 	{
 		return !(left == right);
 	}
@@ -78,11 +78,11 @@ internal class EeqSequence
 	{
 		if (obj != null)
 		{
-			if (!(obj is EeqSequence))
+			if (!(obj is StyleKeySequence))
 			{
 				return false;
 			}
-			EeqSequence other = (EeqSequence)obj;
+			StyleKeySequence other = (StyleKeySequence)obj;
 			return this == other;
 		}
 		return false;
