@@ -43,7 +43,7 @@ internal class BorderSettings : ICloneable
 	/// <summary>
 	/// Reads a fill element of the styles part.
 	/// </summary>
-	public BorderSettings(OrderedEoaList themeColors, XmlReader reader, Color[] indexedColors) : this()
+	public BorderSettings(OrderedNamedColorList themeColors, XmlReader reader, Color[] indexedColors) : this()
 	{
 		if (reader.IsEmptyElement)
 			return;

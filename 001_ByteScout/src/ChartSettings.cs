@@ -51,7 +51,7 @@ internal class ChartSettings {
         showTitle = format.HasDiagonalUp;
         showGrid = format.HasDiagonalDown;
     }
-    public ChartSettings(OrderedEoaList list, System.Xml.XmlReader reader, System.Drawing.Color[] palette) : this() {
+    public ChartSettings(OrderedNamedColorList list, System.Xml.XmlReader reader, System.Drawing.Color[] palette) : this() {
         while (reader.MoveToNextAttribute()) {
             string name = reader.Name;
             if (name == ResourceStrings.DecodeString("", 58286)) {

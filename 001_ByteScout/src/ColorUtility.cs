@@ -820,7 +820,7 @@ internal class ColorUtility
 		return Color.White;
 	}
 
-	public static Color ReadColorElement(XmlReader reader, OrderedEoaList themeColors, Color[] indexedColors)
+	public static Color ReadColorElement(XmlReader reader, OrderedNamedColorList themeColors, Color[] indexedColors)
 	{
 		Color color = SystemColors.WindowText;
 		if (reader.AttributeCount > 0)

@@ -13,7 +13,7 @@ internal class ContentEntry
         }
     }
 
-    public ContentEntry(System.Xml.XmlReader reader, OrderedEoaList dataManager)
+    public ContentEntry(System.Xml.XmlReader reader, OrderedNamedColorList dataManager)
     {
         if (reader.LocalName == ResourceStrings.DecodeString("", 61342))
         {           

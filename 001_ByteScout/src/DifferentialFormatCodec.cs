@@ -9,7 +9,7 @@ using System.Xml;
 /// </summary>
 internal static class DifferentialFormatCodec
 {
-	public static CellFormat2 ReadFormat(XmlReader reader, OrderedEoaList themeColors, Color[] indexedColors)
+	public static CellFormat2 ReadFormat(XmlReader reader, OrderedNamedColorList themeColors, Color[] indexedColors)
 	{
 		CellFormat2 format = new CellFormat2();
 		AlignmentSettings layout = format.Layout;

@@ -45,7 +45,7 @@ internal class ElementTarget
 		}
 	}
 
-	public ElementTarget(XmlReader reader, OrderedEoaList blankReader)
+	public ElementTarget(XmlReader reader, OrderedNamedColorList blankReader)
 	{
 		_Name = "";
 		_SizeInPixels = 10;
@@ -161,7 +161,7 @@ internal class ElementTarget
 		xw.WriteEndElement();
 	}
 
-	private void Reset(XmlReader reader, OrderedEoaList blankReader)
+	private void Reset(XmlReader reader, OrderedNamedColorList blankReader)
 	{
 		bool isEmptyElement = reader.IsEmptyElement;
 

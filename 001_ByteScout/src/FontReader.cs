@@ -11,10 +11,10 @@ using Bytescout.Spreadsheet.OpenXML.Types;
 /// </summary>
 internal class FontReader
 {
-	private readonly OrderedEoaList themeColors;
+	private readonly OrderedNamedColorList themeColors;
 	private readonly Color[] indexedColors;
 
-	public FontReader(OrderedEoaList themeColors, Color[] indexedColors)
+	public FontReader(OrderedNamedColorList themeColors, Color[] indexedColors)
 	{
 		this.themeColors = themeColors;
 		this.indexedColors = indexedColors;

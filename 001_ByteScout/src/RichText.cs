@@ -16,7 +16,7 @@ internal class RichText
 	}
 
 	//-----------------------------------------------------------------------
-	public RichText(XmlReader r, OrderedEoaList list)
+	public RichText(XmlReader r, OrderedNamedColorList list)
 	{
 		LoadFrom(r, list);
 	}
@@ -169,7 +169,7 @@ internal class RichText
 	}
 
 	//-----------------------------------------------------------------------
-	private void LoadFrom(XmlReader r, OrderedEoaList list)
+	private void LoadFrom(XmlReader r, OrderedNamedColorList list)
 	{
 		bool hasRuns = false;
 		ContentEntryCollection runs = new ContentEntryCollection();

@@ -81,7 +81,7 @@ writer.WriteEndElement(
 writer.WriteEndDocument(
 );
 }
-void Load(System.IO.Stream stream,OrderedEoaList fonts) {
+void Load(System.IO.Stream stream,OrderedNamedColorList fonts) {
 items = new UniqueItemList();
 System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(
 stream

@@ -16,7 +16,7 @@ internal class StyleBlock
         this._lineStyle = _lineStyle;
         this._color = _color;
     }
-    public StyleBlock(XmlReader r, OrderedEoaList sharedStyles, Color[] theme):this()
+    public StyleBlock(XmlReader r, OrderedNamedColorList sharedStyles, Color[] theme):this()
     {
         string localName = r.GetAttribute("style");
         if (localName != null)

@@ -104,7 +104,7 @@ internal class StylesPart
 		fonts = new NodeIndex();
 		fills = new BorderSettingsCollection();
 		borders = new ChartSettingsList();
-		orderedEntries = new OrderedEoaList();
+		orderedEntries = new OrderedNamedColorList();
 		customProperties = new SortedList();
 	}
 
@@ -702,7 +702,7 @@ internal class StylesPart
 	private NodeIndex fonts;
 	private BorderSettingsCollection fills;
 	private ChartSettingsList borders;
-	private OrderedEoaList orderedEntries;
+	private OrderedNamedColorList orderedEntries;
 	private SortedList customProperties;
 	private Color[] indexedColors;
 	private List<CellFormat2> differentialFormats;

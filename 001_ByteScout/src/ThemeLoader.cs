@@ -6,7 +6,7 @@ using System.Text;
 internal class ThemeLoader
 {
     private RelationshipsPart docprop;
-    private OrderedEoaList theme;
+    private OrderedNamedColorList theme;
     private String docpath = "docProps/core.xml";
 
     public ThemeLoader(OpenXmlPackage doc)
@@ -53,7 +53,7 @@ internal class ThemeLoader
         }
 	}
 
-    public OrderedEoaList Styles
+    public OrderedNamedColorList Styles
     {
         get { return theme; }
     }
@@ -70,7 +70,7 @@ internal class ThemeLoader
 
     private void ReadElement(XmlReader reader)
     {
-        theme = new OrderedEoaList();
+        theme = new OrderedNamedColorList();
         bool isEmpty = reader.IsEmptyElement;
         if (isEmpty)
         {

@@ -1,4 +1,4 @@
-class OrderedEoaList
+class OrderedNamedColorList
 {
     protected System.Collections.ArrayList items = new System.Collections.ArrayList();
 
