@@ -833,7 +833,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 							else if (cellRecord is RecordHeader)
 							{
 								if (sheet.SortState == null)
-									sheet.SortState = new EmjByName();
+									sheet.SortState = new RecordHeadersByName();
 								RecordHeader sortHeader = (RecordHeader)cellRecord;
 								sheet.SortState.Add(string.Concat(sortHeader.Tag.ToString(), ResourceStrings.DecodeString("", 58702), sortHeader.Mode.ToString()), sortHeader);
 							}

@@ -32,7 +32,7 @@ internal class Worksheet : IWorksheet
 	private ClipTrack layout;
 	internal Workbook Workbook;
 	internal HwByName Filter;
-	internal EmjByName SortState;
+	internal RecordHeadersByName SortState;
 	internal RangeList Shapes;
 	private Image backgroundImage;
 	private ExportOptions printOptions;
@@ -1666,7 +1666,7 @@ internal class Worksheet : IWorksheet
 		if (Filter != null)
 			dest.Filter = new HwByName(Filter);
 		if (SortState != null)
-			dest.SortState = new EmjByName(SortState);
+			dest.SortState = new RecordHeadersByName(SortState);
 		RangeList shapes = new RangeList();
 		for (int shape = 0; shape < Shapes.Count; shape++)
 			shapes.Add(Shapes[shape]);

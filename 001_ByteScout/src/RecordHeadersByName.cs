@@ -3,16 +3,16 @@ using System.Collections;
 /// <summary>
 /// Text-keyed header table; a copy shares the RecordHeader objects.
 /// </summary>
-internal class EmjByName
+internal class RecordHeadersByName
 {
 	private Hashtable headers;
 
-	public EmjByName()
+	public RecordHeadersByName()
 	{
 		headers = new Hashtable();
 	}
 
-	public EmjByName(EmjByName other)
+	public RecordHeadersByName(RecordHeadersByName other)
 	{
 		headers = new Hashtable(other.headers);
 	}
