@@ -8,7 +8,7 @@ internal partial class FormulaParser {
         columns = new SheetColumnCollection();
         Token3 token;
         CellRange2Collection areas = new CellRange2Collection();
-        EgrCollection sheetAreas = new EgrCollection();
+        SheetAreaCollection sheetAreas = new SheetAreaCollection();
         for (int index = 0; index < tokens.Count; index++) {
             token = tokens[index];
             ushort nameIndex;
@@ -130,7 +130,7 @@ internal partial class FormulaParser {
         ushort end = (ushort)(System.BitConverter.ToUInt16(data, 0) + position);
         ushort dataOffset = end;
         CellRange2Collection areas = new CellRange2Collection();
-        EgrCollection sheetAreas = new EgrCollection();
+        SheetAreaCollection sheetAreas = new SheetAreaCollection();
 
         Token3 token;
         while (position < end) {

@@ -1,7 +1,7 @@
 /// <summary>
 /// An area on a span of sheets (a 3-D reference such as Sheet1:Sheet3!A1:B2), gathered while the
 /// references of a formula are collected. Two areas are equal when sheets and bounds match, so
-/// EgrCollection.AddIfMissing keeps one of each.
+/// SheetAreaCollection.AddIfMissing keeps one of each.
 /// </summary>
 internal class SheetArea
 {

@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// List of SheetArea items; duplicate checks rely on Equals.
 /// </summary>
-internal class EgrCollection
+internal class SheetAreaCollection
 {
 	private ArrayList items = new ArrayList();
 
@@ -43,7 +43,7 @@ internal class EgrCollection
 		}
 	}
 
-	public void AddRange(EgrCollection other)
+	public void AddRange(SheetAreaCollection other)
 	{
 		// Appends the other collection's references without copying them.
 		items.AddRange(other.items);
