@@ -15,7 +15,7 @@ internal class WorkbookFile
 	private StringList sheetRelationshipIds;
 	private System.Collections.ArrayList chartsheets;
 	private System.Collections.ArrayList chartsheetRelationshipIds;
-	private ErhCollection definedNames;
+	private ExternalLinkPartCollection definedNames;
 	private StringList externalLinkIds;
 	private StringList externalLinkNames;
 	private string storagePartName;
@@ -116,7 +116,7 @@ internal class WorkbookFile
 		}
 	}
 
-	internal ErhCollection DefinedNames
+	internal ExternalLinkPartCollection DefinedNames
 	{
 		get
 		{
@@ -151,7 +151,7 @@ internal class WorkbookFile
 
 		if (workbook.FunctionNames != null && workbook.FunctionNames.Count > 0)
 		{
-			this.definedNames = new ErhCollection();
+			this.definedNames = new ExternalLinkPartCollection();
 			this.externalLinkIds = new StringList();
 			this.externalLinkNames = new StringList();
 

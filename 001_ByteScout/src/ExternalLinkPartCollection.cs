@@ -1,11 +1,11 @@
-class ErhCollection
+class ExternalLinkPartCollection
 {
     private System.Collections.ArrayList items;
-    public ErhCollection()
+    public ExternalLinkPartCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public ErhCollection(int capacity)
+    public ExternalLinkPartCollection(int capacity)
     {
         items = new System.Collections.ArrayList(capacity);
     }
