@@ -5,7 +5,7 @@ internal class DefinedNameList
 {
 	private ArrayList _arrayList = new ArrayList();
 
-	public DefinedNameList(EjkList records, StringList sheetNames)
+	public DefinedNameList(TextRecordList records, StringList sheetNames)
 	{
 		for (int i = 0; i < records.Count; i++)
 		{

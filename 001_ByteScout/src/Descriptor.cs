@@ -13,7 +13,7 @@ internal class Descriptor : BiffRecord
     {
     }
 	
-	internal EjkList Entries = new EjkList();
+	internal TextRecordList Entries = new TextRecordList();
 
 internal EmwByKey Bindings = new EmwByKey();
 
@@ -78,7 +78,7 @@ internal Descriptor(byte[] data, uint offset)
 
     internal Descriptor(string name, Workbook collection)
     {
-		Entries = new EjkList();
+		Entries = new TextRecordList();
 		Bindings = new EmwByKey();
         ByteBuffer2 tmp = new ByteBuffer2();
         tmp.AddRange(System.BitConverter.GetBytes((ushort)collection.Sheets.Count));
@@ -99,7 +99,7 @@ internal Descriptor(byte[] data, uint offset)
 
     internal Descriptor(string name, StringList altFonts)
     {
-		Entries = new EjkList();
+		Entries = new TextRecordList();
 		Bindings = new EmwByKey();
         ByteBuffer2 tmp = new ByteBuffer2();
         tmp.AddRange(System.BitConverter.GetBytes((ushort)altFonts.Count));

@@ -6,7 +6,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 
 
-class EjkList{private System.Collections.ArrayList items=new System.Collections.ArrayList();
+class TextRecordList{private System.Collections.ArrayList items=new System.Collections.ArrayList();
 
  public TextRecord this[int index]{get{return(TextRecord)items[index];}set{items[index]=(object)value;}}
 
