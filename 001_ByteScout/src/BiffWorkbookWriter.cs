@@ -673,7 +673,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 					break;
 				case 0x1B2: // dval
 				{
-					sheet.Groups = new EghList();
+					sheet.Groups = new DataValidationList();
 					SheetHeaderRecord header = (SheetHeaderRecord)record;
 					sheet.Groups.Flagged = header.IsEnabled;
 					sheet.Groups.FirstOffset = header.FirstOffset;
@@ -683,7 +683,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x1BE: // dv
 				{
 					if (sheet.Groups == null)
-						sheet.Groups = new EghList();
+						sheet.Groups = new DataValidationList();
 					DescriptorRecord validation = (DescriptorRecord)record;
 					if (validation.EntryCount <= 0)
 						break;

@@ -206,7 +206,7 @@ class DataValidationXml
     public static void WriteDataValidations(
         WorkbookFile openXml,
         XmlWriter writer,
-        EghList dataValidations
+        DataValidationList dataValidations
         )
     {
         if (dataValidations == null || dataValidations.Count == 0)

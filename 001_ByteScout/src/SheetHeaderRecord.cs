@@ -36,7 +36,7 @@ internal class SheetHeaderRecord : BiffRecord {
     /// Builds a full record, a 4-byte header (type 434, then length) followed by the payload, so
     /// every payload offset is shifted by 4 in the result.
     /// </summary>
-    public static byte[] Create(EghList list) {
+    public static byte[] Create(DataValidationList list) {
         // The declared length is 18, but the last write covers bytes 18..21, so the array holds 22
         // bytes and the count sits past the declared payload length.
         int length = 18;

@@ -46,7 +46,7 @@ internal class Worksheet : IWorksheet
 	private string remark;
 	private string tag;
 	private EntryList protectedRanges;
-	internal EghList Groups;
+	internal DataValidationList Groups;
 	internal SequenceCollection Sequences;
 	internal FemList Addresses;
 	private ByteRangeList window;

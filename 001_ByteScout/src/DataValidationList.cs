@@ -7,7 +7,7 @@ using System.Security.Principal;
 
 
 
-class EghList{private System.Collections.ArrayList items=new System.Collections.ArrayList();
+class DataValidationList{private System.Collections.ArrayList items=new System.Collections.ArrayList();
  
  public DataValidation this[int index]{get{return(DataValidation)items[index];}}
 
