@@ -7,7 +7,7 @@ internal class StringTable2 : BiffRecord
 
     private uint totalLength;
 
-    private EmxList entries;
+    private ValueRecord2List entries;
 
     private UintBuffer continueOffsets = new UintBuffer();
 
@@ -33,7 +33,7 @@ internal class StringTable2 : BiffRecord
     {
         int capacity = (int)Math.Min((long)Count, (long)data.Length);
         strings = new StringList(capacity);
-        entries = new EmxList(capacity);
+        entries = new ValueRecord2List(capacity);
         uint position = (uint)(offset + 8);
         uint blockEnd = (uint)(offset + PayloadLength);
         int blockIndex = -1;

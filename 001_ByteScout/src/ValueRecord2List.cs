@@ -6,9 +6,9 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 
 
-class EmxList{private System.Collections.ArrayList items;public EmxList(){items=new System.Collections.ArrayList();}
+class ValueRecord2List{private System.Collections.ArrayList items;public ValueRecord2List(){items=new System.Collections.ArrayList();}
 
-public EmxList(int capacity){items=new System.Collections.ArrayList(capacity);}
+public ValueRecord2List(int capacity){items=new System.Collections.ArrayList(capacity);}
 
 public ValueRecord2 this[int index]{get{return(ValueRecord2)items[index];}set{items[index]=(object)value;}}
 
