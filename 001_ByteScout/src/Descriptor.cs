@@ -15,7 +15,7 @@ internal class Descriptor : BiffRecord
 	
 	internal TextRecordList Entries = new TextRecordList();
 
-internal EmwByKey Bindings = new EmwByKey();
+internal RecordCollectionsByKey Bindings = new RecordCollectionsByKey();
 
 internal Descriptor(byte[] data, uint offset)
         : base(data, offset)
@@ -79,7 +79,7 @@ internal Descriptor(byte[] data, uint offset)
     internal Descriptor(string name, Workbook collection)
     {
 		Entries = new TextRecordList();
-		Bindings = new EmwByKey();
+		Bindings = new RecordCollectionsByKey();
         ByteBuffer2 tmp = new ByteBuffer2();
         tmp.AddRange(System.BitConverter.GetBytes((ushort)collection.Sheets.Count));
 
@@ -100,7 +100,7 @@ internal Descriptor(byte[] data, uint offset)
     internal Descriptor(string name, StringList altFonts)
     {
 		Entries = new TextRecordList();
-		Bindings = new EmwByKey();
+		Bindings = new RecordCollectionsByKey();
         ByteBuffer2 tmp = new ByteBuffer2();
         tmp.AddRange(System.BitConverter.GetBytes((ushort)altFonts.Count));
 

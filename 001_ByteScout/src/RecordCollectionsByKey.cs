@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// Records sorted by integer key; indexed access follows ascending key order.
 /// </summary>
-internal class EmwByKey
+internal class RecordCollectionsByKey
 {
 	private SortedList records = new SortedList();
 
