@@ -1,11 +1,11 @@
 internal class RecordCollection
 {
 	private HeaderRecord3 header;
-	private EivList records;
+	private ParameterRecordList records;
 
 	public RecordCollection( HeaderRecord3 header ) {
 		this.header = header;
-		records = new EivList( (int)header.Capacity );
+		records = new ParameterRecordList( (int)header.Capacity );
 	}
 
 	public void Add( ParameterRecord record ) {

@@ -6,11 +6,11 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 
 
-class EivList{private System.Collections.ArrayList items;
+class ParameterRecordList{private System.Collections.ArrayList items;
 
-public EivList(){items=new System.Collections.ArrayList();}
+public ParameterRecordList(){items=new System.Collections.ArrayList();}
 
-public EivList(int capacity){items=new System.Collections.ArrayList(capacity);}
+public ParameterRecordList(int capacity){items=new System.Collections.ArrayList(capacity);}
 
 public ParameterRecord this[int index]{get{return(ParameterRecord)items[index];}
   set{items[index]=(object)value;}}
