@@ -7,7 +7,7 @@ internal class ValueRecord2
 	protected uint offset;
 	protected ushort length;
 	protected byte formatCode = (byte)2;
-	internal EhqCollection segmentList = new EhqCollection();
+	internal IndexRangeCollection segmentList = new IndexRangeCollection();
 
 	public ValueRecord2( byte[] data, uint offset ) {
 		this.data = data;

@@ -1603,7 +1603,7 @@ namespace ByteScout.DocumentParser
         {
             get
             {
-                EhqCollection ranges = new EhqCollection();
+                IndexRangeCollection ranges = new IndexRangeCollection();
                 uint start;
                 if (((ModifiableRecord)this).IsModifiable)
                 {

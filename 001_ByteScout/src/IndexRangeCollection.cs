@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// List of IndexRange items with typed array export.
 /// </summary>
-internal class EhqCollection
+internal class IndexRangeCollection
 {
 	private ArrayList items = new ArrayList();
 
