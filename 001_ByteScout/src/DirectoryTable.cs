@@ -1,7 +1,7 @@
 internal class DirectoryTable : SectorChainStream {
-private EchCollection entries;
+private DirectoryEntryCollection entries;
 public DirectoryTable() {
-entries = new EchCollection();
+entries = new DirectoryEntryCollection();
 DirectoryEntry root = new DirectoryEntry();
 root.Name = ResourceStrings.DecodeString("", 62326);
 root.ObjectType = DirectoryEntryType.Root;
@@ -9,7 +9,7 @@ root.ColorFlag = ColorKind.Black;
 entries.Add(root);
 }
 public DirectoryTable(System.IO.Stream stream, SectorTable sectorTable, uint sectorSize, uint startSector) : base(stream, (ISectorChain)sectorTable, sectorSize, startSector) {
-entries = new EchCollection();
+entries = new DirectoryEntryCollection();
 for (int offset = 0; offset < data.Length; offset += 128) {
 entries.Add(new DirectoryEntry(data, offset));
 }
@@ -34,7 +34,7 @@ return entries[i];
 }
 return null;
 }
-public EchCollection Entries {
+public DirectoryEntryCollection Entries {
 get {
 return entries;
 }

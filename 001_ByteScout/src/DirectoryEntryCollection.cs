@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// Directory entries with linear lookup by name.
 /// </summary>
-internal class EchCollection
+internal class DirectoryEntryCollection
 {
 	private ArrayList entries = new ArrayList();
 
