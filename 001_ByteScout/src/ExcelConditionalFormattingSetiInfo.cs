@@ -431,7 +431,7 @@ internal class RowRecord
     ///////////////////////////////////////////////////////////////
     // CellArray - cells of this row
     // index - number of this row
-    private KeyedEryList CellArray = new KeyedEryList();
+    private KeyedCellValueList CellArray = new KeyedCellValueList();
     private int index = -1;
 
     #endregion

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-class KeyedEryList
+class KeyedCellValueList
 {
     [System.Runtime.CompilerServices.IndexerName("Item")]
     public CellValue this[string key]
@@ -46,7 +46,7 @@ class KeyedEryList
         }
     }
 
-    private System.Collections.SortedList entries = new System.Collections.SortedList(new KeyedEryList.NaturalKeyComparer());
+    private System.Collections.SortedList entries = new System.Collections.SortedList(new KeyedCellValueList.NaturalKeyComparer());
 
     class NaturalKeyComparer : System.Collections.IComparer
     {
