@@ -455,7 +455,7 @@ class SheetData
 	/// <param name="Containers">records with cells</param>
     public SheetData(RecordCollection Containers)
 	{
-	    encoding = new ErzSortedList(); 
+	    encoding = new RowRecordSortedList(); 
 	    bWindowProtect = true;
 	    index = -1;
 
@@ -498,7 +498,7 @@ class SheetData
 
 	#region IsActive
 
-    private ErzSortedList encoding = new ErzSortedList();
+    private RowRecordSortedList encoding = new RowRecordSortedList();
     private bool bWindowProtect = true;
 
 	public bool IsActive

@@ -1,4 +1,4 @@
-class ErzSortedList
+class RowRecordSortedList
 {
     private System.Collections.SortedList rows = new System.Collections.SortedList();
 
