@@ -218,7 +218,7 @@ internal class SheetPart
 	{
 		if (sheet.ViewSettings == null)
 		{
-			sheet.ViewSettings = new EeiCollection();
+			sheet.ViewSettings = new WorksheetOptionsCollection();
 		}
 		if (!reader.IsEmptyElement)
 		{

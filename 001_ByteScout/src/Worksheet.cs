@@ -41,7 +41,7 @@ internal class Worksheet : IWorksheet
 	private ChartCollection dataValidation;
 	private Font2 definedName;
 	private BorderFormat2 definedNameRef;
-	private EeiCollection viewSettings;
+	private WorksheetOptionsCollection viewSettings;
 	private string caption;
 	private string remark;
 	private string tag;
@@ -2005,7 +2005,7 @@ internal class Worksheet : IWorksheet
 		}
 	}
 
-	internal EeiCollection ViewSettings
+	internal WorksheetOptionsCollection ViewSettings
 	{
 		get
 		{

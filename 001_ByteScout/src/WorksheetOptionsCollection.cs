@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// Append-only list of WorksheetOptions; items are reached by position.
 /// </summary>
-internal class EeiCollection
+internal class WorksheetOptionsCollection
 {
 	private ArrayList items = new ArrayList();
 
