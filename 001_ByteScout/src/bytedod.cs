@@ -52,7 +52,7 @@ internal class StyleKey
         return this == obj2;
     }
 
-    public EdqList Font
+    public BorderFormatList Font
     {
         get
         {
@@ -119,7 +119,7 @@ internal class StyleKey
     }
 
 
-    private EdqList font = new EdqList();
+    private BorderFormatList font = new BorderFormatList();
     private Font2 border = new Font2();
     private string formatCode;
     private string caption;

@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// Wraps an ArrayList; entries come back by cast, so only BorderFormat items may be stored.
 /// </summary>
-internal class EdqList
+internal class BorderFormatList
 {
 	private ArrayList items = new ArrayList();
 
