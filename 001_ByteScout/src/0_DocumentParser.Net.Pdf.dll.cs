@@ -632,7 +632,7 @@ internal class PlotRecord : DataRecord
             0,
             0
         };
-        if ((byte)type != 0)
+        if (type != 0)
         {
             BitConverter.GetBytes(1310740).CopyTo(data, 2);
             return;

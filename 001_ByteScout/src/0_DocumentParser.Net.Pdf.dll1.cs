@@ -111,7 +111,7 @@ internal class ChartImage
         }
         set
         {
-            leftFraction = (double)value / 255.0;
+            leftFraction = value / 255.0;
         }
     }
     internal ushort RightFraction
@@ -122,7 +122,7 @@ internal class ChartImage
         }
         set
         {
-            rightFraction = (double)value / 255.0;
+            rightFraction = value / 255.0;
         }
     }
     internal ushort TopFraction
@@ -133,7 +133,7 @@ internal class ChartImage
         }
         set
         {
-            topFraction = (double)value / 1023.0;
+            topFraction = value / 1023.0;
         }
     }
     internal ushort BottomFraction
@@ -144,51 +144,51 @@ internal class ChartImage
         }
         set
         {
-            bottomFraction = (double)value / 1023.0;
+            bottomFraction = value / 1023.0;
         }
     }
     internal uint LeftEmu
     {
         get
         {
-            return (uint)Math.Round(leftFraction * (double)worksheet.Rows[column].Height * 635.0);
+            return (uint)Math.Round(leftFraction * worksheet.Rows[column].Height * 635.0);
         }
         set
         {
-            leftFraction = (double)value / (double)(worksheet.Rows[column].Height * 635U);
+            leftFraction = value / (double)(worksheet.Rows[column].Height * 635U);
         }
     }
     internal uint RightEmu
     {
         get
         {
-            return (uint)Math.Round(rightFraction * (double)worksheet.Rows[endColumn].Height * 635.0);
+            return (uint)Math.Round(rightFraction * worksheet.Rows[endColumn].Height * 635.0);
         }
         set
         {
-            rightFraction = (double)value / (double)(worksheet.Rows[endColumn].Height * 635U);
+            rightFraction = value / (double)(worksheet.Rows[endColumn].Height * 635U);
         }
     }
     internal uint TopEmu
     {
         get
         {
-            return (uint)Math.Round(topFraction * (double)worksheet.Columns[row].WidthInPixels * (double)worksheet.Workbook.VerticalScale * 635.0);
+            return (uint)Math.Round(topFraction * worksheet.Columns[row].WidthInPixels * worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            topFraction = (double)value / (double)(worksheet.Columns[row].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
+            topFraction = value / (double)(worksheet.Columns[row].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     internal uint BottomEmu
     {
         get
         {
-            return (uint)Math.Round(bottomFraction * (double)worksheet.Columns[endRow].WidthInPixels * (double)worksheet.Workbook.VerticalScale * 635.0);
+            return (uint)Math.Round(bottomFraction * worksheet.Columns[endRow].WidthInPixels * worksheet.Workbook.VerticalScale * 635.0);
         }
         set
         {
-            bottomFraction = (double)value / (double)(worksheet.Columns[endRow].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
+            bottomFraction = value / (double)(worksheet.Columns[endRow].WidthInPixels * worksheet.Workbook.VerticalScale * 635U);
         }
     }
     public int LeftPixel
@@ -212,7 +212,7 @@ internal class ChartImage
                 index++;
                 total += worksheet.Rows[index].RowSpan;
             }
-            double fraction = (double)(ushort)(worksheet.Rows[index].RowSpan - total + value) / (double)worksheet.Rows[index].RowSpan;
+            double fraction = (ushort)(worksheet.Rows[index].RowSpan - total + value) / (double)worksheet.Rows[index].RowSpan;
             endColumn += index - column;
             column = index;
             rightFraction += (ushort)(fraction - leftFraction);
@@ -240,7 +240,7 @@ internal class ChartImage
                 index++;
                 total += worksheet.Columns[index].WidthInPixels;
             }
-            double fraction = (double)(ushort)(worksheet.Columns[index].WidthInPixels - total + value) / (double)worksheet.Columns[index].WidthInPixels;
+            double fraction = (ushort)(worksheet.Columns[index].WidthInPixels - total + value) / (double)worksheet.Columns[index].WidthInPixels;
             endRow += index - row;
             row = index;
             bottomFraction += (ushort)(fraction - topFraction);
@@ -270,7 +270,7 @@ internal class ChartImage
                 total += worksheet.Rows[index].RowSpan;
             }
             endColumn = index;
-            rightFraction = (double)(ushort)(worksheet.Rows[index].RowSpan - total + target) / (double)worksheet.Rows[index].RowSpan;
+            rightFraction = (ushort)(worksheet.Rows[index].RowSpan - total + target) / (double)worksheet.Rows[index].RowSpan;
         }
     }
     public int BottomPixel
@@ -296,7 +296,7 @@ internal class ChartImage
                 total += worksheet.Columns[index].WidthInPixels;
             }
             endRow = index;
-            bottomFraction = (double)(ushort)(worksheet.Columns[index].WidthInPixels - total + target) / (double)worksheet.Columns[index].WidthInPixels;
+            bottomFraction = (ushort)(worksheet.Columns[index].WidthInPixels - total + target) / (double)worksheet.Columns[index].WidthInPixels;
         }
     }
     public double Rotation
@@ -371,7 +371,7 @@ internal class ChartImage
         set
         {
             leftMargin = value;
-            int offset = (int)(value * (double)RightPixel);
+            int offset = (int)(value * RightPixel);
             if (LeftPixel + offset < 0)
             {
                 LeftPixel = 0;
@@ -392,7 +392,7 @@ internal class ChartImage
         set
         {
             rightMargin = value;
-            int offset = (int)(value * (double)RightPixel);
+            int offset = (int)(value * RightPixel);
             RightPixel -= offset;
         }
     }
@@ -405,7 +405,7 @@ internal class ChartImage
         set
         {
             topMargin = value;
-            int offset = (int)(value * (double)BottomPixel);
+            int offset = (int)(value * BottomPixel);
             if (TopPixel + offset < 0)
             {
                 TopPixel = 0;
@@ -426,7 +426,7 @@ internal class ChartImage
         set
         {
             bottomMargin = value;
-            int offset = (int)(value * (double)BottomPixel);
+            int offset = (int)(value * BottomPixel);
             BottomPixel -= offset;
         }
     }
@@ -504,12 +504,12 @@ internal class ChartImage
     {
         if (fromOriginal)
         {
-            RightPixel = (int)Math.Round((double)image.Height * scale);
+            RightPixel = (int)Math.Round(image.Height * scale);
             scaledFromOriginal = true;
         }
         else
         {
-            RightPixel = (int)Math.Round((double)RightPixel * scale);
+            RightPixel = (int)Math.Round(RightPixel * scale);
             scaledFromOriginal = false;
         }
         if (!isMovable)
@@ -518,21 +518,21 @@ internal class ChartImage
         }
         if (fromOriginal)
         {
-            BottomPixel = (int)Math.Round((double)image.Width * scale);
+            BottomPixel = (int)Math.Round(image.Width * scale);
             return;
         }
-        BottomPixel = (int)Math.Round((double)BottomPixel * scale);
+        BottomPixel = (int)Math.Round(BottomPixel * scale);
     }
     public void ScaleWidth(double scale, bool fromOriginal)
     {
         if (fromOriginal)
         {
-            BottomPixel = (int)Math.Round((double)image.Width * scale);
+            BottomPixel = (int)Math.Round(image.Width * scale);
             scaledFromOriginal = true;
         }
         else
         {
-            BottomPixel = (int)Math.Round((double)BottomPixel * scale);
+            BottomPixel = (int)Math.Round(BottomPixel * scale);
             scaledFromOriginal = false;
         }
         if (!isMovable)
@@ -541,10 +541,10 @@ internal class ChartImage
         }
         if (fromOriginal)
         {
-            RightPixel = (int)Math.Round((double)image.Height * scale);
+            RightPixel = (int)Math.Round(image.Height * scale);
             return;
         }
-        RightPixel = (int)Math.Round((double)RightPixel * scale);
+        RightPixel = (int)Math.Round(RightPixel * scale);
     }
     public SeriesFormat Position
     {

@@ -731,9 +731,9 @@ internal class Outline2
 			PdfArray attached = new PdfArray();
 			checked
 			{
-				attached.Add(new PdfNumber((float)unchecked((int)value.Red / 255f)));
-				attached.Add(new PdfNumber((float)unchecked((int)value.Green / 255f)));
-				attached.Add(new PdfNumber((float)unchecked((int)value.Blue / 255f)));
+				attached.Add(new PdfNumber((float)unchecked(value.Red / 255f)));
+				attached.Add(new PdfNumber((float)unchecked(value.Green / 255f)));
+				attached.Add(new PdfNumber((float)unchecked(value.Blue / 255f)));
 				store.Set(ResourceStrings.DecodeString("", 62533), attached);
 			}
 		}
@@ -989,11 +989,11 @@ internal class Outline2
 	{
 		if (value)
 		{
-			Flags |= (uint)(1 << (checked((int)bitPosition - 1)));
+			Flags |= (uint)(1 << (checked(bitPosition - 1)));
 		}
 		else
 		{
-			Flags &= uint.MaxValue ^ (uint)(1 << (checked((int)bitPosition - 1)));
+			Flags &= uint.MaxValue ^ (uint)(1 << (checked(bitPosition - 1)));
 		}
 	}
 

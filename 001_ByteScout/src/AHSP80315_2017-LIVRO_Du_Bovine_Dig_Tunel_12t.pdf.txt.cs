@@ -52,7 +52,7 @@ internal class CacheFileWriter
 			return;
 		}
 		this.ranges[3] = (int)(stream.Length - this.ranges[2]);
-		stream.Position = (long)this.rangeOffset;
+		stream.Position = rangeOffset;
 		stream.WriteByte(91);
 		int num = 0;
 		while (num < this.ranges.Length)

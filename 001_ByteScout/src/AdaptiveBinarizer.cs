@@ -231,7 +231,7 @@ class AdaptiveBinarizer : IPageSource
                     float groupAverage = groupAverages[groupY, groupX];
                     // The final threshold is the mean of the local and group averages, with halves
                     // rounded up. For example, 100 and 101 give 101.
-                    threshold = (int)Math.Round((double)((float)threshold + groupAverage) / 2.0, 0, MidpointRounding.AwayFromZero);
+                    threshold = (int)Math.Round((double)(threshold + groupAverage) / 2.0, 0, MidpointRounding.AwayFromZero);
                 }
                 ThresholdBlock(top, left, threshold);
             }

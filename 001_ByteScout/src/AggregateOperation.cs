@@ -4,7 +4,7 @@ using System.Resources;
 internal class AggregateOperation : BinaryOperatorToken
 {
     internal AggregateOperation(byte[] data, ushort offset) : base(data, offset) { }
-    internal AggregateOperation() : base((byte)0x11) { tagValue = 11; }
+    internal AggregateOperation() : base(0x11) { tagValue = 11; }
 
     internal override object Evaluate(object left, object right, Cell cell)
     {

@@ -11,7 +11,7 @@ internal class AlignmentSettings: ICloneable
 	private bool _visible;
 	private bool _enabled;
 	
-	public AlignmentSettings() : this(default(Flavor), VerticalAlignment.Bottom, (byte)0, default(AlignmentFlags), (byte)0, false, false)
+	public AlignmentSettings() : this(default(Flavor), VerticalAlignment.Bottom, 0, default(AlignmentFlags), 0, false, false)
 	{
 	}
 

@@ -7,7 +7,7 @@ internal class Anchor3
 	private short scale;
 	private bool isHidden;
 
-	internal Anchor3(uint BeginRow, uint EndRow, uint iFmt) : this(BeginRow, EndRow, iFmt, (short)1, false)
+	internal Anchor3(uint BeginRow, uint EndRow, uint iFmt) : this(BeginRow, EndRow, iFmt, 1, false)
 	{
 	}
 

@@ -338,12 +338,12 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 						else if (typeName == ResourceStrings.DecodeString("", 58481))
 						{
 							uint flags = GetFieldFlags(entry);
-							element = (((flags >> 17) % 2u == 0) ? ((FormField)new ListBoxField(entry, context)) : ((FormField)new ComboField(entry, context)));
+							element = (((flags >> 17) % 2u == 0) ? new ListBoxField(entry, context) : ((FormField)new ComboField(entry, context)));
 						}
 						else if (typeName == ResourceStrings.DecodeString("", 59834))
 						{
 							uint flags = GetFieldFlags(entry);
-							element = (((flags >> 16) % 2u == 0) ? ((((flags >> 15) % 2u != 0) ? ((FormField)new RadioButton(entry, context)) : ((FormField)new ChoiceFieldElement(entry, context)))) : ((FormField)new TextElement3(entry, context)));
+							element = (((flags >> 16) % 2u == 0) ? ((((flags >> 15) % 2u != 0) ? new RadioButton(entry, context) : new ChoiceFieldElement(entry, context))) : ((FormField)new TextElement3(entry, context)));
 						}
 						if (element != null)
 						{
@@ -623,7 +623,7 @@ internal class AnnotationCollection : IEnumerable<LayoutElement>
 				}
 				else if (fieldType == ResourceStrings.DecodeString("", 58164))
 				{
-					parentField = ((FormFieldBase)existing).IsMultiSelect ? ((FormField)new ComboField(parent, target.Document)) : ((FormField)new ListBoxField(parent, target.Document));
+					parentField = ((FormFieldBase)existing).IsMultiSelect ? new ComboField(parent, target.Document) : new ListBoxField(parent, target.Document);
 				}
 				else if (fieldType == ResourceStrings.DecodeString("", 59015))
 				{

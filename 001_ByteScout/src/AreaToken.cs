@@ -13,40 +13,40 @@ internal class AreaToken : AreaTokenBase
   internal AreaToken(byte[] data, ushort offset)
     : base(data, offset)
   {
-    this.Size = (ushort) 9;
-    this.rowFirst = this.ReadUInt16((ushort) 1);
-    this.rowLast = this.ReadUInt16((ushort) 3);
-    this.columnFirst = this.ReadUInt16((ushort) 5) & (uint) byte.MaxValue;
-    this.columnLast = this.ReadUInt16((ushort) 7) & (uint) byte.MaxValue;
+    this.Size = 9;
+    this.rowFirst = this.ReadUInt16(1);
+    this.rowLast = this.ReadUInt16(3);
+    this.columnFirst = this.ReadUInt16(5) & byte.MaxValue;
+    this.columnLast = this.ReadUInt16(7) & byte.MaxValue;
   }
 
   internal AreaToken()
-    : base((byte) 69)
+    : base(69)
   {
-    this.Size = (ushort) 9;
-    this.Data = new byte[(int) this.Size];
-    this.Data[0] = (byte) 37;
+    this.Size = 9;
+    this.Data = new byte[Size];
+    this.Data[0] = 37;
   }
 
   internal AreaToken(byte[] body)
-    : base((byte) 69)
+    : base(69)
   {
-    this.Size = (ushort) 9;
-    this.Data = new byte[(int) this.Size];
-    this.Data[0] = (byte) 37;
-    Array.Copy((Array) body, 0, (Array) this.Data, 1, body.Length);
-    this.rowFirst = this.ReadUInt16((ushort) 1);
-    this.rowLast = this.ReadUInt16((ushort) 3);
-    this.columnFirst = this.ReadUInt16((ushort) 5) & (uint) byte.MaxValue;
-    this.columnLast = this.ReadUInt16((ushort) 7) & (uint) byte.MaxValue;
+    this.Size = 9;
+    this.Data = new byte[Size];
+    this.Data[0] = 37;
+    Array.Copy(body, 0, Data, 1, body.Length);
+    this.rowFirst = this.ReadUInt16(1);
+    this.rowLast = this.ReadUInt16(3);
+    this.columnFirst = this.ReadUInt16(5) & byte.MaxValue;
+    this.columnLast = this.ReadUInt16(7) & byte.MaxValue;
   }
 
   internal AreaToken(CellRange3 range)
-    : base((byte) 69)
+    : base(69)
   {
-    this.Size = (ushort) 9;
-    this.Data = new byte[(int) this.Size];
-    this.Data[0] = (byte) 37;
+    this.Size = 9;
+    this.Data = new byte[Size];
+    this.Data[0] = 37;
     this.RowFirst = (uint) range.FirstRow;
     this.RowLast = (uint) range.LastRow;
     this.ColumnFirst = (uint) range.FirstColumn;
@@ -66,7 +66,7 @@ internal class AreaToken : AreaTokenBase
     set
     {
       this.rowFirst = value;
-      System.BitConverter.GetBytes((ushort) value).CopyTo((Array) this.Data, (int) this.Offset + 1);
+      System.BitConverter.GetBytes((ushort) value).CopyTo(Data, Offset + 1);
     }
   }
 
@@ -79,7 +79,7 @@ internal class AreaToken : AreaTokenBase
     set
     {
       this.rowLast = value;
-      System.BitConverter.GetBytes((ushort) value).CopyTo((Array) this.Data, (int) this.Offset + 3);
+      System.BitConverter.GetBytes((ushort) value).CopyTo(Data, Offset + 3);
     }
   }
 
@@ -92,7 +92,7 @@ internal class AreaToken : AreaTokenBase
     set
     {
       this.columnFirst = value;
-      System.BitConverter.GetBytes((ushort) ((this.ReadUInt16((ushort) 5) & 65280U) + value)).CopyTo((Array) this.Data, (int) this.Offset + 5);
+      System.BitConverter.GetBytes((ushort) ((this.ReadUInt16(5) & 65280U) + value)).CopyTo(Data, Offset + 5);
     }
   }
 
@@ -105,7 +105,7 @@ internal class AreaToken : AreaTokenBase
     set
     {
       this.columnLast = value;
-      System.BitConverter.GetBytes((ushort) ((this.ReadUInt16((ushort) 7) & 65280U) + value)).CopyTo((Array) this.Data, (int) this.Offset + 7);
+      System.BitConverter.GetBytes((ushort) ((this.ReadUInt16(7) & 65280U) + value)).CopyTo(Data, Offset + 7);
     }
   }
 
@@ -113,11 +113,11 @@ internal class AreaToken : AreaTokenBase
   {
     get
     {
-      return ((int) this.ReadUInt16((ushort) 5) & 32768) == 32768;
+      return ((int) this.ReadUInt16(5) & 32768) == 32768;
     }
     set
     {
-      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16((ushort) 5) & 32767 | (value ? 32768 : 0))).CopyTo((Array) this.Data, (int) this.Offset + 5);
+      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16(5) & 32767 | (value ? 32768 : 0))).CopyTo(Data, Offset + 5);
     }
   }
 
@@ -125,11 +125,11 @@ internal class AreaToken : AreaTokenBase
   {
     get
     {
-      return ((int) this.ReadUInt16((ushort) 7) & 32768) == 32768;
+      return ((int) this.ReadUInt16(7) & 32768) == 32768;
     }
     set
     {
-      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16((ushort) 7) & 32767 | (value ? 32768 : 0))).CopyTo((Array) this.Data, (int) this.Offset + 7);
+      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16(7) & 32767 | (value ? 32768 : 0))).CopyTo(Data, Offset + 7);
     }
   }
 
@@ -137,11 +137,11 @@ internal class AreaToken : AreaTokenBase
   {
     get
     {
-      return ((int) this.ReadUInt16((ushort) 5) & 16384) == 16384;
+      return ((int) this.ReadUInt16(5) & 16384) == 16384;
     }
     set
     {
-      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16((ushort) 5) & 49151 | (value ? 16384 : 0))).CopyTo((Array) this.Data, (int) this.Offset + 5);
+      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16(5) & 49151 | (value ? 16384 : 0))).CopyTo(Data, Offset + 5);
     }
   }
 
@@ -149,11 +149,11 @@ internal class AreaToken : AreaTokenBase
   {
     get
     {
-      return ((int) this.ReadUInt16((ushort) 7) & 16384) == 16384;
+      return ((int) this.ReadUInt16(7) & 16384) == 16384;
     }
     set
     {
-      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16((ushort) 7) & 49151 | (value ? 16384 : 0))).CopyTo((Array) this.Data, (int) this.Offset + 7);
+      System.BitConverter.GetBytes((ushort) ((int) this.ReadUInt16(7) & 49151 | (value ? 16384 : 0))).CopyTo(Data, Offset + 7);
     }
   }
 
@@ -171,24 +171,24 @@ internal class AreaToken : AreaTokenBase
 
   internal override object GetValue()
   {
-    return (object) null;
+    return null;
   }
 
   public override byte[] ToBytes()
   {
-    byte[] bytes = new byte[(int) this.Size];
-    Buffer.BlockCopy((Array) this.Data, (int) this.Offset, (Array) bytes, 0, (int) this.Size);
-    System.BitConverter.GetBytes((ushort) this.rowFirst).CopyTo((Array) bytes, 1);
-    System.BitConverter.GetBytes((ushort) this.rowLast).CopyTo((Array) bytes, 3);
-    System.BitConverter.GetBytes((ushort) ((this.ReadUInt16((ushort) 5) & 65280U) + this.columnFirst)).CopyTo((Array) bytes, 5);
-    System.BitConverter.GetBytes((ushort) ((this.ReadUInt16((ushort) 7) & 65280U) + this.columnLast)).CopyTo((Array) bytes, 7);
+    byte[] bytes = new byte[Size];
+    Buffer.BlockCopy(Data, Offset, bytes, 0, Size);
+    System.BitConverter.GetBytes((ushort) this.rowFirst).CopyTo(bytes, 1);
+    System.BitConverter.GetBytes((ushort) this.rowLast).CopyTo(bytes, 3);
+    System.BitConverter.GetBytes((ushort) ((this.ReadUInt16(5) & 65280U) + this.columnFirst)).CopyTo(bytes, 5);
+    System.BitConverter.GetBytes((ushort) ((this.ReadUInt16(7) & 65280U) + this.columnLast)).CopyTo(bytes, 7);
     return bytes;
   }
 
   public override string ToString()
   {
-    bool allRows = this.RowFirst == 0U && this.RowLast == (uint) ushort.MaxValue;
-    bool allColumns = (int) this.ColumnFirst == 0 && (int) this.ColumnLast == (int) byte.MaxValue;
+    bool allRows = this.RowFirst == 0U && this.RowLast == ushort.MaxValue;
+    bool allColumns = (int) this.ColumnFirst == 0 && (int) this.ColumnLast == byte.MaxValue;
     StringBuilder stringBuilder = new StringBuilder();
     if (!allColumns)
     {

@@ -39,13 +39,13 @@ internal class ArgbColor : ColorModel
 
     public override string ToString()
     {
-        float num = (float)(int)alpha;
+        float num = alpha;
         string text = DataFormatting.FormatInvariant(num / 255f);
-        float num2 = (float)(int)red;
+        float num2 = red;
         string str = text + ResourceStrings.DecodeString(" ", 61582) + DataFormatting.FormatInvariant(num2 / 255f);
-        float num3 = (float)(int)green;
+        float num3 = green;
         string str2 = str + ResourceStrings.DecodeString(" ", 61582) + DataFormatting.FormatInvariant(num3 / 255f);
-        float num4 = (float)(int)blue;
+        float num4 = blue;
         return str2 + ResourceStrings.DecodeString(" ", 61582) + DataFormatting.FormatInvariant(num4 / 255f);
     }
 
@@ -77,10 +77,10 @@ internal class ArgbColor : ColorModel
     {
         return new float[4]
         {
-            (float)(int)alpha / 255f,
-            (float)(int)red / 255f,
-            (float)(int)green / 255f,
-            (float)(int)blue / 255f
+            alpha / 255f,
+            red / 255f,
+            green / 255f,
+            blue / 255f
         };
     }
 }

@@ -5,7 +5,7 @@ internal class ArgbColorCodec
 		byte r = data[offset];
 		byte g = data[offset + 1];
 		byte b = data[offset + 2];
-		return System.Drawing.Color.FromArgb((int)data[offset + 3], (int)r, (int)g, (int)b);
+		return System.Drawing.Color.FromArgb(data[offset + 3], r, g, b);
 	}
 
 	public static void WriteArgb(byte[] data, int offset, System.Drawing.Color color)

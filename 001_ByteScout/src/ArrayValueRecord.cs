@@ -28,7 +28,7 @@ internal class ArrayValueRecord
 	{
 		get
 		{
-			object[] array = new object[(int)((this.RowCount + 1) * (this.ColumnCount + 1))];
+			object[] array = new object[((this.RowCount + 1) * (this.ColumnCount + 1))];
 			int position = this.offset + 3;
 			int index = 0;
 			while (index < array.Length)

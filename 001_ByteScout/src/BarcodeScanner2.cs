@@ -406,7 +406,7 @@ internal class BarcodeScanner2 : IMatcher
 		if (readerType == typeof(Ean13Writer))
 		{
 			Ean13Writer ean13Writer = (Ean13Writer)reader;
-			((LineDetector)ean13Writer).AllowReversed = true;
+            ean13Writer.AllowReversed = true;
 			ean13Writer.Use5DigitSupplement = AllowMirrored || SymbologySelector.EAN5;
 			ean13Writer.Use2DigitSupplement = AllowMirrored || SymbologySelector.EAN2;
 		}
@@ -424,11 +424,11 @@ internal class BarcodeScanner2 : IMatcher
 		}
 		if (readerType == typeof(UpcAWriter))
 		{
-			((LineDetector)(UpcAWriter)reader).AllowReversed = true;
+			((UpcAWriter)reader).AllowReversed = true;
 		}
 		if (readerType == typeof(Ean13Reader))
 		{
-			((LineDetector)(Ean13Reader)reader).AllowReversed = true;
+			((Ean13Reader)reader).AllowReversed = true;
 		}
 		if (readerType.IsSubclassOf(typeof(DecoderBase)))
 		{
@@ -858,11 +858,11 @@ internal class BarcodeScanner2 : IMatcher
 						{
 							if (bitmap.Width > bitmap.Height)
 							{
-								scaleFactor = (float)options.AutoSizeLimit / (float)bitmap.Width;
+								scaleFactor = options.AutoSizeLimit / (float)bitmap.Width;
 							}
 							else
 							{
-								scaleFactor = (float)options.AutoSizeLimit / (float)bitmap.Height;
+								scaleFactor = options.AutoSizeLimit / (float)bitmap.Height;
 							}
 						}
 						else
@@ -873,11 +873,11 @@ internal class BarcodeScanner2 : IMatcher
 							}
 							if (bitmap.Width > bitmap.Height)
 							{
-								scaleFactor = (float)options.AutoSizeLimit / (float)bitmap.Width;
+								scaleFactor = options.AutoSizeLimit / (float)bitmap.Width;
 							}
 							else
 							{
-								scaleFactor = (float)options.AutoSizeLimit / (float)bitmap.Height;
+								scaleFactor = options.AutoSizeLimit / (float)bitmap.Height;
 							}
 						}
 					}

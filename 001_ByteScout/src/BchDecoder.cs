@@ -311,7 +311,7 @@ internal class BchDecoder {
         }
 
         // For example, with correctable 4 and 1 error the confidence is 0.75.
-        confidence = (float) (this.correctable - degree[step])/(float) this.correctable;
+        confidence = (this.correctable - degree[step]) / (float) this.correctable;
         for (int j = 0; j <= degree[step]; j++) {
             locator[step][j] = this.logs[locator[step][j]];
         }

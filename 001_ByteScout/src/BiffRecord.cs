@@ -15,13 +15,13 @@ internal class BiffRecord
 
 	public BiffRecord(byte[] data, uint start)
 	{
-		if ((long)data.Length - (long)((ulong)start) < 4L)
+		if (data.Length - (long)((ulong)start) < 4L)
 		{
 			throw new XLSInvalidDataException(ResourceStrings.DecodeString("", 63010));
 		}
 		this.data = data;
 		this.offset = 4 + (int)start;
-		if ((long)data.Length < (long)start + this.TotalLength)
+		if (data.Length < start + this.TotalLength)
 		{
 			throw new XLSInvalidDataException(ResourceStrings.DecodeString("", 61182));
 		}
@@ -221,7 +221,7 @@ internal class BiffRecord
 	internal byte[] CopyRecord()
 	{
 		byte[] array = new byte[this.TotalLength];
-		Buffer.BlockCopy(this.data, this.Start, array, 0, (int)this.TotalLength);
+		Buffer.BlockCopy(this.data, this.Start, array, 0, TotalLength);
 		return array;
 	}
 
@@ -245,7 +245,7 @@ internal class BiffRecord
 	{
 		get
 		{
-			return 4 + (int)this.PayloadLength;
+			return 4 + PayloadLength;
 		}
 	}
 
@@ -312,16 +312,16 @@ internal class BiffRecord
 		}
 		else
 		{
-			num2 = (ushort)this.ReadByte(position);
+			num2 = this.ReadByte(position);
 			num = this.offset + position + 1;
 		}
-		return Encoding.Default.GetString(this.data, num, (int)num2);
+		return Encoding.Default.GetString(this.data, num, num2);
 	}
 
 	public string ReadFixedString(int position, ushort length)
 	{
 		int num = this.offset + position;
-		return Encoding.Default.GetString(this.data, num, (int)length);
+		return Encoding.Default.GetString(this.data, num, length);
 	}
 
 	public void WriteByte(byte value, int position)

@@ -20,7 +20,7 @@ internal class BiffRecordHeader
 	{
 		get
 		{
-			return (uint)BitConverter.ToUInt16(this.data, this.offset + 4);
+			return BitConverter.ToUInt16(this.data, this.offset + 4);
 		}
 	}
 

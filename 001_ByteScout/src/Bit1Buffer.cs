@@ -27,7 +27,7 @@ class Bit1Buffer : BitmapBuffer
         get
         {
             this.currentByte = this.PixelBytes[this.Stride * y + x / 8];
-            return ((int)this.currentByte >> 7 - x % 8 & 1) == 1;
+            return (currentByte >> 7 - x % 8 & 1) == 1;
         }
         set
         {
@@ -41,7 +41,7 @@ class Bit1Buffer : BitmapBuffer
             }
             else
             {
-                this.PixelBytes[this.Stride * y + x / 8] = (byte)((int)largure & ~(1 << 7 - x % 8));
+                this.PixelBytes[this.Stride * y + x / 8] = (byte)(largure & ~(1 << 7 - x % 8));
             }
         }
     }

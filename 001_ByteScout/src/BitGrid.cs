@@ -505,7 +505,7 @@ internal class BitGrid : IDisposable
         // Walks the source from origin + dirY * index, one dirX step per cell. Points off the
         // parent read as clear because GetPixel returns false there.
         BitRow ret = new BitRow(width);
-        FloatPoint point = origin + (directionY * (float)index);
+        FloatPoint point = origin + (directionY * index);
         for (int x = 0; x < width; point += directionX, x++)
             ret[x] = parent.GetPixel((GridPoint)point);
         return ret;

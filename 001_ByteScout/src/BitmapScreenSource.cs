@@ -69,7 +69,7 @@ internal class BitmapScreenSource : IBitmapSource
         {
             // The transforms act in reverse order: the source centre is moved to the origin,
             // rotated by the negated angle, then moved to the centre of the larger canvas.
-            g.TranslateTransform((float)this.width / 2f, (float)rotatedHeight / 2f);
+            g.TranslateTransform(width / 2f, rotatedHeight / 2f);
             g.RotateTransform(-angle);
             g.TranslateTransform(-(float)bitmap.Width / 2f, -(float)bitmap.Height / 2f);
             g.DrawImage(bitmap, new Point(0, 0));

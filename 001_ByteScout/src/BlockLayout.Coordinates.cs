@@ -543,7 +543,7 @@ internal partial class BlockLayout : IDisposable
 			{
 				// Blank lines are the gap count divided by the line spacing, rounded down. The
 				// spacing is at least 1. A gap of 5 at spacing 2 gives 2 blank lines.
-				emptyLines = (int)Math.Floor((double)((float)currentFirst.Segment.GetGapCount(previousFirst.Segment) / (float)Math.Max(1, LineSpacing)));
+				emptyLines = (int)Math.Floor((double)(currentFirst.Segment.GetGapCount(previousFirst.Segment) / (float)Math.Max(1, LineSpacing)));
 				for (int k = 0; k < emptyLines; k++)
 					result.AppendLine();
 			}

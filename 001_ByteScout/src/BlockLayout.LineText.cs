@@ -29,7 +29,7 @@ internal partial class BlockLayout : IDisposable
             // example, k = 500 of 1000 gives 40 + 0.5 * 100 * 0.2 = 50.
             if (k % 200 == 0)
             {
-                SetPosition(40d + (float)k / (float)PreviousOutput.Count * 100f * 0.2);
+                SetPosition(40d + k / (float)PreviousOutput.Count * 100f * 0.2);
             }
             // Works on a duplicate, so trimming and appending text here never alters the entries
             // in PreviousOutput.

@@ -87,7 +87,7 @@ internal partial class BlockLayout : IDisposable
             // item 500 of 1000 reports 20 + 0.5 * 100 * 0.20 = 30.
             if (i % 200 == 0)
             {
-                SetPosition(20 + (float)i / (float)lst_all.Count * 100 * 0.20);
+                SetPosition(20 + i / (float)lst_all.Count * 100 * 0.20);
             }
 
             TextSegment period_a_last = perioda;
@@ -345,7 +345,7 @@ internal partial class BlockLayout : IDisposable
                         {
                             img_y.SetOffsets(x, y);
 
-                            item.FillColor = Color.FromArgb((int)img_y.Red, (int)img_y.Green, (int)img_y.Blue);
+                            item.FillColor = Color.FromArgb(img_y.Red, img_y.Green, img_y.Blue);
                         }
                     }
                 }
@@ -672,7 +672,7 @@ internal partial class BlockLayout : IDisposable
         {
             if (i % 200 == 0)
             {
-                SetPosition(20 + (float)i / (float)lst_all.Count * 100 * 0.20);
+                SetPosition(20 + i / (float)lst_all.Count * 100 * 0.20);
             }
 
             perioda = lst_all[i];

@@ -313,7 +313,7 @@ internal partial class BlockLayout : IDisposable
                 // Line width is scaled by the render scale and by the average of the two matrix
                 // scale terms. For example, width 2, Scale 1.5 and terms 1 and 1 give a 3-pixel
                 // pen.
-                double num3 = (double)a.Scheme.Weight * this.Scale * (a.StartMatrix.Width + a.StartMatrix.Height) / 2.0;
+                double num3 = a.Scheme.Weight * this.Scale * (a.StartMatrix.Width + a.StartMatrix.Height) / 2.0;
                 Pen pen = new Pen(color2, (float)num3);
                 // Cap style codes: 0 butt, 1 round, 2 projecting square. Any other value keeps the
                 // Pen defaults.
@@ -815,7 +815,7 @@ internal partial class BlockLayout : IDisposable
             while (j < this.Gaps.Count - 1)
             {
                 BoundingBox box = this.Gaps[j];
-                if ((box.Left <= (double)this.BoxLeft && box.Right >= y) || this.Gaps[j].IsSameBox(this.Gaps[j + 1]))
+                if ((box.Left <= BoxLeft && box.Right >= y) || this.Gaps[j].IsSameBox(this.Gaps[j + 1]))
                 {
                     this.Gaps.RemoveAt(j);
                 }
@@ -835,7 +835,7 @@ internal partial class BlockLayout : IDisposable
             while (k < this.Redactions.Count - 1)
             {
                 BoundingBox box = this.Redactions[k];
-                if ((box.Left <= (double)this.BoxLeft && box.Right >= y2) || this.Redactions[k].IsSameBox(this.Redactions[k + 1]))
+                if ((box.Left <= BoxLeft && box.Right >= y2) || this.Redactions[k].IsSameBox(this.Redactions[k + 1]))
                 {
                     this.Redactions.RemoveAt(k);
                 }
@@ -853,7 +853,7 @@ internal partial class BlockLayout : IDisposable
             while (l < this.Annotations2.Count - 1)
             {
                 BoundingBox box = this.Annotations2[l];
-                if ((box.Top <= (double)this.BoxLeft && box.Bottom >= y3) || this.Annotations2[l].IsSameBox(this.Annotations2[l + 1]))
+                if ((box.Top <= BoxLeft && box.Bottom >= y3) || this.Annotations2[l].IsSameBox(this.Annotations2[l + 1]))
                 {
                     this.Annotations2.RemoveAt(l);
                 }
@@ -872,7 +872,7 @@ internal partial class BlockLayout : IDisposable
             while (m < this.Stamps.Count - 1)
             {
                 BoundingBox box = this.Stamps[m];
-                if ((box.Top <= (double)this.BoxLeft && box.Bottom >= y4) || this.Stamps[m].IsSameBox(this.Stamps[m + 1]))
+                if ((box.Top <= BoxLeft && box.Bottom >= y4) || this.Stamps[m].IsSameBox(this.Stamps[m + 1]))
                 {
                     this.Stamps.RemoveAt(m);
                 }

@@ -47,7 +47,7 @@ using System.Linq;
 				{
 					// Progress moves from 60 to 80 over this loop and is reported every 200 items,
 					// e.g. i=100 of 500 gives 60 + 0.2*100*0.2 = 64.
-					SetPosition(60.0 + (float)i / (float)list.Count * 100f * 0.2);
+					SetPosition(60.0 + i / (float)list.Count * 100f * 0.2);
 				}
 				if (run.Segment.IsVerticalText)
 				{
@@ -205,7 +205,7 @@ using System.Linq;
 								// A box that ends before, or barely overlaps, the box at the same
 								// index in another row is copied into that row at that index, so
 								// each row gains a placeholder for a column it lacks.
-								if (box.Left < otherBox.Left && (box.Right < otherBox.Left || (box.Right > otherBox.Left && box.Right < otherBox.Right && PdfUtil.HorizontalOverlap(box, otherBox) < (double)MinGap)))
+								if (box.Left < otherBox.Left && (box.Right < otherBox.Left || (box.Right > otherBox.Left && box.Right < otherBox.Right && PdfUtil.HorizontalOverlap(box, otherBox) < MinGap)))
 								{
 									otherBox = new BoundingBox(new double[4]
 									{
@@ -454,7 +454,7 @@ using System.Linq;
 				columnData.Pairs.Add(new KeyValuePair<int, int>(num4, list.Count));
 				// A new block starts when fewer than half of the distinct Left values are shared
 				// by two adjacent rows; e.g. 2 shared of 5 distinct (0.4) splits.
-				if ((double)num6 / (double)dictionary.Count < 0.5)
+				if (num6 / (double)dictionary.Count < 0.5)
 				{
 					num4++;
 				}
@@ -826,7 +826,7 @@ using System.Linq;
 								}
 								double num13 = PdfUtil.HorizontalOverlap(box, column);
 								double num14 = PdfUtil.HorizontalOverlap(column, box);
-								if (!(num13 > (double)MinGap) && !(num14 > (double)MinGap))
+								if (!(num13 > MinGap) && !(num14 > MinGap))
 								{
 									continue;
 								}

@@ -523,8 +523,8 @@ internal partial class BlockLayout : IDisposable
         // when they match the box edges to within 0.01.
         double offsetX = rect[0] - this.BoxLeft;
         double offsetY = rect[1] - this.BoxHeight;
-        if (this.Bounds != null && (int)PdfUtil.CompareWithTolerance(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
-            (int)PdfUtil.CompareWithTolerance(this.Bounds[1], this.BoxHeight, 0.01) == 0)
+        if (this.Bounds != null && PdfUtil.CompareWithTolerance(this.Bounds[0], this.BoxLeft, 0.01) == 0 &&
+            PdfUtil.CompareWithTolerance(this.Bounds[1], this.BoxHeight, 0.01) == 0)
         {
             offsetX += this.Bounds[0];
             offsetY += this.Bounds[1];
@@ -766,7 +766,7 @@ internal partial class BlockLayout : IDisposable
             }
 
             // Glyph widths are in thousandths of an em, so a width of 500 at 10 pt is 5 units.
-            charWidth = charWidth * (double)fontSize / 1000.0;
+            charWidth = charWidth * fontSize / 1000.0;
             charWidths.Add(charWidth);
         }
 

@@ -1244,7 +1244,7 @@ internal partial class BlockLayout : System.IDisposable
 				for (int p = segments.Count - 1; p >= 0; p--)
 				{
 					TextSegment segment = segments[p];
-					if (segment.Text == "8" && segment.Font.IsStandard && ((StreamObject)segment.Font).Comment == "/ZaDb")
+					if (segment.Text == "8" && segment.Font.IsStandard && segment.Font.Comment == "/ZaDb")
 					{
 						segments.RemoveAt(p);
 					}

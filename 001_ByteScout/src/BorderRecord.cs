@@ -113,7 +113,7 @@ internal class BorderRecord : BiffRecord
                 if ( format.ColorIndex == -4105 )
                 {
                     flags |= 0x0008;
-                    if ( weight == (short) (-1) && BitConverter.ToUInt16(bytes, 8) == (ushort) 0 )
+                    if ( weight == -1 && BitConverter.ToUInt16(bytes, 8) == 0)
                     {
                         flags |= 0x0001;
                     }

@@ -98,7 +98,7 @@ internal class BorderSettings : ICloneable
 
 	public static bool operator ==(BorderSettings left, BorderSettings right)
 	{
-		if ((object)left == (object)right)
+		if (left == (object)right)
 			return true;
 		if ((object)left == null || (object)right == null)
 			return false;

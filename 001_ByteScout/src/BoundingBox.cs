@@ -47,10 +47,10 @@ class BoundingBox : IComparable
    }
    public BoundingBox(RectangleF rect)
    {
-      this.coordinates[0] = (double)Math.Min(rect.Left, rect.Right);
-      this.coordinates[1] = (double)rect.Top;
-      this.coordinates[2] = (double)Math.Max(rect.Right, rect.Left);
-      this.coordinates[3] = (double)rect.Bottom;
+      this.coordinates[0] = Math.Min(rect.Left, rect.Right);
+      this.coordinates[1] = rect.Top;
+      this.coordinates[2] = Math.Max(rect.Right, rect.Left);
+      this.coordinates[3] = rect.Bottom;
    }
    public BoundingBox(BoundingBox other)
    {

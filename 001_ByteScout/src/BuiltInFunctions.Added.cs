@@ -134,42 +134,42 @@ internal partial class BuiltInFunctions
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Day;
+		return error ?? (double)date.Day;
 	}
 
 	public static object Month(object[] args, Cell cell)
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Month;
+		return error ?? (double)date.Month;
 	}
 
 	public static object Year(object[] args, Cell cell)
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Year;
+		return error ?? (double)date.Year;
 	}
 
 	public static object Hour(object[] args, Cell cell)
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Hour;
+		return error ?? (double)date.Hour;
 	}
 
 	public static object Minute(object[] args, Cell cell)
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Minute;
+		return error ?? (double)date.Minute;
 	}
 
 	public static object Second(object[] args, Cell cell)
 	{
 		DateTime date;
 		object error = DatePart(args, cell, out date);
-		return error ?? (object)(double)date.Second;
+		return error ?? (double)date.Second;
 	}
 
 	/// <summary>

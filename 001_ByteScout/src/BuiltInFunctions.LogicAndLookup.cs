@@ -35,8 +35,8 @@ internal partial class BuiltInFunctions {
             foundAt = match.Success ? match.Index : -1;
         }
         else foundAt = text.IndexOf(pattern, startIndex, StringComparison.OrdinalIgnoreCase);
-        if (foundAt >= 0) return (object)(foundAt + 1);
-        return (object)FormulaError.Value;
+        if (foundAt >= 0) return foundAt + 1;
+        return FormulaError.Value;
     }
 
     private static string WildcardToRegex(
@@ -86,14 +86,14 @@ internal partial class BuiltInFunctions {
         object[] args,
         Cell cell) {
         if (args.Length != 0) throw new BuiltInFuncException(StringTable.Text02);
-        return (object)true;
+        return true;
     }
 
     public static object LogicalFalse(
         object[] args,
         Cell cell) {
         if (args.Length != 0) throw new BuiltInFuncException(StringTable.Text02);
-        return (object)false;
+        return false;
     }
 
     public static object LogicalAnd(
@@ -103,14 +103,14 @@ internal partial class BuiltInFunctions {
             bool[] collected = BuiltInFunctions.CollectBooleans(args, 0);
             bool[] flags = collected;
             if (flags.Length < 1)
-                return (object)FormulaError.Value;
+                return FormulaError.Value;
             int index = 0;
             while (index < flags.Length) {
                 if (!flags[index])
-                    return (object)false;
+                    return false;
                 checked { ++index; }
             }
-            return (object)true;
+            return true;
         }
         throw new BuiltInFuncException(StringTable.Text01);
     }
@@ -122,14 +122,14 @@ internal partial class BuiltInFunctions {
             bool[] collected = BuiltInFunctions.CollectBooleans(args, 0);
             bool[] flags = collected;
             if (flags.Length < 1)
-                return (object)FormulaError.Value;
+                return FormulaError.Value;
             int index = 0;
             while (index < flags.Length) {
                 if (flags[index])
-                    return (object)true;
+                    return true;
                 checked { ++index; }
             }
-            return (object)false;
+            return false;
         }
         throw new BuiltInFuncException(StringTable.Text01);
     }
@@ -139,10 +139,10 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 1) {
             bool[] flagArray = BuiltInFunctions.CollectBooleans(args, 0);
-            if (flagArray.Length < 1) return (object)FormulaError.Value;
-            return (object)!flagArray[0];
+            if (flagArray.Length < 1) return FormulaError.Value;
+            return !flagArray[0];
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)1));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 1));
     }
 
     public static object Modulo(
@@ -158,10 +158,10 @@ internal partial class BuiltInFunctions {
             double dividend = Convert.ToDouble(second);
             double divisor = Convert.ToDouble(first);
             if (divisor == 0.0)
-                return (object)FormulaError.DivisionByZero;
-            return (object)(dividend % divisor);
+                return FormulaError.DivisionByZero;
+            return dividend % divisor;
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)2));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 2));
     }
 
     public static object SampleVariance(
@@ -172,13 +172,13 @@ internal partial class BuiltInFunctions {
             double sum = 0.0;
             for (int index = 0; index < numbers.Length; ++index)
                 sum += numbers[index];
-            double mean = sum / (double)numbers.Length;
+            double mean = sum / numbers.Length;
             double squares = 0.0;
             for (int index = 0; index < numbers.Length; ++index) {
                 double deviation = Math.Pow(numbers[index] - mean, 2.0);
                 squares += deviation;
             }
-            return (object)(squares / (double)(numbers.Length - 1));
+            return squares / (numbers.Length - 1);
         }
         throw new BuiltInFuncException(StringTable.Text01);
     }
@@ -191,13 +191,13 @@ internal partial class BuiltInFunctions {
             double sum = 0.0;
             for (int index = 0; index < numbers.Length; ++index)
                 sum += numbers[index];
-            double mean = sum / (double)numbers.Length;
+            double mean = sum / numbers.Length;
             double squares = 0.0;
             for (int index = 0; index < numbers.Length; ++index) {
                 double deviation = Math.Pow(numbers[index] - mean, 2.0);
                 squares += deviation;
             }
-            return (object)(squares / (double)numbers.Length);
+            return squares / numbers.Length;
         }
         throw new BuiltInFuncException(StringTable.Text01);
     }
@@ -205,7 +205,7 @@ internal partial class BuiltInFunctions {
     public static object RandomNumber(
         object[] args,
         Cell cell) {
-        if (args.Length == 0) return (object)new Random().NextDouble();
+        if (args.Length == 0) return new Random().NextDouble();
         throw new BuiltInFuncException(StringTable.Text02);
     }
 
@@ -227,9 +227,9 @@ internal partial class BuiltInFunctions {
             else if (oaDate < 61.0) {
                 --oaDate;
             }
-            return (object)oaDate;
+            return oaDate;
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)3));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 3));
     }
 
     public static object TimeSerial(
@@ -244,9 +244,9 @@ internal partial class BuiltInFunctions {
             int seconds = Convert.ToInt32(values[0]);
             int minutes = Convert.ToInt32(values[1]);
             int hours = Convert.ToInt32(values[2]);
-            return (object)new DateTime(1, 1, 1, hours, minutes, seconds).ToOADate();
+            return new DateTime(1, 1, 1, hours, minutes, seconds).ToOADate();
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)3));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 3));
     }
 
     public static object WeekDay(
@@ -258,7 +258,7 @@ internal partial class BuiltInFunctions {
                 object serial = BuiltInFunctions.ConvertToDateSerial(args[0], cell);
                 if (serial is FormulaError)
                     return serial;
-                double serialNumber = (double)Convert.ToInt32(serial);
+                double serialNumber = Convert.ToInt32(serial);
                 int returnType = 1;
                 if (args.Length == 2) {
                     object typeValue = BuiltInFunctions.ConvertToNumber(args[1], cell);
@@ -270,12 +270,12 @@ internal partial class BuiltInFunctions {
                 int dayOfWeek = (int)dateTime.DayOfWeek;
                 switch (returnType) {
                     case 2:
-                        return (object)(dayOfWeek == 0 ? 7 : dayOfWeek);
+                        return dayOfWeek == 0 ? 7 : dayOfWeek;
                     case 3:
                         int shifted = dayOfWeek - 1;
-                        return (object)(shifted == -1 ? 6 : shifted);
+                        return shifted == -1 ? 6 : shifted;
                     default:
-                        return (object)(dayOfWeek + 1);
+                        return dayOfWeek + 1;
                 }
             default:
                 throw new BuiltInFuncException(args.Length < 1 ? StringTable.Text01 : StringTable.Text02);
@@ -292,7 +292,7 @@ internal partial class BuiltInFunctions {
             } else if (oaDate < 61.0) {
                 --oaDate;
             }
-            return (object)oaDate;
+            return oaDate;
         }
         throw new BuiltInFuncException(StringTable.Text02);
     }
@@ -307,7 +307,7 @@ internal partial class BuiltInFunctions {
             } else if (oaDate < 61.0) {
                 --oaDate;
             }
-            return (object)oaDate;
+            return oaDate;
         }
         throw new BuiltInFuncException(StringTable.Text02);
     }
@@ -324,12 +324,12 @@ internal partial class BuiltInFunctions {
             else if (!(first is double))
                 result = first;
             else if (Convert.ToDouble(second) == 0.0)
-                result = (object)FormulaError.DivisionByZero;
+                result = FormulaError.DivisionByZero;
             else
-                result = (object)Math.Atan2(Convert.ToDouble(first), Convert.ToDouble(second));
+                result = Math.Atan2(Convert.ToDouble(first), Convert.ToDouble(second));
             return result;
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)2));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 2));
     }
 
     public static object ValueType(
@@ -337,9 +337,9 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 1) {
             object value = BuiltInFunctions.ResolveNumericOperand(args[0]);
-            return SpreadsheetConversions.IsNumeric(value) ? (object)1 : (value is string ? (object)2 : (value is bool ? (object)4 : (value is FormulaError ? (object)16 : (value is object[,] ? (object)64 : throw new BuiltInFuncException("Unknown data type of parameter for function type")))));
+            return SpreadsheetConversions.IsNumeric(value) ? 1 : (value is string ? 2 : (value is bool ? 4 : (value is FormulaError ? 16 : (value is object[,] ? (object)64 : throw new BuiltInFuncException("Unknown data type of parameter for function type")))));
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)1));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 1));
     }
 
     public static object ArrayToText(
@@ -352,7 +352,7 @@ internal partial class BuiltInFunctions {
             StringBuilder stringBuilder = new StringBuilder();
             for (int index = 0; index < items.Length; ++index)
                 stringBuilder.Append(items[index]);
-            return (object)stringBuilder.ToString();
+            return stringBuilder.ToString();
         }
         throw new BuiltInFuncException(StringTable.Text01);
     }
@@ -362,9 +362,9 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 1) {
             object obj = BuiltInFunctions.ConvertToNumber(args[0], cell);
-            return obj is double ? (object)(Convert.ToDouble(obj) * 3.1415926535897931 / 180.0) : obj;
+            return obj is double ? Convert.ToDouble(obj) * 3.1415926535897931 / 180.0 : obj;
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)1));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 1));
     }
 
     public static object ToDegrees(
@@ -372,9 +372,9 @@ internal partial class BuiltInFunctions {
         Cell cell) {
         if (args.Length == 1) {
             object obj = BuiltInFunctions.ConvertToNumber(args[0], cell);
-            return obj is double ? (object)(Convert.ToDouble(obj) / 3.1415926535897931 * 180.0) : obj;
+            return obj is double ? Convert.ToDouble(obj) / 3.1415926535897931 * 180.0 : obj;
         }
-        throw new BuiltInFuncException(string.Format(StringTable.Text03, (object)1));
+        throw new BuiltInFuncException(string.Format(StringTable.Text03, 1));
     }
 
     public static object Product(
@@ -384,11 +384,11 @@ internal partial class BuiltInFunctions {
         if (!(obj is double[] numbers))
             return obj;
         if (numbers.Length == 0)
-            return (object)0;
+            return 0;
         double product = numbers[0];
         for (int index = 1; index < numbers.Length; ++index)
             product *= numbers[index];
-        return (object)product;
+        return product;
     }
 
     public static object Subtotal(
@@ -434,7 +434,7 @@ internal partial class BuiltInFunctions {
                 case 111:
                     return BuiltInFunctions.PopulationVariance(rest, cell);
                 default:
-                    return (object)FormulaError.Value;
+                    return FormulaError.Value;
             }
         }
         throw new BuiltInFuncException(StringTable.Text01);
@@ -453,7 +453,7 @@ internal partial class BuiltInFunctions {
                     for (int index = 0; index < keys.Length; ++index)
                         keys[index] = constant[0, index];
                     int constantPosition = BuiltInFunctions.MatchIndex(keys, lookupValue, true);
-                    return constantPosition >= 0 ? constant[1, constantPosition] : (object)FormulaError.NotAvailable;
+                    return constantPosition >= 0 ? constant[1, constantPosition] : FormulaError.NotAvailable;
                 }
                 object[,] range = BuiltInFunctions.GetRangeValues(args[1]);
                 int rowCount = range.GetLength(0);
@@ -496,7 +496,7 @@ internal partial class BuiltInFunctions {
                     }
                 }
                 int position = BuiltInFunctions.MatchIndex(lookupVector, lookupValue, true);
-                return position >= 0 ? resultVector[position] : (object)FormulaError.NotAvailable;
+                return position >= 0 ? resultVector[position] : FormulaError.NotAvailable;
             default:
                 throw new BuiltInFuncException(args.Length < 2 ? StringTable.Text01 : StringTable.Text02);
         }
@@ -512,7 +512,7 @@ internal partial class BuiltInFunctions {
                 object[,] table = BuiltInFunctions.GetRangeValues(args[1]);
                 object indexValue = BuiltInFunctions.ConvertToNumber(args[2], cell);
                 if (!(indexValue is double))
-                    return (object)FormulaError.Name;
+                    return FormulaError.Name;
                 int rowIndex = Convert.ToInt32(indexValue);
                 bool approximate = true;
                 if (args.Length == 4)
@@ -521,7 +521,7 @@ internal partial class BuiltInFunctions {
                 for (int index = 0; index < firstRow.Length; ++index)
                     firstRow[index] = table[0, index];
                 int position = BuiltInFunctions.MatchIndex(firstRow, lookupValue, approximate);
-                return position >= 0 ? (object)table[rowIndex - 1, position] : (object)FormulaError.NotAvailable;
+                return position >= 0 ? table[rowIndex - 1, position] : FormulaError.NotAvailable;
             default:
                 throw new BuiltInFuncException(args.Length < 3 ? StringTable.Text01 : StringTable.Text02);
         }
@@ -535,11 +535,11 @@ internal partial class BuiltInFunctions {
             case 4:
                 object lookupValue = BuiltInFunctions.GetScalarValue(args[0]);
                 if (lookupValue == null)
-                    return (object)FormulaError.NotAvailable;
+                    return FormulaError.NotAvailable;
                 object[,] table = BuiltInFunctions.GetRangeValues(args[1]);
                 object indexValue = BuiltInFunctions.ConvertToNumber(args[2], cell);
                 if (!(indexValue is double))
-                    return (object)FormulaError.Name;
+                    return FormulaError.Name;
                 int columnIndex = Convert.ToInt32(indexValue);
                 bool approximate = true;
                 if (args.Length == 4)
@@ -548,7 +548,7 @@ internal partial class BuiltInFunctions {
                 for (int index = 0; index < firstColumn.Length; ++index)
                     firstColumn[index] = table[index, 0];
                 int position = BuiltInFunctions.MatchIndex(firstColumn, lookupValue, approximate);
-                return position >= 0 ? (object)table[position, columnIndex - 1] : (object)FormulaError.NotAvailable;
+                return position >= 0 ? table[position, columnIndex - 1] : FormulaError.NotAvailable;
             default:
                 throw new BuiltInFuncException(args.Length < 3 ? StringTable.Text01 : StringTable.Text02);
         }
@@ -562,7 +562,7 @@ internal partial class BuiltInFunctions {
         if (lookupText != null && lookupText == "")
             lookupValue = null;
         if (approximate) {
-            object bestMatch = (object)null;
+            object bestMatch = null;
             for (int index = 0; index < values.Length; ++index) {
                 int comparison;
                 try {

@@ -46,7 +46,7 @@ partial class BuiltInFunctions
 		}
 		if (args.Length == 0)
 		{
-			return (double)cell.GetAddress().Row + 1.0;
+			return cell.GetAddress().Row + 1.0;
 		}
 		if (args[0] is RangeEntry)
 		{
@@ -70,9 +70,9 @@ partial class BuiltInFunctions
 		}
 		// A shifted row past RowLast falls outside the area and yields #N/A. Example: area rows
 		// 4..6 with offset 3 gives 7 > 6, so #N/A.
-		if ((double)((AreaTokenBase)args[0]).RowFirst + (double)offset <= (double)((AreaTokenBase)args[0]).RowLast)
+		if (((AreaTokenBase)args[0]).RowFirst + (double)offset <= ((AreaTokenBase)args[0]).RowLast)
 		{
-			return (double)((AreaTokenBase)args[0]).RowFirst + (double)offset + 1.0;
+			return ((AreaTokenBase)args[0]).RowFirst + (double)offset + 1.0;
 		}
 		return FormulaError.NotAvailable;
 	}
@@ -88,7 +88,7 @@ partial class BuiltInFunctions
 		}
 		if (args.Length == 0)
 		{
-			return (double)cell.GetAddress().Column + 1.0;
+			return cell.GetAddress().Column + 1.0;
 		}
 		if (args[0] is RangeEntry)
 		{
@@ -109,9 +109,9 @@ partial class BuiltInFunctions
 			// uses FirstIndex.
 			offset = cell.GetAddress().Column - ((RangeIndexToken)cell.FormulaTokens[0]).LastIndex;
 		}
-		if ((double)((AreaTokenBase)args[0]).ColumnFirst + (double)offset <= (double)((AreaTokenBase)args[0]).ColumnLast)
+		if (((AreaTokenBase)args[0]).ColumnFirst + (double)offset <= ((AreaTokenBase)args[0]).ColumnLast)
 		{
-			return (double)((AreaTokenBase)args[0]).ColumnFirst + (double)offset + 1.0;
+			return ((AreaTokenBase)args[0]).ColumnFirst + (double)offset + 1.0;
 		}
 		return FormulaError.NotAvailable;
 	}
@@ -168,13 +168,13 @@ partial class BuiltInFunctions
 		{
 			mean += values[i];
 		}
-		mean /= (double)values.Length;
+		mean /= values.Length;
 		double sumOfSquares = 0.0;
 		for (int j = 0; j < values.Length; j++)
 		{
 			sumOfSquares += Math.Pow(values[j] - mean, 2.0);
 		}
-		return Math.Sqrt(sumOfSquares / ((double)values.Length - 1.0));
+		return Math.Sqrt(sumOfSquares / (values.Length - 1.0));
 	}
 
 	/// <summary>
@@ -193,13 +193,13 @@ partial class BuiltInFunctions
 		{
 			mean += values[i];
 		}
-		mean /= (double)values.Length;
+		mean /= values.Length;
 		double sumOfSquares = 0.0;
 		for (int j = 0; j < values.Length; j++)
 		{
 			sumOfSquares += Math.Pow(values[j] - mean, 2.0);
 		}
-		return Math.Sqrt(sumOfSquares / (double)values.Length);
+		return Math.Sqrt(sumOfSquares / values.Length);
 	}
 
 	public static object Sine(object[] args, Cell cell)
@@ -781,23 +781,23 @@ partial class BuiltInFunctions
 			}
 			// A move to a negative index gives #REF!, and the check is made before each coordinate
 			// is written.
-			if ((long)cellToken.Column + (long)columnOffset < 0L)
+			if (cellToken.Column + columnOffset < 0L)
 			{
 				return FormulaError.Reference;
 			}
-			cellToken.Column = (uint)((long)cellToken.Column + (long)columnOffset);
-			if ((long)cellToken.Row + (long)rowOffset < 0L)
+			cellToken.Column = (uint)(cellToken.Column + columnOffset);
+			if (cellToken.Row + rowOffset < 0L)
 			{
 				return FormulaError.Reference;
 			}
-			cellToken.Row = (uint)((long)cellToken.Row + (long)rowOffset);
+			cellToken.Row = (uint)(cellToken.Row + rowOffset);
 			return cellToken;
 		}
 		if (reference is RangeEntry || reference is AreaToken || reference is MultiRangeEntry || reference is AreaReferenceToken)
 		{
 			// Single-sheet references become an AreaToken, and multi-part references become an
 			// AreaReferenceToken.
-			AreaTokenBase area = ((!(reference is RangeEntry) && !(reference is AreaToken)) ? ((AreaTokenBase)new AreaReferenceToken()) : new AreaToken());
+			AreaTokenBase area = ((!(reference is RangeEntry) && !(reference is AreaToken)) ? new AreaReferenceToken() : new AreaToken());
 			if (reference is CellTokenBase)
 			{
 				area.ColumnFirst = (reference as CellTokenBase).Column;
@@ -817,14 +817,14 @@ partial class BuiltInFunctions
 			{
 				area = reference as AreaReferenceToken;
 			}
-			if ((long)area.RowFirst + (long)rowOffset < 0L)
+			if (area.RowFirst + rowOffset < 0L)
 			{
 				return FormulaError.Reference;
 			}
-			area.RowFirst = (uint)((long)area.RowFirst + (long)rowOffset);
+			area.RowFirst = (uint)(area.RowFirst + rowOffset);
 			if (height == 0)
 			{
-				area.RowLast = (uint)((long)area.RowLast + (long)rowOffset);
+				area.RowLast = (uint)(area.RowLast + rowOffset);
 			}
 			else
 			{
@@ -832,14 +832,14 @@ partial class BuiltInFunctions
 				// with height 3 gives 2..4.
 				area.RowLast = area.RowFirst + height - 1;
 			}
-			if ((long)area.ColumnFirst + (long)columnOffset < 0L)
+			if (area.ColumnFirst + columnOffset < 0L)
 			{
 				return FormulaError.Reference;
 			}
-			area.ColumnFirst = (uint)((long)area.ColumnFirst + (long)columnOffset);
+			area.ColumnFirst = (uint)(area.ColumnFirst + columnOffset);
 			if (width == 0)
 			{
-				area.ColumnLast = (uint)((long)area.ColumnLast + (long)columnOffset);
+				area.ColumnLast = (uint)(area.ColumnLast + columnOffset);
 			}
 			else
 			{

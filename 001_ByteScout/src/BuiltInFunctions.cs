@@ -15,7 +15,7 @@ internal partial class BuiltInFunctions {
     }
 
     public static object InvokeBuiltinFunction(ushort index, System.Collections.Stack stack, Cell cell) {
-        var entry = Entries[(int)index];
+        var entry = Entries[index];
         if (entry.Format == null) {
             throw new Bytescout.Spreadsheet.FuncNotSupportedException(string.Format(StringTable.Text04, entry.Text));
         }

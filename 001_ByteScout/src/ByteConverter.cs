@@ -6,7 +6,7 @@ internal static class ByteConverter
     {
         byte[] result = new byte[2];
         result[0] = (byte)(input / 256);
-        result[1] = (byte)(input - 256 * (int)result[0]);
+        result[1] = (byte)(input - 256 * result[0]);
         return result;
     }
 
@@ -33,7 +33,7 @@ internal static class ByteConverter
         while (num2 < 8)
         {
             array[num2] = (byte)(input / num);
-            input -= (ulong)array[num2] * num;
+            input -= array[num2] * num;
             num /= 256uL;
             num2++;
         }
@@ -42,9 +42,9 @@ internal static class ByteConverter
 
     public static double FromExtendedFloat(byte[] v)
     {
-        int num = ((int)(v[0] & 127) << 8) | (int)(v[1] & 255);
-        long num2 = ((long)(v[2] & 255) << 24) | ((long)(v[3] & 255) << 16) | ((long)(v[4] & 255) << 8) | ((long)v[5] & 255L);
-        long num3 = ((long)(v[6] & 255) << 24) | ((long)(v[7] & 255) << 16) | ((long)(v[8] & 255) << 8) | ((long)v[9] & 255L);
+        int num = ((v[0] & 127) << 8) | v[1] & 255;
+        long num2 = ((long)(v[2] & 255) << 24) | ((long)(v[3] & 255) << 16) | ((long)(v[4] & 255) << 8) | (v[5] & 255L);
+        long num3 = ((long)(v[6] & 255) << 24) | ((long)(v[7] & 255) << 16) | ((long)(v[8] & 255) << 8) | (v[9] & 255L);
         double num4;
         int num5 = num;
         ulong num6 = (ulong)num2;
@@ -60,8 +60,8 @@ internal static class ByteConverter
         else
         {
             num5 -= 16383;
-            num4 = (double)num6 * Math.Pow(2.0, (double)(num5 -= 31));
-            num4 += (double)num7 * Math.Pow(2.0, (double)(num5 -= 32));
+            num4 = num6 * Math.Pow(2.0, num5 -= 31);
+            num4 += num7 * Math.Pow(2.0, num5 -= 32);
         }
         if ((v[0] & 128) != 0)
         {

@@ -20,7 +20,7 @@ class ByteEncodingSubtable : CmapSubtableHeader
         {
             return 0;
         }
-        return (ushort)glyphIds[(int)code];
+        return glyphIds[code];
     }
 
     /// <summary>

@@ -110,7 +110,7 @@ internal class ByteScanner
             return -1;
         }
         this.cursor++;
-        return (int)this.data[this.cursor - 1];
+        return this.data[this.cursor - 1];
     }
 
     // Reads 16-bit unsigned
@@ -134,7 +134,7 @@ internal class ByteScanner
         int num4 = this.ReadByte();
         if (num4 != -1)
         {
-            return (long)num4 + 256L * num3 + 65536L * num2 + 16777216L * num;
+            return num4 + 256L * num3 + 65536L * num2 + 16777216L * num;
         }
         return 0L;
     }
@@ -156,7 +156,7 @@ internal class ByteScanner
         long num2 = 1L;
         for (int k = array.Length - 1; k >= 0; k--)
         {
-            num += (long)array[k] * num2;
+            num += array[k] * num2;
             num2 *= 256L;
         }
         return num;
@@ -189,9 +189,9 @@ internal class ByteScanner
             if (this.data[num3] == src[0] && this.data[num3 + length2 - 1] == src[length2 - 1])
             {
                 bool flag = true;
-                long num4 = (long)(num3 + 1);
+                long num4 = num3 + 1;
                 long num5 = 1L;
-                while (num4 < (long)(num3 + length2 - 2))
+                while (num4 < num3 + length2 - 2)
                 {
                     if (this.data[num4] != src[(int)num5])
                     {
@@ -242,9 +242,9 @@ internal class ByteScanner
             if (this.data[position] == find_chars[length2 - 1] && this.data[position - length2 + 1] == find_chars[0])
             {
                 bool flag = true;
-                long num2 = (long)(position - length2 + 2);
+                long num2 = position - length2 + 2;
                 long num3 = 1L;
-                while (num2 < (long)(position - 1))
+                while (num2 < position - 1)
                 {
                     if (this.data[num2] != find_chars[(int)num3])
                     {
@@ -286,11 +286,11 @@ internal class ByteScanner
                 break;
             }
             byte b = this.data[this.cursor];
-            if (ByteScanner.IsWhitespace((int)b))
+            if (ByteScanner.IsWhitespace(b))
             {
                 break;
             }
-            if (ByteScanner.IsDelimiter((int)b))
+            if (ByteScanner.IsDelimiter(b))
             {
                 break;
             }
@@ -307,7 +307,7 @@ internal class ByteScanner
     {
         while (this.cursor < this.Length - 1)
         {
-            int num = (int)this.data[this.cursor];
+            int num = this.data[this.cursor];
             this.cursor++;
             if (num == 10)
             {
@@ -330,7 +330,7 @@ internal class ByteScanner
     {
         if (this.cursor <= this.Length - 1)
         {
-            return (int)this.data[this.cursor];
+            return this.data[this.cursor];
         }
         return -1;
     }
@@ -340,7 +340,7 @@ internal class ByteScanner
     /// </summary>
     public void SkipWhitespace()
     {
-        while (this.cursor < this.Length - 1 && ByteScanner.IsWhitespace((int)this.data[this.cursor]))
+        while (this.cursor < this.Length - 1 && ByteScanner.IsWhitespace(this.data[this.cursor]))
         {
             this.cursor++;
         }

@@ -222,8 +222,8 @@ internal class BitmapAnalyzer : IRegionSet
         // Truncation rounds toward zero, so for negative coordinates the cell index and the
         // fractions dx, dy do not follow the same floor rule as for positive ones.
         GridPoint cell = new GridPoint((int)System.Math.Truncate(point.X), (int)System.Math.Truncate(point.Y));
-        float dx = point.X - (float)cell.X;
-        float dy = point.Y - (float)cell.Y;
+        float dx = point.X - cell.X;
+        float dy = point.Y - cell.Y;
         if ((double)size < 5.0)
         {
             GridPoint[] neighbours = new GridPoint[4];
@@ -414,7 +414,7 @@ internal class BitmapAnalyzer : IRegionSet
             {
                 // The running drift is doubled before it is divided by the count, so the predicted
                 // column leans toward the recent trend of the edge rather than staying at start.X.
-                int deviation = (int)System.Math.Round((double)((float)start.X + (float)(2 * drift) / (float)count)) - edge;
+                int deviation = (int)System.Math.Round((double)(start.X + 2 * drift / (float)count)) - edge;
                 if (deviation < 6 && deviation > -6)
                 {
                     // Only points within one pixel of the prediction become the reported end, so
@@ -466,7 +466,7 @@ internal class BitmapAnalyzer : IRegionSet
             }
             else
             {
-                int deviation = (int)System.Math.Round((double)((float)start.Y + (float)(2 * drift) / (float)count)) - edge;
+                int deviation = (int)System.Math.Round((double)(start.Y + 2 * drift / (float)count)) - edge;
                 if (deviation < 6 && deviation > -6)
                 {
                     if (deviation <= 1 && deviation >= -1)
@@ -557,7 +557,7 @@ internal class BitmapAnalyzer : IRegionSet
             total++;
             stepper.Advance();
         }
-        return (float)matches / (float)total;
+        return matches / (float)total;
     }
 
     /// <summary>
@@ -670,7 +670,7 @@ internal class BitmapAnalyzer : IRegionSet
         {
             runScore = 0f;
         }
-        return (float)matches / (float)total;
+        return matches / (float)total;
     }
 
     /// <summary>
@@ -859,27 +859,27 @@ internal class BitmapAnalyzer : IRegionSet
             sumXX += index * index;
             index++;
         }
-        float meanX = (float)sumX / (float)length;
-        float meanY = (float)sumY / (float)length;
-        float meanXY = (float)sumXY / (float)length;
-        float meanXX = (float)sumXX / (float)length;
+        float meanX = sumX / (float)length;
+        float meanY = sumY / (float)length;
+        float meanXY = sumXY / (float)length;
+        float meanXX = sumXX / (float)length;
         // With fewer than two widths the denominator is 0 and slope becomes NaN or infinite, which
         // fails the IsWithin check, so nothing is moved.
         float slope = (meanXY - meanX * meanY) / (meanXX - meanX * meanX);
         // Adding half a pixel in the scan direction puts the line at the pixel boundary rather
         // than the pixel centre.
-        float offset = meanY - slope * meanX + 0.5f * (float)direction;
+        float offset = meanY - slope * meanX + 0.5f * direction;
         if (VectorMath.IsWithin(slope, 0f, 0.5f))
         {
             if (vertical)
             {
                 from.Y += offset;
-                to.Y += offset + slope * (float)length;
+                to.Y += offset + slope * length;
             }
             else
             {
                 from.X += offset;
-                to.X += offset + slope * (float)length;
+                to.X += offset + slope * length;
             }
             if (swapped)
             {
@@ -1229,8 +1229,8 @@ internal class BitmapAnalyzer : IRegionSet
         float x = from.X;
         float y = from.Y;
         // A zero count makes these steps infinite, but the loop then runs no times.
-        float stepX = (float)delta.X / (float)count;
-        float stepY = (float)delta.Y / (float)count;
+        float stepX = delta.X / (float)count;
+        float stepY = delta.Y / (float)count;
         int i = 0;
         while (i < values.Length)
         {
@@ -1250,8 +1250,8 @@ internal class BitmapAnalyzer : IRegionSet
         float[] values = new float[count];
         float x = from.X;
         float y = from.Y;
-        float stepX = (float)delta.X / (float)count;
-        float stepY = (float)delta.Y / (float)count;
+        float stepX = delta.X / (float)count;
+        float stepY = delta.Y / (float)count;
         Direction2 unit = delta / length;
         Direction2 side = unit.Perpendicular * spread;
         int i = 0;

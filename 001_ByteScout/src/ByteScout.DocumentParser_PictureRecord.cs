@@ -80,8 +80,8 @@ internal class PictureRecord : BiffRecord
 	public void AppendData(EmptyRecord record)
 	{
 		// Appends only the payload of the next record, dropping its 4-byte header.
-		byte[] payload = new byte[(int)record.PayloadLength];
-		System.Array.Copy(record.Data, record.Start + 4, payload, 0, (int)record.PayloadLength);
+		byte[] payload = new byte[record.PayloadLength];
+		System.Array.Copy(record.Data, record.Start + 4, payload, 0, record.PayloadLength);
 		ByteBuffer2 combined = new ByteBuffer2();
 		combined.AddRange(data);
 		combined.AddRange(payload);

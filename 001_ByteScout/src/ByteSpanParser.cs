@@ -41,7 +41,7 @@ internal class ByteSpanParser
 			{
 				if (this.data[j] >= 48 && this.data[j] <= 57)
 				{
-					num += ((int)this.data[j] - 48) * num2;
+					num += (this.data[j] - 48) * num2;
 					num2 *= 10;
 				}
 				else if (this.data[j] == 46)
@@ -50,7 +50,7 @@ internal class ByteSpanParser
 					{
 						if (this.data[k] >= 48 && this.data[k] <= 57)
 						{
-							num3 += ((int)this.data[k] - 48) * num4;
+							num3 += (this.data[k] - 48) * num4;
 							num4 *= 10;
 						}
 						else
@@ -73,11 +73,11 @@ internal class ByteSpanParser
 			{
 				if (flag2)
 				{
-					num3 += ((int)this.data[this.start] - 48) * num4;
+					num3 += (this.data[this.start] - 48) * num4;
 				}
 				else
 				{
-					num += ((int)this.data[this.start] - 48) * num2;
+					num += (this.data[this.start] - 48) * num2;
 				}
 			}
 			else if (this.data[this.start] == 45)
@@ -99,9 +99,9 @@ internal class ByteSpanParser
 			success = true;
 			if (!flag2)
 			{
-				return (double)(num * num5);
+				return num * num5;
 			}
-			return ((double)num3 + (double)num / (double)num2) * (double)num5;
+			return (num3 + num / (double)num2) * num5;
 		}
 		success = false;
 		return 0.0;
@@ -118,7 +118,7 @@ internal class ByteSpanParser
 			{
 				if (this.data[j] >= 48 && this.data[j] <= 57)
 				{
-					num += ((int)this.data[j] - 48) * num2;
+					num += (this.data[j] - 48) * num2;
 					num2 *= 10;
 				}
 				else
@@ -129,7 +129,7 @@ internal class ByteSpanParser
 			}
 			if (this.data[this.start] >= 48 && this.data[this.start] <= 57)
 			{
-				num += ((int)this.data[this.start] - 48) * num2;
+				num += (this.data[this.start] - 48) * num2;
 			}
 			else if (this.data[this.start] == 45)
 			{

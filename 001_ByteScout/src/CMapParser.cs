@@ -76,7 +76,7 @@ internal class CMapParser {
             byte firstByte = pending[0];
             if (bytes == null && map.Count > 0 && pending.Count < map.CodeLength) {
                 for (int i = 0; i < (map.CodeLength - pending.Count); i++) {
-                    pending.Insert(0, (byte)0);
+                    pending.Insert(0, 0);
                 }
                 bytes = map[pending.ToArray()];
             }

@@ -131,31 +131,31 @@ internal partial class CacheEvents : IDisposable, IDataSink
 
 	public void Save(string path)
 	{
-		Save(path, false, (string)null);
+		Save(path, false, null);
 	}
 
 	public void Save(string path, bool flag)
 	{
-		Save(path, flag, (string)null);
+		Save(path, flag, null);
 	}
 
 	public void Save(string path, bool flag, string option)
 	{
 		using (FileStream fileStream = new FileStream(path, FileMode.Create))
 		{
-			SaveToStream((Stream)fileStream, flag, option);
+			SaveToStream(fileStream, flag, option);
 		}
 	}
 
 	[ComVisible(false)]
 	public void Save(Stream stream)
 	{
-		SaveToStream(stream, false, (string)null);
+		SaveToStream(stream, false, null);
 	}
 
 	[ComVisible(false)]
 	public void Save(Stream stream, bool flag)
 	{
-		SaveToStream(stream, flag, (string)null);
+		SaveToStream(stream, flag, null);
 	}
 }

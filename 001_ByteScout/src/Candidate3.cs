@@ -65,7 +65,7 @@ class Candidate3
         LinkedList<Candidate3> removed = new LinkedList<Candidate3>();
         foreach (PathCandidate candidate in fixedPoints)
         {
-            if (heigth - candidate.Score > (int)((float)(candidate.Score - candidate.Slack) * aRatio))
+            if (heigth - candidate.Score > (int)((candidate.Score - candidate.Slack) * aRatio))
             {
                 removed.AddLast(candidate);
             }
@@ -137,7 +137,7 @@ internal class PathCandidate : Candidate3
     }
     public float AverageLength()
     {
-        return (float)mTotalWidth / (float)mStartPoints.Count;
+        return mTotalWidth / (float)mStartPoints.Count;
     }
     public LinkedList<GridPoint> StartPoints
     {

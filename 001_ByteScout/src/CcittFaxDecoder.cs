@@ -64,7 +64,7 @@ internal static class CcittFaxDecoder
 			else
 			{
 				writer.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX3);
-				Group3Opt options = k > 0 ? Group3Opt.ENCODING2D : (Group3Opt)0;
+				Group3Opt options = k > 0 ? Group3Opt.ENCODING2D : 0;
 				if (encodedByteAlign)
 				{
 					options |= Group3Opt.FILLBITS;

@@ -641,7 +641,7 @@ internal class Cell : CellFormatTarget
 	public ushort FontSize
 	{
 		get { return (ushort)fontFormat.Size; }
-		set { fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value)); }
+		set { fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value)); }
 	}
 
 	public FontCharSet FontCharSet

@@ -75,7 +75,7 @@ internal class CellFormat2 : ICloneable
 
     public static bool operator ==(CellFormat2 left, CellFormat2 right)
     {
-        if ((object)left == (object)right)
+        if (left == (object)right)
             return true;
         if ((object)left == null || (object)right == null)
             return false;
@@ -264,7 +264,7 @@ internal class CellFormat2 : ICloneable
                 else if (name == ResourceStrings.DecodeString("", 62086))
                     applyBorder = IsTrue(reader.Value);
                 else if (name == ResourceStrings.DecodeString("", 58514))
-                    Brush = styles.Borders[(int)ushort.Parse(reader.Value)];
+                    Brush = styles.Borders[ushort.Parse(reader.Value)];
                 else if (name == ResourceStrings.DecodeString("", 60440))
                     Fill = styles.Fills[ushort.Parse(reader.Value)];
                 else if (name == ResourceStrings.DecodeString("", 61144))

@@ -144,11 +144,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 1U);
+				num2 = (num | 1U);
 			}
 			else
 			{
-				num2 = ((uint)num & 65534U);
+				num2 = (num & 65534U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 8);
 		}
@@ -166,11 +166,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 2U);
+				num2 = (num | 2U);
 			}
 			else
 			{
-				num2 = ((uint)num & 65533U);
+				num2 = (num & 65533U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 8);
 		}
@@ -188,11 +188,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 4U);
+				num2 = (num | 4U);
 			}
 			else
 			{
-				num2 = ((uint)num & 65531U);
+				num2 = (num & 65531U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 8);
 		}
@@ -210,11 +210,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 8U);
+				num2 = (num | 8U);
 			}
 			else
 			{
-				num2 = ((uint)num & 65527U);
+				num2 = (num & 65527U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 8);
 		}
@@ -228,7 +228,7 @@ internal class CellFormatRecord2
 		}
 		set
 		{
-			int num = (int)(this.Data[10] & 248);
+			int num = this.Data[10] & 248;
 			this.Data[10] = (byte)(num | (byte)value);
 		}
 	}
@@ -241,7 +241,7 @@ internal class CellFormatRecord2
 		}
 		set
 		{
-			int num = (int)(this.Data[10] & 143);
+			int num = this.Data[10] & 143;
 			this.Data[10] = (byte)(num | (byte)value);
 		}
 	}
@@ -391,7 +391,7 @@ internal class CellFormatRecord2
 		}
 		set
 		{
-			BitConverter.GetBytes((BitConverter.ToUInt32(this.Data, 14) & 4294967280U) | (uint)((byte)value)).CopyTo(this.Data, 14);
+			BitConverter.GetBytes((BitConverter.ToUInt32(this.Data, 14) & 4294967280U) | (byte)value).CopyTo(this.Data, 14);
 		}
 	}
 
@@ -473,11 +473,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 16384U);
+				num2 = (num | 16384U);
 			}
 			else
 			{
-				num2 = ((uint)num & 49151U);
+				num2 = (num & 49151U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 16);
 		}
@@ -495,11 +495,11 @@ internal class CellFormatRecord2
 			uint num2;
 			if (value)
 			{
-				num2 = ((uint)num | 32768U);
+				num2 = (num | 32768U);
 			}
 			else
 			{
-				num2 = ((uint)num & 32767U);
+				num2 = (num & 32767U);
 			}
 			BitConverter.GetBytes((ushort)num2).CopyTo(this.Data, 16);
 		}
@@ -567,7 +567,7 @@ internal class CellFormatRecord2
 		}
 		set
 		{
-			BitConverter.GetBytes((BitConverter.ToUInt32(this.Data, 18) & 4294967168U) | (uint)value).CopyTo(this.Data, 18);
+			BitConverter.GetBytes((BitConverter.ToUInt32(this.Data, 18) & 4294967168U) | value).CopyTo(this.Data, 18);
 		}
 	}
 

@@ -30,7 +30,7 @@ internal class CellRangeList : BiffRecord
 
             for ( int i = 0; i < count; i++ )
             {
-                ranges.Add(new RowAnchor((uint) ReadUInt16(index), (uint) ReadUInt16(index + 2), (uint) ReadUInt16(index + 4)));
+                ranges.Add(new RowAnchor(ReadUInt16(index), ReadUInt16(index + 2), ReadUInt16(index + 4)));
                 index += 6;
             }
             return ranges;

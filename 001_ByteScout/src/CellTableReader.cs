@@ -7,13 +7,13 @@ internal class CellTableReader
 	{
 		this.data = data;
 		this.offset = offset;
-		long available = Math.Max(0L, ((long)data.Length - (long)this.offset - 48L) / 22L);
-		uint count = (uint)Math.Min((long)this.EntryCount, available);
+		long available = Math.Max(0L, (data.Length - this.offset - 48L) / 22L);
+		uint count = (uint)Math.Min(EntryCount, available);
 		this.entries = new List<ValueRecord>((int)count);
 		uint num = 0u;
-		while ((ulong)num < (ulong)count)
+		while (num < (ulong)count)
 		{
-			this.entries.Add(new ValueRecord(data, (uint)((ulong)this.offset + 48UL + 22UL * (ulong)num)));
+			this.entries.Add(new ValueRecord(data, (uint)(this.offset + 48UL + 22UL * num)));
 			num += 1u;
 		}
 	}

@@ -90,7 +90,7 @@ internal class ChartSettings {
         return borderStyle.GetHashCode() ^ fillStyle.GetHashCode() ^ titleStyle.GetHashCode() ^ axisStyle.GetHashCode() ^ legendStyle.GetHashCode() ^ showTitle.GetHashCode() ^ showGrid.GetHashCode();
     }
     public static bool operator ==(ChartSettings left, ChartSettings right) {
-        if ((object)left == (object)right) {
+        if (left == (object)right) {
             return true;
         }
         if ((object)left == null || (object)right == null) {

@@ -18,7 +18,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 1) == 1;
+            return (this.Flags & 1) == 1;
         }
         set
         {
@@ -36,7 +36,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 2) == 2;
+            return (this.Flags & 2) == 2;
         }
         set
         {
@@ -52,7 +52,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 4) == 4;
+            return (this.Flags & 4) == 4;
         }
         set
         {
@@ -68,7 +68,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 8) == 8;
+            return (this.Flags & 8) == 8;
         }
         set
         {
@@ -90,7 +90,7 @@ internal class ClipTrack : TrackItem
             // every other case the position is re-derived from the seconds saved above.
             if (value && this.startIndex != -1)
             {
-                this.StartTicks = (double)this.startIndex;
+                this.StartTicks = startIndex;
             }
             else
             {
@@ -98,7 +98,7 @@ internal class ClipTrack : TrackItem
             }
             if (value && this.endIndex != -1)
             {
-                this.EndTicks = (double)this.endIndex;
+                this.EndTicks = endIndex;
             }
             else
             {
@@ -110,7 +110,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 16) == 16;
+            return (this.Flags & 16) == 16;
         }
         set
         {
@@ -126,7 +126,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 32) == 32;
+            return (this.Flags & 32) == 32;
         }
         set
         {
@@ -142,7 +142,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 64) == 64;
+            return (this.Flags & 64) == 64;
         }
         set
         {
@@ -158,7 +158,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 128) == 128;
+            return (this.Flags & 128) == 128;
         }
         set
         {
@@ -174,7 +174,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 256) == 256;
+            return (this.Flags & 256) == 256;
         }
         set
         {
@@ -190,7 +190,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 512) == 512;
+            return (this.Flags & 512) == 512;
         }
         set
         {
@@ -206,7 +206,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 1024) == 1024;
+            return (this.Flags & 1024) == 1024;
         }
         set
         {
@@ -222,7 +222,7 @@ internal class ClipTrack : TrackItem
     {
         get
         {
-            return (int)(this.Flags & 2048) == 2048;
+            return (this.Flags & 2048) == 2048;
         }
         set
         {
@@ -272,19 +272,19 @@ internal class ClipTrack : TrackItem
             this.startIndex = value;
             if (this.Proportional)
             {
-                this.StartTicks = (double)value;
+                this.StartTicks = value;
                 return;
             }
             double num = 0.0;
             int i;
             for (i = 0; i < value; i++)
             {
-                num += (double)this.worksheet.Columns[i].widthRaw;
+                num += worksheet.Columns[i].widthRaw;
             }
             // Sums the widthRaw values of the columns before the index, adds Truncate(128 / MaxDigitWidth),
             // divides by 256, then multiplies by MaxDigitWidth and HorizontalScale. For example, with MaxDigitWidth = 7 the
             // added term is Truncate(18.28) = 18.
-            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / (double)this.worksheet.Workbook.MaxDigitWidth)) / 256.0) * (double)this.worksheet.Workbook.MaxDigitWidth * (double)this.worksheet.Workbook.HorizontalScale;
+            this.StartTicks = ((num + (double)MathUtil.Truncate(128.0 / worksheet.Workbook.MaxDigitWidth)) / 256.0) * worksheet.Workbook.MaxDigitWidth * worksheet.Workbook.HorizontalScale;
         }
     }
     public int EndIndex
@@ -297,11 +297,11 @@ internal class ClipTrack : TrackItem
             if (num == -1)
             {
                 num = 0;
-                uint num2 = (uint)this.worksheet.Rows[num].height;
+                uint num2 = worksheet.Rows[num].height;
                 while (this.EndTicks > num2)
                 {
                     num++;
-                    num2 += (uint)this.worksheet.Rows[num].height;
+                    num2 += worksheet.Rows[num].height;
                 }
                 return num;
             }
@@ -314,13 +314,13 @@ internal class ClipTrack : TrackItem
             // the summed height of the rows before it.
             if (this.Proportional)
             {
-                this.EndTicks = (double)value;
+                this.EndTicks = value;
                 return;
             }
             this.EndTicks = 0.0;
             for (int i = 0; i < value; i++)
             {
-                this.EndTicks += (double)((int)this.worksheet.Rows[i].height);
+                this.EndTicks += (int)this.worksheet.Rows[i].height;
             }
         }
     }
@@ -337,9 +337,9 @@ internal class ClipTrack : TrackItem
                 // truncates. For example, 130 / 20 gives 6.
                 for (i = 0; i < this.StartTicks; i++)
                 {
-                    num += (uint)this.worksheet.Columns[i].WidthInPixels;
+                    num += worksheet.Columns[i].WidthInPixels;
                 }
-                return (double)(num * this.worksheet.Workbook.VerticalScale / 20u);
+                return num * this.worksheet.Workbook.VerticalScale / 20u;
             }
             return this.StartTicks / 20.0;
         }
@@ -347,18 +347,18 @@ internal class ClipTrack : TrackItem
         {
             if (this.Proportional)
             {
-                double num = Math.Round(value * 20.0 / (double)this.worksheet.Workbook.VerticalScale);
+                double num = Math.Round(value * 20.0 / worksheet.Workbook.VerticalScale);
                 this.StartTicks = 0.0;
                 while (num > 0.0)
                 {
                     // Stops on the column whose WidthInPixels covers what remains, so StartTicks ends on
                     // the column that contains the position. A zero WidthInPixels gives an infinite
                     // quotient, so that column is passed over.
-                    if (num / ((double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels) <= 1.0)
+                    if (num / worksheet.Columns[(int)StartTicks].WidthInPixels <= 1.0)
                     {
                         return;
                     }
-                    num -= (double)this.worksheet.Columns[(int)this.StartTicks].WidthInPixels;
+                    num -= worksheet.Columns[(int)StartTicks].WidthInPixels;
                     this.StartTicks += 1.0;
                 }
                 return;
@@ -376,10 +376,10 @@ internal class ClipTrack : TrackItem
                 int i;
                 for (i = 0; i < this.EndTicks; i++)
                 {
-                    num += (uint)this.worksheet.Rows[i].height;
+                    num += worksheet.Rows[i].height;
                 }
                 // Integer division, so any fractional second is dropped.
-                return (double)(num / 20u);
+                return num / 20u;
             }
             return this.EndTicks / 20.0;
         }
@@ -394,7 +394,7 @@ internal class ClipTrack : TrackItem
                 // = 2.
                 while (num > 0.0)
                 {
-                    num -= (double)this.worksheet.Rows[(int)this.EndTicks].height;
+                    num -= worksheet.Rows[(int)EndTicks].height;
                     this.EndTicks += 1.0;
                 }
                 return;

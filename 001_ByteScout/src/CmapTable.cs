@@ -37,10 +37,10 @@ class CmapTable : Section
         scanner.Cursor = offset;
         this.version = (ushort)scanner.ReadUInt16();
         this.tableCount = (ushort)scanner.ReadUInt16();
-        for (int k = 0; k < (int)this.tableCount; k++)
+        for (int k = 0; k < tableCount; k++)
         {
             EncodingRecord record = new EncodingRecord();
-            record.ReadSubtable(scanner, (long)offset);
+            record.ReadSubtable(scanner, offset);
             this.records.Add(record);
         }
     }
@@ -109,9 +109,9 @@ class CmapTable : Section
         }
         // When nothing matches, the code is retried once in the 0xF000 private-use range, for
         // example 'A' becomes 0xF041. The retried value is at least 61440, so the recursion stops.
-        if (c < 61440 && 61440 + (int)c <= 65535)
+        if (c < 61440 && 61440 + c <= 65535)
         {
-            return this.GetGlyphIndex((char)(61440 + (int)c));
+            return this.GetGlyphIndex((char)(61440 + c));
         }
         return 0;
     }

@@ -5,7 +5,7 @@ internal class ColorPacker
 		byte r = data[offset];
 		byte g = data[offset + 1];
 		byte b = data[offset + 2];
-		return System.Drawing.Color.FromArgb((int)r, (int)g, (int)b);
+		return System.Drawing.Color.FromArgb(r, g, b);
 	}
 
 	public static void WriteColor(byte[] data, int offset, System.Drawing.Color color)

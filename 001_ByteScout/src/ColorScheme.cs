@@ -32,7 +32,7 @@ internal class ColorScheme {
             return false;
         }
         if ((object)right == null) return false;
-        if ((object)left == (object)right) return true;
+        if (left == (object)right) return true;
         if (left.foregroundColor.Color == right.foregroundColor.Color && left.backgroundColor.Color == right.backgroundColor.Color && left.pattern == right.pattern) return true;
         return false;
     }

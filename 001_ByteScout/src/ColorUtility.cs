@@ -35,9 +35,9 @@ internal class ColorUtility
 
 	public static void ColorToHsl(Color color, out double hue, out double luminance, out double saturation)
 	{
-		double red = (double)color.R;
-		double green = (double)color.G;
-		double blue = (double)color.B;
+		double red = color.R;
+		double green = color.G;
+		double blue = color.B;
 		double max = Math.Max(Math.Max(red, green), blue);
 		double min = Math.Min(Math.Min(red, green), blue);
 		luminance = ((max + min) * 255.0 + 255.0) / 510.0;

@@ -35,7 +35,7 @@ internal class ConfigStore {
             return;
         }
 
-        ((PdfArray)root[ResourceStrings.DecodeString("", 61764)]).Add(((LayoutElement)field).Properties);
+        ((PdfArray)root[ResourceStrings.DecodeString("", 61764)]).Add(field.Properties);
     }
 
     internal void RemoveEntry(PdfDictionary2 entry) {
@@ -99,9 +99,9 @@ internal class ConfigStore {
             group.Set(ResourceStrings.DecodeString("", 60438), new PdfName(((RadioButton)field).GroupName));
         }
 
-        kids.Add(((LayoutElement)field).Properties);
-        ((LayoutElement)field).Properties.Set(ResourceStrings.DecodeString("", 62567), group);
-        ((LayoutElement)field).Properties.Remove(ResourceStrings.DecodeString("", 58834));
+        kids.Add(field.Properties);
+        field.Properties.Set(ResourceStrings.DecodeString("", 62567), group);
+        field.Properties.Remove(ResourceStrings.DecodeString("", 58834));
     }
 
     private PdfDictionary2 CreateGroup(string name) {

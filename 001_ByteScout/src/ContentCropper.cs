@@ -277,7 +277,7 @@ class ContentCropper
             temp1 += i * histogram[i];
             float me0 = temp1 / n0;
             float ue1 = (average - temp1) / n1;
-            float varValueI = (float)n0 * (float)n1 * (me0 - ue1) * (me0 - ue1); //灰度类间方差
+            float varValueI = n0 * (float)n1 * (me0 - ue1) * (me0 - ue1); //灰度类间方差
             if (varValueI > varValue)
             {
                 varValue = varValueI;

@@ -70,7 +70,7 @@ internal class ContentEntry
 
     public static bool operator == (ContentEntry left, ContentEntry right)
     {
-        if ((object)left == (object)right)
+        if (left == (object)right)
         {
             return true;
         }

@@ -287,7 +287,7 @@ internal class ContentInterpreter
 					}
 					else if (PdfUtil.StartsWithText(shading, "<<") && PdfUtil.EndsWithText(shading, ">>"))
 					{
-						factory = new ShadingBrushFactory(new StreamObject(0L, 0, new PdfDictionary(shading), (byte[])null), ref this.document);
+						factory = new ShadingBrushFactory(new StreamObject(0L, 0, new PdfDictionary(shading), null), ref this.document);
 					}
 					else
 					{
@@ -616,7 +616,7 @@ internal class ContentInterpreter
 				}
 				else
 				{
-					d = Color.FromArgb(alpha, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
+					d = Color.FromArgb(alpha, rgb[0], rgb[1], rgb[2]);
 				}
 				return b;
 			}
@@ -755,9 +755,9 @@ internal class ContentInterpreter
 							byte y = (byte)(PdfUtil.ParseFloat(array[array.Length - 3]) * 255f);
 							byte k = (byte)(PdfUtil.ParseFloat(array[array.Length - 2]) * 255f);
 							byte[] array5 = this.document.CmykConverter.ConvertPixel(c3, m, y, k);
-							num = (int)array5[0];
-							num2 = (int)array5[1];
-							num3 = (int)array5[2];
+							num = array5[0];
+							num2 = array5[1];
+							num3 = array5[2];
 						}
 						catch
 						{
@@ -813,7 +813,7 @@ internal class ContentInterpreter
 		{
 			// Two collected bytes form a big-endian 16-bit code. For example, 0x12 0x34 gives
 			// 0x1234. One byte is used as is.
-			num3 = ((uint)array[0] << 8) + (uint)array[1];
+			num3 = ((uint)array[0] << 8) + array[1];
 		}
 		else
 		{
@@ -825,9 +825,9 @@ internal class ContentInterpreter
 		// through unchanged, and other unmapped codes fail so that more bytes get collected.
 		if (text != null && PdfUtil.IndexOfText(text, "/KSC") == 0)
 		{
-			if (IntegerLookup.Lookup.ContainsKey((int)num4))
+			if (IntegerLookup.Lookup.ContainsKey(num4))
 			{
-				array = BitConverter.GetBytes((ushort)IntegerLookup.Lookup[(int)num4]);
+				array = BitConverter.GetBytes((ushort)IntegerLookup.Lookup[num4]);
 				Array.Reverse(array);
 				mapped = new ByteBuffer(array, 1);
 			}
@@ -877,9 +877,9 @@ internal class ContentInterpreter
 			if (text == "/Identity-H" && this.currentFont.DescendantFont.HasCidSystemInfo)
 			{
 				PdfDictionary systemInfo = new PdfDictionary(this.currentFont.DescendantFont.Dictionary["/CIDSystemInfo"]);
-				if (systemInfo["/Registry"] == "(Adobe)" && systemInfo["/Ordering"] == "(Japan1)" && array.Length == 2 && (int)num4 < Placeholder.Japan1ToUnicode.Length)
+				if (systemInfo["/Registry"] == "(Adobe)" && systemInfo["/Ordering"] == "(Japan1)" && array.Length == 2 && num4 < Placeholder.Japan1ToUnicode.Length)
 				{
-					array = BitConverter.GetBytes((ushort)Placeholder.Japan1ToUnicode[(int)num4]);
+					array = BitConverter.GetBytes((ushort)Placeholder.Japan1ToUnicode[num4]);
 					Array.Reverse(array);
 					mapped = new ByteBuffer(array, 1);
 				}

@@ -27,7 +27,7 @@ class Crc322
 			var binaryReader = new BinaryReader(stream);
 			for (long offset = start; offset < end; offset += 1L) {
 				byte value = Convert.ToByte ((int)(binaryReader.ReadByte ()));
-				crc = (crc >> 8 ^ CrcTable[(int)((uint)(crc & 255uL) ^ (uint)value)]);
+				crc = (crc >> 8 ^ CrcTable[(int)((uint)(crc & 255uL) ^ value)]);
 			}
 		} catch (Exception ex) {
 			Console.WriteLine(ex.ToString());
@@ -46,7 +46,7 @@ class Crc322
 	public long ComputeBytesCrc(byte[] bytes)
 	{
 		ulong crc = InitialValue;
-		long length = (long)bytes.Length;
+		long length = bytes.Length;
 		for (long index = 0; index < length; index += 1L) {
 			crc = (crc >> 8 ^ CrcTable[(crc & 255uL) ^ bytes[index]]);
 		}

@@ -105,7 +105,7 @@ internal class CryptoHelper2
 	internal static byte[] ProcessPayload(ushort a, uint b, byte[] c, string d, byte[] f)
 	{
 		int blockSize = 1024;
-		int blockCount = (int)Math.Ceiling((double)f.Length / (double)blockSize);
+		int blockCount = (int)Math.Ceiling(f.Length / (double)blockSize);
 		byte[] result = new byte[blockSize * blockCount];
 		byte[] hash, key, data;
 		if (a > 1)

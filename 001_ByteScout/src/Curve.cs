@@ -13,15 +13,15 @@ class Curve
         br = brh;
 
         Direction2 x1 = trb - tlb;
-        topXLen = (float)x1.Length;
+        topXLen = x1.Length;
         dx = x1.Normalized * (topXLen / brCount);
 
         Direction2 x2 = brh - tlh;
-        rightYLen = (float)x2.Length;
+        rightYLen = x2.Length;
         dbry = x2.Normalized * (rightYLen / brCount);
 
         Direction2 x3 = tlh - tlb;
-        leftYLen = (float)x3.Length;
+        leftYLen = x3.Length;
         dy = x3.Normalized * (leftYLen / tlCount);
 
         hack_br = hack_br_size;
@@ -41,7 +41,7 @@ class Curve
 
     public FloatPoint PointAt(int x, int y)
     {
-        return br0 + dx * (float)y + dy * (float)x;
+        return br0 + dx * y + dy * x;
     }
 
     public FloatPoint PointAt(float x, float y)

@@ -96,7 +96,7 @@ internal class CurveFile : CurveKind
         PdfArray element = array;
         element.Add(this.streamObject);
         resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
-        ((IContentOperator)new SetStrokeColorSpace(this.resourceName)).DecodeFromStream(memoryStream);
+        new SetStrokeColorSpace(this.resourceName).DecodeFromStream(memoryStream);
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ internal class CurveFile : CurveKind
         PdfArray element = array;
         element.Add(this.streamObject);
         resourceName = cls.Resolve(ResourceKind.ColorSpace, element);
-        ((IContentOperator)new SetFillColorSpace(this.resourceName)).DecodeFromStream(memoryStream);
+        new SetFillColorSpace(this.resourceName).DecodeFromStream(memoryStream);
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ internal class CurveFile : CurveKind
         }
         else if (!this.resourceName.Equals(curveFile.resourceName))
         {
-            ((IContentOperator)new SetStrokeColorSpace(curveFile.resourceName)).DecodeFromStream(memoryStream);
+            new SetStrokeColorSpace(curveFile.resourceName).DecodeFromStream(memoryStream);
         }
         return false;
     }
@@ -159,7 +159,7 @@ internal class CurveFile : CurveKind
         }
         else if (!this.resourceName.Equals(curveFile.resourceName))
         {
-            ((IContentOperator)new SetFillColorSpace(curveFile.resourceName)).DecodeFromStream(memoryStream);
+            new SetFillColorSpace(curveFile.resourceName).DecodeFromStream(memoryStream);
         }
         return false;
     }

@@ -1050,7 +1050,7 @@ internal class CurveRouter
     private bool TryLocateAlignment(Candidate candidate, FloatPoint expected, GridPoint offset, float size, out FloatPoint center, out float width, out float height)
     {
         FloatPoint probe = expected + (candidate.AxisX) * (candidate.ModuleWidth * (0.5f + ((offset.X) / 2f))) + (candidate.AxisY) * (candidate.ModuleHeight * (0.5f + ((offset.Y) / 2f)));
-        GridPoint pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
+        GridPoint pixel = new GridPoint((int)System.Math.Truncate(probe.X), (int)System.Math.Truncate(probe.Y));
         int reach = (int)System.Math.Round((double)((size / 3f) / 2f)) - 1;
         if (reach < 0)
         {
@@ -1069,7 +1069,7 @@ internal class CurveRouter
             if (horizontal > vertical)
             {
                 probe = left * 0.8333333f + right * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
+                pixel = new GridPoint((int)System.Math.Truncate(probe.X), (int)System.Math.Truncate(probe.Y));
                 top = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisY), reach);
                 bottom = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisY, reach);
                 extent = top - bottom;
@@ -1078,7 +1078,7 @@ internal class CurveRouter
             else
             {
                 probe = top * 0.8333333f + bottom * 0.16666667f;
-                pixel = new GridPoint((int)System.Math.Truncate((double)(probe.X)), (int)System.Math.Truncate((double)(probe.Y)));
+                pixel = new GridPoint((int)System.Math.Truncate(probe.X), (int)System.Math.Truncate(probe.Y));
                 left = this.analyzer.SnapToEdge((FloatPoint)pixel, -(candidate.AxisX), reach);
                 right = this.analyzer.SnapToEdge((FloatPoint)pixel, candidate.AxisX, reach);
                 extent = left - right;

@@ -19,7 +19,7 @@ internal class DarkRegionEnhancer
         int halfRows = numberOfRows / 2;
 
         Bitmap src = a;
-        Bitmap res = new Bitmap((Image)a);
+        Bitmap res = new Bitmap(a);
 
         BitmapData srcData = src.LockBits(new Rectangle(0, 0, src.Width, src.Height), ImageLockMode.ReadOnly, src.PixelFormat);
         BitmapData resData = res.LockBits(new Rectangle(0, 0, res.Width, res.Height), ImageLockMode.WriteOnly, res.PixelFormat);

@@ -65,7 +65,7 @@ internal static class DataFormatting
 		}
 
 		for (; d1 != 0; d1 /= 10)
-			bytes[len++] = (byte)(d1 % 10 + (int)'0');
+			bytes[len++] = (byte)(d1 % 10 + '0');
 
 		int i;
 		for (i = 0; i < len; i++)
@@ -76,7 +76,7 @@ internal static class DataFormatting
 
 		for (i = 0; i < 8; i++)
 		{
-			bytes[i] = (byte)(d2 % 10 + (int)'0');
+			bytes[i] = (byte)(d2 % 10 + '0');
 			d2 /= 10;
 		}
 

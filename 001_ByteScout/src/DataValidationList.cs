@@ -11,7 +11,7 @@ class DataValidationList{private System.Collections.ArrayList items=new System.C
  
  public DataValidation this[int index]{get{return(DataValidation)items[index];}}
 
- public int Count{get{return(items.Count);}}public int Add(DataValidation item){return(items.Add((object)item));}
+ public int Count{get{return(items.Count);}}public int Add(DataValidation item){return(items.Add(item));}
 
      internal bool Flagged{get{return this.flagged;}set{this.flagged=value;}}
 

@@ -564,14 +564,14 @@ internal class BiffNameRecord : BiffRecord2
             flags |= 0x4000;
         }
         BitConverter.GetBytes(flags).CopyTo(record, 4);
-        BitConverter.GetBytes((short)f_Bits).CopyTo(record, 6);
+        BitConverter.GetBytes(f_Bits).CopyTo(record, 6);
         if (f_BuiltIn)
         {
             BitConverter.GetBytes((short)1).CopyTo(record, 7);
         }
         else
         {
-            BitConverter.GetBytes((short)(byte)name.Length).CopyTo(record, 7);
+            BitConverter.GetBytes((byte)name.Length).CopyTo(record, 7);
         }
         if (formulaBytes != null && formulaBytes.Length != 0)
         {
@@ -606,8 +606,8 @@ internal class BiffNameRecord : BiffRecord2
         BitConverter.GetBytes((ushort)(record.Length - 4)).CopyTo(record, 2);
         BitConverter.GetBytes((ushort)0x0894).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)0).CopyTo(record, 6);
-        BitConverter.GetBytes((short)(byte)name.Length).CopyTo(record, 16);
-        BitConverter.GetBytes((short)(byte)f_Description.Length).CopyTo(record, 18);
+        BitConverter.GetBytes((byte)name.Length).CopyTo(record, 16);
+        BitConverter.GetBytes((byte)f_Description.Length).CopyTo(record, 18);
         Array.Copy(nameBytes, 0, record, 20, nameBytes.Length);
         Array.Copy(descriptionBytes, 0, record, 20 + nameBytes.Length, descriptionBytes.Length);
         return record;

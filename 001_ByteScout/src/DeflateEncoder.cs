@@ -206,7 +206,7 @@ internal class DeflateEncoder
             }
             code = DeflateTables.DistanceCodes[GetLengthCode(distance)];
             WriteBits((int)code & 15, code >> 8);
-            int extraBits = (int)((uint)(code >> 4) & 15);
+            int extraBits = (int)(code >> 4 & 15);
             if (extraBits > 0)
                 WriteBits(extraBits, (uint)distance & DeflateTables.ExtraBitMasks[extraBits]);
         }
@@ -223,19 +223,19 @@ internal class DeflateEncoder
         }
         internal void WriteTrailer(int level)
         {
-            buffer[position++] = (byte)31;
-            buffer[position++] = (byte)139;
-            buffer[position++] = (byte)8;
-            buffer[position++] = (byte)0;
-            buffer[position++] = (byte)0;
-            buffer[position++] = (byte)0;
-            buffer[position++] = (byte)0;
-            buffer[position++] = (byte)0;
+            buffer[position++] = 31;
+            buffer[position++] = 139;
+            buffer[position++] = 8;
+            buffer[position++] = 0;
+            buffer[position++] = 0;
+            buffer[position++] = 0;
+            buffer[position++] = 0;
+            buffer[position++] = 0;
             if (level == 10)
-                buffer[position++] = (byte)2; /* XFL_MAX */
+                buffer[position++] = 2; /* XFL_MAX */
             else
-                buffer[position++] = (byte)4; /* XFL_FAST */
-            buffer[position++] = (byte)0;
+                buffer[position++] = 4; /* XFL_FAST */
+            buffer[position++] = 0;
         }
         internal void WriteLiteral(byte value)
         {

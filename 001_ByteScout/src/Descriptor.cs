@@ -54,7 +54,7 @@ internal Descriptor(byte[] data, uint offset)
         System.BitConverter.GetBytes((ushort)0x04).CopyTo(data, 2);
         m_numFonts = nameLength;
         System.BitConverter.GetBytes(nameLength).CopyTo(data, 4);
-        m_nameLength = (ushort)WINDOW2_SIGNATURE;
+        m_nameLength = WINDOW2_SIGNATURE;
         System.BitConverter.GetBytes(m_nameLength).CopyTo(data, 6);
         m_fontType = CellKind2.Local;
     }
@@ -156,14 +156,14 @@ internal Descriptor(byte[] data, uint offset)
                             numFonts = (ushort) collection.Sheets.Count;
                         }
                         tmp.AddRange(System.BitConverter.GetBytes(numFonts));
-                        tmp.AddRange(System.BitConverter.GetBytes((ushort)(WINDOW2_SIGNATURE)));
+                        tmp.AddRange(System.BitConverter.GetBytes(WINDOW2_SIGNATURE));
                     }
                     break;
 
                 case ':':
                     m_fontType = CellKind2.AddIn;
                     tmp.AddRange(System.BitConverter.GetBytes((ushort)1));
-                    tmp.AddRange(System.BitConverter.GetBytes((ushort)(GOLDEN_SIGNATURE)));
+                    tmp.AddRange(System.BitConverter.GetBytes(GOLDEN_SIGNATURE));
                     break;
 
                 default:
@@ -191,7 +191,7 @@ internal Descriptor(byte[] data, uint offset)
                     numFonts = (ushort) collection.Sheets.Count;
                 }
                 tmp.AddRange(System.BitConverter.GetBytes(numFonts));
-                tmp.AddRange(System.BitConverter.GetBytes((ushort)(WINDOW2_SIGNATURE)));
+                tmp.AddRange(System.BitConverter.GetBytes(WINDOW2_SIGNATURE));
             }
             else
             {

@@ -99,7 +99,7 @@ internal class DescriptorList
 
         if (instance.Index == -1)
         {
-            m_items.Add((object)tmp);
+            m_items.Add(tmp);
             instance.Index = m_items.Count - 1;
             switch (tmp.Kind)
             {

@@ -33,7 +33,7 @@ internal struct Direction2
     {
         get
         {
-            return (float)Math.Atan2((double)this.Y, (double)this.X);
+            return (float)Math.Atan2(Y, X);
         }
     }
 
@@ -142,7 +142,7 @@ internal struct Direction2
     /// </summary>
     public static explicit operator Offset(Direction2 vector)
     {
-        return new Offset((int)Math.Round((double)vector.X), (int)Math.Round((double)vector.Y));
+        return new Offset((int)Math.Round(vector.X), (int)Math.Round(vector.Y));
     }
 
     public override string ToString()

@@ -8,7 +8,7 @@ root.ObjectType = DirectoryEntryType.Root;
 root.ColorFlag = ColorKind.Black;
 entries.Add(root);
 }
-public DirectoryTable(System.IO.Stream stream, SectorTable sectorTable, uint sectorSize, uint startSector) : base(stream, (ISectorChain)sectorTable, sectorSize, startSector) {
+public DirectoryTable(System.IO.Stream stream, SectorTable sectorTable, uint sectorSize, uint startSector) : base(stream, sectorTable, sectorSize, startSector) {
 entries = new DirectoryEntryCollection();
 for (int offset = 0; offset < data.Length; offset += 128) {
 entries.Add(new DirectoryEntry(data, offset));

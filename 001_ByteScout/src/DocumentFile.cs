@@ -59,11 +59,11 @@ internal class DocumentFile
         if (source is PdfDictionary2)
         {
             var blobClone = new PdfDictionary2();
-            (blobClone as PdfDictionary2).Set(ResourceStrings.DecodeString("", 59255), new PdfName(ResourceStrings.DecodeString("", 61952)));
+            blobClone.Set(ResourceStrings.DecodeString("", 59255), new PdfName(ResourceStrings.DecodeString("", 61952)));
 
             var stream = (source as PdfDictionary2)[ResourceStrings.DecodeString("", 59922)];
 
-            (blobClone as PdfDictionary2).Set(ResourceStrings.DecodeString("", 59922), stream);
+            blobClone.Set(ResourceStrings.DecodeString("", 59922), stream);
 
             return blobClone;
         }

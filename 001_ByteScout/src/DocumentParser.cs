@@ -969,7 +969,7 @@ internal class DescriptorRecord: BiffRecord {
 #line 506
         ushort entryCount = this.EntryCount;
         int firstEntry = 4 + this.FirstNameSize + this.SecondSize + this.ThirdSize + this.FourthSize + this.FirstBlobSize + this.SecondBlobSize + 10;
-        CellRange2Collection ranges = new CellRange2Collection(((int)entryCount));
+        CellRange2Collection ranges = new CellRange2Collection(entryCount);
 #line 507
         for (int index = 0; index < entryCount && firstEntry + ((index + 1) * 8) <= this.PayloadLength; index++) {
 #line 508
@@ -1136,7 +1136,7 @@ internal class DescriptorRecord: BiffRecord {
 #line 577
             buffer.AddRange(System.BitConverter.GetBytes(length));
 #line 578
-            buffer.AddRange(this.ReadBytes(position, ((int)length)));
+            buffer.AddRange(this.ReadBytes(position, length));
 #line 579
             return buffer.ToArray();
         }
@@ -1160,7 +1160,7 @@ internal class DescriptorRecord: BiffRecord {
 #line 588
             buffer.AddRange(System.BitConverter.GetBytes(length));
 #line 589
-            buffer.AddRange(this.ReadBytes(position, ((int)length)));
+            buffer.AddRange(this.ReadBytes(position, length));
 #line 590
             return buffer.ToArray();
         }

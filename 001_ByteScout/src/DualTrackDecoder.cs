@@ -130,8 +130,8 @@ internal class DualTrackDecoder : ReaderBase
         }
 
         // normalize
-        float fa = (float)darkSize[0] / (float)darkSize[1];
-        float fb = (float)darkSize[2] / (float)darkSize[1];
+        float fa = darkSize[0] / (float)darkSize[1];
+        float fb = darkSize[2] / (float)darkSize[1];
 
         // check fails
         if (fa < MinRatio || fa > MaxRatio ||

@@ -25,7 +25,7 @@ internal class Ean13Reader : Ean13Writer
     // The matcher is built once and reused on later calls.
     if (this.Model == null)
       this.Model =
-          new PatternMatcher((IRegionSet)this.Context,
+          new PatternMatcher(Context,
                   ElementCounts,
                   ModuleCounts,
                   PatternSetIndices,

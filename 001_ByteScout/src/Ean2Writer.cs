@@ -80,7 +80,7 @@ private static int[] segmentPatternIndexes;
  /// </summary>
  internal virtual bool IsValidSupplement2(byte[] digits, int parity)
  {
-  return (int)(digits[0] % 10 * 10 + digits[1] % 10) % 4 == parity;
+  return (digits[0] % 10 * 10 + digits[1] % 10) % 4 == parity;
  }
  /// <summary>
  /// First digit's encoding gives 2, second gives 1, so the result is always in 0..3 and never

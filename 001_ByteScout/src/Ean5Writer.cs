@@ -82,7 +82,7 @@ private static int[] segmentPatternIndexes;
   int sum = 0;
   for (int i = 0; i < 5; i++)
   {
-   sum += (int)digits[i] * ((i % 2 == 0) ? 3 : 9);
+   sum += digits[i] * ((i % 2 == 0) ? 3 : 9);
   }
   return sum % 10 == checkDigit;
  }

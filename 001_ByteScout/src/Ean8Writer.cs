@@ -74,12 +74,12 @@ private static int[] segmentPatternIndexes;
   int sum = 0;
   for (int i = digits.Length - 2; i >= 0; i -= 2)
   {
-   sum += (int)digits[i];
+   sum += digits[i];
   }
   sum *= 3;
   for (int j = digits.Length - 1; j >= 0; j -= 2)
   {
-   sum += (int)digits[j];
+   sum += digits[j];
   }
   return sum % 10 == 0;
  }

@@ -102,7 +102,7 @@ internal class EdgeTracer
 		}
 		while (!stepper.IsDone() && Map.Contains(stepper.Current))
 		{
-			float num3 = (float)stepper.Remaining / lineLength;
+			float num3 = stepper.Remaining / lineLength;
 			GridPoint target = (GridPoint)(startTarget * num3 + endTarget * (1f - num3));
 			array[num2++] = SampleColor(new LineStepper(stepper.Current, target));
 			stepper.Advance();
@@ -153,7 +153,7 @@ internal class EdgeTracer
 		{
 			return null;
 		}
-		quad.Score = num / (float)linkedList.Count;
+		quad.Score = num / linkedList.Count;
 		int[] array2 = new int[linkedList.Count];
 		linkedList.CopyTo(array2, 0);
 		return array2;
@@ -273,7 +273,7 @@ internal class EdgeTracer
 		{
 			return -1;
 		}
-		float num16 = (countLastElement ? ((float)n / (float)num7) : ((float)(n - array[k - 1]) / (float)(num7 - 1)));
+		float num16 = (countLastElement ? (n / (float)num7) : ((n - array[k - 1]) / (float)(num7 - 1)));
 		if (!VectorMath.IsWithin(num16 / moduleSize, 1f, 0.15f))
 		{
 			return -1;
@@ -369,9 +369,9 @@ internal class EdgeTracer
 		{
 			if (num > num2)
 			{
-				return num / (float)num5;
+				return num / num5;
 			}
-			return 1f - num2 / (float)num5;
+			return 1f - num2 / num5;
 		}
 		if (num > num2)
 		{

@@ -59,7 +59,7 @@ internal class ElementTarget
 
 	public static bool operator ==(ElementTarget left, ElementTarget right)
 	{
-		if ((object)left == (object)right)
+		if (left == (object)right)
 		{
 			return true;
 		}

@@ -5,7 +5,7 @@ internal class ElevenModuleSpec : IFactory
     }
 
     public float GetScaleY() {
-        return 1.0f / (float)GetQuality();
+        return 1.0f / GetQuality();
     }
 
     public int GetQuality() {

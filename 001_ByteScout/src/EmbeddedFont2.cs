@@ -53,7 +53,7 @@ internal class EmbeddedFont2 : FontBackend
 		this.BuildFontDictionary(parser);
 		this.BuildGlyphMap(parser);
 		PdfStream fontStream = new PdfStream();
-		fontStream.Dictionary.Set(ResourceStrings.DecodeString("", 62848), new PdfNumber((double)data.Length));
+		fontStream.Dictionary.Set(ResourceStrings.DecodeString("", 62848), new PdfNumber(data.Length));
 		fontStream.Dictionary.Set(ResourceStrings.DecodeString("", 57467), new PdfNumber(0.0));
 		fontStream.Dictionary.Set(ResourceStrings.DecodeString("", 60398), new PdfNumber(0.0));
 		MemoryStream memoryStream = fontStream.GetContentStream();
@@ -78,7 +78,7 @@ internal class EmbeddedFont2 : FontBackend
 		if (this.glyphCodes.TryGetValue(c, out code))
 		{
 			int num = (int)((PdfNumber)this.GetContext()[ResourceStrings.DecodeString("", 58409)]).GetValue();
-			PdfNumber width = ((PdfArray)this.GetContext()[ResourceStrings.DecodeString("", 58437)])[(int)code - num] as PdfNumber;
+			PdfNumber width = ((PdfArray)this.GetContext()[ResourceStrings.DecodeString("", 58437)])[code - num] as PdfNumber;
 			if (width != null)
 			{
 				return (float)(width.GetValue() * (double)size / 1000.0);
@@ -89,7 +89,7 @@ internal class EmbeddedFont2 : FontBackend
 
 	internal override float GetLineHeight(float size)
 	{
-		return (float)this.BoundingBox.Height * size / 1000f;
+		return BoundingBox.Height * size / 1000f;
 	}
 
 	internal override float MeasureString(string text, float size)
@@ -115,7 +115,7 @@ internal class EmbeddedFont2 : FontBackend
 		float num = 0f;
 		for (int i = 0; i < array.Length; i++)
 		{
-			PdfNumber width = widths[(int)array[i] - offset] as PdfNumber;
+			PdfNumber width = widths[array[i] - offset] as PdfNumber;
 			if (width != null)
 			{
 				num += (float)(width.GetValue() * (double)size / 1000.0);
@@ -183,20 +183,20 @@ internal class EmbeddedFont2 : FontBackend
 	private void BuildFontDescriptor(Type1FontParser parser)
 	{
 		PdfDictionary2 descriptor = new PdfDictionary2();
-		descriptor.Set(ResourceStrings.DecodeString("", 58422), new PdfNumber((double)parser.Bounds.Height));
-		descriptor.Set(ResourceStrings.DecodeString("", 60781), new PdfNumber((double)parser.Bounds.Y));
+		descriptor.Set(ResourceStrings.DecodeString("", 58422), new PdfNumber(parser.Bounds.Height));
+		descriptor.Set(ResourceStrings.DecodeString("", 60781), new PdfNumber(parser.Bounds.Y));
 		descriptor.Set(ResourceStrings.DecodeString("", 59293), new PdfNumber(0.0));
 		descriptor.Set(ResourceStrings.DecodeString("", 59169), new PdfNumber(32.0));
 		descriptor.Set(ResourceStrings.DecodeString("", 62983), new PdfName(parser.Title));
-		descriptor.Set(ResourceStrings.DecodeString("", 57403), new PdfNumber((double)parser.FontSize));
+		descriptor.Set(ResourceStrings.DecodeString("", 57403), new PdfNumber(parser.FontSize));
 		descriptor.Set(ResourceStrings.DecodeString("", 63221), new PdfNumber(0.0));
 		descriptor.Set(ResourceStrings.DecodeString("", 62332), new PdfName(ResourceStrings.DecodeString("", 57677)));
 		PdfArray box = new PdfArray();
 		Rectangle bounds = parser.Bounds;
-		box.Add(new PdfNumber((double)bounds.X));
-		box.Add(new PdfNumber((double)bounds.Y));
-		box.Add(new PdfNumber((double)bounds.Width));
-		box.Add(new PdfNumber((double)bounds.Height));
+		box.Add(new PdfNumber(bounds.X));
+		box.Add(new PdfNumber(bounds.Y));
+		box.Add(new PdfNumber(bounds.Width));
+		box.Add(new PdfNumber(bounds.Height));
 		descriptor.Set(ResourceStrings.DecodeString("", 61120), box);
 		this.GetContext().Set(ResourceStrings.DecodeString("", 57677), descriptor);
 	}
@@ -222,7 +222,7 @@ internal class EmbeddedFont2 : FontBackend
 				}
 				else
 				{
-					widths.Add(new PdfNumber((double)value));
+					widths.Add(new PdfNumber(value));
 				}
 			}
 		}
@@ -237,7 +237,7 @@ internal class EmbeddedFont2 : FontBackend
 				}
 				else
 				{
-					widths.Add(new PdfNumber((double)value2));
+					widths.Add(new PdfNumber(value2));
 				}
 			}
 		}
@@ -254,7 +254,7 @@ internal class EmbeddedFont2 : FontBackend
 			PdfArray differences = new PdfArray();
 			for (int i = 0; i < list.Count; i++)
 			{
-				differences.Add(new PdfNumber((double)list[i].Key));
+				differences.Add(new PdfNumber(list[i].Key));
 				differences.Add(new PdfName(list[i].Value));
 			}
 			encodingDictionary.Set(ResourceStrings.DecodeString("", 63190), differences);
@@ -270,13 +270,13 @@ internal class EmbeddedFont2 : FontBackend
 			this.GetContext().Set(ResourceStrings.DecodeString("", 60405), new PdfNumber(255.0));
 			return;
 		}
-		int num = (int)list[0].Key;
+		int num = list[0].Key;
 		if (num == 0)
 		{
-			num = (int)list[1].Key;
+			num = list[1].Key;
 		}
-		this.GetContext().Set(ResourceStrings.DecodeString("", 59675), new PdfNumber((double)num));
-		this.GetContext().Set(ResourceStrings.DecodeString("", 60405), new PdfNumber((double)list[list.Count - 1].Key));
+		this.GetContext().Set(ResourceStrings.DecodeString("", 59675), new PdfNumber(num));
+		this.GetContext().Set(ResourceStrings.DecodeString("", 60405), new PdfNumber(list[list.Count - 1].Key));
 	}
 
 	private void BuildGlyphMap(Type1FontParser parser)

@@ -29,14 +29,14 @@ class EncodingRecord
         long subtableStart = tableOffset + (long)((ulong)this.subtableOffset);
         // A subtable offset that lands outside the data leaves this record without a subtable, so
         // lookups through it return glyph 0.
-        if (subtableStart < 0L || subtableStart + 2L > (long)scanner.Length)
+        if (subtableStart < 0L || subtableStart + 2L > scanner.Length)
         {
             this.subtable = null;
             return;
         }
         scanner.Cursor = (int)subtableStart;
         this.subtable = new CmapSubtableHeader();
-        int format = (int)((ushort)scanner.ReadUInt16());
+        int format = (ushort)scanner.ReadUInt16();
         // Steps back over the format field so the subtable's own ReadHeader reads it again from
         // the start.
         scanner.Cursor -= 2;

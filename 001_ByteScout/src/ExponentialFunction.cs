@@ -32,7 +32,7 @@ internal class ExponentialFunction : PdfFunction2
             {
                 if (i < domain.Length)
                 {
-                    array.Add(new PdfNumber((double)domain[i]));
+                    array.Add(new PdfNumber(domain[i]));
                     i++;
                     continue;
                 }
@@ -57,7 +57,7 @@ internal class ExponentialFunction : PdfFunction2
             {
                 if (i < range.Length)
                 {
-                    array.Add(new PdfNumber((double)range[i]));
+                    array.Add(new PdfNumber(range[i]));
                     i++;
                     continue;
                 }
@@ -85,7 +85,7 @@ internal class ExponentialFunction : PdfFunction2
             {
                 if (i < c0.Length)
                 {
-                    array.Add(new PdfNumber((double)c0[i]));
+                    array.Add(new PdfNumber(c0[i]));
                     i++;
                     continue;
                 }
@@ -110,7 +110,7 @@ internal class ExponentialFunction : PdfFunction2
             {
                 if (i < c1.Length)
                 {
-                    array.Add(new PdfNumber((double)c1[i]));
+                    array.Add(new PdfNumber(c1[i]));
                     i++;
                     continue;
                 }
@@ -129,7 +129,7 @@ internal class ExponentialFunction : PdfFunction2
         set
         {
             exponent = value;
-            stream.Dictionary.Set(ResourceStrings.DecodeString(" ", 62719), new PdfNumber((double)exponent));
+            stream.Dictionary.Set(ResourceStrings.DecodeString(" ", 62719), new PdfNumber(exponent));
         }
     }
 
@@ -153,13 +153,13 @@ internal class ExponentialFunction : PdfFunction2
         dictionary.Set(ResourceStrings.DecodeString(" ", 59333), new PdfNumber(2.0));
         for (int i = 0; i < domain.Length; i++)
         {
-            array.Add(new PdfNumber((double)domain[i]));
+            array.Add(new PdfNumber(domain[i]));
         }
         dictionary.Set(ResourceStrings.DecodeString(" ", 61678), array);
         array = new PdfArray();
         for (int j = 0; j < range.Length; j++)
         {
-            array.Add(new PdfNumber((double)range[j]));
+            array.Add(new PdfNumber(range[j]));
         }
         if (array.Count != 0)
         {
@@ -168,7 +168,7 @@ internal class ExponentialFunction : PdfFunction2
         array = new PdfArray();
         for (int k = 0; k < c0.Length; k++)
         {
-            array.Add(new PdfNumber((double)c0[k]));
+            array.Add(new PdfNumber(c0[k]));
         }
         dictionary.Set(ResourceStrings.DecodeString(" ", 60513), array);
         array = new PdfArray();
@@ -177,13 +177,13 @@ internal class ExponentialFunction : PdfFunction2
         {
             if (num < c1.Length)
             {
-                array.Add(new PdfNumber((double)c1[num]));
+                array.Add(new PdfNumber(c1[num]));
                 num++;
                 continue;
             }
             break;
         }
         dictionary.Set(ResourceStrings.DecodeString(" ", 59334), array);
-        dictionary.Set(ResourceStrings.DecodeString(" ", 60150), new PdfNumber((double)exponent));
+        dictionary.Set(ResourceStrings.DecodeString(" ", 60150), new PdfNumber(exponent));
     }
 }

@@ -86,11 +86,11 @@ internal class ExpressionParser
 			{
 				int result;
 				double result2;
-				if (int.TryParse(text, NumberStyles.Integer, (IFormatProvider)CultureInfo.InvariantCulture, out result))
+				if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
 				{
 					operand = new NumberOperand(result, true);
 				}
-				else if (double.TryParse(text, NumberStyles.Float, (IFormatProvider)CultureInfo.InvariantCulture, out result2))
+				else if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result2))
 				{
 					operand = new NumberOperand(result2, false);
 				}

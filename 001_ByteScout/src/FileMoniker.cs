@@ -14,7 +14,7 @@ internal class FileMoniker {
             buffer.Add(data[position]);
             position = position + 1;
         }
-        path = System.Text.Encoding.Unicode.GetString(buffer.ToArray(), 0, ((int)buffer.Length));
+        path = System.Text.Encoding.Unicode.GetString(buffer.ToArray(), 0, buffer.Length);
         // 4 = Length
         // 16 = Guid
         // 4 = End-of-File Operator

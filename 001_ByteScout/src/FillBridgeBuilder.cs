@@ -107,7 +107,7 @@ class FillBridgeBuilder: FirstRingBuilder {
                         depth = runs[i];
                     }
                 }
-                Offset shift = (Offset)(normal * (float)depth);
+                Offset shift = (Offset)(normal * depth);
                 GridPoint[] corners = new GridPoint[]
                 {
                     origins[runStart],
@@ -124,7 +124,7 @@ class FillBridgeBuilder: FirstRingBuilder {
                     if ((int)(corners[0] - existingEnd).Length < this.MinRunLength && this.IsMostlyEmpty(corners[0], existingEnd, normal, depth))
                     {
                         float existingDepth = (existingCorner - existingEnd).Length;
-                        float newDepth = (float)depth > existingDepth ? existingDepth : ((float)depth);
+                        float newDepth = depth > existingDepth ? existingDepth : depth;
                         shift = (Offset)(normal * newDepth);
                         depth = (int)newDepth;
                         corners[0] = (GridPoint)existing.Points[0];
@@ -137,7 +137,7 @@ class FillBridgeBuilder: FirstRingBuilder {
                         if ((int)(corners[1] - existingStart).Length < this.MinRunLength && this.IsMostlyEmpty(corners[1], existingStart, normal, depth))
                         {
                             float existingDepth = (existingCorner - existingEnd).Length;
-                            float newDepth = (float)depth > existingDepth ? existingDepth : ((float)depth);
+                            float newDepth = depth > existingDepth ? existingDepth : depth;
                             shift = (Offset)(normal * newDepth);
                             depth = (int)newDepth;
                             corners[1] = (GridPoint)existing.Points[1];

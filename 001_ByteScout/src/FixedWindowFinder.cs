@@ -19,16 +19,16 @@ internal class FixedWindowFinder : SegmentFinder
                 continue;
             }
             int previous = widths[i - 1];
-            if (4f * this.MaxModule < (float)previous)
+            if (4f * this.MaxModule < previous)
             {
                 continue;
             }
-            float module = (float)previous / 1.5f;
+            float module = previous / 1.5f;
             if (module < 2f)
             {
                 module = 2f;
             }
-            if (!((float)widths[i] < this.Tolerance * module))
+            if (!(widths[i] < this.Tolerance * module))
             {
                 int lower = previous / 5;
                 int upper = previous * 5;

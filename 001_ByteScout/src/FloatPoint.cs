@@ -67,7 +67,7 @@ internal struct FloatPoint
     /// </summary>
     public GridPoint Round()
     {
-        return new GridPoint((int)Math.Round((double)this.X), (int)Math.Round((double)this.Y));
+        return new GridPoint((int)Math.Round(X), (int)Math.Round(Y));
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ internal struct FloatPoint
     /// </summary>
     public GridPoint Truncate()
     {
-        return new GridPoint((int)Math.Truncate((double)this.X), (int)Math.Truncate((double)this.Y));
+        return new GridPoint((int)Math.Truncate(X), (int)Math.Truncate(Y));
     }
 
     public static Direction2 operator -(FloatPoint a, FloatPoint b)
@@ -113,7 +113,7 @@ internal struct FloatPoint
 
     public static implicit operator FloatPoint(Point p)
     {
-        return new FloatPoint((float)p.X, (float)p.Y);
+        return new FloatPoint(p.X, p.Y);
     }
 
     /// <summary>
@@ -121,7 +121,7 @@ internal struct FloatPoint
     /// </summary>
     public static implicit operator Point(FloatPoint p)
     {
-        return new Point((int)Math.Round((double)p.X), (int)Math.Round((double)p.Y));
+        return new Point((int)Math.Round(p.X), (int)Math.Round(p.Y));
     }
 
     public override string ToString()

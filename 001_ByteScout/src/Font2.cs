@@ -38,7 +38,7 @@ internal class Font2
 	}
 
 	public Font2(string name, float size)
-		: this(name, size, FontStyle.Regular, SystemColors.WindowText, FontCharSet.Normal, FontUnderlineStyle.None, (byte)0)
+		: this(name, size, FontStyle.Regular, SystemColors.WindowText, FontCharSet.Normal, FontUnderlineStyle.None, 0)
 	{
 	}
 
@@ -56,7 +56,7 @@ internal class Font2
 	}
 
 	public Font2(string name, float size, Color color, bool bold, bool italic, FontUnderlineStyle underlineStyle, bool strikeout)
-		: this(name, size, ToStyle(bold, italic, strikeout), color, FontCharSet.Normal, underlineStyle, (byte)0)
+		: this(name, size, ToStyle(bold, italic, strikeout), color, FontCharSet.Normal, underlineStyle, 0)
 	{
 	}
 

@@ -97,7 +97,7 @@ internal class FontRenderSettings
         if (fontName != null && FontGlyphOverrides.GlyphIndexTable.TryGetValue(fontName, out dictionary))
         {
             uint overrideIndex;
-            if (dictionary.TryGetValue((int)ch, out overrideIndex))
+            if (dictionary.TryGetValue(ch, out overrideIndex))
             {
                 num = overrideIndex;
             }
@@ -122,7 +122,7 @@ internal class FontRenderSettings
         uint num4 = 1u;
         int glyphCount = face.GlyphCount;
         // The walk is bounded by GlyphCount so a charmap that never ends cannot loop forever.
-        while ((long)num4 <= glyphCount)
+        while (num4 <= glyphCount)
         {
             firstChar = face.GetNextChar(firstChar, out num3);
             num4 += 1u;
@@ -194,12 +194,12 @@ internal class FontRenderSettings
                             Bitmap bitmap3 = new Bitmap(bitmap2.Width, bitmap2.Height);
                             // The stroked bitmap is larger, so the fill is centered inside it; a
                             // 20-pixel stroke around a 16-pixel fill gives an offset of 2.
-                            float num2 = (float)(bitmap2.Width - bitmap.Width) / 2f;
-                            float num3 = (float)(bitmap2.Height - bitmap.Height) / 2f;
+                            float num2 = (bitmap2.Width - bitmap.Width) / 2f;
+                            float num3 = (bitmap2.Height - bitmap.Height) / 2f;
                             Graphics graphics = Graphics.FromImage(bitmap3);
                             try
                             {
-                                graphics.DrawImage(bitmap, num2, num3, (float)bitmap.Width, (float)bitmap.Height);
+                                graphics.DrawImage(bitmap, num2, num3, bitmap.Width, bitmap.Height);
                                 // The stroke is drawn after the fill so it overlaps the fill's
                                 // edges.
                                 graphics.DrawImage(bitmap2, 0, 0, bitmap2.Width, bitmap2.Height);
@@ -208,7 +208,7 @@ internal class FontRenderSettings
                             {
                                 if (graphics != null)
                                 {
-                                    ((IDisposable)graphics).Dispose();
+                                    graphics.Dispose();
                                 }
                             }
 
@@ -238,11 +238,11 @@ internal class FontRenderSettings
                     bitmap = glyph.ToBitmapGlyph().Bitmap.ToGdipBitmap(color);
                     // Only narrowing happens; a zero width or one no smaller than the bitmap keeps
                     // the first rendering.
-                    if (width != 0.0 && width < (double)bitmap.Width)
+                    if (width != 0.0 && width < bitmap.Width)
                     {
                         // The X scale is the target width over the rendered width, e.g. 30 over 40
                         // gives 0.75, or 49152 in 16.16.
-                        double num4 = width / (double)bitmap.Width;
+                        double num4 = width / bitmap.Width;
                         FTMatrix ftmatrix = new FTMatrix((int)(num4 * 65536.0), 0, 0, 65536);
                         FTVector ftvector = new FTVector(new Fixed16Dot16(0), new Fixed16Dot16(0));
                         glyph = glyphSlot.GetGlyph();

@@ -26,7 +26,7 @@ internal class FontSubsetter
 		}
 		else
 		{
-			result = this.Scale(((HorizontalMetricsTable)this.tables[ResourceStrings.Decode(";", 60492)].Handler).GetAdvanceWidth((int)num));
+			result = this.Scale(((HorizontalMetricsTable)this.tables[ResourceStrings.Decode(";", 60492)].Handler).GetAdvanceWidth(num));
 		}
 		return result;
 	}
@@ -69,7 +69,7 @@ internal class FontSubsetter
 		Stream stream = output;
 		int version = 65536;
 		this.WriteOffsetTable(stream, (uint)version);
-		long offset = (long)(12 + 16 * num);
+		long offset = 12 + 16 * num;
 		byte[][] array = new byte[num][];
 		int num2 = 0;
 		for (int num3 = 0; num3 < tags.Length; num3++)
@@ -87,11 +87,11 @@ internal class FontSubsetter
 					array2 = entry.Handler.ToBytes(glyphs);
 				}
 				array[num2] = array2;
-				entry.Length = (long)array2.Length;
+				entry.Length = array2.Length;
 				entry.Checksum = this.ComputeChecksum(array2);
 				entry.Offset = offset;
 				entry.WriteTo(output);
-				offset += (long)array2.Length;
+				offset += array2.Length;
 				num2++;
 			}
 		}
@@ -178,7 +178,7 @@ internal class FontSubsetter
 				entry.Handler = new BoundingTable();
 			}
 			long tableOffset = entry.Offset - baseOffset;
-			if (tableOffset < 0L || entry.Length < 0L || tableOffset + entry.Length > (long)this.dataLength)
+			if (tableOffset < 0L || entry.Length < 0L || tableOffset + entry.Length > dataLength)
 			{
 				throw new FontFormatException();
 			}
@@ -212,9 +212,9 @@ internal class FontSubsetter
 		uint power = this.HighestPowerOfTwo(count);
 		uint searchRange = power * 16u;
 		output.Write(ByteConverter.ToUInt16Bytes((ushort)searchRange), 0, 2);
-		int entrySelector = (int)Math.Log((double)power, 2.0);
+		int entrySelector = (int)Math.Log(power, 2.0);
 		output.Write(ByteConverter.ToUInt16Bytes((ushort)entrySelector), 0, 2);
-		int rangeShift = (int)(count * 16 - (long)searchRange);
+		int rangeShift = (int)(count * 16 - searchRange);
 		output.Write(ByteConverter.ToUInt16Bytes((ushort)rangeShift), 0, 2);
 	}
 
@@ -222,7 +222,7 @@ internal class FontSubsetter
 	{
 		get
 		{
-			return (int)((short)((BoundingTable)this.tables[ResourceStrings.Decode(").", 60843)].Handler).MaxBounds.X);
+			return (short)((BoundingTable)this.tables[ResourceStrings.Decode(").", 60843)].Handler).MaxBounds.X;
 		}
 	}
 
@@ -301,15 +301,15 @@ internal class FontSubsetter
 			scanner.ReadUInt16();
 			scanner.ReadUInt32();
 			uint num3 = (uint)scanner.ReadUInt32();
-			if ((long)num3 + 12L > (long)this.dataLength)
+			if (num3 + 12L > dataLength)
 			{
 				throw new FontFormatException();
 			}
-			num5 = (long)num3;
+			num5 = num3;
 			scanner.Cursor = (int)num3 + 4;
 		}
 		ushort num2 = (ushort)scanner.ReadUInt16();
-		if (num5 + 12L + 16L * (long)num2 > (long)this.dataLength)
+		if (num5 + 12L + 16L * num2 > dataLength)
 		{
 			throw new FontFormatException();
 		}
@@ -317,7 +317,7 @@ internal class FontSubsetter
 		scanner.ReadUInt16();
 		scanner.ReadUInt16();
 		List<FontTableEntry> list = new List<FontTableEntry>();
-		for (int num4 = 0; num4 < (int)num2; num4++)
+		for (int num4 = 0; num4 < num2; num4++)
 		{
 			FontTableEntry entry = new FontTableEntry();
 			entry.ReadFrom(scanner);
@@ -329,7 +329,7 @@ internal class FontSubsetter
 	private uint HighestPowerOfTwo(int count)
 	{
 		uint num = 2u;
-		while ((ulong)(num * 2u) <= (ulong)((long)count))
+		while (num * 2u <= (ulong)((long)count))
 		{
 			num *= 2u;
 		}

@@ -40,7 +40,7 @@ internal abstract class FormField : FieldGeometry
     {
         if (base.StartCap != null)
         {
-            var background = new SolidFillShape((ColorModel) base.StartCap);
+            var background = new SolidFillShape(StartCap);
             page.FillRectBounds(background, new System.Drawing.RectangleF(0, 0, base.Width11, base.Height10));
         }
     }
@@ -50,7 +50,7 @@ internal abstract class FormField : FieldGeometry
         if (base.EndCap == null)
             return;
 
-        ShapeBase2 pen = new PathShape2((ColorModel) base.EndCap);
+        ShapeBase2 pen = new PathShape2(EndCap);
         pen.LineWidth = Outline.Thickness;
 
         if (Outline.Units == Placement.Underline)
@@ -97,8 +97,8 @@ internal abstract class FormField : FieldGeometry
 
     internal static void CopyAppearanceState(FormField source, FormField target)
     {
-        ((FieldGeometry) target).FillBrush = ((FieldGeometry) source).FillBrush;
-        ((FieldGeometry) target).LineBrush = ((FieldGeometry) source).LineBrush;
+        target.FillBrush = source.FillBrush;
+        target.LineBrush = source.LineBrush;
         target.TextBrush = source.TextBrush;
         target.ShadowBrush = source.ShadowBrush;
         target.HighlightBrush = source.HighlightBrush;
@@ -111,7 +111,7 @@ internal abstract class FormField : FieldGeometry
         target.RollOverAppearance = source.RollOverAppearance;
         target.DownAppearance = source.DownAppearance;
         target.AlternateAppearance = source.AlternateAppearance;
-        ((FieldGeometry) target).BackgroundBrush = ((FieldGeometry) source).BackgroundBrush;
+        target.BackgroundBrush = source.BackgroundBrush;
     }
 
     private bool IsFlagSet(byte bit)
@@ -123,16 +123,16 @@ internal abstract class FormField : FieldGeometry
     private void SetFlag(byte bit, bool enabled)
     {
         if (enabled)
-            Flags3 |= (uint) (1u << bit - 1);
+            Flags3 |= 1u << bit - 1;
         else
-            Flags3 &= (uint.MaxValue ^ (uint) (1u << bit - 1));
+            Flags3 &= (uint.MaxValue ^ 1u << bit - 1);
     }
 
     private void LoadAppearance(string key)
     {
-        if (((LayoutElement) this).Properties[ResourceStrings.DecodeString("<5=5@A=:", 62811)] is PdfDictionary2 appearances)
+        if (this.Properties[ResourceStrings.DecodeString("<5=5@A=:", 62811)] is PdfDictionary2 appearances)
             if (appearances[key] is PdfDictionary2 appearance)
-                StoreAppearance(new EncodedTextNode(appearance, ((LayoutElement) this).Owner), key);
+                StoreAppearance(new EncodedTextNode(appearance, this.Owner), key);
     }
 
     private void ApplyAppearance(EncodedTextNode appearance, string key)
@@ -140,23 +140,23 @@ internal abstract class FormField : FieldGeometry
         EncodedTextNode bound = appearance;
         if (bound != null)
         {
-            bound = (EncodedTextNode) appearance.Bind(((LayoutElement) this).Owner);
+            bound = (EncodedTextNode) appearance.Bind(this.Owner);
             StoreAppearance(bound, key);
 
-            if (!(((LayoutElement) this).Properties[ResourceStrings.DecodeString(":=>3:", 57892)] is PdfDictionary2))
-                ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString(":=>3:", 57892), new PdfDictionary2());
+            if (!(this.Properties[ResourceStrings.DecodeString(":=>3:", 57892)] is PdfDictionary2))
+                this.Properties.Set(ResourceStrings.DecodeString(":=>3:", 57892), new PdfDictionary2());
 
-            (((LayoutElement) this).Properties[ResourceStrings.DecodeString(":=>3:", 57892)] as PdfDictionary2).Set(key, bound.GetConfig());
+            (this.Properties[ResourceStrings.DecodeString(":=>3:", 57892)] as PdfDictionary2).Set(key, bound.GetConfig());
         }
         else
         {
             StoreAppearance(null, key);
 
-            if (((LayoutElement) this).Properties[ResourceStrings.DecodeString(":=>3:", 57892)] is PdfDictionary2 appearances)
+            if (this.Properties[ResourceStrings.DecodeString(":=>3:", 57892)] is PdfDictionary2 appearances)
             {
                 appearances.Remove(key);
                 if (appearances.Count == 0)
-                    ((LayoutElement) this).Properties.Remove(ResourceStrings.DecodeString(":=>3:", 57892));
+                    this.Properties.Remove(ResourceStrings.DecodeString(":=>3:", 57892));
             }
         }
     }
@@ -174,14 +174,14 @@ internal abstract class FormField : FieldGeometry
 
     public string Text
     { get { return text; }
-        internal set { text = (string) value; } }
+        internal set { text = value; } }
 
     public string Title
-    { get { return (((((LayoutElement) this).Properties[ResourceStrings.DecodeString("@<>B", 63640)] as PdfString)?.GetText()) ?? ""); }
+    { get { return (((this.Properties[ResourceStrings.DecodeString("@<>B", 63640)] as PdfString)?.GetText()) ?? ""); }
         internal set
         {
             if (value == null) return;
-            ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("@<>B", 61480), new PdfString((string) (value)));
+            this.Properties.Set(ResourceStrings.DecodeString("@<>B", 61480), new PdfString(value));
         }
     }
 
@@ -190,7 +190,7 @@ internal abstract class FormField : FieldGeometry
         get
         {
             var builder = new StringBuilder();
-            if (((LayoutElement) this).Properties[ResourceStrings.DecodeString("30?6", 58998)] is PdfString partialName)
+            if (this.Properties[ResourceStrings.DecodeString("30?6", 58998)] is PdfString partialName)
                 builder.Append(partialName.GetText());
             else if (this is RadioButton)
             {
@@ -198,7 +198,7 @@ internal abstract class FormField : FieldGeometry
                     builder.Append((( RadioButton) this).GroupName);
             }
 
-            if (((LayoutElement) this).Properties[ResourceStrings.DecodeString(":43@68<", 60023)] is PdfDictionary2 parent)
+            if (this.Properties[ResourceStrings.DecodeString(":43@68<", 60023)] is PdfDictionary2 parent)
             {
                 do
                 {
@@ -212,30 +212,30 @@ internal abstract class FormField : FieldGeometry
         internal set
         {
             if (value == null) return;
-            var parts = ((string) (value)).Split(new[] { '.' });
-            if (((string) (value)).Length > 0 && parts[parts.Length - 1] != "")
+            var parts = value.Split(new[] { '.' });
+            if (value.Length > 0 && parts[parts.Length - 1] != "")
             {
                 string suffix = "";
                 string prefix;
-                if (((LayoutElement) this).Properties[ResourceStrings.DecodeString("4;=>2<:,A2;", 63522)] != null && ((LayoutElement) this).Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)] != null)
+                if (this.Properties[ResourceStrings.DecodeString("4;=>2<:,A2;", 63522)] != null && this.Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)] != null)
                 {
-                    prefix = ((LayoutElement) this).Properties[ResourceStrings.DecodeString("4;=>2<:,A2;", 63522)].ToString();
-                    suffix = ((LayoutElement) this).Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)].ToString().Replace((prefix), "");
+                    prefix = this.Properties[ResourceStrings.DecodeString("4;=>2<:,A2;", 63522)].ToString();
+                    suffix = this.Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)].ToString().Replace((prefix), "");
                 }
 
-                ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522), new PdfString((string) parts[parts.Length - 1]));
-                if (((LayoutElement) this).Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)] != null)
-                    ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("7<:@4D4@", 60720), new PdfString(((string) parts[parts.Length - 1]) + suffix));
+                this.Properties.Set(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522), new PdfString(parts[parts.Length - 1]));
+                if (this.Properties[ResourceStrings.DecodeString("7<:@4D4@", 60720)] != null)
+                    this.Properties.Set(ResourceStrings.DecodeString("7<:@4D4@", 60720), new PdfString(parts[parts.Length - 1] + suffix));
             }
             else
-                ((LayoutElement) this).Properties.Remove(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522));
+                this.Properties.Remove(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522));
 
-            var parent = ((LayoutElement) this).Properties[ResourceStrings.DecodeString("92<8=B", 59091)] as PdfDictionary2;
+            var parent = this.Properties[ResourceStrings.DecodeString("92<8=B", 59091)] as PdfDictionary2;
             if (parent != null)
                 for (var index = parts.Length - 2; index >= 0; index--)
                     if (parent != null)
                     {
-                        parent.Set(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522), new PdfString((string) parts[index]));
+                        parent.Set(ResourceStrings.DecodeString("4;=>2<:,A2;", 63522), new PdfString(parts[index]));
 
                         parent = parent[ResourceStrings.DecodeString("92<8=B", 59091)] as PdfDictionary2;
                     }
@@ -245,7 +245,7 @@ internal abstract class FormField : FieldGeometry
     }
 
     internal string Label
-    { get { return (((((LayoutElement) this).Properties[ResourceStrings.DecodeString("952:", 61281)] as PdfString)?.GetText()) ?? ""); } set { ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("C6588?6,C<:A0Q2434;", 62491), new PdfString((string) ((value) ?? ""))); } }
+    { get { return (((this.Properties[ResourceStrings.DecodeString("952:", 61281)] as PdfString)?.GetText()) ?? ""); } set { this.Properties.Set(ResourceStrings.DecodeString("C6588?6,C<:A0Q2434;", 62491), new PdfString((value) ?? "")); } }
 
     public override bool FlagSeven
     { get { return IsFlagSet(1); }
@@ -261,32 +261,32 @@ internal abstract class FormField : FieldGeometry
 
     public EncodedTextNode NormalAppearance
     { get { if (normalAppearance == null) LoadAppearance(ResourceStrings.DecodeString("1*", 59222)); return normalAppearance; }
-        set { ApplyAppearance((EncodedTextNode) value, ResourceStrings.DecodeString("%$", 60549)); } }
+        set { ApplyAppearance(value, ResourceStrings.DecodeString("%$", 60549)); } }
 
     public EncodedTextNode RollOverAppearance
     { get { if (rollOverAppearance == null) LoadAppearance(ResourceStrings.DecodeString("#\"", 62352)); return rollOverAppearance; }
-        set { ApplyAppearance((EncodedTextNode) value, ResourceStrings.DecodeString(")\"", 61570)); } }
+        set { ApplyAppearance(value, ResourceStrings.DecodeString(")\"", 61570)); } }
 
     public EncodedTextNode DownAppearance
     { get { if (downAppearance == null) LoadAppearance(ResourceStrings.DecodeString("\"\"", 62852)); return downAppearance; }
-        set { ApplyAppearance((EncodedTextNode) value, ResourceStrings.DecodeString("'&", 63592)); } }
+        set { ApplyAppearance(value, ResourceStrings.DecodeString("'&", 63592)); } }
 
     public EncodedTextNode AlternateAppearance
     { get { if (alternateAppearance == null) LoadAppearance(ResourceStrings.DecodeString("*'", 59082)); return alternateAppearance; }
-        set { ApplyAppearance((EncodedTextNode) value, ResourceStrings.DecodeString("!&", 60449)); } }
+        set { ApplyAppearance(value, ResourceStrings.DecodeString("!&", 60449)); } }
 
     internal string Description
-    { get { return (((((LayoutElement) this).Properties[ResourceStrings.DecodeString("5;;>A", 61912)] as PdfString)?.GetText()) ?? ""); }
+    { get { return (((this.Properties[ResourceStrings.DecodeString("5;;>A", 61912)] as PdfString)?.GetText()) ?? ""); }
         set
         {
             if (value == null) return;
-            ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("?31<1[7D=2", 61866), new PdfString((string) (value)));
+            this.Properties.Set(ResourceStrings.DecodeString("?31<1[7D=2", 61866), new PdfString(value));
         }
     }
 
     internal uint Flags3
-    { get { return (uint) ((((LayoutElement) this).Properties[ResourceStrings.DecodeString("80;9", 57634)] as PdfNumber)?.GetValue() ?? 0); }
-        set { ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("5:4:B", 58439), new PdfNumber((uint) value)); } }
+    { get { return (uint) ((this.Properties[ResourceStrings.DecodeString("80;9", 57634)] as PdfNumber)?.GetValue() ?? 0); }
+        set { this.Properties.Set(ResourceStrings.DecodeString("5:4:B", 58439), new PdfNumber(value)); } }
 
     private EncodedTextNode normalAppearance;
     private EncodedTextNode rollOverAppearance;

@@ -417,7 +417,7 @@ internal partial class FormulaParser
 					object condition = null;
 					byte flags = attribute.Flags;
 
-					if (flags == (byte)2)
+					if (flags == 2)
 					{
 						condition = stack.Pop();
 						condition = condition is BaseRecord ? ((BaseRecord)condition).GetValue() : condition;
@@ -433,11 +433,11 @@ internal partial class FormulaParser
 							}
 						}
 					}
-					else if (flags == (byte)8)
+					else if (flags == 8)
 					{
 						position += (ushort)(attribute.UInt16At(2) + 1);
 					}
-					else if (flags == (byte)16)
+					else if (flags == 16)
 					{
 						stack.Push(BuiltInFunctions.InvokeBuiltinFunction(4, stack, cell));
 					}
@@ -998,7 +998,7 @@ internal partial class FormulaParser
 			// refresh sheet content
 			for (int index = firstSheet; index <= lastSheet; index++)
 			{
-				newBook.RegisterBinding(new HeaderRecord3((short)1, (ushort)index));
+				newBook.RegisterBinding(new HeaderRecord3(1, (ushort)index));
 				newBook.UpdateLastBinding(new ParameterRecord((byte)topLeft.Column, (byte)topLeft.Column, (ushort)topLeft.Row, external.Worksheets.Sheets[index]));
 			}
 			workbook.FunctionNames.Add(newBook);

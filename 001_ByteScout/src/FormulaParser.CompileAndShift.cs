@@ -297,12 +297,12 @@ internal partial class FormulaParser
 										workbook.ExternalSheets = new LookupTableRecord();
 									}
 									workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
-									workbook.AddInSheetIndex = (int)(workbook.ExternalSheets.EntryCount - 1);
+									workbook.AddInSheetIndex = workbook.ExternalSheets.EntryCount - 1;
 									tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, 1));
 								}
 								else
 								{
-									Descriptor descriptor = workbook.FunctionNames[(int)workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
+									Descriptor descriptor = workbook.FunctionNames[workbook.ExternalSheets.GetFirstValue((ushort)workbook.AddInSheetIndex)];
 									int position = -1;
 									for (int j = 0; j < descriptor.Entries.Count; j++)
 									{
@@ -330,7 +330,7 @@ internal partial class FormulaParser
 								}
 								tokens.Add(new ShortRecord((ushort)(nameIndex + 1)));
 							}
-							operators.Push(new RelativeReferenceToken((ushort)255));
+							operators.Push(new RelativeReferenceToken(255));
 							argCounts.Push(1);
 							inFunction = true;
 						}
@@ -391,7 +391,7 @@ internal partial class FormulaParser
 				if (operators.Peek() is FunctionIndexToken)
 				{
 					FunctionIndexToken function = operators.Pop() as FunctionIndexToken;
-					if (BuiltInFunctions.Entries[(int)function.Index].FirstCode == argCounts.Pop())
+					if (BuiltInFunctions.Entries[function.Index].FirstCode == argCounts.Pop())
 					{
 						tokens.Add(function);
 						inFunction = false;
@@ -553,13 +553,13 @@ internal partial class FormulaParser
 				switch (token.RecordKind)
 				{
 				case Key.RefN:
-					result[(int)position] = 36;
+					result[position] = 36;
 					break;
 				case Key.RefNV:
-					result[(int)position] = 68;
+					result[position] = 68;
 					break;
 				case Key.RefNA:
-					result[(int)position] = 100;
+					result[position] = 100;
 					break;
 				}
 				break;
@@ -604,13 +604,13 @@ internal partial class FormulaParser
 				switch (token.RecordKind)
 				{
 				case Key.AreaN:
-					result[(int)position] = 37;
+					result[position] = 37;
 					break;
 				case Key.AreaNV:
-					result[(int)position] = 69;
+					result[position] = 69;
 					break;
 				case Key.AreaNA:
-					result[(int)position] = 101;
+					result[position] = 101;
 					break;
 				}
 				break;

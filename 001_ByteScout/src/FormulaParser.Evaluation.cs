@@ -192,7 +192,7 @@ internal partial class FormulaParser
 					if (token.RecordKind == Key.Name || token.RecordKind == Key.NameV || token.RecordKind == Key.NameA)
 					{
 						ShortRecord nameToken = (ShortRecord)token;
-						BiffNameRecord nameRecord = cell.Worksheet.Workbook.Formulas[(int)nameToken.ZeroBasedIndex];
+						BiffNameRecord nameRecord = cell.Worksheet.Workbook.Formulas[nameToken.ZeroBasedIndex];
 						if (nameRecord.Name.IndexOf("'") == 0)
 						{
 							stack.Push(nameRecord.Name.Substring(6));
@@ -409,7 +409,7 @@ internal partial class FormulaParser
 												{
 													if (area.ColumnFirst <= column && area.ColumnLast >= column)
 													{
-														sheets[sheets.Count - 1].GetCell((int)records[recordIndex].TotalLength2, column).Value = records[recordIndex].ReadValue(column);
+														sheets[sheets.Count - 1].GetCell(records[recordIndex].TotalLength2, column).Value = records[recordIndex].ReadValue(column);
 													}
 												}
 											}

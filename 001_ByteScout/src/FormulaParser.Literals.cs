@@ -74,9 +74,9 @@ internal partial class FormulaParser
 				}
 				for (ushort entry = 0; entry < workbook.ExternalSheets.EntryCount; entry += 1)
 				{
-					if ((int)workbook.ExternalSheets.GetFirstValue(entry) == bookNumber - 1 && workbook.ExternalSheets.GetSecondValue(entry) == firstSheet && workbook.ExternalSheets.GetThirdValue(entry) == lastSheet)
+					if (workbook.ExternalSheets.GetFirstValue(entry) == bookNumber - 1 && workbook.ExternalSheets.GetSecondValue(entry) == firstSheet && workbook.ExternalSheets.GetThirdValue(entry) == lastSheet)
 					{
-						existingEntry = (int)entry;
+						existingEntry = entry;
 						break;
 					}
 				}
@@ -453,9 +453,9 @@ internal partial class FormulaParser
 		ByteBuffer2 buffer = new ByteBuffer2();
 		ushort rows = (ushort)values.GetLength(0);
 		byte columns = (byte)values.GetLength(1);
-		for (int i = 0; i < (int)rows; i++)
+		for (int i = 0; i < rows; i++)
 		{
-			for (int j = 0; j < (int)columns; j++)
+			for (int j = 0; j < columns; j++)
 			{
 				object item = values[i, j];
 				if (item is string)

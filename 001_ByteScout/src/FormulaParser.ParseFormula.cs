@@ -320,7 +320,7 @@ internal partial class FormulaParser
                                         }
                                         workbook.ExternalSheets.InsertEntry(((ushort)((workbook.FunctionNames.Count - 1))), 65534, 65534);
                                         workbook.AddInSheetIndex = (workbook.ExternalSheets.EntryCount - 1);
-                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), ((ushort)(1))));
+                                        tokens.Add(new RangeRecord3(((ushort)(workbook.AddInSheetIndex)), 1));
                                     }
                                     else
                                     {
@@ -353,7 +353,7 @@ internal partial class FormulaParser
                                     }
                                     tokens.Add(new ShortRecord(((ushort)((formulaIndex + 1)))));
                                 }
-                                stack.Push(new RelativeReferenceToken(((ushort)(255))));
+                                stack.Push(new RelativeReferenceToken(255));
                                 argCounts.Push(1);
                                 countPending = true;
                             }
@@ -409,7 +409,7 @@ internal partial class FormulaParser
                                 if ((stack.Peek() is FunctionIndexToken))
                                 {
                                     FunctionIndexToken function = (stack.Pop() as FunctionIndexToken);
-                                    if ((BuiltInFunctions.Entries[(int)(function.Index)].FirstCode == argCounts.Pop()))
+                                    if ((BuiltInFunctions.Entries[function.Index].FirstCode == argCounts.Pop()))
                                     {
                                         tokens.Add(function);
                                         countPending = false;

@@ -236,7 +236,7 @@ internal partial class FormulaParser
 
                                         if (formula[pos - 1] == listSeparator)
                                         {
-                                            tokens.Add(new IntegerToken((short)0));
+                                            tokens.Add(new IntegerToken(0));
                                         }
 
                                         pendingUnion = false;
@@ -424,7 +424,7 @@ internal partial class FormulaParser
 
                                         workbook.ExternalSheets.InsertEntry((ushort)(workbook.FunctionNames.Count - 1), 65534, 65534);
                                         workbook.AddInSheetIndex = workbook.ExternalSheets.EntryCount - 1;
-                                        tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, (ushort)1));
+                                        tokens.Add(new RangeRecord3((ushort)workbook.AddInSheetIndex, 1));
                                     }
                                     else
                                     {
@@ -462,7 +462,7 @@ internal partial class FormulaParser
                                     tokens.Add(new ShortRecord((ushort)(formulaIndex + 1)));
                                 }
 
-                                operatorStack.Push(new RelativeReferenceToken((ushort)255));
+                                operatorStack.Push(new RelativeReferenceToken(255));
                                 argumentCounts.Push(1);
                                 argumentPending = true;
                             }
@@ -507,7 +507,7 @@ internal partial class FormulaParser
                             {
                                 if (formula[pos - 1] == listSeparator)
                                 {
-                                    tokens.Add(new IntegerToken((short)0));
+                                    tokens.Add(new IntegerToken(0));
                                 }
 
                                 while (operatorStack.Peek().RecordKind != (Key)240)
@@ -523,7 +523,7 @@ internal partial class FormulaParser
                                     {
                                         functionToken = operatorStack.Pop() as FunctionIndexToken;
 
-                                        if (BuiltInFunctions.Entries[(int)functionToken.Index].FirstCode == argumentCounts.Pop())
+                                        if (BuiltInFunctions.Entries[functionToken.Index].FirstCode == argumentCounts.Pop())
                                         {
                                             tokens.Add(functionToken);
                                             argumentPending = false;

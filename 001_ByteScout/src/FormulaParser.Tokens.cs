@@ -8,7 +8,7 @@ internal partial class FormulaParser
   internal static Token3 ParseAreaToken(string reference, string range, Workbook workbook)
   {
     if (reference.IndexOf('[') <= -1)
-      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", (object) reference));
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", reference));
     string sheetName = reference.Substring(reference.IndexOf(']') + 1);
     if (sheetName.IndexOf('\'') > -1)
       sheetName = sheetName.Remove(sheetName.IndexOf('\''), 1);
@@ -33,7 +33,7 @@ internal partial class FormulaParser
       }
     }
     if (bookIndex <= -1)
-      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", (object) reference));
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", reference));
     ushort firstSheet = ushort.MaxValue;
     ushort lastSheet = ushort.MaxValue;
     int entryIndex = -1;
@@ -41,7 +41,7 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
         if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
@@ -51,7 +51,7 @@ internal partial class FormulaParser
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
         if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
@@ -63,20 +63,20 @@ internal partial class FormulaParser
     }
     if (workbook.ExternalSheets == null)
       workbook.ExternalSheets = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
+    for (ushort index = 0; index < workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
+      if (workbook.ExternalSheets.GetFirstValue(index) == bookIndex && workbook.ExternalSheets.GetSecondValue(index) == firstSheet && workbook.ExternalSheets.GetThirdValue(index) == lastSheet)
       {
-        entryIndex = (int) index;
+        entryIndex = index;
         break;
       }
     }
     if (entryIndex <= -1)
     {
       workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new AreaReferenceToken((ushort) (workbook.ExternalSheets.EntryCount - 1), CellRange3.ParseRange(range));
+      return new AreaReferenceToken((ushort)(workbook.ExternalSheets.EntryCount - 1), CellRange3.ParseRange(range));
     }
-    return (Token3) new AreaReferenceToken((ushort) entryIndex, CellRange3.ParseRange(range));
+    return new AreaReferenceToken((ushort)entryIndex, CellRange3.ParseRange(range));
   }
 
   internal static Token3 ParseExternalNameToken(string bookName, string name, Workbook workbook)
@@ -85,29 +85,29 @@ internal partial class FormulaParser
     while (index > -1 && bookName != workbook.FunctionNames[index].RawText)
       --index;
     if (index <= -1)
-      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", (object) bookName));
-    workbook.FunctionNames[index].AddEntry(new TextRecord(name, new byte[2]{ (byte) 28, (byte) 23 }, (ushort) 0));
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#$$ 9", bookName));
+    workbook.FunctionNames[index].AddEntry(new TextRecord(name, new byte[2]{ 28, 23 }, 0));
     if (workbook.ExternalSheets == null)
       workbook.ExternalSheets = new LookupTableRecord();
     int entryIndex = -1;
-    for (ushort entry = 0; (int) entry < (int) workbook.ExternalSheets.EntryCount; ++entry)
+    for (ushort entry = 0; entry < workbook.ExternalSheets.EntryCount; ++entry)
     {
-      if ((int) workbook.ExternalSheets.GetFirstValue(entry) == index && (int) workbook.ExternalSheets.GetSecondValue(entry) == 65534 && (int) workbook.ExternalSheets.GetThirdValue(entry) == 65534)
+      if (workbook.ExternalSheets.GetFirstValue(entry) == index && workbook.ExternalSheets.GetSecondValue(entry) == 65534 && workbook.ExternalSheets.GetThirdValue(entry) == 65534)
       {
-        entryIndex = (int) entry;
+        entryIndex = entry;
         break;
       }
     }
     if (entryIndex > -1)
-      return (Token3) new LabelRecord2((ushort) entryIndex);
-    workbook.ExternalSheets.InsertEntry((ushort) index, (ushort) 65534, (ushort) 65534);
-    return (Token3) new LabelRecord2((ushort) (workbook.ExternalSheets.EntryCount - 1));
+      return new LabelRecord2((ushort)entryIndex);
+    workbook.ExternalSheets.InsertEntry((ushort) index, 65534, 65534);
+    return new LabelRecord2((ushort)(workbook.ExternalSheets.EntryCount - 1));
   }
 
   internal static Token3 ParseCellToken(string reference, string cell, Workbook workbook)
   {
     if (reference.IndexOf('[') <= -1)
-      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", (object) reference));
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$R$P", reference));
     string sheetName = reference.Substring(reference.IndexOf(']') + 1);
     if (sheetName.IndexOf('\'') > -1)
       sheetName = sheetName.Remove(sheetName.IndexOf('\''), 1);
@@ -132,7 +132,7 @@ internal partial class FormulaParser
       }
     }
     if (bookIndex <= -1)
-      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", (object) reference));
+      throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format("P4H$N3B6M2Q0$T#K3L4I3U6$V#H2$J3H3$Q6G#$Q6G#$X#6R$Q3Q3$0T#I6$C#8$$", reference));
     ushort firstSheet = ushort.MaxValue;
     ushort lastSheet = ushort.MaxValue;
     int entryIndex = -1;
@@ -140,7 +140,7 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
       {
         if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
           firstSheet = index;
@@ -150,7 +150,7 @@ internal partial class FormulaParser
     }
     else
     {
-      for (ushort index = 0; (int) index < (int) workbook.FunctionNames[bookIndex].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
         if (sheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
         {
@@ -162,20 +162,20 @@ internal partial class FormulaParser
     }
     if (workbook.ExternalSheets == null)
       workbook.ExternalSheets = new LookupTableRecord();
-    for (ushort index = 0; (int) index < (int) workbook.ExternalSheets.EntryCount; ++index)
+    for (ushort index = 0; index < workbook.ExternalSheets.EntryCount; ++index)
     {
-      if ((int) workbook.ExternalSheets.GetFirstValue(index) == bookIndex && (int) workbook.ExternalSheets.GetSecondValue(index) == (int) firstSheet && (int) workbook.ExternalSheets.GetThirdValue(index) == (int) lastSheet)
+      if (workbook.ExternalSheets.GetFirstValue(index) == bookIndex && workbook.ExternalSheets.GetSecondValue(index) == firstSheet && workbook.ExternalSheets.GetThirdValue(index) == lastSheet)
       {
-        entryIndex = (int) index;
+        entryIndex = index;
         break;
       }
     }
     if (entryIndex <= -1)
     {
       workbook.ExternalSheets.InsertEntry((ushort) bookIndex, firstSheet, lastSheet);
-      return (Token3) new MultiRangeEntry((ushort) (workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(cell));
+      return new MultiRangeEntry((ushort)(workbook.ExternalSheets.EntryCount - 1), CellAddress.ParseA1(cell));
     }
-    return (Token3) new MultiRangeEntry((ushort) entryIndex, CellAddress.ParseA1(cell));
+    return new MultiRangeEntry((ushort)entryIndex, CellAddress.ParseA1(cell));
   }
 
   internal static byte[] ParseReferenceToBytes(string reference, Workbook workbook)
@@ -200,8 +200,8 @@ internal partial class FormulaParser
   {
     StringBuilder stringBuilder = new StringBuilder();
     ushort offset = 2;
-    ushort end = (ushort) ((int) BitConverter.ToUInt16(data, 0) + (int) offset);
-    while ((int) offset < (int) end)
+    ushort end = (ushort) (BitConverter.ToUInt16(data, 0) + offset);
+    while (offset < end)
     {
       Token3 token = Token3.ParseToken(data, offset);
       int extension = (int) token.ExtensionInfo;
@@ -219,14 +219,14 @@ internal partial class FormulaParser
           case 69:
           case 101:
             AreaToken areaToken = (AreaToken) token;
-            stringBuilder.Append((object) areaToken);
+            stringBuilder.Append(areaToken);
             break;
           case 58:
           case 90:
           case 122:
             MultiRangeEntry multiRangeEntry = (MultiRangeEntry) token;
             stringBuilder.Append("'");
-            stringBuilder.Append(sheetNames[(int) multiRangeEntry.Identifier]);
+            stringBuilder.Append(sheetNames[multiRangeEntry.Identifier]);
             stringBuilder.Append("'");
             stringBuilder.Append(multiRangeEntry.ToString());
             break;
@@ -235,7 +235,7 @@ internal partial class FormulaParser
           case 123:
             AreaReferenceToken areaReferenceToken = (AreaReferenceToken) token;
             stringBuilder.Append("'");
-            stringBuilder.Append(sheetNames[(int) areaReferenceToken.ExternalSheetIndex]);
+            stringBuilder.Append(sheetNames[areaReferenceToken.ExternalSheetIndex]);
             stringBuilder.Append("'");
             stringBuilder.Append(areaReferenceToken.ToString());
             break;

@@ -102,7 +102,7 @@ internal partial class FormulaParser
 							StringBuilder stringBuilder = new StringBuilder();
 							for (ushort num = 0; num < table.RecordCount; num += 1)
 							{
-								stringBuilder.Append(worksheet[(int)table.GetFirstValue(num), (int)table.GetSecondValue(num)].Text);
+								stringBuilder.Append(worksheet[table.GetFirstValue(num), table.GetSecondValue(num)].Text);
 								if (num < table.RecordCount - 1)
 								{
 									stringBuilder.Append(ResourceStrings.DecodeString("", 58521));
@@ -113,7 +113,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.Name || token.RecordKind == Key.NameV || token.RecordKind == Key.NameA)
 					{
-						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Name;
+						string nameText = workbook.Formulas[((ShortRecord)token).ZeroBasedIndex].Name;
 						stack.Push(nameText);
 					}
 					else if (token.RecordKind == Key.Array || token.RecordKind == Key.ArrayV || token.RecordKind == Key.ArrayA)
@@ -287,10 +287,10 @@ internal partial class FormulaParser
 				if (token.RecordKind == Key.Func || token.RecordKind == Key.FuncV || token.RecordKind == Key.FuncA)
 				{
 					StringBuilder stringBuilder10 = new StringBuilder();
-					for (int j = 0; j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode; j++)
+					for (int j = 0; j < BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].FirstCode; j++)
 					{
 						stringBuilder10.Insert(0, stack.Pop().ToString());
-						if (j < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode - 1)
+						if (j < BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].FirstCode - 1)
 						{
 							stringBuilder10.Insert(0, ResourceStrings.DecodeString("", 59968));
 						}
@@ -301,7 +301,7 @@ internal partial class FormulaParser
 						stringBuilder10.Insert(0, prefix);
 						prefix = "";
 					}
-					stringBuilder10.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Text);
+					stringBuilder10.Insert(0, BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].Text);
 					if (suffix != "")
 					{
 						stringBuilder10.Append(suffix);
@@ -343,7 +343,7 @@ internal partial class FormulaParser
 					}
 					else
 					{
-						sb.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Text);
+						sb.Insert(0, BuiltInFunctions.Entries[funcVar.Row].Text);
 					}
 					if (suffix != "")
 					{
@@ -391,7 +391,7 @@ internal partial class FormulaParser
 						byte count = attr.ByteAt(3);
 						char c = ((attr.ByteAt(2) % 2 == 0) ? ' ' : '\b');
 						StringBuilder stringBuilder12 = new StringBuilder();
-						for (int l = 0; l < (int)count; l++)
+						for (int l = 0; l < count; l++)
 						{
 							stringBuilder12.Append(c);
 						}
@@ -557,7 +557,7 @@ internal partial class FormulaParser
 		CultureInfo locale = workbook.Locale;
 		PendingTextStack stack = new PendingTextStack();
 		ushort num = 2;
-		ushort end = (ushort)((int)BitConverter.ToUInt16(data, 0) + (int)num);
+		ushort end = (ushort)(BitConverter.ToUInt16(data, 0) + num);
 		ushort num2 = end;
 		string text = "";
 		string text2 = "";
@@ -596,10 +596,10 @@ internal partial class FormulaParser
 					if (token.RecordKind == Key.Func || token.RecordKind == Key.FuncV || token.RecordKind == Key.FuncA)
 					{
 						StringBuilder stringBuilder4 = new StringBuilder();
-						for (int i = 0; i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode; i++)
+						for (int i = 0; i < BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].FirstCode; i++)
 						{
 							stringBuilder4.Insert(0, stack.Pop().ToString());
-							if (i < BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].FirstCode - 1)
+							if (i < BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].FirstCode - 1)
 							{
 								stringBuilder4.Insert(0, ResourceStrings.DecodeString("", 62190));
 							}
@@ -610,7 +610,7 @@ internal partial class FormulaParser
 							stringBuilder4.Insert(0, text);
 							text = "";
 						}
-						stringBuilder4.Insert(0, BuiltInFunctions.Entries[(int)((FunctionIndexToken)token).Index].Text);
+						stringBuilder4.Insert(0, BuiltInFunctions.Entries[((FunctionIndexToken)token).Index].Text);
 						if (text2 != "")
 						{
 							stringBuilder4.Append(text2);
@@ -652,7 +652,7 @@ internal partial class FormulaParser
 						}
 						else
 						{
-							stringBuilder5.Insert(0, BuiltInFunctions.Entries[(int)funcVar.Row].Text);
+							stringBuilder5.Insert(0, BuiltInFunctions.Entries[funcVar.Row].Text);
 						}
 						if (text2 != "")
 						{
@@ -700,7 +700,7 @@ internal partial class FormulaParser
 							byte count = attr.ByteAt(3);
 							char c = ((attr.ByteAt(2) % 2 == 0) ? ' ' : '\b');
 							StringBuilder stringBuilder7 = new StringBuilder();
-							for (int k = 0; k < (int)count; k++)
+							for (int k = 0; k < count; k++)
 							{
 								stringBuilder7.Append(c);
 							}
@@ -745,7 +745,7 @@ internal partial class FormulaParser
 							StringBuilder stringBuilder9 = new StringBuilder();
 							for (ushort num3 = 0; num3 < table.RecordCount; num3 += 1)
 							{
-								stringBuilder9.Append(worksheet[(int)table.GetFirstValue(num3), (int)table.GetSecondValue(num3)].Text);
+								stringBuilder9.Append(worksheet[table.GetFirstValue(num3), table.GetSecondValue(num3)].Text);
 								if (num3 < table.RecordCount - 1)
 								{
 									stringBuilder9.Append(ResourceStrings.DecodeString("", 62618));
@@ -756,7 +756,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.Name || token.RecordKind == Key.NameV || token.RecordKind == Key.NameA)
 					{
-						string nameText = workbook.Formulas[(int)((ShortRecord)token).ZeroBasedIndex].Name;
+						string nameText = workbook.Formulas[((ShortRecord)token).ZeroBasedIndex].Name;
 						stack.Push(nameText);
 					}
 					else if (token.RecordKind == Key.Array || token.RecordKind == Key.ArrayV || token.RecordKind == Key.ArrayA)

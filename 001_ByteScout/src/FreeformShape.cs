@@ -41,7 +41,7 @@ internal class FreeformShape : DocumentElement {
 		}
 	}
 
-	public FreeformShape(ShapeCollection source) : base((Context)null) {
+	public FreeformShape(ShapeCollection source) : base(null) {
 		if (source == null) {
 			throw new ArgumentNullException();
 		}

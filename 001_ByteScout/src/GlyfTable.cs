@@ -84,7 +84,7 @@ class GlyfTable : Section
                 scanner.Cursor += 8;
             }
         }
-        while ((flags & 32) != 0 && (long)scanner.Cursor + 4L <= (long)end);
+        while ((flags & 32) != 0 && scanner.Cursor + 4L <= end);
         return glyphs.ToArray();
     }
 
@@ -111,14 +111,14 @@ class GlyfTable : Section
         MemoryStream memoryStream = new MemoryStream();
         for (int i = 0; i < glyphs.Length; i++)
         {
-            int glyph = (int)glyphs[i];
+            int glyph = glyphs[i];
             if (glyph + 1 >= this.locations.Count)
             {
                 break;
             }
             uint size = this.locations[glyph + 1] - this.locations[glyph];
             int byteCount = (int)size;
-            if (byteCount > 0 && (long)this.locations[glyph] + (long)byteCount <= (long)this.glyphData.Length)
+            if (byteCount > 0 && this.locations[glyph] + byteCount <= glyphData.Length)
             {
                 memoryStream.Write(this.glyphData, (int)this.locations[glyph], byteCount);
             }

@@ -111,8 +111,8 @@ internal class GraphicsStyle
 		result.IsVisible = this.IsVisible;
 		result.IsFilled = this.IsFilled;
 		result.RenderMode = this.RenderMode;
-		result.FillColor = Color.FromArgb((int)this.FillColor.A, this.FillColor);
-		result.StrokeColor = Color.FromArgb((int)this.StrokeColor.A, this.StrokeColor);
+		result.FillColor = Color.FromArgb(FillColor.A, this.FillColor);
+		result.StrokeColor = Color.FromArgb(StrokeColor.A, this.StrokeColor);
 		result.blendMode = this.blendMode;
 		return result;
 	}

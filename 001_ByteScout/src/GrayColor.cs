@@ -24,7 +24,7 @@ internal class GrayColor : ColorModel
 
     public override string ToString()
     {
-        return DataFormatting.FormatInvariant((float)(int)gray / 255f);
+        return DataFormatting.FormatInvariant(gray / 255f);
     }
 
     public override bool Equals(object obj)
@@ -45,7 +45,7 @@ internal class GrayColor : ColorModel
     {
         return new float[1]
         {
-            (float)(int)gray / 255f
+            gray / 255f
         };
     }
 }

@@ -72,7 +72,7 @@ internal struct GridPoint
 
     public static implicit operator FloatPoint(GridPoint p)
     {
-        return new FloatPoint((float)p.X, (float)p.Y);
+        return new FloatPoint(p.X, p.Y);
     }
 
     public static implicit operator Point(GridPoint p)

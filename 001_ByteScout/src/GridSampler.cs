@@ -70,7 +70,7 @@ class GridSampler
     {
         if (aPosition <= aOffset)
         {
-            return aRight / aRange * (float)(aPosition) / (float)(aOffset);
+            return aRight / aRange * (float)(aPosition) / aOffset;
         }
 
         if (aPosition >= aCount - aOffset)

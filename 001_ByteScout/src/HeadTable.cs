@@ -97,10 +97,10 @@ class HeadTable : Section
         this.created = scanner.ReadUInt64();
         this.modified = scanner.ReadUInt64();
         // Bounds are signed 16-bit values, so the sign is extended before they are widened to int.
-        this.xMin = (int)((short)scanner.ReadUInt16());
-        this.yMin = (int)((short)scanner.ReadUInt16());
-        this.xMax = (int)((short)scanner.ReadUInt16());
-        this.yMax = (int)((short)scanner.ReadUInt16());
+        this.xMin = (short)scanner.ReadUInt16();
+        this.yMin = (short)scanner.ReadUInt16();
+        this.xMax = (short)scanner.ReadUInt16();
+        this.yMax = (short)scanner.ReadUInt16();
         this.macStyle = (ushort)scanner.ReadUInt16();
         this.lowestRecPpem = (ushort)scanner.ReadUInt16();
         this.fontDirectionHint = (short)scanner.ReadUInt16();

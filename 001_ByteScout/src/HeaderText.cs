@@ -14,7 +14,7 @@ internal struct HeaderText : ILabeledItem {
     }
     public ItemKind Kind {
         get {
-            return (ItemKind)0;
+            return 0;
         }
     }
 }

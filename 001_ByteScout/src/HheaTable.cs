@@ -54,16 +54,16 @@ class HheaTable : Section
         this.version.X = scanner.ReadUInt16();
         this.version.Y = scanner.ReadUInt16();
         // Metric fields are signed 16-bit except advanceWidthMax, which is unsigned.
-        this.ascender = (int)((short)scanner.ReadUInt16());
-        this.descender = (int)((short)scanner.ReadUInt16());
-        this.lineGap = (int)((short)scanner.ReadUInt16());
-        this.advanceWidthMax = (int)scanner.ReadUInt16();
-        this.minLeftSideBearing = (int)((short)scanner.ReadUInt16());
-        this.minRightSideBearing = (int)((short)scanner.ReadUInt16());
-        this.xMaxExtent = (int)((short)scanner.ReadUInt16());
+        this.ascender = (short)scanner.ReadUInt16();
+        this.descender = (short)scanner.ReadUInt16();
+        this.lineGap = (short)scanner.ReadUInt16();
+        this.advanceWidthMax = scanner.ReadUInt16();
+        this.minLeftSideBearing = (short)scanner.ReadUInt16();
+        this.minRightSideBearing = (short)scanner.ReadUInt16();
+        this.xMaxExtent = (short)scanner.ReadUInt16();
         this.caretSlopeRise = (short)scanner.ReadUInt16();
         this.caretSlopeRun = (short)scanner.ReadUInt16();
-        this.caretOffset = (int)((short)scanner.ReadUInt16());
+        this.caretOffset = (short)scanner.ReadUInt16();
         this.reserved1 = (short)scanner.ReadUInt16();
         this.reserved2 = (short)scanner.ReadUInt16();
         this.reserved3 = (short)scanner.ReadUInt16();
@@ -114,7 +114,7 @@ class HheaTable : Section
         {
             if (glyphs[i] < this.numberOfHMetrics)
             {
-                return (ushort)((int)glyphs[i] + 1);
+                return (ushort)(glyphs[i] + 1);
             }
         }
         return 0;

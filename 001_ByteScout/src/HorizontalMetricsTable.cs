@@ -37,13 +37,13 @@ class HorizontalMetricsTable : Section
         }
         if (glyph >= this.numberOfGlyphs)
         {
-            return (int)this.metrics[0].advanceWidth;
+            return metrics[0].advanceWidth;
         }
         if (this.metrics.Count > glyph)
         {
-            return (int)this.metrics[glyph].advanceWidth;
+            return metrics[glyph].advanceWidth;
         }
-        return (int)this.metrics[this.metrics.Count - 1].advanceWidth;
+        return metrics[metrics.Count - 1].advanceWidth;
     }
 
     public override void Read(ByteScanner scanner, int offset, int length)
@@ -77,7 +77,7 @@ class HorizontalMetricsTable : Section
         // Writes metric entries 0 through the last listed glyph that has one, so the output
         // matches the numberOfHMetrics that HheaTable writes for the same list.
         ushort metricCount = this.GetMetricCount(glyphs);
-        int count = (int)metricCount;
+        int count = metricCount;
         for (int j = 0; j < count; j++)
         {
             if (j >= this.metrics.Count)
@@ -90,7 +90,7 @@ class HorizontalMetricsTable : Section
         }
         // One bearing is due for each glyph index from count up to the highest listed glyph. This
         // assumes the list is ascending and non-empty.
-        int bearingCount = (int)(glyphs[glyphs.Length - 1] + 1 - (ushort)count);
+        int bearingCount = glyphs[glyphs.Length - 1] + 1 - (ushort)count;
         if (bearingCount > 0 && this.leftSideBearings.Count > 0)
         {
             int firstBearing = this.GetFirstBearingIndex(glyphs);
@@ -115,7 +115,7 @@ class HorizontalMetricsTable : Section
         {
             if (glyphs[i] < this.numberOfHMetrics)
             {
-                return (ushort)((int)glyphs[i] + 1);
+                return (ushort)(glyphs[i] + 1);
             }
         }
         return 0;
@@ -131,7 +131,7 @@ class HorizontalMetricsTable : Section
         {
             if (glyphs[i] >= this.numberOfHMetrics)
             {
-                return (int)(glyphs[i] - (ushort)this.numberOfHMetrics);
+                return glyphs[i] - (ushort)this.numberOfHMetrics;
             }
         }
         return 0;

@@ -59,7 +59,7 @@ class HoughAccumulator
     {
         width = a;
         height = b;
-        maxDistance = (int)(Math.Ceiling(Math.Sqrt((double)(a * a + b * b))));
+        maxDistance = (int)(Math.Ceiling(Math.Sqrt(a * a + b * b)));
 
         angleCount = c;
         distanceCount = d;
@@ -216,7 +216,7 @@ class HoughAccumulator
     public Bitmap RenderBitmap()
     {
         Bitmap a = new Bitmap(angleCount, distanceCount);
-        using (Graphics g = Graphics.FromImage(a) as Graphics)
+        using (Graphics g = Graphics.FromImage(a))
         {
             g.FillRectangle(Brushes.Black, 0, 0, angleCount, distanceCount);
 

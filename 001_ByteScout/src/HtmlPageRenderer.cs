@@ -185,11 +185,11 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					if (bitmap.Width > bitmap.Height)
 					{
-						targetHeight = (int)Math.Round((double)bitmap.Height * (double)targetWidth / (double)Math.Max(1, bitmap.Width));
+						targetHeight = (int)Math.Round(bitmap.Height * (double)targetWidth / Math.Max(1, bitmap.Width));
 					}
 					else
 					{
-						targetWidth = (int)Math.Round((double)bitmap.Width * (double)targetHeight / (double)Math.Max(1, bitmap.Height));
+						targetWidth = (int)Math.Round(bitmap.Width * (double)targetHeight / Math.Max(1, bitmap.Height));
 					}
 					Bitmap scaled = new Bitmap(targetWidth, targetHeight, PixelFormat.Format32bppArgb);
 					using (Graphics graphics = Graphics.FromImage(scaled))
@@ -405,7 +405,7 @@ internal class HtmlPageRenderer : BlockLayout
 		}
 		finally
 		{
-			if ((object)image != canvas)
+			if (image != canvas)
 			{
 				image.Dispose();
 			}
@@ -1132,7 +1132,7 @@ internal class HtmlPageRenderer : BlockLayout
 					}
 					double[] rect = ParseRectangle(field["/Rect"]);
 					double fontSize = rect[3] - 5.0;
-					if (fontSize > (float)(int)(12.0 * FontScale))
+					if (fontSize > (int)(12.0 * FontScale))
 					{
 						fontSize = (int)(10.0 * FontScale);
 					}
@@ -1921,7 +1921,7 @@ internal class HtmlPageRenderer : BlockLayout
 				{
 					continue;
 				}
-				int procNumber = (int)element.Font.CharProcs[element.Font.GlyphNames[Convert.ToInt32(element.Codes[i])]];
+				int procNumber = element.Font.CharProcs[element.Font.GlyphNames[Convert.ToInt32(element.Codes[i])]];
 				PageContentReader reader = new PageContentReader(ResourceTag, false, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight, BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, false);
 				PdfDictionary resources = new PdfDictionary("<</Resources <<>>>>");
 				resources.Add("/Contents", "[" + procNumber + " 0 obj]");

@@ -19,7 +19,7 @@ class ImageCollection2{private System.Collections.ArrayList images=new System.Co
 
    int ndx=-1;
 
-   if (fromlist==-1) ndx=images.Add((object)item);else ndx=fromlist;
+   if (fromlist==-1) ndx=images.Add(item);else ndx=fromlist;
 
    return ndx;}
 

@@ -71,9 +71,9 @@ internal class ImageFileReader : PdfStream
 			throw new UnsupportedFormatException();
 		}
 		fileStream.Position += 4L;
-		this.Dictionary.Set("Width", new PdfNumber((long)this.width));
-		this.Dictionary.Set("Height", new PdfNumber((long)this.height));
-		this.Dictionary.Set("BitDepth", new PdfNumber((long)this.bitDepth));
+		this.Dictionary.Set("Width", new PdfNumber(width));
+		this.Dictionary.Set("Height", new PdfNumber(height));
+		this.Dictionary.Set("BitDepth", new PdfNumber(bitDepth));
 		long chunkPosition = this.ReadChunks(fileStream);
 		switch (this.colorType)
 		{
@@ -152,7 +152,7 @@ internal class ImageFileReader : PdfStream
 			else if (text == "IDAT")
 			{
 				chunkPosition = fileStream.Position - 8L;
-				fileStream.Position += (long)(4 + chunkLength);
+				fileStream.Position += 4 + chunkLength;
 			}
 			else if (text == "cHRM" || text == "sRGB")
 			{
@@ -160,7 +160,7 @@ internal class ImageFileReader : PdfStream
 			}
 			else
 			{
-				fileStream.Position += (long)(4 + chunkLength);
+				fileStream.Position += 4 + chunkLength;
 			}
 		}
 		while (text != "cHRM" && text != "sRGB");
@@ -239,8 +239,8 @@ internal class ImageFileReader : PdfStream
 				}
 			}
 			PdfArray range = new PdfArray();
-			range.Add(new PdfNumber((long)maximum));
-			range.Add(new PdfNumber((long)maximum));
+			range.Add(new PdfNumber(maximum));
+			range.Add(new PdfNumber(maximum));
 			this.Dictionary.Set("Decode", range);
 		}
 		if (this.interlaceMethod != 1)
@@ -249,8 +249,8 @@ internal class ImageFileReader : PdfStream
 			PdfDictionary2 decodeParms = new PdfDictionary2();
 			decodeParms.Set("Predictor", new PdfNumber(15.0));
 			decodeParms.Set("Colors", new PdfNumber(1.0));
-			decodeParms.Set("BitsPerComponent", new PdfNumber((long)this.bitDepth));
-			decodeParms.Set("Columns", new PdfNumber((long)this.width));
+			decodeParms.Set("BitsPerComponent", new PdfNumber(bitDepth));
+			decodeParms.Set("Columns", new PdfNumber(width));
 			this.Dictionary.Set("Type", new PdfName("XObject"));
 			this.Dictionary.Set("DecodeParms", decodeParms);
 			return;
@@ -281,13 +281,13 @@ internal class ImageFileReader : PdfStream
 			PdfArray mask = new PdfArray();
 			for (int i = 0; i < 3; i++)
 			{
-				int value = (int)array2[i * 2 + 1];
+				int value = array2[i * 2 + 1];
 				if (this.bitDepth == 16)
 				{
-					value = ((int)array2[i * 2] << 8 | (int)array2[i * 2 + 1]);
+					value = (array2[i * 2] << 8 | array2[i * 2 + 1]);
 				}
-				mask.Add(new PdfNumber((long)value));
-				mask.Add(new PdfNumber((long)value));
+				mask.Add(new PdfNumber(value));
+				mask.Add(new PdfNumber(value));
 			}
 			this.Dictionary.Set(ResourceStrings.DecodeString("", 59865), mask);
 			fileStream.Position = position;
@@ -313,13 +313,13 @@ internal class ImageFileReader : PdfStream
 			PdfArray mask = new PdfArray();
 			for (int i = 0; i < 1; i++)
 			{
-				int value = (int)array2[i * 2 + 1];
+				int value = array2[i * 2 + 1];
 				if (this.bitDepth == 16)
 				{
-					value = ((int)array2[i * 2] << 8 | (int)array2[i * 2 + 1]);
+					value = (array2[i * 2] << 8 | array2[i * 2 + 1]);
 				}
-				mask.Add(new PdfNumber((long)value));
-				mask.Add(new PdfNumber((long)value));
+				mask.Add(new PdfNumber(value));
+				mask.Add(new PdfNumber(value));
 			}
 			this.Dictionary.Set(ResourceStrings.DecodeString("", 60687), mask);
 			fileStream.Position = position;
@@ -338,9 +338,9 @@ internal class ImageFileReader : PdfStream
 			this.CopyImageData(this.GetContentStream(), fileStream);
 			PdfDictionary2 decodeParms = new PdfDictionary2();
 			decodeParms.Set(ResourceStrings.DecodeString("", 60030), new PdfNumber(15.0));
-			decodeParms.Set(ResourceStrings.DecodeString("", 59952), new PdfNumber((long)colors));
-			decodeParms.Set(ResourceStrings.DecodeString("", 58218), new PdfNumber((long)this.bitDepth));
-			decodeParms.Set(ResourceStrings.DecodeString("", 59956), new PdfNumber((long)this.width));
+			decodeParms.Set(ResourceStrings.DecodeString("", 59952), new PdfNumber(colors));
+			decodeParms.Set(ResourceStrings.DecodeString("", 58218), new PdfNumber(bitDepth));
+			decodeParms.Set(ResourceStrings.DecodeString("", 59956), new PdfNumber(width));
 			this.Dictionary.Set(ResourceStrings.DecodeString("", 59556), new PdfName(ResourceStrings.DecodeString("", 61345)));
 			this.Dictionary.Set(ResourceStrings.DecodeString("", 59866), decodeParms);
 			return;
@@ -376,7 +376,7 @@ internal class ImageFileReader : PdfStream
 			}
 			else
 			{
-				fileStream.Position += (long)(4 + chunkLength);
+				fileStream.Position += 4 + chunkLength;
 			}
 		}
 	}
@@ -418,8 +418,8 @@ internal class ImageFileReader : PdfStream
 	{
 		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 59942), new PdfName(ResourceStrings.DecodeString("", 63497)));
 		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 62830), new PdfName(ResourceStrings.DecodeString("", 59103)));
-		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 61591), new PdfNumber((long)this.width));
-		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 60272), new PdfNumber((long)this.height));
+		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 61591), new PdfNumber(width));
+		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 60272), new PdfNumber(height));
 		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 61529), new PdfNumber(8.0));
 		softMask.Dictionary.Set(ResourceStrings.DecodeString("", 63318), new PdfName(ResourceStrings.DecodeString("", 59566)));
 	}
@@ -594,21 +594,21 @@ internal class ImageFileReader : PdfStream
 				byte current = 0;
 				if (pixel != 0)
 				{
-					stream.Position -= (long)bytesPerPixel;
+					stream.Position -= bytesPerPixel;
 					left = (byte)stream.ReadByte();
-					stream.Position += (long)(bytesPerPixel - 1);
+					stream.Position += bytesPerPixel - 1;
 					if (row != 1)
 					{
-						stream.Position -= (long)(bytesPerPixel + rowLength + 1);
+						stream.Position -= bytesPerPixel + rowLength + 1;
 						upperLeft = (byte)stream.ReadByte();
-						stream.Position += (long)(bytesPerPixel + rowLength);
+						stream.Position += bytesPerPixel + rowLength;
 					}
 				}
 				if (row != 1)
 				{
-					stream.Position -= (long)(rowLength + 1);
+					stream.Position -= rowLength + 1;
 					up = (byte)stream.ReadByte();
-					stream.Position += (long)rowLength;
+					stream.Position += rowLength;
 				}
 				current = (byte)stream.ReadByte();
 				stream.Position -= 1L;

@@ -89,7 +89,7 @@ internal class ImageHelpers
 				rgb++;
 			}
 			BMP.UnlockBits(bitmapData);
-			return (int)((byte)FindMaxIndex(V, 256));
+			return (byte)FindMaxIndex(V, 256);
 		}
 
 		public static int ComputeOtsuThresholdFromBytes(byte[] VGray, int height, int width, int Stride)
@@ -111,7 +111,7 @@ internal class ImageHelpers
 				V[rgb] = num4 * num4 / num3;
 				rgb++;
 			}
-			return (int)((byte)FindMaxIndex(V, 256));
+			return (byte)FindMaxIndex(V, 256);
 		}
 
 		public static void ToGrayscale(Bitmap BMP)
@@ -129,7 +129,7 @@ internal class ImageHelpers
 				while (j < width)
 				{
 					int num2 = bitmapData.Stride * i + j * 3;
-					array[num2] = (byte)(0.299 * (double)array[num2 + 2] + 0.587 * (double)array[num2 + 1] + 0.114 * (double)array[num2]);
+					array[num2] = (byte)(0.299 * array[num2 + 2] + 0.587 * array[num2 + 1] + 0.114 * array[num2]);
 					array[num2 + 1] = array[num2];
 					array[num2 + 2] = array[num2];
 					j++;
@@ -241,7 +241,7 @@ internal class ImageHelpers
 			int m = 0;
 			while (m < num2)
 			{
-				int num4 = ((int)array[num3++] & 255) * 117 + ((int)array[num3++] & 255) * 601 + ((int)array[num3++] & 255) * 306 >> 10;
+				int num4 = (array[num3++] & 255) * 117 + (array[num3++] & 255) * 601 + (array[num3++] & 255) * 306 >> 10;
 				array2[m] = (byte)num4;
 				m++;
 			}
@@ -254,7 +254,7 @@ internal class ImageHelpers
 			int n = 0;
 			while (n < bmp.Height)
 			{
-				IntPtr ptr2 = new IntPtr(num5 + Convert.ToInt32((int)((long)n * (long)bitmapData.Stride)));
+				IntPtr ptr2 = new IntPtr(num5 + Convert.ToInt32((int)(n * (long)bitmapData.Stride)));
 				Marshal.Copy(array2, n * bmp.Width, ptr2, bmp.Width);
 				n++;
 			}
@@ -311,7 +311,7 @@ internal class ImageHelpers
 		var array3 = new byte[bmp.Width];
 		for (int num13 = 0; num13 < bmp.Height; num13++)
 		{
-			var ptr3 = new IntPtr(num12 + Convert.ToInt32((int)((long)num13 * (long)bitmapData2.Stride)));
+			var ptr3 = new IntPtr(num12 + Convert.ToInt32((int)(num13 * (long)bitmapData2.Stride)));
 			fileStream2.Read(array3, 0, bmp.Width);
 			Marshal.Copy(array3, 0, ptr3, bmp.Width);
 		}
@@ -365,7 +365,7 @@ internal class ImageHelpers
 		{
 			for (int num11 = 0; num11 < width; num11++)
 			{
-				if ((int)Marshal.ReadByte(scan, num10 * stride + num11 * num) >> num9 > (int)array[num11 % num2 + num2 * (num10 % num2)])
+				if (Marshal.ReadByte(scan, num10 * stride + num11 * num) >> num9 > array[num11 % num2 + num2 * (num10 % num2)])
 				{
 					SetBit(bitmapData, num11, num10, true);
 				}
@@ -388,7 +388,7 @@ internal class ImageHelpers
 		}
 		else
 		{
-			b &= (byte)((int)b2 ^ 255);
+			b &= (byte)(b2 ^ 255);
 		}
 		Marshal.WriteByte(SrcData.Scan0, num, b);
 	}

@@ -49,7 +49,7 @@ class Indexed8Buffer : BitmapBuffer
     {
         this.pixelOffset = this.Stride * y + x;
         // An index beyond the palette's entry count throws here.
-        Color negative = this.palette.Entries[(int)this.PixelBytes[this.pixelOffset]];
+        Color negative = this.palette.Entries[this.PixelBytes[this.pixelOffset]];
         this.red = negative.R;
         this.green = negative.G;
         this.blue = negative.B;
@@ -127,6 +127,6 @@ class Indexed8Buffer : BitmapBuffer
     /// </summary>
     public void WritePaletteEntry()
     {
-        this.palette.Entries[(int)this.PixelBytes[this.pixelOffset]] = Color.FromArgb((int)this.alpha, (int)this.red, (int)this.green, (int)this.blue);
+        this.palette.Entries[this.PixelBytes[this.pixelOffset]] = Color.FromArgb(alpha, red, green, blue);
     }
 }

@@ -10,7 +10,7 @@ internal class IndexedRecord : BiffRecord
 
 	internal IndexedRecord( byte[] data, uint offset ) : base( data, offset ) {
 		info = new ColumnInfoRecord( data, (int)offset );
-		items = new List<ItemRecord>( (int)ItemCount );
+		items = new List<ItemRecord>(ItemCount);
 		// Items start at byte 24 and are variable length, so each one's Size must be known before
 		// the next can be located.
 		int position = 24;

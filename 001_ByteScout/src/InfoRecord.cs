@@ -14,7 +14,7 @@ internal class InfoRecord : BiffRecord
     {
         columnInfo = new ColumnInfoRecord(buffer, (int)position);
         int num = 18 + this.ReadUInt16(16) * 2;
-        int num2 = (int)this.ReadUInt16(num + 2);
+        int num2 = this.ReadUInt16(num + 2);
         this.ranges = new List<ColumnRange>(num2);
         num += 4;
         for (int num3 = 0; num3 < num2; num3++)

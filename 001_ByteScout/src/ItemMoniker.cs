@@ -20,23 +20,23 @@ internal class ItemMoniker
 		VersionNeeded = BitConverter.ToUInt16(a, b);
 		NameLength = BitConverter.ToUInt32(a, b + 2);
 		ByteBuffer2 buffer = new ByteBuffer2();
-		for (int d = b + 6; d < b + 6 + (long)NameLength; d++)
+		for (int d = b + 6; d < b + 6 + NameLength; d++)
 		{
 			buffer.Add(a[d]);
 		}
 		FileName = Encoding.Default.GetString(buffer.ToArray(), 0, buffer.Length - 1);
-		ModifiedTime = BitConverter.ToUInt16(a, (int)(b + 6 + (long)NameLength));
-		ModifiedDate = BitConverter.ToUInt16(a, (int)(b + 8 + (long)NameLength));
-		CompressedSize = BitConverter.ToUInt32(a, (int)(b + (long)NameLength + 30L));
+		ModifiedTime = BitConverter.ToUInt16(a, (int)(b + 6 + NameLength));
+		ModifiedDate = BitConverter.ToUInt16(a, (int)(b + 8 + NameLength));
+		CompressedSize = BitConverter.ToUInt32(a, (int)(b + NameLength + 30L));
 		PayloadOffset = NameLength + 34u;
 		if (CompressedSize > 0u)
 		{
-			ExtraLength = BitConverter.ToUInt32(a, (int)(b + (long)PayloadOffset));
+			ExtraLength = BitConverter.ToUInt32(a, (int)(b + PayloadOffset));
 			PayloadOffset += 4u;
-			ExtraFlags = BitConverter.ToUInt16(a, (int)(b + (long)PayloadOffset));
+			ExtraFlags = BitConverter.ToUInt16(a, (int)(b + PayloadOffset));
 			PayloadOffset += 2u;
 			buffer = new ByteBuffer2();
-			for (int f = (int)(b + (long)PayloadOffset); f < b + (long)PayloadOffset + (long)ExtraLength; f++)
+			for (int f = (int)(b + PayloadOffset); f < b + PayloadOffset + ExtraLength; f++)
 			{
 				buffer.Add(a[f]);
 			}

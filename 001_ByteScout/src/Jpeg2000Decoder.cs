@@ -2263,9 +2263,9 @@ internal class Jpeg2000Decoder
             {
 
                 blocks[index].X0 = Math.Max(precinct.X0, (firstColumn + column) << component.Depth);
-                blocks[index].X1 = (int)Math.Min((long)precinct.X1, blocks[index].X0 + blockWidth);
+                blocks[index].X1 = (int)Math.Min(precinct.X1, blocks[index].X0 + blockWidth);
                 blocks[index].Y0 = Math.Max(precinct.Y0, (firstRow + row) << component.Span);
-                blocks[index].Y1 = (int)Math.Min((long)precinct.Y1, blocks[index].Y0 + blockHeight);
+                blocks[index].Y1 = (int)Math.Min(precinct.Y1, blocks[index].Y0 + blockHeight);
 
                 blocks[index].Included = false; blocks[index].LengthIndicator = 3; blocks[index].Pass = PassKind.Cleanup; blocks[index].ZeroPlanes = 0;
 

@@ -27,7 +27,7 @@ internal static class JpegEncoder
 		}
 		using (EncoderParameters parameters = new EncoderParameters(1))
 		{
-			parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
+			parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
 			image.Save(target, codec, parameters);
 		}
 	}

@@ -56,7 +56,7 @@ class LineAnnotation2 : ShapeAnnotation
 			return this.ending;
 		}
 	}
-	public LineAnnotation2(PointPath points) : base(points, (Context) null)
+	public LineAnnotation2(PointPath points) : base(points, null)
 	{
 		this.Properties.Set(ResourceStrings.DecodeString(@"](5Un", 60205), new PdfName(ResourceStrings.DecodeString(@"z$d(=", 63270)));
 	}

@@ -137,14 +137,14 @@ class LineFit
 			}
 			else
 			{
-				if (this.secondError / (float)this.secondPointCount < this.firstError / (float)this.firstPointCount)
+				if (this.secondError / secondPointCount < this.firstError / firstPointCount)
 				{
 					this.normalX = this.secondA;
 					this.normalY = this.secondB;
 				}
 				else
 				{
-					if (this.secondError / (float)this.secondPointCount > this.firstError / (float)this.firstPointCount)
+					if (this.secondError / secondPointCount > this.firstError / firstPointCount)
 					{
 						this.normalX = this.firstA;
 						this.normalY = this.firstB;
@@ -160,8 +160,8 @@ class LineFit
 		this.normalLength = (float)Math.Sqrt((double)(this.normalX * this.normalX + this.normalY * this.normalY));
 		this.normalX /= this.normalLength;
 		this.normalY /= this.normalLength;
-		this.firstOffset = -this.normalX * (this.firstOrigin.X + this.firstSumX / (float)this.firstPointCount) - this.normalY * (this.firstOrigin.Y + this.firstSumY / (float)this.firstPointCount);
-		this.secondOffset = -this.normalX * (this.secondOrigin.X + this.secondSumX / (float)this.secondPointCount) - this.normalY * (this.secondOrigin.Y + this.secondSumY / (float)this.secondPointCount);
+		this.firstOffset = -this.normalX * (this.firstOrigin.X + this.firstSumX / firstPointCount) - this.normalY * (this.firstOrigin.Y + this.firstSumY / firstPointCount);
+		this.secondOffset = -this.normalX * (this.secondOrigin.X + this.secondSumX / secondPointCount) - this.normalY * (this.secondOrigin.Y + this.secondSumY / secondPointCount);
 		this.fitted = true;
 	}
 	private void FitLine(float sumX, float sumY, float sumXY, float sumXX, float sumYY, int count, LinkedList<FloatPoint> points, out float lineA, out float lineB, out float lineC, out float error)
@@ -169,13 +169,13 @@ class LineFit
 		bool wide = this.maxX - this.minX > this.maxY - this.minY;
 		if (wide)
 		{
-			this.directionX = sumXX * (float)count - sumX * sumX;
+			this.directionX = sumXX * count - sumX * sumX;
 			bool vertical = VectorMath.IsWithin(this.directionX, 0f, 1E-05f);
 			if (vertical)
 			{
 				this.directionY = (lineA = 1f);
 				this.directionX = (lineB = 0f);
-				lineC = -sumX / (float)count;
+				lineC = -sumX / count;
 				if (count == 0)
 				{
 					throw new Exception("Exception_16");
@@ -183,10 +183,10 @@ class LineFit
 			}
 			else
 			{
-				this.directionY = sumXY * (float)count - sumX * sumY;
+				this.directionY = sumXY * count - sumX * sumY;
 				lineA = this.directionY;
 				lineB = -this.directionX;
-				lineC = (this.directionX * sumY - this.directionY * sumX) / (float)count;
+				lineC = (this.directionX * sumY - this.directionY * sumX) / count;
 				if (count == 0)
 				{
 					throw new Exception("Exception_16");
@@ -195,7 +195,7 @@ class LineFit
 		}
 		else
 		{
-			this.directionY = sumYY * (float)count - sumY * sumY;
+			this.directionY = sumYY * count - sumY * sumY;
 			bool horizontal = VectorMath.IsWithin(this.directionY, 0f, 1E-05f);
 			if (horizontal)
 			{
@@ -205,18 +205,18 @@ class LineFit
 				{
 					throw new Exception("Exception_16");
 				}
-				lineC = -sumY / (float)count;
+				lineC = -sumY / count;
 			}
 			else
 			{
-				this.directionX = sumXY * (float)count - sumX * sumY;
+				this.directionX = sumXY * count - sumX * sumY;
 				lineA = -this.directionY;
 				lineB = this.directionX;
 				if (count == 0)
 				{
 					throw new Exception("Exception_16");
 				}
-				lineC = (this.directionY * sumX - this.directionX * sumY) / (float)count;
+				lineC = (this.directionY * sumX - this.directionX * sumY) / count;
 			}
 		}
 		float length = (float)Math.Sqrt((double)(lineA * lineA + lineB * lineB));

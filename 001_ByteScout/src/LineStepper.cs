@@ -24,9 +24,9 @@ internal class LineStepper
 		{
 			if (!steep)
 			{
-				return (FloatPoint)current + new Direction2(0.5f, 0.5f + error * (float)step.Y);
+				return (FloatPoint)current + new Direction2(0.5f, 0.5f + error * step.Y);
 			}
-			return (FloatPoint)current + new Direction2(0.5f + error * (float)step.X, 0.5f);
+			return (FloatPoint)current + new Direction2(0.5f + error * step.X, 0.5f);
 		}
 	}
 
@@ -131,7 +131,7 @@ internal class LineStepper
 		}
 		current = from;
 		error = 0f;
-		slope = (steep ? ((float)num * (float)step.X / (float)num2 * (float)step.Y) : ((float)num2 * (float)step.Y / (float)num * (float)step.X));
+		slope = (steep ? (num * (float)step.X / num2 * step.Y) : (num2 * (float)step.Y / num * step.X));
 	}
 
 	public LineStepper(FloatPoint origin, Direction2 direction)
@@ -190,14 +190,14 @@ internal class LineStepper
 		float num;
 		if (!steep)
 		{
-			num = ((float)current.X - origin.X + 0.5f) / direction.X;
-			error = (origin.Y + direction.Y * num - ((float)current.Y + 0.5f)) * (float)step.Y;
-			slope = direction.Y * (float)step.Y / direction.X * (float)step.X;
+			num = (current.X - origin.X + 0.5f) / direction.X;
+			error = (origin.Y + direction.Y * num - (current.Y + 0.5f)) * step.Y;
+			slope = direction.Y * step.Y / direction.X * step.X;
 			return;
 		}
-		num = ((float)current.Y - origin.Y + 0.5f) / direction.Y;
-		error = (origin.X + direction.X * num - ((float)current.X + 0.5f)) * (float)step.X;
-		slope = direction.X * (float)step.X / direction.Y * (float)step.Y;
+		num = (current.Y - origin.Y + 0.5f) / direction.Y;
+		error = (origin.X + direction.X * num - (current.X + 0.5f)) * step.X;
+		slope = direction.X * step.X / direction.Y * step.Y;
 	}
 
 	public void Reset(GridPoint point)

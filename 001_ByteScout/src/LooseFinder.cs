@@ -33,7 +33,7 @@ internal class LooseFinder : SegmentFinder
             int begin = positions[firstIndex];
             int end = positions[index + 1 + offset];
             int span = end - begin;
-            float module = 1f * (float)span / this.TemplateSum;
+            float module = 1f * span / this.TemplateSum;
             if (!(module > this.MaxModule) && quiet >= this.Tolerance * module)
             {
                 Candidate2 match = new Candidate2(0, 0f, 0f, module);

@@ -28,7 +28,7 @@ internal class MappingTable : BiffRecord
 			for ( int i = 0; i < count; i++ ) {
 				// Each entry is three little-endian ushorts, so entry i starts at byte 2 + 6*i; an
 				// EntryCount of 0 yields an empty collection.
-				entries.Add( new ColumnAnchor( (uint)ReadUInt16( position ), (uint)ReadUInt16( position + 2 ), (uint)ReadUInt16( position + 4 ) ) );
+				entries.Add( new ColumnAnchor(ReadUInt16(position), ReadUInt16(position + 2), ReadUInt16(position + 4)) );
 				position += 6;
 			}
 			return entries;

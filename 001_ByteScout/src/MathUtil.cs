@@ -4,7 +4,7 @@ internal class MathUtil
 {
 	public static int CeilingDivide(int dividend, int divisor)
 	{
-		return (int)Math.Ceiling((double)dividend / (double)divisor);
+		return (int)Math.Ceiling(dividend / (double)divisor);
 	}
 
 	public static double Truncate(double value)
@@ -18,7 +18,7 @@ internal class MathUtil
 
 	public static bool IsInteger(double value)
 	{
-		if (Math.Abs(value - (double)(int)value) <= double.Epsilon)
+		if (Math.Abs(value - (int)value) <= double.Epsilon)
 		{
 			return true;
 		}
@@ -60,7 +60,7 @@ internal class MathUtil
 		}
 		long mantissa = Math.Abs(bits & 0xFFFFFFFFFFFFFL);
 		ushort exponent = (ushort)((bits >> 52) & 0x7FF);
-		double fraction = 1.0 + (double)mantissa / 4503599627370496.0;
-		return (double)sign * fraction * Math.Pow(2.0, exponent - 1023);
+		double fraction = 1.0 + mantissa / 4503599627370496.0;
+		return sign * fraction * Math.Pow(2.0, exponent - 1023);
 	}
 }

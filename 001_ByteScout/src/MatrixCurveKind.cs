@@ -88,7 +88,7 @@ internal class MatrixCurveKind : MatrixCurveKindBase
         set
         {
             this.background = value;
-            this.patternStream.Dictionary.Set("Background", new PdfNumber((float)(int)this.background));
+            this.patternStream.Dictionary.Set("Background", new PdfNumber((int)this.background));
         }
     }
 
@@ -214,9 +214,9 @@ internal class MatrixCurveKind : MatrixCurveKindBase
         this.yStep = _y;
         PdfDictionary2 dictionary = this.patternStream.Dictionary;
         dictionary.Set("PatternType", new PdfName(this.Name));
-        dictionary.Set("PaintType", new PdfNumber((float)(int)this.Kind));
-        dictionary.Set("TilingType", new PdfNumber((float)(int)this.tilingMode));
-        dictionary.Set("Background", new PdfNumber((float)(int)this.background));
+        dictionary.Set("PaintType", new PdfNumber((int)this.Kind));
+        dictionary.Set("TilingType", new PdfNumber((int)this.tilingMode));
+        dictionary.Set("Background", new PdfNumber((int)this.background));
         PdfArray element = new PdfArray();
         element.Add(new PdfNumber(0d));
         element.Add(new PdfNumber(0d));
@@ -255,8 +255,8 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     internal override void WriteAlternate(MemoryStream memoryStream, FileOptions cls)
     {
         resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
-        ((IContentOperator)new SetFillColorSpace(this.Name)).DecodeFromStream(memoryStream);
-        ((IContentOperator)new SetFillColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
+        new SetFillColorSpace(this.Name).DecodeFromStream(memoryStream);
+        new SetFillColorNamed(new float[0], this.resourceName).DecodeFromStream(memoryStream);
     }
 
     /// <summary>
@@ -267,8 +267,8 @@ internal class MatrixCurveKind : MatrixCurveKindBase
     internal override void WriteNormal(MemoryStream memoryStream, FileOptions cls)
     {
         resourceName = cls.Resolve(ResourceKind.Pattern, patternStream);
-        ((IContentOperator)new SetStrokeColorSpace(this.Name)).DecodeFromStream(memoryStream);
-        ((IContentOperator)new SetStrokeColorNamed(new float[0], this.resourceName)).DecodeFromStream(memoryStream);
+        new SetStrokeColorSpace(this.Name).DecodeFromStream(memoryStream);
+        new SetStrokeColorNamed(new float[0], this.resourceName).DecodeFromStream(memoryStream);
     }
 
     /// <summary>

@@ -86,7 +86,7 @@ internal class Md5Hasher2
 
         int startIndex = (int)(count % BlockSize);
 
-        int nLeft = (int)(BlockSize - startIndex);
+        int nLeft = BlockSize - startIndex;
         count = (count + cbSize);
 
         // Transform as many times as possible.
@@ -140,7 +140,7 @@ internal class Md5Hasher2
 		{
 			for (int j = 0; j < 4; j++)
 			{
-				hashcode[i * 4 + j] = (byte)((uint)(state[i] >> 8 * j));
+				hashcode[i * 4 + j] = (byte)(state[i] >> 8 * j);
 			}
 		}
 
@@ -310,13 +310,13 @@ internal class Md5Hasher2
 
 	private uint GG(uint a, uint b, uint c, uint d, uint x, int s)
     {
-        uint work = a + ((b & (c | d)) | (c & d)) + x + (uint)0x5a827999;
+        uint work = a + ((b & (c | d)) | (c & d)) + x + 0x5a827999;
         return (work << s) | (work >> (32 - s));
     }
 
 	private uint HH(uint a, uint b, uint c, uint d, uint x, int s)
     {
-        uint work = a + (b ^ c ^ d) + x + (uint)0x6ed9eba1;
+        uint work = a + (b ^ c ^ d) + x + 0x6ed9eba1;
         return (work << s) | (work >> (32 - s));
     }
 }

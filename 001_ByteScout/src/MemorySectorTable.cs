@@ -26,7 +26,7 @@ class MemorySectorTable : ISectorChain
 	public override uint GetNext(uint sector)
 	{
 		long count = this.entries.Count;
-		ulong num = (ulong)sector;
+		ulong num = sector;
 		if (count <= (long)num)
 		{
 			throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString(string.Empty, 62399));

@@ -31,9 +31,9 @@ internal class MetafileMeasurer
             case EnhancedMetafileNative.HeaderType:
                 {
                     EnhancedMetafileNative.MetafileHeader header = (EnhancedMetafileNative.MetafileHeader)Marshal.PtrToStructure(record, typeof(EnhancedMetafileNative.MetafileHeader));
-                    uint width = (uint)((float)Math.Abs(header.Frame.Right - header.Frame.Left) * (float)header.DeviceSize.Cx * 10f / (header.MillimeterSize.Cx * 1000f));
-                    uint height = (uint)((float)Math.Abs(header.Frame.Bottom - header.Frame.Top) * (float)header.DeviceSize.Cy * 10f / (header.MillimeterSize.Cy * 1000f));
-                    canvas = new PageTemplate((float)width, (float)height);
+                    uint width = (uint)(Math.Abs(header.Frame.Right - header.Frame.Left) * (float)header.DeviceSize.Cx * 10f / (header.MillimeterSize.Cx * 1000f));
+                    uint height = (uint)(Math.Abs(header.Frame.Bottom - header.Frame.Top) * (float)header.DeviceSize.Cy * 10f / (header.MillimeterSize.Cy * 1000f));
+                    canvas = new PageTemplate(width, height);
                     break;
                 }
             case EnhancedMetafileNative.ArcToType:

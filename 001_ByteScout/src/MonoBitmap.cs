@@ -47,7 +47,7 @@ internal class MonoBitmap : Segment5 {
       return;
     }
     byte[] grown = new byte[newHeight * stride + 1];
-    System.Array.Copy((System.Array)data, (System.Array)grown, height * stride);
+    System.Array.Copy(data, grown, height * stride);
     data = grown;
     if (fillValue == 0u) {
       FillRange(data, height * stride, newHeight * stride, 0);
@@ -125,7 +125,7 @@ internal class MonoBitmap : Segment5 {
     return bit;
   }
   public void CopyRow(int targetRow, int sourceRow) {
-    System.Array.Copy((System.Array)data, sourceRow * stride, (System.Array)data, targetRow * stride, stride);
+    System.Array.Copy(data, sourceRow * stride, data, targetRow * stride, stride);
   }
   public void Blit(MonoBitmap source, int x, int y, uint op) {
     int startRow;
@@ -366,7 +366,7 @@ internal class MonoBitmap : Segment5 {
     stride = original.stride;
     if (width > 0 && height > 0 && stride > 0 && !(height >= 2147483646 / stride)) {
       data = new byte[height * stride + 1];
-      System.Array.Copy((System.Array)original.data, (System.Array)data, height * stride);
+      System.Array.Copy(original.data, data, height * stride);
       data[height * stride] = 0;
     } else {
       data = null;

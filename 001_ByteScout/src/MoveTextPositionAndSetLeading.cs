@@ -49,10 +49,10 @@ internal struct MoveTextPositionAndSetLeading : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // Writes x, then y, then "TD" in upper case. The case is what distinguishes it from "Td".
-        DataFormatting.WriteDouble((double)this.offsetX, stream);
+        DataFormatting.WriteDouble(offsetX, stream);
         // Each operand needs a separating space.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.offsetY, stream);
+        DataFormatting.WriteDouble(offsetY, stream);
         // This space keeps y apart from the operator letters.
         stream.WriteByte(32);
         stream.WriteByte(84);

@@ -21,7 +21,7 @@ internal class MultiRangeEntry : CellTokenBase
         Data = new byte[7];
         Data[0] = 0x3A;
     }
-    internal MultiRangeEntry(ushort identifier, CellAddress address) : base((byte)0x3A)
+    internal MultiRangeEntry(ushort identifier, CellAddress address) : base(0x3A)
     {
         Size = 7;
         Data = new byte[7];

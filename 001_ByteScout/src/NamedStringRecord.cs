@@ -36,7 +36,7 @@ internal class NamedStringRecord : FileInfoRecord
     {
         get
         {
-            return ((ModifiableRecord) this).IsModifiable ? StringCodec.ReadDisplayString(data, offset + 6) : StringCodec.ReadWordString(data, offset + 6);
+            return this.IsModifiable ? StringCodec.ReadDisplayString(data, offset + 6) : StringCodec.ReadWordString(data, offset + 6);
         }
     }
 }

@@ -146,9 +146,9 @@ internal class XrefStreamWriter {
         }
 
         // The type column is always one byte wide, set at the top of this method.
-        byte[] typeBytes = new byte[(int) widths[0]];
-        byte[] offsetBytes = new byte[(int) widths[1]];
-        byte[] generationBytes = new byte[(int) widths[2]];
+        byte[] typeBytes = new byte[(widths[0])];
+        byte[] offsetBytes = new byte[(widths[1])];
+        byte[] generationBytes = new byte[(widths[2])];
         typeBytes[0] = entry.TypeCode;
         // Values are split least significant byte first and then reversed, giving the big-endian
         // order the cross-reference stream rows use. Bytes beyond the chosen width are dropped,

@@ -43,7 +43,7 @@ internal class NodeAccessor : Context {
     }
 
     public void UnregisterFont(FormField field) {
-        document.Theme.RemoveEntry(((LayoutElement)field).Properties);
+        document.Theme.RemoveEntry(field.Properties);
     }
 
     public string DescribeFont(PdfFont2 font) {

@@ -26,7 +26,7 @@ internal class NodeList2 : System.Collections.IEnumerable {
         if (node == null) {
             throw new System.ArgumentNullException(ResourceStrings.DecodeString("", 59053));
         }
-        items.Add((object)node);
+        items.Add(node);
     }
     public NodeList2.NodeEnumerator GetNodeEnumerator() {
         return new NodeList2.NodeEnumerator(items);
@@ -35,7 +35,7 @@ internal class NodeList2 : System.Collections.IEnumerable {
         if (node == null) {
             throw new System.ArgumentNullException(ResourceStrings.DecodeString("", 59847));
         }
-        items.Insert(0, (object)node);
+        items.Insert(0, node);
     }
     public void Remove(ValueHolderBase node) {
         if (node == null) {

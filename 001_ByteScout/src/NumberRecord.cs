@@ -7,7 +7,7 @@ using System.Text;
 internal class NumberRecord : ConstantToken
 {
     internal NumberRecord(byte[] data, ushort offset) : base(data, offset) { Size = 9; }
-    internal NumberRecord(double value) : base((byte)0x1F)
+    internal NumberRecord(double value) : base(0x1F)
     {
         Size = 9;
         Data = new byte[Size];
@@ -15,7 +15,7 @@ internal class NumberRecord : ConstantToken
         BitConverter.GetBytes((double)value).CopyTo(Data, 1);
     }
 
-    internal NumberRecord(string text) : base((byte)0x1F)
+    internal NumberRecord(string text) : base(0x1F)
     {
         Size = 9;
         Data = new byte[Size];

@@ -21,7 +21,7 @@ internal struct Offset
     {
         get
         {
-            return (float)this.X * (float)this.X + this.Y * this.Y;
+            return X * (float)this.X + this.Y * this.Y;
         }
     }
 
@@ -37,7 +37,7 @@ internal struct Offset
     {
         get
         {
-            return (float)Math.Atan2((double)this.Y, (double)this.X);
+            return (float)Math.Atan2(Y, X);
         }
     }
 
@@ -49,7 +49,7 @@ internal struct Offset
     {
         get
         {
-            if ((float)Math.Abs(this.X) > (float)Math.Abs(this.Y))
+            if (Math.Abs(this.X) > (float)Math.Abs(this.Y))
             {
                 if (this.X <= 0)
                 {
@@ -110,7 +110,7 @@ internal struct Offset
 
     public static Direction2 operator /(Offset a, float d)
     {
-        return new Direction2((float)a.X / d, (float)a.Y / d);
+        return new Direction2(a.X / d, a.Y / d);
     }
 
     /// <summary>
@@ -118,17 +118,17 @@ internal struct Offset
     /// </summary>
     public static float operator *(Offset a, Offset b)
     {
-        return (float)(a.X * b.X + a.Y * b.Y);
+        return a.X * b.X + a.Y * b.Y;
     }
 
     public static float Cross(Offset a, Offset b)
     {
-        return (float)(a.X * b.Y - a.Y * b.X);
+        return a.X * b.Y - a.Y * b.X;
     }
 
     public static implicit operator Direction2(Offset offset)
     {
-        return new Direction2((float)offset.X, (float)offset.Y);
+        return new Direction2(offset.X, offset.Y);
     }
 
     public override bool Equals(object obj)

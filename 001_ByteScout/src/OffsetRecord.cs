@@ -12,7 +12,7 @@ internal class OffsetRecord : ModifiableRecord
     {
         get
         {
-            return (uint) (IsModifiable ? ReadUInt32(4) : ReadUInt16(4));
+            return IsModifiable ? ReadUInt32(4) : ReadUInt16(4);
         }
     }
 
@@ -20,7 +20,7 @@ internal class OffsetRecord : ModifiableRecord
     {
         get
         {
-            return (uint) (IsModifiable ? ReadUInt32(8) : ReadUInt16(6));
+            return IsModifiable ? ReadUInt32(8) : ReadUInt16(6);
         }
     }
 

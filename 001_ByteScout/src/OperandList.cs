@@ -7,7 +7,7 @@ internal class OperandList : BinaryOperatorToken
 {
     System.Collections.ArrayList items = new System.Collections.ArrayList();
     internal OperandList(byte[] data, ushort offset) : base(data, offset) { }
-    internal OperandList() : base((byte)0x10) { tagValue = 9; }
+    internal OperandList() : base(0x10) { tagValue = 9; }
 
     public System.Collections.ArrayList Items
     {

@@ -45,7 +45,7 @@ class Os2Table : Section
 	}
 	public byte GetPanose(ushort index)
 	{
-		return panose[(int)index];
+		return panose[index];
 	}
 	public override void Read(ByteScanner scanner, int offset, int length)
 	{

@@ -165,7 +165,7 @@ internal class PageCollection : IList<Annotation>
 
         for (int i = 0; i < children.Count; i++)
         {
-            if ((object)children[i] == (object)pageTag)
+            if (children[i] == pageTag)
             {
                 x = i;
                 break;
@@ -291,7 +291,7 @@ internal class PageCollection : IList<Annotation>
     {
         for (int i = 0; i < _pageTreePath.Count; i++)
         {
-            if ((object)_pageTreePath[i] == (object)node)
+            if (_pageTreePath[i] == node)
                 return true;
         }
 

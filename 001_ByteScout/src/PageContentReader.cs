@@ -296,7 +296,7 @@ internal partial class PageContentReader
                 else
                     spaceOut = key;
                 PdfDictionary stream = new PdfDictionary("<</ColorSpace " + spaceOut + ">>");
-                StreamObject streamObject = new StreamObject(0L, 0, stream, (byte[]) null);
+                StreamObject streamObject = new StreamObject(0L, 0, stream, null);
                 string resolved = document.GetColorSpaceName(ref streamObject);
                 spaceOut = PdfUtil.StripArrayBrackets(spaceOut);
                 if (PdfUtil.StartsWithText(spaceOut, "/Sep") || resolved.Length == 0)
@@ -374,7 +374,7 @@ internal partial class PageContentReader
                 string fontKey = ((string) dictionaryEntry.Key).Trim();
                 if (PdfUtil.StartsWithText((string) dictionaryEntry.Value, "<<") && PdfUtil.EndsWithText((string) dictionaryEntry.Value, ">>"))
                 {
-                    dictionary.Add(fontKey, new PdfFont(new StreamObject(0L, 0, new PdfDictionary((string) dictionaryEntry.Value), (byte[]) null), document, name)
+                    dictionary.Add(fontKey, new PdfFont(new StreamObject(0L, 0, new PdfDictionary((string) dictionaryEntry.Value), null), document, name)
                     {
                     Comment = fontKey
                     });
@@ -461,7 +461,7 @@ internal partial class PageContentReader
                         {
                             document.IsValid = false;
                             string str = font.FontDescriptor == null || !font.FontDescriptor.Contains("/FontName") ? font.FontName : font.FontDescriptor["/FontName"];
-                            document.AddMessage(string.Format(ErrorMessages.FontNotEmbedded, (object)str));
+                            document.AddMessage(string.Format(ErrorMessages.FontNotEmbedded, str));
                         }
                     }
                 }
@@ -520,7 +520,7 @@ internal partial class PageContentReader
       PageContentReader.FormXObjectHandler formHandler,
       ContentInterpreter parent = null)
     {
-        return this.ParseContentWithOptions(ref page, ref document, extended, (Matrix2) null, (object) null, (object) null, includeGraphics, formHandler, parent);
+        return this.ParseContentWithOptions(ref page, ref document, extended, null, null, null, includeGraphics, formHandler, parent);
     }
 
     public List<TextSegment> ParseContentWithOptions(
@@ -1206,7 +1206,7 @@ internal partial class PageContentReader
     {
         items.Add(segment);
         if (this.ProgressChanged != null && items.Count % 100 == 0)
-            this.ProgressChanged((double) items.Count);
+            this.ProgressChanged(items.Count);
     }
 
    
@@ -1353,7 +1353,7 @@ internal partial class PageContentReader
                     continue;
                 }
                 if (' ' > current || current > '~')
-                    stringBuilder.Append(string.Format("\\{0:000}", (object)int.Parse(Convert.ToString((int) current, 8))));
+                    stringBuilder.Append(string.Format("\\{0:000}", int.Parse(Convert.ToString(current, 8))));
                 else
                     stringBuilder.Append(current);
             }

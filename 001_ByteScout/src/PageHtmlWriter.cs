@@ -76,8 +76,8 @@ class PageHtmlWriter : BlockLayout {
         if (bitmap == null) {
             return;
         }
-        double width = (double)bitmap.Width;
-        double height = (double)bitmap.Height;
+        double width = bitmap.Width;
+        double height = bitmap.Height;
         // The angle is folded into 0..359 so that the flip tests below only have to compare
         // against zero.
         int angle = (int)System.Math.Round(matrix.Angle, 0);

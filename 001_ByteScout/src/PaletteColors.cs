@@ -74,11 +74,11 @@ internal class PaletteColors
 		int bestDistance = 800;
 		for (byte i = 8; i < (byte)PaletteColors.DefaultPalette.Length; i += 1)
 		{
-			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[(int)i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[(int)i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[(int)i].B);
+			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)i;
+				best = i;
 			}
 		}
 		return (byte)best;
@@ -95,20 +95,20 @@ internal class PaletteColors
 		int bestDistance = 800;
 		for (byte i = 0; i < 8; i += 1)
 		{
-			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[(int)i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[(int)i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[(int)i].B);
+			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)i;
+				best = i;
 			}
 		}
 		for (byte i = 0; i < (byte)palette.Length; i += 1)
 		{
-			int distance = Math.Abs(color.R - palette[(int)i].R) + Math.Abs(color.G - palette[(int)i].G) + Math.Abs(color.B - palette[(int)i].B);
+			int distance = Math.Abs(color.R - palette[i].R) + Math.Abs(color.G - palette[i].G) + Math.Abs(color.B - palette[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)(i + 8);
+				best = i + 8;
 			}
 		}
 		return (byte)best;
@@ -125,20 +125,20 @@ internal class PaletteColors
 		int bestDistance = 800;
 		for (byte i = 0; i < 8; i += 1)
 		{
-			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[(int)i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[(int)i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[(int)i].B);
+			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)i;
+				best = i;
 			}
 		}
 		for (byte i = 0; i < matcher.Length; i += 1)
 		{
-			int distance = Math.Abs(color.R - matcher[(int)i].R) + Math.Abs(color.G - matcher[(int)i].G) + Math.Abs(color.B - matcher[(int)i].B);
+			int distance = Math.Abs(color.R - matcher[i].R) + Math.Abs(color.G - matcher[i].G) + Math.Abs(color.B - matcher[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)(i + 8);
+				best = i + 8;
 			}
 		}
 		return (byte)best;
@@ -190,16 +190,16 @@ internal class PaletteColors
 		}
 		for (byte i = 0; i < (byte)palette.Length; i += 1)
 		{
-			if (color.ToArgb() == palette[(int)i].ToArgb())
+			if (color.ToArgb() == palette[i].ToArgb())
 			{
-				return (int)(i + 8);
+				return i + 8;
 			}
 		}
 		for (byte i = 0; i < 8; i += 1)
 		{
-			if (color.ToArgb() == PaletteColors.DefaultPalette[(int)i].ToArgb())
+			if (color.ToArgb() == PaletteColors.DefaultPalette[i].ToArgb())
 			{
-				return (int)i;
+				return i;
 			}
 		}
 		return -1;
@@ -234,9 +234,9 @@ internal class PaletteColors
 		}
 		for (byte i = 0; i < 8; i += 1)
 		{
-			if (color.ToArgb() == PaletteColors.DefaultPalette[(int)i].ToArgb())
+			if (color.ToArgb() == PaletteColors.DefaultPalette[i].ToArgb())
 			{
-				return (int)i;
+				return i;
 			}
 		}
 		return -1;
@@ -277,15 +277,15 @@ internal class PaletteColors
 		{
 			return SystemColors.ButtonFace;
 		}
-		if ((int)index >= PaletteColors.DefaultPalette.Length)
+		if (index >= PaletteColors.DefaultPalette.Length)
 		{
 			return Color.Black;
 		}
 		if (!useDefault)
 		{
-			return PaletteColors.AlternatePalette[(int)index];
+			return PaletteColors.AlternatePalette[index];
 		}
-		return PaletteColors.DefaultPalette[(int)index];
+		return PaletteColors.DefaultPalette[index];
 	}
 
 	internal static Color LookupColorInPalette(ushort index, Color[] palette)
@@ -318,15 +318,15 @@ internal class PaletteColors
 		{
 			return SystemColors.ButtonFace;
 		}
-		if ((int)index >= PaletteColors.DefaultPalette.Length)
+		if (index >= PaletteColors.DefaultPalette.Length)
 		{
 			return Color.Black;
 		}
 		if (index > 7 && index < 64)
 		{
-			return palette[(int)(index - 8)];
+			return palette[index - 8];
 		}
-		return PaletteColors.DefaultPalette[(int)index];
+		return PaletteColors.DefaultPalette[index];
 	}
 
 	internal static Color OffsetColor(short code)
@@ -343,11 +343,11 @@ internal class PaletteColors
 		{
 			return SystemColors.WindowText;
 		}
-		if (code < -7 || (int)code >= PaletteColors.DefaultPalette.Length - 7)
+		if (code < -7 || code >= PaletteColors.DefaultPalette.Length - 7)
 		{
 			return Color.Black;
 		}
-		return PaletteColors.DefaultPalette[(int)(code + 7)];
+		return PaletteColors.DefaultPalette[code + 7];
 	}
 
 	internal static byte ToIndexCode(Color color)
@@ -369,11 +369,11 @@ internal class PaletteColors
 		int bestDistance = 800;
 		for (byte i = 8; i < (byte)PaletteColors.DefaultPalette.Length; i += 1)
 		{
-			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[(int)i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[(int)i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[(int)i].B);
+			int distance = Math.Abs(color.R - PaletteColors.DefaultPalette[i].R) + Math.Abs(color.G - PaletteColors.DefaultPalette[i].G) + Math.Abs(color.B - PaletteColors.DefaultPalette[i].B);
 			if (bestDistance > distance)
 			{
 				bestDistance = distance;
-				best = (int)i;
+				best = i;
 			}
 		}
 		return (byte)(best - 7);

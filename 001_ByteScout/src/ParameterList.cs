@@ -2,7 +2,7 @@ internal class ParameterList {
     internal readonly string Source;
     private System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> pairs;
     private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>> pairsByName;
-    internal ParameterList() : this((string)null) {
+    internal ParameterList() : this(null) {
     }
     internal ParameterList(string source) {
         Source = source;

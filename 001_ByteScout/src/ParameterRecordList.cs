@@ -13,13 +13,13 @@ public ParameterRecordList(){items=new System.Collections.ArrayList();}
 public ParameterRecordList(int capacity){items=new System.Collections.ArrayList(capacity);}
 
 public ParameterRecord this[int index]{get{return(ParameterRecord)items[index];}
-  set{items[index]=(object)value;}}
+  set{items[index]= value; }}
 
 public int Count{get{return(items.Count);}}
 
-public void Add(ParameterRecord item){items.Add((object)item);}
+public void Add(ParameterRecord item){items.Add(item);}
 
-     public void Insert(int index,ParameterRecord record){items.Insert(index,(object)record);}
+     public void Insert(int index,ParameterRecord record){items.Insert(index, record);}
 
      public void RemoveAt(int index){items.RemoveAt(index);}
 

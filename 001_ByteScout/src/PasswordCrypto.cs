@@ -71,7 +71,7 @@ internal class PasswordCrypto
 		entry.State = Flag2Set.Sha1;
 		entry.Length = 128u;
 		entry.Block = Level3.RsaAes;
-		container = new EncryptedContainer(new WordPair((ushort)4, (ushort)2), entry.Id, entry, record);
+		container = new EncryptedContainer(new WordPair(4, 2), entry.Id, entry, record);
 	}
 
 	internal static void EncryptWithRandomKey(byte[] data, string password, ref EncryptedContainer container, out SignatureBlock package)

@@ -83,7 +83,7 @@ internal class PatchRasterizer
     /// </summary>
     private float[] ComputeModuleCenters(float startSize, float endSize, float length, int count)
     {
-        float n = (float)count;
+        float n = count;
         float m00 = 0f;
         float m01 = 0f;
         float m02 = 1f;
@@ -126,7 +126,7 @@ internal class PatchRasterizer
         float offset = 0f;
         for (int i = 1; i <= count; i++)
         {
-            float x = (float)i;
+            float x = i;
             float size = quadratic * x * x + linear * x + constant;
             centers[i - 1] = (offset + size / 2f) / length;
             offset += size;

@@ -221,7 +221,7 @@ class PathTracker
             float error = 0;
             for (int iFrom = 0; iFrom < mPairCount & fits; iFrom++)
             {
-                float delta = (float)(runLengths[iFrom] + runLengths[iFrom + 1]) * (float)mProfileTotals[iprofile] / total - pairSums[iFrom];
+                float delta = (runLengths[iFrom] + runLengths[iFrom + 1]) * (float)mProfileTotals[iprofile] / total - pairSums[iFrom];
                 error += delta * delta;
                 if (delta > 1 || delta < -1)
                 {

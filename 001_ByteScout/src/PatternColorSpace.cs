@@ -461,7 +461,7 @@ internal class PatternColorSpace
 					int angle = segmentMatrix.Rotation;
 					// The offsets below move the drawing origin to the image's top-left corner for
 					// each rotation range, since the PDF origin is bottom-left and Y grows upward.
-					double radians = ((double)angle * Math.PI) / 180.0;
+					double radians = (angle * Math.PI) / 180.0;
 					double offsetX = 0.0;
 					double offsetY = -1.0 * height;
 					bool mirroredX = segmentMatrix[0, 0] < 0.0 && segmentMatrix[0, 1] == 0.0 && segmentMatrix[1, 0] == 0.0 && segmentMatrix[1, 1] > 0.0;
@@ -492,7 +492,7 @@ internal class PatternColorSpace
 					}
 					else if (angle < -90 && angle >= -180)
 					{
-						double shiftedRadians = ((double)(180 + angle) * Math.PI) / 180.0;
+						double shiftedRadians = ((180 + angle) * Math.PI) / 180.0;
 						offsetY = -1.0 * width * Math.Sin(shiftedRadians);
 						offsetX = -1.0 * width * Math.Cos(shiftedRadians) - height * Math.Sin(shiftedRadians);
 						if (segmentMatrix.IsFlippedVertically)
@@ -506,7 +506,7 @@ internal class PatternColorSpace
 					}
 					else if (angle < -180 && angle >= -270)
 					{
-						double shiftedRadians = ((double)(270 + angle) * Math.PI) / 180.0;
+						double shiftedRadians = ((270 + angle) * Math.PI) / 180.0;
 						offsetX = -1.0 * width * Math.Sin(shiftedRadians);
 						offsetY = 0.0;
 					}
@@ -620,7 +620,7 @@ internal class PatternColorSpace
 						{
 							// A nested pattern fill builds its own PatternColorSpace from the last
 							// name after '/'.
-							Brush brush = ((!PdfUtil.StartsWithText(segment.Scheme.ColorSpace, "/Pattern")) ? ((Brush)new SolidBrush(segment.Scheme.FillColor)) : new PatternColorSpace(segment.Scheme.ColorSpace.Substring(segment.Scheme.ColorSpace.LastIndexOf("/", StringComparison.Ordinal) + 1), document, segment.StartMatrix, layout).CreateBrush(segment.Scheme.FillColor, segment.Scheme.StrokeColor));
+							Brush brush = ((!PdfUtil.StartsWithText(segment.Scheme.ColorSpace, "/Pattern")) ? new SolidBrush(segment.Scheme.FillColor) : new PatternColorSpace(segment.Scheme.ColorSpace.Substring(segment.Scheme.ColorSpace.LastIndexOf("/", StringComparison.Ordinal) + 1), document, segment.StartMatrix, layout).CreateBrush(segment.Scheme.FillColor, segment.Scheme.StrokeColor));
 							paths.OutlinePath.FillMode = (((segment.Orientation & PdfUtil.ItemFlags.EvenOddFill) == PdfUtil.ItemFlags.EvenOddFill) ? FillMode.Alternate : FillMode.Winding);
 							graphics.FillPath(brush, paths.OutlinePath);
 							brush.Dispose();

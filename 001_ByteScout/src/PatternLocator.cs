@@ -14,7 +14,7 @@ internal class PatternLocator : SegmentTracer {
     }
 
     protected override Quad CreateSegment(BitmapAnalyzer analyzer, int index, Quad quad, Candidate2 candidate) {
-        PatternMatcher matcher = new PatternMatcher((IRegionSet)analyzer, 2, new int[] {3, 5}, false, true, candidate.ModuleAngle, ElementPatterns, useFastPath, (IAligner)null);
+        PatternMatcher matcher = new PatternMatcher(analyzer, 2, new int[] {3, 5}, false, true, candidate.ModuleAngle, ElementPatterns, useFastPath, null);
         float minimumScore = 1e-07f;
         matcher.MinimumScore = minimumScore;
         Offset shift = Offset.Zero;

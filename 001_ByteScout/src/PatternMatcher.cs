@@ -218,8 +218,8 @@ internal class PatternMatcher
                 }
             }
         }
-        averageError /= (float)tokens.Count;
-        averageScore /= (float)tokens.Count;
+        averageError /= tokens.Count;
+        averageScore /= tokens.Count;
         int[] result = new int[tokens.Count];
         tokens.CopyTo(result, 0);
         return result;
@@ -314,19 +314,19 @@ internal class PatternMatcher
                     {
                         if (m % 2 == 0)
                         {
-                            templateEven += (float)template[m];
+                            templateEven += template[m];
                         }
                         else
                         {
-                            templateOdd += (float)template[m];
+                            templateOdd += template[m];
                         }
                     }
-                    offset = (oddSum - templateOdd - evenSum + templateEven - (dropped ? (lastOdd - lastEven) : 0f)) / (float)count;
+                    offset = (oddSum - templateOdd - evenSum + templateEven - (dropped ? (lastOdd - lastEven) : 0f)) / count;
                 }
                 float sum = 0f;
                 for (int n = 0; n < count; n++)
                 {
-                    float difference = ratios[n] - (float)template[n] + ((n % 2 == 0) ? offset : (-offset));
+                    float difference = ratios[n] - template[n] + ((n % 2 == 0) ? offset : (-offset));
                     difference *= difference;
                     if (difference < 4f)
                     {
@@ -377,9 +377,9 @@ internal class PatternMatcher
                     int count = checkSecond ? secondTemplate.Length : (secondTemplate.Length - 1);
                     for (int j = 0; j < count; j++)
                     {
-                        float firstDifference = firstRatios[j] - (float)firstTemplate[j];
+                        float firstDifference = firstRatios[j] - firstTemplate[j];
                         firstDifference *= firstDifference;
-                        float secondDifference = secondRatios[j] - (float)secondTemplate[j];
+                        float secondDifference = secondRatios[j] - secondTemplate[j];
                         secondDifference *= secondDifference;
                         float combined = checkSecond ? (secondDifference + firstDifference) : firstDifference;
                         if (checkSecond && secondDifference > 3f)
@@ -404,7 +404,7 @@ internal class PatternMatcher
                     }
                 }
             }
-            score = ((bestError < (float)secondRatios.Length) ? (1f - bestError / (float)secondRatios.Length) : 0f);
+            score = ((bestError < secondRatios.Length) ? (1f - bestError / secondRatios.Length) : 0f);
             return bestIndex;
         }
         return -1;
@@ -426,7 +426,7 @@ internal class PatternMatcher
                     int count = wrap ? template.Length : (template.Length - 1);
                     for (int j = 0; j < count; j++)
                     {
-                        float difference = ratios[(j + 1) % count] - ratios[j] - (float)(template[(j + 1) % count] - template[j]);
+                        float difference = ratios[(j + 1) % count] - ratios[j] - (template[(j + 1) % count] - template[j]);
                         difference *= difference;
                         if (difference < 8f)
                         {
@@ -445,7 +445,7 @@ internal class PatternMatcher
                     }
                 }
             }
-            score = ((bestError < (float)ratios.Length) ? (1f - bestError / (float)ratios.Length) : 0f);
+            score = ((bestError < ratios.Length) ? (1f - bestError / ratios.Length) : 0f);
             return bestIndex;
         }
         return -1;
@@ -496,7 +496,7 @@ internal class PatternMatcher
                 }
                 this.currentBar = !this.currentBar;
             }
-            if (filled == elementCount && !this.fixedModuleWidth && !VectorMath.IsWithin((float)total / (float)moduleCount / this.currentModuleWidth, 1f, 0.3f))
+            if (filled == elementCount && !this.fixedModuleWidth && !VectorMath.IsWithin(total / (float)moduleCount / this.currentModuleWidth, 1f, 0.3f))
             {
                 return null;
             }
@@ -520,7 +520,7 @@ internal class PatternMatcher
             return null;
         }
         filled = elementCount;
-        float unit = this.fixedModuleWidth ? this.currentModuleWidth : ((float)total / (float)moduleCount);
+        float unit = this.fixedModuleWidth ? this.currentModuleWidth : (total / (float)moduleCount);
         this.currentModuleWidth = unit;
         float[] ratios = new float[filled];
         for (int i = 0; i < filled; i++)
@@ -528,7 +528,7 @@ internal class PatternMatcher
             float ratio = 0f;
             if (this.usePairs)
             {
-                ratio = (float)(runs[i] + runs[(i + 1) % filled]) / unit;
+                ratio = (runs[i] + runs[(i + 1) % filled]) / unit;
                 if (ratio < 2f)
                 {
                     ratio = 2f;
@@ -536,7 +536,7 @@ internal class PatternMatcher
             }
             else
             {
-                ratio = (float)runs[i] / unit;
+                ratio = runs[i] / unit;
             }
             ratios[i] = ratio;
         }

@@ -145,7 +145,7 @@ internal class PdfArray : PdfObject
 		PdfObject item = this.items[index];
 		if (item is PdfReference)
 		{
-			item = ((item as PdfReference).Resolve() as PdfObject);
+			item = (item as PdfReference).Resolve();
 			this.items.RemoveAt(index);
 			this.items.Insert(index, item);
 		}

@@ -1175,7 +1175,7 @@ internal class PdfCanvas
 			lineX = origins[i].X;
 			if (skew != 0f)
 			{
-				this.WriteOperator(new MoveTextPosition((float)(i + 1) * font.GetLineHeight() * (float)Math.Tan((double)(skew * 3.1415926535897931 / 180.0)), 0f));
+				this.WriteOperator(new MoveTextPosition((i + 1) * font.GetLineHeight() * (float)Math.Tan((double)(skew * 3.1415926535897931 / 180.0)), 0f));
 			}
 			if (lineX - previousX != 0f)
 			{
@@ -1228,7 +1228,7 @@ internal class PdfCanvas
 	private void DrawTextDecorations(string line, PdfFont2 font, float y, float x, StyleSettings style)
 	{
 		int spaceCount = TextLayout.CountSpaces(line);
-		float width = (font.MeasureWidth(line) + style.Left * (float)(line.Length - 1) + style.Top * (float)spaceCount) * style.Width / 100f;
+		float width = (font.MeasureWidth(line) + style.Left * (line.Length - 1) + style.Top * spaceCount) * style.Width / 100f;
 		if (font.Bold)
 		{
 			this.AppendRectangle(x, y + font.GetLineHeight() / 2f - font.Size * 0.15f - style.Height, width, font.Size * 0.05f);

@@ -30,11 +30,11 @@ internal class PdfDictionary : Hashtable
     {
         get
         {
-            return (string)base[(object)s];
+            return (string)base[s];
         }
         set
         {
-            base[(object)s] = (object)value;
+            base[s] = value;
         }
     }
 
@@ -473,7 +473,7 @@ internal class PdfDictionary : Hashtable
                 // example, char 200 is 310 in octal and is written as "\310".
                 if (!(ch >= ' ' && ch <= '~')) // can't understand it so replace it with an octal number
                 {
-                    int num = (int)ch;
+                    int num = ch;
                     obj.Append(string.Format("\\{0:000}", int.Parse(Convert.ToString(num, 8))));
                     continue;
                 }

@@ -213,7 +213,7 @@ internal class PdfDictionary2 : PdfObject
 			KeyValuePair<string, PdfObject> keyValuePair = this.entries[i];
 			if (keyValuePair.Value is PdfReference)
 			{
-				PdfObject resolved = (keyValuePair.Value as PdfReference).Resolve() as PdfObject;
+				PdfObject resolved = (keyValuePair.Value as PdfReference).Resolve();
 				if (resolved != null)
 				{
 					this.entries[i] = new KeyValuePair<string, PdfObject>(keyValuePair.Key, resolved);
@@ -247,7 +247,7 @@ internal class PdfDictionary2 : PdfObject
 				PdfObject value = keyValuePair.Value;
 				if (value is PdfReference)
 				{
-					this.entries[i] = new KeyValuePair<string, PdfObject>(key, (value as PdfReference).Resolve() as PdfObject);
+					this.entries[i] = new KeyValuePair<string, PdfObject>(key, (value as PdfReference).Resolve());
 				}
 				return this.entries[i].Value;
 			}

@@ -33,9 +33,9 @@ internal class PdfDocumentReader
 
   private void Load()
   {
-    Org.BouncyCastle.Pkcs.Pkcs12Store store = new Org.BouncyCastle.Pkcs.Pkcs12Store((Stream) new FileStream(this.path, FileMode.Open, FileAccess.Read), this.password.ToCharArray());
+    Org.BouncyCastle.Pkcs.Pkcs12Store store = new Org.BouncyCastle.Pkcs.Pkcs12Store(new FileStream(this.path, FileMode.Open, FileAccess.Read), this.password.ToCharArray());
     IEnumerator enumerator = store.Aliases.GetEnumerator();
-    string alias = (string) null;
+    string alias = null;
     while (enumerator.MoveNext())
     {
       alias = (string) enumerator.Current;

@@ -1153,7 +1153,7 @@ internal class PdfFont : StreamObject
 		{
 			return this.descendantFont.AverageWidth;
 		}
-		IEnumerable<double> values = this.IsCidFont ? (IEnumerable<double>)this.cidWidths.Values : this.widths;
+		IEnumerable<double> values = this.IsCidFont ? cidWidths.Values : this.widths;
 		double sum = 0.0;
 		int count = 0;
 		if (values != null)

@@ -321,7 +321,7 @@ using System.Drawing.Imaging;
                     MemoryStream jpegStream = new MemoryStream();
                     ImageCodecInfo encoder = FindEncoder(ImageFormat.Jpeg);
                     EncoderParameters parameters = new EncoderParameters(1);
-                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)jpegQuality);
+                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, jpegQuality);
                     bitmapImage.Save(jpegStream, encoder, parameters);
                     bitmapImage.Dispose();
                     stream.Close();

@@ -256,13 +256,13 @@ using System.Drawing.Imaging;
                     if (isMask == true)
                     {
                         g.DrawString(text, new Font("Microsoft Sans Serif",
-                            Math.Max(bmp.Width / (float)20, (float)16), GraphicsUnit.Pixel), Brushes.White,
+                            Math.Max(bmp.Width / (float)20, 16), GraphicsUnit.Pixel), Brushes.White,
                             new RectangleF(0, 0, bmp.Width, bmp.Height), format);
                     }
                     else
                     {
                         g.DrawString(text, new Font("Microsoft Sans Serif",
-                            Math.Max(bmp.Width / (float)20, (float)16), GraphicsUnit.Pixel), Brushes.Red,
+                            Math.Max(bmp.Width / (float)20, 16), GraphicsUnit.Pixel), Brushes.Red,
                             new RectangleF(0, 0, bmp.Width, bmp.Height), format);
                     }
                 }

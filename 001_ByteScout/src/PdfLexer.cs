@@ -740,19 +740,19 @@ internal class PdfLexer {
           case 13:
             break;
           case 'b':
-            buffer.WriteByte((byte)8);
+            buffer.WriteByte(8);
             break;
           case 'f':
-            buffer.WriteByte((byte)12);
+            buffer.WriteByte(12);
             break;
           case 'n':
-            buffer.WriteByte((byte)10);
+            buffer.WriteByte(10);
             break;
           case 'r':
-            buffer.WriteByte((byte)13);
+            buffer.WriteByte(13);
             break;
           case 't':
-            buffer.WriteByte((byte)9);
+            buffer.WriteByte(9);
             break;
           default:
             buffer.WriteByte((byte)value);
@@ -1022,7 +1022,7 @@ internal class PdfLexer {
     if (!hasPoint) {
       return tail * sign;
     }
-    return (head + (double)tail / (double)tailFactor) * sign;
+    return (head + tail / (double)tailFactor) * sign;
   }
   private static System.Text.Encoding StrictUtf8 = new System.Text.UTF8Encoding(false, true);
 }

@@ -32,7 +32,7 @@ internal class PdfName : PdfObject
 
   public PdfObject Clone()
   {
-    return (PdfObject) new PdfName(this.name);
+    return new PdfName(this.name);
   }
 
   public override string ToString()
@@ -46,23 +46,23 @@ internal class PdfName : PdfObject
 
   public static void WriteName(Stream stream, string name)
   {
-    stream.WriteByte((byte) 47);
+    stream.WriteByte(47);
     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(name);
     for (int index = 0; index < bytes.Length; ++index)
     {
-      if (bytes[index] < (byte) 33 || bytes[index] == (byte) 35 || PdfLexer.IsDelimiter(bytes[index]))
+      if (bytes[index] < 33 || bytes[index] == 35 || PdfLexer.IsDelimiter(bytes[index]))
       {
-        stream.WriteByte((byte) 35);
-        byte high = (byte) ((uint) bytes[index] / 16U);
-        byte low = (byte) ((int) bytes[index] - (int) high * 16);
-        if (high >= (byte) 10)
-          high += (byte) 55;
+        stream.WriteByte(35);
+        byte high = (byte) (bytes[index] / 16U);
+        byte low = (byte) (bytes[index] - high * 16);
+        if (high >= 10)
+          high += 55;
         else
-          high += (byte) 48;
-        if (low >= (byte) 10)
-          low += (byte) 55;
+          high += 48;
+        if (low >= 10)
+          low += 55;
         else
-          low += (byte) 48;
+          low += 48;
         stream.WriteByte(high);
         stream.WriteByte(low);
       }

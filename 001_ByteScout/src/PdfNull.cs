@@ -16,10 +16,10 @@ internal class PdfNull : PdfObject
   public void Accept(WriteContext context)
   {
     Stream output = context.output;
-    output.WriteByte((byte) 110);
-    output.WriteByte((byte) 117);
-    output.WriteByte((byte) 108);
-    output.WriteByte((byte) 108);
+    output.WriteByte(110);
+    output.WriteByte(117);
+    output.WriteByte(108);
+    output.WriteByte(108);
   }
 
   public override string ToString()
@@ -29,7 +29,7 @@ internal class PdfNull : PdfObject
 
   public PdfObject Clone()
   {
-    return (PdfObject) new PdfNull();
+    return new PdfNull();
   }
 
   public void Visit(ResourceBuilder resources)

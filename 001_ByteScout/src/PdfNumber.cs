@@ -35,7 +35,7 @@ internal class PdfNumber : PdfObject
 
     public PdfObject Clone()
     {
-        return (PdfObject) new PdfNumber(this.value);
+        return new PdfNumber(this.value);
     }
 
     public void Visit(ResourceBuilder resources)

@@ -1487,7 +1487,7 @@ internal class PdfObjectFactory {
 	/// file-name or Image constructors. A null array makes the MemoryStream constructor throw.
 	/// </summary>
 	public PdfImage CreateImageFromBytes(byte[] data) {
-		return new PdfImage((System.IO.Stream)new System.IO.MemoryStream(data));
+		return new PdfImage(new System.IO.MemoryStream(data));
 	}
 
 	public PdfImage CreateImageFromBitmap(System.Drawing.Image image) {

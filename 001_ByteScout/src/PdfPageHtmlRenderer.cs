@@ -63,8 +63,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
         double x1 = Math.Abs(width * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
         double y1 = Math.Abs(width * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-        int newWidth = (int)PdfUtil.RoundToInt(x1);
-        int newHeight = (int)PdfUtil.RoundToInt(y1);
+        int newWidth = PdfUtil.RoundToInt(x1);
+        int newHeight = PdfUtil.RoundToInt(y1);
         if (angle != 0)
         {
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
@@ -90,8 +90,8 @@ internal class PdfPageHtmlRenderer : BlockLayout
             x1 = Math.Abs(nw * Math.Cos(theta)) + Math.Abs(height * Math.Sin(theta));
             y1 = Math.Abs(nw * Math.Sin(theta)) + Math.Abs(height * Math.Cos(theta));
 
-            newWidth = Math.Max(1, (int)PdfUtil.RoundToInt(x1));
-            newHeight = Math.Max(1, (int)PdfUtil.RoundToInt(y1));
+            newWidth = Math.Max(1, PdfUtil.RoundToInt(x1));
+            newHeight = Math.Max(1, PdfUtil.RoundToInt(y1));
 
             System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(newWidth, newHeight);
             System.Drawing.Graphics g3 = System.Drawing.Graphics.FromImage(newBitmap);

@@ -32,7 +32,7 @@ internal class PdfReference : PdfObject
   {
     if (this.resources != null)
       return this.resources.GetSegmentValue(this.objectNumber);
-    return (PdfObject) new PdfNull();
+    return new PdfNull();
   }
 
   public PdfObject Clone()

@@ -19,22 +19,22 @@ internal class PdfRewriter : System.IDisposable
 	private bool EndsWith(ref System.IO.MemoryStream stream, string text)
 	{
 		long position = stream.Position;
-		if (position < (long)text.Length)
+		if (position < text.Length)
 		{
 			return false;
 		}
 		int start = (int)stream.Position;
 		byte[] bytes = PdfUtil.ToAsciiBytes(text);
-		stream.Seek((long)(-1 * bytes.Length), System.IO.SeekOrigin.Current);
+		stream.Seek(-1 * bytes.Length, System.IO.SeekOrigin.Current);
 		for (int i = 0; i < bytes.Length; i++)
 		{
 			if (bytes[i] != stream.ReadByte())
 			{
-				stream.Seek((long)start, System.IO.SeekOrigin.Begin);
+				stream.Seek(start, System.IO.SeekOrigin.Begin);
 				return false;
 			}
 		}
-		stream.Seek((long)start, System.IO.SeekOrigin.Begin);
+		stream.Seek(start, System.IO.SeekOrigin.Begin);
 		return true;
 	}
 
@@ -161,23 +161,23 @@ internal class PdfRewriter : System.IDisposable
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+				this.Document.InputStream.Seek(dataLength, System.IO.SeekOrigin.Current);
 				memoryStream = new System.IO.MemoryStream();
 				while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 				{
 					memoryStream.WriteByte(this.ReadSourceByte());
 				}
-				long end = (long)((int)this.Document.InputStream.Position);
+				long end = (int)this.Document.InputStream.Position;
 				memoryStream.Close();
 				int delta = length - (int)(end - offset);
 				replaced.Add(new long[]
 				{
 					offset,
 					end,
-					(long)source.Generation,
-					(long)delta
-				});
-				byNumber.Add((long)source.Generation, source);
+                    source.Generation,
+                    delta
+                });
+				byNumber.Add(source.Generation, source);
 			}
 		}
 		replaced.Sort(new PdfRewriter.OffsetComparer());
@@ -239,14 +239,14 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
 					this.Document.ReadObject(out streamGeneration, out dictionary);
 					int streamLength = this.Document.GetStreamLength(dictionary);
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					byte[] data = this.Document.ReadStreamOfLength(streamLength);
-					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
+					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject(streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
 					for (int k = 0; k < sections.Count; k++)
@@ -472,7 +472,7 @@ internal class PdfRewriter : System.IDisposable
 							prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 						}
 						int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
-						sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+						sectionData.Seek(prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
@@ -508,7 +508,7 @@ internal class PdfRewriter : System.IDisposable
 						{
 							widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 						}
-						sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
+						sectionData.Seek(widthsPos, System.IO.SeekOrigin.Begin);
 						while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 						{
 						}
@@ -567,7 +567,7 @@ internal class PdfRewriter : System.IDisposable
 							}
 							int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
 							columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
-							sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
+							sectionData.Seek(columnsPos, System.IO.SeekOrigin.Begin);
 							while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 							{
 							}
@@ -591,7 +591,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 					}
 					int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
-					sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(lengthPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 					{
 					}
@@ -654,7 +654,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 					entriesData.Close();
-					sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+					sectionData.Seek(PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 					while (sectionData.Position != sectionData.Length)
 					{
 						this.Output.WriteByte((byte)sectionData.ReadByte());
@@ -673,7 +673,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 						sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
 						int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
-						sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
+						sectionData.Seek(startxrefPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
@@ -886,7 +886,7 @@ internal class PdfRewriter : System.IDisposable
 							trailerPadding -= prev.ToString().Length;
 						}
 						int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
-						line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+						line.Seek(prevPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
@@ -948,7 +948,7 @@ internal class PdfRewriter : System.IDisposable
 						xrefStmOffset += tableShift + objectShift;
 						trailerPadding -= xrefStmOffset.ToString().Length;
 						int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
-						line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
+						line.Seek(xrefStmPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 						{
 						}
@@ -1124,14 +1124,14 @@ internal class PdfRewriter : System.IDisposable
 				memoryStream.WriteByte(this.ReadSourceByte());
 			}
 		}
-		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek(dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
 		int objectEnd = (int)this.Document.InputStream.Position;
-		int delta = length - (int)((long)objectEnd - offset);
+		int delta = length - (int)(objectEnd - offset);
 		memoryStream.Close();
 		if (this.Document.Repaired)
 		{
@@ -1140,7 +1140,7 @@ internal class PdfRewriter : System.IDisposable
 			{
 				this.Output.WriteByte((byte)this.Document.InputStream.ReadByte());
 			}
-			this.Document.InputStream.Seek((long)objectEnd, System.IO.SeekOrigin.Begin);
+			this.Document.InputStream.Seek(objectEnd, System.IO.SeekOrigin.Begin);
 			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
@@ -1171,14 +1171,14 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
 					this.Document.ReadObject(out streamGeneration, out dictionary);
 					int streamLength = this.Document.GetStreamLength(dictionary);
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					byte[] data = this.Document.ReadStreamOfLength(streamLength);
-					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, streamGeneration, dictionary, data), this.Document);
+					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject(streamOffset, streamGeneration, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
 					for (int j = 0; j < sections.Count; j++)
@@ -1213,7 +1213,7 @@ internal class PdfRewriter : System.IDisposable
 					this.Document.InputStream.Read(buffer, 0, chunk);
 					this.Output.Write(buffer, 0, chunk);
 				}
-				this.Document.InputStream.Position = (long)objectEnd;
+				this.Document.InputStream.Position = objectEnd;
 				this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 				this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 				this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
@@ -1289,7 +1289,7 @@ internal class PdfRewriter : System.IDisposable
 									}
 								}
 							}
-							value = (uint)((ulong)value + (ulong)tableShift);
+							value = (uint)(value + (ulong)tableShift);
 							if ((long)(ulong)value - tableShift > offset)
 							{
 								value += (uint)delta;
@@ -1352,7 +1352,7 @@ internal class PdfRewriter : System.IDisposable
 					prev += tableShift;
 					if (prev - tableShift > offset)
 					{
-						prev += (long)delta;
+						prev += delta;
 					}
 					padding += prevText.Length - prev.ToString().Length;
 					if (prev < 0L)
@@ -1361,7 +1361,7 @@ internal class PdfRewriter : System.IDisposable
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
 					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
-					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
@@ -1397,7 +1397,7 @@ internal class PdfRewriter : System.IDisposable
 					{
 						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
-					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
@@ -1456,7 +1456,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
 						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
-						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
+						sectionData.Seek(columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
@@ -1480,7 +1480,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 				}
 				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
-				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
+				sectionData.Seek(lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
@@ -1543,7 +1543,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek(PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
@@ -1562,7 +1562,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
 					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
-					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
@@ -1600,7 +1600,7 @@ internal class PdfRewriter : System.IDisposable
 					startxref += tableShift;
 					if (startxref - tableShift > offset)
 					{
-						startxref += (long)delta;
+						startxref += delta;
 					}
 					padding -= startxref.ToString().Length;
 					if (startxref < 0L)
@@ -1703,7 +1703,7 @@ internal class PdfRewriter : System.IDisposable
 							entryOffset += tableShift;
 							if (entryOffset - tableShift > offset)
 							{
-								entryOffset += (long)delta;
+								entryOffset += delta;
 							}
 							if (entryOffset < 0L)
 							{
@@ -1752,7 +1752,7 @@ internal class PdfRewriter : System.IDisposable
 					prev += tableShift;
 					if (prev - tableShift > offset)
 					{
-						prev += (long)delta;
+						prev += delta;
 					}
 					trailerPadding -= prev.ToString().Length;
 					if (prev < 0L)
@@ -1762,7 +1762,7 @@ internal class PdfRewriter : System.IDisposable
 						trailerPadding -= prev.ToString().Length;
 					}
 					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
-					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+					line.Seek(prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
@@ -1812,11 +1812,11 @@ internal class PdfRewriter : System.IDisposable
 					xrefStmOffset += tableShift;
 					if (xrefStmOffset - tableShift > offset)
 					{
-						xrefStmOffset += (long)delta;
+						xrefStmOffset += delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
 					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
-					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
+					line.Seek(xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
@@ -1863,7 +1863,7 @@ internal class PdfRewriter : System.IDisposable
 					labelOffset += tableShift;
 					if (labelOffset - tableShift > offset)
 					{
-						labelOffset += (long)delta;
+						labelOffset += delta;
 					}
 					trailerPadding -= labelOffset.ToString().Length;
 					if (labelOffset < 0L)
@@ -1920,7 +1920,7 @@ internal class PdfRewriter : System.IDisposable
 				this.Document.InputStream.Read(buffer, 0, chunk);
 				this.Output.Write(buffer, 0, chunk);
 			}
-			this.Document.InputStream.Position = (long)objectEnd;
+			this.Document.InputStream.Position = objectEnd;
 			this.Output.Write(PdfUtil.ToAsciiBytes(header), 0, header.Length);
 			this.Output.Write(replacement.Data, 0, replacement.Data.Length);
 			this.Output.Write(PdfUtil.ToAsciiBytes(footer), 0, footer.Length);
@@ -1960,7 +1960,7 @@ internal class PdfRewriter : System.IDisposable
 		{
 			memoryStream.WriteByte(this.ReadSourceByte());
 		}
-		this.Document.InputStream.Seek((long)dataLength, System.IO.SeekOrigin.Current);
+		this.Document.InputStream.Seek(dataLength, System.IO.SeekOrigin.Current);
 		memoryStream = new System.IO.MemoryStream();
 		while (!PdfUtil.StreamEndsWith(ref memoryStream, "endobj"))
 		{
@@ -2010,14 +2010,14 @@ internal class PdfRewriter : System.IDisposable
 					int streamOffset = PdfUtil.ParseInt(current.Trailer["/XRefStm"]);
 					XrefStreamWriter xrefStream = new XrefStreamWriter(streamOffset);
 					xrefStream.EntryType = XrefStreamWriter.EntryType2.Stream;
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					int streamGeneration;
 					PdfDictionary dictionary;
 					this.Document.ReadObject(out streamGeneration, out dictionary);
 					int streamLength = this.Document.GetStreamLength(dictionary);
-					this.Document.InputStream.Seek((long)streamOffset, System.IO.SeekOrigin.Begin);
+					this.Document.InputStream.Seek(streamOffset, System.IO.SeekOrigin.Begin);
 					byte[] data = this.Document.ReadStreamOfLength(streamLength);
-					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject((long)streamOffset, generation, dictionary, data), this.Document);
+					xrefStream = PdfFilterDecoder.ParseXrefStream(new StreamObject(streamOffset, generation, dictionary, data), this.Document);
 					xrefStream.Trailer = dictionary;
 					insertAt = 0;
 					for (int j = 0; j < sections.Count; j++)
@@ -2130,7 +2130,7 @@ internal class PdfRewriter : System.IDisposable
 									}
 								}
 							}
-							value = (uint)((ulong)value + (ulong)tableShift);
+							value = (uint)(value + (ulong)tableShift);
 							if ((long)(ulong)value - tableShift > offset)
 							{
 								value += (uint)delta;
@@ -2193,7 +2193,7 @@ internal class PdfRewriter : System.IDisposable
 					prev += tableShift;
 					if (prev - tableShift > offset)
 					{
-						prev += (long)delta;
+						prev += delta;
 					}
 					padding += prevText.Length - prev.ToString().Length;
 					if (prev < 0L)
@@ -2202,7 +2202,7 @@ internal class PdfRewriter : System.IDisposable
 						prev = PdfUtil.ParseInt(section.Trailer["/Prev"]);
 					}
 					int prevPos = PdfUtil.IndexOf(ref sectionData, "/Prev") + 5;
-					sectionData.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
@@ -2238,7 +2238,7 @@ internal class PdfRewriter : System.IDisposable
 					{
 						widthsPos = PdfUtil.IndexOf(ref sectionData, "/W[");
 					}
-					sectionData.Seek((long)widthsPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(widthsPos, System.IO.SeekOrigin.Begin);
 					while (System.Convert.ToChar((byte)sectionData.ReadByte()) != '[')
 					{
 					}
@@ -2297,7 +2297,7 @@ internal class PdfRewriter : System.IDisposable
 						}
 						int columnsPos = PdfUtil.IndexOf(ref sectionData, "/DecodeParms") + 12;
 						columnsPos = PdfUtil.IndexOf(ref sectionData, "/Columns", columnsPos) + 8;
-						sectionData.Seek((long)columnsPos, System.IO.SeekOrigin.Begin);
+						sectionData.Seek(columnsPos, System.IO.SeekOrigin.Begin);
 						while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 						{
 						}
@@ -2321,7 +2321,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 				}
 				int lengthPos = PdfUtil.IndexOf(ref sectionData, "/Length") + 7;
-				sectionData.Seek((long)lengthPos, System.IO.SeekOrigin.Begin);
+				sectionData.Seek(lengthPos, System.IO.SeekOrigin.Begin);
 				while ("1234567890".IndexOf(System.Convert.ToChar(sectionData.ReadByte())) < 0)
 				{
 				}
@@ -2384,7 +2384,7 @@ internal class PdfRewriter : System.IDisposable
 				}
 				this.Output.Write(entriesData.ToArray(), 0, (int)entriesData.Length);
 				entriesData.Close();
-				sectionData.Seek((long)PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
+				sectionData.Seek(PdfUtil.ParseInt(section.Trailer["/Length"]), System.IO.SeekOrigin.Current);
 				while (sectionData.Position != sectionData.Length)
 				{
 					this.Output.WriteByte((byte)sectionData.ReadByte());
@@ -2403,7 +2403,7 @@ internal class PdfRewriter : System.IDisposable
 					}
 					sectionData.Seek(0L, System.IO.SeekOrigin.Begin);
 					int startxrefPos = PdfUtil.IndexOf(ref sectionData, "startxref") + 9;
-					sectionData.Seek((long)startxrefPos, System.IO.SeekOrigin.Begin);
+					sectionData.Seek(startxrefPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)sectionData.ReadByte())) < 0)
 					{
 					}
@@ -2441,7 +2441,7 @@ internal class PdfRewriter : System.IDisposable
 					startxref += tableShift;
 					if (startxref - tableShift > offset)
 					{
-						startxref += (long)delta;
+						startxref += delta;
 					}
 					padding += startxref.ToString().Length;
 					if (startxref < 0L)
@@ -2537,7 +2537,7 @@ internal class PdfRewriter : System.IDisposable
 							entryOffset += tableShift;
 							if (entryOffset - tableShift > offset)
 							{
-								entryOffset += (long)delta;
+								entryOffset += delta;
 							}
 							if (entryOffset < 0L)
 							{
@@ -2586,7 +2586,7 @@ internal class PdfRewriter : System.IDisposable
 					prev += tableShift;
 					if (prev - tableShift > offset)
 					{
-						prev += (long)delta;
+						prev += delta;
 					}
 					trailerPadding -= prev.ToString().Length;
 					if (prev < 0L)
@@ -2596,7 +2596,7 @@ internal class PdfRewriter : System.IDisposable
 						trailerPadding -= prev.ToString().Length;
 					}
 					int prevPos = PdfUtil.IndexOf(ref line, "/Prev") + 5;
-					line.Seek((long)prevPos, System.IO.SeekOrigin.Begin);
+					line.Seek(prevPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
@@ -2646,11 +2646,11 @@ internal class PdfRewriter : System.IDisposable
 					xrefStmOffset += tableShift;
 					if (xrefStmOffset - tableShift > offset)
 					{
-						xrefStmOffset += (long)delta;
+						xrefStmOffset += delta;
 					}
 					trailerPadding -= xrefStmOffset.ToString().Length;
 					int xrefStmPos = PdfUtil.IndexOf(ref line, "/XRefStm") + 8;
-					line.Seek((long)xrefStmPos, System.IO.SeekOrigin.Begin);
+					line.Seek(xrefStmPos, System.IO.SeekOrigin.Begin);
 					while ("1234567890".IndexOf(System.Convert.ToChar((byte)line.ReadByte())) < 0)
 					{
 					}
@@ -2697,7 +2697,7 @@ internal class PdfRewriter : System.IDisposable
 					labelOffset += tableShift;
 					if (labelOffset - tableShift > offset)
 					{
-						labelOffset += (long)delta;
+						labelOffset += delta;
 					}
 					trailerPadding -= labelOffset.ToString().Length;
 					if (labelOffset < 0L)

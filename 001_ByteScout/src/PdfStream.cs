@@ -5,8 +5,8 @@ internal class PdfStream : PdfObject
 {
   private PdfDictionary2 dictionary;
   private MemoryStream data;
-  private static readonly byte[] StreamKeyword = new byte[8]{ (byte) 10, (byte) 115, (byte) 116, (byte) 114, (byte) 101, (byte) 97, (byte) 109, (byte) 10 };
-  private static readonly byte[] EndStreamKeyword = new byte[10]{ (byte) 10, (byte) 101, (byte) 110, (byte) 100, (byte) 115, (byte) 116, (byte) 114, (byte) 101, (byte) 97, (byte) 109 };
+  private static readonly byte[] StreamKeyword = new byte[8]{ 10, 115, 116, 114, 101, 97, 109, 10 };
+  private static readonly byte[] EndStreamKeyword = new byte[10]{ 10, 101, 110, 100, 115, 116, 114, 101, 97, 109 };
 
   public int Depth
   {
@@ -116,7 +116,7 @@ internal class PdfStream : PdfObject
       {
         content = context.outputBuffer;
         content.SetLength(0L);
-        this.data.WriteTo((Stream) content);
+        this.data.WriteTo(content);
         prepared = true;
       }
       else if (context.mode != OutputMode.Plain && this.GetFilters().Length == 0)
@@ -124,7 +124,7 @@ internal class PdfStream : PdfObject
         content = context.outputBuffer;
         content.SetLength(0L);
         ZlibStreams.CompressStream(this.data, content);
-        this.dictionary.Set(ResourceStrings.DecodeString("\x0002\x0001\x00050\x00040¨²ÀÊɾÓÛ", 62296), (PdfObject) new PdfName(ResourceStrings.DecodeString("\x0003\x0004\x00050\x00060×¡¡¤ÈòÿæÇÄÜ", 59328)));
+        this.dictionary.Set(ResourceStrings.DecodeString("\x0002\x0001\x00050\x00040¨²ÀÊɾÓÛ", 62296), new PdfName(ResourceStrings.DecodeString("\x0003\x0004\x00050\x00060×¡¡¤ÈòÿæÇÄÜ", 59328)));
         prepared = true;
         compressed = true;
       }
@@ -147,7 +147,7 @@ internal class PdfStream : PdfObject
       }
     }
     content.Position = 0L;
-    this.dictionary.Set(ResourceStrings.DecodeString("\x0002\x0003\x00010\x00050×·¿ÏÆ¸ÍöÎǻ¯ÿÓ¶Í", 58685), (PdfObject) new PdfNumber((double) content.Length));
+    this.dictionary.Set(ResourceStrings.DecodeString("\x0002\x0003\x00010\x00050×·¿ÏÆ¸ÍöÎǻ¯ÿÓ¶Í", 58685), new PdfNumber(content.Length));
     this.dictionary.Accept(context);
     context.output.Write(PdfStream.StreamKeyword, 0, PdfStream.StreamKeyword.Length);
     context.output.Write(content.GetBuffer(), 0, (int) content.Length);
@@ -160,8 +160,8 @@ internal class PdfStream : PdfObject
   {
     this.data.Position = 0L;
     MemoryStream copy = new MemoryStream();
-    this.data.WriteTo((Stream) copy);
-    return (PdfObject) new PdfStream((object) this.dictionary.Clone() as PdfDictionary2, copy);
+    this.data.WriteTo(copy);
+    return new PdfStream((object)this.dictionary.Clone() as PdfDictionary2, copy);
   }
 
   public override string ToString()
@@ -174,7 +174,7 @@ internal class PdfStream : PdfObject
     if (this.Depth != -1)
       return;
     Segment4 segment = new Segment4(0, 0);
-    segment.Value = (PdfObject) this;
+    segment.Value = this;
     resources.Segments.Add(segment);
     this.Depth = resources.Segments.Count - 1;
     string[] keys = this.dictionary.GetKeys();
@@ -254,6 +254,6 @@ internal class PdfStream : PdfObject
       return parms as PdfDictionary2;
     if (parms is PdfArray)
       return (parms as PdfArray)[index] as PdfDictionary2;
-    return (PdfDictionary2) null;
+    return null;
   }
 }

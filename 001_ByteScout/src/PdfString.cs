@@ -23,8 +23,8 @@ internal class PdfString : PdfObject
     public PdfString(string text)
     {
         this.data = new byte[text.Length * 2 + 2];
-        this.data[0] = (byte) 254;
-        this.data[1] = (byte) 255;
+        this.data[0] = 254;
+        this.data[1] = 255;
         Encoding.BigEndianUnicode.GetBytes(text, 0, text.Length, this.data, 2);
     }
 
@@ -118,7 +118,7 @@ internal class PdfString : PdfObject
         while (offset < end)
         {
             byte high = (byte)(bytes[offset] / 16);
-            byte low = (byte)((int)bytes[offset] - (int)high * 16);
+            byte low = (byte)(bytes[offset] - high * 16);
             bool flag = high >= 10;
             if (flag)
             {

@@ -47,7 +47,7 @@ internal class Pen2 : MatrixCurveKindBase
         set
         {
             kind2 = value;
-            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 58925), new PdfNumber((double)((int)kind2)));
+            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 58925), new PdfNumber((int)kind2));
         }
     }
 
@@ -63,8 +63,8 @@ internal class Pen2 : MatrixCurveKindBase
             PdfArray bbox = new PdfArray();
             bbox.Add(new PdfNumber(0.0));
             bbox.Add(new PdfNumber(0.0));
-            bbox.Add(new PdfNumber((double)scaleY));
-            bbox.Add(new PdfNumber((double)scaleX));
+            bbox.Add(new PdfNumber(scaleY));
+            bbox.Add(new PdfNumber(scaleX));
             pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 59415), bbox);
         }
     }
@@ -81,8 +81,8 @@ internal class Pen2 : MatrixCurveKindBase
             PdfArray bbox = new PdfArray();
             bbox.Add(new PdfNumber(0.0));
             bbox.Add(new PdfNumber(0.0));
-            bbox.Add(new PdfNumber((double)scaleY));
-            bbox.Add(new PdfNumber((double)scaleX));
+            bbox.Add(new PdfNumber(scaleY));
+            bbox.Add(new PdfNumber(scaleX));
             pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 61108), bbox);
         }
     }
@@ -96,7 +96,7 @@ internal class Pen2 : MatrixCurveKindBase
         set
         {
             offsetX = value;
-            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 58634), new PdfNumber((double)offsetX));
+            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 58634), new PdfNumber(offsetX));
         }
     }
 
@@ -109,7 +109,7 @@ internal class Pen2 : MatrixCurveKindBase
         set
         {
             offsetY = value;
-            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 63668), new PdfNumber((double)offsetY));
+            pattern.Dictionary.Set(ResourceStrings.DecodeString(" ", 63668), new PdfNumber(offsetY));
         }
     }
 
@@ -132,7 +132,7 @@ internal class Pen2 : MatrixCurveKindBase
             {
                 if (i < 6)
                 {
-                    array.Add(new PdfNumber((double)matrix[i]));
+                    array.Add(new PdfNumber(matrix[i]));
                     i++;
                     continue;
                 }
@@ -167,16 +167,16 @@ internal class Pen2 : MatrixCurveKindBase
         PdfDictionary2 dictionary = pattern.Dictionary;
         dictionary.Set(ResourceStrings.DecodeString(" ", 58692), new PdfName(Name));
         dictionary.Set(ResourceStrings.DecodeString(" ", 59914), new PdfNumber(1.0));
-        dictionary.Set(ResourceStrings.DecodeString(" ", 61717), new PdfNumber((double)((int)mode)));
-        dictionary.Set(ResourceStrings.DecodeString(" ", 59041), new PdfNumber((double)((int)kind2)));
+        dictionary.Set(ResourceStrings.DecodeString(" ", 61717), new PdfNumber((int)mode));
+        dictionary.Set(ResourceStrings.DecodeString(" ", 59041), new PdfNumber((int)kind2));
         PdfArray bbox = new PdfArray();
         bbox.Add(new PdfNumber(0.0));
         bbox.Add(new PdfNumber(0.0));
-        bbox.Add(new PdfNumber((double)scaleY));
-        bbox.Add(new PdfNumber((double)scaleX));
+        bbox.Add(new PdfNumber(scaleY));
+        bbox.Add(new PdfNumber(scaleX));
         dictionary.Set(ResourceStrings.DecodeString(" ", 63618), bbox);
-        dictionary.Set(ResourceStrings.DecodeString(" ", 62575), new PdfNumber((double)offsetX));
-        dictionary.Set(ResourceStrings.DecodeString(" ", 61820), new PdfNumber((double)offsetY));
+        dictionary.Set(ResourceStrings.DecodeString(" ", 62575), new PdfNumber(offsetX));
+        dictionary.Set(ResourceStrings.DecodeString(" ", 61820), new PdfNumber(offsetY));
         dictionary.Set(ResourceStrings.DecodeString(" ", 63569), options.Root);
         PdfArray matrixArray = new PdfArray();
         int num = 0;
@@ -184,7 +184,7 @@ internal class Pen2 : MatrixCurveKindBase
         {
             if (num < 6)
             {
-                matrixArray.Add(new PdfNumber((double)matrix[num]));
+                matrixArray.Add(new PdfNumber(matrix[num]));
                 num++;
                 continue;
             }
@@ -213,8 +213,8 @@ internal class Pen2 : MatrixCurveKindBase
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetFillColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
-        ((IContentOperator)new SetFillColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
+        new SetFillColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace)).DecodeFromStream(stream);
+        new SetFillColorNamed(color.GetComponents(), patternName).DecodeFromStream(stream);
     }
 
     internal override void WriteNormal(MemoryStream stream, FileOptions fileOptions)
@@ -223,8 +223,8 @@ internal class Pen2 : MatrixCurveKindBase
         PdfArray colorSpace = new PdfArray();
         colorSpace.Add(new PdfName(Name));
         colorSpace.Add(new PdfName(color.Space.Name));
-        ((IContentOperator)new SetStrokeColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace))).DecodeFromStream(stream);
-        ((IContentOperator)new SetStrokeColorNamed(color.GetComponents(), patternName)).DecodeFromStream(stream);
+        new SetStrokeColorSpace(fileOptions.Resolve(ResourceKind.ColorSpace, colorSpace)).DecodeFromStream(stream);
+        new SetStrokeColorNamed(color.GetComponents(), patternName).DecodeFromStream(stream);
     }
 
     internal override bool WriteAlternateDiff(CurveKind previous, MemoryStream stream, FileOptions fileOptions)
@@ -243,7 +243,7 @@ internal class Pen2 : MatrixCurveKindBase
         }
         if (!color.Equals(other.color))
         {
-            ((IContentOperator)new SetFillColorNamed(other.color.GetComponents(), other.patternName)).DecodeFromStream(stream);
+            new SetFillColorNamed(other.color.GetComponents(), other.patternName).DecodeFromStream(stream);
             return true;
         }
         return false;
@@ -265,7 +265,7 @@ internal class Pen2 : MatrixCurveKindBase
         }
         if (!color.Equals(other.color))
         {
-            ((IContentOperator)new SetStrokeColorNamed(other.color.GetComponents(), other.patternName)).DecodeFromStream(stream);
+            new SetStrokeColorNamed(other.color.GetComponents(), other.patternName).DecodeFromStream(stream);
             return true;
         }
         return false;

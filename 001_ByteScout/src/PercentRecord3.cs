@@ -4,7 +4,7 @@ using System.Resources;
 internal class PercentRecord3 : UnaryOperatorBase
 {
     internal PercentRecord3(byte[] data, ushort offset) : base(data, offset) { }
-    internal PercentRecord3() : base((byte)0x14) { tagValue = 7; }
+    internal PercentRecord3() : base(0x14) { tagValue = 7; }
     internal override object Transform(object operand)
     {
         if (operand is BaseRecord)

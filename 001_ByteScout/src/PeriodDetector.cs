@@ -70,14 +70,14 @@ internal class PeriodDetector
                 {
                     if (l % 2 == 0)
                     {
-                        evenSum += (float)pattern[l];
-                        evenSquares += (float)(pattern[l] * pattern[l]);
+                        evenSum += pattern[l];
+                        evenSquares += pattern[l] * pattern[l];
                         evenCount++;
                     }
                     else
                     {
-                        oddSum += (float)pattern[l];
-                        oddSquares += (float)(pattern[l] * pattern[l]);
+                        oddSum += pattern[l];
+                        oddSquares += pattern[l] * pattern[l];
                         oddCount++;
                     }
                     if (pattern[l] > maxValue)
@@ -86,10 +86,10 @@ internal class PeriodDetector
                     }
                 }
 
-                template.EvenMean = evenSum / (float)evenCount;
-                template.EvenDeviation = 0.001f + (float)System.Math.Sqrt((double)(evenSquares / (float)evenCount - evenSum / (float)evenCount * (evenSum / (float)evenCount)));
-                template.OddMean = oddSum / (float)oddCount;
-                template.OddDeviation = 0.001f + (float)System.Math.Sqrt((double)(oddSquares / (float)oddCount - oddSum / (float)oddCount * (oddSum / (float)oddCount)));
+                template.EvenMean = evenSum / evenCount;
+                template.EvenDeviation = 0.001f + (float)System.Math.Sqrt((double)(evenSquares / evenCount - evenSum / evenCount * (evenSum / evenCount)));
+                template.OddMean = oddSum / oddCount;
+                template.OddDeviation = 0.001f + (float)System.Math.Sqrt((double)(oddSquares / oddCount - oddSum / oddCount * (oddSum / oddCount)));
                 built[k] = template;
             }
         }
@@ -151,7 +151,7 @@ internal class PeriodDetector
                 lowest = similarity;
             }
         }
-        meanScore = total / (float)count;
+        meanScore = total / count;
         meanError = 1f - meanScore;
         worstError = 1f - lowest;
         return result;
@@ -262,7 +262,7 @@ internal class PeriodDetector
         {
             minFirst = 2;
         }
-        if ((float)maxFirst / (float)minFirst > (float)this.maxElement * 3f)
+        if (maxFirst / (float)minFirst > maxElement * 3f)
         {
             return;
         }
@@ -270,7 +270,7 @@ internal class PeriodDetector
         {
             minSecond = 2;
         }
-        if ((float)maxSecond / (float)minSecond > (float)this.maxElement * 3f)
+        if (maxSecond / (float)minSecond > maxElement * 3f)
         {
             return;
         }
@@ -291,22 +291,22 @@ internal class PeriodDetector
             int run = this.runs[i];
             if (even)
             {
-                evenSum += (float)run;
-                evenSquares += (float)(run * run);
+                evenSum += run;
+                evenSquares += run * run;
                 evenCount++;
             }
             else
             {
-                oddSum += (float)run;
-                oddSquares += (float)(run * run);
+                oddSum += run;
+                oddSquares += run * run;
                 oddCount++;
             }
             even = !even;
         }
-        float evenMean = evenSum / (float)evenCount;
-        float evenDeviation = 0.001f + (float)System.Math.Sqrt((double)(evenSquares / (float)evenCount - evenMean * evenMean));
-        float oddMean = oddSum / (float)oddCount;
-        float oddDeviation = 0.001f + (float)System.Math.Sqrt((double)(oddSquares / (float)oddCount - oddMean * oddMean));
+        float evenMean = evenSum / evenCount;
+        float evenDeviation = 0.001f + (float)System.Math.Sqrt((double)(evenSquares / evenCount - evenMean * evenMean));
+        float oddMean = oddSum / oddCount;
+        float oddDeviation = 0.001f + (float)System.Math.Sqrt((double)(oddSquares / oddCount - oddMean * oddMean));
         best = -1;
         bestScore = -2f;
         for (int j = 0; j < set.Length; j++)
@@ -317,16 +317,16 @@ internal class PeriodDetector
             float sum = 0f;
             for (int k = 0; k < length; k += 2)
             {
-                sum += (float)(this.runs[start + k] * pattern[k]);
+                sum += this.runs[start + k] * pattern[k];
             }
-            float evenScore = (sum / (float)evenCount - evenMean * template.EvenMean + 1.0000001E-06f) / (evenDeviation * template.EvenDeviation);
+            float evenScore = (sum / evenCount - evenMean * template.EvenMean + 1.0000001E-06f) / (evenDeviation * template.EvenDeviation);
             sum = 0f;
             for (int k = 1; k < length; k += 2)
             {
-                sum += (float)(this.runs[start + k] * pattern[k]);
+                sum += this.runs[start + k] * pattern[k];
             }
-            float oddScore = (sum / (float)oddCount - oddMean * template.OddMean + 1.0000001E-06f) / (oddDeviation * template.OddDeviation);
-            float score = System.Math.Min(evenScore, oddScore) - (float)j / 1000f;
+            float oddScore = (sum / oddCount - oddMean * template.OddMean + 1.0000001E-06f) / (oddDeviation * template.OddDeviation);
+            float score = System.Math.Min(evenScore, oddScore) - j / 1000f;
             if (score > bestScore)
             {
                 bestScore = score;

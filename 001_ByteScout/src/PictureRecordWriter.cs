@@ -170,7 +170,7 @@ internal class PictureRecordWriter
 				continue;
 			drawingCount++;
 			clusters.AddRange(BitConverter.GetBytes(drawingCount));
-			uint shapeCount = (uint)(1 + ((sheet.Formatting != null) ? (uint)sheet.Formatting.Count : 0) + ((sheet.DataValidation != null) ? (uint)sheet.DataValidation.Count : 0));
+			uint shapeCount = 1 + ((sheet.Formatting != null) ? (uint)sheet.Formatting.Count : 0) + ((sheet.DataValidation != null) ? (uint)sheet.DataValidation.Count : 0);
 			clusters.AddRange(BitConverter.GetBytes(shapeCount));
 			lastShapeCount = shapeCount;
 			shapeTotal += shapeCount;

@@ -70,7 +70,7 @@ abstract class PolygonBuilder: ShapeProvider {
                 GridPoint otherEnd = (GridPoint)other.End;
                 float startDistance = (point - otherStart).Length;
                 float endDistance = (point - otherEnd).Length;
-                if (startDistance < endDistance && startDistance < (float)this.DistanceLimit && VectorMath.IsWithin((float)Math.Sin((double)(segment.Angle - other.Angle)), 1f, 0.1f))
+                if (startDistance < endDistance && startDistance < DistanceLimit && VectorMath.IsWithin((float)Math.Sin((double)(segment.Angle - other.Angle)), 1f, 0.1f))
                 {
                     Point[] quad = this.ComputeJoin(segment, other);
                     if (quad != null)
@@ -141,7 +141,7 @@ abstract class PolygonBuilder: ShapeProvider {
                 }
                 stepper.Advance();
             }
-            if ((float)gaps < width / 5f)
+            if (gaps < width / 5f)
             {
                 start = (FloatPoint)first;
                 end = (FloatPoint)second;

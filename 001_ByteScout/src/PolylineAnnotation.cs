@@ -21,7 +21,7 @@ class PolylineAnnotation : ShapeAnnotation
 			return this.stroke;
 		}
 	}
-	public PolylineAnnotation(PointPath points) : base(points, (Context) null)
+	public PolylineAnnotation(PointPath points) : base(points, null)
 	{
 		this.Properties.Set(ResourceStrings.DecodeString(@"am^&)", 59088), new PdfName(ResourceStrings.DecodeString(@"],6WM", 59594)));
 	}

@@ -91,7 +91,7 @@ internal class QrSymbolReader
         {
             for (var i = 0; i < dimension; i++)
             {
-                samples[i] = (float)i / (float)dimension;
+                samples[i] = i / (float)dimension;
             }
         }
         else

@@ -21,7 +21,7 @@ internal class RadialSweep
   public void Interpolate(float angle, out float radius, out float moduleSize, out float rowHeight, out float columnWidth)
   {
     int next = 0;
-    while (next < this.samples.Length && (double) this.samples[next].angle < (double) angle)
+    while (next < this.samples.Length && samples[next].angle < (double) angle)
       ++next;
     if (next == this.samples.Length)
       next = 0;

@@ -22,7 +22,7 @@ internal class RangeEntry : CellTokenBase
         Data[0] = 0x44;
     }
 
-    internal RangeEntry(CellAddress address) : base((byte)0x44)
+    internal RangeEntry(CellAddress address) : base(0x44)
     {
         Size = 5;
         Data = new byte[5];

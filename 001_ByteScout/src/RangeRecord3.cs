@@ -6,7 +6,7 @@ using System.Text;
 internal class RangeRecord3 : BaseRecord
 {
     internal RangeRecord3(byte[] data, ushort offset) : base(data, offset) { Size = 7; }
-    internal RangeRecord3(ushort start, ushort end) : base((byte)0x39)
+    internal RangeRecord3(ushort start, ushort end) : base(0x39)
     {
         Size = 7;
         Data = new byte[Size];

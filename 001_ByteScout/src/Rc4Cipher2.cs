@@ -37,7 +37,7 @@ internal class Rc4Cipher2
 			this.state[this.y] = b2;
 			byte b3 = (byte)((this.state[this.x] + this.state[this.y]) % 256);
 			byte b4 = this.state[b3];
-			array[i] = (byte)((int)data[offset + i] ^ (int)b4);
+			array[i] = (byte)(data[offset + i] ^ b4);
 		}
 		return array;
 	}
@@ -54,7 +54,7 @@ internal class Rc4Cipher2
 			this.state[this.y] = b2;
 			byte b3 = (byte)((this.state[this.x] + this.state[this.y]) % 256);
 			byte value = this.state[b3];
-			output.WriteByte((byte)((int)data[offset + i] ^ (int)value));
+			output.WriteByte((byte)(data[offset + i] ^ value));
 		}
 	}
 
@@ -71,7 +71,7 @@ internal class Rc4Cipher2
 			byte b3 = (byte)((this.state[this.x] + this.state[this.y]) % 256);
 			byte b4 = this.state[b3];
 			int num = input.ReadByte();
-			output.WriteByte((byte)((byte)num ^ (int)b4));
+			output.WriteByte((byte)((byte)num ^ b4));
 		}
 	}
 
@@ -89,7 +89,7 @@ internal class Rc4Cipher2
 		int num = 0;
 		for (int k = 0; k < 256; k++)
 		{
-			num = (num + (int)this.state[k] + (int)array[k]) % 256;
+			num = (num + this.state[k] + array[k]) % 256;
 			byte b = this.state[k];
 			this.state[k] = this.state[num];
 			this.state[num] = b;

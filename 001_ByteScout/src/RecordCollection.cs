@@ -5,7 +5,7 @@ internal class RecordCollection
 
 	public RecordCollection( HeaderRecord3 header ) {
 		this.header = header;
-		records = new ParameterRecordList( (int)header.Capacity );
+		records = new ParameterRecordList(header.Capacity);
 	}
 
 	public void Add( ParameterRecord record ) {

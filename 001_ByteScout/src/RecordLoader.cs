@@ -51,7 +51,7 @@ internal class RecordLoader
 		}
 		this.lexer.SourcePosition = offset + 9L;
 		bool flag;
-		offset = ( long )this.lexer.ReadInteger( out flag );
+		offset = this.lexer.ReadInteger(out flag);
 		if ( flag && offset >= 0L )
 		{
 			return offset;
@@ -116,7 +116,7 @@ internal class RecordLoader
 				}
 				for ( int i = 0; i < this.pendingOffsets.Count; i++ )
 				{
-					this.ReadSection( ( long )this.pendingOffsets[ i ] );
+					this.ReadSection(this.pendingOffsets[i]);
 				}
 				return;
 			}
@@ -141,14 +141,14 @@ internal class RecordLoader
 				int firstOffset = ( int )firstEntry.GetValue();
 				this.trailer.Remove( ResourceStrings.DecodeString( "", 60509 ) );
 				this.visitedOffsets.Add( firstOffset );
-				this.ReadSection( ( long )firstOffset );
+				this.ReadSection(firstOffset);
 			}
 			if ( secondEntry != null )
 			{
 				int secondOffset = ( int )secondEntry.GetValue();
 				this.trailer.Remove( ResourceStrings.DecodeString( "", 62051 ) );
 				this.visitedOffsets.Add( secondOffset );
-				this.ReadSection( ( long )secondOffset );
+				this.ReadSection(secondOffset);
 			}
 		}
 	}
@@ -366,11 +366,11 @@ internal class RecordLoader
 		{
 			return 1;
 		}
-		int value = ( int )bytes[ bytes.Length - 1 ];
+		int value = bytes[bytes.Length - 1];
 		int factor = 256;
 		for ( int i = bytes.Length - 2; i >= 0; i-- )
 		{
-			value += ( int )bytes[ i ] * factor;
+			value += bytes[i] * factor;
 			factor *= 256;
 		}
 		return value;

@@ -80,7 +80,7 @@ class RectangleAnnotation : DocumentElement
 			return this.marker;
 		}
 	}
-	public RectangleAnnotation(StreamParser marker, float left, float top, float width, float height) : base(left, top, width, height, (Context) null)
+	public RectangleAnnotation(StreamParser marker, float left, float top, float width, float height) : base(left, top, width, height, null)
 	{
 		if (marker == null)
 			throw new System.ArgumentNullException(ResourceStrings.DecodeString(@"d8'o", 57925));

@@ -35,29 +35,29 @@ partial class RegionAnnotator : ShapeProvider
         {
           Segment3 segment = (Segment3) this.segmentsByDirection[index1][index2];
           ArrayList arrayList1 = new ArrayList();
-          arrayList1.Add((object) segment);
+          arrayList1.Add(segment);
           for (int index3 = -this.neighborRange; index3 <= this.neighborRange; ++index3)
           {
             int index4 = (index1 + index3 + this.segmentsByDirection.Length) % this.segmentsByDirection.Length;
             for (int index5 = 0; index5 < this.segmentsByDirection[index4].Count; ++index5)
             {
-              if (this.segmentsByDirection[index4][index5] != null && this.segmentsByDirection[index4][index5] != (object) segment)
+              if (this.segmentsByDirection[index4][index5] != null && this.segmentsByDirection[index4][index5] != segment)
                 arrayList1.Add(this.segmentsByDirection[index4][index5]);
             }
           }
           arrayList1.Sort();
           float num2 = segment.Length * 0.1f;
-          if (num2 > (float) this.maxGap)
-            num2 = (float) this.maxGap * 0.97f + segment.Length * 0.03f;
+          if (num2 > maxGap)
+            num2 = maxGap * 0.97f + segment.Length * 0.03f;
           ArrayList arrayList2 = new ArrayList();
           ArrayList arrayList3 = new ArrayList();
           for (int index3 = 0; index3 < arrayList1.Count; ++index3)
           {
             Segment3 other = (Segment3) arrayList1[index3];
             if (VectorMath.IsWithin(segment.Start.X, other.Start.X, num2 * 0.6f) && VectorMath.IsWithin(segment.Length, other.Length, num2))
-              arrayList2.Add((object) other);
+              arrayList2.Add(other);
             else
-              arrayList3.Add((object) other);
+              arrayList3.Add(other);
           }
           if (arrayList2.Count > 1)
           {
@@ -78,15 +78,15 @@ partial class RegionAnnotator : ShapeProvider
                   foreach (Segment3 candidate in arrayList3)
                   {
                     if (candidate.Start.Y >= top && candidate.Start.Y <= bottom)
-                      arrayList5.Add((object) candidate);
+                      arrayList5.Add(candidate);
                     else
-                      arrayList6.Add((object) candidate);
+                      arrayList6.Add(candidate);
                   }
                   arrayList3 = arrayList6;
                   ArrayList points = new ArrayList();
                   ArrayList arrayList7 = new ArrayList();
                   this.TraceStripes(next, previous.End - next.End, arrayList5, points, arrayList7);
-                  arrayList4.Add((object) points);
+                  arrayList4.Add(points);
                   this.RemoveSegments(this.segmentsByDirection, group);
                   this.RemoveSegments(this.segmentsByDirection, arrayList7);
                 }
@@ -94,7 +94,7 @@ partial class RegionAnnotator : ShapeProvider
                 Segment3 last = (Segment3) group[group.Count - 1];
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
                 foreach (ArrayList stripe in arrayList4)
-                  stringBuilder.AppendFormat(ResourceStrings.DecodeString("", 61373), (object) stripe.Count);
+                  stringBuilder.AppendFormat(ResourceStrings.DecodeString("", 61373), stripe.Count);
                 DecodeResult result = new DecodeResult();
                 result.Text = ResourceStrings.DecodeString("", 63466) + stringBuilder?.ToString();
                 result.Points = new Point[5]
@@ -109,15 +109,15 @@ partial class RegionAnnotator : ShapeProvider
                 result.Color = Color.Orange;
                 byte[] types = new byte[5]
                 {
-                  (byte) 0,
-                  (byte) 1,
-                  (byte) 1,
-                  (byte) 1,
-                  (byte) 1
+                   0,
+                   1,
+                   1,
+                   1,
+                   1
                 };
                 using (GraphicsPath path = new GraphicsPath(result.Points, types))
                   result.Bounds = Rectangle.Round(path.GetBounds());
-                this.results.Add((object) result);
+                this.results.Add(result);
               }
             }
           }
@@ -137,8 +137,8 @@ partial class RegionAnnotator : ShapeProvider
         {
           foreach (Segment3 segment in segments)
           {
-            if ((object) segment == buckets[index1][index2])
-              buckets[index1][index2] = (object) null;
+            if (segment == buckets[index1][index2])
+              buckets[index1][index2] = null;
           }
         }
       }
@@ -168,9 +168,9 @@ partial class RegionAnnotator : ShapeProvider
       if (current == null)
       {
         current = new ArrayList();
-        groups.Add((object) current);
+        groups.Add(current);
       }
-      current.Add((object) segment);
+      current.Add(segment);
       previous = segment;
     }
     return groups;
@@ -256,16 +256,16 @@ partial class RegionAnnotator : ShapeProvider
           if (segment.Start.X + 10 < endX && endX < segment.End.X - 10)
             flag1 = false;
           if (VectorMath.IsWithinInt(endX, segment.End.X, 10))
-            arrayList2.Add((object) segment);
+            arrayList2.Add(segment);
           else
-            arrayList1.Add((object) segment);
+            arrayList1.Add(segment);
         }
       }
     }
     if (!flag1)
       return false;
     if (arrayList2.Count == 0)
-      regions.Add((object) new Point[5]
+      regions.Add(new Point[5]
       {
         (Point) start,
         (Point) (start + offset),
@@ -286,7 +286,7 @@ partial class RegionAnnotator : ShapeProvider
     {
       Segment3 divider = (Segment3) dividers[index];
       this.ProjectOnto(current, divider, wall);
-      consumed.Add((object) divider);
+      consumed.Add(divider);
       this.TraceStripes(current, divider.End - current.End, candidates, regions, consumed);
       current = divider;
     }

@@ -42,7 +42,7 @@ internal class RegionRecord : BiffRecord
             CellRange2Collection regions = new CellRange2Collection(count);
             for (int i = 0; i < count; i++)
             {
-                regions.Add(new CellRange2((int)ReadUInt16(cursor), (int)ReadUInt16(cursor + 2), (int)ReadByte(cursor + 4), (int)ReadByte(cursor + 5)));
+                regions.Add(new CellRange2(ReadUInt16(cursor), ReadUInt16(cursor + 2), ReadByte(cursor + 4), ReadByte(cursor + 5)));
                 cursor += 6;
             }
             return regions;

@@ -106,7 +106,7 @@ internal class Relationship
 
     public static bool operator == (Relationship left, Relationship right)
     {
-        if ((object)left == (object)right)
+        if (left == (object)right)
         {
             return true;
         }

@@ -25,7 +25,7 @@ class RelationshipCollection : System.Collections.IEnumerable
         get
         {
             foreach(var item in items)
-                if ((string)((Relationship)item).Id == key)
+                if (((Relationship)item).Id == key)
                     return (Relationship)item;
             return null;
         }

@@ -37,13 +37,13 @@ internal class RenderState
 		this.StrokeAlpha = gss.StrokeAlpha * 1.0;
 		this.IsStroked = gss.IsStroked;
 		this.Offset = gss.Offset * 1.0;
-		this.Scale = (double)gss.Scale * 1.0;
+		this.Scale = gss.Scale * 1.0;
 		this.ColorSpace = gss.ColorSpace;
 		this.ColorSpaceName = gss.ColorSpaceName;
 		// Builds a new Color with the same alpha and RGB, so the captured colour keeps the source
 		// transparency.
-		this.StrokeColor = Color.FromArgb((int)gss.StrokeColor.A, gss.StrokeColor);
-		this.FillColor = Color.FromArgb((int)gss.FillColor.A, gss.FillColor);
+		this.StrokeColor = Color.FromArgb(gss.StrokeColor.A, gss.StrokeColor);
+		this.FillColor = Color.FromArgb(gss.FillColor.A, gss.FillColor);
 		// Cloned so that later changes to the caller's matrix do not move this captured state.
 		this.Context = matrix.Clone();
 		this.OffsetX = gps.ZoomX * 1.0;

@@ -16,7 +16,7 @@ internal class ReplacementRuleList : System.Collections.IEnumerable
     /// </returns>
     public System.Collections.IEnumerator GetEnumerator()
     {
-        return (System.Collections.IEnumerator)_rules.GetEnumerator();
+        return _rules.GetEnumerator();
     }
 
     /// <summary>

@@ -34,11 +34,11 @@ internal class RgbColor : ColorModel
 
     public override string ToString()
     {
-        float num = (float)(int)red;
+        float num = red;
         string text = DataFormatting.FormatInvariant(num / 255f);
-        float num2 = (float)(int)green;
+        float num2 = green;
         string str = text + ResourceStrings.DecodeString(" ", 57458) + DataFormatting.FormatInvariant(num2 / 255f);
-        float num3 = (float)(int)blue;
+        float num3 = blue;
         return str + ResourceStrings.DecodeString(" ", 57458) + DataFormatting.FormatInvariant(num3 / 255f);
     }
 
@@ -67,9 +67,9 @@ internal class RgbColor : ColorModel
     {
         return new float[3]
         {
-            (float)(int)red / 255f,
-            (float)(int)green / 255f,
-            (float)(int)blue / 255f
+            red / 255f,
+            green / 255f,
+            blue / 255f
         };
     }
 }

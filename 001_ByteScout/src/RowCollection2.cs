@@ -54,7 +54,7 @@ internal class RowCollection2 : System.Collections.Generic.IEnumerable<CellForma
 	[System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public System.Collections.Generic.IEnumerator<CellFormatMap> GetEnumerator()
 	{
-		return (System.Collections.Generic.IEnumerator<CellFormatMap>)this.alParagraphs.GetEnumerator();
+		return this.alParagraphs.GetEnumerator();
 	}
 
 	System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -138,7 +138,7 @@ internal class SampledFunction : PdfFunction2
         order = 1;
         encode = new float[size.Length * 2];
         encode[0] = 0f;
-        encode[1] = (float)(size[0] - 1);
+        encode[1] = size[0] - 1;
         decode = new float[2] { 0f, 1f };
         WriteDictionary();
         byte b = 1;
@@ -159,7 +159,7 @@ internal class SampledFunction : PdfFunction2
         for (int i = 0; i < this.size.Length; i++)
         {
             encode[2 * i] = 0f;
-            encode[2 * i + 1] = (float)(this.size[i] - 1);
+            encode[2 * i + 1] = this.size[i] - 1;
         }
         decode = (float[])range.Clone();
         WriteDictionary();

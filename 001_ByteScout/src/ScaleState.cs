@@ -58,7 +58,7 @@ internal class ScaleState
 				FillChangedHandler expected = current;
 				FillChangedHandler combined = (FillChangedHandler)global::System.Delegate.Combine(expected, value);
 				current = global::System.Threading.Interlocked.CompareExchange(ref changed, combined, expected);
-				if ((object)current == (object)expected)
+				if (current == (object)expected)
 				{
 					break;
 				}
@@ -72,7 +72,7 @@ internal class ScaleState
 				FillChangedHandler expected = current;
 				FillChangedHandler reduced = (FillChangedHandler)global::System.Delegate.Remove(expected, value);
 				current = global::System.Threading.Interlocked.CompareExchange(ref changed, reduced, expected);
-				if ((object)current == (object)expected)
+				if (current == (object)expected)
 				{
 					break;
 				}

@@ -27,7 +27,7 @@ internal class ScaledFinder : SegmentFinder
                 int begin = positions[firstIndex];
                 int end = positions[index];
                 int span = end - begin;
-                float module = 1f * (float)span / this.TemplateSum;
+                float module = 1f * span / this.TemplateSum;
                 if (!(module > this.MaxModule) && quiet >= this.Tolerance * module)
                 {
                     for (int i = 0; i < this.Scratch.Length; i++)

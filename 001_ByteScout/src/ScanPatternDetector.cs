@@ -35,7 +35,7 @@ internal class ScanPatternDetector : ShapeProvider
                 }
             }
             foreach (PathCandidate path in Candidate3.TakeRecent(candidates, y)) {
-                if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
+                if (path.Score - path.Slack > MinRunLength && (path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                     VerifyCandidate(path);
                 }
                 if (IsCancelled()) {
@@ -45,7 +45,7 @@ internal class ScanPatternDetector : ShapeProvider
         }
 
         foreach (PathCandidate path in candidates) {
-            if (path.Score - path.Slack > MinRunLength && (float)(path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
+            if (path.Score - path.Slack > MinRunLength && (path.Score - path.Slack) / (float)(path.EndX - path.StartX) > MinRatio) {
                 VerifyCandidate(path);
             }
             if (IsCancelled()) {

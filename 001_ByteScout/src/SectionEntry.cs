@@ -51,7 +51,7 @@ class SectionEntry
         }
         set
         {
-            BitConverter.GetBytes((UInt16)value).CopyTo(this.buffer, this.offset + 8);
+            BitConverter.GetBytes(value).CopyTo(this.buffer, this.offset + 8);
         }
     }
     public byte NameLength

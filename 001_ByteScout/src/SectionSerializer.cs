@@ -108,7 +108,7 @@ public static void WriteSections(OpenXmlPackage package, System.Xml.XmlWriter wr
 StyledRange range = worksheet.Rows[rowIndex];
 if (!range.HasMarkedRows)
 {
-if (!((System.Math.Abs((long)(range.Height - worksheet.ReservedRowLimit)) > 0.00001) && (range.Height != 0)))
+if (!((System.Math.Abs(range.Height - worksheet.ReservedRowLimit) > 0.00001) && (range.Height != 0)))
 {
 return;
 }
@@ -122,7 +122,7 @@ styleIndex = GetFormatIndex(package, range);
 writer.WriteAttributeString("Parastyle", styleIndex.ToString());
 writer.WriteAttributeString("IsInherited", "N");
 }
-if ((range.IsPending) || ((System.Math.Abs((long)(range.Height - worksheet.ReservedRowLimit)) > 0.00001) && (range.Height != 0)))
+if ((range.IsPending) || ((System.Math.Abs(range.Height - worksheet.ReservedRowLimit) > 0.00001) && (range.Height != 0)))
 {
 double lineSpacing = ((double)range.Height / 20);
 writer.WriteAttributeString("LineSpacing", lineSpacing.ToString(System.Globalization.CultureInfo.InvariantCulture));

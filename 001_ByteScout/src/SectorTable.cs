@@ -35,7 +35,7 @@ class SectorTable : ISectorChain
 					this.difat.Capacity += 128;
 					if (num3 == 0u || num2 - num3 != 1u)
 					{
-						this.stream.Seek((long)(num2 + 1u) * (long)this.sectorSize, SeekOrigin.Begin);
+						this.stream.Seek((num2 + 1u) * sectorSize, SeekOrigin.Begin);
 					}
 					num3 = num2;
 					this.stream.Read(array, 0, this.sectorSize);
@@ -75,11 +75,11 @@ class SectorTable : ISectorChain
 					num6 = this.difat[i2];
 					if (num6 == 0xFFFFFFFE)
 					{
-						this.stream.Seek((long)(num7 + 1u) * (long)this.sectorSize, SeekOrigin.Begin);
+						this.stream.Seek((num7 + 1u) * sectorSize, SeekOrigin.Begin);
 					}
 					else if (num7 == 0u || num6 - num7 != 1u)
 					{
-						this.stream.Seek((long)(num6 + 1u) * (long)this.sectorSize, SeekOrigin.Begin);
+						this.stream.Seek((num6 + 1u) * sectorSize, SeekOrigin.Begin);
 					}
 					num7 = num6;
 					this.stream.Read(array2, 0, this.sectorSize);
@@ -107,7 +107,7 @@ class SectorTable : ISectorChain
 
 	public override uint GetNext(uint sector)
 	{
-		if ((ulong)(long)this.entries.Count <= (ulong)sector)
+		if ((ulong)(long)this.entries.Count <= sector)
 		{
 			throw new ArgumentOutOfRangeException(ResourceStrings.DecodeString(string.Empty, 62432));
 		}

@@ -71,7 +71,7 @@ internal class Segment2 : System.IComparable
 
         // now we want to grow, and check for error
         // linear regression
-        float newM = (float)(y - rangesY0) / (float)(x - rangesX0);
+        float newM = (y - rangesY0) / (float)(x - rangesX0);
 
         float newM2, newError;
 
@@ -102,7 +102,7 @@ internal class Segment2 : System.IComparable
             return;
         }
 
-        float how = (float)rangesHowMany;
+        float how = rangesHowMany;
 
         // compute new m
         newM2 = (rangesM * how + newM) / (how + 1.0f);

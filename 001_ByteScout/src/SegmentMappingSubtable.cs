@@ -35,7 +35,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
             // Adding 65536 and truncating to 16 bits stores the delta modulo 65536. For example,
             // char 'A' (65) mapped to glyph 3 gives 3 - 65 + 65536 = 65474.
             ushort delta = (ushort)(font.GetGlyphIndex(chars[start]) - chars[start] + 65536);
-            starts.Add((ushort)chars[start]);
+            starts.Add(chars[start]);
             deltas.Add(delta);
             rangeOffsets.Add(0);
             int i;
@@ -49,7 +49,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
                 }
             }
             start = i;
-            ends.Add((ushort)chars[start]);
+            ends.Add(chars[start]);
             start++;
         }
         // The closing 0xFFFF segment is always appended. Its delta of 1 makes 0xFFFF map to glyph
@@ -65,7 +65,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
         ushort power = ComputeSearchParameters((ushort)(segmentsX2 / 2), ref selector);
         ushort range = (ushort)(2 * power);
         ushort entry = selector;
-        ushort shift = (ushort)((int)segmentsX2 - (int)range);
+        ushort shift = (ushort)(segmentsX2 - range);
         MemoryStream memoryStream = new MemoryStream();
         memoryStream.Write(ByteConverter.ToUInt16Bytes(segmentsX2), 0, 2);
         memoryStream.Write(ByteConverter.ToUInt16Bytes(range), 0, 2);
@@ -104,7 +104,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
         this.rangeShift = (ushort)scanner.ReadUInt16();
         // Each of the four parallel arrays holds segCount 16-bit values, and the pad word sits
         // after the end codes.
-        int segCount = (int)(this.segCountX2 / 2);
+        int segCount = this.segCountX2 / 2;
         for (int i = 0; i < segCount; i++)
         {
             this.endCodes.Add((ushort)scanner.ReadUInt16());
@@ -129,7 +129,7 @@ class SegmentMappingSubtable : CmapSubtableHeader
         {
             if (this.idRangeOffsets[i] != 0)
             {
-                glyphCount += (int)(this.endCodes[i] - this.startCodes[i]) + 1;
+                glyphCount += this.endCodes[i] - this.startCodes[i] + 1;
             }
         }
         for (int i = 0; i < glyphCount; i++)
@@ -145,29 +145,29 @@ class SegmentMappingSubtable : CmapSubtableHeader
         {
             return 0;
         }
-        int segCount = (int)(this.segCountX2 / 2);
+        int segCount = this.segCountX2 / 2;
         ushort result;
         try
         {
             ushort segment = this.FindSegment(code);
-            ushort startCode = this.startCodes[(int)segment];
+            ushort startCode = this.startCodes[segment];
             ushort character = code;
             if (startCode <= character)
             {
                 ushort glyph;
-                if (this.idRangeOffsets[(int)segment] == 0)
+                if (this.idRangeOffsets[segment] == 0)
                 {
-                    glyph = (ushort)((int)code + (int)this.idDeltas[(int)segment]);
+                    glyph = (ushort)(code + this.idDeltas[segment]);
                 }
                 else
                 {
                     // A range offset counts bytes from its own slot in idRangeOffsets. Subtracting
                     // the distance to the end of that array, (segCount - segment) * 2, leaves a
                     // byte offset into glyphIdArray, which is then halved to give an index.
-                    int rangeOffset = (int)(this.idRangeOffsets[(int)segment] + (code - this.startCodes[(int)segment]) * 2);
-                    int remaining = (segCount - (int)segment) * 2;
+                    int rangeOffset = this.idRangeOffsets[segment] + (code - this.startCodes[segment]) * 2;
+                    int remaining = (segCount - segment) * 2;
                     int index = (rangeOffset - remaining) / 2;
-                    glyph = (ushort)((int)this.glyphIdArray[index] + (int)this.idDeltas[(int)segment]);
+                    glyph = (ushort)(this.glyphIdArray[index] + this.idDeltas[segment]);
                 }
                 result = glyph;
             }
@@ -206,10 +206,10 @@ class SegmentMappingSubtable : CmapSubtableHeader
     /// </summary>
     private ushort FindSegment(ushort code)
     {
-        int segCount = (int)(this.segCountX2 / 2);
-        for (ushort segment = 0; (int)segment < segCount; segment += 1)
+        int segCount = this.segCountX2 / 2;
+        for (ushort segment = 0; segment < segCount; segment += 1)
         {
-            if (this.endCodes[(int)segment] >= code)
+            if (this.endCodes[segment] >= code)
             {
                 return segment;
             }

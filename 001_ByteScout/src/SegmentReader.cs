@@ -20,11 +20,11 @@ internal class SegmentReader
 		for ( int i = 0; i < this.ranges.Length; i += 2 )
 		{
 			byte[] buffer = new byte[ this.ranges[ i + 1 ] ];
-			this.stream.Position = ( long )this.ranges[ i ];
+			this.stream.Position = this.ranges[i];
 			int bytesRead = this.stream.Read( buffer, 0, this.ranges[ i + 1 ] );
 			derivation.Update( buffer, 0, buffer.Length );
 		}
 		PdfString result = new PdfString( derivation.GetEncoded( null, DateTime.Now, null ), true );
-		result.Accept( new WriteContext( stream ) { output = { Position = ( long )this.ranges[ 1 ] } } );
+		result.Accept( new WriteContext( stream ) { output = { Position = this.ranges[1] } } );
 	}
 }

@@ -519,7 +519,7 @@ internal abstract class SegmentTracer : ShapeProvider {
 
         // Unit is the average run length divided by the sum of the level table, giving one module
         // width. For example, 95 px over a total of 95 gives 1 px.
-        float unit = (float)candidate.AverageLength() / (float)total;
+        float unit = (float)candidate.AverageLength() / total;
 
         // Candidates whose Score exceeds Slack by no more than minSpan (2) are dropped without
         // tracing.
@@ -623,14 +623,14 @@ internal abstract class SegmentTracer : ShapeProvider {
 
                 Direction2 turnedAcross = across.Rotate(turn);
                 Direction2 turnedAlong = along.Rotate(turn);
-                FloatPoint origin = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * (float)this.samplingOffset * 0.7f;
+                FloatPoint origin = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * samplingOffset * 0.7f;
 
                 LineStepper stepper;
 
                 if (this.preferredSide < 0) {
                     stepper = new LineStepper(origin, turnedAcross);
                 } else {
-                    FloatPoint target = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * (float)this.preferredSide * 1.3f;
+                    FloatPoint target = (FloatPoint)start + turnedAcross * candidate.Owner.ModuleAngle * preferredSide * 1.3f;
                     stepper = new LineStepper((GridPoint)origin, (GridPoint)target);
                 }
 
@@ -679,13 +679,13 @@ internal abstract class SegmentTracer : ShapeProvider {
                 float fraction = fractions[j];
                 // The fraction weights first, so 0.5 is the midpoint and 0.25 lies nearer second.
                 FloatPoint middle = first * fraction + second * (1f - fraction);
-                GridPoint origin = (GridPoint) (middle + direction * owner.ModuleAngle * (float) this.samplingOffset*0.7f);
+                GridPoint origin = (GridPoint) (middle + direction * owner.ModuleAngle * samplingOffset * 0.7f);
                 LineStepper stepper;
 
                 if (this.preferredSide < 0) {
                     stepper = new LineStepper((FloatPoint)origin, direction);
                 } else {
-                    FloatPoint target = middle + direction * owner.ModuleAngle * (float)this.preferredSide * 1.3f;
+                    FloatPoint target = middle + direction * owner.ModuleAngle * preferredSide * 1.3f;
                     stepper = new LineStepper(origin, (GridPoint)target);
                 }
 

@@ -38,7 +38,7 @@ internal struct SetCharacterSpacing : IContentOperator
     {
         // Operand first, then a space, then "Tc". The content syntax is postfix, so the value must
         // come before the operator.
-        DataFormatting.WriteDouble((double)this.charSpacing, stream);
+        DataFormatting.WriteDouble(charSpacing, stream);
         // The space keeps the number from running into the operator letters.
         stream.WriteByte(32);
         stream.WriteByte(84);

@@ -38,7 +38,7 @@ internal struct SetFillColor : IContentOperator
         // Each component is followed by a space. An empty array writes only "sc".
         for (int i = 0; i < this.components.Length; i++)
         {
-            DataFormatting.WriteDouble((double)this.components[i], stream);
+            DataFormatting.WriteDouble(this.components[i], stream);
             stream.WriteByte(32);
         }
         // The bytes written here and on the next line form "sc", in lower case for fill.

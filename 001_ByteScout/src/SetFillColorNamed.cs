@@ -59,7 +59,7 @@ internal struct SetFillColorNamed : IContentOperator
         // Components come first, each followed by a space. For example: "1 0 0 /P1 scn".
         for (int i = 0; i < this.components.Length; i++)
         {
-            DataFormatting.WriteDouble((double)this.components[i], stream);
+            DataFormatting.WriteDouble(this.components[i], stream);
             stream.WriteByte(32);
         }
         // The name is written only when set, and it must come after the components.

@@ -37,7 +37,7 @@ internal struct SetFillGray : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // Writes "gray g". The lower case selects fill.
-        DataFormatting.WriteDouble((double)this.gray, stream);
+        DataFormatting.WriteDouble(gray, stream);
         // Separates the operand from the operator.
         stream.WriteByte(32);
         stream.WriteByte(103);

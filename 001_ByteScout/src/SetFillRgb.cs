@@ -56,12 +56,12 @@ internal struct SetFillRgb : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // The order is red, green, blue, then "rg". For example, pure blue is "0 0 1 rg".
-        DataFormatting.WriteDouble((double)this.red, stream);
+        DataFormatting.WriteDouble(red, stream);
         // Each component is followed by a space.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.green, stream);
+        DataFormatting.WriteDouble(green, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.blue, stream);
+        DataFormatting.WriteDouble(blue, stream);
         stream.WriteByte(32);
         // The bytes written here and on the next line form "rg", in lower case for fill.
         stream.WriteByte(114);

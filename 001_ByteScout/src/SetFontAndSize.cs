@@ -50,7 +50,7 @@ internal struct SetFontAndSize : IContentOperator
         PdfName.WriteName(stream, this.fontName);
         // Separates the name token from the size.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.fontSize, stream);
+        DataFormatting.WriteDouble(fontSize, stream);
         // Separates the size from the operator letters.
         stream.WriteByte(32);
         stream.WriteByte(84);

@@ -38,7 +38,7 @@ internal struct SetHorizontalScaling : IContentOperator
     {
         // Postfix form "value Tz". The float is widened to double only to suit the shared number
         // writer.
-        DataFormatting.WriteDouble((double)this.horizontalScale, stream);
+        DataFormatting.WriteDouble(horizontalScale, stream);
         // Without this space the number and "Tz" would merge into one token.
         stream.WriteByte(32);
         stream.WriteByte(84);

@@ -59,9 +59,9 @@ internal struct SetSpacingNextLineShowTextObject : IContentOperator
     {
         // Writes "aw ac string" followed by the double-quote operator. Swapping the two spacing
         // values would silently change the layout.
-        DataFormatting.WriteDouble((double)this.wordSpacing, stream);
+        DataFormatting.WriteDouble(wordSpacing, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.charSpacing, stream);
+        DataFormatting.WriteDouble(charSpacing, stream);
         stream.WriteByte(32);
         // The string comes last among the operands.
         this.text.Accept(new WriteContext(stream));

@@ -39,7 +39,7 @@ internal struct SetStrokeColor : IContentOperator
         // empty array writes only "SC".
         for (int i = 0; i < this.components.Length; i++)
         {
-            DataFormatting.WriteDouble((double)this.components[i], stream);
+            DataFormatting.WriteDouble(this.components[i], stream);
             stream.WriteByte(32);
         }
         // The bytes written here and on the next line form "SC".

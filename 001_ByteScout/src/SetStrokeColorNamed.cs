@@ -59,7 +59,7 @@ internal struct SetStrokeColorNamed : IContentOperator
         // Components come first, each followed by a space. For example: "0.5 /P1 SCN".
         for (int i = 0; i < this.components.Length; i++)
         {
-            DataFormatting.WriteDouble((double)this.components[i], stream);
+            DataFormatting.WriteDouble(this.components[i], stream);
             stream.WriteByte(32);
         }
         // The name is written only when set, and it must come after the components.

@@ -37,7 +37,7 @@ internal struct SetStrokeGray : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // Writes "gray G". For example, 0.5 gives "0.5 G".
-        DataFormatting.WriteDouble((double)this.gray, stream);
+        DataFormatting.WriteDouble(gray, stream);
         // Separates the operand from the operator.
         stream.WriteByte(32);
         stream.WriteByte(71);

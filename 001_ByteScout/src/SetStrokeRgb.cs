@@ -56,12 +56,12 @@ internal struct SetStrokeRgb : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // The order is red, green, blue, then "RG". For example, pure red is "1 0 0 RG".
-        DataFormatting.WriteDouble((double)this.red, stream);
+        DataFormatting.WriteDouble(red, stream);
         // Each component is followed by a space.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.green, stream);
+        DataFormatting.WriteDouble(green, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.blue, stream);
+        DataFormatting.WriteDouble(blue, stream);
         stream.WriteByte(32);
         // The bytes written here and on the next line form "RG".
         stream.WriteByte(82);

@@ -37,7 +37,7 @@ internal struct SetTextLeading : IContentOperator
     {
         // Postfix form "value TL". The float is widened to double only to suit the shared number
         // writer.
-        DataFormatting.WriteDouble((double)this.leading, stream);
+        DataFormatting.WriteDouble(leading, stream);
         // Separates the operand from the operator name.
         stream.WriteByte(32);
         stream.WriteByte(84);

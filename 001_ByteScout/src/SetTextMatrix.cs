@@ -88,18 +88,18 @@ internal struct SetTextMatrix : IContentOperator
     {
         // The order a b c d e f is fixed by the operator. For example, identity moved to (72, 700)
         // is "1 0 0 1 72 700 Tm".
-        DataFormatting.WriteDouble((double)this.matrixA, stream);
+        DataFormatting.WriteDouble(matrixA, stream);
         // Each of the six operands is followed by a space, including the last one.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.matrixB, stream);
+        DataFormatting.WriteDouble(matrixB, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.matrixC, stream);
+        DataFormatting.WriteDouble(matrixC, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.matrixD, stream);
+        DataFormatting.WriteDouble(matrixD, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.matrixE, stream);
+        DataFormatting.WriteDouble(matrixE, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.matrixF, stream);
+        DataFormatting.WriteDouble(matrixF, stream);
         // This space keeps f apart from the operator letters.
         stream.WriteByte(32);
         // The bytes written here and on the next line form "Tm".

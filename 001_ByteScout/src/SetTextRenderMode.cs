@@ -37,7 +37,7 @@ internal struct SetTextRenderMode : IContentOperator
     {
         // The integer passes through the double writer, so mode 2 must still come out as a plain
         // whole number.
-        DataFormatting.WriteDouble((double)this.renderMode, stream);
+        DataFormatting.WriteDouble(renderMode, stream);
         // Postfix form "mode Tr". The space separates the operand from the operator.
         stream.WriteByte(32);
         stream.WriteByte(84);

@@ -38,7 +38,7 @@ internal struct SetTextRise : IContentOperator
     {
         // Postfix form "value Ts". The float is widened to double only to suit the shared number
         // writer.
-        DataFormatting.WriteDouble((double)this.rise, stream);
+        DataFormatting.WriteDouble(rise, stream);
         // Separates the operand from the operator name.
         stream.WriteByte(32);
         stream.WriteByte(84);

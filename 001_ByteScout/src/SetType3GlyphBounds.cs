@@ -91,20 +91,20 @@ internal struct SetType3GlyphBounds : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // Order is wx wy llx lly urx ury, then "d1". For example: "500 0 0 -10 450 700 d1".
-        DataFormatting.WriteDouble((double)this.glyphWidthX, stream);
+        DataFormatting.WriteDouble(glyphWidthX, stream);
         // Each of the six operands is followed by a space.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.glyphWidthY, stream);
+        DataFormatting.WriteDouble(glyphWidthY, stream);
         stream.WriteByte(32);
         // The lower-left corner comes before the upper-right corner.
-        DataFormatting.WriteDouble((double)this.boundsLeft, stream);
+        DataFormatting.WriteDouble(boundsLeft, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.boundsBottom, stream);
+        DataFormatting.WriteDouble(boundsBottom, stream);
         stream.WriteByte(32);
         // The upper-right corner follows.
-        DataFormatting.WriteDouble((double)this.boundsRight, stream);
+        DataFormatting.WriteDouble(boundsRight, stream);
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.boundsTop, stream);
+        DataFormatting.WriteDouble(boundsTop, stream);
         stream.WriteByte(32);
         // The bytes written here and on the next line form "d1", which distinguishes this operator
         // from "d0".

@@ -46,10 +46,10 @@ internal struct SetType3GlyphWidth : IContentOperator
     public void EncodeToStream(System.IO.MemoryStream stream)
     {
         // Writes wx, then wy, then "d0". For example, a width of 500 becomes "500 0 d0".
-        DataFormatting.WriteDouble((double)this.glyphWidthX, stream);
+        DataFormatting.WriteDouble(glyphWidthX, stream);
         // Each operand needs a separating space.
         stream.WriteByte(32);
-        DataFormatting.WriteDouble((double)this.glyphWidthY, stream);
+        DataFormatting.WriteDouble(glyphWidthY, stream);
         // This space keeps wy apart from the operator letters.
         stream.WriteByte(32);
         stream.WriteByte(100);

@@ -38,7 +38,7 @@ internal struct SetWordSpacing : IContentOperator
     {
         // Postfix form "value Tw". The float is widened to double only to suit the shared number
         // writer.
-        DataFormatting.WriteDouble((double)this.wordSpacing, stream);
+        DataFormatting.WriteDouble(wordSpacing, stream);
         // Separates the operand from the operator name.
         stream.WriteByte(32);
         stream.WriteByte(84);

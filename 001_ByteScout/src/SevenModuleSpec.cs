@@ -18,8 +18,8 @@ internal class SevenModuleSpec : IFactory
 
     public GridCell CreateRenderer(BitmapAnalyzer analyzer, FloatPoint first, FloatPoint second, FloatPoint third, FloatPoint fourth) {
         ModulePattern pattern = new ModulePattern(first, second, third, fourth, 7);
-        Direction2 stepX = pattern.UnitX * pattern.AverageWidth / (float)7;
-        Direction2 stepY = pattern.UnitY * pattern.AverageHeight / (float)7;
+        Direction2 stepX = pattern.UnitX * pattern.AverageWidth / 7;
+        Direction2 stepY = pattern.UnitY * pattern.AverageHeight / 7;
         Curve curve = new Curve(pattern.GetCenter(), stepX, stepY);
         int mismatches = 0;
         for (int x = -2; x <= 2; x++) {

@@ -233,8 +233,8 @@ internal class ShadingBrushFactory
         {
             GetEndColors(Functions, out startColor, out endColor);
         }
-        startColor = Color.FromArgb(alpha, (int)startColor.R, (int)startColor.G, (int)startColor.B);
-        endColor = Color.FromArgb(alpha, (int)endColor.R, (int)endColor.G, (int)endColor.B);
+        startColor = Color.FromArgb(alpha, startColor.R, startColor.G, startColor.B);
+        endColor = Color.FromArgb(alpha, endColor.R, endColor.G, endColor.B);
         switch (ShadingType)
         {
             case ShadingKind.Axial:
@@ -481,9 +481,9 @@ internal class ShadingBrushFactory
         if (startRgb.Length == 4 && endRgb.Length == 4)
         {
             byte[] rgb = document.CmykConverter.ConvertPixel((byte)startRgb[0], (byte)startRgb[1], (byte)startRgb[2], (byte)startRgb[3]);
-            startColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
+            startColor = Color.FromArgb(255, rgb[0], rgb[1], rgb[2]);
             rgb = document.CmykConverter.ConvertPixel((byte)endRgb[0], (byte)endRgb[1], (byte)endRgb[2], (byte)endRgb[3]);
-            endColor = Color.FromArgb(255, (int)rgb[0], (int)rgb[1], (int)rgb[2]);
+            endColor = Color.FromArgb(255, rgb[0], rgb[1], rgb[2]);
             return;
         }
         startColor = Color.FromArgb(255, startRgb[0], startRgb[1], startRgb[2]);

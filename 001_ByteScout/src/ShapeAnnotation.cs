@@ -53,7 +53,7 @@ abstract class ShapeAnnotation : DocumentElement
 			this.Reset();
 		}
 	}
-	internal ShapeAnnotation(PointPath points, Context context) : base((Context) null)
+	internal ShapeAnnotation(PointPath points, Context context) : base(null)
 	{
 		if (points == null)
 			throw new System.ArgumentNullException(ResourceStrings.DecodeString(@"l4'", 60788));

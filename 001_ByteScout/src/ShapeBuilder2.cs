@@ -33,8 +33,8 @@ internal class ShapeBuilder2 : ShapeProvider
   private DecodeResult[] FindShapes()
   {
     this.analyzer = new BitmapAnalyzer(this.BitMatrix);
-    this.rowSearcher = (IDrawTarget) new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
-    this.planSearcher = (IDrawTarget) new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
+    this.rowSearcher = new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
+    this.planSearcher = new SplitSearcher(TrailPlanner.Weights, true, true, 2, -1f, -1f);
     this.firstTracker = new PathTracker(this.BitMatrix, TrailPlanner.Weights[0], true, 2);
     this.secondTracker = new PathTracker(this.BitMatrix, TrailPlanner.Weights[0], true, 2);
     this.results = new LinkedList<Quad>();
@@ -71,12 +71,12 @@ internal class ShapeBuilder2 : ShapeProvider
         (Point) quad.TopLeft
       };
       result.Color = Color.Blue;
-      byte[] pointTypes = new byte[5]{ (byte) 0, (byte) 1, (byte) 1, (byte) 1, (byte) 1 };
+      byte[] pointTypes = new byte[5]{ 0, 1, 1, 1, 1 };
       GraphicsPath graphicsPath = new GraphicsPath(result.Points, pointTypes);
       result.Bounds = Rectangle.Round(graphicsPath.GetBounds());
       result.Confidence = quad.Score;
       result.Kind = Token.MaxiCode;
-      arrayList.Add((object) result);
+      arrayList.Add(result);
     }
     return (DecodeResult[]) arrayList.ToArray(typeof (DecodeResult));
   }
@@ -92,7 +92,7 @@ internal class ShapeBuilder2 : ShapeProvider
       int gap = (left.X + right.X) / 2 - middle.X;
       if (gap < 0)
         gap = -gap;
-      if (!VectorMath.IsWithin((float) gap, 0.0f, (float) (right.X - left.X) * this.widthTolerance) && gap >= this.minGap)
+      if (!VectorMath.IsWithin(gap, 0.0f, (right.X - left.X) * this.widthTolerance) && gap >= this.minGap)
         continue;
       Candidate3 candidate = new Candidate3(null, left.X, right.X, row);
       LinkedListNode<Candidate3> node = this.candidates.Find(candidate);
@@ -104,7 +104,7 @@ internal class ShapeBuilder2 : ShapeProvider
       else
       {
         PathCandidate pathCandidate = new PathCandidate(null, left.X, right.X, row);
-        this.candidates.AddLast((Candidate3) pathCandidate);
+        this.candidates.AddLast(pathCandidate);
       }
     }
     this.recentCandidates = Candidate3.TakeRecent(this.candidates, row);
@@ -134,7 +134,7 @@ internal class ShapeBuilder2 : ShapeProvider
       {
         quad.Values = new DataValue[1]
         {
-          (DataValue) new TextValue(text)
+           new TextValue(text)
         };
         quad.Score = confidence;
         this.found.AddFirst(quad);

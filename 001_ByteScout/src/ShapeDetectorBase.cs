@@ -152,7 +152,7 @@ internal abstract class ShapeDetectorBase : ShapeProvider
         int filled = 0;
         for (int dy = -radius; dy <= radius; ++dy)
         {
-            int span = (int)Math.Truncate(Math.Sqrt((double)(radius * radius - dy * dy)));
+            int span = (int)Math.Truncate(Math.Sqrt(radius * radius - dy * dy));
             LineStepper line = new LineStepper((GridPoint)new FloatPoint(center.X - span, center.Y + dy), (GridPoint)new FloatPoint(center.X + span, center.Y + dy));
             while (!line.IsDone())
             {
@@ -285,11 +285,11 @@ internal abstract class ShapeDetectorBase : ShapeProvider
 		foreach (GridPoint point in context.best.Points)
         {
             GridPoint offset = new GridPoint(point.X - context.best.Center.X, point.Y - context.best.Center.Y);
-            context.outlineMask[offset] = (byte)1;
-            context.outlineMask[new GridPoint(offset.X + 1, offset.Y)] = (byte)1;
-            context.outlineMask[new GridPoint(offset.X - 1, offset.Y)] = (byte)1;
-            context.outlineMask[new GridPoint(offset.X, offset.Y + 1)] = (byte)1;
-            context.outlineMask[new GridPoint(offset.X, offset.Y - 1)] = (byte)1;
+            context.outlineMask[offset] = 1;
+            context.outlineMask[new GridPoint(offset.X + 1, offset.Y)] = 1;
+            context.outlineMask[new GridPoint(offset.X - 1, offset.Y)] = 1;
+            context.outlineMask[new GridPoint(offset.X, offset.Y + 1)] = 1;
+            context.outlineMask[new GridPoint(offset.X, offset.Y - 1)] = 1;
         }
 		int grow = (int)Math.Round(1f + context.best.Width / 20f);
 		foreach (GridPoint point in context.best.Points)
@@ -297,7 +297,7 @@ internal abstract class ShapeDetectorBase : ShapeProvider
             int dx = (point.X < context.best.Center.X) ? (-grow) : grow;
             int dy = (point.Y < context.best.Center.Y) ? (-grow) : grow;
 			GridPoint shifted = new GridPoint(point.X - context.best.Center.X + dx, point.Y - context.best.Center.Y + dy);
-            context.expandedMask[shifted] = (byte)1;
+            context.expandedMask[shifted] = 1;
         }
         ParallelRunner.For(0, rejected.Count, context.TryAddCandidate);
 	}
@@ -315,8 +315,8 @@ internal abstract class ShapeDetectorBase : ShapeProvider
 			BlobRegion candidate = this.owner.rejected[index];
 			if (candidate.PointCount >= this.best.PointCount * 0.9f && candidate.Width >= this.best.Width * 0.9f && candidate.Height >= this.best.Height * 0.9f && candidate.Width <= this.best.Width * 2.5f && candidate.Height <= this.best.Height * 2.5f)
 			{
-				int rangeX = (int)((float)this.best.Width * 0.2f);
-				int rangeY = (int)((float)this.best.Height * 0.25f);
+				int rangeX = (int)(best.Width * 0.2f);
+				int rangeY = (int)(best.Height * 0.25f);
 				Point center = candidate.Center;
 				int bestScore = 0;
 				for (int dx = -rangeX; dx <= rangeX && bestScore == 0; dx++)

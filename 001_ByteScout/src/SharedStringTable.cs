@@ -99,7 +99,7 @@ continue;
 }
 items.Add(
 new RichText(
-(System.Xml.XmlReader) reader,
+ reader,
 fonts
 )
 );

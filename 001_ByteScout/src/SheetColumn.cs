@@ -9,7 +9,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
     internal CellList fillFormat;
     internal uint widthRaw;
     internal SheetColumn(Worksheet a, int b) {
-        Outline = (ushort)15;
+        Outline = 15;
         worksheet = a;
         fontFormat = a.Workbook.Fonts[0];
         borderFormat = a.Workbook.CellFormats[0];
@@ -226,7 +226,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
             style |= System.Drawing.FontStyle.Underline;
             underlineStyle = Bytescout.Spreadsheet.Constants.FontUnderlineStyle.Single;
         }
-        fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, (byte)0));
+        fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontName, size, style, color, FontCharSet.Normal, underlineStyle, 0));
         for (int p = 0; p < worksheet.Rows.rows.Count; p++) {
             if (worksheet.Rows[p].Cells.Count > ColumnIndex) {
                 worksheet.Rows[p][ColumnIndex].fontFormat = fontFormat;
@@ -254,7 +254,7 @@ internal class SheetColumn : IColumnFormat, IColumnLayout, CellFormatTarget {
         }
         set {
             CheckFormatCellsAllowed();
-            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, (float)value));
+            fontFormat = worksheet.Workbook.Fonts.Add(new Font2(fontFormat, value));
             for (int a = 0; a < worksheet.Rows.rows.Count; a++) {
                 worksheet.Rows[a][ColumnIndex].FontSize = value;
             }

@@ -140,10 +140,10 @@ internal class TextRecord : ModifiableRecord {
         ByteBuffer2 buffer = new ByteBuffer2();
         byte[] encodedName = StringCodec.EncodeShortString(name);
         // Bit 4 and bits 5..14 are always set; the flags below only add bits 1, 2 and 15.
-        ushort options = (ushort) (16 | 0x7fe0);
+        ushort options = 16 | 0x7fe0;
         if (advise) options |= 0x02;
         if (picture) options |= 0x04;
-        if (ole) options |= (ushort) 0x8000;
+        if (ole) options |= 0x8000;
         buffer.AddRange(System.BitConverter.GetBytes(options));
         buffer.AddRange(System.BitConverter.GetBytes(0u));
         buffer.AddRange(encodedName);
@@ -281,7 +281,7 @@ internal class TextRecord : ModifiableRecord {
                     if (start >= base.PayloadLength) {
                         return null;
                     }
-                    uint remaining = (uint) (base.PayloadLength - start);
+                    uint remaining = base.PayloadLength - start;
                     if (remaining > 0) {
                         byte[] result = new byte[(int) remaining];
                         System.Buffer.BlockCopy(data, (int) (offset + start), result, 0, (int) remaining);
@@ -332,7 +332,7 @@ internal class TextRecord : ModifiableRecord {
                     if (start >= base.PayloadLength) {
                         return null;
                     }
-                    uint remaining = (uint) (base.PayloadLength - start);
+                    uint remaining = base.PayloadLength - start;
                     if (remaining > 0) {
                         byte[] result = new byte[(int) remaining];
                         System.Buffer.BlockCopy(data, (int) (offset + start), result, 0, (int) remaining);

@@ -42,7 +42,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		maxRow = sheet.LastRow > 65535? 65535 : sheet.LastRow;
 
 		if (source != null && sheet.CellStyles.Count > 0) {
-			buffer.Capacity = (Int32)((sheet.ColumnOffset - (Int64)sheet.SourceId) * 1.3);
+			buffer.Capacity = (Int32)((sheet.ColumnOffset - sheet.SourceId) * 1.3);
 
 			Int32 start = 0;
 			Int32 end;
@@ -976,7 +976,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		} else {
 			BitConverter.GetBytes((UInt16)(SourceSheet.Rows[row].flags | 0x0080)).CopyTo(record, 16);
 		}
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row].options).CopyTo(record, 18);
+		BitConverter.GetBytes(SourceSheet.Rows[row].options).CopyTo(record, 18);
 		AppendBytes(record);
 	}
 	internal void WriteIndexRecord() {
@@ -998,7 +998,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt32)0).CopyTo(record, 16);
 
 		for (Int32 item = 0; item < BlockOffsets.Count; item++) {
-			BitConverter.GetBytes((UInt32)(BaseOffset + BlockOffsets[item] + (long)record.Length + 20)).
+			BitConverter.GetBytes((UInt32)(BaseOffset + BlockOffsets[item] + record.Length + 20)).
 			CopyTo(record, (item * 4) + 20);
 		}
 
@@ -1011,7 +1011,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)6).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		BitConverter.GetBytes(SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 		AppendBytes(record);
 	}
 	internal Int32 WriteMulBlankCells(Int32 row, Int32 column) {
@@ -1019,7 +1019,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		Int32 lastColumn = SourceSheet.Rows[row].LastMarkedRow > 255? 255 : SourceSheet.Rows[row].LastMarkedRow;
 		Int32 current = column;
 		for (; current <= lastColumn && SourceSheet.Rows[row][current] != null && SourceSheet.Rows[row][current].Kind == CellKind.Blank && SourceSheet.Rows[row][current].formatIndex != 15; current++) {
-			styles.AddRange(BitConverter.GetBytes(((UInt16) SourceSheet.Rows[row][current].formatIndex)));
+			styles.AddRange(BitConverter.GetBytes(SourceSheet.Rows[row][current].formatIndex));
 		}
 		Int32 last = current - 1;
 		if (last > lastColumn) {
@@ -1050,7 +1050,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			BitConverter.GetBytes((UInt16)10).CopyTo(record, 2);
 			BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 			BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-			BitConverter.GetBytes((UInt16)SourceSheet.GetCell(row, column).formatIndex).CopyTo(record, 8);
+			BitConverter.GetBytes(SourceSheet.GetCell(row, column).formatIndex).CopyTo(record, 8);
 			BitConverter.GetBytes((UInt32)stringIndex).CopyTo(record, 10);
 			AppendBytes(record);
 		} else {
@@ -1061,7 +1061,7 @@ internal class SheetRecordWriter : PacketBuilder {
 			record.AddRange(BitConverter.GetBytes((UInt16)size));
 			record.AddRange(BitConverter.GetBytes((UInt16)row));
 			record.AddRange(BitConverter.GetBytes((UInt16)column));
-			record.AddRange(BitConverter.GetBytes((UInt16)SourceSheet.GetCell(row, column).formatIndex));
+			record.AddRange(BitConverter.GetBytes(SourceSheet.GetCell(row, column).formatIndex));
 			record.AddRange(text);
 			AppendBytes(record.ToArray());
 		}
@@ -1073,7 +1073,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)14).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		BitConverter.GetBytes(SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 		BitConverter.GetBytes((Double)Convert.ToDouble(SourceSheet.Rows[row][column].Value)).CopyTo(record, 10);
 		AppendBytes(record);
 	}
@@ -1084,7 +1084,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)8).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		BitConverter.GetBytes(SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 		if (SourceSheet.Rows[row][column].Value is Boolean) {
 			record[10] = (Byte) (((Boolean)SourceSheet.Rows[row][column].Value ? 1 : 0));
 			record[11] = 0;
@@ -1108,24 +1108,24 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)size).CopyTo(record, 2);
 		BitConverter.GetBytes((UInt16)row).CopyTo(record, 4);
 		BitConverter.GetBytes((UInt16)column).CopyTo(record, 6);
-		BitConverter.GetBytes((UInt16)SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
+		BitConverter.GetBytes(SourceSheet.Rows[row][column].formatIndex).CopyTo(record, 8);
 
 		switch (SourceSheet.Rows[row][column].ResultType) {
 		case 0:
-			BitConverter.GetBytes((UInt64)0xFFFF000000000000).CopyTo(record, 10);
+			BitConverter.GetBytes(0xFFFF000000000000).CopyTo(record, 10);
 			break;
 		case 1:
 			if ((Boolean)SourceSheet.Rows[row][column].Value) {
-				BitConverter.GetBytes((UInt64)0xFFFF000000010001).CopyTo(record, 10);
+				BitConverter.GetBytes(0xFFFF000000010001).CopyTo(record, 10);
 			} else {
-				BitConverter.GetBytes((UInt64)0xFFFF000000000001).CopyTo(record, 10);
+				BitConverter.GetBytes(0xFFFF000000000001).CopyTo(record, 10);
 			}
 			break;
 		case 2:
-			BitConverter.GetBytes((UInt64)0xFFFF000000000002 | (UInt64)SourceSheet.Rows[row][column].ErrorCode << 16).CopyTo(record, 10);
+			BitConverter.GetBytes(0xFFFF000000000002 | (UInt64)SourceSheet.Rows[row][column].ErrorCode << 16).CopyTo(record, 10);
 			break;
 		case 3:
-			BitConverter.GetBytes((UInt64)0xFFFF000000000003).CopyTo(record, 10);
+			BitConverter.GetBytes(0xFFFF000000000003).CopyTo(record, 10);
 			break;
 		case 5:
 			BitConverter.GetBytes((double)Convert.ToDouble(SourceSheet.Rows[row][column].Value)).CopyTo(record, 10);
@@ -1200,7 +1200,7 @@ internal class SheetRecordWriter : PacketBuilder {
 		BitConverter.GetBytes((UInt16)574).CopyTo(record, 0);
 		byte[] field = BitConverter.GetBytes((UInt16)size);
 		Buffer.BlockCopy(field, 0, record, 2, field.Length);
-		field = BitConverter.GetBytes((UInt16)sheet.Layout.Flags);
+		field = BitConverter.GetBytes(sheet.Layout.Flags);
 		Buffer.BlockCopy(field, 0, record, 4, field.Length);
 		BitConverter.GetBytes((UInt16)0).CopyTo(record, 6);
 		BitConverter.GetBytes((UInt16)0).CopyTo(record, 8);

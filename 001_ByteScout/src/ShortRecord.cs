@@ -6,7 +6,7 @@ using System.Text;
 internal class ShortRecord : BaseRecord
 {
     internal ShortRecord(byte[] data, ushort offset) : base(data, offset) { Size = 5; }
-    internal ShortRecord(ushort index) : base((byte)0x23)
+    internal ShortRecord(ushort index) : base(0x23)
     {
         Size = 5;
         Data = new byte[Size];

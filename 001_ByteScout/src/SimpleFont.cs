@@ -432,7 +432,7 @@ internal class CompositeFont : FontBackend
 	{
 		ushort code = EncodeChar(ch);
 		int width = GetGlyphWidth(code);
-		return (float)width * size / 1000f;
+		return width * size / 1000f;
 	}
 
 	internal override float GetLineHeight(float size)

@@ -59,7 +59,7 @@ internal class SingleStepKind : CurveKind
     /// </summary>
     internal override void WriteNormal(MemoryStream memoryStream, FileOptions cls)
     {
-        ((IContentOperator)new SetStrokeColorSpace(this.name)).DecodeFromStream(memoryStream);
+        new SetStrokeColorSpace(this.name).DecodeFromStream(memoryStream);
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ internal class SingleStepKind : CurveKind
     /// </summary>
     internal override void WriteAlternate(MemoryStream memoryStream, FileOptions cls)
     {
-        ((IContentOperator)new SetFillColorSpace(this.name)).DecodeFromStream(memoryStream);
+        new SetFillColorSpace(this.name).DecodeFromStream(memoryStream);
     }
 
     /// <summary>

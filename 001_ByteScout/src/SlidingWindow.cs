@@ -110,13 +110,13 @@ internal class SlidingWindow
             if (value > 0)
                 head[i] = (ushort)value;
             else
-                head[i] = (ushort)0;
+                head[i] = 0;
         }
         for (i = 0; i < WindowSize; i++)
         {
             long value = prev[i] - WindowSize;
             if (value <= 0)
-                prev[i] = (ushort)0;
+                prev[i] = 0;
             else
                 prev[i] = (ushort)value;
         }

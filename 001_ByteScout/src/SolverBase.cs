@@ -133,7 +133,7 @@ abstract class SolverBase
         for (int i = 0; i < dataWidth.Length - 1; i++)
         {
             //calculate the width of a pair of elements
-            float res = ((float)(dataWidth[i] + dataWidth[i + 1]) * (float)widthPixel) / (float)check_sum;
+            float res = ((dataWidth[i] + dataWidth[i + 1]) * (float)widthPixel) / check_sum;
             int resI = (int)Math.Floor(res + 0.5f);
             //try to auto-correct small values
             if (res < 1.5f && res > 1)

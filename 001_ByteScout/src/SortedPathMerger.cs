@@ -21,14 +21,14 @@ class SortedPathMerger
       for (int index1 = 0; index1 < samples[index].Count - 1; ++index1)
       {
         float num2;
-        steps[index].Add((object) ((num2 = ((SortedPathMerger.SortedSample) samples[index][index1 + 1]).Value) - num1));
+        steps[index].Add((num2 = ((SortedPathMerger.SortedSample)samples[index][index1 + 1]).Value) - num1);
         num1 = num2;
       }
     }
     positions = new int[samples.Length];
     string index2 = this.KeyOf(positions);
-    int index3 = this.PickNextSegment(positions, (bool[]) null);
-    states.Add((object) index2, (object) new SortedPathMerger.SearchState(total, index3, total + (float) steps[index3][0], steps.Length));
+    int index3 = this.PickNextSegment(positions, null);
+    states.Add(index2, new SortedPathMerger.SearchState(total, index3, total + (float)steps[index3][0], steps.Length));
     finished = false;
   }
 
@@ -40,8 +40,8 @@ class SortedPathMerger
 
   public void Advance()
   {
-    SortedPathMerger.SearchState best = (SortedPathMerger.SearchState) null;
-    string key = (string) null;
+    SortedPathMerger.SearchState best = null;
+    string key = null;
     IDictionaryEnumerator enumerator = states.GetEnumerator();
     while (enumerator.MoveNext())
     {
@@ -64,17 +64,17 @@ class SortedPathMerger
       best.visited[best.nextIndex] = true;
       int index2 = best.nextIndex = this.PickNextSegment(positions, best.visited);
       if (index2 == -1)
-        states[(object) key] = (object) null;
+        states[key] = null;
       else
         best.cost = best.baseCost + (float) steps[index2][positions[index2]];
       ++positions[index1];
       string index3 = this.KeyOf(positions);
-      if (states.ContainsKey((object) index3))
+      if (states.ContainsKey(index3))
         return;
-      int index4 = this.PickNextSegment(positions, (bool[]) null);
+      int index4 = this.PickNextSegment(positions, null);
       if (index4 == -1)
         return;
-      states.Add((object) index3, (object) new SortedPathMerger.SearchState(total, index4, total + (float) steps[index4][0], steps.Length));
+      states.Add(index3, new SortedPathMerger.SearchState(total, index4, total + (float)steps[index4][0], steps.Length));
     }
   }
 
@@ -90,7 +90,7 @@ class SortedPathMerger
   {
     char[] chars = key.ToCharArray();
     for (int index = 0; index < chars.Length; ++index)
-      indices[index] = (int) chars[index] - 48;
+      indices[index] = chars[index] - 48;
   }
 
   protected int PickNextSegment(int[] indices, bool[] excluded)

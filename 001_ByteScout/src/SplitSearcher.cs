@@ -259,7 +259,7 @@ internal class SplitSearcher : IDrawTarget
                 expected += pattern[z];
             }
             int[] widths = expectedWidths[p];
-            float ratio = (float)measured / (float)expected;
+            float ratio = measured / (float)expected;
             float limit = scaleThreshold;
             // At the default threshold, stretches more than five times the pattern size get a
             // tighter limit of 0.8 per width.
@@ -297,9 +297,9 @@ internal class SplitSearcher : IDrawTarget
                 }
                 // Brings dark and light runs to a common scale, so that bars printed thicker or
                 // thinner than the gaps can still match.
-                float factor = ((float)evenMeasured + (float)oddMeasured) / ((float)evenExpected + (float)oddExpected);
-                evenScale = (float)evenExpected / (float)evenMeasured * factor;
-                oddScale = (float)oddExpected / (float)oddMeasured * factor;
+                float factor = (evenMeasured + (float)oddMeasured) / (evenExpected + (float)oddExpected);
+                evenScale = evenExpected / (float)evenMeasured * factor;
+                oddScale = oddExpected / (float)oddMeasured * factor;
             }
             float drift = 0.0F;
             float error = 0.0F;
@@ -310,7 +310,7 @@ internal class SplitSearcher : IDrawTarget
                 float width = widths[j];
                 // Scales the measured width to pattern units: a run of 12 where measured is 24 and
                 // total is 8 gives 4.
-                float scaled = (combinePairs ? (float)(runs[j] + runs[j + 1]) : (float)runs[j]) * total / measured;
+                float scaled = (combinePairs ? runs[j] + runs[j + 1] : (float)runs[j]) * total / measured;
                 if (j % 2 == 0)
                 {
                     scaled *= evenScale;
@@ -339,7 +339,7 @@ internal class SplitSearcher : IDrawTarget
                 int[] positions = nodes[nodeIndex].positions;
                 int anchor = nodes[nodeIndex].Anchor;
                 int last = positions.Length != 0 ? positions[positions.Length - 1] : anchor;
-                best = new Candidate2(p, evenScale, oddScale, (float)measured / (float)total, Math.Abs(anchor - last));
+                best = new Candidate2(p, evenScale, oddScale, measured / (float)total, Math.Abs(anchor - last));
                 bestError = error;
             }
         }

@@ -89,6 +89,6 @@ internal class StreamReadHelpers
     }
     internal static int DivideByPowerOfTwo(int value, int power)
     {
-        return (int)(value / System.Math.Pow(2d, (double)power));
+        return (int)(value / System.Math.Pow(2d, power));
     }
 }

@@ -126,7 +126,7 @@ internal class StringCodec
 	public static byte[] EncodeShortString( string text ) {
 		// The length prefix is one byte, so texts longer than 255 characters are rejected.
 		if ( text.Length > 255 ) {
-			throw new Bytescout.Spreadsheet.SpreadsheetException( string.Format( StringTable.Text10, (object)(byte)255 ) );
+			throw new Bytescout.Spreadsheet.SpreadsheetException( string.Format( StringTable.Text10, (byte)255) );
 		}
 		ByteBuffer2 buffer = new ByteBuffer2();
 		buffer.Add( (byte)text.Length );
@@ -219,6 +219,6 @@ internal class StringCodec
 
 	public static string ReadAnsiString( byte[] data, int position, ushort count ) {
 		// ANSI decoding also uses the machine's default code page.
-		return Encoding.Default.GetString( data, position, (int)count );
+		return Encoding.Default.GetString( data, position, count);
 	}
 }

@@ -31,7 +31,7 @@ internal class StringTable2 : BiffRecord
 
     public void Build()
     {
-        int capacity = (int)Math.Min((long)Count, (long)data.Length);
+        int capacity = (int)Math.Min(Count, data.Length);
         strings = new StringList(capacity);
         entries = new ValueRecord2List(capacity);
         uint position = (uint)(offset + 8);
@@ -44,7 +44,7 @@ internal class StringTable2 : BiffRecord
             uint dataOffset = entry.DataOffset;
             uint totalSize = entry.TotalSize;
             uint charCount = entry.Count;
-            if ((long)entrySize > 2L * ((long)data.Length - position))
+            if (entrySize > 2L * (data.Length - position))
             {
                 throw new ArgumentException("entrySize");
             }

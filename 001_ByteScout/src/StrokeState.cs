@@ -106,7 +106,7 @@ internal class StrokeState
 				BorderChangedHandler expected = current;
 				BorderChangedHandler combined = (BorderChangedHandler)global::System.Delegate.Combine(expected, value);
 				current = global::System.Threading.Interlocked.CompareExchange(ref changed, combined, expected);
-				if ((object)current == (object)expected)
+				if (current == (object)expected)
 				{
 					break;
 				}
@@ -120,7 +120,7 @@ internal class StrokeState
 				BorderChangedHandler expected = current;
 				BorderChangedHandler reduced = (BorderChangedHandler)global::System.Delegate.Remove(expected, value);
 				current = global::System.Threading.Interlocked.CompareExchange(ref changed, reduced, expected);
-				if ((object)current == (object)expected)
+				if (current == (object)expected)
 				{
 					break;
 				}

@@ -120,7 +120,7 @@ internal class StyleBlock
 
     public static bool operator ==(StyleBlock left, StyleBlock right)
     {
-        if (((object)left == (object)right))
+        if ((left == (object)right))
         {
             return true;
         }

@@ -46,7 +46,7 @@ internal class StyleKeySequence
 
 	public static bool operator ==(StyleKeySequence left, StyleKeySequence right)
 	{
-		if ((object)left == (object)right)
+		if (left == (object)right)
 		{
 			return true;
 		}

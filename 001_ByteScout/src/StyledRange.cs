@@ -89,7 +89,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
     {
         get
         {
-            return (uint)Math.Ceiling((double)height / (double)worksheet.Workbook.VerticalScale);
+            return (uint)Math.Ceiling(height / (double)worksheet.Workbook.VerticalScale);
         }
         set
         {
@@ -207,7 +207,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
             CheckRowFormatting();
             if (value)
             {
-                RowSpan = (uint)Math.Ceiling((double)worksheet.ReservedRowLimit / (double)worksheet.Workbook.VerticalScale);
+                RowSpan = (uint)Math.Ceiling(worksheet.ReservedRowLimit / (double)worksheet.Workbook.VerticalScale);
                 flags &= 0xFFBF;
             }
         }
@@ -275,12 +275,12 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                     double total = 0d;
                     SizeF size;
 
-                    if (worksheet[(int)columnIndex, col].Markup != null
-                        && worksheet[(int)columnIndex, col].Markup != "")
+                    if (worksheet[columnIndex, col].Markup != null
+                        && worksheet[columnIndex, col].Markup != "")
                     {
                         StringList lines;
                         UniqueItemList3 fonts;
-                        TextMeasurer.ParseMarkup(worksheet[(int)columnIndex, col].Markup, worksheet.Workbook.DefaultFont, out lines, out fonts);
+                        TextMeasurer.ParseMarkup(worksheet[columnIndex, col].Markup, worksheet.Workbook.DefaultFont, out lines, out fonts);
 
                         if (cells[col].WrapText)
                         {
@@ -378,7 +378,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
                                 }
                             }
 
-                            size = new SizeF((float)available, (float)(total + 1d));
+                            size = new SizeF(available, (float)(total + 1d));
                             if (result < size.Height)
                             {
                                 result = (int)size.Height;
@@ -725,7 +725,7 @@ internal class StyledRange : CellRangeBase, IColumnLayout, CellFormatTarget
         set
         {
             CheckCellFormatting();
-            font = worksheet.Workbook.Fonts.Add(new Font2(font, (float)value));
+            font = worksheet.Workbook.Fonts.Add(new Font2(font, value));
             for (int i = 0; i < cells.Count; i++)
             {
                 cells[i].FontSize = value;

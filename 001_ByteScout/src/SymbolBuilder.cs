@@ -74,7 +74,7 @@ internal class SymbolBuilder : ShapeProvider
                 offset = -offset;
             }
 
-            if (!VectorMath.IsWithin(offset, 0f, (float)(right.X - left.X) * CenterTolerance) && offset >= MaxCenterOffset) {
+            if (!VectorMath.IsWithin(offset, 0f, (right.X - left.X) * CenterTolerance) && offset >= MaxCenterOffset) {
                 continue;
             }
 
@@ -277,7 +277,7 @@ internal class SymbolBuilder : ShapeProvider
                 cell += direction;
             }
 
-            step = step.Normalized * (refined - center).Length / (float)(i + 1);
+            step = step.Normalized * (refined - center).Length / (i + 1);
             point = refined + step;
         }
 

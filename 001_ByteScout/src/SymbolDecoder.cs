@@ -44,26 +44,26 @@ internal class SymbolDecoder
   {
     byte[] primary = new byte[20];
     byte[] secondary = new byte[124];
-    Array.Copy((Array) data, (Array) primary, 20);
-    Array.Copy((Array) data, 20, (Array) secondary, 0, 124);
+    Array.Copy(data, primary, 20);
+    Array.Copy(data, 20, secondary, 0, 124);
     confidence = 0.0f;
     float primaryScore;
     if (!SymbolDecoder.CorrectErrors(primary, 10, out primaryScore))
-      return (string) null;
-    int mode = (int) primary[0] & 15;
+      return null;
+    int mode = primary[0] & 15;
     byte[] odd = SymbolDecoder.Deinterleave(secondary, 1);
     byte[] even = SymbolDecoder.Deinterleave(secondary, 0);
     int eccCount = mode != 5 ? 20 : 28;
     float oddScore;
     float evenScore;
     if (!SymbolDecoder.CorrectErrors(odd, eccCount, out oddScore))
-      return (string) null;
+      return null;
     if (!SymbolDecoder.CorrectErrors(even, eccCount, out evenScore))
-      return (string) null;
+      return null;
     SymbolDecoder.Interleave(odd, even, secondary);
     confidence = (primaryScore + evenScore + oddScore) / 3f;
     string result = "";
-    byte[] message = mode <= 6 ? new byte[SymbolDecoder.MessageLengths[mode]] : (byte[]) null;
+    byte[] message = mode <= 6 ? new byte[SymbolDecoder.MessageLengths[mode]] : null;
     switch (mode)
     {
       case 0:
@@ -73,7 +73,7 @@ internal class SymbolDecoder
       case 2:
       case 3:
         string header = SymbolDecoder.DecodeHeader(primary, mode);
-        Array.Copy((Array) secondary, 0, (Array) message, 0, message.Length);
+        Array.Copy(secondary, 0, message, 0, message.Length);
         string text = SymbolDecoder.DecodeSegments(message);
         string prefix = ResourceStrings.DecodeString("", 59636);
         if (text.StartsWith(prefix))
@@ -85,8 +85,8 @@ internal class SymbolDecoder
         break;
       case 4:
       case 5:
-        Array.Copy((Array) primary, 1, (Array) message, 0, 9);
-        Array.Copy((Array) secondary, 0, (Array) message, 9, message.Length - 9);
+        Array.Copy(primary, 1, message, 0, 9);
+        Array.Copy(secondary, 0, message, 9, message.Length - 9);
         result += SymbolDecoder.DecodeSegments(message);
         break;
       case 6:
@@ -120,7 +120,7 @@ internal class SymbolDecoder
   {
     int[] received = new int[codewords.Length];
     for (int index = 0; index < codewords.Length; ++index)
-      received[index] = (int) codewords[index];
+      received[index] = codewords[index];
     BchDecoder decoder = new BchDecoder(received, eccCount, 6, 67, 1);
     decoder.DecodeWithConfidence(out score);
     if (!decoder.Succeeded)
@@ -253,7 +253,7 @@ internal class SymbolDecoder
     string text = "";
     while (index < data.Length)
     {
-      char ch = SymbolDecoder.CodeSets[codeSet][(int) data[index++]];
+      char ch = SymbolDecoder.CodeSets[codeSet][data[index++]];
       switch (ch)
       {
         case LatchA:
@@ -305,13 +305,13 @@ internal class SymbolDecoder
         case NumericShift:
           long number = 0;
           for (int digit = 0; digit < 5; ++digit)
-            number = (number << 6) + (long) (index >= data.Length ? 0 : (int) data[index++]);
+            number = (number << 6) + (index >= data.Length ? 0 : data[index++]);
           string digits = $"000000000{Convert.ToString(number)}";
           text += digits.Substring(digits.Length - 9);
           break;
         case Eci:
-          int eciByte = (int) data[index++];
-          int eci = (eciByte & 32) != 0 ? ((eciByte & 16) != 0 ? ((eciByte & 8) != 0 ? ((eciByte & 3) << 18) + ((int) data[index++] << 12) + ((int) data[index++] << 6) + (int) data[index++] : ((eciByte & 7) << 12) + ((int) data[index++] << 6) + (int) data[index++]) : ((eciByte & 15) << 6) + (int) data[index++]) : eciByte & 31;
+          int eciByte = data[index++];
+          int eci = (eciByte & 32) != 0 ? ((eciByte & 16) != 0 ? ((eciByte & 8) != 0 ? ((eciByte & 3) << 18) + (data[index++] << 12) + (data[index++] << 6) + data[index++] : ((eciByte & 7) << 12) + (data[index++] << 6) + data[index++]) : ((eciByte & 15) << 6) + data[index++]) : eciByte & 31;
           text = text + ResourceStrings.DecodeString("", 63426) + eci.ToString();
           break;
         default:

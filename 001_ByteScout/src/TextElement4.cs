@@ -4,27 +4,27 @@ internal class TextElement4 : FormField
 {
     public TextElement4(string title, PdfDictionary2 value) : base(0, 0, 0, 0, title, null)
     {
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString(",8<@A", 59680), new PdfName(ResourceStrings.DecodeString("4*A", 58487)));
+        this.Properties.Set(ResourceStrings.DecodeString(",8<@A", 59680), new PdfName(ResourceStrings.DecodeString("4*A", 58487)));
         Flags = 132u;
         Reset();
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("=;5=<.", 60867), value);
+        this.Properties.Set(ResourceStrings.DecodeString("=;5=<.", 60867), value);
     }
 
     public TextElement4(float x, float y, float width, float height, string title, PdfDictionary2 value) : base(x, y, width, height, title, null)
     {
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString(")89<*", 59300), new PdfName(ResourceStrings.DecodeString("7/;", 58409)));
+        this.Properties.Set(ResourceStrings.DecodeString(")89<*", 59300), new PdfName(ResourceStrings.DecodeString("7/;", 58409)));
         Flags = 132u;
         drawAppearance = true;
         font = new PdfFont2(Bytescout.PDF.StandardFonts.Helvetica, 12);
         textColor = new RgbColor(0, 0, 0);
         EndCap = new RgbColor(0, 0, 0);
         Reset();
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString(";<*5", 61320), value);
+        this.Properties.Set(ResourceStrings.DecodeString(";<*5", 61320), value);
     }
 
     public TextElement4(float x, float y, float width, float height, string title, PdfDictionary2 value, string reason, string contact, string location) : base(x, y, width, height, title, null)
     {
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("489<8*", 58703), new PdfName(ResourceStrings.DecodeString("90%", 61861)));
+        this.Properties.Set(ResourceStrings.DecodeString("489<8*", 58703), new PdfName(ResourceStrings.DecodeString("90%", 61861)));
         Flags = 132u;
 
         if (value[ResourceStrings.DecodeString("49:3*", 59526)] is PdfString signer) signerName = signer.ToString();
@@ -38,7 +38,7 @@ internal class TextElement4 : FormField
         EndCap = new RgbColor(0, 0, 0);
         Reset();
 
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString("508*", 57568), value);
+        this.Properties.Set(ResourceStrings.DecodeString("508*", 57568), value);
     }
 
     public override ElementKind2 Appearance
@@ -49,16 +49,16 @@ internal class TextElement4 : FormField
 
     internal override LayoutElement CreateFor(Context context, Annotation annotation)
     {
-        if (((LayoutElement) this).Page != null)
+        if (this.Page != null)
         {
-            var properties = PropertyCopier.ExtractProperties(((LayoutElement) this).Properties);
-            FormField.CopyDictionaryEntries(((LayoutElement) this).Properties, properties);
+            var properties = PropertyCopier.ExtractProperties(this.Properties);
+            FormField.CopyDictionaryEntries(this.Properties, properties);
             var copy = new TextElement4(properties, context);
-            copy.AttachToPage(((LayoutElement) this).Page, false);
+            copy.AttachToPage(this.Page, false);
             copy.AttachToPage(annotation, true);
             copy.font = font;
             FormField.CopyAppearanceState(this, copy);
-            return (LayoutElement) copy;
+            return copy;
         }
         AttachToPage(annotation, false);
         Attach(context);
@@ -67,11 +67,11 @@ internal class TextElement4 : FormField
 
     internal override void Attach(Context context)
     {
-        ((LayoutElement) this).Owner = context;
-        if(((FieldGeometry) this).FillBrush!=null)
-            ((FieldGeometry) this).FillBrush.Propagate(context);
-        if (((FieldGeometry) this).LineBrush != null)
-            ((FieldGeometry) this).LineBrush.Propagate(context);
+        this.Owner = context;
+        if(this.FillBrush!=null)
+            this.FillBrush.Propagate(context);
+        if (this.LineBrush != null)
+            this.LineBrush.Propagate(context);
         if (TextBrush != null)
             TextBrush.Propagate(context);
         if (ShadowBrush != null)
@@ -96,14 +96,14 @@ internal class TextElement4 : FormField
             DownAppearance.Propagate(context);
         if (AlternateAppearance != null)
             AlternateAppearance.Propagate(context);
-        if (((FieldGeometry) this).BackgroundBrush != null)
-            ((FieldGeometry) this).BackgroundBrush.Propagate(context);
+        if (this.BackgroundBrush != null)
+            this.BackgroundBrush.Propagate(context);
     }
 
     internal override void Reset()
     {
         var appearances = new PdfDictionary2();
-        var page = new PageTemplate(((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10, new float[]
+        var page = new PageTemplate(this.Width11, this.Height10, new float[]
         { 1, 0, 0, 1, 0, 0 });
 
         if (drawAppearance)
@@ -116,33 +116,33 @@ internal class TextElement4 : FormField
         }
 
         appearances.Set(ResourceStrings.DecodeString("8<>;2", 58442), page.GetDocument());
-        ((LayoutElement) this).Properties.Set(ResourceStrings.DecodeString(">34?=", 59082), appearances);
+        this.Properties.Set(ResourceStrings.DecodeString(">34?=", 59082), appearances);
     }
 
     private void DrawBackground(PageTemplate page)
     {
-        if (((FieldGeometry) this).StartCap != null)
+        if (this.StartCap != null)
         {
-            var background = new SolidFillShape((ColorModel) ((FieldGeometry) this).StartCap);
-            page.FillRectBounds(background, new System.Drawing.RectangleF(0, 0, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10));
+            var background = new SolidFillShape(StartCap);
+            page.FillRectBounds(background, new System.Drawing.RectangleF(0, 0, this.Width11, this.Height10));
         }
     }
 
     private void DrawBorder(PageTemplate page)
     {
-        if (((FieldGeometry) this).EndCap == null)
+        if (this.EndCap == null)
             return;
 
-        ShapeBase2 pen = new PathShape2((ColorModel) ((FieldGeometry) this).EndCap);
+        ShapeBase2 pen = new PathShape2(EndCap);
         pen.LineWidth = Outline.Thickness;
 
         if (Outline.Units == Placement.Underline)
         {
-            page.StrokeLine(pen, 0, ((FieldGeometry) this).Height10 - pen.LineWidth / 2, ((FieldGeometry) this).Width11, ((FieldGeometry) this).Height10 - pen.LineWidth / 2);
+            page.StrokeLine(pen, 0, this.Height10 - pen.LineWidth / 2, this.Width11, this.Height10 - pen.LineWidth / 2);
             return;
         }
 
-        var bounds = new System.Drawing.RectangleF(pen.LineWidth / 2, pen.LineWidth / 2, ((FieldGeometry) this).Width11 - pen.LineWidth, ((FieldGeometry) this).Height10 - pen.LineWidth);
+        var bounds = new System.Drawing.RectangleF(pen.LineWidth / 2, pen.LineWidth / 2, this.Width11 - pen.LineWidth, this.Height10 - pen.LineWidth);
 
         if (Outline.Units == Placement.Dashed) pen.Fill = Outline.Dimensions;
 
@@ -155,9 +155,9 @@ internal class TextElement4 : FormField
                 LineWidth = Outline.Thickness
             };
 
-            page.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
+            page.StrokeLine(shadow, shadow.LineWidth, 1.5f * shadow.LineWidth, this.Width11 - shadow.LineWidth, 1.5f * shadow.LineWidth);
 
-            page.StrokeLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, ((FieldGeometry) this).Height10 - shadow.LineWidth);
+            page.StrokeLine(shadow, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, 1.5f * shadow.LineWidth, this.Height10 - shadow.LineWidth);
         }
 
         if (Outline.Units == Placement.Inset || Outline.Units == Placement.Beveled)
@@ -165,13 +165,13 @@ internal class TextElement4 : FormField
             var inset = Outline.Thickness;
             var path = new PathBuilder();
 
-            path.MoveTo(inset, ((FieldGeometry) this).Height10 - inset);
+            path.MoveTo(inset, this.Height10 - inset);
 
-            path.LineTo(2 * inset, ((FieldGeometry) this).Height10 - 2 * inset);
-            path.LineTo(((FieldGeometry) this).Width11 - 2 * inset, ((FieldGeometry) this).Height10 - 2 * inset);
-            path.LineTo(((FieldGeometry) this).Width11 - 2 * inset, 2 * inset);
-            path.LineTo(((FieldGeometry) this).Width11 - inset, inset);
-            path.LineTo(((FieldGeometry) this).Width11 - inset, ((FieldGeometry) this).Height10 - inset);
+            path.LineTo(2 * inset, this.Height10 - 2 * inset);
+            path.LineTo(this.Width11 - 2 * inset, this.Height10 - 2 * inset);
+            path.LineTo(this.Width11 - 2 * inset, 2 * inset);
+            path.LineTo(this.Width11 - inset, inset);
+            path.LineTo(this.Width11 - inset, this.Height10 - inset);
 
             path.ClosePath();
 
@@ -196,7 +196,7 @@ internal class TextElement4 : FormField
         if (!string.IsNullOrEmpty(text))
         {
             page.SaveState();
-            page.ConcatMatrix(1, 0, 0, 1, 0, ((FieldGeometry) this).Height10);
+            page.ConcatMatrix(1, 0, 0, 1, 0, this.Height10);
             DrawCaptionText(text, page);
             page.RestoreState();
         }
@@ -215,7 +215,7 @@ internal class TextElement4 : FormField
         style.Border = VerticalAlignment2.Top;
         style.Mode = TextAlignment2.Left;
 
-        page.ShowFormattedTextInRect((string) text, font, new SolidFillShape((ColorModel) textColor), new System.Drawing.RectangleF(margin, margin + 2.5f, ((FieldGeometry) this).Width11 - 2 * margin, ((FieldGeometry) this).Height10 - 2 * margin), style);
+        page.ShowFormattedTextInRect(text, font, new SolidFillShape(textColor), new System.Drawing.RectangleF(margin, margin + 2.5f, this.Width11 - 2 * margin, this.Height10 - 2 * margin), style);
     }
 
     private PdfFont2 font;

@@ -562,17 +562,17 @@ internal partial class TextField : FormField
 
 	private bool IsFlagSet(byte bit)
 	{
-		return ((base.Flags3 >> (int)(bit - 1)) & 1U) != 0U;
+		return ((base.Flags3 >> bit - 1) & 1U) != 0U;
 	}
 
 	private void SetFlag(byte bit, bool value)
 	{
 		if (value)
 		{
-			this.Flags3 = (base.Flags3 | 1U << (int)(bit - 1));
+			this.Flags3 = (base.Flags3 | 1U << bit - 1);
 			return;
 		}
-		this.Flags3 = (base.Flags3 & (uint.MaxValue ^ 1U << (int)(bit - 1)));
+		this.Flags3 = (base.Flags3 & (uint.MaxValue ^ 1U << bit - 1));
 	}
 
 	private void DrawValue(PageTemplate template)
@@ -623,7 +623,7 @@ internal partial class TextField : FormField
 	{
 		if (this.EndCap != null)
 		{
-			float cellWidth = this.GetContentWidth() / (float)this.MaxLength;
+			float cellWidth = this.GetContentWidth() / MaxLength;
 			ShapeBase2 pen = new PathShape2(this.EndCap);
 			if (this.Outline.Units == Placement.Dashed)
 			{
@@ -650,14 +650,14 @@ internal partial class TextField : FormField
 		float x = 0f;
 		float y = 0f;
 		float height = this.GetContentHeight();
-		float cellWidth = this.GetContentWidth() / (float)this.MaxLength;
+		float cellWidth = this.GetContentWidth() / MaxLength;
 		if (this.Alignment == Alignment3.Right)
 		{
-			x = (float)(this.MaxLength - text.Length) * cellWidth;
+			x = (this.MaxLength - text.Length) * cellWidth;
 		}
 		else if (this.Alignment == Alignment3.Center)
 		{
-			x = (float)((this.MaxLength - text.Length) / 2) * cellWidth;
+			x = (this.MaxLength - text.Length) / 2 * cellWidth;
 		}
 		StyleSettings style = new StyleSettings();
 		style.Mode = TextAlignment2.Center;
@@ -682,7 +682,7 @@ internal partial class TextField : FormField
 		fitted.IsSubsettable = this.Font.IsSubsettable;
 		fitted.Bold = this.Font.Bold;
 		fitted.Italic = this.Font.Italic;
-		while (fitted.MeasureWidth(text) > (float)maxWidth && fitted.Size > 4f + step)
+		while (fitted.MeasureWidth(text) > maxWidth && fitted.Size > 4f + step)
 		{
 			fitted.Size -= step;
 		}
@@ -737,7 +737,7 @@ internal partial class TextField : FormField
 							stringBuilder.Append(' ');
 						}
 					}
-					if (measureFont.MeasureWidth(stringBuilder.ToString()) <= (float)maxWidth)
+					if (measureFont.MeasureWidth(stringBuilder.ToString()) <= maxWidth)
 					{
 						break;
 					}
@@ -755,7 +755,7 @@ internal partial class TextField : FormField
 		do
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			while ((stringBuilder.Length == 0 || measureFont.MeasureWidth(stringBuilder.ToString()) < (float)maxWidth) && index < text.Length)
+			while ((stringBuilder.Length == 0 || measureFont.MeasureWidth(stringBuilder.ToString()) < maxWidth) && index < text.Length)
 			{
 				stringBuilder.Append(text[index]);
 				index++;

@@ -233,7 +233,7 @@ internal partial class TextFormatter
 
                     do
                     {
-                        if ((double) numerator / (double) denominator < value)
+                        if (numerator / (double) denominator < value)
                         {
                             numerator++;
                         }
@@ -241,7 +241,7 @@ internal partial class TextFormatter
                         {
                             denominator++;
                         }
-                        error = System.Math.Abs(value - (double) numerator / (double) denominator);
+                        error = System.Math.Abs(value - numerator / (double) denominator);
 
                         if (error < bestError)
                         {

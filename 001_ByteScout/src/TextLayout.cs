@@ -197,7 +197,7 @@ internal class TextLayout
         int num2 = TextLayout.CountSpaces(text);
         if (lineIndex != this.lines.Count - 1 && this.format.Mode == TextAlignment2.Justify)
         {
-            this.format.Top += (this.size.Width - this.MeasureText(text)) / (float)num2;
+            this.format.Top += (this.size.Width - this.MeasureText(text)) / num2;
         }
         object[] array;
         if (this.format.Top == 0f)
@@ -254,7 +254,7 @@ internal class TextLayout
 
     private float MeasurePlainText(string text)
     {
-        return (this.font.MeasureWidth(text) + (float)this.format.Left * (float)(text.Length - 1) + (float)TextLayout.CountSpaces(text) * this.format.Top) * this.format.Width / 100f;
+        return (this.font.MeasureWidth(text) + (float)this.format.Left * (text.Length - 1) + TextLayout.CountSpaces(text) * this.format.Top) * this.format.Width / 100f;
     }
 
     private PointF GetPlainLineOrigin(int lineIndex)
@@ -273,15 +273,15 @@ internal class TextLayout
         }
         if (this.format.Border == VerticalAlignment2.Top)
         {
-            result.Y += (float)lineIndex * this.format.Scale * this.font.GetLineHeight();
+            result.Y += lineIndex * this.format.Scale * this.font.GetLineHeight();
         }
         if (this.format.Border == VerticalAlignment2.Center)
         {
-            result.Y += this.size.Height / 2f + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
+            result.Y += this.size.Height / 2f + (lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
         }
         if (this.format.Border == VerticalAlignment2.Bottom)
         {
-            result.Y += this.size.Height + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight();
+            result.Y += this.size.Height + (lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight();
         }
         return result;
     }
@@ -600,15 +600,15 @@ internal class TextLayout
         }
         if (this.format.Border == VerticalAlignment2.Top)
         {
-            empty.Y += (float)lineIndex * this.format.Scale * this.font.GetLineHeight();
+            empty.Y += lineIndex * this.format.Scale * this.font.GetLineHeight();
         }
         if (this.format.Border == VerticalAlignment2.Center)
         {
-            empty.Y += this.size.Height / 2f + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
+            empty.Y += this.size.Height / 2f + (lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight() / 2f;
         }
         if (this.format.Border == VerticalAlignment2.Bottom)
         {
-            empty.Y += this.size.Height + (float)(lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight();
+            empty.Y += this.size.Height + (lineIndex - this.lines.Count) * this.format.Scale * this.font.GetLineHeight();
         }
         this.format.Mode = mode;
         return empty;
@@ -732,7 +732,7 @@ internal class TextLayout
                     if (num6 != 0)
                     {
                         int num7 = (int)Math.Floor((double)(num5 / num));
-                        num2 += (float)num7 * num;
+                        num2 += num7 * num;
                         this.InsertFill(i, num3, text, character, num6, num7, array);
                     }
                 }
@@ -1077,7 +1077,7 @@ internal class TextLayout
             int num2 = TextLayout.CountSpaces(text);
             if (num2 != 0)
             {
-                this.lineExtraSpacing[i] = this.lineExtraSpacing[i] / (float)num2;
+                this.lineExtraSpacing[i] = this.lineExtraSpacing[i] / num2;
             }
         }
     }

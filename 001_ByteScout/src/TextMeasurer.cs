@@ -451,7 +451,7 @@ internal class TextMeasurer
 		if (frag_count != 0) {
 			StringList tags = _FontToTokens(defaultFont);
 			res += tags[0];
-			res += oldFormattedString.Substring(0, (int)modifFragments[0].FirstIndex);
+			res += oldFormattedString.Substring(0, modifFragments[0].FirstIndex);
 			res += tags[1];
 		}
 
@@ -462,9 +462,9 @@ internal class TextMeasurer
 			StringList tags = _FontToTokens(_fonts[modifFragments[m].LastIndex]);
 			res += tags[0];
 			if (m == modifFragments.Length - 1)
-				res += oldFormattedString.Substring((int)modifFragments[m].FirstIndex);
+				res += oldFormattedString.Substring(modifFragments[m].FirstIndex);
 			else
-				res += oldFormattedString.Substring((int)modifFragments[m].FirstIndex, modifFragments[m + 1].FirstIndex - modifFragments[m].FirstIndex);
+				res += oldFormattedString.Substring(modifFragments[m].FirstIndex, modifFragments[m + 1].FirstIndex - modifFragments[m].FirstIndex);
 			res += tags[1];
 		}
 

@@ -8,12 +8,12 @@ using System.Security.Principal;
 
 class TextRecordList{private System.Collections.ArrayList items=new System.Collections.ArrayList();
 
- public TextRecord this[int index]{get{return(TextRecord)items[index];}set{items[index]=(object)value;}}
+ public TextRecord this[int index]{get{return(TextRecord)items[index];}set{items[index]= value; }}
 
  public int Capacity{get{return items.Capacity;}set{items.Capacity=value;}}
 
  public int Count{get{return(items.Count);}}
 
-public void Add(TextRecord item){items.Add((object)item);}
+public void Add(TextRecord item){items.Add(item);}
 
  public void Clear(){items.Clear();}}

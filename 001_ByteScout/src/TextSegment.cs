@@ -1174,7 +1174,7 @@ internal class TextSegment : IComparable
 
 	internal bool IsSameFontAndPlace(TextSegment obj)
 	{
-		if (obj != null && ((StreamObject)obj.Font).Comment == ((StreamObject)Font).Comment)
+		if (obj != null && obj.Font.Comment == Font.Comment)
 		{
 			return IsSameSizeNear(obj);
 		}
@@ -1185,7 +1185,7 @@ internal class TextSegment : IComparable
 	{
 		if (other != null)
 		{
-			return ((StreamObject)other.Font).Comment == ((StreamObject)Font).Comment;
+			return other.Font.Comment == Font.Comment;
 		}
 		return false;
 	}

@@ -35,7 +35,7 @@ internal class ToggleSettings {
         return enabled.GetHashCode() ^ visible.GetHashCode();
     }
     public static bool operator ==(ToggleSettings left, ToggleSettings right) {
-        if ((object)left == (object)right) {
+        if (left == (object)right) {
             return true;
         }
         if ((object)left == null || (object)right == null) {

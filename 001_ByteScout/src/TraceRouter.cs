@@ -395,7 +395,7 @@ internal class TraceRouter : ShapeProvider
                 float[] runs = scanner.ReadModuleRuns();
                 if (runs != null)
                 {
-                    int firstCluster = (int)(System.Math.Round((double)runs[0]) - System.Math.Round((double)runs[2]) + System.Math.Round((double)runs[4]) - System.Math.Round((double)runs[6]) + 9d) % 9;
+                    int firstCluster = (int)(System.Math.Round(runs[0]) - System.Math.Round(runs[2]) + System.Math.Round(runs[4]) - System.Math.Round(runs[6]) + 9d) % 9;
                     int secondCluster = (int)System.Math.Round((double)(runs[0] - runs[2] + runs[4] - runs[6] + 9f)) % 9;
                     int cluster = firstCluster % 3 == 0 ? firstCluster : secondCluster;
                     int codeword = codebook.FindNearest(cluster, runs);
@@ -591,8 +591,8 @@ internal class TraceRouter : ShapeProvider
         {
             int[] codewords = new int[rows * columns];
             Curve curve = new Curve((columns + 4) * 17 + 2, rows, quad.TopLeft, quad.BottomLeft, quad.TopRight, quad.BottomRight, true);
-            Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / (float)rows;
-            Direction2 rightStep = (quad.BottomRight - quad.TopRight) / (float)rows;
+            Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / rows;
+            Direction2 rightStep = (quad.BottomRight - quad.TopRight) / rows;
             float[] rowOffsets = new float[] { 0.5f, 0.3f, 0.7f };
             for (int attempt = 0; attempt < rowOffsets.Length; attempt++)
             {
@@ -687,7 +687,7 @@ internal class TraceRouter : ShapeProvider
         }
         ReedSolomonDecoder decoder = new ReedSolomonDecoder();
         GridPoint[][] grid = BuildEdgeGrid(quad, moduleSize, rows, columns);
-        Direction2 rowStep = (quad.BottomLeft - quad.TopLeft) / (float)rows;
+        Direction2 rowStep = (quad.BottomLeft - quad.TopLeft) / rows;
         EdgeScanner scanner = new EdgeScanner(analyzer, (FloatPoint)GridPoint.Invalid, (FloatPoint)GridPoint.Invalid, 8, true, false, moduleSize);
         System.Collections.Hashtable[] votes = new System.Collections.Hashtable[rows * columns];
         for (int index = 0; index < votes.Length; index++)
@@ -924,8 +924,8 @@ internal class TraceRouter : ShapeProvider
         ReedSolomonDecoder decoder = new ReedSolomonDecoder();
         int[] codewords = new int[rows * columns];
         Curve curve = new Curve((columns + 4) * 17 + 2, rows, quad.TopLeft, quad.BottomLeft, quad.TopRight, quad.BottomRight, true);
-        Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / (float)rows;
-        Direction2 rightStep = (quad.BottomRight - quad.TopRight) / (float)rows;
+        Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / rows;
+        Direction2 rightStep = (quad.BottomRight - quad.TopRight) / rows;
         for (int index = 0; index < codewords.Length; index++)
         {
             codewords[index] = -1;
@@ -1024,8 +1024,8 @@ internal class TraceRouter : ShapeProvider
     private GridPoint[][] BuildEdgeGrid(Quad quad, float moduleSize, int rows, int columns)
     {
         GridPoint[][] grid = new GridPoint[rows][];
-        Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / (float)rows;
-        Direction2 rightStep = (quad.BottomRight - quad.TopRight) / (float)rows;
+        Direction2 leftStep = (quad.BottomLeft - quad.TopLeft) / rows;
+        Direction2 rightStep = (quad.BottomRight - quad.TopRight) / rows;
         EdgeScanner[] scanners = new EdgeScanner[rows];
         float[][] runs = new float[rows][];
         for (int row = 0; row < rows; row++)
@@ -1134,8 +1134,8 @@ internal class TraceRouter : ShapeProvider
         int lines = (int)System.Math.Round((double)topSpan.Length);
         for (int line = 0; line < lines; line++)
         {
-            FloatPoint from = topStart + topSpan * (float)(line + 1) / (float)(lines + 1);
-            FloatPoint to = bottomStart + bottomSpan * (float)(line + 1) / (float)(lines + 1);
+            FloatPoint from = topStart + topSpan * (line + 1) / (lines + 1);
+            FloatPoint to = bottomStart + bottomSpan * (line + 1) / (lines + 1);
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);
             int total = stepper.Remaining;
             bool previous = false;
@@ -1191,7 +1191,7 @@ internal class TraceRouter : ShapeProvider
         int length = profile.Length;
         for (int line = 0; line < lineCount; line += 2)
         {
-            float position = (float)line / (float)lineCount;
+            float position = line / (float)lineCount;
             FloatPoint from = quad.TopLeft + leftSide * position;
             FloatPoint to = quad.TopRight + rightSide * position;
             LineStepper stepper = new LineStepper((GridPoint)from, (GridPoint)to);

@@ -13,7 +13,7 @@ class TrimmedArraySubtable : CmapSubtableHeader
         base.ReadHeader(scanner);
         this.firstCode = (ushort)scanner.ReadUInt16();
         this.entryCount = (ushort)scanner.ReadUInt16();
-        for (int i = 0; i < (int)this.entryCount; i++)
+        for (int i = 0; i < entryCount; i++)
         {
             this.glyphIds.Add((ushort)scanner.ReadUInt16());
         }
@@ -31,17 +31,17 @@ class TrimmedArraySubtable : CmapSubtableHeader
         // The fill loop below walks the characters in order, so they must be sorted, and the sort
         // changes the font's list in place.
         chars.Sort();
-        ushort first = (ushort)chars[0];
+        ushort first = chars[0];
         // For characters 'A', 'C' and 'D', first is 65 and count is 4, so code 66 is written as 0.
         ushort count = (ushort)(chars[chars.Count - 1] - chars[0] + 1);
         memoryStream.Write(ByteConverter.ToUInt16Bytes(first), 0, 2);
         memoryStream.Write(ByteConverter.ToUInt16Bytes(count), 0, 2);
         ushort next = 0;
-        for (int i = 0; i < (int)count; i++)
+        for (int i = 0; i < count; i++)
         {
-            if (i + (int)first == (int)chars[(int)next])
+            if (i + first == chars[next])
             {
-                memoryStream.Write(ByteConverter.ToUInt16Bytes(font.GetGlyphIndex(chars[(int)next])), 0, 2);
+                memoryStream.Write(ByteConverter.ToUInt16Bytes(font.GetGlyphIndex(chars[next])), 0, 2);
                 next += 1;
             }
             else
@@ -58,11 +58,11 @@ class TrimmedArraySubtable : CmapSubtableHeader
     public override ushort LookupGlyph(ushort code)
     {
         ushort index = this.GetIndex(code);
-        if ((int)index >= (int)this.entryCount)
+        if (index >= entryCount)
         {
             return 0;
         }
-        return this.glyphIds[(int)index];
+        return this.glyphIds[index];
     }
 
     /// <summary>
@@ -71,11 +71,11 @@ class TrimmedArraySubtable : CmapSubtableHeader
     /// </summary>
     private ushort GetIndex(ushort code)
     {
-        if ((int)code >= (int)this.firstCode)
+        if (code >= firstCode)
         {
-            return (ushort)((int)code - (int)this.firstCode);
+            return (ushort)(code - firstCode);
         }
-        return (ushort)((int)ushort.MaxValue - (int)this.firstCode + (int)code);
+        return (ushort)(ushort.MaxValue - firstCode + code);
     }
 
     private List<ushort> glyphIds = new List<ushort>();

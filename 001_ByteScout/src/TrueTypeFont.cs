@@ -20,7 +20,7 @@ internal class TrueTypeFont : FontSubsetter {
         string[] tags = new string[] { 
             "cvt ", "fpgm", "glyf", "head", "hhea", "hmtx", "prep" };
 
-        WriteOffsetTable(stream, (uint)0x4F54544F);
+        WriteOffsetTable(stream, 0x4F54544F);
 
         byte[][] tableDatum = new byte[tags.Length][];
 

@@ -88,7 +88,7 @@ class Type1FontParser
 			return true;
 		}
 
-		return data[0] == (byte)0x80;
+		return data[0] == 0x80;
 	}
 
 	private void Parse(ByteScanner scanner)

@@ -14,14 +14,14 @@ class UniqueItemList2{protected System.Collections.ArrayList items=new System.Co
 
  public int Count{get{return(items.Count);}}
 
- public int IndexOf(Symbol2 symbol){if(indexes.ContainsKey((object)symbol))return(int)indexes[(object)symbol];else return-1;}
+ public int IndexOf(Symbol2 symbol){if(indexes.ContainsKey(symbol))return(int)indexes[symbol];else return-1;}
 
  public virtual int AddUnique(Symbol2 symbol){int idx=IndexOf(symbol);
 
    if(idx!=-1)return idx;
 
-   indexes.Add((object)symbol,items.Count);
+   indexes.Add(symbol, items.Count);
 
-   items.Add((object)symbol);
+   items.Add(symbol);
 
    return items.Count-1;}}

@@ -6,7 +6,7 @@ internal class ValueRecord2
 	protected byte[] data;
 	protected uint offset;
 	protected ushort length;
-	protected byte formatCode = (byte)2;
+	protected byte formatCode = 2;
 	internal IndexRangeCollection segmentList = new IndexRangeCollection();
 
 	public ValueRecord2( byte[] data, uint offset ) {

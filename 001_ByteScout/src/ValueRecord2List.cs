@@ -10,8 +10,8 @@ class ValueRecord2List{private System.Collections.ArrayList items;public ValueRe
 
 public ValueRecord2List(int capacity){items=new System.Collections.ArrayList(capacity);}
 
-public ValueRecord2 this[int index]{get{return(ValueRecord2)items[index];}set{items[index]=(object)value;}}
+public ValueRecord2 this[int index]{get{return(ValueRecord2)items[index];}set{items[index]= value; }}
 
 public int Count{get{return(items.Count);}}
 
-public void Add(ValueRecord2 item){items.Add((object)item);}}
+public void Add(ValueRecord2 item){items.Add(item);}}

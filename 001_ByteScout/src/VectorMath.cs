@@ -9,7 +9,7 @@ internal class VectorMath
 
     public static float Length(GridPoint a)
     {
-        return (float) Math.Sqrt((double) (a.X * a.X + a.Y * a.Y));
+        return (float) Math.Sqrt(a.X * a.X + a.Y * a.Y);
     }
 
     public static GridPoint Add(GridPoint a, GridPoint b)

@@ -37,8 +37,8 @@ internal static class WindowsVersion
           info.InfoSize = Marshal.SizeOf(typeof (OsVersionInfoEx));
           if (GetVersionEx(ref info))
           {
-            if (info.ProductType != (byte) 3)
-              return info.ProductType == (byte) 2;
+            if (info.ProductType != 3)
+              return info.ProductType == 2;
             return true;
           }
           return true;

@@ -475,10 +475,10 @@ internal class WorkbookSheetWriter
         int targetRow = 0;
         for (long rowIndex = 0L; rowIndex < table.Rows.Count; rowIndex += 1L)
         {
-            if (rowIndex > 0L && rowIndex % (long) chunkSize == 0L)
+            if (rowIndex > 0L && rowIndex % chunkSize == 0L)
             {
                 sheet = sheet.Workbook.Cache.SheetItems.Add(
-                    table.TableName + ResourceStrings.DecodeString("", 63182) + (rowIndex / (long) chunkSize + 1L).ToString());
+                    table.TableName + ResourceStrings.DecodeString("", 63182) + (rowIndex / chunkSize + 1L).ToString());
                 targetRow = 0;
                 sheetCount++;
             }

@@ -215,7 +215,7 @@ internal class WorksheetCollection : ItemCollectionBase, IEnumerable
 				bool flag6 = true;
 				for (ushort u = 0; u < worksheets.Count; u++)
 				{
-					bool flag8 = this[(int)u].IsHidden;
+					bool flag8 = this[u].IsHidden;
 					if (flag8)
 					{
 						flag6 = false;

@@ -19,15 +19,15 @@ public System.Collections.IEnumerator GetEnumerator(){return(items.GetEnumerator
 
  public WorksheetList(int capacity){items=new System.Collections.ArrayList(capacity);}
 
- public WorksheetList(Worksheet[] worksheets){items=new System.Collections.ArrayList((System.Collections.ICollection)worksheets);}
+ public WorksheetList(Worksheet[] worksheets){items=new System.Collections.ArrayList(worksheets);}
 
- public void Add(Worksheet item){items.Add((object)item);}
+ public void Add(Worksheet item){items.Add(item);}
 
  public void Clear(){items.Clear();}
 
- public bool Contains(Worksheet worksheet){return(items.Contains((object)worksheet));}
+ public bool Contains(Worksheet worksheet){return(items.Contains(worksheet));}
 
- public void Insert(int index,Worksheet worksheet){items.Insert(index,(object)worksheet);}
+ public void Insert(int index,Worksheet worksheet){items.Insert(index, worksheet);}
 
  public void RemoveAt(int index){items.RemoveAt(index);}
 

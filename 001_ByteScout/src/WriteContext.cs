@@ -14,9 +14,9 @@ internal struct WriteContext
     internal WriteContext(Stream output)
     {
         this.output = output;
-        this.filter = (PdfEncryption) null;
-        this.outputBuffer = (MemoryStream) null;
-        this.scratchBuffer = (MemoryStream) null;
+        this.filter = null;
+        this.outputBuffer = null;
+        this.scratchBuffer = null;
         this.parmOffset = 0;
         this.parmLength = 0;
         this.mode = OutputMode.Plain;

@@ -22,20 +22,20 @@ class XrefStreamWriter2
             {
                 case XrefStreamWriter.EntryType2.Stream:
 
-                    string wd = (string)obj.Trailer["/W"];
+                    string wd = obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                     if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
-                        wd = (string)obj.Trailer["/W"];
+                        wd = obj.Trailer["/W"];
                         wd = wd.Substring(1, wd.Length - 2).Trim();
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
                         w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
-                        w[1] = (uint)4;	//normally one or two, but in fact no reach 4 gb
+                        w[1] = 4;	//normally one or two, but in fact no reach 4 gb
                         w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 
@@ -141,21 +141,21 @@ class XrefStreamWriter2
             {
                 case XrefStreamWriter.EntryType2.Stream:
 
-                    string wd = (string)obj.Trailer["/W"];
+                    string wd = obj.Trailer["/W"];
                     wd = wd.Substring(1, wd.Length - 2).Trim();
                     while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                     if (PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]) < 4)
                     {
 
-                        wd = (string)obj.Trailer["/W"];
+                        wd = obj.Trailer["/W"];
                         wd = wd.Substring(1, wd.Length - 2).Trim();
                         while (wd.IndexOf("  ") > -1) wd = wd.Replace("  ", " ");
 
                         uint[] w = new uint[3];
                         w[0] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[0]);
                         w[1] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[1]);
-                        w[1] = w[1] < 4 ? (uint)4 : w[1];	//normally one or two, but in fact no reach 4 gb
+                        w[1] = w[1] < 4 ? 4 : w[1];	//normally one or two, but in fact no reach 4 gb
                         w[2] = (uint)PdfUtil.ParseInt(wd.Split(new char[] { ' ' })[2]);
                         CheckWidths(w);
 

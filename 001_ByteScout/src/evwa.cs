@@ -139,7 +139,7 @@ internal class ByteRangeList : ItemCollection
     /// <returns>Добавленная привязка.</returns>
     public RowAnchor Add(CellRange range)
     {
-        RowAnchor index = new RowAnchor((uint)(ushort)range.FirstColumn, (uint)0, (uint)255);
+        RowAnchor index = new RowAnchor((ushort)range.FirstColumn, 0, 255);
         this.Add(index);
         return index;
     }
@@ -153,7 +153,7 @@ internal class ByteRangeList : ItemCollection
     /// <returns>Добавленная привязка.</returns>
     public RowAnchor Add(CellRange2 range)
     {
-        RowAnchor index = new RowAnchor((uint)(ushort)range.FirstColumn, (uint)0, (uint)255);
+        RowAnchor index = new RowAnchor((ushort)range.FirstColumn, 0, 255);
         this.Add(index);
         return index;
     }
@@ -212,7 +212,7 @@ internal class WordRangeList : ItemCollection
     /// <returns>Добавленная привязка.</returns>
     public ColumnAnchor Add(CellRange range)
     {
-        ColumnAnchor index = new ColumnAnchor((uint)(ushort)range.FirstRow, (uint)0, (uint)65535);
+        ColumnAnchor index = new ColumnAnchor((ushort)range.FirstRow, 0, 65535);
         this.Add(index);
         return index;
     }
@@ -227,7 +227,7 @@ internal class WordRangeList : ItemCollection
     /// <returns>Добавленная привязка.</returns>
     public ColumnAnchor Add(CellRange2 range)
     {
-        ColumnAnchor index = new ColumnAnchor((uint)(ushort)range.FirstRow, (uint)0, (uint)65535);
+        ColumnAnchor index = new ColumnAnchor((ushort)range.FirstRow, 0, 65535);
         this.Add(index);
         return index;
     }
@@ -481,7 +481,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.EndColumnIndex++;
             rowY += this.worksheet.Rows[a.EndColumnIndex].RowSpan;
         }
-        a.RightFraction = (ushort)((double)(ushort)((long)(this.worksheet.Rows[a.EndColumnIndex].RowSpan - rowY) + height)
+        a.RightFraction = (ushort)((ushort)(this.worksheet.Rows[a.EndColumnIndex].RowSpan - rowY + height)
             / (double)this.worksheet.Rows[a.EndColumnIndex].RowSpan * 255d);
         a.EndRowIndex = leftColumn;
 
@@ -491,7 +491,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.EndRowIndex++;
             colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width)
+        a.BottomFraction = (ushort)((ushort)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX + width)
             / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
@@ -607,7 +607,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.ColumnIndex = a.ColumnIndex + 1;
             rowY += this.worksheet.Rows[a.ColumnIndex].RowSpan;
         }
-        a.LeftFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Rows[a.ColumnIndex].RowSpan - rowY) + top)
+        a.LeftFraction = (ushort)Math.Round((ushort)(this.worksheet.Rows[a.ColumnIndex].RowSpan - rowY + top)
             / (double)this.worksheet.Rows[a.ColumnIndex].RowSpan * 255d);
         a.EndColumnIndex = a.ColumnIndex;
         rowY = this.worksheet.Rows[a.EndColumnIndex].RowSpan - (uint)Math.Round(this.worksheet.Rows[a.EndColumnIndex].RowSpan / 255d * a.LeftFraction);
@@ -616,7 +616,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.EndColumnIndex++;
             rowY += this.worksheet.Rows[a.EndColumnIndex].RowSpan;
         }
-        a.RightFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Rows[a.EndColumnIndex].RowSpan - rowY) + height)
+        a.RightFraction = (ushort)Math.Round((ushort)(this.worksheet.Rows[a.EndColumnIndex].RowSpan - rowY + height)
             / (double)this.worksheet.Rows[a.EndColumnIndex].RowSpan * 255d);
 
         a.RowIndex = 0;
@@ -628,7 +628,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.RowIndex++;
             colX += this.worksheet.Columns[a.RowIndex].WidthInPixels;
         }
-        a.TopFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.RowIndex].WidthInPixels - colX) + left)
+        a.TopFraction = (ushort)Math.Round((ushort)(this.worksheet.Columns[a.RowIndex].WidthInPixels - colX + left)
             / (double)this.worksheet.Columns[a.RowIndex].WidthInPixels * 1023d);
 
         a.EndRowIndex = a.RowIndex;
@@ -638,7 +638,7 @@ internal class ImageCollection : IItemCollection, System.Collections.IEnumerable
             a.EndRowIndex++;
             colX += this.worksheet.Columns[a.EndRowIndex].WidthInPixels;
         }
-        a.BottomFraction = (ushort)Math.Round((double)(ushort)((long)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX) + width) 
+        a.BottomFraction = (ushort)Math.Round((ushort)(this.worksheet.Columns[a.EndRowIndex].WidthInPixels - colX + width)
             / (double)this.worksheet.Columns[a.EndRowIndex].WidthInPixels * 1023d);
 
         a.Description = "EmbeddedImage" + images.Count;
@@ -790,7 +790,7 @@ internal class EntryList
     /// <returns>Индекс переменной.</returns>
     public int IndexOf(Record item)
     {
-        return (int)this.items.IndexOf(item);
+        return this.items.IndexOf(item);
     }
 
     /// <summary>
@@ -1324,7 +1324,7 @@ internal class StringList : System.Collections.IEnumerable
     /// <returns>Индекс объекта.</returns>
     public int IndexOf(string str)
     {
-        return (int)this.items.IndexOf(str);
+        return this.items.IndexOf(str);
     }
 
     /// <summary>

@@ -416,7 +416,7 @@ internal abstract class Element2 : FormField
 	internal Element2(float x, float y, float width, float height, string name, Context context)
 		: base(x, y, width, height, name, context)
 	{
-		((LayoutElement)this).Properties.Set(ResourceStrings.DecodeString("", 57857), new PdfName(ResourceStrings.DecodeString("", 58756)));
+        this.Properties.Set(ResourceStrings.DecodeString("", 57857), new PdfName(ResourceStrings.DecodeString("", 58756)));
 	}
 
 	internal Element2(PdfDictionary2 properties, Context context)
@@ -455,10 +455,10 @@ internal class ChoiceFieldElement : Element2
 	{
 		get
 		{
-			PdfName state = ((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 57975)] as PdfName;
-			if (state == null && ((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 59739)] != null)
+			PdfName state = this.Properties[ResourceStrings.DecodeString("", 57975)] as PdfName;
+			if (state == null && this.Properties[ResourceStrings.DecodeString("", 59739)] != null)
 			{
-				PdfDictionary2 parent = FindAncestor(((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 59739)] as PdfDictionary2, ResourceStrings.DecodeString("", 57975), ResourceStrings.DecodeString("", 59739));
+				PdfDictionary2 parent = FindAncestor(this.Properties[ResourceStrings.DecodeString("", 59739)] as PdfDictionary2, ResourceStrings.DecodeString("", 57975), ResourceStrings.DecodeString("", 59739));
 				if (parent != null)
 				{
 					state = parent[ResourceStrings.DecodeString("", 57975)] as PdfName;
@@ -472,21 +472,21 @@ internal class ChoiceFieldElement : Element2
 		}
 		set
 		{
-			if (((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 59313)] != null || ((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 61609)] == null)
+			if (this.Properties[ResourceStrings.DecodeString("", 59313)] != null || this.Properties[ResourceStrings.DecodeString("", 61609)] == null)
 			{
 				ApplyState(value);
 				return;
 			}
-			PdfDictionary2 parent = FindAncestor(((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 61609)] as PdfDictionary2, ResourceStrings.DecodeString("", 59313), ResourceStrings.DecodeString("", 61609));
+			PdfDictionary2 parent = FindAncestor(this.Properties[ResourceStrings.DecodeString("", 61609)] as PdfDictionary2, ResourceStrings.DecodeString("", 59313), ResourceStrings.DecodeString("", 61609));
 			ApplyState(value);
-			if (parent == null || parent[ResourceStrings.DecodeString("", 60722)] == null || !(((LayoutElement)this).Owner is NodeAccessor))
+			if (parent == null || parent[ResourceStrings.DecodeString("", 60722)] == null || !(this.Owner is NodeAccessor))
 			{
 				return;
 			}
-			NodeAccessor pages = (NodeAccessor)((LayoutElement)this).Owner;
+			NodeAccessor pages = (NodeAccessor)this.Owner;
 			for (int i = 0; i < pages.Count; i++)
 			{
-				ChoiceFieldElement field = (ChoiceFieldElement)pages.GetItemAt(i).Children[((FormField)this).FullName];
+				ChoiceFieldElement field = (ChoiceFieldElement)pages.GetItemAt(i).Children[this.FullName];
 				if (field != null && field != this)
 				{
 					field.ApplyState(value);
@@ -515,7 +515,7 @@ internal class ChoiceFieldElement : Element2
 	private void ApplyState(bool isChecked)
 	{
 		PdfName state = isChecked ? new PdfName(ResourceStrings.DecodeString("", 60095)) : new PdfName(ResourceStrings.DecodeString("", 58183));
-		PdfDictionary2 appearances = ((LayoutElement)this).Properties[ResourceStrings.DecodeString("", 58103)] as PdfDictionary2;
+		PdfDictionary2 appearances = this.Properties[ResourceStrings.DecodeString("", 58103)] as PdfDictionary2;
 		if (appearances != null)
 		{
 			PdfDictionary2 normal = appearances[ResourceStrings.DecodeString("", 58787)] as PdfDictionary2;
@@ -549,9 +549,9 @@ internal class ChoiceFieldElement : Element2
 				}
 			}
 		}
-		((LayoutElement)this).Properties.Set(ResourceStrings.DecodeString("", 62196), state);
-		((LayoutElement)this).Properties.Set(ResourceStrings.DecodeString("", 57847), state);
-		((LayoutElement)this).Properties.Set(ResourceStrings.DecodeString("", 62982), state);
+        this.Properties.Set(ResourceStrings.DecodeString("", 62196), state);
+        this.Properties.Set(ResourceStrings.DecodeString("", 57847), state);
+        this.Properties.Set(ResourceStrings.DecodeString("", 62982), state);
 	}
 
 	public ChoiceFieldElement(float x, float y, float width, float height, string name)
@@ -574,16 +574,16 @@ internal class ChoiceFieldElement : Element2
 
 	internal override LayoutElement CreateFor(Context context, Annotation annotation)
 	{
-		if (((LayoutElement)this).Page == null)
+		if (this.Page == null)
 		{
 			Attach(context);
 			AttachToPage(annotation, true);
 			return this;
 		}
-		PdfDictionary2 properties = PropertyCopier.ExtractProperties(((LayoutElement)this).Properties);
-		FormField.CopyDictionaryEntries(((LayoutElement)this).Properties, properties);
+		PdfDictionary2 properties = PropertyCopier.ExtractProperties(this.Properties);
+		FormField.CopyDictionaryEntries(this.Properties, properties);
 		ChoiceFieldElement copy = new ChoiceFieldElement(properties, context);
-		copy.AttachToPage(((LayoutElement)this).Page, false);
+		copy.AttachToPage(this.Page, false);
 		copy.AttachToPage(annotation, true);
 		FormField.CopyAppearanceState(this, copy);
 		return copy;
@@ -591,14 +591,14 @@ internal class ChoiceFieldElement : Element2
 
 	internal override void Attach(Context context)
 	{
-		((LayoutElement)this).Owner = context;
-		if (((FieldGeometry)this).FillBrush != null)
+        this.Owner = context;
+		if (this.FillBrush != null)
 		{
-			((FieldGeometry)this).FillBrush.Propagate(context);
+            this.FillBrush.Propagate(context);
 		}
-		if (((FieldGeometry)this).LineBrush != null)
+		if (this.LineBrush != null)
 		{
-			((FieldGeometry)this).LineBrush.Propagate(context);
+            this.LineBrush.Propagate(context);
 		}
 		if (TextBrush != null)
 		{
@@ -648,9 +648,9 @@ internal class ChoiceFieldElement : Element2
 		{
 			AlternateAppearance.Propagate(context);
 		}
-		if (((FieldGeometry)this).BackgroundBrush != null)
+		if (this.BackgroundBrush != null)
 		{
-			((FieldGeometry)this).BackgroundBrush.Propagate(context);
+            this.BackgroundBrush.Propagate(context);
 		}
 	}
 
@@ -658,8 +658,8 @@ internal class ChoiceFieldElement : Element2
 	{
 		PdfDictionary2 appearances = new PdfDictionary2();
 		PdfDictionary2 states = new PdfDictionary2();
-		PageTemplate offTemplate = new PageTemplate(((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f });
-		PageTemplate onTemplate = new PageTemplate(((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f });
+		PageTemplate offTemplate = new PageTemplate(this.Width11, this.Height10, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f });
+		PageTemplate onTemplate = new PageTemplate(this.Width11, this.Height10, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f });
 		PaintBackground(offTemplate);
 		PaintBorder(offTemplate);
 		PaintBackground(onTemplate);
@@ -668,7 +668,7 @@ internal class ChoiceFieldElement : Element2
 		states.Set(ResourceStrings.DecodeString("", 61928), offTemplate.GetDocument());
 		states.Set(ResourceStrings.DecodeString("", 59606), onTemplate.GetDocument());
 		appearances.Set(ResourceStrings.DecodeString("", 59565), states);
-		((LayoutElement)this).Properties.Set(ResourceStrings.DecodeString("", 61226), appearances);
+        this.Properties.Set(ResourceStrings.DecodeString("", 61226), appearances);
 	}
 
 	private void DrawCheckMark(PageTemplate template)
@@ -676,9 +676,9 @@ internal class ChoiceFieldElement : Element2
 		StyleSettings settings = new StyleSettings();
 		settings.Mode = TextAlignment2.Center;
 		settings.Border = VerticalAlignment2.Center;
-		ShapeBase brush = ((((FieldGeometry)this).EndCap == null) ? new SolidFillShape(new RgbColor(0, 0, 0)) : new SolidFillShape((ColorModel)((FieldGeometry)this).EndCap));
-		float size = Math.Min(((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10) - 2f;
+		ShapeBase brush = ((this.EndCap == null) ? new SolidFillShape(new RgbColor(0, 0, 0)) : new SolidFillShape(EndCap));
+		float size = Math.Min(this.Width11, this.Height10) - 2f;
 		PdfFont2 font = new PdfFont2(Bytescout.PDF.StandardFonts.ZapfDingbats, size);
-		template.ShowFormattedTextInRect(ResourceStrings.DecodeString("", 58628), font, brush, new RectangleF(0f, 0f, ((FieldGeometry)this).Width11, ((FieldGeometry)this).Height10), settings);
+		template.ShowFormattedTextInRect(ResourceStrings.DecodeString("", 58628), font, brush, new RectangleF(0f, 0f, this.Width11, this.Height10), settings);
 	}
 }

@@ -35,7 +35,7 @@ internal class UniscribeInterop
 	{
 		public ushort Bits;
 
-		public byte BidiLevel { get { return (byte)(Bits & 0x1f); }  set { Bits -= (ushort)BidiLevel; Bits += (ushort)value; } }
+		public byte BidiLevel { get { return (byte)(Bits & 0x1f); }  set { Bits -= BidiLevel; Bits += value; } }
 
 		public bool OverrideDirection { get { return (Bits & 0x20) != 0; } }
 
@@ -111,11 +111,11 @@ internal class UniscribeInterop
 				}
 				if (value)
 				{
-					Bits += (ushort)16384;
+					Bits += 16384;
 				}
 				else
 				{
-					Bits -= (ushort)16384;
+					Bits -= 16384;
 				}
 			}
 		}

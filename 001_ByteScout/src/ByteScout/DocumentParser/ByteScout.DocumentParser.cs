@@ -543,7 +543,7 @@ namespace ByteScout.DocumentParser
                             if (callback != null)
                             {
                                 bool flag = false;
-                                callback(fileInfo.FullName, array != null && list2.Count > 0, Math.Round((double)(i + 1) / (double)files.Length, 2, MidpointRounding.AwayFromZero) * 100.0, null, ref flag);
+                                callback(fileInfo.FullName, array != null && list2.Count > 0, Math.Round((i + 1) / (double)files.Length, 2, MidpointRounding.AwayFromZero) * 100.0, null, ref flag);
                                 if (flag)
                                 {
                                     return list2;
@@ -556,7 +556,7 @@ namespace ByteScout.DocumentParser
                         if (callback != null)
                         {
                             bool flag2 = false;
-                            callback(fileInfo.FullName, false, Math.Round((double)(i + 1) / (double)files.Length, 2, MidpointRounding.AwayFromZero) * 100.0, ex, ref flag2);
+                            callback(fileInfo.FullName, false, Math.Round((i + 1) / (double)files.Length, 2, MidpointRounding.AwayFromZero) * 100.0, ex, ref flag2);
                             if (flag2)
                             {
                                 return list2;

@@ -155,7 +155,7 @@ namespace ByteScout.DocumentParser
                                         if (!Array.TrueForAll<char>(name.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                         {
                                             // find values
-                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                             resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index2].Value.Trim()), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                         }
                                     }
@@ -170,11 +170,11 @@ namespace ByteScout.DocumentParser
                                 {
                                     OrderedDictionary orderedDictionary = new OrderedDictionary();
                                     bool flag1 = false;
-                                    List<bool> boolList = template.Filters != null ? new List<bool>() : (List<bool>)null;
+                                    List<bool> boolList = template.Filters != null ? new List<bool>() : null;
                                     if (resultTableCellDictionary?.Count > 0)
                                     {
                                         foreach (KeyValuePair<string, ResultTableCell> keyValuePair in resultTableCellDictionary)
-                                            orderedDictionary.Add((object)keyValuePair.Key, (object)keyValuePair.Value);
+                                            orderedDictionary.Add(keyValuePair.Key, keyValuePair.Value);
                                     }
 
                                     ResultTableCell resultTableCell;
@@ -183,15 +183,15 @@ namespace ByteScout.DocumentParser
                                         string key = groupNames[index2];
                                         if (!Array.TrueForAll<char>(key.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                         {
-                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == key));
+                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == key);
                                             if (!string.IsNullOrEmpty(tableColumnProperty?.CoalesceWith) && match2.Groups[index2].Success)
                                             {
                                                 // assign coalesce value if needed
                                                 key = tableColumnProperty.CoalesceWith;
-                                                tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == key));
+                                                tableColumnProperty = template.Columns?.Find(item => item.Name == key);
                                             }
                                             // if property already exists and has value, append them
-                                            if (!orderedDictionary.Contains((object)key))
+                                            if (!orderedDictionary.Contains(key))
                                             {
                                                 string input1 = match2.Groups[index2].Value.Trim();
                                                 if (template.Filters != null)
@@ -203,12 +203,12 @@ namespace ByteScout.DocumentParser
                                                     if (flag3)
                                                         flag1 = true;
                                                 }
-                                                orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
+                                                orderedDictionary.Add(key, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                             }
                                             else
                                             {
-                                                resultTableCell = (ResultTableCell)orderedDictionary[(object)key];
-                                                string str1 = Convert.ToString(resultTableCell.Value, (IFormatProvider)cultureInfo)?.Trim();
+                                                resultTableCell = (ResultTableCell)orderedDictionary[key];
+                                                string str1 = Convert.ToString(resultTableCell.Value, cultureInfo)?.Trim();
                                                 string input1 = match2.Groups[index2].Value.Trim();
                                                 string str2 = "\r\n";
                                                 if (string.IsNullOrEmpty(str1))
@@ -227,7 +227,7 @@ namespace ByteScout.DocumentParser
                                             }
                                         }
                                     }
-                                    if ((template.Filters == null || boolList.Exists((Predicate<bool>)(p => p))) && !flag1)
+                                    if ((template.Filters == null || boolList.Exists(p => p)) && !flag1)
                                     {
                                         resultData.Add(orderedDictionary);
                                         intArrayList1.Add(new int[2]
@@ -270,14 +270,14 @@ namespace ByteScout.DocumentParser
                                                         string key = groupNames1[index3];
                                                         if (!Array.TrueForAll<char>(key.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                                         {
-                                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == key));
+                                                            TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == key);
                                                             if (!string.IsNullOrEmpty(tableColumnProperty?.CoalesceWith))
                                                             {
                                                                 // assign coalesce value if needed
                                                                 key = tableColumnProperty.CoalesceWith;
-                                                                tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == key));
+                                                                tableColumnProperty = template.Columns?.Find(item => item.Name == key);
                                                             }
-                                                            if (!orderedDictionary.Contains((object)key))
+                                                            if (!orderedDictionary.Contains(key))
                                                             {
                                                                 string input1 = match3.Groups[index3].Value.Trim();
                                                                 bool flag1 = true;
@@ -285,12 +285,12 @@ namespace ByteScout.DocumentParser
                                                                 if (template.Filters != null)
                                                                     this.EvaluateFilters(template.Filters, key, input1, constants, cultureInfo, new LogHandler(this.Log), out flag1, out flag2);
                                                                 if (flag1 && !flag2)
-                                                                    orderedDictionary.Add((object)key, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match3.Groups[index3].Index)));
+                                                                    orderedDictionary.Add(key, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match3.Groups[index3].Index)));
                                                             }
                                                             else
                                                             {
-                                                                ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[(object)key];
-                                                                string str1 = Convert.ToString(resultTableCell.Value, (IFormatProvider)cultureInfo)?.Trim();
+                                                                ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[key];
+                                                                string str1 = Convert.ToString(resultTableCell.Value, cultureInfo)?.Trim();
                                                                 string input1 = match3.Groups[index3].Value.Trim();
                                                                 string str2 = "\r\n";
                                                                 if (string.IsNullOrEmpty(str1))
@@ -319,7 +319,7 @@ namespace ByteScout.DocumentParser
                                 }
                             }
 
-                            resultTable1.Rows.AddRange((IEnumerable<OrderedDictionary>)resultData);
+                            resultTable1.Rows.AddRange(resultData);
                         }
                     }
                     else
@@ -350,7 +350,7 @@ namespace ByteScout.DocumentParser
                                 if (!Array.TrueForAll<char>(name.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                 {
                                     // find values
-                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                     resultTableCellDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, match2.Groups[index1].Value.Trim()), FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
                                 }
                             }
@@ -364,26 +364,26 @@ namespace ByteScout.DocumentParser
                         {
                             OrderedDictionary orderedDictionary = new OrderedDictionary();
                             bool flag1 = false;
-                            List<bool> boolList = template.Filters != null ? new List<bool>() : (List<bool>)null;
+                            List<bool> boolList = template.Filters != null ? new List<bool>() : null;
                             if (resultTableCellDictionary?.Count > 0)
                             {
                                 foreach (KeyValuePair<string, ResultTableCell> keyValuePair in resultTableCellDictionary)
-                                    orderedDictionary.Add((object)keyValuePair.Key, (object)keyValuePair.Value);
+                                    orderedDictionary.Add(keyValuePair.Key, keyValuePair.Value);
                             }
                             for (int index1 = 1; index1 < match2.Groups.Count; ++index1)
                             {
                                 string name = groupNames[index1];
                                 if (!Array.TrueForAll<char>(name.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                 {
-                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                     if (!string.IsNullOrEmpty(tableColumnProperty?.CoalesceWith) && match2.Groups[index1].Success)
                                     {
                                         // assign coalesce value if needed
                                         name = tableColumnProperty.CoalesceWith;
-                                        tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                        tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                     }
                                     // if property already exists and has value, append them
-                                    if (!orderedDictionary.Contains((object)name))
+                                    if (!orderedDictionary.Contains(name))
                                     {
                                         string input1 = match2.Groups[index1].Value.Trim();
                                         if (template.Filters != null)
@@ -393,12 +393,12 @@ namespace ByteScout.DocumentParser
                                             if (flag3)
                                                 flag1 = true;
                                         }
-                                        orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
+                                        orderedDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index1].Index)));
                                     }
                                     else
                                     {
-                                        ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[(object)name];
-                                        string str1 = Convert.ToString(resultTableCell.Value, (IFormatProvider)cultureInfo)?.Trim();
+                                        ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[name];
+                                        string str1 = Convert.ToString(resultTableCell.Value, cultureInfo)?.Trim();
                                         string input1 = match2.Groups[index1].Value.Trim();
                                         string str2 = "\r\n";
                                         if (string.IsNullOrEmpty(str1))
@@ -417,7 +417,7 @@ namespace ByteScout.DocumentParser
                                     }
                                 }
                             }
-                            if ((template.Filters == null || boolList.Exists((Predicate<bool>)(p => p))) && !flag1)
+                            if ((template.Filters == null || boolList.Exists(p => p)) && !flag1)
                             {
                                 resultData.Add(orderedDictionary);
                                 intArrayList1.Add(new int[2]
@@ -459,14 +459,14 @@ namespace ByteScout.DocumentParser
                                                 string name = groupNames1[index2];
                                                 if (!Array.TrueForAll<char>(name.ToCharArray(), new Predicate<char>(char.IsDigit)))
                                                 {
-                                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                                    TemplateTableColumnProperty tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                                     if (!string.IsNullOrEmpty(tableColumnProperty?.CoalesceWith))
                                                     {
                                                         // assign coalesce value if needed
                                                         name = tableColumnProperty.CoalesceWith;
-                                                        tableColumnProperty = template.Columns?.Find((Predicate<TemplateTableColumnProperty>)(item => item.Name == name));
+                                                        tableColumnProperty = template.Columns?.Find(item => item.Name == name);
                                                     }
-                                                    if (!orderedDictionary.Contains((object)name))
+                                                    if (!orderedDictionary.Contains(name))
                                                     {
                                                         string input1 = match2.Groups[index2].Value.Trim();
                                                         bool flag1 = true;
@@ -474,12 +474,12 @@ namespace ByteScout.DocumentParser
                                                         if (template.Filters != null)
                                                             this.EvaluateFilters(template.Filters, name, input1, constants, cultureInfo, new LogHandler(this.Log), out flag1, out flag2);
                                                         if (flag1 && !flag2)
-                                                            orderedDictionary.Add((object)name, (object)new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
+                                                            orderedDictionary.Add(name, new ResultTableCell(this.ConvertValue(cultureInfo, tableColumnProperty?.DataType, tableColumnProperty?.DateFormat, tableColumnProperty?.OutputDateFormat, input1), FindColumnIndex(lineRanges, match2.Groups[index2].Index)));
                                                     }
                                                     else
                                                     {
-                                                        ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[(object)name];
-                                                        string str1 = Convert.ToString(resultTableCell.Value, (IFormatProvider)cultureInfo)?.Trim();
+                                                        ResultTableCell resultTableCell = (ResultTableCell)orderedDictionary[name];
+                                                        string str1 = Convert.ToString(resultTableCell.Value, cultureInfo)?.Trim();
                                                         string input1 = match2.Groups[index2].Value.Trim();
                                                         string str2 = "\r\n";
                                                         if (string.IsNullOrEmpty(str1))
@@ -508,15 +508,15 @@ namespace ByteScout.DocumentParser
                         }
                     }
 
-                    resultTable1.Rows.AddRange((IEnumerable<OrderedDictionary>)resultData);
+                    resultTable1.Rows.AddRange(resultData);
                 }
                 if (resultTable1.Rows.Count == 0)
                     this.Log("Template " + tableName + " doesn't have rows.");
-                ResultTable resultTable3 = (ResultTable)resultObjectList.Find((Predicate<ResultObject>)(item => item.Name == tableName));
+                ResultTable resultTable3 = (ResultTable)resultObjectList.Find(item => item.Name == tableName);
                 if (resultTable3 != null)
-                    resultTable3.Rows.AddRange((IEnumerable<OrderedDictionary>)resultTable1.Rows);
+                    resultTable3.Rows.AddRange(resultTable1.Rows);
                 else
-                    resultObjectList.Add((ResultObject)resultTable1);
+                    resultObjectList.Add(resultTable1);
                 startat = match1.Index + match1.Length;
             }
             return resultObjectList;

@@ -1569,7 +1569,7 @@ namespace ByteScout.DocumentParser
         {
             get
             {
-                if (((ModifiableRecord)this).IsModifiable)
+                if (this.IsModifiable)
                 {
                     return StringCodec.ReadDisplayString(data, offset + 6);
                 }
@@ -1589,7 +1589,7 @@ namespace ByteScout.DocumentParser
         {
             get
             {
-                if (((ModifiableRecord)this).IsModifiable)
+                if (this.IsModifiable)
                 {
                     return ReadByte(8 + Count * ((ReadByte(8) & 1) == 1 ? 2 : 1) + 1);
                 }
@@ -1605,7 +1605,7 @@ namespace ByteScout.DocumentParser
             {
                 IndexRangeCollection ranges = new IndexRangeCollection();
                 uint start;
-                if (((ModifiableRecord)this).IsModifiable)
+                if (this.IsModifiable)
                 {
                     // Runs start two bytes past the count byte, and each run is two 16-bit words
                     // (4 bytes). With Count 5 and the two-byte flag set, they start at 21.
@@ -1622,7 +1622,7 @@ namespace ByteScout.DocumentParser
                 for (int index = 0; index < ItemCount; index++)
                 {
                     ushort first, second;
-                    if (((ModifiableRecord)this).IsModifiable)
+                    if (this.IsModifiable)
                     {
                         first = ReadUInt16((int)start + index * 4);
                         second = ReadUInt16((int)start + index * 4 + 2);
@@ -1788,7 +1788,7 @@ namespace ByteScout.DocumentParser
         {
             get
             {
-                return (uint)System.Math.Round((double)Numerator / (double)Denominator * 100d);
+                return (uint)System.Math.Round(Numerator / (double)Denominator * 100d);
             }
 
         }

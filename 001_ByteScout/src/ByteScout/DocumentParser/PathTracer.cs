@@ -598,7 +598,7 @@ namespace ByteScout.DocumentParser
 					int gy = (v + x) - n - p + 2 * (w - o);
 					if ((gx > 0 ? gx : -gx) + (gy > 0 ? gy : -gy) >= 2)
 					{
-						double angle = byRow ? Math.Atan2(gy, (double)gx) : Math.Atan2((double)gx, (double)gy);
+						double angle = byRow ? Math.Atan2(gy, gx) : Math.Atan2(gx, gy);
 						GridPoint point = byRow ? new GridPoint(h, index) : new GridPoint(index, h);
 						int best = int.MaxValue;
 						Segment match = null;

@@ -34,7 +34,7 @@ namespace Bytescout.PdfExtractor
             if (total == 0) {
                 return (new System.Collections.ArrayList(0));
             }
-            float ratio = (float)inner / (float)total;
+            float ratio = inner / (float)total;
             if (MinFinderRatio <= ratio && ratio <= MaxFinderRatio) {
                 if (kind == Pair.Right) {
                     int swap;

@@ -5,7 +5,7 @@ namespace Bytescout.PdfExtractor
 {
     internal class StackedRowDecoder : RowDecoderCore
     {
-        public StackedRowDecoder() : this((IMatcher) null)
+        public StackedRowDecoder() : this(null)
         {
         }
 
@@ -123,7 +123,7 @@ namespace Bytescout.PdfExtractor
                             return null;
                         }
                         DecodeResult result = new DecodeResult() {Bounds = new System.Drawing.Rectangle(this.leftBound, this.topRow, this.rightBound - this.leftBound, row - this.topRow), Text = text};
-                        float maxCost = (float)(path.Rows2.Length * 7 + path.Rows2.Length / 2 * 4);
+                        float maxCost = path.Rows2.Length * 7 + path.Rows2.Length / 2 * 4;
                         result.Confidence = (maxCost - cost) / maxCost;
                         result.Data = this.BuildRuns(path.Rows2, indices);
                         this.topRow = row;

@@ -5,7 +5,7 @@ namespace Bytescout.PdfExtractor
 {
     internal class StandardRowDecoder : RowDecoderCore
     {
-        public StandardRowDecoder() : this((IMatcher) null)
+        public StandardRowDecoder() : this(null)
         {
         }
 
@@ -78,8 +78,8 @@ namespace Bytescout.PdfExtractor
             result.Bounds = new System.Drawing.Rectangle(start, row, end - start, 1);
             result.Text = text;
             float maxCost;
-            maxCost = ((float)(characterCount*7 + finderCount*4));
-            result.Confidence = (float)((maxCost - cost)/maxCost);
+            maxCost = characterCount * 7 + finderCount * 4;
+            result.Confidence = (maxCost - cost) / maxCost;
             result.Data = this.ExtractValues(characters, characterCount, indices);
             return result;
         }

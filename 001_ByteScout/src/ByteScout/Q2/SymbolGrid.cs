@@ -194,11 +194,11 @@ namespace ByteScout.Q2
             ProgressCallback2 mask;
             if (isExtended)
             {
-                mask = BitReader.ExtendedMaskFunctions[(int)this.MaskPattern];
+                mask = BitReader.ExtendedMaskFunctions[MaskPattern];
             }
             else
             {
-                mask = BitReader.MaskFunctions[(int)this.MaskPattern];
+                mask = BitReader.MaskFunctions[MaskPattern];
             }
             for (int i = 0; i < this.Dimension; i++)
             {
