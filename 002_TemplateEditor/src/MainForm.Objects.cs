@@ -371,7 +371,7 @@ internal partial class MainForm : Form
 				ShowObjectDetails(templateObject);
 				return;
 			}
-			case (SelectionChange)0:
+			case 0:
 			{
 				SelectionData userData = pdfViewer.GetSelectionAndUserData()[listIndex];
 				TemplateObject templateObject = template.Objects.Find((TemplateObject i) => i == userData.UserData);

@@ -253,7 +253,7 @@ internal partial class MainForm : System.Windows.Forms.Form
                 ocrLanguage = this.template.Options.OcrLanguage;
             try
             {
-                pageStructure = Helpers.GetPageStructure(DocumentPath, pageIndex, (string)null, ocrLanguage, StatusMessage);
+                pageStructure = Helpers.GetPageStructure(DocumentPath, pageIndex, null, ocrLanguage, StatusMessage);
                 PageData[pageIndex] = pageStructure;
             }
             catch (Exception ex)

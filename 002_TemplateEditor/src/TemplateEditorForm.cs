@@ -186,7 +186,7 @@ internal class TemplateEditorForm : Form
         this.ocrLanguageLabel.TabIndex = 3;
         this.ocrLanguageLabel.Text = "OCR Language:";
 
-        this.cancelButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+        this.cancelButton.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
         this.cancelButton.DialogResult = DialogResult.Cancel;
         this.cancelButton.Location = new System.Drawing.Point(388, 383);
         this.cancelButton.Margin = new Padding(4, 5, 4, 5);
@@ -196,7 +196,7 @@ internal class TemplateEditorForm : Form
         this.cancelButton.Text = "Cancel";
         this.cancelButton.UseVisualStyleBackColor = true;
 
-        this.okButton.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+        this.okButton.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
         this.okButton.DialogResult = DialogResult.OK;
         this.okButton.Location = new System.Drawing.Point(266, 383);
         this.okButton.Margin = new Padding(4, 5, 4, 5);
@@ -207,8 +207,8 @@ internal class TemplateEditorForm : Form
         this.okButton.UseVisualStyleBackColor = true;
         this.okButton.Click += this.OkButton_Click;
 
-        this.detectionRulesGroupBox.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
- | AnchorStyles.Right)));
+        this.detectionRulesGroupBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left)
+ | AnchorStyles.Right);
         this.detectionRulesGroupBox.Controls.Add(this.keyphrase3Label);
         this.detectionRulesGroupBox.Controls.Add(this.keyphrase2Label);
         this.detectionRulesGroupBox.Controls.Add(this.keyphrase1Label);
@@ -251,8 +251,8 @@ internal class TemplateEditorForm : Form
         this.keyphrase1Label.TabIndex = 15;
         this.keyphrase1Label.Text = "Keyphrase 1";
 
-        this.keyphrase3TextBox.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
- | AnchorStyles.Right)));
+        this.keyphrase3TextBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left)
+ | AnchorStyles.Right);
         this.keyphrase3TextBox.Location = new System.Drawing.Point(144, 109);
         this.keyphrase3TextBox.Margin = new Padding(4, 5, 4, 5);
         this.keyphrase3TextBox.Name = "textBox4";
@@ -260,8 +260,8 @@ internal class TemplateEditorForm : Form
         this.keyphrase3TextBox.TabIndex = 8;
         this.toolTip.SetToolTip(this.keyphrase3TextBox, "Keyphrases to identify this document type when templates for multiple document types are uploaded.");
 
-        this.keyphrase2TextBox.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
- | AnchorStyles.Right)));
+        this.keyphrase2TextBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left)
+ | AnchorStyles.Right);
         this.keyphrase2TextBox.Location = new System.Drawing.Point(144, 69);
         this.keyphrase2TextBox.Margin = new Padding(4, 5, 4, 5);
         this.keyphrase2TextBox.Name = "textBox5";
@@ -269,8 +269,8 @@ internal class TemplateEditorForm : Form
         this.keyphrase2TextBox.TabIndex = 7;
         this.toolTip.SetToolTip(this.keyphrase2TextBox, "Keyphrases to identify this document type when templates for multiple document types are uploaded.");
 
-        this.keyphrase1TextBox.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
- | AnchorStyles.Right)));
+        this.keyphrase1TextBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left)
+ | AnchorStyles.Right);
         this.keyphrase1TextBox.Location = new System.Drawing.Point(144, 29);
         this.keyphrase1TextBox.Margin = new Padding(4, 5, 4, 5);
         this.keyphrase1TextBox.Name = "textBox6";
@@ -278,8 +278,8 @@ internal class TemplateEditorForm : Form
         this.keyphrase1TextBox.TabIndex = 6;
         this.toolTip.SetToolTip(this.keyphrase1TextBox, "Keyphrases to identify this document type when templates for multiple document types are uploaded.");
 
-        this.cultureComboBox.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
- | AnchorStyles.Right)));
+        this.cultureComboBox.Anchor = ((AnchorStyles.Top | AnchorStyles.Left)
+ | AnchorStyles.Right);
         this.cultureComboBox.FormattingEnabled = true;
         this.cultureComboBox.Location = new System.Drawing.Point(159, 100);
         this.cultureComboBox.Margin = new Padding(4, 5, 4, 5);
