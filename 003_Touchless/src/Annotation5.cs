@@ -48,7 +48,7 @@ class Annotation5
         Highlight = Color.Blue;
         // Path types must match Outline one for one: type 0 starts the figure at the first point,
         // and type 1 draws a line to each of the other four.
-        byte[] types = { (byte)0, (byte)1, (byte)1, (byte)1, (byte)1 };
+        byte[] types = { 0, 1, 1, 1, 1 };
         using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(Outline, types)) {
             // GetBounds returns float edges, and Rectangle.Round snaps them to whole pixels.
             Bounds = Rectangle.Round(path.GetBounds());

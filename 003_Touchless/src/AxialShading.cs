@@ -59,7 +59,7 @@ internal class AxialShading : ShadingPatternBase {
 			blendMode = value;
 			// Setters update the field and the matching dictionary entry together, so the written
 			// stream always reflects the current values.
-			stream.Dictionary.Set(StringTable.Get(282881), new PdfNumber((float)(int)blendMode));
+			stream.Dictionary.Set(StringTable.Get(282881), new PdfNumber((int)blendMode));
 		}
 	}
 
@@ -157,9 +157,9 @@ internal class AxialShading : ShadingPatternBase {
 		radiusEnd = height;
 		PdfDictionary2 dictionary = stream.Dictionary;
 		dictionary.Set(StringTable.Get(283001), new PdfName(Name));
-		dictionary.Set(StringTable.Get(282998), new PdfNumber((float)(int)PatternType));
-		dictionary.Set(StringTable.Get(282954), new PdfNumber((float)(int)extendMode));
-		dictionary.Set(StringTable.Get(282972), new PdfNumber((float)(int)blendMode));
+		dictionary.Set(StringTable.Get(282998), new PdfNumber((int)PatternType));
+		dictionary.Set(StringTable.Get(282954), new PdfNumber((int)extendMode));
+		dictionary.Set(StringTable.Get(282972), new PdfNumber((int)blendMode));
 		PdfArray bounds = new PdfArray();
 		bounds.Add(new PdfNumber(0d));
 		bounds.Add(new PdfNumber(0d));
@@ -210,14 +210,14 @@ internal class AxialShading : ShadingPatternBase {
 		// The pattern needs both the colour-space operator and the named-colour operator; the
 		// colour-operand array is empty because only the resource name is given.
 		resourceName = target.SetValue(ContextKey.Pattern, stream);
-		((IContentOperator)new SetFillColorSpaceOperator(Name)).WriteTo(output);
-		((IContentOperator)new SetFillColorNamedOperator(new float[0], resourceName)).WriteTo(output);
+        new SetFillColorSpaceOperator(Name).WriteTo(output);
+        new SetFillColorNamedOperator(new float[0], resourceName).WriteTo(output);
 	}
 
 	internal override void WriteDirect(System.IO.MemoryStream output, ExportProfile target) {
 		resourceName = target.SetValue(ContextKey.Pattern, stream);
-		((IContentOperator)new SetStrokeColorSpaceOperator(Name)).WriteTo(output);
-		((IContentOperator)new SetStrokeColorNamedOperator(new float[0], resourceName)).WriteTo(output);
+        new SetStrokeColorSpaceOperator(Name).WriteTo(output);
+        new SetStrokeColorNamedOperator(new float[0], resourceName).WriteTo(output);
 	}
 
 	internal override bool MatchesReverse(FunctionBase previous, System.IO.MemoryStream output, ExportProfile target) {

@@ -18,7 +18,7 @@ internal class BaseConverter
         int count = digits.Length;
         // Result length bound: count * log(fromBase)/log(toBase) + 1, e.g. 15 base-900 digits need
         // about 45 decimal digits; the 10 extra slots take carries past that.
-        int size = (int)((double)count * (Math.Log((double)fromBase) / Math.Log((double)toBase))) + 1;
+        int size = (int)(count * (Math.Log(fromBase) / Math.Log(toBase))) + 1;
         int[] power = new int[size + 10];
         int[] result = new int[size + 10];
         power[0] = 1;

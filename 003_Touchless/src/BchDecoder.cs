@@ -286,7 +286,7 @@ internal class BchDecoder
 
         // Confidence is the unused share of capacity. For example, capacity 5 with 2 errors gives
         // 0.6.
-        confidence = (float)(_capacity - degree[step]) / (float)_capacity;
+        confidence = (_capacity - degree[step]) / (float)_capacity;
 
         for (int i = 0; i <= degree[step]; i++)
             locator[step][i] = _log[locator[step][i]];

@@ -302,7 +302,7 @@ internal class Indexed8Buffer : BitmapBuffer
     byte red;
     byte green;
     byte blue;
-    byte alpha = (byte)255;
+    byte alpha = 255;
 
 
     public Indexed8Buffer( Bitmap bitmap) :  base(bitmap)

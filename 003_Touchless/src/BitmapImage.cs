@@ -20,7 +20,7 @@ internal class BitmapImage : PdfStream2 {
 	public BitmapImage(FileStream a) {
 		this.Dictionary.Set("Type", new PdfName("XObject"));
 		this.Dictionary.Set("Subtype", new PdfName("Image"));
-		Bitmap bitmap = new Bitmap((Stream)a);
+		Bitmap bitmap = new Bitmap(a);
 		this.LoadBitmap(bitmap);
 	}
 	private void LoadBitmap(Bitmap bitmap) {
@@ -119,7 +119,7 @@ internal class BitmapImage : PdfStream2 {
 	}
 	private void WriteRgbWithMask(Bitmap bitmap) {
 		MemoryStream memoryStream = new MemoryStream();
-		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), (Stream)memoryStream);
+		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), memoryStream);
 		mask.Dictionary.Set("Type", new PdfName("XObject"));
 		mask.Dictionary.Set("Subtype", new PdfName("Image"));
 		mask.Dictionary.Set("Width", new PdfNumber(this.width));

@@ -10,12 +10,12 @@ internal class ByteCmapSubtable : CmapSubtable {
 
     public override ushort GetGlyphIndex(ushort code) {
         if (!this.IsInRange(code)) {
-            return (ushort)0;
+            return 0;
         }
-        return (ushort)this.glyphIds[(int)code];
+        return this.glyphIds[code];
     }
 
     private bool IsInRange(ushort code) {
-        return ((int)code < this.glyphIds.Length);
+        return (code < this.glyphIds.Length);
     }
 }

@@ -68,8 +68,8 @@ internal class Candidate
     LinkedList<Candidate> linkedList = new LinkedList<Candidate>();
     foreach (MergedCandidate merged in a)
     {
-      if (b - merged.Row > (int) ((float) (merged.Row - merged.FirstRow) * c))
-        linkedList.AddLast((Candidate) merged);
+      if (b - merged.Row > (int) ((merged.Row - merged.FirstRow) * c))
+        linkedList.AddLast(merged);
     }
     // Removal happens after the loop because a list cannot change while it is enumerated.
     foreach (Candidate candidate in linkedList)

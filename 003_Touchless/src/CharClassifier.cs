@@ -5,5 +5,5 @@ internal partial class CharClassifier : LookupBase
     /// <summary>
     /// Indexes by UTF-16 code unit; table must cover every char value reached.
     /// </summary>
-    public override int GetCharWidth(char c) { return classTable[(int)c]; }
+    public override int GetCharWidth(char c) { return classTable[c]; }
 }

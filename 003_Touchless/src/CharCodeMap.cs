@@ -6,5 +6,5 @@ codes;
 	/// <summary>
 	/// Indexes by the char's UTF-16 value; codes beyond the table throw.
 	/// </summary>
-	public override int GetCharWidth(char a) => codes[(int)a];
+	public override int GetCharWidth(char a) => codes[a];
 }

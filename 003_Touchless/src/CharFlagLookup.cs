@@ -11,6 +11,6 @@ internal partial class CharFlagLookup : LookupBase
     public override int GetCharWidth(char n)
     {
         // Any char is in range when the table has 65536 entries.
-        return flagTable[(int)n];
+        return flagTable[n];
     }
 }

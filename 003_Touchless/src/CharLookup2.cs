@@ -4,5 +4,5 @@ internal partial class CharLookup2 : LookupBase
     /// <summary>
     /// The char's UTF-16 code unit value is used directly as the table index.
     /// </summary>
-    public override int GetCharWidth(char c) { return table[(int)c]; }
+    public override int GetCharWidth(char c) { return table[c]; }
 }

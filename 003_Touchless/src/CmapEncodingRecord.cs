@@ -23,7 +23,7 @@ internal class CmapEncodingRecord {
         int position = reader.Position;
         reader.Position = (int)(tableStart + (long)((ulong)this.offset));
         this.subtable = new CmapSubtable();
-        int format = (int)((ushort)reader.ReadInt16());
+        int format = (ushort)reader.ReadInt16();
         reader.Position -= 2;
         if (format != 0) {
             if (format != 4) {

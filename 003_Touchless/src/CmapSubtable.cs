@@ -10,6 +10,6 @@ internal class CmapSubtable {
     }
 
     public virtual ushort GetGlyphIndex(ushort code) {
-        return (ushort)0;
+        return 0;
     }
 }

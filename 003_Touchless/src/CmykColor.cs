@@ -80,7 +80,7 @@ class CmykColor : ColorModel
 	/// </summary>
 	public override string ToString()
 	{
-		return TextHelpers.FormatDecimal((float)this.cyan * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal((float)this.magenta * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal((float)this.yellow * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal((float)this.black * 1f / 255f);
+		return TextHelpers.FormatDecimal(cyan * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal(magenta * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal(yellow * 1f / 255f) + StringTable.bdnr(284217) + TextHelpers.FormatDecimal(black * 1f / 255f);
 	}
 
 	public override bool Equals(object obj)
@@ -110,10 +110,10 @@ class CmykColor : ColorModel
 	{
 		return new float[]
 		{
-			(float)this.cyan / 255f,
-			(float)this.magenta / 255f,
-			(float)this.yellow / 255f,
-			(float)this.black / 255f
+            cyan / 255f,
+            magenta / 255f,
+            yellow / 255f,
+            black / 255f
 		};
 	}
 }

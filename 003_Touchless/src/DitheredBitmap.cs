@@ -255,8 +255,8 @@ internal class DitheredBitmap : IDisposable
     public static void ComputeRotation(int width, int height, float angle, out int rotatedWidth, out int rotatedHeight, out FloatPoint origin, out FloatVector xAxis, out FloatVector yAxis)
     {
         float radians = 3.14159274F * angle / 180F;
-        float w = (float)width;
-        float h = (float)height;
+        float w = width;
+        float h = height;
         float cos = (float)Math.Cos((double)radians);
         float sin = (float)Math.Sin((double)radians);
         xAxis.X = cos;
@@ -509,9 +509,9 @@ internal class DitheredBitmap : IDisposable
     public float SampleBilinear(float x, float y)
     {
         int column = (int)x;
-        float fractionX = x - (float)column;
+        float fractionX = x - column;
         int row = (int)y;
-        float fractionY = y - (float)row;
+        float fractionY = y - row;
         if (column + 1 >= this.Width || row + 1 >= this.Height)
         {
             return 127F;
@@ -525,7 +525,7 @@ internal class DitheredBitmap : IDisposable
         int topRight = ((!upper[column + 1]) ? 1 : -1) - topLeft;
         int bottomLeft = ((!lower[column]) ? 1 : -1) - topLeft;
         int bottomRight = ((!lower[column + 1]) ? 1 : -1) - topLeft;
-        return (float)topLeft + (float)topRight * fractionX * (1F - fractionY) + (float)bottomLeft * (1F - fractionX) * fractionY + (float)bottomRight * fractionX * fractionY;
+        return topLeft + topRight * fractionX * (1F - fractionY) + bottomLeft * (1F - fractionX) * fractionY + bottomRight * fractionX * fractionY;
     }
 
 
@@ -536,7 +536,7 @@ internal class DitheredBitmap : IDisposable
     private BitSet BuildRow(int row)
     {
         BitSet bits = new BitSet(this.width);
-        FloatPoint position = this.origin + this.yAxis * (float)row;
+        FloatPoint position = this.origin + this.yAxis * row;
         for (int i = 0; i < this.width; i++)
         {
             bits[i] = this.parent.IsSet((OptionalPoint)position);
@@ -574,7 +574,7 @@ internal class DitheredBitmap : IDisposable
     {
         if (this.quarterTurn)
         {
-            return this.parent.TransformPoint(new FloatPoint((float)this.Height - 1F - point.Y, point.X));
+            return this.parent.TransformPoint(new FloatPoint(Height - 1F - point.Y, point.X));
         }
 
         return (Point)(this.origin + this.xAxis * point.X + this.yAxis * point.Y);

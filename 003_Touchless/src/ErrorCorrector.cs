@@ -307,7 +307,7 @@ internal class ErrorCorrector
 
         // Fraction of check codewords left unused; e.g. 8 check codewords and 2 corrections give
         // 0.75. Zero means nothing is left to confirm the result.
-        reliability = (float)(numECCodewords - rootCount) / (float)numECCodewords;
+        reliability = (numECCodewords - rootCount) / (float)numECCodewords;
         if (reliability == 0.0f)
         {
             return false;

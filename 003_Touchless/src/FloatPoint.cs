@@ -101,12 +101,12 @@ struct FloatPoint
     {
         // Rounds halves to even, while ToTruncatedPoint cuts toward zero. For example, -1.5
         // becomes -2 here and -1 there.
-        return new OptionalPoint((int)Math.Round((double)pointF.X), (int)Math.Round((double)pointF.Y));
+        return new OptionalPoint((int)Math.Round(pointF.X), (int)Math.Round(pointF.Y));
     }
 
     public OptionalPoint ToTruncatedPoint()
     {
-        return new OptionalPoint((int)Math.Truncate((double)this.X), (int)Math.Truncate((double)this.Y));
+        return new OptionalPoint((int)Math.Truncate(X), (int)Math.Truncate(Y));
     }
 
     public static implicit operator FloatPoint(FloatVector p)
@@ -116,7 +116,7 @@ struct FloatPoint
 
     public static implicit operator FloatPoint(Point p)
     {
-        return new FloatPoint((float)p.X, (float)p.Y);
+        return new FloatPoint(p.X, p.Y);
     }
 
     /// <summary>
@@ -124,7 +124,7 @@ struct FloatPoint
     /// </summary>
     public static implicit operator Point(FloatPoint p)
     {
-        return new Point((int)Math.Round((double)p.X), (int)Math.Round((double)p.Y));
+        return new Point((int)Math.Round(p.X), (int)Math.Round(p.Y));
     }
 
     public override string ToString()

@@ -30,7 +30,7 @@ struct FloatVector
     public float Angle
     {
 
-        get { return (float)Math.Atan2((double)this.Y, (double)this.X);}
+        get { return (float)Math.Atan2(Y, X);}
     }
 
     /// <summary>
@@ -141,7 +141,7 @@ struct FloatVector
     public static explicit operator GridVector(FloatVector vectorF)
     {
         // Math.Round rounds halves to even, so 2.5 becomes 2 and 3.5 becomes 4.
-        return new GridVector((int)Math.Round((double)vectorF.X), (int)Math.Round((double)vectorF.Y));
+        return new GridVector((int)Math.Round(vectorF.X), (int)Math.Round(vectorF.Y));
     }
 
     public bool HasNaN()

@@ -22,7 +22,7 @@ internal static class FontFileParser {
         reader.ReadInt16();
         int offset = -1;
         int length = -1;
-        for (int i = 0; i < (int)tableCount; i = 1 + i) {
+        for (int i = 0; i < tableCount; i = 1 + i) {
             TableRecord record = new TableRecord();
             record.ReadFrom(reader);
             if (record.Tag == StringTable.bdnr(276366)) {

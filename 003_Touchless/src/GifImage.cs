@@ -26,9 +26,9 @@ internal class GifImage : PdfStream2 {
 		a.Position = 6L;
 		byte[] array = new byte[2];
 		a.Read(array, 0, array.Length);
-		this.width = (int)BitConverter.ToInt16(array, 0);
+		this.width = BitConverter.ToInt16(array, 0);
 		a.Read(array, 0, array.Length);
-		this.height = (int)BitConverter.ToInt16(array, 0);
+		this.height = BitConverter.ToInt16(array, 0);
 		byte b = (byte)a.ReadByte();
 		int bits = (b & 7) + 1;
 		this.Dictionary.Set("BitsPerComponent", new PdfNumber(8.0));
@@ -71,11 +71,11 @@ internal class GifImage : PdfStream2 {
 			this.Dictionary.Set("ColorSpace", colorSpace);
 		}
 		MemoryStream memoryStream = new MemoryStream();
-		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), (Stream)memoryStream);
+		PdfStream2 mask = new PdfStream2(new PdfDictionary2(), memoryStream);
 		this.SetMaskProperties(mask);
 		this.Dictionary.Set("SMask", mask);
 		this.Dictionary.Set("ColorSpace", new PdfName("DeviceRGB"));
-		Bitmap bitmap = new Bitmap((Stream)a);
+		Bitmap bitmap = new Bitmap(a);
 		BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 		array = new byte[bitmapData.Stride * bitmapData.Height];
 		Marshal.Copy(bitmapData.Scan0, array, 0, array.Length);

@@ -8,6 +8,6 @@ internal partial class GlyphWidthTable : LookupBase
     public override int GetCharWidth(char character)
     {
         // Character code must be below widths.Length, else IndexOutOfRangeException.
-        return widths[(int)character];
+        return widths[character];
     }
 }

@@ -42,7 +42,7 @@ class GrayColor : ColorModel
 	/// </summary>
 	public override string ToString()
 	{
-		return TextHelpers.FormatDecimal((float)this.gray * 1f / 255f);
+		return TextHelpers.FormatDecimal(gray * 1f / 255f);
 	}
 
 	public override bool Equals(object obj)
@@ -62,7 +62,7 @@ class GrayColor : ColorModel
 	{
 		return new float[]
 		{
-			(float)this.gray / 255f
+            gray / 255f
 		};
 	}
 }

@@ -104,7 +104,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
         {
             // The transforms act in reverse order. The source centre is moved to the origin,
             // rotated by the negated angle, then moved to the centre of the larger canvas.
-            g.TranslateTransform((float)this.width / 2f, (float)this.height / 2f);
+            g.TranslateTransform(width / 2f, height / 2f);
             g.RotateTransform(-angle);
             g.TranslateTransform(-(float)bitmap.Width / 2f, -(float)bitmap.Height / 2f);
             g.DrawImage(bitmap, new Point(0, 0));
@@ -271,7 +271,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
             {                
                 // Fixed-point luma, with weights summing to 1024 so the shift by 10 divides back.
                 // Pure white gives (306+601+117)*255>>10 = 255.
-                row[ii] = (byte)((306 * (int)pixels[j + 2] + 601 * (int)pixels[j + 1] + 117 * (int)pixels[j]) >> 10);
+                row[ii] = (byte)((306 * pixels[j + 2] + 601 * pixels[j + 1] + 117 * pixels[j]) >> 10);
             }
             this.rows[i] = row;
             offset += rowStride;
@@ -286,7 +286,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
             for (int ii = 0, j = offset; ii < row.Length; ii++, j += 3)
             {                
                 // The first byte of each 24bpp pixel is blue.
-                row[ii] = (byte)((pixels[j]));
+                row[ii] = (pixels[j]);
             }
             this.rows[i] = row;
             offset += rowStride;
@@ -311,7 +311,7 @@ class GrayscaleImage : System.IDisposable, ISampleSource
                 if (blueChannelOnly)
                     row[j] = pixel.B;
                 else
-                row[j] = (byte)((306 * (int)pixel.R + 601 * (int)pixel.G + 117 * (int)pixel.B) >> 10);
+                row[j] = (byte)((306 * pixel.R + 601 * pixel.G + 117 * pixel.B) >> 10);
             }
             result[i] = row;
         }

@@ -22,7 +22,7 @@ struct GridVector
     {
         get
         {
-            return (float)this.X * (float)this.X + this.Y * this.Y;
+            return X * (float)this.X + this.Y * this.Y;
         }
     }
 
@@ -38,7 +38,7 @@ struct GridVector
     {
         get
         {
-            return (float)Math.Atan2((double)this.Y, (double)this.X);
+            return (float)Math.Atan2(Y, X);
         }
     }
 
@@ -55,7 +55,7 @@ struct GridVector
         get
         {
             // When |X| equals |Y| the vertical axis wins, and zero maps to (0, -1).
-            if ((float)Math.Abs(this.X) > (float)Math.Abs(this.Y))
+            if (Math.Abs(this.X) > (float)Math.Abs(this.Y))
             {
                 if (this.X <= 0)
                 {
@@ -147,7 +147,7 @@ struct GridVector
 
     public static FloatVector operator /(GridVector a, float d)
     {
-        return new FloatVector((float)a.X / d, (float)a.Y / d);
+        return new FloatVector(a.X / d, a.Y / d);
     }
 
     /// <summary>
@@ -156,17 +156,17 @@ struct GridVector
     /// </summary>
     public static float operator *(GridVector a, GridVector b)
     {
-        return (float)(a.X * b.X + a.Y * b.Y);
+        return a.X * b.X + a.Y * b.Y;
     }
 
     public static float Cross(GridVector a, GridVector b)
     {
-        return (float)(a.X * b.Y - a.Y * b.X);
+        return a.X * b.Y - a.Y * b.X;
     }
 
     public static implicit operator FloatVector(GridVector vector)
     {
-        return new FloatVector((float)vector.X, (float)vector.Y);
+        return new FloatVector(vector.X, vector.Y);
     }
 
     public override string ToString()

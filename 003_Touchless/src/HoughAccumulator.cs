@@ -168,7 +168,7 @@ class HoughAccumulator {
                 sparsestAngle = angle;
             }
         }
-        graphics.DrawString(Convert.ToString(sparsestAngle * 180f / angleCount), new Font("Arial", (float)10), Brushes.Blue, 10, 10);
+        graphics.DrawString(Convert.ToString(sparsestAngle * 180f / angleCount), new Font("Arial", 10), Brushes.Blue, 10, 10);
         graphics.Dispose();
 
         return bitmap;

@@ -184,7 +184,7 @@ internal class ImageAsset {
     }
     internal void WriteMetadata(MemoryStream output, ExportProfile profile) {
         if (stream != null) {
-            ((IContentOperator)new XObjectPaintOperator(profile.SetValue(ContextKey.Image, stream))).WriteTo(output);
+            new XObjectPaintOperator(profile.SetValue(ContextKey.Image, stream)).WriteTo(output);
         }
     }
     private void SaveRawSamples(string path, ImageFormat format) {

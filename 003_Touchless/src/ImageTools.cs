@@ -31,7 +31,7 @@ internal static class ImageTools
 		{
 			using (EncoderParameters parameters = new EncoderParameters(1))
 			{
-				parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
+				parameters.Param[0] = new EncoderParameter(Encoder.Quality, quality);
 				image.Save(target, jpegCodec, parameters);
 			}
 		}

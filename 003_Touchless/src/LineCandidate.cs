@@ -78,7 +78,7 @@ class LineCandidate: IComparable{
         if (x == endPrimary) { return false; }
         // Slope is measured from the start point, not from the previous end. From (0,0), the point
         // (4,2) gives 0.5.
-        float slope = (float)(y - startSecondary) / (float)(x - startPrimary);
+        float slope = (y - startSecondary) / (float)(x - startPrimary);
         float mean, newVariance;
         UpdateStatistics(slope, out mean, out newVariance);
         // The point is refused and nothing changes once the running variance would pass the limit

@@ -4,6 +4,6 @@ internal partial class LookupTable : LookupBase {
 	}
 	public override int GetCharWidth(char c){
 		// Index is the char's UTF-16 code; must lie within charWidths.
-		return charWidths[(int)c];
+		return charWidths[c];
 	}
 }

@@ -73,7 +73,7 @@ internal class MergedCandidate : Candidate
 
   public float AverageSpread()
   {
-    return (float) this.widthSum / (float) this.leftChain.Count;
+    return widthSum / (float) this.leftChain.Count;
   }
 
   public LinkedList<OptionalPoint> LeftChain

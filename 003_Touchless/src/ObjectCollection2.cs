@@ -36,7 +36,7 @@ internal class ObjectCollection2 : ICollection<CloneableBase>, IEnumerable<Clone
 	}
 	[ComVisible(false)]
 	public IEnumerator<CloneableBase> GetEnumerator() {
-		return (IEnumerator<CloneableBase>)this.items.GetEnumerator();
+		return this.items.GetEnumerator();
 	}
 	IEnumerator IEnumerable.GetEnumerator() {
 		return this.GetEnumerator();

@@ -89,7 +89,7 @@ struct OptionalPoint
         {
             return FloatPoint.Empty;
         }
-        return new FloatPoint((float)p.X, (float)p.Y);
+        return new FloatPoint(p.X, p.Y);
     }
 
     public static implicit operator Point(OptionalPoint p)

@@ -54,7 +54,7 @@ internal class OrderedDitherSampler : ThresholdSampler
 		state.NeighborhoodIntegral = IntegralImage.BuildIntegralImage(this, state.SourceWidth, num);
 		state.WindowSize = 2 * state.Radius + 1;
 		// With the defaults, the window is 13x13 and the cut-off is 0.3 × 169 = 50.7.
-		state.Threshold = Sensitivity * (float)(state.WindowSize * state.WindowSize);
+		state.Threshold = Sensitivity * (state.WindowSize * state.WindowSize);
 		state.Step = 1;
 		// A band of Radius pixels along every border is never examined.
 		Parallel.ParallelFor(state.Radius, num - state.Radius, state.ClearSimilarPixels);
@@ -85,7 +85,7 @@ internal class OrderedDitherSampler : ThresholdSampler
 				{
 					double num = IntegralImage.BoxSum(NeighborhoodIntegral, i - Radius, y - Radius, WindowSize, WindowSize);
 					// A set pixel is cleared when its window sum is at most Threshold.
-					if (num <= (double)Threshold)
+					if (num <= Threshold)
 					{
 						row[i] = false;
 					}

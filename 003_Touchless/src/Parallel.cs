@@ -82,7 +82,7 @@ internal static class Parallel
 
     public override string ToString()
     {
-      return this.Start.ToString() + "-->" + (object) this.End;
+      return this.Start.ToString() + "-->" + End;
     }
   }
 

@@ -83,7 +83,7 @@ class PlotDrawing : ShadingPatternBase
 			this.blendMode = value;
 			// Each setter rewrites its dictionary entry at once, so the stored resource stays in
 			// step with the field.
-			this.patternStream.Dictionary.Set(StringTable.bdnr(284297), new PdfNumber((float)((int)this.blendMode)));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284297), new PdfNumber((int)this.blendMode));
 		}
 	}
 
@@ -104,8 +104,8 @@ class PlotDrawing : ShadingPatternBase
 			PdfArray box = new PdfArray();
 			box.Add(new PdfNumber(0.0));
 			box.Add(new PdfNumber(0.0));
-			box.Add(new PdfNumber((float)this.boxWidth));
-			box.Add(new PdfNumber((float)this.boxHeight));
+			box.Add(new PdfNumber(boxWidth));
+			box.Add(new PdfNumber(boxHeight));
 			this.patternStream.Dictionary.Set(StringTable.bdnr(284316), box);
 		}
 	}
@@ -125,8 +125,8 @@ class PlotDrawing : ShadingPatternBase
 			PdfArray box = new PdfArray();
 			box.Add(new PdfNumber(0.0));
 			box.Add(new PdfNumber(0.0));
-			box.Add(new PdfNumber((float)this.boxWidth));
-			box.Add(new PdfNumber((float)this.boxHeight));
+			box.Add(new PdfNumber(boxWidth));
+			box.Add(new PdfNumber(boxHeight));
 			this.patternStream.Dictionary.Set(StringTable.bdnr(284313), box);
 		}
 	}
@@ -143,7 +143,7 @@ class PlotDrawing : ShadingPatternBase
 		set
 		{
 			this.stepX = value;
-			this.patternStream.Dictionary.Set(StringTable.bdnr(284310), new PdfNumber((float)this.stepX));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284310), new PdfNumber(stepX));
 		}
 	}
 
@@ -159,7 +159,7 @@ class PlotDrawing : ShadingPatternBase
 		set
 		{
 			this.stepY = value;
-			this.patternStream.Dictionary.Set(StringTable.bdnr(284396), new PdfNumber((float)this.stepY));
+			this.patternStream.Dictionary.Set(StringTable.bdnr(284396), new PdfNumber(stepY));
 		}
 	}
 
@@ -216,16 +216,16 @@ class PlotDrawing : ShadingPatternBase
 		PdfDictionary2 dictionary = this.patternStream.Dictionary;
 		dictionary.Set(StringTable.bdnr(284385), new PdfName(base.Name));
 		dictionary.Set(StringTable.bdnr(284414), new PdfNumber(1.0));
-		dictionary.Set(StringTable.bdnr(284402), new PdfNumber((float)((int)this.extendMode)));
-		dictionary.Set(StringTable.bdnr(284356), new PdfNumber((float)((int)this.blendMode)));
+		dictionary.Set(StringTable.bdnr(284402), new PdfNumber((int)this.extendMode));
+		dictionary.Set(StringTable.bdnr(284356), new PdfNumber((int)this.blendMode));
 		PdfArray box = new PdfArray();
 		box.Add(new PdfNumber(0.0));
 		box.Add(new PdfNumber(0.0));
-		box.Add(new PdfNumber((float)this.boxWidth));
-		box.Add(new PdfNumber((float)this.boxHeight));
+		box.Add(new PdfNumber(boxWidth));
+		box.Add(new PdfNumber(boxHeight));
 		dictionary.Set(StringTable.bdnr(284383), box);
-		dictionary.Set(StringTable.bdnr(284372), new PdfNumber((float)this.stepX));
-		dictionary.Set(StringTable.bdnr(284370), new PdfNumber((float)this.stepY));
+		dictionary.Set(StringTable.bdnr(284372), new PdfNumber(stepX));
+		dictionary.Set(StringTable.bdnr(284370), new PdfNumber(stepY));
 		// The profile root becomes the pattern's resources, so anything the graphics writer
 		// registers ends up there.
 		dictionary.Set(StringTable.bdnr(284200), this.profile.Root);
@@ -289,8 +289,8 @@ class PlotDrawing : ShadingPatternBase
 		PdfArray space = new PdfArray();
 		space.Add(new PdfName(base.Name));
 		space.Add(new PdfName(this.color.Space.Name));
-		((IContentOperator)new SetFillColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space))).WriteTo(output);
-		((IContentOperator)new SetFillColorNamedOperator(this.color.ToComponents(), this.patternName)).WriteTo(output);
+        new SetFillColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
+        new SetFillColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
 	}
 
 	/// <summary>
@@ -302,8 +302,8 @@ class PlotDrawing : ShadingPatternBase
 		PdfArray space = new PdfArray();
 		space.Add(new PdfName(base.Name));
 		space.Add(new PdfName(this.color.Space.Name));
-		((IContentOperator)new SetStrokeColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space))).WriteTo(output);
-		((IContentOperator)new SetStrokeColorNamedOperator(this.color.ToComponents(), this.patternName)).WriteTo(output);
+        new SetStrokeColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
+        new SetStrokeColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
 	}
 
 	/// <summary>
@@ -325,7 +325,7 @@ class PlotDrawing : ShadingPatternBase
 			}
 			if (!this.color.Equals(other.color))
 			{
-				((IContentOperator)new SetFillColorNamedOperator(other.color.ToComponents(), other.patternName)).WriteTo(output);
+                new SetFillColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
 				return true;
 			}
 			return false;
@@ -353,7 +353,7 @@ class PlotDrawing : ShadingPatternBase
 			}
 			if (!this.color.Equals(other.color))
 			{
-				((IContentOperator)new SetStrokeColorNamedOperator(other.color.ToComponents(), other.patternName)).WriteTo(output);
+                new SetStrokeColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
 				return true;
 			}
 			return false;

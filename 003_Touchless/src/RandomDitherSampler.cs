@@ -241,7 +241,7 @@ internal class RandomDitherSampler : ColumnSource
 					int num17 = p / 6;
 					float num18 = array2[num17, num16];
 					// Example: local 101 and group 104 give 102.5, which rounds to 103.
-					num15 = (int)Math.Round((double)((float)num15 + num18) / 2.0, 0, MidpointRounding.AwayFromZero);
+					num15 = (int)Math.Round((double)(num15 + num18) / 2.0, 0, MidpointRounding.AwayFromZero);
 				}
 				ApplyThreshold(num13, num14, num15);
 			}

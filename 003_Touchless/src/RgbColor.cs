@@ -63,7 +63,7 @@ class RgbColor : ColorModel
 	{
 		// Each channel is divided by 255, so 255,0,51 prints as 1, 0 and 0.2, with the looked-up
 		// separator between them.
-		return TextHelpers.FormatDecimal((float)this.red * 1f / 255f) + StringTable.bdnr(284219) + TextHelpers.FormatDecimal((float)this.green * 1f / 255f) + StringTable.bdnr(284219) + TextHelpers.FormatDecimal((float)this.blue * 1f / 255f);
+		return TextHelpers.FormatDecimal(red * 1f / 255f) + StringTable.bdnr(284219) + TextHelpers.FormatDecimal(green * 1f / 255f) + StringTable.bdnr(284219) + TextHelpers.FormatDecimal(blue * 1f / 255f);
 	}
 
 	public override bool Equals(object obj)
@@ -82,7 +82,7 @@ class RgbColor : ColorModel
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return ((int)this.red << 16) | ((int)this.green << 8) | (int)this.blue;
+		return (red << 16) | (green << 8) | blue;
 	}
 
 	/// <summary>
@@ -92,9 +92,9 @@ class RgbColor : ColorModel
 	{
 		return new float[]
 		{
-			(float)this.red / 255f,
-			(float)this.green / 255f,
-			(float)this.blue / 255f
+            red / 255f,
+            green / 255f,
+            blue / 255f
 		};
 	}
 }

@@ -24,7 +24,7 @@ internal class Sequence<T0> {
 		this.items = new T0[] { item };
 	}
 	public static Sequence<T0> operator +(Sequence<T0> ba1, Sequence<T0> ba2) {
-		Sequence<T0> result = new Sequence<T0>((long)(ba1.Length + ba2.Length));
+		Sequence<T0> result = new Sequence<T0>(ba1.Length + ba2.Length);
 		T0[] array = ba1.items;
 		T0[] dest = result.items;
 		int length = ba1.Length;
@@ -33,7 +33,7 @@ internal class Sequence<T0> {
 		return result;
 	}
 	public static Sequence<T0> operator +(Sequence<T0> ba1, T0 ba2) {
-		Sequence<T0> result = new Sequence<T0>((long)(ba1.Length + 1));
+		Sequence<T0> result = new Sequence<T0>(ba1.Length + 1);
 		T0[] array = ba1.items;
 		T0[] dest = result.items;
 		int length = ba1.Length;

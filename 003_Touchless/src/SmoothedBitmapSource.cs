@@ -155,7 +155,7 @@ internal class SmoothedBitmapSource : ISampleSource, IDisposable
                     {
                         // Neighbours are read from an unmodified copy, so every pixel sees the
                         // original values.
-                        sum += (int)source[(i + k) * stride + (j + l) * pixelSize] * this.Kernel[k + 1][l + 1];
+                        sum += source[(i + k) * stride + (j + l) * pixelSize] * this.Kernel[k + 1][l + 1];
                     }
                 }
 
@@ -196,16 +196,16 @@ internal class SmoothedBitmapSource : ISampleSource, IDisposable
                 byte center = pixels[i * stride + j * pixelSize];
                 byte left = pixels[i * stride + (j - 1) * pixelSize];
                 byte right = pixels[i * stride + (j + 1) * pixelSize];
-                gradients[0] = Math.Abs((int)right - (int)center) + Math.Abs((int)left - (int)center);
+                gradients[0] = Math.Abs(right - center) + Math.Abs(left - center);
                 byte up = pixels[(i - 1) * stride + j * pixelSize];
                 byte down = pixels[(i + 1) * stride + j * pixelSize];
-                gradients[1] = Math.Abs((int)down - (int)center) + Math.Abs((int)up - (int)center);
+                gradients[1] = Math.Abs(down - center) + Math.Abs(up - center);
                 byte upLeft = pixels[(i - 1) * stride + (j - 1) * pixelSize];
                 byte downRight = pixels[(i + 1) * stride + (j + 1) * pixelSize];
-                gradients[2] = Math.Abs((int)downRight - (int)center) + Math.Abs((int)upLeft - (int)center);
+                gradients[2] = Math.Abs(downRight - center) + Math.Abs(upLeft - center);
                 byte upRight = pixels[(i - 1) * stride + (j + 1) * pixelSize];
                 byte downLeft = pixels[(i + 1) * stride + (j - 1) * pixelSize];
-                gradients[3] = Math.Abs((int)downLeft - (int)center) + Math.Abs((int)upRight - (int)center);
+                gradients[3] = Math.Abs(downLeft - center) + Math.Abs(upRight - center);
                 int minGradient = gradients[0];
                 int direction = 0;
                 for (int k = 1; k < 4; k++)
@@ -225,16 +225,16 @@ internal class SmoothedBitmapSource : ISampleSource, IDisposable
                         case 0:
                             // The byte values are promoted to int, so the sum of three cannot
                             // overflow before the division.
-                            center = (byte)((int)(right + left + center) / 3);
+                            center = (byte)((right + left + center) / 3);
                             break;
                         case 1:
-                            center = (byte)((int)(down + up + center) / 3);
+                            center = (byte)((down + up + center) / 3);
                             break;
                         case 2:
-                            center = (byte)((int)(downRight + upLeft + center) / 3);
+                            center = (byte)((downRight + upLeft + center) / 3);
                             break;
                         case 3:
-                            center = (byte)((int)(downLeft + upRight + center) / 3);
+                            center = (byte)((downLeft + upRight + center) / 3);
                             break;
                     }
 

@@ -68,12 +68,12 @@ internal class SolidBrush2 : BrushBase
         {
             color.Space.WriteReverse(stream, profile);
         }
-        ((IContentOperator)new ResourceNameOperator(color)).WriteTo(stream);
+        new ResourceNameOperator(color).WriteTo(stream);
         // Opacity goes out through a graphics-state dictionary registered in the profile, whose
         // returned name is what the operator writes.
         PdfDictionary2 state = new PdfDictionary2();
         state.Set(StringTable.Get(283297), new PdfNumber(opacity));
-        ((IContentOperator)new GraphicsStateOperator(profile.SetValue(ContextKey.GraphicsState, state))).WriteTo(stream);
+        new GraphicsStateOperator(profile.SetValue(ContextKey.GraphicsState, state)).WriteTo(stream);
     }
 
     internal override void WriteTransition(BrushBase next, MemoryStream stream, ExportProfile profile)
@@ -92,7 +92,7 @@ internal class SolidBrush2 : BrushBase
             {
                 nextBrush.color.Space.WriteReverse(stream, profile);
             }
-            ((IContentOperator)new ResourceNameOperator(nextBrush.Fill)).WriteTo(stream);
+            new ResourceNameOperator(nextBrush.Fill).WriteTo(stream);
         }
         // Equal opacity needs no new graphics state, so the method returns without writing one.
         if (opacity.Equals(nextBrush.opacity))
@@ -102,6 +102,6 @@ internal class SolidBrush2 : BrushBase
         PdfDictionary2 state = new PdfDictionary2();
         // This key is not the one WriteTo uses for opacity.
         state.Set(StringTable.Get(283324), new PdfNumber(nextBrush.opacity));
-        ((IContentOperator)new GraphicsStateOperator(profile.SetValue(ContextKey.GraphicsState, state))).WriteTo(stream);
+        new GraphicsStateOperator(profile.SetValue(ContextKey.GraphicsState, state)).WriteTo(stream);
     }
 }

@@ -179,7 +179,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 					int countX = Math.Min(SubsampleFactor, state.BlockRows - l * SubsampleFactor);
 					if (countY > 0 && countX > 0)
 					{
-						state.SmoothedGrid[k, l] = state.SmoothedGrid[k, l] / (double)countY / (double)countX;
+						state.SmoothedGrid[k, l] = state.SmoothedGrid[k, l] / countY / countX;
 					}
 				}
 			}
@@ -200,7 +200,7 @@ internal class ThresholdSampler : ColumnSource, IBitmapSampler
 			{
 				int num3 = array[left + k] & 0xFF;
 				// Sets the bit only when the pixel value is strictly below the threshold.
-				bits[left + k] = threshold - (double)num3 * 1.0 > double.Epsilon;
+				bits[left + k] = threshold - num3 * 1.0 > double.Epsilon;
 			}
 		}
 	}

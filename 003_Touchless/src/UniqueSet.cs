@@ -13,7 +13,7 @@ internal class UniqueSet<T0> : IEnumerable<T0>
     {
         // The cast to object also catches null for reference types. Value types are never null, so
         // they always pass this check.
-        if (null == (object)item)
+        if (null == item)
             throw new ArgumentNullException("item");
 
         if (this.items.ContainsKey(item))

@@ -241,38 +241,38 @@ internal class InlineImageOperator : IContentOperator {
     public void WriteContent(MemoryStream stream) {
         // Writes "BI" and a carriage return to open the inline image dictionary; the parameters
         // must follow before "ID".
-        stream.WriteByte((byte)66);
-        stream.WriteByte((byte)73);
-        stream.WriteByte((byte)13);
+        stream.WriteByte(66);
+        stream.WriteByte(73);
+        stream.WriteByte(13);
         string[] keys = parameters.GetKeys();
         for (int i = 0; i < keys.Length; i++) {
             // Every key is written as a PDF name: a slash, the raw characters, then a space before
             // its value and a carriage return after the pair.
-            stream.WriteByte((byte)47);
+            stream.WriteByte(47);
             for (int j = 0; j < keys[i].Length; j++) {
                 // Each key character is cast to a byte, so any character above 255 loses its high
                 // bits; keys are expected to be plain ASCII names.
                 stream.WriteByte((byte)keys[i][j]);
             }
-            stream.WriteByte((byte)32);
+            stream.WriteByte(32);
             // Each value writes itself through a fresh write context over the same stream, so the
             // value bytes follow straight after the key and separating space.
             parameters[keys[i]].Write(new PdfWriteContext(stream));
-            stream.WriteByte((byte)13);
+            stream.WriteByte(13);
         }
-        stream.WriteByte((byte)73);
-        stream.WriteByte((byte)68);
+        stream.WriteByte(73);
+        stream.WriteByte(68);
         // "ID" must be followed by exactly one whitespace byte; the image data starts at the very
         // next byte, so nothing else may be written here.
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         // The data is copied raw and unfiltered by this writer, so it must already be in the form
         // the parameters describe.
         data.WriteTo(stream);
         // The carriage return keeps the last data byte from running into "EI", which closes the
         // image.
-        stream.WriteByte((byte)13);
-        stream.WriteByte((byte)69);
-        stream.WriteByte((byte)73);
+        stream.WriteByte(13);
+        stream.WriteByte(69);
+        stream.WriteByte(73);
     }
     public void WriteTo(MemoryStream stream) {
         GraphicsWriter.WriteSegment(stream, this);
