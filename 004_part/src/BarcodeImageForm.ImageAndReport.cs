@@ -431,7 +431,7 @@ internal sealed partial class BarcodeImageForm : Form
 		if(Options.ScanArea != ScanAreaType.WholePage)
 		{
 			// area specified manually?
-			if((int)Options.ScanArea == 0)
+			if(Options.ScanArea == 0)
 			{
 				sb.Append("Scan area is specified manually: {").AppendLine(Options.ScanAreaRectangle.ToString());
 			}
@@ -552,7 +552,7 @@ internal sealed partial class BarcodeImageForm : Form
 			sb.AppendLine("Filter out negative images");
 		}
 
-		if((int)Options.ColorConversion != 0)
+		if(Options.ColorConversion != 0)
 		{
 			sb.Append("Convert image to black & white using ");
 
@@ -579,7 +579,7 @@ internal sealed partial class BarcodeImageForm : Form
 			}
 		}
 
-		if((int)Options.HintsDecodingPriority != 0)
+		if(Options.HintsDecodingPriority != 0)
 		{
 			sb.AppendLine("Decoding speed is prioritized over barcodes position/size reporting");
 		}

@@ -257,7 +257,7 @@ internal class BarcodeResultForm : Form
         // linkLabel2
         // 
         linkLabel2.AutoSize = true;
-        linkLabel2.Font = new Font(StringLookup.Get("", 60283), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)204);
+        linkLabel2.Font = new Font(StringLookup.Get("", 60283), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         linkLabel2.Location = new Point(359, 154);
         linkLabel2.Margin = new Padding(8, 0, 8, 0);
         linkLabel2.Name = StringLookup.Get("", 60848);
@@ -270,7 +270,7 @@ internal class BarcodeResultForm : Form
         // linkLabel1
         // 
         linkLabel1.AutoSize = true;
-        linkLabel1.Font = new Font(StringLookup.Get("", 60283), 8.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)204);
+        linkLabel1.Font = new Font(StringLookup.Get("", 60283), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
         linkLabel1.Location = new Point(359, 102);
         linkLabel1.Margin = new Padding(8, 0, 8, 0);
         linkLabel1.Name = StringLookup.Get("", 60131);
@@ -355,7 +355,7 @@ internal class BarcodeResultForm : Form
         // 
         txtResult.BorderStyle = BorderStyle.None;
         txtResult.Dock = DockStyle.Fill;
-        txtResult.Font = new Font(StringLookup.Get("", 60283), 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)204);
+        txtResult.Font = new Font(StringLookup.Get("", 60283), 9f, FontStyle.Regular, GraphicsUnit.Point, 204);
         txtResult.HighlightPattern = null;
         txtResult.Location = new Point(6, 6);
         txtResult.Margin = new Padding(6);

@@ -274,7 +274,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // lblPageHeadline
         // 
         _LBL_PreviewHeadline.Dock = System.Windows.Forms.DockStyle.Fill;
-        _LBL_PreviewHeadline.Font = new System.Drawing.Font("" + "Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+        _LBL_PreviewHeadline.Font = new System.Drawing.Font("" + "Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 204);
         _LBL_PreviewHeadline.Location = new System.Drawing.Point(0, 0);
         _LBL_PreviewHeadline.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
         _LBL_PreviewHeadline.Name = "" + "lblPageHeadline";
@@ -289,10 +289,10 @@ internal sealed class GlyphInspectorPanel : UserControl
         _DGV_Barcodes.AllowUserToAddRows = false;
         _DGV_Barcodes.AllowUserToDeleteRows = false;
         _DGV_Barcodes.AllowUserToResizeRows = false;
-        _DGV_Barcodes.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top
+        _DGV_Barcodes.Anchor = (((System.Windows.Forms.AnchorStyles.Top
         | System.Windows.Forms.AnchorStyles.Bottom)
         | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right)));
+        | System.Windows.Forms.AnchorStyles.Right);
         _DGV_Barcodes.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
         _DGV_Barcodes.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
         _DGV_Barcodes.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
@@ -362,8 +362,8 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // _LBL_BarCodesHeader
         // 
-        _LBL_BarCodesHeader.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right)));
+        _LBL_BarCodesHeader.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+        | System.Windows.Forms.AnchorStyles.Right);
         _LBL_BarCodesHeader.BackColor = System.Drawing.SystemColors.ControlDark;
         _LBL_BarCodesHeader.ForeColor = System.Drawing.Color.White;
         _LBL_BarCodesHeader.Location = new System.Drawing.Point(4, 49);
@@ -376,7 +376,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // _LBL_TimeHeader
         // 
-        _LBL_TimeHeader.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+        _LBL_TimeHeader.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
         _LBL_TimeHeader.BackColor = System.Drawing.SystemColors.ControlDark;
         _LBL_TimeHeader.ForeColor = System.Drawing.Color.White;
         _LBL_TimeHeader.Location = new System.Drawing.Point(702, 49);
@@ -389,7 +389,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // pnlAnalysisDetail
         // 
-        _PAN_AnalysisDetails.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+        _PAN_AnalysisDetails.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
         _PAN_AnalysisDetails.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
         _PAN_AnalysisDetails.Controls.Add(_LBL_AnalysisTime);
         _PAN_AnalysisDetails.Location = new System.Drawing.Point(702, 91);
@@ -421,8 +421,8 @@ internal sealed class GlyphInspectorPanel : UserControl
         //
         // pnlFoundInfo
         //
-        _PAN_FoundInfo.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right)));
+        _PAN_FoundInfo.Anchor = ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
+        | System.Windows.Forms.AnchorStyles.Right);
         _PAN_FoundInfo.Controls.Add(_LBL_PagesFoundWith);
         _PAN_FoundInfo.Controls.Add(_LBL_OcrWarning);
         _PAN_FoundInfo.Location = new System.Drawing.Point(4, 557);
@@ -462,8 +462,8 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // pnlSearchPropertiesView
         // 
-        _PAN_SearchPropertiesView.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-        | System.Windows.Forms.AnchorStyles.Right)));
+        _PAN_SearchPropertiesView.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+        | System.Windows.Forms.AnchorStyles.Right);
         _PAN_SearchPropertiesView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
         _PAN_SearchPropertiesView.Controls.Add(_LNK_ShowUsedBarcodeTypes);
         _PAN_SearchPropertiesView.Controls.Add(_RTB_SearchProperties);
@@ -476,7 +476,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // lnkShowUsedBarcodeTypes
         // 
-        _LNK_ShowUsedBarcodeTypes.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+        _LNK_ShowUsedBarcodeTypes.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
         _LNK_ShowUsedBarcodeTypes.AutoSize = true;
         _LNK_ShowUsedBarcodeTypes.Location = new System.Drawing.Point(4, 224);
         _LNK_ShowUsedBarcodeTypes.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
@@ -489,9 +489,9 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // rtbSearchProperties
         // 
-        _RTB_SearchProperties.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+        _RTB_SearchProperties.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
         | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right)));
+        | System.Windows.Forms.AnchorStyles.Right);
         _RTB_SearchProperties.BackColor = System.Drawing.SystemColors.Control;
         _RTB_SearchProperties.BorderStyle = System.Windows.Forms.BorderStyle.None;
         _RTB_SearchProperties.Location = new System.Drawing.Point(4, 5);
@@ -504,7 +504,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // linkInvertFoundBarcodes
         // 
-        _LNK_InvertFoundBarcodes.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+        _LNK_InvertFoundBarcodes.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
         _LNK_InvertFoundBarcodes.AutoSize = true;
         _LNK_InvertFoundBarcodes.Location = new System.Drawing.Point(4, 249);
         _LNK_InvertFoundBarcodes.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
@@ -517,7 +517,7 @@ internal sealed class GlyphInspectorPanel : UserControl
         // 
         // _BTN_ExportFileName
         // 
-        _BTN_ExportToFile.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+        _BTN_ExportToFile.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
         _BTN_ExportToFile.Location = new System.Drawing.Point(4, 512);
         _BTN_ExportToFile.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
         _BTN_ExportToFile.Name = "" + "_BTN_ExportFileName";
