@@ -1,11 +1,11 @@
-class EorCollection : System.Collections.IEnumerable
+class HyperlinkSerializerCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EorCollection()
+    public HyperlinkSerializerCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EorCollection(System.Collections.ICollection collection)
+    public HyperlinkSerializerCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
