@@ -1,11 +1,11 @@
-class EotCollection : System.Collections.IEnumerable
+class EntryXmlSerializerCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EotCollection()
+    public EntryXmlSerializerCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EotCollection(System.Collections.ICollection collection)
+    public EntryXmlSerializerCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
