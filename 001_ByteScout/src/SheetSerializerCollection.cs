@@ -1,11 +1,11 @@
-class EphCollection : System.Collections.IEnumerable
+class SheetSerializerCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items;
-    public EphCollection()
+    public SheetSerializerCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EphCollection(int capacity)
+    public SheetSerializerCollection(int capacity)
     {
         items = new System.Collections.ArrayList(capacity);
     }
