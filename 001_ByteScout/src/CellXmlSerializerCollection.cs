@@ -1,11 +1,11 @@
-class EqhCollection : System.Collections.IEnumerable
+class CellXmlSerializerCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EqhCollection()
+    public CellXmlSerializerCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EqhCollection(System.Collections.ICollection collection)
+    public CellXmlSerializerCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
