@@ -1,11 +1,11 @@
-class EqnCollection : System.Collections.IEnumerable
+class SectionSerializerCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EqnCollection()
+    public SectionSerializerCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EqnCollection(System.Collections.ICollection collection)
+    public SectionSerializerCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
