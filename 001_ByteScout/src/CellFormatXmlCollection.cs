@@ -1,11 +1,11 @@
-class EqoCollection : System.Collections.IEnumerable
+class CellFormatXmlCollection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items = new System.Collections.ArrayList();
-    public EqoCollection()
+    public CellFormatXmlCollection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EqoCollection(System.Collections.ICollection collection)
+    public CellFormatXmlCollection(System.Collections.ICollection collection)
     {
         items = new System.Collections.ArrayList(collection);
     }
