@@ -1,11 +1,11 @@
-class EriCollection : System.Collections.IEnumerable
+class ImagePart2Collection : System.Collections.IEnumerable
 {
     private System.Collections.ArrayList items;
-    public EriCollection()
+    public ImagePart2Collection()
     {
         items = new System.Collections.ArrayList();
     }
-    public EriCollection(int capacity)
+    public ImagePart2Collection(int capacity)
     {
         items = new System.Collections.ArrayList(capacity);
     }
