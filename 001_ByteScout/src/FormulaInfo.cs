@@ -21,7 +21,7 @@ internal class FormulaInfo
 	/// formula carries its text and range; they are kept in sharedFormulas under the formula's index
 	/// with the cell's address, so that the other cells of the range can be resolved from them.
 	/// </summary>
-	public FormulaInfo(EraHashtable sharedFormulas, XmlReader reader, string cellReference)
+	public FormulaInfo(SharedFormulaTable sharedFormulas, XmlReader reader, string cellReference)
 	{
 		string value = reader.GetAttribute("t");
 		if (value == "array")
@@ -70,7 +70,7 @@ internal class FormulaInfo
 	/// The text of shared formula sharedIndex as it reads in the cell at cellReference: the first
 	/// cell's text with its relative references moved by the distance from that cell.
 	/// </summary>
-	public static string ResolveSharedFormula(EraHashtable sharedFormulas, int sharedIndex, string cellReference)
+	public static string ResolveSharedFormula(SharedFormulaTable sharedFormulas, int sharedIndex, string cellReference)
 	{
 		if (!sharedFormulas.ContainsKey(sharedIndex))
 			throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable.Text20);

@@ -1,4 +1,4 @@
-class EraHashtable
+class SharedFormulaTable
 {
     private System.Collections.Hashtable entries = new System.Collections.Hashtable();
 
