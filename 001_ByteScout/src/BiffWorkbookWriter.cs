@@ -698,7 +698,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 				case 0x1C: // note
 				{
 					if (sheet.Addresses == null)
-						sheet.Addresses = new FemList();
+						sheet.Addresses = new CellAddressList();
 					VersionRecord note = (VersionRecord)record;
 					sheet.Addresses.Add(new CellAddress((int)note.Version, (int)note.Kind));
 					break;

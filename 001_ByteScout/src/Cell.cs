@@ -687,7 +687,7 @@ internal class Cell : CellFormatTarget
 			if (has && !had)
 			{
 				if (worksheet.Addresses == null)
-					worksheet.Addresses = new FemList();
+					worksheet.Addresses = new CellAddressList();
 				worksheet.Addresses.Add(new CellAddress(row, column));
 			}
 			else if (!has && had && worksheet.Addresses != null)

@@ -6,7 +6,7 @@ internal class SheetListReader
 	#region fields
 
 	private OpenXmlPackage package_;
-	private FemList entries_;
+	private CellAddressList entries_;
 	private string partName;
 	#endregion
 
@@ -20,7 +20,7 @@ internal class SheetListReader
 	#endregion
 
 	#region interface
-	internal FemList Entries
+	internal CellAddressList Entries
 	{
 		get
 		{
@@ -37,7 +37,7 @@ internal class SheetListReader
 
 		XmlTextReader reader = new XmlTextReader(fileStream);
 		reader.XmlResolver = null;
-		entries_ = new FemList();
+		entries_ = new CellAddressList();
 		try
 		{
 			while (reader.Read())

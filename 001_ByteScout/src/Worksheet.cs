@@ -48,7 +48,7 @@ internal class Worksheet : IWorksheet
 	private EntryList protectedRanges;
 	internal DataValidationList Groups;
 	internal SequenceCollection Sequences;
-	internal FemList Addresses;
+	internal CellAddressList Addresses;
 	private ByteRangeList window;
 	private WordRangeList pageBreaks;
 	private uint sheetId;

@@ -3,7 +3,7 @@ using System.Collections;
 /// <summary>
 /// AddIfMissing finds duplicates with IndexOf, which uses Equals.
 /// </summary>
-internal class FemList
+internal class CellAddressList
 {
 	public CellAddress this[int index]
 	{
