@@ -826,7 +826,7 @@ internal class BiffWorkbookWriter : SectorChainStream
 							if (cellRecord is CellPositionRecord)
 							{
 								if (sheet.Filter == null)
-									sheet.Filter = new HwByName();
+									sheet.Filter = new CellPositionRecordsByName();
 								CellPositionRecord position = (CellPositionRecord)cellRecord;
 								sheet.Filter.Add(string.Concat(position.RowStart.ToString(), ResourceStrings.DecodeString("", 58702), position.RowSpan.ToString()), position);
 							}

@@ -31,7 +31,7 @@ internal class Worksheet : IWorksheet
 	private ImageCollection formatting;
 	private ClipTrack layout;
 	internal Workbook Workbook;
-	internal HwByName Filter;
+	internal CellPositionRecordsByName Filter;
 	internal RecordHeadersByName SortState;
 	internal RangeList Shapes;
 	private Image backgroundImage;
@@ -1664,7 +1664,7 @@ internal class Worksheet : IWorksheet
 		dest.rowCollection = rowCollection.Clone(dest);
 		dest.columnCollection = columnCollection.Clone(dest);
 		if (Filter != null)
-			dest.Filter = new HwByName(Filter);
+			dest.Filter = new CellPositionRecordsByName(Filter);
 		if (SortState != null)
 			dest.SortState = new RecordHeadersByName(SortState);
 		RangeList shapes = new RangeList();

@@ -3,16 +3,16 @@ using System.Collections;
 /// <summary>
 /// Text-keyed table; the copy constructor copies the table but shares the records.
 /// </summary>
-internal class HwByName
+internal class CellPositionRecordsByName
 {
 	private Hashtable records;
 
-	public HwByName()
+	public CellPositionRecordsByName()
 	{
 		records = new Hashtable();
 	}
 
-	public HwByName(HwByName other)
+	public CellPositionRecordsByName(CellPositionRecordsByName other)
 	{
 		records = new Hashtable(other.records);
 	}
