@@ -226,7 +226,7 @@ class ElementParser {
         }
         /* check which element it is */
         try {
-            if (symb == ResourceStrings.DecodeString("", 59873)) return new SscnElement(str);
+            if (symb == ResourceStrings.DecodeString("", 59873)) return new GtinElement(str);
             if (symb == ResourceStrings.DecodeString("", 60363)) return new TextElement(str);
             if (symb == ResourceStrings.DecodeString("", 60518)) return new WeightElement(str);
             if (symb == ResourceStrings.DecodeString("", 60700)) return new DateElement(str);
@@ -240,8 +240,8 @@ class ElementParser {
     private class DecodeException : Exception { }
 }
 
-class SscnElement: ElementParser {
-    public SscnElement(String str) : base(str) {
+class GtinElement: ElementParser {
+    public GtinElement(String str) : base(str) {
         symbolCharacters = this.EncodeFields(4, new int[] { 4, 10, 10, 10, 10 }, new int[] { 1, 3, 3, 3, 3 });
 
         String pureData = this.DecodeText(48);
