@@ -825,10 +825,10 @@ internal class BiffWorkbookWriter : SectorChainStream
 							}
 							if (cellRecord is CellPositionRecord)
 							{
-								if (sheet.Filter == null)
-									sheet.Filter = new CellPositionRecordsByName();
+								if (sheet.ArrayFormulas == null)
+									sheet.ArrayFormulas = new CellPositionRecordsByName();
 								CellPositionRecord position = (CellPositionRecord)cellRecord;
-								sheet.Filter.Add(string.Concat(position.RowStart.ToString(), ResourceStrings.DecodeString("", 58702), position.RowSpan.ToString()), position);
+								sheet.ArrayFormulas.Add(string.Concat(position.RowStart.ToString(), ResourceStrings.DecodeString("", 58702), position.RowSpan.ToString()), position);
 							}
 							else if (cellRecord is RecordHeader)
 							{

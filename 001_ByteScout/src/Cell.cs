@@ -365,10 +365,10 @@ internal class Cell : CellFormatTarget
 	{
 		get
 		{
-			if (!IsArrayFormula || worksheet.Filter == null)
+			if (!IsArrayFormula || worksheet.ArrayFormulas == null)
 				return null;
 			RangeIndexToken anchor = (RangeIndexToken)formulaTokens[0];
-			return worksheet.Filter[string.Concat(anchor.FirstIndex.ToString(), ResourceStrings.DecodeString("", 58702), anchor.LastIndex.ToString())];
+			return worksheet.ArrayFormulas[string.Concat(anchor.FirstIndex.ToString(), ResourceStrings.DecodeString("", 58702), anchor.LastIndex.ToString())];
 		}
 	}
 

@@ -24,9 +24,9 @@ internal partial class FormulaParser
 		{
 			RangeIndexToken rangeIndex = (RangeIndexToken)Token3.ParseToken(tokens, position);
 			uint firstIndex = rangeIndex.FirstIndex, lastIndex = rangeIndex.LastIndex;
-			if (cell.Worksheet.Filter.ContainsKey(firstIndex.ToString() + ":" + lastIndex.ToString()))
+			if (cell.Worksheet.ArrayFormulas.ContainsKey(firstIndex.ToString() + ":" + lastIndex.ToString()))
 			{
-				formula = cell.Worksheet.Filter[firstIndex.ToString() + ":" + lastIndex.ToString()].Payload;
+				formula = cell.Worksheet.ArrayFormulas[firstIndex.ToString() + ":" + lastIndex.ToString()].Payload;
 				if (cell.Row - firstIndex != 0)
 					rowOffset = (int)(cell.Row - firstIndex);
 				else

@@ -1153,9 +1153,9 @@ internal class SheetRecordWriter : PacketBuilder {
 				RangeIndexToken range = (RangeIndexToken) Token3.ParseToken(SourceSheet.Rows[row][column].FormulaBytes, offset);
 				UInt32 first = range.FirstIndex;
 				UInt32 last = range.LastIndex;
-				if (SourceSheet.Filter.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
+				if (SourceSheet.ArrayFormulas.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 					if (row == first && column == last) {
-						linked = SourceSheet.Filter[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
+						linked = SourceSheet.ArrayFormulas[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 						AppendBytes(linked);
 					}
 				}
@@ -1177,9 +1177,9 @@ internal class SheetRecordWriter : PacketBuilder {
 			RangeIndexToken range = (RangeIndexToken) SourceSheet.Rows[row][column].FormulaTokens[0];
 			UInt32 first = range.FirstIndex;
 			UInt32 last = range.LastIndex;
-			if (SourceSheet.Filter.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
+			if (SourceSheet.ArrayFormulas.ContainsKey(first + ResourceStrings.DecodeString("", 59868) + last)) {
 				if (row == first && column == last) {
-					linked = SourceSheet.Filter[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
+					linked = SourceSheet.ArrayFormulas[first + ResourceStrings.DecodeString("", 59868) + last].CopyRecord();
 					AppendBytes(linked);
 				}
 			}

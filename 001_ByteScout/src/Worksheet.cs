@@ -31,7 +31,7 @@ internal class Worksheet : IWorksheet
 	private ImageCollection formatting;
 	private ClipTrack layout;
 	internal Workbook Workbook;
-	internal CellPositionRecordsByName Filter;
+	internal CellPositionRecordsByName ArrayFormulas;
 	internal RecordHeadersByName SortState;
 	internal RangeList Shapes;
 	private Image backgroundImage;
@@ -1663,8 +1663,8 @@ internal class Worksheet : IWorksheet
 		}
 		dest.rowCollection = rowCollection.Clone(dest);
 		dest.columnCollection = columnCollection.Clone(dest);
-		if (Filter != null)
-			dest.Filter = new CellPositionRecordsByName(Filter);
+		if (ArrayFormulas != null)
+			dest.ArrayFormulas = new CellPositionRecordsByName(ArrayFormulas);
 		if (SortState != null)
 			dest.SortState = new RecordHeadersByName(SortState);
 		RangeList shapes = new RangeList();
