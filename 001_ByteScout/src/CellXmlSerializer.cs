@@ -95,7 +95,7 @@ internal class CellXmlSerializer
                 }
                 else if (name == ResourceStrings.DecodeString("", 61649))
                 {
-                    formula = new FormulaInfo(part.ViewOptions, reader, reference);
+                    formula = new FormulaInfo(part.SharedFormulas, reader, reference);
                     if (formula.Type != Color2.Shared && (formula.Text == null || formula.Text.Length == 0))
                     {
                         formula = null;
@@ -187,7 +187,7 @@ internal class CellXmlSerializer
                     }
                     else
                     {
-                        cell.Formula = string.Concat(ResourceStrings.DecodeString("", 62186), FormulaInfo.ResolveSharedFormula(part.ViewOptions, formula.SharedIndex, reference));
+                        cell.Formula = string.Concat(ResourceStrings.DecodeString("", 62186), FormulaInfo.ResolveSharedFormula(part.SharedFormulas, formula.SharedIndex, reference));
                     }
                 }
                 else

@@ -27,7 +27,7 @@ internal class SheetPart
 
 	private Bytescout.Spreadsheet.OpenXML.Types.SheetState sheetState;
 
-	private SharedFormulaTable viewOptions;
+	private SharedFormulaTable sharedFormulas;
 
 	private DrawingPart drawing;
 
@@ -46,7 +46,7 @@ internal class SheetPart
 	public SheetPart(OpenXmlPackage package, int index)
 	{
 		this.package = package;
-		this.viewOptions = new SharedFormulaTable();
+		this.sharedFormulas = new SharedFormulaTable();
 		this.partPath = string.Format(this.partPath, index + 1);
 		this.sheetIndex = index;
 	}
@@ -55,7 +55,7 @@ internal class SheetPart
 	{
 		this.partPath = ResourceStrings.DecodeString("", 59583);
 		this.package = package;
-		this.viewOptions = new SharedFormulaTable();
+		this.sharedFormulas = new SharedFormulaTable();
 		this.sheetIndex = index;
 		if (path[0] == '/')
 		{
@@ -144,11 +144,11 @@ internal class SheetPart
 		}
 	}
 
-	public SharedFormulaTable ViewOptions
+	public SharedFormulaTable SharedFormulas
 	{
 		get
 		{
-			return this.viewOptions;
+			return this.sharedFormulas;
 		}
 	}
 
