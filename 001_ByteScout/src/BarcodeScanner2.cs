@@ -406,7 +406,7 @@ internal class BarcodeScanner2 : IMatcher
 		if (readerType == typeof(Ean13Writer))
 		{
 			Ean13Writer ean13Writer = (Ean13Writer)reader;
-            ean13Writer.AllowReversed = true;
+			ean13Writer.AllowReversed = true;
 			ean13Writer.Use5DigitSupplement = AllowMirrored || SymbologySelector.EAN5;
 			ean13Writer.Use2DigitSupplement = AllowMirrored || SymbologySelector.EAN2;
 		}

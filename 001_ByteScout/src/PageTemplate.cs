@@ -22,7 +22,7 @@ internal class PageTemplate : PdfCanvas
 
 	internal void Save(System.IO.MemoryStream stream, FileOptions options)
 	{
-        new XObjectOperator(options.Resolve(ResourceKind.XObject, _form)).DecodeFromStream(stream);
+		new XObjectOperator(options.Resolve(ResourceKind.XObject, _form)).DecodeFromStream(stream);
 	}
 
 	internal static PdfStream ReencodeContent(PdfStream source)

@@ -209,7 +209,7 @@ internal class PdfImage
 	{
 		if (stream != null)
 		{
-            new XObjectOperator(options.Resolve(ResourceKind.XObject, stream)).DecodeFromStream(output);
+			new XObjectOperator(options.Resolve(ResourceKind.XObject, stream)).DecodeFromStream(output);
 		}
 	}
 

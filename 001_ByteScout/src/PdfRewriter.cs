@@ -174,9 +174,9 @@ internal class PdfRewriter : System.IDisposable
 				{
 					offset,
 					end,
-                    source.Generation,
-                    delta
-                });
+					source.Generation,
+					delta
+				});
 				byNumber.Add(source.Generation, source);
 			}
 		}

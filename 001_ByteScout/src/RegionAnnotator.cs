@@ -109,11 +109,11 @@ partial class RegionAnnotator : ShapeProvider
                 result.Color = Color.Orange;
                 byte[] types = new byte[5]
                 {
-                   0,
-                   1,
-                   1,
-                   1,
-                   1
+                  0,
+                  1,
+                  1,
+                  1,
+                  1
                 };
                 using (GraphicsPath path = new GraphicsPath(result.Points, types))
                   result.Bounds = Rectangle.Round(path.GetBounds());

@@ -134,7 +134,7 @@ internal class ShapeBuilder2 : ShapeProvider
       {
         quad.Values = new DataValue[1]
         {
-           new TextValue(text)
+          new TextValue(text)
         };
         quad.Score = confidence;
         this.found.AddFirst(quad);

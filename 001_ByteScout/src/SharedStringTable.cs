@@ -99,7 +99,7 @@ continue;
 }
 items.Add(
 new RichText(
- reader,
+reader,
 fonts
 )
 );

@@ -416,7 +416,7 @@ internal abstract class Element2 : FormField
 	internal Element2(float x, float y, float width, float height, string name, Context context)
 		: base(x, y, width, height, name, context)
 	{
-        this.Properties.Set(ResourceStrings.DecodeString("", 57857), new PdfName(ResourceStrings.DecodeString("", 58756)));
+		this.Properties.Set(ResourceStrings.DecodeString("", 57857), new PdfName(ResourceStrings.DecodeString("", 58756)));
 	}
 
 	internal Element2(PdfDictionary2 properties, Context context)
@@ -549,9 +549,9 @@ internal class ChoiceFieldElement : Element2
 				}
 			}
 		}
-        this.Properties.Set(ResourceStrings.DecodeString("", 62196), state);
-        this.Properties.Set(ResourceStrings.DecodeString("", 57847), state);
-        this.Properties.Set(ResourceStrings.DecodeString("", 62982), state);
+		this.Properties.Set(ResourceStrings.DecodeString("", 62196), state);
+		this.Properties.Set(ResourceStrings.DecodeString("", 57847), state);
+		this.Properties.Set(ResourceStrings.DecodeString("", 62982), state);
 	}
 
 	public ChoiceFieldElement(float x, float y, float width, float height, string name)
@@ -591,14 +591,14 @@ internal class ChoiceFieldElement : Element2
 
 	internal override void Attach(Context context)
 	{
-        this.Owner = context;
+		this.Owner = context;
 		if (this.FillBrush != null)
 		{
-            this.FillBrush.Propagate(context);
+			this.FillBrush.Propagate(context);
 		}
 		if (this.LineBrush != null)
 		{
-            this.LineBrush.Propagate(context);
+			this.LineBrush.Propagate(context);
 		}
 		if (TextBrush != null)
 		{
@@ -650,7 +650,7 @@ internal class ChoiceFieldElement : Element2
 		}
 		if (this.BackgroundBrush != null)
 		{
-            this.BackgroundBrush.Propagate(context);
+			this.BackgroundBrush.Propagate(context);
 		}
 	}
 
@@ -668,7 +668,7 @@ internal class ChoiceFieldElement : Element2
 		states.Set(ResourceStrings.DecodeString("", 61928), offTemplate.GetDocument());
 		states.Set(ResourceStrings.DecodeString("", 59606), onTemplate.GetDocument());
 		appearances.Set(ResourceStrings.DecodeString("", 59565), states);
-        this.Properties.Set(ResourceStrings.DecodeString("", 61226), appearances);
+		this.Properties.Set(ResourceStrings.DecodeString("", 61226), appearances);
 	}
 
 	private void DrawCheckMark(PageTemplate template)

@@ -210,14 +210,14 @@ internal class AxialShading : ShadingPatternBase {
 		// The pattern needs both the colour-space operator and the named-colour operator; the
 		// colour-operand array is empty because only the resource name is given.
 		resourceName = target.SetValue(ContextKey.Pattern, stream);
-        new SetFillColorSpaceOperator(Name).WriteTo(output);
-        new SetFillColorNamedOperator(new float[0], resourceName).WriteTo(output);
+		new SetFillColorSpaceOperator(Name).WriteTo(output);
+		new SetFillColorNamedOperator(new float[0], resourceName).WriteTo(output);
 	}
 
 	internal override void WriteDirect(System.IO.MemoryStream output, ExportProfile target) {
 		resourceName = target.SetValue(ContextKey.Pattern, stream);
-        new SetStrokeColorSpaceOperator(Name).WriteTo(output);
-        new SetStrokeColorNamedOperator(new float[0], resourceName).WriteTo(output);
+		new SetStrokeColorSpaceOperator(Name).WriteTo(output);
+		new SetStrokeColorNamedOperator(new float[0], resourceName).WriteTo(output);
 	}
 
 	internal override bool MatchesReverse(FunctionBase previous, System.IO.MemoryStream output, ExportProfile target) {

@@ -110,10 +110,10 @@ class CmykColor : ColorModel
 	{
 		return new float[]
 		{
-            cyan / 255f,
-            magenta / 255f,
-            yellow / 255f,
-            black / 255f
+			cyan / 255f,
+			magenta / 255f,
+			yellow / 255f,
+			black / 255f
 		};
 	}
 }

@@ -62,7 +62,7 @@ class GrayColor : ColorModel
 	{
 		return new float[]
 		{
-            gray / 255f
+			gray / 255f
 		};
 	}
 }

@@ -28,11 +28,11 @@ internal class MonoFormat : FunctionBase {
 	}
 
 	internal override void WriteDirect(System.IO.MemoryStream output, ExportProfile profile) {
-        new SetStrokeColorSpaceOperator(name).WriteTo(output);
+		new SetStrokeColorSpaceOperator(name).WriteTo(output);
 	}
 
 	internal override void WriteReverse(System.IO.MemoryStream output, ExportProfile profile) {
-        new SetFillColorSpaceOperator(name).WriteTo(output);
+		new SetFillColorSpaceOperator(name).WriteTo(output);
 	}
 
 	internal override bool MatchesDirect(FunctionBase previous, System.IO.MemoryStream output, ExportProfile profile) {

@@ -289,8 +289,8 @@ class PlotDrawing : ShadingPatternBase
 		PdfArray space = new PdfArray();
 		space.Add(new PdfName(base.Name));
 		space.Add(new PdfName(this.color.Space.Name));
-        new SetFillColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
-        new SetFillColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
+		new SetFillColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
+		new SetFillColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
 	}
 
 	/// <summary>
@@ -302,8 +302,8 @@ class PlotDrawing : ShadingPatternBase
 		PdfArray space = new PdfArray();
 		space.Add(new PdfName(base.Name));
 		space.Add(new PdfName(this.color.Space.Name));
-        new SetStrokeColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
-        new SetStrokeColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
+		new SetStrokeColorSpaceOperator(context.SetValue(ContextKey.ColorSpace, space)).WriteTo(output);
+		new SetStrokeColorNamedOperator(this.color.ToComponents(), this.patternName).WriteTo(output);
 	}
 
 	/// <summary>
@@ -325,7 +325,7 @@ class PlotDrawing : ShadingPatternBase
 			}
 			if (!this.color.Equals(other.color))
 			{
-                new SetFillColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
+				new SetFillColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
 				return true;
 			}
 			return false;
@@ -353,7 +353,7 @@ class PlotDrawing : ShadingPatternBase
 			}
 			if (!this.color.Equals(other.color))
 			{
-                new SetStrokeColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
+				new SetStrokeColorNamedOperator(other.color.ToComponents(), other.patternName).WriteTo(output);
 				return true;
 			}
 			return false;

@@ -92,9 +92,9 @@ class RgbColor : ColorModel
 	{
 		return new float[]
 		{
-            red / 255f,
-            green / 255f,
-            blue / 255f
+			red / 255f,
+			green / 255f,
+			blue / 255f
 		};
 	}
 }

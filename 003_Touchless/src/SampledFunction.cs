@@ -48,7 +48,7 @@ internal class SampledFunction : FunctionBase {
 		array.Add(new PdfName(Name));
 		array.Add(stream);
 		resourceName = profile.SetValue(ContextKey.ColorSpace, array);
-        new SetStrokeColorSpaceOperator(resourceName).WriteTo(output);
+		new SetStrokeColorSpaceOperator(resourceName).WriteTo(output);
 	}
 
 	internal override void WriteReverse(System.IO.MemoryStream output, ExportProfile profile) {
@@ -56,7 +56,7 @@ internal class SampledFunction : FunctionBase {
 		array.Add(new PdfName(Name));
 		array.Add(stream);
 		resourceName = profile.SetValue(ContextKey.ColorSpace, array);
-        new SetFillColorSpaceOperator(resourceName).WriteTo(output);
+		new SetFillColorSpaceOperator(resourceName).WriteTo(output);
 	}
 
 	/// <summary>
@@ -76,7 +76,7 @@ internal class SampledFunction : FunctionBase {
 			return true;
 		}
 		if (!resourceName.Equals(other.resourceName)) {
-            new SetStrokeColorSpaceOperator(other.resourceName).WriteTo(output);
+			new SetStrokeColorSpaceOperator(other.resourceName).WriteTo(output);
 		}
 		return false;
 	}
@@ -95,7 +95,7 @@ internal class SampledFunction : FunctionBase {
 			return true;
 		}
 		if (!resourceName.Equals(other.resourceName)) {
-            new SetFillColorSpaceOperator(other.resourceName).WriteTo(output);
+			new SetFillColorSpaceOperator(other.resourceName).WriteTo(output);
 		}
 		return false;
 	}
