@@ -974,7 +974,7 @@ internal class PageHtmlRenderer : AnnotationRenderer
                 {
                     continue;
                 }
-                if (!IsWebLink(Document.aemh(actionDictionary["/URI"])))
+                if (!HasSafeScheme(Document.aemh(actionDictionary["/URI"])))
                 {
                     continue;
                 }
@@ -986,7 +986,7 @@ internal class PageHtmlRenderer : AnnotationRenderer
         return stringBuilder.ToString();
     }
 
-    private static bool IsWebLink(string uri)
+    private static bool HasSafeScheme(string uri)
     {
         if (uri == null)
         {
