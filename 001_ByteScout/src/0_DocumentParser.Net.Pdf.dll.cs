@@ -183,7 +183,7 @@ internal class WidthRecord : DataRecord
         {
             encoded = 2147483647u;
         }
-        if (value > 0.5)
+        else if (value > 0.5)
         {
             encoded = (uint)Math.Round(32768.0 / (1.0 - value));
         }
