@@ -215,7 +215,7 @@ internal class ChartImage
             double fraction = (ushort)(worksheet.Rows[index].RowSpan - total + value) / (double)worksheet.Rows[index].RowSpan;
             endColumn += index - column;
             column = index;
-            rightFraction += (ushort)(fraction - leftFraction);
+            rightFraction += fraction - leftFraction;
             leftFraction = fraction;
         }
     }
@@ -243,7 +243,7 @@ internal class ChartImage
             double fraction = (ushort)(worksheet.Columns[index].WidthInPixels - total + value) / (double)worksheet.Columns[index].WidthInPixels;
             endRow += index - row;
             row = index;
-            bottomFraction += (ushort)(fraction - topFraction);
+            bottomFraction += fraction - topFraction;
             topFraction = fraction;
         }
     }

@@ -19,4 +19,17 @@ public class WorkbookFileTests
         Assert.Equal(int.MaxValue, new WidthRecord(1.0).Length);
         Assert.Equal(65536, new WidthRecord(0.5).Length);
     }
+
+    [Fact]
+    public void MovingAPictureWithinItsCellKeepsItsSize()
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var picture = new ChartImage(new System.Drawing.Bitmap(4, 4), workbook.GetSheet(0));
+        picture.RightPixel = 30;
+        picture.BottomPixel = 40;
+        picture.LeftPixel = 5;
+        picture.TopPixel = 7;
+        Assert.Equal(new[] { 5, 30, 7, 40 }, new[] { picture.LeftPixel, picture.RightPixel, picture.TopPixel, picture.BottomPixel });
+    }
 }
