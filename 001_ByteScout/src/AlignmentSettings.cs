@@ -54,7 +54,7 @@ internal class AlignmentSettings: ICloneable
 					Mode = ColorUtility.ParseBorderStyle(r.Value);
 					break;
 					
-				case "id":
+				case "effect":
 					Alignment = ColorUtility.ParseVerticalAlign(r.Value);
 					break;
 				
@@ -62,19 +62,19 @@ internal class AlignmentSettings: ICloneable
 					Format = ColorUtility.ParseAlignmentFlags(r.Value);
 					break;
 					
-				case "bold":
+				case "italic":
 					Visible = r.Value == "true";
 					break;
 				
-				case "size":
+				case "id":
 					Level = byte.Parse(r.Value);
 					break;
 					
-				case "effect":
+				case "size":
 					Weight = byte.Parse(r.Value);
 					break;
 					
-				case "italic":
+				case "bold":
 					Enabled = r.Value == "true";
 					break;
 			}

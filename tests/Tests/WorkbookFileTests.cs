@@ -32,4 +32,17 @@ public class WorkbookFileTests
         picture.TopPixel = 7;
         Assert.Equal(new[] { 5, 30, 7, 40 }, new[] { picture.LeftPixel, picture.RightPixel, picture.TopPixel, picture.BottomPixel });
     }
+
+    [Fact]
+    public void AlignmentSettingsReadBackWhatTheyWrite()
+    {
+        var settings = new AlignmentSettings(default(ByteScout::Flavor), VerticalAlignment.Top, 2, default(ByteScout::AlignmentFlags), 45, true, false);
+        var text = new StringBuilder();
+        using (var writer = XmlWriter.Create(text))
+            settings.WriteXml(writer);
+        var reader = XmlReader.Create(new StringReader(text.ToString()));
+        reader.MoveToContent();
+        var read = new AlignmentSettings(reader);
+        Assert.Equal(new object[] { VerticalAlignment.Top, (byte)2, (byte)45, true, false }, new object[] { read.Alignment, read.Level, read.Weight, read.Enabled, read.Visible });
+    }
 }
