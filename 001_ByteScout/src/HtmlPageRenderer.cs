@@ -1041,7 +1041,7 @@ internal class HtmlPageRenderer : BlockLayout
 						'\n'
 					})[0]));
 				}
-				if (action["/URI"] != null)
+				if (action["/URI"] != null && HasSafeScheme(Document.DecodeText(action["/URI"])))
 				{
 					double[] rect = ParseRectangle(annotation["/Rect"]);
 					stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", new object[5]
@@ -2235,6 +2235,30 @@ internal class HtmlPageRenderer : BlockLayout
 		int angle = matrix.Rotation;
 		string prefix = ((element.Style.ScaleX != 3.0) ? string.Empty : "opacity:0;filter:alpha(opacity=0);");
 		return prefix + BuildRotationStyle(angle, length, fontSize);
+	}
+
+	private static bool HasSafeScheme(string uri)
+	{
+		if (uri == null)
+		{
+			return false;
+		}
+		StringBuilder compact = new StringBuilder(uri.Length);
+		foreach (char c in uri)
+		{
+			if (c > ' ' && !char.IsWhiteSpace(c))
+			{
+				compact.Append(c);
+			}
+		}
+		string value = compact.ToString();
+		int colon = value.IndexOf(':');
+		if (colon < 0 || value.IndexOfAny(new char[3] { '/', '?', '#' }, 0, colon) >= 0)
+		{
+			return true;
+		}
+		string scheme = value.Substring(0, colon).ToLowerInvariant();
+		return scheme != "javascript" && scheme != "vbscript" && scheme != "data";
 	}
 
 	private static string EscapeScriptString(string value)
