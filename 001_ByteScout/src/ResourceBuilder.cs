@@ -50,8 +50,8 @@ internal class ResourceBuilder {
         }
 
         PdfEncryption encryption = new PdfEncryption();
-        encryption.UserPassword = options.OwnerPassword;
-        encryption.OwnerPassword = options.UserPassword;
+        encryption.UserPassword = options.UserPassword;
+        encryption.OwnerPassword = options.OwnerPassword;
         encryption.Permissions = options.GetPermissions();
         encryption.SetFileId(CreateFileId());
         if (options.EncryptionType == EncryptionLevel.Rc4_40Bit) {

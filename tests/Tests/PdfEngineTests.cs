@@ -122,4 +122,15 @@ public class PdfEngineTests
         var document = new ByteScout::PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
         return ByteScout::HtmlPageRenderer.CreateForPage(document.Pages[0].ObjectNumber, document, ByteScout::PdfUtil.ImageType.png).RenderPageHtml(0);
     }
+
+    [Fact]
+    public void EncryptionHeaderKeepsUserAndOwnerPasswordsApart()
+    {
+        var builder = new ByteScout::ResourceBuilder();
+        builder.BuildHeader(new ByteScout::EncryptionOptions { EncryptionType = ByteScout::EncryptionLevel.Aes_256Bit, UserPassword = "user", OwnerPassword = "owner" });
+        Assert.True(builder.Header.TryAuthenticate("user"));
+        Assert.Equal("", builder.Header.OwnerPassword);
+        Assert.True(builder.Header.TryAuthenticate("owner"));
+        Assert.Equal("owner", builder.Header.OwnerPassword);
+    }
 }
