@@ -1091,8 +1091,8 @@ internal class PdfDocument2 : IDisposable
         this.encryption = new EncryptionOptions();
         if (source != null)
         {
-            this.encryption.OwnerPassword = source.UserPassword;
-            this.encryption.UserPassword = source.OwnerPassword;
+            this.encryption.OwnerPassword = source.OwnerPassword;
+            this.encryption.UserPassword = source.UserPassword;
             this.encryption.EncryptionType = source.GetProtectionLevel();
             this.encryption.SetPermissions(source.Permissions);
         }
