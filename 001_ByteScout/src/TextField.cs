@@ -610,7 +610,7 @@ internal partial class TextField : FormField
 	{
 		if (this.MaxLength != -1 && text.Length > this.MaxLength)
 		{
-			return text.Substring(0, this.MaxLength);
+			text = text.Substring(0, this.MaxLength);
 		}
 		if (this.Password)
 		{

@@ -133,4 +133,19 @@ public class PdfEngineTests
         Assert.True(builder.Header.TryAuthenticate("owner"));
         Assert.Equal("owner", builder.Header.OwnerPassword);
     }
+
+    [Fact]
+    public void PasswordFieldLongerThanMaxLengthIsDrawnMasked()
+    {
+        var field = new ByteScout::TextField(0, 0, 100, 20, "pin") { MaxLength = 3 };
+        // The password flag (bit 14) as a loaded field dictionary holds it.
+        field.Properties.Set(ByteScout::ResourceStrings.DecodeString("80;9", 57634), new ByteScout::PdfNumber(1 << 13));
+        Assert.True(field.Password);
+        field.Text = "abcdef";
+        var appearance = (ByteScout::PdfDictionary2)field.Properties["AP"];
+        var stream = (ByteScout::PdfStream)appearance["N"];
+        string content = Encoding.ASCII.GetString(stream.GetContentStream().ToArray());
+        Assert.DoesNotContain("abc", content);
+        Assert.Contains("***", content);
+    }
 }
