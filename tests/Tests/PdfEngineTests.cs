@@ -1,3 +1,4 @@
+extern alias ByteScout;
 extern alias Touchless;
 using System.IO;
 using System.Text;
@@ -90,5 +91,61 @@ public class PdfEngineTests
         tiling.Extent.Content.Write(new byte[] { 1, 2 }, 0, 2);
         ((PlotDrawingBrush)tiling.Clone()).Extent.Content.Write(new byte[] { 3 }, 0, 1);
         Assert.Equal(2, tiling.Extent.Content.Length);
+    }
+
+    [Fact]
+    public void LinkWithScriptSchemeGetsNoClickTargetInHtml()
+    {
+        Assert.DoesNotContain("document.location", LinkHtml("javascript:alert(1)"));
+        Assert.Contains("document.location", LinkHtml("https://example.com/"));
+    }
+
+    // The HTML of a one-page PDF whose only annotation is a link to the given URI.
+    static string LinkHtml(string uri)
+    {
+        string[] objects =
+        {
+            "<< /Type /Catalog /Pages 2 0 R >>",
+            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Annots [4 0 R] >>",
+            "<< /Type /Annot /Subtype /Link /Rect [72 700 200 720] /A << /S /URI /URI (" + uri + ") >> >>",
+        };
+        var pdf = new StringBuilder("%PDF-1.4\n");
+        var xref = new StringBuilder("xref\n0 5\n0000000000 65535 f \n");
+        for (int i = 0; i < objects.Length; i++)
+        {
+            xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+            pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+        }
+        int start = pdf.Length;
+        pdf.Append(xref).Append("trailer\n<< /Size 5 /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
+        var document = new ByteScout::PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+        return ByteScout::HtmlPageRenderer.CreateForPage(document.Pages[0].ObjectNumber, document, ByteScout::PdfUtil.ImageType.png).RenderPageHtml(0);
+    }
+
+    [Fact]
+    public void EncryptionHeaderKeepsUserAndOwnerPasswordsApart()
+    {
+        var builder = new ByteScout::ResourceBuilder();
+        builder.BuildHeader(new ByteScout::EncryptionOptions { EncryptionType = ByteScout::EncryptionLevel.Aes_256Bit, UserPassword = "user", OwnerPassword = "owner" });
+        Assert.True(builder.Header.TryAuthenticate("user"));
+        Assert.Equal("", builder.Header.OwnerPassword);
+        Assert.True(builder.Header.TryAuthenticate("owner"));
+        Assert.Equal("owner", builder.Header.OwnerPassword);
+    }
+
+    [Fact]
+    public void PasswordFieldLongerThanMaxLengthIsDrawnMasked()
+    {
+        var field = new ByteScout::TextField(0, 0, 100, 20, "pin") { MaxLength = 3 };
+        // The password flag (bit 14) as a loaded field dictionary holds it.
+        field.Properties.Set(ByteScout::ResourceStrings.DecodeString("80;9", 57634), new ByteScout::PdfNumber(1 << 13));
+        Assert.True(field.Password);
+        field.Text = "abcdef";
+        var appearance = (ByteScout::PdfDictionary2)field.Properties["AP"];
+        var stream = (ByteScout::PdfStream)appearance["N"];
+        string content = Encoding.ASCII.GetString(stream.GetContentStream().ToArray());
+        Assert.DoesNotContain("abc", content);
+        Assert.Contains("***", content);
     }
 }
