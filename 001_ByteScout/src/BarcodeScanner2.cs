@@ -652,7 +652,10 @@ internal class BarcodeScanner2 : IMatcher
 			{
 				ThreadPool.QueueUserWorkItem(new WaitCallback(RunJob), job);
 			}
-			doneEvent.WaitOne();
+			if (jobs.Count > 0)
+			{
+				doneEvent.WaitOne();
+			}
 			Statistics.ScanTime = stopWatch.Elapsed;
 			foreach (ScanJob job in jobs)
 			{

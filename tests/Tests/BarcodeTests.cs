@@ -44,6 +44,20 @@ public class BarcodeTests
     }
 
     [Fact]
+    public void AScanThatMakesNoReadJobsEnds()
+    {
+        // Check boxes only and no left-to-right direction: no image is read, so no job is queued.
+        using (var image = new Bitmap(50, 50))
+        {
+            var scanner = new BarcodeScanner2 { Orientation = ByteScout::Bytescout.BarCodeReader.OrientationType.HorizontalFromRightToLeft };
+            scanner.SymbologySelector = new BarcodeTypeSelector { Checkbox = true };
+            var scan = System.Threading.Tasks.Task.Run(() => scanner.Scan(image, new Rectangle(0, 0, 50, 50)));
+            Assert.True(scan.Wait(10000));
+            Assert.Empty(scan.Result);
+        }
+    }
+
+    [Fact]
     public void TheBinarizersKeepFaintBarsAtTheTopAndRightEdges()
     {
         // Gray bars on white: the top block rows and the partial block group at the right edge
