@@ -414,7 +414,7 @@ internal abstract class BarcodeLineReader : RegionDetector
         {
             x++;
         }
-        if (black && x >= BitMatrix.Width)
+        if (x >= BitMatrix.Width)
             return false;
         int shift = p.X - x;
         if (shift < range && shift > -range)

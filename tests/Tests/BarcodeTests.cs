@@ -57,6 +57,40 @@ public class BarcodeTests
         }
     }
 
+    // Samples three bars with the four-state reader's own bar sampling.
+    private class BarSampler : ByteScout::LineScanner
+    {
+        public bool[][] Bars;
+
+        protected override ByteScout::DecodeResult[] BuildShapes()
+        {
+            var quad = new ByteScout::Quad(new ByteScout::FloatPoint(0, 0), new ByteScout::FloatPoint(20, 0), new ByteScout::FloatPoint(20, 29), new ByteScout::FloatPoint(0, 29));
+            Bars = SampleSegments(new ByteScout::GridPoint(2, 15), new ByteScout::GridPoint(20, 15), quad, 3);
+            return new ByteScout::DecodeResult[0];
+        }
+    }
+
+    [Fact]
+    public void AShortWhiteBarAtTheRightBorderStaysShort()
+    {
+        // White bars on black: two full ones and a short one (rows 12 to 17) ending a pixel from the right border.
+        using (var image = new Bitmap(21, 30))
+        {
+            using (var g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Black);
+                g.FillRectangle(Brushes.White, 2, 0, 2, 30);
+                g.FillRectangle(Brushes.White, 10, 0, 2, 30);
+                g.FillRectangle(Brushes.White, 18, 12, 2, 6);
+            }
+            var sampler = new BarSampler();
+            using (var grid = new ByteScout::BitGrid(image, 1, ByteScout::SubToken.FixedThreshold, 128))
+                sampler.Prepare(grid);
+            Assert.Equal(new[] { true, true }, sampler.Bars[0]);
+            Assert.Equal(new[] { false, false }, sampler.Bars[2]);
+        }
+    }
+
     [Fact]
     public void TheBinarizersKeepFaintBarsAtTheTopAndRightEdges()
     {
