@@ -44,6 +44,54 @@ public class BarcodeTests
     }
 
     [Fact]
+    public void AScanThatMakesNoReadJobsEnds()
+    {
+        // Check boxes only and no left-to-right direction: no image is read, so no job is queued.
+        using (var image = new Bitmap(50, 50))
+        {
+            var scanner = new BarcodeScanner2 { Orientation = ByteScout::Bytescout.BarCodeReader.OrientationType.HorizontalFromRightToLeft };
+            scanner.SymbologySelector = new BarcodeTypeSelector { Checkbox = true };
+            var scan = System.Threading.Tasks.Task.Run(() => scanner.Scan(image, new Rectangle(0, 0, 50, 50)));
+            Assert.True(scan.Wait(10000));
+            Assert.Empty(scan.Result);
+        }
+    }
+
+    // Samples three bars with the four-state reader's own bar sampling.
+    private class BarSampler : ByteScout::LineScanner
+    {
+        public bool[][] Bars;
+
+        protected override ByteScout::DecodeResult[] BuildShapes()
+        {
+            var quad = new ByteScout::Quad(new ByteScout::FloatPoint(0, 0), new ByteScout::FloatPoint(20, 0), new ByteScout::FloatPoint(20, 29), new ByteScout::FloatPoint(0, 29));
+            Bars = SampleSegments(new ByteScout::GridPoint(2, 15), new ByteScout::GridPoint(20, 15), quad, 3);
+            return new ByteScout::DecodeResult[0];
+        }
+    }
+
+    [Fact]
+    public void AShortWhiteBarAtTheRightBorderStaysShort()
+    {
+        // White bars on black: two full ones and a short one (rows 12 to 17) ending a pixel from the right border.
+        using (var image = new Bitmap(21, 30))
+        {
+            using (var g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Black);
+                g.FillRectangle(Brushes.White, 2, 0, 2, 30);
+                g.FillRectangle(Brushes.White, 10, 0, 2, 30);
+                g.FillRectangle(Brushes.White, 18, 12, 2, 6);
+            }
+            var sampler = new BarSampler();
+            using (var grid = new ByteScout::BitGrid(image, 1, ByteScout::SubToken.FixedThreshold, 128))
+                sampler.Prepare(grid);
+            Assert.Equal(new[] { true, true }, sampler.Bars[0]);
+            Assert.Equal(new[] { false, false }, sampler.Bars[2]);
+        }
+    }
+
+    [Fact]
     public void TheBinarizersKeepFaintBarsAtTheTopAndRightEdges()
     {
         // Gray bars on white: the top block rows and the partial block group at the right edge
