@@ -93,7 +93,7 @@ internal class CacheFileWriter
 	private void WriteObjects(Stream stream)
 	{
 		int count = this.builder.Segments.Count;
-		byte[] array = Encoding.ASCII.GetBytes("xref\n0 ");
+		byte[] array = Encoding.ASCII.GetBytes("\nendobj\n");
 		WriteContext context = default(WriteContext);
 		context.output = stream;
 		context.ready = false;

@@ -1,0 +1,37 @@
+extern alias ByteScout;
+using System.IO;
+using System.Text;
+using Xunit;
+using Annotation = ByteScout::Annotation;
+using CacheFileWriter = ByteScout::CacheFileWriter;
+using Outline2 = ByteScout::Outline2;
+using OutputMode = ByteScout::OutputMode;
+using PdfArray = ByteScout::PdfArray;
+using PdfDictionary2 = ByteScout::PdfDictionary2;
+using PdfNumber = ByteScout::PdfNumber;
+using ResourceBuilder = ByteScout::ResourceBuilder;
+using ResourceStrings = ByteScout::ResourceStrings;
+using Segment4 = ByteScout::Segment4;
+using UnitKind = ByteScout::UnitKind;
+
+// The PDF document model of 001: pages, outlines and the file writer.
+public class PdfDocumentTests
+{
+    [Fact]
+    public void WriterEndsEachObjectWithEndobj()
+    {
+        var builder = new ResourceBuilder();
+        builder.Segments.Add(new Segment4(0, 65535));
+        var info = new PdfDictionary2();
+        var catalog = new PdfDictionary2();
+        info.Visit(builder);
+        catalog.Visit(builder);
+        builder.SetPrimaryItem(info);
+        builder.SetSecondaryItem(catalog);
+        var output = new MemoryStream();
+        new CacheFileWriter(builder, OutputMode.Plain).WriteTo(output);
+        var text = Encoding.ASCII.GetString(output.ToArray());
+        Assert.Equal(2, text.Split(new[] { "\nendobj\n" }, System.StringSplitOptions.None).Length - 1);
+        Assert.DoesNotContain("xref\n0 ", text);
+    }
+}
