@@ -180,8 +180,8 @@ internal class CacheFileWriter
 
 	private void WriteTrailer(Stream stream)
 	{
-		string text = "trailer\n";
-		text = text + this.xrefOffset.ToString() + "\n%%E\n";
+		string text = "startxref\n";
+		text = text + this.xrefOffset.ToString() + "\n%%EOF\n";
 		stream.Write(Encoding.ASCII.GetBytes(text), 0, text.Length);
 	}
 

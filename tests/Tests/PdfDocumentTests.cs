@@ -18,7 +18,7 @@ using UnitKind = ByteScout::UnitKind;
 public class PdfDocumentTests
 {
     [Fact]
-    public void WriterEndsEachObjectWithEndobj()
+    public void WriterEndsEachObjectWithEndobjAndTheFileWithStartxref()
     {
         var builder = new ResourceBuilder();
         builder.Segments.Add(new Segment4(0, 65535));
@@ -33,5 +33,7 @@ public class PdfDocumentTests
         var text = Encoding.ASCII.GetString(output.ToArray());
         Assert.Equal(2, text.Split(new[] { "\nendobj\n" }, System.StringSplitOptions.None).Length - 1);
         Assert.DoesNotContain("xref\n0 ", text);
+        Assert.Contains("\nstartxref\n", text);
+        Assert.Contains("\n%%EOF\n", text);
     }
 }
