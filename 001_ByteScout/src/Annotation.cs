@@ -415,9 +415,9 @@ internal class Annotation
 
             case UnitKind.Pica:
 
-                wid = (width / 96f) * 72f;
+                wid = (width / 6f) * 72f;
 
-                hgt = (height / 96f) * 72f;
+                hgt = (height / 6f) * 72f;
 
                 break;
 

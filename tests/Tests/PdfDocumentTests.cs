@@ -36,4 +36,14 @@ public class PdfDocumentTests
         Assert.Contains("\nstartxref\n", text);
         Assert.Contains("\n%%EOF\n", text);
     }
+
+    [Theory]
+    [InlineData((int)UnitKind.Pica, 12f, 6f)]
+    public void PageSizeInUnitsComesOutInPoints(int unit, float width, float height)
+    {
+        var page = new Annotation(width, height, (UnitKind)unit);
+        var box = page.GetProperties()[ResourceStrings.DecodeString("", 62621)] as PdfArray;
+        Assert.Equal(144.0, ((PdfNumber)box[2]).GetValue(), 3);
+        Assert.Equal(72.0, ((PdfNumber)box[3]).GetValue(), 3);
+    }
 }
