@@ -431,17 +431,17 @@ internal class Annotation
 
             case UnitKind.DeviceIndependentPixel:
 
-                wid = (width / 20f) * 72f;
+                wid = (width / 96f) * 72f;
 
-                hgt = (height / 20f) * 72f;
+                hgt = (height / 96f) * 72f;
 
                 break;
 
             case UnitKind.Twip:
 
-                wid = (width / 300f) * 72f;
+                wid = (width / 1440f) * 72f;
 
-                hgt = (height / 300f) * 72f;
+                hgt = (height / 1440f) * 72f;
 
                 break;
             default:

@@ -39,6 +39,8 @@ public class PdfDocumentTests
 
     [Theory]
     [InlineData((int)UnitKind.Pica, 12f, 6f)]
+    [InlineData((int)UnitKind.DeviceIndependentPixel, 192f, 96f)]
+    [InlineData((int)UnitKind.Twip, 2880f, 1440f)]
     public void PageSizeInUnitsComesOutInPoints(int unit, float width, float height)
     {
         var page = new Annotation(width, height, (UnitKind)unit);
