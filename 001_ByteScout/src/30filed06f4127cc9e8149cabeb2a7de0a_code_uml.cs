@@ -647,13 +647,13 @@ internal class Outline2
 	}
 
 	/// <summary>
-	/// Gets or sets a value indicating whether this instance is open.
+	/// Gets or sets a value indicating whether this instance is closed (its children hidden).
 	/// </summary>
 	public bool IsHidden
 	{
 		get
 		{
-			if ((store[ResourceStrings.DecodeString("", 63551)] as PdfNumber)?.GetValue() >= 0.0)
+			if ((store[ResourceStrings.DecodeString("", 63551)] as PdfNumber)?.GetValue() < 0.0)
 			{
 				return true;
 			}

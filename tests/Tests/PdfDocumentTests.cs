@@ -18,6 +18,16 @@ using UnitKind = ByteScout::UnitKind;
 public class PdfDocumentTests
 {
     [Fact]
+    public void OutlineIsHiddenWhenItsCountIsNegative()
+    {
+        var outline = new Outline2("Chapter");
+        outline.GetStore().Set(ResourceStrings.DecodeString("", 63551), new PdfNumber(-2.0));
+        Assert.True(outline.IsHidden);
+        outline.GetStore().Set(ResourceStrings.DecodeString("", 63551), new PdfNumber(2.0));
+        Assert.False(outline.IsHidden);
+    }
+
+    [Fact]
     public void WriterEndsEachObjectWithEndobjAndTheFileWithStartxref()
     {
         var builder = new ResourceBuilder();
