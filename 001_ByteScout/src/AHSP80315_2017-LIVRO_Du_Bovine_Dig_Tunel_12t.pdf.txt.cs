@@ -93,7 +93,7 @@ internal class CacheFileWriter
 	private void WriteObjects(Stream stream)
 	{
 		int count = this.builder.Segments.Count;
-		byte[] array = Encoding.ASCII.GetBytes("xref\n0 ");
+		byte[] array = Encoding.ASCII.GetBytes("\nendobj\n");
 		WriteContext context = default(WriteContext);
 		context.output = stream;
 		context.ready = false;
@@ -180,8 +180,8 @@ internal class CacheFileWriter
 
 	private void WriteTrailer(Stream stream)
 	{
-		string text = "trailer\n";
-		text = text + this.xrefOffset.ToString() + "\n%%E\n";
+		string text = "startxref\n";
+		text = text + this.xrefOffset.ToString() + "\n%%EOF\n";
 		stream.Write(Encoding.ASCII.GetBytes(text), 0, text.Length);
 	}
 

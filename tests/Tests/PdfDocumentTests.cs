@@ -1,0 +1,61 @@
+extern alias ByteScout;
+using System.IO;
+using System.Text;
+using Xunit;
+using Annotation = ByteScout::Annotation;
+using CacheFileWriter = ByteScout::CacheFileWriter;
+using Outline2 = ByteScout::Outline2;
+using OutputMode = ByteScout::OutputMode;
+using PdfArray = ByteScout::PdfArray;
+using PdfDictionary2 = ByteScout::PdfDictionary2;
+using PdfNumber = ByteScout::PdfNumber;
+using ResourceBuilder = ByteScout::ResourceBuilder;
+using ResourceStrings = ByteScout::ResourceStrings;
+using Segment4 = ByteScout::Segment4;
+using UnitKind = ByteScout::UnitKind;
+
+// The PDF document model of 001: pages, outlines and the file writer.
+public class PdfDocumentTests
+{
+    [Fact]
+    public void OutlineIsHiddenWhenItsCountIsNegative()
+    {
+        var outline = new Outline2("Chapter");
+        outline.GetStore().Set(ResourceStrings.DecodeString("", 63551), new PdfNumber(-2.0));
+        Assert.True(outline.IsHidden);
+        outline.GetStore().Set(ResourceStrings.DecodeString("", 63551), new PdfNumber(2.0));
+        Assert.False(outline.IsHidden);
+    }
+
+    [Fact]
+    public void WriterEndsEachObjectWithEndobjAndTheFileWithStartxref()
+    {
+        var builder = new ResourceBuilder();
+        builder.Segments.Add(new Segment4(0, 65535));
+        var info = new PdfDictionary2();
+        var catalog = new PdfDictionary2();
+        info.Visit(builder);
+        catalog.Visit(builder);
+        builder.SetPrimaryItem(info);
+        builder.SetSecondaryItem(catalog);
+        var output = new MemoryStream();
+        new CacheFileWriter(builder, OutputMode.Plain).WriteTo(output);
+        var text = Encoding.ASCII.GetString(output.ToArray());
+        Assert.Equal(2, text.Split(new[] { "\nendobj\n" }, System.StringSplitOptions.None).Length - 1);
+        Assert.DoesNotContain("xref\n0 ", text);
+        Assert.Contains("\nstartxref\n", text);
+        Assert.Contains("\n%%EOF\n", text);
+    }
+
+    [Theory]
+    [InlineData((int)UnitKind.Pica, 12f, 6f)]
+    [InlineData((int)UnitKind.DeviceIndependentPixel, 192f, 96f)]
+    [InlineData((int)UnitKind.Twip, 2880f, 1440f)]
+    public void PageSizeInUnitsComesOutInPoints(int unit, float width, float height)
+    {
+        var page = new Annotation(width, height, (UnitKind)unit);
+        var box = page.GetProperties()[ResourceStrings.DecodeString("", 62621)] as PdfArray;
+        Assert.Equal(144.0, ((PdfNumber)box[2]).GetValue(), 3);
+        Assert.Equal(72.0, ((PdfNumber)box[3]).GetValue(), 3);
+    }
+}
