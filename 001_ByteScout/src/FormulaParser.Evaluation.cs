@@ -110,11 +110,17 @@ internal partial class FormulaParser
 			else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External)
 			{
 				Descriptor book = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-				CacheEvents loader = new CacheEvents();
-				loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
-				loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
-				loader.LoadFile(book.RawText);
-				Worksheet sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
+				string fileName = book.ResolveText(cell.Worksheet.Workbook.SourceName);
+				// Unless external links are allowed and the book exists, the cached values the reference holds are used.
+				Worksheet sheet = reference.Parts[0];
+				if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName))
+				{
+					CacheEvents loader = new CacheEvents();
+					loader.PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText;
+					loader.SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText;
+					loader.LoadFile(fileName);
+					sheet = loader.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(reference.ExternalSheetIndex)];
+				}
 				if (shared)
 				{
 					return sheet[(int)(reference.RowFirst + rowOffset), (int)(reference.ColumnFirst + columnOffset)];

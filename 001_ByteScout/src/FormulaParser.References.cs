@@ -575,12 +575,17 @@ internal partial class FormulaParser {
                 }
             } else if (cell.Worksheet.Workbook.FunctionNames[bookIndex].Kind == CellKind2.External) {
                 Descriptor descriptor = cell.Worksheet.Workbook.FunctionNames[bookIndex];
-                CacheEvents external = new CacheEvents() {
-                    PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText,
-                    SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText
-                };
-                external.LoadFile(descriptor.RawText);
-                target = external.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)];
+                string fileName = descriptor.ResolveText(cell.Worksheet.Workbook.SourceName);
+                // Unless external links are allowed and the book exists, the cached values the reference holds are used.
+                target = area3d.Parts[0];
+                if (cell.Worksheet.Workbook.UpdateExternalReferences && System.IO.File.Exists(fileName)) {
+                    CacheEvents external = new CacheEvents() {
+                        PrimaryText = cell.Worksheet.Workbook.Cache.PrimaryText,
+                        SecondaryText = cell.Worksheet.Workbook.Cache.SecondaryText
+                    };
+                    external.LoadFile(fileName);
+                    target = external.Items.Sheets[cell.Worksheet.Workbook.ExternalSheets.GetSecondValue(area3d.ExternalSheetIndex)];
+                }
                 if (shared)
                     return target[(int)(area3d.RowFirst + rowOffset), (int)(area3d.ColumnFirst + columnOffset)];
                 else {
