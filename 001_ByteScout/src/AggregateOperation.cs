@@ -72,7 +72,7 @@ internal class AggregateOperation : BinaryOperatorToken
                 {
                     result.ColumnFirst = other.Column;
                 }
-                else
+                else if (result.ColumnLast < other.Column)
                 {
                     result.ColumnLast = other.Column;
                 }
@@ -80,7 +80,7 @@ internal class AggregateOperation : BinaryOperatorToken
                 {
                     result.RowFirst = other.Row;
                 }
-                else
+                else if (result.RowLast < other.Row)
                 {
                     result.RowLast = other.Row;
                 }
@@ -197,7 +197,7 @@ internal class AggregateOperation : BinaryOperatorToken
                 {
                     area.ColumnFirst = entry.Column;
                 }
-                else
+                else if (area.ColumnLast < entry.Column)
                 {
                     area.ColumnLast = entry.Column;
                 }
@@ -205,7 +205,7 @@ internal class AggregateOperation : BinaryOperatorToken
                 {
                     area.RowFirst = entry.Row;
                 }
-                else
+                else if (area.RowLast < entry.Row)
                 {
                     area.RowLast = entry.Row;
                 }
