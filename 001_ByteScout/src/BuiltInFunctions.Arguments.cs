@@ -1039,6 +1039,10 @@ internal partial class BuiltInFunctions
 		{
 			sum += nums[i];
 		}
+		if (nums.Length == 0)
+		{
+			return FormulaError.DivisionByZero;
+		}
 		return sum / nums.Length;
 	}
 
