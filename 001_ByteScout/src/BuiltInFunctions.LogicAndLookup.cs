@@ -159,7 +159,7 @@ internal partial class BuiltInFunctions {
             double divisor = Convert.ToDouble(first);
             if (divisor == 0.0)
                 return FormulaError.DivisionByZero;
-            return dividend % divisor;
+            return dividend - divisor * Math.Floor(dividend / divisor);
         }
         throw new BuiltInFuncException(string.Format(StringTable.Text03, 2));
     }
