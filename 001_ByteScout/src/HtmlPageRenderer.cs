@@ -2237,7 +2237,7 @@ internal class HtmlPageRenderer : BlockLayout
 		return prefix + BuildRotationStyle(angle, length, fontSize);
 	}
 
-	private static bool HasSafeScheme(string uri)
+	internal static bool HasSafeScheme(string uri)
 	{
 		if (uri == null)
 		{

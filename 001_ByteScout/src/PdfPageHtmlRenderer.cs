@@ -452,7 +452,7 @@ internal class PdfPageHtmlRenderer : BlockLayout
                 {
                     action = Document.GetObject(PdfUtil.ParseInt(actionRef.Split(new char[] { ' ', '\n' })[0]));
                 }
-                if (action["/URI"] != null && HasSafeScheme(Document.DecodeText(action["/URI"])))
+                if (action["/URI"] != null && HtmlPageRenderer.HasSafeScheme(Document.DecodeText(action["/URI"])))
                 {
                     double[] xywh = ParseRectangle(annot["/Rect"]);
 
@@ -1398,23 +1398,6 @@ internal class PdfPageHtmlRenderer : BlockLayout
     private static string EncodeText(string value)
     {
         return value == null ? null : PdfUtil.HtmlEncode(value);
-    }
-
-    private static bool HasSafeScheme(string uri)
-    {
-        if (uri == null) return false;
-        StringBuilder compact = new StringBuilder(uri.Length);
-        foreach (char ch in uri)
-        {
-            if (ch > ' ' && !char.IsWhiteSpace(ch))
-                compact.Append(ch);
-        }
-        string value = compact.ToString();
-        int colon = value.IndexOf(':');
-        if (colon < 0 || value.IndexOfAny(new char[] { '/', '?', '#' }, 0, colon) >= 0)
-            return true;
-        string scheme = value.Substring(0, colon).ToLowerInvariant();
-        return scheme != "javascript" && scheme != "vbscript" && scheme != "data";
     }
 
     private static string EscapeScriptString(string value)
