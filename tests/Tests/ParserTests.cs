@@ -6,6 +6,9 @@ using System.Xml;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
 
+// Test classes run one after another: libgdiplus and the WinForms of Mono are not safe to use from parallel test threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The parser's jobs: templates as the template editor saves and loads them, and document classification.
 public class ParserTests
 {
