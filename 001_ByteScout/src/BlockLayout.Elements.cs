@@ -643,8 +643,8 @@ internal partial class BlockLayout : IDisposable
 	}
 
 	/// <summary>
-	/// Builds the page's element list once and caches it in currentItems; later calls reuse the cached list
-	/// and only re-run the widget, recognition and layer steps.
+	/// Builds the page's element list once and caches it in currentItems; later calls return the cached list
+	/// as it is, unless recognition must run again, which rebuilds it.
 	/// </summary>
 	internal List<TextSegment> ExtractElements(bool includeText, bool includeImages, bool includeVectors, ContentInterpreter interpreter = null)
 	{
@@ -661,7 +661,7 @@ internal partial class BlockLayout : IDisposable
 			}
 			currentItems = new List<TextSegment>();
 		}
-		else if (currentItems == null)
+		else if (currentItems == null || FieldKind != ErrorCode2.None && ShouldRefresh())
 		{
 			PageContentReader reader = new PageContentReader(ResourceTag, includeText, Rotation2, Width, Height, RotatedHeight, BoxLeft, BoxRight,
 				BoxHeight, BoxBottom, ScaleX, ScaleY, PageScale, useCompression);
@@ -714,12 +714,15 @@ internal partial class BlockLayout : IDisposable
 
 			reader.ProgressChanged = null;
 		}
+		else
+		{
+			return currentItems;
+		}
 
 		#endregion
 		#region Output analysis
 
-		// Widgets are appended after parsing, so they are added again on every call even when currentItems
-		// came from the cache.
+		// Widgets are appended after parsing, once for each list built.
 		List<TextSegment> widgets = CollectWidgets(Annotations);
 		if (widgets != null)
 		{

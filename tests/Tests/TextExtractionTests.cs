@@ -11,25 +11,27 @@ using P = ByteScout::ByteScout.DocumentParser;
 public class TextExtractionTests
 {
     // A one-page PDF with Helvetica and the given content stream.
-    internal static byte[] Pdf(string content)
+    // More objects (6 0 R on) may follow, with entries for the page dictionary that name them.
+    internal static byte[] Pdf(string content, string pageEntries = "", params string[] more)
     {
-        string[] objects =
+        var objects = new List<string>
         {
             "<< /Type /Catalog /Pages 2 0 R >>",
             "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R" + pageEntries + " >>",
             "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
             "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
         };
+        objects.AddRange(more);
         var pdf = new StringBuilder("%PDF-1.4\n");
-        var xref = new StringBuilder("xref\n0 6\n0000000000 65535 f \n");
-        for (int i = 0; i < objects.Length; i++)
+        var xref = new StringBuilder("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n");
+        for (int i = 0; i < objects.Count; i++)
         {
             xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
             pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
         }
         int start = pdf.Length;
-        pdf.Append(xref).Append("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
+        pdf.Append(xref).Append("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
         return Encoding.ASCII.GetBytes(pdf.ToString());
     }
 
@@ -98,5 +100,19 @@ public class TextExtractionTests
         string text = Text(content, e => e.ExtractInvisibleText = false);
         Assert.Contains("Visible", text);
         Assert.DoesNotContain("Hidden", text);
+    }
+
+    [Fact]
+    public void ElementsFetchedAgainHoldEachFieldOnce()
+    {
+        byte[] pdf = Pdf("BT /F1 12 Tf 72 700 Td (Name:) Tj ET", " /Annots [6 0 R]",
+            "<< /Type /Annot /Subtype /Widget /FT /Tx /T (name) /V (Ann) /DA (/F1 12 Tf 0 g) /Rect [120 690 300 710] >>");
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off })
+        {
+            extractor.Load(new MemoryStream(pdf));
+            var page = extractor.Pages2[0];
+            int first = page.ExtractElements(true, true, false, null).Count;
+            Assert.Equal(first, page.ExtractElements(true, true, false, null).Count);
+        }
     }
 }
