@@ -921,10 +921,10 @@ partial class BlockLayout : IDisposable
             from = segment.StartMatrix.Clone();
             for (int i = 0; i < start; i++)
             {
-                // The MinValue check is meant to skip markup placeholders. Math.Abs turns MinValue
-                // into MaxValue here, so on this prefix walk placeholders are not skipped.
+                // Markup placeholders (MinValue advances) are skipped; the check reads the advance
+                // before Math.Abs, which would turn MinValue into MaxValue.
                 double step = Math.Abs(segment.Advances[i]) + segment.ScaledDescent;
-                if (step != double.MinValue)
+                if (segment.Advances[i] != double.MinValue)
                     from = from.Advance(step);
             }
         }

@@ -765,7 +765,7 @@ internal partial class BlockLayout : IDisposable
         // line break tag, which becomes CRLF.
         for (int i = 0; i < run.Segment.Length; i++)
         {
-            if (Math.Abs(run.Segment.Advances[i]) != double.MinValue)
+            if (run.Segment.Advances[i] != double.MinValue)
             {
                 if (AllowSplit || !AllowSplit && Math.Abs(run.Segment.Advances[i]) > tolerance)
                 {

@@ -790,7 +790,7 @@ internal partial class BlockLayout : IDisposable
                     {
                         // Characters whose width plus descent equals double.MinValue are left out
                         // of the returned text.
-                        if (Math.Abs(match.Advances[j]) + match.ScaledDescent == double.MinValue) continue;
+                        if (match.Advances[j] + match.ScaledDescent == double.MinValue) continue;
                         sb.Append(match.Text[j]);
                     }
 

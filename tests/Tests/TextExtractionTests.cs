@@ -115,4 +115,15 @@ public class TextExtractionTests
             Assert.Equal(first, page.ExtractElements(true, true, false, null).Count);
         }
     }
+
+    [Fact]
+    public void TextOfRunsBuiltWithMarkupLeavesTheMarkupOut()
+    {
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off })
+        {
+            extractor.Load(new MemoryStream(Pdf("BT /F1 12 Tf 72 700 Td (Total 17) Tj ET")));
+            extractor.Pages2[0].EmitMarkup = true;
+            Assert.Equal("Total 17", extractor.GetText().Trim());
+        }
+    }
 }
