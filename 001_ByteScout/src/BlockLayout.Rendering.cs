@@ -900,7 +900,7 @@ internal partial class BlockLayout : IDisposable
                     // Vertical pieces are joined when their left edges and widths match within 1,
                     // one ends within 1 of where the next starts, their colours are equal, and
                     // neither segment has clip paths.
-                    if (PdfUtil.CompareWithTolerance(merged.Left, line.Left, 1.0) == 0 && Math.Abs(merged.Bottom - line.Top) < 1.0 && PdfUtil.CompareWithTolerance(merged.Width, line.Width, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])line.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
+                    if (PdfUtil.CompareWithTolerance(merged.Left, line.Left, 1.0) == 0 && Math.Abs(merged.Bottom - line.Top) < 1.0 && PdfUtil.CompareWithTolerance(merged.Width, line.Width, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])line.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths.Count == 0) && (currentSegment == null || currentSegment.Scheme.Paths.Count == 0))
                     {
                         merged = merged.Merge(line, false);
                     }
@@ -944,7 +944,7 @@ internal partial class BlockLayout : IDisposable
                     TextSegment currentSegment = (TextSegment)((object[])rule.Tag)[2];
                     // Same joining rule as for the vertical lines, applied along the x axis to
                     // horizontal rules.
-                    if (PdfUtil.CompareWithTolerance(merged.Top, rule.Top, 1.0) == 0 && Math.Abs(merged.Right - rule.Left) < 1.0 && PdfUtil.CompareWithTolerance(merged.Height, rule.Height, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])rule.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths == null) && (currentSegment == null || currentSegment.Scheme.Paths == null))
+                    if (PdfUtil.CompareWithTolerance(merged.Top, rule.Top, 1.0) == 0 && Math.Abs(merged.Right - rule.Left) < 1.0 && PdfUtil.CompareWithTolerance(merged.Height, rule.Height, 1.0) == 0 && (Color)((object[])merged.Tag)[1] == (Color)((object[])rule.Tag)[1] && (previousSegment == null || previousSegment.Scheme.Paths.Count == 0) && (currentSegment == null || currentSegment.Scheme.Paths.Count == 0))
                     {
                         merged = merged.Merge(rule, false);
                     }

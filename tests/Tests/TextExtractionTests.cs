@@ -126,4 +126,18 @@ public class TextExtractionTests
             Assert.Equal("Total 17", extractor.GetText().Trim());
         }
     }
+
+    [Fact]
+    public void AdjacentRulePiecesOfOneColourAreJoined()
+    {
+        using (var extractor = new ByteScout::PdfTextExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off, ColumnDetectionMode = ByteScout::Bytescout.PDFExtractor.ColumnDetectionMode.Heuristic })
+        {
+            extractor.Load(new MemoryStream(Pdf("BT /F1 12 Tf 72 700 Td (Total) Tj ET 0 0 1 rg 100 400 1 20 re f 100 420 1 20 re f 200 300 30 1 re f 230 300 30 1 re f")));
+            var page = extractor.Pages2[0];
+            page.IsMerging = true;
+            extractor.GetText();
+            Assert.Single(page.Gaps);
+            Assert.Single(page.Annotations2);
+        }
+    }
 }
