@@ -103,23 +103,8 @@ public class PdfEngineTests
     // The HTML of a one-page PDF whose only annotation is a link to the given URI.
     static string LinkHtml(string uri)
     {
-        string[] objects =
-        {
-            "<< /Type /Catalog /Pages 2 0 R >>",
-            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Annots [4 0 R] >>",
-            "<< /Type /Annot /Subtype /Link /Rect [72 700 200 720] /A << /S /URI /URI (" + uri + ") >> >>",
-        };
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var xref = new StringBuilder("xref\n0 5\n0000000000 65535 f \n");
-        for (int i = 0; i < objects.Length; i++)
-        {
-            xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
-            pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
-        }
-        int start = pdf.Length;
-        pdf.Append(xref).Append("trailer\n<< /Size 5 /Root 1 0 R >>\nstartxref\n" + start + "\n%%EOF\n");
-        var document = new ByteScout::PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+        byte[] pdf = TextExtractionTests.Pdf("", " /Annots [6 0 R]", "<< /Type /Annot /Subtype /Link /Rect [72 700 200 720] /A << /S /URI /URI (" + uri + ") >> >>");
+        var document = new ByteScout::PdfDocument(new MemoryStream(pdf));
         return ByteScout::HtmlPageRenderer.CreateForPage(document.Pages[0].ObjectNumber, document, ByteScout::PdfUtil.ImageType.png).RenderPageHtml(0);
     }
 
