@@ -186,9 +186,9 @@ internal partial class BuiltInFunctions {
         while (count < instance) {
             int index = str.IndexOf(str2, startIndex, System.StringComparison.InvariantCulture);
             if (index == -1) {
-                // When fewer occurrences exist than the requested instance, every occurrence is
-                // replaced rather than none.
-                return str.Replace(str2, str3);
+                // When fewer occurrences exist than the requested instance, the text is returned
+                // unchanged.
+                return str;
             }
             // The next search starts past the whole previous match, so occurrences never overlap.
             // Finding "aa" in "aaaa" counts positions 0 and 2.
