@@ -456,7 +456,7 @@ internal partial class BuiltInFunctions {
 
                 area = (AreaToken)operand;
 
-                if (area.RowFirst != area.RowLast && area.ColumnFirst != area.RowLast) {
+                if (area.RowFirst != area.RowLast && area.ColumnFirst != area.ColumnLast) {
                     return FormulaError.Value;
                 }
 
