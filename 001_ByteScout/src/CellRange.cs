@@ -123,7 +123,7 @@ internal class CellRange: CellFontTarget
 			}
 
 			sb.Append(SpreadsheetConversions.ColumnIndexToName(firstColumn));
-			sb.Append("$");
+			sb.Append(":");
 
 			if(absoluteColumn) {
 				sb.Append("$");
@@ -138,7 +138,7 @@ internal class CellRange: CellFontTarget
 				sb.Append("$");
 			}
 			sb.Append((firstRow + 1).ToString());
-			sb.Append("$");
+			sb.Append(":");
 			if(absoluteRow) {
 				sb.Append("$");
 			}
@@ -169,7 +169,7 @@ internal class CellRange: CellFontTarget
 		}
 
 		sb.Append((firstRow + 1).ToString());
-		sb.Append("$");
+		sb.Append(":");
 
 		if(absoluteColumn) {
 			sb.Append("$");
