@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Xunit;
 using P = ByteScout::ByteScout.DocumentParser;
 
-// Text of ordinary PDFs: the content interpreter reads shown strings, and the extractor's search finds them.
+// Text of ordinary PDFs: the content interpreter reads shown strings, the extractor's search finds them, and the parser's templates read from them.
 public class TextExtractionTests
 {
     // A one-page PDF with Helvetica and the given content stream.
@@ -138,6 +138,29 @@ public class TextExtractionTests
             extractor.GetText();
             Assert.Single(page.Gaps);
             Assert.Single(page.Annotations2);
+        }
+    }
+
+    [Fact]
+    public void AllPagesPrefixAloneGoesOnToTheBarcodeRead()
+    {
+        var template = new P.Template { TemplateName = "Orders" };
+        template.DetectionRules.Keywords.Add("ORDER");
+        template.Objects.Add(new P.TemplateObject
+        {
+            Name = "code",
+            ObjectType = P.TemplateObjectType.field,
+            FieldProperties = new P.TemplateFieldProperties { FieldType = P.TemplateFieldType.rectangle, Expression = "allpages:", PageIndex = 0, Rectangle = new[] { 0f, 0f, 300f, 300f } },
+        });
+        byte[] pdf = Pdf("BT /F1 12 Tf 72 700 Td (ORDER 7) Tj ET");
+        using (var parser = new P.DocumentParser("demo", "demo"))
+        {
+            parser.OCRMode = P.OCRMode.Disabled;
+            parser.AddTemplate(template);
+            Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
+            // the page renderer then refuses the page without a licence
+            var error = Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
+            Assert.Contains("ReadBarcode", error.InnerException.StackTrace);
         }
     }
 }

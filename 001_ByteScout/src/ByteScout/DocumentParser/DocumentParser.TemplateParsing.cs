@@ -328,7 +328,7 @@ namespace ByteScout.DocumentParser
 
 												if (!string.IsNullOrEmpty(macros) && macros.StartsWith("allpages:", StringComparison.OrdinalIgnoreCase))
 												{
-													string prefExpr = macros.Substring(10).TrimStart();
+													string prefExpr = macros.Substring(9).TrimStart();
 
 													RectangleF area = new RectangleF(field.Rectangle[0], pageOffset + field.Rectangle[1] + yStep * cycle,
 														field.Rectangle[2], field.Rectangle[3]);
