@@ -1,6 +1,7 @@
 extern alias ByteScout;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -139,6 +140,42 @@ public class TextExtractionTests
             Assert.Single(page.Gaps);
             Assert.Single(page.Annotations2);
         }
+    }
+
+    // Parses a one-page PDF of the given lines with the template: the licence check refuses the first call, and later calls run
+    // in demo mode, which swaps about one value in five for its notice, so the parse is made 20 times.
+    static List<P.ParsingResult[]> Parse(P.Template template, params string[] lines)
+    {
+        byte[] pdf = Pdf("BT /F1 12 Tf 14 TL 72 700 Td" + string.Concat(lines.Select(line => " (" + line + ") '")) + " ET");
+        using (var parser = new P.DocumentParser("demo", "demo"))
+        {
+            parser.OCRMode = P.OCRMode.Disabled;
+            parser.AddTemplate(template);
+            Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
+            return Enumerable.Range(0, 20).Select(attempt => parser.ParseDocument(new MemoryStream(pdf))).ToList();
+        }
+    }
+
+    [Fact]
+    public void RowsOfATableEachJoinTheIntroductionValueOnce()
+    {
+        var template = new P.Template { TemplateName = "Orders" };
+        template.DetectionRules.Keywords.Add("ORDER");
+        template.Objects.Add(new P.TemplateObject
+        {
+            Name = "items",
+            ObjectType = P.TemplateObjectType.table,
+            TableProperties = new P.TemplateTableProperties
+            {
+                Start = new P.TemplateTableBoundProperty { Expression = "ITEMS", Regex = true },
+                End = new P.TemplateTableBoundProperty { Expression = "END", Regex = true },
+                Introduction = new P.TemplateTableProperty { Expression = @"Store (?<ref>\w+)", Regex = true },
+                Row = new P.TemplateTableRowProperty { Expression = @"Item (?<name>\w+) (?<ref>\w+)", Regex = true },
+            },
+        });
+        var attempts = Parse(template, "ORDER 7", "ITEMS", "Store North", "Item pen P1", "Item cup C2", "END");
+        Assert.Contains("North\r\nP1|North\r\nC2", attempts.Select(results =>
+            string.Join("|", ((P.ResultTable)results[0].Objects.Single()).Rows.Select(row => ((P.ResultTableCell)row["ref"]).Value))));
     }
 
     [Fact]

@@ -174,7 +174,7 @@ namespace ByteScout.DocumentParser
                                     if (resultTableCellDictionary?.Count > 0)
                                     {
                                         foreach (KeyValuePair<string, ResultTableCell> keyValuePair in resultTableCellDictionary)
-                                            orderedDictionary.Add(keyValuePair.Key, keyValuePair.Value);
+                                            orderedDictionary.Add(keyValuePair.Key, new ResultTableCell(keyValuePair.Value.Value, keyValuePair.Value.PageIndex));
                                     }
 
                                     ResultTableCell resultTableCell;
@@ -368,7 +368,7 @@ namespace ByteScout.DocumentParser
                             if (resultTableCellDictionary?.Count > 0)
                             {
                                 foreach (KeyValuePair<string, ResultTableCell> keyValuePair in resultTableCellDictionary)
-                                    orderedDictionary.Add(keyValuePair.Key, keyValuePair.Value);
+                                    orderedDictionary.Add(keyValuePair.Key, new ResultTableCell(keyValuePair.Value.Value, keyValuePair.Value.PageIndex));
                             }
                             for (int index1 = 1; index1 < match2.Groups.Count; ++index1)
                             {
