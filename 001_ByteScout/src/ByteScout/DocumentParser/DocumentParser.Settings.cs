@@ -387,7 +387,7 @@ namespace ByteScout.DocumentParser
         }
 
         private int SearchOffset = -1;
-        private Dictionary<int, string[][]> pageTableCache = new Dictionary<int, string[][]>();
+        private Dictionary<string, string[][]> pageTableCache = new Dictionary<string, string[][]>();
         private Dictionary<TemplateTableFilterProperty, string> FilterPatternCache = new Dictionary<TemplateTableFilterProperty, string>();
         private readonly LicenseValidator cacheState = new LicenseValidator();
         private readonly ParserCore parserCore = new ParserCore();

@@ -226,11 +226,12 @@ namespace ByteScout.DocumentParser
             string blacklistChars, 
             ImagePreprocessingFilterList imagePreprocessing)
         {
+            string cacheKey = string.Join("|", page, columnPositions != null ? string.Join(";", columnPositions) : null, linesGroppingMode, ocr, resolution, language, whitelistChars, blacklistChars);
             if (area.IsEmpty)
             {
-                if (pageTableCache.ContainsKey(page))
+                if (pageTableCache.ContainsKey(cacheKey))
                 {
-                    return pageTableCache[page];
+                    return pageTableCache[cacheKey];
                 }
             }
             if (!area.IsEmpty)
@@ -302,7 +303,7 @@ namespace ByteScout.DocumentParser
             altReader.OcrMode = oldocr;
             if (area.IsEmpty)
             {
-                pageTableCache[page] = result;
+                pageTableCache[cacheKey] = result;
             }
             return result;
         }
