@@ -200,4 +200,12 @@ public class TextExtractionTests
             Assert.Contains("ReadBarcode", error.InnerException.StackTrace);
         }
     }
+
+    [Fact]
+    public void KeyPhraseWithTildeAndNoOptionsMatchesAsPattern()
+    {
+        var rule = new ByteScout::ByteScout.DocumentParser.KeywordRule(P.ClassifierRuleLogic.OR, new[] { @"~Invoice\s+\d+" }, true);
+        Assert.True(rule.Match("ACME Inc.\nInvoice 42", out int offset));
+        Assert.Equal(10, offset);
+    }
 }

@@ -60,6 +60,11 @@ namespace ByteScout.DocumentParser
         private int GetSpecialKeyphraseIndex( string keyPhrase, string pageText )
         {
             int lastSlashPos = keyPhrase.LastIndexOf("@", StringComparison.Ordinal);
+            if( lastSlashPos == -1 )
+            {
+                // no options part: the whole phrase after its first character is the pattern
+                lastSlashPos = keyPhrase.Length;
+            }
             string specialKeyphrase = keyPhrase.Substring( lastSlashPos );
 
             // define optional options from special key phrase
