@@ -291,7 +291,7 @@ internal class CsvExtractor : PdfExtractorBase2, IDocumentExtractor
 					{
 						foreach (var row in rows)
 						{
-							res.WriteLine(CsvWriter.ToSeparated(row, filler) + CsvSeparator);
+							res.WriteLine(CsvWriter.ToSeparated(row, filler));
 						}
 					}
 

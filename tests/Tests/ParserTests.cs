@@ -123,4 +123,16 @@ public class ParserTests
         xml.LoadXml(Parse(template, lines, (parser, pdf) => parser.ParseDocument(pdf, P.OutputFormat.XML))[0]);
         Assert.Equal(3, xml.SelectNodes("/root/template[Objects/Name='customer']").Count);
     }
+
+    [Fact]
+    public void CsvExtractionEndsRowsAsTheSameColumnCountModeDoes()
+    {
+        using (var extractor = new ByteScout::CsvExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off, CsvSeparator = "," })
+        {
+            extractor.Load(new MemoryStream(TextExtractionTests.Pdf("BT /F1 12 Tf 14 TL 72 700 Td (Item Price) ' (Pen 2.50) ' ET")));
+            string csv = extractor.ExtractText();
+            extractor.SameColumnCount = true;
+            Assert.Equal(extractor.ExtractText(), csv);
+        }
+    }
 }
