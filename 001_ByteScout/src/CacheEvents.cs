@@ -126,9 +126,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
         else if (buffer[0] == 255 && buffer[1] == 254 && buffer[2] == 0 && buffer[3] == 0)
             encoding = Encoding.GetEncoding(65005);
         else if (buffer[0] == 254 && buffer[1] == 255)
-            encoding = Encoding.Unicode;
-        else if (buffer[0] == 255 && buffer[1] == 254)
             encoding = Encoding.BigEndianUnicode;
+        else if (buffer[0] == 255 && buffer[1] == 254)
+            encoding = Encoding.Unicode;
         else if (buffer[0] == 239 && buffer[1] == 187 && buffer[2] == 191)
             encoding = Encoding.UTF8;
         else if (buffer[0] == 43 && buffer[1] == 47 && buffer[2] == 118)
