@@ -122,9 +122,9 @@ internal partial class CacheEvents : IDisposable, IDataSink
 
         Encoding encoding = null;
         if (buffer[0] == 0 && buffer[1] == 0 && buffer[2] == 254 && buffer[3] == 255)
-            encoding = Encoding.GetEncoding(65006);
+            encoding = Encoding.GetEncoding(12001);
         else if (buffer[0] == 255 && buffer[1] == 254 && buffer[2] == 0 && buffer[3] == 0)
-            encoding = Encoding.GetEncoding(65005);
+            encoding = Encoding.GetEncoding(12000);
         else if (buffer[0] == 254 && buffer[1] == 255)
             encoding = Encoding.BigEndianUnicode;
         else if (buffer[0] == 255 && buffer[1] == 254)
