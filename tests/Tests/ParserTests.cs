@@ -123,4 +123,25 @@ public class ParserTests
         xml.LoadXml(Parse(template, lines, (parser, pdf) => parser.ParseDocument(pdf, P.OutputFormat.XML))[0]);
         Assert.Equal(3, xml.SelectNodes("/root/template[Objects/Name='customer']").Count);
     }
+
+    [Fact]
+    public void CsvExtractionEndsRowsAsTheSameColumnCountModeDoes()
+    {
+        using (var extractor = new ByteScout::CsvExtractor { OcrMode = ByteScout::Bytescout.PDFExtractor.OCRMode.Off, CsvSeparator = "," })
+        {
+            extractor.Load(new MemoryStream(TextExtractionTests.Pdf("BT /F1 12 Tf 14 TL 72 700 Td (Item Price) ' (Pen 2.50) ' ET")));
+            string csv = extractor.ExtractText();
+            extractor.SameColumnCount = true;
+            Assert.Equal(extractor.ExtractText(), csv);
+        }
+    }
+
+    [Fact]
+    public void Utf32TextWithAByteOrderMarkLoadsAsCsv()
+    {
+        var workbook = new ByteScout::CacheEvents();
+        var utf32 = new System.Text.UTF32Encoding(false, true);
+        workbook.LoadStream(new MemoryStream(utf32.GetPreamble().Concat(utf32.GetBytes("a,b\r\n1,2\r\n")).ToArray()));
+        Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
+    }
 }
