@@ -50,7 +50,7 @@ class PageSizes
             }
             case PageSize.B4Jis:
             {
-                rect.Size = new SizeF(708.66f, 1000.63f);
+                rect.Size = new SizeF(728.5f, 1031.81f);
                 break;
             }
             case PageSize.B5:
@@ -60,7 +60,7 @@ class PageSizes
             }
             case PageSize.B5Jis:
             {
-                rect.Size = new SizeF(498.9f, 708.66f);
+                rect.Size = new SizeF(515.91f, 728.5f);
                 break;
             }
             case PageSize.EnvelopeC6:

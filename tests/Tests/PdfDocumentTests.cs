@@ -8,6 +8,7 @@ using Outline2 = ByteScout::Outline2;
 using OutputMode = ByteScout::OutputMode;
 using PdfArray = ByteScout::PdfArray;
 using PdfDictionary2 = ByteScout::PdfDictionary2;
+using PageSize = ByteScout::PageSize;
 using PdfNumber = ByteScout::PdfNumber;
 using ResourceBuilder = ByteScout::ResourceBuilder;
 using ResourceStrings = ByteScout::ResourceStrings;
@@ -57,5 +58,15 @@ public class PdfDocumentTests
         var box = page.GetProperties()[ResourceStrings.DecodeString("", 62621)] as PdfArray;
         Assert.Equal(144.0, ((PdfNumber)box[2]).GetValue(), 3);
         Assert.Equal(72.0, ((PdfNumber)box[3]).GetValue(), 3);
+    }
+
+    [Theory]
+    [InlineData((int)PageSize.B4Jis, 728.5, 1031.81)]
+    [InlineData((int)PageSize.B5Jis, 515.91, 728.5)]
+    public void JisPageSizesAreNotTheIsoOnes(int size, double width, double height)
+    {
+        var box = new Annotation((PageSize)size).GetProperties()[ResourceStrings.DecodeString("", 60585)] as PdfArray;
+        Assert.Equal(width, ((PdfNumber)box[2]).GetValue(), 2);
+        Assert.Equal(height, ((PdfNumber)box[3]).GetValue(), 2);
     }
 }
