@@ -8,11 +8,15 @@ using Outline2 = ByteScout::Outline2;
 using OutputMode = ByteScout::OutputMode;
 using PdfArray = ByteScout::PdfArray;
 using PdfDictionary2 = ByteScout::PdfDictionary2;
+using EllipseShape = ByteScout::Bytescout.PDF.EllipseShape;
 using PageSize = ByteScout::PageSize;
+using PdfCanvas = ByteScout::PdfCanvas;
 using PdfNumber = ByteScout::PdfNumber;
 using ResourceBuilder = ByteScout::ResourceBuilder;
+using RectangleShape2 = ByteScout::Bytescout.PDF.RectangleShape2;
 using ResourceStrings = ByteScout::ResourceStrings;
 using Segment4 = ByteScout::Segment4;
+using ShapeBase2 = ByteScout::Bytescout.PDF.ShapeBase2;
 using UnitKind = ByteScout::UnitKind;
 
 // The PDF document model of 001: pages, outlines and the file writer.
@@ -68,5 +72,20 @@ public class PdfDocumentTests
         var box = new Annotation((PageSize)size).GetProperties()[ResourceStrings.DecodeString("", 60585)] as PdfArray;
         Assert.Equal(width, ((PdfNumber)box[2]).GetValue(), 2);
         Assert.Equal(height, ((PdfNumber)box[3]).GetValue(), 2);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    public void PatternPenThinnerThanTheLastWritesItsLineWidth(bool ellipse)
+    {
+        var canvas = new PdfCanvas(100f, 100f);
+        foreach (var width in new[] { 2f, 1f })
+        {
+            ShapeBase2 pen = ellipse ? (ShapeBase2)new EllipseShape(10f, 10f) : new RectangleShape2(10f, 10f);
+            pen.LineWidth = width;
+            canvas.StrokeRect(pen, 0f, 0f, 50f, 50f);
+        }
+        var text = Encoding.ASCII.GetString(canvas.ContentStream.ToArray());
+        Assert.Contains("\r1 w\r", text.Substring(text.IndexOf("\r2 w\r")));
     }
 }
