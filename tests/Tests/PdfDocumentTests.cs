@@ -76,6 +76,7 @@ public class PdfDocumentTests
 
     [Theory]
     [InlineData(false)]
+    [InlineData(true)]
     public void PatternPenThinnerThanTheLastWritesItsLineWidth(bool ellipse)
     {
         var canvas = new PdfCanvas(100f, 100f);

@@ -270,7 +270,7 @@ namespace Bytescout.PDF
 				dictionary.Set(ResourceStrings.DecodeString("", 61031), new PdfNumber(prev.Opacity / 100));
 				new GraphicsStateName(options.Resolve(ResourceKind.ExtGState, dictionary)).DecodeFromStream(stream);
 			}
-			if (!this.appliedLineWidth.Equals(prev.LineWidth))
+			if (!this.lineWidth.Equals(prev.LineWidth))
 			{
 				new LineWidth(prev.LineWidth).DecodeFromStream(stream);
 			}
