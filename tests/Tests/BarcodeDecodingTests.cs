@@ -1,7 +1,10 @@
+extern alias ByteScout;
 extern alias Touchless;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Xunit;
+using BitRow = ByteScout::BitRow;
+using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
 using CodewordDecoder = Touchless::CodewordDecoder;
 using DitheredBitmap = Touchless::DitheredBitmap;
 using ErrorLevel = Touchless::ErrorLevel;
@@ -53,5 +56,30 @@ public class BarcodeDecodingTests
         using (var bitmap = new Bitmap(3, 3))
             new SmoothedBitmapSource(bitmap).ApplyKernel(pixels, 3, 4, 1, 1, 4);
         Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 110, 110, 0, 0, 0, 0, 0 }, pixels);
+    }
+
+    // A row of runs given in modules of two pixels, light first.
+    private static BitRow Row(params int[] modules)
+    {
+        int length = 0;
+        foreach (int module in modules)
+            length += 2 * module;
+        var row = new BitRow(length);
+        int position = 0;
+        for (int run = 0; run < modules.Length; run++)
+            for (int end = position + 2 * modules[run]; position < end; position++)
+                row[position] = run % 2 == 1;
+        return row;
+    }
+
+    [Fact]
+    public void ExpandedStackedRowWithMoreCharactersThanItsSizeIsSkipped()
+    {
+        // Check character 321 gives a size of 5 characters (finders A, B, B), but the row holds six.
+        BitRow row = Row(10, 1, 4, 1, 3, 1, 1, 2, 4, 1, 1, 8, 4, 1, 1,
+            2, 2, 2, 3, 4, 2, 1, 1, 1, 1, 2, 4, 3, 2, 2, 2, 1, 1, 4, 6, 3,
+            2, 2, 2, 3, 4, 2, 1, 1, 1, 1, 2, 4, 3, 2, 2, 2, 3, 6, 4, 1, 1,
+            2, 2, 2, 3, 4, 2, 1, 1, 1, 10);
+        Assert.Null(new StackedRowDecoder().DecodeRow(0, row));
     }
 }

@@ -173,7 +173,7 @@ namespace Bytescout.PdfExtractor
             public static StackedRowDecoder.CandidatePath Create(System.Collections.ArrayList characters, int index, System.Collections.ArrayList finders)
             {
                 int size = (((ScoredCandidate)(((System.Collections.ArrayList)characters[0])[index]))).Flag/211    + 4;
-                if (size < 4 || size > 22) {
+                if (size < 4 || size > 22 || size < characters.Count) {
                     return null;
                 }
                 int[] sequence = RowDecoderCore.FinderSequences[(size - 3) / 2];
