@@ -4,7 +4,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Xunit;
 using BitRow = ByteScout::BitRow;
+using Pair = ByteScout::Pair;
 using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
+using StatefulTrackDecoder = ByteScout::StatefulTrackDecoder;
 using CodewordDecoder = Touchless::CodewordDecoder;
 using DitheredBitmap = Touchless::DitheredBitmap;
 using ErrorLevel = Touchless::ErrorLevel;
@@ -81,5 +83,18 @@ public class BarcodeDecodingTests
             2, 2, 2, 3, 4, 2, 1, 1, 1, 1, 2, 4, 3, 2, 2, 2, 3, 6, 4, 1, 1,
             2, 2, 2, 3, 4, 2, 1, 1, 1, 10);
         Assert.Null(new StackedRowDecoder().DecodeRow(0, row));
+    }
+
+    private class FinderProbe : StatefulTrackDecoder
+    {
+        public void Find(int[] widths, Pair kind) { FindCandidates(widths, kind); }
+    }
+
+    [Fact]
+    public void RightFinderCheckLeavesTheScanWidthsInOrder()
+    {
+        int[] widths = { 1, 1, 4, 4, 5 };
+        new FinderProbe().Find(widths, Pair.Right);
+        Assert.Equal(new[] { 1, 1, 4, 4, 5 }, widths);
     }
 }

@@ -37,6 +37,7 @@ namespace Bytescout.PdfExtractor
             float ratio = inner / (float)total;
             if (MinFinderRatio <= ratio && ratio <= MaxFinderRatio) {
                 if (kind == Pair.Right) {
+                    widths = (int[])widths.Clone();
                     int swap;
                     swap = widths[0];
                     widths[0] = widths[4];
