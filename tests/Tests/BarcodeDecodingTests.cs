@@ -3,6 +3,7 @@ extern alias Touchless;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Xunit;
+using BarcodeTypeSelector = ByteScout::Bytescout.BarCodeReader.BarcodeTypeSelector;
 using BitRow = ByteScout::BitRow;
 using Pair = ByteScout::Pair;
 using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
@@ -96,5 +97,13 @@ public class BarcodeDecodingTests
         int[] widths = { 1, 1, 4, 4, 5 };
         new FinderProbe().Find(widths, Pair.Right);
         Assert.Equal(new[] { 1, 1, 4, 4, 5 }, widths);
+    }
+
+    [Fact]
+    public void ProfileKeepsTheUnderlinedFieldSelection()
+    {
+        var profile = new Newtonsoft.Json.Linq.JObject();
+        new BarcodeTypeSelector { UnderlinedField = true }.SerializeForProfile(ref profile);
+        Assert.True((bool)profile["UnderlinedField"]);
     }
 }

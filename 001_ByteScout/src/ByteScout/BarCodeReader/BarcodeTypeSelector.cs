@@ -724,6 +724,10 @@ namespace Bytescout.BarCodeReader
 			{
 				jsonObject.Add("VerticalLine", true);
 			}
+			if (UnderlinedField)
+			{
+				jsonObject.Add("UnderlinedField", true);
+			}
 			if (BorderedTable)
 			{
 				jsonObject.Add("BorderedTable", true);
