@@ -45,4 +45,14 @@ public class WorkbookFileTests
         var read = new AlignmentSettings(reader);
         Assert.Equal(new object[] { VerticalAlignment.Top, (byte)2, (byte)45, true, false }, new object[] { read.Alignment, read.Level, read.Weight, read.Enabled, read.Visible });
     }
+
+    [Fact]
+    public void PrintAreaIsReadFromItsFourEdges()
+    {
+        // Element and attribute names as the hidden-string stand-in gives them: print area; left, top, right, bottom.
+        var reader = XmlReader.Create(new StringReader("<p><_62868 _63641=\"1\" _63312=\"2\" _60971=\"11\" _58169=\"22\" /></p>"));
+        reader.MoveToContent();
+        var settings = new ByteScout::Bytescout.Spreadsheet.PageSettings(reader, null);
+        Assert.Equal(new System.Drawing.RectangleF(1, 2, 10, 20), settings.PrintArea);
+    }
 }

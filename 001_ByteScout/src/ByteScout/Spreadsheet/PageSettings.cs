@@ -186,7 +186,7 @@ namespace Bytescout.Spreadsheet
                 }
             }
 
-            return new RectangleF(top, bottom, Math.Max(right - bottom, 0), Math.Max(left - bottom, 0));
+            return new RectangleF(left, top, Math.Max(right - left, 0), Math.Max(bottom - top, 0));
         }
         #endregion
     }
