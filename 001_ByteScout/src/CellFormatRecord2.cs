@@ -317,6 +317,25 @@ internal class CellFormatRecord2
 	{
 		get
 		{
+			return this.fBIFFCompliant && (this.Data[10] & 128) == 128;
+		}
+		set
+		{
+			if (value)
+			{
+				this.Data[10] |= 128;
+			}
+			else
+			{
+				this.Data[10] &= 127;
+			}
+		}
+	}
+
+	internal bool ShrinkToFit
+	{
+		get
+		{
 			return this.fBIFFCompliant && (this.Data[12] & 16) == 16;
 		}
 		set
@@ -328,25 +347,6 @@ internal class CellFormatRecord2
 			else
 			{
 				this.Data[12] &= 239;
-			}
-		}
-	}
-
-	internal bool ShrinkToFit
-	{
-		get
-		{
-			return this.fBIFFCompliant && (this.Data[12] & 32) == 32;
-		}
-		set
-		{
-			if (value)
-			{
-				this.Data[12] |= 32;
-			}
-			else
-			{
-				this.Data[12] &= 223;
 			}
 		}
 	}

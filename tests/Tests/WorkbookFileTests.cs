@@ -47,6 +47,17 @@ public class WorkbookFileTests
     }
 
     [Fact]
+    public void ShrinkToFitIsStoredInItsOwnFormatBit()
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var cell = workbook.GetSheet(0).GetCell(0, 0);
+        cell.ShrinkToFit = true;
+        // Byte 8 of the XF record (after its 4-byte header): bit 4 is shrink-to-fit, bit 5 the merge-cells bit.
+        Assert.Equal(new object[] { 0x10, true }, new object[] { cell.Borders.HeaderData[12] & 0x30, cell.ShrinkToFit });
+    }
+
+    [Fact]
     public void PrintAreaIsReadFromItsFourEdges()
     {
         // Element and attribute names as the hidden-string stand-in gives them: print area; left, top, right, bottom.
