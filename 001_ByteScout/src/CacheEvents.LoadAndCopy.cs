@@ -157,6 +157,7 @@ internal partial class CacheEvents : IDisposable, IDataSink
             if (this.Items.Sheets[intIt].Visibility == 0)
             {
                 this.Items.Sheets[intIt].IsHidden = true;                    
+                this.Items.View.FirstVisibleTab = (ushort)intIt;
                 return;
             }
         }

@@ -58,6 +58,16 @@ public class WorkbookFileTests
     }
 
     [Fact]
+    public void SavingWithTheActiveTabPastTheSheetsMakesTheFirstVisibleSheetActive()
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        workbook.Worksheets.View.FirstVisibleTab = 7; // as read from a file whose active sheet was then removed
+        workbook.Save2(new MemoryStream());
+        Assert.Equal(0, workbook.Worksheets.ActiveTabIndex);
+    }
+
+    [Fact]
     public void PrintAreaIsReadFromItsFourEdges()
     {
         // Element and attribute names as the hidden-string stand-in gives them: print area; left, top, right, bottom.
