@@ -45,4 +45,35 @@ public class WorkbookFileTests
         var read = new AlignmentSettings(reader);
         Assert.Equal(new object[] { VerticalAlignment.Top, (byte)2, (byte)45, true, false }, new object[] { read.Alignment, read.Level, read.Weight, read.Enabled, read.Visible });
     }
+
+    [Fact]
+    public void ShrinkToFitIsStoredInItsOwnFormatBit()
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var cell = workbook.GetSheet(0).GetCell(0, 0);
+        cell.ShrinkToFit = true;
+        // Byte 8 of the XF record (after its 4-byte header): bit 4 is shrink-to-fit, bit 5 the merge-cells bit.
+        Assert.Equal(new object[] { 0x10, true }, new object[] { cell.Borders.HeaderData[12] & 0x30, cell.ShrinkToFit });
+    }
+
+    [Fact]
+    public void SavingWithTheActiveTabPastTheSheetsMakesTheFirstVisibleSheetActive()
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        workbook.Worksheets.View.FirstVisibleTab = 7; // as read from a file whose active sheet was then removed
+        workbook.Save2(new MemoryStream());
+        Assert.Equal(0, workbook.Worksheets.ActiveTabIndex);
+    }
+
+    [Fact]
+    public void PrintAreaIsReadFromItsFourEdges()
+    {
+        // Element and attribute names as the hidden-string stand-in gives them: print area; left, top, right, bottom.
+        var reader = XmlReader.Create(new StringReader("<p><_62868 _63641=\"1\" _63312=\"2\" _60971=\"11\" _58169=\"22\" /></p>"));
+        reader.MoveToContent();
+        var settings = new ByteScout::Bytescout.Spreadsheet.PageSettings(reader, null);
+        Assert.Equal(new System.Drawing.RectangleF(1, 2, 10, 20), settings.PrintArea);
+    }
 }
