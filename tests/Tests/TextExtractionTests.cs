@@ -142,18 +142,16 @@ public class TextExtractionTests
         }
     }
 
-    // Parses a one-page PDF of the given lines with the template: the licence check refuses the first call, and later calls run
-    // in demo mode, which swaps about one value in five for its notice, so the parse is made 20 times.
-    static List<P.ParsingResult[]> Parse(P.Template template, params string[] lines)
+    // Parses a one-page PDF of the given lines with the template, past the licence check that refuses the first call; later calls
+    // run in demo mode, which swaps about one value in five for its notice.
+    static System.Func<P.ParsingResult[]> Parser(P.Template template, params string[] lines)
     {
         byte[] pdf = Pdf("BT /F1 12 Tf 14 TL 72 700 Td" + string.Concat(lines.Select(line => " (" + line + ") '")) + " ET");
-        using (var parser = new P.DocumentParser("demo", "demo"))
-        {
-            parser.OCRMode = P.OCRMode.Disabled;
-            parser.AddTemplate(template);
-            Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
-            return Enumerable.Range(0, 20).Select(attempt => parser.ParseDocument(new MemoryStream(pdf))).ToList();
-        }
+        var parser = new P.DocumentParser("demo", "demo");
+        parser.OCRMode = P.OCRMode.Disabled;
+        parser.AddTemplate(template);
+        Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
+        return () => parser.ParseDocument(new MemoryStream(pdf));
     }
 
     [Fact]
@@ -173,8 +171,8 @@ public class TextExtractionTests
                 Row = new P.TemplateTableRowProperty { Expression = @"Item (?<name>\w+) (?<ref>\w+)", Regex = true },
             },
         });
-        var attempts = Parse(template, "ORDER 7", "ITEMS", "Store North", "Item pen P1", "Item cup C2", "END");
-        Assert.Contains("North\r\nP1|North\r\nC2", attempts.Select(results =>
+        var parse = Parser(template, "ORDER 7", "ITEMS", "Store North", "Item pen P1", "Item cup C2", "END");
+        Assert.Contains("North\r\nP1|North\r\nC2", Enumerable.Range(0, 20).Select(attempt => parse()).Select(results =>
             string.Join("|", ((P.ResultTable)results[0].Objects.Single()).Rows.Select(row => ((P.ResultTableCell)row["ref"]).Value))));
     }
 
@@ -189,16 +187,9 @@ public class TextExtractionTests
             ObjectType = P.TemplateObjectType.field,
             FieldProperties = new P.TemplateFieldProperties { FieldType = P.TemplateFieldType.rectangle, Expression = "allpages:", PageIndex = 0, Rectangle = new[] { 0f, 0f, 300f, 300f } },
         });
-        byte[] pdf = Pdf("BT /F1 12 Tf 72 700 Td (ORDER 7) Tj ET");
-        using (var parser = new P.DocumentParser("demo", "demo"))
-        {
-            parser.OCRMode = P.OCRMode.Disabled;
-            parser.AddTemplate(template);
-            Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
-            // the page renderer then refuses the page without a licence
-            var error = Assert.Throws<P.ParserException>(() => parser.ParseDocument(new MemoryStream(pdf)));
-            Assert.Contains("ReadBarcode", error.InnerException.StackTrace);
-        }
+        // the page renderer refuses the page without a licence
+        var error = Assert.Throws<P.ParserException>(Parser(template, "ORDER 7"));
+        Assert.Contains("ReadBarcode", error.InnerException.StackTrace);
     }
 
     [Fact]
