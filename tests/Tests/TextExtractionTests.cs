@@ -154,12 +154,19 @@ public class TextExtractionTests
         return () => parser.ParseDocument(new MemoryStream(pdf));
     }
 
-    [Fact]
-    public void RowsOfATableEachJoinTheIntroductionValueOnce()
+    // A template for pages with the keyword ORDER, which reads the one object.
+    static P.Template Orders(P.TemplateObject item)
     {
         var template = new P.Template { TemplateName = "Orders" };
         template.DetectionRules.Keywords.Add("ORDER");
-        template.Objects.Add(new P.TemplateObject
+        template.Objects.Add(item);
+        return template;
+    }
+
+    [Fact]
+    public void RowsOfATableEachJoinTheIntroductionValueOnce()
+    {
+        var template = Orders(new P.TemplateObject
         {
             Name = "items",
             ObjectType = P.TemplateObjectType.table,
@@ -179,9 +186,7 @@ public class TextExtractionTests
     [Fact]
     public void AllPagesPrefixAloneGoesOnToTheBarcodeRead()
     {
-        var template = new P.Template { TemplateName = "Orders" };
-        template.DetectionRules.Keywords.Add("ORDER");
-        template.Objects.Add(new P.TemplateObject
+        var template = Orders(new P.TemplateObject
         {
             Name = "code",
             ObjectType = P.TemplateObjectType.field,
