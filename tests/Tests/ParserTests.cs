@@ -135,13 +135,4 @@ public class ParserTests
             Assert.Equal(extractor.ExtractText(), csv);
         }
     }
-
-    [Fact]
-    public void Utf32TextWithAByteOrderMarkLoadsAsCsv()
-    {
-        var workbook = new ByteScout::CacheEvents();
-        var utf32 = new System.Text.UTF32Encoding(false, true);
-        workbook.LoadStream(new MemoryStream(utf32.GetPreamble().Concat(utf32.GetBytes("a,b\r\n1,2\r\n")).ToArray()));
-        Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
-    }
 }

@@ -1,5 +1,6 @@
 extern alias ByteScout;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using Xunit;
@@ -13,6 +14,14 @@ using WidthRecord = ByteScout::WidthRecord;
 // Records and settings that a workbook file stores for pictures and cell styles.
 public class WorkbookFileTests
 {
+    // A workbook loaded from the CSV text.
+    internal static CacheEvents Workbook(string csv)
+    {
+        var workbook = new CacheEvents();
+        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes(csv)), FileFormat.Csv, ",", Encoding.UTF8);
+        return workbook;
+    }
+
     [Fact]
     public void PictureWidthRatioOfOneIsStoredAsTheMaximum()
     {
@@ -23,8 +32,7 @@ public class WorkbookFileTests
     [Fact]
     public void MovingAPictureWithinItsCellKeepsItsSize()
     {
-        var workbook = new CacheEvents();
-        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var workbook = Workbook("x\r\n");
         var picture = new ChartImage(new System.Drawing.Bitmap(4, 4), workbook.GetSheet(0));
         picture.RightPixel = 30;
         picture.BottomPixel = 40;
@@ -49,8 +57,7 @@ public class WorkbookFileTests
     [Fact]
     public void ShrinkToFitIsStoredInItsOwnFormatBit()
     {
-        var workbook = new CacheEvents();
-        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var workbook = Workbook("x\r\n");
         var cell = workbook.GetSheet(0).GetCell(0, 0);
         cell.ShrinkToFit = true;
         // Byte 8 of the XF record (after its 4-byte header): bit 4 is shrink-to-fit, bit 5 the merge-cells bit.
@@ -60,8 +67,7 @@ public class WorkbookFileTests
     [Fact]
     public void SavingWithTheActiveTabPastTheSheetsMakesTheFirstVisibleSheetActive()
     {
-        var workbook = new CacheEvents();
-        workbook.LoadStream(new MemoryStream(Encoding.UTF8.GetBytes("x\r\n")), FileFormat.Csv, ",", Encoding.UTF8);
+        var workbook = Workbook("x\r\n");
         workbook.Worksheets.View.FirstVisibleTab = 7; // as read from a file whose active sheet was then removed
         workbook.Save2(new MemoryStream());
         Assert.Equal(0, workbook.Worksheets.ActiveTabIndex);
@@ -75,5 +81,14 @@ public class WorkbookFileTests
         reader.MoveToContent();
         var settings = new ByteScout::Bytescout.Spreadsheet.PageSettings(reader, null);
         Assert.Equal(new System.Drawing.RectangleF(1, 2, 10, 20), settings.PrintArea);
+    }
+
+    [Fact]
+    public void Utf32TextWithAByteOrderMarkLoadsAsCsv()
+    {
+        var workbook = new CacheEvents();
+        var utf32 = new UTF32Encoding(false, true);
+        workbook.LoadStream(new MemoryStream(utf32.GetPreamble().Concat(utf32.GetBytes("a,b\r\n1,2\r\n")).ToArray()));
+        Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
     }
 }
