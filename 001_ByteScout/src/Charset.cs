@@ -252,7 +252,7 @@ static class Charset
             }
 
             int data;
-            if (!int.TryParse(inEncoding.Substring(inEncoding.Length - 6, 6), out data))
+            if (!int.TryParse(inEncoding.Substring(6), out data))
             {
                 break;
             }
