@@ -77,7 +77,6 @@ internal class CompoundFile {
         }
 
         stream.Write(new byte[512], 0, 512);
-        Header = new FileHeader();
         for (int i = 1; i < Directory.Entries.Count; i++) {
             if (Directory.Entries[i].ObjectType == DirectoryEntryType.Stream && Directory.Entries[i].streamData == null) {
                 if (Directory.Entries[i].StreamSize < Header.MiniStreamCutoff) {
@@ -104,6 +103,7 @@ internal class CompoundFile {
             }
         }
 
+        Header = new FileHeader();
         Directory.AllocateSectors(ref MiniFat, Header.MiniStreamCutoff, (ushort)Header.MiniSectorSize);
         WriteStreams(stream);
         WriteFat(stream);
