@@ -49,7 +49,6 @@ internal class Crc325
 		{
 			output.Write(buffer, 0, count);
 		}
-		totalBytesRead += count;
 		while (count > 0)
 		{
 			Update(buffer, 0, count);
@@ -58,7 +57,6 @@ internal class Crc325
 			{
 				output.Write(buffer, 0, count);
 			}
-			totalBytesRead += count;
 		}
 		return (int)(~runningCrc);
 	}
