@@ -875,7 +875,7 @@ internal class LocationRecord: ModifiableRecord {
             if(this.IsModifiable == false) {
                 return this.ReadUInt16(6);
             } else {
-                return this.ReadUInt16(16);
+                return this.ReadUInt16(10);
             }
         }
     }
