@@ -139,11 +139,11 @@ internal class EncodedPathName : ValueRecord2
 				case 4:
 					if (stringBuilder.Length > 0)
 					{
-						stringBuilder = new StringBuilder(new DirectoryInfo(stringBuilder.ToString()).Parent.Name);
+						stringBuilder = new StringBuilder(new DirectoryInfo(Path.Combine(stringBuilder.ToString(), "..")).FullName + ResourceStrings.DecodeString("", 59418));
 					}
 					else
 					{
-						stringBuilder.Append(new DirectoryInfo(basePath).Parent.Name);
+						stringBuilder.Append(new DirectoryInfo(Path.Combine(basePath, "..")).FullName + ResourceStrings.DecodeString("", 59418));
 					}
 					break;
 				case 5:
