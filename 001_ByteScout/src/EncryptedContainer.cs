@@ -69,7 +69,7 @@ class EncryptedContainer : SectorChainStream
             info.Scratch = Convert.FromBase64String(keyData.Attributes["saltValue"].InnerText);
             info.Slot = int.Parse(keyData.Attributes["blockSize"].InnerText);
 
-            var encryptedKey = doc.DocumentElement.SelectSingleNode("p:encryptedKey", nsmgr);
+            var encryptedKey = doc.DocumentElement.SelectSingleNode("p:keyEncryptors/p:keyEncryptor/*[local-name()='encryptedKey']", nsmgr);
 
             if (encryptedKey == null || encryptedKey.Attributes.Count == 0)
                 throw new SpreadsheetProtectionException("Malformed header XML");
@@ -119,13 +119,13 @@ class EncryptedContainer : SectorChainStream
 
             verifier.Count = int.Parse(encryptedKeyAttrs["blockSize"].InnerText);
             verifier.MaxEntries = uint.Parse(encryptedKeyAttrs[ResourceStrings.DecodeString("", 59773)].InnerText);
-            verifier.Tag = uint.Parse(encryptedKeyAttrs["hashBits"].InnerText);
+            verifier.Tag = uint.Parse(encryptedKeyAttrs["hashSize"].InnerText);
             verifier.Timestamp = uint.Parse(encryptedKeyAttrs[ResourceStrings.DecodeString("", 57935)].InnerText);
 
             verifier.Salt = Convert.FromBase64String(encryptedKeyAttrs["saltValue"].InnerText);
             verifier.Payload = Convert.FromBase64String(encryptedKeyAttrs["encryptedVerifierHashValue"].InnerText);
-            verifier.Nonce = Convert.FromBase64String(encryptedKeyAttrs["encryptedKeyValue"].InnerText);
-            verifier.Scratch = Convert.FromBase64String(encryptedKeyAttrs["encryptedHmacKey"].InnerText);
+            verifier.Nonce = Convert.FromBase64String(encryptedKeyAttrs["encryptedVerifierHashInput"].InnerText);
+            verifier.Scratch = Convert.FromBase64String(encryptedKeyAttrs["encryptedKeyValue"].InnerText);
             return;
         }
 
