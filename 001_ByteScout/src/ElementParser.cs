@@ -194,7 +194,7 @@ class ElementParser {
                 }
                 alpha = ReadBits(pos+3, 5);
                 if (alpha >= 8 && alpha <= 28) {
-                    outval += alphaControl59.Substring(alpha-8, 1);
+                    outval += isoControl59.Substring(alpha-8, 1);
                 }
                 else {
                     outval += ".";

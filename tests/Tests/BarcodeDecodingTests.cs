@@ -106,4 +106,11 @@ public class BarcodeDecodingTests
         new BarcodeTypeSelector { UnderlinedField = true }.SerializeForProfile(ref profile);
         Assert.True((bool)profile["UnderlinedField"]);
     }
+
+    [Fact]
+    public void ExtendedModePunctuationAndSpaceDecodeFromTheirTable()
+    {
+        // header, latch to alphanumeric, latch to ISO 646, then the 8-bit codes of '!' and space
+        Assert.Equal("! ", new ByteScout::TextElement("00000" + "0000" + "11101" + "01101000" + "01111100").Output);
+    }
 }
