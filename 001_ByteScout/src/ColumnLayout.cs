@@ -317,8 +317,9 @@ internal class ColumnLayout
 	}
 
 	/// <summary>
-	/// Returns false as soon as two probed blocks share a left neighbour inside area. A shared
-	/// neighbour means the gap is read as spacing within one line, not as a column boundary.
+	/// Returns false as soon as two probed blocks share a left neighbour inside area. Distinct
+	/// neighbours, one per row, are read as cells of one table, so the caller keeps the gap as a
+	/// column separator inside the band; a shared neighbour makes the caller split the band there.
 	/// </summary>
 	private bool HasDistinctLeftNeighbors(RectangleF area, RectangleF probe)
 	{
