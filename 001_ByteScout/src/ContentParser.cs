@@ -1437,6 +1437,12 @@ internal class ContentParser
 					return CreateFill();
 				}
 				return null;
+			case 3339451269u:
+				if (text == "B" && flags.ReservedEnabled)
+				{
+					return CreateFillStroke();
+				}
+				return null;
 			case 3356228888u:
 				if (text == ResourceStrings.DecodeString("", 60154) && flags.MiterLimitEnabled)
 				{

@@ -4,7 +4,9 @@ using System.Text;
 using Xunit;
 using Annotation = ByteScout::Annotation;
 using CacheFileWriter = ByteScout::CacheFileWriter;
+using ContentParser = ByteScout::ContentParser;
 using Outline2 = ByteScout::Outline2;
+using OperatorKind = ByteScout::OperatorKind;
 using OutputMode = ByteScout::OutputMode;
 using PdfArray = ByteScout::PdfArray;
 using PdfDictionary2 = ByteScout::PdfDictionary2;
@@ -88,5 +90,12 @@ public class PdfDocumentTests
         }
         var text = Encoding.ASCII.GetString(canvas.ContentStream.ToArray());
         Assert.Contains("\r1 w\r", text.Substring(text.IndexOf("\r2 w\r")));
+    }
+
+    [Fact]
+    public void FillAndStrokeOperatorIsRead()
+    {
+        var parser = new ContentParser(new MemoryStream(Encoding.ASCII.GetBytes("B\n")));
+        Assert.Equal(OperatorKind.FillStroke, parser.ReadOperation().Kind);
     }
 }
