@@ -217,13 +217,13 @@ internal class CurveFile : CurveKind
     {
         switch (csColorModel)
         {
-            case "DeviceRGB":
+            case "RGB ":
                 return MethodKind.Rgb;
-            case "DeviceGray":
+            case "GRAY":
                 return MethodKind.Gray;
-            case "DeviceCMYK":
+            case "CMYK":
                 return MethodKind.Cmyk;
-            case "Lab":
+            case "Lab ":
                 return MethodKind.Lab;
             default:
                 throw new MissingPropertyException();
@@ -264,25 +264,21 @@ internal class CurveFile : CurveKind
         this.rangeNames = new string[1];
 
         byte[] tmp = new byte[4];
-        stream.Position = 12L;
-        stream.Read(tmp, 0, 4);
-        this.ParseColorModel(AsciiHelper.ToAsciiString(tmp));
-
         stream.Position = 16L;
         stream.Read(tmp, 0, 4);
         String CS_COLOR_SPACE = AsciiHelper.ToAsciiString(tmp);
         this.count = 0;
-        switch (this.ParseColorSpace(CS_COLOR_SPACE))
+        switch (this.ParseColorModel(CS_COLOR_SPACE))
         {
-        case ColorSpaceFamily.Gray:
+        case MethodKind.Rgb:
             this.rangeNames[0] = "Black";
             this.count = 3;
             break;
-        case ColorSpaceFamily.RGBCMYK:
+        case MethodKind.Cmyk:
             this.rangeNames[0] = "CMYK";
             this.count = 4;
             break;
-        case ColorSpaceFamily.Color:
+        case MethodKind.Gray:
             this.rangeNames[0] = "Default";
             this.count = 1;
             break;

@@ -5,6 +5,7 @@ using Xunit;
 using Annotation = ByteScout::Annotation;
 using CacheFileWriter = ByteScout::CacheFileWriter;
 using ContentParser = ByteScout::ContentParser;
+using CurveFile = ByteScout::CurveFile;
 using Outline2 = ByteScout::Outline2;
 using OperatorKind = ByteScout::OperatorKind;
 using OutputMode = ByteScout::OutputMode;
@@ -97,5 +98,16 @@ public class PdfDocumentTests
     {
         var parser = new ContentParser(new MemoryStream(Encoding.ASCII.GetBytes("B\n")));
         Assert.Equal(OperatorKind.FillStroke, parser.ReadOperation().Kind);
+    }
+
+    [Theory]
+    [InlineData("RGB ", 3)]
+    [InlineData("CMYK", 4)]
+    [InlineData("GRAY", 1)]
+    public void ColourProfileLoadsWithItsDataColourSpace(string space, int components)
+    {
+        var header = new byte[128];
+        Encoding.ASCII.GetBytes("mntr" + space + "XYZ ").CopyTo(header, 12);
+        Assert.Equal(components, new CurveFile(new MemoryStream(header)).Count);
     }
 }
