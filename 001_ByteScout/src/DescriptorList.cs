@@ -58,8 +58,8 @@ internal class DescriptorList
                             if (instance.Width < 0)
                             {
                                 this[i].AddString(tmp.GetStringAt(0));
-                                instance.Width = (short)this[i].EntryCount;
-                                instance.Height = (short)this[i].EntryCount;
+                                instance.Width = (short)(this[i].EntryCount - 1);
+                                instance.Height = (short)(this[i].EntryCount - 1);
                             }
                         }
                         break;

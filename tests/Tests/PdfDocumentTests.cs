@@ -6,6 +6,7 @@ using Annotation = ByteScout::Annotation;
 using CacheFileWriter = ByteScout::CacheFileWriter;
 using ContentParser = ByteScout::ContentParser;
 using CurveFile = ByteScout::CurveFile;
+using DescriptorList = ByteScout::DescriptorList;
 using Outline2 = ByteScout::Outline2;
 using OperatorKind = ByteScout::OperatorKind;
 using OutputMode = ByteScout::OutputMode;
@@ -109,5 +110,15 @@ public class PdfDocumentTests
         var header = new byte[128];
         Encoding.ASCII.GetBytes("mntr" + space + "XYZ ").CopyTo(header, 12);
         Assert.Equal(components, new CurveFile(new MemoryStream(header)).Count);
+    }
+
+    [Fact]
+    public void ExternalSheetAddedToAKnownBookGetsItsOwnIndex()
+    {
+        var list = new DescriptorList();
+        list.MatchOrAdd("\u0003book]One".ToCharArray(), null, null);
+        var added = list.MatchOrAdd("\u0003book]Two".ToCharArray(), null, null);
+        Assert.Equal(1, added.Width);
+        Assert.Equal(1, list.MatchOrAdd("\u0003book]Two".ToCharArray(), null, null).Width);
     }
 }
