@@ -4,7 +4,11 @@ using System.Text;
 using Xunit;
 using Annotation = ByteScout::Annotation;
 using CacheFileWriter = ByteScout::CacheFileWriter;
+using ContentParser = ByteScout::ContentParser;
+using CurveFile = ByteScout::CurveFile;
+using DescriptorList = ByteScout::DescriptorList;
 using Outline2 = ByteScout::Outline2;
+using OperatorKind = ByteScout::OperatorKind;
 using OutputMode = ByteScout::OutputMode;
 using PdfArray = ByteScout::PdfArray;
 using PdfDictionary2 = ByteScout::PdfDictionary2;
@@ -88,5 +92,33 @@ public class PdfDocumentTests
         }
         var text = Encoding.ASCII.GetString(canvas.ContentStream.ToArray());
         Assert.Contains("\r1 w\r", text.Substring(text.IndexOf("\r2 w\r")));
+    }
+
+    [Fact]
+    public void FillAndStrokeOperatorIsRead()
+    {
+        var parser = new ContentParser(new MemoryStream(Encoding.ASCII.GetBytes("B\n")));
+        Assert.Equal(OperatorKind.FillStroke, parser.ReadOperation().Kind);
+    }
+
+    [Theory]
+    [InlineData("RGB ", 3)]
+    [InlineData("CMYK", 4)]
+    [InlineData("GRAY", 1)]
+    public void ColourProfileLoadsWithItsDataColourSpace(string space, int components)
+    {
+        var header = new byte[128];
+        Encoding.ASCII.GetBytes("mntr" + space + "XYZ ").CopyTo(header, 12);
+        Assert.Equal(components, new CurveFile(new MemoryStream(header)).Count);
+    }
+
+    [Fact]
+    public void ExternalSheetAddedToAKnownBookGetsItsOwnIndex()
+    {
+        var list = new DescriptorList();
+        list.MatchOrAdd("\u0003book]One".ToCharArray(), null, null);
+        var added = list.MatchOrAdd("\u0003book]Two".ToCharArray(), null, null);
+        Assert.Equal(1, added.Width);
+        Assert.Equal(1, list.MatchOrAdd("\u0003book]Two".ToCharArray(), null, null).Width);
     }
 }
