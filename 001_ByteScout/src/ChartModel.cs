@@ -302,7 +302,6 @@ internal class ChartModel
 				case ChartType.BarClustered:
 				case ChartType.BarStacked:
 				case ChartType.BarStacked100:
-				case ChartType.XYScatter:
 				{
 					this.components = new PlotArea(new Axis2[]
 					{
@@ -311,6 +310,7 @@ internal class ChartModel
 					});
 					break;
 				}
+				case ChartType.XYScatter:
 				case ChartType.Bubble:
 				{
 					this.components = new PlotArea(new Axis2[]

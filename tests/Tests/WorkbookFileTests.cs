@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using Xunit;
 using AlignmentSettings = ByteScout::AlignmentSettings;
+using ChartType = ByteScout::Bytescout.Spreadsheet.Charts.ChartType;
 using CacheEvents = ByteScout::CacheEvents;
 using ChartImage = ByteScout::ChartImage;
 using FileFormat = ByteScout::FileFormat;
@@ -90,5 +91,13 @@ public class WorkbookFileTests
         var utf32 = new UTF32Encoding(false, true);
         workbook.LoadStream(new MemoryStream(utf32.GetPreamble().Concat(utf32.GetBytes("a,b\r\n1,2\r\n")).ToArray()));
         Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
+    }
+
+    [Fact]
+    public void APlainScatterChartHasTwoValueAxes()
+    {
+        var chart = new ByteScout::ChartModel(new CacheEvents(), ChartType.XYScatter);
+        Assert.IsType<ByteScout::PanelOptions>(chart.Components.XAxis);
+        Assert.IsType<ByteScout::PanelOptions>(chart.Components.YAxis);
     }
 }
