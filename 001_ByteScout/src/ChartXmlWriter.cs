@@ -227,7 +227,7 @@ internal class ChartXmlWriter
 			for (int row = range.FirstRow; row <= range.LastRow; row++)
 			{
 				double value = range.Sheet[row, range.FirstColumn].NumericValue;
-				this.WriteNumberPoint(row, value.ToString(CultureInfo.InvariantCulture));
+				this.WriteNumberPoint(row - range.FirstRow, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		else if (rows < columns)
@@ -235,7 +235,7 @@ internal class ChartXmlWriter
 			for (int column = range.FirstColumn; column <= range.LastColumn; column++)
 			{
 				double value = range.Sheet[range.FirstRow, column].NumericValue;
-				this.WriteNumberPoint(column, value.ToString(CultureInfo.InvariantCulture));
+				this.WriteNumberPoint(column - range.FirstColumn, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		else

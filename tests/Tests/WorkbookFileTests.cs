@@ -100,4 +100,23 @@ public class WorkbookFileTests
         Assert.IsType<ByteScout::PanelOptions>(chart.Components.XAxis);
         Assert.IsType<ByteScout::PanelOptions>(chart.Components.YAxis);
     }
+
+    private class CacheWriter : ByteScout::ChartXmlWriter
+    {
+        public CacheWriter(XmlWriter writer) : base(writer) { }
+        public void Write(ByteScout::CellRange range) { WriteRangeReference(range); }
+    }
+
+    [Fact]
+    public void ChartCachePointsCountFromZeroWhereverTheRangeStarts()
+    {
+        var sheet = Workbook("1\r\n2\r\n3\r\n").GetSheet(0);
+        var text = new StringBuilder();
+        using (var writer = XmlWriter.Create(text, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+            new CacheWriter(writer).Write(new ByteScout::CellRange(1, 2, 0, 0, sheet));
+        var document = new XmlDocument();
+        document.LoadXml("<r>" + text + "</r>");
+        // Names as the hidden-string stand-in gives them: a cached point and its index.
+        Assert.Equal(new[] { "0", "1" }, document.GetElementsByTagName("_61613").Cast<XmlElement>().Select(point => point.GetAttribute("_63462")));
+    }
 }
