@@ -198,6 +198,8 @@ class DataValidationXml
                 }
             }
 
+            if (worksheet.Groups == null)
+                worksheet.Groups = new DataValidationList();
             worksheet.Groups.Add(v);
         }
     }
