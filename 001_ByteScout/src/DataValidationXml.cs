@@ -12,7 +12,18 @@ class DataValidationXml
         Worksheet worksheet
         )
     {
+        // The container: each of its dataValidation entries is read on its own.
         if (reader.LocalName == "dataValidations")
+        {
+            if (!reader.IsEmptyElement)
+            {
+                int depth = reader.Depth;
+                while (reader.Read() && reader.Depth > depth)
+                    if (reader.IsStartElement() && reader.LocalName == "dataValidation")
+                        ReadDataValidation(reader, worksheet);
+            }
+        }
+        else if (reader.LocalName == "dataValidation")
         {
             bool hasChildElements = !reader.IsEmptyElement;
 

@@ -119,4 +119,15 @@ public class WorkbookFileTests
         // Names as the hidden-string stand-in gives them: a cached point and its index.
         Assert.Equal(new[] { "0", "1" }, document.GetElementsByTagName("_61613").Cast<XmlElement>().Select(point => point.GetAttribute("_63462")));
     }
+
+    [Fact]
+    public void EachDataValidationEntryIsReadWithItsOwnSettings()
+    {
+        var sheet = Workbook("x\r\n").GetSheet(0);
+        var reader = XmlReader.Create(new StringReader("<dataValidations count=\"2\"><dataValidation type=\"whole\" sqref=\"A1\"/><dataValidation type=\"list\" sqref=\"B1\"/></dataValidations>"));
+        reader.MoveToContent();
+        ByteScout::DataValidationXml.ReadDataValidation(reader, sheet);
+        Assert.Equal(2, sheet.Groups.Count);
+        Assert.Equal(new[] { ByteScout::EncodingKind.WholeNumber, ByteScout::EncodingKind.List }, new[] { sheet.Groups[0].Kind, sheet.Groups[1].Kind });
+    }
 }
