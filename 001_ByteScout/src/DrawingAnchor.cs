@@ -336,7 +336,7 @@ internal class DrawingAnchor
 
 	private void ReadOneCellAnchor(OpenXmlPackage package, XmlReader reader)
 	{
-		anchorMode = Edge2.Absolute;
+		anchorMode = Edge2.OneCell;
 		if (reader.IsEmptyElement)
 		{
 			return;

@@ -130,4 +130,14 @@ public class WorkbookFileTests
         Assert.Equal(2, sheet.Groups.Count);
         Assert.Equal(new[] { ByteScout::EncodingKind.WholeNumber, ByteScout::EncodingKind.List }, new[] { sheet.Groups[0].Kind, sheet.Groups[1].Kind });
     }
+
+    [Fact]
+    public void AOneCellAnchorIsReadAsOneCell()
+    {
+        // The one-cell anchor element as the hidden-string stand-in names it.
+        var reader = XmlReader.Create(new StringReader("<_60020 />"));
+        reader.MoveToContent();
+        var anchor = new ByteScout::DrawingAnchor(new ByteScout::OpenXmlPackage(), reader);
+        Assert.Equal(ByteScout::Edge2.OneCell, anchor.AnchorMode2);
+    }
 }
