@@ -365,6 +365,6 @@ internal class DrawingPart
 		ChartPart Chart = new ChartPart(fSpreadsheet, Value);
 		DrawingAnchor Anchor = new DrawingAnchor(Value, Chart, clOffsetChart + fSpreadsheet.ChartCount);
 		fAnchorList.Add(Anchor);
-		fXMLReference.Add("http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing", Chart.PartName);
+		fXMLReference.Add("http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart", Chart.PartName);
 	}
 }

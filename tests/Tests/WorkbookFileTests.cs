@@ -140,4 +140,13 @@ public class WorkbookFileTests
         var anchor = new ByteScout::DrawingAnchor(new ByteScout::OpenXmlPackage(), reader);
         Assert.Equal(ByteScout::Edge2.OneCell, anchor.AnchorMode2);
     }
+
+    [Fact]
+    public void AChartIsLinkedFromItsDrawingAsAChart()
+    {
+        var workbook = Workbook("x\r\n");
+        var chart = workbook.GetSheet(0).DataValidation.CreateChart(ChartType.XYScatter);
+        var drawing = new ByteScout::DrawingPart(new ByteScout::OpenXmlPackage(workbook), chart);
+        Assert.NotNull(drawing.Relationships.FindByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart"));
+    }
 }
