@@ -311,6 +311,10 @@ internal class ChartModel
 					break;
 				}
 				case ChartType.XYScatter:
+				case ChartType.XYScatterSmooth:
+				case ChartType.XYScatterSmoothNoMarkers:
+				case ChartType.XYScatterLines:
+				case ChartType.XYScatterLinesNoMarkers:
 				case ChartType.Bubble:
 				{
 					this.components = new PlotArea(new Axis2[]

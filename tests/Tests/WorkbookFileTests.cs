@@ -93,10 +93,12 @@ public class WorkbookFileTests
         Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
     }
 
-    [Fact]
-    public void APlainScatterChartHasTwoValueAxes()
+    [Theory]
+    [InlineData(ChartType.XYScatter)]
+    [InlineData(ChartType.XYScatterLines)]
+    public void AScatterChartHasTwoValueAxes(ChartType type)
     {
-        var chart = new ByteScout::ChartModel(new CacheEvents(), ChartType.XYScatter);
+        var chart = new ByteScout::ChartModel(new CacheEvents(), type);
         Assert.IsType<ByteScout::PanelOptions>(chart.Components.XAxis);
         Assert.IsType<ByteScout::PanelOptions>(chart.Components.YAxis);
     }
