@@ -302,7 +302,6 @@ internal class ChartModel
 				case ChartType.BarClustered:
 				case ChartType.BarStacked:
 				case ChartType.BarStacked100:
-				case ChartType.XYScatter:
 				{
 					this.components = new PlotArea(new Axis2[]
 					{
@@ -311,6 +310,11 @@ internal class ChartModel
 					});
 					break;
 				}
+				case ChartType.XYScatter:
+				case ChartType.XYScatterSmooth:
+				case ChartType.XYScatterSmoothNoMarkers:
+				case ChartType.XYScatterLines:
+				case ChartType.XYScatterLinesNoMarkers:
 				case ChartType.Bubble:
 				{
 					this.components = new PlotArea(new Axis2[]

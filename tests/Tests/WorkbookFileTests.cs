@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using Xunit;
 using AlignmentSettings = ByteScout::AlignmentSettings;
+using ChartType = ByteScout::Bytescout.Spreadsheet.Charts.ChartType;
 using CacheEvents = ByteScout::CacheEvents;
 using ChartImage = ByteScout::ChartImage;
 using FileFormat = ByteScout::FileFormat;
@@ -90,5 +91,64 @@ public class WorkbookFileTests
         var utf32 = new UTF32Encoding(false, true);
         workbook.LoadStream(new MemoryStream(utf32.GetPreamble().Concat(utf32.GetBytes("a,b\r\n1,2\r\n")).ToArray()));
         Assert.Equal("2", workbook.GetSheet(0).GetCell(1, 1).ValueAsString);
+    }
+
+    [Theory]
+    [InlineData(ChartType.XYScatter)]
+    [InlineData(ChartType.XYScatterLines)]
+    public void AScatterChartHasTwoValueAxes(ChartType type)
+    {
+        var chart = new ByteScout::ChartModel(new CacheEvents(), type);
+        Assert.IsType<ByteScout::PanelOptions>(chart.Components.XAxis);
+        Assert.IsType<ByteScout::PanelOptions>(chart.Components.YAxis);
+    }
+
+    private class CacheWriter : ByteScout::ChartXmlWriter
+    {
+        public CacheWriter(XmlWriter writer) : base(writer) { }
+        public void Write(ByteScout::CellRange range) { WriteRangeReference(range); }
+    }
+
+    [Fact]
+    public void ChartCachePointsCountFromZeroWhereverTheRangeStarts()
+    {
+        var sheet = Workbook("1\r\n2\r\n3\r\n").GetSheet(0);
+        var text = new StringBuilder();
+        using (var writer = XmlWriter.Create(text, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+            new CacheWriter(writer).Write(new ByteScout::CellRange(1, 2, 0, 0, sheet));
+        var document = new XmlDocument();
+        document.LoadXml("<r>" + text + "</r>");
+        // Names as the hidden-string stand-in gives them: a cached point and its index.
+        Assert.Equal(new[] { "0", "1" }, document.GetElementsByTagName("_61613").Cast<XmlElement>().Select(point => point.GetAttribute("_63462")));
+    }
+
+    [Fact]
+    public void EachDataValidationEntryIsReadWithItsOwnSettings()
+    {
+        var sheet = Workbook("x\r\n").GetSheet(0);
+        var reader = XmlReader.Create(new StringReader("<dataValidations count=\"2\"><dataValidation type=\"whole\" sqref=\"A1\"/><dataValidation type=\"list\" sqref=\"B1\"/></dataValidations>"));
+        reader.MoveToContent();
+        ByteScout::DataValidationXml.ReadDataValidation(reader, sheet);
+        Assert.Equal(2, sheet.Groups.Count);
+        Assert.Equal(new[] { ByteScout::EncodingKind.WholeNumber, ByteScout::EncodingKind.List }, new[] { sheet.Groups[0].Kind, sheet.Groups[1].Kind });
+    }
+
+    [Fact]
+    public void AOneCellAnchorIsReadAsOneCell()
+    {
+        // The one-cell anchor element as the hidden-string stand-in names it.
+        var reader = XmlReader.Create(new StringReader("<_60020 />"));
+        reader.MoveToContent();
+        var anchor = new ByteScout::DrawingAnchor(new ByteScout::OpenXmlPackage(), reader);
+        Assert.Equal(ByteScout::Edge2.OneCell, anchor.AnchorMode2);
+    }
+
+    [Fact]
+    public void AChartIsLinkedFromItsDrawingAsAChart()
+    {
+        var workbook = Workbook("x\r\n");
+        var chart = workbook.GetSheet(0).DataValidation.CreateChart(ChartType.XYScatter);
+        var drawing = new ByteScout::DrawingPart(new ByteScout::OpenXmlPackage(workbook), chart);
+        Assert.NotNull(drawing.Relationships.FindByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart"));
     }
 }
