@@ -359,7 +359,14 @@ internal struct CellRange3
 		}
 		if (result.FirstColumn == -1)
 		{
-			result.FirstColumn = result.LastColumn;
+			if (result.LastColumn == 16384)
+			{
+				result.FirstColumn = 0;
+			}
+			else
+			{
+				result.FirstColumn = result.LastColumn;
+			}
 			result.FirstColumnRelative = result.LastColumnRelative;
 		}
 		return result;
