@@ -354,7 +354,14 @@ internal struct CellRange3
 		}
 		if (result.FirstRow == -1)
 		{
-			result.FirstRow = result.LastRow;
+			if (result.LastRow == 1048576)
+			{
+				result.FirstRow = 0;
+			}
+			else
+			{
+				result.FirstRow = result.LastRow;
+			}
 			result.FirstRowRelative = result.LastRowRelative;
 		}
 		if (result.FirstColumn == -1)
