@@ -241,21 +241,26 @@ internal class ColumnCollection : ColumnCollectionBase
             }
          }
       }
+      // cut columns
+      for (int i = Math.Min(last, this.columns.Count - 1); i >= first; i--)
+      {
+         this.columns.RemoveAt(i);
+      }
       // update columns' index
       int shift;
-      shift = last - first;
+      shift = last - first + 1;
 
       for (int i = first; i < this.columns.Count; i++)
       {
          this.columns[i].Index -= shift;
       }
 
-      // update cells' index
+      // update cells' index to their place in the row (the row's RemoveRows has shifted those it moved)
       for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
          for (int k = first; k < this.worksheet.Rows[i].Cells.Count; k++)
          {
-            this.worksheet.Rows[i].Cells[k].Column -= shift;
+            this.worksheet.Rows[i].Cells[k].Column = k;
          }
       }
       this.needsRecalc = true;
