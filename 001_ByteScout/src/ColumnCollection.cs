@@ -163,12 +163,12 @@ internal class ColumnCollection : ColumnCollectionBase
       {
          this.columns[j].Index += count;
       }
-      // update cells' index
+      // update cells' index to their place in the row (the row's InsertRows has shifted those it moved)
       for (int i = 0; i < this.worksheet.Rows.rows.Count; i++)
       {
-         for (int j = index + count; j < this.worksheet.Rows[i].Cells.Count; j++)
+         for (int j = index; j < this.worksheet.Rows[i].Cells.Count; j++)
          {
-            this.worksheet.Rows[i].Cells[j].Column += count;
+            this.worksheet.Rows[i].Cells[j].Column = j;
          }
       }
       this.needsRecalc = true;
