@@ -43,6 +43,7 @@ internal class CombineOperation : BinaryOperatorToken
             result.RowFirst = second.RowFirst;
             result.RowLast = second.RowLast;
             result.Parts = second.Parts;
+            // empty unless the overlap of second and first is found below
             result.ColumnFirst = 1;
             result.ColumnLast = 0;
             result.RowFirst = 1;
@@ -57,13 +58,13 @@ internal class CombineOperation : BinaryOperatorToken
                         shared.Add(first.Parts[i]);
                     }
                 }
-                if (shared.Count > 0 && result.ColumnFirst <= first.ColumnLast && result.ColumnLast >= first.ColumnFirst && result.RowFirst <= first.RowLast && result.RowLast >= first.RowFirst)
+                if (shared.Count > 0 && second.ColumnFirst <= first.ColumnLast && second.ColumnLast >= first.ColumnFirst && second.RowFirst <= first.RowLast && second.RowLast >= first.RowFirst)
                 {
                     result.Parts = shared.ToArray();
-                    result.ColumnFirst = result.ColumnFirst > first.ColumnFirst ? result.ColumnFirst : first.ColumnFirst;
-                    result.ColumnLast = result.ColumnLast < first.ColumnLast ? result.ColumnLast : first.ColumnLast;
-                    result.RowFirst = result.RowFirst > first.RowFirst ? result.RowFirst : first.RowFirst;
-                    result.RowLast = result.RowLast < first.RowLast ? result.RowLast : first.RowLast;
+                    result.ColumnFirst = second.ColumnFirst > first.ColumnFirst ? second.ColumnFirst : first.ColumnFirst;
+                    result.ColumnLast = second.ColumnLast < first.ColumnLast ? second.ColumnLast : first.ColumnLast;
+                    result.RowFirst = second.RowFirst > first.RowFirst ? second.RowFirst : first.RowFirst;
+                    result.RowLast = second.RowLast < first.RowLast ? second.RowLast : first.RowLast;
                 }
             }
             return result;
