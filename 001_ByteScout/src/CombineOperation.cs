@@ -132,7 +132,7 @@ internal class CombineOperation : BinaryOperatorToken
             }
             if ((left is RangeEntry || right is RangeEntry) && area.ColumnFirst != 1 && area.ColumnLast != 0)
             {
-                return left;
+                return left is RangeEntry ? left : right;
             }
             else
             {
