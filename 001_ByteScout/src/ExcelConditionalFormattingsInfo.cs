@@ -82,7 +82,8 @@ internal class OleObjectSerializer
 	    if (prefix == null || prefix.Length == 0)
 	        throw new Bytescout.Spreadsheet.OpenXMLParserException(string.Format(StringTable.Text17, ResourceStrings.DecodeString("", 61533)));
 
-	    Descriptor descriptor = new Descriptor(string.Concat(prefix, target));
+	    // kept as written, not as an encoded path, so the separator the writer splits on stays
+	    Descriptor descriptor = new Descriptor(string.Concat(prefix, "\u0003", target).ToCharArray(), workbook, null);
 
 	    if (reader.GetAttribute(ResourceStrings.DecodeString("", 59000)) != null && !reader.IsEmptyElement)
 	    {
