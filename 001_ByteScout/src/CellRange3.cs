@@ -354,12 +354,26 @@ internal struct CellRange3
 		}
 		if (result.FirstRow == -1)
 		{
-			result.FirstRow = result.LastRow;
+			if (result.LastRow == 1048576)
+			{
+				result.FirstRow = 0;
+			}
+			else
+			{
+				result.FirstRow = result.LastRow;
+			}
 			result.FirstRowRelative = result.LastRowRelative;
 		}
 		if (result.FirstColumn == -1)
 		{
-			result.FirstColumn = result.LastColumn;
+			if (result.LastColumn == 16384)
+			{
+				result.FirstColumn = 0;
+			}
+			else
+			{
+				result.FirstColumn = result.LastColumn;
+			}
 			result.FirstColumnRelative = result.LastColumnRelative;
 		}
 		return result;
