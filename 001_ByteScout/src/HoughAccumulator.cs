@@ -387,7 +387,7 @@ class HoughAccumulator
                     y2 = (int)(dist / cos);
                     x1 = 0;
                     x2 = width;
-                    y1 = (int)((-dist - width * cos) / sin);
+                    y1 = (int)((dist - width * cos) / sin);
                 }
                 else if (dist < l)
                 {

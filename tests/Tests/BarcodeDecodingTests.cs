@@ -4,7 +4,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Xunit;
 using BarcodeTypeSelector = ByteScout::Bytescout.BarCodeReader.BarcodeTypeSelector;
+using AccumulatorCell = ByteScout::AccumulatorCell;
 using BitRow = ByteScout::BitRow;
+using HoughAccumulator = ByteScout::HoughAccumulator;
 using Pair = ByteScout::Pair;
 using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
 using StatefulTrackDecoder = ByteScout::StatefulTrackDecoder;
@@ -112,5 +114,13 @@ public class BarcodeDecodingTests
     {
         // header, latch to alphanumeric, latch to ISO 646, then the 8-bit codes of '!' and space
         Assert.Equal("! ", new ByteScout::TextElement("00000" + "0000" + "11101" + "01101000" + "01111100").Output);
+    }
+
+    [Fact]
+    public void ObtuseCellWithNegativeDistanceMeetsTheRightEdgeOnItsLine()
+    {
+        // 10 x 100 image, 45 degree angle steps, distance steps of 1: angle 135 degrees, distance -5
+        Point[] outline = new HoughAccumulator(10, 100, 4, 202).GetCellOutline(new AccumulatorCell(3, 96));
+        Assert.Equal(new Point(10, 2), outline[3]);
     }
 }
