@@ -268,6 +268,10 @@ class LineFit
 	}
 	public FloatPoint ProjectPoint(FloatPoint point)
 	{
+		if (!this.fitted)
+		{
+			this.Fit();
+		}
 		float squareA = this.firstA * this.firstA;
 		float squareB = this.firstB * this.firstB;
 		float squareSum = squareB + squareA;

@@ -6,7 +6,9 @@ using Xunit;
 using BarcodeTypeSelector = ByteScout::Bytescout.BarCodeReader.BarcodeTypeSelector;
 using AccumulatorCell = ByteScout::AccumulatorCell;
 using BitRow = ByteScout::BitRow;
+using FloatPoint = ByteScout::FloatPoint;
 using HoughAccumulator = ByteScout::HoughAccumulator;
+using LineFit = ByteScout::LineFit;
 using Pair = ByteScout::Pair;
 using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
 using StatefulTrackDecoder = ByteScout::StatefulTrackDecoder;
@@ -122,5 +124,15 @@ public class BarcodeDecodingTests
         // 10 x 100 image, 45 degree angle steps, distance steps of 1: angle 135 degrees, distance -5
         Point[] outline = new HoughAccumulator(10, 100, 4, 202).GetCellOutline(new AccumulatorCell(3, 96));
         Assert.Equal(new Point(10, 2), outline[3]);
+    }
+
+    [Fact]
+    public void ProjectionFitsTheLineOfPointsAddedBefore()
+    {
+        var fit = new LineFit(new FloatPoint(0f, 0f));
+        fit.AddFirstPoint(new FloatPoint(0f, 1f));
+        fit.AddFirstPoint(new FloatPoint(10f, 1f));
+        FloatPoint projected = fit.ProjectPoint(new FloatPoint(5f, 4f));
+        Assert.Equal(new[] { 5f, 1f }, new[] { projected.X, projected.Y });
     }
 }
