@@ -121,11 +121,11 @@ class OutlineTracer : PathTracer
         tracerA.TraceCurve(pt, dirA, 3f, true);
         forwardA = tracerA.GetForwardSample();
         backwardA = tracerA.GetBackwardSample();
-        backwardA = backwardA - ((Direction2)alpha).Normalized;
         if (forwardA.IsEmpty || backwardA.IsEmpty)
         {
             return;
         }
+        backwardA = backwardA - ((Direction2)alpha).Normalized;
         lineA = tracerA.GetCurveBounds();
         PathTracer2 tracerB = new PathTracer2(Grid);
         GridPoint pt2 = second.GetMidPoint();
