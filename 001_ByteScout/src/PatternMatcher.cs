@@ -426,7 +426,7 @@ internal class PatternMatcher
                     int count = wrap ? template.Length : (template.Length - 1);
                     for (int j = 0; j < count; j++)
                     {
-                        float difference = ratios[(j + 1) % count] - ratios[j] - (template[(j + 1) % count] - template[j]);
+                        float difference = ratios[(j + 1) % template.Length] - ratios[j] - (template[(j + 1) % template.Length] - template[j]);
                         difference *= difference;
                         if (difference < 8f)
                         {

@@ -10,6 +10,7 @@ using FloatPoint = ByteScout::FloatPoint;
 using HoughAccumulator = ByteScout::HoughAccumulator;
 using LineFit = ByteScout::LineFit;
 using Pair = ByteScout::Pair;
+using PatternMatcher = ByteScout::PatternMatcher;
 using StackedRowDecoder = ByteScout::Bytescout.PdfExtractor.StackedRowDecoder;
 using StatefulTrackDecoder = ByteScout::StatefulTrackDecoder;
 using CodewordDecoder = Touchless::CodewordDecoder;
@@ -134,5 +135,13 @@ public class BarcodeDecodingTests
         fit.AddFirstPoint(new FloatPoint(10f, 1f));
         FloatPoint projected = fit.ProjectPoint(new FloatPoint(5f, 4f));
         Assert.Equal(new[] { 5f, 1f }, new[] { projected.X, projected.Y });
+    }
+
+    [Fact]
+    public void DeltaTemplateWithoutWrapComparesTheLastStep()
+    {
+        float error, score;
+        Assert.Equal(0, PatternMatcher.FindBestDeltaTemplate(new[] { 0f, 0f, 2f }, new[] { new[] { 0, 0, 0 } }, false, out error, out score));
+        Assert.Equal(4f, error);
     }
 }
