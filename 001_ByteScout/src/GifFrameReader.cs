@@ -112,7 +112,10 @@ class GifFrameReader : PdfStream
         this.Dictionary.Set("ColorSpace", new PdfName("DeviceRGB"));
 
         Bitmap imageObject = new Bitmap(cake);
-        imageObject.LockBits(new Rectangle(0, 0, this.Width, this.Height), ImageLockMode.ReadWrite, imageObject.PixelFormat);
+        BitmapData bitmapData = imageObject.LockBits(new Rectangle(0, 0, this.Width, this.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+        temp = new byte[bitmapData.Stride * bitmapData.Height];
+        System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, temp, 0, temp.Length);
+        imageObject.UnlockBits(bitmapData);
         for (int idx = 0; idx < temp.Length; idx += 4)
         {
             this.GetContentStream().WriteByte(temp[idx + 2]);//R
