@@ -2325,6 +2325,7 @@ internal class Jpeg2000Decoder
             case 0x14:
                 return false;
             case 0x00: // SOC
+                return true;
             case 0x06: // TLM
             case 0x08: // PLM
             case 0x09: // PLT
@@ -2332,6 +2333,7 @@ internal class Jpeg2000Decoder
             case 0x10: // POC
             case 0x11: // PPM
             case 0x12: // PPT
+                SkipSegment(stream, length);
                 return true;
         }
 
