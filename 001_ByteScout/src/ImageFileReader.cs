@@ -149,12 +149,12 @@ internal class ImageFileReader : PdfStream
 				this.Dictionary.Set("PNGPalette", calibratedColorSpace);
 				fileStream.Position += 4L;
 			}
-			else if (text == "IDAT")
+			else if (text == "tRNS")
 			{
 				chunkPosition = fileStream.Position - 8L;
 				fileStream.Position += 4 + chunkLength;
 			}
-			else if (text == "cHRM" || text == "sRGB")
+			else if (text == "IDAT" || text == "IEND")
 			{
 				fileStream.Position -= 8L;
 			}
@@ -163,7 +163,7 @@ internal class ImageFileReader : PdfStream
 				fileStream.Position += 4 + chunkLength;
 			}
 		}
-		while (text != "cHRM" && text != "sRGB");
+		while (text != "IDAT" && text != "IEND");
 		return chunkPosition;
 	}
 
