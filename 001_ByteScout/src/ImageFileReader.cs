@@ -129,7 +129,7 @@ internal class ImageFileReader : PdfStream
 				this.Dictionary.Set("PNGPalette", colorSpace);
 				fileStream.Position += 4L;
 			}
-			else if (text == "bKGD")
+			else if (text == "gAMA")
 			{
 				if (chunkLength < 4)
 				{
