@@ -160,6 +160,7 @@ internal class IssuerName : IEquatableValue, System.ICloneable {
                 if (!ByteUtilities.lnu(SignerUtilities.nmf(signer), this.GetSignature())) {
                     return false;
                 }
+                return true;
             }
         } catch (Org.BouncyCastle.Security.Certificates.CertificateEncodingException) {
             return false;
