@@ -187,7 +187,7 @@ internal class LabelTree : RuleBase
 			if (kid != null)
 			{
 				PdfArray limits = kid[ResourceStrings.DecodeString("", 59250)] as PdfArray;
-				if (limits != null && Matches(limits, key))
+				if (limits != null && Matches(limits, (int)(key as PdfNumber).GetValue()))
 				{
 					InsertIntoNode(kid, key, value, visited);
 				}
@@ -241,7 +241,7 @@ internal class LabelTree : RuleBase
 			if (kid != null)
 			{
 				PdfArray limits = kid[ResourceStrings.DecodeString("", 63108)] as PdfArray;
-				if (limits != null && Matches(limits, key))
+				if (limits != null && Matches(limits, (int)(key as PdfNumber).GetValue()))
 				{
 					RemoveFromNode(kid, key, visited);
 				}
