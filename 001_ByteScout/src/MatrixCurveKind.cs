@@ -237,7 +237,11 @@ internal class MatrixCurveKind : MatrixCurveKindBase
 
     public override object Clone()
     {
-        MatrixCurveKind copy = this.MemberwiseClone() as MatrixCurveKind;
+        MatrixCurveKind copy = new MatrixCurveKind(this.width, this.height);
+        copy.Kind2 = this.background;
+        copy.OffsetX = this.xStep;
+        copy.OffsetY = this.yStep;
+        copy.Matrix = (float[])this.matrix.Clone();
         copy.canvas.Resources.Root.CopyFrom(this.canvas.Resources.Root);
         byte[] array = new byte[this.canvas.ContentStream.Length];
         this.canvas.ContentStream.Position = 0L;

@@ -95,6 +95,20 @@ public class PdfDocumentTests
     }
 
     [Fact]
+    public void DrawingOnACopiedPatternLeavesTheOriginal()
+    {
+        var pattern = new RectangleShape2(10f, 10f);
+        pattern.Position.StrokeRect(new RectangleShape2(1f, 1f), 0f, 0f, 5f, 5f);
+        var copy = (RectangleShape2)pattern.Duplicate();
+        long length = pattern.Position.ContentStream.Length;
+        copy.Position.StrokeRect(new RectangleShape2(1f, 1f), 0f, 0f, 5f, 5f);
+        copy.AffineMatrix[4] = 3f;
+        Assert.Equal(length, pattern.Position.ContentStream.Length);
+        Assert.True(copy.Position.ContentStream.Length > length);
+        Assert.Equal(0f, pattern.AffineMatrix[4]);
+    }
+
+    [Fact]
     public void FillAndStrokeOperatorIsRead()
     {
         var parser = new ContentParser(new MemoryStream(Encoding.ASCII.GetBytes("B\n")));
