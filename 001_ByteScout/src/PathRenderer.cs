@@ -70,7 +70,7 @@ class PathRenderer
                                 formMatrix[position] = (float)(values[position] as PdfNumber).GetValue();
                         }
                     }
-                    PreMultiply(ctm, ref formMatrix);
+                    Multiply((float[])formMatrix.Clone(), ctm, ref formMatrix);
                     activeForms.Add(form);
                     try {
                         CollectTextRuns(runs, formMatrix, form, new FileOptions(form.Dictionary[ResourceStrings.DecodeString("", 57355)] as PdfDictionary2, false), activeForms);
