@@ -1214,15 +1214,14 @@ internal class PdfCanvas
 		{
 			return;
 		}
-		float skew = this.BeginFontEmulation(font, mode, x, y);
 		this.SaveState();
 		PathBuilder clip = new PathBuilder(FillMode3.NonZero);
 		clip.AddRectangle(x, y, width, height);
 		this.WritePath(clip);
+		float skew = this.BeginFontEmulation(font, mode, x, y);
 		TextLayout layout = new TextLayout(text, font, new SizeF(width, height), style);
 		this.WriteTextLines(text, font, mode, x, y, skew, layout, style);
 		this.RestoreState();
-		this.EndFontEmulation(font);
 	}
 
 	private void DrawTextDecorations(string line, PdfFont2 font, float y, float x, StyleSettings style)
