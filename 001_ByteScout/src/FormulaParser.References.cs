@@ -510,7 +510,7 @@ internal partial class FormulaParser {
         int rowOffset = 0, columnOffset = 0;
 
         object result;
-        if (tokens[0] is RangeIndexToken && (cell.FormulaFlags & 8u) != 1u) {
+        if (tokens[0] is RangeIndexToken && (cell.FormulaFlags & 8u) != 8u) {
             RangeIndexToken rangeIndex = (RangeIndexToken)tokens[0];
             uint first = rangeIndex.FirstIndex, last = rangeIndex.LastIndex;
 
