@@ -514,8 +514,8 @@ internal partial class FormulaParser {
             RangeIndexToken rangeIndex = (RangeIndexToken)tokens[0];
             uint first = rangeIndex.FirstIndex, last = rangeIndex.LastIndex;
 
-            if (cell.Worksheet.ArrayFormulas.ContainsKey(first + "_" + last)) {
-                tokens = FormulaParser.ParseInstructions(cell.Worksheet.ArrayFormulas[first + "_" + last].Data, cell.Worksheet.Workbook, null);
+            if (cell.Worksheet.ArrayFormulas.ContainsKey(first + ResourceStrings.DecodeString("", 58702) + last)) {
+                tokens = FormulaParser.ParseInstructions(cell.Worksheet.ArrayFormulas[first + ResourceStrings.DecodeString("", 58702) + last].Payload, cell.Worksheet.Workbook, null);
                 rowOffset = (int)(cell.Row - first);
                 columnOffset = (int)(cell.Column - last);
                 shared = true;
