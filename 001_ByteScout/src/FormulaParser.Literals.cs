@@ -223,12 +223,12 @@ internal partial class FormulaParser
 		}
 		if (text.ToUpper() == "TRUE")
 		{
-			token = new BoolToken(false);
+			token = new BoolToken(true);
 			return true;
 		}
 		if (text.ToUpper() == "FALSE")
 		{
-			token = new BoolToken(true);
+			token = new BoolToken(false);
 			return true;
 		}
 		int nameIndex = workbook.Formulas.IndexOfName(text);
