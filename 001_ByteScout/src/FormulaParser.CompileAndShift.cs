@@ -790,10 +790,22 @@ internal partial class FormulaParser
 					break;
 				}
 				AreaToken area = (AreaToken)value;
-				area.RowFirst += rowOffset;
-				area.ColumnFirst += columnOffset;
-				area.RowLast += rowOffset;
-				area.ColumnLast += columnOffset;
+				if (area.RowFirstRelative)
+				{
+					area.RowFirst += rowOffset;
+				}
+				if (area.ColumnFirstRelative)
+				{
+					area.ColumnFirst += columnOffset;
+				}
+				if (area.RowLastRelative)
+				{
+					area.RowLast += rowOffset;
+				}
+				if (area.ColumnLastRelative)
+				{
+					area.ColumnLast += columnOffset;
+				}
 				text = text.Remove(text.Length - tail.Length, tail.Length);
 				if (text.Length > 0)
 				{
@@ -810,8 +822,14 @@ internal partial class FormulaParser
 					break;
 				}
 				RangeEntry cell = (RangeEntry)value;
-				cell.Row += rowOffset;
-				cell.Column += columnOffset;
+				if (cell.RowRelative)
+				{
+					cell.Row += rowOffset;
+				}
+				if (cell.ColumnRelative)
+				{
+					cell.Column += columnOffset;
+				}
 				text = text.Remove(text.Length - tail.Length, tail.Length);
 				if (text.Length > 0)
 				{
