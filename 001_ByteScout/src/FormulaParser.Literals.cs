@@ -369,7 +369,7 @@ internal partial class FormulaParser
 		try
 		{
 			value = new RangeEntry(CellAddress.ParseA1(text));
-			return FormulaParser.OperandKind.Reference;
+			return FormulaParser.OperandKind.Cell;
 		}
 		catch (Exception)
 		{
