@@ -41,11 +41,11 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; index < workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
           lastSheet = index;
       }
     }
@@ -140,11 +140,11 @@ internal partial class FormulaParser
     {
       string firstSheetName = sheetName.Substring(0, sheetName.IndexOf(':'));
       string lastSheetName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-      for (ushort index = 0; index < workbook.FunctionNames[bookIndex - 1].EntryCount; ++index)
+      for (ushort index = 0; index < workbook.FunctionNames[bookIndex].EntryCount; ++index)
       {
-        if (firstSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
+        if (firstSheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
           firstSheet = index;
-        if (lastSheetName == workbook.FunctionNames[bookIndex - 1].GetStringAt(index))
+        if (lastSheetName == workbook.FunctionNames[bookIndex].GetStringAt(index))
           lastSheet = index;
       }
     }
