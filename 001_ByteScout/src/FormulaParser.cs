@@ -554,7 +554,7 @@ internal partial class FormulaParser
 	{
 		Workbook workbook = worksheet.Workbook;
 		bool flag = workbookFile != null;
-		CultureInfo locale = workbook.Locale;
+		CultureInfo locale = (flag ? CultureInfo.InvariantCulture : workbook.Locale);
 		PendingTextStack stack = new PendingTextStack();
 		ushort num = 2;
 		ushort end = (ushort)(BitConverter.ToUInt16(data, 0) + num);
@@ -761,7 +761,7 @@ internal partial class FormulaParser
 					}
 					else if (token.RecordKind == Key.Array || token.RecordKind == Key.ArrayV || token.RecordKind == Key.ArrayA)
 					{
-						((ArrayConstantToken)token).ParseValues(num2, workbook.Locale);
+						((ArrayConstantToken)token).ParseValues(num2, locale);
 						num2 += ((ArrayConstantToken)token).EncodedSize;
 						stack.Push(token);
 					}
