@@ -151,7 +151,7 @@ internal partial class FormulaParser
 		double result;
 		try
 		{
-			result = double.Parse(text);
+			result = double.Parse(text, CultureInfo.InvariantCulture);
 		}
 		catch (Exception)
 		{

@@ -20,7 +20,7 @@ internal class NumberRecord : ConstantToken
         Size = 9;
         Data = new byte[Size];
         Data[0] = 0x1f;
-        BitConverter.GetBytes(double.Parse(text)).CopyTo(Data, 1);
+        BitConverter.GetBytes(double.Parse(text, CultureInfo.InvariantCulture)).CopyTo(Data, 1);
     }
 
     internal override object GetValue()
