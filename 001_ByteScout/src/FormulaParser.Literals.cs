@@ -151,7 +151,7 @@ internal partial class FormulaParser
 		double result;
 		try
 		{
-			result = double.Parse(text);
+			result = double.Parse(text, CultureInfo.InvariantCulture);
 		}
 		catch (Exception)
 		{
@@ -223,12 +223,12 @@ internal partial class FormulaParser
 		}
 		if (text.ToUpper() == "TRUE")
 		{
-			token = new BoolToken(false);
+			token = new BoolToken(true);
 			return true;
 		}
 		if (text.ToUpper() == "FALSE")
 		{
-			token = new BoolToken(true);
+			token = new BoolToken(false);
 			return true;
 		}
 		int nameIndex = workbook.Formulas.IndexOfName(text);
@@ -369,7 +369,7 @@ internal partial class FormulaParser
 		try
 		{
 			value = new RangeEntry(CellAddress.ParseA1(text));
-			return FormulaParser.OperandKind.Reference;
+			return FormulaParser.OperandKind.Cell;
 		}
 		catch (Exception)
 		{

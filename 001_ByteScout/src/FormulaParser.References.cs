@@ -510,12 +510,12 @@ internal partial class FormulaParser {
         int rowOffset = 0, columnOffset = 0;
 
         object result;
-        if (tokens[0] is RangeIndexToken && (cell.FormulaFlags & 8u) != 1u) {
+        if (tokens[0] is RangeIndexToken && (cell.FormulaFlags & 8u) != 8u) {
             RangeIndexToken rangeIndex = (RangeIndexToken)tokens[0];
             uint first = rangeIndex.FirstIndex, last = rangeIndex.LastIndex;
 
-            if (cell.Worksheet.ArrayFormulas.ContainsKey(first + "_" + last)) {
-                tokens = FormulaParser.ParseInstructions(cell.Worksheet.ArrayFormulas[first + "_" + last].Data, cell.Worksheet.Workbook, null);
+            if (cell.Worksheet.ArrayFormulas.ContainsKey(first + ResourceStrings.DecodeString("", 58702) + last)) {
+                tokens = FormulaParser.ParseInstructions(cell.Worksheet.ArrayFormulas[first + ResourceStrings.DecodeString("", 58702) + last].Payload, cell.Worksheet.Workbook, null);
                 rowOffset = (int)(cell.Row - first);
                 columnOffset = (int)(cell.Column - last);
                 shared = true;
