@@ -200,13 +200,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.textBrush == null)
             {
-                this.LoadBrush("N.Off");
+                this.LoadBrush("D");
             }
             return this.textBrush;
         }
         set
         {
-            this.SetBrush(value, "N.On");
+            this.SetBrush(value, "D");
         }
     }
 
@@ -312,13 +312,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.selectedBrush == null)
             {
-                this.LoadBrush("D");
+                this.LoadBrush(ResourceStrings.DecodeString("", 63722));
             }
             return this.selectedBrush;
         }
         set
         {
-            this.SetBrush(value, "D");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 63722));
         }
     }
 

@@ -1,6 +1,8 @@
 extern alias ByteScout;
+using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using Xunit;
@@ -150,5 +152,15 @@ public class WorkbookFileTests
         var chart = workbook.GetSheet(0).DataValidation.CreateChart(ChartType.XYScatter);
         var drawing = new ByteScout::DrawingPart(new ByteScout::OpenXmlPackage(workbook), chart);
         Assert.NotNull(drawing.Relationships.FindByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart"));
+    }
+
+    [Fact]
+    public void ASelectedBrushLeavesTheTextBrushAloneAndATextBrushIsKept()
+    {
+        var field = new ByteScout::TextElement4(new ByteScout::PdfDictionary2(), null);
+        field.SelectedBrush = new ByteScout::ToggleNode(true);
+        Assert.Null(field.TextBrush);
+        field.TextBrush = new ByteScout::ToggleNode(true);
+        Assert.NotNull(field.TextBrush);
     }
 }
