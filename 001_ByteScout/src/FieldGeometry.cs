@@ -168,13 +168,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.fillBrush == null)
             {
-                this.LoadBrush("N.D");
+                this.LoadBrush(ResourceStrings.DecodeString("", 61502));
             }
             return this.fillBrush;
         }
         set
         {
-            this.SetBrush(value, "N.N");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 61502));
         }
     }
 
@@ -184,13 +184,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.lineBrush == null)
             {
-                this.LoadBrush("N.R.Off");
+                this.LoadBrush(ResourceStrings.DecodeString("", 58687));
             }
             return this.lineBrush;
         }
         set
         {
-            this.SetBrush(value, "N.R.On");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 58687));
         }
     }
 
@@ -216,13 +216,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.shadowBrush == null)
             {
-                this.LoadBrush("D.D");
+                this.LoadBrush(ResourceStrings.DecodeString("", 58262));
             }
             return this.shadowBrush;
         }
         set
         {
-            this.SetBrush(value, "D.N");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 58262));
         }
     }
 
@@ -232,13 +232,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.highlightBrush == null)
             {
-                this.LoadBrush("D.R.Off");
+                this.LoadBrush(ResourceStrings.DecodeString("", 61078));
             }
             return this.highlightBrush;
         }
         set
         {
-            this.SetBrush(value, "D.R.On");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 61078));
         }
     }
 
@@ -248,13 +248,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.hoverBrush == null)
             {
-                this.LoadBrush("D.Off");
+                this.LoadBrush(ResourceStrings.DecodeString("", 61407));
             }
             return this.hoverBrush;
         }
         set
         {
-            this.SetBrush(value, "D.On");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 61407));
         }
     }
 
@@ -264,13 +264,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.pressedBrush == null)
             {
-                this.LoadBrush("R.D");
+                this.LoadBrush(ResourceStrings.DecodeString("", 62215));
             }
             return this.pressedBrush;
         }
         set
         {
-            this.SetBrush(value, "R.N");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 62215));
         }
     }
 
@@ -280,13 +280,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.disabledBrush == null)
             {
-                this.LoadBrush("R.R.Off");
+                this.LoadBrush(ResourceStrings.DecodeString("", 62431));
             }
             return this.disabledBrush;
         }
         set
         {
-            this.SetBrush(value, "R.R.On");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 62431));
         }
     }
 
@@ -296,13 +296,13 @@ internal abstract class FieldGeometry : LayoutElement
         {
             if (this.focusBrush == null)
             {
-                this.LoadBrush("R.Off");
+                this.LoadBrush(ResourceStrings.DecodeString("", 62727));
             }
             return this.focusBrush;
         }
         set
         {
-            this.SetBrush(value, "R.On");
+            this.SetBrush(value, ResourceStrings.DecodeString("", 62727));
         }
     }
 
