@@ -93,7 +93,9 @@ internal class FontCollection : IndexedItemList
 			bool flag1 = items.Count > 0;
 			if (flag1)
 			{
+				indexMap.Remove(items[0]);
 				items[0] = value;
+				indexMap[value] = 0;
 			}
 			else
 			{

@@ -163,4 +163,17 @@ public class WorkbookFileTests
         field.TextBrush = new ByteScout::ToggleNode(true);
         Assert.NotNull(field.TextBrush);
     }
+
+    [Fact]
+    public void ANewDefaultFontLeavesTheOldOneFindable()
+    {
+        var fonts = new ByteScout::FontCollection(null);
+        var old = new ByteScout::Font2("A", 10f);
+        var replacement = new ByteScout::Font2("B", 10f);
+        fonts.Add(old);
+        fonts.DefaultFont = replacement;
+        Assert.Same(old, fonts.Add(old));
+        Assert.Same(replacement, fonts.Add(new ByteScout::Font2("B", 10f)));
+        Assert.Equal(2, fonts.Count);
+    }
 }
