@@ -372,8 +372,8 @@ internal class PasswordCrypto
 
 	static PasswordCrypto()
 	{
-		VerifierHashInputBlockKey = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
-		VerifierHashValueBlockKey = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
-		EncryptedKeyValueBlockKey = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
+		VerifierHashInputBlockKey = new byte[8] { 0xFE, 0xA7, 0xD2, 0x76, 0x3B, 0x4B, 0x9E, 0x79 };
+		VerifierHashValueBlockKey = new byte[8] { 0xD7, 0xAA, 0x0F, 0x6D, 0x30, 0x61, 0x34, 0x4E };
+		EncryptedKeyValueBlockKey = new byte[8] { 0x14, 0x6E, 0x0B, 0xE7, 0xAB, 0xAC, 0xD0, 0xD6 };
 	}
 }

@@ -176,4 +176,25 @@ public class WorkbookFileTests
         Assert.Same(replacement, fonts.Add(new ByteScout::Font2("B", 10f)));
         Assert.Equal(2, fonts.Count);
     }
+
+    [Fact]
+    public void AnAgileEncryptedPackageOpensWithItsPassword()
+    {
+        // Made as the agile encryption format says, with its block keys for the verifier input, verifier hash and key value.
+        byte[][] blockKeys = { new byte[] { 0xFE, 0xA7, 0xD2, 0x76, 0x3B, 0x4B, 0x9E, 0x79 }, new byte[] { 0xD7, 0xAA, 0x0F, 0x6D, 0x30, 0x61, 0x34, 0x4E }, new byte[] { 0x14, 0x6E, 0x0B, 0xE7, 0xAB, 0xAC, 0xD0, 0xD6 } };
+        Func<int, byte[]> bytes = first => Enumerable.Range(first, 16).Select(n => (byte)n).ToArray();
+        Func<byte[], byte[]> sha1 = data => SHA1.Create().ComputeHash(data);
+        Func<byte[], byte[], byte[], byte[]> encrypt = (key, iv, data) => new RijndaelManaged { Padding = PaddingMode.None }.CreateEncryptor(key.Take(16).ToArray(), iv.Take(16).ToArray()).TransformFinalBlock(data, 0, data.Length);
+        byte[] salt = bytes(1), keySalt = bytes(21), verifier = bytes(41), keyValue = bytes(61), text = bytes(81);
+        var hash = ByteScout::PasswordCrypto.DeriveHashBytes("secret", salt, 10, ByteScout::Flag2Set.Sha1);
+        var record = new ByteScout::RecordBlock(ByteScout::Level3.RsaAes) { Salt = salt, MaxEntries = 10 };
+        record.Nonce = encrypt(sha1(hash.Concat(blockKeys[0]).ToArray()), salt, verifier);
+        record.Payload = encrypt(sha1(hash.Concat(blockKeys[1]).ToArray()), salt, sha1(verifier).Concat(new byte[12]).ToArray());
+        record.Scratch = encrypt(sha1(hash.Concat(blockKeys[2]).ToArray()), salt, keyValue);
+        var info = new ByteScout::ArchiveEntry(new byte[40], 0) { Kind = ByteScout::Tag2.Aes128, State = ByteScout::Flag2Set.Sha1, Length = 128, Slot = 16 };
+        info.Scratch = keySalt;
+        var container = new ByteScout::EncryptedContainer(new ByteScout::WordPair(4, 4), new ByteScout::ResourceFlags(0), info, record);
+        var package = new ByteScout::SignatureBlock(BitConverter.GetBytes(12L).Concat(encrypt(keyValue, sha1(keySalt.Concat(new byte[4]).ToArray()), text)).ToArray());
+        Assert.Equal(text.Take(12), ByteScout::PasswordCrypto.DecryptWithPassword("secret", container, package));
+    }
 }
