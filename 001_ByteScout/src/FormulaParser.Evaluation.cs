@@ -20,13 +20,13 @@ internal partial class FormulaParser
 		bool shared = false;
 		int rowOffset = 0, columnOffset = 0;
 		object result;
-		if (tokens[position] == 1 && (cell.FormulaFlags & 8) != 1)
+		if (tokens[position] == 1 && (cell.FormulaFlags & 8) != 8)
 		{
 			RangeIndexToken rangeIndex = (RangeIndexToken)Token3.ParseToken(tokens, position);
 			uint firstIndex = rangeIndex.FirstIndex, lastIndex = rangeIndex.LastIndex;
-			if (cell.Worksheet.ArrayFormulas.ContainsKey(firstIndex.ToString() + ":" + lastIndex.ToString()))
+			if (cell.Worksheet.ArrayFormulas.ContainsKey(firstIndex.ToString() + ResourceStrings.DecodeString("", 58702) + lastIndex.ToString()))
 			{
-				formula = cell.Worksheet.ArrayFormulas[firstIndex.ToString() + ":" + lastIndex.ToString()].Payload;
+				formula = cell.Worksheet.ArrayFormulas[firstIndex.ToString() + ResourceStrings.DecodeString("", 58702) + lastIndex.ToString()].Payload;
 				if (cell.Row - firstIndex != 0)
 					rowOffset = (int)(cell.Row - firstIndex);
 				else
